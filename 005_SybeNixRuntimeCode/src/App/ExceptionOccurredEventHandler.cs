@@ -1,0 +1,4 @@
+namespace SybeNix.Runtime.Code.App
+{
+    public delegate void ExceptionOccurredEventHandler(object sender, ExceptionOccurredEventArgs args);
+}

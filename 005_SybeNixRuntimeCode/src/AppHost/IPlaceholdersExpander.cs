@@ -1,0 +1,7 @@
+namespace SybeNix.Runtime.Code.AppHost
+{
+    public interface IPlaceholdersExpander
+    {
+        string ExpandPlaceHolders(string text);
+    }
+}

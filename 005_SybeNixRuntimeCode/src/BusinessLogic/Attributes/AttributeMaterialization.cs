@@ -1,0 +1,9 @@
+namespace SybeNix.Runtime.Code.BusinessLogic.Attributes
+{
+    public enum AttributeMaterialization
+    {
+        Expand,
+
+        Leave
+    }
+}

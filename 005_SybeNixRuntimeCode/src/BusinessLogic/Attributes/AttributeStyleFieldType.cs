@@ -1,0 +1,57 @@
+using SybeNix.Runtime.Code.Localization;
+using SybeNix.Runtime.Properties;
+
+namespace SybeNix.Runtime.Code.BusinessLogic.Attributes
+{
+    /// <summary>
+    /// Values may be stored as integers; append new field types at the end to keep existing ones
+    /// stable.
+    /// </summary>
+    public enum AttributeStyleFieldType
+    {
+        [LocalizableDescription("SR_AttributeStyleFieldType_TextBoxSingleLine", typeof(Resources))]
+        TextBoxSingleLine,
+
+        [LocalizableDescription("SR_AttributeStyleFieldType_NumericIntegerUpDown", typeof(Resources))]
+        NumericIntegerUpDown,
+
+        [LocalizableDescription("SR_AttributeStyleFieldType_TextBoxMultiLine", typeof(Resources))]
+        TextBoxMultiLine,
+
+        [LocalizableDescription("SR_AttributeStyleFieldType_DatePicker", typeof(Resources))]
+        DatePicker,
+
+        [LocalizableDescription("SR_AttributeStyleFieldType_CheckBox", typeof(Resources))]
+        CheckBox,
+
+        [LocalizableDescription("SR_AttributeStyleFieldType_DropDownList", typeof(Resources))]
+        DropDownList,
+
+        [LocalizableDescription("SR_AttributeStyleFieldType_HyperLink", typeof(Resources))]
+        HyperLink,
+
+        [LocalizableDescription("SR_AttributeStyleFieldType_Menu", typeof(Resources))]
+        Menu,
+
+        [LocalizableDescription("SR_AttributeStyleFieldType_Button", typeof(Resources))]
+        Button,
+
+        [LocalizableDescription("SR_AttributeStyleFieldType_TextBoxSingleLinePassword", typeof(Resources))]
+        TextBoxSingleLinePassword,
+
+        [LocalizableDescription("SR_AttributeStyleFieldType_SimpleHtmlWysiwygEditor", typeof(Resources))]
+        SimpleHtmlWysiwygEditor,
+
+        [LocalizableDescription("SR_AttributeStyleFieldType_EditableHyperLink", typeof(Resources))]
+        EditableHyperLink,
+
+        [LocalizableDescription("SR_AttributeStyleFieldType_MultiSelectDropDownList", typeof(Resources))]
+        MultiSelectDropDownList,
+
+        /// <summary>
+        /// Read-only field whose text comes from an SQL source rather than user input.
+        /// </summary>
+        [LocalizableDescription("SR_AttributeStyleFieldType_ReadOnlyTextBoxSingleLineSqlSource", typeof(Resources))]
+        ReadOnlyTextBoxSingleLineSqlSource
+    }
+}

@@ -1,0 +1,4 @@
+namespace SybeNix.Runtime.Code.BusinessLogic.Base
+{
+    public delegate void ValidateObjectDelegate(DBObjectBase obj);
+}

@@ -1,0 +1,8 @@
+namespace SybeNix.Runtime.Code.BusinessLogic.BugTracker
+{
+    public interface ISinglePlannedTestCaseResultItemControl
+    {
+        bool WantAutomaticallyAddToBugTracker { get; set; }
+        void Initialize(IBugTrackerAware ptcri);
+    }
+}

@@ -1,0 +1,38 @@
+namespace SybeNix.Runtime.Code.BusinessLogic.BugTracker.Properties
+{
+    /// <summary>
+    /// Keys for GetDiscreteValue; the returned object's type depends on the key asked for.
+    /// </summary>
+    public enum DiscreteBugTrackerItem
+    {
+        #region IsActive
+
+        IsActive,
+
+        #endregion
+
+        #region RootUrl
+
+        RootUrl,
+
+        #endregion
+
+        #region RawProjectUrl
+
+        RawProjectUrl,
+
+        #endregion
+
+        #region RawTicketUrl
+
+        RawTicketUrl,
+
+        #endregion
+
+        #region BugTrackerItems
+
+        BugTrackerItems,
+
+        #endregion
+    }
+}

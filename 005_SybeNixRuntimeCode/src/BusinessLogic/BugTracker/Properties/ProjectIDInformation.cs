@@ -1,0 +1,20 @@
+using SybeNix.Runtime.DevExpressExtension;
+using SybeNix.Runtime.Code.BusinessLogic.BugTracker.Settings.PropertyGridProvider;
+using SybeNix.Runtime.Properties;
+
+namespace SybeNix.Runtime.Code.BusinessLogic.BugTracker.Properties
+{
+    public class ProjectIDInformation
+    {
+        public ProjectPropertyGridProvider ProjectPropertyGridProvider { get; set; }
+
+        public BugTrackerApi.Common.BugTrackerApi BugTrackerApi { get; set; }
+
+        public int ProjectID { get; set; }
+
+        public override string ToString()
+        {
+            return ProjectID.ToString(System.Globalization.CultureInfo.InvariantCulture);
+        }
+    }
+}

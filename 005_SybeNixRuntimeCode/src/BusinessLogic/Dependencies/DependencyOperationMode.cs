@@ -1,0 +1,9 @@
+namespace SybeNix.Runtime.Code.BusinessLogic.Dependencies
+{
+    public enum DependencyOperationMode
+    {
+        Unknown,
+        FullObject,
+        OrderPositionOnly
+    }
+}

@@ -1,0 +1,7 @@
+namespace SybeNix.Runtime.Code.BusinessLogic.EMails
+{
+    public interface IEMailPlaceholderReplacer
+    {
+        string ReplacePlaceholders(string textWithPlaceholders);
+    }
+}

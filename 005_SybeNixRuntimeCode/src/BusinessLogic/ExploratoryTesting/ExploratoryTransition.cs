@@ -1,0 +1,10 @@
+namespace SybeNix.Runtime.Code.BusinessLogic.ExploratoryTesting
+{
+    public enum ExploratoryTransition
+    {
+        Start,
+        Pause,
+        Resume,
+        Complete
+    }
+}

@@ -1,0 +1,9 @@
+namespace SybeNix.Runtime.Code.BusinessLogic.Hierarchy
+{
+    public enum HierarchyRootType
+    {
+        TestCaseLibrary,
+        TestPlanSection,
+        Requirements
+    }
+}

@@ -1,0 +1,9 @@
+using SybeNix.Runtime.Code.Sys.Properties;
+
+namespace SybeNix.Runtime.Code.BusinessLogic
+{
+    public interface IPropertyGridInformationProvider
+    {
+        void AddToPropertyGrid(ExtendedPropertyTable grid);
+    }
+}

@@ -1,0 +1,9 @@
+namespace SybeNix.Runtime.Code.BusinessLogic.Locking
+{
+    public enum ItemLockState
+    {
+        Unknown,
+        LockWasEstablished,
+        LockCannotBeEstablished
+    }
+}

@@ -1,0 +1,30 @@
+namespace SybeNix.Runtime.Code.BusinessLogic.Notifications
+{
+    public enum NotificationKind
+    {
+        /// <summary>
+        /// Explicit numbers keep stored kinds stable; never renumber an existing member.
+        /// </summary>
+        RunHandedOver         = 1,
+        TestCasesAssigned     = 2,
+        CommentMentioned      = 3,
+        CommentReplied        = 4,
+        ReviewAssigned        = 5,
+        ReviewStatusChanged   = 6,
+        AcceptanceResponded   = 7,
+        RequirementTicketConflict = 8,
+    }
+
+    /// <summary>
+    /// Explicit numbers are persisted; add new targets with fresh values.
+    /// </summary>
+    public enum NotificationTargetKind
+    {
+        Run              = 1,
+        PlannedCase      = 2,
+        TestCase         = 3,
+        RequirementChapter = 4,
+        TestResult       = 5,
+        Release          = 6
+    }
+}

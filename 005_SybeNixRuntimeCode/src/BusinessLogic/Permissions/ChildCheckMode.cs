@@ -1,0 +1,8 @@
+namespace SybeNix.Runtime.Code.BusinessLogic.Permissions
+{
+    public enum ChildCheckMode
+    {
+        Deep,
+        Shallow
+    }
+}

@@ -1,0 +1,21 @@
+using SybeNix.Runtime.Code.Localization;
+using SybeNix.Runtime.Properties;
+
+namespace SybeNix.Runtime.Code.BusinessLogic.Projects
+{
+    /// <summary>
+    /// Values are numbered explicitly, and Default is 0. An unset DashboardUsage field therefore
+    /// reads as Default.
+    /// </summary>
+    public enum DashboardUsage
+    {
+        [LocalizableDescription("SR_DashboardUsage_Default", typeof(Resources))]
+        Default = 0,
+        [LocalizableDescription("SR_DashboardUsage_ShowNoDashboard", typeof(Resources))]
+        ShowNoDashboard = 1,
+        [LocalizableDescription("SR_DashboardUsage_ShowFullDashboard", typeof(Resources))]
+        ShowFullDashboard = 2,
+        [LocalizableDescription("SR_DashboardUsage_ShowSimpleDashboard", typeof(Resources))]
+        ShowSimpleDashboard = 3
+    }
+}

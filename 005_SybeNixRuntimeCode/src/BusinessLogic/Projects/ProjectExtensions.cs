@@ -1,0 +1,26 @@
+using SybeNix.Runtime.Code.BusinessLogic.TestUnitsAndCases.Miscellaneous;
+using SybeNix.Runtime.Code.Helper;
+
+namespace SybeNix.Runtime.Code.BusinessLogic.Projects;
+#nullable enable
+public static class ProjectExtensions
+{
+    /// <summary>
+    /// Gets a hash value that will only change if the project is changed to a different project/ a different project configuration file.
+    /// </summary>
+    public static int CalculateHash(this Project project)
+    {
+        // The hash is based only on the base folder's full path, so the same folder always gives
+        // the same value.
+        return CalculateHash(project.BaseFolderPath.FullName);
+    }
+
+    /// <summary>
+    /// Gets a hash value that will only change if the project is changed to a different project/ a different project configuration file.
+    /// </summary>
+    public static int CalculateHash(string projectBaseFolderPath)
+    {
+        // Uses a stable hash rather than string.GetHashCode, which can differ between processes.
+        return SybeNixStringHelper.ComputeStableHashCode(projectBaseFolderPath);
+    }
+}

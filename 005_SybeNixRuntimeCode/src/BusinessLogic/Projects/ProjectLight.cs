@@ -1,0 +1,8 @@
+namespace SybeNix.Runtime.Code.BusinessLogic.Projects;
+    
+/// <summary>
+/// Adds nothing to ProjectBase.
+/// </summary>
+public class ProjectLight : ProjectBase
+{
+}

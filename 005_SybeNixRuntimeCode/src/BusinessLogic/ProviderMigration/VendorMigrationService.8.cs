@@ -1,0 +1,5 @@
+namespace SybeNix.Runtime.Code.BusinessLogic.ProviderMigration;
+
+public static partial class VendorMigrationService
+{
+}

@@ -1,0 +1,24 @@
+using SybeNix.Runtime.Code.Localization;
+using SybeNix.Runtime.Properties;
+
+namespace SybeNix.Runtime.Code.BusinessLogic.Quicks.Styles
+{
+    /// <summary>
+    /// Members are numbered by position, from ResultAsCheckBox 0 to InputGeneric 3. Add new members
+    /// at the end to keep existing numbers.
+    /// </summary>
+    public enum QuickStyleFieldMainType
+    {
+        [LocalizableDescription("SR_QuickStyleFieldMainType_ResultAsCheckBox", typeof(Resources))]
+        ResultAsCheckBox,
+
+        [LocalizableDescription("SR_QuickStyleFieldMainType_ResultAsDropDownList", typeof(Resources))]
+        ResultAsDropDownList,
+
+        [LocalizableDescription("SR_QuickStyleFieldMainType_ResultGeneric", typeof(Resources))]
+        ResultGeneric,
+
+        [LocalizableDescription("SR_QuickStyleFieldMainType_InputGeneric", typeof(Resources))]
+        InputGeneric
+    }
+}

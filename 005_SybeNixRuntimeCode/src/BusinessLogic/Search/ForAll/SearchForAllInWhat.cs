@@ -1,0 +1,13 @@
+namespace SybeNix.Runtime.Code.BusinessLogic.Search.ForAll
+{
+    /// <summary>
+    /// Globally and CurrentTreeNodeAndChildNodes take the same numbers, 0 and 1, as in SearchIn.
+    /// </summary>
+    public enum SearchForAllInWhat
+    {
+        Globally,
+        CurrentTreeNodeAndChildNodes,
+        TestCaseLibrary,
+        Requirements
+    }
+}

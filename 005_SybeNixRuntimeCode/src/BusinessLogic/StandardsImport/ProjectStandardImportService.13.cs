@@ -1,0 +1,5 @@
+namespace SybeNix.Runtime.Code.BusinessLogic.StandardsImport;
+
+public static partial class ProjectStandardImportService
+{
+}

@@ -1,0 +1,26 @@
+using System.ComponentModel;
+using SybeNix.Runtime.Code.Helper;
+
+namespace SybeNix.Runtime.Code.BusinessLogic.TestPlansAndRuns.TestResults
+{
+	/// <summary>
+	/// The numeric values are explicit: 0 means no result, and 1 to 3 run from best to worst.
+	/// </summary>
+	public enum TestResultMode
+	{
+		/// <summary>
+		/// Hidden from property grids because None is not a real result.
+		/// </summary>
+		[Browsable(false)]
+		None = 0, // this one's just like a null - there is no (real) TestResult
+
+		[Description("Success")] [ImageKey("success")]
+		Success = 1, // means, in fine english, green traffic light
+
+		[Description("Partially")] [ImageKey("partially")]
+		Partially = 2, // means, in fine english, orange traffic light
+
+		[Description("Failure")] [ImageKey("failure")]
+		Failure = 3 // means, in fine english, red traffic light
+	}
+}

@@ -1,0 +1,13 @@
+namespace SybeNix.Runtime.Code.BusinessLogic.TestUnitsAndCases.TestCases
+{
+	public enum TestCaseDependencyRule
+	{
+		/// <summary>
+		/// Hint only informs. RequireSuccess needs a Success result, while RequireNonFailure also
+		/// accepts Partially.
+		/// </summary>
+		Hint,
+		RequireSuccess, 
+		RequireNonFailure, 
+	}
+}

@@ -1,0 +1,25 @@
+using SybeNix.Runtime.Code.BusinessLogic.Data.DataQueriers.DataQuerierBuilding;
+using SybeNix.Runtime.Code.BusinessLogic.Projects;
+using SybeNix.Runtime.Code.BusinessLogic.UserManagement;
+using SybeNix.Runtime.Code.Helper;
+using SybeNix.Runtime.Code.Tree.Nodes.TestState;
+
+namespace SybeNix.Runtime.Code.BusinessLogic.TestUnitsAndCases.TreeControllers;
+
+public class RootTestUnitTreeItemController : Base.BusinessLogicUserActionControllerBase
+{
+	public RootTestUnitTreeItemController(Project project, User user)
+		: base(project, user)
+	{
+	}
+
+	/// <summary>
+	/// True only for a project manager who holds no role above that.
+	/// </summary>
+	public bool IsOnlyProjectManager()
+	{
+		return User.HasRole(UserRole.ProjectManager)
+			&& !User.HasRoleGreaterThan(UserRole.ProjectManager);
+	}
+
+}

@@ -1,0 +1,7 @@
+namespace SybeNix.Runtime.Code.ThreadPooling
+{
+	/// <summary>
+	/// The callback that does the work of one queued item.
+	/// </summary>
+	public delegate void ThreadQueueWorkItemCallback(ThreadQueueWorkItemCallbackParameters state);
+}

@@ -1,0 +1,11 @@
+using SybeNix.RuntimeClientServerShared.CommunicationModels.Base;
+
+namespace SybeNix.RuntimeClientServerShared.CommunicationModels.Client
+{
+    /// <summary>
+    /// Session-exit notice; it carries only the identity fields of the base request.
+    /// </summary>
+    public sealed class ClientExitedInfoModel : ClientServerCommunicationToServerBaseModel
+    {
+    }
+}

@@ -1,0 +1,12 @@
+namespace RuntimeWebMain.AI.ReleaseRisk;
+
+/// <summary>
+/// Starts at 1, so a default 0 value is not a named level; Unknown is its own member.
+/// </summary>
+public enum ProjectReleaseRiskLevel
+{
+    Clear = 1,
+    Elevated = 2,
+    High = 3,
+    Unknown = 4
+}

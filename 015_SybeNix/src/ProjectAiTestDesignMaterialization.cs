@@ -1,0 +1,12 @@
+using RuntimeWebMain.AI.TestDesign;
+using System.Security.Cryptography;
+using System.Text.Json;
+using SybeNix.Runtime.Code.BusinessLogic;
+using SybeNix.Runtime.Code.BusinessLogic.AI.Resolution;
+using SybeNix.Runtime.Code.BusinessLogic.FileSystem;
+using SybeNix.Runtime.Code.BusinessLogic.Projects;
+using SybeNix.Runtime.Code.BusinessLogic.Projects.ReleaseContexts;
+using SybeNix.RuntimeClientServerShared.CommunicationModels.AI;
+using SybeNix.RuntimeClientServerShared.CommunicationModels.SiddiProject.AI;
+using SybeNix.WebMvcApplication.Code.AI.TestDesign.Persistence;
+using SybeNix.WebMvcApplication.Code.Security;

@@ -1,0 +1,10 @@
+namespace SybeNix.WebMvcApplication.Areas.Mcp.Code.Services
+{
+    /// <summary>
+    /// The outcome of acknowledging notifications through the API.
+    ///
+    /// UnreadCleared is the number of unread rows cleared, or null when no
+    /// count is available.
+    /// </summary>
+    public sealed record NotificationReadReceipt(bool MarkedRead, int? UnreadCleared);
+}

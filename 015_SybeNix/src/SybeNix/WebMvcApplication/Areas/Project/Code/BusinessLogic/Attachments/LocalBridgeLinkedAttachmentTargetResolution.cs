@@ -1,0 +1,16 @@
+using SybeNix.Runtime.Code.Json;
+using SybeNix.Runtime.Code.Managers.Model;
+using SybeNix.Runtime.Code.Managers.Repositories;
+
+namespace SybeNix.WebMvcApplication.Areas.Project.Code.BusinessLogic.Attachments;
+
+/// <summary>
+/// Outcome of resolving the target of a linked attachment.
+/// </summary>
+public enum LocalBridgeLinkedAttachmentTargetResolution
+{
+	Success,
+	InvalidKind,
+	NotFound,
+	Forbidden
+}

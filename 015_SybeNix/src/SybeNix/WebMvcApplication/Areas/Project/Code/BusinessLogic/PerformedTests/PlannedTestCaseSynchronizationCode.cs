@@ -1,0 +1,22 @@
+using SybeNix.Runtime.Code.Json;
+using SybeNix.Runtime.Code.Managers.Model;
+using SybeNix.Runtime.Code.Managers.Project;
+using SybeNix.Runtime.Code.Managers.Repositories;
+using SybeNix.WebMvcApplication.Areas.Project.Code.BusinessLogic.TestLibrary;
+
+namespace SybeNix.WebMvcApplication.Areas.Project.Code.BusinessLogic.PerformedTests;
+
+/// <summary>
+/// BatchLimitExceeded covers the request size, EffectiveLimitExceeded the count after expansion.
+/// </summary>
+public enum PlannedTestCaseSynchronizationCode
+{
+	Succeeded,
+	PlanNotFoundOrDenied,
+	InvalidKind,
+	SelectionRequired,
+	BatchLimitExceeded,
+	CandidateNotFoundOrDenied,
+	EffectiveLimitExceeded,
+	NoTargets
+}

@@ -1,0 +1,23 @@
+using SybeNix.Runtime.Code.Json;
+using SybeNix.Runtime.Code.Managers.Model;
+using SybeNix.Runtime.Code.Managers.Project;
+using SybeNix.Runtime.Code.Managers.Repositories;
+using SybeNix.Runtime.Code.Managers.Security;
+
+namespace SybeNix.WebMvcApplication.Areas.Project.Code.BusinessLogic.PerformedTests;
+
+/// <summary>
+/// Unchanged is its own code, separate from a failure.
+/// </summary>
+public enum PlannedTestContentCode
+{
+	Succeeded,
+	Unchanged,
+	TargetNotFound,
+	Denied,
+	InvalidTarget,
+	InvalidDirection,
+	TitleRequired,
+	TitleTooLong,
+	ExecutionFailed
+}

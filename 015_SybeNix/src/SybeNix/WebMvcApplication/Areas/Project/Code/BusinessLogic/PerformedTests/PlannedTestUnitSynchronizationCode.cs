@@ -1,0 +1,23 @@
+using SybeNix.Runtime.Code.Json;
+using SybeNix.Runtime.Code.Managers.Model;
+using SybeNix.Runtime.Code.Managers.Project;
+using SybeNix.Runtime.Code.Managers.Repositories;
+using SybeNix.Runtime.Code.Managers.Security;
+using SybeNix.WebMvcApplication.Areas.Project.Code.BusinessLogic.TestLibrary;
+
+namespace SybeNix.WebMvcApplication.Areas.Project.Code.BusinessLogic.PerformedTests;
+
+/// <summary>
+/// NoChangeAllowed is one of the codes that block a synchronization.
+/// </summary>
+public enum PlannedTestUnitSynchronizationCode
+{
+	Succeeded,
+	PlanNotFoundOrDenied,
+	InvalidTarget,
+	SelectionRequired,
+	BatchLimitExceeded,
+	CandidateNotFoundOrDenied,
+	NoChangeAllowed,
+	EffectiveLimitExceeded
+}

@@ -1,0 +1,29 @@
+using SybeNix.Runtime.Code.Json;
+using SybeNix.Runtime.Code.Managers.Model;
+using SybeNix.Runtime.Code.Managers.Project;
+using SybeNix.Runtime.Code.Managers.Repositories;
+
+namespace SybeNix.WebMvcApplication.Areas.Project.Code.BusinessLogic.PerformedTests;
+
+/// <summary>
+/// The quick row and field codes check the ids and values a user submits.
+/// </summary>
+public enum PlannedTestVariantContentCode
+{
+	Succeeded,
+	Denied,
+	TargetNotFound,
+	VariantNotFound,
+	WrongVariantKind,
+	QuickStyleMissing,
+	InvalidInput,
+	TooManyQuickRows,
+	TooManyQuickFields,
+	DuplicateQuickRowId,
+	QuickRowNotFound,
+	DuplicateQuickFieldId,
+	QuickFieldNotFound,
+	InvalidQuickValue,
+	RequiredQuickValueMissing,
+	PayloadTooLarge
+}

@@ -1,0 +1,26 @@
+using DevExpress.Spreadsheet;
+using SybeNix.Runtime.Code.Json;
+using SybeNix.Runtime.Code.Managers.Model;
+using SybeNix.Runtime.Code.Managers.Project;
+using SybeNix.Runtime.Code.Managers.Repositories;
+
+namespace SybeNix.WebMvcApplication.Areas.Project.Code.BusinessLogic.PerformedTests;
+
+/// <summary>
+/// Validation failures for quick result grids, from structure checks down to individual cells.
+/// </summary>
+public enum QuickTestResultCode
+{
+	Succeeded,
+	TargetNotFoundOrDenied,
+	QuickStyleNotFound,
+	TooManyRowsOrFields,
+	InvalidRows,
+	InvalidCells,
+	InvalidCellValue,
+	RequiredCellMissing,
+	CellTextTooLong,
+	PayloadTooLarge,
+	DurationOutOfRange,
+	InvalidAttributes
+}

@@ -1,0 +1,20 @@
+using SybeNix.Runtime.Code.Json;
+using SybeNix.Runtime.Code.Managers.Model;
+using SybeNix.Runtime.Code.Managers.Project;
+using SybeNix.Runtime.Code.Managers.Repositories;
+
+namespace SybeNix.WebMvcApplication.Areas.Project.Code.BusinessLogic.PerformedTests;
+
+/// <summary>
+/// DuplicateName covers names that collide within the same scope.
+/// </summary>
+public enum TestEnvironmentCode
+{
+	Succeeded,
+	NameRequired,
+	NameTooLong,
+	DescriptionTooLong,
+	DuplicateName,
+	TargetNotFound,
+	Denied
+}

@@ -1,0 +1,51 @@
+using SybeNix.Runtime.Code.Json;
+using SybeNix.Runtime.Code.Managers.Model;
+using SybeNix.Runtime.Code.Managers.Project;
+using SybeNix.Runtime.Code.Managers.Repositories;
+using SybeNix.Runtime.Code.Managers.Security;
+using SybeNix.WebMvcApplication.Areas.Project.Code.BusinessLogic.TestLibrary;
+
+namespace SybeNix.WebMvcApplication.Areas.Project.Code.BusinessLogic.PerformedTests;
+
+/// <summary>
+/// OpenForExecution creates the run and opens it at once.
+/// </summary>
+public enum TestRunCreationExecutionMode
+{
+	CreateOnly,
+	OpenForExecution
+}
+
+/// <summary>
+/// Selected needs a case or variant selection; All does not.
+/// </summary>
+public enum TestRunCreationSelectionMode
+{
+	All,
+	Selected
+}
+
+/// <summary>
+/// The codes follow the order of checks: target, title, environment, conflict, then selection.
+/// </summary>
+public enum TestRunCreationCode
+{
+	Succeeded,
+	TargetNotFoundOrDenied,
+	TitleRequired,
+	TitleTooLong,
+	EnvironmentRequired,
+	EnvironmentTooLong,
+	EnvironmentNotAllowed,
+	ActiveRunConflict,
+	InvalidSelectionMode,
+	CaseSelectionRequired,
+	CaseBatchLimitExceeded,
+	CaseNotFoundOrDenied,
+	EffectiveCaseLimitExceeded,
+	VariantSelectionRequired,
+	VariantBatchLimitExceeded,
+	VariantNotFoundOrDenied,
+	NoEffectiveCases,
+	DataRowSelectionInvalid
+}

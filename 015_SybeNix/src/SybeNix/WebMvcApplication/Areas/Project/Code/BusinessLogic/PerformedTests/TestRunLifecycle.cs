@@ -1,0 +1,37 @@
+using SybeNix.Runtime.Code.Json;
+using SybeNix.Runtime.Code.Managers.Model;
+using SybeNix.Runtime.Code.Managers.Project;
+using SybeNix.Runtime.Code.Managers.Repositories;
+
+namespace SybeNix.WebMvcApplication.Areas.Project.Code.BusinessLogic.PerformedTests;
+
+/// <summary>
+/// ResultsIncomplete guards a lifecycle step that needs every result filled in.
+/// </summary>
+public enum TestRunLifecycleCode
+{
+	Succeeded,
+	TargetNotFoundOrDenied,
+	TitleRequired,
+	TitleTooLong,
+	EnvironmentRequired,
+	EnvironmentTooLong,
+	EnvironmentNotAllowed,
+	InvalidDateRange,
+	CloneModeNotAllowed,
+	ActiveRunConflict,
+	ResultsIncomplete,
+	LifecycleTransitionDenied
+}
+
+/// <summary>
+/// The operations on an existing test run.
+/// </summary>
+public enum TestRunLifecycleOperation
+{
+	Update,
+	Clone,
+	Finish,
+	Reopen,
+	Delete
+}

@@ -1,0 +1,31 @@
+using SybeNix.Runtime.Code.Json;
+using SybeNix.Runtime.Code.Managers.Model;
+using SybeNix.Runtime.Code.Managers.Project;
+using SybeNix.Runtime.Code.Managers.Repositories;
+using SybeNix.Runtime.Code.Managers.Security;
+
+namespace SybeNix.WebMvcApplication.Areas.Project.Code.BusinessLogic.ProjectSettings;
+
+/// <summary>
+/// InvalidDirection applies to reordering the predefined list.
+/// </summary>
+public enum PredefinedTestEnvironmentCode
+{
+	Succeeded,
+	NameRequired,
+	NameTooLong,
+	DescriptionTooLong,
+	DuplicateName,
+	TargetNotFound,
+	Denied,
+	InvalidDirection
+}
+
+/// <summary>
+/// The only failure here is Denied.
+/// </summary>
+public enum TestEnvironmentPolicyCode
+{
+	Succeeded,
+	Denied
+}

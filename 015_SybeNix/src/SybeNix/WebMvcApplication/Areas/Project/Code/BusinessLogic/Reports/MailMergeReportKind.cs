@@ -1,0 +1,10 @@
+namespace SybeNix.WebMvcApplication.Areas.Project.Code.BusinessLogic.Reports;
+
+/// <summary>
+/// Word sources are rendered to PDF; Excel is a separate output kind.
+/// </summary>
+internal enum MailMergeReportKind
+{
+	WordToPdf,
+	Excel
+}

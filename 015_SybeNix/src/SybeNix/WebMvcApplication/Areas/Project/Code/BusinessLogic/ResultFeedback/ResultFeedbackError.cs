@@ -1,0 +1,26 @@
+using SybeNix.Runtime.Code.Managers.Enums;
+using SybeNix.Runtime.Code.Managers.Imports;
+using SybeNix.Runtime.Code.Managers.Model;
+using SybeNix.Runtime.Code.Managers.Repositories;
+using SybeNix.Runtime.Code.Managers.Security;
+using MetaTemplateData = SybeNix.Runtime.Code.Managers.Model.MetaTemplateData;
+
+namespace SybeNix.WebMvcApplication.Areas.Project.Code.BusinessLogic.ResultFeedback;
+
+/// <summary>
+/// Validation errors for the values a script offers as feedback.
+/// </summary>
+public enum ResultFeedbackError
+{
+	/// <summary>Selection missing, out of range or not offered by the script.</summary>
+	InvalidSelection,
+
+	/// <summary>Text longer than the allowed maximum.</summary>
+	TooLong,
+
+	/// <summary>Text does not match the required pattern.</summary>
+	InvalidFormat,
+
+	/// <summary>The stored requirement text no longer matches what the script was analysed against.</summary>
+	StalePreview
+}

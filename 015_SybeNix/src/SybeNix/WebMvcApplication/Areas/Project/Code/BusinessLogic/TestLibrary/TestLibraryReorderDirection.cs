@@ -1,0 +1,21 @@
+using Microsoft.EntityFrameworkCore;
+using SybeNix.Runtime.Code.BaseUtilities;
+using SybeNix.Runtime.Code.BusinessLogic.HtmlChange;
+using SybeNix.Runtime.Code.BusinessLogic.ProjectDatabase;
+using SybeNix.Service.EF.Entity;
+using SybeNix.WebMvcApplication.Areas.Project.Code.Http;
+using SybeNix.WebMvcApplication.Code.Authentication;
+
+namespace SybeNix.WebMvcApplication.Areas.Project.Code.BusinessLogic.TestLibrary
+{
+    /// <summary>
+    /// First and Last jump to an end, Up and Down move by one place.
+    /// </summary>
+    public enum TestLibraryReorderDirection
+    {
+        First,
+        Up,
+        Down,
+        Last,
+    }
+}

@@ -1,0 +1,23 @@
+using Microsoft.EntityFrameworkCore;
+using SybeNix.Runtime.Code.BaseUtilities;
+using SybeNix.Runtime.Code.BusinessLogic.ProjectDatabase;
+using SybeNix.Runtime.Code.BusinessLogic.Projects;
+using SybeNix.Service.EF.Entity;
+using SybeNix.WebMvcApplication.Code.Authentication;
+
+namespace SybeNix.WebMvcApplication.Areas.Project.Code.BusinessLogic.TestLibrary
+{
+    /// <summary>
+    /// Unchanged is separate from Succeeded so a no-op can be reported without counting as a
+    /// change.
+    /// </summary>
+    public enum TestLibraryStructureCode
+    {
+        Succeeded,
+        Unchanged,
+        Denied,
+        InvalidTarget,
+        Referenced,
+        ExecutionFailed,
+    }
+}

@@ -1,0 +1,20 @@
+using Microsoft.EntityFrameworkCore;
+using Newtonsoft.Json;
+using SybeNix.Runtime.Code.BaseUtilities;
+using SybeNix.Runtime.Code.BusinessLogic.ProjectDatabase;
+using SybeNix.Runtime.Code.BusinessLogic.UserManagement;
+using SybeNix.Service.EF.Entity;
+using SybeNix.WebMvcApplication.Areas.Project.Code.Http;
+using SybeNix.WebMvcApplication.Code.Authentication;
+
+namespace SybeNix.WebMvcApplication.Areas.Project.Code.BusinessLogic.WebExperience
+{
+    /// <summary>
+    /// Full is 0, so an unset profile means the full web experience.
+    /// </summary>
+    public enum ProjectWebExperienceProfile
+    {
+        Full,
+        TestExecutionFocused,
+    }
+}

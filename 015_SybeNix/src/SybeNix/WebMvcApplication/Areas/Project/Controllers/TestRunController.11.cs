@@ -1,0 +1,311 @@
+#nullable disable
+using System;
+using System.Collections.Generic;
+using System.Data;
+using System.Linq;
+using JetBrains.Annotations;
+using Microsoft.AspNetCore.Authorization;
+using Microsoft.AspNetCore.Mvc;
+using Microsoft.AspNetCore.Mvc.Localization;
+using Microsoft.Extensions.Logging;
+using Newtonsoft.Json;
+using Ralvenor.VoyagerLibrary.Core.Exceptions;
+using Ralvenor.VoyagerLibrary.Core.Helpers;
+using Ralvenor.VoyagerLibrary.Core.Logging;
+using SybeNix.HTMLCodeCreator.Bootstrap;
+using SybeNix.Runtime.Code.BusinessLogic;
+using SybeNix.Runtime.Code.BusinessLogic.DependencyInjection;
+using SybeNix.Runtime.Code.BusinessLogic.Exceptions;
+using SybeNix.Runtime.Code.BusinessLogic.ExternalConnections;
+using SybeNix.Runtime.Code.BusinessLogic.ProcessSteps;
+using SybeNix.Runtime.Code.BusinessLogic.TestPlansAndRuns.PerformedTests;
+using SybeNix.Runtime.Code.BusinessLogic.TestPlansAndRuns.PlannedTestCases;
+using SybeNix.Runtime.Code.BusinessLogic.TestPlansAndRuns.TestPlans;
+using SybeNix.Runtime.Code.BusinessLogic.TestUnitsAndCases.TestData;
+using SybeNix.Runtime.Code.BusinessLogic.UserManagement;
+using SybeNix.Runtime.Code.Runner;
+using SybeNix.WebMvcApplication.Areas.Project.Code.Authorization;
+using SybeNix.WebMvcApplication.Areas.Project.Code.BusinessLogic.PerformedTests;
+using SybeNix.WebMvcApplication.Areas.Project.Code.BusinessLogic.Projects;
+using SybeNix.WebMvcApplication.Areas.Project.Code.BusinessLogic.Runner;
+using SybeNix.WebMvcApplication.Areas.Project.Code.Http;
+using SybeNix.WebMvcApplication.Areas.Project.ViewHelpers.HTMLComponents;
+using SybeNix.WebMvcApplication.Areas.Project.ViewHelpers.HTMLComponents.Bootstrap;
+using SybeNix.WebMvcApplication.Areas.Project.ViewModelHelpers.TestCase;
+using SybeNix.WebMvcApplication.Areas.Project.ViewModelHelpers.TestPlanViewModelHelpers;
+using SybeNix.WebMvcApplication.Areas.Project.ViewModelHelpers.TestRun;
+using SybeNix.WebMvcApplication.Areas.Project.ViewModels.Config;
+using SybeNix.WebMvcApplication.Areas.Project.ViewModels.PerformedTest;
+using SybeNix.WebMvcApplication.Areas.Project.ViewModels.TestRun;
+using SybeNix.WebMvcApplication.Code;
+using SybeNix.WebMvcApplication.Code.DataTransferObject;
+using SybeNix.WebMvcApplication.Controllers.Project.Base;
+using SybeNix.WebMvcApplication.Localization;
+
+namespace SybeNix.WebMvcApplication.Areas.Project.Controllers;
+
+public sealed partial class TestRunController : ProjectMvcBaseController {
+
+    [HttpGet("new/data-rows")]
+    [ResponseCache(NoStore = true, Location = ResponseCacheLocation.None)]
+    public IActionResult LoadStartDataRows(int testPlanId, string query = null, Guid? dataSetId = null, int? plannedVariantId = null) {
+        SybeNix.Runtime.Code.BusinessLogic.Projects.Project currentProject = this.GetCurrentProject();
+        if (currentProject is null)
+            return this.ProjectNotFound();
+
+        User currentUser = currentProject.UserManager.GetUserByID(this.GetCurrentUserId());
+        if (currentUser is null)
+            return this.UserNotFound();
+        // Data rows only exist when test variants are enabled for the project, so without them the
+        // endpoint reports 404.
+        if (!currentProject.Settings.UseTestVariants)
+            return this.NotFound();
+
+        var creationService = new TestRunCreationService();
+        // Resolving the plan through the creation service keeps the plan visible only when this
+        // user may use it.
+        TestPlan plan = creationService.ResolvePlan(currentProject, currentUser, testPlanId);
+        if (plan is null)
+            return this.NotFound();
+        var dataSetService = new TestDataSetService(currentProject, currentUser);
+        try {
+            if (dataSetId.HasValue) {
+                var dataSet = dataSetService.Get(dataSetId.Value);
+                // Only the first three columns and three values per row are sent, and any value
+                // over 120 characters is cut to 120 plus an ellipsis, so a 500-character cell
+                // arrives as 121 characters. Row positions are 1-based.
+                return this.Json(new {
+                    revision = dataSet.Revision,
+                    columns = dataSet.Columns.Take(3),
+                    rows = dataSet.Rows.Select((row, index) => new {
+                        id = row.Id,
+                        position = index + 1,
+                        values = row.Values.Take(3).Select(value => value.Length <= 120
+                            ? value
+                            : value.Substring(0, 120) + "…")
+                    })
+                });
+            }
+
+            // Reads at most 100 data-row sources starting at offset 0; HasMore tells the client
+            // the list was cut.
+            TestRunCreationContext context = creationService.CreateContext(
+                currentProject,
+                currentUser,
+                testPlanId,
+                query,
+                0,
+                100);
+            if (context is null)
+                return this.NotFound();
+            var options = context.DataRowSources
+                .Select(variant => new { id = variant.PlannedVariantId, title = variant.Title })
+                .ToList();
+            // A variant chosen earlier may fall outside the first 100 sources or the query filter;
+            // it is put back at the top only when its planned case is still among the cases
+            // available to this user for the plan, so a stale or foreign variant ID never
+            // reappears in the list.
+            if (plannedVariantId is > 0 && options.All(item => item.id != plannedVariantId)) {
+                PlannedTestCaseVariant selectedVariant = currentProject.TestRunManager.GetPlannedTestCaseVariantByID(plannedVariantId.Value);
+                PlannedTestCase selectedCase = selectedVariant?.PlannedTestCase;
+                if (selectedCase is not null && creationService.GetAvailableCases(currentProject, currentUser, plan).Any(item => item.ID == selectedCase.ID))
+                    options.Insert(0, new { id = selectedVariant.ID, title = selectedVariant.TitleIntelligent ?? selectedCase.TitleIntelligent });
+            }
+            return this.Json(new {
+                variants = options,
+                dataSets = dataSetService.ListNames().Select(item => new { id = item.Item1, name = item.Item2 }),
+                truncated = context.HasMore
+            });
+        } catch (TestDataException exception) {
+            // A dataset that cannot be read is answered as 404 instead of an error page, with the
+            // plan ID logged for tracing.
+            this.xvq.LogWarning(exception, "Could not read run dataset options for plan {TestPlanId}.", testPlanId);
+            return this.NotFound();
+        }
+    }
+
+    [HttpGet("new/variants")]
+    [Produces("application/json")]
+    public IActionResult LoadStartVariants(int testPlanId) => this.DoCallExceptionWrapped(() => {
+        SybeNix.Runtime.Code.BusinessLogic.Projects.Project currentProject = this.GetCurrentProject();
+        if (currentProject is null)
+            return this.ProjectNotFound();
+
+        User currentUser = currentProject.UserManager.GetUserByID(this.GetCurrentUserId());
+        if (currentUser is null)
+            return this.UserNotFound();
+
+        var helper = new TestRunStartViewModelHelper(currentProject, currentUser);
+        // The plan collection from this call is used to find the plan, so a plan ID the user
+        // cannot see gives TestPlanNotFound, not data.
+        helper.FillTestPlansAndEnvironments(new StartTestRunViewModel(), out TestPlanCollection testPlans);
+
+        TestPlan testPlan = testPlans.FirstOrDefault(x => x.ID == testPlanId);
+        if (testPlan is null) {
+            return this.TestPlanNotFound(testPlanId);
+        }
+
+        DataTable testVariants = helper.GetTestVariants(testPlan);
+        return this.Json(new {
+            columns = testVariants.Columns.Cast<DataColumn>().Select(c => c.ColumnName).ToList(),
+            rows = PlannedTestCaseVariantViewModelHelper.ConvertToDictionaryList(testVariants) ?? new List<Dictionary<string, object>>()
+        });
+    });
+
+    [HttpGet("new/environments")]
+    [Produces("application/json")]
+    public IActionResult LoadStartEnvironments(int testPlanId) => this.DoCallExceptionWrapped(() => {
+        SybeNix.Runtime.Code.BusinessLogic.Projects.Project currentProject = this.GetCurrentProject();
+        if (currentProject is null)
+            return this.ProjectNotFound();
+
+        User currentUser = currentProject.UserManager.GetUserByID(this.GetCurrentUserId());
+        if (currentUser is null)
+            return this.UserNotFound();
+
+        var helper = new TestRunStartViewModelHelper(currentProject, currentUser);
+        // Same lookup as the variants endpoint: only plans offered to this user are accepted.
+        helper.FillTestPlansAndEnvironments(new StartTestRunViewModel(), out TestPlanCollection testPlans);
+
+        TestPlan testPlan = testPlans.FirstOrDefault(x => x.ID == testPlanId);
+        if (testPlan is null) {
+            return this.TestPlanNotFound(testPlanId);
+        }
+
+        string[] allowedEnvironments = helper.GetAllowedEnvironmentNames(testPlan);
+        // The default is picked from the allowed names, so it is one the form will accept.
+        return this.Json(new {
+            environments = allowedEnvironments,
+            defaultEnvironment = helper.GetDefaultEnvironmentName(testPlan, allowedEnvironments)
+        });
+    });
+
+    [HttpGet("new/title")]
+    [Produces("application/json")]
+    public IActionResult LoadStartTitle(int testPlanId) => this.DoCallExceptionWrapped(() => {
+        SybeNix.Runtime.Code.BusinessLogic.Projects.Project currentProject = this.GetCurrentProject();
+        if (currentProject is null)
+            return this.ProjectNotFound();
+
+        User currentUser = currentProject.UserManager.GetUserByID(this.GetCurrentUserId());
+        if (currentUser is null)
+            return this.UserNotFound();
+
+        var helper = new TestRunStartViewModelHelper(currentProject, currentUser);
+        // The plan must be among those offered to this user before a default title is made.
+        helper.FillTestPlansAndEnvironments(new StartTestRunViewModel(), out TestPlanCollection testPlans);
+
+        TestPlan testPlan = testPlans.FirstOrDefault(x => x.ID == testPlanId);
+        if (testPlan is null) {
+            return this.TestPlanNotFound(testPlanId);
+        }
+
+        return this.Json(new {
+            title = currentProject.Settings.GetNewTestRunDefaultName(testPlan, currentUser)
+        });
+    });
+
+    /// <summary>
+    /// An empty or blank string counts as a valid, empty selection. Any non-positive ID fails the
+    /// whole parse, and malformed JSON returns false instead of throwing. A JSON null yields an
+    /// empty array and true.
+    /// </summary>
+    private static bool TryParseStartSelectionIds(string serializedIds, out int[] ids) {
+        ids = Array.Empty<int>();
+        if (string.IsNullOrWhiteSpace(serializedIds))
+            return true;
+
+        try {
+            ids = JsonConvert.DeserializeObject<int[]>(serializedIds) ?? Array.Empty<int>();
+            // For "[3,0]" ids holds both values but false is returned, so callers must check the
+            // result before using ids.
+            return ids.All(id => id > 0);
+        } catch (JsonException) {
+            return false;
+        }
+    }
+
+    /// <summary>
+    /// A null title becomes an empty string so the creation rules can report TitleRequired. The
+    /// data-row selection is attached only when UseDataRows is set; otherwise it is null and any
+    /// submitted row fields are ignored.
+    /// </summary>
+    private static TestRunCreationRequest CreateTestRunRequest(StartTestRunViewModel model, int[] testCaseIds, int[] variantIds)
+        => new(
+            model.TestPlanId,
+            model.Title ?? string.Empty,
+            model.Environment,
+            model.AllTestCases ? TestRunCreationSelectionMode.All : TestRunCreationSelectionMode.Selected,
+            testCaseIds,
+            model.AllVariants ? TestRunCreationSelectionMode.All : TestRunCreationSelectionMode.Selected,
+            variantIds,
+            model.OnlyCreateTestRun ? TestRunCreationExecutionMode.CreateOnly : TestRunCreationExecutionMode.CreateAndStart,
+            model.UseDataRows ? new TestRunDataRowSelection(model.DataRowVariantId, model.DataRowSetId, model.DataRowRevision ?? string.Empty, model.DataRowIds) : null);
+
+    /// <summary>
+    /// Success adds nothing. Every other code adds exactly one model error, and codes not listed
+    /// fall back to the plan field with a generic invalid-selection message.
+    /// </summary>
+    private void AddTestRunCreationError(TestRunCreationCode code) {
+        if (code == TestRunCreationCode.Success)
+            return;
+
+        string fieldName = code switch {
+            TestRunCreationCode.TargetNotFoundOrDenied => nameof(StartTestRunViewModel.TestPlanId),
+            TestRunCreationCode.TitleRequired or TestRunCreationCode.TitleTooLong or TestRunCreationCode.ActiveRunConflict => nameof(StartTestRunViewModel.Title),
+            TestRunCreationCode.EnvironmentRequired or TestRunCreationCode.EnvironmentTooLong or TestRunCreationCode.EnvironmentNotAllowed => nameof(StartTestRunViewModel.Environment),
+            TestRunCreationCode.CaseSelectionRequired or TestRunCreationCode.CaseBatchLimitExceeded or TestRunCreationCode.CaseNotFoundOrDenied or TestRunCreationCode.EffectiveCaseLimitExceeded or TestRunCreationCode.NoEffectiveCases => nameof(StartTestRunViewModel.TestCaseIds),
+            TestRunCreationCode.VariantSelectionRequired or TestRunCreationCode.VariantBatchLimitExceeded or TestRunCreationCode.VariantNotFoundOrDenied => nameof(StartTestRunViewModel.VariantIds),
+            TestRunCreationCode.DataRowSelectionInvalid => nameof(StartTestRunViewModel.UseDataRows),
+            _ => nameof(StartTestRunViewModel.TestPlanId)
+        };
+        string message = code switch {
+            TestRunCreationCode.TargetNotFoundOrDenied => Resources.TestRunRes.NoTestPlanSelected,
+            TestRunCreationCode.TitleRequired => ProjectAiChatLocalization.TestRunCreationTitleRequired,
+            TestRunCreationCode.TitleTooLong => ProjectAiChatLocalization.TestRunCreationTitleTooLong,
+            TestRunCreationCode.EnvironmentRequired => WebUiRes.UiTheTestEnvironmentIsRequired_D06824FE,
+            TestRunCreationCode.EnvironmentTooLong => ProjectAiChatLocalization.TestRunCreationEnvironmentTooLong,
+            TestRunCreationCode.EnvironmentNotAllowed => WebUiRes.UiTheTestEnvironmentIsNotAllowedForThis_668172A8,
+            TestRunCreationCode.ActiveRunConflict => Resources.TestRunRes.OnlyOneActiveTestRunAllowed,
+            TestRunCreationCode.CaseSelectionRequired => ProjectAiChatLocalization.TestRunCreationCasesRequired,
+            TestRunCreationCode.CaseBatchLimitExceeded => ProjectAiChatLocalization.TestRunCreationCaseSelectionLimit,
+            TestRunCreationCode.CaseNotFoundOrDenied => ProjectAiChatLocalization.TestRunCreationCaseUnavailable,
+            TestRunCreationCode.EffectiveCaseLimitExceeded => ProjectAiChatLocalization.TestRunCreationEffectiveCaseLimit,
+            TestRunCreationCode.NoEffectiveCases => ProjectAiChatLocalization.TestRunCreationNoEffectiveCases,
+            TestRunCreationCode.VariantSelectionRequired => WebUiRes.UiSelectAtLeastOneVariantCombination_061CCF09,
+            TestRunCreationCode.VariantBatchLimitExceeded => ProjectAiChatLocalization.TestRunCreationVariantSelectionLimit,
+            TestRunCreationCode.VariantNotFoundOrDenied => ProjectAiChatLocalization.TestRunCreationVariantUnavailable,
+            TestRunCreationCode.DataRowSelectionInvalid => TestRunDataRowsText.Get("Invalid"),
+            _ => ProjectAiChatLocalization.TestRunCreationInvalidSelection
+        };
+        this.ModelState.AddModelError(fieldName, message);
+    }
+
+    /// <summary>
+    /// Refills the lists the form needs after a failed post so the view can render again with the
+    /// user's own choices kept. With no plan, variants and cases are left null.
+    /// </summary>
+    private static StartTestRunViewModel HydrateInvalidStartModel(
+        SybeNix.Runtime.Code.BusinessLogic.Projects.Project project,
+        User user,
+        TestRunStartViewModelHelper helper,
+        StartTestRunViewModel model,
+        TestPlan plan) {
+        model.CreateTestRunsWithWizard = project.Settings.CreateTestRunsWithWizard;
+        model.UseTestVariants = project.Settings.UseTestVariants;
+        model.TestVariantsDataTable = plan is null ? null : helper.GetTestVariants(plan);
+        // Runs after the data table is set, because it converts that table; it must receive null
+        // when no plan is given.
+        model.TestVariantsDataAsDictionary = PlannedTestCaseVariantViewModelHelper.ConvertToDictionaryList(model.TestVariantsDataTable);
+        model.TestVariantsDataColumns = model.TestVariantsDataTable?.Columns.Cast<DataColumn>()
+            .Select(column => column.ColumnName)
+            .ToList();
+        // Only cases available to this user for the plan are offered again, matching the check
+        // made for restored variants.
+        model.TestCases = plan is null ? null : new TestRunCreationService().GetAvailableCases(project, user, plan)
+            .Select(item => PlannedTestCaseViewModelHelper.ToViewModel(item))
+            .ToArray();
+        return model;
+    }
+
+}

@@ -1,0 +1,849 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using System.Threading.Tasks;
+using System.Reflection;
+using Microsoft.AspNetCore.Authorization;
+using Microsoft.AspNetCore.Mvc;
+using Microsoft.Extensions.Logging;
+using System.Runtime.CompilerServices;
+using System.Security.Claims;
+using System.ComponentModel.DataAnnotations;
+using DevExpress.AspNetCore.Reporting.WebDocumentViewer.Internal;
+using DevExtreme.AspNetCore.Internal.TagHelperExtensions;
+using DevExtreme.AspNetCore.Internal.Utils;
+using Ralvenor.VoyagerLibrary.Core.Helpers;
+using SybeNix.PlugInConnector.WebMvcApplication;
+using SybeNix.Runtime.Code.BusinessLogic.Base;
+using SybeNix.Runtime.Code.BusinessLogic.Customization;
+using SybeNix.Runtime.Code.BusinessLogic.ImportAndExport.WebExchange;
+using SybeNix.Runtime.Code.BusinessLogic.Locking;
+using SybeNix.Runtime.Code.BusinessLogic.Projects;
+using DevExpress.Xpo.DB.Helpers;
+using Ralvenor.VoyagerLibrary.Core.Tools.Diagnostics;
+using SybeNix.RuntimeClientServerShared.Global;
+using SybeNix.Runtime.Code.BusinessLogic.Projects.Extensions;
+using SybeNix.Runtime.Code.BusinessLogic.Base.Logging;
+using SybeNix.Runtime.Code.BusinessLogic.Base.Oql;
+using SybeNix.Runtime.Code.BusinessLogic.Base.Oql.Xpo;
+using SybeNix.Runtime.Code.BusinessLogic.Base.Oql.Xpo.Objects;
+using SybeNix.Runtime.Code.BusinessLogic.Base.Security;
+using SybeNix.Runtime.Code.BusinessLogic.Configuration;
+using SybeNix.Runtime.Code.BusinessLogic.ContextVerification.ScriptsAndModules;
+using SybeNix.Runtime.Code.BusinessLogic.BugTracker.Settings.PropertyGridProvider;
+using SybeNix.Runtime.Code.BusinessLogic.Projects.Settings;
+using SybeNix.Runtime.Code.BusinessLogic.Projects.Messaging;
+using SybeNix.Runtime.Code.BusinessLogic.Security;
+using SybeNix.Runtime.Code.BusinessLogic.TestLibrary.TestResources.Design;
+using SybeNix.Runtime.Code.BusinessLogic.TestPlansAndRuns.TestPlans;
+using SybeNix.Runtime.Code.BusinessLogic.TestPlansAndRuns.TestRuns;
+using SybeNix.Runtime.Code.BusinessLogic.UserManagement;
+using SybeNix.Runtime.Code.BusinessLogic.UserManagement.Collaboration;
+using SybeNix.Runtime.Code.BusinessLogic.WorkspacesAndTeams;
+using SybeNix.VirtualTesting.BusinessLogic.Utility.Extensions;
+using SybeNix.VirtualTesting.BusinessLogic.Utility;
+using DevExpress.Xpo;
+using SybeNix.Persistency;
+using SybeNix.Runtime.Code.BusinessLogic.Projects.Server;
+using SybeNix.Runtime.Code.BusinessLogic.BugTracker;
+using SybeNix.Runtime.Code.BusinessLogic.TreeInterfaces;
+using SybeNix.Runtime.Code.BusinessLogic.TestLibrary.TestResources;
+using SybeNix.VirtualTesting.BusinessLogic.ExecutionEngine;
+using SybeNix.WebMvcApplication.Areas.Project.Code.BusinessLogic.ProjectSettings;
+using SybeNix.WebMvcApplication.Areas.Project.Code.BusinessLogic.TestLibrary.TestResources.Design;
+using SybeNix.WebMvcApplication.Areas.Project.Code.BusinessLogic.TestLibrary.TestResources.ExecuteProcesses;
+using SybeNix.WebMvcApplication.Areas.Project.Code.BusinessLogic.TestLibrary.TestResources.ExecutionTreeNodes;
+using SybeNix.WebMvcApplication.Areas.Project.Code.BusinessLogic.TestPlansAndRuns.TestPlans;
+using SybeNix.WebMvcApplication.Areas.Project.Code.BusinessLogic.TestResults.TestRuns;
+using  SybeNix.WebMvcApplication.Areas.Project.Code.WebExchange.AutomationLibrary;
+using SybeNix.WebMvcApplication.Areas.Project.ViewDataClasses.ProjectComponents.Globals;
+using SybeNix.WebMvcApplication.Areas.Project.ViewDataClasses.TestLibrary.TestResources;
+using SybeNix.WebMvcApplication.Areas.Project.ViewDataClasses.TestLibrary.TestResources.Code.Dialogs.TestProcedureDesigner;
+using SybeNix.WebMvcApplication.Areas.Project.ViewModelHelpers.Components;
+using SybeNix.WebMvcApplication.Areas.Project.ViewModelHelpers.TestLibrary.TestResources.Design;
+using SybeNix.WebMvcApplication.Areas.Project.ViewModels.Code.BusinessLogic.TestPlansAndRuns.TestPlans;
+using SybeNix.WebMvcApplication.Areas.Project.Code.Http;
+using SybeNix.WebMvcApplication.Code.Common;
+using SybeNix.WebMvcApplication.Code.BusinessLogic.Customization;
+using SybeNix.WebMvcApplication.Code.Announcements;
+using SybeNix.WebMvcApplication.Code.Dashboards;
+using SybeNix.WebMvcApplication.Areas.Project.ViewDataClasses.MistakeCatalogs;
+using SybeNix.WebMvcApplication.Areas.Project.ViewDataClasses.TestResults.Code.Dialogs.TestRun;
+using SybeNix.WebMvcApplication.Areas.Project.ViewDataClasses.TestResults.TestRuns;
+using SybeNix.WebMvcApplication.Areas.Project.ViewDataClasses.TestResults.TestRuns.Code.Dialogs.TestRunProgress;
+using SybeNix.WebMvcApplication.Areas.Project.ViewDataClasses.TestResults.TaskStatistics;
+using SybeNix.WebMvcApplication.Areas.Project.ViewDataClasses.WorkspacesAndTeams.Workspaces;
+using SybeNix.WebMvcApplication.Areas.Project.ViewModelHelpers.DataTables;
+using SybeNix.WebMvcApplication.Areas.Project.Code.BusinessLogic.Modules;
+using SybeNix.WebMvcApplication.Areas.Project.Code.BusinessLogic.Messenger;
+using SybeNix.WebMvcApplication.Areas.Project.Code.BusinessLogic.Projects;
+using SybeNix.WebMvcApplication.Areas.Project.Code.BusinessLogic.PerformedTests;
+using SybeNix.WebMvcApplication.Areas.Project.Code.BusinessLogic.Sessions;
+using SybeNix.WebMvcApplication.Areas.Project.Code.BusinessLogic.Statistics;
+using SybeNix.WebMvcApplication.Areas.Project.Code.BusinessLogic.TestPlansAndRuns.TestRuns;
+using SybeNix.WebMvcApplication.Areas.Project.Code.BusinessLogic.Webserver;
+using SybeNix.WebMvcApplication.Code.BusinessLogic.Customization.AccessControl;
+using SybeNix.WebMvcApplication.Code.BusinessLogic.DevExpress;
+using SybeNix.WebMvcApplication.Code.BusinessLogic.Helpers;
+using SybeNix.WebMvcApplication.Code.Http;
+using SybeNix.WebMvcApplication.Code.UserInteraction.NToastNotify;
+using SybeNix.WebMvcApplication.Code.Logging;
+using SybeNix.WebMvcApplication.Code.Rendering;
+using SybeNix.WebMvcApplication.Code.Security;
+using SybeNix.WebMvcApplication.Code.Security.Authentication;
+using SybeNix.WebMvcApplication.Localization;
+using SybeNix.WebMvcApplication.Models;
+using SybeNix.WebMvcApplication.ViewComponents;
+using SybeNix.VirtualTesting.BusinessLogic.TestMatrix;
+using SybeNix.VirtualTesting.BusinessLogic.Utility.Sql;
+using SybeNix.VirtualTesting.BusinessLogic.VirtualTesting;
+using SybeNix.WebMvcApplication.Code.Common.Icons;
+using SybeNix.WebMvcApplication.Code.NToastNotify;
+using SybeNix.WebMvcApplication.Code.AllActivities;
+using SybeNix.WebMvcApplication.Code.UserInteraction.Messages;
+using SybeNix.WebMvcApplication;
+using SybeNix.WebMvcApplication.Code.ViewModels;
+using SybeNix.WebMvcApplication.Code.Progress.ProgressManager;
+using SybeNix.WebMvcApplication.Code.Progress.ProgressManagers;
+using SybeNix.WebMvcApplication.Code.StartPage;
+using SybeNix.WebMvcApplication.Code.TableColumns.FormattingRules;
+using SybeNix.WebMvcApplication.Code.UserInteraction;
+using SybeNix.WebMvcApplication.Code.WebExchange;
+using SybeNix.WebMvcApplication.Code.Workspace;
+using SybeNix.WebMvcApplication.Code.Security.Authorization;
+using SybeNix.WebMvcApplication.RuntimeFileManagement;
+using SybeNix.WebMvcApplication.Code.BusinessLogic.Webserver.Authentication;
+using SybeNix.WebMvcApplication.Areas.Project.Code.Authorization.ResourceBased;
+using SybeNix.WebMvcApplication.Code.Http.Extensions;
+using SybeNix.WebMvcApplication.Code.VisualTreeSystem;
+using SybeNix.WebMvcApplication.Managers;
+using SybeNix.WebMvcApplication.ViewDataClasses.ObjectUsages;
+using SybeNix.WebMvcApplication.ViewDataClasses.References;
+using SybeNix.WebMvcApplication.ViewDataClasses.References.HistoryHelpers;
+using SybeNix.WebMvcApplication.ViewDataClasses.SourceControl;
+using SybeNix.WebMvcApplication.ViewDataClasses.TestLibrary.TestResources.Code.Common;
+using SybeNix.WebMvcApplication.ViewDataClasses.TestLibrary.TestResources.Code.Dialogs.EditorCommands;
+using SybeNix.WebMvcApplication.ViewDataClasses.TestLibrary.TestResources.Code.Dialogs.TestContainerDesigner;
+using SybeNix.WebMvcApplication.ViewDataClasses.TestLibrary.TestResources.Code.Dialogs.TestData;
+using SybeNix.WebMvcApplication.ViewDataClasses.TestLibrary.TestResources.Code.Dialogs.TestMailDialogDesigner;
+using SybeNix.WebMvcApplication.ViewDataClasses.TestLibrary.TestResources.Code.Dialogs.TestMailObjectDesigner;
+using SybeNix.WebMvcApplication.ViewDataClasses.TestLibrary.TestResources.Code.Dialogs.TestMasks.Editor;
+using SybeNix.WebMvcApplication.ViewDataClasses.TestLibrary.TestResources.Code.Dialogs.TestMasks.Editor.Enums;
+using SybeNix.WebMvcApplication.ViewDataClasses.TestLibrary.TestResources.Code.Dialogs.TestProcedureDesigner;
+using SybeNix.WebMvcApplication.ViewDataClasses.TestLibrary.TestResources.Code.Dialogs.TestProcedureDesigner.Components.Toolbox;
+using SybeNix.WebMvcApplication.ViewDataClasses.TestLibrary.TestResources.Code.Dialogs.TestProcedureDesigner.Tasks;
+using SybeNix.WebMvcApplication.ViewDataClasses.TestLibrary.TestResources.Code.Dialogs.TestProcedureDesigner.Tasks.TestConfiguration;
+using SybeNix.WebMvcApplication.ViewDataClasses.TestLibrary.TestResources.Code.Dialogs.TestProcedureDesigner.Tasks.VirtualTester;
+using SybeNix.WebMvcApplication.ViewDataClasses.TestLibrary.TestResources.Code.Dialogs.TestProperties;
+using SybeNix.WebMvcApplication.ViewDataClasses.TestLibrary.TestResources.Code.Dialogs.TestResourceSelector;
+using SybeNix.WebMvcApplication.ViewDataClasses.TestLibrary.TestResources.Code.Dialogs.TestResources;
+using SybeNix.WebMvcApplication.ViewDataClasses.Errors;
+using SybeNix.WebMvcApplication.ViewDataClasses.Contacts;
+using SybeNix.WebMvcApplication.ViewDataClasses.Messenger;
+using SybeNix.WebMvcApplication.ViewDataClasses.ProjectComponents;
+using SybeNix.WebMvcApplication.ViewDataClasses.ProjectComponents.Globals.TestSource;
+using SybeNix.WebMvcApplication.ViewDataClasses.TestLibrary.TestResources.Code.Dialogs.GenericDesigner;
+using SybeNix.WebMvcApplication.ViewDataClasses.TestLibrary.TestResources.Code.Dialogs.TestMaskDesigner;
+using SybeNix.WebMvcApplication.ViewDataClasses.TestLibrary.TestResources.Code.Dialogs.TestModuleDesigner;
+using SybeNix.WebMvcApplication.ViewDataClasses.TestLibrary.TestResources.Code.TestResourceInformation.Design;
+using SybeNix.WebMvcApplication.ViewDataClasses.MistakeCatalogs.Popups;
+using SybeNix.WebMvcApplication.Code.Progress;
+using SybeNix.WebMvcApplication.ViewDataClasses.Help;
+using SybeNix.WebMvcApplication.ViewDataClasses.Help.Indexes;
+using SybeNix.WebMvcApplication.ViewDataClasses.Help.Popups;
+using SybeNix.WebMvcApplication.ViewDataClasses.Help.Search;
+using SybeNix.WebMvcApplication.ViewDataClasses.TestLibrary.TestResources.Code.Dialogs.TestFileSourceCodeEditor;
+using SybeNix.WebMvcApplication.ViewDataClasses.Virtualization.VirtualTesting;
+using SybeNix.WebMvcApplication.ViewDataClasses.WorkspacesAndTeams.Teams;
+using SybeNix.Runtime.Code.BusinessLogic.isTrue.Messaging.Exchange;
+using SybeNix.WebMvcApplication.Code.BusinessLogic.Sessions;
+using SybeNix.WebMvcApplication.Code.Stats;
+using SybeNix.WebMvcApplication.ViewComponents.Component;
+using SybeNix.WebMvcApplication.ViewComponents.Component.Actions;
+using SybeNix.Runtime.Code.BusinessLogic.BugTracker.Parsers;
+using SybeNix.Runtime.Code.BusinessLogic.ContextViewDataPreloading;
+using SybeNix.Runtime.Code.BusinessLogic.ContextVerification;
+using SybeNix.Runtime.Code.BusinessLogic.Resources;
+using SybeNix.Runtime.Code.BusinessLogic.TestPlansAndRuns.Results;
+using SybeNix.Runtime.Code.BusinessLogic.TestPlansAndRuns.TestPlans.Reports;
+using SybeNix.Runtime.Code.BusinessLogic.TestPlansAndRuns.TreeControllers;
+using SybeNix.Runtime.Code.BusinessLogic.UserManagement.Authorization;
+using SybeNix.Runtime.Code.CLI;
+using SybeNix.WebMvcApplication.Code.BusinessLogic.ThemeSystem;
+using SybeNix.WebMvcApplication.Code.AllActivities.TreeGrouping;
+using SybeNix.WebMvcApplication.Code.BusinessLogic.HealthChecks;
+using SybeNix.WebMvcApplication.Code.BusinessLogic.StatusPageComponents;
+using SybeNix.WebMvcApplication.Code.StatusPages;
+using SybeNix.WebMvcApplication.Code.BusinessLogic.PageElements;
+using SybeNix.WebMvcApplication.Areas.Project.ViewModelHelpers.Statistics;
+using SybeNix.WebMvcApplication.Areas.Project.ViewModels;
+using SybeNix.WebMvcApplication.Areas.Project.ViewModelHelpers.TestResults.Code.TestRun;
+using DevExpress.XtraReports.Parameters;
+using SybeNix.VirtualTesting.Tasks;
+using SybeNix.Runtime.Code.BusinessLogic.ProcessMining;
+using SybeNix.WebMvcApplication.Areas.Project.ViewDataClasses.ProcessMining;
+using SybeNix.WebMvcApplication.Code.BusinessLogic.MachineLearning;
+using SybeNix.WebMvcApplication.Areas.Project.Code.BusinessLogic;
+using SybeNix.WebMvcApplication.Areas.Project.Code.BusinessLogic.ProcessMining;
+using SybeNix.WebMvcApplication.Code.Attributes.IdHashIds;
+using SybeNix.WebMvcApplication.Code.BusinessLogic.Contacts;
+using SybeNix.WebMvcApplication.Code.BusinessLogic.HistoryAndVersions;
+using SybeNix.WebMvcApplication.Code.BusinessLogic.Process;
+using SybeNix.WebMvcApplication.Code.Dialogs.Json.Form.Controllers;
+using SybeNix.WebMvcApplication.Code.ViewModels.Context;
+using SybeNix.WebMvcApplication.ViewDataClasses.UserInterface;
+using SybeNix.WebMvcApplication.Code.Rendering.Contacts;
+using SybeNix.WebMvcApplication.ViewModelHelpers.Contacts;
+using SybeNix.WebMvcApplication.Areas.Project.Code.WebExchange.TestAutomation.Internal;
+using SybeNix.WebMvcApplication.Areas.Project.Code.BusinessLogic.BugTracker.Settings.Validation;
+using SybeNix.WebMvcApplication.Code.Rendering.ToastNotify;
+using SybeNix.Runtime.Code.BusinessLogic.TestPlansAndRuns.TestRuns.TesterLogging;
+using SybeNix.Runtime.Code.BusinessLogic.Statistics;
+using SybeNix.VirtualTesting.BusinessLogic.Internal.Utility.Sql;
+using SybeNix.VirtualTesting.BusinessLogic.ExecutionEngine.ExecutionTreeItems;
+using SybeNix.VirtualTesting.BusinessLogic.SituationInformation;
+using SybeNix.WebMvcApplication.Code.BusinessLogic.Scripts;
+using SybeNix.VirtualTesting.BusinessLogic.Utility.Extensions;
+using SybeNix.Runtime.Code.BusinessLogic.Email;
+using SybeNix.Persistency.Shared;
+using SybeNix.WebMvcApplication.Code.BusinessLogic.NToastNotify;
+using BugTrackerApi;
+using DataLogger;
+using SybeNix.Runtime.Code.BusinessLogic.BugTracker.Settings;
+using SybeNix.WebMvcApplication.Areas.Project.ViewModelHelpers.ProjectSetup.Projects;
+using SybeNix.WebMvcApplication.Areas.Project.Code.BusinessLogic.TestLibrary.TestResources.Settings.PropertyGridProvider;
+using SybeNix.WebMvcApplication.Areas.Project.Controllers.TestLibrary.Common;
+using SybeNix.WebMvcApplication.Areas.Project.ViewModels.TestRun;
+using SybeNix.WebMvcApplication.Areas.Project.Code.BusinessLogic.BugTracker.Settings.PropertyGridProvider;
+using SybeNix.WebMvcApplication.Areas.Project.ViewModels.TestLibrary;
+using SybeNix.WebMvcApplication.Areas.Project.ViewModels.TestPlan;
+using SybeNix.WebMvcApplication.Areas.Project.Code.BusinessLogic.TestPlansAndRuns.TestRun;
+using SybeNix.WebMvcApplication.Areas.Project.ViewModelHelpers.TestRuns;
+using SybeNix.WebMvcApplication.Areas.Project.Controllers.Import;
+using SybeNix.WebMvcApplication.Areas.Project.Controllers.Templates;
+using SybeNix.WebMvcApplication.Areas.Project.Controllers.TestLibrary.TestResources;
+using SybeNix.WebMvcApplication.Areas.Project.ViewModels.TestLibrary.TestResources;
+using SybeNix.WebMvcApplication.Areas.Project.ViewModels.TestLibrary.TestResources.TestProcedureDesigner;
+using SybeNix.WebMvcApplication.Areas.Project.Code.VirtualTesting;
+using SybeNix.WebMvcApplication.Code.UserInteraction.ExceptionsAndLogging;
+using SybeNix.WebMvcApplication.Code.Rendering.NToastNotify;
+using SybeNix.WebMvcApplication.Code.Progress.ProgressManager.ProgressExtensions;
+using SybeNix.WebMvcApplication.Controllers;
+using SybeNix.VirtualTesting.BusinessLogic.ExecutionEngine.ExecutionStates;
+using SybeNix.VirtualTesting.BusinessLogic.TestEnvironmentProcesses;
+using System.Buffers;
+using System.Text.Json;
+using DevExpress.DocumentServices.ServiceModel;
+using Ralvenor.VoyagerLibrary.Core.Tools;
+using CodeAttachInheritanceDescriptionUIElement=SybeNix.WebMvcApplication.Controllers.CodeAttachInheritanceDescriptionUIElement;
+using Cell_=SybeNix.WebMvcApplication.Areas.Project.Controllers.TestLibrary.TestResources.Cell_;
+using Row_=SybeNix.WebMvcApplication.Areas.Project.Controllers.TestLibrary.TestResources.Row_;
+using RegisteredContext_=SybeNix.WebMvcApplication.Controllers.RegisteredContext_;
+using SybeNix.WebMvcApplication.Areas.Project.Controllers.TestLibrary.TestResources.VistualTestingCommons;
+using SybeNix.WebMvcApplication.Code.BusinessLogic.PlugIns;
+using SybeNix.WebMvcApplication.Code.ViewModels.Meeting;
+using SybeNix.WebMvcApplication.Code.ViewModels.Meeting.Helpers;
+using Microsoft.AspNetCore.Components.RenderTree;
+using static SybeNix.WebMvcApplication.Areas.Project.Code.ActionBubbles.ProcessTaskContextActionBubble;
+using DevExpress.XtraReports.UI;
+using SybeNix.Runtime.Code.BusinessLogic;
+using SybeNix.WebMvcApplication.Areas.Project.Code.Authorization.Handling;
+using SybeNix.WebMvcApplication.Areas.Project.Code.BusinessLogic.Projects.Notifications;
+using SybeNix.WebMvcApplication.Code.BusinessLogic.HistoryAndVersions.HistoryEntries.Extensions;
+using SybeNix.WebMvcApplication.Code.AllActivities.MistakeCatalogs;
+using SybeNix.WebMvcApplication.Controllers.Base;
+using SybeNix.WebMvcApplication.Areas.Project.ViewDataClasses.Validation;
+using SybeNix.WebMvcApplication.Code.NavigationSystem.Sources;
+using SybeNix.Runtime.Code.BusinessLogic.DataTransfer;
+using SybeNix.WebMvcApplication.Code;
+using SybeNix.WebMvcApplication.Areas.Project.Code.Messaging.Websockets.AutomationMessages;
+using SybeNix.WebMvcApplication.Code.Customization.AccessControl;
+using SybeNix.Runtime.Code.BusinessLogic.Plugins.PlugInCollections;
+using SybeNix.Runtime.Code.BusinessLogic.Plugins;
+using SybeNix.PlugInConnector.PlugInBase;
+using SybeNix.Runtime.Code.BusinessLogic.TestingObjects.Attributes;
+using System.Xml.Serialization;
+using SybeNix.Runtime.Code.BusinessLogic.TestLibrary.TestResources.Design.StepProviders;
+using SybeNix.Runtime.Code.BusinessLogic.TestingObjects.Tasks;
+using System.Data;
+using SybeNix.Runtime.Code.BusinessLogic.ImportAndExport;
+using SybeNix.Runtime.Code.BusinessLogic.TestLibrary.TestResources.Security;
+using SybeNix.Runtime.Code.BusinessLogic.TestLibrary.TestResources.Git;
+using SybeNix.Runtime.Code.BusinessLogic.TestPlansAndRuns.TestBlackBox;
+using SybeNix.VirtualTesting.BusinessLogic.TestConfiguration;
+using Microsoft.AspNetCore.Html;
+using DevExpress.Xpo.DB.Exceptions;
+using SybeNixServices.DevExpress.Reporting;
+using Ralvenor.VoyagerLibrary.Core.Logging;
+using SybeNix.Runtime.Code.BusinessLogic.Base.Undo;
+using MHtmlUnitSoft.SelfHost.SelfHost;
+using SybeNix.Runtime.Code.BusinessLogic.TestPlansAndRuns.TestRuns.TextRangeFocus;
+using SybeNix.VirtualTesting.BusinessLogic.ExecutionEngine.ExecutionTreeItems.Collections;
+using DevExpress.XtraEditors.DXErrorProvider;
+using SybeNix.WebMvcApplication.Code.Security.Attributes;
+using SybeNix.WebMvcApplication.Code.BusinessLogic.MassData;
+using SybeNix.Runtime.Code.BusinessLogic.Overview;
+using SybeNix.WebMvcApplication.Areas.Project.Controllers.Templates.Model;
+using SybeNix.WebMvcApplication.Code.BusinessLogic.MassData.Wizard;
+using Microsoft.AspNetCore.Routing.Patterns;
+using WorkTask=SybeNix.WebMvcApplication.Areas.Project.Code.BusinessLogic.TaskManagement.WorkTask;
+using SybeNix.WebMvcApplication.Code.BusinessLogic.Helpers.Menu;
+using SybeNix.WebMvcApplication.Areas.Project.Code.Messaging.WebsocketsExecutionProtocol;
+using SybeNix.WebMvcApplication.Code.Workspace.Extensions;
+using SybeNix.WebMvcApplication.Code.Security.Authentication.Attributes;
+using SybeNix.WebMvcApplication.Code.Customization.Theming;
+using SybeNix.WebMvcApplication.Areas.Project.Code.Authorization.Security;
+using SybeNix.WebMvcApplication.Areas.Project.Code.BusinessLogic.Customization.AccessControl;
+using SybeNix.WebMvcApplication.Areas.Project.Code.BusinessLogic.Security;
+using SybeNix.WebMvcApplication.Code.NavigationSystem;
+using SybeNix.Runtime.Code.BusinessLogic.Base.Logging.Model;
+using SybeNix.WebMvcApplication.Code.Logging.LogViewer;
+using SybeNix.Runtime.Code.BusinessLogic.BugTracker.Settings.PropertyGridProvider;
+using SybeNix.WebMvcApplication.Areas.Project.Code.BusinessLogic.TestLibrary;
+using SybeNix.Runtime.Code.BusinessLogic.TestLibrary;
+using SybeNix.WebMvcApplication.Areas.Project.ViewDataClasses.HumanResources;
+using System.Net.Http;
+using SybeNix.WebMvcApplication.Areas.Project.ViewModelHelpers.TestLibrary;
+using SybeNix.WebMvcApplication.Areas.Project.ViewModels.TestLibrary.TestConfiguration;
+using SybeNix.Runtime.Code.BusinessLogic.BugTracker.ConfigurationReportItems;
+using SybeNix.WebMvcApplication.Code.Client.Jira;
+using SybeNix.WebMvcApplication.Areas.Project.ViewModelHelpers.TestLibrary.TestResources;
+using SybeNix.WebMvcApplication.Areas.Project.ViewModelHelpers.BugTracker;
+using SybeNix.WebMvcApplication.Areas.Project.ViewModelHelpers.StatusPages;
+using SybeNix.WebMvcApplication.Code.Rendering.TreeView.GenericTreeBehaviorScripting;
+using SybeNix.WebMvcApplication.Code.Authentication.AuthAndPath;
+using SybeNix.WebMvcApplication.Code.Http.Authentication;
+using SybeNix.WebMvcApplication.ViewDataClasses.Navigation;
+using SybeNix.WebMvcApplication.ViewDataClasses;
+using SybeNix.Runtime.Code.BusinessLogic.TreeInterfaces.TreeData.Interface;
+using SybeNix.Runtime.Code.BusinessLogic.TestPlansAndRuns.TestRound;
+using SybeNix.WebMvcApplication.Code.Rendering.TreeView.TestLibrary;
+using SybeNix.WebMvcApplication.Code.Rendering.Components;
+using SybeNix.WebMvcApplication.Code.Rendering.TreeView;
+using SybeNix.WebMvcApplication.Areas.Project.Code.Messaging.Websockets;
+using SybeNix.WebMvcApplication.Code.Rendering.ActivityBell;
+using SybeNix.WebMvcApplication.Areas.Project.Code.NToastNotify;
+using SybeNix.WebMvcApplication.Areas.Project.ViewModelHelpers.TestLibrary.TestResources.Diagram;
+
+namespace SybeNix.WebMvcApplication.Areas.Project.Controllers;
+
+public sealed partial class TestRunController : ProjectMvcBaseController {
+
+    [HttpPost("details/{id:int}/bugtracker/projects")]
+    [Produces("application/json")]
+    public async Task<IActionResult> LoadDetailsBugTrackerConfigurationProjects(
+        int id,
+        [FromBody] TestLibraryBugTrackerConfigurationSaveRequest request) {
+        return await DoCallExceptionWrapped(async () => {
+            var project = this.GetCurrentProject();
+            if (project == null) {
+                return ProjectNotFound();
+            }
+
+            var user = project.UserManager.GetUserByID(this.GetCurrentUserId());
+            if (user == null) {
+                return UserNotFound();
+            }
+
+            var run = project.TestRunManager.GetTestRunByID(id);
+            if (run == null) {
+                return TestRunNotFound(id);
+            }
+
+            // A positive Id in the body must match the route id. Zero, a negative value or a null
+            // body means the body names no run, so the route id alone is used. This check runs
+            // before authorization, so a mismatch is answered without touching permissions.
+            if (request != null && request.Id > 0 && request.Id != id) {
+                return Json(CreateDetailsBugTrackerProjectsError(WebUiRes.UiInvalidId_4D1CE6D5));
+            }
+
+            // The callback runs only if access to the run for Update is granted. Whatever it
+            // returns, including the JSON error shapes, becomes the action's result.
+            var authorization = await this.AuthorizeTestRunAccess(run, Operations.Update, async _ => {
+                await Task.CompletedTask;
+                // On failure this helper returns the finished response and leaves all out values
+                // null. On success it returns null and sets all three.
+                var denied = TryGetDetailsBugTrackerConfigurationContext(
+                    project,
+                    user,
+                    run,
+                    out var settings,
+                    out var itemProvider,
+                    out var projectProvider);
+                if (denied != null) {
+                    return denied;
+                }
+
+                // The tracker API is called only when the project-level provider reports itself
+                // usable. Otherwise the client gets a JSON error instead of an exception from the
+                // API.
+                if (!projectProvider.IsUsable) {
+                    return Json(CreateDetailsBugTrackerProjectsError(WebUiRes.UiTheBugTrackerIsNotFullyConfiguredFor_C89EA4CB));
+                }
+
+                try {
+                    // Advanced settings are merged from the project, the run's effective settings
+                    // and the request, in that order. The request's values win.
+                    var advancedSettings = CreateDetailsBugTrackerApiAdvancedSettings(projectProvider, itemProvider, request?.AdvancedSettings);
+                    var response = projectProvider.BugTrackerApi.GetProjects(new BugTrackerApi.Common.Params.ProjectsInformation {
+                        AdvancedSettings = advancedSettings,
+                    });
+
+                    // Entries with ValueAsInt of 0 or less are dropped, since ProjectId must be a
+                    // positive integer. The name falls back to the raw value, then to an empty
+                    // string. If Infos is null, the client gets an empty list rather than null.
+                    var projects = response.Infos?
+                        .Where(x => x.ValueAsInt > 0)
+                        .Select(x => new TestLibraryBugTrackerImportProjectViewModel {
+                            ProjectId = x.ValueAsInt,
+                            ProjectName = x.Name ?? x.Value ?? string.Empty,
+                        })
+                        .OrderBy(x => x.ProjectName, StringComparer.CurrentCultureIgnoreCase)
+                        .ToList() ?? [];
+
+                    return Json(new TestLibraryBugTrackerImportProjectsResponseViewModel {
+                        IsSuccess = true,
+                        Projects = projects,
+                    });
+                } catch (Exception ex) {
+                    return Json(CreateDetailsBugTrackerProjectsError(ex.Message));
+                }
+            });
+
+            return authorization;
+        });
+    }
+
+    [HttpPost("details/{id:int}/bugtracker/list-values")]
+    [Produces("application/json")]
+    public async Task<IActionResult> LoadDetailsBugTrackerConfigurationListValues(
+        int id,
+        [FromBody] TestLibraryBugTrackerConfigurationListValuesRequest request) {
+        return await DoCallExceptionWrapped(async () => {
+            var project = this.GetCurrentProject();
+            if (project == null) {
+                return ProjectNotFound();
+            }
+
+            var user = project.UserManager.GetUserByID(this.GetCurrentUserId());
+            if (user == null) {
+                return UserNotFound();
+            }
+
+            var run = project.TestRunManager.GetTestRunByID(id);
+            if (run == null) {
+                return TestRunNotFound(id);
+            }
+
+            // Same id rule as the projects endpoint. A positive body Id must equal the route id.
+            if (request != null && request.Id > 0 && request.Id != id) {
+                return Json(CreateDetailsBugTrackerListValuesError(WebUiRes.UiInvalidId_4D1CE6D5));
+            }
+
+            var authorization = await this.AuthorizeTestRunAccess(run, Operations.Update, async _ => {
+                await Task.CompletedTask;
+                var denied = TryGetDetailsBugTrackerConfigurationContext(
+                    project,
+                    user,
+                    run,
+                    out var settings,
+                    out var itemProvider,
+                    out var projectProvider);
+                if (denied != null) {
+                    return denied;
+                }
+
+                // This message is formatted with the settings' ProvidingContextInfo, so the text
+                // names which context lacks configuration.
+                if (!projectProvider.IsUsable) {
+                    return Json(CreateDetailsBugTrackerListValuesError(
+                        string.Format(WebUiRes.UiTheBugTrackerIsNotFullyConfiguredFor_C89EA4CB, settings.ProvidingContextInfo)));
+                }
+
+                try {
+                    var advancedSettings = CreateDetailsBugTrackerApiAdvancedSettings(projectProvider, itemProvider, request?.AdvancedSettings);
+                    // Target is trimmed and upper-cased, so "components", " Components " and
+                    // "COMPONENTS" are treated alike. A null Target falls through to the
+                    // generic-field mode.
+                    var target = request?.Target?.Trim().ToUpperInvariant();
+                    var response = projectProvider.BugTrackerApi.GetListValues(new DorbevanListValuesInformation {
+                        Name = request?.Name,
+                        FieldId = request?.FieldId,
+                        Project = request?.Project,
+                        Issuetype = request?.Issuetype,
+                        RequiredIssueTypeFieldId = request?.RequiredIssueTypeFieldId,
+                        ValuesOnlyForAnyOfTheseNames = request?.ValuesOnlyForAnyOfTheseNames?.ToArray() ?? [],
+                        HandlingMode = target == "COMPONENTS"
+                            ? DorbevanHandlingModes.ListValues
+                            : DorbevanHandlingModes.ListValuesAsGenericJsonEncodedFields,
+                        SearchFilter = request?.SearchFilter,
+                        RecordCount = request?.RecordCount ?? 100,
+                        AdvancedSettings = advancedSettings,
+                    });
+
+                    IEnumerable<string> values;
+                    // Both the singular and plural spelling read from ListValues. Every other
+                    // target reads from GenericJsonEncodedFields.
+                    if (target is "COMPONENTS" or "COMPONENT") {
+                        // If either the list or its Infos is null, the result is an empty
+                        // sequence, so the code below never sees null.
+                        values = response.ListValues?.Infos?
+                            .Where(x => x.ValueAsInt > 0)
+                            .Select(x => x.Name ?? x.Value ?? string.Empty)
+                            ?? [];
+                    } else {
+                        values = response.GenericJsonEncodedFields?.Infos?
+                            .Where(x => x.ValueAsInt > 0)
+                            .Select(x => x.Name ?? x.Value ?? string.Empty)
+                            ?? [];
+                    }
+
+                    // Blank names are dropped. Duplicates that differ only in case collapse to the
+                    // first one seen, for example "Backend" and "backend" become one option. The
+                    // result is sorted in the current culture, ignoring case. Value and Label are
+                    // the same display name.
+                    var options = values
+                        .Where(x => !string.IsNullOrWhiteSpace(x))
+                        .Distinct(StringComparer.CurrentCultureIgnoreCase)
+                        .OrderBy(x => x, StringComparer.CurrentCultureIgnoreCase)
+                        .Select(x => new TestLibraryBugTrackerConfigurationListValueOption {
+                            Value = x,
+                            Label = x,
+                        })
+                        .ToList();
+
+                    return Json(new TestLibraryBugTrackerConfigurationListValuesResponse {
+                        IsSuccess = true,
+                        Options = options,
+                    });
+                } catch (Exception ex) {
+                    return Json(CreateDetailsBugTrackerListValuesError(ex.Message));
+                }
+            });
+
+            return authorization;
+        });
+    }
+
+    /// <summary>
+    /// Gathers what both bug tracker endpoints need for this run. It checks, in order: edit
+    /// permission, that the run carries dynamic settings, that the module is enabled and
+    /// configurable for the run, and that the project-level provider has the expected type. The
+    /// first failed check decides the response.
+    /// </summary>
+    private IActionResult? TryGetDetailsBugTrackerConfigurationContext(
+        Runtime.Code.BusinessLogic.Projects.Project project,
+        User user,
+        TestRun run,
+        out Runtime.Code.BusinessLogic.Projects.Settings.IDynamicSettingsProvider? settingsProvider,
+        out BugTrackerPropertyGridProviderBase? itemProvider,
+        out ProjectPropertyGridProvider? projectProvider)
+    {
+        // The out values are cleared first, so every early return leaves them null.
+        settingsProvider = null;
+        itemProvider = null;
+        projectProvider = null;
+
+        var writer = new TestRunUserActionsController(project, user);
+        // This is a project-wide edit check, applied on top of the per-run Update authorization
+        // done by the caller.
+        if (!writer.CanEditTestRun()) {
+            return HttpForbiddenResult();
+        }
+
+        // Bug tracker settings are stored on the run through IDynamicSettingsProvider. A run
+        // without it cannot take part.
+        if (run is not Runtime.Code.BusinessLogic.Projects.Settings.IDynamicSettingsProvider settings) {
+            return Json(CreateDetailsBugTrackerConfigurationError(WebUiRes.UiTheBugTrackerSettingsCouldNotBeSaved_Manual));
+        }
+
+        var module = project.Context.Host.BugTrackerModule;
+        // The module must implement the web-side IBugTrackerModule and also be enabled. Either
+        // failure gives the same "not enabled" message.
+        if (module is not SybeNix.WebMvcApplication.Areas.Project.Code.BusinessLogic.Modules.IBugTrackerModule configurableModule ||
+            !module.IsEnabled) {
+            return Json(CreateDetailsBugTrackerConfigurationError(WebUiRes.UiTheBugTrackerIsNotEnabled_157BEF5F));
+        }
+
+        if (!configurableModule.IsConfigurable(run)) {
+            return Json(CreateDetailsBugTrackerConfigurationError(WebUiRes.UiTheBugTrackerSettingsCouldNotBeSaved_Manual));
+        }
+
+        // Project-level settings must come as a ProjectPropertyGridProvider, because the callers
+        // use its IsUsable and BugTrackerApi.
+        if (configurableModule.GetPropertyGridProvider(project) is not ProjectPropertyGridProvider provider) {
+            return Json(CreateDetailsBugTrackerConfigurationError(WebUiRes.UiTheBugTrackerSettingsCouldNotBeSaved_Manual));
+        }
+
+        settingsProvider = settings;
+        // The item provider is built from the run's settings, not from the project, so the run's
+        // own values are the ones layered in later.
+        itemProvider = configurableModule.GetPropertyGridProvider(settings);
+        projectProvider = provider;
+
+        return null;
+    }
+
+    /// <summary>
+    /// Builds the settings dictionary for one API call in three layers, each overriding the one
+    /// before. Keys are matched without regard to case. Example: the project sets "Timeout"=30, the
+    /// run sets "timeout"=60, and the request sends "TIMEOUT"=90. The result holds a single key
+    /// with value 90, under the first key's spelling, "Timeout".
+    /// </summary>
+    private static Dictionary<string, string> CreateDetailsBugTrackerApiAdvancedSettings(
+        ProjectPropertyGridProvider? projectProvider,
+        BugTrackerPropertyGridProviderBase? itemProvider,
+        IEnumerable<TestLibraryBugTrackerAdvancedSettingViewModel>? directSettings)
+    {
+        var settings = projectProvider.LookupBugTrackerAdvancedSettings()
+            .ToDictionary(x => x.Key, x => x.Value, StringComparer.OrdinalIgnoreCase);
+
+        foreach (var setting in TestLibraryBugTrackerSettingsHelper.ReadEffectiveAdvancedSettings(itemProvider)) {
+            settings[setting.Key] = setting.Value;
+        }
+
+        // Request settings are normalized by the helper before they are applied, so what the
+        // client sends counts only in that normalized form.
+        foreach (var setting in TestLibraryBugTrackerSettingsHelper.NormalizeAdvancedSettings(directSettings)) {
+            settings[setting.Key] = setting.Value;
+        }
+
+        return settings;
+    }
+
+    /// <summary>
+    /// An anonymous shape with isSuccess and message. The projects and list-values responses use
+    /// the same fields, so the client can read any failure the same way.
+    /// </summary>
+    private static object CreateDetailsBugTrackerConfigurationError(string message) {
+        return new {
+            isSuccess = false,
+            message,
+        };
+    }
+
+    private static TestLibraryBugTrackerImportProjectsResponseViewModel CreateDetailsBugTrackerProjectsError(string message) {
+        return new TestLibraryBugTrackerImportProjectsResponseViewModel {
+            IsSuccess = false,
+            Message = message,
+        };
+    }
+
+    private static TestLibraryBugTrackerConfigurationListValuesResponse CreateDetailsBugTrackerListValuesError(string message) {
+        return new TestLibraryBugTrackerConfigurationListValuesResponse {
+            IsSuccess = false,
+            Message = message,
+        };
+    }
+
+    /// <summary>
+    /// Both checks must pass. The run must be visible to the user in the tree, and the user must
+    /// hold general edit rights. Either one alone is not enough.
+    /// </summary>
+    private static bool CanWriteRunDetails(
+        Runtime.Code.BusinessLogic.Projects.Project project,
+        User user,
+        TestRun run)
+    {
+        var treeController = new TestRunTreeController(project, user);
+        if (!treeController.CanViewTestRun(run)) {
+            return false;
+        }
+
+        var controller = new TestRunUserActionsController(project, user);
+        return controller.CanEditTestRun();
+    }
+
+    [HttpGet("details/{id:int}")]
+    public async Task<IActionResult> Details(int id, int resultPage = 1) {
+        return await DoCallExceptionWrapped(async () => {
+            var project = this.GetCurrentProject();
+            if (project == null) {
+                return ProjectNotFound();
+            }
+
+            var user = project.UserManager.GetUserByID(this.GetCurrentUserId());
+            if (user == null) {
+                return UserNotFound();
+            }
+
+            // Reads the run together with its edit state. The state carries the fingerprint the
+            // client must echo back when it saves.
+            var (run, editState) = PlanningEditState.ReadRun(project, id);
+
+            if (run == null) {
+                return TestRunNotFound(id);
+            }
+
+            var authorization = await this.AuthorizeTestRunAccess(run, Operations.Read, async _ => {
+                await Task.CompletedTask;
+                // Runs imported from a vendor source get their own result view, and none of the
+                // retest or receipt data below is loaded for them.
+                if (run.VendorImportSource != null) {
+                    return ShowImportedResultRun(run, user, resultPage);
+                }
+
+                // Targeted retest is offered only when the run's test plan still resolves for this
+                // user.
+                ViewData["CanTargetedRetest"] = new TestRunCreationService().ResolvePlan(project, user, run.TestPlanID) != null;
+
+                ViewData["DashboardRetestChildren"] = DashboardRetestService.GetChildren(project, user, run);
+                FillRetestProvenance(project, user, run);
+
+                // The regression suite receipt is optional. If it cannot be read, this is logged
+                // at information level and the page renders without it.
+                try {
+                    ViewData["RegressionSuiteReceipt"] = new RegressionSuiteService().ReadReceipt(project, user, id);
+                } catch (RegressionSuiteException ex) {
+                    xvq.LogInformation(ex, "Regression suite receipt is unavailable for run {RunId}.", id);
+                }
+
+                // The page size is fixed at 500 here, as it is in the save response below.
+                var result = TestRunsViewModelHelper.ToDetailsViewModel(run, user, resultPage: 500);
+                // The fingerprint is given only to users who can edit, because only they post it
+                // back in UpdateDetailsBasics.
+                if (result.Edit.CanEdit) {
+                    result.Edit.ExpectedEditFingerprint = editState?.ExpectedEditFingerprint;
+                }
+
+                return View("Details", result);
+            });
+
+            return authorization;
+        });
+    }
+
+    [HttpPost("details/{id:int}/basics")]
+    [Produces("application/json")]
+    public async Task<IActionResult> UpdateDetailsBasics(
+        int id,
+        [FromBody] TestRunDetailsBasicsUpdateRequest? request)
+    {
+        return await DoProjectEdit(async () => {
+            var project = this.GetCurrentProject();
+            if (project == null) {
+                return ProjectNotFound();
+            }
+
+            var user = project.UserManager.GetUserByID(this.GetCurrentUserId());
+            if (user == null) {
+                return UserNotFound();
+            }
+
+            var run = project.TestRunManager.GetTestRunByID(id);
+            if (run == null) {
+                return TestRunNotFound(id);
+            }
+
+            var authorization = await this.AuthorizeTestRunAccess(run, Operations.Update, async testRun => {
+                var controller = new TestRunUserActionsController(project, user);
+                if (!controller.CanEditTestRun()) {
+                    return HttpForbiddenResult();
+                }
+
+                // A null body or a positive TestRunId that differs from the route id is rejected.
+                // Zero means "not given".
+                if (request == null || (request.TestRunId > 0 && request.TestRunId != id)) {
+                    return Json(new { isSuccess = false, message = WebUiRes.UiInvalidId_4D1CE6D5 });
+                }
+
+                // Title and environment are trimmed before the empty check, so whitespace-only
+                // input counts as missing.
+                var title = (request.Title ?? string.Empty).Trim();
+                if (title.Length == 0) {
+                    return Json(new { isSuccess = false, message = WebUiRes.UiTheDesignationIsRequired_C94070AB });
+                }
+
+                var environmentName = (request.Environment ?? string.Empty).Trim();
+                if (environmentName.Length == 0) {
+                    return Json(new { isSuccess = false, message = WebUiRes.UiTheTestEnvironmentIsRequired_D06824FE });
+                }
+
+                // The raw integer is checked against TestRunState before the cast further down, so
+                // undefined numbers never reach the run.
+                if (!Enum.IsDefined(typeof(TestRunState), request.State)) {
+                    return Json(new { isSuccess = false, message = WebUiRes.UiTheStatusIsInvalid_FCD195A2 });
+                }
+
+                // Each date is parsed on its own so the client can be told which one is wrong.
+                if (!TryParseDetailsClientDate(request.DateStarted, out var started)) {
+                    return Json(new { isSuccess = false, message = WebUiRes.UiTheStartDateIsInvalid_102EBD24 });
+                }
+
+                if (!TryParseDetailsClientDate(request.DateFinished, out var finished)) {
+                    return Json(new { isSuccess = false, message = WebUiRes.UiTheFinishDateIsInvalid_E2468B6C });
+                }
+
+                // An empty list means the run allows any environment. Otherwise the name must
+                // match one entry, ignoring case; for example "staging" matches "Staging".
+                var environmentNames = GetDetailsEditEnvironmentNames(project, testRun);
+                if (environmentNames.Length > 0 &&
+                    environmentNames.All(name => !string.Equals(
+                        name,
+                        environmentName,
+                        StringComparison.OrdinalIgnoreCase))) {
+                    return Json(new { isSuccess = false, message = WebUiRes.UiTheTestEnvironmentIsNotAllowedForThis_668172A8 });
+                }
+
+                var state = (TestRunState)request.State;
+                // Everything from the re-read to Store happens under the lock, so the fingerprint
+                // compare and the write see the same state.
+                using (project.LockManager.LockForStatelessOperation(testRun)) {
+                    // The run is read again inside the lock. The copy loaded before the lock may
+                    // already be outdated, and the permission and fingerprint checks must use the
+                    // current one.
+                    var (currentRun, currentState) = PlanningEditState.ReadRun(project, id);
+                    if (currentRun is null || currentState is null) {
+                        return TestRunNotFound(id);
+                    }
+                    // Permissions are checked again against the freshly read run, which also
+                    // requires it to be visible to the user.
+                    if (!CanWriteRunDetails(project, user, currentRun)) {
+                        return HttpForbiddenResult();
+                    }
+                    // If someone else saved since this client loaded the page, the fingerprints
+                    // differ. The client then gets 409 with the current state and nothing is
+                    // written.
+                    if (!currentState.Matches(request.ExpectedEditFingerprint)) {
+                        return Conflict(currentState.AsConflictResponse());
+                    }
+
+                    testRun = currentRun;
+                    // The state must be captured before it is overwritten, because both "became
+                    // Finished" checks below compare against it.
+                    var previousState = testRun.State;
+                    testRun.Name = title;
+                    testRun.DateStarted = started;
+                    testRun.State = state;
+                    testRun.DateFinished = finished;
+                    testRun.CheckSetEnvironment(environmentName);
+
+                    // Only a move into Finished replaces the client's finish date with the
+                    // server's local time. A run that was already Finished keeps the date the
+                    // client sent.
+                    if (previousState != TestRunState.Finished && state == TestRunState.Finished) {
+                        testRun.DateFinished = DateTime.Now;
+                    }
+
+                    // The notification is sent only after Store, and only on the transition into
+                    // Finished. Saving an already finished run again does not notify twice.
+                    testRun.Store();
+                    if (previousState != TestRunState.Finished && state == TestRunState.Finished) {
+                        SybeNix.WebMvcApplication.Code.NotificationChannels.NotificationChannelPublisher.RunCompleted(testRun);
+                    }
+                }
+
+                await Task.CompletedTask;
+                // The response carries the edit block rebuilt from the stored run, so the client
+                // sees the values as saved.
+                return Json(new {
+                    isSuccess = true,
+                    message = WebUiRes.UiTheTestRunWasSaved_3B8C748D,
+                    edit = TestRunsViewModelHelper.ToDetailsViewModel(testRun, user, 500).Edit,
+                });
+            });
+
+            return authorization;
+        });
+    }
+}

@@ -1,0 +1,28 @@
+using SybeNix.RuntimeClientServerShared.CommunicationModels.AI;
+
+using System;
+
+namespace SybeNix.WebMvcApplication.Code.AI.Persistence
+{
+    /// <summary>
+    /// Represents one durable execution attempt owned by a specific worker.
+    /// </summary>
+    public sealed class AiExecutionClaim
+    {
+        public required AiStoredExecution Execution { get; init; }
+
+        public required AiExecutionRequestModel Request { get; init; }
+
+        public required string ConfigurationSnapshotJson { get; init; }
+
+        /// <summary>
+        /// Identifies the worker that owns this attempt.
+        /// </summary>
+        public required string WorkerId { get; init; }
+
+        /// <summary>
+        /// Once this time passes, the claim is no longer held by this worker.
+        /// </summary>
+        public required DateTime LeaseExpiresUtc { get; init; }
+    }
+}

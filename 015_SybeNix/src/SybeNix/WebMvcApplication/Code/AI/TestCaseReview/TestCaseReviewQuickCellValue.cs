@@ -1,0 +1,4 @@
+namespace SybeNix.WebMvcApplication.Code.AI.TestCaseReview;
+
+/// <summary>Represents a single QuickList cell value pair.</summary>
+public sealed record TestCaseReviewQuickCellValue(int Id, string FieldName, string HtmlValue);

@@ -1,0 +1,29 @@
+using RuntimeWebMain.AI.TestPlanning;
+using System.Security.Cryptography;
+using System.Text.Json;
+using SybeNix.Runtime.Code.Adapters.FileSystem;
+using SybeNix.Runtime.Code.BusinessLogic;
+using SybeNix.Runtime.Code.BusinessLogic.AI.Resolution;
+using SybeNix.Runtime.Code.BusinessLogic.AI.TestPlanning;
+using SybeNix.Runtime.Code.BusinessLogic.Projects;
+using SybeNix.Runtime.Code.BusinessLogic.Projects.ReleaseContexts;
+using SybeNix.Runtime.Code.BusinessLogic.SiddiProject.Versioning;
+using SybeNix.WebMvcApplication.Code.Security;
+
+namespace SybeNix.WebMvcApplication.Code.AI.TestPlanning;
+
+/// <summary>
+/// Id, Hash and Title of a package visible to a test plan. Being a record, two instances with equal
+/// values compare equal.
+/// </summary>
+public sealed record ProjectAiTestPlanVisiblePackage(
+    int Id,
+    int Hash,
+    string Title);
+
+/// <summary>
+/// Pairs a release context with the draft proposal it was built from.
+/// </summary>
+public sealed record ProjectAiTestPlanMaterializedReleaseContext(
+    ProjectReleaseContext Context,
+    ProjectAiTestPlanDraftProposal Proposal);

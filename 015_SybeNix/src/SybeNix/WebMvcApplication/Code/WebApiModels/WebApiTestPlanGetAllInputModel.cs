@@ -1,0 +1,10 @@
+using System.ComponentModel.DataAnnotations;
+
+namespace SybeNix.WebMvcApplication.Code.WebApiModels
+{
+    public class WebApiTestPlanGetAllInputModel
+    {
+        [Required]
+        public string ProjectUniqueID { get; set; }
+    }
+}

@@ -1,0 +1,7 @@
+namespace SybeNix.WebMvcApplication.Code.WebApiModels
+{
+    public class WebApiTestPlanGetAllResultModel
+    {
+        public int[] TestPlanIDs { get; set; }
+    }
+}

@@ -1,0 +1,7 @@
+namespace SybeNix.WebMvcApplication.Code.WebApiModels
+{
+    public class WebApiTestRunGetAllResultModel
+    {
+        public int[] TestRunIDs { get; set; }
+    }
+}

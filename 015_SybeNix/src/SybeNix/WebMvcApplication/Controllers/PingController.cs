@@ -1,0 +1,16 @@
+using System.Web.Mvc;
+
+namespace SybeNix.WebMvcApplication.Controllers
+{
+  public class PingController : Controller
+  {
+    [AllowAnonymous]
+    [HttpGet]
+    public ActionResult Index()
+    {
+      // This answers with a fixed body and no project or session access, so it only shows that the
+      // application is running.
+      return Content("Pong");
+    }
+  }
+}

@@ -1,0 +1,10 @@
+namespace SybeNix.Main.CommandRouting
+{
+    public sealed class AppCommandStateContext
+    {
+        public AppCommandStateContext()
+        {
+        }
+
+    }
+}

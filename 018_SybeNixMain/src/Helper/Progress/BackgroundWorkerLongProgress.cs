@@ -1,0 +1,66 @@
+using System;
+using System.ComponentModel;
+using System.Windows.Forms;
+using Ralvenor.VoyagerLibrary.Core;
+using Ralvenor.VoyagerLibrary.Core.WinForms.Common;
+
+namespace SybeNix.Main.Helper.Progress
+{
+	public class BackgroundWorkerLongProgress
+		: BackgroundWorker
+	{
+		/// <summary>
+		/// Set by the form. Every helper below does nothing while it is null.
+		/// </summary>
+		[Browsable(false)]
+		[DesignerSerializationVisibility(DesignerSerializationVisibility.Hidden)]
+		[EditorBrowsable(EditorBrowsableState.Never)]
+		internal BackgroundWorkerLongProgressForm OwningForm
+		{
+			private get;
+			set;
+		}
+
+		public void SetProgressText(string text)
+		{
+			OwningForm?.SetProgressText(text);
+		}
+
+		public void ForceShowOwningForm()
+		{
+			OwningForm?.ForceShow();
+		}
+
+		public void ForceHideOwningForm()
+		{
+			OwningForm?.ForceHide();
+		}
+
+		public void EnableCancelButton()
+		{
+			OwningForm?.EnableCancelButton();
+		}
+
+		public void DisableCancelButton()
+		{
+			OwningForm?.DisableCancelButton();
+		}
+
+		protected override void OnRunWorkerCompleted(RunWorkerCompletedEventArgs e)
+		{
+			// Read into a local once, so the null and disposed check and the UI call use the same
+			// form. The form is notified and closed synchronously on the UI thread before base
+			// raises RunWorkerCompleted.
+			BackgroundWorkerLongProgressForm tmpOwningForm = this.OwningForm;
+			if (tmpOwningForm != null && !tmpOwningForm.IsDisposed)
+			{
+				FormHelper.InvokeOnUiThread(tmpOwningForm, InvokeMode.Synchronous, () =>
+				{
+					tmpOwningForm.NotifyWorkerCompleted();
+					tmpOwningForm.CloseWhenPossible();
+				});
+			}
+			base.OnRunWorkerCompleted(e);
+		}
+	}
+}

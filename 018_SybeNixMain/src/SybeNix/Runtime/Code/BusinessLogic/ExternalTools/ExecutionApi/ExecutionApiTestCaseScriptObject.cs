@@ -1,0 +1,16 @@
+using SybeNix.Runtime.Code.BusinessLogic.ExternalTools.Execution;
+
+namespace SybeNix.Runtime.Code.BusinessLogic.ExternalTools.ExecutionApi
+{
+    //! \remark PSEUDO CLASS, see app_global.lua
+    public sealed class ExecutionApiTestCaseScriptObject : ScriptObjectBase
+    {
+        /// <summary>
+        /// Has no members of its own; it only passes the context through to the base.
+        /// </summary>
+        public ExecutionApiTestCaseScriptObject(InternalExternalToolCallScriptExecutorContext information) : base(
+            information)
+        {
+        }
+    }
+}

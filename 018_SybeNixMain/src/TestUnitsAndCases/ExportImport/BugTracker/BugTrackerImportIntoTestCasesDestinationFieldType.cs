@@ -1,0 +1,42 @@
+using SybeNix.Runtime.Code.Localization;
+using SybeNix.Main.Properties;
+
+namespace SybeNix.Main.TestUnitsAndCases.ExportImport.BugTracker
+{
+    /// <summary>
+    /// Target fields for bug tracker import; Attribute and Quick have no localized text.
+    /// </summary>
+    public enum BugTrackerImportIntoTestCasesDestinationFieldType
+    {
+        Attribute,
+
+        Quick,
+
+        /// <summary>
+        /// Localized texts are shared with the Excel import enum.
+        /// </summary>
+        [LocalizableDescription("SR_ImportDestinationFieldType_TestCaseName", typeof(Resources))]
+        TestCaseName,
+
+        [LocalizableDescription("SR_ImportDestinationFieldType_TestCaseEstimatedDuration", typeof(Resources))]
+        TestCaseEstimatedDuration,
+
+        [LocalizableDescription("SR_ImportDestinationFieldType_TestCasePrerequisites", typeof(Resources))]
+        TestCasePrerequisites,
+
+        [LocalizableDescription("SR_ImportDestinationFieldType_TestCaseTestSteps", typeof(Resources))]
+        TestCaseTestSteps,
+
+        [LocalizableDescription("SR_ImportDestinationFieldType_TestCaseExpectedResults", typeof(Resources))]
+        TestCaseExpectedResults,
+
+        [LocalizableDescription("SR_ImportDestinationFieldType_TestCaseDescription", typeof(Resources))]
+        TestCaseDescription,
+
+        /// <summary>
+        /// Places the test case in the test suite hierarchy.
+        /// </summary>
+        [LocalizableDescription("SR_ImportDestinationFieldType_Hierarchy", typeof(Resources))]
+        Hierarchy
+    }
+}

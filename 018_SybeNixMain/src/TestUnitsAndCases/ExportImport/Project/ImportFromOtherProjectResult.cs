@@ -1,0 +1,7 @@
+namespace SybeNix.Main.TestUnitsAndCases.ExportImport.Project {
+    /// <summary>
+    /// Returned by Import; it holds no data.
+    /// </summary>
+    internal class ImportFromOtherProjectResult {
+    }
+}

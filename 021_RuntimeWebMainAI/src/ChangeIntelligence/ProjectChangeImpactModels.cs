@@ -1,0 +1,40 @@
+using System;
+using System.Collections.Generic;
+
+namespace RuntimeWebMain.AI.ChangeIntelligence;
+
+/// <summary>
+/// Everything one impact calculation needs: the changed files, the rules mapping path patterns to
+/// components and links, and the test cases that could be selected.
+/// </summary>
+public sealed record ProjectChangeImpactInput(
+    ProjectChangeImpactManifest Manifest,
+    IReadOnlyList<ProjectChangeImpactMapping> Mappings,
+    IReadOnlyList<ProjectChangeImpactCandidate> Candidates);
+
+public sealed record ProjectChangeImpactManifest(
+    Guid Id,
+    IReadOnlyList<string> ChangedPaths);
+
+public sealed record ProjectChangeImpactMapping(
+    Guid Id,
+    string PathPattern,
+    string Component,
+    IReadOnlyList<int> RequirementIds,
+    IReadOnlyList<int> TestCaseIds);
+
+public sealed record ProjectChangeImpactCandidate(
+    int TestCaseId,
+    string Title,
+    string Url,
+    IReadOnlyList<int> RequirementIds);
+
+/// <summary>
+/// UnmappedPaths lists changed paths that no mapping's PathPattern covers; ManifestId ties the
+/// result back to its manifest.
+/// </summary>
+public sealed record ProjectChangeImpactResult(
+    string ContractVersion,
+    Guid ManifestId,
+    IReadOnlyList<ProjectChangeImpactItem> Items,
+    IReadOnlyList<string> UnmappedPaths);

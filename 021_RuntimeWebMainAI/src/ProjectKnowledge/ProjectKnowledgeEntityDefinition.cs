@@ -1,0 +1,25 @@
+using SybeNix.RuntimeClientServerShared.CommunicationModels.AI;
+
+namespace RuntimeWebMain.AI.ProjectKnowledge;
+
+/// <summary>
+/// Describes one project entity for the model; Fields and Relationships are looked up by name
+/// ignoring case, so names differing only by case count as the same.
+/// </summary>
+public sealed record ProjectKnowledgeEntityDefinition(
+    string Name,
+    string DisplayName,
+    IReadOnlyList<ProjectKnowledgeFieldDefinition> Fields,
+    IReadOnlyList<ProjectKnowledgeOperation> Operations,
+    IReadOnlyList<string> Relationships,
+    AiSensitivity Sensitivity = AiSensitivity.Operational)
+{
+    /// <summary>
+    /// Ordinal ignore-case match, so "Status" and "status" both find the same field.
+    /// </summary>
+    public bool HasField(string name) =>
+        Fields.Any(field => string.Equals(field.Name, name, StringComparison.OrdinalIgnoreCase));
+
+    public bool HasRelationship(string targetEntity) =>
+        Relationships.Any(name => string.Equals(name, targetEntity, StringComparison.OrdinalIgnoreCase));
+}

@@ -1,0 +1,18 @@
+using RuntimeWebMain.MainMap;
+using ServerCommon;
+using SybeNix.Shared.Data;
+using SybeNix.Shared.Navigation;
+using SybeNix.RuntimeClientServerShared;
+using SybeNix.RuntimeClientServerShared.AI;
+
+namespace RuntimeWebMain.AI.ProjectKnowledge;
+
+/// <summary>
+/// Answer to a project knowledge query: the plan that was executed, when it was generated, one
+/// result per step and free-text notes.
+/// </summary>
+public sealed record ProjectKnowledgeResult(
+    ProjectKnowledgeQueryPlan Plan,
+    DateTime GeneratedUtc,
+    IReadOnlyList<ProjectKnowledgeStepResult> Steps,
+    IReadOnlyList<string> Notes);

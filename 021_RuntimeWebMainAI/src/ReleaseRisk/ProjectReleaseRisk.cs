@@ -1,0 +1,114 @@
+namespace RuntimeWebMain.AI.ReleaseRisk;
+
+/// <summary>Assumption applied by a release-risk counterfactual.</summary>
+public enum ProjectReleaseRiskCounterfactualAssumption
+{
+    /// <summary>All not-tested results are assumed to succeed.</summary>
+    AllNotTestedResultsSucceed = 1,
+    /// <summary>All failed results are assumed to succeed.</summary>
+    AllFailedResultsSucceed = 2,
+    /// <summary>All visible requirements are assumed to be covered.</summary>
+    AllVisibleRequirementsCovered = 3,
+    /// <summary>All changed paths are assumed to be mapped.</summary>
+    AllChangedPathsMapped = 4
+}
+
+/// <summary>Change of the release risk under a counterfactual assumption.</summary>
+public enum ProjectReleaseRiskCounterfactualChange
+{
+    /// <summary>The risk is unchanged.</summary>
+    Unchanged = 1,
+    /// <summary>The risk improved.</summary>
+    Improved = 2,
+    /// <summary>The risk worsened.</summary>
+    Worsened = 3,
+    /// <summary>The risk changed without a clear direction.</summary>
+    Changed = 4,
+    /// <summary>The risk became assessable.</summary>
+    BecameAssessable = 5,
+    /// <summary>The risk became unassessable.</summary>
+    BecameUnassessable = 6,
+    /// <summary>The assumption was not simulated.</summary>
+    NotSimulated = 7
+}
+
+/// <summary>Stable reason identifiers of a release-risk counterfactual.</summary>
+public static class ProjectReleaseRiskCounterfactualReasons
+{
+    /// <summary>
+    /// These literals are persisted or transmitted identifiers; keep them lowercase snake_case and
+    /// never rename one, or stored reasons stop matching.
+    /// </summary>
+    public const string None = "none";
+    public const string NoCompletedRun = "no_completed_run";
+    public const string NoMatchingResults = "no_matching_results";
+    public const string NoVisibleRequirements = "no_visible_requirements";
+    public const string NoVisibleTestCase = "no_visible_test_case";
+    public const string RequirementsDisabled = "requirements_disabled";
+    public const string ChangeIntelligenceNotAuthorized = "change_intelligence_not_authorized";
+    public const string NoActiveChangeManifest = "no_active_change_manifest";
+}
+
+/// <summary>Simulation status of a release-risk counterfactual.</summary>
+public enum ProjectReleaseRiskCounterfactualStatus
+{
+    /// <summary>The assumption was simulated.</summary>
+    Simulated = 1,
+    /// <summary>The assumption already holds.</summary>
+    AlreadySatisfied = 2,
+    /// <summary>The assumption cannot be simulated.</summary>
+    NotSimulatable = 3
+}
+
+/// <summary>Quality of the data underlying a release-risk result.</summary>
+public enum ProjectReleaseRiskDataQuality
+{
+    /// <summary>The data is reliable.</summary>
+    Reliable = 1,
+    /// <summary>The data is limited.</summary>
+    Limited = 2,
+    /// <summary>The data is unavailable.</summary>
+    Unavailable = 3
+}
+
+/// <summary>Stable limitation identifiers of a release-risk result.</summary>
+public static class ProjectReleaseRiskLimitations
+{
+    /// <summary>
+    /// Shares several literals with the counterfactual reasons, such as requirements_disabled and
+    /// no_completed_run; the two sets are separate, so changing one spelling does not update the
+    /// other.
+    /// </summary>
+    public const string None = "none";
+    public const string RequirementsDisabled = "requirements_disabled";
+    public const string NoVisibleRequirements = "no_visible_requirements";
+    public const string NoCompletedRun = "no_completed_run";
+    public const string NoVisibleResults = "no_visible_results";
+    public const string NoBaseline = "no_baseline";
+    public const string IncompleteChangeLog = "incomplete_change_log";
+    public const string ChangeLogNotAuthorized = "change_log_not_authorized";
+    public const string ChangeIntelligenceNotAuthorized = "change_intelligence_not_authorized";
+    public const string NoActiveChangeManifest = "no_active_change_manifest";
+    public const string ChangeManifestNotContextBound = "change_manifest_not_context_bound";
+    public const string CriticalityNotNormalized = "criticality_not_normalized";
+    public const string BlockedNotNormalized = "blocked_not_normalized";
+    public const string RegressionCriticalityNotNormalized = "regression_criticality_not_normalized";
+}
+
+/// <summary>Stable signal identifiers of a release-risk result.</summary>
+public static class ProjectReleaseRiskSignals
+{
+    /// <summary>
+    /// Signal identifiers are language-neutral keys, not labels; the UI localizes them, so renaming
+    /// one detaches existing results from their text.
+    /// </summary>
+    public const string RequirementCoverage = "requirement_coverage";
+    public const string TestFailures = "test_failures";
+    public const string ExecutionCompleteness = "execution_completeness";
+    public const string QualityTrend = "quality_trend";
+    public const string LateChanges = "late_changes";
+    public const string ChangeCoverage = "change_coverage";
+    public const string CriticalDefects = "critical_defects";
+    public const string BlockedTests = "blocked_tests";
+    public const string CriticalRegression = "critical_regression";
+}

@@ -1,0 +1,21 @@
+namespace RuntimeWebMain.AI.ReleaseRisk;
+
+/// <summary>
+/// Each list is validated before projection: positive, duplicate-free ids; empty lists are allowed.
+/// </summary>
+public sealed record ProjectReleaseRiskScope(
+    IReadOnlyList<long> TestPlanIds,
+    IReadOnlyList<long> TestRunIds,
+    IReadOnlyList<long> RequirementIds);
+
+/// <summary>
+/// Links a test case to the plan that schedules it; used only to pull plan members into scope.
+/// </summary>
+public sealed record ProjectReleaseRiskPlannedTestCase(long TestPlanId, long TestCaseId);
+
+public sealed record ProjectReleaseRiskScopedData(
+    IReadOnlyList<ProjectReleaseRiskObject> Requirements,
+    IReadOnlyList<ProjectReleaseRiskObject> TestCases,
+    IReadOnlyList<ProjectReleaseRiskCoverageLink> CoverageLinks,
+    IReadOnlyList<RuntimeWebMain.AI.History.ProjectHistoryPoint> History,
+    IReadOnlyList<ProjectReleaseRiskResult> Results);

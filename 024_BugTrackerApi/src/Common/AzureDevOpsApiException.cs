@@ -1,0 +1,43 @@
+using System;
+using System.Globalization;
+using System.Net;
+using System.Net.Http;
+using System.Resources;
+
+namespace BugTrackerApi.Common
+{
+    /// <summary>
+    /// An exception for specific  Azure DevOps provider errors.
+    /// </summary>
+    public sealed class AzureDevOpsApiException : HttpRequestException
+    {
+        private static readonly ResourceManager Messages = new ResourceManager("BugTrackerAPI.Implementations.AzureDevOps.AzureDevOpsResources", typeof(AzureDevOpsApiException).Assembly);
+
+        private AzureDevOpsApiException(string reason, HttpStatusCode? status = null, Exception inner = null)
+            : base(Messages.GetString(reason, CultureInfo.CurrentUICulture), inner, status)
+        {
+        }
+
+        internal static AzureDevOpsApiException ForConfiguration(string reason) => new AzureDevOpsApiException(reason);
+
+        internal static AzureDevOpsApiException InvalidResponse(Exception inner = null) => new AzureDevOpsApiException(nameof(InvalidResponse), inner: inner);
+
+        internal static AzureDevOpsApiException ConnectionFailed(Exception inner) => new AzureDevOpsApiException(nameof(ConnectionFailed), inner: inner);
+
+        internal static AzureDevOpsApiException Rejected(HttpStatusCode status)
+        {
+            string reason = status switch
+            {
+                HttpStatusCode.BadRequest or HttpStatusCode.UnprocessableEntity => "InvalidRequest",
+                HttpStatusCode.Unauthorized => "Unauthorized",
+                HttpStatusCode.Forbidden => "Forbidden",
+                HttpStatusCode.NotFound => "NotFound",
+                HttpStatusCode.RequestEntityTooLarge => "TooLarge",
+                HttpStatusCode.TooManyRequests => "Throttled",
+                _ => "RemoteFailure"
+            };
+
+            return new AzureDevOpsApiException(reason, status);
+        }
+    }
+}

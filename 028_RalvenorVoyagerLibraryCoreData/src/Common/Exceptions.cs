@@ -1,0 +1,5 @@
+using System.Data.Common;
+
+namespace Ralvenor.VoyagerLibrary.Core.Data.Common
+{
+}

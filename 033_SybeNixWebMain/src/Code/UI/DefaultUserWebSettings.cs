@@ -1,0 +1,86 @@
+namespace SybeNix.WebMain.Code.UI
+{
+    using Ralvenor.VoyagerLibrary.Common;
+
+    /// <summary>
+    /// Web-Setting "Bekannten" Keys.
+    /// </summary>
+    public static class KnownUserWebSettingKeys
+    {
+        /// <summary>
+        /// Gets the elements per page.
+        /// </summary>
+        /// <value>
+        /// The elements per page.
+        /// </value>
+        public static string ElementsPerPage { get { return "ElementsPerPage"; } }
+
+        /// <summary>
+        /// Gets a value indicating whether [enable grid customizing].
+        /// </summary>
+        /// <value>
+        ///   <c>true</c> if [enable grid customizing]; otherwise, <c>false</c>.
+        /// </value>
+        public static string EnableGridCustomizing { get { return "EnableGridCustomizing"; } }
+
+        /// <summary>
+        /// Gets a value indicating whether [show grid filter row].
+        /// </summary>
+        /// <value>
+        ///   <c>true</c> if [show grid filter row]; otherwise, <c>false</c>.
+        /// </value>
+        public static string ShowGridFilterRow { get { return "ShowGridFilterRow"; } }
+    }
+
+    /// <summary>
+    /// Defaults für "Bekannten" user Web-Settings Werten.
+    /// </summary>
+    public static class DefaultKnownUserSettingValues
+    {
+        /// <summary>
+        /// Gets the elements per page.
+        /// </summary>
+        /// <value>
+        /// The elements per page.
+        /// </value>
+        public static int ElementsPerPage
+        {
+            get
+            {
+                int res = 15;
+                return res;
+            }
+        }
+
+        /// <summary>
+        /// Gets a value indicating whether [enable grid customizing].
+        /// </summary>
+        /// <value>
+        ///   <c>true</c> if [enable grid customizing]; otherwise, <c>false</c>.
+        /// </value>
+        public static bool EnableGridCustomizing
+        {
+            get
+            {
+                bool res = true;
+                return res;
+            }
+        }
+
+        /// <summary>
+        /// Gets a value indicating whether [show grid filter row].
+        /// </summary>
+        /// <value>
+        ///   <c>true</c> if [show grid filter row]; otherwise, <c>false</c>.
+        /// </value>
+        public static bool ShowGridFilterRow
+        {
+            get
+            {
+                bool res = false;
+                return res;
+            }
+        }
+
+    }
+}

@@ -1,0 +1,31 @@
+namespace SybeNix.WebMain.UI.MainWindow.Packages
+{
+    public partial class Index
+    {
+        protected global::System.Web.UI.WebControls.Localize Localize1;
+
+        protected global::SybeNix.WebMain.UI.MainWindow.Packages.PackageTreeControl PackageTreeContainer;
+
+        protected global::DevExpress.Web.ASPxLoadingPanel MainLoadingPanel;
+
+        protected global::DevExpress.Web.ASPxPageControl TabControl;
+
+        protected global::DevExpress.Web.ContentControl DashboardContentControl;
+
+        protected global::DevExpress.Web.PanelContent PC1;
+
+        protected global::DevExpress.Web.ASPxCallbackPanel DashboardCallbackPanel;
+
+        protected global::DevExpress.Web.PanelContent PanelContent2;
+
+        protected global::System.Web.UI.WebControls.Localize Localize2;
+
+        protected global::DevExpress.Web.ContentControl TestCasesContentControl;
+
+        protected global::DevExpress.Web.ASPxCallbackPanel TestCasesCallbackPanel;
+
+        protected global::DevExpress.Web.PanelContent PanelContent1;
+
+        protected global::SybeNix.WebMain.UI.MainWindow.Packages.PackageTestCasesControl PackageTestCases;
+    }
+}

@@ -1,0 +1,7 @@
+namespace SybeNix.WebMain.UI.MainWindow.Start.DashboardFilter
+{
+    public partial class FilterItemsControl
+    {
+        protected global::DevExpress.Web.ASPxDropDownEdit comboBox;
+    }
+}

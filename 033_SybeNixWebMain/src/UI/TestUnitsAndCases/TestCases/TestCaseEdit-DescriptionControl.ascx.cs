@@ -1,0 +1,34 @@
+using System;
+using DevExpress.Web;
+using Ralvenor.VoyagerLibrary.Common;
+using Ralvenor.VoyagerLibrary.WebForms;
+using SybeNix.WebMain.Code.UI;
+using SybeNix.Runtime.Code.BusinessLogic.TestUnitsAndCases.TestUnits;
+using SybeNix.Runtime.Code.BusinessLogic.TestUnitsAndCases.TestCases;
+using SybeNix.WebMain.Code.AppHost;
+using Ralvenor.VoyagerLibrary.WebForms.Base;
+using SybeNix.WebMain.Code.RepeaterItems.Attributes;
+using Ralvenor.VoyagerLibrary.Tools;
+using SybeNix.WebMain.Code.Helper;
+using SybeNix.Runtime.Code.BusinessLogic.Attributes;
+using Ralvenor.VoyagerLibrary.Common.CollectionsHelper;
+
+namespace SybeNix.WebMain.UI.TestUnitsAndCases.TestCases
+{
+    public partial class TestCaseEditDescriptionControl : TestCaseEditBaseControl
+    {
+        protected void Page_Load(object sender, EventArgs e)
+        {
+        }
+        public override bool CheckValidate(ref string errorMessage)
+        {
+            return true;
+        }
+        public override void FillItemToControls()
+        {
+        }
+        public override void FillControlsToItem()
+        {
+        }
+    }
+}
