@@ -55,6 +55,7 @@ namespace VelbeLio
         {
             return new OrderPositionStoreInformation
             {
+                ThreadPoolManager = information.ThreadPoolManager,
                 PostExecuteCallback = information.PostExecuteCallback,
                 AsynchronousMode = information.AsynchronousMode,
                 UserValue = information.UserValue

@@ -1,0 +1,64 @@
+// Compat file for net48 (PLAN §5): BCL members that .NET Framework 4.8 lacks and that the code calls.
+// Compiled into every net48 project as internal types, so no assembly exports them.
+#if NETFRAMEWORK
+#nullable enable
+using System.Runtime.CompilerServices;
+
+namespace System.Threading
+{
+    /// <summary>The lock type of newer .NET, here on Monitor.</summary>
+    internal sealed class Lock
+    {
+        private readonly object _sync = new object();
+        public void Enter() => Monitor.Enter(_sync);
+        public bool TryEnter() => Monitor.TryEnter(_sync);
+        public void Exit() => Monitor.Exit(_sync);
+        public bool IsHeldByCurrentThread => Monitor.IsEntered(_sync);
+        public Scope EnterScope() { Monitor.Enter(_sync); return new Scope(this); }
+
+        public ref struct Scope
+        {
+            private Lock? _owner;
+            internal Scope(Lock owner) => _owner = owner;
+            public void Dispose() { var o = _owner; _owner = null; o?.Exit(); }
+        }
+    }
+}
+
+namespace System
+{
+    internal static class Net48CompatExtensions
+    {
+        extension(ArgumentNullException)
+        {
+            public static void ThrowIfNull(object? argument, [CallerArgumentExpression(nameof(argument))] string? paramName = null)
+            {
+                if (argument is null) throw new ArgumentNullException(paramName);
+            }
+        }
+
+        extension(ArgumentException)
+        {
+            public static void ThrowIfNullOrEmpty(string? argument, [CallerArgumentExpression(nameof(argument))] string? paramName = null)
+            {
+                if (argument is null) throw new ArgumentNullException(paramName);
+                if (argument.Length == 0) throw new ArgumentException("The value cannot be an empty string.", paramName);
+            }
+
+            public static void ThrowIfNullOrWhiteSpace(string? argument, [CallerArgumentExpression(nameof(argument))] string? paramName = null)
+            {
+                if (argument is null) throw new ArgumentNullException(paramName);
+                if (string.IsNullOrWhiteSpace(argument)) throw new ArgumentException("The value cannot be empty or white space.", paramName);
+            }
+        }
+
+        extension(ObjectDisposedException)
+        {
+            public static void ThrowIf(bool condition, object instance)
+            {
+                if (condition) throw new ObjectDisposedException(instance?.GetType().FullName);
+            }
+        }
+    }
+}
+#endif
