@@ -12,7 +12,7 @@ public static class BridgeCallerValidator
     {
         return string.Equals(
             callerOrigin,
-            "chrome-extension://your-extension-id/",
+            "chrome-extension://cmpdmjhlegecmhmoebiajgkmklgmlenf/",
             StringComparison.Ordinal);
     }
 }
