@@ -59,6 +59,26 @@ namespace System
                 if (condition) throw new ObjectDisposedException(instance?.GetType().FullName);
             }
         }
+
+        extension(string)
+        {
+            public static string Join(char separator, IEnumerable<string?> values) => string.Join(separator.ToString(), values);
+        }
+
+        public static bool StartsWith(this string s, char value) => s.Length > 0 && s[0] == value;
+
+        public static bool EndsWith(this string s, char value) => s.Length > 0 && s[s.Length - 1] == value;
+    }
+}
+
+namespace System.Text.RegularExpressions
+{
+    /// <summary>Lets [GeneratedRegex] partial methods compile on net48; each assembly implements them in its own compat file.</summary>
+    [AttributeUsage(AttributeTargets.Method | AttributeTargets.Property, AllowMultiple = false, Inherited = false)]
+    internal sealed class GeneratedRegexAttribute : Attribute
+    {
+        public GeneratedRegexAttribute(string pattern) { }
+        public GeneratedRegexAttribute(string pattern, RegexOptions options) { }
     }
 }
 #endif

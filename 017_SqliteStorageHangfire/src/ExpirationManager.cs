@@ -75,7 +75,7 @@ internal sealed class ExpirationManager : IServerComponent
             using var connection = _storage.ConnectionFactory.CreateAndOpen();
             // This runs after the Job table is purged, so queue entries whose jobs were deleted in
             // this pass are removed too.
-            connection.Exec("DELETE FROM JobQueue WHERE JobId NOT IN (SELECT Id FROM Job)");
+            connection.Exec("DELETE FROM JobQueue WHERE JobId NOT IN (SELECT Id FROM Job)", null);
         });
 
         cancellationToken.WaitHandle.WaitOne(_storage.Options.JobExpirationCheckInterval);

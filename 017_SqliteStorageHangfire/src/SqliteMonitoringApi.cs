@@ -69,7 +69,7 @@ public class SqliteMonitoringApi : IMonitoringApi
             // per state; states with no jobs are absent from the map and read as 0.
             Dictionary<string, long> stateCounts = connection.Query(
                 "SELECT StateName, COUNT(*) FROM Job WHERE StateName IS NOT NULL GROUP BY StateName",
-                reader => new KeyValuePair<string, long>(reader.GetString(0), reader.GetInt64(1)))
+                reader => new KeyValuePair<string, long>(reader.GetString(0), reader.GetInt64(1)), null)
                 .ToDictionary(pair => pair.Key, pair => pair.Value);
 
             long Count(string stateName)
@@ -87,11 +87,11 @@ public class SqliteMonitoringApi : IMonitoringApi
                 Succeeded = GetCombinedCounter(connection, "stats:succeeded"),
                 Deleted = GetCombinedCounter(connection, "stats:deleted"),
                 Recurring = connection.ScalarLong(
-                    "SELECT COUNT(*) FROM \"Set\" WHERE Key = 'recurring-jobs'"),
+                    "SELECT COUNT(*) FROM \"Set\" WHERE Key = 'recurring-jobs'", null),
                 Retries = connection.ScalarLong(
-                    "SELECT COUNT(*) FROM \"Set\" WHERE Key = 'retries'"),
-                Servers = connection.ScalarLong("SELECT COUNT(*) FROM Server"),
-                Queues = connection.ScalarLong("SELECT COUNT(DISTINCT Queue) FROM JobQueue")
+                    "SELECT COUNT(*) FROM \"Set\" WHERE Key = 'retries'", null),
+                Servers = connection.ScalarLong("SELECT COUNT(*) FROM Server", null),
+                Queues = connection.ScalarLong("SELECT COUNT(DISTINCT Queue) FROM JobQueue", null)
             };
         });
     }
@@ -109,7 +109,7 @@ public class SqliteMonitoringApi : IMonitoringApi
                   FROM JobQueue
                   GROUP BY Queue
                   ORDER BY Queue",
-                reader => (Queue: reader.GetString(0), Enqueued: reader.GetInt64(1), Fetched: reader.GetInt64(2)));
+                reader => (Queue: reader.GetString(0), Enqueued: reader.GetInt64(1), Fetched: reader.GetInt64(2)), null);
 
             var result = new List<QueueWithTopEnqueuedJobsDto>(rows.Count);
             foreach (var row in rows)
@@ -359,7 +359,7 @@ public class SqliteMonitoringApi : IMonitoringApi
                     Id = reader.GetString(0),
                     Data = reader.GetStringOrNull(1),
                     LastHeartbeat = reader.GetInt64(2)
-                });
+                }, null);
 
             var result = new List<ServerDto>();
             foreach (var row in rows)

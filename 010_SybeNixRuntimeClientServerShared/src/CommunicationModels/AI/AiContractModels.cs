@@ -336,18 +336,6 @@ public enum AiCostSource
     Estimated = 2
 }
 
-/// <summary>
-/// Has no converter attribute, so it goes through the options converter in AiContractJson but not
-/// through Newtonsoft.
-/// </summary>
-public enum AiSensitivity
-{
-    Public = 1,
-    Internal = 2,
-    Confidential = 3,
-    Secret = 4
-}
-
 [JsonUnmappedMemberHandling(JsonUnmappedMemberHandling.Disallow)]
 public sealed class AiEmbeddingRequestModel
 {
@@ -524,16 +512,6 @@ public sealed class AiResponseContractModel
     /// executed or remote-fetched.
     /// </summary>
     public string? JsonSchema { get; set; }
-}
-
-/// <summary>
-/// Has no converter attribute, so it goes through the options converter but not through Newtonsoft.
-/// </summary>
-public enum AiResponseKind
-{
-    PlainText = 1,
-    JsonObject = 2,
-    JsonSchema = 3
 }
 
 [JsonUnmappedMemberHandling(JsonUnmappedMemberHandling.Disallow)]
@@ -777,19 +755,6 @@ public sealed class AiSafetyModel
     /// credentials, raw provider responses or unrelated request metadata.
     /// </summary>
     public List<string> Signals { get; set; } = new();
-}
-
-/// <summary>
-/// Has no converter attribute, so it goes through the options converter but not through Newtonsoft.
-/// </summary>
-public enum AiSafetyStatus
-{
-    /// <summary>
-    /// Zero is the default, so an unset status reads as not evaluated rather than allowed.
-    /// </summary>
-    NotEvaluated = 0,
-    Allowed = 1,
-    Blocked = 2
 }
 
 [JsonUnmappedMemberHandling(JsonUnmappedMemberHandling.Disallow)]

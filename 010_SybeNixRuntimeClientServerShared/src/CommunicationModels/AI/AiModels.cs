@@ -15,7 +15,10 @@ public enum AiResponseKind
     /// </summary>
     PlainText = 1,
     JsonObject = 2,
-    JsonSchema = 3
+    JsonSchema = 3,
+    Text = PlainText,
+    FreeText = PlainText,
+    StructuredJson = JsonSchema
 }
 
 [JsonConverter(typeof(AiSystemTextStringEnumConverter))]
@@ -27,7 +30,8 @@ public enum AiSafetyStatus
     /// </summary>
     NotEvaluated = 0,
     Allowed = 1,
-    Blocked = 2
+    Blocked = 2,
+    Passed = Allowed
 }
 
 [JsonConverter(typeof(AiSystemTextStringEnumConverter))]
@@ -37,5 +41,21 @@ public enum AiSensitivity
     Public = 1,
     Internal = 2,
     Confidential = 3,
-    Restricted = 4
+    Restricted = 4,
+    Secret = Restricted,
+    /// <summary>
+    /// Further names callers give to these levels; policies compare levels by value.
+    /// </summary>
+    Normal = Internal,
+    Moderate = Internal,
+    Operational = Internal,
+    InternalProject = Internal,
+    InternalSource = Internal,
+    ProjectData = Internal,
+    ProjectKnowledge = Internal,
+    WorkspaceDerived = Internal,
+    SourceSharedWithConfiguredProvider = Internal,
+    Sensitive = Confidential,
+    Protected = Confidential,
+    Customer = Restricted
 }

@@ -8,5 +8,14 @@ public enum ProjectReleaseRiskLevel
     Clear = 1,
     Elevated = 2,
     High = 3,
-    Unknown = 4
+    Unknown = 4,
+    Warning = 5,
+    NeedsAttention = 6,
+    Blocking = 7,
+    Blocked = Blocking,
+    Review = 8,
+    Low = 9,
+    Moderate = 10,
+    Medium = 11,
+    Critical = 12
 }

@@ -1,0 +1,122 @@
+using System.Text.Json;
+using RuntimeWebMain.AI.ReleaseRisk;
+using SybeNix.AppVersion;
+using SybeNix.BackendRuntime;
+using SybeNix.PlugInConnector.Specific.Reporting.Web;
+using SybeNix.RuntimeClientServerShared.CommunicationModels.AI;
+using SybeNix.RuntimeClientServerShared.Helpers;
+using Xunit;
+
+namespace SybeNix.Tests.Foundation;
+
+public class LeafLibraryTests
+{
+    [Fact]
+    public void AppVersionInfo_names_the_product_with_its_major_version()
+    {
+        Assert.Equal(new Version(1, 0, 0, 0), AppVersionInfo.Version);
+        Assert.Equal("SybeNix Management 1", AppVersionInfo.AppName);
+        Assert.Equal(new Version(1, 0, 0, 0), AppVersionInfo.FileVersion);
+    }
+
+    [Fact]
+    public void AiContractJson_round_trips_an_execution_request()
+    {
+        var request = new AiExecutionRequestModel
+        {
+            ScenarioId = "requirement-review",
+            IdempotencyKey = "k1",
+            Messages = { new AiMessageModel { Role = AiMessageRole.User, ContentParts = { new AiContentPartModel { Kind = AiContentPartKind.Text, Text = "Prüfe" } } } },
+            ResponseContract = new AiResponseContractModel { Kind = AiResponseKind.JsonSchema, SchemaId = "s" },
+            GroundingSources = { new AiGroundingSourceModel { SourceId = "req:1", Sensitivity = AiSensitivity.Confidential } }
+        };
+
+        string json = AiContractJson.Serialize(request);
+        var back = AiContractJson.Deserialize<AiExecutionRequestModel>(json);
+
+        Assert.Contains("\"role\":\"User\"", json);
+        Assert.DoesNotContain("profileId", json);
+        Assert.Equal("Prüfe", back.Messages[0].ContentParts[0].Text);
+        Assert.Equal(AiResponseKind.JsonSchema, back.ResponseContract.Kind);
+        Assert.Equal(AiSensitivity.Confidential, back.GroundingSources[0].Sensitivity);
+    }
+
+    [Theory]
+    [InlineData("{\"scenarioId\":\"a\",\"scenarioId\":\"b\"}")]
+    [InlineData("{\"scenarioId\":\"a\",\"surprise\":1}")]
+    [InlineData("{\"callerKind\":1}")]
+    [InlineData("null")]
+    public void AiContractJson_rejects_repeated_unknown_numeric_and_null_input(string json)
+    {
+        Assert.ThrowsAny<JsonException>(() => AiContractJson.Deserialize<AiExecutionRequestModel>(json));
+    }
+
+    [Fact]
+    public void Release_overview_rules_rank_failures_over_uncertainty_over_warnings()
+    {
+        var clean = new ProjectReleaseOverviewRiskCounts(2, 2, 2, 0, 0, 0, 0, 0, 0, 0, 0);
+        ProjectReleaseOverviewRiskInput Input(ProjectReleaseOverviewRiskCounts counts, int sources = 1, int failures = 0, params string[] gaps) =>
+            new(DateTime.UtcNow, counts, sources, 0, 0, failures, 0, 0, gaps, []);
+
+        var clear = ProjectReleaseOverviewRiskRules.AnalyzeOverview(Input(clean));
+        Assert.Equal(ProjectReleaseRiskLevel.Clear, clear.Level);
+        Assert.Equal(new ProjectReleaseOverviewRiskReason("CompleteSuccess", 2), Assert.Single(clear.Reasons));
+
+        Assert.Equal(ProjectReleaseRiskLevel.Warning, ProjectReleaseOverviewRiskRules.AnalyzeOverview(Input(clean, gaps: "MissingCoverage")).Level);
+        Assert.Equal(ProjectReleaseRiskLevel.NeedsAttention, ProjectReleaseOverviewRiskRules.AnalyzeOverview(Input(clean, sources: 0)).Level);
+        var blocking = ProjectReleaseOverviewRiskRules.AnalyzeOverview(Input(clean, sources: 0, failures: 1));
+        Assert.Equal(ProjectReleaseRiskLevel.Blocking, blocking.Level);
+        Assert.Equal("Failures", blocking.Reasons[0].Code);
+    }
+
+    [Fact]
+    public void Release_overview_rules_refuse_inconsistent_counts()
+    {
+        var counts = new ProjectReleaseOverviewRiskCounts(3, 2, 2, 0, 0, 0, 0, 0, 0, 0, 0);
+        Assert.Throws<ArgumentException>(() => ProjectReleaseOverviewRiskRules.AnalyzeOverview(
+            new(DateTime.UtcNow, counts, 1, 0, 0, 0, 0, 0, [], [])));
+    }
+
+    [Fact]
+    public void DesktopPreviewText_reads_its_resources_and_throws_for_a_missing_key()
+    {
+        Assert.False(string.IsNullOrEmpty(DesktopPreviewText.Get("Limit")));
+        Assert.Throws<System.Resources.MissingManifestResourceException>(() => DesktopPreviewText.Get("NoSuchKey"));
+    }
+
+    [Fact]
+    public void DateTimeHelper_formats_spans_and_distances_in_german()
+    {
+        Assert.Equal("1 Jahr, 1 Monat", DateTimeHelper.FormatTimeSpan(new TimeSpan(400, 5, 0, 0)));
+        Assert.Equal("0 Minuten", DateTimeHelper.FormatTimeSpan(TimeSpan.FromSeconds(30)));
+        var now = new DateTime(2024, 5, 1);
+        Assert.Equal("vor 1 Monat", DateTimeHelper.FormatAgo(now.AddDays(-45), now));
+        Assert.Equal("gerade eben", DateTimeHelper.FormatAgo(now.AddSeconds(-20), now));
+        Assert.Equal("niemals", DateTimeHelper.FormatAgo(DateTime.MinValue, now));
+        Assert.Equal("gestern", DateTimeHelper.FormatAgoDays(now.AddDays(-1), now));
+        Assert.Equal("vorletzte Woche", DateTimeHelper.FormatAgoDays(now.AddDays(-20), now));
+    }
+
+    [Fact]
+    public void BackendHelper_leaves_urls_without_the_default_base_alone()
+    {
+        Assert.Equal("http://127.0.0.1:5080/x", BackendHelper.ReplaceDefaultBackendUrl("http://127.0.0.1:5080/x"));
+        Assert.Equal(BackendHelper.BaseUrl + "/Dispatch?a", BackendHelper.ExpandDispatchUrlPlaceholder("{DispatchUrl}?a"));
+    }
+
+    [Fact]
+    public void WebReportRequest_reads_first_values_and_strict_booleans()
+    {
+        var request = new WebReportRequest("pdf", new Dictionary<string, IReadOnlyList<string>>
+        {
+            ["plan"] = ["7", "8"],
+            ["detail"] = ["TRUE"],
+            ["draft"] = ["yes"]
+        });
+
+        Assert.Equal("7", request.GetValue("plan"));
+        Assert.Empty(request.GetValues("missing"));
+        Assert.True(request.GetBoolean("detail"));
+        Assert.False(request.GetBoolean("draft"));
+    }
+}
