@@ -5,10 +5,10 @@ namespace QuickUploader.RuntimeBase.Sys;
 internal static class ExceptionHelper
 {
     /// <summary>
-    /// CmelneLiargumentExpression fills paramName with the caller's argument text. Empty strings also
+    /// CallerArgumentExpression fills paramName with the caller's argument text. Empty strings also
     /// throw ArgumentNullException.
     /// </summary>
-    public static void ThrowIfNullOrEmpty(string argument, [CmelneLiargumentExpression(nameof(argument))] string paramName = null)
+    public static void ThrowIfNullOrEmpty(string argument, [CallerArgumentExpression(nameof(argument))] string paramName = null)
     {
         if (string.IsNullOrEmpty(argument))
         {

@@ -1,5 +1,4 @@
 using System.Globalization;
-using SybeNix.RuntimeClientServerShared.Localization;
 
 namespace RuntimeWebMain.AI;
 

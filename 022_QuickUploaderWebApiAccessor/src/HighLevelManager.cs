@@ -285,6 +285,39 @@ public sealed class HighLevelManager(ServerInformation si) : BaseManager(si)
 	}
 
 	/// <summary>
+	/// The web server's calls (backup export, server log files): the public file name is
+	/// <paramref name="customFileName"/>, made a valid file name when <paramref name="cleanFileNamesNeeded"/> is set, and
+	/// replies go to <paramref name="projectInformationFilesSenderEMail"/>.
+	/// </summary>
+	public async Task<UploadResult> UploadFilesOrFolders(string[] fileOrFolderPaths, string[]? excludeSubStrings, string emailSubject
+		, string emailRemarks, string[]? emailReceiverAddresses, string languageCode
+		, PasswordHandling? passwordHandling, bool cleanFileNamesNeeded, Func<UploadProgressInformation, Task> progressDelegate, CancellationToken cancellationToken
+		, string? customFileName, string? projectInformationFilesSenderEMail)
+	{
+		if (cleanFileNamesNeeded && customFileName != null)
+		{
+			customFileName = string.Join("_", customFileName.Split(Path.GetInvalidFileNameChars()));
+		}
+		return await UploadFilesOrFolders(fileOrFolderPaths, excludeSubStrings, emailSubject, emailRemarks, emailReceiverAddresses, languageCode
+			, pwHandling: passwordHandling, progressCallback: progressDelegate, cancellationToken: cancellationToken
+			, finalPublicFileName: customFileName, replyToEMailAddress: projectInformationFilesSenderEMail);
+	}
+
+	/// <summary>
+	/// The report designer's call: files and folders are uploaded together, the notification link
+	/// points to the upload itself when <paramref name="uploadNotificationLinkPointsToFileOrFolder"/> is set,
+	/// and replies (error reports) go to <paramref name="errorReceiverAddresss"/>.
+	/// </summary>
+	public async Task<UploadResult> UploadFilesOrFolders(string[] filePaths, string[] folderPaths, string subject, string description
+		, string[] emailNotificationReceiverAddresses, string language, PasswordHandling passwordHandling, bool uploadNotificationLinkPointsToFileOrFolder
+		, Func<UploadProgressInformation, Task> progressCallback, string renameUploadContainerAfterUploadTo, string errorReceiverAddresss)
+	{
+		return await UploadFilesOrFolders([.. filePaths ?? [], .. folderPaths ?? []], null, subject, description, emailNotificationReceiverAddresses, language
+			, pwHandling: passwordHandling, progressCallback: progressCallback, finalPublicFileName: renameUploadContainerAfterUploadTo, replyToEMailAddress: errorReceiverAddresss
+			, notificationLinkMode: uploadNotificationLinkPointsToFileOrFolder ? UploadNotificationLinkMode.Upload : UploadNotificationLinkMode.Automatic);
+	}
+
+	/// <summary>
 	/// A single path is delegated to the folder or file upload. Two or more paths are gathered into
 	/// one archive named "data.zip".
 	/// </summary>

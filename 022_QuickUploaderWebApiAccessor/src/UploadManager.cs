@@ -9,9 +9,6 @@ using QuickUploader.WebApiAccessor.Models;
 using QuickUploader.WebApiAccessor.Properties;
 using RestSharp;
 using ZetaShortPaths;
-using UploadPasswordMode = QuickUploader.RuntimeWebApiModels.UploadPasswordMode;
-using UploadEMailAdditionalRemarksMode = QuickUploader.RuntimeWebApiModels.UploadEMailAdditionalRemarksMode;
-using UploadNotificationLinkMode = QuickUploader.RuntimeWebApiModels.UploadNotificationLinkMode;
 
 namespace QuickUploader.WebApiAccessor;
 
@@ -85,7 +82,7 @@ public sealed class UploadManager(ServerInformation si) : BaseManager(si)
                 string? uploadId = null;
 
                 // Chunks lesen und senden
-                await using (var fileStream = new FileStream(information.FilePath, FileMode.Open, FileAccess.Read, FileShare.Read))
+                using (var fileStream = new FileStream(information.FilePath, FileMode.Open, FileAccess.Read, FileShare.Read))
                 {
                     // The full 1 MB buffer is reused for every chunk; only the first bytesRead
                     // bytes are sent, so the last, shorter chunk never carries stale bytes from
@@ -286,6 +283,10 @@ public sealed class UploadManager(ServerInformation si) : BaseManager(si)
         {
             Models.UploadPasswordMode.DoNotSend => UploadPasswordMode.DoNotSend,
             Models.UploadPasswordMode.IncludeInInfoMail => UploadPasswordMode.IncludeInInfoMail,
+            Models.UploadPasswordMode.SendInSeparateMail => UploadPasswordMode.SendInSeparateMail,
+            Models.UploadPasswordMode.Enforce => UploadPasswordMode.Enforce,
+            Models.UploadPasswordMode.WebSiteUrlPlusId => UploadPasswordMode.WebSiteUrlPlusId,
+            Models.UploadPasswordMode.AllowAll => UploadPasswordMode.AllowAll,
             _ => throw new ArgumentOutOfRangeException(nameof(passwordMode), passwordMode, null),
         };
     }

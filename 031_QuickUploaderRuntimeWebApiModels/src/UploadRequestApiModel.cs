@@ -1,4 +1,5 @@
 using System.ComponentModel.DataAnnotations;
+using QuickUploader.WebApiAccessor.Models;
 
 namespace QuickUploader.RuntimeWebApiModels;
 

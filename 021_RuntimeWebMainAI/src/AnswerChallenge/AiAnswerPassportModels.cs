@@ -32,4 +32,13 @@ namespace RuntimeWebMain.AI.AnswerChallenge
         bool CurrentResultTruncated,
         IReadOnlyList<AiAnswerChallengeSource> Sources,
         IReadOnlyList<AiAnswerChallengeLimitation> Limitations);
+
+    /// <summary>
+    /// One current source a claim rests on; SourceId is the evidence source id.
+    /// </summary>
+    public sealed record AiAnswerChallengeSource(
+        string SourceId,
+        string DisplayName,
+        string SourceKind,
+        string Url);
 }

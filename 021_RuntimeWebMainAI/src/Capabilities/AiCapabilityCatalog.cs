@@ -1,4 +1,3 @@
-using RuntimeWebMain.AI.Authorization;
 
 namespace RuntimeWebMain.AI.Capabilities;
 

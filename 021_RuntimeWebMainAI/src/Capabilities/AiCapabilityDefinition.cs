@@ -1,6 +1,3 @@
-using RuntimeWebMain.AI.Contracts;
-using RuntimeWebMain.Auth.Contracts;
-using RuntimeWebMain.Contracts;
 
 namespace RuntimeWebMain.AI.Capabilities;
 

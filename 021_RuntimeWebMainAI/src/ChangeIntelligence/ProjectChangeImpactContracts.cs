@@ -11,5 +11,12 @@ public static class ProjectChangeImpactContract {
 
 public enum ProjectChangeImpactReason {
     DirectTestCaseMapping = 1,
-    MappedRequirement = 2
+    MappedRequirement = 2,
+    /// <summary>
+    /// Names other callers give the same two reasons; they test an item's reasons for them.
+    /// </summary>
+    DirectMapping = DirectTestCaseMapping,
+    MappedPath = DirectTestCaseMapping,
+    RequirementMapping = MappedRequirement,
+    LinkedRequirement = MappedRequirement
 }

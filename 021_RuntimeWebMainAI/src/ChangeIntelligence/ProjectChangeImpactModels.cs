@@ -38,3 +38,17 @@ public sealed record ProjectChangeImpactResult(
     Guid ManifestId,
     IReadOnlyList<ProjectChangeImpactItem> Items,
     IReadOnlyList<string> UnmappedPaths);
+
+/// <summary>
+/// One affected test case; ChangedPaths holds at most 20 paths and ChangedPathsTruncated says more
+/// matched.
+/// </summary>
+public sealed record ProjectChangeImpactItem(
+    int TestCaseId,
+    string Title,
+    string Url,
+    IReadOnlyList<Guid> MappingIds,
+    IReadOnlyList<string> Components,
+    IReadOnlyList<string> ChangedPaths,
+    IReadOnlyList<ProjectChangeImpactReason> Reasons,
+    bool ChangedPathsTruncated);

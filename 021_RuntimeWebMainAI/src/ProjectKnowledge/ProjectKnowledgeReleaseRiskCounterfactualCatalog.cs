@@ -1,12 +1,5 @@
-using RuntimeWebMain.MainMap;
-using ServerCommon;
-using SybeNix.Shared.Data;
-using SybeNix.Shared.Navigation;
 using SybeNix.RuntimeClientServerShared;
-using SybeNix.RuntimeClientServerShared.AI;
 using SybeNix.RuntimeClientServerShared.CommunicationModels.AI;
-using SybeNix.RuntimeClientServerShared.CommunicationModels.Knowledge;
-using DevExpress.Data.Filtering;
 
 namespace RuntimeWebMain.AI.ProjectKnowledge;
 

@@ -1,9 +1,4 @@
-using RuntimeWebMain.MainMap;
-using ServerCommon;
-using SybeNix.Shared.Data;
-using SybeNix.Shared.Navigation;
 using SybeNix.RuntimeClientServerShared;
-using SybeNix.RuntimeClientServerShared.AI;
 
 namespace RuntimeWebMain.AI.ProjectKnowledge;
 

@@ -24,7 +24,7 @@ public sealed record QualityFlightTimelineEntry(
   Guid SnapshotId,
   QualityFlightTrigger Trigger,
   DateTime CapturedUtc,
-  bool DetailsAvailable,
+  bool HistoricalDetailsVisible,
   QualityLensSnapshot? SafeSnapshot,
   QualityFlightDiff Diff);
 

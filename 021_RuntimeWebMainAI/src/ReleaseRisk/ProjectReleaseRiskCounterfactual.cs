@@ -40,8 +40,8 @@ public enum ProjectReleaseRiskCounterfactualChange
 /// </summary>
 public sealed record ProjectReleaseRiskCounterfactualComparison(
     string SignalCode,
-    ProjectReleaseRiskSignal? Current,
-    ProjectReleaseRiskSignal? Simulated,
+    ProjectReleaseRiskSignal? Before,
+    ProjectReleaseRiskSignal? After,
     ProjectReleaseRiskCounterfactualChange Change);
 
 /// <summary>Counterfactual result. Current data is never mutated.</summary>
@@ -49,7 +49,7 @@ public sealed record ProjectReleaseRiskCounterfactualResult(
     ProjectReleaseRiskCounterfactualAssumption Assumption,
     ProjectReleaseRiskCounterfactualStatus Status,
     string ReasonCode,
-    long SimulatedTargetCount,
+    long TargetCount,
     ProjectReleaseRiskSnapshot Current,
     ProjectReleaseRiskSnapshot? Simulated,
     IReadOnlyList<ProjectReleaseRiskCounterfactualComparison> Comparisons)

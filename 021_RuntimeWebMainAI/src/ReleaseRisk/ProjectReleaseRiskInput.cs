@@ -1,4 +1,3 @@
-using SybeNix.Client.AI.Runs;
 
 
 namespace RuntimeWebMain.AI.ReleaseRisk;

@@ -1,5 +1,4 @@
 using System.Text.Json;
-using SybeNix.RuntimeBase.Code.Sys;
 using SybeNix.RuntimeClientServerShared.CommunicationModels.AI;
 namespace RuntimeWebMain.AI.TestCaseGeneration;
 /// <summary>

@@ -1,5 +1,4 @@
 using RuntimeWebMain.BusinessLogic.Internationalization;
-using SybeNix.RuntimeClientServerShared.AI.TestDesign;
 
 namespace RuntimeWebMain.AI.TestDesign;
 

@@ -1,4 +1,3 @@
-using SybeNix.RuntimeClientServerShared.AI.TestDesign;
 
 namespace RuntimeWebMain.AI.TestDesign;
 

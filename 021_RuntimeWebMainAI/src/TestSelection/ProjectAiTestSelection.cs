@@ -2,17 +2,10 @@ using System.Buffers;
 using System.IO.Compression;
 using System.Security.Cryptography;
 using System.Text.Json;
-using DevExpress.Xpo;
-using FastMember;
 using Microsoft.AspNetCore.Http;
 using Microsoft.Extensions.Logging;
-using RuntimeWebMain.BO;
-using RuntimeWebMain.DataAccessLayer;
-using RuntimeWebMain.Helpers;
-using RuntimeWebMain.NonPersistentBO;
 using RuntimeWebMain.QualityReports;
 using RuntimeWebMain.Services;
-using RuntimeWebMain.ViewModel;
 
 namespace RuntimeWebMain.AI.TestSelection;
 

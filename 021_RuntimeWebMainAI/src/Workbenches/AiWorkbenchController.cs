@@ -17,11 +17,4 @@ namespace RuntimeWebMain.AI.Workbenches
         /// </summary>
         public const int MaximumMissingInputs = 4;
     }
-
-    public enum AiWorkbenchPrepareStatus
-    {
-        Ready = 1,
-        NeedsContext = 2,
-        Unavailable = 3
-    }
 }

@@ -1,4 +1,3 @@
-using SybeNix.RuntimeClientServerShared.AI;
 
 namespace RuntimeWebMain.AI.Workbenches {
     /// <summary>

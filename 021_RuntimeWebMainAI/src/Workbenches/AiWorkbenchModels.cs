@@ -11,7 +11,8 @@ public enum AiWorkbenchPrepareStatus
 {
     Ready = 1,
     ReviewRequired = 2,
-    Unavailable = 0
+    Unavailable = 0,
+    NeedsContext = 3
 }
 
 public sealed record AiWorkbenchPrepareResult(

@@ -14,9 +14,16 @@ namespace BugTrackerApi.Common
         private static readonly ResourceManager Messages = new ResourceManager("BugTrackerAPI.Implementations.AzureDevOps.AzureDevOpsResources", typeof(AzureDevOpsApiException).Assembly);
 
         private AzureDevOpsApiException(string reason, HttpStatusCode? status = null, Exception inner = null)
+#if NETFRAMEWORK
+            : base(Messages.GetString(reason, CultureInfo.CurrentUICulture), inner) => StatusCode = status;
+
+        // net48's HttpRequestException carries no status code.
+        public HttpStatusCode? StatusCode { get; }
+#else
             : base(Messages.GetString(reason, CultureInfo.CurrentUICulture), inner, status)
         {
         }
+#endif
 
         internal static AzureDevOpsApiException ForConfiguration(string reason) => new AzureDevOpsApiException(reason);
 
@@ -28,12 +35,12 @@ namespace BugTrackerApi.Common
         {
             string reason = status switch
             {
-                HttpStatusCode.BadRequest or HttpStatusCode.UnprocessableEntity => "InvalidRequest",
+                HttpStatusCode.BadRequest or (HttpStatusCode)422 /* UnprocessableEntity, not in net48 */ => "InvalidRequest",
                 HttpStatusCode.Unauthorized => "Unauthorized",
                 HttpStatusCode.Forbidden => "Forbidden",
                 HttpStatusCode.NotFound => "NotFound",
                 HttpStatusCode.RequestEntityTooLarge => "TooLarge",
-                HttpStatusCode.TooManyRequests => "Throttled",
+                (HttpStatusCode)429 /* TooManyRequests, not in net48 */ => "Throttled",
                 _ => "RemoteFailure"
             };
 

@@ -26,9 +26,16 @@ public sealed class GitHubApiException : HttpRequestException
         string reason,
         HttpStatusCode? status = null,
         Exception? inner = null
+#if NETFRAMEWORK
+    ) : base(Messages.GetString(reason, CultureInfo.CurrentUICulture), inner) => StatusCode = status;
+
+    // net48's HttpRequestException carries no status code.
+    public HttpStatusCode? StatusCode { get; }
+#else
     ) : base(Messages.GetString(reason, CultureInfo.CurrentUICulture), inner, status)
     {
     }
+#endif
 
     internal static GitHubApiException ForConfiguration(string reason) => new(reason);
     internal static GitHubApiException InvalidResponse(Exception? inner = null) => new("InvalidResponse", inner: inner);
@@ -44,13 +51,13 @@ public sealed class GitHubApiException : HttpRequestException
         // 5xx, becomes "RemoteFailure".
         string reason = status switch
         {
-            HttpStatusCode.BadRequest or HttpStatusCode.UnprocessableEntity => "InvalidRequest",
+            HttpStatusCode.BadRequest or (HttpStatusCode)422 /* UnprocessableEntity, not in net48 */ => "InvalidRequest",
             HttpStatusCode.Unauthorized => "Unauthorized",
             HttpStatusCode.Forbidden => rateLimited ? "Throttled" : "Forbidden",
             HttpStatusCode.NotFound => "NotFound",
             HttpStatusCode.Gone => "IssuesDisabled",
             HttpStatusCode.RequestEntityTooLarge => "TooLarge",
-            HttpStatusCode.TooManyRequests => "Throttled",
+            (HttpStatusCode)429 /* TooManyRequests, not in net48 */ => "Throttled",
             >= (HttpStatusCode)300 and < (HttpStatusCode)400 => "RedirectRejected",
             _ => "RemoteFailure"
         };

@@ -22,9 +22,16 @@ public sealed class GitLabApiException : HttpRequestException
         string reason,
         HttpStatusCode? status = null,
         Exception? inner = null
+#if NETFRAMEWORK
+    ) : base(Messages.GetString(reason, CultureInfo.CurrentUICulture), inner) => StatusCode = status;
+
+    // net48's HttpRequestException carries no status code.
+    public HttpStatusCode? StatusCode { get; }
+#else
     ) : base(Messages.GetString(reason, CultureInfo.CurrentUICulture), inner, status)
     {
     }
+#endif
 
     internal static GitLabApiException ForConfiguration(string reason) => new(reason);
     internal static GitLabApiException InvalidResponse(Exception? inner = null) => new("InvalidResponse", inner: inner);
@@ -36,12 +43,12 @@ public sealed class GitLabApiException : HttpRequestException
     /// </summary>
     internal static GitLabApiException Rejected(HttpStatusCode status) => new(status switch
     {
-        HttpStatusCode.BadRequest or HttpStatusCode.UnprocessableEntity => "InvalidRequest",
+        HttpStatusCode.BadRequest or (HttpStatusCode)422 /* UnprocessableEntity, not in net48 */ => "InvalidRequest",
         HttpStatusCode.Unauthorized => "Unauthorized",
         HttpStatusCode.Forbidden => "Forbidden",
         HttpStatusCode.NotFound => "NotFound",
         HttpStatusCode.RequestEntityTooLarge => "TooLarge",
-        HttpStatusCode.TooManyRequests => "Throttled",
+        (HttpStatusCode)429 /* TooManyRequests, not in net48 */ => "Throttled",
         _ => "RemoteFailure"
     }, status);
 }

@@ -1,4 +1,4 @@
-namespace Ralvenor.VoyagerLibrary.Core.Data.Caching
+namespace Ralvenor.VoyagerLibrary.Core.Common
 {
     using System;
     using System.Globalization;
@@ -6,7 +6,7 @@ namespace Ralvenor.VoyagerLibrary.Core.Data.Caching
     /// <summary>
     /// Helps with specific conversion mechanisms.
     /// </summary>
-    internal static class ConvertHelper
+    public static partial class ConvertHelper
     {
         /// <summary>
         /// The float convert style.

@@ -1,4 +1,5 @@
 using System.Configuration;
+using Ralvenor.VoyagerLibrary.Core.Common;
 using System.Data;
 using Ralvenor.VoyagerLibrary.Core.Data.Caching.BackendStorage;
 

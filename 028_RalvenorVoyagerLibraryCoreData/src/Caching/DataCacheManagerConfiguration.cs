@@ -1,4 +1,5 @@
 using System.Configuration;
+using Ralvenor.VoyagerLibrary.Core.Common;
 
 namespace Ralvenor.VoyagerLibrary.Core.Data.Caching;
 

@@ -24,6 +24,14 @@ namespace Ralvenor.VoyagerLibrary.Core.Data.Common
     public enum IdentityControl
     {
         Get,
-        DontGet
+        DontGet,
+        None = Get,
+        On = Get,
+        NoIdentity = DontGet,
+        DontGetIdentity = DontGet,
+        OutputOnly = DontGet,
+        StoreEnforce = DontGet,
+        Throw = DontGet,
+        IgnoreRows = DontGet
     }
 }

@@ -1,6 +1,5 @@
 using Microsoft.AspNetCore.Hosting;
 using Microsoft.Extensions.Logging;
-using RuntimeWebMain.DataAccessLayer;
 using System;
 
 namespace RuntimeWebMain.Services

@@ -53,7 +53,7 @@ namespace BugTrackerApi.Implementations.FogBugz
             request.Method = "GET";
             request.Accept = "*/*";
             request.ContentType = "application/x-www-form-urlencoded";
-            request.Headers["User-Agent"] = UserAgent;
+            request.UserAgent = UserAgent;
             return receiveRequest(request);
         }
 
@@ -63,7 +63,7 @@ namespace BugTrackerApi.Implementations.FogBugz
             request.Method = "DELETE";
             request.Accept = "*/*";
             request.ContentType = "application/x-www-form-urlencoded";
-            request.Headers["User-Agent"] = UserAgent;
+            request.UserAgent = UserAgent;
             return receiveRequest(request);
         }
 
@@ -73,7 +73,7 @@ namespace BugTrackerApi.Implementations.FogBugz
             request.Method = "POST";
             request.Accept = "*/*";
             request.ContentType = "application/x-www-form-urlencoded";
-            request.Headers["User-Agent"] = UserAgent;
+            request.UserAgent = UserAgent;
 
             byte[] buf = new UTF8Encoding().GetBytes(xml.InnerXml);
             request.ContentLength = buf.Length;
@@ -97,7 +97,7 @@ namespace BugTrackerApi.Implementations.FogBugz
             request.Method = "POST";
             request.Accept = "*/*";
             request.ContentType = "application/x-www-form-urlencoded";
-            request.Headers["User-Agent"] = UserAgent;
+            request.UserAgent = UserAgent;
 
             StringBuilder bld = new();
 
@@ -127,7 +127,7 @@ namespace BugTrackerApi.Implementations.FogBugz
             request.Method = "PUT";
             request.Accept = "*/*";
             request.ContentType = "application/x-www-form-urlencoded";
-            request.Headers["User-Agent"] = UserAgent;
+            request.UserAgent = UserAgent;
 
             byte[] buf = new UTF8Encoding().GetBytes(xml.InnerXml);
             request.ContentLength = buf.Length;

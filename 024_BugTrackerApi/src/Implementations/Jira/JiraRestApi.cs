@@ -10,6 +10,7 @@ using BugTrackerApi.Internals;
 using BugTrackerApi.Properties;
 using Newtonsoft.Json;
 using Issue=BugTrackerApi.Implementations.Jira.AnotherJiraRestClient.JiraModel.Issue;
+using Version = BugTrackerApi.Implementations.Jira.AnotherJiraRestClient.JiraModel.Version;
 
 namespace BugTrackerApi.Implementations.Jira
 {

@@ -30,7 +30,7 @@ namespace BugTrackerApi.Implementations.MantisBT
 			// token settings; a missing URL throws here rather than at request time.
 			RestClient client = new RestClient(new RestClientOptions(_settings.WebServiceUrl ?? throw new Exception(JiraRestResources.NoServerUrlSpecified))
 			{
-				Proxy = _settings.BugTrackerHttpProxyProtector.Proxy(),
+				Proxy = _settings.BugTrackerHttpProxyProtector?.Proxy?.Invoke(),
 				ThrowOnDeserializationError = true,
 				FailOnDeserializationError = true
 			});

@@ -128,10 +128,10 @@ namespace BugTrackerApi.Implementations.PivotalTracker
 
             result.CheckThrowIntelligent();
 
-            // This reads /story/id, while the same filter URL is read as /stories/story in
+            // The filter URL answers with a story list, read as /stories/story as in
             // GetNotesForIssue; when nothing matches, the null id decides the result through
             // ConvertHelper.
-            string id = PivotalTrackerRestHelper.SafeGetInnerText(result.ResultXml.SelectSingleNode("/story/id"));
+            string id = PivotalTrackerRestHelper.SafeGetInnerText(result.ResultXml.SelectSingleNode("/stories/story/id"));
 
             // An id of zero or below counts as not existing.
             return new IssueIDExistsResult { Exists = ConvertHelper.ToInt32(id) > 0 };

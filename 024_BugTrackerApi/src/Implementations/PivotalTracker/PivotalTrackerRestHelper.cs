@@ -117,7 +117,7 @@ namespace BugTrackerApi.Implementations.PivotalTracker
             request.Method = "GET";
             request.Accept = "*/*";
             request.ContentType = "application/x-www-form-urlencoded";
-            request.Headers["User-Agent"] = UserAgent;
+            request.UserAgent = UserAgent;
 
             // The token is fetched before sending, so a login failure throws before the main
             // request is made.
@@ -134,7 +134,7 @@ namespace BugTrackerApi.Implementations.PivotalTracker
             request.Method = "DELETE";
             request.Accept = "*/*";
             request.ContentType = "application/x-www-form-urlencoded";
-            request.Headers["User-Agent"] = UserAgent;
+            request.UserAgent = UserAgent;
 
             request.Headers.Add("X-TrackerToken", getAuthToken());
 
@@ -149,7 +149,7 @@ namespace BugTrackerApi.Implementations.PivotalTracker
             request.Method = "POST";
             request.Accept = "*/*";
             request.ContentType = "application/xml";
-            request.Headers["User-Agent"] = UserAgent;
+            request.UserAgent = UserAgent;
 
             request.Headers.Add("X-TrackerToken", getAuthToken());
 
@@ -188,7 +188,7 @@ namespace BugTrackerApi.Implementations.PivotalTracker
             request.Method = "POST";
             request.Accept = "*/*";
             request.ContentType = "application/x-www-form-urlencoded";
-            request.Headers["User-Agent"] = UserAgent;
+            request.UserAgent = UserAgent;
 
             StringBuilder buf = new StringBuilder();
             if (data != null)
@@ -256,7 +256,7 @@ namespace BugTrackerApi.Implementations.PivotalTracker
             request.ContentType = "multipart/form-data; boundary=" + boundary;
             request.Method = "POST";
             request.KeepAlive = true;
-            request.Headers["User-Agent"] = UserAgent;
+            request.UserAgent = UserAgent;
 
             request.UseDefaultCredentials = false;
             // Credentials are cleared so only the token header authenticates the upload.
@@ -315,7 +315,7 @@ namespace BugTrackerApi.Implementations.PivotalTracker
             request.Method = "PUT";
             request.Accept = "*/*";
             request.ContentType = "application/x-www-form-urlencoded";
-            request.Headers["User-Agent"] = UserAgent;
+            request.UserAgent = UserAgent;
 
             var ue = new UTF8Encoding();
             byte[] bytes = ue.GetBytes(xml.InnerXml);

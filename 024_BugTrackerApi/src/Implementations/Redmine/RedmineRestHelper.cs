@@ -326,7 +326,7 @@ internal sealed class RedmineRestHelper
         request.ContentType = "application/xml";
 
         request.KeepAlive = true;
-        request.Headers["User-Agent"] = UserAgent;
+        request.UserAgent = UserAgent;
 
         applyCredentials(request);
         applyImpersonation(request);
@@ -373,7 +373,7 @@ internal sealed class RedmineRestHelper
         request.ContentType = "application/octet-stream";
 
         request.KeepAlive = true;
-        request.Headers["User-Agent"] = UserAgent;
+        request.UserAgent = UserAgent;
 
         applyCredentials(request);
         applyImpersonation(request);

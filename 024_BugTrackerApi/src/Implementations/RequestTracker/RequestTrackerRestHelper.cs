@@ -208,7 +208,7 @@ namespace BugTrackerApi.Implementations.RequestTracker
             wr.ContentType = string.Format( "multipart/form-data; boundary={0}", boundary );
             wr.Method = "POST";
             wr.KeepAlive = true;
-            wr.Headers[ @"User-Agent" ] = UserAgent;
+            wr.UserAgent = UserAgent;
             wr.UseDefaultCredentials = false;
 
             // Network credentials are attached only when both user name and password are set; the
@@ -424,7 +424,7 @@ namespace BugTrackerApi.Implementations.RequestTracker
             request.Method = @"POST";
             request.Accept = @"*/*";
             request.ContentType = @"application/x-www-form-urlencoded";
-            request.Headers[ @"User-Agent" ] = UserAgent;
+            request.UserAgent = UserAgent;
 
             var builder = new StringBuilder( );
 

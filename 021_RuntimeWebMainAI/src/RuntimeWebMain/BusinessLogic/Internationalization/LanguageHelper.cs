@@ -1,7 +1,6 @@
 using RuntimeWebMain.Services;
 using System.Globalization;
 using ZetaShortPaths;
-using SybeNix.RuntimeBase.Code.Sys;
 
 namespace RuntimeWebMain.BusinessLogic.Internationalization;
 

@@ -1,0 +1,161 @@
+// Stand-in bug tracker server: the route table, one block per tracker, with the reply shapes each client reads.
+using System.Linq;
+using System.Text.RegularExpressions;
+using System.Xml.Linq;
+using Newtonsoft.Json.Linq;
+
+namespace BugTrackerServer
+{
+	public sealed partial class TrackerServer
+	{
+		private const string User = "stand-in", Token = "stand-in-token";
+
+		private static readonly Route[] Routes =
+		{
+			// MantisBT REST (JSON)
+			new Route("mantis", "POST", @"issues", c => Json(new JObject { ["issue"] = Mantis(c.Add((string)c.Json["project"]?["id"], (string)c.Json["summary"], (string)c.Json["description"])) }, 201)),
+			new Route("mantis", "GET", @"issues/(\d+)", c => Json(Mantis(c.Issue()))),
+			new Route("mantis", "POST", @"issues/(\d+)/notes", c => Json(new JObject { ["note"] = MantisNote(c.Note(c.Issue(), (string)c.Json["note"]?["text"])) }, 201)),
+			new Route("mantis", "GET", @"issues/(\d+)/notes", c => Json(new JObject { ["notes"] = new JArray(c.Issue().Notes.Select(MantisNote)) })),
+
+			// Redmine (XML); a note is an issue update
+			new Route("redmine", "POST", @"issues\.xml", c => Xml(new XElement("issue", new XElement("id", c.Add((string)c.Xml.Element("project_id"), (string)c.Xml.Element("subject"), (string)c.Xml.Element("description")).Id)), 201)),
+			new Route("redmine", "PUT", @"issues/(\d+)\.xml", c => { c.Note(c.Issue(), (string)c.Xml.Element("notes")); return Text(""); }),
+			new Route("redmine", "GET", @"issues/(\d+)\.xml", c => Xml(Redmine(c.Issue()))),
+
+			// FogBugz: api.xml names the endpoint, whose "cmd" picks the command
+			new Route("fogbugz", "GET", @"api\.xml", c => Xml(new XElement("response", new XElement("version", 8), new XElement("url", "api.asp?")))),
+			new Route("fogbugz", "*", @"api\.asp", FogBugz),
+
+			// Request Tracker REST 1.0 (text)
+			new Route("rt", "POST", @"queue/(\d+)", c => Rt($"id: queue/{c[1]}\nName: Queue {c[1]}")),
+			new Route("rt", "POST", @"ticket/new", c => Rt($"# Ticket {c.Add(c.RtContent["Queue"], c.RtContent["Subject"], c.RtContent["Text"]).Id} created.")),
+			new Route("rt", "POST", @"ticket/(\d+)/comment", c => { c.Note(c.Issue(), c.RtContent["Text"]); return Rt("# Message recorded"); }),
+			new Route("rt", "POST", @"ticket/(\d+)/show", c => c.Find(c[1]) is { } i ? Rt($"id: ticket/{i.Id}\nQueue: {i.Project}\nSubject: {i.Summary}") : Rt($"# Ticket {c[1]} does not exist.")),
+
+			// Pivotal Tracker v3 (XML)
+			new Route("pivotal", "GET", @"tokens/active", c => Xml(new XElement("token", new XElement("guid", Token), new XElement("id", 1)))),
+			new Route("pivotal", "GET", @"projects/(\d+)", c => Xml(new XElement("project", new XElement("id", c[1]), new XElement("name", "Project " + c[1])))),
+			new Route("pivotal", "POST", @"projects/(\d+)/stories", c => Xml(Story(c.Add(c[1], (string)c.Xml.Element("name"), (string)c.Xml.Element("description"))))),
+			new Route("pivotal", "GET", @"projects/(\d+)/stories", c => Xml(new XElement("stories", new XAttribute("type", "array"), c.All.Where(i => i.Project == c[1] && PivotalFilter(c.Query["filter"], i)).Select(Story)))),
+			new Route("pivotal", "POST", @"projects/(\d+)/stories/(\d+)/notes", c => Xml(PivotalNote(c.Note(c.Issue(2), (string)c.Xml.Element("text"))))),
+
+			// Jira REST v2 (JSON); issues answer to their id and to their key SN-id
+			new Route("jira", "GET", @"project/([^/]+)", c => Json(new JObject { ["id"] = c[1], ["key"] = "SN", ["name"] = "Project " + c[1] })),
+			new Route("jira", "GET", @"project/([^/]+)/(components|versions)", c => Json(new JArray())),
+			new Route("jira", "GET", @"issuetype", c => Json(new JArray(new JObject { ["id"] = "1", ["name"] = "Bug" }))),
+			new Route("jira", "POST", @"issue", c => Json(JiraRef(c.Add((string)c.Json["fields"]["project"]["id"], (string)c.Json["fields"]["summary"], (string)c.Json["fields"]["description"])), 201)),
+			new Route("jira", "GET", @"issue/(?:SN-)?(\d+)", c => Json(Jira(c.Issue()))),
+			new Route("jira", "POST", @"issue/(?:SN-)?(\d+)/comment", c => Json(JiraComment(c.Note(c.Issue(), (string)c.Json["body"])), 201)),
+			new Route("jira", "GET", @"issue/(?:SN-)?(\d+)/comment", c => Json(new JObject { ["comments"] = new JArray(c.Issue().Notes.Select(JiraComment)) })),
+
+			// Azure DevOps (JSON); a project's name is its id, work items are created from a JSON patch
+			new Route("azure", "GET", @"_apis/projects/([0-9a-f-]{36})", c => Json(new JObject { ["id"] = c[1], ["name"] = c[1] })),
+			new Route("azure", "POST", @"([0-9a-f-]{36})/_apis/wit/workitems/\$[^/]+", c => Json(Azure(c.Add(c[1], PatchValue(c.Json, "System.Title"), PatchValue(c.Json, "System.Description"))))),
+			new Route("azure", "GET", @"([0-9a-f-]{36})/_apis/wit/workitems/(\d+)", c => Json(Azure(c.Issue(2)))),
+			new Route("azure", "POST", @"([0-9a-f-]{36})/_apis/wit/workitems/(\d+)/comments", c => Json(AzureComment(c.Note(c.Issue(2), (string)c.Json["text"])))),
+			new Route("azure", "GET", @"([0-9a-f-]{36})/_apis/wit/workitems/(\d+)/comments", c => Json(new JObject { ["comments"] = new JArray(c.Issue(2).Notes.Select(AzureComment)) })),
+
+			// GitLab v4 (JSON)
+			new Route("gitlab", "POST", @"projects/(\d+)/issues", c => Json(GitLab(c.Add(c[1], (string)c.Json["title"], (string)c.Json["description"])), 201)),
+			new Route("gitlab", "GET", @"projects/(\d+)/issues/(\d+)", c => Json(GitLab(c.Issue(2)))),
+			new Route("gitlab", "POST", @"projects/(\d+)/issues/(\d+)/notes", c => Json(GitLabNote(c.Note(c.Issue(2), (string)c.Json["body"])), 201)),
+			new Route("gitlab", "GET", @"projects/(\d+)/issues/(\d+)/notes", c => Json(new JArray(c.Issue(2).Notes.Select(GitLabNote)))),
+
+			// GitHub v3 (JSON); repository N is named sybenix/repoN
+			new Route("github", "GET", @"repositories/(\d+)", c => Json(new JObject { ["id"] = long.Parse(c[1]), ["full_name"] = "sybenix/repo" + c[1], ["permissions"] = new JObject { ["push"] = true } })),
+			new Route("github", "POST", @"repos/sybenix/repo(\d+)/issues", c => Json(GitHub(c.Add(c[1], (string)c.Json["title"], (string)c.Json["body"])), 201)),
+			new Route("github", "GET", @"repos/sybenix/repo(\d+)/issues/(\d+)", c => Json(GitHub(c.Issue(2)))),
+			new Route("github", "POST", @"repos/sybenix/repo(\d+)/issues/(\d+)/comments", c => Json(GitHubComment(c.Note(c.Issue(2), (string)c.Json["body"])), 201)),
+			new Route("github", "GET", @"repos/sybenix/repo(\d+)/issues/(\d+)/comments", c => Json(new JArray(c.Issue(2).Notes.Select(GitHubComment)))),
+		};
+
+		private static JObject Mantis(StoredIssue i) => new JObject { ["id"] = i.Id, ["summary"] = i.Summary, ["description"] = i.Description, ["project"] = new JObject { ["id"] = int.Parse(i.Project) } };
+
+		private static JObject MantisNote(StoredNote n) => new JObject { ["id"] = n.Id, ["text"] = n.Text, ["reporter"] = new JObject { ["id"] = 1, ["name"] = User }, ["date_submitted"] = Iso(n.Created), ["last_modified"] = Iso(n.Created) };
+
+		private static XElement Redmine(StoredIssue i) => new XElement("issue", new XElement("id", i.Id), new XElement("project", new XAttribute("id", i.Project)),
+			new XElement("subject", i.Summary), new XElement("description", i.Description),
+			new XElement("journals", new XAttribute("type", "array"), i.Notes.Select(n => new XElement("journal", new XAttribute("id", n.Id),
+				new XElement("user", new XAttribute("id", 1), new XAttribute("name", User)), new XElement("notes", n.Text), new XElement("created_on", Iso(n.Created))))));
+
+		private static Reply FogBugz(Call c)
+		{
+			XElement Case(StoredIssue i) => new XElement("case", new XAttribute("ixBug", i.Id));
+			switch (c.Query["cmd"])
+			{
+				case "logon": return Xml(new XElement("response", new XElement("token", Token)));
+				case "new": return Xml(new XElement("response", Case(c.Add(c.Form["ixProject"], c.Form["sTitle"], c.Form["sEvent"]))));
+				case "edit":
+					var issue = c.Issue(c.Form["ixBug"]);
+					c.Note(issue, c.Form["sEvent"]);
+					return Xml(new XElement("response", Case(issue)));
+				case "search": return Xml(new XElement("response", new XElement("cases", c.Find(c.Query["q"]) is { } found ? Case(found) : null)));
+				default: return Xml(new XElement("response", new XElement("error", new XAttribute("code", 0), "Unknown command")));
+			}
+		}
+
+		private static Reply Rt(string text) => Text("RT/4.0.0 200 Ok\n\n" + text + "\n");
+
+		private static XElement Story(StoredIssue i) => new XElement("story", new XElement("id", i.Id), new XElement("project_id", i.Project),
+			new XElement("story_type", "bug"), new XElement("current_state", "unstarted"), new XElement("name", i.Summary), new XElement("description", i.Description),
+			new XElement("notes", new XAttribute("type", "array"), i.Notes.Select(PivotalNote)));
+
+		private static XElement PivotalNote(StoredNote n) => new XElement("note", new XElement("id", n.Id), new XElement("text", n.Text), new XElement("author", User),
+			new XElement("noted_at", n.Created.ToString("yyyy/MM/dd HH:mm:ss") + " UTC"));
+
+		/// <summary>
+		/// Only the "id:1,2" part of a filter is applied.
+		/// </summary>
+		private static bool PivotalFilter(string filter, StoredIssue i)
+		{
+			var ids = Regex.Match(filter ?? "", @"\bid:([\d,]+)");
+			return !ids.Success || ids.Groups[1].Value.Split(',').Contains(i.Id.ToString());
+		}
+
+		private static JObject JiraRef(StoredIssue i) => new JObject { ["id"] = i.Id.ToString(), ["key"] = "SN-" + i.Id };
+
+		private static JObject Jira(StoredIssue i)
+		{
+			var issue = JiraRef(i);
+			issue["fields"] = new JObject
+			{
+				["summary"] = i.Summary, ["description"] = i.Description, ["project"] = new JObject { ["id"] = i.Project }, ["updated"] = Iso(DateTime.UtcNow),
+				["issuetype"] = new JObject { ["id"] = "1", ["name"] = "Bug" }, ["status"] = new JObject { ["id"] = "1", ["name"] = "Open" }, ["attachment"] = new JArray(),
+			};
+			return issue;
+		}
+
+		private static JObject JiraComment(StoredNote n) => new JObject { ["id"] = n.Id.ToString(), ["body"] = n.Text, ["created"] = Iso(n.Created), ["author"] = new JObject { ["name"] = User, ["displayName"] = User } };
+
+		private static string PatchValue(JToken patch, string field) => (string)patch.FirstOrDefault(op => (string)op["path"] == "/fields/" + field)?["value"];
+
+		private static JObject Azure(StoredIssue i) => new JObject
+		{
+			["id"] = i.Id,
+			["fields"] = new JObject
+			{
+				["System.TeamProject"] = i.Project, ["System.Title"] = i.Summary, ["System.Description"] = i.Description,
+				["System.WorkItemType"] = "Bug", ["System.State"] = "New", ["System.ChangedDate"] = Iso(DateTime.UtcNow),
+			},
+		};
+
+		private static JObject AzureComment(StoredNote n) => new JObject { ["id"] = n.Id, ["text"] = n.Text, ["createdDate"] = Iso(n.Created), ["createdBy"] = new JObject { ["uniqueName"] = User, ["displayName"] = User } };
+
+		private static JObject GitLab(StoredIssue i) => new JObject
+		{
+			["id"] = 1000 + i.Id, ["iid"] = i.Id, ["project_id"] = int.Parse(i.Project), ["title"] = i.Summary, ["description"] = i.Description,
+			["state"] = "opened", ["issue_type"] = "issue", ["updated_at"] = Iso(DateTime.UtcNow), ["labels"] = new JArray(), ["assignees"] = new JArray(),
+		};
+
+		private static JObject GitLabNote(StoredNote n) => new JObject { ["id"] = n.Id, ["body"] = n.Text, ["system"] = false, ["created_at"] = Iso(n.Created), ["author"] = new JObject { ["username"] = User, ["name"] = User } };
+
+		private static JObject GitHub(StoredIssue i) => new JObject
+		{
+			["number"] = i.Id, ["title"] = i.Summary, ["body"] = i.Description, ["state"] = "open", ["updated_at"] = Iso(DateTime.UtcNow),
+			["labels"] = new JArray(), ["assignees"] = new JArray(), ["milestone"] = null,
+		};
+
+		private static JObject GitHubComment(StoredNote n) => new JObject { ["id"] = n.Id, ["body"] = n.Text, ["created_at"] = Iso(n.Created), ["user"] = new JObject { ["login"] = User } };
+	}
+}
