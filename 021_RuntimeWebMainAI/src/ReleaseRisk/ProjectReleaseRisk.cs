@@ -17,6 +17,17 @@ public static class ProjectReleaseRiskCounterfactualReasons
     public const string NoActiveChangeManifest = "no_active_change_manifest";
 }
 
+/// <summary>Overall reading of a release-risk snapshot, from no finding to action required.</summary>
+public enum ProjectReleaseRiskClassification
+{
+    NoMeaningfulChange = 1,
+    InsufficientData = 2,
+    IncompleteCoverage = 3,
+    NewlyLessStable = 4,
+    NewlyFailing = 5,
+    ActionRequired = 6
+}
+
 /// <summary>Quality of the data underlying a release-risk result.</summary>
 public enum ProjectReleaseRiskDataQuality
 {

@@ -27,7 +27,24 @@ public sealed record ProjectReleaseRiskSnapshot(
     DateTime GeneratedUtc,
     ProjectHistoryPoint FocusRun,
     ProjectHistoryPoint BaselineRun,
-    IReadOnlyList<ProjectReleaseRiskSignal> Signals);
+    IReadOnlyList<ProjectReleaseRiskSignal> Signals)
+{
+    /// <summary>
+    /// Failed results in the focus run are new when the baseline had none, less stable when the
+    /// failure rate rose, and otherwise need action; without failures any other raised signal is a
+    /// coverage gap.
+    /// </summary>
+    public ProjectReleaseRiskClassification Classification =>
+        !Signals.Any(static signal => signal.CanAssess) ? ProjectReleaseRiskClassification.InsufficientData
+        : !Signals.Any(static signal => signal.CanAssess && signal.Code == ProjectReleaseRiskSignals.TestFailures && signal.AffectedCount > 0)
+            ? Signals.Any(static signal => signal.CanAssess && signal.AffectedCount > 0 && signal.Code != ProjectReleaseRiskSignals.QualityTrend)
+                ? ProjectReleaseRiskClassification.IncompleteCoverage
+                : ProjectReleaseRiskClassification.NoMeaningfulChange
+        : BaselineRun is null || BaselineRun.FailedCount == 0 ? ProjectReleaseRiskClassification.NewlyFailing
+        : Signals.Any(static signal => signal.Code == ProjectReleaseRiskSignals.QualityTrend && signal.DeltaPercentagePoints > 0)
+            ? ProjectReleaseRiskClassification.NewlyLessStable
+            : ProjectReleaseRiskClassification.ActionRequired;
+}
 
 /// <summary>
 /// Counts and percentages are nullable, so a signal can carry no figures; CanAssess and

@@ -176,7 +176,9 @@ namespace DevExpress.XtraRichEdit.Export.OpenXml
 			}
 			if (document.DocumentProperties.Title.Length > 0) _word.PackageProperties.Title = document.DocumentProperties.Title;
 			Main.Document.Save();
-			using (_word.Clone(output)) { }
+			using var copy = new MemoryStream();
+			using (_word.Clone(copy)) { }
+			copy.WriteTo(output);
 		}
 
 		private void WriteStyles(Document document)

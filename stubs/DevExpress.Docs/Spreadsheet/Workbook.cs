@@ -106,7 +106,7 @@ namespace DevExpress.Spreadsheet
 			var root = options.ExportRootTag == XtraSpreadsheet.Export.Html.ExportRootTag.Html;
 			if (root) html.Append("<!DOCTYPE html><html><head><meta charset=\"utf-8\"></head><body>");
 			var border = options.ExportGridlines ? " border=\"1\" style=\"border-collapse:collapse\"" : "";
-			foreach (var sheet in Worksheets.Where(s => s.VisibilityType == WorksheetVisibilityType.Visible))
+			foreach (var sheet in Worksheets.Where(s => s.VisibilityType == WorksheetVisibilityType.Visible && s.TextRows().Any()))
 			{
 				html.Append("<table").Append(border).Append('>');
 				foreach (var row in sheet.TextRows())
