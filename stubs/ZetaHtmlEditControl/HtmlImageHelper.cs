@@ -35,6 +35,8 @@ public static class HtmlImageHelper
             return document.DocumentNode.OuterHtml;
         }
 
+        if (string.IsNullOrEmpty(imagesFolderPath)) return html;
+
         if (expandMode == ImageExpandMode.ToEmbeddedSource)
         {
             return ImageReference.Replace(html, match =>

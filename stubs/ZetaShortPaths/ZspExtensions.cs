@@ -26,6 +26,8 @@ public static class ZspExtensions
     public static bool EqualsNoCase(this DirectoryInfo a, DirectoryInfo b) =>
         a?.FullName.TrimEnd(ZspPathHelper.Separators).EqualsNoCase(b?.FullName.TrimEnd(ZspPathHelper.Separators)) ?? b == null;
 
+    public static string Combine(this string path, params string[] paths) => ZspPathHelper.Combine([path, .. paths]);
+
     public static DirectoryInfo CombineDirectory(this DirectoryInfo folder, params string[] paths) => folder.FullName.CombineDirectory(paths);
 
     public static DirectoryInfo CombineDirectory(this string folderPath, params string[] paths) => new(ZspPathHelper.Combine([folderPath, .. paths]));
