@@ -59,7 +59,7 @@ namespace DevExpress.XtraReports.UI
 			Set(element, "TextAlignment", TextAlignment == TextAlignment.TopLeft ? null : TextAlignment.ToString());
 			Set(element, "Padding", Padding.Equals(default(PaddingInfo)) ? null : Padding.ToString());
 			Set(element, "BackColor", BackColor.IsEmpty ? null : ColorTranslator.ToHtml(BackColor));
-			Layout.WriteItems(element, "Controls", Controls.Where(c => c is not XRTableRow));
+			Layout.WriteItems(element, "Controls", Controls);
 			Layout.WriteItems(element, "ExpressionBindings", ExpressionBindings.Select(b => new XElement("Item", new XAttribute("EventName", b.EventName), new XAttribute("PropertyName", b.PropertyName), new XAttribute("Expression", b.Expression))));
 		}
 
@@ -117,15 +117,7 @@ namespace DevExpress.XtraReports.UI
 
 	public class XRLabel : XRControl { }
 
-	public class XRPanel : XRControl { }
-
-	public class XRPictureBox : XRControl
-	{
-		public string ImageUrl { get; set; } = string.Empty;
-
-		internal override void WriteTo(XElement element) { base.WriteTo(element); Set(element, "ImageUrl", ImageUrl); }
-		internal override void ReadFrom(XElement element) { base.ReadFrom(element); ImageUrl = Get(element, "ImageUrl") ?? string.Empty; }
-	}
+	public class XRPictureBox : XRControl { }
 
 	public class XRRichText : XRControl
 	{
@@ -216,12 +208,6 @@ namespace DevExpress.XtraReports.UI
 
 	public class TopMarginBand : Band { }
 	public class BottomMarginBand : Band { }
-	public class ReportHeaderBand : Band { }
-	public class ReportFooterBand : Band { }
-	public class PageHeaderBand : Band { }
-	public class PageFooterBand : Band { }
-	public class GroupHeaderBand : Band { }
-	public class GroupFooterBand : Band { }
 	public class DetailBand : Band { }
 
 	public class XtraReportBase : Band

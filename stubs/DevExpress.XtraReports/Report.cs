@@ -7,6 +7,7 @@ using System.Globalization;
 using System.Text.RegularExpressions;
 using System.Xml;
 using System.Xml.Linq;
+using DevExpress.Pdf.Native;
 using DevExpress.XtraReports.Parameters;
 
 namespace DevExpress.XtraReports.UI
@@ -14,11 +15,10 @@ namespace DevExpress.XtraReports.UI
 	public class XtraReport : XtraReportBase
 	{
 		private string _rootName = "XtraReportsLayout";
-		private readonly Stack<DataRow> _rows = new();
+		internal readonly Stack<DataRow> CurrentRows = new();
 
 		public string DisplayName { get; set; } = string.Empty;
 		public int PageWidth { get; set; } = 850;
-		public int PageHeight { get; set; } = 1100;
 		public DevExpress.Drawing.DXMargins Margins { get; set; } = new(100, 100, 100, 100);
 		public ParameterCollection Parameters { get; } = new();
 		public bool RequestParameters { get; set; } = true;
@@ -81,12 +81,16 @@ namespace DevExpress.XtraReports.UI
 			base.WriteTo(element);
 			Set(element, "DisplayName", DisplayName);
 			Set(element, "PageWidth", PageWidth.ToString(CultureInfo.InvariantCulture));
-			Set(element, "PageHeight", PageHeight.ToString(CultureInfo.InvariantCulture));
 			Set(element, "Margins", Floats(Margins.Left, Margins.Right, Margins.Top, Margins.Bottom));
 			Set(element, "RequestParameters", RequestParameters ? null : "false");
-			Layout.WriteItems(element, "Parameters", Parameters.Select(p => new XElement("Item",
-				new XAttribute("Name", p.Name), new XAttribute("Type", p.Type.FullName!), new XAttribute("Description", p.Description),
-				new XAttribute("Visible", p.Visible), new XAttribute("Value", Convert.ToString(p.Value, CultureInfo.InvariantCulture) ?? string.Empty))));
+			Layout.WriteItems(element, "Parameters", Parameters.Select(p =>
+			{
+				var item = p.Raw != null ? new XElement("Item", p.Raw.Attributes(), p.Raw.Elements()) : new XElement("Item");
+				Set(item, "Name", p.Name);
+				Set(item, "Type", p.Type.FullName);
+				item.SetAttributeValue("Value", Convert.ToString(p.Value, CultureInfo.InvariantCulture) ?? string.Empty);
+				return item;
+			}));
 		}
 
 		internal override void ReadFrom(XElement element)
@@ -94,7 +98,6 @@ namespace DevExpress.XtraReports.UI
 			base.ReadFrom(element);
 			DisplayName = Get(element, "DisplayName") ?? string.Empty;
 			if (int.TryParse(Get(element, "PageWidth"), NumberStyles.Integer, CultureInfo.InvariantCulture, out var width)) PageWidth = width;
-			if (int.TryParse(Get(element, "PageHeight"), NumberStyles.Integer, CultureInfo.InvariantCulture, out var height)) PageHeight = height;
 			if (Get(element, "Margins") is { } margins) { var m = ParseFloats(margins); Margins = new DevExpress.Drawing.DXMargins(m[0], m[1], m[2], m[3]); }
 			RequestParameters = Get(element, "RequestParameters") != "false";
 			foreach (var item in Layout.Items(element, "Parameters"))
@@ -103,9 +106,8 @@ namespace DevExpress.XtraReports.UI
 				var text = Get(item, "Value");
 				Parameters.Add(new Parameter
 				{
+					Raw = item,
 					Name = Get(item, "Name") ?? string.Empty,
-					Description = Get(item, "Description") ?? string.Empty,
-					Visible = Get(item, "Visible") != "false",
 					Type = type,
 					Value = text is null ? null : type == typeof(string) ? text : Convert.ChangeType(text, type, CultureInfo.InvariantCulture),
 				});
@@ -117,93 +119,15 @@ namespace DevExpress.XtraReports.UI
 
 		// The value of the column in the data row being printed; null outside printing.
 		public object? GetCurrentColumnValue(string columnName) =>
-			_rows.Count > 0 && _rows.Peek().Table.Columns.Contains(columnName) && _rows.Peek()[columnName] is not DBNull ? _rows.Peek()[columnName] : null;
+			CurrentRows.Count > 0 && CurrentRows.Peek().Table.Columns.Contains(columnName) && CurrentRows.Peek()[columnName] is not DBNull ? CurrentRows.Peek()[columnName] : null;
 
-		public void ExportToPdf(string fileName)
-		{
-			using var stream = new FileStream(fileName, FileMode.Create, FileAccess.Write);
-			ExportToPdf(stream);
-		}
-
-		public void ExportToPdf(Stream stream, DevExpress.XtraPrinting.PdfExportOptions? options = null)
+		public void ExportToPdf(Stream stream)
 		{
 			var lines = new List<string>();
 			if (DisplayName.Length > 0) lines.Add(DisplayName);
-			_rows.Clear();
-			PrintBands(this, lines);
-			PdfText.Write(stream, lines, options?.PageRange);
-		}
-
-		// Bands in order; a detail band once per row of its report's data member, detail reports per
-		// row of their own member (a relation of the current row, or a table).
-		private void PrintBands(XtraReportBase owner, List<string> lines)
-		{
-			foreach (var band in owner.Bands)
-			{
-				if (band is TopMarginBand or BottomMarginBand) continue;
-				if (band is DetailBand)
-				{
-					foreach (var row in Rows(owner))
-					{
-						_rows.Push(row);
-						PrintControl(band, lines);
-						foreach (var detailReport in owner.Bands.OfType<DetailReportBand>()) PrintDetailReport(detailReport, lines);
-						_rows.Pop();
-					}
-				}
-				else if (band is DetailReportBand detailReport)
-				{
-					if (!owner.Bands.OfType<DetailBand>().Any()) PrintDetailReport(detailReport, lines);
-				}
-				else PrintControl(band, lines);
-			}
-		}
-
-		private void PrintDetailReport(DetailReportBand band, List<string> lines)
-		{
-			if (band.Visible && band.RaiseBeforePrint()) PrintBands(band, lines);
-		}
-
-		private IEnumerable<DataRow> Rows(XtraReportBase owner)
-		{
-			var source = owner.DataSource ?? DataSource;
-			var member = owner.DataMember ?? string.Empty;
-			if (owner != this && _rows.Count > 0 && member.Length > 0)
-			{
-				var relation = member.Substring(member.LastIndexOf('.') + 1);
-				if (_rows.Peek().Table.ChildRelations.Contains(relation)) return _rows.Peek().GetChildRows(relation);
-			}
-			var table = source switch
-			{
-				DataSet set => member.Length > 0 && set.Tables.Contains(member) ? set.Tables[member] : set.Tables.Count > 0 ? set.Tables[0] : null,
-				DataTable dataTable => dataTable,
-				DataView view => view.ToTable(),
-				_ => null,
-			};
-			return table?.Rows.Cast<DataRow>() ?? Enumerable.Empty<DataRow>();
-		}
-
-		private void PrintControl(XRControl control, List<string> lines)
-		{
-			if (!control.RaiseBeforePrint()) return;
-			foreach (var binding in control.ExpressionBindings.Where(b => b.PropertyName == "Visible"))
-				if (Evaluate(binding.Expression) is { } value) control.Visible = Convert.ToBoolean(value, CultureInfo.InvariantCulture);
-			if (!control.Visible) return;
-			var text = control.ExpressionBindings.FirstOrDefault(b => b.PropertyName is "Text" or "Html") is { } textBinding
-				? Convert.ToString(Evaluate(textBinding.Expression), CultureInfo.CurrentCulture)
-				: control is XRRichText richText ? richText.Html : control.Text;
-			if (control is XRRichText) text = Regex.Replace(text ?? string.Empty, "<[^>]*>", " ");
-			if (control is XRTableRow row) lines.Add(string.Join(" | ", row.Cells.Where(c => c.Visible).Select(c => c.Text)));
-			else if (!string.IsNullOrWhiteSpace(text)) lines.Add(text!.Trim());
-			if (control is not XRTableRow)
-				foreach (var child in control.Children.ToList()) PrintControl(child, lines);
-		}
-
-		// Only "[Column]" expressions are evaluated; anything else gives null.
-		private object? Evaluate(string expression)
-		{
-			var match = Regex.Match(expression ?? string.Empty, @"^\s*\[([^\]]+)\]\s*$");
-			return match.Success ? GetCurrentColumnValue(match.Groups[1].Value) : null;
+			CurrentRows.Clear();
+			new DevExpress.Printing.ReportPrinter(this).PrintBands(this, lines);
+			PdfText.Write(stream, lines);
 		}
 	}
 
@@ -250,6 +174,90 @@ namespace DevExpress.XtraReports.UI
 				yield return child;
 				foreach (var descendant in Descendants(child)) yield return descendant;
 			}
+		}
+	}
+}
+
+namespace DevExpress.Printing
+{
+	using DevExpress.XtraReports.UI;
+
+	// Prints a report's bands as text lines for the PDF export.
+	internal sealed class ReportPrinter
+	{
+		private readonly XtraReport _report;
+		public ReportPrinter(XtraReport report) => _report = report;
+
+		// Bands in order; a detail band once per row of its report's data member, detail reports per
+		// row of their own member (a relation of the current row, or a table).
+		public void PrintBands(XtraReportBase owner, List<string> lines)
+		{
+			foreach (var band in owner.Bands)
+			{
+				if (band is TopMarginBand or BottomMarginBand) continue;
+				if (band is DetailBand)
+				{
+					foreach (var row in Rows(owner))
+					{
+						_report.CurrentRows.Push(row);
+						PrintControl(band, lines);
+						foreach (var detailReport in owner.Bands.OfType<DetailReportBand>()) PrintDetailReport(detailReport, lines);
+						_report.CurrentRows.Pop();
+					}
+				}
+				else if (band is DetailReportBand detailReport)
+				{
+					if (!owner.Bands.OfType<DetailBand>().Any()) PrintDetailReport(detailReport, lines);
+				}
+				else PrintControl(band, lines);
+			}
+		}
+
+		private void PrintDetailReport(DetailReportBand band, List<string> lines)
+		{
+			if (band.Visible && band.RaiseBeforePrint()) PrintBands(band, lines);
+		}
+
+		private IEnumerable<DataRow> Rows(XtraReportBase owner)
+		{
+			var source = owner.DataSource ?? _report.DataSource;
+			var member = owner.DataMember ?? string.Empty;
+			if (owner != _report && _report.CurrentRows.Count > 0 && member.Length > 0)
+			{
+				var relation = member.Substring(member.LastIndexOf('.') + 1);
+				if (_report.CurrentRows.Peek().Table.ChildRelations.Contains(relation)) return _report.CurrentRows.Peek().GetChildRows(relation);
+			}
+			var table = source switch
+			{
+				DataSet set => member.Length > 0 && set.Tables.Contains(member) ? set.Tables[member] : set.Tables.Count > 0 ? set.Tables[0] : null,
+				DataTable dataTable => dataTable,
+				DataView view => view.ToTable(),
+				_ => null,
+			};
+			return table?.Rows.Cast<DataRow>() ?? Enumerable.Empty<DataRow>();
+		}
+
+		private void PrintControl(XRControl control, List<string> lines)
+		{
+			if (!control.RaiseBeforePrint()) return;
+			foreach (var binding in control.ExpressionBindings.Where(b => b.PropertyName == "Visible"))
+				if (Evaluate(binding.Expression) is { } value) control.Visible = Convert.ToBoolean(value, CultureInfo.InvariantCulture);
+			if (!control.Visible) return;
+			var text = control.ExpressionBindings.FirstOrDefault(b => b.PropertyName is "Text" or "Html") is { } textBinding
+				? Convert.ToString(Evaluate(textBinding.Expression), CultureInfo.CurrentCulture)
+				: control is XRRichText richText ? richText.Html : control.Text;
+			if (control is XRRichText) text = Regex.Replace(text ?? string.Empty, "<[^>]*>", " ");
+			if (control is XRTableRow row) lines.Add(string.Join(" | ", row.Cells.Where(c => c.Visible).Select(c => c.Text)));
+			else if (!string.IsNullOrWhiteSpace(text)) lines.Add(text!.Trim());
+			if (control is not XRTableRow)
+				foreach (var child in control.Children.ToList()) PrintControl(child, lines);
+		}
+
+		// Only "[Column]" expressions are evaluated; anything else gives null.
+		private object? Evaluate(string expression)
+		{
+			var match = Regex.Match(expression ?? string.Empty, @"^\s*\[([^\]]+)\]\s*$");
+			return match.Success ? _report.GetCurrentColumnValue(match.Groups[1].Value) : null;
 		}
 	}
 }

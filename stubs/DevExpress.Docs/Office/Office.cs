@@ -23,7 +23,7 @@ namespace DevExpress.Office.Services
 
 namespace DevExpress.Office.Utils
 {
-	public enum OfficeImageFormat { None, Bmp, Emf, Exif, Gif, Icon, Jpeg, MemoryBmp, Png, Tiff, Wmf }
+	public enum OfficeImageFormat { None, Bmp, Emf, Gif, Jpeg, Png, Tiff, Wmf }
 
 	public sealed class OfficeImage
 	{
@@ -55,6 +55,5 @@ namespace DevExpress.Office.Utils
 	{
 		// Documents are the vendor's 1/300 inch unit.
 		public static float InchesToDocumentsF(float value) => value * 300f;
-		internal static float DocumentsToPoints(float value) => value * 72f / 300f;
 	}
 }

@@ -1,5 +1,6 @@
 // Stand-in for the vendor's presentation document API: reads the slides of a .pptx through
 // DocumentFormat.OpenXml and exports their text as a plain PDF, one page per slide.
+using DevExpress.Pdf.Native;
 using DocumentFormat.OpenXml.Packaging;
 
 namespace DevExpress.Docs.Presentation

@@ -1,18 +1,19 @@
 // Stand-in helper: the document and report exports write their text as a plain PDF through PdfPig
-// (no layout engine is rebuilt). "\f" in the lines starts a new page.
+// (no layout engine is rebuilt); public so that the report stand-in uses it too. "\f" in the lines
+// starts a new page.
 using UglyToad.PdfPig.Content;
 using UglyToad.PdfPig.Core;
 using UglyToad.PdfPig.Fonts.Standard14Fonts;
 using UglyToad.PdfPig.Writer;
 
-namespace DevExpress
+namespace DevExpress.Pdf.Native
 {
-	internal static class PdfText
+	public static class PdfText
 	{
 		private const int LinesPerPage = 64, CharsPerLine = 95;
 
 		// pageRange "1-101" keeps the pages up to 101, as the callers use it.
-		internal static void Write(Stream output, IEnumerable<string> lines, string? pageRange = null, Action<int>? pageFormatted = null)
+		public static void Write(Stream output, IEnumerable<string> lines, string? pageRange = null, Action<int>? pageFormatted = null)
 		{
 			var maxPages = int.MaxValue;
 			if (!string.IsNullOrEmpty(pageRange) && int.TryParse(pageRange.Split('-').Last(), out var last)) maxPages = last;
@@ -62,6 +63,8 @@ namespace DevExpress
 
 namespace DevExpress.Pdf
 {
+	using DevExpress.Pdf.Native;
+
 	public sealed class PdfDocumentProcessor : IDisposable
 	{
 		public PdfDocument Document { get; private set; } = new(0);

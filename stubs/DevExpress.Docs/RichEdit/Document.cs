@@ -1,26 +1,19 @@
 // Stand-in for the vendor's rich-edit document API (positions, ranges, paragraphs, styles, fields,
 // text and HTML insertion, HTML export, mail merge) over the flat model in Model.cs.
-using System.Data;
 using System.Drawing;
 using DevExpress.Office.Services;
 using DevExpress.XtraRichEdit.Model;
 
 namespace DevExpress.XtraRichEdit.API.Native
 {
-	public enum InsertOptions { KeepSourceFormatting, UseDestinationStyles, MatchDestinationFormatting, KeepTextOnly }
-	public enum MergeMode { NewParagraph, NewSection, JoinTables }
+	public enum InsertOptions { KeepSourceFormatting, KeepTextOnly }
+	public enum MergeMode { NewParagraph, JoinTables }
 
-	public sealed class DocumentPosition : IComparable<DocumentPosition>
+	public sealed class DocumentPosition
 	{
 		private readonly int _position;
 		internal DocumentPosition(int position) => _position = position;
 		public int ToInt() => _position;
-		public int CompareTo(DocumentPosition? other) => _position.CompareTo(other?._position ?? 0);
-		public override bool Equals(object? obj) => obj is DocumentPosition other && other._position == _position;
-		public override int GetHashCode() => _position;
-		public override string ToString() => _position.ToString();
-		public static bool operator <(DocumentPosition a, DocumentPosition b) => a._position < b._position;
-		public static bool operator >(DocumentPosition a, DocumentPosition b) => a._position > b._position;
 		public static bool operator <=(DocumentPosition a, DocumentPosition b) => a._position <= b._position;
 		public static bool operator >=(DocumentPosition a, DocumentPosition b) => a._position >= b._position;
 	}
@@ -116,63 +109,7 @@ namespace DevExpress.XtraRichEdit.API.Native
 
 		// Writes the document once per record of the data member into the target; MERGEFIELD results
 		// take the record's value of the named column.
-		public void MailMerge(MailMergeOptions options, Document target)
-		{
-			var table = options.DataSource switch
-			{
-				DataSet set => string.IsNullOrEmpty(options.DataMember) ? set.Tables[0] : set.Tables[options.DataMember],
-				DataTable dataTable => dataTable,
-				DataView view => view.ToTable(),
-				_ => null,
-			};
-			target.Model = new DocModel();
-			target.Model.Chars.Clear();
-			target.Model.Paragraphs.Clear();
-			foreach (var style in Styles.All.Where(s => target.Styles[s.Name] == null)) target.Styles.AddLoaded(style);
-			foreach (DataRow row in table?.Rows ?? (System.Collections.IEnumerable)Array.Empty<DataRow>())
-				AppendMerged(target.Model, row);
-			if (target.Model.Chars.Count == 0)
-			{
-				target.Model.Chars.Add(new Ch('\r', Fmt.None));
-				target.Model.Paragraphs.Add(new ParagraphData { Dirty = true });
-			}
-			target.Model.Changed();
-		}
-
-		private void AppendMerged(DocModel target, DataRow row)
-		{
-			var offset = target.Chars.Count;
-			var fields = Model.SortedFields();
-			var values = new Dictionary<FieldData, string?>();
-			foreach (var field in fields)
-			{
-				var code = field.Code.Trim();
-				if (!code.StartsWith("MERGEFIELD", StringComparison.OrdinalIgnoreCase)) continue;
-				var parts = code.Split(new[] { ' ' }, StringSplitOptions.RemoveEmptyEntries);
-				var name = parts.Length > 1 ? parts[1].Trim('"') : string.Empty;
-				values[field] = row.Table.Columns.Contains(name) ? Convert.ToString(row[name]) : null;
-			}
-			var position = 0;
-			var shifts = new List<(int End, int Delta)>();
-			var delta = offset;
-			foreach (var field in fields.Where(f => values.ContainsKey(f) && values[f] != null))
-			{
-				if (field.Start < position) continue;
-				target.Chars.AddRange(Model.Chars.GetRange(position, field.Start - position));
-				var format = Model.Chars[field.Start].F;
-				var value = values[field]!.Replace("\r\n", "\v").Replace('\n', '\v');
-				target.Chars.AddRange(value.Select(c => new Ch(c, format)));
-				delta += value.Length - (field.End - field.Start);
-				shifts.Add((field.End, delta));
-				position = field.End;
-			}
-			target.Chars.AddRange(Model.Chars.GetRange(position, Model.Chars.Count - position));
-			int Map(int p) => p + shifts.Where(s => s.End <= p).Select(s => s.Delta - offset).LastOrDefault() + offset;
-			foreach (var field in fields.Where(f => !values.ContainsKey(f) || values[f] == null))
-				target.Fields.Add(new FieldData { Code = field.Code, Start = Map(field.Start), End = Map(field.End) });
-			target.Paragraphs.AddRange(Model.Paragraphs.Select(p => new ParagraphData { Style = p.Style, OutlineLevel = p.OutlineLevel, Dirty = true }));
-			target.Changed();
-		}
+		public void MailMerge(MailMergeOptions options, Document target) => Mail.MailMergeWriter.Merge(this, options, target);
 	}
 
 	public sealed class MailMergeOptions

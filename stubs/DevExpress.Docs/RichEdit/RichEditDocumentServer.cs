@@ -1,6 +1,7 @@
 // Stand-in for the vendor's non-visual rich-edit document server: loads and saves .docx (through
 // DocumentFormat.OpenXml), HTML and plain text, and exports the text as a plain PDF.
 using System.Text;
+using DevExpress.Pdf.Native;
 using DevExpress.XtraPrinting;
 using DevExpress.XtraRichEdit.API.Native;
 using DevExpress.XtraRichEdit.Export.OpenXml;
@@ -8,7 +9,7 @@ using DevExpress.XtraRichEdit.Model;
 
 namespace DevExpress.XtraRichEdit
 {
-	public enum DocumentFormat { Undefined, PlainText, Rtf, Html, OpenXml, Mht, WordML, OpenDocument, ePub, Doc, FlatOpc, Docm, Dot, Dotx, Dotm, Odt = OpenDocument }
+	public enum DocumentFormat { Undefined, PlainText, Rtf, Html, OpenXml, Mht, Odt, Doc, Docm, Dot, Dotx, Dotm }
 	public enum RestrictedHyperlinkRemovalMode { None, Remove, ReplaceWithText }
 
 	public class RichEditDocumentServer : IDisposable
@@ -35,7 +36,6 @@ namespace DevExpress.XtraRichEdit
 
 		public void LoadDocument(string fileName) => LoadDocument(fileName, FormatOf(fileName));
 		public void LoadDocument(string fileName, DocumentFormat format) => Load(File.ReadAllBytes(fileName), format);
-		public void LoadDocument(Stream stream, DocumentFormat format) => Load(ReadAll(stream), format);
 
 		public Task<bool> LoadDocumentAsync(Stream stream, DocumentFormat format, CancellationToken cancellationToken)
 		{
@@ -128,7 +128,7 @@ namespace DevExpress.XtraRichEdit
 			".txt" => DocumentFormat.PlainText,
 			".rtf" => DocumentFormat.Rtf,
 			".doc" => DocumentFormat.Doc,
-			".odt" => DocumentFormat.OpenDocument,
+			".odt" => DocumentFormat.Odt,
 			".docm" => DocumentFormat.Docm,
 			".dotx" => DocumentFormat.Dotx,
 			".dotm" => DocumentFormat.Dotm,

@@ -1,20 +1,21 @@
 // Stand-in for the vendor's spreadsheet document API: reads and writes real .xlsx through ClosedXML,
 // reads legacy .xls through ExcelDataReader. Only what the program calls.
 using System.Collections;
-using System.Data;
 using System.Net;
 using System.Text;
 using ClosedXML.Excel;
+using DevExpress.Pdf.Native;
 using DevExpress.XtraPrinting;
+using DevExpress.XtraSpreadsheet.Layout;
 
 namespace DevExpress.Spreadsheet
 {
-	public enum DocumentFormat { Undefined, Xlsx, Xls, Xlsm, Csv, Text }
+	public enum DocumentFormat { Undefined, Xlsx, Xls }
 	public enum WorkbookCalculationMode { Automatic, AutomaticExceptTables, Manual }
 	public enum WorksheetVisibilityType { Visible, Hidden, VeryHidden }
 	public enum SpreadsheetHorizontalAlignment { General, Left, Center, Right, Fill, Justify, CenterContinuous, Distributed }
 	public enum SpreadsheetVerticalAlignment { Top, Center, Bottom, Justify, Distributed }
-	public enum PageOrientation { Default, Portrait, Landscape }
+	public enum PageOrientation { Portrait, Landscape }
 
 	public class Workbook : IDisposable
 	{
@@ -24,7 +25,7 @@ namespace DevExpress.Spreadsheet
 		public WorkbookOptions Options { get; } = new();
 		public WorksheetCollection Worksheets => _worksheets ??= new WorksheetCollection(this);
 		public IEnumerable<DefinedName> DefinedNames =>
-			Book.DefinedNames.Select(n => new DefinedName(n.Name, n.Ranges.Count == 1 ? new CellRange(Worksheets[n.Ranges.First().Worksheet.Name], n.Ranges.First().RangeAddress) : null)).ToList();
+			Book.DefinedNames.Select(n => new DefinedName(n.Name, n.Ranges.Count == 1 ? new CellRange(new Worksheet(this, n.Ranges.First().Worksheet), n.Ranges.First().RangeAddress) : null)).ToList();
 
 		public event EventHandler? SecurityLoadingOptionsViolation;
 		public event EventHandler? SecurityLoadingLimitExceeded;
@@ -86,19 +87,12 @@ namespace DevExpress.Spreadsheet
 			return book;
 		}
 
-		public void SaveDocument(string fileName) => SaveDocument(fileName, FormatOf(fileName));
-		public void SaveDocument(string fileName, DocumentFormat format)
+		public void SaveDocument(string fileName)
 		{
 			using var stream = new FileStream(fileName, FileMode.Create, FileAccess.Write);
-			SaveDocument(stream, format);
+			SaveDocument(stream, FormatOf(fileName));
 		}
 		public void SaveDocument(Stream stream, DocumentFormat format) => XtraSpreadsheet.Export.OpenXml.WorkbookWriter.Save(this, stream, format);
-		public byte[] SaveDocument(DocumentFormat format)
-		{
-			using var stream = new MemoryStream();
-			SaveDocument(stream, format);
-			return stream.ToArray();
-		}
 
 		public void ExportToHtml(string fileName, XtraSpreadsheet.Export.HtmlDocumentExporterOptions options)
 		{
@@ -106,10 +100,10 @@ namespace DevExpress.Spreadsheet
 			var root = options.ExportRootTag == XtraSpreadsheet.Export.Html.ExportRootTag.Html;
 			if (root) html.Append("<!DOCTYPE html><html><head><meta charset=\"utf-8\"></head><body>");
 			var border = options.ExportGridlines ? " border=\"1\" style=\"border-collapse:collapse\"" : "";
-			foreach (var sheet in Worksheets.Where(s => s.VisibilityType == WorksheetVisibilityType.Visible && s.TextRows().Any()))
+			foreach (var sheet in Worksheets.Where(s => s.VisibilityType == WorksheetVisibilityType.Visible && SheetText.Rows(s).Any()))
 			{
 				html.Append("<table").Append(border).Append('>');
-				foreach (var row in sheet.TextRows())
+				foreach (var row in SheetText.Rows(sheet))
 					html.Append("<tr>").Append(string.Concat(row.Select(v => "<td>" + WebUtility.HtmlEncode(v) + "</td>"))).Append("</tr>");
 				html.Append("</table>");
 			}
@@ -125,7 +119,7 @@ namespace DevExpress.Spreadsheet
 			{
 				cancellationToken.ThrowIfCancellationRequested();
 				if (lines.Count > 0) lines.Add("\f");
-				lines.AddRange(sheet.TextRows().Select(r => string.Join("    ", r)));
+				lines.AddRange(SheetText.Rows(sheet).Select(r => string.Join("    ", r)));
 			}
 			PdfText.Write(stream, lines, options?.PageRange);
 			return Task.CompletedTask;
@@ -133,14 +127,8 @@ namespace DevExpress.Spreadsheet
 
 		public void Dispose() => Book.Dispose();
 
-		internal static DocumentFormat FormatOf(string fileName) => Path.GetExtension(fileName).ToLowerInvariant() switch
-		{
-			".xls" => DocumentFormat.Xls,
-			".xlsm" => DocumentFormat.Xlsm,
-			".csv" => DocumentFormat.Csv,
-			".txt" => DocumentFormat.Text,
-			_ => DocumentFormat.Xlsx,
-		};
+		private static DocumentFormat FormatOf(string fileName) =>
+			Path.GetExtension(fileName).Equals(".xls", StringComparison.OrdinalIgnoreCase) ? DocumentFormat.Xls : DocumentFormat.Xlsx;
 
 		// A new workbook has one empty sheet, like the vendor's.
 		private static XLWorkbook NewBook()
@@ -165,7 +153,6 @@ namespace DevExpress.Spreadsheet
 
 		public int Count => _book.Book.Worksheets.Count;
 		public Worksheet this[int index] => new(_book, _book.Book.Worksheet(index + 1));
-		public Worksheet this[string name] => new(_book, _book.Book.Worksheet(name));
 
 		public Worksheet Add()
 		{
@@ -247,16 +234,7 @@ namespace DevExpress.XtraSpreadsheet.Export.OpenXml
 	internal static class WorkbookWriter
 	{
 		// Legacy .xls is not written by the stand-in; an OpenXML workbook is written instead.
-		public static void Save(Workbook workbook, Stream stream, DocumentFormat format)
-		{
-			if (format is DocumentFormat.Csv or DocumentFormat.Text)
-			{
-				var bytes = Encoding.UTF8.GetBytes(string.Join(Environment.NewLine, workbook.Worksheets[0].TextRows().Select(r => string.Join(format == DocumentFormat.Csv ? "," : "\t", r))));
-				stream.Write(bytes, 0, bytes.Length);
-				return;
-			}
-			workbook.Book.SaveAs(stream);
-		}
+		public static void Save(Workbook workbook, Stream stream, DocumentFormat format) => workbook.Book.SaveAs(stream);
 	}
 }
 

@@ -14,7 +14,6 @@ namespace DevExpress.Spreadsheet
 		internal Worksheet(Workbook book, IXLWorksheet sheet) { Book = book; Sheet = sheet; }
 
 		public string Name { get => Sheet.Name; set => Sheet.Name = value; }
-		public Workbook Workbook => Book;
 		public CellCollection Cells => new(this);
 		public ColumnCollection Columns => new(this);
 		public RowCollection Rows => new(this);
@@ -76,14 +75,6 @@ namespace DevExpress.Spreadsheet
 				.Select(c => new Cell(this, c.Address.RowNumber - 1, c.Address.ColumnNumber - 1))
 				.ToList();
 
-		internal IEnumerable<string[]> TextRows()
-		{
-			var used = Sheet.RangeUsed(XLCellsUsedOptions.Contents);
-			if (used is null) yield break;
-			foreach (var row in used.Rows())
-				yield return row.Cells().Select(c => c.GetFormattedString()).ToArray();
-		}
-
 		internal static XLCellValue ToCellValue(object? value) => value switch
 		{
 			null or DBNull => Blank.Value,
@@ -137,21 +128,12 @@ namespace DevExpress.Spreadsheet
 		private readonly Worksheet _sheet;
 		internal CellCollection(Worksheet sheet) => _sheet = sheet;
 		public Cell this[int rowIndex, int columnIndex] => new(_sheet, rowIndex, columnIndex);
-		public Cell this[string reference]
-		{
-			get
-			{
-				var address = _sheet.Sheet.Cell(reference).Address;
-				return new Cell(_sheet, address.RowNumber - 1, address.ColumnNumber - 1);
-			}
-		}
 	}
 
 	public sealed class RangeProvider
 	{
 		private readonly Worksheet _sheet;
 		internal RangeProvider(Worksheet sheet) => _sheet = sheet;
-		public CellRange this[string reference] => new(_sheet, _sheet.Sheet.Range(reference).RangeAddress);
 		public CellRange FromLTRB(int leftColumnIndex, int topRowIndex, int rightColumnIndex, int bottomRowIndex) =>
 			new(_sheet, topRowIndex, leftColumnIndex, bottomRowIndex, rightColumnIndex);
 	}
@@ -199,14 +181,10 @@ namespace DevExpress.Spreadsheet
 		private IXLCell XL => Owner.Sheet.Cell(TopRowIndex + 1, LeftColumnIndex + 1);
 		internal override IXLStyle Style => XL.Style;
 
-		public int RowIndex => TopRowIndex;
-		public int ColumnIndex => LeftColumnIndex;
 		public CellValue Value { get => new(XL.Value); set => XL.Value = value?.Value ?? Blank.Value; }
 		public string DisplayText => XL.GetFormattedString();
 		public bool HasFormula => XL.HasFormula;
 		public string Formula { get => XL.HasFormula ? "=" + XL.FormulaA1 : string.Empty; set => XL.FormulaA1 = value; }
-
-		public void SetValue(object value) => XL.Value = Worksheet.ToCellValue(value);
 	}
 
 	public sealed class Column
@@ -243,7 +221,6 @@ namespace DevExpress.Spreadsheet
 		private readonly Func<IXLFont> _font;
 		internal SpreadsheetFont(Func<IXLFont> font) => _font = font;
 		public bool Bold { get => _font().Bold; set => _font().Bold = value; }
-		public bool Italic { get => _font().Italic; set => _font().Italic = value; }
 	}
 
 	public sealed class Alignment
@@ -280,16 +257,29 @@ namespace DevExpress.Spreadsheet
 		public bool BooleanValue => Value.IsBoolean && Value.GetBoolean();
 		public DateTime DateTimeValue => Value.IsDateTime ? Value.GetDateTime() : Value.IsNumber ? DateTime.FromOADate(Value.GetNumber()) : default;
 
-		public static CellValue FromObject(object value) => new(Worksheet.ToCellValue(value));
 		public override string ToString() => Value.ToString(CultureInfo.CurrentCulture);
 
 		public static implicit operator CellValue(string value) => new(value is null ? Blank.Value : value);
 		public static implicit operator CellValue(double value) => new(value);
 		public static implicit operator CellValue(int value) => new(value);
 		public static implicit operator CellValue(long value) => new(value);
-		public static implicit operator CellValue(decimal value) => new((double)value);
 		public static implicit operator CellValue(bool value) => new(value);
 		public static implicit operator CellValue(DateTime value) => new(value);
+	}
+}
+
+namespace DevExpress.XtraSpreadsheet.Layout
+{
+	// The shown texts of a sheet's used cells, row by row, for the HTML, PDF and text exports.
+	internal static class SheetText
+	{
+		public static IEnumerable<string[]> Rows(DevExpress.Spreadsheet.Worksheet sheet)
+		{
+			var used = sheet.Sheet.RangeUsed(XLCellsUsedOptions.Contents);
+			if (used is null) yield break;
+			foreach (var row in used.Rows())
+				yield return row.Cells().Select(c => c.GetFormattedString()).ToArray();
+		}
 	}
 }
 
