@@ -117,6 +117,21 @@ namespace VistaDB.Provider
 
 		public override void ChangeDatabase(string databaseName) => throw new NotSupportedException();
 
+		/// <summary>The "Tables" and "Columns" collections of the database's own tables.</summary>
+		public override DataTable GetSchema(string collectionName)
+		{
+			string sql = collectionName.ToUpperInvariant() switch
+			{
+				"TABLES" => "SELECT name AS TABLE_NAME, 'BASE TABLE' AS TABLE_TYPE FROM sqlite_master WHERE type='table' AND name NOT LIKE 'sqlite!_%' ESCAPE '!' AND name NOT LIKE '!_!_vdb!_%' ESCAPE '!' ORDER BY name",
+				"COLUMNS" => "SELECT t.name AS TABLE_NAME, c.name AS COLUMN_NAME, c.type AS DATA_TYPE, c.cid + 1 AS ORDINAL_POSITION FROM sqlite_master t JOIN pragma_table_info(t.name) c WHERE t.type='table' AND t.name NOT LIKE 'sqlite!_%' ESCAPE '!' AND t.name NOT LIKE '!_!_vdb!_%' ESCAPE '!' ORDER BY t.name, c.cid",
+				_ => throw new NotSupportedException(collectionName),
+			};
+			var table = new DataTable(collectionName);
+			using var adapter = new VistaDBDataAdapter(new VistaDBCommand(sql, this));
+			adapter.Fill(table);
+			return table;
+		}
+
 		protected override DbCommand CreateDbCommand() => new VistaDBCommand { Connection = this };
 
 		protected override void Dispose(bool disposing)
@@ -177,16 +192,6 @@ namespace VistaDB.Provider
 
 	public sealed class VistaDBParameter : DbParameter, ICloneable
 	{
-		public VistaDBParameter()
-		{
-		}
-
-		public VistaDBParameter(string parameterName, object value)
-		{
-			ParameterName = parameterName;
-			Value = value;
-		}
-
 		public VistaDBType VistaDBType { get; set; }
 
 		public override DbType DbType { get; set; } = DbType.String;
@@ -270,14 +275,9 @@ namespace VistaDB.Provider
 		{
 		}
 
-		public VistaDBCommand(string commandText)
+		public VistaDBCommand(string commandText, VistaDBConnection connection)
 		{
 			CommandText = commandText;
-		}
-
-		public VistaDBCommand(string commandText, VistaDBConnection connection)
-			: this(commandText)
-		{
 			this.connection = connection;
 		}
 
@@ -494,11 +494,13 @@ namespace VistaDB.Provider
 				foreach (var row in group)
 				{
 					string column = row["BaseColumnName"] as string;
-					if (string.Equals(column, identity, StringComparison.OrdinalIgnoreCase)) row["IsAutoIncrement"] = true;
+					// The identity column is left nullable in the file (the trigger fills it) but never holds NULL.
+					if (string.Equals(column, identity, StringComparison.OrdinalIgnoreCase)) { row["IsAutoIncrement"] = true; row["AllowDBNull"] = false; }
 					if (keys.Contains(column, StringComparer.OrdinalIgnoreCase))
 					{
 						row["IsKey"] = true;
 						row["IsUnique"] = keys.Count == 1;
+						row["AllowDBNull"] = false;
 					}
 				}
 			}
@@ -539,15 +541,10 @@ namespace VistaDB.Provider
 
 	public sealed class VistaDBCommandBuilder : DbCommandBuilder
 	{
-		public VistaDBCommandBuilder()
+		public VistaDBCommandBuilder(VistaDBDataAdapter adapter)
 		{
 			QuotePrefix = "[";
 			QuoteSuffix = "]";
-		}
-
-		public VistaDBCommandBuilder(VistaDBDataAdapter adapter)
-			: this()
-		{
 			DataAdapter = adapter;
 		}
 

@@ -119,8 +119,8 @@ namespace VistaDB
 				}
 				return 0;
 			}
-			if (Is(s[0], "CREATE") && Is(second, "TABLE")) return CreateTable(s);
-			if (Is(s[0], "ALTER") && Is(second, "TABLE")) return AlterTable(s);
+			if (Is(s[0], "CREATE") && Is(second, "TABLE")) return Atomic(() => CreateTable(s));
+			if (Is(s[0], "ALTER") && Is(second, "TABLE")) return Atomic(() => AlterTable(s));
 			if (Is(s[0], "DROP") && Is(second, "INDEX"))
 			{
 				int on = s.FindIndex(t => Is(t, "ON"));
@@ -211,6 +211,24 @@ namespace VistaDB
 
 		#region DDL
 
+		/// <summary>A DDL statement takes several steps here; they stand or fall together.</summary>
+		int Atomic(Func<int> action)
+		{
+			Exec("SAVEPOINT [__vdb_ddl]");
+			try
+			{
+				int n = action();
+				Exec("RELEASE [__vdb_ddl]");
+				return n;
+			}
+			catch
+			{
+				Exec("ROLLBACK TO [__vdb_ddl]");
+				Exec("RELEASE [__vdb_ddl]");
+				throw;
+			}
+		}
+
 		static bool IsConstraint(List<Tok> item) => Is(item[0], "CONSTRAINT") || Is(item[0], "PRIMARY") || Is(item[0], "UNIQUE") || Is(item[0], "FOREIGN") || Is(item[0], "CHECK");
 
 		int CreateTable(List<Tok> s)
@@ -232,7 +250,7 @@ namespace VistaDB
 					// Named key constraints become named unique indexes, so the catalog lists
 					// them under their names; the others stay in the table.
 					if (Is(item[0], "CONSTRAINT") && (Is(At(item, Next(item, Next(item, 0))), "PRIMARY") || Is(At(item, Next(item, Next(item, 0))), "UNIQUE"))) named.Add(item);
-					else items.Add(Join(item.Where(t => !Is(t, "CLUSTERED") && !Is(t, "NONCLUSTERED"))));
+					else items.Add(Join(item));
 				}
 				else
 				{
@@ -256,7 +274,8 @@ namespace VistaDB
 			i = Next(s, i);
 			if (Is(At(s, i), "WITH")) i = Next(s, Next(s, i));
 			var action = At(s, i);
-			var rest = Trim(s.GetRange(Next(s, i) > s.Count ? s.Count : Next(s, i), s.Count - Math.Min(s.Count, Next(s, i))));
+			var rest = s.Skip(Next(s, i)).ToList();
+			if (rest.Count == 0) return 0;
 			if (Is(action, "ADD"))
 			{
 				if (Is(rest[0], "COLUMN")) rest = Trim(rest.Skip(1).ToList());
@@ -271,8 +290,9 @@ namespace VistaDB
 					foreach (var item in SplitTop(Is(rest[0], "COLUMN") ? rest.Skip(1).ToList() : rest))
 					{
 						string column = Unquote(item[0].Text);
+						if (Exec("DELETE FROM [__vdb_identity] WHERE [tbl]=@t AND [col]=@c", ("@t", table), ("@c", column)) > 0)
+							Exec("DROP TRIGGER IF EXISTS " + Quote("__vdb_identity_" + table));
 						Exec("ALTER TABLE " + Quote(table) + " DROP COLUMN " + Quote(column));
-						Exec("DELETE FROM [__vdb_identity] WHERE [tbl]=@t AND [col]=@c", ("@t", table), ("@c", column));
 					}
 			}
 			else if (Is(action, "ALTER"))
@@ -322,7 +342,7 @@ namespace VistaDB
 				return;
 			}
 			// Foreign keys and checks go into the table's definition.
-			string text = Translate(Lex(Join(item.Where(t => !Is(t, "CLUSTERED") && !Is(t, "NONCLUSTERED")))), this);
+			string text = Translate(item, this);
 			EditTable(table, items => items.Add(text));
 			if (name != null) AddObject(Is(kind, "FOREIGN") ? 7 : 3, name, table, 0, null);
 		}

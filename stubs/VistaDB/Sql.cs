@@ -1,6 +1,7 @@
 // Stand-in for the VistaDB engine: carries the T-SQL the callers send over to SQLite.
 using System.Globalization;
 using System.Text;
+using System.Text.RegularExpressions;
 
 namespace VistaDB
 {
@@ -141,6 +142,7 @@ namespace VistaDB
 				if (x.Kind == K.Name && string.Equals(Unquote(x.Text), "database schema", StringComparison.OrdinalIgnoreCase))
 				{ sb.Append('(').Append(session.CatalogSql()).Append(')'); continue; }
 				if (Is(x, "ISNULL") && IsSym(At(t, nx), "(")) { sb.Append("IFNULL"); continue; }
+				if (Is(x, "CLUSTERED") || Is(x, "NONCLUSTERED")) continue;
 				if (x.Kind == K.Var && string.Equals(x.Text, "@@IDENTITY", StringComparison.OrdinalIgnoreCase)) { sb.Append(session.IdentitySql()); continue; }
 				if (Is(x, "SCOPE_IDENTITY") && IsSym(At(t, nx), "(")) { sb.Append(session.IdentitySql()); i = Close(t, nx); continue; }
 				if (Is(x, "CONVERT") && IsSym(At(t, nx), "("))
@@ -155,10 +157,17 @@ namespace VistaDB
 				if (IsSym(x, "(") && Is(At(t, nx), "MAX") && IsSym(At(t, Next(t, nx)), ")") && (Is(At(t, i - 1), "NVARCHAR") || Is(At(t, i - 1), "VARCHAR") || Is(At(t, i - 1), "VARBINARY")))
 				{ i = Next(t, nx); continue; }
 				if (IsSym(x, "+") && (At(t, Prev(t, i))?.Kind == K.Str || At(t, nx)?.Kind == K.Str)) { sb.Append("||"); continue; }
+				// Date-time literals ('yyyy-MM-ddTHH:mm:ss') compare with the stored text form.
+				if (x.Kind == K.Str && DateLiteral.IsMatch(x.Text)) { sb.Append(x.Text.Replace('T', ' ')); continue; }
+				// VistaDB takes a default given as a string holding a call ('newid()') as that expression.
+				if (x.Kind == K.Str && Is(At(t, Prev(t, i)), "DEFAULT") && CallLiteral.IsMatch(x.Text)) { sb.Append('(').Append(x.Text, 1, x.Text.Length - 2).Append(')'); continue; }
 				sb.Append(x.Text);
 			}
 			return sb.ToString();
 		}
+
+		static readonly Regex DateLiteral = new(@"^'\d{4}-\d{2}-\d{2}T\d{2}:\d{2}(:\d{2}(\.\d+)?)?'$");
+		static readonly Regex CallLiteral = new(@"^'\w+\(\)'$");
 
 		static int Prev(List<Tok> t, int i) { i--; while (i >= 0 && t[i].Kind == K.Space) i--; return i; }
 
@@ -235,7 +244,7 @@ namespace VistaDB
 					continue;
 				}
 				if (identity && Is(x, "NOT") && Is(At(item, Next(item, i)), "NULL")) { i = Next(item, i); continue; }
-				if (Is(x, "ROWGUIDCOL") || Is(x, "CLUSTERED") || Is(x, "NONCLUSTERED")) continue;
+				if (Is(x, "ROWGUIDCOL")) continue;
 				sb.Append(x.Text);
 			}
 			return sb.ToString();
