@@ -10,14 +10,6 @@ namespace SybeNix.ReportRuntime.Code
 
     #endregion
 
-    #region (public) delegates
-
-    public delegate void NeedConnectionCallback(EvtaLioDesignerDataDefinition definition);
-
-    public delegate void NeedPrecalculateCallback(EvtaLioDesignerDataDefinition definition);
-
-    #endregion
-
     /// <summary>
     /// Reads and writes the data-source definition kept between the marker strings inside a report
     /// layout file, and applies it to the report.

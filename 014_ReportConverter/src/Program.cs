@@ -9,8 +9,8 @@ namespace ReportConverter
 {
     internal static class Program
     {
-        private const string InsideStart = "[[ZenmeRen-Start]]";
-        private const string InsideEnd = "[[ZenmeRen-End]]";
+        private const string InsideStart = "[[SybeNixReportDesigner-Start]]";
+        private const string InsideEnd = "[[SybeNixReportDesigner-End]]";
 
         [STAThread]
         static void Main(string[] args)

@@ -36,10 +36,21 @@ namespace DevExpress.XtraReports.UI
 			LoadLayout(stream);
 		}
 
-		// Layouts saved as code cannot be loaded by the stand-in, whatever the settings allow.
+		// Layouts saved as code (not starting with "<") are read only when the settings allow it.
 		public void LoadLayout(Stream stream)
 		{
-			try { LoadLayoutFromXml(stream); }
+			var bytes = new MemoryStream();
+			stream.CopyTo(bytes);
+			var text = new StreamReader(new MemoryStream(bytes.ToArray())).ReadToEnd();
+			if (!text.TrimStart().StartsWith("<", StringComparison.Ordinal) && Configuration.Settings.Default.AllowCodeDomLayoutDeserialization)
+			{
+				Bands.Clear();
+				Controls.Clear();
+				CodeLayout.Read(this, text);
+				return;
+			}
+			bytes.Position = 0;
+			try { LoadLayoutFromXml(bytes); }
 			catch (XmlException exception) { throw new NotSupportedException("Only XML report layouts can be loaded.", exception); }
 		}
 

@@ -8,11 +8,11 @@ namespace Ralvenor.VoyagerLibrary.Core.Common
     /// </summary>
     public static partial class ConvertHelper
     {
-        public static bool ToBoolean(object o) => ToBoolean(o, false);
+        public static bool ToBoolean(this object o) => ToBoolean(o, false);
 
-        public static int ToInt32(object o) => ToInt32(o is DBNull ? null : o, 0);
+        public static int ToInt32(this object o) => ToInt32(o, 0);
 
-        public static long ToInt64(object o) => ToInt64(o, 0L);
+        public static long ToInt64(this object o) => ToInt64(o, 0L);
 
         public static long ToInt64(object o, long fallBackTo)
         {
@@ -22,7 +22,7 @@ namespace Ralvenor.VoyagerLibrary.Core.Common
             return long.TryParse(Convert.ToString(o, CultureInfo.InvariantCulture), NumberStyles.Integer, CultureInfo.InvariantCulture, out var r) ? r : fallBackTo;
         }
 
-        public static bool IsInt32(object o)
+        public static bool IsInt32(this object o)
         {
             return o != null && o is not DBNull && int.TryParse(Convert.ToString(o, CultureInfo.CurrentCulture), NumberStyles.Integer, CultureInfo.CurrentCulture, out _);
         }
@@ -43,7 +43,7 @@ namespace Ralvenor.VoyagerLibrary.Core.Common
             };
         }
 
-        public static DateTime ToDateTime(object o) => ToDateTime(o, DateTime.MinValue);
+        public static DateTime ToDateTime(this object o) => ToDateTime(o, DateTime.MinValue);
 
         public static DateTime ToDateTime(object o, DateTime fallBackTo)
         {
@@ -65,7 +65,7 @@ namespace Ralvenor.VoyagerLibrary.Core.Common
                 : fallBackTo;
         }
 
-        public static TimeSpan ToTimeSpan(object o) => ToTimeSpan(o, TimeSpan.Zero);
+        public static TimeSpan ToTimeSpan(this object o) => ToTimeSpan(o, TimeSpan.Zero);
 
         public static TimeSpan ToTimeSpan(object o, TimeSpan fallBackTo)
         {
@@ -85,7 +85,7 @@ namespace Ralvenor.VoyagerLibrary.Core.Common
                 : long.TryParse(s, out var l) ? TimeSpan.FromTicks(l) : fallBackTo;
         }
 
-        public static double ToDouble(object o) => ToDouble(o, 0d);
+        public static double ToDouble(this object o) => ToDouble(o, 0d);
 
         public static double ToDouble(object o, double fallBackTo)
         {
@@ -100,7 +100,7 @@ namespace Ralvenor.VoyagerLibrary.Core.Common
             return double.TryParse(Convert.ToString(o, CultureInfo.CurrentCulture), styles, CultureInfo.CurrentCulture, out var r) ? r : 0d;
         }
 
-        public static decimal ToDecimal(object o, NumberStyles styles)
+        public static decimal ToDecimal(this object o, NumberStyles styles)
         {
             if (o == null || o is DBNull) return 0m;
             if (o is IConvertible && o is not string) return Convert.ToDecimal(o, CultureInfo.InvariantCulture);

@@ -64,13 +64,17 @@ namespace Ralvenor.VoyagerLibrary.Core.Logging
     /// LogFiles\&lt;application&gt;.log under the user's local application data folder. The first entry
     /// configures logging if nobody did.
     /// </summary>
-    public sealed class LogCentral
+    public sealed class LogCentral : Logger
     {
         private static readonly Lazy<LogCentral> _current = new(() => new LogCentral());
         private static readonly Regex MacroRegex = new(@"\$[\{\(]([^\}\)]+)[\}\)]", RegexOptions.Compiled);
         private readonly object _sync = new();
-        private LogType _minimumType = LogType.Trace;
-        private string _logFilePath;
+        private readonly Dictionary<string, Logger> _loggers = new(StringComparer.OrdinalIgnoreCase);
+        private Dictionary<string, string> _namedLoggerFiles = new(StringComparer.OrdinalIgnoreCase);
+
+        private LogCentral() : base(null)
+        {
+        }
 
         public static LogCentral Current => _current.Value;
 
@@ -151,111 +155,95 @@ namespace Ralvenor.VoyagerLibrary.Core.Logging
         {
             string file = null;
             var minimum = LogType.Trace;
+            var namedFiles = new Dictionary<string, string>(StringComparer.OrdinalIgnoreCase);
             if (configurationFile is { Exists: true })
             {
                 var doc = new XmlDocument();
                 doc.Load(configurationFile.FullName);
-                var fileNode = doc.SelectSingleNode("//log4net/appender/param[@name='File']/@value") ??
-                               doc.SelectSingleNode("//log4net/appender/file/@value");
-                file = fileNode?.Value;
-                minimum = (doc.SelectSingleNode("//log4net/root/level/@value")?.Value ?? "ALL").ToUpperInvariant() switch
+                string appenderFile(string appenderName) =>
+                    (doc.SelectSingleNode($"//log4net/appender[@name='{appenderName}']/param[@name='File']/@value") ??
+                     doc.SelectSingleNode($"//log4net/appender[@name='{appenderName}']/file/@value"))?.Value;
+                var rootAppender = doc.SelectSingleNode("//log4net/root/appender-ref/@ref")?.Value ??
+                                   doc.SelectSingleNode("//log4net/appender/@name")?.Value;
+                file = rootAppender == null ? null : appenderFile(rootAppender);
+                minimum = levelOf(doc.SelectSingleNode("//log4net/root/level/@value")?.Value);
+                foreach (XmlElement logger in doc.SelectNodes("//log4net/logger")!)
                 {
-                    "DEBUG" => LogType.Debug,
-                    "INFO" => LogType.Info,
-                    "WARN" => LogType.Warning,
-                    "ERROR" => LogType.Error,
-                    "FATAL" => LogType.Critical,
-                    "OFF" => (LogType)int.MaxValue,
-                    _ => LogType.Trace
-                };
+                    var appender = logger.SelectSingleNode("appender-ref/@ref")?.Value;
+                    var loggerFile = appender == null ? null : appenderFile(appender);
+                    if (loggerFile != null) namedFiles[logger.GetAttribute("name")] = expand(loggerFile);
+                }
             }
             file ??= Path.Combine("${SpecialFolder.LocalApplicationData}", applicationName, "LogFiles", applicationName + ".log");
             lock (_sync)
             {
-                _logFilePath = ExpandFilePathMacros(file.Replace('\\', Path.DirectorySeparatorChar));
-                _minimumType = minimum;
+                FilePath = expand(file);
+                MinimumType = minimum;
+                _namedLoggerFiles = namedFiles;
+                foreach (var logger in _loggers.Values) logger.FilePath = null;
                 IsConfigured = true;
             }
         }
 
         /// <summary>
-        /// The log file entries are written to, once configured.
+        /// The file a named logger writes to.
         /// </summary>
-        public string LogFilePath => _logFilePath;
+        internal string FilePathOf(string loggerName) =>
+            loggerName != null && _namedLoggerFiles.TryGetValue(loggerName, out var f) ? f : FilePath;
 
-        public bool IsLoggingEnabled(LogType type) => type >= _minimumType;
-
-        /// <summary>
-        /// Entries are written through at once, so there is nothing left to flush but the console.
-        /// </summary>
-        public void Flush() => Console.Out.Flush();
-
-        public void Trace(string message, params object[] args) => write(LogType.Trace, null, message, args);
-        public void Debug(string message, params object[] args) => write(LogType.Debug, null, message, args);
-        public void Debug(Exception exception, string message = null, params object[] args) => write(LogType.Debug, exception, message, args);
-        public void Info(string message, params object[] args) => write(LogType.Info, null, message, args);
-        public void Info(Exception exception, string message = null, params object[] args) => write(LogType.Info, exception, message, args);
-        public void Warn(string message, params object[] args) => write(LogType.Warning, null, message, args);
-        public void Warn(Exception exception, string message = null, params object[] args) => write(LogType.Warning, exception, message, args);
-        public void Error(string message, params object[] args) => write(LogType.Error, null, message, args);
-        public void Error(Exception exception, string message = null, params object[] args) => write(LogType.Error, exception, message, args);
-        public void LogInfo(string message, params object[] args) => Info(message, args);
-        public void LogInfo(Exception exception, string message = null, params object[] args) => Info(exception, message, args);
-        public void LogWarn(string message, params object[] args) => Warn(message, args);
-        public void LogWarn(Exception exception, string message = null, params object[] args) => Warn(exception, message, args);
-        public void LogError(string message, params object[] args) => Error(message, args);
-        public void LogError(Exception exception, string message = null, params object[] args) => Error(exception, message, args);
-        public void LogFatal(string message, params object[] args) => write(LogType.Critical, null, message, args);
-        public void LogFatal(Exception exception, string message = null, params object[] args) => write(LogType.Critical, exception, message, args);
+        internal object SyncRoot => _sync;
 
         private static string applicationName =>
             (Assembly.GetEntryAssembly()?.GetName().Name ?? AppDomain.CurrentDomain.FriendlyName).Replace(Path.DirectorySeparatorChar, '_');
 
-        private void write(LogType type, Exception exception, string message, object[] args)
+        private static string expand(string file) => ExpandFilePathMacros(file.Replace('\\', Path.DirectorySeparatorChar));
+
+        private static LogType levelOf(string level) => (level ?? "ALL").ToUpperInvariant() switch
         {
-            if (!IsConfigured)
+            "DEBUG" => LogType.Debug,
+            "INFO" => LogType.Info,
+            "WARN" => LogType.Warning,
+            "ERROR" => LogType.Error,
+            "FATAL" => LogType.Critical,
+            "OFF" => (LogType)int.MaxValue,
+            _ => LogType.Trace
+        };
+
+        /// <summary>
+        /// The logger of the given name: a logger the configuration names (log4net "logger"
+        /// element) writes to the file of its appender, any other to the application's log file.
+        /// </summary>
+        public Logger this[string name]
+        {
+            get
             {
                 lock (_sync)
                 {
-                    if (!IsConfigured) ConfigureLogging();
-                }
-            }
-            if (!IsLoggingEnabled(type)) return;
-
-            var text = args is { Length: > 0 } && message != null ? string.Format(CultureInfo.InvariantCulture, message, args) : message;
-            if (exception != null) text = string.IsNullOrEmpty(text) ? exception.ToString() : text + Environment.NewLine + exception;
-            if (EnableMoreInformationEvents && RequestMoreInformation != null)
-            {
-                var e = new LogCentralRequestMoreInformationEventArgs(type);
-                RequestMoreInformation(this, e);
-                text += e.MoreInformationMessage;
-            }
-            var line = string.Format(CultureInfo.InvariantCulture, "{0:yyyy-MM-dd HH:mm:ss,fff} [{1}] {2,-5} - {3}",
-                DateTime.Now, Environment.CurrentManagedThreadId, levelName(type), text);
-
-            lock (_sync)
-            {
-                Console.WriteLine(line);
-                if (string.IsNullOrEmpty(_logFilePath)) return;
-                try
-                {
-                    Directory.CreateDirectory(Path.GetDirectoryName(_logFilePath)!);
-                    File.AppendAllText(_logFilePath, line + Environment.NewLine, Encoding.UTF8);
-                }
-                catch (Exception x) when (x is IOException or UnauthorizedAccessException)
-                {
-                    Console.WriteLine($"Cannot write to log file '{_logFilePath}': {x.Message}");
+                    if (!_loggers.TryGetValue(name, out var logger))
+                    {
+                        logger = new Logger(name);
+                        _loggers[name] = logger;
+                    }
+                    return logger;
                 }
             }
         }
 
-        private static string levelName(LogType type) => type switch
+        internal void EnsureConfigured()
         {
-            LogType.Trace or LogType.Debug => "DEBUG",
-            LogType.Warning => "WARN",
-            LogType.Error => "ERROR",
-            LogType.Critical => "FATAL",
-            _ => "INFO"
-        };
+            if (IsConfigured) return;
+            lock (_sync)
+            {
+                if (!IsConfigured) ConfigureLogging();
+            }
+        }
+
+        internal string AddMoreInformation(LogType type, string text)
+        {
+            if (!EnableMoreInformationEvents || RequestMoreInformation == null) return text;
+            var e = new LogCentralRequestMoreInformationEventArgs(type);
+            RequestMoreInformation(this, e);
+            return text + e.MoreInformationMessage;
+        }
     }
 }

@@ -316,6 +316,17 @@ namespace Ralvenor.VoyagerLibrary.Core.Data.Base
         public void NotifyQueryErrorOccured(QueryErrorOccurredEventArgs args) => QueryErrorOccurred?.Invoke(this, args);
 
         /// <summary>
+        /// Splits a script into its statements at the lines that hold only "GO".
+        /// </summary>
+        public static string[] SplitSqlStatementsOnGO(string sql)
+        {
+            if (string.IsNullOrWhiteSpace(sql)) return [];
+            return System.Text.RegularExpressions.Regex.Split(sql, @"^\s*GO\s*$",
+                    System.Text.RegularExpressions.RegexOptions.Multiline | System.Text.RegularExpressions.RegexOptions.IgnoreCase)
+                .Where(statement => !string.IsNullOrWhiteSpace(statement)).Select(statement => statement.Trim()).ToArray();
+        }
+
+        /// <summary>
         /// Strips the querier's quote characters around a name, so "[Users]" gives "Users".
         /// </summary>
         protected string TrimQuotes(string name)

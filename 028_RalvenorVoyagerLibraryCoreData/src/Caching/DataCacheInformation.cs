@@ -115,6 +115,12 @@ namespace Ralvenor.VoyagerLibrary.Core.Data.Caching
         }
 
         /// <summary>
+        /// Reads live data (bypassing the cache) of the named objects.
+        /// </summary>
+        public static DataCacheInformation OnlyLive(params string[] relatedObjectNames) =>
+            new DataCacheInformation(DataCacheUsage.BypassCache, relatedObjectNames);
+
+        /// <summary>
         /// Gets the related object names. The main object name is
         /// expected to be in the 'CommandText' property of a DataTable.
         /// </summary>

@@ -108,15 +108,15 @@ namespace Ralvenor.VoyagerLibrary.Core.Data
             };
         }
 
-        public static string ReadFieldString(object field) => convert<string>(field, null);
+        public static string ReadFieldString(this object field) => convert<string>(field, null);
 
         public static string ReadFieldString(object field, string fallBackTo) => convert(field, fallBackTo);
 
-        public static int ReadFieldInteger(object field) => convert(field, 0);
+        public static int ReadFieldInteger(this object field) => convert(field, 0);
 
         public static int ReadFieldInteger(object field, int fallBackTo) => convert(field, fallBackTo);
 
-        public static DateTime ReadFieldDateTime(object field) => convert(field, DateTime.MinValue);
+        public static DateTime ReadFieldDateTime(this object field) => convert(field, DateTime.MinValue);
 
         public static DateTime ReadFieldDateTime(object field, DateTime fallBackTo) => convert(field, fallBackTo);
 
