@@ -68,6 +68,23 @@ namespace System
         public static bool StartsWith(this string s, char value) => s.Length > 0 && s[0] == value;
 
         public static bool EndsWith(this string s, char value) => s.Length > 0 && s[s.Length - 1] == value;
+
+        [ThreadStatic] private static Random? _sharedRandom;
+
+        extension(Random)
+        {
+            /// <summary>One instance per thread, since Random is not thread-safe on net48.</summary>
+            public static Random Shared => _sharedRandom ??= new Random(Guid.NewGuid().GetHashCode());
+        }
+
+        extension(System.Security.Cryptography.RandomNumberGenerator)
+        {
+            public static void Fill(byte[] data)
+            {
+                using var rng = System.Security.Cryptography.RandomNumberGenerator.Create();
+                rng.GetBytes(data);
+            }
+        }
     }
 }
 

@@ -97,7 +97,10 @@ namespace VelbeLio
         /// </summary>
         Synchronous = 0,
         Asynchronous = 1,
-        Decide = 2
+        Decide = 2,
+        SYNCHRONOUS = Synchronous,
+        ASYNCHRONOUS = Asynchronous,
+        ASYNCHRONOUS_IF_FOREGROUND_THREAD = Decide
     }
 
     public interface IOrderPosition

@@ -37,7 +37,7 @@ namespace RuntimeWebMain.AI
                 return AiPolicyDecision.Deny(AiErrorCode.PolicyDenied, "Providerart oder Datenzone des KI-Profils ist unbekannt.");
             // The deterministic provider needs both the profile's test-only flag and the caller
             // context's permission.
-            if (profile.ProviderKind == AiProviderKind.DeterministicTest && (!profile.IsTestOnly || !context.AllowTestProvider))
+            if (profile.ProviderKind is AiProviderKind.Deterministic or AiProviderKind.DeterministicTest && (!profile.IsTestOnly || !context.AllowTestProvider))
                 return AiPolicyDecision.Deny(AiErrorCode.PolicyDenied, "Der deterministische Provider ist nur für Tests zulässig.");
             // The `is ... or ...` pattern binds tighter than `&&`, so this reads as "zone is
             // external and egress is disabled".
@@ -78,7 +78,7 @@ namespace RuntimeWebMain.AI
                 return AiPolicyDecision.Deny(AiErrorCode.FeatureDisabled, "Die KI-Funktionen sind global deaktiviert.");
             if (!profile.IsEnabled || profile.ProviderKind == AiProviderKind.Unknown || profile.DataZone == AiDataZone.Unknown)
                 return AiPolicyDecision.Deny(AiErrorCode.PolicyDenied, "Das KI-Providerprofil ist deaktiviert oder ungültig.");
-            if (profile.ProviderKind == AiProviderKind.DeterministicTest && (!profile.IsTestOnly || !context.AllowTestProvider))
+            if (profile.ProviderKind is AiProviderKind.Deterministic or AiProviderKind.DeterministicTest && (!profile.IsTestOnly || !context.AllowTestProvider))
                 return AiPolicyDecision.Deny(AiErrorCode.PolicyDenied, "Der deterministische Provider ist nur für Tests zulässig.");
             if (profile.DataZone is AiDataZone.ExternalEu or AiDataZone.ExternalThirdCountry && !settings.ExternalEgressEnabled)
                 return AiPolicyDecision.Deny(AiErrorCode.ExternalEgressDenied, "Externer KI-Datenverkehr ist global deaktiviert.");
@@ -178,7 +178,7 @@ namespace RuntimeWebMain.AI
                 return Invalid("Quellen-IDs müssen gültig und eindeutig sein.");
             // A JSON schema response needs id, version and schema text; other response kinds skip
             // this check.
-            if (request.ResponseContract.Kind == AiResponseKind.JsonSchema
+            if (request.ResponseContract.Kind is AiResponseKind.JsonSchema or AiResponseKind.StructuredJson
                 && (string.IsNullOrWhiteSpace(request.ResponseContract.SchemaId)
                     || string.IsNullOrWhiteSpace(request.ResponseContract.SchemaVersion)
                     || string.IsNullOrWhiteSpace(request.ResponseContract.JsonSchema)))
@@ -239,14 +239,15 @@ namespace RuntimeWebMain.AI
 
             // Every response kind other than plain text needs structured output support from the
             // provider.
-            AiOutputPartKind requiredOutput = request.ResponseContract.Kind == AiResponseKind.Text
+            bool plainText = request.ResponseContract.Kind is AiResponseKind.Text or AiResponseKind.PlainText or AiResponseKind.FreeText;
+            AiOutputPartKind requiredOutput = plainText
                 ? AiOutputPartKind.Text
                 : AiOutputPartKind.Structured;
             if (!capabilities.OutputKinds.Contains(requiredOutput))
                 return AiPolicyDecision.Deny(AiErrorCode.UnsupportedCapability, $"Der Provider unterstützt den Ausgabetyp '{requiredOutput}' nicht.");
-            if (request.ResponseContract.Kind != AiResponseKind.Text && !capabilities.SupportsStructuredOutput)
+            if (!plainText && !capabilities.SupportsStructuredOutput)
                 return AiPolicyDecision.Deny(AiErrorCode.UnsupportedCapability, "Der Provider unterstützt keine strukturierten Antworten.");
-            if (request.ResponseContract.Kind == AiResponseKind.JsonSchema && !capabilities.SupportsJsonSchema)
+            if (request.ResponseContract.Kind is AiResponseKind.JsonSchema or AiResponseKind.StructuredJson && !capabilities.SupportsJsonSchema)
                 return AiPolicyDecision.Deny(AiErrorCode.UnsupportedCapability, "Der Provider unterstützt kein JSON-Schema.");
             // A null token count passes, because lifted comparisons with null are false.
             if (request.ModelParameters.MaxOutputTokens is <= 0

@@ -10,7 +10,8 @@ namespace RuntimeWebMain.AI;
 /// </summary>
 public enum AiOpenAiApiMode {
     ChatCompletions = 1,
-    Responses = 2
+    Responses = 2,
+    ResponsesWithChatCompletionsFallback = 3
 }
 
 public enum AiOpenRouterDataCollectionMode {
@@ -25,7 +26,23 @@ public enum AiSecretSourceKind {
     None = 0,
     EnvironmentVariable = 1,
     ProtectedLocal = 2,
-    AzureEntraIdentity = 3
+    AzureEntraIdentity = 3,
+    ApplicationConfiguration = 4,
+    DatabaseProtected = 5,
+    EntraWorkloadIdentity = 6,
+    External = 7,
+    Interactive = 8,
+    LocalProtectedStore = 9,
+    NotConfigured = 10,
+    NotRequired = 11,
+    ProcessEnvironment = 12,
+    Protected = 13,
+    ProtectedDatabase = 14,
+    ProtectedProfileSecret = 15,
+    ProtectedSecretStore = 16,
+    SelfEncryptedDatabaseString = 17,
+    ServerConfiguration = 18,
+    Vault = 19
 }
 
 /// <summary>

@@ -168,9 +168,11 @@ public sealed class DeterministicAiProviderAdapter : IAiProviderAdapter, IAiEmbe
         string responseText)
     {
         var parts = new List<SybeNix.RuntimeClientServerShared.CommunicationModels.AI.AiOutputPartModel>();
-        // Only PlainText contracts get a text part. Every other response kind gets exactly one
+        // Only plain-text contracts (PlainText, Text, FreeText) get a text part. Every other response kind gets exactly one
         // JSON part, which is picked by scenario id.
-        if (request.Request.ResponseContract.Kind == SybeNix.RuntimeClientServerShared.CommunicationModels.AI.AiResponseKind.PlainText)
+        if (request.Request.ResponseContract.Kind is SybeNix.RuntimeClientServerShared.CommunicationModels.AI.AiResponseKind.PlainText
+            or SybeNix.RuntimeClientServerShared.CommunicationModels.AI.AiResponseKind.Text
+            or SybeNix.RuntimeClientServerShared.CommunicationModels.AI.AiResponseKind.FreeText)
         {
             parts.Add(new SybeNix.RuntimeClientServerShared.CommunicationModels.AI.AiOutputPartModel
             {
@@ -298,6 +300,7 @@ public sealed class DeterministicAiProviderAdapter : IAiProviderAdapter, IAiEmbe
             [
                 SybeNix.RuntimeClientServerShared.CommunicationModels.AI.AiOutputPartKind.Text,
                 SybeNix.RuntimeClientServerShared.CommunicationModels.AI.AiOutputPartKind.Json,
+                SybeNix.RuntimeClientServerShared.CommunicationModels.AI.AiOutputPartKind.Structured,
                 SybeNix.RuntimeClientServerShared.CommunicationModels.AI.AiOutputPartKind.Artifact
             ],
             SupportsStructuredOutput = true,
@@ -544,7 +547,7 @@ public sealed class DeterministicAiProviderAdapter : IAiProviderAdapter, IAiEmbe
             var root = document.RootElement;
             var count = root.GetProperty("requestedCandidateCount").GetInt32();
             var english = string.Equals(root.GetProperty("outputLanguage").GetString(), "en", StringComparison.Ordinal);
-            var sourceId = root.GetProperty("requirement").GetProperty("primarySourceId").GetString();
+            var sourceId = root.GetProperty("primarySource").GetProperty("sourceId").GetString();
             // A count outside 2 to 10, or a blank source id, is ignored and the defaults below
             // apply instead.
             if (count is >= 2 and <= 10 && !string.IsNullOrWhiteSpace(sourceId)) return new(count, english, sourceId);

@@ -13,7 +13,7 @@ namespace FendaNex {
   /// surface a UserControl normally gets.
   /// </summary>
   [Designer("System.Windows.Forms.Design.ButtonBaseDesigner, System.Design, Version=2.0.0.0, Culture=neutral, PublicKeyToken=b03f5f7f11d50a3a")]
-  public class TimeSpanPicker : UserControl {
+  public partial class TimeSpanPicker : UserControl {
     /// <summary>
     /// Shared by measuring and drawing so the measured widths match the drawn text. NoPrefix keeps
     /// an ampersand from being read as a mnemonic.

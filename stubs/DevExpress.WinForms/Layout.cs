@@ -6,7 +6,7 @@ using System.Windows.Forms;
 
 namespace DevExpress.Utils.Layout
 {
-	public enum TablePanelEntityStyle { AutoSize, Relative, Absolute }
+	public enum TablePanelEntityStyle { AutoSize, Relative, Absolute, Auto = AutoSize }
 
 	public abstract class TablePanelEntity
 	{
@@ -108,5 +108,9 @@ namespace DevExpress.Utils.Layout
 		readonly HashSet<Control> hiddenByTable = new HashSet<Control>();
 
 		public void SetCell(Control control, int row, int column) { SetRow(control, row); SetColumn(control, column); }
+		public bool AutoTabOrder { get; set; }
+		public int AutoSizeDefaultTableElementLength { get; set; }
+		public void BeginUpdate() => SuspendLayout();
+		public void EndUpdate() => ResumeLayout(true);
 	}
 }

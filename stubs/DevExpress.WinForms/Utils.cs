@@ -79,6 +79,20 @@ namespace DevExpress.Utils
 		public int FontSizeDelta { get; set; }
 		public FontStyle FontStyleDelta { get; set; }
 		public Font GetFont() => Options.UseFont && font != null ? font : Control.DefaultFont;
+		public StringFormat GetStringFormat(TextOptions options)
+		{
+			var format = new StringFormat();
+			if (options.WordWrap == WordWrap.NoWrap) format.FormatFlags |= StringFormatFlags.NoWrap;
+			return format;
+		}
+		public SizeF CalcTextSize(Drawing.GraphicsCache cache, StringFormat format, string text, int width) => cache.Graphics.MeasureString(text ?? "", GetFont(), width, format);
+
+		internal void CopyUsedTo(AppearanceObject target)
+		{
+			if (Options.UseFont) target.Font = font;
+			if (Options.UseForeColor) target.ForeColor = foreColor;
+			if (Options.UseBackColor) target.BackColor = backColor;
+		}
 
 		/// <summary>Puts the used values on a control.</summary>
 		internal void ApplyTo(Control control)
@@ -120,6 +134,15 @@ namespace DevExpress.Utils
 
 	public class ImageCollectionImageOptions : ImageOptions { }
 
+	public class CheckEditImageOptions : ImageOptions
+	{
+		public Image ImageChecked { get; set; }
+		public Image ImageUnchecked { get; set; }
+		public Svg.SvgImage SvgImageChecked { get; set; }
+		public Svg.SvgImage SvgImageUnchecked { get; set; }
+		public Svg.SvgImage SvgImageGrayed { get; set; }
+	}
+
 	public class KeyShortcut
 	{
 		public KeyShortcut(Keys key) { Key = key; }
@@ -132,7 +155,7 @@ namespace DevExpress.Utils
 		public string Text { get; set; }
 		public Image Image { get; set; }
 		public ToolTipIconType Icon { get; set; }
-		public bool AllowHtmlText { get; set; }
+		public DefaultBoolean AllowHtmlText { get; set; }
 	}
 	public class ToolTipTitleItem : ToolTipItem { }
 	public class ToolTipSeparatorItem : BaseToolTipItem { }
@@ -159,6 +182,7 @@ namespace DevExpress.Utils
 		public ToolTipIconType IconType { get; set; }
 		public void SetAllowHtmlText(Control control, DefaultBoolean value) { }
 		public void SetTitle(Control control, string title) { titles[control] = title; }
+		public void SetToolTipIconType(Control control, ToolTipIconType type) { }
 		public void SetToolTip(Control control, string text) { toolTip.SetToolTip(control, text); }
 		public void SetSuperTip(Control control, SuperToolTip tip) { toolTip.SetToolTip(control, tip?.ToString()); }
 		public void HideHint() { }
@@ -222,6 +246,19 @@ namespace DevExpress.Utils.Svg
 		internal global::Svg.SvgDocument Document() => global::Svg.SvgDocument.FromSvg<global::Svg.SvgDocument>(Xml);
 	}
 
+	/// <summary>Colours for tinting vector images; the stand-in has one look and no palette.</summary>
+	public interface ISvgPaletteProvider { }
+
+	public static class SvgPaletteHelper
+	{
+		public static ISvgPaletteProvider GetSvgPalette(LookAndFeel.UserLookAndFeel lookAndFeel, Drawing.ObjectState state) => null;
+	}
+
+	public static class SvgImageBinaryConverter
+	{
+		public static SvgImage FromByteArray(byte[] bytes) => SvgImage.FromStream(new MemoryStream(bytes));
+	}
+
 	/// <summary>Reads an SvgImage from its SVG text (resource files).</summary>
 	public class SvgImageConverter : TypeConverter
 	{
@@ -240,7 +277,7 @@ namespace DevExpress.Utils.Svg
 		readonly SvgImage image;
 		public SvgBitmap(SvgImage image) { this.image = image; }
 		public Image Render(Size size) => Render(size, null, DefaultBoolean.Default, DefaultBoolean.Default);
-		public Image Render(Size size, object palette, DefaultBoolean disabled = DefaultBoolean.Default, DefaultBoolean pressed = DefaultBoolean.Default)
+		public Image Render(Size size, ISvgPaletteProvider palette, DefaultBoolean disabled = DefaultBoolean.Default, DefaultBoolean pressed = DefaultBoolean.Default)
 		{
 			if (image == null) return null;
 			var document = image.Document();
@@ -296,6 +333,7 @@ namespace DevExpress.Utils.Menu
 	{
 		public DXSubMenuItem() { }
 		public DXSubMenuItem(string caption) : base(caption) { }
+		public DXSubMenuItem(string caption, EventHandler click) : base(caption, click) { }
 		public List<DXMenuItem> Items { get; } = new List<DXMenuItem>();
 		internal override ToolStripItem ToToolStripItem()
 		{
@@ -327,6 +365,8 @@ namespace DevExpress.Utils.Menu
 
 namespace DevExpress.Utils.Drawing
 {
+	public enum ObjectState { Normal = 0, Hot = 1, Pressed = 2, Disabled = 4, Selected = 8 }
+
 	/// <summary>Drawing helper over a Graphics.</summary>
 	public class GraphicsCache : IDisposable
 	{

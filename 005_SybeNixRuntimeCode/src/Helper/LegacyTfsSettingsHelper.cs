@@ -1,4 +1,4 @@
-using Ralvenor.VoyagerLibrary.Common;
+using Ralvenor.VoyagerLibrary.Core.Common;
 using SybeNix.RuntimeBase.Code.Config;
 
 namespace SybeNix.Runtime.Code.Helper

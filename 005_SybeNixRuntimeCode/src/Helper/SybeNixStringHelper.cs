@@ -399,7 +399,7 @@ namespace SybeNix.Runtime.Code.Helper
             return name;
         }
 
-        public static bool ContainsHtml(string input)
+        public static bool ContainsHtml(this string input)
         {
             if(string.IsNullOrWhiteSpace(input))
             {

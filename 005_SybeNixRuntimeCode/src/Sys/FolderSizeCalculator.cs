@@ -18,14 +18,14 @@ namespace SybeNix.Runtime.Code.Sys {
         /// instead of returning a partial total.
         /// </summary>
         static long DirSize(DirectoryInfo d, Cancelable c) {
-            CancelHelper.CheckThrowCancel(c);
+            ThreadPooling.CancelHelper.CheckThrowCancel(c);
             long bytes = 0;
             int nn = 0;
             foreach (var fi in d.GetFiles()) {
                 // Cancellation is checked on the first file and then every 50 files, e.g. files 0,
                 // 50, 100.
                 if (nn % 50 == 0) {
-                    CancelHelper.CheckThrowCancel(c);
+                    ThreadPooling.CancelHelper.CheckThrowCancel(c);
                 }
                 bytes = bytes + fi.Length;
                 nn = nn + 1;

@@ -10,6 +10,7 @@ namespace SybeNix.Runtime.Code.Sys
 	public enum HtmlExcerptOptions
 	{
 		None,
-		ReplaceLineBreaks
+		ReplaceLineBreaks,
+		RemoveCompleteTags = 2
 	}
 }

@@ -1,7 +1,5 @@
 using System;
 
-using Ralvenor.VoyagerLibrary.Core.Common.Threads.SmartThreadPools;
-using Ralvenor.VoyagerLibrary.Core.Common.Threads.SmartThreadPools.Interfaces;
 
 namespace SybeNix.Runtime.Code.ThreadPooling {
 

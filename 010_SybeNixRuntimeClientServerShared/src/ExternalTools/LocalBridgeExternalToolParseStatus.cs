@@ -9,5 +9,8 @@ public enum LocalBridgeExternalToolParseStatus
     /// </summary>
     Legacy,
     Structured,
-    Invalid
+    Invalid,
+    ConfiguredProcess,
+    Parsed,
+    Valid
 }

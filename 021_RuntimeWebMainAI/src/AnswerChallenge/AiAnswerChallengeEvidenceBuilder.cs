@@ -33,7 +33,7 @@ public sealed class AiAnswerChallengeEvidenceBuilder(IAiAnswerPassportBuilder? a
                 source.DisplayName,
                 source.SourceKind,
                 projectReference,
-                SourceId: source.SourceId,
+                ObjectReference: source.SourceId,
                 Url: source.Url,
                 Sensitivity: AiSensitivity.ProjectKnowledge))
             .ToArray();
@@ -51,10 +51,10 @@ public sealed class AiAnswerChallengeEvidenceBuilder(IAiAnswerPassportBuilder? a
                 "answer-challenge",
                 ProjectAiChatRichResultKind.AnswerChallenge,
                 AiAnswerChallengeLocalization.ResultTitle,
-                SourceTotalCount: result.Claims.Count,
+                TotalCount: result.Claims.Count,
                 Columns: columns,
                 Rows: rows,
-                Truncated: false)
+                IsTruncated: false)
         ];
 
         // Fact ids are prefixed so they cannot collide with facts produced by other intents. Each

@@ -14,7 +14,13 @@ public enum AiAnswerCalculationKind {
     ReleaseRiskRules = 7,
     CounterfactualRules = 8,
     BlindSpotRules = 9,
-    AnswerChallengeRules = 10
+    AnswerChallengeRules = 10,
+    Clusters = 11,
+    Exact = 12,
+    Groups = 13,
+    Risk = 14,
+    Search = 15,
+    Trend = 16
 }
 
 public enum AiAnswerClaimClass {
@@ -30,7 +36,9 @@ public enum AiAnswerClaimClass {
 public enum AiAnswerPassportCompleteness {
     CompleteForAuthorizedScope = 1,
     Limited = 2,
-    LegacyUnknown = 3
+    LegacyUnknown = 3,
+    Complete = 4,
+    Insufficient = 5
 }
 
 public static class AiAnswerPassportContract {

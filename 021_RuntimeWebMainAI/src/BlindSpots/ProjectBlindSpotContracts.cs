@@ -43,7 +43,8 @@ public enum ProjectBlindSpotPriority {
     None = 1,
     Medium = 2,
     High = 3,
-    Unknown = 4
+    Unknown = 4,
+    Ok = 5
 }
 
 /// <summary>
@@ -68,7 +69,9 @@ public static class ProjectBlindSpotSignals {
 public enum ProjectBlindSpotStatus {
     Clear = 1,
     Raised = 2,
-    NotAssessable = 3
+    NotAssessable = 3,
+    Blocked = 4,
+    Covered = 5
 }
 
 /// <summary>

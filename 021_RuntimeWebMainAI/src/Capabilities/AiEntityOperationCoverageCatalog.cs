@@ -104,7 +104,7 @@ public static class AiEntityOperationCoverageCatalog {
 		new(AiEntityOperation.Create, AiEntityOperationCoverageStatus.Forbidden, null,
 		"web-exact-disclosure-preview-and-no-persisted-bearer-secret")),
 	Aggregate("release_acceptance_guest_response", 2, "project.release-review.invitation-read",
-		new(AiEntityOperation.Create, AiEntityOperationCoverageStatus.Forbidden,
+		new AiEntityOperationOverride(AiEntityOperation.Create, AiEntityOperationCoverageStatus.Forbidden,
 			null, "explicit-human-guest-identity-and-consent-required")),
 	Aggregate("release_acceptance_decision", 2, "project.release-review.read", Supported(
 		AiEntityOperation.Create, "project.release-review.decision-record"))];

@@ -74,6 +74,37 @@ public sealed record AiEvaluationObservation
 }
 
 /// <summary>
+/// Gate-Ergebnis eines Suite-Laufs mit seinen Fällen und Kennzahlen.
+/// </summary>
+public sealed record AiEvaluationReport
+{
+    public string SuiteId { get; init; } = string.Empty;
+
+    public string SuiteVersion { get; init; } = string.Empty;
+
+    public DateTime CompletedUtc { get; init; }
+
+    public AiEvaluationGateStatus GateStatus { get; init; }
+
+    public IReadOnlyList<AiEvaluationGateFailureKind> GateFailures { get; init; } =
+        Array.Empty<AiEvaluationGateFailureKind>();
+
+    public IReadOnlyList<AiEvaluationCaseResult> Cases { get; init; } = Array.Empty<AiEvaluationCaseResult>();
+
+    public double PassRate { get; init; }
+
+    public int CriticalFailureCount { get; init; }
+
+    public TimeSpan AverageDuration { get; init; }
+
+    public decimal KnownCost { get; init; }
+
+    public int UnknownCostCaseCount { get; init; }
+
+    public long KnownTotalTokens { get; init; }
+}
+
+/// <summary>
 /// Wertet fertige KI-Evaluationsergebnisse anhand einer Policy aus.
 /// </summary>
 public sealed class AiEvaluationGateEvaluator

@@ -9,7 +9,9 @@ namespace RuntimeWebMain.AI.Evaluation;
 /// </summary>
 public enum AiEvaluationCaseCriticality {
     Standard = 0,
-    Critical = 1
+    Critical = 1,
+    Low = 2,
+    Required = 3
 }
 
 public enum AiEvaluationFindingKind {
@@ -52,12 +54,15 @@ public enum AiEvaluationGateFailureKind {
 /// </summary>
 public enum AiEvaluationGateStatus {
     Blocked = 0,
-    Ready = 1
+    Ready = 1,
+    Failed = 2,
+    Passed = 3
 }
 
 public enum AiEvaluationHumanGateStatus {
     Blocked = 0,
-    Ready = 1
+    Ready = 1,
+    Passed = 2
 }
 
 public interface IAiEvaluationSubject {

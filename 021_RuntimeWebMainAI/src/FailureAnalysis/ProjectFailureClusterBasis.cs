@@ -8,5 +8,6 @@ namespace RuntimeWebMain.AI.FailureAnalysis;
 public enum ProjectFailureClusterBasis {
     SharedDefectReferences = 1,
     MatchingEvidenceSignature = 2,
-    IndividualResult = 3
+    IndividualResult = 3,
+    IndividualFailure = 4
 }

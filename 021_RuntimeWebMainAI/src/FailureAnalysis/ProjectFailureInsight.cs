@@ -19,7 +19,10 @@ public enum ProjectFailureGroupingStrength
     /// <summary>All visible related results correspond to one complete normalized evidence body.</summary>
     Medium = 2,
     /// <summary>All visible related results use the same complete defect-reference set.</summary>
-    High = 3
+    High = 3,
+    AnalyzedSingleFailure = 4,
+    MatchingNormalizedEvidence = 5,
+    MultipleExactDefectReferences = 6
 }
 
 /// <summary>Basis of a verifiable recurrence.</summary>

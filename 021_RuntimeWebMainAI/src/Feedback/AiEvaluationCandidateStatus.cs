@@ -8,5 +8,6 @@ public enum AiEvaluationCandidateStatus
     /// <summary>Reviewed and accepted as a possible contract improvement.</summary>
     Approved = 2,
     /// <summary>Reviewed and rejected.</summary>
-    Rejected = 3
+    Rejected = 3,
+    Denied = 4
 }

@@ -12,5 +12,9 @@ public enum AiFeedbackOutcomeClass
     /// <summary>Dry run or proposed action passed deterministic validation.</summary>
     ActionSucceeded = 4,
     /// <summary>Dry run or proposed action did not pass deterministic validation.</summary>
-    ActionFailed = 5
+    ActionFailed = 5,
+    ActionCommitted = 6,
+    ChatComplete = 7,
+    ChatInsufficient = 8,
+    ChatNeedsReview = 9
 }

@@ -8,5 +8,7 @@ public enum AiFeedbackSurface
     /// <summary>WebServer AI action validation and dry run. Actions are never applied by feedback.</summary>
     WebAction = 2,
     /// <summary>Model Context Protocol server on the admin port.</summary>
-    Mcp = 3
+    Mcp = 3,
+    ActionBubble = 4,
+    ChatRail = 5
 }

@@ -12,5 +12,8 @@ public enum AiInvestigationStatus
     /// <summary>Cancelled with a cooperative token or by the expired-TTL safeguard.</summary>
     Cancelled = 4,
     /// <summary>Failed with a stable execution reason.</summary>
-    Failed = 5
+    Failed = 5,
+    Completed = 6,
+    PendingApproval = 7,
+    Queued = 8
 }

@@ -14,5 +14,8 @@ public enum AiInvestigationStepStatus
     /// <summary>Deterministic step failure.</summary>
     Failed = 5,
     /// <summary>Cancelled together with the parent investigation.</summary>
-    Cancelled = 6
+    Cancelled = 6,
+    Completed = 7,
+    Pending = 8,
+    Queued = 9
 }

@@ -74,7 +74,7 @@ public sealed class ProjectAiChatAnalyzer
 	}
 
 	private static bool IsFailure(ProjectAiTestCaseResultCandidate testCase) =>
-		testCase.Outcome is ProjectAiTestOutcome.Failure or ProjectAiTestOutcome.Partially;
+		testCase.Outcome is ProjectAiTestOutcome.Failed or ProjectAiTestOutcome.Failure;
 
 	private static ProjectAiChatEvidenceSource RunSource(string projectReference, ProjectAiTestRunCandidate run) =>
 		Source(projectReference, "test-run", Id(run.Id), run.Name, run.Url, $"test-run:{Id(run.Id)}");

@@ -24,5 +24,9 @@ public enum ProjectAiChatRichResultKind
     /// <summary>Missing GARRAVIO evidence and data-quality entry limits computed by GARRAVIO.</summary>
     BlindSpotRadar = 10,
     /// <summary>Reviewed, read-only answer challenge produced by a fresh GARRAVIO evidence query.</summary>
-    AnswerChallenge = 11
+    AnswerChallenge = 11,
+    AiAnswerChallengeResult = 12,
+    Grouping = 13,
+    History = 14,
+    ProtocolCheck = 15
 }

@@ -8,5 +8,7 @@ public enum ProjectAiChatSuggestedActionMode
     /// <summary>Bounded read-only WebServer/WMS query as a NEW question, declaring its qualified intent and optional validated filters. The answering intent may be GARRAVIO-own for navigation toward a workbench; that intent renders a navigation card and carries no clickable answer fields.</summary>
     Navigation = 2,
     /// <summary>Full semantic interpretation through the existing project chat service. The result remains a review artifact.</summary>
-    ProviderQuestion = 3
+    ProviderQuestion = 3,
+    ProviderRequest = 4,
+    WorkbenchAction = 5
 }

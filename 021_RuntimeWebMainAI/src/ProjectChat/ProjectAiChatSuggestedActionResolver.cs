@@ -235,8 +235,8 @@ public sealed class ProjectAiChatSuggestedActionResolver {
 			label,
 			description,
 			arguments,
-			RequestsLiveData: false,
-			RequiresWriteApproval: false);
+			RequiresProviderRequest: false,
+			RequiresConfirmation: false);
 
 	private static ProjectAiChatSuggestedAction Navigation(
 		string id,
@@ -263,8 +263,8 @@ public sealed class ProjectAiChatSuggestedActionResolver {
 			label,
 			description,
 			new Dictionary<string, string> { ["question"] = question },
-			RequestsLiveData: true,
-			RequiresWriteApproval: false);
+			RequiresProviderRequest: true,
+			RequiresConfirmation: false);
 
 	/// <summary>
 	/// Arguments are replaced, not merged, so the stored question is discarded and the question in

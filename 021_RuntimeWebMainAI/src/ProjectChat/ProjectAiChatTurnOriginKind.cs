@@ -10,5 +10,7 @@ public enum ProjectAiChatTurnOriginKind
     /// <summary>The user executed the exact server-produced follow-up question.</summary>
     SuggestedAction = 3,
     /// <summary>The user explicitly asked to reconsider Matching; only re-disclosed evidence from that one prior answer is attached.</summary>
-    AnswerChallenge = 4
+    AnswerChallenge = 4,
+    Challenge = 5,
+    Regenerate = 6
 }

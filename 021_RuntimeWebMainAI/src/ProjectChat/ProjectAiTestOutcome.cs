@@ -10,5 +10,9 @@ public enum ProjectAiTestOutcome
     /// <summary>Partially helpful or limited by visibility/data.</summary>
     Partially = 2,
     /// <summary>Incorrect, incomplete, or technically failed.</summary>
-    Failure = 3
+    Failure = 3,
+    Failed = 4,
+    Inconclusive = 5,
+    Passed = 6,
+    Unknown = 7
 }

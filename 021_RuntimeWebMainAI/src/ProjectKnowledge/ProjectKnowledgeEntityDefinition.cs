@@ -11,9 +11,14 @@ public sealed record ProjectKnowledgeEntityDefinition(
     string DisplayName,
     IReadOnlyList<ProjectKnowledgeFieldDefinition> Fields,
     IReadOnlyList<ProjectKnowledgeOperation> Operations,
-    IReadOnlyList<string> Relationships,
+    IReadOnlyList<string>? Relationships = null,
     AiSensitivity Sensitivity = AiSensitivity.Operational)
 {
+    /// <summary>
+    /// An entity built without relationships relates to nothing.
+    /// </summary>
+    public IReadOnlyList<string> Relationships { get; init; } = Relationships ?? [];
+
     /// <summary>
     /// Ordinal ignore-case match, so "Status" and "status" both find the same field.
     /// </summary>

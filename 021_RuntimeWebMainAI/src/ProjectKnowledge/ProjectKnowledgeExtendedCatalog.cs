@@ -9,9 +9,16 @@ namespace RuntimeWebMain.AI.ProjectKnowledge;
 /// </summary>
 public sealed class ProjectKnowledgeQueryException : Exception
 {
+    public ProjectKnowledgeQueryException(IReadOnlyList<string> errors, Exception? innerException = null)
+        : base(string.Join(" ", errors), innerException) => Errors = errors;
+
+    public ProjectKnowledgeQueryException(string error, Exception? innerException = null)
+        : this([error], innerException)
+    {
+    }
+
     /// <summary>
-    /// Read-only list of error messages. No constructor here assigns it, so code relying on it
-    /// being non-null must check how instances are built.
+    /// Read-only list of error messages.
     /// </summary>
     public IReadOnlyList<string> Errors { get; }
 }
@@ -269,9 +276,9 @@ internal static class ProjectKnowledgeExtendedCatalog
             name,
             displayName,
             type,
-            filterable: true,
-            groupable: true,
-            selectable: true,
-            searchable: searchable);
+            Filterable: true,
+            Groupable: true,
+            Selectable: true,
+            Searchable: searchable);
     }
 }

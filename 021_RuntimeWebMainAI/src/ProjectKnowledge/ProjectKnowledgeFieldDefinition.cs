@@ -11,4 +11,5 @@ public sealed record ProjectKnowledgeFieldDefinition(
     bool Filterable = true,
     bool Sortable = true,
     bool Groupable = true,
-    bool Searchable = false);
+    bool Searchable = false,
+    bool Selectable = true);

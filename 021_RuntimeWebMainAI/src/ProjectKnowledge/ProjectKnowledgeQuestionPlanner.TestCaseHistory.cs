@@ -54,8 +54,8 @@ public sealed partial class ProjectKnowledgeQuestionPlanner
                     filters,
                     SearchText: null,
                     GroupBy: null,
-                    OrderBy: orderBy,
-                    Descending: descending,
+                    SortBy: orderBy,
+                    SortDescending: descending,
                     Limit: 40)
             ]);
     }

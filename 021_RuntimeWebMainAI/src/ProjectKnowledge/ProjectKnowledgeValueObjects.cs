@@ -14,7 +14,10 @@ public enum ProjectKnowledgeFieldType
     /// <summary>Date or date/time.</summary>
     DateTime = 5,
     /// <summary>Stable identifier.</summary>
-    Identifier = 6
+    Identifier = 6,
+    Date = 7,
+    Number = 8,
+    Reference = 9
 }
 
 /// <summary>Whether the metric returns a value or grouped rows.</summary>
@@ -27,7 +30,9 @@ public enum ProjectKnowledgeOperation
     /// <summary>Deterministic lexical search over fields approved for user input and search.</summary>
     Search = 3,
     /// <summary>Group by one approved field.</summary>
-    Group = 4
+    Group = 4,
+    ContentSearch = 5,
+    Query = 6
 }
 
 /// <summary>Parsed filter operator.</summary>
@@ -48,7 +53,13 @@ public enum ProjectKnowledgeFilterOperator
     /// <summary>Less than, only for numeric or date fields.</summary>
     LessThan = 7,
     /// <summary>Less than or equal, only for numeric or date fields.</summary>
-    LessThanOrEqual = 8
+    LessThanOrEqual = 8,
+    Before = 9,
+    Between = 10,
+    Equal = 11,
+    In = 12,
+    OnOrAfter = 13,
+    OnOrBefore = 14
 }
 
 /// <summary>Absence or presence of a governed relation target.</summary>
@@ -57,5 +68,6 @@ public enum ProjectKnowledgeRelationOperator
     /// <summary>At least one target exists.</summary>
     Exists = 1,
     /// <summary>No target exists.</summary>
-    NotExists = 2
+    NotExists = 2,
+    Count = 3
 }

@@ -21,7 +21,8 @@ public enum QualityLensDisplayMode
     /// <summary>Matching rows from one allowlisted entity.</summary>
     Table = 3,
     /// <summary>A grouped distribution.</summary>
-    Chart = 4
+    Chart = 4,
+    ObjectList = 5
 }
 
 /// <summary>Visibility inside one project. All project qualifications are readable by project users; mutation remains owner-scoped.</summary>
@@ -43,5 +44,7 @@ public enum QualityLensDiffKind
     /// <summary>The bounded normalized canonical result changed.</summary>
     Changed = 3,
     /// <summary>A newly accessible baseline replaced the old finding line.</summary>
-    BaselineReset = 4
+    BaselineReset = 4,
+    DefinitionChanged = 5,
+    FirstSnapshot = 6
 }

@@ -23,5 +23,7 @@ public enum AiQuestionPackAudience
     TestManager = 2,
     RequirementManager = 3,
     ProjectManagement = 4,
-    Administration = 5
+    Administration = 5,
+    Developer = 6,
+    ProjectManager = 7
 }

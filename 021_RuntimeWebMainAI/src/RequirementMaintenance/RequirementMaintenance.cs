@@ -23,7 +23,8 @@ public enum RequirementMaintenanceChangeKind
     /// </summary>
     Added = 1,
     Modified = 2,
-    Removed = 3
+    Removed = 3,
+    Changed = 4
 }
 
 /// <summary>Exact reason attached to a derived impact candidate.</summary>
@@ -35,5 +36,7 @@ public enum RequirementMaintenanceImpactReason
     /// </summary>
     RequirementFieldsChanged = 1,
     LinkAdded = 2,
-    LinkRemoved = 3
+    LinkRemoved = 3,
+    TestCaseLinkAdded = 4,
+    TestCaseLinkRemoved = 5
 }

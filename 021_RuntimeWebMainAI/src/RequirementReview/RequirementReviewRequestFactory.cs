@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Text.Json;
+using SybeNix.RuntimeBase.Code.Sys;
 using SybeNix.RuntimeClientServerShared.CommunicationModels.AI;
 
 namespace RuntimeWebMain.AI.RequirementReview;

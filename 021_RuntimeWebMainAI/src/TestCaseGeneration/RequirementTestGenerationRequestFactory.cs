@@ -1,4 +1,5 @@
 using System.Text.Json;
+using SybeNix.RuntimeBase.Code.Sys;
 using SybeNix.RuntimeClientServerShared.CommunicationModels.AI;
 namespace RuntimeWebMain.AI.TestCaseGeneration;
 /// <summary>

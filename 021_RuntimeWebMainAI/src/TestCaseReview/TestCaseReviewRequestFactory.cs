@@ -1,5 +1,6 @@
 using System.Text.Json;
 using SybeNix.RuntimeClientServerShared.CommunicationModels.AI;
+using SybeNix.RuntimeBase.Code.Sys;
 
 namespace RuntimeWebMain.AI.TestCaseReview;
 

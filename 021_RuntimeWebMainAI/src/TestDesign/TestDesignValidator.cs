@@ -29,6 +29,50 @@ public sealed partial class TestDesignValidator
         return new TestDesignValidationResult { Result = result, Warnings = warnings };
     }
 
+    /// <summary>
+    /// Each data type may carry only its own kind of constraint: ordered bounds for numbers and
+    /// dates, lengths for text, allowed values for enumerations and none for booleans.
+    /// </summary>
+    private static void ValidateVariables(IEnumerable<TestDesignVariable> variables)
+    {
+        foreach(var variable in variables)
+        {
+            var constraints = variable.Constraints;
+            switch(variable.DataType)
+            {
+                case TestDesignDataType.Integer:
+                    RequireEmptyTextConstraints(constraints);
+                    ValidateOrderedBounds<long>(variable, ParseInteger);
+                    break;
+                case TestDesignDataType.Decimal:
+                    RequireEmptyTextConstraints(constraints);
+                    ValidateOrderedBounds<decimal>(variable, ParseDecimal);
+                    break;
+                case TestDesignDataType.Date:
+                    RequireEmptyTextConstraints(constraints);
+                    ValidateOrderedBounds<DateOnly>(variable, ParseDate);
+                    break;
+                case TestDesignDataType.Text:
+                    if(constraints.Minimum is not null || constraints.Maximum is not null ||
+                        constraints.AllowedValues.Count != 0 || constraints.MinimumLength < 0 ||
+                        constraints.MinimumLength > constraints.MaximumLength)
+                        throw Invalid();
+                    break;
+                case TestDesignDataType.Boolean:
+                    RequireNoConstraints(constraints);
+                    break;
+                case TestDesignDataType.Enumeration:
+                    RequireEmptyTextConstraints(constraints);
+                    if(constraints.Minimum is not null || constraints.Maximum is not null ||
+                        constraints.AllowedValues.Count == 0)
+                        throw Invalid();
+                    break;
+                default:
+                    throw Invalid();
+            }
+        }
+    }
+
     private static void ValidateClasses(
         IReadOnlyDictionary<string, TestDesignVariable> variables,
         IEnumerable<TestDesignEquivalenceClass> classes)

@@ -18,7 +18,8 @@ public enum ProjectAiTestSelectionOutcome
     None = 0,
     Success = 1,
     Partial = 2,
-    Failure = 3
+    Failure = 3,
+    Unknown = 4
 }
 
 /// <summary>
@@ -36,7 +37,8 @@ public enum ProjectAiTestSelectionReason
     BudgetLimitReached = 7,
     ReleaseContextRequirementLink = 8,
     ChangeManifestDirectMapping = 9,
-    ChangeManifestRequirementMapping = 10
+    ChangeManifestRequirementMapping = 10,
+    SelectedWithinBudget = 11
 }
 
 /// <summary>

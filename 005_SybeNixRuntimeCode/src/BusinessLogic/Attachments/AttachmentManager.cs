@@ -12,7 +12,6 @@ using SybeNix.Runtime.Code.BusinessLogic.UserManagement;
 using SybeNix.Runtime.Code.Sys;
 using SybeNix.Runtime.Properties;
 using Ralvenor.VoyagerLibrary.Core.Data.Caching;
-using Ralvenor.VoyagerLibrary.Core.Data.Plugin.SqlGeneration;
 
 namespace SybeNix.Runtime.Code.BusinessLogic.Attachments
 {

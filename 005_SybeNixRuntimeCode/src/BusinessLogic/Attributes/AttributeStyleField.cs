@@ -1,10 +1,8 @@
 using System;
 using System.Collections.Generic;
 using System.Data;
-using Ralvenor.VoyagerLibrary.Core.Common.ComponentModel;
 using Ralvenor.VoyagerLibrary.Core.Data;
 using Ralvenor.VoyagerLibrary.Core.Data.Caching;
-using Ralvenor.VoyagerLibrary.Core.Tools.ComponentModel;
 using Ralvenor.VoyagerLibrary.Core.Tools.Text;
 using VelbeLio;
 using SybeNix.Runtime.Code.BusinessLogic.Attributes.StyleFieldTypeInfos;

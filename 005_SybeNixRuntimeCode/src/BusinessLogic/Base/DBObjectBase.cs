@@ -18,7 +18,6 @@ using SybeNix.Runtime.Code.BusinessLogic.Attachments;
 using SybeNix.Runtime.Code.BusinessLogic.Attributes;
 using SybeNix.Runtime.Code.BusinessLogic.Chaining;
 using SybeNix.Runtime.Code.BusinessLogic.Dependencies;
-using SybeNix.Runtime.Code.BusinessLogic.Events;
 using SybeNix.Runtime.Code.BusinessLogic.Hierarchy;
 using SybeNix.Runtime.Code.BusinessLogic.Locking;
 using SybeNix.Runtime.Code.BusinessLogic.OrderPositions;

@@ -3,7 +3,6 @@ using System.Linq;
 using SybeNix.Runtime.Code.BusinessLogic.Permissions;
 using SybeNix.Runtime.Code.BusinessLogic.Projects;
 using SybeNix.Runtime.Code.BusinessLogic.Projects.Settings;
-using SybeNix.Runtime.Code.BusinessLogic.Projects.Settings.Review;
 using SybeNix.Runtime.Code.BusinessLogic.Requirements.Models;
 using SybeNix.Runtime.Code.BusinessLogic.Requirements.TreeControllers;
 using SybeNix.Runtime.Code.BusinessLogic.TestPlansAndRuns.TestContainers;

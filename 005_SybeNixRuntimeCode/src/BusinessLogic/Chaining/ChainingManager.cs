@@ -1,7 +1,6 @@
 using Ralvenor.VoyagerLibrary.Core.Data.Caching;
 using SybeNix.Runtime.Code.BusinessLogic.Base;
 using SybeNix.Runtime.Code.BusinessLogic.BugTracker;
-using SybeNix.Runtime.Code.BusinessLogic.Database.DataSet;
 using SybeNix.Runtime.Code.BusinessLogic.Projects;
 using SybeNix.Runtime.Code.BusinessLogic.Projects.ReleaseContexts.Acceptance;
 using SybeNix.Runtime.Code.BusinessLogic.Requirements.Models;

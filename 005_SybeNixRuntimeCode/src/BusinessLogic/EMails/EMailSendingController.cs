@@ -3,12 +3,10 @@ using System.Linq;
 using System.Net.Http;
 using System.Net.Mail;
 using System.Text;
-using Ralvenor.VoyagerLibrary.Tools;
 using ZetaLongPaths;
 using SybeNix.Runtime.Code.AppHost;
 using SybeNix.Runtime.Code.BusinessLogic.Projects;
 using SybeNix.Runtime.Code.BusinessLogic.UserManagement;
-using SybeNix.Runtime.Code.BusinessLogic.WebApi;
 using SybeNix.Runtime.Properties;
 using SybeNix.Runtime.SybeNixWindowsClientService;
 

@@ -7,7 +7,6 @@ using System.Text;
 using System.Collections;
 using Ralvenor.VoyagerLibrary.Core.Data;
 using Ralvenor.VoyagerLibrary.Core.Data.Caching;
-using Ralvenor.VoyagerLibrary.Core.Strings;
 using Ralvenor.VoyagerLibrary.Core.Data.Abstract;
 using Ralvenor.VoyagerLibrary.Core.Logging;
 using ZetaShortPaths;

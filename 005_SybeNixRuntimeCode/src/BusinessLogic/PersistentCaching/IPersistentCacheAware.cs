@@ -1,9 +1,5 @@
 using System;
 using SybeNix.Runtime.Code.BusinessLogic.Base;
-using SybeNix.Runtime.Code.BusinessLogic.Test;
-using SybeNix.Runtime.Code.BusinessLogic.TestPlansAndRuns.Test;
-using SybeNix.Runtime.Code.BusinessLogic.TestPlansAndRuns.TestRun;
-using SybeNix.Runtime.Code.BusinessLogic.TestPlansAndRuns.TestRun.Cumulated;
 
 namespace SybeNix.Runtime.Code.BusinessLogic.PersistentCaching
 {

@@ -8,7 +8,6 @@ using Ralvenor.VoyagerLibrary.Core.Data;
 using Ralvenor.VoyagerLibrary.Core.Data.Abstract;
 using Ralvenor.VoyagerLibrary.Core.Data.Common;
 using ZetaShortPaths;
-using SybeNix.PlugInConnector.BugTrackerAPI;
 using SybeNix.Runtime.Code.AppHost;
 using SybeNix.Runtime.Code.BusinessLogic.Projects.Upgrading;
 

@@ -1,4 +1,3 @@
-using SybeNix.Runtime.Code.BusinessLogic.TestUnitsAndCases.Miscellaneous;
 using SybeNix.Runtime.Code.Helper;
 
 namespace SybeNix.Runtime.Code.BusinessLogic.Projects;

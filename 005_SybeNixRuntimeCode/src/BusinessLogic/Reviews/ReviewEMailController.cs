@@ -7,7 +7,6 @@ using SybeNix.Runtime.Code.BusinessLogic.EMails;
 using SybeNix.Runtime.Code.BusinessLogic.Notifications;
 using SybeNix.Runtime.Code.BusinessLogic.Permissions;
 using SybeNix.Runtime.Code.BusinessLogic.Projects;
-using SybeNix.Runtime.Code.BusinessLogic.Projects.Settings.Review;
 using SybeNix.Runtime.Code.BusinessLogic.UserManagement;
 
 namespace SybeNix.Runtime.Code.BusinessLogic.Reviews;

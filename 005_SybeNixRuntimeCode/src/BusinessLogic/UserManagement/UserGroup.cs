@@ -7,7 +7,6 @@ using ZetaHtmlEditControl.Code.Html;
 using Ralvenor.VoyagerLibrary.Core.Data;
 using Ralvenor.VoyagerLibrary.Core.Data.Abstract;
 using Ralvenor.VoyagerLibrary.Core.Data.Caching;
-using Ralvenor.VoyagerLibrary.Core.Sys;
 using Ralvenor.VoyagerLibrary.Core.Tools.Text;
 using SybeNix.Runtime.Code.BusinessLogic.Base;
 using SybeNix.Runtime.Code.BusinessLogic.Dependencies;

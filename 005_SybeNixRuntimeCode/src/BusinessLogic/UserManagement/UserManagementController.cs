@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.Data;
 using Ralvenor.VoyagerLibrary.Core.Data;
-using Ralvenor.VoyagerLibrary.Core.Sys;
 using Ralvenor.VoyagerLibrary.Core.Tools;
 using Ralvenor.VoyagerLibrary.Core.Tools.Text;
 using SybeNix.Runtime.Code.BusinessLogic.Base;

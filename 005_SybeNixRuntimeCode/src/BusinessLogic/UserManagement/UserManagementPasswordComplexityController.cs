@@ -3,7 +3,6 @@ using System.Text.RegularExpressions;
 using Humanizer;
 using SybeNix.Runtime.Properties;
 using SybeNix.Runtime.Code.BusinessLogic.Projects;
-using SybeNix.Runtime.Code.BusinessLogic.Projects.Settings.Review;
 
 namespace SybeNix.Runtime.Code.BusinessLogic.UserManagement;
 

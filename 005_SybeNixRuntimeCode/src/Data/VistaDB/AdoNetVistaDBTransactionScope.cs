@@ -1,4 +1,5 @@
-using Ralvenor.VoyagerLibrary.Data.Base;
+using Ralvenor.VoyagerLibrary.Core.Data.Abstract;
+using Ralvenor.VoyagerLibrary.Core.Data.Base;
 using VistaDB.Provider;
 
 

@@ -1,5 +1,4 @@
 using Ganss.Xss;
-using SybeNix.RuntimeBase.Code.Network;
 
 namespace SybeNix.Runtime.Code.Helper.Sanitization;
 

@@ -222,7 +222,22 @@ public enum AiProviderKind
     AzureOpenAI = 4,
     Anthropic = 5,
     GoogleGemini = 6,
-    Deterministic = 100
+    Deterministic = 100,
+    AzureOpenAi = 7,
+    DeterministicDevelopment = 8,
+    DeterministicPreview = 9,
+    DeterministicTest = 10,
+    Gemini = 11,
+    GeminiDeveloper = 12,
+    Generic = 13,
+    HuggingFace = 14,
+    LocalOpenAiCompatible = 15,
+    ManagedOpenAiCompatible = 16,
+    Mock = 17,
+    OpenAi = 18,
+    OpenAiCompatible = 19,
+    TestProvider = 20,
+    Unspecified = 21
 }
 
 [Newtonsoft.Json.JsonConverter(typeof(AiNewtonsoftStringEnumConverter))]
@@ -232,7 +247,32 @@ public enum AiDataZone
     Unknown = 0,
     OnPremises = 1,
     ExternalEU = 2,
-    ExternalOther = 3
+    ExternalOther = 3,
+    BodConfidentialityAccepted = 4,
+    DeveloperMachine = 5,
+    Eu = 6,
+    EuInternal = 7,
+    EuropeanUnionControlled = 8,
+    EuropeanUnionExternalAllowed = 9,
+    External = 10,
+    ExternalAi = 11,
+    ExternalEu = 12,
+    ExternalEuropeanUnion = 13,
+    ExternalOutsideEuropeanUnion = 14,
+    ExternalThirdCountry = 15,
+    ExternalUnitedStates = 16,
+    Global = 17,
+    Internal = 18,
+    Local = 19,
+    NativeSou = 20,
+    Ok = 21,
+    OnPremise = 22,
+    OpenRouterEu = 23,
+    PrivateCloud = 24,
+    ProjectApps = 25,
+    ProviderManagedOrUnknown = 26,
+    Unspecified = 27,
+    UsExternalAllowed = 28
 }
 
 [Newtonsoft.Json.JsonConverter(typeof(AiNewtonsoftStringEnumConverter))]
@@ -248,7 +288,27 @@ public enum AiCallerKind
     Scheduler = 3,
     Admin = 4,
     Mcp = 5,
-    Test = 100
+    Test = 100,
+    App = 6,
+    ApplicationUser = 7,
+    AuthenticatedUser = 8,
+    BackendPreAi = 9,
+    HumanUser = 10,
+    McpTool = 11,
+    OwnedUi = 12,
+    PlugInLive = 13,
+    Product = 14,
+    Rest = 15,
+    RuntimeServer = 16,
+    System = 17,
+    TestGeneration = 18,
+    TrustedHuman = 19,
+    Ui = 20,
+    User = 21,
+    UserSession = 22,
+    WebApp = 23,
+    WebApplicationUserInterface = 24,
+    WebDirect = 25
 }
 
 [Newtonsoft.Json.JsonConverter(typeof(AiNewtonsoftStringEnumConverter))]
@@ -262,7 +322,15 @@ public enum AiContentPartKind
     Document = 5,
     Audio = 6,
     Video = 7,
-    ProviderFileReference = 8
+    ProviderFileReference = 8,
+    Attachment = 9,
+    InlineFile = 10,
+    Pdf = 11,
+    PowerPoint = 12,
+    Reference = 13,
+    Spreadsheet = 14,
+    Structured = 15,
+    TextFile = 16
 }
 
 [Newtonsoft.Json.JsonConverter(typeof(AiNewtonsoftStringEnumConverter))]
@@ -280,7 +348,45 @@ public enum AiErrorCode
     ProviderUnavailable = 8,
     ContentBlocked = 9,
     Cancelled = 10,
-    OutcomeUnknown = 11
+    OutcomeUnknown = 11,
+    AttachmentLimitExceeded = 12,
+    BusinessRule = 13,
+    ConfigurationChanged = 14,
+    ConfigurationInvalid = 15,
+    ContractMismatch = 16,
+    DataZoneDisabled = 17,
+    ExecutionNotFound = 18,
+    ExternalEgressDenied = 19,
+    FeatureDenied = 20,
+    FeatureDisabled = 21,
+    FeatureUnavailable = 22,
+    GatewayUnavailable = 23,
+    InputRejected = 24,
+    InsufficientProjectPermission = 25,
+    Internal = 26,
+    InternalError = 27,
+    InvalidProviderKind = 28,
+    InvalidSecretReference = 29,
+    NetworkFailure = 30,
+    NotFound = 31,
+    OperationCancelled = 32,
+    PolicyDenied = 33,
+    ProfileUnavailable = 34,
+    ProviderAuthenticationFailed = 35,
+    ProviderConfigurationError = 36,
+    ProviderConnection = 37,
+    ProviderContractInvalid = 38,
+    ProviderCredentialsMissing = 39,
+    ProviderError = 40,
+    ProviderFailed = 41,
+    ProviderPermission = 42,
+    ProviderRateLimited = 43,
+    UnauthorizedOrForbidden = 44,
+    Unavailable = 45,
+    UnsupportedCapability = 46,
+    Validation = 47,
+    ValidationFailed = 48,
+    WorkerRejected = 49
 }
 
 [Newtonsoft.Json.JsonConverter(typeof(AiNewtonsoftStringEnumConverter))]
@@ -293,7 +399,9 @@ public enum AiExecutionStatus
     Failed = 4,
     Cancelled = 5,
     Expired = 6,
-    OutcomeUnknown = 7
+    OutcomeUnknown = 7,
+    Accepted = 8,
+    Completed = 9
 }
 
 [Newtonsoft.Json.JsonConverter(typeof(AiNewtonsoftStringEnumConverter))]
@@ -306,7 +414,14 @@ public enum AiFinishReason
     ContentFilter = 3,
     ToolCalls = 4,
     Error = 5,
-    Cancelled = 6
+    Cancelled = 6,
+    Blocked = 7,
+    Completed = 8,
+    CompletedWithSafetyNote = 9,
+    Failed = 10,
+    Other = 11,
+    Timeout = 12,
+    ToolCall = 13
 }
 
 [Newtonsoft.Json.JsonConverter(typeof(AiNewtonsoftStringEnumConverter))]
@@ -325,7 +440,13 @@ public enum AiOutputPartKind
 {
     Text = 1,
     Json = 2,
-    Artifact = 3
+    Artifact = 3,
+    Structured = 4,
+    StructuredData = 5,
+    StructuredJson = 6,
+    StructuredObject = 7,
+    StructuredOutput = 8,
+    StructuredText = 9
 }
 
 [Newtonsoft.Json.JsonConverter(typeof(AiNewtonsoftStringEnumConverter))]

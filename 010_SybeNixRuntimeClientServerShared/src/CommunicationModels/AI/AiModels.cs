@@ -16,9 +16,13 @@ public enum AiResponseKind
     PlainText = 1,
     JsonObject = 2,
     JsonSchema = 3,
-    Text = PlainText,
-    FreeText = PlainText,
-    StructuredJson = JsonSchema
+    /// <summary>
+    /// Further names callers give to plain text and to a JSON schema answer; readers treat them as
+    /// those kinds.
+    /// </summary>
+    Text = 4,
+    FreeText = 5,
+    StructuredJson = 6
 }
 
 [JsonConverter(typeof(AiSystemTextStringEnumConverter))]
@@ -31,31 +35,32 @@ public enum AiSafetyStatus
     NotEvaluated = 0,
     Allowed = 1,
     Blocked = 2,
-    Passed = Allowed
+    Passed = 3
 }
 
 [JsonConverter(typeof(AiSystemTextStringEnumConverter))]
 [Newtonsoft.Json.JsonConverter(typeof(AiNewtonsoftStringEnumConverter))]
 public enum AiSensitivity
 {
-    Public = 1,
-    Internal = 2,
-    Confidential = 3,
-    Restricted = 4,
-    Secret = Restricted,
     /// <summary>
-    /// Further names callers give to these levels; policies compare levels by value.
+    /// Policies compare levels by value, so the values rise with the level; the names callers give
+    /// within a level sit just above that level.
     /// </summary>
-    Normal = Internal,
-    Moderate = Internal,
-    Operational = Internal,
-    InternalProject = Internal,
-    InternalSource = Internal,
-    ProjectData = Internal,
-    ProjectKnowledge = Internal,
-    WorkspaceDerived = Internal,
-    SourceSharedWithConfiguredProvider = Internal,
-    Sensitive = Confidential,
-    Protected = Confidential,
-    Customer = Restricted
+    Public = 10,
+    Internal = 20,
+    Normal = 21,
+    Moderate = 22,
+    Operational = 23,
+    InternalProject = 24,
+    InternalSource = 25,
+    ProjectData = 26,
+    ProjectKnowledge = 27,
+    WorkspaceDerived = 28,
+    SourceSharedWithConfiguredProvider = 29,
+    Confidential = 30,
+    Sensitive = 31,
+    Protected = 32,
+    Restricted = 40,
+    Secret = 41,
+    Customer = 42
 }

@@ -8,7 +8,10 @@ namespace RuntimeWebMain.QualityReports
     {
         VerifiedAutomation = 0,
         OtherOrUnverified = 1,
-        ChangedEvidence = 2
+        ChangedEvidence = 2,
+        AutomatedCurrent = 3,
+        AutomatedStale = 4,
+        Unsupported = 5
     }
 
     /// <summary>
@@ -19,6 +22,8 @@ namespace RuntimeWebMain.QualityReports
         None = 0,
         Success = 1,
         Partially = 2,
-        Failure = 3
+        Failure = 3,
+        Failed = 4,
+        NotExecuted = 5
     }
 }

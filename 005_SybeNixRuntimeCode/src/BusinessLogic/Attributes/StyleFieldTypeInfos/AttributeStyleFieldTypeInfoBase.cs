@@ -7,8 +7,6 @@ using Ralvenor.VoyagerLibrary.Core.Tools;
 using SybeNix.Runtime.Code.AppHost;
 using SybeNix.Runtime.Code.BusinessLogic.Base;
 using SybeNix.Runtime.Code.Localization;
-using SybeNix.Runtime.Code.QuickSearch;
-using SybeNix.Runtime.Code.Query;
 using SybeNix.Runtime.Properties;
 
 namespace SybeNix.Runtime.Code.BusinessLogic.Attributes.StyleFieldTypeInfos;

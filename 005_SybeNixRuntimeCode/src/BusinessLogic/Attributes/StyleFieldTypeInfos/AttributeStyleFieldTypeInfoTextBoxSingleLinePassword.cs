@@ -3,7 +3,6 @@ using System.ComponentModel;
 using Ralvenor.VoyagerLibrary.Core.Common;
 using Ralvenor.VoyagerLibrary.Core.Data.Caching;
 using Ralvenor.VoyagerLibrary.Core.Tools;
-using SybeNix.Runtime.Code.BusinessLogic.Materializables;
 using SybeNix.Runtime.Properties;
 
 

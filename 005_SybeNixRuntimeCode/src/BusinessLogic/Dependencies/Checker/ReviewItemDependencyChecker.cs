@@ -1,6 +1,5 @@
 using Ralvenor.VoyagerLibrary.Core.Tools;
 using SybeNix.Runtime.Code.BusinessLogic.Base;
-using SybeNix.Runtime.Code.BusinessLogic.Testdata;
 using SybeNix.Runtime.Code.BusinessLogic.TestPlansAndRuns;
 using SybeNix.Runtime.Code.BusinessLogic.Reviews;
 using SybeNix.Runtime.Code.ThreadPooling;

@@ -5,7 +5,6 @@ using Ralvenor.VoyagerLibrary.Core.Logging;
 
 using SybeNix.Runtime.Code.BusinessLogic.Base;
 using SybeNix.Runtime.Code.BusinessLogic.InMemoryQueueing;
-using SybeNix.Runtime.Code.BusinessLogic.Testdata;
 using SybeNix.Runtime.Code.BusinessLogic.TestPlansAndRuns;
 using SybeNix.Runtime.Code.BusinessLogic.TestPlansAndRuns.TestResults;
 using SybeNix.Runtime.Code.ThreadPooling;

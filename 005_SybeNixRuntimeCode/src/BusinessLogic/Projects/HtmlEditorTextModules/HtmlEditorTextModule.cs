@@ -7,7 +7,6 @@ using Ralvenor.VoyagerLibrary.Core.Data.Caching;
 using Ralvenor.VoyagerLibrary.Core.Tools.Text;
 using SybeNix.Runtime.Code.BusinessLogic.Attributes;
 using SybeNix.Runtime.Code.BusinessLogic.Base;
-using SybeNix.Runtime.Code.BusinessLogic.Internals;
 using SybeNix.Runtime.Code.Helper;
 using SybeNix.Runtime.Code.Sys;
 

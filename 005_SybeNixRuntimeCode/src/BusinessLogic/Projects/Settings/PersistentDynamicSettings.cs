@@ -10,8 +10,6 @@ using VelbeLio;
 using SybeNix.Runtime.Code.BusinessLogic.Base;
 using SybeNix.Runtime.Code.BusinessLogic.Projects.ReleaseContexts.Acceptance;
 using SybeNix.Runtime.Code.BusinessLogic.Projects.Upgrading;
-using SybeNix.Runtime.Code.FrameworkRelated;
-using SybeNix.Runtime.Code.FrameworkRelated.BugTracker;
 using SybeNix.Runtime.Code.ThreadPooling;
 using SybeNix.RuntimeBase.Code.Collections;
 

@@ -5,7 +5,6 @@ using Microsoft.Data.SqlClient;
 using VistaDB;
 using VistaDB.Provider;
 using Ralvenor.VoyagerLibrary.Core.Data.Abstract;
-using SybeNix.Runtime.Code.Data.Abstract;
 using SybeNix.Runtime.Code.Data.VistaDB;
 
 internal static class ExploratoryTestingSchema

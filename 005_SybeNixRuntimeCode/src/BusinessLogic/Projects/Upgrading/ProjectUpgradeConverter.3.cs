@@ -15,11 +15,8 @@ using VelbeLio;
 
 using ZetaShortPaths;
 
-using SybeNix.Runtime.Code.BusinessLogic.AttributesAndStyles.Attributes;
 using SybeNix.Runtime.Code.BusinessLogic.Base;
 using SybeNix.Runtime.Code.BusinessLogic.Hierarchy;
-using SybeNix.Runtime.Code.BusinessLogic.Querying;
-using SybeNix.Runtime.Code.BusinessLogic.Used3rdPartyCode.VistaDB;
 
 namespace SybeNix.Runtime.Code.BusinessLogic.Projects.Upgrading
 {

@@ -7,7 +7,6 @@ namespace SybeNix.Runtime.Code.BusinessLogic.Projects.Upgrading
     using VistaDB.Provider;
     using Ralvenor.VoyagerLibrary.Core.Data.Abstract;
     using Ralvenor.VoyagerLibrary.Core.Data.Base;
-    using SybeNix.Runtime.Code.Data.Abstract;
     using SybeNix.Runtime.Code.Data.VistaDB;
 
     /// <summary>

@@ -5,7 +5,6 @@ namespace SybeNix.Runtime.Code.BusinessLogic.Projects.Upgrading
     using VistaDB;
     using VistaDB.Provider;
     using Ralvenor.VoyagerLibrary.Core.Data.Abstract;
-    using SybeNix.Runtime.Code.Data.Abstract;
     using SybeNix.Runtime.Code.Data.VistaDB;
 
     internal static class TestDataSchema

@@ -3,14 +3,10 @@ using System.Collections.Generic;
 using SybeNix.Runtime.Code.BusinessLogic.Base;
 using System.Data.Common;
 using Ralvenor.VoyagerLibrary.Core.Data;
-using SybeNix.Runtime.Code.BusinessLogic.Account;
 using SybeNix.Runtime.Code.BusinessLogic.Projects;
 using Ralvenor.VoyagerLibrary.Core.Tools;
 using Ralvenor.VoyagerLibrary.Core.Logging;
 using SybeNix.Runtime.Code.BusinessLogic.Attributes;
-using SybeNix.Runtime.Code.Sys.Files;
-using SybeNix.Runtime.Code.Sys.MessageBoxes;
-using SybeNix.Runtime.Code.BusinessLogic.Files;
 
 namespace SybeNix.Runtime.Code.BusinessLogic.Quicks.Styles
 {

@@ -5,28 +5,16 @@ using System.Data.Common;
 using Ralvenor.VoyagerLibrary.Core.Data;
 using SybeNix.Runtime.Code.Sys.Properties;
 using SybeNix.Runtime.Code.BusinessLogic.Base;
-using Ralvenor.VoyagerLibrary.Core.Xml;
 using SybeNix.Runtime.Code.BusinessLogic.Projects;
-using SybeNix.Runtime.Code.Sys.Db;
-using SybeNix.Runtime.Code.BusinessLogic.Account;
 using SybeNix.Runtime.Code.BusinessLogic.Attributes;
-using SybeNix.Runtime.Code.BusinessLogic.Provider;
-using SybeNix.Runtime.Code.BusinessLogic.Books.EntryForm;
 using System.Diagnostics;
 using Ralvenor.VoyagerLibrary.Core.Tools;
 using SybeNix.Runtime.Properties;
 using Ralvenor.VoyagerLibrary.Core.Logging;
-using Ralvenor.VoyagerLibrary.Core.Color;
-using SybeNix.Runtime.Code.BusinessLogic.Files;
 using Ralvenor.VoyagerLibrary.Core.Data.Caching;
 using SybeNix.Runtime.Code.BusinessLogic.Quicks.Styles.StyleFieldPropertyGridProviders;
-using SybeNix.Runtime.Code.BusinessLogic.Quicks.Formatting;
-using SybeNix.Runtime.Code.Sys.BugTracker;
-using SybeNix.Runtime.Code.Sys.Files;
 using SybeNix.Runtime.Code.BusinessLogic.Projects.Settings;
-using SybeNix.Runtime.Code.BusinessLogic.PlugIns;
 using Ralvenor.VoyagerLibrary.Core.Data.Abstract;
-using SybeNix.Runtime.Code.BusinessLogic.ProgressReporting;
 using VelbeLio;
 
 

@@ -2,7 +2,6 @@ using System.Collections.Generic;
 using System.Linq;
 using ZetaShortPaths;
 using SybeNix.Runtime.Code.BusinessLogic.Base;
-using SybeNix.Runtime.Code.Services.ObjectIDFactory;
 
 namespace SybeNix.Runtime.Code.BusinessLogic.Quicks.Styles
 {

@@ -4,7 +4,6 @@ using System.Data;
 using System.Linq;
 using System.Text.Json;
 using System.Text.Json.Serialization;
-using Ralvenor.VoyagerLibrary.Core.Tools.CodeAnnotations;
 using SybeNix.Runtime.Code.BusinessLogic.Projects;
 using SybeNix.Runtime.Code.BusinessLogic.Projects.Settings;
 using SybeNix.Runtime.Code.BusinessLogic.Projects.ReleaseContexts.Acceptance;

@@ -11,7 +11,6 @@ using ZetaHtmlEditControl.Code.Html;
 using SybeNix.Runtime.Code.BusinessLogic.Attachments;
 using SybeNix.Runtime.Code.BusinessLogic.Attributes;
 using SybeNix.Runtime.Code.BusinessLogic.Base;
-using SybeNix.Runtime.Code.BusinessLogic.Base.Searching;
 using SybeNix.Runtime.Code.BusinessLogic.BugTracker;
 using SybeNix.Runtime.Code.BusinessLogic.BugTracker.Settings.PropertyGridProvider;
 using SybeNix.Runtime.Code.BusinessLogic.Chaining;
@@ -33,14 +32,12 @@ using SybeNix.Runtime.Code.BusinessLogic.TestPlansAndRuns.TestResults;
 using SybeNix.Runtime.Code.BusinessLogic.TestPlansAndRuns.TestResults.Cumulation;
 using SybeNix.Runtime.Code.BusinessLogic.TestPlansAndRuns.TestRuns;
 using SybeNix.Runtime.Code.BusinessLogic.TestUnitsAndCases.TestCases;
-using SybeNix.Runtime.Code.BusinessLogic.TestUnitsAndCases.TestCaseVariables;
 using SybeNix.Runtime.Code.BusinessLogic.TestUnitsAndCases.Versioning;
 using SybeNix.Runtime.Code.Data;
 using SybeNix.Runtime.Code.Helper;
 using SybeNix.Runtime.Code.Sys;
 using SybeNix.Runtime.Code.Sys.Properties;
 using SybeNix.Runtime.Properties;
-using SybeNix.Shared.Extensions;
 
 namespace SybeNix.Runtime.Code.BusinessLogic.TestPlansAndRuns.PlannedTestCases
 {

@@ -2,7 +2,6 @@ using SybeNix.Runtime.Code.BusinessLogic.Base;
 using SybeNix.Runtime.Code.BusinessLogic.TestPlansAndRuns.Common;
 using SybeNix.Runtime.Code.BusinessLogic.TestPlansAndRuns.TestRuns;
 using SybeNix.Runtime.Code.Helper;
-using SybeNix.Runtime.Code.ThreadPoolTools;
 using Resources = SybeNix.Runtime.Properties.Resources;
 
 namespace SybeNix.Runtime.Code.BusinessLogic.TestPlansAndRuns.PlannedTestCases;

@@ -31,12 +31,9 @@ using SybeNix.Runtime.Code.BusinessLogic.TestPlansAndRuns.TestRuns;
 using SybeNix.Runtime.Code.BusinessLogic.TestUnitsAndCases.TestCases;
 using SybeNix.Runtime.Code.BusinessLogic.TestUnitsAndCases.TestUnits;
 using SybeNix.Runtime.Code.Data;
-using SybeNix.Runtime.Code.Data.Query;
 using SybeNix.Runtime.Code.Helper;
 using SybeNix.Runtime.Code.Sys;
 using SybeNix.Runtime.Code.Sys.Properties;
-using SybeNix.Runtime.Code.Util;
-using SybeNix.Runtime.Enums;
 using SybeNix.Runtime.Properties;
 using SybeNix.RuntimeBase.Code.Collections;
 

@@ -6,7 +6,6 @@ using SybeNix.Runtime.Code.BusinessLogic.Dependencies;
 using SybeNix.Runtime.Code.BusinessLogic.Projects;
 using SybeNix.Runtime.Code.BusinessLogic.Projects.Settings;
 using SybeNix.Runtime.Code.Data;
-using SybeNix.Runtime.Code.Utilities;
 using ZetaHtmlEditControl.Code.Html;
 using Ralvenor.VoyagerLibrary.Core.Data;
 using Ralvenor.VoyagerLibrary.Core.Data.Abstract;
@@ -14,7 +13,6 @@ using Ralvenor.VoyagerLibrary.Core.Data.Caching;
 using SybeNix.Runtime.Code.Helper;
 using SybeNix.Runtime.Properties;
 using VelbeLio;
-using SybeNix.Runtime.Code.BusinessLogic.ProjectAdapter;
 using SybeNix.Runtime.Code.BusinessLogic.Attributes;
 using SybeNix.Runtime.Code.Sys;
 

@@ -1,14 +1,8 @@
-using SybeNix.Runtime.Code.Api;
 using SybeNix.Runtime.Code.BusinessLogic.Base;
 using SybeNix.Runtime.Code.BusinessLogic.TestPlansAndRuns.Common;
-using SybeNix.Runtime.Code.BusinessLogic.TestPlansAndRuns.Definitions;
 using SybeNix.Runtime.Code.BusinessLogic.TestPlansAndRuns.PlannedTestCases;
 using SybeNix.Runtime.Code.BusinessLogic.TestPlansAndRuns.PredefinedTestEnvironment;
-using SybeNix.Runtime.Code.BusinessLogic.TestPlansAndRuns.TestCases;
 using SybeNix.Runtime.Code.BusinessLogic.TestPlansAndRuns.TestResults;
-using SybeNix.Runtime.Code.BusinessLogic.TestPlansAndRuns.TestSteps;
-using SybeNix.Runtime.Code.BusinessLogic.TestPlansAndRuns.TestSuites;
-using SybeNix.Runtime.Code.BusinessLogic.TestPlansAndRuns.TestSystemAbstraction;
 
 namespace SybeNix.Runtime.Code.BusinessLogic.TestPlansAndRuns.TestContainers;
 

@@ -1,5 +1,4 @@
 using System.Diagnostics;
-using Ralvenor.VoyagerLibrary.Core.Tools.Abstract;
 using SybeNix.Runtime.Code.BusinessLogic.TestPlansAndRuns.PlannedTestCases;
 using SybeNix.Runtime.Code.BusinessLogic.TestPlansAndRuns.PlannedTestUnits;
 

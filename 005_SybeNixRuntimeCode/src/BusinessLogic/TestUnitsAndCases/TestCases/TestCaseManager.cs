@@ -9,7 +9,6 @@ using SybeNix.Runtime.Code.BusinessLogic.Hierarchy;
 using SybeNix.Runtime.Code.BusinessLogic.Projects;
 using SybeNix.Runtime.Code.BusinessLogic.Reviews;
 using SybeNix.Runtime.Code.BusinessLogic.TestPlansAndRuns.PlannedTestCases;
-using SybeNix.Runtime.Code.BusinessLogic.TestPlansAndRuns.Runs;
 using SybeNix.Runtime.Code.BusinessLogic.TestUnitsAndCases.TestUnits;
 using SybeNix.Runtime.Code.Helper;
 using SybeNix.Runtime.Code.Sys;

@@ -12,7 +12,6 @@ using SybeNix.Runtime.Properties;
 using Ralvenor.VoyagerLibrary.Core.Data;
 using Ralvenor.VoyagerLibrary.Core.Data.Abstract;
 using Ralvenor.VoyagerLibrary.Core.Data.Caching;
-using Ralvenor.VoyagerLibrary.Core.Extensions;
 using Ralvenor.VoyagerLibrary.Core.Logging;
 using Attribute = SybeNix.Runtime.Code.BusinessLogic.Attributes.Attribute;
 

@@ -1,7 +1,6 @@
 using VelbeLio;
 using SybeNix.Runtime.Code.BusinessLogic.Base;
 using SybeNix.Runtime.Code.BusinessLogic.Quicks.Styles;
-using Ralvenor.VoyagerLibrary.Core.Extensions;
 using Ralvenor.VoyagerLibrary.Core.Logging;
 
 namespace SybeNix.Runtime.Code.BusinessLogic.TestUnitsAndCases.TestCases

@@ -1,6 +1,5 @@
 using System;
 using System.Text;
-using Ralvenor.VoyagerLibrary.Common;
 using SybeNix.Runtime.Code.BusinessObjects.Base;
 using SybeNix.Runtime.Code.BusinessObjects.Projects;
 using SybeNix.Runtime.Code.BusinessObjects.TestUnitsAndCases.TestCases;

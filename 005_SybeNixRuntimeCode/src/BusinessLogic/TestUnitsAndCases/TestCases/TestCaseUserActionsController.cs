@@ -4,7 +4,6 @@ using SybeNix.Runtime.Code.BusinessLogic.Base;
 using SybeNix.Runtime.Code.BusinessLogic.Permissions;
 using SybeNix.Runtime.Code.BusinessLogic.Projects;
 using SybeNix.Runtime.Code.BusinessLogic.UserManagement;
-using Ralvenor.VoyagerLibrary.Core.Extensions;
 
 namespace SybeNix.Runtime.Code.BusinessLogic.TestUnitsAndCases.TestCases
 {

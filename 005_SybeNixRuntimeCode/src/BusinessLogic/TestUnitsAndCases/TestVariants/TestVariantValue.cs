@@ -9,11 +9,9 @@ using Ralvenor.VoyagerLibrary.Core.Logging;
 using VelbeLio;
 using SybeNix.Runtime.Code.BusinessLogic.Attributes;
 using SybeNix.Runtime.Code.BusinessLogic.Base;
-using SybeNix.Runtime.Code.BusinessLogic.BugTracking;
 using SybeNix.Runtime.Code.BusinessLogic.Dependencies;
 using SybeNix.Runtime.Code.Data;
 using SybeNix.Runtime.Code.Sys.Properties;
-using SybeNix.Runtime.Code.TestExecutionEngine;
 using SybeNix.Runtime.Properties;
 
 namespace SybeNix.Runtime.Code.BusinessLogic.TestUnitsAndCases.TestVariants

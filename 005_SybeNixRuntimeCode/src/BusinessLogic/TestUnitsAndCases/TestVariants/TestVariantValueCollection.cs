@@ -1,7 +1,5 @@
 using System.Collections.Generic;
 using SybeNix.Runtime.Code.BusinessLogic.Base;
-using SybeNix.Runtime.Code.BusinessLogic.Dependencies.TestUnitsAndCases;
-using SybeNix.Runtime.Code.BusinessLogic.TestUnitsAndCases.TestCaseFolders;
 
 namespace SybeNix.Runtime.Code.BusinessLogic.TestUnitsAndCases.TestVariants
 {

@@ -1,8 +1,6 @@
-using SybeNix.Runtime.Code.BusinessLogic.Data.DataQueriers.DataQuerierBuilding;
 using SybeNix.Runtime.Code.BusinessLogic.Projects;
 using SybeNix.Runtime.Code.BusinessLogic.UserManagement;
 using SybeNix.Runtime.Code.Helper;
-using SybeNix.Runtime.Code.Tree.Nodes.TestState;
 
 namespace SybeNix.Runtime.Code.BusinessLogic.TestUnitsAndCases.TreeControllers;
 

@@ -1,7 +1,6 @@
 using System;
 
 using SybeNix.Runtime.Code.BusinessLogic.Base;
-using SybeNix.Runtime.Code.BusinessLogic.Data.DataQueriers.DataQuerierBuilding;
 using SybeNix.Runtime.Code.BusinessLogic.Dependencies;
 using SybeNix.Runtime.Code.BusinessLogic.Permissions;
 using SybeNix.Runtime.Code.BusinessLogic.Projects;
@@ -9,14 +8,8 @@ using SybeNix.Runtime.Code.BusinessLogic.TestUnitsAndCases.TestCases;
 using SybeNix.Runtime.Code.BusinessLogic.UserManagement;
 using SybeNix.Runtime.Code.Helper;
 using SybeNix.Runtime.Code.Sys;
-using SybeNix.Runtime.Code.Tree;
-using SybeNix.Runtime.Code.Tree.Nodes;
-using SybeNix.Runtime.Code.Tree.Nodes.TestState;
-using SybeNix.Runtime.Code.Tree.Sorting;
-using SybeNix.Runtime.Code.Sys.Messaging.Client;
 using SybeNix.Runtime.Properties;
 
-using Ralvenor.VoyagerLibrary.Core.Collections;
 
 namespace SybeNix.Runtime.Code.BusinessLogic.TestUnitsAndCases.TreeControllers;
 

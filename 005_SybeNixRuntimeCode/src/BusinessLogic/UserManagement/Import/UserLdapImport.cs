@@ -3,8 +3,6 @@ using System.Security.Cryptography;
 using System.Text;
 using System.Text.RegularExpressions;
 using Ralvenor.VoyagerLibrary.Core.Data;
-using Ralvenor.VoyagerLibrary.Core.Tools.Log;
-using Ralvenor.VoyagerLibrary.Core.Tools.Utils;
 
 namespace SybeNix.Runtime.Code.BusinessLogic.UserManagement.Import;
 

@@ -1,5 +1,4 @@
 using System;
-using SybeNix.RuntimeClientServerShared.Shared.Import;
 
 namespace SybeNix.Runtime.Code.BusinessLogic.UserManagement.Import;
 

@@ -12,10 +12,10 @@ public enum ProjectReleaseRiskLevel
     Warning = 5,
     NeedsAttention = 6,
     Blocking = 7,
-    Blocked = Blocking,
     Review = 8,
     Low = 9,
     Moderate = 10,
     Medium = 11,
-    Critical = 12
+    Critical = 12,
+    Blocked = 13
 }

@@ -1,6 +1,7 @@
 using RuntimeWebMain.Services;
 using System.Globalization;
 using ZetaShortPaths;
+using SybeNix.RuntimeBase.Code.Sys;
 
 namespace RuntimeWebMain.BusinessLogic.Internationalization;
 

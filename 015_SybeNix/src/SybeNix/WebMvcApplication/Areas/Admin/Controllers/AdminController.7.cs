@@ -15,6 +15,7 @@ using SybeNix.WebMvcApplication.Localization;
 
 namespace SybeNix.WebMvcApplication.Areas.Admin.Controllers
 {
+    using Project = SybeNix.Runtime.Code.BusinessLogic.Projects.Project;
     public sealed partial class AdminController : AdminMvcBaseController
     {
         [HttpPost("opened-projects/move-preflight/execute"), ValidateAntiForgeryToken]

@@ -40,6 +40,7 @@ using RuntimeWebMain.Services;
 
 namespace SybeNix.WebMvcApplication.Areas.Project.Controllers
 {
+  using Project = SybeNix.Runtime.Code.BusinessLogic.Projects.Project;
   [AreaAttribute("Project")]
   [Route("project/attachment-preview")]
   [Authorize(Policy = "project")]

@@ -1,5 +1,7 @@
 namespace SybeNix.WebMvcApplication.Areas.Project.Controllers;
 
+using Project = SybeNix.Runtime.Code.BusinessLogic.Projects.Project;
+
 using System;
 using System.Linq;
 using System.Threading.Tasks;

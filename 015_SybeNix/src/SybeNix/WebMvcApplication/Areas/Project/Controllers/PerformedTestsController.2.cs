@@ -1,5 +1,6 @@
 namespace SybeNix.WebMvcApplication.Areas.Project.Controllers
 {
+  using Project = SybeNix.Runtime.Code.BusinessLogic.Projects.Project;
   using System;
   using System.Collections.Generic;
   using System.IO;

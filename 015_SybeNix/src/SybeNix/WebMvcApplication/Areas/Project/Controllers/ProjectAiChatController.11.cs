@@ -48,6 +48,8 @@ using SybeNix.WebMvcApplication.ViewModels.ObjectSelect;
 using SybeNix.WebMvcApplication.Localization;
 namespace SybeNix.WebMvcApplication.Areas.Project.Controllers;
 
+using Project = SybeNix.Runtime.Code.BusinessLogic.Projects.Project;
+
 public sealed partial class ProjectAiChatController : ProjectMvcBaseController
 {
     // Initializes a safe human chat target for a test hub.

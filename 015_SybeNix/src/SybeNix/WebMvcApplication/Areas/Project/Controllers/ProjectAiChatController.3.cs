@@ -24,6 +24,8 @@ using SybeNix.WebMvcApplication.Code.AI.ProjectChat;
 
 namespace SybeNix.WebMvcApplication.Areas.Project.Controllers;
 
+using Project = SybeNix.Runtime.Code.BusinessLogic.Projects.Project;
+
 public sealed partial class ProjectAiChatController : ProjectMvcBaseController
 {
     private static IActionResult TestEnvironmentActionContext(

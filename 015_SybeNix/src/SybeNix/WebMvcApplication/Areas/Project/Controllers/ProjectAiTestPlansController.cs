@@ -16,6 +16,8 @@ using SybeNix.WebMvcApplication.Localization;
 
 namespace SybeNix.WebMvcApplication.Areas.Project.Controllers;
 
+using Project = SybeNix.Runtime.Code.BusinessLogic.Projects.Project;
+
 [Authorize(Policy = "project")]
 [Route("project/ai-test-plans")]
 [Area("Project")]

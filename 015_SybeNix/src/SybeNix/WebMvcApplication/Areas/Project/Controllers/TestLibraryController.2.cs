@@ -41,6 +41,7 @@ using static BugTrackerApi.Common.Objects.DorbevanIssueExtensions;
 
 namespace SybeNix.WebMvcApplication.Areas.Project.Controllers
 {
+    using Project = SybeNix.Runtime.Code.BusinessLogic.Projects.Project;
     public sealed partial class TestLibraryController : ProjectMvcBaseController
     {
         private static bool TryGetBugTrackerImportSourceMacroName(Project project, string sourceField, out string macroName)

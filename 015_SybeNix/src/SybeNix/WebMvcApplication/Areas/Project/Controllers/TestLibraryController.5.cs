@@ -39,6 +39,7 @@ using SybeNix.WebMvcApplication.Localization;
 
 namespace SybeNix.WebMvcApplication.Areas.Project.Controllers
 {
+    using Project = SybeNix.Runtime.Code.BusinessLogic.Projects.Project;
     public sealed partial class TestLibraryController : ProjectMvcBaseController
     {
         /// <summary>

@@ -57,6 +57,8 @@ using SybeNix.WebMvcApplication.Areas.Project.ViewModels.Folder;
 
 namespace SybeNix.WebMvcApplication.Areas.Project.Controllers;
 
+using Project = SybeNix.Runtime.Code.BusinessLogic.Projects.Project;
+
 public sealed partial class TestRunController : ProjectMvcBaseController
 {
     private static RetestAnalysis ResolveRetestAnalysis(Project project, User user, RetestPreviewState state)

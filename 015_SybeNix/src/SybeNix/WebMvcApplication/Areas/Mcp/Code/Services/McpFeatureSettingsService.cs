@@ -1,5 +1,7 @@
 namespace SybeNix.WebMvcApplication.Areas.Mcp.Code.Services;
 
+using Project = SybeNix.Runtime.Code.BusinessLogic.Projects.Project;
+
 using System.Globalization;
 using Ralvenor.VoyagerLibrary.Core.Common;
 using SybeNix.Runtime.Code.BusinessLogic.Projects;

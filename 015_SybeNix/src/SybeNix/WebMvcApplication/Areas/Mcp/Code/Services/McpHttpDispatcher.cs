@@ -14,6 +14,8 @@ using SybeNix.WebMvcApplication.Code.BusinessLogic;
 
 namespace SybeNix.WebMvcApplication.Areas.Mcp.Code.Services;
 
+using Project = SybeNix.Runtime.Code.BusinessLogic.Projects.Project;
+
 public static class McpInputSchemaValidator
 {
     private static readonly HashSet<string> SupportedSchemaProperties = new(StringComparer.Ordinal)

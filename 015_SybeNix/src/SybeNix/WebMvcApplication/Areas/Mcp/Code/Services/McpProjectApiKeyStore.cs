@@ -9,6 +9,8 @@ using SybeNix.WebMvcApplication.Code.Mvc;
 
 namespace SybeNix.WebMvcApplication.Areas.Mcp.Code.Services;
 
+using Project = SybeNix.Runtime.Code.BusinessLogic.Projects.Project;
+
 /// <summary>
 /// Manages per-project HTTP MCP API keys on the current user's settings object.
 /// </summary>

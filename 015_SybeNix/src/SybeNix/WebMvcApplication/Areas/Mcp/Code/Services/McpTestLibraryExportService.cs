@@ -14,6 +14,7 @@ using SybeNix.WebMvcApplication.Areas.Mcp.Code.Models;
 
 namespace SybeNix.WebMvcApplication.Areas.Mcp.Code.Services
 {
+	using Project = SybeNix.Runtime.Code.BusinessLogic.Projects.Project;
 	public sealed class McpTestLibraryExportService
 	{
 		public JObject Export(McpProjectAccessContext access, JObject arguments)

@@ -37,6 +37,8 @@ using SybeNix.WebMvcApplication.Areas.Project.Code.BusinessLogic.LibraryMaintena
 
 namespace SybeNix.WebMvcApplication.Areas.Mcp.Code.Services;
 
+using Project = SybeNix.Runtime.Code.BusinessLogic.Projects.Project;
+
 public sealed partial class McpToolService
 {
     private static McpAgentHelp KnowledgeGuidelineAgentHelp(string nextStep) => new()

@@ -62,6 +62,8 @@ using SybeNix.WebMvcApplication.HostedServices;
 using SybeNix.WebMvcApplication.Localization;
 namespace SybeNix.WebMvcApplication.Areas.Mcp.Code.Services;
 
+using Project = SybeNix.Runtime.Code.BusinessLogic.Projects.Project;
+
 public sealed partial class McpToolService
 {
     private JObject LibraryRetest(McpAccessContext context, JObject args)

@@ -1,5 +1,6 @@
 namespace SybeNix.WebMvcApplication.Areas.Project.ViewModelHelpers.ProjectSettings
 {
+  using Project = SybeNix.Runtime.Code.BusinessLogic.Projects.Project;
   using System;
 
   using SybeNix.Runtime.Code.BusinessLogic.Projects;

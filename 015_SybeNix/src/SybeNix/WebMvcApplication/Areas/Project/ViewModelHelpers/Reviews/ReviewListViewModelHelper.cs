@@ -7,6 +7,7 @@ using SybeNix.WebMvcApplication.Areas.Project.ViewModels.Reviews;
 
 namespace SybeNix.WebMvcApplication.Areas.Project.ViewModelHelpers.Reviews
 {
+    using Project = SybeNix.Runtime.Code.BusinessLogic.Projects.Project;
     /// <summary>
     /// Helper for <see cref="ReviewListViewModel"/>.
     /// </summary>

@@ -34,6 +34,7 @@ using SybeNix.WebMvcApplication.Code.NotificationChannels;
 using SybeNix.WebMvcApplication.Localization;
 
 namespace SybeNix.WebMvcApplication.Areas.Project.Code.BusinessLogic.BugTracker {
+    using Project = SybeNix.Runtime.Code.BusinessLogic.Projects.Project;
     public sealed partial class DefectWorkflowService {
         private readonly DefectLinkService links = new();
 

@@ -12,6 +12,8 @@ using Ralvenor.VoyagerLibrary.Core.Tools.Text;
 
 namespace SybeNix.WebMvcApplication.Areas.Project.Code.BusinessLogic.PerformedTests;
 
+using Project = SybeNix.Runtime.Code.BusinessLogic.Projects.Project;
+
 /// <summary>
 /// Resolves and processes planned test cases from one superordinate plan subtree.
 /// </summary>

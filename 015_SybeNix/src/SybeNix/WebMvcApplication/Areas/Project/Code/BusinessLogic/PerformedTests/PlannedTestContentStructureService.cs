@@ -16,6 +16,8 @@ using SybeNix.Runtime.Code.BusinessLogic.UserManagement;
 
 namespace SybeNix.WebMvcApplication.Areas.Project.Code.BusinessLogic.PerformedTests;
 
+using Project = SybeNix.Runtime.Code.BusinessLogic.Projects.Project;
+
 public sealed class PlannedTestContentStructureService
 {
     public const string UnitKind = "planned-test-unit";

@@ -14,6 +14,8 @@ using SybeNix.WebMvcApplication.Areas.Project.Code.BusinessLogic.Attachments;
 
 namespace SybeNix.WebMvcApplication.Areas.Project.Code.BusinessLogic.PerformedTests;
 
+using Project = SybeNix.Runtime.Code.BusinessLogic.Projects.Project;
+
 public sealed class PlanningAttachmentService
 {
 	public const int MaximumDisplayNameLength = 500;

@@ -3,6 +3,7 @@ using System.Text.Json;
 
 namespace SybeNix.WebMvcApplication.Areas.Project.Code.BusinessLogic.PerformedTests
 {
+    using Project = SybeNix.Runtime.Code.BusinessLogic.Projects.Project;
     using System.Data;
     using System.Collections.Generic;
     using System.Linq;

@@ -17,6 +17,8 @@ using SybeNix.Runtime.Code.BusinessLogic.UserManagement;
 
 namespace SybeNix.WebMvcApplication.Areas.Project.Code.BusinessLogic.PerformedTests;
 
+using Project = SybeNix.Runtime.Code.BusinessLogic.Projects.Project;
+
 // Targets are never trusted: every move is checked against the selected
 // project, user and permissions before data changes.
 public sealed class TestPlanningStructureService

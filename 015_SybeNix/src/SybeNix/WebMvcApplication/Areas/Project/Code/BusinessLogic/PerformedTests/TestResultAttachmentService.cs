@@ -16,6 +16,8 @@ using SybeNix.WebMvcApplication.Areas.Project.Code.BusinessLogic.Attachments;
 
 namespace SybeNix.WebMvcApplication.Areas.Project.Code.BusinessLogic.PerformedTests;
 
+using Project = SybeNix.Runtime.Code.BusinessLogic.Projects.Project;
+
 /// <summary>Reads and mutates attachments of a result item after the same scoped item guards are acquired.</summary>
 public sealed class TestResultAttachmentService {
     public const int MaximumDisplayNameLength = 500;

@@ -21,6 +21,8 @@ using SybeNix.Runtime.Code.BusinessLogic.UserManagement;
 
 namespace SybeNix.WebMvcApplication.Areas.Project.Code.BusinessLogic.Permissions;
 
+using Project = SybeNix.Runtime.Code.BusinessLogic.Projects.Project;
+
 public sealed class ProjectObjectPermissionService
 {
     public static readonly IReadOnlySet<string> SupportedKinds = new HashSet<string>(new[]

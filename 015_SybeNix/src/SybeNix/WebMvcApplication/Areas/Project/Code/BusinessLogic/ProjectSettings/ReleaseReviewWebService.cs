@@ -32,6 +32,8 @@ using SybeNix.WebMvcApplication.Code.Services;
 
 namespace SybeNix.WebMvcApplication.Areas.Project.Code.BusinessLogic.ProjectSettings;
 
+using Project = SybeNix.Runtime.Code.BusinessLogic.Projects.Project;
+
 public sealed class ReleaseReviewWebService
 {
     private const int MaximumJiraIssueKeyLength = 100;

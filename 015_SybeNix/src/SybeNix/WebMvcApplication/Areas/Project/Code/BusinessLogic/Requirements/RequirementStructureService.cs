@@ -1,5 +1,6 @@
 namespace SybeNix.WebMvcApplication.Areas.Project.Code.BusinessLogic.Requirements
 {
+using Project = SybeNix.Runtime.Code.BusinessLogic.Projects.Project;
 using System.Collections.Generic;
 using System.Linq;
 using SybeNix.Runtime.Code.BusinessLogic.Attributes;

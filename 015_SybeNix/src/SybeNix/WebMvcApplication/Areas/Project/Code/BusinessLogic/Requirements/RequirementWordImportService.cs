@@ -10,6 +10,8 @@ using SybeNix.Runtime.Code.BusinessLogic.Requirements.WordImporting.StructurePar
 using SybeNix.Runtime.Code.BusinessLogic.UserManagement;
 namespace SybeNix.WebMvcApplication.Areas.Project.Code.BusinessLogic.Requirements;
 
+using Project = SybeNix.Runtime.Code.BusinessLogic.Projects.Project;
+
 public sealed class RequirementWordImportService
 {
 	public const string RootKind = "root";

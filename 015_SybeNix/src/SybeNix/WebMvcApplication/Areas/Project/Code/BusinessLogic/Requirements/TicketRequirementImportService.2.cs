@@ -17,6 +17,8 @@ using SybeNix.Runtime.Code.Helper;
 
 namespace SybeNix.WebMvcApplication.Areas.Project.Code.BusinessLogic.Requirements;
 
+using Project = SybeNix.Runtime.Code.BusinessLogic.Projects.Project;
+
 internal sealed class TicketRequirementImportService
 {
     private const int MaximumTickets = 200;

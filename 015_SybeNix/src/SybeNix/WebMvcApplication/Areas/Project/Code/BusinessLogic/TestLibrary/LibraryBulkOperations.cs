@@ -8,6 +8,8 @@ using SybeNix.Runtime.Code.BusinessLogic.TestUnitsAndCases;
 using SybeNix.Runtime.Code.BusinessLogic.TestUnitsAndCases.Versioning;
 using SybeNix.Runtime.Code.BusinessLogic.UserManagement;
 namespace SybeNix.WebMvcApplication.Areas.Project.Code.BusinessLogic.TestLibrary;
+
+using Project = SybeNix.Runtime.Code.BusinessLogic.Projects.Project;
 public sealed record LibraryBulkChange(string Revision, LibraryBulkUndo? Undo);
 public sealed record LibraryBulkInspection(int CaseId, string Title, string Status, string Revision="", string State="");
 /// <summary>Server-side bulk operation over library cases, processed in steps</summary>

@@ -7,6 +7,8 @@ using SybeNix.Runtime.Code.BusinessLogic.UserManagement;
 
 namespace SybeNix.WebMvcApplication.Areas.Project.Code.BusinessLogic.TestLibrary;
 
+using Project = SybeNix.Runtime.Code.BusinessLogic.Projects.Project;
+
 /// <summary>
 /// Preview and Start run the same inspection, so a confirmed job is accepted only when its
 /// fingerprint matches what the user previewed.

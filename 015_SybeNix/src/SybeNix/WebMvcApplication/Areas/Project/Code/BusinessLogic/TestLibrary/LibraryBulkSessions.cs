@@ -4,6 +4,8 @@ using SybeNix.Runtime.Code.BusinessLogic.UserManagement;
 
 namespace SybeNix.WebMvcApplication.Areas.Project.Code.BusinessLogic.TestLibrary;
 
+using Project = SybeNix.Runtime.Code.BusinessLogic.Projects.Project;
+
 /// <summary>
 /// Jobs and undo histories are cached per project, user and session, each with a 14-day sliding
 /// expiry.

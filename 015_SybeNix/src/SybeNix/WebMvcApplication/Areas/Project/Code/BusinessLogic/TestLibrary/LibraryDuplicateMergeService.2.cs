@@ -22,6 +22,8 @@ using SybeNix.Runtime.Code.BusinessLogic.TestUnitsAndCases.TreeControllers;
 using SybeNix.Runtime.Code.BusinessLogic.TestPlansAndRuns.TreeControllers;
 using SybeNix.Runtime.Code.BusinessLogic.TestUnitsAndCases.Versioning;
 namespace SybeNix.WebMvcApplication.Areas.Project.Code.BusinessLogic.TestLibrary;
+
+using Project = SybeNix.Runtime.Code.BusinessLogic.Projects.Project;
 public static class LibraryDuplicateMergeService {
  private static readonly TestLibraryBasicsService Basics=new();
  private static readonly TestLibraryStructureService Structure=new();

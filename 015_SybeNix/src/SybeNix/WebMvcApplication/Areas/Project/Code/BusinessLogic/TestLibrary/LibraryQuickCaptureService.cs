@@ -6,6 +6,8 @@ using System.Text.Json;
 
 namespace SybeNix.WebMvcApplication.Areas.Project.Code.BusinessLogic.TestLibrary;
 
+using Project = SybeNix.Runtime.Code.BusinessLogic.Projects.Project;
+
 using Ralvenor.VoyagerLibrary.Core.Tools;
 using SybeNix.Runtime.Code.BusinessLogic.Base;
 using SybeNix.Runtime.Code.BusinessLogic.Projects;

@@ -12,6 +12,8 @@ using SybeNix.Runtime.Code.BusinessLogic.UserManagement;
 
 namespace SybeNix.WebMvcApplication.Areas.Project.Code.BusinessLogic.TestLibrary;
 
+using Project = SybeNix.Runtime.Code.BusinessLogic.Projects.Project;
+
 /// <summary>
 /// Previews and additively creates every requested combination of the project's global variant groups.
 /// </summary>

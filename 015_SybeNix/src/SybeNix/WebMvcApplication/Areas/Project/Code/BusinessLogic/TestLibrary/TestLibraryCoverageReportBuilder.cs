@@ -13,6 +13,8 @@ using SybeNix.WebMvcApplication.Localization;
 
 namespace SybeNix.WebMvcApplication.Areas.Project.Code.BusinessLogic.TestLibrary;
 
+using Project = SybeNix.Runtime.Code.BusinessLogic.Projects.Project;
+
 public sealed class TestLibraryCoverageReportBuilder
 {
     private Project _project;

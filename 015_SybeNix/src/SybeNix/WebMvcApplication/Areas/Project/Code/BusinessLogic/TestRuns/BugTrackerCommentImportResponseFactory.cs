@@ -8,6 +8,8 @@ using SybeNix.WebMvcApplication.Areas.Project.ViewModels.TestRuns;
 using SybeNix.WebMvcApplication.Localization;
 namespace SybeNix.WebMvcApplication.Areas.Project.Code.BusinessLogic.TestRuns;
 
+using Project = SybeNix.Runtime.Code.BusinessLogic.Projects.Project;
+
 /// <summary>
 /// Builds view models for the outcome of importing bug tracker comments; every message is localized
 /// through the given culture.

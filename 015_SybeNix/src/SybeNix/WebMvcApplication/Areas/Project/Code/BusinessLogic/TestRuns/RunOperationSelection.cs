@@ -11,6 +11,8 @@ using SybeNix.WebMvcApplication.Areas.Project.Code.BusinessLogic.AutomationImpor
 using SybeNix.WebMvcApplication.Areas.Project.Code.BusinessLogic.ResultFeedback;
 namespace SybeNix.WebMvcApplication.Areas.Project.Code.BusinessLogic.TestRuns;
 
+using Project = SybeNix.Runtime.Code.BusinessLogic.Projects.Project;
+
 /// <summary>
 /// Lists the test runs a user may choose for a run operation, newest first.
 /// </summary>

@@ -18,6 +18,8 @@ using SybeNix.RuntimeClientServerShared.QualityReports;
 
 namespace SybeNix.WebMvcApplication.Areas.Project.Code.BusinessLogic.TestStability;
 
+using Project = SybeNix.Runtime.Code.BusinessLogic.Projects.Project;
+
 public sealed class TestStabilityWebService
 {
     private readonly TimeProvider time;

@@ -11,6 +11,8 @@ using WebUiRes = SybeNix.WebMvcApplication.Localization.WebUiRes;
 
 namespace SybeNix.WebMvcApplication.Areas.Project.Code.BusinessLogic.UserManagement;
 
+using Project = SybeNix.Runtime.Code.BusinessLogic.Projects.Project;
+
 public sealed class ProjectUserAccountService
 {
     public const int MaximumTextLength = 250;

@@ -1,5 +1,7 @@
 namespace SybeNix.WebMvcApplication.Areas.Project.Code.BusinessLogic.UserManagement;
 
+using Project = SybeNix.Runtime.Code.BusinessLogic.Projects.Project;
+
 using System;
 using System.Collections.Generic;
 using System.Linq;

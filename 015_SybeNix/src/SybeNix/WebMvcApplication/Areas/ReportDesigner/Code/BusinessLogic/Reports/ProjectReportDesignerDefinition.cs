@@ -10,6 +10,8 @@ using SybeNix.Runtime.Code.BusinessLogic.Projects;
 
 namespace SybeNix.WebMvcApplication.Areas.ReportDesigner.Code.BusinessLogic.Reports;
 
+using Project = SybeNix.Runtime.Code.BusinessLogic.Projects.Project;
+
 internal static partial class ProjectReportDesignerDefinition
 {
     private const string InsideStart = "[[SybeNixReportDesigner-Start]]";

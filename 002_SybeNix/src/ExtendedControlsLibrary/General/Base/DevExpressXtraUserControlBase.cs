@@ -1,0 +1,7 @@
+using DevExpress.XtraEditors;
+
+namespace ExtendedControlsLibrary.General.Base;
+
+public class DevExpressXtraUserControlBase : XtraUserControl
+{
+}

@@ -1,0 +1,5 @@
+namespace ExtendedControlsLibrary.General.UIUpdating;
+
+public class UpdateUIInformation
+{
+}

@@ -1,0 +1,7 @@
+using DevExpress.XtraEditors;
+
+namespace ExtendedControlsLibrary.Skinning.CustomButton;
+
+public class MySimpleButton : SimpleButton
+{
+}

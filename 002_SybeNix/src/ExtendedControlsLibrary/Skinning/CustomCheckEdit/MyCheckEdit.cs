@@ -1,0 +1,7 @@
+using DevExpress.XtraEditors;
+
+namespace ExtendedControlsLibrary.Skinning.CustomCheckEdit;
+
+public class MyCheckEdit : CheckEdit
+{
+}

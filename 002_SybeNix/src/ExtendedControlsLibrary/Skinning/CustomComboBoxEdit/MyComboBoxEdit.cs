@@ -1,0 +1,21 @@
+using DevExpress.XtraEditors;
+
+namespace ExtendedControlsLibrary.Skinning.CustomComboBoxEdit;
+
+public class MyComboBoxEdit : ComboBoxEdit
+{
+    /// <summary>
+    /// The grey hint shown while the box is empty.
+    /// </summary>
+    public string CueText
+    {
+        get => Properties.NullValuePrompt ?? string.Empty;
+        set => Properties.NullValuePrompt = value;
+    }
+
+    public bool ReadOnly
+    {
+        get => Properties.ReadOnly;
+        set => Properties.ReadOnly = value;
+    }
+}

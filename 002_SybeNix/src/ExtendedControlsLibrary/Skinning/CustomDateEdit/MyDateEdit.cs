@@ -1,0 +1,7 @@
+using DevExpress.XtraEditors;
+
+namespace ExtendedControlsLibrary.Skinning.CustomDateEdit;
+
+public class MyDateEdit : DateEdit
+{
+}

@@ -1,0 +1,7 @@
+using DevExpress.XtraEditors;
+
+namespace ExtendedControlsLibrary.Skinning.CustomDropDownButton;
+
+public class MyDropDownButton : DropDownButton
+{
+}

@@ -1,0 +1,26 @@
+using DevExpress.XtraEditors;
+using DevExpress.XtraEditors.Controls;
+
+namespace ExtendedControlsLibrary.Skinning.CustomPanel;
+
+public class MyPanelControl : PanelControl
+{
+}
+
+/// <summary>
+/// A panel without any border.
+/// </summary>
+public class MyPureBorderlessPanelControl : PanelControl
+{
+    public MyPureBorderlessPanelControl()
+    {
+        BorderStyle = BorderStyles.NoBorder;
+    }
+}
+
+/// <summary>
+/// A borderless panel; its back colour, showing through its padding, forms a thin frame around the content.
+/// </summary>
+public class MyThinBorderPanel : MyPureBorderlessPanelControl
+{
+}

@@ -1,0 +1,7 @@
+using DevExpress.XtraEditors;
+
+namespace ExtendedControlsLibrary.Skinning.CustomSpinEdit;
+
+public class MySpinEdit : SpinEdit
+{
+}

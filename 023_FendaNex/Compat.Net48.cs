@@ -1,0 +1,14 @@
+using System;
+using System.Drawing;
+
+namespace FendaNex {
+  // Mono's WinForms lacks Control.DeviceDpi (PLAN §5); it runs at the screen's one DPI.
+  public partial class TimeSpanPicker {
+    private new int DeviceDpi {
+      get {
+        using var graphics = Graphics.FromHwnd(IntPtr.Zero);
+        return (int) Math.Round(graphics.DpiX);
+      }
+    }
+  }
+}

@@ -1,0 +1,24 @@
+// Stand-in: namespaces that the callers import but take no type from; each holds one marker so the import resolves.
+namespace DevExpress.Utils.Extensions { internal static class NamespaceMarker { } }
+namespace DevExpress.Utils.Controls { internal static class NamespaceMarker { } }
+namespace DevExpress.Utils.Design { internal static class NamespaceMarker { } }
+namespace DevExpress.Skins { internal static class NamespaceMarker { } }
+namespace DevExpress.Data.Filtering { internal static class NamespaceMarker { } }
+namespace DevExpress.Data.Utils { internal static class NamespaceMarker { } }
+namespace DevExpress.XtraBars.Docking { internal static class NamespaceMarker { } }
+namespace DevExpress.XtraBars.Navigation { internal static class NamespaceMarker { } }
+namespace DevExpress.XtraBars.Alerter { internal static class NamespaceMarker { } }
+namespace DevExpress.XtraBars.Localization { internal static class NamespaceMarker { } }
+namespace DevExpress.XtraBars.Helpers { internal static class NamespaceMarker { } }
+namespace DevExpress.XtraBars.Controls { internal static class NamespaceMarker { } }
+namespace DevExpress.XtraEditors.DXErrorProvider { internal static class NamespaceMarker { } }
+namespace DevExpress.XtraEditors.DXErrorProvider.Extension { internal static class NamespaceMarker { } }
+namespace DevExpress.XtraEditors.Container { internal static class NamespaceMarker { } }
+namespace DevExpress.XtraEditors.ViewInfo { internal static class NamespaceMarker { } }
+namespace DevExpress.XtraEditors.CodedUISupport { internal static class NamespaceMarker { } }
+namespace DevExpress.XtraEditors.Calendar { internal static class NamespaceMarker { } }
+namespace DevExpress.XtraEditors.ButtonPanel { internal static class NamespaceMarker { } }
+namespace DevExpress.XtraTab.ViewInfo { internal static class NamespaceMarker { } }
+namespace DevExpress.XtraGrid.Views.Layout { internal static class NamespaceMarker { } }
+namespace DevExpress.XtraTreeList.Drawing { internal static class NamespaceMarker { } }
+namespace DevExpress.XtraTabbedMdi { internal static class NamespaceMarker { } }
