@@ -222,6 +222,11 @@ namespace DevExpress.XtraBars
 		public object Data { get; set; }
 	}
 
+	public class BarCheckItemLink : BarItemLink
+	{
+		internal BarCheckItemLink(BarItem item, bool beginGroup) : base(item, beginGroup) { }
+	}
+
 	public class LinkPersistInfo
 	{
 		public LinkPersistInfo(BarItem item) { Item = item; }
@@ -424,20 +429,25 @@ namespace DevExpress.XtraBars
 		public AppearanceObject MenuCaption { get; } = new AppearanceObject();
 	}
 
+	public class DockingProperties { public Docking2010.Views.DockingViewStyle ViewStyle { get; set; } }
+
+	/// <summary>Appearance and paint style settings shared by bars and ribbons.</summary>
 	public class BarAndDockingController : Component
 	{
-		public BarAndDockingController() { }
-		public BarAndDockingController(IContainer container) { container.Add(this); }
+		public BarAndDockingController() { PaintStyles = new Styles.BarManagerPaintStyleCollection(); }
+		public BarAndDockingController(IContainer container) : this() { container.Add(this); }
+		public Styles.BarManagerPaintStyleCollection PaintStyles { get; }
+		public DockingProperties PropertiesDocking { get; } = new DockingProperties();
 		public BarAndDockingControllerAppearances AppearancesBar { get; } = new BarAndDockingControllerAppearances();
 		public RibbonAppearances AppearancesRibbon { get; } = new RibbonAppearances();
 		public BackstageViewAppearances AppearancesBackstageView { get; } = new BackstageViewAppearances();
 		public LookAndFeel.UserLookAndFeel LookAndFeel { get; } = new LookAndFeel.UserLookAndFeel();
-		public object PaintStyleName { get; set; }
+		public string PaintStyleName { get; set; }
 	}
 
 	public class BarAndDockingControllerAppearances
 	{
-		public AppearanceObject ItemsFont { get; } = new AppearanceObject();
+		public Font ItemsFont { get; set; }
 		public AppearanceObject Bar { get; } = new AppearanceObject();
 		public AppearanceObject MainMenu { get; } = new AppearanceObject();
 		public BarMenuAppearance SubMenu { get; } = new BarMenuAppearance();
@@ -589,4 +599,108 @@ namespace DevExpress.XtraBars.Ribbon
 		public RibbonControl Ribbon { get; set; }
 		public RibbonStatusBar StatusBar { get; set; }
 	}
+}
+
+namespace DevExpress.XtraBars.Docking2010.Views
+{
+	public enum DockingViewStyle { Default, Classic, Light }
+}
+
+namespace DevExpress.XtraBars.ViewInfo
+{
+	public enum BarLinkParts { Glyph, Caption, Shortcut, OpenArrow, Checked }
+
+	/// <summary>Where the parts of a bar link are drawn.</summary>
+	public class BarLinkViewInfo
+	{
+		public Dictionary<BarLinkParts, Rectangle> Rects { get; } = new Dictionary<BarLinkParts, Rectangle>();
+		public string ShortCutDisplayText { get; set; }
+		public Font Font { get; set; }
+		public bool IsDrawPart(BarLinkParts part) => Rects.ContainsKey(part);
+	}
+	public class BarBaseButtonLinkViewInfo : BarLinkViewInfo { }
+}
+
+namespace DevExpress.XtraBars.Painters
+{
+	public enum BarLinkState { Normal, Highlighted, Pressed, Checked, Disabled }
+
+	public class BarLinkPaintArgs
+	{
+		public BarLinkPaintArgs(Utils.Drawing.GraphicsCache cache, ViewInfo.BarLinkViewInfo linkInfo) { Cache = cache; LinkInfo = linkInfo; }
+		public Utils.Drawing.GraphicsCache Cache { get; }
+		public ViewInfo.BarLinkViewInfo LinkInfo { get; }
+	}
+
+	public class BarDrawParameters
+	{
+		public StringFormat ShortCutStringFormat { get; } = new StringFormat { Alignment = StringAlignment.Far, LineAlignment = StringAlignment.Center };
+	}
+
+	public static class PaintHelper
+	{
+		public static void DrawString(Utils.Drawing.GraphicsCache cache, string text, Font font, Brush brush, Rectangle bounds, StringFormat format, bool vertical) => cache.Graphics.DrawString(text, font, brush, bounds, format);
+	}
+
+	/// <summary>Draws a bar link; the stand-in's tool strips draw themselves, so painters are kept for the paint style only.</summary>
+	public abstract class BarLinkPainter
+	{
+		protected BarLinkPainter(Styles.BarManagerPaintStyle paintStyle) { PaintStyle = paintStyle; }
+		public Styles.BarManagerPaintStyle PaintStyle { get; }
+		public BarDrawParameters DrawParameters { get; } = new BarDrawParameters();
+		protected virtual void DrawLinkShortcut(BarLinkPaintArgs e, BarLinkState state) { }
+	}
+	public class BarButtonLinkPainter : BarLinkPainter { public BarButtonLinkPainter(Styles.BarManagerPaintStyle paintStyle) : base(paintStyle) { } }
+	public class BarButtonOffice2003LinkPainter : BarButtonLinkPainter { public BarButtonOffice2003LinkPainter(Styles.BarManagerPaintStyle paintStyle) : base(paintStyle) { } }
+	public class BarBaseButtonOffice2003LinkPainter : BarLinkPainter { public BarBaseButtonOffice2003LinkPainter(Styles.BarManagerPaintStyle paintStyle) : base(paintStyle) { } }
+}
+
+namespace DevExpress.XtraBars.Styles
+{
+	public class BarItemInfo
+	{
+		public BarItemInfo(string name, string caption, int imageIndex, Type itemType, Type linkType, Type viewInfoType, Painters.BarLinkPainter painter, bool visible, bool hasDropDownButton)
+		{ Name = name; Caption = caption; ItemType = itemType; LinkType = linkType; Painter = painter; }
+		public string Name { get; }
+		public string Caption { get; }
+		public Type ItemType { get; }
+		public Type LinkType { get; }
+		public Painters.BarLinkPainter Painter { get; }
+	}
+
+	public class BarItemInfoCollection : List<BarItemInfo>
+	{
+		public BarItemInfo this[string name] => this.FirstOrDefault(info => info.Name == name);
+	}
+
+	/// <summary>A named look of the bars, with the painters it registers per item kind.</summary>
+	public abstract class BarManagerPaintStyle
+	{
+		protected BarManagerPaintStyle(BarManagerPaintStyleCollection collection) { Collection = collection; }
+		public BarManagerPaintStyleCollection Collection { get; }
+		public abstract string Name { get; }
+		public BarItemInfoCollection ItemInfoCollection
+		{
+			get
+			{
+				if (items == null) { items = new BarItemInfoCollection(); RegisterItemInfo(); }
+				return items;
+			}
+		}
+		BarItemInfoCollection items;
+		public virtual Painters.BarButtonLinkPainter CreateButtonItemLinkPainter() => new Painters.BarButtonLinkPainter(this);
+		protected virtual void RegisterItemInfo()
+		{
+			items.Add(new BarItemInfo("BarButtonItem", "Button", 0, typeof(BarButtonItem), typeof(BarItemLink), typeof(ViewInfo.BarBaseButtonLinkViewInfo), CreateButtonItemLinkPainter(), true, false));
+			items.Add(new BarItemInfo("BarCheckItem", "Check", 9, typeof(BarCheckItem), typeof(BarCheckItemLink), typeof(ViewInfo.BarBaseButtonLinkViewInfo), new Painters.BarBaseButtonOffice2003LinkPainter(this), true, false));
+		}
+	}
+
+	public class SkinBarManagerPaintStyle : BarManagerPaintStyle
+	{
+		public SkinBarManagerPaintStyle(BarManagerPaintStyleCollection collection) : base(collection) { }
+		public override string Name => "Skin";
+	}
+
+	public class BarManagerPaintStyleCollection : List<BarManagerPaintStyle> { }
 }

@@ -19,8 +19,8 @@ public class MyPureBorderlessPanelControl : PanelControl
 }
 
 /// <summary>
-/// A borderless panel; its back colour, showing through its padding, forms a thin frame around the content.
+/// A plain panel; its back colour, showing through its padding, forms a thin frame around the content.
 /// </summary>
-public class MyThinBorderPanel : MyPureBorderlessPanelControl
+public class MyThinBorderPanel : Panel
 {
 }
