@@ -35,8 +35,6 @@ namespace DevExpress.XtraBars
 		Image largeImage; Utils.Svg.SvgImage svgLarge;
 		public Image LargeImage { get => largeImage; set { largeImage = value; } }
 		public int LargeImageIndex { get; set; } = -1;
-		public Size SvgLargeImageSize { get; set; }
-		public bool AllowGlyphSkinning { get; set; }
 		public Image GetLargeImage() => largeImage ?? (SvgImage != null ? new Utils.Svg.SvgBitmap(SvgImage).Render(new Size(32, 32)) : GetImage());
 	}
 
@@ -55,7 +53,6 @@ namespace DevExpress.XtraBars
 		public BarItemVisibility Visibility { get => visibility; set { visibility = value; OnChanged(); } }
 		public BarItemImageOptions ImageOptions { get; } = new BarItemImageOptions();
 		public Image Glyph { get => ImageOptions.Image; set => ImageOptions.Image = value; }
-		public Image LargeGlyph { get => ImageOptions.LargeImage; set => ImageOptions.LargeImage = value; }
 		public int ImageIndex { get => ImageOptions.ImageIndex; set => ImageOptions.ImageIndex = value; }
 		public string Hint { get; set; }
 		public SuperToolTip SuperTip { get; set; }
@@ -69,7 +66,6 @@ namespace DevExpress.XtraBars
 		public BarItemAppearances ItemAppearance { get; } = new BarItemAppearances();
 		public List<BarItemLink> Links { get; } = new List<BarItemLink>();
 		public event ItemClickEventHandler ItemClick;
-		public event ItemClickEventHandler ItemDoubleClick;
 		public void PerformClick() => OnClick(null);
 		internal virtual void OnClick(BarItemLink link)
 		{
@@ -121,7 +117,6 @@ namespace DevExpress.XtraBars
 		public bool AllowAllUp { get; set; }
 		public int GroupIndex { get; set; }
 		public bool Down { get => down; set { down = value; OnChanged(); } }
-		public bool DropDownEnabled { get; set; } = true;
 		internal override void OnClick(BarItemLink link)
 		{
 			if (ButtonStyle is BarButtonStyle.Check or BarButtonStyle.CheckDropDown) Down = !Down || (GroupIndex != 0 && !AllowAllUp);
@@ -163,7 +158,6 @@ namespace DevExpress.XtraBars
 
 	public class BarStaticItem : BarItem
 	{
-		public StringAlignment TextAlignment { get; set; }
 		public bool AutoSize { get; set; }
 		public int Width { get; set; }
 		internal override ToolStripItem CreateToolStripItem(BarItemLink link, bool inMenu, bool large)
@@ -173,8 +167,6 @@ namespace DevExpress.XtraBars
 			return item;
 		}
 	}
-
-	public class BarHeaderItem : BarStaticItem { }
 
 	/// <summary>A container of links, shown as a sub menu.</summary>
 	public class BarLinkContainerItem : BarItem
@@ -295,21 +287,10 @@ namespace DevExpress.XtraBars
 		public string BarName { get; set; }
 		public string Text { get; set; }
 		public BarDockStyle DockStyle { get; set; } = BarDockStyle.Top;
-		public int DockCol { get; set; }
-		public int DockRow { get; set; }
 		public bool Visible { get; set; } = true;
 		public BarItemLinkCollection ItemLinks { get; }
 		public LinksInfo LinksPersistInfo => new LinksInfo(ItemLinks);
-		public BarOptions OptionsBar { get; } = new BarOptions();
 		public void AddItem(BarItem item) => ItemLinks.Add(item);
-	}
-
-	public class BarOptions
-	{
-		public bool DrawDragBorder { get; set; }
-		public bool UseWholeRow { get; set; }
-		public bool AllowQuickCustomization { get; set; }
-		public bool MultiLine { get; set; }
 	}
 
 	/// <summary>The form's bar and menu manager: items, bars shown in its dock controls, and a shared ItemClick.</summary>
@@ -340,7 +321,6 @@ namespace DevExpress.XtraBars
 		}
 		public void BeginUpdate() { }
 		public void EndUpdate() => EndInit();
-		public int GetNewItemId() => MaxItemId++;
 	}
 
 	/// <summary>The edge of the form where the manager's bars dock; holds their tool strips.</summary>
@@ -488,7 +468,6 @@ namespace DevExpress.XtraBars.Ribbon
 		public RibbonPageGroupState State { get; set; }
 		public BarItemLinkCollection ItemLinks { get; }
 		public RibbonPage Page { get; internal set; }
-		public bool AllowTextClipping { get; set; }
 	}
 
 	public class RibbonPage : Component

@@ -155,7 +155,6 @@ namespace DevExpress.XtraEditors
 		public DialogResult DialogResult { get; set; }
 		public bool AllowFocus { get => GetStyle(ControlStyles.Selectable); set => SetStyle(ControlStyles.Selectable, value); }
 		public bool WantDrawFocusRectangle { get; set; }
-		public bool AutoWidthInLayoutControl { get; set; }
 		public BorderStyles ButtonStyle { get; set; }
 		public void NotifyDefault(bool value) { isDefault = value; Invalidate(); }
 		public void PerformClick() { if (Enabled) OnClick(EventArgs.Empty); }
@@ -233,10 +232,8 @@ namespace DevExpress.XtraEditors
 		public ImageAlignToText ImageToTextAlignment { get => ImageOptions.ImageToTextAlignment; set => ImageOptions.ImageToTextAlignment = value; }
 		public int ImageToTextIndent { get => ImageOptions.ImageToTextIndent; set => ImageOptions.ImageToTextIndent = value; }
 		public ImageLocation ImageLocation { get => ImageOptions.Location; set => ImageOptions.Location = value; }
-		public ButtonPaintStyle PaintStyle { get; set; }
 		protected override Image ButtonImage => ImageOptions.GetImage();
 	}
-	public enum ButtonPaintStyle { Default, Standard, Light }
 
 	/// <summary>A button with an arrow part that opens its drop-down menu.</summary>
 	public class DropDownButton : SimpleButton
@@ -254,7 +251,6 @@ namespace DevExpress.XtraEditors
 			else base.OnButtonClick(location);
 		}
 		public void ShowDropDown() => DropDownControl?.Show(this, new Point(0, Height));
-		public void HideDropDown() => DropDownControl?.Hide();
 		protected override void OnPaint(PaintEventArgs e)
 		{
 			base.OnPaint(e);
@@ -280,7 +276,7 @@ namespace DevExpress.XtraEditors
 			BorderStyle = BorderStyles.Default;
 		}
 		public bool ShowCaption { get; set; }
-		public new AutoSizeMode AutoSizeMode { get; set; }
+		public AutoSizeMode AutoSizeMode { get; set; }
 		protected override Size DefaultSize => new Size(200, 100);
 		public override Rectangle DisplayRectangle
 		{
@@ -303,8 +299,6 @@ namespace DevExpress.XtraEditors
 	{
 		public GroupControl() { ShowCaption = true; AppearanceCaption.Changed += (_, _) => { PerformLayout(); Invalidate(); }; }
 		public AppearanceObject AppearanceCaption { get; } = new AppearanceObject();
-		public ImageOptions CaptionImageOptions { get; } = new ImageOptions();
-		public Locations CaptionLocation { get; set; }
 		public override string Text { get => base.Text; set { base.Text = value; Invalidate(); } }
 		int CaptionHeight => ShowCaption ? AppearanceCaption.GetFont().Height + 8 : 0;
 		public override Rectangle DisplayRectangle
@@ -324,7 +318,6 @@ namespace DevExpress.XtraEditors
 			TextRenderer.DrawText(e.Graphics, Text, AppearanceCaption.Options.UseFont ? AppearanceCaption.GetFont() : Font, Rectangle.Inflate(caption, -6, 0), ForeColor, TextFormatFlags.VerticalCenter | TextFormatFlags.Left | TextFormatFlags.EndEllipsis);
 		}
 	}
-	public enum Locations { Default, Top, Left, Bottom, Right }
 
 	public class XtraScrollableControl : ScrollableControl
 	{
@@ -353,7 +346,6 @@ namespace DevExpress.XtraEditors
 		public AppearanceObject Appearance { get; } = new AppearanceObject();
 		public LookAndFeel.UserLookAndFeel LookAndFeel { get; } = new LookAndFeel.UserLookAndFeel();
 		public FormIconOptions IconOptions { get; } = new FormIconOptions();
-		public bool AllowFormSkin { get; set; }
 		public int DeviceDpi => DpiInfo.ScreenDpi;
 		public int LogicalToDeviceUnits(int value) => DpiInfo.Scale(value);
 		public Size LogicalToDeviceUnits(Size value) => DpiInfo.Scale(value);
@@ -382,14 +374,6 @@ namespace DevExpress.XtraEditors
 
 	public class CheckedTreeViewControl { }
 	public class RichTextEdit { }
-
-	public static class XtraMessageBox
-	{
-		public static DialogResult Show(string text) => MessageBox.Show(text);
-		public static DialogResult Show(string text, string caption) => MessageBox.Show(text, caption);
-		public static DialogResult Show(IWin32Window owner, string text, string caption, MessageBoxButtons buttons, MessageBoxIcon icon) => MessageBox.Show(owner, text, caption, buttons, icon);
-		public static DialogResult Show(IWin32Window owner, string text, string caption, MessageBoxButtons buttons, MessageBoxIcon icon, MessageBoxDefaultButton defaultButton) => MessageBox.Show(owner, text, caption, buttons, icon, defaultButton);
-	}
 
 	/// <summary>Base of the value editors: the edit value, its change events and the settings object.</summary>
 	public abstract class BaseEdit : BaseControl
@@ -443,7 +427,6 @@ namespace DevExpress.XtraEditors
 		protected virtual void ShowValue(object value) { }
 		protected virtual void OnPropertiesChanged() { Properties.Appearance.ApplyTo(this); }
 		public override string Text { get => editValue?.ToString() ?? ""; set => EditValue = value; }
-		public virtual bool DoValidate() { var e = new CancelEventArgs(); OnValidating(e); if (!e.Cancel) OnValidated(EventArgs.Empty); return !e.Cancel; }
 		public virtual void SelectAll() { }
 		public override void EndInit() { OnPropertiesChanged(); }
 		public void Reset() { EditValue = null; }
@@ -611,8 +594,6 @@ namespace DevExpress.XtraEditors
 		}
 		public override string Text { get => Combo.Text; set => EditValue = value; }
 		public void ShowPopup() { Combo.DroppedDown = true; }
-		public void ClosePopup() { Combo.DroppedDown = false; }
-		public bool IsPopupOpen => Combo.DroppedDown;
 		public ViewInfo.ComboBoxViewInfo GetViewInfo() => new ViewInfo.ComboBoxViewInfo(Properties.Appearance);
 		void SyncItems()
 		{
@@ -759,7 +740,6 @@ namespace DevExpress.XtraEditors
 		public event EventHandler CheckedChanged;
 		public event EventHandler CheckStateChanged;
 		public bool AutoSizeInLayoutControl { get; set; }
-		public event CancelEventHandler QueryCheckStateByValue;
 		public bool Checked { get => CheckState == CheckState.Checked; set => CheckState = value ? CheckState.Checked : CheckState.Unchecked; }
 		public CheckState CheckState
 		{
@@ -925,8 +905,8 @@ namespace DevExpress.XtraEditors
 		public bool IncrementalSearch { get; set; }
 		public int TopIndex { get => List.TopIndex; set => List.TopIndex = value; }
 		public object GetItem(int index) => List.Items[index];
-		public string GetItemText(int index) => List.GetItemText(List.Items[index]);
 		public object GetItemValue(int index) => List.Items[index] is ListBoxItem item ? item.Value : List.Items[index];
+		public string GetItemText(int index) => List.GetItemText(List.Items[index]);
 		public int IndexFromPoint(Point point) => List.IndexFromPoint(point);
 		public Rectangle GetItemRectangle(int index) => List.GetItemRectangle(index);
 		public void SetSelected(int index, bool value) => List.SetSelected(index, value);
@@ -965,7 +945,6 @@ namespace DevExpress.XtraEditors
 		public bool CheckOnClick { get => Checked.CheckOnClick; set => Checked.CheckOnClick = value; }
 		public CheckedListBox.CheckedItemCollection CheckedItems => Checked.CheckedItems;
 		public CheckedListBox.CheckedIndexCollection CheckedIndices => Checked.CheckedIndices;
-		public int CheckedItemsCount => Checked.CheckedItems.Count;
 		public bool GetItemChecked(int index) => Checked.GetItemChecked(index);
 		public CheckState GetItemCheckState(int index) => Checked.GetItemCheckState(index);
 		public void SetItemChecked(int index, bool value) => Checked.SetItemChecked(index, value);
@@ -1039,7 +1018,6 @@ namespace DevExpress.XtraEditors.Controls
 		public bool Enabled { get; set; } = true;
 		public bool Visible { get; set; } = true;
 		public bool IsLeft { get; set; }
-		public bool IsDefaultButton { get; set; }
 		public EditorButtonImageOptions ImageOptions { get; set; } = new EditorButtonImageOptions();
 		public KeyShortcut Shortcut { get; set; }
 		public string ToolTip { get; set; }
@@ -1196,8 +1174,8 @@ namespace DevExpress.XtraEditors.Controls
 		public object GetItem(int index) => items[index];
 		public bool IsReadOnly => false;
 		public bool IsFixedSize => false;
-		public object SyncRoot => items;
 		public bool IsSynchronized => false;
+		public object SyncRoot => items;
 		public void CopyTo(Array array, int index) => ((ICollection)items).CopyTo(array, index);
 		public IEnumerator GetEnumerator() => items.GetEnumerator();
 	}
@@ -1219,6 +1197,15 @@ namespace DevExpress.XtraEditors.Mask
 		public bool SaveLiteral { get; set; } = true;
 		public bool ShowPlaceHolders { get; set; } = true;
 		public bool UseMaskAsDisplayFormat { get; set; }
+	}
+}
+
+namespace DevExpress.XtraEditors.Container
+{
+	/// <summary>A control that hosts in-place editors: it keeps their settings objects.</summary>
+	public class EditorContainer : BaseControl
+	{
+		public Repository.RepositoryItemCollection RepositoryItems { get; } = new Repository.RepositoryItemCollection();
 	}
 }
 

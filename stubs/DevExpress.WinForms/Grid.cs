@@ -94,13 +94,10 @@ namespace DevExpress.XtraGrid
 		public object Buttons { get; } = new object();
 	}
 
-	public class ViewCollection : List<BaseView>
-	{
-		public void AddRange(BaseView[] views) => base.AddRange(views);
-	}
+	public class ViewCollection : List<BaseView> { }
 
 	/// <summary>The grid control: shows its main view in a DataGridView.</summary>
-	public class GridControl : BaseControl
+	public class GridControl : XtraEditors.Container.EditorContainer
 	{
 		public const int InvalidRowHandle = GridView.InvalidRowHandle;
 		object dataSource;
@@ -135,12 +132,8 @@ namespace DevExpress.XtraGrid
 			get => mainView;
 			set { mainView = value; if (value != null) { value.GridControl = this; (value as GridView)?.DataSourceChangedInternal(); } }
 		}
-		public BaseView DefaultView => mainView;
 		public ViewCollection ViewCollection { get; } = new ViewCollection();
-		public RepositoryItemCollection RepositoryItems { get; } = new RepositoryItemCollection();
 		public EmbeddedNavigator EmbeddedNavigator { get; } = new EmbeddedNavigator();
-		public bool UseEmbeddedNavigator { get; set; }
-		public bool ShowOnlyPredefinedDetails { get; set; }
 		public object MenuManager { get; set; }
 		public ToolTipController ToolTipController { get; set; }
 		public void RefreshDataSource() => (mainView as GridView)?.RefreshData();
@@ -185,7 +178,6 @@ namespace DevExpress.XtraGrid.Columns
 		public string Name { get; set; }
 		public string FieldName { get; set; }
 		public string Caption { get => caption ?? FieldName; set { caption = value; View?.ColumnsChanged(); } }
-		public string CustomizationCaption { get; set; }
 		public bool Visible { get => visible; set { visible = value; if (value && visibleIndex < 0) visibleIndex = int.MaxValue; if (!value) visibleIndex = -1; View?.ColumnsChanged(); } }
 		public int VisibleIndex { get => visibleIndex; set { visibleIndex = value; visible = value >= 0; View?.ColumnsChanged(); } }
 		public int Width { get => width; set { width = value; View?.ColumnsChanged(); } }
@@ -198,7 +190,6 @@ namespace DevExpress.XtraGrid.Columns
 		public ColumnSortMode SortMode { get; set; }
 		public RepositoryItem ColumnEdit { get; set; }
 		public UnboundColumnType UnboundType { get; set; }
-		public string UnboundExpression { get; set; }
 		public Type ColumnType { get; internal set; } = typeof(object);
 		public OptionsColumn OptionsColumn { get; } = new OptionsColumn();
 		public OptionsColumnFilter OptionsFilter { get; } = new OptionsColumnFilter();
@@ -211,7 +202,6 @@ namespace DevExpress.XtraGrid.Columns
 		public object Tag { get; set; }
 		public bool ReadOnly => OptionsColumn.ReadOnly || !OptionsColumn.AllowEdit;
 		public void BestFit() => (View as GridView)?.BestFitColumn(this);
-		public ColumnView GetView() => View;
 		public string GetTextCaption() => Caption ?? "";
 		public override string ToString() => Caption;
 	}
@@ -274,7 +264,6 @@ namespace DevExpress.XtraGrid.Views.Base
 		public string Name { get; set; }
 		public virtual void BeginInit() { }
 		public virtual void EndInit() { }
-		public bool IsLoading { get; internal set; }
 		public virtual void LayoutChanged() { }
 		public virtual void RefreshData() { }
 		public virtual int DataRowCount => 0;
@@ -363,7 +352,6 @@ namespace DevExpress.XtraGrid.Views.Base
 		public int ListSourceRowIndex { get; internal set; }
 		public object Row { get; internal set; }
 		public bool IsGetData { get; internal set; }
-		public bool IsSetData => !IsGetData;
 		public object Value { get; set; }
 	}
 	public delegate void CustomColumnDataEventHandler(object sender, CustomColumnDataEventArgs e);
@@ -382,7 +370,6 @@ namespace DevExpress.XtraGrid.Views.Grid
 	public enum GroupFooterShowMode { Hidden, VisibleIfExpanded, VisibleAlways }
 	public enum NewItemRowPosition { None, Top, Bottom }
 	public enum GridMultiSelectMode { RowSelect, CellSelect, CheckBoxRowSelect }
-	public enum GridMenuType { User, Column, Group, Summary, Row }
 
 	public class RowStyleEventArgs : EventArgs
 	{
@@ -408,7 +395,6 @@ namespace DevExpress.XtraGrid.Views.Grid
 		public PopupMenuShowingEventArgs(GridHitInfo hitInfo, Point point) { HitInfo = hitInfo; Point = point; }
 		public GridHitInfo HitInfo { get; }
 		public Point Point { get; }
-		public GridMenuType MenuType => HitInfo.InRow ? GridMenuType.Row : HitInfo.InColumnPanel ? GridMenuType.Column : GridMenuType.User;
 		public Utils.Menu.DXPopupMenu Menu { get; set; }
 		public bool Allow { get; set; } = true;
 	}
@@ -581,10 +567,11 @@ namespace DevExpress.XtraGrid.Views.Grid
 		public int IndicatorWidth { get; set; } = -1;
 		public int GroupCount => 0;
 		public int UserCellPadding { get; set; }
+		public BorderStyles BorderStyle { get; set; }
+		public Rectangle CustomizationFormBounds { get; set; }
+		public string GetGroupRowDisplayText(int rowHandle) => "";
 		public bool IsBusy => false;
 		public object Images { get; set; }
-		public string ViewCaption { get; set; }
-		public int FixedLineWidth { get; set; }
 		public StyleFormatConditionCollection FormatConditions { get; } = new StyleFormatConditionCollection();
 
 		public event FocusedRowChangedEventHandler FocusedRowChanged;
@@ -610,12 +597,12 @@ namespace DevExpress.XtraGrid.Views.Grid
 		public event EventHandler EndGrouping;
 		public event InitNewRowEventHandler InitNewRow;
 		public event CustomRowCellEditEventHandler CustomRowCellEditForEditing;
-		public event CustomRowCellEditEventHandler CustomRowCellEdit;
 		public event CustomColumnDisplayTextEventHandler CustomColumnDisplayText;
 		public event RowHeightEventHandler CalcRowHeight;
 		public event CancelEventHandler ShowingEditor;
 		public event EventHandler DataSourceChanged;
 		public event EventHandler Layout;
+		public event EventHandler ColumnChanged;
 		public event ColumnHeaderCustomDrawEventHandler CustomDrawColumnHeader;
 		public event EventHandler CustomDrawFooterCell;
 		public event EventHandler CustomSummaryCalculate;
@@ -680,6 +667,7 @@ namespace DevExpress.XtraGrid.Views.Grid
 		internal override void ColumnsChanged()
 		{
 			DataGridView table = Table;
+			ColumnChanged?.Invoke(this, EventArgs.Empty);
 			if (table == null || filling) return;
 			filling = true;
 			table.Columns.Clear();
@@ -814,9 +802,7 @@ namespace DevExpress.XtraGrid.Views.Grid
 		public override int DataRowCount => rows.Count;
 		public int SelectedRowsCount => Table?.SelectedRows.Count ?? 0;
 		public bool IsDataRow(int rowHandle) => rowHandle >= 0 && rowHandle < rows.Count;
-		public bool IsValidRowHandle(int rowHandle) => IsDataRow(rowHandle);
 		public bool IsGroupRow(int rowHandle) => false;
-		public bool IsNewItemRow(int rowHandle) => false;
 		public int GetDataSourceRowIndex(int rowHandle) => IsDataRow(rowHandle) ? rows[rowHandle] : -1;
 		public int ViewRowHandleToDataSourceIndex(int rowHandle) => GetDataSourceRowIndex(rowHandle);
 		public int GetRowHandle(int dataSourceIndex) => rows.IndexOf(dataSourceIndex) is var handle && handle >= 0 ? handle : InvalidRowHandle;
@@ -827,7 +813,6 @@ namespace DevExpress.XtraGrid.Views.Grid
 		public void Focus() => GridControl?.Table.Focus();
 		public System.Data.DataRow GetDataRow(int rowHandle) => (GetRow(rowHandle) as System.Data.DataRowView)?.Row;
 		public object GetFocusedRow() => GetRow(focusedRowHandle);
-		public System.Data.DataRow GetFocusedDataRow() => GetDataRow(focusedRowHandle);
 		public object GetRowCellValue(int rowHandle, GridColumn column) => GetListSourceRowCellValue(GetDataSourceRowIndex(rowHandle), column);
 		public object GetRowCellValue(int rowHandle, string fieldName) => GetListSourceRowCellValue(GetDataSourceRowIndex(rowHandle), fieldName);
 		public string GetRowCellDisplayText(int rowHandle, GridColumn column) => DisplayValue(rowHandle, column)?.ToString() ?? "";
@@ -913,7 +898,6 @@ namespace DevExpress.XtraGrid.Views.Grid
 		public void UnselectRow(int rowHandle) { if (IsDataRow(rowHandle)) Table.Rows[rowHandle].Selected = false; }
 		public void ClearSelection() => Table?.ClearSelection();
 		public void SelectAll() => Table?.SelectAll();
-		public void SelectRange(int startRowHandle, int endRowHandle) { for (int i = Math.Min(startRowHandle, endRowHandle); i <= Math.Max(startRowHandle, endRowHandle); i++) SelectRow(i); }
 		public void BeginSelection() => filling = true;
 		public void EndSelection() { filling = false; SelectionChanged?.Invoke(this, new SelectionChangedEventArgs()); }
 		public void MakeRowVisible(int rowHandle) { if (IsDataRow(rowHandle)) try { Table.FirstDisplayedScrollingRowIndex = rowHandle; } catch (InvalidOperationException) { } }
@@ -926,27 +910,14 @@ namespace DevExpress.XtraGrid.Views.Grid
 		public void EndSort() => EndUpdate();
 		public override void LayoutChanged() { ColumnsChanged(); Layout?.Invoke(this, EventArgs.Empty); }
 		public void UpdateCurrentRow() { if (IsDataRow(focusedRowHandle)) Table?.InvalidateRow(focusedRowHandle); }
-		public void RefreshRow(int rowHandle) { if (IsDataRow(rowHandle)) Table?.InvalidateRow(rowHandle); }
 		public bool PostEditor() => Table?.EndEdit() ?? true;
 		public void CloseEditor() => Table?.EndEdit();
-		public void ShowEditor() => Table?.BeginEdit(true);
-		public void HideEditor() => Table?.CancelEdit();
 		public BaseEdit ActiveEditor => null;
-		public bool EditingValueModified => Table?.IsCurrentCellDirty ?? false;
 		public void ExpandAllGroups() { }
-		public void CollapseAllGroups() { }
 		public void BestFitColumns() => Table?.AutoResizeColumns(DataGridViewAutoSizeColumnsMode.AllCells);
 		internal void BestFitColumn(GridColumn column) { foreach (DataGridViewColumn shown in Table?.Columns ?? new DataGridViewColumnCollection(new DataGridView())) if (shown.Tag == column) Table.AutoResizeColumn(shown.Index); }
 		public int CalcColumnBestWidth(GridColumn column) => column.Width;
 		public void DeleteRow(int rowHandle) { int index = GetDataSourceRowIndex(rowHandle); if (index >= 0) { list.RemoveAt(index); RefreshData(); } }
-		public void DeleteSelectedRows() { foreach (int index in GetSelectedRows().Select(GetDataSourceRowIndex).OrderByDescending(i => i)) if (index >= 0) list.RemoveAt(index); RefreshData(); }
-		public void AddNewRow()
-		{
-			if (list is IBindingList binding && binding.AllowNew) binding.AddNew();
-			RefreshData();
-			FocusedRowHandle = rows.Count - 1;
-			InitNewRow?.Invoke(this, new InitNewRowEventArgs(focusedRowHandle));
-		}
 		public int LocateByValue(string fieldName, object value) { for (int i = 0; i < rows.Count; i++) if (Equals(GetRowCellValue(i, fieldName), value)) return i; return InvalidRowHandle; }
 		public void PopulateColumns()
 		{
@@ -994,9 +965,7 @@ namespace DevExpress.XtraGrid.Views.Grid.ViewInfo
 		public bool InRow => RowHandle >= 0;
 		public bool InRowCell => HitTest == GridHitTest.RowCell;
 		public bool InDataRow => InRow;
-		public bool InColumn => HitTest == GridHitTest.Column;
 		public bool InColumnPanel => HitTest is GridHitTest.Column or GridHitTest.ColumnPanel;
-		public bool InGroupRow => false;
 		public bool IsValid => true;
 	}
 

@@ -7,7 +7,6 @@ namespace DevExpress.LookAndFeel
 		public string SkinName { get; set; } = "Basic";
 		public string ActiveSkinName => SkinName;
 		public string ActiveSvgPaletteName { get; set; } = "";
-		public bool UseDefaultLookAndFeel { get; set; } = true;
 		public event EventHandler StyleChanged;
 		public void SetSkinStyle(string skinName) { SkinName = skinName; StyleChanged?.Invoke(this, EventArgs.Empty); }
 	}

@@ -13,7 +13,6 @@ namespace DevExpress.XtraBars.Helpers { internal static class NamespaceMarker { 
 namespace DevExpress.XtraBars.Controls { internal static class NamespaceMarker { } }
 namespace DevExpress.XtraEditors.DXErrorProvider { internal static class NamespaceMarker { } }
 namespace DevExpress.XtraEditors.DXErrorProvider.Extension { internal static class NamespaceMarker { } }
-namespace DevExpress.XtraEditors.Container { internal static class NamespaceMarker { } }
 namespace DevExpress.XtraEditors.ViewInfo { internal static class NamespaceMarker { } }
 namespace DevExpress.XtraEditors.CodedUISupport { internal static class NamespaceMarker { } }
 namespace DevExpress.XtraEditors.Calendar { internal static class NamespaceMarker { } }
@@ -22,3 +21,6 @@ namespace DevExpress.XtraTab.ViewInfo { internal static class NamespaceMarker { 
 namespace DevExpress.XtraGrid.Views.Layout { internal static class NamespaceMarker { } }
 namespace DevExpress.XtraTreeList.Drawing { internal static class NamespaceMarker { } }
 namespace DevExpress.XtraTabbedMdi { internal static class NamespaceMarker { } }
+namespace DevExpress.XtraRichEdit.Services { internal static class NamespaceMarker { } }
+namespace DevExpress.XtraRichEdit.Services.Implementation { internal static class NamespaceMarker { } }
+namespace DevExpress.XtraRichEdit.Keyboard { internal static class NamespaceMarker { } }

@@ -48,7 +48,7 @@ namespace DevExpress.XtraLayout
 
 	public class LayoutControlGroup : BaseLayoutItem
 	{
-		public List<BaseLayoutItem> Items { get; } = new LayoutItems();
+		public List<BaseLayoutItem> Items { get; } = new List<BaseLayoutItem>();
 		public GroupElementLocation HeaderButtonsLocation { get; set; }
 		public bool ExpandButtonVisible { get; set; }
 		public bool GroupBordersVisible { get; set; } = true;
@@ -62,12 +62,6 @@ namespace DevExpress.XtraLayout
 				else item.Place(new Point(origin.X + Location.X, origin.Y + Location.Y));
 			}
 		}
-		sealed class LayoutItems : List<BaseLayoutItem> { }
-	}
-
-	public static class LayoutItemsExtensions
-	{
-		public static void AddRange(this List<BaseLayoutItem> items, BaseLayoutItem[] range) => items.AddRange((IEnumerable<BaseLayoutItem>)range);
 	}
 
 	public class OptionsView { public bool UseDefaultDragAndDropRendering { get; set; } }
@@ -307,7 +301,6 @@ namespace DevExpress.XtraVerticalGrid
 		public void RetrieveFields(bool forceUpdate) => grid.Refresh();
 		public bool PostEditor() => true;
 		public void CloseEditor() { }
-		public void UpdateFocusedRecord() => grid.Refresh();
 		protected override void OnFontChanged(EventArgs e) { base.OnFontChanged(e); grid.Font = Font; }
 	}
 
@@ -315,8 +308,8 @@ namespace DevExpress.XtraVerticalGrid
 
 	public class PropertyDescriptionAppearances
 	{
-		public AppearanceObject Caption { get; } = new AppearanceObject();
-		public AppearanceObject Description { get; } = new AppearanceObject();
+		public TextAppearanceObject Caption { get; } = new TextAppearanceObject();
+		public TextAppearanceObject Description { get; } = new TextAppearanceObject();
 	}
 
 	/// <summary>Shows the caption and description of the property grid's focused row.</summary>
@@ -388,7 +381,6 @@ namespace DevExpress.XtraVerticalGrid.Events
 		public CellValueChangedEventArgs(Rows.BaseRow row, object value) { Row = row; Value = value; }
 		public Rows.BaseRow Row { get; }
 		public object Value { get; }
-		public int RecordIndex { get; }
 	}
 	public delegate void CellValueChangedEventHandler(object sender, CellValueChangedEventArgs e);
 
@@ -416,7 +408,6 @@ namespace DevExpress.XtraPrinting.Preview
 	/// <summary>Shows a document source; the stand-in has no print renderer and shows an empty page area.</summary>
 	public class DocumentViewer : BaseControl
 	{
-		public object DocumentSource { get; set; }
 		public void HideWaitIndicator() { }
 	}
 }

@@ -33,7 +33,6 @@ namespace DevExpress.XtraEditors.Repository
 				appearance.Changed += (_, _) => OnChanged();
 		}
 		internal BaseEdit OwnerEdit { get; set; }
-		public BaseEdit OwnerEditInstance => OwnerEdit;
 		public event EventHandler Changed;
 		public event EventHandler PropertiesChanged;
 		public event EventHandler EditValueChanged;
@@ -59,12 +58,9 @@ namespace DevExpress.XtraEditors.Repository
 		public string NullValuePrompt { get => nullValuePrompt; set { nullValuePrompt = value; OnChanged(); } }
 		public bool NullValuePromptShowForEmptyValue { get; set; }
 		public ShowNullValuePromptOptions ShowNullValuePrompt { get; set; }
-		public string NullText { get; set; } = "";
 		public FormatInfo DisplayFormat { get; } = new FormatInfo();
-		public FormatInfo EditFormat { get; } = new FormatInfo();
 		public object Tag { get; set; }
 		public string Name { get; set; }
-		public string EditorTypeName => GetType().Name.Replace("RepositoryItem", "");
 		public virtual string GetDisplayText(object value) => DisplayFormat.GetDisplayText(value);
 		/// <summary>Marks settings; the stand-in keeps no flags.</summary>
 		public void SetFlags(params object[] flags) { }
@@ -127,7 +123,6 @@ namespace DevExpress.XtraEditors.Repository
 	public class RepositoryItemPopupBase : RepositoryItemButtonEdit
 	{
 		public int PopupFormWidth { get; set; }
-		public bool PopupSizeable { get; set; }
 		public event CloseUpEventHandler CloseUp;
 	}
 
@@ -144,8 +139,6 @@ namespace DevExpress.XtraEditors.Repository
 		public override string GetDisplayText(object value) => value is ComboBoxItem item ? item.ToString() : base.GetDisplayText(value);
 	}
 
-	public class RepositoryItemImageComboBox : RepositoryItemComboBox { }
-
 	public class RepositoryItemCheckedComboBoxEdit : RepositoryItemPopupBase
 	{
 		public RepositoryItemCheckedComboBoxEdit() { Buttons.Clear(); }
@@ -153,7 +146,6 @@ namespace DevExpress.XtraEditors.Repository
 		public char SeparatorChar { get; set; } = ',';
 		public int DropDownRows { get; set; } = 7;
 		public bool SelectAllItemVisible { get; set; } = true;
-		public string SelectAllItemCaption { get; set; }
 		public object DataSource { get; set; }
 		public string DisplayMember { get; set; }
 		public string ValueMember { get; set; }
@@ -167,7 +159,6 @@ namespace DevExpress.XtraEditors.Repository
 		public bool AcceptsReturn { get => acceptsReturn; set { acceptsReturn = value; OnChanged(); } }
 		public bool AcceptsTab { get => acceptsTab; set { acceptsTab = value; OnChanged(); } }
 		public ScrollBars ScrollBars { get => scrollBars; set { scrollBars = value; OnChanged(); } }
-		public int LinesCount { get; set; }
 		public event EventHandler BeforeShowMenu;
 	}
 
@@ -187,9 +178,6 @@ namespace DevExpress.XtraEditors.Repository
 		public VertAlignment GlyphVerticalAlignment { get; set; }
 		public bool AutoWidth { get; set; }
 		public bool AllowGrayed { get; set; }
-		public object ValueChecked { get; set; } = true;
-		public object ValueUnchecked { get; set; } = false;
-		public object ValueGrayed { get; set; }
 		public string DisplayValueChecked { get; set; }
 		public string DisplayValueUnchecked { get; set; }
 		public string DisplayValueGrayed { get; set; }
@@ -205,7 +193,6 @@ namespace DevExpress.XtraEditors.Repository
 		public RepositoryItemTimeEdit CalendarTimeProperties { get; } = new RepositoryItemTimeEdit();
 		public DateTime MinValue { get; set; }
 		public DateTime MaxValue { get; set; }
-		public bool ShowClear { get; set; } = true;
 	}
 
 	public class RepositoryItemTimeEdit : RepositoryItemButtonEdit { }
@@ -247,7 +234,6 @@ namespace DevExpress.XtraEditors.Repository
 		bool stopped;
 		public bool Stopped { get => stopped; set { stopped = value; OnChanged(); } }
 		public int MarqueeAnimationSpeed { get; set; }
-		public bool ShowTitle { get; set; }
 	}
 
 	public class RepositoryItemRichTextEdit : RepositoryItem
@@ -256,8 +242,5 @@ namespace DevExpress.XtraEditors.Repository
 		public bool ShowCaretInReadOnly { get; set; }
 	}
 
-	public class RepositoryItemCollection : List<RepositoryItem>
-	{
-		public void AddRange(RepositoryItem[] items) => base.AddRange(items);
-	}
+	public class RepositoryItemCollection : List<RepositoryItem> { }
 }

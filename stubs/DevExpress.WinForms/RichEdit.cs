@@ -70,7 +70,6 @@ namespace DevExpress.XtraRichEdit
 		public Document Document => server.Document;
 		public RichEditViews Views { get; }
 		public RichEditView ActiveView => activeViewType switch { RichEditViewType.Simple => Views.SimpleView, RichEditViewType.Draft => Views.DraftView, _ => Views.PrintLayoutView };
-		public RichEditViewType ActiveViewType { get => activeViewType; set { activeViewType = value; ShowDocument(); } }
 		public bool ReadOnly { get => box.ReadOnly; set => box.ReadOnly = value; }
 		public override string Text { get => Document.GetText(Document.Range); set { Document.Delete(Document.Range); Document.InsertText(Document.Range.Start, value ?? ""); ShowDocument(); } }
 		public void LoadDocument(string fileName) { server.LoadDocument(fileName); ShowDocument(); }
@@ -178,7 +177,6 @@ namespace DevExpress.Drawing
 	public class DXGraphicsPath
 	{
 		readonly List<PointF> points = new List<PointF>();
-		public void AddLines(PointF[] lines) => points.AddRange(lines);
 		public RectangleF GetBounds() => points.Count == 0 ? RectangleF.Empty
 			: RectangleF.FromLTRB(points.Min(p => p.X), points.Min(p => p.Y), points.Max(p => p.X), points.Max(p => p.Y));
 	}

@@ -8,14 +8,12 @@ using DevExpress.XtraEditors;
 
 namespace DevExpress.XtraTab
 {
-	public enum TabButtonShowMode { Default, Always, Never, WhenNeeded }
 
 	public class PageAppearance
 	{
 		public AppearanceObject Header { get; } = new AppearanceObject();
 		public AppearanceObject HeaderActive { get; } = new AppearanceObject();
 		public AppearanceObject HeaderHotTracked { get; } = new AppearanceObject();
-		public AppearanceObject HeaderDisabled { get; } = new AppearanceObject();
 		public AppearanceObject PageClient { get; } = new AppearanceObject();
 	}
 
@@ -35,7 +33,6 @@ namespace DevExpress.XtraTab
 		public AppearanceObject AppearancePage => Appearance.PageClient;
 		public XtraTabPageImageOptions ImageOptions { get; }
 		public bool PageEnabled { get; set; } = true;
-		public string Tooltip { get; set; }
 		/// <summary>Hides or shows the page's tab; a hidden page leaves the tab strip but keeps its place.</summary>
 		public bool PageVisible { get => pageVisible; set { pageVisible = value; Owner?.SyncVisible(); } }
 		public XtraTabControl TabControl => Owner;
@@ -91,8 +88,6 @@ namespace DevExpress.XtraTab
 		public XtraEditors.Controls.BorderStyles BorderStylePage { get; set; }
 		public DefaultBoolean HeaderAutoFill { get; set; }
 		public DefaultBoolean MultiLine { get => Multiline ? DefaultBoolean.True : DefaultBoolean.False; set => Multiline = value == DefaultBoolean.True; }
-		public bool ShowTabHeader { get; set; } = true;
-		public TabButtonShowMode ShowHeaderFocus { get; set; }
 		public event TabPageChangedEventHandler SelectedPageChanged;
 		public event TabPageChangingEventHandler SelectedPageChanging;
 		public XtraTabPage SelectedTabPage { get => SelectedTab as XtraTabPage; set { if (value != null && base.TabPages.Contains(value)) SelectedTab = value; } }
@@ -150,19 +145,15 @@ namespace DevExpress.XtraWizard
 		public bool AllowFinish { get => allowFinish; set { allowFinish = value; Owner?.UpdateButtons(); } }
 		public new string Text { get => base.Text; set { base.Text = value; Owner?.UpdateButtons(); } }
 		public event EventHandler PageInit;
-		public event EventHandler PageValidating;
-		public event EventHandler PageCommit;
 		internal void RaisePageInit() => PageInit?.Invoke(this, EventArgs.Empty);
 	}
 
 	public class WizardPage : BaseWizardPage
 	{
-		public string DescriptionText { get; set; }
 	}
 
 	public class WelcomeWizardPage : BaseWizardPage
 	{
-		public string IntroductionText { get; set; }
 		public string ProceedText { get; set; }
 	}
 
@@ -267,10 +258,7 @@ namespace DevExpress.XtraWizard
 		public bool ShowBackButton { get; set; } = true;
 		public string Title { get; set; }
 		public Image Image { get; set; }
-		public string NextText { get => nextButton.Text; set => nextButton.Text = value; }
-		public string PreviousText { get => prevButton.Text; set => prevButton.Text = value; }
 		public string FinishText { get => finishButton.Text; set => finishButton.Text = value; }
-		public string CancelText { get => cancelButton.Text; set => cancelButton.Text = value; }
 		public event WizardCommandButtonClickEventHandler NextClick;
 		public event WizardCommandButtonClickEventHandler PrevClick;
 		public event CancelEventHandler FinishClick;
@@ -291,7 +279,6 @@ namespace DevExpress.XtraWizard
 				ChangeTo(value, direction);
 			}
 		}
-		public int SelectedPageIndex { get => selectedPage == null ? -1 : Pages.IndexOf(selectedPage); set => SelectedPage = Pages[value]; }
 
 		void Step(Direction direction, WizardCommandButtonClickEventHandler handler)
 		{
@@ -344,8 +331,6 @@ namespace DevExpress.XtraWizard
 			CustomizeCommandButtons?.Invoke(this, new CustomizeCommandButtonsEventArgs(selectedPage, new WizardButton(prevButton), new WizardButton(nextButton), new WizardButton(cancelButton), new WizardButton(finishButton), new WizardButton(helpButton)));
 		}
 
-		public void SetNextPage() => Step(Direction.Forward, null);
-		public void SetPreviousPage() => Step(Direction.Backward, null);
 		public override void EndInit() => UpdateButtons();
 	}
 

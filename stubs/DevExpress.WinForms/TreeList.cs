@@ -97,7 +97,6 @@ namespace DevExpress.XtraTreeList
 		public CalcNodeDragImageIndexEventArgs(TreeListNode node, Point point) : base(node) { PtClient = point; }
 		public Point PtClient { get; }
 		public int ImageIndex { get; set; } = -1;
-		public DragEventArgs DragArgs { get; set; }
 	}
 	public delegate void CalcNodeDragImageIndexEventHandler(object sender, CalcNodeDragImageIndexEventArgs e);
 
@@ -154,7 +153,6 @@ namespace DevExpress.XtraTreeList
 		public bool AutoWidth { get; set; } = true;
 		public DefaultBoolean ColumnHeaderAutoHeight { get; set; }
 		public bool ShowButtons { get; set; } = true;
-		public bool ShowTreeLines { get; set; } = true;
 		public DefaultNodeCheckBoxStyle CheckBoxStyle { get; set; }
 		public bool EnableAppearanceEvenRow { get; set; }
 		public bool EnableAppearanceOddRow { get; set; }
@@ -169,7 +167,6 @@ namespace DevExpress.XtraTreeList
 		public bool ImmediateEditor { get; set; } = true;
 		public bool AllowIncrementalSearch { get; set; }
 		public TreeListEditorShowMode EditorShowMode { get; set; }
-		public bool AllowRecursiveNodeChecking { get; set; }
 		public bool EnableFiltering { get; set; }
 		public bool KeepSelectedOnClick { get; set; }
 		public bool ShowToolTips { get; set; } = true;
@@ -180,7 +177,6 @@ namespace DevExpress.XtraTreeList
 		public bool EnableAppearanceFocusedCell { get; set; } = true;
 		public bool EnableAppearanceFocusedRow { get; set; } = true;
 		public bool MultiSelect { get; set; }
-		public bool InvertSelection { get; set; }
 	}
 
 	public class TreeListOptionsMenu { public bool EnableFooterMenu { get; set; } = true; public bool EnableColumnMenu { get; set; } = true; public bool ShowExpandCollapseItems { get; set; } = true; }
@@ -189,7 +185,7 @@ namespace DevExpress.XtraTreeList
 	public class TreeListOptionsDragAndDrop { public DragNodesMode DragNodesMode { get; set; } }
 
 	/// <summary>The tree list control.</summary>
-	public class TreeList : BaseControl
+	public class TreeList : XtraEditors.Container.EditorContainer
 	{
 		internal readonly TreeView View = new TreeView { Dock = DockStyle.Fill, HideSelection = false, BorderStyle = System.Windows.Forms.BorderStyle.None, FullRowSelect = true };
 		readonly List<TreeListNode> selection = new List<TreeListNode>();
@@ -270,7 +266,6 @@ namespace DevExpress.XtraTreeList
 		public TreeListOptionsNavigation OptionsNavigation { get; } = new TreeListOptionsNavigation();
 		public TreeListOptionsLayout OptionsLayout { get; } = new TreeListOptionsLayout();
 		public TreeListOptionsDragAndDrop OptionsDragAndDrop { get; } = new TreeListOptionsDragAndDrop();
-		public RepositoryItemCollection RepositoryItems { get; } = new RepositoryItemCollection();
 		public TreeListState State => TreeListState.Regular;
 		public ShowButtonModeEnum ShowButtonMode { get; set; }
 		public LineStyle TreeLineStyle { get; set; }
@@ -283,7 +278,6 @@ namespace DevExpress.XtraTreeList
 		public object SelectImageList { get => View.ImageList; set => View.ImageList = ToImageList(value); }
 		static ImageList ToImageList(object value) => value as ImageList ?? (value as ImageCollection)?.List;
 		public int TotalNodeCount => AllNodes().Count();
-		public int AllNodesCount => TotalNodeCount;
 		public TreeListViewInfo ViewInfo => viewInfo ??= CreateViewInfo();
 		TreeListViewInfo viewInfo;
 		protected virtual TreeListViewInfo CreateViewInfo() => new TreeListViewInfo(this);
@@ -338,7 +332,6 @@ namespace DevExpress.XtraTreeList
 			EndUpdate();
 		}
 		public void RefreshDataSource() => LoadDataSource();
-		public object GetDataRecordByNode(TreeListNode node) => node?.Tag;
 
 		internal int NewId() => nextId++;
 		public TreeListNode AppendNode(object nodeData, TreeListNode parentNode) => AppendNode(nodeData, parentNode, null);
@@ -351,7 +344,6 @@ namespace DevExpress.XtraTreeList
 			return node;
 		}
 		public TreeListNode AppendNode(object nodeData, int parentNodeId) => AppendNode(nodeData, FindNodeByID(parentNodeId));
-		public void DeleteNode(TreeListNode node) => (node.ParentNode?.Nodes ?? Nodes).Remove(node);
 		public void ClearNodes() { Nodes.Clear(); selection.Clear(); focusedNode = null; }
 		public void MoveNode(TreeListNode node, TreeListNode newParent) => MoveNode(node, newParent, false);
 		public void MoveNode(TreeListNode node, TreeListNode newParent, bool moveChildren)
@@ -362,18 +354,13 @@ namespace DevExpress.XtraTreeList
 		public void SetNodeIndex(TreeListNode node, int index) => (node.ParentNode?.Nodes ?? Nodes).Move(node, index);
 		public int GetNodeIndex(TreeListNode node) => (node.ParentNode?.Nodes ?? Nodes).IndexOf(node);
 		public TreeListNode FindNodeByID(int id) => AllNodes().FirstOrDefault(n => n.Id == id);
-		public TreeListNode FindNodeByFieldValue(string fieldName, object value) => AllNodes().FirstOrDefault(n => Equals(n.GetValue(fieldName), value));
-		public TreeListNode FindNodeByKeyID(object key) => AllNodes().FirstOrDefault(n => n.Tag != null && Equals(ListBindingHelper.GetListItemProperties(n.Tag).Find(KeyFieldName ?? "", true)?.GetValue(n.Tag), key));
 		public TreeListNode GetNodeByVisibleIndex(int index) => VisibleNodes().ElementAtOrDefault(index);
-		public int GetVisibleIndexByNode(TreeListNode node) => VisibleNodes().ToList().IndexOf(node);
 		internal IEnumerable<TreeListNode> AllNodes() => Nodes.SelectMany(n => n.SelfAndDescendants());
 		IEnumerable<TreeListNode> VisibleNodes()
 		{
 			IEnumerable<TreeListNode> Walk(TreeListNodes nodes) => nodes.Where(n => n.Visible).SelectMany(n => new[] { n }.Concat(n.Expanded ? Walk(n.Nodes) : Enumerable.Empty<TreeListNode>()));
 			return Walk(Nodes);
 		}
-		public List<TreeListNode> GetNodeList() => AllNodes().ToList();
-		public List<TreeListNode> GetAllCheckedNodes() => AllNodes().Where(n => n.Checked).ToList();
 
 		public TreeListNode FocusedNode
 		{
@@ -434,7 +421,6 @@ namespace DevExpress.XtraTreeList
 		public void BestFitColumns() { }
 		public bool PostEditor() => true;
 		public void CloseEditor() { }
-		public void RefreshNode(TreeListNode node) => node?.Refresh();
 		public new void Refresh() { foreach (TreeListNode node in AllNodes()) node.Refresh(); base.Refresh(); }
 		public void LayoutChanged() => Refresh();
 		public void ForceInitialize() { }
@@ -518,7 +504,6 @@ namespace DevExpress.XtraTreeList.Columns
 		public bool FixedWidth { get; set; }
 		public bool AllowMoveToCustomizationForm { get; set; } = true;
 		public bool ReadOnly { get; set; }
-		public bool ShowInCustomizationForm { get; set; } = true;
 	}
 
 	public class TreeListColumn
@@ -601,7 +586,6 @@ namespace DevExpress.XtraTreeList.Nodes
 		public TreeListNodes Nodes { get; }
 		public TreeListNode ParentNode { get; internal set; }
 		internal TreeListNodes Owner { get; set; }
-		public TreeListNodes OwnerNodes => Owner;
 		public int Level => ParentNode == null ? 0 : ParentNode.Level + 1;
 		public bool HasChildren => Nodes.Count > 0;
 		public bool HasAsParent(TreeListNode node) { for (TreeListNode p = ParentNode; p != null; p = p.ParentNode) if (p == node) return true; return false; }

@@ -31,7 +31,6 @@ namespace DevExpress.Utils
 		public bool UseBackColor { get => useBackColor; set { useBackColor = value; Owner?.OnChanged(); } }
 		public bool UseTextOptions { get => useTextOptions; set { useTextOptions = value; Owner?.OnChanged(); } }
 		public bool UseBorderColor { get => useBorderColor; set { useBorderColor = value; Owner?.OnChanged(); } }
-		public bool UseImage { get => useImage; set { useImage = value; Owner?.OnChanged(); } }
 	}
 
 	public class TextOptions
@@ -158,7 +157,6 @@ namespace DevExpress.Utils
 		public DefaultBoolean AllowHtmlText { get; set; }
 	}
 	public class ToolTipTitleItem : ToolTipItem { }
-	public class ToolTipSeparatorItem : BaseToolTipItem { }
 
 	public class SuperToolTip
 	{
@@ -175,17 +173,13 @@ namespace DevExpress.Utils
 		readonly Dictionary<Control, string> titles = new Dictionary<Control, string>();
 		public ToolTipController() { }
 		public ToolTipController(IContainer container) { container.Add(this); }
-		public static ToolTipController DefaultController { get; } = new ToolTipController();
 		public bool AllowHtmlText { get; set; }
 		public int InitialDelay { get => toolTip.InitialDelay; set => toolTip.InitialDelay = value; }
 		public int AutoPopDelay { get => toolTip.AutoPopDelay; set => toolTip.AutoPopDelay = value; }
-		public ToolTipIconType IconType { get; set; }
 		public void SetAllowHtmlText(Control control, DefaultBoolean value) { }
 		public void SetTitle(Control control, string title) { titles[control] = title; }
 		public void SetToolTipIconType(Control control, ToolTipIconType type) { }
 		public void SetToolTip(Control control, string text) { toolTip.SetToolTip(control, text); }
-		public void SetSuperTip(Control control, SuperToolTip tip) { toolTip.SetToolTip(control, tip?.ToString()); }
-		public void HideHint() { }
 		protected override void Dispose(bool disposing) { if (disposing) toolTip.Dispose(); base.Dispose(disposing); }
 	}
 
@@ -222,7 +216,6 @@ namespace DevExpress.Utils
 	{
 		public DXMouseEventArgs(MouseButtons buttons, int clicks, int x, int y, int delta) : base(buttons, clicks, x, y, delta) { }
 		public bool Handled { get; set; }
-		public static DXMouseEventArgs GetMouseArgs(MouseEventArgs e) => e as DXMouseEventArgs ?? new DXMouseEventArgs(e.Button, e.Clicks, e.X, e.Y, e.Delta);
 	}
 }
 
@@ -240,7 +233,6 @@ namespace DevExpress.Utils.Svg
 			using StreamReader reader = new StreamReader(stream);
 			return new SvgImage(reader.ReadToEnd());
 		}
-		public static SvgImage FromFile(string path) => new SvgImage(File.ReadAllText(path));
 		public double Width => Document().Width.Value;
 		public double Height => Document().Height.Value;
 		internal global::Svg.SvgDocument Document() => global::Svg.SvgDocument.FromSvg<global::Svg.SvgDocument>(Xml);
