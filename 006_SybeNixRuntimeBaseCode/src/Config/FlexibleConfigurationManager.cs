@@ -50,7 +50,7 @@ namespace SybeNix.RuntimeBase.Code.Config
 			});
 		}
 
-		[return: NotNull]
+		[return: System.Diagnostics.CodeAnalysis.NotNull]
 		private static Dictionary<string, string> loadXml()
 		{
 			Dictionary<string, string> result = new Dictionary<string, string>();

@@ -196,6 +196,12 @@ namespace SybeNix.RuntimeFrontend.AI
 
     public sealed class AiServerException : Exception
     {
+        public AiServerException(AiErrorModel error, int statusCode) : base(error?.Message)
+        {
+            Error = error;
+            StatusCode = statusCode;
+        }
+
         public AiErrorModel Error { get; }
         public int StatusCode { get; }
     }
