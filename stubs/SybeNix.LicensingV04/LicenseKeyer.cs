@@ -5,6 +5,7 @@ namespace SybeNix.LicensingV04.Code.Licensing
 	{
 		SybeNixWebServer,
 		SybeNixTfsClientPlugin,
+		SybeNixWindowsClient,
 	}
 
 	public sealed class LicenseKeyer

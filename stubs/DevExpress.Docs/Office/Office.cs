@@ -37,6 +37,7 @@ namespace DevExpress.Office.Utils
 
 		// The stand-in keeps the image as stored and converts no formats.
 		public byte[] GetImageBytes(OfficeImageFormat format) => _bytes;
+		public byte[] GetImageBytesSafe(OfficeImageFormat format) => _bytes;
 
 		internal static OfficeImageFormat FormatOf(string contentTypeOrExtension)
 		{

@@ -55,6 +55,8 @@ namespace DevExpress.XtraRichEdit.API.Native
 		}
 
 		public DocumentProperties DocumentProperties { get; internal set; } = new();
+		// The page colour; empty means the default white page.
+		public Color PageBackColor { get; set; }
 		public DocumentRange Range => new(0, Model.Length - 1);
 		public ParagraphCollection Paragraphs => new(this);
 		public ParagraphStyleCollection ParagraphStyles => Styles;

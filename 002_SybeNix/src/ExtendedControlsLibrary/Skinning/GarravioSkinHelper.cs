@@ -28,14 +28,37 @@ public static class GarravioSkinHelper
     /// </summary>
     public static Font ArrowImageListBoxFont { get; } = new(StandardFont.FontFamily, 10f);
 
+    private static readonly GarravioSkin CurrentSkin = new();
+
+    public static GarravioSkin GetCurrentSkin() => CurrentSkin;
+
     /// <summary>
     /// Sets the skin up once at program start; the theme change is announced to every open control.
     /// </summary>
     public static void InitializeAll(string skinName, bool darkTheme)
     {
-        if (skinName != null) DevExpress.LookAndFeel.UserLookAndFeel.Default.SetSkinStyle(skinName);
+        if (skinName != null) global::DevExpress.LookAndFeel.UserLookAndFeel.Default.SetSkinStyle(skinName);
         if (IsDarkTheme == darkTheme) return;
         IsDarkTheme = darkTheme;
         ThemeChanged?.Invoke(null, EventArgs.Empty);
+    }
+}
+
+/// <summary>
+/// The painting resources of the current skin.
+/// </summary>
+public sealed class GarravioSkin
+{
+    private readonly Dictionary<Color, Brush> _brushes = new();
+
+    /// <summary>
+    /// A brush of exactly the given colour, not adapted to the skin's palette; kept for the program's lifetime.
+    /// </summary>
+    public Brush GetUntranslatedBrush(Color color)
+    {
+        lock (_brushes)
+        {
+            return _brushes.TryGetValue(color, out var brush) ? brush : _brushes[color] = new SolidBrush(color);
+        }
     }
 }

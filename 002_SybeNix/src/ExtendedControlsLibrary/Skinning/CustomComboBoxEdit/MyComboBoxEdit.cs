@@ -19,3 +19,10 @@ public class MyComboBoxEdit : ComboBoxEdit
         set => Properties.ReadOnly = value;
     }
 }
+
+/// <summary>
+/// A drop-down of check boxes, e.g. for the members of a flags enumeration.
+/// </summary>
+public class MyCheckedComboBoxEdit : CheckedComboBoxEdit
+{
+}
