@@ -22,6 +22,15 @@ namespace SybeNix.WebMvcApplication.Controllers
     {
         private IWebHostEnvironment hostEnvironment;
 
+        public HomeController(RuntimeWebMain.Services.IAppEnvironment environment, RuntimeWebMain.Services.IAppSettings settings,
+            IAuthorizationService authorizationService, Microsoft.Extensions.Logging.ILogger<HomeController> logger,
+            NToastNotify.IToastNotification toastNotification, IViewRenderService viewRenderer, IWebHostEnvironment webHostEnvironment,
+            RuntimeWebMain.Services.IMemoryCaching memoryCaching, Code.Http.AnonymousId.IAnonymousIdFeature anonymousIdFeature)
+            : base(environment, settings, authorizationService, logger, toastNotification, viewRenderer, webHostEnvironment, memoryCaching, anonymousIdFeature)
+        {
+            hostEnvironment = webHostEnvironment;
+        }
+
         #region Index (Begin) =========================================================
         [HttpGet("")]
         public IActionResult Index()

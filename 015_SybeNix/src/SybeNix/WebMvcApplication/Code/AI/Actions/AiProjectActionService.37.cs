@@ -242,18 +242,6 @@ namespace SybeNix.WebMvcApplication.Code.AI.Actions
                 "defaultDashboardForTestContainers", "defaultDashboardForTestEnvironments",
                 "defaultDashboardForTestPlans", "defaultDashboardForTestRuns"];
 
-        private sealed partial record ExploratoryAction(
-            Guid RequestId,
-            Guid SessionId,
-            long Revision,
-            int PlanId,
-            string Title,
-            string Charter,
-            int Timebox,
-            ExploratoryTransition Transition,
-            string Summary,
-            ExploratoryEntryKind Kind,
-            string Text,
-            ExploratoryEvidenceInput Evidence);
+        private sealed partial record ExploratoryAction;
     }
 }

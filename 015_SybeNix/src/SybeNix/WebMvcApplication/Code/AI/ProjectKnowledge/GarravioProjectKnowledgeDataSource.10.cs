@@ -126,31 +126,6 @@ namespace SybeNix.WebMvcApplication.Code.AI.ProjectKnowledge {
       return new ReleaseRiskProjectionSet(true, true, data, projections);
     }
 
-    private sealed record ReleaseRiskProjectionData(
-      ProjectKnowledgeDataSet RequirementData,
-      ProjectKnowledgeDataSet TestCaseData,
-      ProjectKnowledgeDataSet HistoryData,
-      ProjectKnowledgeDataSet ResultData,
-      ProjectKnowledgeDataSet PlannedData,
-      ProjectKnowledgeRelationDataSet RelationData,
-      ProjectKnowledgeDataSet ChangeData,
-      IReadOnlyList<ProjectReleaseRiskObject> Requirements,
-      IReadOnlyList<ProjectReleaseRiskObject> TestCases,
-      IReadOnlyList<ProjectHistoryPoint> History,
-      IReadOnlyList<ProjectReleaseRiskResult> Results) {
-      public bool ChangeIntelligenceAuthorized { get; init; }
-
-      public ProjectReleaseRiskChangeCoverage ChangeCoverage { get; init; }
-    }
-
-    private sealed record ReleaseRiskProjectionSet(
-      bool StoredDocumentIsValid,
-      bool HasExplicitContexts,
-      ReleaseRiskProjectionData Data,
-      IReadOnlyList<ProjectReleaseRiskProjection> Projections) {
-      public static ReleaseRiskProjectionSet Invalid => new(false, false, null, []);
-    }
-
     private ProjectReleaseRiskProjection LegacyProjection(
       ReleaseRiskProjectionData data,
       CancellationToken cancellationToken) {

@@ -38,7 +38,7 @@ public static class RestoreDrillProbe
 {
     private const long MaxExpandedArchiveBytes = 1024L * 1024 * 1024;
     private const int MaxArchiveEntries = 50_000;
-    public const long MaxArchiveBytes = 128L * 1024 * 1024;
+    public const long MaximumArchiveBytes = 128L * 1024 * 1024;
     private const string AdminDatabaseFileName = "garravio.sqlite";
     private const string KeyDirectory = "DataProtectionKeys/";
     private const int MaxKeyXmlBytes = 256 * 1024;
@@ -49,7 +49,7 @@ public static class RestoreDrillProbe
     {
         try
         {
-            if (!stream.CanSeek || stream.Length > MaxArchiveBytes || stream.Length == 0)
+            if (!stream.CanSeek || stream.Length > MaximumArchiveBytes || stream.Length == 0)
                 throw new InvalidDataException("Unexpected archive size or stream.");
             return new ZipArchive(stream, ZipArchiveMode.Read, leaveOpen);
         }
