@@ -85,6 +85,32 @@ namespace System
                 rng.GetBytes(data);
             }
         }
+
+        public static string Replace(this string s, string oldValue, string newValue, StringComparison comparisonType)
+        {
+            var result = new System.Text.StringBuilder();
+            int start = 0, index;
+            while ((index = s.IndexOf(oldValue, start, comparisonType)) >= 0)
+            {
+                result.Append(s, start, index - start).Append(newValue);
+                start = index + oldValue.Length;
+            }
+            return result.Append(s, start, s.Length - start).ToString();
+        }
+
+        extension(Convert)
+        {
+            public static string ToHexString(byte[] inArray) => BitConverter.ToString(inArray).Replace("-", "");
+        }
+
+        extension(System.Security.Cryptography.SHA256)
+        {
+            public static byte[] HashData(byte[] source)
+            {
+                using var sha = System.Security.Cryptography.SHA256.Create();
+                return sha.ComputeHash(source);
+            }
+        }
     }
 }
 

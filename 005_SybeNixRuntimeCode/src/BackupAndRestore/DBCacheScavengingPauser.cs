@@ -1,7 +1,6 @@
 using System;
 using SybeNix.PlugInConnector;
 using SybeNix.Runtime.Code.BusinessLogic.Projects;
-using Ralvenor.VoyagerLibrary.Core.Cache;
 using Ralvenor.VoyagerLibrary.Core.Data.Caching;
 using Ralvenor.VoyagerLibrary.Core.Logging;
 
@@ -19,9 +18,9 @@ namespace SybeNix.Runtime.Code.BackupAndRestore
 		private readonly bool _enable;
 		private readonly Project _webProject;
 
-		public DBCacheScavengingPauser(bool enable, DataCacheManager cacheManager, Project webProject, bool closeWebProject)
+		public DBCacheScavengingPauser(bool pause, DataCacheManager cacheManager, Project webProject, bool closeWebProject = false)
 		{
-			this._enable = enable;
+			this._enable = pause;
 			if (this._enable)
 			{
 				this._cacheManager = cacheManager;

@@ -765,7 +765,7 @@ namespace SybeNix.Runtime.Code.LdapServices
             LdapUserInfo hit = GetUserInfoByDN(distinguishedName);
             // A missing user gives NotFound with a null User; directory errors propagate as
             // exceptions, not as a status.
-            return new LdapUserLookupResult(hit == null ? LdapUserLookupStatus.NotFound : LdapUserLookupStatus.Ok, hit);
+            return new LdapUserLookupResult(hit == null ? LdapUserLookupStatus.NotFound : LdapUserLookupStatus.Found, hit);
         }
         #endregion
     }

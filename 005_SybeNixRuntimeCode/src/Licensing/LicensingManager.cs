@@ -1,8 +1,8 @@
 using System;
 using System.Collections.Generic;
-using Ralvenor.VoyagerLibrary.Common;
-using Ralvenor.VoyagerLibrary.Tools;
-using Ralvenor.VoyagerLibrary.Tools.Storage;
+using Ralvenor.VoyagerLibrary.Core.Common;
+using Ralvenor.VoyagerLibrary.Core.Tools.Text;
+using Ralvenor.VoyagerLibrary.Core.Tools.Storage;
 using SybeNix.LicensingV04.Code.Licensing;
 using SybeNix.Runtime.Code.AppHost;
 using SybeNix.RuntimeBase.Code.Config;
@@ -106,7 +106,7 @@ namespace SybeNix.Runtime.Code.Licensing
         }
         #region IActivatableCache Members
 
-        Ralvenor.VoyagerLibrary.Data.Caching.DataCacheManagerStatusInformation Caching.IActivatableCache.StatusInformation
+        Ralvenor.VoyagerLibrary.Core.Data.Caching.DataCacheManagerStatusInformation Caching.IActivatableCache.StatusInformation
         {
             // No status information is provided for this cache.
             get { return null; }
@@ -192,16 +192,16 @@ namespace SybeNix.Runtime.Code.Licensing
             LicenseKeyer k = new LicenseKeyer();
             k.Initialize(licenseName, licenseNo);
 
-            if ((LicenseCodes.WebServer & code) != 0)
+            if ((LicenseCodes.WebAccess & code) != 0)
                 if (k.ApplicationIsLicensed(ApplicationID.SybeNixWebServer))
                     return true;
 
-            if ((LicenseCodes.WebUserPlugin & code) != 0)
+            if ((LicenseCodes.WebAccess & code) != 0)
                 if (k.ApplicationIsLicensed(ApplicationID.SybeNixTfsClientPlugin))
                     return true;
 
             if ((LicenseCodes.WindowsClient & code) != 0)
-                if (!HasLicenseCode(LicenseCodes.WindowsClient, licenseName, licenseNo))
+                if (k.ApplicationIsLicensed(ApplicationID.SybeNixWindowsClient))
                     return true;
 
             return false;

@@ -3,7 +3,6 @@ using Ralvenor.VoyagerLibrary.Core.Common;
 using ZetaShortPaths;
 using SybeNix.Runtime.Code.BusinessLogic.Projects;
 using SybeNix.Runtime.Code.Helper;
-using SybeNix.Runtime.Code.Helper.Database;
 using System.IO;
 using SybeNix.Runtime.Code.BackupAndRestore.Backup.Targets;
 

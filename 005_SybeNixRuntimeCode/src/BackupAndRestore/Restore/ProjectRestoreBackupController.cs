@@ -179,7 +179,7 @@ namespace SybeNix.Runtime.Code.BackupAndRestore.Restore
             vdbFilePath.Directory.GetFiles("*.ztproj").ForEach(projFile =>
             {
                 var temp = projFile.ChangeExtension(".temp-ztproj");
-                projFile.MoveTo(temp);
+                projFile.MoveTo(temp.FullName);
             });
             try
             {
@@ -190,13 +190,14 @@ namespace SybeNix.Runtime.Code.BackupAndRestore.Restore
                 vdbFilePath.Directory.GetFiles("*.temp-ztproj").ForEach(projFile =>
                 {
                     var temp = projFile.ChangeExtension(".ztproj");
-                    projFile.MoveTo(temp);
+                    projFile.MoveTo(temp.FullName);
                 });
             }
 
             ProjectMover mover = new ProjectMover(
                 sourceConfiguration,
-                destinationConfiguration
+                destinationConfiguration,
+                _ => { }
             );
             mover.Move();
             var resultConnectionString = new SmartConnectionString(sqlServerConnectionStringBuilder.ConnectionString,

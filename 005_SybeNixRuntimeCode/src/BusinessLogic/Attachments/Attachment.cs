@@ -16,6 +16,7 @@ using SybeNix.Runtime.Code.Sys;
 using SybeNix.Runtime.Properties;
 
 namespace SybeNix.Runtime.Code.BusinessLogic.Attachments;
+using Path = System.IO.Path;
 
 /// <summary>
 /// A file attached to a parent object, either stored in the project's attachment folder or linked

@@ -15,6 +15,7 @@ using Ralvenor.VoyagerLibrary.Core.Data.Caching;
 
 namespace SybeNix.Runtime.Code.BusinessLogic.Attachments
 {
+    using Path = System.IO.Path;
 	/// <summary>
 	/// Manager for attachment objects.
 	/// </summary>

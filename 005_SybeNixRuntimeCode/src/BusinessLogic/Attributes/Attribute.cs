@@ -100,10 +100,10 @@ namespace SybeNix.Runtime.Code.BusinessLogic.Attributes
                     return string.Empty;
                 }
 
-                AttributeStyleField? field = AttributeStyleField;
+                AttributeStyleField? @field = AttributeStyleField;
                 // Without a style field the raw Value is returned unformatted.
-                return (!IsNullOrEmpty(field))
-                    ? field.FormatValue(_value, this, false)
+                return (!IsNullOrEmpty(@field))
+                    ? @field.FormatValue(_value, this, false)
                     : Value;
             }
         }
@@ -117,9 +117,9 @@ namespace SybeNix.Runtime.Code.BusinessLogic.Attributes
                     return string.Empty;
                 }
 
-                AttributeStyleField? field = AttributeStyleField;
-                return (!IsNullOrEmpty(field))
-                    ? field.FormatValue(_value, this, true)
+                AttributeStyleField? @field = AttributeStyleField;
+                return (!IsNullOrEmpty(@field))
+                    ? @field.FormatValue(_value, this, true)
                     : Value;
             }
         }
@@ -157,9 +157,9 @@ namespace SybeNix.Runtime.Code.BusinessLogic.Attributes
         {
             get
             {
-                AttributeStyleField? field = AttributeStyleField;
-                return (!IsNullOrEmpty(field))
-                    ? field.AttributeStyle
+                AttributeStyleField? @field = AttributeStyleField;
+                return (!IsNullOrEmpty(@field))
+                    ? @field.AttributeStyle
                     : null;
             }
         }

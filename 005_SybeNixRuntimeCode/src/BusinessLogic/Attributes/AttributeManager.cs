@@ -4,7 +4,6 @@ using System.Data;
 using System.Data.Common;
 using System.Linq;
 using System.Transactions;
-using DevExpress.Data.Access;
 using Ralvenor.VoyagerLibrary.Core.Data;
 using Ralvenor.VoyagerLibrary.Core.Data.Abstract;
 using Ralvenor.VoyagerLibrary.Core.Data.Caching;

@@ -14,7 +14,7 @@ using SybeNix.Runtime.Properties;
 using Ralvenor.VoyagerLibrary.Core.Data;
 using Ralvenor.VoyagerLibrary.Core.Data.Caching;
 using Ralvenor.VoyagerLibrary.Core.Common;
-using AttributeMaterialization = SybeNix.Runtime.Code.BusinessLogic.Base.AttributeMaterialization;
+using AttributeMaterialization = SybeNix.Runtime.Code.BusinessLogic.Attributes.AttributeMaterialization;
 
 namespace SybeNix.Runtime.Code.BusinessLogic.Attributes
 {

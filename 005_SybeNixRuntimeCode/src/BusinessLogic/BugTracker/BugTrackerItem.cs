@@ -134,7 +134,7 @@ namespace SybeNix.Runtime.Code.BusinessLogic.BugTracker
         {
             get
             {
-                return Properties.Resources.SR_Attachment_UserReadableObjectType_BugTrackerItem;
+                return Runtime.Properties.Resources.SR_Attachment_UserReadableObjectType_BugTrackerItem;
             }
         }
 
@@ -272,7 +272,7 @@ namespace SybeNix.Runtime.Code.BusinessLogic.BugTracker
                 var id = AlternativeIssueIDIntelligent;
                 // Null only when both IDs yield empty text, which does not happen while IssueID
                 // falls back to a number.
-                return !string.IsNullOrEmpty(id) ? string.Format(Properties.Resources.BugTrackerID0, id) : null;
+                return !string.IsNullOrEmpty(id) ? string.Format(Runtime.Properties.Resources.BugTrackerID0, id) : null;
             }
         }
 

@@ -109,8 +109,8 @@ namespace SybeNix.Runtime.Code.BusinessLogic.BugTracker
         public void CopyBugTrackerItemsFromTo(Project destinationProject, IBugTrackerAware source, IBugTrackerAware destination)
         {
             // Both sides need a database ID, because the copies are keyed by destination.ID.
-            if (source.ID <= 0) throw new ArgumentException(Properties.Resources.SR_AttachmentManager_CopyAttachmentsFromTo_StoredBeforeCopying, "source");
-            if (destination.ID <= 0) throw new ArgumentException(Properties.Resources.SR_AttachmentManager_CopyAttachmentsFromTo_StoredBeforeCopying, "destination");
+            if (source.ID <= 0) throw new ArgumentException(Runtime.Properties.Resources.SR_AttachmentManager_CopyAttachmentsFromTo_StoredBeforeCopying, "source");
+            if (destination.ID <= 0) throw new ArgumentException(Runtime.Properties.Resources.SR_AttachmentManager_CopyAttachmentsFromTo_StoredBeforeCopying, "destination");
 
             var sourceBugTrackerItems = GetBugTrackerItemsForObject(source);
             if (sourceBugTrackerItems.Count > 0)

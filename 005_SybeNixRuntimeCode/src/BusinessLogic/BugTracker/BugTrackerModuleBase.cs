@@ -267,7 +267,7 @@ namespace SybeNix.Runtime.Code.BusinessLogic.BugTracker
             // leaves the item recorded.
             bugTrackerItem.Store();
 
-            new ChainingManager(this.BugTrackerItemManager.Project).LinkChainElementToOtherChainElement(bugTrackerItem, bugTrackerAware);
+            new ChainingManager(this.BugTrackerItemManager.Project).LinkChainElementToOtherChainElement(bugTrackerItem, (IChainElement)bugTrackerAware);
             var btAddedProvider = (ProjectPropertyGridProvider)Project.Context.Host.BugTrackerModule.GetPropertyGridProvider(Project);
             var backlink = new NoteAddInformation
             {

@@ -1,6 +1,5 @@
 namespace SybeNix.Runtime.Code.BusinessLogic.ChangeImpact;
 
-using Data.Abstract;
 using Permissions;
 using Projects;
 using Projects.ReleaseContexts.Acceptance;

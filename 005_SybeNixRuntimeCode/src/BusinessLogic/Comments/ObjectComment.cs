@@ -21,3 +21,8 @@ public sealed record ObjectCommentPage(IReadOnlyList<ObjectCommentEntry> Comment
 /// Created is false when no new comment was made.
 /// </summary>
 public sealed record ObjectCommentAddResult(ObjectCommentEntry Comment, bool Created, int? ReplyAuthorId = null);
+
+/// <summary>
+/// A person that can be mentioned in a comment: user id, display name and sign-in name.
+/// </summary>
+public sealed record ObjectCommentPerson(int Id, string Name, string SamName);

@@ -19,6 +19,7 @@ using SybeNix.Runtime.Code.BusinessLogic.TestUnitsAndCases.Versioning;
 using SybeNix.Runtime.Code.BusinessLogic.UserManagement;
 
 namespace SybeNix.Runtime.Code.BusinessLogic.ExploratoryTesting;
+using Path = System.IO.Path;
 
 public sealed partial class ExploratoryTestingService
 {

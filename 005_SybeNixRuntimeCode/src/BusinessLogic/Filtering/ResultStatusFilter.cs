@@ -50,7 +50,7 @@ public static class ResultStatusFilterPermissions
 		var setting = project.Settings.GuiSettings.FirstOrDefault(static setting => setting.Element == GuiElement.Filter);
 		var role = setting is null ? GuiElementDefaultRoleAttribute.GetDefaultRole(GuiElement.Filter) : setting.Role;
 		var userRole = role.MapRole();
-		// When the role does not map to a user role, only Everyone grants access.
-		return role is GuiUserRole.Everyone || userRole.HasValue && user.HasRoleOrGreater(userRole.Value);
+		// When the role does not map to a user role, only All grants access.
+		return role is GuiUserRole.All || userRole.HasValue && user.HasRoleOrGreater(userRole.Value);
 	}
 }

@@ -13,6 +13,12 @@ namespace SybeNix.Runtime.Code.BusinessLogic.Notifications
         ReviewStatusChanged   = 6,
         AcceptanceResponded   = 7,
         RequirementTicketConflict = 8,
+        CommentAdded          = 9,
+        CommentMention        = 10,
+        CommentReply          = 11,
+        ReminderDue           = 12,
+        ReviewRequested       = 13,
+        ReviewResultChanged   = 14,
     }
 
     /// <summary>
@@ -25,6 +31,8 @@ namespace SybeNix.Runtime.Code.BusinessLogic.Notifications
         TestCase         = 3,
         RequirementChapter = 4,
         TestResult       = 5,
-        Release          = 6
+        Release          = 6,
+        ObjectOwnedByUser = 7,
+        RelatedObject    = 8
     }
 }

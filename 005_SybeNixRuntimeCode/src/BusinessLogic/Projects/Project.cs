@@ -20,6 +20,7 @@ using SybeNix.Runtime.Code.App;
 using SybeNix.Runtime.Code.AppHost;
 using SybeNix.Runtime.Code.BusinessLogic.Attachments;
 using SybeNix.Runtime.Code.BusinessLogic.Attributes;
+using Attribute = SybeNix.Runtime.Code.BusinessLogic.Attributes.Attribute;
 using SybeNix.Runtime.Code.BusinessLogic.Base;
 using SybeNix.Runtime.Code.BusinessLogic.BugTracker;
 using SybeNix.Runtime.Code.BusinessLogic.ChangeLog;

@@ -6,6 +6,7 @@ using System.Linq;
 using ZetaShortPaths;
 
 namespace SybeNix.Runtime.Code.BusinessLogic.Projects;
+using Path = System.IO.Path;
 public sealed class ProjectHelper
 {
 	public const string LegacyFixProjectFileName = "SybeNix.ztproj";

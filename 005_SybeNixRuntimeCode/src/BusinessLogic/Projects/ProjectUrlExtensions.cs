@@ -5,6 +5,7 @@ using System.Linq;
 
 namespace SybeNix.Runtime.Code.BusinessLogic.Projects
 {
+    using Path = System.IO.Path;
     /// <summary>
     /// Builds identifiers for a project that can appear in URLs and file names.
     /// </summary>

@@ -144,7 +144,7 @@ public static partial class VendorMigrationPackageReader
         }
     }
 
-    private sealed record QTestCase(Row Row, System.Collections.Generic.SortedDictionary<int, (string Action, string Expected)> Steps);
+    private sealed record QTestCase(Row Row, System.Collections.Generic.SortedDictionary<int, (string ExpectedResult, string Action)> Steps);
 
     private sealed partial record XmlSource(Func<XElement, bool> Matches,
         Func<XElement, List<VendorMigrationDiagnostic>, int, Sheet?> Read);

@@ -4,7 +4,6 @@ using System.Xml;
 using DevExpress.Office;
 using DevExpress.Spreadsheet;
 using DevExpress.XtraSpreadsheet.Import;
-using SybeNix.ProviderMigration;
 
 namespace SybeNix.Runtime.Code.BusinessLogic.ProviderMigration;
 

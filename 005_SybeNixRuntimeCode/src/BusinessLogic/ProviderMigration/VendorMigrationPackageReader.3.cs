@@ -6,6 +6,8 @@ using System.Text.Json;
 
 namespace SybeNix.Runtime.Code.BusinessLogic.ProviderMigration;
 
+using Path = System.IO.Path;
+
 public static partial class VendorMigrationPackageReader
 {
     /// <summary>
@@ -120,7 +122,7 @@ public static partial class VendorMigrationPackageReader
                 return;
             }
             // Issue keys are stored upper-cased. A missing tag gives null, not an empty string.
-            cases.Add(new(id, scenario.Name.Trim(), rendered, "", "",
+            cases.Add(new(id, scenario.Name.Trim(), "", rendered, "", new(), [],
                 ZephyrIssueKey: zephyr.Length == 0 ? null : zephyr[0].ToUpperInvariant(),
                 XrayIssueKey: xray.Length == 0 ? null : xray[0].ToUpperInvariant()));
             // The ready diagnostic carries an empty file name, unlike limit diagnostics, which
@@ -403,9 +405,9 @@ public static partial class VendorMigrationPackageReader
             {
                 "testrail" => ReadTestRailLatestResults(workbook, caseIds, rowLimit),
                 "azure-test-plans" => ReadNativeJsonLatestResults(
-                    workbook, caseIds, rowLimit, includeExecutedAt: false),
+                    workbook, caseIds, rowLimit, qase: false),
                 "qase" => ReadNativeJsonLatestResults(
-                    workbook, caseIds, rowLimit, includeExecutedAt: true),
+                    workbook, caseIds, rowLimit, qase: true),
                 "zephyr" => ReadZephyrLatestResults(workbook, caseIds, rowLimit),
                 "qtest" => ReadQTestLatestResults(workbook, caseIds, rowLimit),
                 _ => throw new VendorMigrationPackageException("InvalidWorkbook")
@@ -416,7 +418,7 @@ public static partial class VendorMigrationPackageReader
             throw new VendorMigrationPackageException("InvalidWorkbook");
         var diagnostics = new List<VendorMigrationDiagnostic>();
         var sheets = ReadSource(workbook, fileName, GetSourceAdapter("neutral"), diagnostics,
-            optional: true, background ? BackgroundCaseLimit : StandardCaseLimit);
+            normalize: true, background ? BackgroundCaseLimit : StandardCaseLimit);
         // A CSV has one unnamed sheet, so it is renamed to make the sheet lookup below succeed.
         if (csv) sheets[0] = sheets[0] with { Name = LatestResultsSheet };
         if (sheets.Count(sheet => sheet.Name.Equals(LatestResultsSheet,

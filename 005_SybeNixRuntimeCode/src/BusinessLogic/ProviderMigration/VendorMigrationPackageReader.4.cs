@@ -12,6 +12,8 @@ using SybeNix.Runtime.Code;
 
 namespace SybeNix.Runtime.Code.BusinessLogic.ProviderMigration;
 
+using Path = System.IO.Path;
+
 public static partial class VendorMigrationPackageReader
 {
 	#region Latest results
@@ -82,7 +84,7 @@ public static partial class VendorMigrationPackageReader
 		var adapter = GetSourceAdapter(provider);
 		var diagnostics = new List<VendorMigrationDiagnostic>();
 		var sheets = ReadSource(workbook, fileName, adapter, diagnostics,
-			includeNativeAttachments: true, caseLimit);
+			normalize: true, caseLimit);
 		var table = FindSourceTable(sheets, adapter);
 
 		var columns = ResolveMapping(table, mapping);
@@ -138,7 +140,7 @@ public static partial class VendorMigrationPackageReader
 		var mappedColumns = omitted.Select(column => column.Key).ToArray();
 		return ReadPackage(sourceLabel, outputSheets, files, diagnostics, attributes,
 			mappedColumns, caseLimit,
-			mapLatestResults: includeKnownImportOnlySheets);
+			acceptsJiraCompanions: includeKnownImportOnlySheets);
 	}
 
 	private static Dictionary<string, int> ResolveMapping(

@@ -8,6 +8,8 @@ using System.Text.Json;
 
 namespace SybeNix.Runtime.Code.BusinessLogic.ProviderMigration;
 
+using Path = System.IO.Path;
+
 public static partial class VendorMigrationPackageReader
 {
     private static void AddNativeJsonResult(

@@ -5,6 +5,8 @@ using System.Xml.Linq;
 
 namespace SybeNix.Runtime.Code.BusinessLogic.ProviderMigration;
 
+using Path = System.IO.Path;
+
 public static partial class VendorMigrationPackageReader
 {
     private static VendorMigrationRelationship[] ReadRelationships(
@@ -75,7 +77,7 @@ public static partial class VendorMigrationPackageReader
     /// <summary>
     /// The order follows SourceAdapters, which also decides detection order.
     /// </summary>
-    public static IReadOnlyList<string> Providers { get; } = SourceAdapters.Select(adapter => adapter.Id).ToArray();
+    public static IReadOnlyList<string> Providers => SourceAdapters.Select(adapter => adapter.Id).ToArray();
 
     private static SourceAdapter GetSourceAdapter(string? provider)
     {

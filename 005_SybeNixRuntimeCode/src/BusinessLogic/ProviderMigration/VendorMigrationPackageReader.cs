@@ -22,18 +22,16 @@ public static partial class VendorMigrationPackageReader
     private const int StandardRowLimit = 10_000;
     private const int BackgroundRowLimit = 100_000;
 
+    // The sheets and Cases columns of the neutral package, as its readers read them.
     private static readonly HashSet<string> KnownSheets = new(StringComparer.Ordinal)
     {
-        "Issues", "Attachments", "Comments", "Substeps", "Testplans", "TestCases",
-        "Links", "LinkTypes", "Executions", "StepExecutions", "ExecutionComments",
-        "ExecutionAttachments", "StepExecutionAttachments", "ExecutionAttributes",
-        "StepExecutionAttributes"
+        "Cases", "Attachments", "Attributes", "Relationships"
     };
 
     private static readonly string[] RequiredCaseFields =
-        ["priority", "title", "folderPath", "status", "releaseVersion", "sprintVersion", "createdOn"];
+        ["ExternalId", "Name"];
     private static readonly string[] OptionalCaseFields =
-        ["achievedMilestones", "attributes", "links", "variableSetName", "steps", "attachments"];
+        ["FolderPath", "Description", "Prerequisites", "Steps", "ExpectedResult"];
     public const int MaxGherkinBytes = 1_048_576;
     private const int MaxGherkinFieldChars = 100_000;
     private const int MaxGherkinProjectedChars = 2_000_000;

@@ -28,7 +28,7 @@ public static partial class VendorMigrationService
             {
                 // A single import style is created lazily and shared by every new field that has
                 // no style of its own.
-                var style = binding.Style ?? createdStyle ??= CreateImportStyle(project, input);
+                var style = binding.Style ?? (createdStyle ??= CreateImportStyle(project, input));
                 field = project.AttributeManager.CreateNewAttributeStyleField();
                 field.AttributeStyle = style;
                 field.Name = binding.Name;
@@ -136,7 +136,7 @@ public static partial class VendorMigrationService
             // 10-character suffix, at most 240 title characters are kept.
             var title = import.Title[..Math.Min(import.Title.Length, 250 - suffix.Length)] + suffix;
             var runId = StoreImportedResultRun(project, user, transaction, import.PlanId, import.EnvironmentId,
-                source, title, run.Results, targets, token, allowRepeated: true);
+                source, title, run.Results, targets, token, exclusiveSource: false);
             imported.Add(new VendorMigrationImportedRun(run.ExecutionKey, runId));
         }
         // Validation rejects an empty history, so the list holds at least one run and the last run

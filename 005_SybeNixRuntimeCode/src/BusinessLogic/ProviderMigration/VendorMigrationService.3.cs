@@ -10,6 +10,8 @@ using SybeNix.Runtime.Code.BusinessLogic.UserManagement;
 
 namespace SybeNix.Runtime.Code.BusinessLogic.ProviderMigration;
 
+using Path = System.IO.Path;
+
 public static partial class VendorMigrationService
 {
     private static Preparation Prepare(Project project, User user, VendorMigrationPackage package, int targetUnitId,
@@ -225,7 +227,7 @@ public static partial class VendorMigrationService
                 package.ResultImport != null || package.ExecutionHistory != null || package.Relationships.Length != 0 ||
                 package.FieldDecisions is { Count: > 0 } || package.Cases.Any(item => string.IsNullOrWhiteSpace(item.Description) ||
                     string.IsNullOrWhiteSpace(item.Prerequisites) || string.IsNullOrWhiteSpace(item.ExpectedResult) ||
-                    item.Steps.Any(step => string.IsNullOrWhiteSpace(step.Step))))
+                    string.IsNullOrWhiteSpace(item.Steps)))
                 throw Error("Invalid");
         }
         // Totals across the package: at most 500 steps and 64 MiB of attachments, which is

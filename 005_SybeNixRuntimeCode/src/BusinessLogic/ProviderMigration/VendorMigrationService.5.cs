@@ -22,6 +22,8 @@ using SybeNix.Runtime.Code.BusinessLogic.UserManagement;
 
 namespace SybeNix.Runtime.Code.BusinessLogic.ProviderMigration;
 
+using Path = System.IO.Path;
+
 public static partial class VendorMigrationService
 {
     private static int? FindExistingResultRun(Project project, User user, ReleaseReviewTransaction transaction,

@@ -34,18 +34,18 @@ public static partial class VendorMigrationService
 			// Results are cached per id, including null, so a target linked many times is read and
 			// permission-checked once.
 			if (verified.TryGetValue(id, out var cached)) return cached;
-			var origin = ReadSetting<Origin>(ghq, ghs, OriginKey(ghu, externalId, ght.UniqueID, false));
+			var origin = ReadSetting<Origin>(project, tx, OriginKey(sourceKey, externalId, area.UniqueID, false));
 			TestCase result = null;
 			// The stored origin must point to this id, project and area; a stale or foreign record
 			// yields null rather than an error.
-			if (origin != null && origin.Id == id && origin.Project == ghq.UniqueID && origin.Area == ght.UniqueID)
+			if (origin != null && origin.Id == id && origin.Project == project.UniqueID && origin.Area == area.UniqueID)
 			{
-				var hidden = ReadCase(ghq, id);
+				var hidden = ReadCase(project, id);
 				if (hidden != null && hidden.UniqueID == origin.Object)
 				{
 					// Permission is checked before the hash, so a forbidden case fails even when
 					// its content still matches.
-					if (!ghq.ObjectPermissionManager.HasReusableStepPermission(ghs, ghr, hidden, true)) throw Error("Forbidden", null);
+					if (!project.ObjectPermissionManager.HasReusableStepPermission(tx, user, hidden, true)) throw Error("Forbidden", null);
 					// A case edited since import no longer matches the applied hash and is treated
 					// as changed.
 					if (LiveHash(hidden) == origin.AppliedHash) result = hidden;

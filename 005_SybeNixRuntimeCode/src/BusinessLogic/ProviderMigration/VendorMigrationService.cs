@@ -9,17 +9,14 @@ using Ralvenor.VoyagerLibrary.Core.Common;
 using Ralvenor.VoyagerLibrary.Core.Logging;
 using Ralvenor.VoyagerLibrary.Core.Tools;
 using SybeNix.Runtime.Code.BusinessLogic.Attributes;
-using SybeNix.Runtime.Code.BusinessLogic.Gherkin;
 using SybeNix.Runtime.Code.BusinessLogic.Hierarchy;
 using SybeNix.Runtime.Code.BusinessLogic.Projects;
 using SybeNix.Runtime.Code.BusinessLogic.Projects.ReleaseContexts.Acceptance;
 using SybeNix.Runtime.Code.BusinessLogic.Requirements;
-using SybeNix.Runtime.Code.BusinessLogic.TestRuns;
 using SybeNix.Runtime.Code.BusinessLogic.TestUnitsAndCases.TestCases;
 using SybeNix.Runtime.Code.BusinessLogic.TestUnitsAndCases.TestUnits;
 using SybeNix.Runtime.Code.BusinessLogic.TestUnitsAndCases.Versioning;
 using SybeNix.Runtime.Code.BusinessLogic.UserManagement;
-using SybeNix.Runtime.Code.Core.DataAccess.ConnectionMgt;
 
 namespace SybeNix.Runtime.Code.BusinessLogic.ProviderMigration;
 
@@ -192,8 +189,8 @@ public static partial class VendorMigrationService
             {
                 test.TestUnit = ResolveFolder(project, user, tx, prepared.Unit, entry.Source.FolderPath, true);
             }
-            scopes.Push(TestCaseVersionService.BeginChange(test, user, revision: operationId.ToString("D"),
-                source: source));
+            scopes.Push(TestCaseVersionService.BeginChange(test, user, operationID: operationId.ToString("D"),
+                note: source));
             test.Title = entry.Source.Name;
             test.DescriptionRaw = ImportText(project, entry.Source.Description);
             if (entry.Target == null)

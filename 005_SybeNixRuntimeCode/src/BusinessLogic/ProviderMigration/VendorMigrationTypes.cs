@@ -13,7 +13,9 @@ namespace SybeNix.Runtime.Code.BusinessLogic.ProviderMigration
 		string Description,
 		string ExpectedResult,
 		Dictionary<string, string> Attributes,
-		VendorMigrationAttachment[] Attachments
+		VendorMigrationAttachment[] Attachments,
+		string ZephyrIssueKey = null,
+		string XrayIssueKey = null
 	)
 	{
 		/// <summary>
@@ -46,7 +48,7 @@ namespace SybeNix.Runtime.Code.BusinessLogic.ProviderMigration
 		string Sheet,
 		int Row,
 		string Detail,
-		bool BlocksImport
+		bool BlocksImport = false
 	);
 
 	public sealed class VendorMigrationPackageException : Exception

@@ -1,8 +1,9 @@
 using System;
 using System.Data;
 using Aspose.Cells;
-using Ralvenor.VoyagerLibrary.Logging;
 using ZetaLongPaths;
+using Ralvenor.VoyagerLibrary.Core.Logging;
+using SybeNix.Runtime.Code.AppHost;
 using SybeNix.Runtime.Code.BusinessLogic.Projects;
 using SybeNix.Runtime.Properties;
 
@@ -29,14 +30,14 @@ namespace SybeNix.Runtime.Code.BusinessLogic.Reporting
         public ZlpFileInfo CheckFindExcelTemplateFilePath(string fileName)
         {
             string templateFilePath = ZlpPathHelper.Combine(@"_Export\", fileName);
-            ZlpFileInfo templateExcelFilePath = Project.MakeTemplateFilePath(templateFilePath);
+            ZlpFileInfo templateExcelFilePath = Project.MakeTemplateFilePath(templateFilePath) is FileInfo projectTemplate ? new ZlpFileInfo(projectTemplate.FullName) : null;
             // The project may return null, or a path that does not exist. Either way the host
             // lookup is used.
             if (templateExcelFilePath != null && templateExcelFilePath.Exists)
             {
                 return templateExcelFilePath;
             }
-            return Project.Context.Host.MakeTemplateFilePath(templateFilePath, false);
+            return Project.Context.Host.MakeTemplateFilePath(templateFilePath, false) is FileInfo hostTemplate ? new ZlpFileInfo(hostTemplate.FullName) : null;
         }
 
         public void Export(DataView view,
@@ -156,7 +157,7 @@ namespace SybeNix.Runtime.Code.BusinessLogic.Reporting
             foreach (string macroName in Project.Context.Host.FilePathMacroNames)
             {
                 string randomName = "$(" + macroName + ")";
-                replace(workbook, macroName, Project.Context.Host.ExpandPlaceHolders(randomName));
+                replace(workbook, macroName, ((IPlaceholdersExpander)Project.Context.Host).ExpandPlaceHolders(randomName));
             }
         }
 
@@ -203,7 +204,7 @@ namespace SybeNix.Runtime.Code.BusinessLogic.Reporting
             foreach (string macroName in Project.Context.Host.FilePathMacroNames)
             {
                 string randomName = "$(" + macroName + ")";
-                replace(table, macroName, Project.Context.Host.ExpandPlaceHolders(randomName));
+                replace(table, macroName, ((IPlaceholdersExpander)Project.Context.Host).ExpandPlaceHolders(randomName));
             }
         }
 

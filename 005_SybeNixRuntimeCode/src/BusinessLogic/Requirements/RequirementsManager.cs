@@ -3,7 +3,6 @@ using System.Data;
 using System.Data.Common;
 using ZetaShortPaths;
 using SybeNix.Runtime.Code.BusinessLogic.Base;
-using SybeNix.Runtime.Code.BusinessLogic.Generic;
 using SybeNix.Runtime.Code.BusinessLogic.Projects;
 using SybeNix.Runtime.Code.BusinessLogic.Requirements.Models;
 using Ralvenor.VoyagerLibrary.Core.Data.Caching;

@@ -4,20 +4,9 @@ using System.Text.Encodings.Web;
 using System.Text.Json;
 using Microsoft.Data.SqlClient;
 using Newtonsoft.Json;
-using SybeNix.Runtime.Code.BusinessLogic.AccessControl.AccessRules;
-using SybeNix.Runtime.Code.BusinessLogic.Backup.Json;
-using SybeNix.Runtime.Code.BusinessLogic.Backup.Json.Serialization;
-using SybeNix.Runtime.Code.BusinessLogic.BusinessLogicBase;
-using SybeNix.Runtime.Code.BusinessLogic.Imports;
-using SybeNix.Runtime.Code.BusinessLogic.Model.Operations;
-using SybeNix.Runtime.Code.BusinessLogic.Model;
 using SybeNix.Runtime.Code.BusinessLogic.Projects;
-using SybeNix.Runtime.Code.BusinessLogic.Settings;
-using SybeNix.Runtime.Code.BusinessLogic.Steps;
-using SybeNix.Runtime.Code.BusinessLogic.Standards;
 using SybeNix.Runtime.Code.BusinessLogic.TestUnitsAndCases.TestCases;
 using SybeNix.Runtime.Code.BusinessLogic.TestUnitsAndCases.TestUnits;
-using SybeNix.Runtime.Code.BusinessLogic.UserManagement.RoleManagement.Permissions;
 namespace SybeNix.Runtime.Code.BusinessLogic.StandardsImport;
 
 public static partial class ProjectStandardImportService {
@@ -27,8 +16,6 @@ public static partial class ProjectStandardImportService {
   /// </summary>
   private sealed record PreparedUnit(PortableUnit Source, string Key, TestUnit Target,
     bool Skip, ProjectStandardImportContainerPreview Preview, TestUnit PermissionUnit);
-  private sealed partial record AttributeOwnership(int Version, Guid ProjectId,
-    Guid ObjectUniqueId, OwnedAttribute[] Items);
   private sealed partial record OriginRecord(Guid Target, string Key);
   /// <summary>
   /// Record equality compares Variants by reference, not by contents, so two lineages holding equal

@@ -64,10 +64,4 @@ public static partial class ProjectStandardImportService
       Dictionary<int, Guid> VariantIdentities,
       string[] Blockers);
 
-   private sealed partial record PortableSource(
-      Guid Actor,
-      Guid SourceProjectId,
-      PortableItem[] Items,
-      PortableUnit[] Units,
-      ProjectStandardImportSelection[] Selections);
 }

@@ -136,7 +136,7 @@ public static partial class ProjectStandardImportService {
         }
         return exception.InnerException is not null&&IsVistaTransactionConflict(exception.InnerException);
     }
-    static object DefinitionFingerprint(Project target)=>target.TestVariantManager.GetAllTestVariants().OrderBy(d=>d.ID).Select(d=>new{d.ID,d.UniqueID,d.Name,DescriptionRaw=d.GetDescriptionRaw(),Description=d.GetDescription(),d.OrderPosition,Values=d.Values.OrderBy(v=>v.ID).Select(v=>new{v.ID,v.UniqueID,v.Name,v.OrderPosition}).ToArray()}).ToArray();
+    static object DefinitionFingerprint(Project target)=>target.TestVariantManager.GetAllTestVariants().OrderBy(d=>d.ID).Select(d=>new{d.ID,d.UniqueID,d.Name,DescriptionRaw=d.GetDescriptionRaw(default),Description=d.GetDescription(default),d.OrderPosition,Values=d.Values.OrderBy(v=>v.ID).Select(v=>new{v.ID,v.UniqueID,v.Name,v.OrderPosition}).ToArray()}).ToArray();
     static void ValidateDefinitions(Project target,User user,ReleaseReviewTransaction tx,PortableItem source,List<string> blockers){ var existing=target.TestVariantManager.GetAllTestVariants();
         foreach(var definition in source.Content.VariantDefinitions){ var matches=existing.Where(d=>d.Name.Equals(definition.Name,StringComparison.OrdinalIgnoreCase)).ToArray();
             // A definition name is matched case-insensitively; more than one match, or one that

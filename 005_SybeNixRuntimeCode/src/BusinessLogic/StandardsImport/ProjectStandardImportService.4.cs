@@ -16,17 +16,18 @@ using Ralvenor.VoyagerLibrary.Core.Logging;
 
 namespace SybeNix.Runtime.Code.BusinessLogic.StandardsImport
 {
+    using Path = System.IO.Path;
     public static partial class ProjectStandardImportService
     {
         private static bool DefinitionMatches(TestVariant target, LibraryBaselineVariantDefinition definition, PortableItem source)
         {
             if (target.Name!=definition.Name) return false;
-            var raw=target.GetDescriptionRaw();
+            var raw=target.GetDescriptionRaw(default);
             // Image file names differ between projects, so each side replaces names with content
             // hashes before comparing; both the raw and the HTML description must match.
             if (NormalizeDefinitionImages(raw,target,null,null)!=
                 NormalizeDefinitionImages(definition.DescriptionRaw,null,source,definition.ID)) return false;
-            var html=target.GetDescription();
+            var html=target.GetDescription(default);
             return NormalizeDefinitionImages(html,target,null,null)==
                 NormalizeDefinitionImages(definition.DescriptionHtml,null,source,definition.ID);
         }

@@ -2,40 +2,17 @@ using Newtonsoft.Json;
 using System.Xml.Serialization;
 using Ralvenor.VoyagerLibrary.Core.Logging;
 using System.Text.RegularExpressions;
-using SybeNix.Runtime.Code.BusinessLogic.BugTrackers;
-using SybeNix.Runtime.Code.BusinessLogic.BugTrackers.Clients.Jira;
-using SybeNix.Runtime.Code.BusinessLogic.Notifications.EMailNotifications;
 using SybeNix.Runtime.Code.BusinessLogic.Projects;
 using SybeNix.Runtime.Code.BusinessLogic.Projects.LibraryBaselines;
-using SybeNix.Runtime.Code.BusinessLogic.Projects.ProjectVariants;
 using SybeNix.Runtime.Code.BusinessLogic.Projects.ReleaseContexts.Acceptance;
-using SybeNix.Runtime.Code.BusinessLogic.ProjectTypes;
-using SybeNix.Runtime.Code.BusinessLogic.RunnableTestCases;
-using SybeNix.Runtime.Code.BusinessLogic.RunnableTestSuites;
-using SybeNix.Runtime.Code.BusinessLogic.SourceCodeManagement.Milestones;
-using SybeNix.Runtime.Code.BusinessLogic.TestCyclesAndRuns;
-using SybeNix.Runtime.Code.BusinessLogic.TestCyclesAndRuns.TestRuns;
-using SybeNix.Runtime.Code.BusinessLogic.TestDataRows;
-using SybeNix.Runtime.Code.BusinessLogic.TestSteps;
-using SybeNix.Runtime.Code.BusinessLogic.TestSuites;
 using SybeNix.Runtime.Code.BusinessLogic.TestUnitsAndCases.ReusableTestSteps;
 using SybeNix.Runtime.Code.BusinessLogic.TestUnitsAndCases.TestCases;
 using SybeNix.Runtime.Code.BusinessLogic.TestUnitsAndCases.Versioning;
 using SybeNix.Runtime.Code.BusinessLogic.UserManagement;
-using SybeNix.Runtime.Code.Data.DAL.Tables;
-using SybeNix.Runtime.Code.Data.DAL.Tables.Import.Temp;
-using SybeNix.Runtime.Code.Data.DAL.Tables.Import.Temp.TFS2010;
-using SybeNix.Runtime.Code.Helpers;
-using SybeNix.Runtime.Code.Notifications.EMailNotifications.Events;
 using Ralvenor.VoyagerLibrary.Core.Data;
-using Ralvenor.VoyagerLibrary.Core.Data.Managers;
-using Ralvenor.VoyagerLibrary.Core.Diagnostics;
-using Ralvenor.VoyagerLibrary.Core.Licenses;
-using SybeNix.Runtime.Code.BusinessLogic.TestDataSets;
-using SybeNix.Runtime.Code.BusinessLogic.TestExecutionEnvironments;
-using SybeNix.Runtime.Code.BusinessLogic.TestServers;
 
 namespace SybeNix.Runtime.Code.BusinessLogic.StandardsImport;
+using Path = System.IO.Path;
 
 public static partial class ProjectStandardImportService
 {
@@ -173,11 +150,9 @@ public static partial class ProjectStandardImportService
             LogCentral.Current.Warn(exception, $"Source reference for standard case {testCaseId} is unavailable.");
             return UnavailableOrigin(local);
         }
-        // SingleOrDefault throws if the baseline lists the same target and revision twice, so
-        // duplicates surface as an error instead of an arbitrary pick.
-        var identity = baseline.Sources.SingleOrDefault(item =>
-            item.TargetObject == local.TargetUniqueId && item.Revision == local.AppliedRevisionId);
-        var item = identity == null ? null : baseline.Items.SingleOrDefault(item => item.ObjectUniqueId == identity.SourceObject && item.ObjectID == identity.SourceId);
+        // SingleOrDefault throws if the baseline lists the same source case twice, so duplicates
+        // surface as an error instead of an arbitrary pick.
+        var item = baseline.Items.SingleOrDefault(item => item.ObjectType == "TestCases" && item.ObjectID == local.SourceTestCaseId);
         if (item == null) return UnavailableOrigin(local);
         // The origin is read again after the source lookup in a fresh transaction; if it changed
         // meanwhile, the source details are withheld.

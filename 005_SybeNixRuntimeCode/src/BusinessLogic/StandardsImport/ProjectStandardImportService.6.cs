@@ -5,35 +5,18 @@ using Newtonsoft.Json.Linq;
 using Ralvenor.VoyagerLibrary.Core.Logging;
 using SybeNix.Runtime.Code;
 using SybeNix.Runtime.Code.BusinessLogic.Attachments;
-using SybeNix.Runtime.Code.BusinessLogic.Data;
-using SybeNix.Runtime.Code.BusinessLogic.Invitations;
-using SybeNix.Runtime.Code.BusinessLogic.ManagementOverview;
-using SybeNix.Runtime.Code.BusinessLogic.ManagementOverview.ViewsAndFilters;
 using SybeNix.Runtime.Code.BusinessLogic.Projects;
 using SybeNix.Runtime.Code.BusinessLogic.Projects.LibraryBaselines;
-using SybeNix.Runtime.Code.BusinessLogic.TestExecution.ExecutionExtractsAndReports;
-using SybeNix.Runtime.Code.BusinessLogic.TestExecution.ReadyToTestStatus;
-using SybeNix.Runtime.Code.BusinessLogic.TestExecution.Reporting;
-using SybeNix.Runtime.Code.BusinessLogic.TestExecution.Summaries;
-using SybeNix.Runtime.Code.BusinessLogic.TestPlanning.DataLookups;
-using SybeNix.Runtime.Code.BusinessLogic.TestRuns;
 using SybeNix.Runtime.Code.BusinessLogic.TestUnitsAndCases;
-using SybeNix.Runtime.Code.BusinessLogic.TestUnitsAndCases.Reviews;
 using SybeNix.Runtime.Code.BusinessLogic.TestUnitsAndCases.TestCases;
 using SybeNix.Runtime.Code.BusinessLogic.TestUnitsAndCases.TestUnits;
 using SybeNix.Runtime.Code.BusinessLogic.TestUnitsAndCases.TestVariants;
 using SybeNix.Runtime.Code.BusinessLogic.TestUnitsAndCases.Versioning;
-using SybeNix.Runtime.Code.BusinessLogic.Users;
-using SybeNix.Runtime.Code.BusinessLogic.UserGroups;
 using SybeNix.Runtime.Code.BusinessLogic.UserManagement;
-using SybeNix.Runtime.Code.Core;
-using SybeNix.Runtime.Code.DataAccess;
-using SybeNix.Runtime.Code.DataAccess.CachingRepository;
-using SybeNix.Runtime.Code.DataAccess.ManagementOverviewHelper;
-using SybeNix.Runtime.Helper;
 using ZetaHtmlEditControl.Code.Html;
 
 namespace SybeNix.Runtime.Code.BusinessLogic.StandardsImport;
+using Path = System.IO.Path;
 
 public static partial class ProjectStandardImportService
 {
@@ -131,7 +114,7 @@ public static partial class ProjectStandardImportService
         }
         snapshot.Assets = assets.ToArray();
         return SemanticHash(snapshot, item.Project.TestVariantManager.GetAllTestVariants().ToDictionary(d => d.ID, d =>
-            new { d.Name, DescriptionRaw = NormalizeDefinitionImages(d.GetDescriptionRaw(), d, null), DescriptionHtml = NormalizeDefinitionImages(d.GetDescription(), d, null), Values = d.Values.Select(v => new { v.ID, v.Name }).ToArray() }));
+            new { d.Name, DescriptionRaw = NormalizeDefinitionImages(d.GetDescriptionRaw(default), d, null, null), DescriptionHtml = NormalizeDefinitionImages(d.GetDescription(default), d, null, null), Values = d.Values.Select(v => new { v.ID, v.Name }).ToArray() }));
     }
 
     /// <summary>

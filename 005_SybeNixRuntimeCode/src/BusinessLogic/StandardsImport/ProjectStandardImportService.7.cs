@@ -4,29 +4,16 @@ using System.Runtime.CompilerServices;
 using System.Text;
 using System.Text.RegularExpressions;
 using Newtonsoft.Json;
-using RalvenorDocumentation.Code.Helpers;
 using RalvenorHtmlEditControl.Code.Html;
-using SybeNix.Runtime.Code.BusinessLogic.AuditLogging;
-using SybeNix.Runtime.Code.BusinessLogic.Entities.ExceptionClasses;
 using SybeNix.Runtime.Code.BusinessLogic.Projects;
 using SybeNix.Runtime.Code.BusinessLogic.Projects.LibraryBaselines;
 using SybeNix.Runtime.Code.BusinessLogic.Projects.ReleaseContexts.Acceptance;
-using SybeNix.Runtime.Code.BusinessLogic.Projects.Releases;
-using SybeNix.Runtime.Code.BusinessLogic.Projects.TestExecution.RunDefinitions;
-using SybeNix.Runtime.Code.BusinessLogic.Projects.TestExecution.TestPlanExecutionDefinitions;
-using SybeNix.Runtime.Code.BusinessLogic.Projects.TestExecution.TestPlans;
 using SybeNix.Runtime.Code.BusinessLogic.TestUnitsAndCases;
-using SybeNix.Runtime.Code.BusinessLogic.TestUnitsAndCases.CasesAndUnitsMover;
 using SybeNix.Runtime.Code.BusinessLogic.TestUnitsAndCases.Versioning;
 using SybeNix.Runtime.Code.BusinessLogic.UserManagement;
-using SybeNix.Runtime.Code.Common.Logging;
-using SybeNix.Runtime.Code.Common.SetUpConfigExtensions;
-using SybeNix.Runtime.Code.DataLayer.DataHandlers;
-using SybeNix.Runtime.Code.DataLayer.DataHandlers.TestUnitRepository;
-using SybeNix.Runtime.Code.DataLayer.DataHandlers.TestUnitRepository.Data;
-using SybeNix.Runtime.Code.DB;
 
 namespace SybeNix.Runtime.Code.BusinessLogic.StandardsImport;
+using Path = System.IO.Path;
 
 public static partial class ProjectStandardImportService
 {

@@ -96,7 +96,7 @@ public static partial class ProjectStandardImportService
 		if(result.Count + units.Length > 200) throw Error("SelectionLimitExceeded");
 		// The order is fixed so the prepared list and the fingerprint built from it come out the
 		// same for the same input.
-		return result.OrderBy(i => i.SourceTestCaseId).ThenBy(i => i.InstanceIndex).ToArray();
+		return result.OrderBy(i => i.SourceTestCaseId).ThenBy(i => i.TargetTestCaseId).ToArray();
 	}
 	private static Preparation Prepare(
 		Project target,
@@ -260,8 +260,8 @@ public static partial class ProjectStandardImportService
 				c.Source.Item.ParentID, TargetParentID = c.Target?.ParentID, c.Preview }).ToArray(),
 			SiblingFingerprint = SiblingFingerprint(target, targetUnit, containers),
 			AttributeDefinitions = AttributeDefinitions(target, tx).Fields
-				.OrderBy(field => field.Ordinal).Select(field => new
-				{ field.Ordinal, field.Source.Key }).ToArray(),
+				.OrderBy(field => field.FieldId).Select(field => new
+				{ Ordinal = field.FieldId, field.Field.Key }).ToArray(),
 			Items = prepared.Select(i => new { i.Key, i.SourceHash, i.LocalHash,
 				i.Head, Lineage = i.Lineage, i.Preview,
 				LocalUnitId = i.Target?.TestUnit.UniqueID }).ToArray() });

@@ -67,7 +67,7 @@ public sealed class StatisticManager
         // Result items chained to the test case; an empty list returns a statistic with both lists
         // empty.
         List<PlannedTestCaseResultItem> plannedTestUnitResultItemChainedPreviously = ChainingManager
-            .GetChainedItems(testCase, new PlannedTestCaseResultItem().ChainItemTableName, true, true)
+            .GetChainedItems(testCase, ((IChainElement)new PlannedTestCaseResultItem()).ChainItemTableName, true, true)
             .Cast<PlannedTestCaseResultItem>().ToList();
 
         if (!plannedTestUnitResultItemChainedPreviously.Any())

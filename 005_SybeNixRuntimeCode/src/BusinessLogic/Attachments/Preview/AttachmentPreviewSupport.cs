@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.IO;
 
 namespace SybeNix.Runtime.Code.BusinessLogic.Attachments.Preview;
+using Path = System.IO.Path;
 
 public static class AttachmentPreviewSupport
 {

@@ -199,7 +199,7 @@ namespace SybeNix.Runtime.Code.BusinessLogic.BugTracker.ImportIntoPlannedTestCas
 		{
 			// Get state objects
 			var bugTrackerItems = new BugTrackerItemCollection(DBObjectsManagerBase.LoadArrayFromTable<BugTrackerItem>(contextItem.OwningManager, project.DataQuerier.ExecuteTable(@"SELECT *
-FROM [" + BugTrackerItem.TableName + @"]", new DataCacheInformation(BugTrackerItem.TableName))));
+FROM [BugTrackerItems]", new DataCacheInformation("BugTrackerItems"))));
 
 			if (bugTrackerItems.Count > 0)
 			{

@@ -1,4 +1,3 @@
-using SybeNix.Runtime.DevExpressExtension;
 using SybeNix.Runtime.Code.BusinessLogic.Base;
 using SybeNix.Runtime.Properties;
 

@@ -1,6 +1,5 @@
 using System.Collections.Generic;
 using System.Linq;
-using SybeNix.Runtime.DevExpressExtension;
 using SybeNix.Runtime.Code.BusinessLogic.Base;
 using SybeNix.Runtime.Code.BusinessLogic.Attributes;
 using SybeNix.Runtime.Properties;
@@ -26,7 +25,7 @@ namespace SybeNix.Runtime.Code.BusinessLogic.BugTracker.Properties
         {
             return AttributeReplacementHelper.ReplaceAttributePlaceholders(text, attributeName =>
             {
-                var attribute = bugTrackerAware?.AssociatedAttributeAware.GetAttribute(attributeName, resolveInherited: true);
+                var attribute = bugTrackerAware?.AssociatedAttributeAware.GetAttribute(attributeName, inheritedToo: true);
                 return attribute?.Value;
             });
         }

@@ -1,4 +1,3 @@
-using SybeNix.Runtime.DevExpressExtension;
 using SybeNix.Runtime.Code.BusinessLogic.BugTracker.Settings.PropertyGridProvider;
 using SybeNix.Runtime.Properties;
 

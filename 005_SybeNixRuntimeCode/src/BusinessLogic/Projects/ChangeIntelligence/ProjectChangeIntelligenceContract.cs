@@ -39,4 +39,7 @@ public enum ProjectChangeManifestStatus
 {
     Active = 1,
     Archived = 2,
+    UnderReview = 3,
+    Recorded = 4,
+    Valid = 5,
 }

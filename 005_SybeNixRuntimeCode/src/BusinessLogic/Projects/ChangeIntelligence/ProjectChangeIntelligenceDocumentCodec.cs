@@ -240,5 +240,5 @@ public sealed class ProjectChangeIntelligenceDocumentCodec
 		return text;
 	}
 	static ProjectChangeIntelligenceDecodeResult Invalid(string code, string path) =>
-		ProjectChangeIntelligenceDecodeResult.Invalid(new(code, path));
+		ProjectChangeIntelligenceDecodeResult.Invalid(new ProjectChangeIntelligenceValidationIssue(code, path));
 }

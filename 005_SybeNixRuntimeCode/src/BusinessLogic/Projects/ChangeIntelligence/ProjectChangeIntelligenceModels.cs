@@ -3,8 +3,6 @@ using System.Collections.Generic;
 
 namespace SybeNix.Runtime.Code.BusinessLogic.Projects.ChangeIntelligence;
 
-public enum ProjectChangeManifestStatus { Planned, InDelivery, Delivered, Verified, Abandoned }
-
 public sealed record ProjectChangeManifest(
     Guid Id,
     string Title,

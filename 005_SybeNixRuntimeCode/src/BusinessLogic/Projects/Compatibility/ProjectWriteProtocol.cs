@@ -27,6 +27,7 @@ using SybeNix.Runtime.Code.BusinessLogic.UserManagement;
 using SybeNix.Runtime.Properties;
 
 namespace SybeNix.Runtime.Code.BusinessLogic.Projects.Compatibility {
+    using Path = System.IO.Path;
 	public static class ProjectWriteProtocol {
 		public const int Version = 185;
 		/// <summary>Earlier password migration protocol that has already protected old projects.</summary>

@@ -28,6 +28,7 @@ using Attribute = SybeNix.Runtime.Code.BusinessLogic.Attributes.Attribute;
 
 namespace SybeNix.Runtime.Code.BusinessLogic.Projects.LibraryBaselines
 {
+    using Path = System.IO.Path;
     /// <summary>Captures and reads immutable reference-library baselines.</summary>
     public static class LibraryBaselineService
     {

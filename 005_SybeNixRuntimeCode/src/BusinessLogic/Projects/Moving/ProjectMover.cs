@@ -26,7 +26,6 @@ using SybeNix.Runtime.Code.BusinessLogic.Projects.Compatibility;
 using SybeNix.Runtime.Code.BusinessLogic.Projects.Settings;
 using SybeNix.Runtime.Code.BusinessLogic.Projects.Trash;
 using SybeNix.Runtime.Code.BusinessLogic.Projects.Upgrading;
-using SybeNix.Runtime.Code.BusinessLogic.Projects.VersionConverters;
 using SybeNix.Runtime.Code.BusinessLogic.Requirements.Models;
 using SybeNix.Runtime.Code.BusinessLogic.TestUnitsAndCases.TestCases;
 using SybeNix.Runtime.Code.BusinessLogic.TestPlansAndRuns.Retesting;
@@ -728,7 +727,7 @@ WHERE s.[name] = N'dbo' AND i.[name] = N'ID' AND i.[system_type_id] = 56";
       CopyToDestination(ReadNextIdentityValues(_sourceConfiguration));
       // This set names the tables declared in the SQL Server schema script plus the four tables
       // created by the EnsureCreated calls in createAllTables. Keep it in step with those calls.
-      var createdTables = DeclaredSqlTables.Matches(Resources.Str_ProjectMoverNewTablesSqlServer)
+      var createdTables = DeclaredSqlTables.Matches(Resources.Str_ProjectMoverNewTablesSqlServer).Cast<Match>()
         .Select(match => match.Groups[1].Value)
         .Append("ProjectTrashEntries")
         .Append("DuplicateTestCaseDismissals")

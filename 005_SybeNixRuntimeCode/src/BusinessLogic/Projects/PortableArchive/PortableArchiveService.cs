@@ -15,7 +15,6 @@ using SybeNix.Runtime.Code.BusinessLogic.Chaining;
 using SybeNix.Runtime.Code.BusinessLogic.Hierarchy;
 using SybeNix.Runtime.Code.BusinessLogic.Projects.ReleaseContexts.Acceptance;
 using SybeNix.Runtime.Code.BusinessLogic.Requirements.Models;
-using SybeNix.Runtime.Code.BusinessLogic.TestCaseDependencies;
 using SybeNix.Runtime.Code.BusinessLogic.TestPlansAndRuns.PlannedTestCases;
 using SybeNix.Runtime.Code.BusinessLogic.TestPlansAndRuns.TestContainers;
 using SybeNix.Runtime.Code.BusinessLogic.TestPlansAndRuns.TestEnvironments;
@@ -36,6 +35,7 @@ using System.Security.Cryptography;
 using System.IO;
 
 namespace SybeNix.Runtime.Code.BusinessLogic.Projects.PortableArchive;
+using Path = System.IO.Path;
 
 public static class PortableArchiveService
 {
@@ -143,7 +143,7 @@ public static class PortableArchiveService
         if (!IsEmptyImportTarget(table => transaction.Value("SELECT TOP 1 1 FROM [" + table + "]")))
             throw new PortableArchiveException("TargetNotEmpty");
         // Each result mode maps to its lowest ID; when several definitions share a mode, the first
-        // by ID wins. For example, IDs 7 and 3 both Passed gives Passed → 3.
+        // by ID wins. For example, IDs 7 and 3 both Success gives Success → 3.
         var resultDefinitions = project.TestResultManager.GetAllTestResults()
             .OrderBy(result => result.ID)
             .GroupBy(result => result.Mode)
@@ -155,9 +155,9 @@ public static class PortableArchiveService
             if (execution.Outcome == null)
                 continue;
             // Every outcome is checked before anything is created, so a missing definition fails
-            // the restore with no partial import. NotDefined needs no definition because the
+            // the restore with no partial import. None needs no definition because the
             // lookup later falls back to 0.
-            if (!Enum.TryParse(execution.Outcome, out TestResultMode mode) || mode != TestResultMode.NotDefined && !resultDefinitions.ContainsKey(mode))
+            if (!Enum.TryParse(execution.Outcome, out TestResultMode mode) || mode != TestResultMode.None && !resultDefinitions.ContainsKey(mode))
                 throw new PortableArchiveException("ResultDefinitionMissing");
         }
         var objects = ImportArchiveNodes(project, archive.Nodes, cancellationToken);
@@ -309,7 +309,7 @@ public static class PortableArchiveService
                     try
                     {
                         var dependencyItem = project.TestCaseManager.CreateNewTestCaseDependency(testCase, dependency);
-                        // Export keeps only dependencies with OrderPosition 0 and rule MustPass,
+                        // Export keeps only dependencies with OrderPosition 0 and rule Hint,
                         // so import recreates that same shape.
                         dependencyItem.OrderPosition = 0;
                         dependencyItem.Store();
@@ -414,7 +414,7 @@ public static class PortableArchiveService
             if (execution.Outcome == null && execution.Started == null && execution.Finished == null &&
                 string.IsNullOrEmpty(execution.Notes) && !resultOwnerIds.Contains(execution.Id))
                 continue;
-            var result = manager.CreateNewPlannedTestCaseResultItem();
+            var result = manager.CreateNewPlannedTestCaseResultItem(null);
             result.PlannedTestCaseVariant = snapshot;
             // MinValue is stored first because the property is not nullable; the UPDATE below then
             // sets a missing start to NULL in the row.
@@ -487,9 +487,9 @@ public static class PortableArchiveService
                 foreach (var variant in testCase.Variants.OrderBy(variant => variant.ID))
                 {
                     var variantId = AddNode(variant, "variant", caseId, variant.IsPrimary,
-                        Plain(variant.GetEffectivePrerequisitesDescription()),
-                        Plain(variant.GetEffectiveTestStepsDescription()),
-                        Plain(variant.GetEffectiveExpectedResultsDescription()));
+                        Plain(variant.GetEffectivePrerequisitesDescription(default)),
+                        Plain(variant.GetEffectiveTestStepsDescription(default)),
+                        Plain(variant.GetEffectiveExpectedResultsDescription(default)));
                     variantIds.Add(variant.ID, variantId);
                 }
             }
@@ -537,9 +537,9 @@ public static class PortableArchiveService
                 cancellationToken.ThrowIfCancellationRequested();
                 foreach (var dependency in project.TestCaseManager.GetTestCaseDependenciesTheTestCaseDependsUpon(testCase))
                 {
-                    // Only MustPass dependencies at position 0 that point at an exported case are
+                    // Only Hint dependencies at position 0 that point at an exported case are
                     // kept; everything else is recorded as one omission.
-                    if (dependency.Rule == TestCaseDependencyRule.MustPass && dependency.OrderPosition == 0 &&
+                    if (dependency.Rule == TestCaseDependencyRule.Hint && dependency.OrderPosition == 0 &&
                         cases.TryGetValue(dependency.DependsOnTestCaseID, out var dependsOn))
                         links.Add(new("depends-on", Id("case", testCase), Id("case", dependsOn)));
                     else
@@ -555,7 +555,7 @@ public static class PortableArchiveService
             cancellationToken.ThrowIfCancellationRequested();
             var id = Id(kind, item);
             Nodes.Add(new(id, kind, parent, ((ITitle)item).Title ?? "", ((IOrderPosition)item).OrderPosition,
-                (item as IDescriptionAware)?.GetDescription() is { } currentDescription ? Plain(currentDescription) : null,
+                (item as IDescriptionAware)?.GetDescription(default) is { } currentDescription ? Plain(currentDescription) : null,
                 prerequisites, steps, expected, primary));
             // Variant attachments are not exported; only the owners that import registers as
             // attachment owners are read.
@@ -591,11 +591,11 @@ public static class PortableArchiveService
             if (!variantIds.TryGetValue(variant.TestCaseVariantID, out var originId))
                 Omissions.Add("MissingLibraryOrigin");
             return new(id, originId, plannedCase.TestCaseTitle ?? "", variant.Title ?? "",
-                ((IOrderPosition)variant).OrderPosition, Plain(variant.GetEffectiveTestCaseDescription()),
-                Plain(variant.GetEffectiveTestCasePrerequisitesDescription()),
-                Plain(variant.GetEffectiveTestCaseTestStepsDescription()),
-                Plain(variant.GetEffectiveTestCaseExpectedResultsDescription()),
-                outcome is TestResultMode.Passed or TestResultMode.Failed or TestResultMode.Blocked ? outcome.ToString() : null,
+                ((IOrderPosition)variant).OrderPosition, Plain(variant.GetEffectiveTestCaseDescription(default)),
+                Plain(variant.GetEffectiveTestCasePrerequisitesDescription(default)),
+                Plain(variant.GetEffectiveTestCaseTestStepsDescription(default)),
+                Plain(variant.GetEffectiveTestCaseExpectedResultsDescription(default)),
+                outcome is TestResultMode.Success or TestResultMode.Failure or TestResultMode.Partially ? outcome.ToString() : null,
                 Notes(result), ResultDate(result?.DateStarted), ResultDate(result?.DateFinished));
         }
 
@@ -607,7 +607,7 @@ public static class PortableArchiveService
             // Notes are the distinct, non-empty plain texts of the three fields joined by
             // newlines; an empty join gives "", not null.
             return string.Join(Environment.NewLine,
-                new[] { Plain(result.GetDescription()), Plain(result.ResultNotesDescription), Plain(result.ResultsObtainedDescription) }
+                new[] { Plain(result.GetDescription(default)), Plain(result.ResultNotesDescription), Plain(result.ResultsObtainedDescription) }
                 .Where(text => !string.IsNullOrEmpty(text)).Distinct(StringComparer.Ordinal));
         }
 

@@ -146,12 +146,11 @@ public static class ProjectTeamQueryViewStore
 		default:
 			throw new TeamQueryViewException("Invalid", null);
 		}
-		var updated = view with { Current = next };
 		// Keeps the replaced revision first, newest to oldest, and trims the older ones. The
 		// stored history is capped at MaximumRevisions - 1 entries, so one revision less than that
 		// total is kept from the old history; with the cap of 20, at most 18 old entries plus the
 		// replaced one give 19.
-		updated.History = [current, .. view.History.Take(MaximumRevisions - 2)];
+		var updated = view with { Current = next, History = [current, .. view.History.Take(MaximumRevisions - 2)] };
 		return updated;
 	}
 

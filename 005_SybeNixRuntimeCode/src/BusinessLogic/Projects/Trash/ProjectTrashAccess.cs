@@ -67,8 +67,8 @@ internal sealed class ProjectTrashAccess(
     /// Tells whether manager has broad recovery bypass.
     /// </summary>
     internal bool CanManageProject => Groups.Values.Any(role =>
-        role == nameof(UserGroupRole.Administrator) ||
-        role == nameof(UserGroupRole.ProjectManager));
+        role == nameof(UserRole.Administrator) ||
+        role == nameof(UserRole.ProjectManager));
 
     /// <summary>
     /// Returns metadata only when current access permits entry visibility.

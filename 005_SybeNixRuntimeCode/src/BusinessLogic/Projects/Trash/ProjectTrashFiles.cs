@@ -4,6 +4,7 @@ using System.Linq;
 using SybeNix.Runtime.Code.BusinessLogic.Projects.ReleaseContexts.Acceptance;
 
 namespace SybeNix.Runtime.Code.BusinessLogic.Projects.Trash;
+using Path = System.IO.Path;
 
 /// <summary>Captures a single registered attachment file without following links.</summary>
 internal static class ProjectTrashFiles

@@ -77,7 +77,7 @@ internal static class ProjectTrashPlanReferences
                 // Reads bypass the data cache so the captured rows reflect the current transaction
                 // rather than cached data.
                 foreach (System.Data.DataRow row in database.ExecuteTable(
-                    $"{slot.SelectTarget} WHERE [R].[{slot.Link}] IN ({string.Join(",", names)}) ORDER BY [R].[ID]", parameters, new(
+                    $"{slot.SelectTarget} WHERE [R].[{slot.Link}] IN ({string.Join(",", names)}) ORDER BY [R].[ID]", parameters, new Ralvenor.VoyagerLibrary.Core.Data.Caching.DataCacheInformation(
                         Ralvenor.VoyagerLibrary.Core.Data.Caching.DataCacheUsage.BypassCache, slot.Target)).Rows)
                 {
                     var objectId = (int)row[slot.Link];

@@ -90,7 +90,7 @@ internal static class ProjectTrashPlanningReferences
                 }
                 using var result = database.ExecuteTable("SELECT [ID],[UniqueID] FROM " +
                     $"[{target.Key}]{lockHint} WHERE [ID] IN ({string.Join(",", marks)})", parameters,
-                    new(DataCacheUsage.Ignore, target.Key));
+                    new DataCacheInformation(DataCacheUsage.Ignore, target.Key));
                 var identities = result.Rows.Cast<DataRow>().ToDictionary(
                     row => row.Field<int>("ID"),
                     row => Guid.TryParse(row["UniqueID"].ToString(), out var unique) ? unique : default(Guid?));

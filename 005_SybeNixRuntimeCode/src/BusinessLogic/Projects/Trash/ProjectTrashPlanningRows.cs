@@ -291,6 +291,6 @@ internal static class ProjectTrashPlanningRows
         return database.ExecuteTable($"SELECT * FROM [{table}] WHERE {predicate} " +
             $"ORDER BY [{orderColumn}]",
             database.CreateParameterCollection(database.CreateParameter("@ID", id)),
-            new(DataCacheUsage.Ignore, table)).Rows.Cast<DataRow>().ToArray();
+            new DataCacheInformation(DataCacheUsage.Ignore, table)).Rows.Cast<DataRow>().ToArray();
     }
 }

@@ -197,7 +197,7 @@ internal static class ProjectTrashRestoreLocation
             current.RecalculateParentHierarchyIDs();
             if (current is SybeNix.Runtime.Code.BusinessLogic.OrderPositions.IOrderPositionExtended ordered)
                 SybeNix.Runtime.Code.BusinessLogic.OrderPositions.OrderPositionHelper
-                    .RecalculateParentHierarchyOrderPositionsFull(ordered, VelbeLio.AsynchronousMode.NonAsync);
+                    .RecalculateParentHierarchyOrderPositionsFull(ordered, VelbeLio.AsynchronousMode.Synchronous);
             foreach (var child in current.ChildHierarchyItems ?? [])
                 work.Enqueue(child);
         }

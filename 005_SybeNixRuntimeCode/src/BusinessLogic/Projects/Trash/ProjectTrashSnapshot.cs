@@ -14,6 +14,7 @@ using SybeNix.Runtime.Code.BusinessLogic.Permissions;
 
 namespace SybeNix.Runtime.Code.BusinessLogic.Projects.Trash
 {
+    using Path = System.IO.Path;
     /// <summary>
     /// Collects the rows and files of items about to be deleted, up to a fixed total size.
     /// </summary>

@@ -110,7 +110,7 @@ public sealed class ReqChapterUserActionsController : BusinessLogicUserActionCon
 	public bool CanCreateTestCases(ReqChapter item)
 	{
 		return !Project.Settings.ReviewSettings.EnableReview ||
-			Project.Settings.ReviewSettings.AllowUsageOfUnreviewedItems || item.ReviewState == ReviewItemState.ReadyToTest;
+			Project.Settings.ReviewSettings.AllowUsageOfUnreviewedItems || ((IReviewable)item).ReviewState == ReviewItemState.ReadyToTest;
 	}
 
 	/// <summary>

@@ -80,10 +80,10 @@ public static class ReqChapterCloneController
 		// destination project.
 		newReqChapter.Store();
 
-		newReqChapter.CopySettingsFrom(destinationProject, reqChapterToClone);
-		newReqChapter.CopyAttachmentsFrom(destinationProject, reqChapterToClone);
-		newReqChapter.CopyAttributesFrom(destinationProject, reqChapterToClone);
-		newReqChapter.CopyPermissionsFrom(destinationProject, reqChapterToClone);
+		SettingsCloneController.CopySettingsFrom(newReqChapter, destinationProject, reqChapterToClone);
+		AttachmentCloneController.CopyAttachmentsFrom(newReqChapter, destinationProject, reqChapterToClone);
+		AttributeCloneController.CopyAttributesFrom(newReqChapter, destinationProject, reqChapterToClone);
+		PermissionCloneController.CopyPermissionsFrom(newReqChapter, destinationProject, reqChapterToClone);
 
 		return newReqChapter;
 	}

@@ -47,10 +47,10 @@ public static class ReqDocumentCloneController
 		// calls run against the saved copy.
 		newReqDocument.Store();
 
-		newReqDocument.CopySettingsFrom(destinationProject, reqDocumentToClone);
-		newReqDocument.CopyAttachmentsFrom(destinationProject, reqDocumentToClone);
-		newReqDocument.CopyAttributesFrom(destinationProject, reqDocumentToClone);
-		newReqDocument.CopyPermissionsFrom(destinationProject, reqDocumentToClone);
+		SettingsCloneController.CopySettingsFrom(newReqDocument, destinationProject, reqDocumentToClone);
+		AttachmentCloneController.CopyAttachmentsFrom(newReqDocument, destinationProject, reqDocumentToClone);
+		AttributeCloneController.CopyAttributesFrom(newReqDocument, destinationProject, reqDocumentToClone);
+		PermissionCloneController.CopyPermissionsFrom(newReqDocument, destinationProject, reqDocumentToClone);
 
 		return newReqDocument;
 	}

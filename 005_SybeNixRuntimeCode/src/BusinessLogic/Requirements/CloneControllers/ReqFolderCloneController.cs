@@ -67,10 +67,10 @@ public static class ReqFolderCloneController
 		// destination project.
 		result.Store();
 
-		result.CopySettingsFrom(destinationProject, reqFolderToClone);
-		result.CopyAttachmentsFrom(destinationProject, reqFolderToClone);
-		result.CopyAttributesFrom(destinationProject, reqFolderToClone);
-		result.CopyPermissionsFrom(destinationProject, reqFolderToClone);
+		SettingsCloneController.CopySettingsFrom(result, destinationProject, reqFolderToClone);
+		AttachmentCloneController.CopyAttachmentsFrom(result, destinationProject, reqFolderToClone);
+		AttributeCloneController.CopyAttributesFrom(result, destinationProject, reqFolderToClone);
+		PermissionCloneController.CopyPermissionsFrom(result, destinationProject, reqFolderToClone);
 
 		return result;
 	}

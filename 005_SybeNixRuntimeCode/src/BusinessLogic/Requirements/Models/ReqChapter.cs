@@ -9,6 +9,7 @@ using VelbeLio;
 using ZetaHtmlEditControl.Code.Html;
 using SybeNix.Runtime.Code.BusinessLogic.Attachments;
 using SybeNix.Runtime.Code.BusinessLogic.Attributes;
+using Attribute = SybeNix.Runtime.Code.BusinessLogic.Attributes.Attribute;
 using SybeNix.Runtime.Code.BusinessLogic.Base;
 using SybeNix.Runtime.Code.BusinessLogic.BugTracker;
 using SybeNix.Runtime.Code.BusinessLogic.BugTracker.Settings.PropertyGridProvider;
@@ -26,7 +27,6 @@ using SybeNix.Runtime.Code.Data;
 using SybeNix.Runtime.Code.Helper;
 using SybeNix.Runtime.Code.Sys;
 using SybeNix.Runtime.Code.Sys.Properties;
-using SybeNix.Runtime.Code.Sys.Progress;
 using SybeNix.Runtime.Properties;
 
 namespace SybeNix.Runtime.Code.BusinessLogic.Requirements.Models;

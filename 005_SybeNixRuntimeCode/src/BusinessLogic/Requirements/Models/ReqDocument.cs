@@ -8,11 +8,10 @@ using Ralvenor.VoyagerLibrary.Core.Common;
 using Ralvenor.VoyagerLibrary.Core.Data;
 using Ralvenor.VoyagerLibrary.Core.Data.Caching;
 using Ralvenor.VoyagerLibrary.Core.Data.Abstract;
-using SybeNix.Runtime.Code.BusinessLogic.Admin.Models;
 using SybeNix.Runtime.Code.BusinessLogic.Attachments;
 using SybeNix.Runtime.Code.BusinessLogic.Attributes;
+using Attribute = SybeNix.Runtime.Code.BusinessLogic.Attributes.Attribute;
 using SybeNix.Runtime.Code.BusinessLogic.Base;
-using SybeNix.Runtime.Code.BusinessLogic.DynamicData;
 using SybeNix.Runtime.Code.BusinessLogic.Hierarchy;
 using SybeNix.Runtime.Code.BusinessLogic.OrderPositions;
 using SybeNix.Runtime.Code.BusinessLogic.Path;
@@ -21,7 +20,6 @@ using SybeNix.Runtime.Code.BusinessLogic.Dependencies;
 using SybeNix.Runtime.Code.BusinessLogic.Reporting;
 using SybeNix.Runtime.Code.BusinessLogic.Permissions;
 using SybeNix.Runtime.Code.BusinessLogic.Projects.Settings;
-using SybeNix.Runtime.Code.BusinessLogic.TeamSettings;
 using SybeNix.Runtime.Code.Data;
 using SybeNix.Runtime.Code.Helper;
 using SybeNix.Runtime.Properties;
@@ -29,8 +27,6 @@ using SybeNix.Runtime.Code.Sys;
 using SybeNix.Runtime.Code.Sys.Properties;
 using VelbeLio;
 using RalvenorHtmlEditControl.Code.Html;
-using SybeNix.Runtime.Code.Sys.XmlImportExport;
-using SybeNix.RuntimeClientServerShared.ServiceSituation;
 
 namespace SybeNix.Runtime.Code.BusinessLogic.Requirements.Models
 {
@@ -334,7 +330,7 @@ namespace SybeNix.Runtime.Code.BusinessLogic.Requirements.Models
 			Project.DataQuerier.ExecuteNonQuery(
 				$@"UPDATE [ReqDocuments]
                     SET [OrderPosition]={_orderPosition}
-                    WHERE [ID]={ID}", new DataCacheInformation(Tables.ReqDocuments));
+                    WHERE [ID]={ID}", new DataCacheInformation(TableName));
 		}
 
 		#endregion
@@ -567,7 +563,7 @@ namespace SybeNix.Runtime.Code.BusinessLogic.Requirements.Models
 				Project.DataQuerier.CreateParameterCollection(
 					Project.DataQuerier.CreateParameter("@IDs", parentHierarchyIDs),
 					Project.DataQuerier.CreateParameter("@ID", ID)),
-				new DataCacheInformation(Tables.ReqDocuments));
+				new DataCacheInformation(TableName));
 		}
 
 		void IHierarchy.SetAndStoreNewParent(
@@ -579,7 +575,7 @@ namespace SybeNix.Runtime.Code.BusinessLogic.Requirements.Models
 			Project.DataQuerier.ExecuteNonQuery(
 				$@"UPDATE [ReqDocuments]
                     SET [FolderID]={_folderID}
-                    WHERE [ID]={ID}", new DataCacheInformation(Tables.ReqDocuments));
+                    WHERE [ID]={ID}", new DataCacheInformation(TableName));
 		}
 
 		#endregion
@@ -736,7 +732,7 @@ namespace SybeNix.Runtime.Code.BusinessLogic.Requirements.Models
 				// Each settings object is created on first access and then reused until CopyFrom
 				// replaces it.
 				return _dynamicSettings
-					   ?? (_dynamicSettings = new PersistentDynamicSettings(Project, this, true));
+					   ?? (_dynamicSettings = new PersistentDynamicSettings(Project, this, true, PersistentDynamicSettings.SettingsModes.Global));
 			}
 		}
 
@@ -1017,7 +1013,7 @@ namespace SybeNix.Runtime.Code.BusinessLogic.Requirements.Models
 
 			Project.DataQuerier.ExecuteNonQuery(
 					$"DELETE FROM [ReqDocuments] WHERE [ID]={ID}" + conditionalDeletion,
-				new DataCacheInformation(Tables.ReqDocuments));
+				new DataCacheInformation(TableName));
 
 			// A non-conditional delete is assumed to succeed; in the leaf case the row count tells
 			// whether the guarded DELETE actually removed it, and false is returned before
@@ -1069,7 +1065,7 @@ namespace SybeNix.Runtime.Code.BusinessLogic.Requirements.Models
 							(storeOptions?.ExpectedEditFingerprint) != null
 								? DataCacheUsage.ReturnDataSetAfterUpdate
 								: DataCacheUsage.ReturnDataSetBeforeUpdate,
-							Tables.ReqDocuments),
+							TableName),
 						$"SELECT * FROM [ReqDocuments] WHERE [ID]={this.ID}",
 						Project.DataQuerier.CreateParameterCollection());
 
@@ -1094,7 +1090,7 @@ namespace SybeNix.Runtime.Code.BusinessLogic.Requirements.Models
 					// The updater writes the row and passes _id by reference, so a new document
 					// receives its database ID here, before base.Store and the settings flush use
 					// ID.
-					updater.Update(ref this._id, Tables.ReqDocuments);
+					updater.Update(ref this._id, TableName);
 				}
 
 			// The dynamic settings are flushed only after the row update, so a new document

@@ -9,20 +9,15 @@ namespace SybeNix.Runtime.Code.BusinessLogic.Requirements.Models
 
 	using Attachments;
 	using Attributes;
+	using Attribute = Attributes.Attribute;
 
 	using Base;
 
-	using Controller;
-
 	using Data;
-	using Data.Caching;
-	using Data.Shared;
 
 	using Dependencies;
 
 	using Helper;
-
-	using Highlighting;
 
 	using Hierarchy;
 
@@ -32,8 +27,6 @@ namespace SybeNix.Runtime.Code.BusinessLogic.Requirements.Models
 	using Projects.Settings;
 
 	using Properties;
-
-	using QueryParameterObjects;
 
 	using Reporting;
 

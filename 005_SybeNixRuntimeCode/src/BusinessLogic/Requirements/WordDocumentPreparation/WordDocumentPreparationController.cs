@@ -6,7 +6,6 @@ using DevExpress.XtraRichEdit.API.Native;
 using ZetaShortPaths;
 using Ralvenor.VoyagerLibrary.Core.Common.IO;
 using SybeNix.Runtime.Code.BusinessLogic.Projects;
-using SybeNix.Runtime.Code.Common;
 using SybeNix.Runtime.Code.ThreadPooling;
 
 namespace SybeNix.Runtime.Code.BusinessLogic.Requirements.WordDocumentPreparation

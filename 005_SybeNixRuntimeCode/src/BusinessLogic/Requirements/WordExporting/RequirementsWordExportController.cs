@@ -88,7 +88,7 @@ namespace SybeNix.Runtime.Code.BusinessLogic.Requirements.WordExporting
                 throw new ArgumentException("An export file path is required.", nameof(filePath));
             }
 
-            string extension = Path.GetExtension(filePath).ToLowerInvariant();
+            string extension = System.IO.Path.GetExtension(filePath).ToLowerInvariant();
             if (extension == ".pdf")
             {
                 server.ExportToPdf(filePath);

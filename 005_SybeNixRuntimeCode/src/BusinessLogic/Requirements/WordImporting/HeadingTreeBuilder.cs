@@ -13,15 +13,15 @@ namespace SybeNix.Runtime.Code.BusinessLogic.Requirements.WordImporting
         /// </summary>
         /// <typeparam name="TItem">Reference type of the items.</typeparam>
         /// <param name="flatItems">Items in document order.</param>
-        /// <param name="levelSelector">Returns the heading level for an item (0 = top level).</param>
-        /// <param name="childrenSelector">Returns the child list for an item.</param>
-        /// <param name="parentSetter">Sets the parent reference for an item.</param>
+        /// <param name="getLevel">Returns the heading level for an item (0 = top level).</param>
+        /// <param name="getChildItems">Returns the child list for an item.</param>
+        /// <param name="setParent">Sets the parent reference for an item.</param>
         /// <returns>The root-level items (order preserved).</returns>
         public static List<TItem> Build<TItem>(
             IEnumerable<TItem> flatItems,
-            Func<TItem, int> levelSelector,
-            Func<TItem, List<TItem>> childrenSelector,
-            Action<TItem, TItem?> parentSetter) where TItem : class
+            Func<TItem, int> getLevel,
+            Func<TItem, List<TItem>> getChildItems,
+            Action<TItem, TItem?> setParent) where TItem : class
         {
             List<TItem> roots = new List<TItem>();
 
@@ -31,7 +31,7 @@ namespace SybeNix.Runtime.Code.BusinessLogic.Requirements.WordImporting
 
             foreach (TItem item in flatItems)
             {
-                int currentLevel = levelSelector(item);
+                int currentLevel = getLevel(item);
 
                 // Pop items until we find a parent at a *lower* level
                 while (parentStack.Count > 0 && parentStack.Peek().Level >= currentLevel)
@@ -42,14 +42,14 @@ namespace SybeNix.Runtime.Code.BusinessLogic.Requirements.WordImporting
                 if (parentStack.Count == 0)
                 {
                     // No parent candidate -> root item
-                    parentSetter(item, null);
+                    setParent(item, null);
                     roots.Add(item);
                 }
                 else
                 {
                     var parent = parentStack.Peek();
-                    childrenSelector(parent.Item).Add(item);
-                    parentSetter(item, parent.Item);
+                    getChildItems(parent.Item).Add(item);
+                    setParent(item, parent.Item);
                 }
 
                 parentStack.Push((item, currentLevel));

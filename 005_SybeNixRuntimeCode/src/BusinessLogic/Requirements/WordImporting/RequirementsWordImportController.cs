@@ -87,7 +87,7 @@ namespace SybeNix.Runtime.Code.BusinessLogic.Requirements.WordImporting
                 _createdItem?.Invoke(document);
 
                 document.Folder = folder;
-                document.Title = string.IsNullOrWhiteSpace(this.GetDocumentTitle()) ? ZspPathHelper.GetNameWithoutExtension(this._information?.WordDocumentFilePath) : this.GetDocumentTitle();
+                ((ITitle)document).Title = string.IsNullOrWhiteSpace(this.GetDocumentTitle()) ? ZspPathHelper.GetNameWithoutExtension(this._information?.WordDocumentFilePath) : this.GetDocumentTitle();
                 document.Store();
             }
 
@@ -142,7 +142,7 @@ namespace SybeNix.Runtime.Code.BusinessLogic.Requirements.WordImporting
 
                     if (this._information?.InitialReviewState != null)
                     {
-                        chapter.ReviewState = this._information.InitialReviewState.Value;
+                        ((IReviewable)chapter).ReviewState = this._information.InitialReviewState.Value;
                     }
 
                     chapter.Store();
@@ -208,7 +208,7 @@ namespace SybeNix.Runtime.Code.BusinessLogic.Requirements.WordImporting
                 cleanHtml = this._wordDocument.ExportRangeToHtml(range, this._temporaryImagesFolder);
 
                 // Clean the HTML 
-                cleanHtml = WordHtmlHelper.CleanMsWordHtml(cleanHtml, removeXmlContent: true); // Aggressive cleanup!
+                cleanHtml = WordHtmlHelper.CleanMsWordHtml(cleanHtml, allowStyles: true); // Aggressive cleanup!
                 cleanHtml = WordHtmlHelper.ProcessStyles(cleanHtml);
                 cleanHtml = WordHtmlHelper.ProcessHyperlinks(cleanHtml);
 
@@ -229,7 +229,7 @@ namespace SybeNix.Runtime.Code.BusinessLogic.Requirements.WordImporting
                 chapter = _project.RequirementsManager.CreateNewReqChapter();
                 _createdItem?.Invoke(chapter);
             }
-            else if (_information.ExistingChapterHandling == ExistingChapterHandling.ReplaceExisting)
+            else if (_information.ExistingChapterHandling == ExistingChapterHandling.OverwriteExisting)
             {
                 result.ReplacedCount++;
 
@@ -243,7 +243,7 @@ namespace SybeNix.Runtime.Code.BusinessLogic.Requirements.WordImporting
                 throw new Exception("Unexpected state for importing.");
             }
 
-            chapter.Title = _information.ChapterNamePrefix + 
+            ((ITitle)chapter).Title = _information.ChapterNamePrefix + 
                 (string.IsNullOrEmpty(sourceItem.Name)
                 ? ZspPathHelper.GetNameWithoutExtension(_information.WordDocumentFilePath)
                 : sourceItem.Name) + 
@@ -264,7 +264,7 @@ namespace SybeNix.Runtime.Code.BusinessLogic.Requirements.WordImporting
         private bool isChapterInUse(IChainElement chapter)
         {
             ChainingManager manager = new ChainingManager(_project);
-            Guid[] result = manager.GetChainedItems(chapter.ChainUniqueIDs, new TestCase().ChainItemTableName, true, true);
+            IChainElement[] result = manager.GetChainedItems(chapter.ChainUniqueIDs, ((IChainElement)new TestCase()).ChainItemTableName, true, true);
 
             return result.Length > 0;
         }

@@ -98,7 +98,7 @@ namespace SybeNix.Runtime.Code.BusinessLogic.Requirements.WordProcessing
             {
                 string extension = GetExtension(image);
                 string fileName = $"{Guid.NewGuid():N}.{extension}";
-                string target = Path.Combine(_imagesFolder, fileName);
+                string target = System.IO.Path.Combine(_imagesFolder, fileName);
                 using (FileStream stream = new(target, FileMode.Create, FileAccess.Write))
                 {
                     using MemoryStream? imageStream = new MemoryStream(image.GetImageBytes(image.RawFormat));

@@ -6,7 +6,6 @@ using SybeNix.Runtime.Code.BusinessLogic.Attributes;
 using SybeNix.Runtime.Code.BusinessLogic.Base;
 using SybeNix.Runtime.Code.BusinessLogic.Projects;
 using SybeNix.Runtime.Code.BusinessLogic.Reviews;
-using SybeNix.Runtime.Code.BusinessLogic.TestUnitsAndCases.Database;
 using SybeNix.Runtime.Code.BusinessLogic.TestUnitsAndCases.TestCases;
 using SybeNix.Runtime.Code.BusinessLogic.TestUnitsAndCases.TestUnits;
 using SybeNix.Runtime.Code.BusinessLogic.TestUnitsAndCases.TreeControllers;

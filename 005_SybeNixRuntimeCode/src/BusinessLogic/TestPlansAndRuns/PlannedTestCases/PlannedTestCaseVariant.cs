@@ -593,7 +593,7 @@ namespace SybeNix.Runtime.Code.BusinessLogic.TestPlansAndRuns.PlannedTestCases
             get { return GetEffectiveTestCasePrerequisitesDescriptionRaw(ImageExpandMode.FullPath); }
         }
 
-        public string GetEffectiveTestCaseExpectedResultsDescription(ImageExpandMode expandImagePaths)
+        public string GetEffectiveTestCaseExpectedResultsDescription(ImageExpandMode expandImagePaths = ImageExpandMode.DontExpand)
         {
             return GetEffectiveTestCaseExpectedResultsDescription(expandImagePaths, null);
         }
@@ -609,7 +609,7 @@ namespace SybeNix.Runtime.Code.BusinessLogic.TestPlansAndRuns.PlannedTestCases
                     : (primary ?? PlannedTestCase.PrimaryVariant).TestCaseExpectedResultsDescription;
         }
 
-        public string GetEffectiveTestCaseExpectedResultsDescriptionRaw(ImageExpandMode expandImagePaths)
+        public string GetEffectiveTestCaseExpectedResultsDescriptionRaw(ImageExpandMode expandImagePaths = ImageExpandMode.DontExpand)
         {
             return _managedExpectedResults != 0 ||
                 !SybeNixHtmlHelper.IsHtmlEmpty(_testCaseExpectedResultsDescriptionRaw)
@@ -637,7 +637,7 @@ namespace SybeNix.Runtime.Code.BusinessLogic.TestPlansAndRuns.PlannedTestCases
             return ExpandImageFolderPathPlaceHolders(PlannedTestCase.TestCaseDescriptionRaw, expandImagePaths);
         }
 
-        public string GetEffectiveTestCaseTestStepsDescription(ImageExpandMode expandImagePaths)
+        public string GetEffectiveTestCaseTestStepsDescription(ImageExpandMode expandImagePaths = ImageExpandMode.DontExpand)
         {
             return GetEffectiveTestCaseTestStepsDescription(expandImagePaths, null);
         }
@@ -652,7 +652,7 @@ namespace SybeNix.Runtime.Code.BusinessLogic.TestPlansAndRuns.PlannedTestCases
                     : (primary ?? PlannedTestCase.PrimaryVariant).TestCaseTestStepsDescription;
         }
 
-        public string GetEffectiveTestCaseTestStepsDescriptionRaw(ImageExpandMode expandImagePaths)
+        public string GetEffectiveTestCaseTestStepsDescriptionRaw(ImageExpandMode expandImagePaths = ImageExpandMode.DontExpand)
         {
             return _managedTestSteps != 0 ||
                 !SybeNixHtmlHelper.IsHtmlEmpty(_testCaseTestStepsDescriptionRaw)

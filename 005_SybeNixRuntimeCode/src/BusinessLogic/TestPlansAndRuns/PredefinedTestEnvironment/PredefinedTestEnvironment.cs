@@ -135,12 +135,12 @@ public class PredefinedTestEnvironment : DBObjectBase, IComparable<PredefinedTes
 		return Name;
 	}
 
-	public string GetDescription(ImageExpandMode expandImagePaths)
+	public string GetDescription(ImageExpandMode expandImagePaths = ImageExpandMode.DontExpand)
 	{
 		return this.ExpandImageFolderPathPlaceHolders(_description, expandImagePaths);
 	}
 
-	public string GetDescriptionRaw(ImageExpandMode expandImagePaths)
+	public string GetDescriptionRaw(ImageExpandMode expandImagePaths = ImageExpandMode.DontExpand)
 	{
 		return this.ExpandImageFolderPathPlaceHolders(_descriptionRaw, expandImagePaths);
 	}

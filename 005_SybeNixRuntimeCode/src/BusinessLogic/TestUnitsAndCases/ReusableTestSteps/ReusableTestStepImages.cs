@@ -9,6 +9,7 @@ using SybeNix.Runtime.Code.BusinessLogic.Projects;
 using SybeNix.Runtime.Code.BusinessLogic.Projects.ReleaseContexts.Acceptance;
 
 namespace SybeNix.Runtime.Code.BusinessLogic.TestUnitsAndCases.ReusableTestSteps;
+using Path = System.IO.Path;
 
 /// <summary>Copies inline images into their final folder before publication and removes copies if the save fails.</summary>
 internal sealed class ReusableTestStepImages : IDisposable

@@ -1118,7 +1118,7 @@ namespace SybeNix.Runtime.Code.BusinessLogic.TestUnitsAndCases.TestCases
 			this.ExpandImageFolderPathPlaceHolders(_expectedResultsDescriptionRaw, expandImagePaths);
 
 
-		public string GetEffectiveTestStepsDescription(ImageExpandMode expandImagePaths)
+		public string GetEffectiveTestStepsDescription(ImageExpandMode expandImagePaths = ImageExpandMode.DontExpand)
 		{
 			// The shared Empty instance has no test case to inherit from.
 			if (ReferenceEquals(this, Empty))
@@ -1140,7 +1140,7 @@ namespace SybeNix.Runtime.Code.BusinessLogic.TestUnitsAndCases.TestCases
 			return this.ExpandImageFolderPathPlaceHolders(_testStepsDescription, expandImagePaths);
 		}
 
-		public string GetEffectiveTestStepsDescriptionRaw(ImageExpandMode expandImagePaths)
+		public string GetEffectiveTestStepsDescriptionRaw(ImageExpandMode expandImagePaths = ImageExpandMode.DontExpand)
 		{
 			if (ReferenceEquals(this, Empty))
 				return null;
@@ -1161,7 +1161,7 @@ namespace SybeNix.Runtime.Code.BusinessLogic.TestUnitsAndCases.TestCases
 				expandImagePaths);
 		}
 
-		public string GetEffectivePrerequisitesDescription(ImageExpandMode expandImagePaths)
+		public string GetEffectivePrerequisitesDescription(ImageExpandMode expandImagePaths = ImageExpandMode.DontExpand)
 		{
 			if (ReferenceEquals(this, Empty))
 				return null;
@@ -1183,7 +1183,7 @@ namespace SybeNix.Runtime.Code.BusinessLogic.TestUnitsAndCases.TestCases
 			return this.ExpandImageFolderPathPlaceHolders(_prerequisitesDescription, expandImagePaths);
 		}
 
-		public string GetEffectivePrerequisitesDescriptionRaw(ImageExpandMode expandImagePaths)
+		public string GetEffectivePrerequisitesDescriptionRaw(ImageExpandMode expandImagePaths = ImageExpandMode.DontExpand)
 		{
 			if (ReferenceEquals(this, Empty))
 				return null;
@@ -1204,7 +1204,7 @@ namespace SybeNix.Runtime.Code.BusinessLogic.TestUnitsAndCases.TestCases
 				expandImagePaths);
 		}
 
-		public string GetEffectiveExpectedResultsDescription(ImageExpandMode expandImagePaths)
+		public string GetEffectiveExpectedResultsDescription(ImageExpandMode expandImagePaths = ImageExpandMode.DontExpand)
 		{
 			if (ReferenceEquals(this, Empty))
 				return null;
@@ -1225,7 +1225,7 @@ namespace SybeNix.Runtime.Code.BusinessLogic.TestUnitsAndCases.TestCases
 				expandImagePaths);
 		}
 
-		public string GetEffectiveExpectedResultsDescriptionRaw(ImageExpandMode expandImagePaths)
+		public string GetEffectiveExpectedResultsDescriptionRaw(ImageExpandMode expandImagePaths = ImageExpandMode.DontExpand)
 		{
 			if (ReferenceEquals(this, Empty))
 				return null;

@@ -5,6 +5,7 @@ using System.IO;
 using Ralvenor.VoyagerLibrary.Core.Logging;
 
 namespace SybeNix.Runtime.Code.BusinessLogic.TestUnitsAndCases.Versioning;
+using Path = System.IO.Path;
 
 /// <summary>
 /// Tracks asset files written during a revision restore and deletes them on dispose unless the

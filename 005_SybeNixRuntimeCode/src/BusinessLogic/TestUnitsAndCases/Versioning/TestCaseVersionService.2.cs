@@ -18,6 +18,7 @@ using SybeNix.Runtime.Code.BusinessLogic.TestUnitsAndCases.TestCases;
 using SybeNix.Runtime.Code.BusinessLogic.TestUnitsAndCases.TestData;
 using SybeNix.Runtime.Code.BusinessLogic.UserManagement;
 namespace SybeNix.Runtime.Code.BusinessLogic.TestUnitsAndCases.Versioning;
+using Path = System.IO.Path;
 public static class TestCaseVersionService
 {
     static Dictionary<string, byte[]> CaptureAssets(TestCase item, TestCaseVersionSnapshot snapshot, bool allowMissing)

@@ -2,8 +2,6 @@ using System;
 using System.CodeDom.Compiler;
 using System.ComponentModel;
 using System.Diagnostics;
-using System.Web.Services;
-using System.Web.Services.Protocols;
 
 namespace SybeNix.Runtime.SybeNixWindowsClientService
 {

@@ -16,7 +16,7 @@ namespace SybeNix.Runtime.Code.BusinessLogic.BugTracker.Settings.PropertyGridPro
 		[SybeNix.Runtime.Code.Localization.LocalizableDisplayName("SR_IsAddToBugTrackingCheckBoxCheckedByDefault_DisplayName", typeof(SybeNix.Runtime.Properties.Resources))]
 		[SybeNix.Runtime.Code.Localization.LocalizableDescription("SR_IsAddToBugTrackingCheckBoxCheckedByDefault_Description", typeof(SybeNix.Runtime.Properties.Resources))]
 		[DefaultValue(false)]
-		[TypeConverter(typeof(Ralvenor.VoyagerLibrary.Core.Tools.BooleanLocalizedConverter))]
+		[TypeConverter(typeof(BooleanLocalizedConverter))]
 		public bool IsAddToBugTrackingCheckBoxCheckedByDefault
 		{
 			get { return Ralvenor.VoyagerLibrary.Core.Common.ConvertHelper.ToBoolean(Settings.DynamicSettings["BugTracker-IsAddToBugTrackingCheckBoxCheckedByDefault"]); }

@@ -15,9 +15,9 @@ public sealed record GuestTesterQuickField(
    string Kind,
    bool Required,
    IReadOnlyList<GuestTesterQuickChoice> Choices,
-   bool AllowsCustomChoice,
-   int? Minimum,
-   int? Maximum);
+   bool AllowsCustomChoice = false,
+   int? Minimum = null,
+   int? Maximum = null);
 
 /// <summary>Predefined select value with its display title.</summary>
 public sealed record GuestTesterQuickChoice(string Value, string Title);

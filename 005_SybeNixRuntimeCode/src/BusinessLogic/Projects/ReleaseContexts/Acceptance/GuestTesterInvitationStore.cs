@@ -317,7 +317,7 @@ public sealed class GuestTesterInvitationStore
             : null;
         if (selected == null
             || !new TestRunUserActionsController(project, editor).CanEditTestRun(selected)
-            || open && selected.State is not (TestRunState.Planning or TestRunState.Running))
+            || open && selected.State is not (TestRunState.Unstarted or TestRunState.Running))
         {
             throw Unavailable();
         }
@@ -417,7 +417,7 @@ public sealed class GuestTesterInvitationStore
                 return;
             }
             bool inserting = item == null;
-            item ??= project.TestRunManager.CreateNewPlannedTestCaseResultItem();
+            item ??= project.TestRunManager.CreateNewPlannedTestCaseResultItem(null);
             item.PlannedTestCaseVariant = variant;
             item.PlannedTestCase = variant.PlannedTestCase;
             item.GuestExecution = new GuestTestExecution(invitationId, current.Name);
@@ -493,11 +493,11 @@ public sealed class GuestTesterInvitationStore
     }
 
     /// <summary>
-    /// Only a run in Planning is moved to Running. The start date is set only if it was never set.
+    /// Only an unstarted run is moved to Running. The start date is set only if it was never set.
     /// </summary>
     private static void StartRun(TestRun run, TimeProvider time)
     {
-        if (run.State != TestRunState.Planning)
+        if (run.State != TestRunState.Unstarted)
         {
             return;
         }
@@ -578,7 +578,7 @@ public sealed class GuestTesterInvitationStore
         var revision = Convert.ToInt32(tx.Value(
             "SELECT COALESCE([ExecutionRevision],0) FROM [RunnableTestCaseResultItems] WHERE [ID]=@Id",
             ("@Id", item.ID)));
-        var notes = item.GetDescriptionRaw() ?? "";
+        var notes = item.GetDescriptionRaw(default) ?? "";
         return new GuestTesterResultEdit(
             revision, item.TestResultID, WebUtility.HtmlDecode(notes.Replace("<br>", "\n")));
     }
@@ -620,7 +620,7 @@ public sealed class GuestTesterInvitationStore
                 throw new ReleaseReviewConflictException("GuestTesterImageInvalid");
             }
             var attachment = project.AttachmentManager.ImportFile(
-                image, "screenshot." + extension, (IAttachmentAware)item);
+                image, "screenshot." + extension, (IAttachmentAware)item, null);
             AuditGuest(project, invitationId, attachment.TableName, attachment.ID, time);
         });
     }
@@ -669,7 +669,7 @@ public sealed class GuestTesterInvitationStore
             // mutating any sibling. A valid later row must never already be
             // committed when an earlier row is rejected.
             var inserting = item == null;
-            item ??= project.TestRunManager.CreateNewPlannedTestCaseResultItem();
+            item ??= project.TestRunManager.CreateNewPlannedTestCaseResultItem(null);
             item.PlannedTestCaseVariant = variant;
             item.PlannedTestCase = variant.PlannedTestCase;
             item.GuestExecution = new GuestTestExecution(invitationId, invitation.Name);
@@ -916,7 +916,7 @@ public sealed class GuestTesterInvitationStore
         var caseIds = cases.Select(item => item.Id).ToHashSet();
         var invitations = ReadInvitations(tx, project, runId);
         var variants = VisibleVariants(project, run, caseIds).ToLookup(item => item.PlannedTestCaseID);
-        var isOpen = run.State is TestRunState.Planning or TestRunState.Running;
+        var isOpen = run.State is TestRunState.Unstarted or TestRunState.Running;
         var now = nowUtc ?? DateTime.UtcNow;
         var progress = invitations.Select(invitation =>
         {

@@ -17,7 +17,7 @@ public sealed record ReleaseAcceptanceInvitationSummary(
     bool Superseded,
     int CreatedByUserId,
     string CreatedByName,
-    ReleaseAcceptanceInvitationResponse Response);
+    ReleaseAcceptanceInvitationResponse Response = null);
 
 /// <summary>One-time management result; the full secret is present here and only here.</summary>
 public sealed record ReleaseAcceptanceInvitationCreated(ReleaseAcceptanceInvitationSummary Invitation, string Secret);

@@ -13,4 +13,8 @@ public enum ReleaseAcceptanceOutcome
     AcceptedWithConditions = 2,
     Rejected = 3,
     Revoked = 4,
+    AcceptedWithKnownRisk = 5,
+    NotAccepted = 6,
+    Approved = 7,
+    ApprovedWithConditions = 8,
 }

@@ -3,6 +3,7 @@ using System.Data.Common;
 using System.Reflection;
 using Microsoft.Data.SqlClient;
 using VistaDB.Provider;
+using Ralvenor.VoyagerLibrary.Core.Data;
 using Ralvenor.VoyagerLibrary.Core.Data.Abstract;
 using Ralvenor.VoyagerLibrary.Core.Data.Base;
 

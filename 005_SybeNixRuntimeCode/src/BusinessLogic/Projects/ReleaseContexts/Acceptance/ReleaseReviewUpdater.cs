@@ -14,6 +14,12 @@ internal sealed class ReleaseReviewUpdater : IAdoNetUpdater
   private IAdoNetQuerier querier;
   private ReleaseReviewTransaction transaction;
 
+  public ReleaseReviewUpdater(IAdoNetQuerier querier, ReleaseReviewTransaction transaction)
+  {
+    this.querier = querier;
+    this.transaction = transaction;
+  }
+
   public int UpdateBatchSize
   {
     get => DataAdapter?.UpdateBatchSize ?? 1;
@@ -41,10 +47,10 @@ internal sealed class ReleaseReviewUpdater : IAdoNetUpdater
 
   public void Initialize(DataCacheManager cacheManager, DataCacheInformation cacheInformation) { }
 
-  public void Open(string query) => Open(null, query, null);
+  public void Open(string query) => Open((DataCacheInformation)null, query, null);
 
   public void Open(string query, IAdoNetParameterCollection parameters) =>
-    Open(null, query, parameters);
+    Open((DataCacheInformation)null, query, parameters);
 
   public void Open(DataCacheInformation information, string query) =>
     Open(information, query, null);
@@ -59,7 +65,7 @@ internal sealed class ReleaseReviewUpdater : IAdoNetUpdater
     // transaction.
     if (connectionString.ConnectionString != querier.ConnectionString?.ConnectionString)
       throw new InvalidOperationException("An aggregate transaction cannot switch databases.");
-    Open(null, query, parameters);
+    Open((DataCacheInformation)null, query, parameters);
   }
 
   public void Open(DataCacheInformation information, string query,

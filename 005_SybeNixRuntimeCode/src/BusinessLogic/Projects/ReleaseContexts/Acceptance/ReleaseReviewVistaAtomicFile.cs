@@ -1,4 +1,5 @@
 namespace SybeNix.Runtime.Code.BusinessLogic.Projects.ReleaseContexts.Acceptance;
+using Path = System.IO.Path;
 
 using System;
 using System.Security.AccessControl;

@@ -12,6 +12,7 @@ public enum ProjectReleaseScopeSource
     CurrentTemplate = 1,
     ReferenceRun = 2,
     SavedSnapshot = 3,
+    RecordedScope = 4,
 }
 
 public enum ProjectReleaseContentChange
@@ -19,6 +20,7 @@ public enum ProjectReleaseContentChange
     Unknown = 0,
     Unchanged = 1,
     Changed = 2,
+    NotComparable = 3,
 }
 
 public enum ProjectReleaseExecutionState
@@ -28,6 +30,10 @@ public enum ProjectReleaseExecutionState
     Executed = 2,
     MissingEvidence = 3,
     PrerequisiteEvidenceMissing = 4,
+    Incomplete = 5,
+    Mismatch = 6,
+    Effective = 7,
+    NotTested = 8,
 }
 
 /// <summary>
@@ -45,4 +51,7 @@ public enum ProjectReleaseOutcomeChange
     AddedToScope = 7,
     RemovedFromScope = 8,
     NotComparable = 9,
+    NewlyCovered = 10,
+    NoLongerCovered = 11,
+    ChangedResult = 12,
 }

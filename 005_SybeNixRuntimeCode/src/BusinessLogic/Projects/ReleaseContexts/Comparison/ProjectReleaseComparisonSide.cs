@@ -29,6 +29,6 @@ namespace SybeNix.Runtime.Code.BusinessLogic.Projects.ReleaseContexts.Comparison
         /// Scope counts as known only when there is at least one source and no source is Unknown.
         /// An empty source list yields false rather than vacuously true.
         /// </summary>
-        public bool ScopeKnown => Sources.Count > 0 && Sources.All(s => s.ScopeSource != ProjectReleaseComparisonScopeSource.Unknown);
+        public bool ScopeKnown => Sources.Count > 0 && Sources.All(s => s.ScopeSource != ProjectReleaseScopeSource.Unknown);
     }
 }

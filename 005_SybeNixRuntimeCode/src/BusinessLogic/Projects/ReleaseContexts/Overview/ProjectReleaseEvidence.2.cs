@@ -13,7 +13,7 @@ public sealed record ProjectReleaseDefectEvidence(
     bool IdentityKnown,
     string SourceFingerprint,
     IReadOnlyList<ProjectReleaseEvidenceSource> Sources,
-    ProjectReleaseDefectObservation Observation);
+    ProjectReleaseDefectObservation Observation = null);
 
 public sealed record ProjectReleaseExecutionTime(
     int TestRunId,

@@ -8,6 +8,8 @@ public enum ProjectReleaseEvidenceLevel
     Clear = 0,
     Warning = 1,
     Blocked = 2,
+    Limited = 3,
+    Ready = 4,
 }
 
 /// <summary>

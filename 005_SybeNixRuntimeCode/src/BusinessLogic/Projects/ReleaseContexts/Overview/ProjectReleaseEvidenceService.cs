@@ -5,7 +5,6 @@ using SybeNix.Runtime.Code.BusinessLogic.BugTracker.Properties;
 using SybeNix.Runtime.Code.BusinessLogic.Projects.ReleaseContexts.Acceptance;
 using SybeNix.Runtime.Code.BusinessLogic.Projects.ReleaseContexts.Comparison;
 using SybeNix.Runtime.Code.BusinessLogic.Projects.Settings;
-using SybeNix.Runtime.Code.BusinessLogic.TestLab;
 using SybeNix.Runtime.Code.BusinessLogic.TestPlansAndRuns.Retesting;
 using SybeNix.Runtime.Code.BusinessLogic.UserManagement;
 using SybeNix.Runtime.Code.Caching;

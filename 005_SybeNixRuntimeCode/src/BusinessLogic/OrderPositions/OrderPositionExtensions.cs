@@ -1,0 +1,20 @@
+using VelbeLio;
+using SybeNix.Runtime.Code.BusinessLogic.OrderPositions;
+
+namespace SybeNix.Runtime.Code.BusinessLogic
+{
+    /// <summary>
+    /// Calls of the order position members that the objects implement explicitly.
+    /// </summary>
+    public static class OrderPositionExtensions
+    {
+        public static void RecalculateParentHierarchyOrderPositions(this IOrderPositionExtended item, AsynchronousMode asynchronousMode) =>
+            item.RecalculateParentHierarchyOrderPositions(asynchronousMode);
+
+        public static void RecalculateChildHierarchyOrderPositions(this IOrderPositionExtended item, AsynchronousMode asynchronousMode) =>
+            item.RecalculateChildHierarchyOrderPositions(asynchronousMode);
+
+        public static void RecalculateHeadingNumbers(this IOrderPositionExtended item, AsynchronousMode asynchronousMode, Action successfullyFinished = null) =>
+            item.RecalculateHeadingNumbers(asynchronousMode, successfullyFinished);
+    }
+}

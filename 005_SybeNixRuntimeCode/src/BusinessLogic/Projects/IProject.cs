@@ -1,0 +1,9 @@
+namespace SybeNix.Runtime.Code.BusinessLogic.Projects
+{
+    /// <summary>
+    /// Marks the project object.
+    /// </summary>
+    public interface IProject
+    {
+    }
+}

@@ -1,0 +1,145 @@
+using System.Data.Common;
+using System.Reflection;
+using Ralvenor.VoyagerLibrary.Core.Common;
+using Ralvenor.VoyagerLibrary.Core.Data.Caching;
+using Ralvenor.VoyagerLibrary.Core.Logging;
+using SybeNix.Runtime.Code.BusinessLogic.BugTracker;
+using SybeNix.Runtime.Properties;
+
+namespace SybeNix.Runtime.Code.BusinessLogic.Projects.Upgrading;
+
+/// <summary>
+/// The driver of the upgrade: it reads the stored database version and calls the steps performUpdateToVersionNNN
+/// (found by name) one after the other up to latestDatabaseVersion, storing the version after each.
+/// </summary>
+public sealed partial class ProjectUpgradeConverter
+{
+    public ProjectUpgradeConverter(Project project, BugTrackerModuleBase bugTrackerModule, bool force)
+    {
+        _project = project;
+        _bugTrackerModule = bugTrackerModule;
+        _force = force;
+    }
+
+    public bool NeedUpgradeDatabase => CheckNeedUpgradeDatabase(0);
+
+    /// <summary>
+    /// A database newer than this program is refused.
+    /// </summary>
+    public bool CheckNeedUpgradeDatabase(int versionOffset)
+    {
+        int databaseVersion = currentDatabaseVersion + versionOffset;
+        if (databaseVersion > latestDatabaseVersion)
+        {
+            throw new Exception(string.Format(Resources.ProjectUpgradeConverter_CheckNeedUpgradeDatabase_TooOldClient, databaseVersion, latestDatabaseVersion));
+        }
+        return databaseVersion < latestDatabaseVersion;
+    }
+
+    public void Dispose()
+    {
+        if (!_disposed)
+        {
+            _disposed = true;
+            // Settings are stored only for a loaded, non-empty project.
+            if (!_project.IsEmpty && _project.IsLoaded)
+            {
+                _project.Settings.Store();
+            }
+        }
+    }
+
+    private int currentDatabaseVersion
+    {
+        get => ConvertHelper.ToInt32(_project.DataQuerier.ExecuteValue("SELECT [Value] FROM [Settings] WHERE [Name]='DatabaseVersion'",
+            new DataCacheInformation("Settings")), 0);
+        set
+        {
+            // Delete then insert keeps a single DatabaseVersion row.
+            _project.DataQuerier.ExecuteNonQuery("DELETE FROM [Settings] WHERE [Name]='DatabaseVersion'", new DataCacheInformation("Settings"));
+            _project.DataQuerier.ExecuteNonQuery("INSERT INTO [Settings] ([Name], [Value]) VALUES ('DatabaseVersion', @Value)",
+                _project.DataQuerier.CreateParameterCollection(_project.DataQuerier.CreateParameter("@Value", value.ToString(System.Globalization.CultureInfo.InvariantCulture))),
+                new DataCacheInformation("Settings"));
+        }
+    }
+
+    private void UpgradeDatabaseCore()
+    {
+        using (new InternalProjectRecalculationDisabler(_project))
+        {
+            for (int loopCount = 0; loopCount < MaxLoopRetryCount; loopCount++)
+            {
+                _totalErrorCount = 0;
+                if (_force || NeedUpgradeDatabase)
+                {
+                    performOneTimeUpdateBefore();
+                }
+
+                // A tolerated failure raises the offset, so the next pass starts one step further on.
+                int versionOffset = 0;
+                while (CheckNeedUpgradeDatabase(versionOffset))
+                {
+                    try
+                    {
+                        int oldTotalErrorCount = _totalErrorCount;
+                        doUpgradeDatabase(currentDatabaseVersion + versionOffset);
+                        versionOffset = _totalErrorCount <= oldTotalErrorCount ? 0 : versionOffset + 1;
+                    }
+                    catch (TargetInvocationException tex) when (tex.InnerException is DbException dbx)
+                    {
+                        if (handleGlobalDBException(dbx))
+                        {
+                            throw;
+                        }
+                        versionOffset++;
+                    }
+                }
+
+                // Recalculation runs once after all steps, when forced or when a step asked for it.
+                if (_force || _wantPerformOneTimeUpdateAfter)
+                {
+                    performOneTimeUpdateAfter();
+                }
+
+                if (_totalErrorCount <= 0)
+                {
+                    break;
+                }
+            }
+        }
+    }
+
+    /// <summary>
+    /// Runs the one step after the given version; a null or true result asks for the recalculation afterwards.
+    /// </summary>
+    private void doUpgradeDatabase(int currentVersion)
+    {
+        int version = currentVersion + 1;
+        string functionName = string.Format("performUpdateToVersion{0:000}", version);
+        LogCentral.Current.LogInfo(string.Format("Upgrade converter - About to call function '{0}'.", functionName));
+        _project.DataQuerier.CacheManager?.InvalidateData();
+
+        object result = GetType().InvokeMember(functionName,
+            BindingFlags.InvokeMethod | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.Instance,
+            null, this, []);
+        if (result == null || ConvertHelper.ToBoolean(result, false))
+        {
+            _wantPerformOneTimeUpdateAfter = true;
+        }
+
+        if (version > currentDatabaseVersion)
+        {
+            currentDatabaseVersion = version;
+        }
+    }
+
+    /// <summary>
+    /// Counts the error; true (rethrow) once more errors came than allowed.
+    /// </summary>
+    private bool handleGlobalDBException(Exception dbx)
+    {
+        LogCentral.Current.LogError("Caught DbException while upgrading project.", dbx);
+        _totalErrorCount++;
+        return _totalErrorCount > MaxTotalErrorCount;
+    }
+}
