@@ -40,10 +40,10 @@ public sealed class AiProviderProbeResult
 public sealed class AiProviderException(
     AiErrorCode errorCode,
     string message,
-    bool isRetryable,
+    bool isRetryable = false,
     HttpStatusCode? statusCode = null,
     int? retryAfterSeconds = null,
-    Exception? innerException = null) : Exception(message, innerException)
+    Exception? exception = null) : Exception(message, exception)
 {
     /// <summary>
     /// Callers use this flag to decide whether a retry may help.

@@ -2,6 +2,7 @@ using System.Globalization;
 using Microsoft.AspNetCore.Authentication.Cookies;
 using Microsoft.AspNetCore.Localization;
 using Microsoft.AspNetCore.Mvc.Razor;
+using DevExpress.AspNetCore;
 using NToastNotify;
 using RuntimeWebMain.AI;
 using RuntimeWebMain.AI.AnswerPassport;
@@ -23,6 +24,7 @@ using SybeNix.WebMvcApplication.Areas.Project.Code.Authorization;
 using SybeNix.WebMvcApplication.Areas.Project.Code.BusinessLogic.Requirements;
 using SybeNix.WebMvcApplication.Areas.Project.Code.BusinessLogic.SavedViews;
 using SybeNix.WebMvcApplication.Areas.Project.Code.Services;
+using SybeNix.WebMvcApplication.Areas.ReportDesigner.Code.BusinessLogic.Reports;
 using SybeNix.WebMvcApplication.Code.Administration;
 using SybeNix.WebMvcApplication.Code.AI.Access;
 using SybeNix.WebMvcApplication.Code.AI.Actions;
@@ -43,7 +45,6 @@ using SybeNix.WebMvcApplication.Code.AI.QualityLenses;
 using SybeNix.WebMvcApplication.Code.AI.Secrets;
 using SybeNix.WebMvcApplication.Code.AI.TestPlanning;
 using SybeNix.WebMvcApplication.Code.AI.Workbenches;
-using SybeNix.WebMvcApplication.Code.AppHost;
 using SybeNix.WebMvcApplication.Code.Attachments;
 using SybeNix.WebMvcApplication.Code.Authentication;
 using SybeNix.WebMvcApplication.Code.Authorization.CompanySignIn;
@@ -279,6 +280,12 @@ services.AddSingleton<IAiWorkbenchLaunchTicketService, AiWorkbenchLaunchTicketSe
 services.AddSingleton<IAiWorkbenchRouter, AiWorkbenchRouter>();
 services.AddSingleton<AiWorkbenchResultReader>();
 
+// The report designer of the projects.
+services.AddDevExpressControls();
+services.AddScoped<ProjectReportDesignerContext>();
+services.AddScoped<ProjectReportDesignerStorage>();
+ProjectReportDesignerDataSetSerializer.Register();
+
 // MCP and the operations API.
 services.AddSingleton<McpFeatureSettingsService>();
 services.AddSingleton<McpAdminApiKeyStore>();
@@ -293,10 +300,6 @@ services.AddScoped<McpToolService>();
 services.AddScoped<McpProtocolService>();
 
 var app = builder.Build();
-
-// The runtime's application host for the web server, made once at start.
-WebHost.Create();
-app.Lifetime.ApplicationStopping.Register(WebHost.Shutdown);
 
 app.UseMiddleware<ErrorHandlingMiddleware>();
 if (app.Environment.IsDevelopment())

@@ -1,6 +1,5 @@
 using System.Globalization;
 using SybeNix.RuntimeClientServerShared.CommunicationModels.AI;
-using SybeNix.RuntimeClientServerShared.CommunicationModels.Projects;
 using SybeNix.Runtime.Code.BusinessLogic.Projects;
 using SybeNix.Runtime.Code.BusinessLogic.Projects.ChangeIntelligence;
 using SybeNix.Runtime.Code.BusinessLogic.Projects.ReleaseContexts;

@@ -1,5 +1,4 @@
 using System.Globalization;
-using SybeNix.Runtime.Code.BusinessLogic.Workflow;
 
 namespace SybeNix.WebMvcApplication.Localization;
 

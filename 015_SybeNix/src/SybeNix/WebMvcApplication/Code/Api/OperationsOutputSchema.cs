@@ -31,7 +31,6 @@ using SybeNix.WebMvcApplication.Areas.Project.Code.BusinessLogic.TestRuns;
 using SybeNix.WebMvcApplication.Areas.Project.Code.BusinessLogic.ResultFeedback;
 using SybeNix.WebMvcApplication.Areas.Project.Controllers;
 using SybeNix.WebMvcApplication.Areas.Project.ViewModels.TestRun;
-using SybeNix.WebMvcApplication.Code.Facades;
 using SybeNix.WebMvcApplication.Code.NotificationChannels;
 using SybeNix.WebMvcApplication.Code.Services.VendorImports;
 using SybeNix.WebMvcApplication.Code.CiIntegration;

@@ -160,3 +160,8 @@ public static class CacheDataExtensions
         }
     }
 }
+
+/// <summary>
+/// The kind of a message kept for the user; its name is the cache key.
+/// </summary>
+public enum MessageType { }

@@ -1,6 +1,4 @@
 using SybeNix.WebMvcApplication.Code.Http;
-using SybeNix.WebMvcApplication.Models.Admin;
-using SybeNix.WebMvcApplication.Infrastructure;
 using SybeNix.WebMvcApplication.Code.AI.Administration;
 using SybeNix.WebMvcApplication.Areas.Admin.Code.Http;
 using SybeNix.WebMvcApplication.Areas.Admin.ViewModels.Home;

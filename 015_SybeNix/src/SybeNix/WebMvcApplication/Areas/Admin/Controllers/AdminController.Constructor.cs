@@ -4,6 +4,7 @@ using Microsoft.Extensions.Logging;
 using NToastNotify;
 using QuickUploader.WebApiAccessor.Models;
 using Ralvenor.VoyagerLibrary.Core.Logging;
+using SybeNix.WebMvcApplication.Areas.Admin.Code.BusinessLogic;
 using SybeNix.WebMvcApplication.Areas.Admin.Code.Services;
 using SybeNix.WebMvcApplication.Areas.Mcp.Code.Services;
 using SybeNix.WebMvcApplication.Code.AI.Administration;
@@ -18,6 +19,11 @@ public sealed partial class AdminController
     /// Serialises project creations across requests.
     /// </summary>
     private static readonly SemaphoreSlim ProjectCreationGate = new(1, 1);
+
+    /// <summary>
+    /// The progress of the confirmed project upgrades, shared by all requests.
+    /// </summary>
+    private static readonly ProjectUpgradeProgress UpgradeProgress = new();
 
     public AdminController(
         AdminAppManager manager,

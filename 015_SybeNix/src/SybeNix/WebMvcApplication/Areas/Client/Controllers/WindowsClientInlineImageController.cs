@@ -7,7 +7,8 @@ namespace SybeNix.WebMvcApplication.Areas.Client.Controllers
     using Areas.Client.Code.Helper;
     using Areas.Client.Code.Http;
     using Code.Http;
-    using Code.Http.AnonymousId;
+    using SybeNix.WebMvcApplication.Code.Http;
+    using SybeNix.WebMvcApplication.Code.Http.AnonymousId;
     using Microsoft.AspNetCore.Authorization;
     using Microsoft.AspNetCore.Hosting;
     using Microsoft.AspNetCore.Http;

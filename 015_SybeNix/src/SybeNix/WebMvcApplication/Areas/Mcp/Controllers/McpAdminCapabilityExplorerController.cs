@@ -60,7 +60,7 @@ public sealed class McpAdminCapabilityExplorerController : Controller
             ProjectWritesEnabled = true,
             Keys = keys,
             SelectedKey = selected.SelectedKey,
-            CatalogOnly = selected.CatalogOnly,
+            CatalogOnly = selected.IsCatalog,
             Report = selected.Report
         };
         // The view is addressed by full path because the area attribute says Admin while the file

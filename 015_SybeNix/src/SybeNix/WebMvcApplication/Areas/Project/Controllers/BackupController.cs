@@ -7,7 +7,6 @@ using Microsoft.Data.SqlClient;
 using VistaDB;
 using VistaDB.Provider;
 using Ralvenor.VoyagerLibrary.Core.Common.IO;
-using Ralvenor.VoyagerLibrary.Core.Common.IO.Compression;
 using Ralvenor.VoyagerLibrary.Core.Logging;
 using Ralvenor.VoyagerLibrary.Core.Tools.Text;
 using ZetaShortPaths;

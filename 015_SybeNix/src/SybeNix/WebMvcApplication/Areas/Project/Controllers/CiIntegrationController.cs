@@ -10,7 +10,6 @@ using SybeNix.Runtime.Code.BusinessLogic.TestPlansAndRuns.AutomationImports;
 using SybeNix.Runtime.Code.BusinessLogic.UserManagement;
 using SybeNix.WebMvcApplication.Areas.Project.Code.Authorization;
 using SybeNix.WebMvcApplication.Areas.Project.Code.BusinessLogic.AutomationImports;
-using SybeNix.WebMvcApplication.Areas.Project.Code.BusinessLogic.CiIntegration;
 using SybeNix.WebMvcApplication.Areas.Project.Code.BusinessLogic.Projects;
 using SybeNix.WebMvcApplication.Areas.Project.Code.BusinessLogic.TestRuns;
 using SybeNix.WebMvcApplication.Areas.Project.Code.Http;

@@ -18,6 +18,8 @@ using SybeNix.Runtime.Code.BusinessLogic.UserManagement;
 
 namespace SybeNix.WebMvcApplication.Areas.Project.Controllers;
 
+using DocumentFormat = DevExpress.Spreadsheet.DocumentFormat;
+
 [Area("Project")]
 [Authorize(Policy = "project")]
 [ResponseCache(Location = ResponseCacheLocation.None, NoStore = true)]

@@ -15,16 +15,13 @@ using System.Linq;
 using System.Threading.Tasks;
 
 using SybeNix.AppVersion;
-using SybeNix.Runtime.Code.BusinessLogic.Authorization.CaseAssignees;
 using SybeNix.Runtime.Code.BusinessLogic.Projects;
 using SybeNix.WebMvcApplication.Areas.Client.Code.BusinessLogic.AppHostNew;
 using SybeNix.WebMvcApplication.Areas.Project.Code.BusinessLogic.Projects;
-using SybeNix.WebMvcApplication.Areas.Project.Code.BusinessLogic.TestResults;
 using SybeNix.WebMvcApplication.Areas.Project.Code.BusinessLogic.WebExperience;
 using SybeNix.WebMvcApplication.Areas.Project.Code.Http;
 using SybeNix.WebMvcApplication.Areas.Project.Code.Navigation;
 using SybeNix.WebMvcApplication.Areas.Project.Code.Services;
-using SybeNix.WebMvcApplication.Areas.Project.Code.TestResults;
 using SybeNix.WebMvcApplication.Areas.Project.ViewModelHelpers.Home;
 using SybeNix.WebMvcApplication.Areas.Project.ViewModels;
 using SybeNix.WebMvcApplication.Areas.Project.ViewModels.Misc;
@@ -33,7 +30,6 @@ using SybeNix.WebMvcApplication.Code.AI.QualityLenses;
 using SybeNix.WebMvcApplication.Code.AI.QuestionPacks;
 using SybeNix.WebMvcApplication.Code.Http;
 using SybeNix.WebMvcApplication.Code.Administration;
-using SybeNix.WebMvcApplication.Code.AI.CoverageAssessment;
 using SybeNix.WebMvcApplication.Code.Services;
 using SybeNix.WebMvcApplication.Code.Helper;
 using SybeNix.WebMvcApplication.Localization;
@@ -56,6 +52,25 @@ namespace SybeNix.WebMvcApplication.Areas.Project.Controllers
         private ServerAdministrationStatusService _serverAdministrationStatusService;
         private IQualityLensStore _qualityLensStore;
         private AiQuestionPackRunner _aiQuestionPackRunner;
+
+        public HomeController(IHttpContextAccessor httpContextAccessor, IAppEnvironment appEnvironment, IAppSettings appSettings,
+            IProjectAppRepositories repo, IAuthorizationService authorizationService, ILogger<HomeController> logger,
+            IMemoryCaching memoryCache, ProjectAiChatAvailabilityService projectAiChatAvailabilityService,
+            ServerAdministrationStatusService serverAdministrationStatusService, IQualityLensStore qualityLensStore,
+            AiQuestionPackRunner aiQuestionPackRunner)
+        {
+            _httpContextAccessor = httpContextAccessor;
+            _appEnvironment = appEnvironment;
+            _appSettings = appSettings;
+            _repo = repo;
+            _authorizationService = authorizationService;
+            _logger = logger;
+            _memoryCache = memoryCache;
+            _projectAiChatAvailabilityService = projectAiChatAvailabilityService;
+            _serverAdministrationStatusService = serverAdministrationStatusService;
+            _qualityLensStore = qualityLensStore;
+            _aiQuestionPackRunner = aiQuestionPackRunner;
+        }
 
         [HttpGet("")]
         public Task<IActionResult> Index()
@@ -168,7 +183,7 @@ namespace SybeNix.WebMvcApplication.Areas.Project.Controllers
                 }
 
                 // BaseFolderPath may be null, in which case a null path is passed on.
-                ServerProjectInfoCentral.RefreshProject(project.BaseFolderPath?.FullName, _xpConnectionProvider);
+                ServerProjectInfoCentral.RefreshProject(project.BaseFolderPath?.FullName, Am);
                 ToastNotification.Erfolg(WebUiRes.UiProjectRefreshed_Manual);
 
                 return RedirectToProjectRefreshReturnUrl(returnUrl);

@@ -1,10 +1,8 @@
 using Microsoft.AspNetCore.Authorization;
 using Microsoft.AspNetCore.Mvc;
 using Microsoft.Extensions.Logging;
-using SybeNix.Runtime.Code.BusinessLogic.Projects.ObjectHistory;
 using SybeNix.WebMvcApplication.Areas.Project.Code.Http;
 using SybeNix.WebMvcApplication.Code.AI.ProjectChat;
-using SybeNix.WebMvcApplication.Helper;
 
 namespace SybeNix.WebMvcApplication.Areas.Project.Controllers
 {

@@ -17,7 +17,6 @@ namespace SybeNix.WebMvcApplication.Areas.Project.Controllers
   using SybeNix.Runtime.Code.BusinessLogic.TestPlansAndRuns.TreeControllers;
   using SybeNix.Runtime.Code.BusinessLogic.UserManagement;
   using SybeNix.Runtime.Code.Helper;
-  using SybeNix.Runtime.Code.Helper.ExceptionHelpers;
   using SybeNix.WebMvcApplication.Areas.Project.Code.BusinessLogic;
   using SybeNix.WebMvcApplication.Areas.Project.Code.BusinessLogic.PerformedTests;
   using SybeNix.WebMvcApplication.Areas.Project.Code.BusinessLogic.Projects;

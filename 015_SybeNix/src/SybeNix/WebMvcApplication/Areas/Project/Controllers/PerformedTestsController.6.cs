@@ -7,7 +7,6 @@ using SybeNix.WebMvcApplication.Areas.Project.Code.Http;
 using SybeNix.WebMvcApplication.Areas.Project.ViewModels.Permissions;
 using SybeNix.WebMvcApplication.Areas.Project.ViewModels.PerformedTests;
 using SybeNix.WebMvcApplication.Areas.Project.ViewModels.UserManagement;
-using SybeNix.WebMvcApplication.Areas.Project.ViewModelHelpers.UserManagement;
 using SybeNix.WebMvcApplication.Areas.Project.Code.BusinessLogic.Permissions;
 using SybeNix.WebMvcApplication.Areas.Project.Code.BusinessLogic.Reports;
 using SybeNix.WebMvcApplication.Localization;
@@ -17,10 +16,6 @@ namespace SybeNix.WebMvcApplication.Areas.Project.Controllers
     /// <summary>
     /// Controller für die Anzeige ausgeführter Testreihen.
     /// </summary>
-    [ExperimentalWebArea("performed-tests")]
-    [Authorize(Policy = "project")]
-    [Route("project/performed-tests")]
-    [Area("Project")]
     public sealed partial class PerformedTestsController : ProjectMvcBaseController
     {
         /// <summary>

@@ -3,25 +3,15 @@ using Microsoft.AspNetCore.Authorization;
 using Microsoft.AspNetCore.Mvc;
 using Microsoft.Extensions.Options;
 using Newtonsoft.Json.Linq;
-using SybeNix.Runtime.Code.BusinessLogic.Audit;
-using SybeNix.Runtime.Code.BusinessLogic.Environments;
 using SybeNix.Runtime.Code.BusinessLogic.Projects;
-using SybeNix.Runtime.Code.BusinessLogic.TselAccessor;
 using SybeNix.Runtime.Code.BusinessLogic.TestPlansAndRuns.TestContainers;
 using SybeNix.Runtime.Code.BusinessLogic.TestPlansAndRuns.TestPlans;
 using SybeNix.Runtime.Code.BusinessLogic.UserManagement;
 using SybeNix.WebMvcApplication.Areas.Project.Code.Http;
-using SybeNix.WebMvcApplication.Areas.Project.Models;
-using SybeNix.WebMvcApplication.Areas.Project.Code.Presentation.CodeEditor;
 using SybeNix.WebMvcApplication.Code.Http;
-using SybeNix.ClientServer.Contracts.Requests;
-using SybeNix.WebMvcApplication.Code.Presentation.CodeEditor.Definitions;
-using SybeNix.WebMvcApplication.Areas.Project.Code.Presentation.CodeEditor.Model;
-using SybeNix.WebMvcApplication.Areas.Project.Code.BusinessLogic.TestSkripting.Documentation;
 using TestLogSequenceHtmlView = SybeNix.Runtime.Code.BusinessLogic.TestLogs.Sequence.TestLogSequenceHtmlView;
 using IOPath = System.IO.Path;
 using ApplicationPath = SybeNix.Runtime.Code.BusinessLogic.AccountManagement.AccountProvider.Path;
-using SybeNix.WebMvcApplication.Areas.Project.Code.At;
 
 namespace SybeNix.WebMvcApplication.Areas.Project.Controllers;
 

@@ -4,11 +4,7 @@ using Microsoft.AspNetCore.Mvc;
 using Microsoft.Extensions.Configuration;
 using Microsoft.Extensions.DependencyInjection;
 using Microsoft.Extensions.Options;
-using RuntimeWebMain.AI.Agents;
-using RuntimeWebMain.AI.Evidence;
 using RuntimeWebMain.AI.ProjectChat;
-using RuntimeWebMain.Mcp.Models;
-using RuntimeWebMain.Settings;
 using System;
 using System.Linq;
 using System.Security.Cryptography;
@@ -17,34 +13,20 @@ using System.Threading.Tasks;
 using Ralvenor.VoyagerLibrary.Core.Logging;
 using Ralvenor.VoyagerLibrary.Core.Tools;
 using Microsoft.AspNetCore.Mvc.Rendering;
-using SybeNix.Runtime.Code.AiGovernance.ProductAdministration;
-using SybeNix.Runtime.Code.BusinessLogic.Authorization;
 using SybeNix.Runtime.Code.BusinessLogic.Base;
-using SybeNix.Runtime.Code.BusinessLogic.KnowledgeBase;
 using SybeNix.Runtime.Code.BusinessLogic.Projects;
-using SybeNix.Runtime.Code.BusinessLogic.KnowledgeBase.Index;
 using SybeNix.Runtime.Code.BusinessLogic.Projects.ChangeIntelligence;
-using SybeNix.Runtime.Code.BusinessLogic.TestingApproach;
 using SybeNix.Runtime.Code.BusinessLogic.UserManagement;
-using SybeNix.Runtime.Code.BusinessLogic.Protocols;
 using SybeNix.Runtime.Code.BusinessLogic.Requirements;
-using SybeNix.Runtime.Code.BusinessLogic.TestCases;
 using SybeNix.Runtime.Code.BusinessLogic.TestPlansAndRuns.TestContainers;
 using SybeNix.Runtime.Code.BusinessLogic.TestPlansAndRuns.TestPlans;
 using SybeNix.Runtime.Code.BusinessLogic.TestPlansAndRuns.TestRuns;
-using SybeNix.WebMvcApplication.Areas.Identity.Code.Http;
 using SybeNix.WebMvcApplication.Areas.Project.Code.Http;
 using SybeNix.WebMvcApplication.Areas.Project.Code.BusinessLogic;
-using SybeNix.WebMvcApplication.Areas.Project.Code.BusinessLogic.AttributeDefinitions;
-using SybeNix.WebMvcApplication.Areas.Project.Code.BusinessLogic.AiGovernance;
 using SybeNix.WebMvcApplication.Areas.Project.Code.BusinessLogic.PerformedTests;
 using SybeNix.WebMvcApplication.Areas.Project.Code.BusinessLogic.ProjectSettings;
 using SybeNix.WebMvcApplication.Code.AI.ProjectChat.Persistence;
-using SybeNix.WebMvcApplication.Code.AI.Tools.ObjectTable;
-using SybeNix.WebMvcApplication.Code.DevExpress.KnowledgeBaseFulltext;
-using SybeNix.Runtime.Code.BusinessLogic.AI.Routing;
 using SybeNix.WebMvcApplication.Areas.Project.ViewModels.ProjectSettings;
-using SybeNix.WebMvcApplication.ViewModels.ObjectSelect;
 using SybeNix.WebMvcApplication.Localization;
 namespace SybeNix.WebMvcApplication.Areas.Project.Controllers;
 
@@ -171,42 +153,6 @@ public sealed partial class ProjectAiChatController : ProjectMvcBaseController
             "project.test-run.finish" => TestRunLifecycleOperation.Finish,
             "project.test-run.reopen" => TestRunLifecycleOperation.Reopen,
             _ => TestRunLifecycleOperation.Delete
-        };
-    }
-
-    // Challenges one displayed answer of a chat turn.
-    [HttpPost("chats/{chatId:guid}/turns/{turnId:guid}/challenge")]
-    [ValidateAntiForgeryToken]
-    [Produces("application/json")]
-    public async Task<IActionResult> ChallengeAnswer(Guid chatId, Guid turnId, CancellationToken cancellationToken)
-    {
-        // An unreadable or empty body is rejected before any project or user lookup happens.
-        var request = await ReadJsonAsync<AnswerChallengeRequest>(cancellationToken);
-        if (request is null) return BadRequest();
-        var validation = ProjectAuthorizationValidationContextFactory.ViewProject(HttpContext, SettingsSet, SharedObjects);
-        var project = validation.Project;
-        var user = validation.CurrentUser;
-        // A missing project or user is reported as 404 rather than 403, so the reply does not show
-        // whether the project exists.
-        if (project is null || user is null) return NotFound();
-        var result = new ProjectAiChatService(
-            SharedObjects,
-            SettingsSet,
-            new RequestDevExpressReportLocalizationScope(),
-            new MelneLiaLinkedChainMcpToolService(SharedObjects, CreateKnowledgeBaseFulltextRuntimeFactory().CreateSearchService(KnowledgeBaseFulltextSearchSource.ProjectChat)),
-            new ProjectToolCapabilityContextService(SharedObjects, SettingsSet, HttpContext.RequestServices),
-            HttpContext.RequestServices.GetRequiredService<ProjectAiRoutingService>())
-            .ChallengeAnswer(project, user, chatId, turnId, request.AnswerText, request.RequestText, request.ConsistencyToken, cancellationToken);
-        // MethodNotAllowed is sent as 409 because the turn exists but is not in a state that can
-        // be challenged. Any status not listed becomes 500.
-        return result.StatusCode switch
-        {
-            ProjectAiChatOperationStatus.Forbidden => Forbid(),
-            ProjectAiChatOperationStatus.NotFound => NotFound(),
-            ProjectAiChatOperationStatus.MethodNotAllowed => StatusCode(StatusCodes.Status409Conflict),
-            ProjectAiChatOperationStatus.BadRequest => BadRequest(),
-            ProjectAiChatOperationStatus.Ok => Ok(result.Value),
-            _ => StatusCode(StatusCodes.Status500InternalServerError)
         };
     }
 

@@ -18,7 +18,6 @@ using SybeNix.WebMvcApplication.Code.AI.ProjectChat;
 using SybeNix.WebMvcApplication.Code.AI.Execution;
 using SybeNix.WebMvcApplication.Code.AI.Context;
 using SybeNix.WebMvcApplication.Code.AI.Access;
-using SybeNix.WebMvcApplication.Code.AI.Audit;
 using SybeNix.WebMvcApplication.Code.AI.Feedback;
 using SybeNix.WebMvcApplication.Code.AI.ProjectChat.Persistence;
 using SybeNix.Runtime.Code.BusinessLogic.Projects;

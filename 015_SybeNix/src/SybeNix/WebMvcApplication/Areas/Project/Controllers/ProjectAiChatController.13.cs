@@ -16,7 +16,6 @@ using NToastNotify;
 using RuntimeWebMain.AI;
 using RuntimeWebMain.AI.AnswerPassport;
 using RuntimeWebMain.AI.ProjectChat;
-using RuntimeWebMain.Infrastructure.Configuration;
 using SybeNix.RuntimeClientServerShared.CommunicationModels.AI;
 using SybeNix.Runtime.Code.BusinessLogic.Base;
 using SybeNix.Runtime.Code.BusinessLogic.UserManagement;
@@ -26,10 +25,8 @@ using SybeNix.WebMvcApplication.Code.AI;
 using SybeNix.WebMvcApplication.Code.AI.Access;
 using SybeNix.WebMvcApplication.Code.AI.Feedback;
 using SybeNix.WebMvcApplication.Code.AI.ProjectChat.Persistence;
-using SybeNix.WebMvcApplication.Code.AuditLog;
 using SybeNix.WebMvcApplication.Localization;
 using SybeNix.WebMvcApplication.Models;
-using SybeNix.WebMvcApplication.Services.Localization;
 
 namespace SybeNix.WebMvcApplication.Areas.Project.Controllers;
 

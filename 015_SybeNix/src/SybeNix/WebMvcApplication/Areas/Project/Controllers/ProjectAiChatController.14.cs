@@ -2,7 +2,6 @@ using Microsoft.AspNetCore.Mvc;
 using RuntimeWebMain.AI;
 using RuntimeWebMain.AI.Capabilities;
 using RuntimeWebMain.AI.Investigations;
-using SybeNix.Runtime.Code.BusinessLogic.QualityLenses;
 using SybeNix.RuntimeClientServerShared.CommunicationModels.AI;
 using SybeNix.WebMvcApplication.Areas.Project.Code.Http;
 using SybeNix.WebMvcApplication.Areas.Project.ViewModels.ProjectAiChat;

@@ -15,21 +15,14 @@ using Ralvenor.VoyagerLibrary.Core.Logging;
 using Ralvenor.VoyagerLibrary.Core.Data.Caching;
 
 using SybeNix.Runtime.Code.BusinessLogic;
-using SybeNix.Runtime.Code.BusinessLogic.PlugIns;
 using SybeNix.Runtime.Code.BusinessLogic.Projects;
-using SybeNix.Runtime.Shared.BusinessLogic.Projects.Models;
 using SybeNix.Runtime.Code.BusinessLogic.UserManagement;
-using SybeNix.Runtime.Shared.BusinessLogic.UserManagement.Models;
 using SybeNix.WebMvcApplication;
 using SybeNix.WebMvcApplication.Areas.Project.Code.BusinessLogic.Reviews;
 using SybeNix.WebMvcApplication.Areas.Project.Code.BusinessLogic.TestLibrary;
-using SybeNix.WebMvcApplication.Areas.Project.Code.BusinessLogic.KnowledgeGuidelines;
-using SybeNix.WebMvcApplication.Areas.Project.Code.BusinessLogic.ChangeIntelligence;
-using SybeNix.WebMvcApplication.Areas.Project.Code.BusinessLogic.Releases;
 using SybeNix.WebMvcApplication.Areas.Project.Code.BusinessLogic.BugTracker;
 using SybeNix.WebMvcApplication.Areas.Project.Code.BusinessLogic.Requirements;
 using SybeNix.WebMvcApplication.Areas.Project.Code.BusinessLogic.PerformedTests;
-using SybeNix.WebMvcApplication.Areas.Project.Code.BusinessLogic.TestRuntime;
 using SybeNix.WebMvcApplication.Areas.Project.Code.Http;
 using SybeNix.WebMvcApplication.Code.AI.Actions;
 

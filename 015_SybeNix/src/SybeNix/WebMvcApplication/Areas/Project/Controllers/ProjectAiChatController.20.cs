@@ -31,9 +31,6 @@ using SybeNix.WebMvcApplication.Localization;
 
 namespace SybeNix.WebMvcApplication.Areas.Project.Controllers
 {
-    [Area("Project")]
-    [Route("project/ai-chat")]
-    [Authorize(Policy = "project")]
     public sealed partial class ProjectAiChatController : ProjectMvcBaseController
     {
     [HttpPost("plans")]

@@ -3,16 +3,10 @@ using Microsoft.AspNetCore.Authorization;
 using Microsoft.AspNetCore.Mvc;
 using System.Text.Json;
 using System.Text.Json.Serialization;
-using SybeNix.WebMvcApplication.Areas.Identity.Data;
-using SybeNix.WebMvcApplication.Areas.Project.Code.Ai;
-using SybeNix.WebMvcApplication.Areas.Project.Code.BusinessLogic.BackgroundExecution;
 using SybeNix.WebMvcApplication.Areas.Project.Code.BusinessLogic.BugTracker;
-using SybeNix.WebMvcApplication.Areas.Project.Code.BusinessLogic.Integrations;
 using SybeNix.WebMvcApplication.Areas.Project.Code.BusinessLogic.PerformedTests;
 using SybeNix.WebMvcApplication.Areas.Project.Code.BusinessLogic.TestLibrary;
 using SybeNix.WebMvcApplication.Areas.Project.Code.Http;
-using SybeNix.WebMvcApplication.Code.Integrations;
-using SybeNix.WebMvcApplication.Code.Support;
 
 namespace SybeNix.WebMvcApplication.Areas.Project.Controllers
 {

@@ -7,23 +7,11 @@ using System.Linq;
 using BugTrackerApi;
 using Microsoft.AspNetCore.Mvc;
 using Ralvenor.VoyagerLibrary.Core.Tools;
-using SybeNix.Runtime.Code.BusinessLogic.FunctionLibrary.GeneralLibrary;
-using SybeNix.Runtime.Code.BusinessLogic.FunctionLibrary.ReportsLibrary;
-using SybeNix.Runtime.Code.BusinessLogic.Info.AppLifeTime;
-using SybeNix.Runtime.Code.BusinessLogic.Info.VersionInfo;
 using SybeNix.Runtime.Code.BusinessLogic.Projects;
 using SybeNix.Runtime.Code.BusinessLogic.Requirements.Models;
 using SybeNix.Runtime.Code.BusinessLogic.UserManagement;
-using SybeNix.Runtime.RuntimeView.MessageNotifier;
 using RuntimeToastMessenger = SybeNix.Runtime.Code.BusinessLogic.Secondary.MessageNotifier.ToastMessenger;
-using SybeNix.WebMvcApplication.Areas.Dashboard.Code.Http;
-using SybeNix.WebMvcApplication.Areas.Project.Code.Agent;
-using SybeNix.WebMvcApplication.Areas.Project.Code.BusinessLogic.AgentRuns;
-using SybeNix.WebMvcApplication.Areas.Project.Code.BusinessLogic.AiChats;
-using SybeNix.WebMvcApplication.Areas.Project.Code.BusinessLogic.AiProviders;
-using SybeNix.WebMvcApplication.Areas.Project.Code.BusinessLogic.TestRunLogs;
 using SybeNix.WebMvcApplication.Areas.Project.Code.Http;
-using SybeNix.WebMvcApplication.Areas.Project.Code.Mcp;
 namespace SybeNix.WebMvcApplication.Areas.Project.Controllers;
 
 public sealed partial class ProjectAiChatController : ProjectMvcBaseController

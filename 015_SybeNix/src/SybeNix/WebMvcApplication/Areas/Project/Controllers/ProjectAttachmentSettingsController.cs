@@ -19,7 +19,6 @@ using SybeNix.WebMvcApplication.Areas.Project.ViewModels.ProjectSettings;
 using SybeNix.WebMvcApplication.Code.Http;
 using SybeNix.WebMvcApplication.Code.Http.AnonymousId;
 using SybeNix.WebMvcApplication.Localization;
-using SybeNix.WebMvcApplication.ViewModels.Shared;
 using RuntimeWebMain.Services;
 using Microsoft.AspNetCore.Hosting;
 using Ralvenor.VoyagerLibrary.Core.Tools.Text;
@@ -27,6 +26,8 @@ using System;
 
 namespace SybeNix.WebMvcApplication.Areas.Project.Controllers
 {
+	using ProjectExtensions = SybeNix.WebMvcApplication.Areas.Project.Code.BusinessLogic.Projects.ProjectExtensions;
+
 	/// <summary>
 	/// Project-Attachment-Settings.
 	/// </summary>

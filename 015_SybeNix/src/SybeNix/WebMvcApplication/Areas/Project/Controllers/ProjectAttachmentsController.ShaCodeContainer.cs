@@ -13,7 +13,6 @@ using Microsoft.Extensions.Logging;
 using NToastNotify;
 using RuntimeWebMain.Services;
 using Ralvenor.VoyagerLibrary.Core;
-using Ralvenor.VoyagerLibrary.Core.Html;
 using ZetaHtmlEditControl.Code.Html;
 using SybeNix.Runtime.Code.BusinessLogic.Attachments;
 using SybeNix.Runtime.Code.BusinessLogic.Base;

@@ -24,7 +24,6 @@ using SybeNix.Runtime.Code.BusinessLogic.Projects.Settings;
 using SybeNix.Runtime.Code.BusinessLogic.UserManagement;
 using SybeNix.WebMvcApplication.Areas.Project.Code.BusinessLogic.BugTracker;
 using SybeNix.WebMvcApplication.Areas.Project.Code.BusinessLogic.Projects;
-using SybeNix.WebMvcApplication.Areas.Project.Code.High_Level_DB_Access;
 using SybeNix.WebMvcApplication.Areas.Project.Code.Http;
 using SybeNix.WebMvcApplication.Areas.Project.Code.Services;
 using SybeNix.WebMvcApplication.Areas.Project.ViewModels.ProjectSettings;
@@ -36,6 +35,8 @@ using SybeNix.WebMvcApplication.Localization;
 
 namespace SybeNix.WebMvcApplication.Areas.Project.Controllers
 {
+    using ProjectExtensions = SybeNix.WebMvcApplication.Areas.Project.Code.BusinessLogic.Projects.ProjectExtensions;
+
     [Authorize(Policy = "project")]
     [Route("project/bugtracker-settings")]
     [Area("Project")]

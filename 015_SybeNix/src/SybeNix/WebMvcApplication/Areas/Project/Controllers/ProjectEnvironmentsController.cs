@@ -22,9 +22,7 @@ using SybeNix.WebMvcApplication.Areas.Project.ViewModelHelpers.ProjectSettings;
 using SybeNix.WebMvcApplication.Areas.Project.ViewModels.ProjectSettings;
 using SybeNix.WebMvcApplication.Code.Http;
 using SybeNix.WebMvcApplication.Code.Http.AnonymousId;
-using SybeNix.WebMvcApplication.Code.Tools;
 using SybeNix.WebMvcApplication.Localization;
-using SybeNix.Runtime.Code.BusinessLogic.Data;
 
 using SybeNix.Runtime.Code.BusinessLogic.UserManagement;
 using SybeNix.Runtime.Code.BusinessLogic;

@@ -15,7 +15,6 @@ using SybeNix.WebMvcApplication.Areas.Project.Code.BusinessLogic.Projects;
 using SybeNix.WebMvcApplication.Areas.Project.Code.Http;
 using SybeNix.WebMvcApplication.Areas.Project.Code.Services;
 using SybeNix.WebMvcApplication.Areas.Project.ViewModels.ProjectSettings;
-using SybeNix.WebMvcApplication.Areas.Project.ViewModels.Shared;
 using SybeNix.WebMvcApplication.Localization;
 using SybeNix.WebMvcApplication.Code.Http;
 using SybeNix.WebMvcApplication.Code.Http.AnonymousId;

@@ -15,6 +15,8 @@ using SybeNix.WebMvcApplication.Localization;
 
 namespace SybeNix.WebMvcApplication.Areas.Project.Controllers;
 
+using ProjectExtensions = SybeNix.WebMvcApplication.Areas.Project.Code.BusinessLogic.Projects.ProjectExtensions;
+
 [Area("Project")]
 [Authorize(Policy = "project")]
 [Route("project/notification-channels")]

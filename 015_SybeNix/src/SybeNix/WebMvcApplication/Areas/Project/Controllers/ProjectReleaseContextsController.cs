@@ -13,7 +13,6 @@ using SybeNix.Runtime.Code.BusinessLogic.Projects;
 using SybeNix.Runtime.Code.BusinessLogic.Projects.ReleaseContexts;
 using SybeNix.Runtime.Code.BusinessLogic.Projects.ReleaseContexts.Comparison;
 using SybeNix.Runtime.Code.BusinessLogic.UserManagement;
-using SybeNix.Runtime.Code.ServiceModels.Responses;
 using SybeNix.WebMvcApplication.Areas.Project.Code.BusinessLogic.ProjectSettings;
 using SybeNix.WebMvcApplication.Areas.Project.Code.BusinessLogic.Projects;
 using SybeNix.WebMvcApplication.Areas.Project.Code.Http;

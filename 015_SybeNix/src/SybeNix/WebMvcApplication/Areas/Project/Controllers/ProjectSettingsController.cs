@@ -40,6 +40,8 @@ using SybeNix.WebMvcApplication.Localization;
 
 namespace SybeNix.WebMvcApplication.Areas.Project.Controllers
 {
+    using ProjectExtensions = SybeNix.WebMvcApplication.Areas.Project.Code.BusinessLogic.Projects.ProjectExtensions;
+
     [Authorize(Policy = "project")]
     [Route("project/settings")]
     [Area("Project")]

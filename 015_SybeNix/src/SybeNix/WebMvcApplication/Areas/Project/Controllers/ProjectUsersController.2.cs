@@ -12,7 +12,6 @@ using SybeNix.Runtime.Code.BusinessLogic.UserManagement.Import;
 using SybeNix.WebMvcApplication.Areas.Project.Code.BusinessLogic.Projects;
 using SybeNix.WebMvcApplication.Areas.Project.Code.BusinessLogic.UserManagement;
 using SybeNix.WebMvcApplication.Areas.Project.Code.Http;
-using SybeNix.WebMvcApplication.Areas.Project.ViewModelHelpers.UserManagement;
 using SybeNix.WebMvcApplication.Areas.Project.ViewModels.UserManagement;
 using SybeNix.WebMvcApplication.Localization;
 using Ralvenor.VoyagerLibrary.Core.Common.IO;

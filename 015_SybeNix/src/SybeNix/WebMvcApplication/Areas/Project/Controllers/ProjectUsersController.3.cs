@@ -3,7 +3,6 @@ using Ralvenor.VoyagerLibrary.Core.Common.IO;
 using Ralvenor.VoyagerLibrary.Core.Tools.Text;
 using Microsoft.AspNetCore.Authorization;
 using Microsoft.AspNetCore.Mvc;
-using Zeta.WebModules.BootstrapTemp.WebMvc.Http;
 using SybeNix.Runtime.Code.BusinessLogic.Projects;
 using SybeNix.Runtime.Code.BusinessLogic.UserManagement;
 using SybeNix.Runtime.Code.BusinessLogic.UserManagement.Import;
@@ -13,7 +12,6 @@ using SybeNix.WebMvcApplication.Areas.Project.Code.Http;
 using SybeNix.WebMvcApplication.Areas.Project.ViewModels.UserManagement;
 using SybeNix.WebMvcApplication.Localization;
 using System.Text.Json;
-using SybeNix.Localization;
 
 namespace SybeNix.WebMvcApplication.Areas.Project.Controllers;
 

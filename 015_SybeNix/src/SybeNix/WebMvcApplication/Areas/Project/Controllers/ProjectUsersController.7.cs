@@ -8,9 +8,6 @@ namespace SybeNix.WebMvcApplication.Areas.Project.Controllers
     /// <summary>
     /// Controller for project users and user group management.
     /// </summary>
-    [Authorize(Policy = "project")]
-    [Route("project/users")]
-    [Area("Project")]
     public sealed partial class ProjectUsersController : ProjectMvcBaseController
     {
         /// <summary>

@@ -8,7 +8,6 @@ using SybeNix.WebMvcApplication.Areas.Project.Code.BusinessLogic.UserManagement;
 using SybeNix.WebMvcApplication.Areas.Project.ViewModels.UserManagement;
 using SybeNix.WebMvcApplication.Areas.Client.Code.BusinessLogic.Users;
 using SybeNix.WebMvcApplication.Areas.Project.ViewModels.TestLibrary;
-using SybeNix.WebMvcApplication.Areas.Project.ViewModelHelpers.UserManagement;
 using SybeNix.WebMvcApplication.Localization;
 
 namespace SybeNix.WebMvcApplication.Areas.Project.Controllers

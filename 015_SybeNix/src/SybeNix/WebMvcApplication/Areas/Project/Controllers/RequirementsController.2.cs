@@ -125,7 +125,7 @@ public sealed partial class RequirementsController : ProjectMvcBaseController
         return entryName;
     }
 
-    private static string MakeLocalizedDownloadFileName(
+    internal static string MakeLocalizedDownloadFileName(
         string? title,
         string localizedSuffix,
         string extension)

@@ -38,7 +38,6 @@ using SybeNix.WebMvcApplication.Areas.Project.ViewModels.TestRun;
 
 #nullable enable
 
-using SybeNix.WebMvcApplication.Areas.Project.ViewModelHelpers.TestCase;
 using SybeNix.WebMvcApplication.Code.Http.AnonymousId;
 using SybeNix.WebMvcApplication.Localization;
 using Microsoft.AspNetCore.Authorization;

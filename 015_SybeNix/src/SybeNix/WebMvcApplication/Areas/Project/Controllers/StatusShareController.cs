@@ -8,7 +8,6 @@ using SybeNix.Runtime.Code.BusinessLogic.Projects.Upgrading;
 using SybeNix.Runtime.Code.BusinessLogic.UserManagement;
 using SybeNix.WebMvcApplication.Areas.Project.ViewModels;
 using SybeNix.WebMvcApplication.Code.AI.Demo;
-using SybeNix.WebMvcApplication.Code.Configuration;
 using SybeNix.WebMvcApplication.Code.Services;
 using SybeNix.WebMvcApplication.Code.Services.StatusReports;
 using SybeNix.WebMvcApplication.Localization;

@@ -13,7 +13,6 @@ using SybeNix.WebMvcApplication.Areas.Project.Code.BusinessLogic.Projects;
 using SybeNix.WebMvcApplication.Areas.Project.Code.Http;
 using SybeNix.WebMvcApplication.Areas.Project.Code.Services;
 using SybeNix.WebMvcApplication.Areas.Project.ViewModels.TestRun;
-using SybeNix.WebMvcApplication.Areas.Project.ViewModelHelpers.TestCase;
 
 
 namespace SybeNix.WebMvcApplication.Areas.Project.Controllers

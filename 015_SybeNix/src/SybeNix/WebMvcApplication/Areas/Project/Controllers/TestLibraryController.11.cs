@@ -7,12 +7,8 @@ using SybeNix.WebMvcApplication.Areas.Project.Code.Http;
 
 namespace SybeNix.WebMvcApplication.Areas.Project.Controllers
 {
-  [Area("Project"), Route("project/test-library"), Authorize(Policy = "project")]
-  [ExperimentalWebArea("test-library")]
   public sealed partial class TestLibraryController : ProjectMvcBaseController
   {
-    public sealed record LibraryBulkJobRequest(Guid JobId);
-
     /// <summary>
     /// Maps one source column of the sheet to a destination, with the text transforms to apply to
     /// its values.
@@ -122,12 +118,5 @@ namespace SybeNix.WebMvcApplication.Areas.Project.Controllers
       {
       }
     }
-
-    private sealed record ReviewStatusReportContext(
-      Runtime.Code.BusinessLogic.Projects.Project? Project,
-      Runtime.Code.BusinessLogic.UserManagement.User? User,
-      Runtime.Code.BusinessLogic.TestUnitsAndCases.TestUnits.TestUnit? TestUnit,
-      Runtime.Code.BusinessLogic.TestUnitsAndCases.TestCases.TestCase? TestCase,
-      IActionResult Result);
   }
 }

@@ -7,44 +7,19 @@ using Newtonsoft.Json.Linq;
 
 using NToastNotify;
 
-using SelbeRio.Localization;
 
-using SybeNix.Plugins;
-using SybeNix.Runtime.Search;
-using SybeNix.Runtime.Search.AccessibleObjectsQuerying;
-using SybeNix.Runtime.Search.Facts;
-using SybeNix.Runtime.Search.Queries;
-using SybeNix.Runtime.Authentication;
 using SybeNix.Runtime.Code.BusinessLogic.Projects;
-using SybeNix.Runtime.Code.BusinessLogic.ProjectTypes;
-using SybeNix.Runtime.Code.BusinessLogic.RequirementsManagement;
-using SybeNix.Runtime.Code.BusinessLogic.RuntimeCore;
-using SybeNix.Runtime.Code.BusinessLogic.SearchesSorting;
 using SybeNix.Runtime.Code.BusinessLogic.TestUnitsAndCases.TestCases;
-using SybeNix.Runtime.Code.BusinessLogic.TestUnitsAndCases.TestPhases;
 using SybeNix.Runtime.Code.BusinessLogic.TestUnitsAndCases.TestUnits;
-using SybeNix.Runtime.Code.BusinessLogic.UserAdministration;
 using SybeNix.Runtime.Code.BusinessLogic.UserManagement;
-using SybeNix.Runtime.Code.DataLayer.ControllerConnectors;
-using SybeNix.Runtime.Code.DataLayer.DataAccess;
 using SybeNix.WebMvcApplication.Areas.Project.Code.BusinessLogic;
 using SybeNix.WebMvcApplication.Areas.Project.Code.BusinessLogic.ExperimentalWebAreas;
 using SybeNix.WebMvcApplication.Areas.Project.Code.Http;
-using SybeNix.WebMvcApplicationCode.Locations;
-using SybeNix.Runtime.Code.BusinessLogic.Items;
 using DevExpress.XtraReports.UI;
 using Microsoft.AspNetCore.Mvc.Rendering;
-using SybeNix.WebMvcApplication.Areas.Project.Models;
-using DevExpress.AspNet.Reporting;
-using SybeNix.Runtime.Reporting.DevExpress;
-using SybeNix.Runtime.Reporting;
 
 namespace SybeNix.WebMvcApplication.Areas.Project.Controllers;
 
-[ExperimentalWebArea("test-library")]
-[Authorize(Policy = "project")]
-[Route("project/test-library")]
-[Area("Project")]
 public sealed partial class TestLibraryController : ProjectMvcBaseController
 {
     /// <summary>
@@ -102,10 +77,4 @@ public sealed partial class TestLibraryController : ProjectMvcBaseController
         {
         }
     }
-
-    /// <summary>
-    /// Context for attachment report actions. It has no result-only constructor, so every
-    /// construction passes all five values.
-    /// </summary>
-    private sealed record AttachmentReportContext(SybeNix.Runtime.Code.BusinessLogic.Projects.Project Project, User User, TestUnit TestUnit, TestCase TestCase, IActionResult Result);
 }

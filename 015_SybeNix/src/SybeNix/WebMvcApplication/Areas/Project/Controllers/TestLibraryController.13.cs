@@ -7,10 +7,8 @@ using DevExtreme.AspNet.Data.ResponseModel;
 using DevExpress.Data.Filtering;
 using DevExpress.XtraPrinting;
 using DevExpress.XtraReports.UI;
-using DevExpress.XtraReports.Web.Extensions;
 using Microsoft.AspNetCore.Authorization;
 using Microsoft.AspNetCore.Http;
-using Microsoft.AspNetCore.Identity.UI.V5.Pages.Account.Internal;
 using Microsoft.AspNetCore.Mvc;
 using Microsoft.Extensions.Primitives;
 using NToastNotify;
@@ -18,14 +16,9 @@ using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
 using SybeNix.RuntimeClientServerShared;
 using SybeNix.Runtime.Code.BusinessLogic.TestUnitsAndCases.TestUnits;
-using SybeNix.Runtime.Code.BusinessLogic.RuntimeSettings;
 
 namespace SybeNix.WebMvcApplication.Areas.Project.Controllers
 {
-    [Area("Project")]
-    [Route("project/test-library")]
-    [Authorize(Policy = "project")]
-    [ExperimentalWebArea("test-library")]
     public sealed partial class TestLibraryController : Code.Http.ProjectMvcBaseController
     {
         private sealed partial record AttachmentReportContext(

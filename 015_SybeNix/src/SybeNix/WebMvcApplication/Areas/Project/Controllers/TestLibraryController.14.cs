@@ -32,10 +32,6 @@ using SybeNix.WebMvcApplication.Localization;
 namespace SybeNix.WebMvcApplication.Areas.Project.Controllers;
 
 
-[ExperimentalWebArea("test-library")]
-[Authorize(Policy = "project")]
-[Route("project/test-library")]
-[Area("Project")]
 public sealed partial class TestLibraryController : ProjectMvcBaseController
 {
     private sealed partial class CachedLambdas

@@ -1,5 +1,4 @@
 #nullable disable
-using BugTrackerApi.Common.EnumItems;
 using BugTrackerApi.Common.Objects;
 using Microsoft.AspNetCore.Mvc;
 using System;
@@ -10,31 +9,22 @@ using System.Linq;
 using Ralvenor.VoyagerLibrary.Core.Common.IO;
 using Ralvenor.VoyagerLibrary.Core.Logging;
 using Ralvenor.VoyagerLibrary.Core.Tools;
-using SybeNix.Runtime.Code.BusinessLogic.Artifacts.ControlStub;
-using SybeNix.Runtime.Code.BusinessLogic.Attachments.ControlStub;
 using SybeNix.Runtime.Code.BusinessLogic.Attributes;
 using SybeNix.Runtime.Code.BusinessLogic.Base;
 using SybeNix.Runtime.Code.BusinessLogic.BugTracker;
 using SybeNix.Runtime.Code.BusinessLogic.BugTracker.Settings;
 using SybeNix.Runtime.Code.BusinessLogic.BugTracker.Settings.PropertyGridProvider;
-using SybeNix.Runtime.Code.BusinessLogic.Exceptions;
-using SybeNix.Runtime.Code.BusinessLogic.Logging;
 using SybeNix.Runtime.Code.BusinessLogic.Projects;
-using SybeNix.Runtime.Code.BusinessLogic.QuickRows;
 using SybeNix.Runtime.Code.BusinessLogic.Settings;
-using SybeNix.Runtime.Code.BusinessLogic.Settings.PropertyGridProvider;
 using SybeNix.Runtime.Code.BusinessLogic.TestUnitsAndCases.TestCases;
 using SybeNix.Runtime.Code.BusinessLogic.TestUnitsAndCases.TestUnits;
 using SybeNix.Runtime.Code.BusinessLogic.TestUnitsAndCases.TreeControllers;
 using SybeNix.Runtime.Code.BusinessLogic.UserManagement;
-using SybeNix.Runtime.Code.TestCaseLogic.BugTracker.Controllers;
 using SybeNix.WebMvcApplication.Areas.Project.Code.BusinessLogic.ExperimentalWebAreas;
 using SybeNix.WebMvcApplication.Areas.Project.Code.BusinessLogic.Projects;
 using SybeNix.WebMvcApplication.Areas.Project.Code.BusinessLogic.TestRuns;
 using SybeNix.WebMvcApplication.Areas.Project.Code.Http;
-using SybeNix.WebMvcApplication.Areas.Project.ViewModels.Shared;
 using SybeNix.WebMvcApplication.Areas.Project.ViewModels.TestLibrary;
-using SybeNix.WebMvcApplication.Code.BusinessLogic.ExperimentalAreas;
 using SybeNix.WebMvcApplication.Localization;
 
 namespace SybeNix.WebMvcApplication.Areas.Project.Controllers

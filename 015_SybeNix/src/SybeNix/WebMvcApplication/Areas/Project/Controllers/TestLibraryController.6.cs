@@ -12,38 +12,20 @@ using Ralvenor.VoyagerLibrary.Core.Tools;
 using BugTrackerApi;
 
 using SybeNix.Runtime.Code.BusinessLogic;
-using SybeNix.Runtime.Code.BusinessLogic.Applications;
-using SybeNix.Runtime.Code.BusinessLogic.AppServerModel;
-using SybeNix.Runtime.Code.BusinessLogic.Auditing;
-using SybeNix.Runtime.Code.BusinessLogic.ImportFeatures;
-using SybeNix.Runtime.Code.BusinessLogic.FeatureFlags;
 using SybeNix.Runtime.Code.BusinessLogic.Locking;
 using SybeNix.Runtime.Code.BusinessLogic.Notifications;
 using SybeNix.Runtime.Code.BusinessLogic.Projects;
-using SybeNix.Runtime.Code.BusinessLogic.ProjectSettings;
 using SybeNix.Runtime.Code.BusinessLogic.Reporting;
-using SybeNix.Runtime.Code.BusinessLogic.SharedComponents;
 using SybeNix.Runtime.Code.AppHost;
-using SybeNix.Runtime.Code.ExceptionHandling;
-using SybeNix.Runtime.Code.DataModel;
-using SybeNix.Runtime.Code.Helpers.Validation;
-using SybeNix.Runtime.Code.BusinessLogic.TestExecution;
-using SybeNix.Runtime.Code.BusinessLogic.Tfs;
 using SybeNix.Runtime.Code.BusinessLogic.TestUnitsAndCases;
 using SybeNix.Runtime.Code.BusinessLogic.TestUnitsAndCases.TestCases;
 using SybeNix.Runtime.Code.BusinessLogic.TestUnitsAndCases.TreeControllers;
 using SybeNix.Runtime.Code.BusinessLogic.UserManagement;
-using SybeNix.Runtime.Code.BusinessLogic.UserManagement.Authorization;
-using SybeNix.RuntimeClientServerShared.TestLibrary.ExcelImport;
 using SybeNix.WebMvcApplication.Areas.Project.Code.BusinessLogic.ExperimentalWebAreas;
-using SybeNix.WebMvcApplication.Areas.Project.Code.BusinessLogic.FeatureFlags;
-using SybeNix.WebMvcApplication.Areas.Project.Code.BusinessLogic.Notifications;
 using SybeNix.WebMvcApplication.Areas.Project.Code.BusinessLogic.Projects;
 using SybeNix.WebMvcApplication.Areas.Project.Code.Http;
 using SybeNix.WebMvcApplication.Areas.Project.ViewModels.TestLibrary;
-using SybeNix.WebMvcApplication.Options;
 using SybeNix.WebMvcApplication.Localization;
-using SybeNix.WebMvcApplication.ViewModels.Services;
 
 /* ****** using special project specific stuff ************ */
 

@@ -5,22 +5,14 @@ using System.Globalization;
 using System.IO;
 using System.Linq;
 using System.Text;
-using BugTrackerApi.Code.BusinessLogic.BugTrackers;
-using BugTrackerApi.Code.BusinessLogic.BugTrackers.Actions;
-using BugTrackerApi.Code.Helper;
 using DevExpress.Spreadsheet;
 using Microsoft.AspNetCore.Authorization;
 using Microsoft.AspNetCore.Mvc;
 using Microsoft.Extensions.Primitives;
 using Microsoft.Net.Http.Headers;
 using SybeNix.Runtime.Code;
-using SybeNix.Runtime.Code.BusinessLogic.AttributeManagement.AttributeTypes;
 using SybeNix.Runtime.Code.BusinessLogic.Base;
 using SybeNix.Runtime.Code.BusinessLogic.Chaining;
-using SybeNix.Runtime.Code.BusinessLogic.Imports.Codebeamer;
-using SybeNix.Runtime.Code.BusinessLogic.MailHandling;
-using SybeNix.Runtime.Code.BusinessLogic.MultiEditingManagement;
-using SybeNix.Runtime.Code.BusinessLogic.MultiEditingManagement.TestUnitEditing;
 using SybeNix.Runtime.Code.BusinessLogic.Permissions;
 using SybeNix.Runtime.Code.BusinessLogic.Permissions.ActionControllers;
 using SybeNix.Runtime.Code.BusinessLogic.Projects;
@@ -32,37 +24,16 @@ using SybeNix.Runtime.Code.BusinessLogic.TestUnitsAndCases.TreeControllers;
 using SybeNix.Runtime.Code.BusinessLogic.TestUnitsAndCases.TestUnits;
 using SybeNix.Runtime.Code.BusinessLogic.UserManagement;
 using SybeNix.Runtime.Code.Helper;
-using SybeNix.WebMvcApplication.Areas.Client.Code.BusinessLogic.Denied;
-using SybeNix.WebMvcApplication.Areas.Client.Code.BusinessLogic.Linking;
-using SybeNix.WebMvcApplication.Areas.Client.Code.BusinessLogic.Localizations;
-using SybeNix.WebMvcApplication.Areas.Client.Code.BusinessLogic.Microsoft;
-using SybeNix.WebMvcApplication.Areas.Client.Code.BusinessLogic.Sessions;
-using SybeNix.WebMvcApplication.Areas.Client.Code.BusinessLogic.Users.LoginProviders;
 using SybeNix.WebMvcApplication.Areas.Project.Code.BusinessLogic.ExperimentalWebAreas;
-using SybeNix.WebMvcApplication.Areas.Project.Code.BusinessLogic.Files;
-using SybeNix.WebMvcApplication.Areas.Project.Code.BusinessLogic.Imports.Csv;
-using SybeNix.WebMvcApplication.Areas.Project.Code.BusinessLogic.Imports.Excel;
-using SybeNix.WebMvcApplication.Areas.Project.Code.BusinessLogic.MultiEditing;
-using SybeNix.WebMvcApplication.Areas.Project.Code.BusinessLogic.MultiEditing.DtoMappers;
-using SybeNix.WebMvcApplication.Areas.Project.Code.BusinessLogic.MultiEditing.TestUnitMultiEditing;
 using SybeNix.WebMvcApplication.Areas.Project.Code.BusinessLogic.Permissions;
 using SybeNix.WebMvcApplication.Areas.Project.Code.BusinessLogic.Projects;
-using SybeNix.WebMvcApplication.Areas.Project.Code.BusinessLogic.Recordings;
-using SybeNix.WebMvcApplication.Areas.Project.Code.BusinessLogic.Sessions;
 using SybeNix.WebMvcApplication.Areas.Project.Code.BusinessLogic.TestLibrary;
 using SybeNix.WebMvcApplication.Areas.Project.Code.BusinessLogic.TestRuns;
-using SybeNix.WebMvcApplication.Areas.Project.Code.BusinessLogic.TestUnitsAndCases.TestCases;
-using SybeNix.WebMvcApplication.Areas.Project.Code.BusinessLogic.TestUnitsAndCases.TestUnits;
 using SybeNix.WebMvcApplication.Areas.Project.Code.Http;
-using SybeNix.WebMvcApplication.Areas.Project.ViewModels.MultiEditing;
 using SybeNix.WebMvcApplication.Areas.Project.ViewModels.Permissions;
 using SybeNix.WebMvcApplication.Areas.Project.ViewModels.TestLibrary;
-using SybeNix.WebMvcApplication.Areas.Project.ViewModels.TestLibrary.Columns;
 using SybeNix.WebMvcApplication.Areas.Project.ViewModels.UserManagement;
-using SybeNix.WebMvcApplication.Areas.Project.ViewModelHelpers.MultiEditing.TestUnitMultiEditing;
-using SybeNix.WebMvcApplication.Areas.Project.ViewModelHelpers.Permissions;
 using SybeNix.WebMvcApplication.Areas.Project.ViewModelHelpers.TestLibrary;
-using SybeNix.WebMvcApplication.Areas.Project.ViewModelHelpers.UserManagement;
 using SybeNix.WebMvcApplication.Localization;
 using TestCase = SybeNix.Runtime.Code.BusinessLogic.TestUnitsAndCases.TestCases.TestCase;
 using TestCaseExcelExportImport = SybeNix.WebMvcApplication.Areas.Project.Code.BusinessLogic.TestUnitsAndCases.TestCases.TestCaseExcelExportImport;
@@ -70,6 +41,8 @@ using TestUnit = SybeNix.Runtime.Code.BusinessLogic.TestUnitsAndCases.TestUnits.
 
 namespace SybeNix.WebMvcApplication.Areas.Project.Controllers
 {
+    using DocumentFormat = DevExpress.Spreadsheet.DocumentFormat;
+
     /// <summary>
     /// Bietet den experimentellen Testbibliotheks-Bereich des Projektarbeitsbereichs an.
     /// </summary>

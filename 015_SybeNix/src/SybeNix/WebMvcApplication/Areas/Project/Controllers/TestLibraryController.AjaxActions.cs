@@ -16,17 +16,8 @@ using SybeNix.WebMvcApplication.Areas.Project.Code.BusinessLogic.Projects;
 using SybeNix.WebMvcApplication.Areas.Project.Code.BusinessLogic.Reports;
 using SybeNix.WebMvcApplication.Areas.Project.Code.BusinessLogic.TestLibrary;
 using SybeNix.WebMvcApplication.Areas.Project.Code.Http;
-using SybeNix.WebMvcApplication.Areas.Project.Code.Ui.AjaxGrids;
-using SybeNix.WebMvcApplication.Areas.Project.Models;
 using SybeNix.WebMvcApplication.Areas.Project.ViewModels.TestLibrary;
-using SybeNix.WebMvcApplication.Code.BusinessLogic.Users;
 using SybeNix.WebMvcApplication.Code.Http;
-using SybeNix.WebMvcApplication.Code.Http.ModelBinderProviders;
-using SybeNix.WebMvcApplication.Code.Security.PermissionManagement;
-using SybeNix.WebMvcApplication.Code.Ui.Readonly;
-using SybeNix.WebMvcApplication.Code.Ui.Tables;
-using SybeNix.WebMvcApplication.Code.Ui.Toasting;
-using SybeNix.WebMvcApplication.Code.Ui.Web;
 using SybeNix.WebMvcApplication.Localization;
 
 namespace SybeNix.WebMvcApplication.Areas.Project.Controllers

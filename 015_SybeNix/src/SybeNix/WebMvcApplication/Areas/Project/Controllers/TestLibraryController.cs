@@ -16,8 +16,6 @@ using SybeNix.Runtime.Code.BusinessLogic.TestUnitsAndCases.TestCases;
 using SybeNix.Runtime.Code.BusinessLogic.TestUnitsAndCases.TestUnits;
 using SybeNix.Runtime.Code.BusinessLogic.TestUnitsAndCases.TreeControllers;
 using SybeNix.Runtime.Code.BusinessLogic.UserManagement;
-using SybeNix.Runtime.Code.Helpers;
-using SybeNix.Runtime.Code.Tools;
 using SybeNix.WebMvcApplication.Areas.Project.Code.BusinessLogic.Modules;
 using SybeNix.WebMvcApplication.Areas.Project.Code.BusinessLogic.Projects;
 using SybeNix.WebMvcApplication.Areas.Project.Code.Http;

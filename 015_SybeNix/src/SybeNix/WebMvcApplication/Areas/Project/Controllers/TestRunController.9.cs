@@ -2,50 +2,30 @@ using System.Text.Json;
 using System.Text.Json.Serialization;
 using System.Globalization;
 using Microsoft.AspNetCore.Authorization;
-using DevExpress.XtraReports.Web.Extensions;
 using DevExpress.XtraSpreadsheet;
 using DevExpress.XtraSpreadsheet.Export.OpenXml;
 using DevExpress.XtraRichEdit.Export.OpenXml;
 using DevExpress.XtraReports.UI;
 using DevExpress.Pdf;
 using System.Linq;
-using DevExpress.AspNetCore.Reporting.Wizard.Internal;
 using Asp.Versioning;
 using System;
 using System.Linq.Expressions;
 using System.Threading.Tasks;
 using Ralvenor.VoyagerLibrary.Core.Logging;
 using Ralvenor.VoyagerLibrary.Core.Tools;
-using Ralvenor.VoyagerLibrary.Core.Tools.Json;
 using SybeNix.Runtime.Code.BusinessLogic;
 using SybeNix.Runtime.Code.BusinessLogic.Base;
 
-using SybeNix.Runtime.Code.BusinessLogic.Compilation;
-using SybeNix.Runtime.Code.BusinessLogic.Compilation.TestRuns;
 using SybeNix.Runtime.Code.BusinessLogic.Filtering;
-using SybeNix.Runtime.Code.BusinessLogic.InstanceVars;
-using SybeNix.Runtime.Code.BusinessLogic.Query;
 using SybeNix.Runtime.Code.BusinessLogic.Reporting;
-using SybeNix.Runtime.Code.BusinessLogic.Tools.Compare;
 using SybeNix.Runtime.Code.BusinessLogic.UserManagement;
-using SybeNix.Runtime.Code.BusinessLogic.Validation;
 
-using SybeNix.Runtime.Code.BusinessLogic.Testing.Launch;
 
 using SybeNix.Runtime.Code.BusinessLogic.TestPlansAndRuns.TreeControllers;
-using SybeNix.Runtime.Code.BusinessLogic.Filtering.ExportClassifiers;
-using SybeNix.Runtime.Code.BusinessLogic.User.Preferences;
 using SybeNix.Runtime.Code.BusinessLogic.BugTracker;
-using SybeNix.Runtime.Code.BusinessLogic.Testing;
-using SybeNix.Runtime.Code.BusinessLogic.Testing.Executables;
-using SybeNix.Runtime.Code.BusinessLogic.GenericGui;
-using SybeNix.Runtime.Code.BusinessLogic.Tools;
-using SybeNix.Runtime.Code.BusinessLogic.Licensing;
 using SybeNix.Runtime.Code.BusinessLogic.TestPlansAndRuns.TestPlans;
 using SybeNix.Runtime.Code.BusinessLogic.TestPlansAndRuns.TestRuns;
-using SybeNix.Runtime.Code.BusinessLogic.TestEngineering.DataSourceProviders;
-using SybeNix.Runtime.Code.Tools.Documents.Pdf;
-using SybeNix.Runtime.Code.Tools.Documents.Excel;
 using SybeNix.Runtime.Code.BusinessLogic.TestPlansAndRuns.Retesting;
 using SybeNix.Runtime.Code.BusinessLogic.TestPlansAndRuns.PlannedTestCases.Synchronizing;
 using Microsoft.AspNetCore.Http;
@@ -53,35 +33,18 @@ using Microsoft.AspNetCore.Mvc;
 using Microsoft.Extensions.Caching.Memory;
 using Microsoft.AspNetCore.Mvc.Rendering;
 using SybeNix.WebMvcApplication.Areas.Project.Code.Http;
-using SybeNix.Runtime.Code.BusinessLogic.BugTracker.MetaDataRetrieval;
-using SybeNix.Runtime.Code.BusinessLogic.Testing.FailureHandling;
-using SybeNix.Runtime.Code.BusinessLogic.Testing.Logging;
 using SybeNix.Runtime.Code.BusinessLogic.TestPlansAndRuns.PlannedTestCases;
 using SybeNix.WebMvcApplication.Areas.Project.Code.BusinessLogic.Projects;
-using SybeNix.Runtime.Code.Testing.FailureHandling;
-using SybeNix.Runtime.Code.Testing.TestRunCreation;
 using SybeNix.WebMvcApplication.Areas.Project.ViewModels.TestRun;
 using SybeNix.WebMvcApplication.Areas.Project.Code.BusinessLogic.TestRuns;
-using SybeNix.WebMvcApplication.Areas.Project.Code.Reporting;
-using SybeNix.WebMvcApplication.Areas.Project.ViewModels.TestResults;
-using SybeNix.WebMvcApplication.Areas.Project.TagHelpers.BugTracker;
-using SybeNix.Runtime.Code.BusinessLogic.Reporting.Reports.TestRunReports;
-using SybeNix.Runtime.RuntimeClientServerShared.Database.TestRunMetaData.Code.BugTracking;
 using SybeNix.WebMvcApplication.Areas.Project.Controllers;
-using SybeNix.Runtime.Code.BusinessLogic.RuntimeConfiguration;
-using SybeNix.Runtime.Code.BusinessLogic.TestPlansAndRuns.Queries;
-using SybeNix.Runtime.Code.BusinessLogic.TestPlansAndRuns.Reports;
 using SybeNix.WebMvcApplication.Localization;
 using SybeNix.WebMvcApplication.Code.AI;
 using SybeNix.WebMvcApplication.Code.AI.Demo;
-using SybeNix.WebMvcApplication.Code.Identity;
 using SybeNix.WebMvcApplication.Areas.Project.Code.BusinessLogic.PerformedTests;
 
 namespace SybeNix.WebMvcApplication.Areas.Project.Controllers
 {
-    [Authorize(Policy = "project")]
-    [Route("project/TestRun")]
-    [Area("Project")]
 	public sealed partial class TestRunController : ProjectMvcBaseController
     {
         private void FillRetestProvenance(SybeNix.Runtime.Code.BusinessLogic.Projects.Project project, User user, TestRun run)

@@ -19,6 +19,8 @@ using VendorImportJobView = SybeNix.WebMvcApplication.Areas.Project.ViewModels.V
 
 namespace SybeNix.WebMvcApplication.Areas.Project.Controllers;
 
+using DocumentFormat = DevExpress.Spreadsheet.DocumentFormat;
+
 [Authorize(Policy = "project"), Area("Project"), Route("project/vendor-imports"), ResponseCache(NoStore = true, Location = ResponseCacheLocation.None)]
 public sealed class VendorImportsController : ProjectMvcBaseController
 {

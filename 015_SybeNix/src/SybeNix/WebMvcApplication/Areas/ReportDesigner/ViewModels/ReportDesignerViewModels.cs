@@ -26,6 +26,58 @@ public sealed class ReportDesignerDefinitionViewModel
     public List<ReportDesignerRelationViewModel> Relations { get; set; } = [];
 }
 
+public sealed class ReportDesignerDataSourceViewModel
+{
+    public string Id { get; set; } = string.Empty;
+    public string Name { get; set; } = string.Empty;
+    public string Provider { get; set; } = string.Empty;
+    /// <summary>
+    /// False for a profile the report names that is no longer offered.
+    /// </summary>
+    public bool IsAvailable { get; set; } = true;
+}
+
+public sealed class ReportDesignerQueryViewModel
+{
+    public string Name { get; set; } = string.Empty;
+    public string Sql { get; set; } = string.Empty;
+}
+
+public sealed class ReportDesignerListItemViewModel
+{
+    public string Token { get; set; } = string.Empty;
+    public string DisplayName { get; set; } = string.Empty;
+    public string Category { get; set; } = string.Empty;
+    public bool IsProjectReport { get; set; }
+    public int VersionCount { get; set; }
+}
+
+public sealed class ReportDesignerIndexViewModel
+{
+    public string ProjectName { get; set; } = string.Empty;
+    public IReadOnlyList<string> Categories { get; set; } = [];
+    public IReadOnlyList<ReportDesignerListItemViewModel> Reports { get; set; } = [];
+}
+
+public sealed class ReportDesignerVersionsViewModel
+{
+    public string Report { get; set; } = string.Empty;
+    public string ReportName { get; set; } = string.Empty;
+    public string Category { get; set; } = string.Empty;
+    public IReadOnlyList<ReportDesignerVersionViewModel> Versions { get; set; } = [];
+}
+
+public sealed class ReportDesignerEditViewModel
+{
+    public string Report { get; set; } = string.Empty;
+    public string ProjectName { get; set; } = string.Empty;
+    public string ReportName { get; set; } = string.Empty;
+    public string Category { get; set; } = string.Empty;
+    public bool IsProjectReport { get; set; }
+    public int VersionCount { get; set; }
+    public DevExpress.XtraReports.Web.ReportDesigner.ReportDesignerModel DesignerModel { get; set; } = new();
+}
+
 public sealed class ReportDesignerPermissionsViewModel
 {
     public bool AllowEveryone { get; set; }

@@ -16,6 +16,10 @@ namespace SybeNix.WebMvcApplication.Code.AI.Access
         Execution = 3,
         Export = 4,
         ProjectKnowledgeMcp = 5,
+        CommandCenter = 6,
+        Investigation = 7,
+        ProjectChat = 8,
+        EvaluateAutonomousExecution = 9,
     }
 
     /// <summary>

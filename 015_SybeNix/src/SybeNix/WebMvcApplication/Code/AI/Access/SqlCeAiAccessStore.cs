@@ -291,8 +291,8 @@ public sealed class SqlCeAiAccessStore : IAiAccessStore
 		}
 		// Called only to throw on an invalid scope; the normalized value is discarded.
 		NormalizeScope(settings.ScopeKind, settings.ScopeReference);
-		// Scope settings may use None as default effect, unlike rules, which must allow or deny.
-		if (settings.DefaultEffect is not (AiAccessEffect.None or AiAccessEffect.Allow or AiAccessEffect.Deny))
+		// Scope settings may use Inherit as default effect, unlike rules, which must allow or deny.
+		if (settings.DefaultEffect is not (AiAccessEffect.Inherit or AiAccessEffect.Allow or AiAccessEffect.Deny))
 		{
 			throw new ArgumentException("Der Standardzugriff ist ungültig.",
 				nameof(settings));

@@ -12,6 +12,14 @@ public sealed class AiActionException : Exception
     /// Without an explicit message, the text comes from the localized default for the code, so the
     /// message always matches the public error code.
     /// </summary>
+    /// <summary>
+    /// Without a code, the request itself was invalid.
+    /// </summary>
+    public AiActionException()
+        : this(AiActionErrorCode.InvalidInput)
+    {
+    }
+
     public AiActionException(AiActionErrorCode code, Exception? innerException = null)
         : base(AiActionLocalization.Error(code), innerException)
         => Code = code;

@@ -6,7 +6,6 @@ using System.Text.Json;
 using DevExpress.XtraRichEdit;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
-using SybeNix.BugTracker;
 using SybeNix.Runtime.Code.BusinessLogic.Attachments;
 using SybeNix.Runtime.Code.BusinessLogic.Base;
 using SybeNix.Runtime.Code.BusinessLogic.Projects;
@@ -14,17 +13,12 @@ using SybeNix.Runtime.Code.BusinessLogic.TestPlansAndRuns;
 using SybeNix.Runtime.Code.BusinessLogic.TestPlansAndRuns.PlannedTestCases;
 using SybeNix.Runtime.Code.BusinessLogic.TestPlansAndRuns.TestRuns;
 using SybeNix.Runtime.Code.BusinessLogic.UserManagement;
-using SybeNix.Runtime.Code.HtmlProcessing;
-using SybeNix.WebMvcApplication.Areas.Project.Code.BusinessLogic.BugTracking;
 using SybeNix.WebMvcApplication.Areas.Project.Code.BusinessLogic.Projects;
 using SybeNix.WebMvcApplication.Areas.Project.Code.BusinessLogic.TestLibrary;
 using SybeNix.WebMvcApplication.Areas.Project.Code.BusinessLogic.PerformedTests;
-using SybeNix.WebMvcApplication.Code.AI.Capabilities;
-using SybeNix.WebMvcApplication.Code.AI.Localization;
 using SybeNix.WebMvcApplication.Code.AI.Persistence;
-using SybeNix.WebMvcApplication.Code.AI.ProjectMcp;
-using SybeNix.WebMvcApplication.Code.Middleware;
-using RuntimeWebMain = SybeNix.RuntimeWeb.WebMvcApplication;
+using RuntimeWebMain.AI.Actions;
+using RuntimeWebMain.AI.Capabilities;
 
 namespace SybeNix.WebMvcApplication.Code.AI.Actions;
 

@@ -9,21 +9,14 @@ using RuntimeWebMain.AI.Capabilities;
 using RuntimeWebMain.AI.Actions;
 using RuntimeWebMain.AI.ProjectKnowledge;
 using RuntimeWebMain.AI.QualityLenses;
-using SybeNix.Runtime.Code.BusinessLogic.BugTracking;
-using SybeNix.Runtime.Code.BusinessLogic.Locks;
 using SybeNix.Runtime.Code.BusinessLogic.Projects;
 using SybeNix.Runtime.Code.BusinessLogic.Requirements;
 using SybeNix.Runtime.Code.BusinessLogic.TestPlansAndRuns;
 using SybeNix.Runtime.Code.BusinessLogic.TestPlansAndRuns.PlannedTestCases;
-using SybeNix.Runtime.Code.BusinessLogic.TestStructure.TestCases;
 using SybeNix.Runtime.Code.BusinessLogic.UserManagement;
-using SybeNix.Runtime.Code.BusinessLogic.Versioning;
 using SybeNix.WebMvcApplication.Areas.Project.Code.BusinessLogic.PerformedTests;
-using SybeNix.WebMvcApplication.Areas.Project.Code.BusinessLogic.References;
 using SybeNix.WebMvcApplication.Areas.Project.Code.BusinessLogic.TestLibrary;
-using SybeNix.WebMvcApplication.Areas.Project.Code.BusinessLogic.TestPlanner;
 using SybeNix.WebMvcApplication.Code.AI.QualityLenses;
-using SybeNix.WebMvcApplication.Code.AI.Versioning;
 
 namespace SybeNix.WebMvcApplication.Code.AI.Actions;
 
@@ -171,7 +164,7 @@ public sealed partial class AiProjectActionService
     AiActionPreviewDraft draft)
   {
     var preparation = ReadQuickTestResultPreparation(project, user, draft.Arguments);
-    if (preparation.Code != QuickTestResultResultCode.Success ||
+    if (preparation.Code != QuickTestResultCode.Success ||
         preparation.TestRun is null || preparation.Variant is null ||
         preparation.Request is null)
     {
@@ -202,7 +195,7 @@ public sealed partial class AiProjectActionService
         preparation.Variant.ID);
       throw;
     }
-    if (result.Code != QuickTestResultResultCode.Success ||
+    if (result.Code != QuickTestResultCode.Success ||
         result.TestRun is null || result.Variant is null ||
         result.ResultItem is null)
       ThrowForQuickTestResultCode(result.Code);
@@ -247,7 +240,7 @@ public sealed partial class AiProjectActionService
     JObject arguments)
   {
     var preparation = ReadQuickTestResultPreparation(project, user, arguments);
-    if (preparation.Code != QuickTestResultResultCode.Success ||
+    if (preparation.Code != QuickTestResultCode.Success ||
         preparation.TestRun is null || preparation.Variant is null ||
         preparation.Request is null || preparation.AttributePlan is null)
     {

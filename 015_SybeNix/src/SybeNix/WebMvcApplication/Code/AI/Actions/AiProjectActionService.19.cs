@@ -192,7 +192,7 @@ namespace SybeNix.WebMvcApplication.Code.AI.Actions
             // reported as OperationFailed with no detail.
             if (!RequirementService.CanReorder(project, user, item))
             {
-                throw new AiActionException(AiActionErrorCode.OperationFailed, null);
+                throw new AiActionException(AiActionErrorCode.OperationFailed);
             }
 
             // Positions are zero-based. For example, if current is 0, target is 1 and there are 3
@@ -238,7 +238,7 @@ namespace SybeNix.WebMvcApplication.Code.AI.Actions
             var direction = ReadRequirementDirection(arguments);
             if (!RequirementService.CanReorder(project, user, item))
             {
-                throw new AiActionException(AiActionErrorCode.OperationFailed, null);
+                throw new AiActionException(AiActionErrorCode.OperationFailed);
             }
 
             var current = RequirementStructureService.GetPosition(project, item);
@@ -279,7 +279,7 @@ namespace SybeNix.WebMvcApplication.Code.AI.Actions
             var direction = ReadRequirementDirection(arguments);
             if (!RequirementService.CanReorder(project, user, item))
             {
-                throw new AiActionException(AiActionErrorCode.OperationFailed, null);
+                throw new AiActionException(AiActionErrorCode.OperationFailed);
             }
 
             // Chapters are positioned within their document and parent chapter, so this overload
@@ -358,7 +358,7 @@ namespace SybeNix.WebMvcApplication.Code.AI.Actions
             var item = ResolveRequirementFolder(project, ReadItemId(arguments));
             if (!RequirementService.CanDelete(project, user, item))
             {
-                throw new AiActionException(AiActionErrorCode.OperationFailed, null);
+                throw new AiActionException(AiActionErrorCode.OperationFailed);
             }
 
             return PrepareRequirementDelete(
@@ -386,7 +386,7 @@ namespace SybeNix.WebMvcApplication.Code.AI.Actions
             var item = ResolveRequirementDocument(project, ReadItemId(arguments));
             if (!RequirementService.CanDelete(project, user, item))
             {
-                throw new AiActionException(AiActionErrorCode.OperationFailed, null);
+                throw new AiActionException(AiActionErrorCode.OperationFailed);
             }
 
             return PrepareRequirementDelete(
@@ -414,7 +414,7 @@ namespace SybeNix.WebMvcApplication.Code.AI.Actions
             var item = ResolveRequirementChapter(project, ReadItemId(arguments));
             if (!RequirementService.CanDelete(project, user, item))
             {
-                throw new AiActionException(AiActionErrorCode.OperationFailed, null);
+                throw new AiActionException(AiActionErrorCode.OperationFailed);
             }
 
             var parent = (DBObjectBase)item.ParentChapter ?? item.Document;
@@ -734,7 +734,7 @@ namespace SybeNix.WebMvcApplication.Code.AI.Actions
             RequirementReorderDirection direction;
             if (!RequirementStructureService.TryParseDirection(value, out direction))
             {
-                throw new AiActionException(AiActionErrorCode.InvalidArguments, null);
+                throw new AiActionException(AiActionErrorCode.InvalidArguments);
             }
 
             return direction;

@@ -387,7 +387,7 @@ public sealed partial class AiProjectActionService
             draft.Actor,
             parsed.ReferenceId,
             consumptionId,
-            failure: AiActionErrorCode.TargetConflict);
+            errorCode: AiActionErrorCode.TargetConflict);
         RequirementWordImportPreparation preparation = WithRequirementWordImportSource(
             content,
             source => RequirementWordImportService.Prepare(project, user, source, parsed.Request));

@@ -2,15 +2,12 @@ using System.Net;
 using Microsoft.Extensions.Logging;
 using Newtonsoft.Json.Linq;
 using SybeNix.Runtime.Code;
-using SybeNix.Runtime.Code.BusinessLogic.Authentication;
 using SybeNix.Runtime.Code.BusinessLogic.Permissions;
 using SybeNix.Runtime.Code.BusinessLogic.Projects;
 using SybeNix.Runtime.Code.BusinessLogic.Reviews;
-using SybeNix.Runtime.Code.BusinessLogic.TestStructures;
 using SybeNix.Runtime.Code.BusinessLogic.TestUnitsAndCases.ReusableTestSteps;
 using SybeNix.Runtime.Code.BusinessLogic.TestUnitsAndCases.TestUnits;
 using SybeNix.Runtime.Code.BusinessLogic.UserManagement;
-using SybeNix.WebMvcApplication.Areas.Project.Code.BusinessLogic.Chapters;
 using SybeNix.WebMvcApplication.Areas.Project.Code.BusinessLogic.Requirements;
 using SybeNix.WebMvcApplication.Areas.Project.Code.BusinessLogic.Reviews;
 using SybeNix.WebMvcApplication.Areas.Project.Controllers;
@@ -376,7 +373,7 @@ public sealed partial class AiProjectActionService
                 preparation.Target.Reviewable.ReviewItemID, preparation.ReviewUserGroupId);
         // Success alone is not enough: the item, the reviewable and the history entry are all
         // needed to build the response below.
-        if (result.Code != ReviewWorkflowResultCode.Success || result.Item == null || result.Reviewable == null || result.HistoryItem == null)
+        if (result.Code != ReviewWorkflowCode.Success || result.Item == null || result.Reviewable == null || result.HistoryItem == null)
         {
             _logger.LogWarning(
                 "A prepared review action failed during execution. Capability='{CapabilityId}', ItemKind='{ItemKind}', ItemID='{ItemId}', ResultCode='{ResultCode}'.",

@@ -227,8 +227,8 @@ namespace SybeNix.WebMvcApplication.Code.AI.Actions
             bool resetDescendants = ReadBoolean(arguments, "resetDescendants");
             string[] requested = ReadAllowedEnvironmentNames(arguments);
             var target = ReadAllowedEnvironmentEditTarget(project, kind, id);
-            var item = target.Target;
-            string fingerprint = target.Fingerprint;
+            var item = target.Item;
+            string fingerprint = target.EditFingerprint;
             if (!AllowedEnvironmentService.CanUpdate(project, user, item)) throw new AiActionException(AiActionErrorCode.Forbidden);
             var current = AllowedEnvironmentService.CreateContext(project, item);
             if (current is null) throw new AiActionException(AiActionErrorCode.InvalidInput);
@@ -305,11 +305,11 @@ namespace SybeNix.WebMvcApplication.Code.AI.Actions
             if (!AllowedEnvironmentService.CanUpdate(project, user, resolved)) throw new AiActionException(AiActionErrorCode.Forbidden);
             using IDisposable lockHolder = kind == TestPlanEntityType ? AcquirePlanningEditLock(project, resolved) : null;
             var target = ReadAllowedEnvironmentEditTarget(project, kind, id);
-            var item = target.Target;
+            var item = target.Item;
             if (!AllowedEnvironmentService.CanUpdate(project, user, item)) throw new AiActionException(AiActionErrorCode.Forbidden);
             // The commit fails when the fingerprint recomputed now differs from the one stored
             // with the preview, so only the previewed state can be changed.
-            EnsureStructureUnchanged(AllowedEnvironmentPreviewFingerprint(project, item, target.Fingerprint), draft.TargetFingerprint);
+            EnsureStructureUnchanged(AllowedEnvironmentPreviewFingerprint(project, item, target.EditFingerprint), draft.TargetFingerprint);
             var mode = ParseAllowedEnvironmentMode(draft.Arguments["mode"].Value<string>());
             // Mode and names come from the draft, which holds values already normalized at preview
             // time.

@@ -247,8 +247,8 @@ public sealed partial class AiProjectActionService
         // input fails without touching staging.
         var testCaseId = ReadPositiveId(arguments, "testCaseId");
         var attachmentReferenceId = ReadAttachmentReference(arguments);
-        var displayName = ReadAttachmentText(arguments, "displayName", 500, nullable: true);
-        var remarks = ReadAttachmentText(arguments, "remarks", 10_000, nullable: true) ?? string.Empty;
+        var displayName = ReadAttachmentText(arguments, "displayName", 500, optional: true);
+        var remarks = ReadAttachmentText(arguments, "remarks", 10_000, optional: true) ?? string.Empty;
         // The consumption id is derived from actor, action name, idempotency key and attachment
         // reference. Retrying with the same key yields the same id for the same staged file.
         var consumptionId = AiActionAttachmentStagingService.CreateConsumptionId(
@@ -289,7 +289,7 @@ public sealed partial class AiProjectActionService
                 ["summary"] = AiActionLocalization.PreviewUploadAttachment(
                     previewFileName,
                     testCaseTitle,
-                    staged.Content.LongLength),
+                    staged.Content.Length),
                 ["operation"] = "upload-attachment",
                 ["entityType"] = "attachment",
                 ["itemId"] = testCaseId,
@@ -301,7 +301,7 @@ public sealed partial class AiProjectActionService
                 ["affectedObjectCount"] = 1,
                 ["riskClass"] = AiActionRiskClass.IrreversibleData.ToString(),
                 ["requiresExplicitCommit"] = true,
-                ["byteLength"] = staged.Content.LongLength,
+                ["byteLength"] = staged.Content.Length,
                 ["sha256"] = staged.Sha256
             },
             PreviewLifetime));

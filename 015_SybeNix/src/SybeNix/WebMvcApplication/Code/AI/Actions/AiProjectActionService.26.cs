@@ -5,15 +5,11 @@ using RuntimeWebMain.AI.Actions;
 using RuntimeWebMain.AI.Capabilities;
 using SybeNix.Runtime.Code.BusinessLogic.Attachments;
 using SybeNix.Runtime.Code.BusinessLogic.Base;
-using SybeNix.Runtime.Code.BusinessLogic.Database;
 using SybeNix.Runtime.Code.BusinessLogic.Projects;
-using SybeNix.Runtime.Code.BusinessLogic.TestExecutions;
-using SybeNix.Runtime.Code.BusinessLogic.TestRuns;
 using SybeNix.Runtime.Code.BusinessLogic.TestUnitsAndCases;
 using SybeNix.Runtime.Code.BusinessLogic.TestUnitsAndCases.TestCases;
 using SybeNix.Runtime.Code.BusinessLogic.UserManagement;
 using SybeNix.WebMvcApplication.Areas.Project.Code.BusinessLogic.TestLibrary;
-using SybeNix.WebMvcApplication.Areas.Project.Code.BusinessLogic.TestRunResult;
 using SybeNix.WebMvcApplication.Code.AI.Persistence;
 
 namespace SybeNix.WebMvcApplication.Code.AI.Actions
@@ -195,7 +191,7 @@ namespace SybeNix.WebMvcApplication.Code.AI.Actions
             AiActionActorBinding actor,
             string referenceId,
             Guid consumptionId,
-            AiActionErrorCode errorCode)
+            AiActionErrorCode errorCode = AiActionErrorCode.InvalidInput)
         {
             try
             {

@@ -169,7 +169,7 @@ public sealed partial class AiProjectActionService
     }
 
     private static SybeNix.Runtime.Code.BusinessLogic.Base.DBObjectBase? GetLibraryEditOwner(TestLibraryAttributeTarget target) =>
-        target.TestCase ?? target.Item as SybeNix.Runtime.Code.BusinessLogic.TestUnitsAndCases.TestUnits.TestUnit;
+        (SybeNix.Runtime.Code.BusinessLogic.Base.DBObjectBase?)target.TestCase ?? target.Item as SybeNix.Runtime.Code.BusinessLogic.TestUnitsAndCases.TestUnits.TestUnit;
 
     private static string AttributeEditFingerprint(TestLibraryAttributeTarget target)
     {
@@ -289,7 +289,7 @@ public sealed partial class AiProjectActionService
         var token = item[propertyName];
         if (token == null || token.Type == JTokenType.Null)
             return 0;
-        return ReadPositiveId(item, propertyName, allowNull: true);
+        return ReadPositiveId(item, propertyName, allowZero: true);
     }
 
     /// <summary>

@@ -23,7 +23,7 @@ public sealed partial class AiProjectActionService
         // true so a missing or non-positive value is rejected before validation.
         EnsureProperties(arguments, "testCaseId", "variantId", "rows");
         var testCase = ResolveTestCase(project, ReadPositiveId(arguments, "testCaseId"));
-        var variantId = ReadPositiveId(arguments, "variantId", required: true);
+        var variantId = ReadPositiveId(arguments, "variantId");
         var rows = ReadQuickRows(arguments);
         // Validation does not change anything; the added, updated and removed counts it returns
         // drive the preview summary and affectedObjectCount.
@@ -89,7 +89,7 @@ public sealed partial class AiProjectActionService
                     AiQuickRowLimit);
                 // The replace runs the same checks as Validate again, because the variant or the
                 // limit outcome may differ from when the preview was prepared.
-                if (result.Code != TestLibraryQuickRowsCode.Success || result.Variant is null)
+                if (result.Code != TestLibraryVariantCode.Success || result.Variant is null)
                     ThrowForVariantCode(result.Code);
 
                 var variant = result.Variant;

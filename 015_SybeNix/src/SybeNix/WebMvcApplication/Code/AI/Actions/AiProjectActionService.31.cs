@@ -31,7 +31,7 @@ public sealed partial class AiProjectActionService
             var result = BasicsService.UpdateTestUnit(project, user, item, title, null, false, null, draft.Arguments["isArchive"]?.Value<bool>());
             // Any non-success code from the business layer is reported as DependencyBlocked,
             // without passing on which code it was.
-            if (result.Code != TestLibraryUpdateResultCode.Success)
+            if (result.Code != TestLibraryBasicsUpdateCode.Updated)
                 throw new AiActionException(AiActionErrorCode.DependencyBlocked);
             var serialized = CreateUpdateResult("test-unit", item, title, AiActionLocalization.UpdatedTestUnit(title), $"/project/test-library/unit/{item.ID}");
             // Reads IsArchive back from the item after the update, not from the request, so the
@@ -50,7 +50,7 @@ public sealed partial class AiProjectActionService
             // Only the title is changed; all the other parameters are left at their null or false
             // defaults.
             var result = BasicsService.UpdateTestCase(project, user, testCase, title, null, false, null, null, false, null);
-            if (result.Code != TestLibraryUpdateResultCode.Success)
+            if (result.Code != TestLibraryBasicsUpdateCode.Updated)
                 throw new AiActionException(AiActionErrorCode.DependencyBlocked);
             return CreateUpdateResult("test-case", testCase, title, AiActionLocalization.UpdatedTestCase(title), $"/project/test-library/case/{testCase.ID}");
         });
@@ -208,7 +208,7 @@ public sealed partial class AiProjectActionService
             // null-forgiving read safe.
             var selectedId = draft.Arguments["selectedVariantId"]!.Value<int>();
             var result = VariantMutationService.Replace(project, user, testCase, inputs, selectedId, AiVariantLimit);
-            if (result.Code != TestLibraryVariantMutationCode.Success)
+            if (result.Code != TestLibraryVariantCode.Success)
                 ThrowForVariantCode(result.Code);
             var title = DisplayPlainTitle(testCase);
             return new JObject
@@ -236,7 +236,7 @@ public sealed partial class AiProjectActionService
                 draft.Arguments["expectedResultsHtml"]?.Value<string>());
             // A success code with a null Variant is also treated as failure, so the code below can
             // dereference result.Variant.
-            if (result.Code != TestLibraryVariantMutationCode.Success || result.Variant == null)
+            if (result.Code != TestLibraryVariantCode.Success || result.Variant == null)
                 ThrowForVariantCode(result.Code);
             var variant = result.Variant;
             var title = VariantTitle(variant);

@@ -6,24 +6,15 @@ using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
 using RuntimeWebMain.AI.Actions;
 using RuntimeWebMain.AI.Capabilities;
-using RuntimeWebMain.AI.Controls;
 using SybeNix.Runtime.Code.BusinessLogic;
-using SybeNix.Runtime.Code.BusinessLogic.AnalysisRequirementsImprovements.Stakeholders;
 using SybeNix.Runtime.Code.BusinessLogic.Base;
-using SybeNix.Runtime.Code.BusinessLogic.Misc;
 using SybeNix.Runtime.Code.BusinessLogic.Permissions;
 using SybeNix.Runtime.Code.BusinessLogic.Projects;
 using SybeNix.Runtime.Code.BusinessLogic.TestPlansAndRuns.TestContainers;
 using SybeNix.Runtime.Code.BusinessLogic.TestPlansAndRuns.TestPlans;
 using SybeNix.Runtime.Code.BusinessLogic.TestPlansAndRuns.TestRuns;
-using SybeNix.Runtime.Code.BusinessLogic.TestPlansAndRuns.TestRuns.TestExecutions;
-using SybeNix.Runtime.Code.BusinessLogic.TestProhibitions;
 using SybeNix.Runtime.Code.BusinessLogic.UserManagement;
-using SybeNix.WebMvcApplication.Areas.Project.Code.BusinessLogic.BugAnalyses;
-using SybeNix.WebMvcApplication.Areas.Project.Code.BusinessLogic.ChangeRequests;
 using SybeNix.WebMvcApplication.Areas.Project.Code.BusinessLogic.PerformedTests;
-using SybeNix.WebMvcApplication.Areas.Project.Code.BusinessLogic.Security;
-using SybeNix.WebMvcApplication.Services.Projects;
 
 namespace SybeNix.WebMvcApplication.Code.AI.Actions
 {

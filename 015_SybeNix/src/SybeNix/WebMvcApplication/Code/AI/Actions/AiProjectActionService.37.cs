@@ -12,6 +12,7 @@ using SybeNix.WebMvcApplication.Areas.Project.Code.BusinessLogic.ProjectSettings
 using SybeNix.WebMvcApplication.Areas.Project.Code.BusinessLogic.Requirements;
 using SybeNix.WebMvcApplication.Areas.Project.Code.BusinessLogic.Reviews;
 using SybeNix.WebMvcApplication.Areas.Project.Code.BusinessLogic.TestLibrary;
+using SybeNix.WebMvcApplication.Areas.Project.Code.BusinessLogic.TestPlansAndRuns.TestEnvironments;
 using SybeNix.WebMvcApplication.Areas.Project.Code.BusinessLogic.UserManagement;
 using Newtonsoft.Json.Linq;
 using RuntimeProject = SybeNix.Runtime.Code.BusinessLogic.Projects.Project;

@@ -1,23 +1,9 @@
 using System.Text.Json;
-using SybeNix.RuntimeClientServerShared.Authentication;
-using SybeNix.Runtime.Code.BusinessLogic.BugTracking;
-using SybeNix.Runtime.Code.BusinessLogic.DevOps;
 using SybeNix.Runtime.Code.BusinessLogic.ExploratoryTesting;
 using SybeNix.Runtime.Code.BusinessLogic.Permissions;
-using SybeNix.Runtime.Code.Context;
-using SybeNix.WebMvcApplication.Ai;
-using SybeNix.WebMvcApplication.Areas.Project.Code.BusinessLogic.BugTracking;
-using SybeNix.WebMvcApplication.Areas.Project.Code.BusinessLogic.DevOps;
-using SybeNix.WebMvcApplication.Areas.Project.Code.BusinessLogic.Testing;
-using SybeNix.WebMvcApplication.Areas.Project.Code.BusinessLogic.TestManagement;
-using SybeNix.WebMvcApplication.Areas.Project.Code.BusinessLogic.ProjectOnboarding;
 using SybeNix.WebMvcApplication.Areas.Project.Code.BusinessLogic.Projects;
 using SybeNix.WebMvcApplication.Areas.Project.Code.BusinessLogic.Reviews;
 using SybeNix.WebMvcApplication.Areas.Project.Code.BusinessLogic.Requirements;
-using SybeNix.WebMvcApplication.Areas.Project.Code.BusinessLogic.Users;
-using SybeNix.WebMvcApplication.Areas.Project.Code.BusinessLogic.Users.UserManagement;
-using SybeNix.WebMvcApplication.Code.Requirements;
-using SybeNix.WebMvcApplication.Places;
 
 namespace SybeNix.WebMvcApplication.Code.AI.Actions;
 

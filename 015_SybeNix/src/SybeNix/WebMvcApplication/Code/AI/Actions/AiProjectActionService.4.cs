@@ -5,11 +5,8 @@ using RuntimeWebMain.AI.Actions;
 using RuntimeWebMain.AI.Capabilities;
 using SybeNix.Runtime.Code.BusinessLogic.Projects;
 using SybeNix.Runtime.Code.BusinessLogic.UserManagement;
-using SybeNix.Runtime.Code.Management;
-using SybeNix.Runtime.Code.Management.Abstractions;
 using SybeNix.WebMvcApplication.Areas.Project.Code.BusinessLogic.BugTracker;
 using SybeNix.WebMvcApplication.Areas.Project.Controllers;
-using SybeNix.WebMvcApplication.Code.Project;
 
 namespace SybeNix.WebMvcApplication.Code.AI.Actions;
 

@@ -1,27 +1,17 @@
 using Microsoft.Extensions.Logging;
 using Newtonsoft.Json.Linq;
 using NToastNotify;
-using RuntimeBase.Code.BusinessLogic.Bugtracker;
 using Ralvenor.VoyagerLibrary.Core.Logging;
 using RuntimeWebMain.AI.Actions;
 using SybeNix.PlugInConnector;
-using SybeNix.Runtime.Code.BusinessLogic.BugTracker.Classification;
 using SybeNix.Runtime.Code.BusinessLogic.BugTracker;
 using SybeNix.Runtime.Code.BusinessLogic.ExploratoryTesting;
-using SybeNix.Runtime.Code.BusinessLogic.Notes;
-using SybeNix.Runtime.Code.BusinessLogic.OperatingSystems;
 using SybeNix.Runtime.Code.BusinessLogic.Projects;
 using SybeNix.Runtime.Code.BusinessLogic.Projects.KnowledgeGuidelines;
 using SybeNix.Runtime.Code.BusinessLogic.UserManagement;
-using SybeNix.Runtime.Code.BusinessLogic.Versions;
-using SybeNix.Runtime.Code.BusinessLogic.WebFilm;
-using SybeNix.WebMvcApplication.Code.BusinessLogic.Voyager;
 using SybeNix.WebMvcApplication.Areas.Project.Code.BusinessLogic.ProjectSettings;
-using SybeNix.WebMvcApplication.Areas.BugTracker.StorageModel;
 using SybeNix.WebMvcApplication.Areas.Project.Controllers;
-using SybeNix.WebMvcApplication.Areas.Project.StorageModel;
 using SybeNix.WebMvcApplication.Areas.Project.ViewModels.ProjectSettings;
-using SybeNix.WebMvcApplication.Areas.Project.ViewModels.Tasks;
 using System.Globalization;
 using System.Security.Cryptography;
 

@@ -390,4 +390,6 @@ public sealed partial class AiProjectActionService
       "project.release-review.snapshot-create" or
       "project.release-review.decision-record" or
       "project.release-review.invitation-revoke";
+
+   private static AiActionException Invalid() => new(AiActionErrorCode.InvalidArguments);
 }

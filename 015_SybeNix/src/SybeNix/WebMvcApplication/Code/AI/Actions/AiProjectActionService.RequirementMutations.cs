@@ -7,7 +7,6 @@ using SybeNix.Runtime.Code.BusinessLogic.Locking;
 using SybeNix.Runtime.Code.BusinessLogic.Projects;
 using SybeNix.Runtime.Code.BusinessLogic.Requirements.Models;
 using SybeNix.Runtime.Code.BusinessLogic.Reviews;
-using SybeNix.Runtime.Code.BusinessLogic.Security;
 using SybeNix.Runtime.Code.BusinessLogic.TestUnitsAndCases;
 using SybeNix.Runtime.Code.BusinessLogic.UserManagement;
 using SybeNix.WebMvcApplication.Areas.Project.Code.BusinessLogic.Requirements;
@@ -32,15 +31,15 @@ namespace SybeNix.WebMvcApplication.Code.AI.Actions
 			EnsureProperties(arguments, "parentKind", "parentId", "attachmentReferenceId", "displayName", "remarks");
 			var owner = ReadRequirementAttachmentOwner(arguments);
 			var reference = ReadAttachmentReference(arguments);
-			var displayName = ReadAttachmentText(arguments, "displayName", 500, required: true);
+			var displayName = ReadAttachmentText(arguments, "displayName", 500, optional: true);
 			// required: true with '?? string.Empty' stores an absent remark as an empty string,
 			// never null.
-			var remarks = ReadAttachmentText(arguments, "remarks", 10000, required: true) ?? string.Empty;
+			var remarks = ReadAttachmentText(arguments, "remarks", 10000, optional: true) ?? string.Empty;
 			// The consumption id is derived from actor, capability, key and reference, so the same
 			// staged file cannot be consumed again under another preview.
 			var consumptionId = AiActionAttachmentStagingService.CreateConsumptionId(actor, "project.requirement.attachment.upload", key, reference);
 			var attachment = InspectStagedAttachment(actor, reference, consumptionId);
-			var validation = RequirementAttachmentService.ValidateUpload(project, user, owner.Kind, owner.Id, attachment.FileName, attachment.Content);
+			var validation = RequirementAttachmentService.ValidateUpload(project, user, owner.Kind, owner.ParentId, attachment.FileName, attachment.Content);
 			ThrowForRequirementAttachmentCode(validation.Code);
 			// A null display name is kept as null in the arguments, so the file name is used when
 			// committing; the preview shows that resolved name.
@@ -52,7 +51,7 @@ namespace SybeNix.WebMvcApplication.Code.AI.Actions
 				new JObject
 				{
 					["parentKind"] = owner.Kind,
-					["parentId"] = owner.Id,
+					["parentId"] = owner.ParentId,
 					["attachmentReferenceId"] = reference,
 					["consumptionId"] = consumptionId.ToString("D"),
 					["displayName"] = displayName == null ? JValue.CreateNull() : displayName,
@@ -64,7 +63,7 @@ namespace SybeNix.WebMvcApplication.Code.AI.Actions
 					["summary"] = AiActionLocalization.PreviewUploadRequirementAttachment(resolvedDisplayName, validation.Owner.Title, attachment.Content.Length),
 					["operation"] = "upload-requirement-attachment",
 					["entityType"] = "requirement-attachment",
-					["itemId"] = owner.Id,
+					["itemId"] = owner.ParentId,
 					["parentKind"] = owner.Kind,
 					["title"] = resolvedDisplayName,
 					["changes"] = new JArray(AttachmentChange("attachment", AiActionLocalization.AttachmentAbsent, resolvedDisplayName)),
@@ -87,9 +86,9 @@ namespace SybeNix.WebMvcApplication.Code.AI.Actions
 			EnsureProperties(arguments, "parentKind", "parentId", "attachmentId", "displayName", "remarks");
 			var owner = ReadRequirementAttachmentOwner(arguments);
 			var attachmentId = ReadPositiveId(arguments, "attachmentId");
-			var displayName = ReadAttachmentText(arguments, "displayName", 500, required: false);
-			var remarks = ReadAttachmentText(arguments, "remarks", 10000, required: true) ?? string.Empty;
-			var validation = RequirementAttachmentService.ValidateAttachment(project, user, owner.Kind, owner.Id, attachmentId);
+			var displayName = ReadAttachmentText(arguments, "displayName", 500, optional: false);
+			var remarks = ReadAttachmentText(arguments, "remarks", 10000, optional: true) ?? string.Empty;
+			var validation = RequirementAttachmentService.ValidateAttachment(project, user, owner.Kind, owner.ParentId, attachmentId);
 			ThrowForRequirementAttachmentCode(validation.Code);
 			var changes = new JArray();
 			// Display name is compared ordinally, so a change in letter case alone counts as a
@@ -105,7 +104,7 @@ namespace SybeNix.WebMvcApplication.Code.AI.Actions
 				new JObject
 				{
 					["parentKind"] = owner.Kind,
-					["parentId"] = owner.Id,
+					["parentId"] = owner.ParentId,
 					["attachmentId"] = attachmentId,
 					["displayName"] = displayName,
 					["remarks"] = remarks
@@ -138,13 +137,13 @@ namespace SybeNix.WebMvcApplication.Code.AI.Actions
 			EnsureProperties(arguments, "parentKind", "parentId", "attachmentId");
 			var owner = ReadRequirementAttachmentOwner(arguments);
 			var attachmentId = ReadPositiveId(arguments, "attachmentId");
-			var validation = RequirementAttachmentService.ValidateAttachment(project, user, owner.Kind, owner.Id, attachmentId);
+			var validation = RequirementAttachmentService.ValidateAttachment(project, user, owner.Kind, owner.ParentId, attachmentId);
 			ThrowForRequirementAttachmentCode(validation.Code);
 			return _previewStore.Prepare(new AiActionPreviewDraft(
 				actor,
 				"project.requirement.attachment.delete",
 				key,
-				new JObject { ["parentKind"] = owner.Kind, ["parentId"] = owner.Id, ["attachmentId"] = attachmentId },
+				new JObject { ["parentKind"] = owner.Kind, ["parentId"] = owner.ParentId, ["attachmentId"] = attachmentId },
 				RequirementAttachmentFingerprint(validation.Owner, validation.Attachment),
 				new JObject
 				{

@@ -191,7 +191,7 @@ public sealed partial class AiProjectActionService
 		// parsing and preparation again, because permissions or the data may have changed since
 		// then.
 		var preparation = ReadTestResultPreparation(project, user, draft.Arguments);
-		if (preparation.Code != TestResultItemPreparationCode.Success ||
+		if (preparation.Code != TestResultItemCode.Success ||
 			preparation.TestRun is null ||
 			preparation.Variant is null ||
 			preparation.Request is null)
@@ -207,7 +207,7 @@ public sealed partial class AiProjectActionService
 		// of writing over changes made meanwhile.
 		EnsureStructureUnchanged(TestResultFingerprint(preparation), draft.TargetFingerprint);
 		var result = TestResultMutationService.Execute(project, user, preparation);
-		if (result.Code != TestResultItemMutationCode.Success ||
+		if (result.Code != TestResultItemCode.Success ||
 			result.TestRun is null || result.Variant is null || result.ResultItem is null)
 		{
 			ThrowForTestResultCode(result.Code);
@@ -246,7 +246,7 @@ public sealed partial class AiProjectActionService
 		JObject arguments)
 	{
 		var preparation = ReadTestResultPreparation(project, user, arguments);
-		if (preparation.Code != TestResultItemPreparationCode.Success ||
+		if (preparation.Code != TestResultItemCode.Success ||
 			preparation.TestRun is null ||
 			preparation.Variant is null ||
 			preparation.Request is null ||

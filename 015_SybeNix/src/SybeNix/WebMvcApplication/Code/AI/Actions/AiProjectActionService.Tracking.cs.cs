@@ -43,7 +43,7 @@ public sealed partial class AiProjectActionService
                 EnsureProperties(arguments, "query", "name", "fingerprint");
                 if (arguments["query"] is not JObject queryValue)
                     throw new AiActionException(AiActionErrorCode.InvalidPayload);
-                var name = ReadAttachmentText(arguments, "name", AiQuickRowLimit);
+                var name = ReadAttachmentText(arguments, "name", AiQuickRowLimit, false);
                 var comparison = service.Capture(project, user, ReleaseReviewApiContract.Query(queryValue));
                 // The caller must echo the fingerprint of the comparison it showed; a fresh
                 // capture with a different fingerprint means the project changed since then.

@@ -12,7 +12,6 @@ using SybeNix.Runtime.Code.BusinessLogic.Projects;
 using SybeNix.Runtime.Code.BusinessLogic.Projects.ChangeIntelligence;
 using SybeNix.Runtime.Code.BusinessLogic.Projects.ReleaseContexts.Acceptance;
 using SybeNix.Runtime.Code.BusinessLogic.UserManagement;
-using SybeNix.Shared.RuntimeShared.Web;
 using SybeNix.WebMvcApplication.Areas.Project.Code.BusinessLogic.ProjectSettings;
 using SybeNix.WebMvcApplication.Areas.Project.Code.BusinessLogic.TestLibrary;
 using SybeNix.WebMvcApplication.Areas.Project.Controllers;
@@ -73,7 +72,7 @@ public sealed partial class AiProjectActionService
             InvitationFingerprint(invitation),
             new JObject
             {
-                ["summary"] = ReleaseReviewLocalization.Get(nameof(ReleaseReviewLocalization.Title)),
+                ["summary"] = ReleaseReviewLocalization.Get("Title"),
                 ["operation"] = "project.release-review.invitation-revoke",
                 ["requiresExplicitCommit"] = true,
                 ["invitation"] = JObject.FromObject(invitation),

@@ -21,7 +21,7 @@ public sealed partial class AiProjectActionService {
     // Success alone is not trusted: a missing plan or impact also ends here, and
     // ThrowForPlannedSynchronizationCode is expected to throw so the lines after it never see
     // null.
-    if(preparation.Code!=PlannedTestCaseSynchronizationStatus.Success || preparation.Plan is null ||
+    if(preparation.Code!=PlannedTestCaseSynchronizationCode.Success || preparation.Plan is null ||
        preparation.Impact is null) {
       ThrowForPlannedSynchronizationCode(preparation.Code);
     }

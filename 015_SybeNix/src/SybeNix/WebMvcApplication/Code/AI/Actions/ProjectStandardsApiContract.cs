@@ -29,7 +29,7 @@ internal static class ProjectStandardsApiContract
 			args.Value<long>("targetTestUnitId") is < 1 or > int.MaxValue
 			|| args["items"] is not JArray items || items.Count > 200 || items.Count + sourceUnitIds.Length == 0
 			|| conflictHandling is not ("import" or "skip" or "rename"))
-			throw new AiActionException(AiActionErrorCode.Failed, null);
+			throw new AiActionException(AiActionErrorCode.Failed);
 		var selections = items.Select(item =>
 		{
 			if (item is not JObject value || value.Properties().Any(p => p.Name is not
@@ -39,7 +39,7 @@ internal static class ProjectStandardsApiContract
 				(value["targetTestCaseId"] is { } target && (target.Type != JTokenType.Integer ||
 					target.Value<long>() is < 1 or > int.MaxValue)) ||
 				(value["replaceLocalChanges"] is { } replace && replace.Type != JTokenType.Boolean))
-				throw new AiActionException(AiActionErrorCode.Failed, null);
+				throw new AiActionException(AiActionErrorCode.Failed);
 			// An absent replaceLocalChanges defaults to false; targetTestCaseId stays null when
 			// omitted.
 			return new ProjectStandardImportSelection(value.Value<int>("sourceTestCaseId"),
@@ -50,7 +50,7 @@ internal static class ProjectStandardsApiContract
 		}).ToArray();
 		// Each source test case may be selected once; duplicates reject the request.
 		if (selections.Select(i => i.SourceTestCaseId).Distinct().Count() != selections.Length)
-			throw new AiActionException(AiActionErrorCode.Failed, null);
+			throw new AiActionException(AiActionErrorCode.Failed);
 		return (GuidValue(args, "sourceProjectId"), new ProjectStandardImportRequest(
 			GuidValue(args, "operationId"), GuidValue(args, "sourceBaselineId"),
 			args.Value<int>("targetTestUnitId"), selections,
@@ -68,9 +68,9 @@ internal static class ProjectStandardsApiContract
 		if (args["sourceTestUnitIds"] is null) return Array.Empty<int>();
 		if (args["sourceTestUnitIds"] is not JArray values || values.Count > 200 ||
 			values.Any(value => value.Type != JTokenType.Integer || value.Value<long>() is < 1 or > int.MaxValue))
-			throw new AiActionException(AiActionErrorCode.Failed, null);
+			throw new AiActionException(AiActionErrorCode.Failed);
 		var ids = values.Values<int>().ToArray();
-		if (ids.Distinct().Count() != ids.Length) throw new AiActionException(AiActionErrorCode.Failed, null);
+		if (ids.Distinct().Count() != ids.Length) throw new AiActionException(AiActionErrorCode.Failed);
 		return ids;
 	}
 
@@ -79,7 +79,7 @@ internal static class ProjectStandardsApiContract
 		// Only the hyphenated "D" form is accepted, and the empty Guid is rejected.
 		if (args[name] is not { Type: JTokenType.String } ||
 			!Guid.TryParseExact(args.Value<string>(name), "D", out var value) || value == Guid.Empty)
-			throw new AiActionException(AiActionErrorCode.Failed, null);
+			throw new AiActionException(AiActionErrorCode.Failed);
 		return value;
 	}
 
@@ -89,7 +89,7 @@ internal static class ProjectStandardsApiContract
 		// rejected.
 		if (args[name] is null) return "";
 		if (args[name]!.Type != JTokenType.String || args.Value<string>(name)!.Length > 100)
-			throw new AiActionException(AiActionErrorCode.Failed, null);
+			throw new AiActionException(AiActionErrorCode.Failed);
 		return args.Value<string>(name)!;
 	}
 

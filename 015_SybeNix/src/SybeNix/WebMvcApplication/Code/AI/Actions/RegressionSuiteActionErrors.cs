@@ -32,6 +32,6 @@ internal static class RegressionSuiteActionErrors
 			TestRunCreationCode.ActiveRunConflict => AiActionErrorCode.PreviewChanged,
 			_ => AiActionErrorCode.Failed,
 		};
-		return new AiActionException(mapped, null);
+		return new AiActionException(mapped);
 	}
 }

@@ -6,9 +6,10 @@ using SybeNix.WebMvcApplication.Code.AI.KnowledgeGuidelines;
 using SybeNix.WebMvcApplication.Code.AI.Persistence;
 using SybeNix.WebMvcApplication.Localization;
 
-using Runtime = SybeNix.Runtime.Code.BusinessLogic.Projects.KnowledgeGuidelines;
 
 namespace SybeNix.WebMvcApplication.Code.AI.Administration;
+
+using Runtime = SybeNix.Runtime.Code.BusinessLogic.Projects.KnowledgeGuidelines;
 /// <summary>
 /// Orchestrates global knowledge guideline administration with audit and conflict presentation.
 /// </summary>
@@ -217,4 +218,19 @@ public sealed class AiKnowledgeGuidelineAdminService
         RequestedEditorNotFound = requestedEditorNotFound,
         Editor = editor
     };
+}
+
+/// <summary>
+/// Failure results always carry Guid.Empty; only Success carries the guideline id.
+/// </summary>
+public sealed record AiKnowledgeGuidelineAdminMutationResult(
+    bool IsSuccess,
+    string Code,
+    Guid Id,
+    bool WasCreated)
+{
+    public static AiKnowledgeGuidelineAdminMutationResult Success(Guid id, bool wasCreated) => new(true, "success", id, wasCreated);
+    public static AiKnowledgeGuidelineAdminMutationResult Conflict() => new(false, "conflict", Guid.Empty, false);
+    public static AiKnowledgeGuidelineAdminMutationResult Invalid() => new(false, "invalid", Guid.Empty, false);
+    public static AiKnowledgeGuidelineAdminMutationResult NotFound() => new(false, "not_found", Guid.Empty, false);
 }

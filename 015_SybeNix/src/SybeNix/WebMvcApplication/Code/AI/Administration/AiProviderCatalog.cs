@@ -503,6 +503,33 @@ public sealed partial class AiProviderCatalog : IAiProviderCatalog
         };
 
     /// <summary>
+    /// One entry per service type that has templates; the compatible and Azure entries take a
+    /// typed model id and need the administrator's base URL.
+    /// </summary>
+    public IReadOnlyList<AiProviderCatalogEntry> ListProviders()
+        =>
+        [
+            Provider("openrouter", AiProviderKind.OpenRouter, "OpenRouter", AiProviderSetupLocalization.OpenRouterDescription,
+                "https://openrouter.ai/docs", "bi bi-shuffle", "https://openrouter.ai/api/v1", false,
+                AiOpenAiApiMode.ChatCompletions, AiDataZone.OpenRouterEu, AiDataZone.Global),
+            Provider("openai", AiProviderKind.OpenAi, "OpenAI", AiProviderSetupLocalization.OpenAiDescription,
+                DocumentationFor(AiProviderKind.OpenAi), "bi bi-stars", "https://api.openai.com/v1", false,
+                AiOpenAiApiMode.Responses, AiDataZone.Global),
+            Provider("azure-openai", AiProviderKind.AzureOpenAi, "Azure OpenAI", AiProviderSetupLocalization.AzureOpenAiDescription,
+                DocumentationFor(AiProviderKind.AzureOpenAi), "bi bi-microsoft", null, true,
+                AiOpenAiApiMode.ChatCompletions, AiDataZone.Eu, AiDataZone.Global) with { SupportsManualModelEntry = true, SupportsAzureEntraAuthentication = true },
+            Provider("anthropic", AiProviderKind.Anthropic, "Anthropic", AiProviderSetupLocalization.AnthropicDescription,
+                DocumentationFor(AiProviderKind.Anthropic), "bi bi-chat-square-text", "https://api.anthropic.com/v1", false,
+                AiOpenAiApiMode.ChatCompletions, AiDataZone.Global),
+            Provider("google-gemini", AiProviderKind.GeminiDeveloper, "Google Gemini", AiProviderSetupLocalization.GoogleGeminiDescription,
+                DocumentationFor(AiProviderKind.GeminiDeveloper), "bi bi-google", "https://generativelanguage.googleapis.com/v1beta", false,
+                AiOpenAiApiMode.ChatCompletions, AiDataZone.Global),
+            Provider("openai-compatible", AiProviderKind.OpenAiCompatible, AiProviderSetupLocalization.OpenAiCompatibleName, AiProviderSetupLocalization.OpenAiCompatibleDescription,
+                DocumentationFor(AiProviderKind.OpenAiCompatible), "bi bi-plug", null, true,
+                AiOpenAiApiMode.ChatCompletions, AiDataZone.Local, AiDataZone.OnPremises, AiDataZone.Global) with { SupportsManualModelEntry = true, SupportsAnonymousAuthentication = true }
+        ];
+
+    /// <summary>
     /// Any kind without its own case, including OpenAiCompatible and OpenRouter, falls back to the
     /// generic API reference.
     /// </summary>

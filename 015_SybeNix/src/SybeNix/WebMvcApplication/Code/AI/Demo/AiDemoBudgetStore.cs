@@ -10,7 +10,9 @@ namespace SybeNix.WebMvcApplication.Code.AI.Demo
     {
         Reserved = 1,
         AlreadyReserved = 2,
-        LimitExceeded = 3
+        LimitExceeded = 3,
+        Rejected = 4,
+        Unknown = 5
     }
 
     /// <summary>
@@ -19,5 +21,11 @@ namespace SybeNix.WebMvcApplication.Code.AI.Demo
     public interface IAiDemoBudgetStore
     {
         Task<DemoAiBudgetReservationResult> ReserveAsync(DemoAiBudgetReservation reservation, DemoAiBudgetLimits limits, CancellationToken cancellationToken);
+
+        /// <summary>
+        /// Settles an attempt after the provider answered: a rejected request gives its reserved
+        /// budget back, any other outcome keeps it charged.
+        /// </summary>
+        Task FinalizeAsync(Guid attemptId, DemoAiBudgetReservationStatus status, CancellationToken cancellationToken);
     }
 }

@@ -4,6 +4,7 @@ using Dapper;
 
 using Microsoft.Data.Sqlite;
 
+using SybeNix.RuntimeClientServerShared.CommunicationModels.AI;
 using SybeNix.WebMvcApplication.Code.AI.Persistence;
 
 namespace SybeNix.WebMvcApplication.Code.AI.Demo;

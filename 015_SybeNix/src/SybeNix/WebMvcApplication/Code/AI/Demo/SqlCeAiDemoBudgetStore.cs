@@ -45,6 +45,15 @@ public sealed class SqlCeAiDemoBudgetStore : IAiDemoBudgetStore
         return ReserveWithRetriesAsync(reservation, limits, cancellationToken);
     }
 
+    public async Task FinalizeAsync(Guid attemptId, DemoAiBudgetReservationStatus status, CancellationToken cancellationToken)
+    {
+        if (status != DemoAiBudgetReservationStatus.Rejected)
+            return;
+        using var connection = connectionFactory.CreateConnection();
+        await connection.OpenAsync(cancellationToken).ConfigureAwait(false);
+        connection.Execute("DELETE FROM [AiDemoBudgetReservations] WHERE [AttemptId] = @AttemptId", new { AttemptId = attemptId });
+    }
+
     private async Task<DemoAiBudgetReservationResult> ReserveWithRetriesAsync(
         DemoAiBudgetReservation reservation,
         DemoAiBudgetLimits limits,

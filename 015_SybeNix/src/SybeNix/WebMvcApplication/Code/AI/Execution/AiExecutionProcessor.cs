@@ -67,7 +67,7 @@ public sealed class AiExecutionProcessor
         Task? monitor = null;
         try
         {
-            var snapshot = claim.Snapshot;
+            var snapshot = AiExecutionConfigurationSnapshot.Deserialize(claim.ConfigurationSnapshotJson);
             ValidateSnapshot(claim, snapshot);
             EnsureExternalEgressAllowed(snapshot.Profile);
             if (!adapters.TryGetValue(snapshot.Profile.ProviderKind, out var adapter))
@@ -77,23 +77,16 @@ public sealed class AiExecutionProcessor
 
             monitor = MonitorAsync(claim, providerCancellation, stateGate, stoppingToken);
             var secret = await ResolveSecretAsync(snapshot.Profile, providerCancellation.Token);
-            var messages = await contentResolver.ResolveAsync(claim.Execution, providerCancellation.Token);
+            var messages = await contentResolver.ResolveAsync(claim.Request, CreateContext(claim.Execution), claim.Execution.ExecutionId, providerCancellation.Token);
             DemoAiBudgetScope? budgetScope = null;
             var budgetAccountKey = CreateDemoBudgetAccountKey(claim.Execution);
             // An empty key means the execution has no usable project or a user reference that is
             // not a positive integer; then no demo budget is enforced.
             if (budgetAccountKey.Length > 0)
             {
-                budgetScope = new DemoAiBudgetScope(
-                    budgetAccountKey,
-                    AccountKind: "UserProject",
-                    MonthlyLimitUsd: options.DemoMonthlyLimitUsd,
-                    RunningAverageCostUsd: options.DemoRunningAverageCostUsd,
-                    expectedProjectReference: claim.Execution.ProjectReference,
-                    expectedUserId: int.Parse(
-                        claim.Execution.UserReference,
-                        System.Globalization.CultureInfo.InvariantCulture));
+                budgetScope = DemoAiBudgetScope.Enter(budgetAccountKey, snapshot.Profile);
             }
+            using var budgetScopeLifetime = budgetScope;
 
             if (!await WithStateGateAsync(
                     stateGate,
@@ -109,16 +102,11 @@ public sealed class AiExecutionProcessor
                 return;
             }
 
-            var request = new AiProviderRequest(
-                snapshot,
-                CreateContext(claim.Execution),
-                claim.Execution.RequestKind,
-                messages,
-                secret,
-                claim.Execution.CorrelationId,
-                claim.Execution.ExecutionId.ToString("N"),
-                BudgetScope: budgetScope);
-            var result = await adapter.ExecuteAsync(request, providerCancellation.Token);
+            var request = new AiProviderRequest { Request = claim.Request, Messages = messages };
+            var result = await adapter.ExecuteAsync(
+                request,
+                new AiResolvedProfile { Profile = snapshot.Profile, Secret = secret, ConfigurationVersion = snapshot.ConfigurationVersion.ToString("N") },
+                providerCancellation.Token);
 
             var completedUtc = timeProvider.GetUtcNow().UtcDateTime;
             // Completion is stored with stoppingToken, not the provider token, so a lease loss or

@@ -6,6 +6,10 @@ using SybeNix.WebMvcApplication.Code.AI.Access;
 using SybeNix.WebMvcApplication.Code.AI.Governance;
 using SybeNix.WebMvcApplication.Code.AI.Health;
 using SybeNix.WebMvcApplication.Code.AI.Persistence;
+using SybeNix.WebMvcApplication.Code.AI.Providers.Discovery;
+using SybeNix.WebMvcApplication.Code.AI.Providers.OpenAI;
+using SybeNix.WebMvcApplication.Code.AI.Providers.OpenAICompatible;
+using SybeNix.WebMvcApplication.Code.AI.Providers.OpenRouter;
 using SybeNix.WebMvcApplication.Code.AI.Reporting;
 using RuntimeWebMain.AI;
 using RuntimeWebMain.Services;
@@ -50,6 +54,15 @@ public static class AiExecutionServiceCollectionExtensions
         services.AddSingleton<IAiGateway>(provider =>
             provider.GetRequiredService<AiExecutionService>());
         services.AddSingleton<AiExecutionProcessor>();
+        // The gateway checks access through the evaluator; the processor picks one adapter per
+        // provider kind.
+        services.AddSingleton<IAiExecutionAccessAuthorizer>(provider =>
+            provider.GetRequiredService<AiAccessEvaluator>());
+        services.AddSingleton<IAiProviderAdapter, OpenAiCompatibleProviderAdapter>();
+        services.AddSingleton<IAiProviderAdapter, OpenAiProviderAdapter>();
+        services.AddSingleton<IAiProviderAdapter, OpenRouterProviderAdapter>();
+        services.AddSingleton<IOpenRouterDiscoveryClient, OpenRouterDiscoveryClient>();
+        services.AddSingleton<IAiProviderDiscoveryClient, AiProviderDiscoveryClient>();
         services.AddSingleton<AiExecutionConcurrencyLimiter>();
         services.AddSingleton<AiApiRequestContextResolver>();
         services.AddSingleton<AiCapabilitiesService>();

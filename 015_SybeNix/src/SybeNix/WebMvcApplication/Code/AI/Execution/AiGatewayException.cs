@@ -9,6 +9,9 @@ namespace SybeNix.WebMvcApplication.Code.AI.Execution;
 /// </summary>
 public sealed class AiGatewayException : Exception
 {
+    public AiGatewayException(AiErrorModel? error, Exception? innerException = null)
+        : base(error?.Message ?? "Das KI-Gateway hat nicht geantwortet.", innerException) => Error = error;
+
     /// <summary>The gateway error, or null when the transport failed before a response could be read.</summary>
     public AiErrorModel? Error { get; }
 }

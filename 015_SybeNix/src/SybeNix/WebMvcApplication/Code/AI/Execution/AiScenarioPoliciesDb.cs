@@ -5,6 +5,7 @@ using Dapper;
 using Microsoft.Extensions.Logging;
 using SybeNix.RuntimeClientServerShared.CommunicationModels.AI;
 using RuntimeWebMain.AI;
+using SybeNix.WebMvcApplication.Code.AI.Governance;
 using SybeNix.WebMvcApplication.Code.AI.Persistence;
 
 namespace SybeNix.WebMvcApplication.Code.AI.Execution;

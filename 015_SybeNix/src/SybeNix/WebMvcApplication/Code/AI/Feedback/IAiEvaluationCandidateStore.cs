@@ -5,7 +5,6 @@ using RuntimeWebMain.AI.Feedback;
 using System.Security.Cryptography;
 using SybeNix.RuntimeClientServerShared.CommunicationModels.AI;
 using SybeNix.WebMvcApplication.Code.AI.Persistence;
-using SybeNix.WebMvcApplication.Helper;
 
 namespace SybeNix.WebMvcApplication.Code.AI.Feedback
 {

@@ -3,7 +3,6 @@ using Newtonsoft.Json;
 using RuntimeWebMain.AI.Feedback;
 using System.Security.Cryptography;
 using SybeNix.WebMvcApplication.Code.AI.Persistence;
-using SybeNix.WebMvcApplication.Helper;
 
 namespace SybeNix.WebMvcApplication.Code.AI.Feedback
 {

@@ -1,8 +1,6 @@
-using Microsoft.EntityFrameworkCore;
 using Newtonsoft.Json;
 using System.Security.Cryptography;
 using SybeNix.Runtime.Code.BusinessLogic.Projects.Glossary;
-using SybeNix.Service.EF.Entity;
 
 namespace SybeNix.WebMvcApplication.Code.AI.Glossary
 {

@@ -4,7 +4,6 @@ using RuntimeWebMain.AI;
 using Ralvenor.VoyagerLibrary.Core.Logging;
 using SybeNix.Runtime.Code.BusinessLogic.Projects;
 using SybeNix.Runtime.Code.BusinessLogic.UserManagement;
-using SybeNix.WebMvcApplication.Areas.Voyager.Code.ConfigurationHandling;
 using SybeNix.WebMvcApplication.Code.Authentication;
 
 namespace SybeNix.WebMvcApplication.Code.AI.Governance

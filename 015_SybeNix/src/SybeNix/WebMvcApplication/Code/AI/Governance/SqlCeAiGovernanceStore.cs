@@ -4,6 +4,7 @@ using System.Linq;
 using System.Threading;
 using System.Threading.Tasks;
 using Dapper;
+using SybeNix.RuntimeClientServerShared.CommunicationModels.AI;
 using SybeNix.WebMvcApplication.Code.AI.Persistence;
 
 namespace SybeNix.WebMvcApplication.Code.AI.Governance

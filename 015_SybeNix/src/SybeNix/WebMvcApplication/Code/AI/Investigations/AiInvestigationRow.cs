@@ -1,4 +1,3 @@
-using DevExpress.Data.Db;
 
 using Microsoft.Extensions.Options;
 

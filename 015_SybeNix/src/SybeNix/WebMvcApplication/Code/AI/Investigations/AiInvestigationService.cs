@@ -2,10 +2,7 @@ using System.Security.Cryptography;
 using Microsoft.Data.Sqlite;
 using RuntimeWebMain.AI;
 using RuntimeWebMain.AI.Context;
-using RuntimeWebMain.AI.Ggo;
 using RuntimeWebMain.AI.Investigations;
-using RuntimeWebMain.AI.Models;
-using SybeNix.WebMvcApplication.Code.AI.Chat;
 using SybeNix.WebMvcApplication.Code.AI.Persistence;
 using SybeNix.WebMvcApplication.Areas.Project.ViewModels.ProjectAiChat;
 

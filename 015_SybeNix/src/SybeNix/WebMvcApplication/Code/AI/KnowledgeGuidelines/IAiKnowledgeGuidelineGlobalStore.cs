@@ -1,7 +1,5 @@
-using Microsoft.EntityFrameworkCore;
 using Newtonsoft.Json;
 using System.Security.Cryptography;
-using SybeNix.Service.EF.Entity;
 
 namespace SybeNix.WebMvcApplication.Code.AI.KnowledgeGuidelines
 {

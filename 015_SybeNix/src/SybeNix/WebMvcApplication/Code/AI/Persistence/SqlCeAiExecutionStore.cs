@@ -161,7 +161,7 @@ namespace SybeNix.WebMvcApplication.Code.AI.Persistence
 			// Monthly consumption is counted from the first day of the submission's UTC month, at
 			// midnight.
 			DateTime month = new(now.Year, now.Month, 1, 0, 0, 0, DateTimeKind.Utc);
-			AiRequestMetrics metrics = AiGovernanceAdmissionService.CalculateMetrics(submission.Request);
+			var metrics = AiGovernanceAdmissionService.CalculateMetrics(submission.Request);
 			// Disabled policies are ignored. The first enabled policy that fails rejects the
 			// submission, and nothing has been inserted yet.
 			foreach (var policy in submission.GovernancePolicies.Where(policy => policy.IsEnabled))

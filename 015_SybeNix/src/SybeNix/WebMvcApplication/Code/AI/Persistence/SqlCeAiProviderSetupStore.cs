@@ -254,11 +254,11 @@ public sealed class SqlCeAiProviderSetupStore : IAiProviderSetupStore
 			SecretSourceKind = (AiSecretSourceKind)row.SecretSourceKind,
 			SecretReference = row.SecretReference,
 			LastProbeSucceeded = row.LastProbeSucceeded,
-			LastProbeMessage = row.LastProbeMessage
+			LastProbeMessage = row.LastProbeMessage,
+			LastProbeUtc = row.LastProbeUtc,
+			CreatedUtc = row.CreatedUtc,
+			ModifiedUtc = row.ModifiedUtc
 		};
-		aiProviderConnection.LastProbeUtc = row.LastProbeUtc;
-		aiProviderConnection.CreatedUtc = row.CreatedUtc;
-		aiProviderConnection.ModifiedUtc = row.ModifiedUtc;
 		return aiProviderConnection;
 	}
 

@@ -1,17 +1,10 @@
 using Microsoft.AspNetCore.Html;
 using Microsoft.AspNetCore.Http;
-using Microsoft.EntityFrameworkCore;
 using RuntimeWebMain.AI;
 using RuntimeWebMain.AI.Context;
 using RuntimeWebMain.AI.ProjectChat;
-using SybeNix.Runtime.Code.BusinessLogic.Exploratory;
-using SybeNix.Runtime.Code.BusinessLogic.Projects.Requirements.Coverage;
 using SybeNix.Runtime.Code.BusinessLogic.Requirements;
-using SybeNix.Runtime.Code.HtmlHandling;
-using SybeNix.Runtime.Code.ModelConverter.Project.Requirements;
-using SybeNix.Service.EF.Entity;
 using SybeNix.WebMvcApplication.Areas.Project.Code.BusinessLogic.Attachments;
-using SybeNix.WebMvcApplication.Areas.Project.Code.BusinessLogic.ProjectTestUnit;
 using SybeNix.WebMvcApplication.Code.Authentication;
 
 namespace SybeNix.WebMvcApplication.Code.AI.ProjectChat
@@ -37,6 +30,7 @@ namespace SybeNix.WebMvcApplication.Code.AI.ProjectChat
         string ReleaseContexts();
         string ChangeIntelligence();
         string Attachment(int id);
+        string DashboardResult(int id);
     }
 
     /// <summary>

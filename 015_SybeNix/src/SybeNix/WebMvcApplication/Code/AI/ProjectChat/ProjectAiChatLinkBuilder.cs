@@ -50,6 +50,7 @@ public sealed class ProjectAiChatLinkBuilder : IProjectAiChatLinkBuilder
     public string ChangeIntelligence() => Build("Index", "ProjectChangeIntelligence", new { area = "Project" });
     /// <summary>Builds an internal attachment preview link by opaque attachment ID.</summary>
     public string Attachment(int id) => $"/project/attachment-preview/preview/{id}";
+    public string DashboardResult(int id) => $"/project/performed-tests?focusKind=result&focusId={id}";
 
     private string Build(string action, string controller, object values)
     {

@@ -109,14 +109,14 @@ public sealed partial class GarravioProjectKnowledgeDataSource :
                         ["change"] =
                                 ProjectReleaseRiskCounterfactualLocalization.Change(
                                     comparison.Change),
-                        ["dataAsOfUtc"] = result.Baseline.GeneratedUtc,
-                        ["focusRunId"] = result.Baseline.FocusRun?.TestRunId ?? 0,
+                        ["dataAsOfUtc"] = result.Current.GeneratedUtc,
+                        ["focusRunId"] = result.Current.FocusRun?.TestRunId ?? 0,
                         ["focusRunTitle"] =
-                                result.Baseline.FocusRun?.Title ?? string.Empty,
+                                result.Current.FocusRun?.Title ?? string.Empty,
                         ["baselineRunId"] =
-                                result.Baseline.BaselineRun?.TestRunId ?? 0,
+                                result.Current.BaselineRun?.TestRunId ?? 0,
                         ["baselineRunTitle"] =
-                                result.Baseline.BaselineRun?.Title ?? string.Empty,
+                                result.Current.BaselineRun?.Title ?? string.Empty,
                         ["simulationNotice"] =
                                 ProjectReleaseRiskCounterfactualLocalization.
                                         NoteNoPrediction,

@@ -1,17 +1,9 @@
 using Microsoft.AspNetCore.Http;
-using Ralvenor.VoyagerLibrary.Core.Extensions;
-using SybeNix.Runtime.Code.AI;
-using SybeNix.Runtime.Code.BusinessLogic.Authentication;
 using SybeNix.Runtime.Code.BusinessLogic.Projects;
-using SybeNix.Runtime.Code.BusinessLogic.ProjectCapabilities;
-using SybeNix.Runtime.Code.BusinessLogic.Server;
 using SybeNix.Runtime.Code.BusinessLogic.TestPlansAndRuns.PlannedTestCases;
 using SybeNix.Runtime.Code.BusinessLogic.TestPlansAndRuns.PlannedTestUnits;
 using SybeNix.Runtime.Code.BusinessLogic.TestPlansAndRuns.TestRuns;
-using SybeNix.Runtime.Code.BusinessLogic.TestPlansAndRuns.TestReviews;
-using SybeNix.Runtime.Code.BusinessLogic.TestPlansAndRuns.TestReviews.ModuleGate;
 using SybeNix.Runtime.Code.BusinessLogic.TestPlansAndRuns.TestResults;
-using SybeNix.Runtime.Code.BusinessLogic.TestPlansAndRuns.TestSessions;
 using SybeNix.Runtime.Code.BusinessLogic.TestPlansAndRuns.TreeControllers;
 using SybeNix.Runtime.Code.BusinessLogic.UserManagement;
 using SybeNix.WebMvcApplication.Code.AI.ProjectChat;

@@ -1,9 +1,7 @@
-using RuntimeWebMain.AI.AgentRuntime;
 using RuntimeWebMain.AI.FailureAnalysis;
 using RuntimeWebMain.AI.ProjectKnowledge;
 using Ralvenor.VoyagerLibrary.Core.Tools;
 using Ralvenor.VoyagerLibrary.Core.Logging;
-using SybeNix.Areas.Project.Code.BusinessLogic.Http;
 using SybeNix.Runtime;
 using SybeNix.Runtime.Code.BusinessLogic.Attachments;
 using SybeNix.Runtime.Code.BusinessLogic.BugTracker;
@@ -14,10 +12,7 @@ using SybeNix.Runtime.Code.BusinessLogic.TestPlansAndRuns;
 using SybeNix.Runtime.Code.BusinessLogic.TestPlansAndRuns.PlannedTestCases;
 using SybeNix.Runtime.Code.BusinessLogic.UserManagement;
 using SybeNix.WebMvcApplication.Areas.Project.Code.BusinessLogic.Modules;
-using SybeNix.WebMvcApplication.Code.BugTrackers;
 using SybeNix.WebMvcApplication.Code.AI.ProjectChat;
-using SybeNix.WebMvcApplication.Code.Web;
-using SybeNix.WebMvcApplication.Code.Web.Session;
 
 namespace SybeNix.WebMvcApplication.Code.AI.ProjectKnowledge;
 

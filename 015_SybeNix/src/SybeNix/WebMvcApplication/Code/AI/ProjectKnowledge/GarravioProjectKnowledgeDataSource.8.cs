@@ -5,25 +5,17 @@ using RuntimeWebMain.AI.ProjectKnowledge;
 
 using SybeNix.Runtime.Code.BusinessLogic;
 using SybeNix.Runtime.Code.BusinessLogic.Base;
-using SybeNix.Runtime.Code.BusinessLogic.Environments;
-using SybeNix.Runtime.Code.BusinessLogic.MailAndNotification;
 using SybeNix.Runtime.Code.BusinessLogic.Permissions;
 using SybeNix.Runtime.Code.BusinessLogic.Projects;
-using SybeNix.Runtime.Code.BusinessLogic.RequirementsAndChapters.Requirements;
-using SybeNix.Runtime.Code.BusinessLogic.RequirementsAndChapters.RequirementsDocuments;
-using SybeNix.Runtime.Code.BusinessLogic.RequirementsAndChapters.RequirementsFolders;
 using SybeNix.Runtime.Code.BusinessLogic.TestPlansAndRuns.PlannedTestCases;
 using SybeNix.Runtime.Code.BusinessLogic.TestPlansAndRuns.PlannedTestUnits;
 using SybeNix.Runtime.Code.BusinessLogic.TestPlansAndRuns.TestPlans;
 using SybeNix.Runtime.Code.BusinessLogic.TestPlansAndRuns.TestRuns;
 using SybeNix.Runtime.Code.BusinessLogic.TestUnitsAndCases.TestCases;
-using SybeNix.Runtime.Code.BusinessLogic.TestUnitsAndCases.TestCaseVariants;
-using SybeNix.Runtime.Code.BusinessLogic.TestUnitsAndCases.TestContainers;
 using SybeNix.Runtime.Code.BusinessLogic.TestUnitsAndCases.TestUnits;
 using SybeNix.Runtime.Code.BusinessLogic.TestUnitsAndCases.TreeControllers;
 using SybeNix.Runtime.Code.BusinessLogic.UserManagement;
 using SybeNix.WebMvcApplication.Code.AI.ProjectChat;
-using SybeNix.WebMvcApplication.Code.AI.ProjectSearch;
 using Ralvenor.VoyagerLibrary.Core;
 
 namespace SybeNix.WebMvcApplication.Code.AI.ProjectKnowledge

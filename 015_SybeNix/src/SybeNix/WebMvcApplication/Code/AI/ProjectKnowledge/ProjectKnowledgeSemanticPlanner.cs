@@ -79,19 +79,18 @@ public sealed class ProjectKnowledgeSemanticPlanner : IProjectKnowledgeSemanticP
         // Options are checked on every call, so a bad configuration fails here instead of looping
         // or never waiting.
         ValidateOptions();
-        var admittedModifiers = ProjectKnowledgeExplicitModifierAllowlist
-            .Admit(question, includeClarification);
+        // A fresh key per question: a repeated question is planned again, not answered from an
+        // earlier execution.
+        string key = "project-knowledge-plan-" + Guid.NewGuid().ToString("N");
         var request = _requestFactory.Create(
             question,
             previousTurns,
-            AiCapabilities.ProjectKnowledgePlanning,
-            admittedModifiers);
-        var receipt = await _gateway.CreateAsync(request, context, cancellationToken);
-        // A receipt without an invocation already carries its final execution, so polling is only
-        // needed when work was started.
-        var snapshot = receipt.Invocation is null
-            ? receipt.Execution
-            : await WaitForCompletionAsync(receipt.Execution.Id, context, cancellationToken);
+            key,
+            key,
+            context.CallerKind,
+            includeClarification);
+        var receipt = await _gateway.SubmitAsync(request, context, cancellationToken);
+        var snapshot = await WaitForCompletionAsync(receipt.ExecutionId, context, cancellationToken);
 
         if (snapshot.Status != AiExecutionStatus.Succeeded)
         {
@@ -99,16 +98,12 @@ public sealed class ProjectKnowledgeSemanticPlanner : IProjectKnowledgeSemanticP
                 CreateExecutionError(snapshot.Status));
         }
 
-        // The result must belong to this execution and sequence number and have a logical ID;
-        // otherwise it is treated as incomplete and retryable, not parsed.
-        if (snapshot.Result is null
-            || snapshot.Result.ExecutionId != snapshot.Id
-            || snapshot.Result.SequenceNumber != snapshot.SequenceNumber
-            || string.IsNullOrWhiteSpace(snapshot.Result.LogicalResultId))
+        // A succeeded execution without a result is treated as incomplete and retryable.
+        if (snapshot.Result is null)
         {
             _logger.LogWarning(
                 "Die semantische KI-Ausführung {ExecutionId} hatte kein passendes Ergebnis.",
-                snapshot.Id);
+                snapshot.ExecutionId);
             return ProjectKnowledgeSemanticPlanningResult.Unavailable(
                 new AiErrorModel
                 {
@@ -125,19 +120,20 @@ public sealed class ProjectKnowledgeSemanticPlanner : IProjectKnowledgeSemanticP
             return ProjectKnowledgeSemanticPlanningResult.NotMapped();
         }
 
-        SemanticPlanWire? wire;
+        ProjectKnowledgeQueryPlan? parsed;
+        string? unmappedPhrase;
         try
         {
-            // A schema failure is logged with the logical result ID only, never the payload, and
+            // A schema failure is logged with the execution ID only, never the payload, and
             // reported as retryable.
-            wire = _parser.Parse(rawPayload);
+            parsed = _parser.Parse(rawPayload, question, out unmappedPhrase);
         }
-        catch (ProjectKnowledgeParseException exception)
+        catch (ProjectKnowledgeQueryException exception)
         {
             _logger.LogInformation(
                 exception,
-                "Das semantische Abfrageplan-Ergebnis {LogicalResultId} enthielt kein gültiges Schema.",
-                snapshot.Result.LogicalResultId);
+                "Das semantische Abfrageplan-Ergebnis der Ausführung {ExecutionId} enthielt kein gültiges Schema.",
+                snapshot.ExecutionId);
             return ProjectKnowledgeSemanticPlanningResult.Unavailable(
                 new AiErrorModel
                 {
@@ -147,17 +143,11 @@ public sealed class ProjectKnowledgeSemanticPlanner : IProjectKnowledgeSemanticP
                 });
         }
 
-        if (wire is null)
-        {
-            return ProjectKnowledgeSemanticPlanningResult.NotMapped();
-        }
-
-        // A null plan after normalization means the question was understood but could not be
-        // mapped; the model's unmapped phrase is passed along.
-        var plan = _normalizer.Normalize(wire);
-        return plan is null
-            ? ProjectKnowledgeSemanticPlanningResult.NotMapped(wire.UnmappedPhrase)
-            : ProjectKnowledgeSemanticPlanningResult.Planned(plan);
+        // No plan means the question was understood but could not be mapped; the model's
+        // unmapped phrase is passed along.
+        return parsed is null
+            ? ProjectKnowledgeSemanticPlanningResult.NotMapped(unmappedPhrase)
+            : ProjectKnowledgeSemanticPlanningResult.Planned(_normalizer.Normalize(parsed));
     }
 
     private async Task<AiExecutionSnapshotModel> WaitForCompletionAsync(
@@ -174,7 +164,7 @@ public sealed class ProjectKnowledgeSemanticPlanner : IProjectKnowledgeSemanticP
             // Accepted and Running are the only states that keep the loop going; any other status,
             // including failure, is returned to the caller to classify.
             if (snapshot.Status is not (
-                AiExecutionStatus.Accepted or AiExecutionStatus.Running))
+                AiExecutionStatus.Queued or AiExecutionStatus.Accepted or AiExecutionStatus.Running))
             {
                 return snapshot;
             }

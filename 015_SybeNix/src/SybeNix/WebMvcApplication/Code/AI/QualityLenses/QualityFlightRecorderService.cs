@@ -364,3 +364,7 @@ public static class QualityLensAccessPolicy
                 StringComparison.Ordinal);
     }
 }
+
+public sealed record QualityFlightCaptureRequest(Guid LensId, QualityFlightTrigger Trigger, string IdempotencyKey);
+
+public sealed record QualityFlightCaptureResult(QualityFlightTimelineEntry Snapshot, QualityFlightTimeline Timeline, bool IdempotentReplay);

@@ -70,7 +70,7 @@ public sealed class GarravioRequirementMaintenanceSnapshotMaterializer
             ObjectReference = $"test-case:{testCase.TestCaseId}",
             Content = testCase.Title
         })).ToArray();
-        RequirementReviewObjectVersion version = RequirementReviewObjectVersion.Create(
+        string version = RequirementReviewObjectVersion.Create(
             chapter.UniqueID, chapter.DateModified, title.Value, description.Value, objectSources);
         return new RequirementMaintenanceSnapshot("requirement-maintenance/v1", chapter.ID,
             $"requirement:{chapter.ID}", version, fields, retained, isTruncated, DateTime.UtcNow);

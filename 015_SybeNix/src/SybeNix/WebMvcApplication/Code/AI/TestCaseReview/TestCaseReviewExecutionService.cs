@@ -65,7 +65,7 @@ public sealed class TestCaseReviewExecutionService
         var key = clientRequestId.ToString("N", CultureInfo.InvariantCulture);
         var request = _requestFactory.Create(
             input,
-            objectReference: "test-case-review-" + key,
+            correlationId: "test-case-review-" + key,
             idempotencyKey: "test-case-review-" + key);
         var receipt = await _gateway
             .SubmitAsync(request, context, cancellationToken)
@@ -319,7 +319,7 @@ public sealed class TestCaseReviewExecutionService
 
         // Project references are compared case-insensitively here, while test-case and source
         // references elsewhere are compared ordinally.
-        if (context.CallerKind != AiCallerKind.AuthenticatedUser
+        if (context.CallerKind != AiCallerKind.Web
             || string.IsNullOrWhiteSpace(context.ProjectReference)
             || string.IsNullOrWhiteSpace(context.UserReference)
             || !string.Equals(

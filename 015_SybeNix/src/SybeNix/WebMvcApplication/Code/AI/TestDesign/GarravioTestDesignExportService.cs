@@ -1,5 +1,4 @@
 using DevExpress.Spreadsheet;
-using SybeNix.RuntimeClientServerShared.Code.CommunicationModels.BusinessLogic.TestCaseDesigns;
 using SybeNix.Runtime.Code.BusinessLogic.Projects;
 using SybeNix.Runtime.Code.BusinessLogic.UserManagement;
 

@@ -3,10 +3,8 @@ using RuntimeWebMain.AI.TestDesign;
 using System.Collections.Concurrent;
 using System.Text.Json;
 using SybeNix.Runtime.Code.BusinessLogic;
-using SybeNix.Runtime.Code.BusinessLogic.AI.Resolution;
 using SybeNix.RuntimeClientServerShared.CommunicationModels.AI;
 using SybeNix.WebMvcApplication.Code.AI.TestDesign.Persistence;
-using SybeNix.WebMvcApplication.Code.Security;
 
 namespace SybeNix.WebMvcApplication.Code.AI.TestDesign;
 

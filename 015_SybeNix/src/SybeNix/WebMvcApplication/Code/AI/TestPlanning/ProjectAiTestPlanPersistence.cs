@@ -1,14 +1,9 @@
 using RuntimeWebMain.AI.TestPlanning;
 using System.Security.Cryptography;
 using System.Text.Json;
-using SybeNix.Runtime.Code.Adapters.FileSystem;
 using SybeNix.Runtime.Code.BusinessLogic;
-using SybeNix.Runtime.Code.BusinessLogic.AI.Resolution;
-using SybeNix.Runtime.Code.BusinessLogic.AI.TestPlanning;
 using SybeNix.Runtime.Code.BusinessLogic.Projects;
 using SybeNix.Runtime.Code.BusinessLogic.Projects.ReleaseContexts;
-using SybeNix.Runtime.Code.BusinessLogic.SiddiProject.Versioning;
-using SybeNix.WebMvcApplication.Code.Security;
 
 namespace SybeNix.WebMvcApplication.Code.AI.TestPlanning;
 

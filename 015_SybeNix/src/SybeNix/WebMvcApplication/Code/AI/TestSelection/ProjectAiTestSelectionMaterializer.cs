@@ -2,7 +2,6 @@ using System.Globalization;
 using SybeNix.Runtime.Code.BusinessLogic.Base;
 using SybeNix.Runtime.Code.BusinessLogic.Projects;
 using SybeNix.Runtime.Code.BusinessLogic.TestPlansAndRuns.TestPlans;
-using SybeNix.Runtime.Code.BusinessLogic.Trainings;
 using SybeNix.Runtime.Code.BusinessLogic.UserManagement;
 using SybeNix.Runtime.Code.Caching;
 using SybeNix.WebMvcApplication.Code.AI.ProjectChat;

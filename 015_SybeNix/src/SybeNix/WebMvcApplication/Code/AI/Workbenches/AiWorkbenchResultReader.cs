@@ -53,7 +53,7 @@ public sealed class AiWorkbenchResultReader(
         // check used.
         return await gateway.GetAsync(executionId, new AiRequestContext
         {
-            CallerKind = AiCallerKind.BackendPreAi,
+            CallerKind = AiCallerKind.Web,
             ProjectReference = projectReference,
             UserReference = userReference
         }, cancellationToken);

@@ -53,7 +53,7 @@ public sealed class AiWorkbenchRouter : IAiWorkbenchRouter
             project,
             user,
             AiAccessAction.Execution,
-            continuationExists: false,
+            requireActiveUser: true,
             cancellationToken);
         // Access denial and a missing management role give the same permission message, so the
         // caller cannot tell which check failed.
@@ -263,8 +263,8 @@ public sealed class AiWorkbenchRouter : IAiWorkbenchRouter
         string missingInput) => new(
             AiWorkbenchPrepareStatus.NeedsContext,
             capability,
-            context: null,
-            snapshot: null,
+            Context: null,
+            ContextSnapshot: null,
             AiWorkbenchLocalization.ProjectScope,
             dataZone,
             new[] { missingInput },
@@ -280,8 +280,8 @@ public sealed class AiWorkbenchRouter : IAiWorkbenchRouter
             SybeNix.RuntimeClientServerShared.CommunicationModels.AI.AiDataZone.Internal) => new(
             AiWorkbenchPrepareStatus.Unavailable,
             capability,
-            context: null,
-            snapshot: null,
+            Context: null,
+            ContextSnapshot: null,
             string.Empty,
             dataZone,
             Array.Empty<string>(),

@@ -1,11 +1,8 @@
 using System.Text.Json;
 using SybeNix.Runtime.Code.BusinessLogic.Projects;
-using SybeNix.Runtime.Code.BusinessLogic.StatusReports;
 using SybeNix.WebMvcApplication.Areas.Admin.Code.Services;
 using SybeNix.WebMvcApplication.Areas.Client.Code.BusinessLogic.Projects.Full;
-using SybeNix.WebMvcApplication.Areas.Client.Code.Services.StatusReports;
 using SybeNix.WebMvcApplication.Code.AI.Demo;
-using SybeNix.WebMvcApplication.Code.Services.History;
 
 namespace SybeNix.WebMvcApplication.Code.Services.StatusReports;
 

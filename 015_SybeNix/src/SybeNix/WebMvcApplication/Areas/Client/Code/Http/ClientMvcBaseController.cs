@@ -5,7 +5,6 @@ using Microsoft.AspNetCore.Hosting;
 using Microsoft.AspNetCore.Mvc;
 using Microsoft.Extensions.Logging;
 using NToastNotify;
-using RuntimeWebMain.Code.Http;
 using RuntimeWebMain.Services;
 using SybeNix.WebMvcApplication.Areas.Client.Code.Services;
 using SybeNix.WebMvcApplication.Code.Http;

@@ -1,4 +1,3 @@
-using SybeNix.WebMvcApplication.Code.Security.Modules.McpApiToken.Services;
 
 namespace SybeNix.WebMvcApplication.Areas.Mcp.Code.Models;
 
@@ -11,7 +10,8 @@ public enum McpCapabilityAvailabilityState
 	Catalog,
 	Available,
 	Conditional,
-	Blocked
+	Blocked,
+	ProjectScopeRequired
 }
 
 /// <summary>

@@ -9,8 +9,6 @@ using Newtonsoft.Json.Linq;
 using SybeNix.Runtime.Code.BusinessLogic.Projects;
 using SybeNix.Runtime.Code.BusinessLogic.UserManagement;
 using SybeNix.WebMvcApplication.Areas.Client.Code.BusinessLogic.Projects.Full;
-using SybeNix.WebMvcApplication.Areas.Mcp.Code.ViewModels;
-using SybeNix.WebMvcApplication.Code.BusinessLogic;
 
 namespace SybeNix.WebMvcApplication.Areas.Mcp.Code.Services;
 

@@ -5,7 +5,6 @@ using Newtonsoft.Json;
 using SybeNix.Runtime.Code.BusinessLogic.Projects;
 using SybeNix.Runtime.Code.BusinessLogic.UserManagement;
 using SybeNix.WebMvcApplication.Areas.Mcp.Code.Models;
-using SybeNix.WebMvcApplication.Code.Mvc;
 
 namespace SybeNix.WebMvcApplication.Areas.Mcp.Code.Services;
 
@@ -53,9 +52,9 @@ public sealed class McpProjectApiKeyStore
             label,
             expiresAtUtc,
             out var secret,
-            isGlobalAdminKey: false,
+            allowProjectAccess: false,
             allowedWriteCapabilities,
-            isGlobalContextAutoAttachEnabled: false);
+            allowAdministrativeCapabilities: false);
         records.Add(record);
         SaveRecords(user, records);
 

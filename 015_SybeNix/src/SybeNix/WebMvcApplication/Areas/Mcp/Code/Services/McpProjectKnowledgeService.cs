@@ -89,9 +89,6 @@ public sealed class McpProjectKnowledgeService(
                     ],
                     [],
                     query,
-                    LookupNameField: null,
-                    RelationName: null,
-                    RelationFetchMode: false,
                     Limit: limit)
             ]);
 

@@ -7,7 +7,6 @@ using System.Security.Claims;
 using System.Security.Principal;
 using SybeNix.WebMvcApplication.Areas.Mcp.Code.Models;
 using SybeNix.WebMvcApplication.Code.AI.Actions;
-using SybeNix.WebMvcApplication.Code.Web;
 
 namespace SybeNix.WebMvcApplication.Areas.Mcp.Code.Services;
 

@@ -1,20 +1,13 @@
 using Newtonsoft.Json;
 using SybeNix.Runtime.Code.Helper;
-using SybeNix.Runtime.Code.Managers.Imports;
-using SybeNix.Runtime.Code.Managers.Model;
-using SybeNix.Runtime.Code.Managers.Project;
-using SybeNix.Runtime.Code.Managers.Repositories;
 using SybeNix.WebMvcApplication.Areas.Mcp.Code.Models;
 using SybeNix.WebMvcApplication.Areas.Mcp.Code.Services;
-using SybeNix.WebMvcApplication.Areas.Project.Code.BusinessLogic.Json;
 using SybeNix.WebMvcApplication.Areas.Project.Code.BusinessLogic.Permissions;
 using SybeNix.WebMvcApplication.Areas.Project.Code.BusinessLogic.ProjectSettings;
 using SybeNix.WebMvcApplication.Areas.Project.Code.BusinessLogic.Reports;
 using SybeNix.WebMvcApplication.Areas.Project.Code.BusinessLogic.Requirements;
 using SybeNix.WebMvcApplication.Areas.Project.Code.BusinessLogic.TestLibrary;
-using SybeNix.WebMvcApplication.Code.Security.Modules.McpApiToken.Models;
 using SybeNix.WebMvcApplication.Code.Services;
-using RalvenorTextDetection;
 
 namespace SybeNix.WebMvcApplication.Areas.Mcp.Code.Services;
 

@@ -9,10 +9,6 @@ namespace SybeNix.WebMvcApplication.Areas.Mcp.Code.Services;
 
 public sealed partial class McpToolCatalog
 {
-    internal const string TeamQueryViewsList = "garravio_team_query_views_list";
-    internal const string TeamQueryViewRun = "garravio_team_query_view_run";
-    internal const string TeamQueryViewChangeTool = "garravio_team_query_view_change";
-
     /// <summary>
     /// The list and run tools pass false for write, so they map to the read capability. Only the
     /// change tool maps to the change capability and requires write access.

@@ -8,12 +8,6 @@ namespace SybeNix.WebMvcApplication.Areas.Mcp.Code.Services;
 public sealed partial class McpToolCatalog
 {
 	/// <summary>
-	/// This name is held in a constant while the other tools use inline literals, so other code can
-	/// refer to the merge tool by this name.
-	/// </summary>
-	internal const string LibraryMergeTool = "garravio_library_merge_cases";
-
-	/// <summary>
 	/// Each oneOf branch pins a single "operation" const, so any payload matches exactly one
 	/// branch. The top-level required list and "properties" apply to both. Because the top level
 	/// sets additionalProperties=false, a property must be listed in the top-level "properties" to

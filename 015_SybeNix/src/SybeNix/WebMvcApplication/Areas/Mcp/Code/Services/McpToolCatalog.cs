@@ -1,7 +1,7 @@
 using Newtonsoft.Json.Linq;
 using Ralvenor.VoyagerLibrary.Core.Tools;
-using SybeNix.WebMvcApplication.Areas.Account;
 using SybeNix.WebMvcApplication.Areas.Mcp.Code.Models;
+using AccountController = SybeNix.WebMvcApplication.Areas.Project.Controllers.AccountController;
 
 namespace SybeNix.WebMvcApplication.Areas.Mcp.Code.Services;
 
@@ -21,7 +21,7 @@ public sealed partial class McpToolCatalog
 	/// Built on first access and then shared. Every static field that create reads must be declared
 	/// above this field, or its initializer will not have run yet and create will see null.
 	/// </summary>
-	private static readonly Lazy<McpToolDefinition[]> LazyTools = new(create);
+	private static readonly Lazy<McpToolDefinition[]> LazyTools = new(CreateValidatedTools);
 	internal const string GuestTesterRead = "garravio_guest_tester_read";
 	internal const string GuestTesterInvite = "garravio_guest_tester_invite";
 	internal const string GuestTesterRevoke = "garravio_guest_tester_revoke";
@@ -139,8 +139,6 @@ public sealed partial class McpToolCatalog
 		, "project.test-library.variant.detach"
 		, "project.release.snapshot.management"
 		, "project.test-library.automation-draft.read"
-		, CaseLibraryToolNames.Creation
-		, CaseLibraryToolNames.Mutation
 	];
 
 	/// <summary>
@@ -493,8 +491,8 @@ public sealed partial class McpToolCatalog
 	[
 		ChangeImpactTool("source_options", "Find change impact sources",
 			"Find readable requirement chapters or reusable step blocks, including archived blocks. Pagination is applied after permissions.",
-			read: false), ChangeImpactTool("read", "Read change impact",
+			analyze: false), ChangeImpactTool("read", "Read change impact",
 			"Read visible library variants, templates and open runs associated with a requirement chapter or reusable step block. Pinned copies remain unchanged. Associations alone do not prove changed content or a retest decision.",
-			read: true)
+			analyze: true)
 	];
 }

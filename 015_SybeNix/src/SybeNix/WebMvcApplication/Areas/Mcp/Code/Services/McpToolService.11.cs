@@ -9,7 +9,6 @@ using SybeNix.Runtime.Code.BusinessLogic.UserManagement;
 using SybeNix.WebMvcApplication.Code.AI.Actions;
 using SybeNix.WebMvcApplication.Areas.Mcp.Code.Models;
 using SybeNix.WebMvcApplication.Areas.Project.Code.BusinessLogic.Reviews;
-using SybeNix.WebMvcApplication.Areas.Project.Models.Reviews;
 
 namespace SybeNix.WebMvcApplication.Areas.Mcp.Code.Services
 {

@@ -9,15 +9,10 @@ using Newtonsoft.Json.Linq;
 using RuntimeWebMain.AI.Actions;
 using RuntimeWebMain.AI.Capabilities;
 
-using SybeNix.Runtime.Code.BusinessLogic.Base;using SybeNix.Runtime.Code.BusinessLogic.AffectedAssignments;using SybeNix.Runtime.Code.BusinessLogic.Acceptance;using SybeNix.Runtime.Code.BusinessLogic.Projects.ManualSchemaMigrations;using SybeNix.Runtime.Code.BusinessLogic.Projects;using SybeNix.Runtime.Code.BusinessLogic.Projects.VersionLifecycle;using SybeNix.Runtime.Code.BusinessLogic.Planning;using SybeNix.Runtime.Code.BusinessLogic.Infrastructure;using SybeNix.Runtime.Code.BusinessLogic.Resources.ResourceBooking;using SybeNix.Runtime.Code.BusinessLogic.Resources.References;using SybeNix.Runtime.Code.BusinessLogic.Projects.Upgrading;using SybeNix.Runtime.Code.BusinessLogic.References;using SybeNix.Runtime.Code.BusinessLogic.Messages;using SybeNix.Runtime.Code.BusinessLogic.Problems;using SybeNix.Runtime.Code.BusinessLogic.Timesheets.Timesheets;using SybeNix.Runtime.Code.BusinessLogic.Timesheets;using SybeNix.Runtime.Code.BusinessLogic.Coverage;using SybeNix.Runtime.Code.BusinessLogic.Review;using SybeNix.Runtime.Code.BusinessLogic.TestPlansAndRuns.TestRuns;using SybeNix.Runtime.Code.BusinessLogic.Security;using SybeNix.Runtime.Code.BusinessLogic.Identity;using SybeNix.Runtime.Code.BusinessLogic.UserManagement;using SybeNix.Runtime.Code.BusinessLogic.Exceptions;
-using SybeNix.WebMvcApplication.Areas.Components.Code.BusinessLogic.ExecutableComponents;using SybeNix.WebMvcApplication.Areas.Project.Code.Attachments;using SybeNix.WebMvcApplication.Areas.Project.Code.BusinessLogic.NodeStatusAssignments;using SybeNix.WebMvcApplication.Areas.Project.Code.BusinessLogic.ManualTestResultValues;using SybeNix.WebMvcApplication.Areas.Project.Code.BusinessLogic.TestLibrary;using SybeNix.WebMvcApplication.Areas.Project.Code.BusinessLogic.Execution;using SybeNix.WebMvcApplication.Areas.Project.Code.BusinessLogic.TestPlans;using SybeNix.WebMvcApplication.Src.SybeNixClasses;
-using SybeNix.WebMvcApplication.Areas.Mcp.Code.Diagnostics;
+using SybeNix.Runtime.Code.BusinessLogic.Base;using SybeNix.Runtime.Code.BusinessLogic.Projects;using SybeNix.Runtime.Code.BusinessLogic.Projects.Upgrading;using SybeNix.Runtime.Code.BusinessLogic.TestPlansAndRuns.TestRuns;using SybeNix.Runtime.Code.BusinessLogic.UserManagement;
+using SybeNix.WebMvcApplication.Areas.Project.Code.BusinessLogic.TestLibrary;
 using SybeNix.WebMvcApplication.Areas.Mcp.Code.Models;
-using SybeNix.WebMvcApplication.Areas.Mcp.Code.Security;
-using SybeNix.WebMvcApplication.Areas.Mcp.Code.Transport;
 using SybeNix.WebMvcApplication.Code.AI.Actions;
-using SybeNix.WebMvcApplication.Code.Diagnostics;
-using SybeNix.WebMvcApplication.Code.Downloads;
 using SybeNix.WebMvcApplication.Code.NotificationChannels;
 using SybeNix.WebMvcApplication.Code.Services;
 using SybeNix.WebMvcApplication.Code.Services.StatusReports;
@@ -65,12 +60,12 @@ public sealed partial class McpToolService
         // The search takes a list of titles and returns one result per title. With exactly one
         // title, Single() takes that one result. Without an HTTP context the search cannot be
         // cancelled.
-        var result=SimilarTestCasesService.Find(access.Project,access.User,[title],abog.HttpContext?.RequestAborted??CancellationToken.None).Single();
+        var result=SimilarTestCasesService.Find(access.Project,access.User,[title],_httpContextAccessor.HttpContext?.RequestAborted??CancellationToken.None).Single();
         return JObject.FromObject(result);
     }
     JObject StatusReportCall(McpAccessContext context,JObject arguments,string operation)
     {
-        var access=PersonalWriteActor(context);var http=abog.HttpContext!;
+        var access=PersonalWriteActor(context);var http=_httpContextAccessor.HttpContext!;
         // Schedule management is refused on insecure transport. Responses are kept out of caches
         // and referrers because they carry recipient addresses and preview tokens.
         if(!AcceptanceInvitationSession.IsSecureTransport(http.Request))throw new AiActionException(AiActionErrorCode.Forbidden);

@@ -1,28 +1,16 @@
 using DevExtreme.AspNet.Data;
-using DevExtreme.AspNet.Data.Helpers;
 using Microsoft.AspNetCore.Http;
 using Microsoft.AspNetCore.Mvc;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
 using SybeNix.Runtime.Code.BusinessLogic.Base;
-using SybeNix.Runtime.Code.BusinessLogic.DALCore;
 using SybeNix.Runtime.Code.BusinessLogic.UserManagement;
-using SybeNix.Runtime.Code.BusinessLogic.UserManagement.AccessRights;
 using SybeNix.Runtime.Code.BusinessLogic.UserManagement.Import;
 using SybeNix.Runtime.Code.BusinessLogic.Projects;
-using SybeNix.Runtime.Code.BusinessLogic.Projects.Testruns;
-using SybeNix.Runtime.Code.BusinessLogic.Projects.TestCaseGroups;
-using SybeNix.Runtime.Code.BusinessLogic.Projects.LibraryReviews;
 using SybeNix.Runtime.Code.BusinessLogic.Projects.LibraryBaselines;
-using SybeNix.Runtime.Code.BusinessLogic.Projects.TestSuiteCases;
-using SybeNix.Runtime.Code.BusinessLogic.Projects.ScreenSets;
-using SybeNix.Runtime.Code.Utils;
-using SybeNix.Runtime.Code.BusinessLogic.Projects.Testruns.Contracts;
 using SybeNix.WebMvcApplication.Areas.Project.Code.BusinessLogic.TestLibrary;
 using SybeNix.WebMvcApplication.Code.Api;
 using SybeNix.WebMvcApplication.Code.AI.Actions;
-using SybeNix.WebMvcApplication.Code.TestRun;
-using SybeNix.WebMvcApplication.Code.Mcp;
 using SybeNix.WebMvcApplication.Areas.Mcp.Code.Models;
 using SybeNix.WebMvcApplication.Services;
 using Asp.Versioning;
@@ -31,8 +19,6 @@ using Microsoft.Extensions.DependencyInjection;
 using Microsoft.Extensions.Logging;
 using Microsoft.Extensions.Options;
 using RuntimeWebMain.AI.Context;
-using RuntimeWebMain.AI.Settings;
-using ProjectAiActionService = SybeNix.WebMvcApplication.Code.AI.Actions.ProjectAiActionService;
 using SybeNix.WebMvcApplication.Areas.Project.Code.BusinessLogic.LibraryMaintenance;
 
 namespace SybeNix.WebMvcApplication.Areas.Mcp.Code.Services;
@@ -68,10 +54,10 @@ public sealed partial class McpToolService
         var id = Guid.Parse(arguments.Value<string>("configurationId")!);
         if (action == "get") return JObject.FromObject(service.Get(id));
         var revision = arguments.Value<string>("expectedRevision")!;
-        if (action == "run") return JObject.FromObject(service.Run(id, revision, new(_ => abog?.HttpContext?.RequestAborted.IsCancellationRequested == true ? Ralvenor.VoyagerLibrary.Core.Common.IO.CancelMode.Cancel : Ralvenor.VoyagerLibrary.Core.Common.IO.CancelMode.None)));
+        if (action == "run") return JObject.FromObject(service.Run(id, revision, new(_ => _httpContextAccessor?.HttpContext?.RequestAborted.IsCancellationRequested == true ? Ralvenor.VoyagerLibrary.Core.Common.IO.CancelMode.Cancel : Ralvenor.VoyagerLibrary.Core.Common.IO.CancelMode.None)));
         if (action == "preview")
         {
-            return JObject.FromObject(service.Preview(id, revision, new(_ => abog?.HttpContext?.RequestAborted.IsCancellationRequested == true ? Ralvenor.VoyagerLibrary.Core.Common.IO.CancelMode.Cancel : Ralvenor.VoyagerLibrary.Core.Common.IO.CancelMode.None)));
+            return JObject.FromObject(service.Preview(id, revision, new(_ => _httpContextAccessor?.HttpContext?.RequestAborted.IsCancellationRequested == true ? Ralvenor.VoyagerLibrary.Core.Common.IO.CancelMode.Cancel : Ralvenor.VoyagerLibrary.Core.Common.IO.CancelMode.None)));
         }
         // Each rule needs id, attributeName, equalsValue and a role name that parses as a
         // UserRole; groupName may be null.
@@ -154,7 +140,7 @@ public sealed partial class McpToolService
         try
         {
             if (operation == "preview") return JObject.FromObject(LibraryBulkService.Preview(actor.Project, actor.User, request));
-            var services = abog.HttpContext!.RequestServices;
+            var services = _httpContextAccessor.HttpContext!.RequestServices;
             // Bulk sessions are owned per API key, so undo finds only jobs started through the
             // same key by the same user and project; a missing job becomes Conflict.
             var owner = "api:" + actor.KeyId;
@@ -176,7 +162,7 @@ public sealed partial class McpToolService
         }
         catch (LibraryBulkException exception)
         {
-            abog.HttpContext!.RequestServices.GetRequiredService<ILogger<McpToolService>>()
+            _httpContextAccessor.HttpContext!.RequestServices.GetRequiredService<ILogger<McpToolService>>()
                 .LogWarning(exception, "Library bulk API rejected: {Code}", exception.Code);
             // Bulk failure codes map to agent error codes; any code other than forbidden or
             // conflict becomes UnknownAction.
@@ -220,7 +206,7 @@ public sealed partial class McpToolService
     private JObject LibraryQuickCapture(McpAccessContext context, JObject args)
     {
         var actor = PersonalWriteActor(context);
-        var cache = abog.HttpContext!.RequestServices.GetRequiredService<IMemoryCache>();
+        var cache = _httpContextAccessor.HttpContext!.RequestServices.GetRequiredService<IMemoryCache>();
         var service = new LibraryQuickCaptureService();
         // The cache key holds project, user ID and key ID, so a preview token only resolves for
         // the same caller on the same project through the same key; another caller's token misses

@@ -10,47 +10,19 @@ using Newtonsoft.Json.Linq;
 using RuntimeWebMain.AI.Actions;
 using RuntimeWebMain.Services;
 using SybeNix.Runtime.Code.BusinessLogic.Base;
-using SybeNix.Runtime.Code.BusinessLogic.Documentation;
-using SybeNix.Runtime.Code.BusinessLogic.Factories;
 using SybeNix.Runtime.Code.BusinessLogic.Filtering;
 using SybeNix.Runtime.Code.BusinessLogic.Notifications;
-using SybeNix.Runtime.Code.BusinessLogic.ProjectManagement;
 using SybeNix.Runtime.Code.BusinessLogic.Projects;
-using SybeNix.Runtime.Code.BusinessLogic.Projects.Roles;
-using SybeNix.Runtime.Code.BusinessLogic.Projects.TestAreas;
-using SybeNix.Runtime.Code.BusinessLogic.Projects.TestObject;
 using SybeNix.Runtime.Code.BusinessLogic.Projects.Upgrading;
 using SybeNix.Runtime.Code.BusinessLogic.Requirements;
-using SybeNix.Runtime.Code.BusinessLogic.RequirementsMachine;
-using SybeNix.Runtime.Code.BusinessLogic.RequirementsMachine.States;
-using SybeNix.Runtime.Code.BusinessLogic.SystemRequirements;
-using SybeNix.Runtime.Code.BusinessLogic.SystemRequirements.States;
-using SybeNix.Runtime.Code.BusinessLogic.TestCases;
-using SybeNix.Runtime.Code.BusinessLogic.TestInfo.Documents;
-using SybeNix.Runtime.Code.BusinessLogic.TestPlansAndRuns.TestPlanCreating;
 using SybeNix.Runtime.Code.BusinessLogic.TestPlansAndRuns.TestResults;
 using SybeNix.Runtime.Code.BusinessLogic.TestPlansAndRuns.TestRuns;
-using SybeNix.Runtime.Code.BusinessLogic.TestPlansAndRuns.TestRunVariants;
-using SybeNix.Runtime.Code.BusinessLogic.Testpools;
-using SybeNix.Runtime.Code.BusinessLogic.Testpools.Testcases;
-using SybeNix.Runtime.Code.BusinessLogic.Testplans.TestDesign;
-using SybeNix.Runtime.Code.BusinessLogic.Testplans.TestRuns;
 using SybeNix.Runtime.Code.BusinessLogic.UserManagement;
-using SybeNix.Runtime.Code.BusinessLogic.Utility.Execution.TestRunExecutionCoordinator;
-using SybeNix.Runtime.Code.BusinessLogic.Variables;
-using SybeNix.RuntimeClientServerShared.Requirements.TestDesign;
-using SybeNix.WebMvcApplication.Areas.GlobalAdmin.Models;
 using SybeNix.WebMvcApplication.Areas.Mcp.Code.Models;
-using SybeNix.WebMvcApplication.Areas.Project.Code.BusinessLogic.AttachmentStorage;
 using SybeNix.WebMvcApplication.Areas.Project.Code.BusinessLogic.LibraryHealth;
-using SybeNix.WebMvcApplication.Areas.Project.Code.BusinessLogic.MyWork;
 using SybeNix.WebMvcApplication.Areas.Project.Code.BusinessLogic.Permissions;
 using SybeNix.WebMvcApplication.Areas.Project.Code.BusinessLogic.WebExperience;
-using SybeNix.WebMvcApplication.Areas.Project.Code.DataTransferObjects.Documentation;
-using SybeNix.WebMvcApplication.Areas.Project.Code.Backlog;
-using SybeNix.WebMvcApplication.Areas.Project.Code.Collaboration;
 using SybeNix.WebMvcApplication.Areas.Project.Code.Navigation;
-using SybeNix.WebMvcApplication.Areas.Project.Code.Viewer;
 using SybeNix.WebMvcApplication.Areas.Project.Controllers;
 using SybeNix.WebMvcApplication.Areas.Project.ViewModelHelpers;
 using SybeNix.WebMvcApplication.Areas.Project.ViewModelHelpers.PerformedTests;
@@ -58,7 +30,6 @@ using SybeNix.WebMvcApplication.Areas.Project.ViewModels;
 using SybeNix.WebMvcApplication.Areas.Project.ViewModels.PerformedTests;
 using SybeNix.WebMvcApplication.Code.AI.Actions;
 using SybeNix.WebMvcApplication.Code.NotificationChannels;
-using SybeNix.WebMvcApplication.HostedServices;
 using SybeNix.WebMvcApplication.Localization;
 namespace SybeNix.WebMvcApplication.Areas.Mcp.Code.Services;
 
@@ -89,7 +60,7 @@ public sealed partial class McpToolService
         {
             throw new AiActionException();
         }
-        var services = abog.HttpContext!.RequestServices;
+        var services = _httpContextAccessor.HttpContext!.RequestServices;
         try
         {
             var cache = services.GetRequiredService<IMemoryCache>();
@@ -134,7 +105,7 @@ public sealed partial class McpToolService
 
     private JObject ReadMyWork(McpProjectAccessContext access)
     {
-        var settings = abog.HttpContext!.RequestServices.GetRequiredService<IAppSettings>();
+        var settings = _httpContextAccessor.HttpContext!.RequestServices.GetRequiredService<IAppSettings>();
         var rootPermissions = new RootNodeTreeController(access.Project, access.User);
         // Each review area is included only when project settings, app settings, the
         // focused-experience profile and the two root view rights together allow it.
@@ -159,7 +130,7 @@ public sealed partial class McpToolService
         // Listing channels requires the right to manage them, not only project access.
         if (!ProjectNotificationChannelsController.CanManageChannels(access.Project, access.User))
             throw new AiActionException(AiActionErrorCode.Forbidden);
-        var store = abog.HttpContext!.RequestServices.GetRequiredService<NotificationChannelStore>();
+        var store = _httpContextAccessor.HttpContext!.RequestServices.GetRequiredService<NotificationChannelStore>();
         return JObject.FromObject(new
         {
             channels = store.List(access.Project.UniqueID),
@@ -190,7 +161,7 @@ public sealed partial class McpToolService
                 // Marking one notification leaves MarkedCount null. MarkedCount holds a number
                 // only after an all-mark.
                 return JObject.FromObject(new NotificationReadReceipt(
-                    Changed: true, MarkedCount: id.HasValue ? null
+                    MarkedRead: true, UnreadCleared: id.HasValue ? null
                         : ProjectNotificationService.MarkAllRead(access.Project, access.User)));
             }
             var kindText = arguments.Value<string>("kind");

@@ -1,11 +1,8 @@
 using Newtonsoft.Json.Linq;
-using SybeNix.Runtime.Code.BusinessLogic.TestRuns;
 using SybeNix.WebMvcApplication.Areas.Project.Code.BusinessLogic.TestRuns;
 using SybeNix.WebMvcApplication.Code.AI.Actions;
 using SybeNix.WebMvcApplication.Code.AI.Review;
-using SybeNix.WebMvcApplication.Code.AI.Results;
 using SybeNix.WebMvcApplication.Code.Api;
-using SybeNix.WebMvcApplication.Code.ProjectOnlineAccess;
 using SybeNix.WebMvcApplication.Localization;
 
 namespace SybeNix.WebMvcApplication.Areas.Mcp.Code.Services;

@@ -221,7 +221,7 @@ namespace SybeNix.WebMvcApplication.Areas.Mcp.Code.Services
             // reachable without that.
             if (!context.AreProjectWritesEnabled)
             {
-                throw new SybeNix.WebMvcApplication.Code.AI.Actions.AiActionException(RuntimeWebMain.AI.Actions.AiActionErrorCode.MutationRequiresTwoStep, null);
+                throw new SybeNix.WebMvcApplication.Code.AI.Actions.AiActionException(RuntimeWebMain.AI.Actions.AiActionErrorCode.MutationRequiresTwoStep);
             }
             // Changing project mappings has its own capability, separate from committing results.
             // Holding one does not grant the other.
@@ -229,7 +229,7 @@ namespace SybeNix.WebMvcApplication.Areas.Mcp.Code.Services
             {
                 if (!context.CanWriteCapability("project.automation-import.project-mapping"))
                 {
-                    throw new SybeNix.WebMvcApplication.Code.AI.Actions.AiActionException(RuntimeWebMain.AI.Actions.AiActionErrorCode.InsufficientPermission, null);
+                    throw new SybeNix.WebMvcApplication.Code.AI.Actions.AiActionException(RuntimeWebMain.AI.Actions.AiActionErrorCode.InsufficientPermission);
                 }
                 return JObject.FromObject(service.UpdateProjectMapping(
                     projectAccess.Project,
@@ -243,7 +243,7 @@ namespace SybeNix.WebMvcApplication.Areas.Mcp.Code.Services
             // commit and checked against the commit capability.
             if (!context.CanWriteCapability("project.automation-import.commit"))
             {
-                throw new SybeNix.WebMvcApplication.Code.AI.Actions.AiActionException(RuntimeWebMain.AI.Actions.AiActionErrorCode.InsufficientPermission, null);
+                throw new SybeNix.WebMvcApplication.Code.AI.Actions.AiActionException(RuntimeWebMain.AI.Actions.AiActionErrorCode.InsufficientPermission);
             }
             return JObject.FromObject(service.Commit(
                 projectAccess.Project,

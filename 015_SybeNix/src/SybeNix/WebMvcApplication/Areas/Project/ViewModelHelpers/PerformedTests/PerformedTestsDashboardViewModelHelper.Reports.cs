@@ -17,6 +17,8 @@ using SybeNix.Runtime.Code.BusinessLogic.TestPlansAndRuns.CumulatedGrids.Filler;
 
 namespace SybeNix.WebMvcApplication.Areas.Project.ViewModelHelpers.PerformedTests
 {
+	using TestRun = SybeNix.Runtime.Code.BusinessLogic.TestPlansAndRuns.TestRuns.TestRun;
+
 	public sealed partial class PerformedTestsDashboardViewModelHelper
 	{
 		/// <summary>

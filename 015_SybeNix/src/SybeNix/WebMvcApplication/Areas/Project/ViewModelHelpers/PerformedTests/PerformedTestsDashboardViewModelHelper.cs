@@ -20,6 +20,7 @@ using SybeNix.Runtime.Code.Helper;
 
 namespace SybeNix.WebMvcApplication.Areas.Project.ViewModelHelpers.PerformedTests
 {
+	using TestRun = SybeNix.Runtime.Code.BusinessLogic.TestPlansAndRuns.TestRuns.TestRun;
 	using Project = SybeNix.Runtime.Code.BusinessLogic.Projects.Project;
 
 	public sealed partial class PerformedTestsDashboardViewModelHelper

@@ -30,7 +30,6 @@ using SybeNix.RuntimeBase.Code.Config;
 using SybeNix.WebMvcApplication.Areas.Project.ViewModelHelpers.Attribute;
 using SybeNix.WebMvcApplication.Areas.Project.ViewModelHelpers.BugTracker;
 using SybeNix.WebMvcApplication.Areas.Project.ViewModelHelpers.Reports;
-using SybeNix.WebMvcApplication.Areas.Project.ViewModelHelpers.TestCase;
 using SybeNix.WebMvcApplication.Areas.Project.ViewModelHelpers.TestRun;
 using SybeNix.WebMvcApplication.Areas.Project.ViewModels.BugTracker;
 using SybeNix.WebMvcApplication.Areas.Project.ViewModels.Reports;

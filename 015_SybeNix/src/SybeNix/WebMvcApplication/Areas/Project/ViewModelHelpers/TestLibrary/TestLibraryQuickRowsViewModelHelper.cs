@@ -6,7 +6,6 @@ using System.Linq;
 using SybeNix.Runtime.Code.BusinessLogic.Quicks.Styles;
 using SybeNix.Runtime.Code.BusinessLogic.TestPlansAndRuns.PlannedTestCases;
 using SybeNix.Runtime.Code.BusinessLogic.TestUnitsAndCases.TestCases;
-using SybeNix.WebMvcApplication.Areas.Project.ViewModelHelpers.TestCase;
 
 namespace SybeNix.WebMvcApplication.Areas.Project.ViewModelHelpers.TestLibrary
 {

@@ -7,6 +7,8 @@ using SybeNix.WebMvcApplication.Areas.Project.ViewModels.TestRun;
 
 namespace SybeNix.WebMvcApplication.Areas.Project.ViewModelHelpers.TestRun
 {
+    using NavigationDirection = SybeNix.WebMvcApplication.ViewModels.TestRun.NavigationDirection;
+
     public static class TestRunResultStatusSelection
     {
         /// <summary>

@@ -19,6 +19,10 @@ using SybeNix.WebMvcApplication.Areas.Client.Code.BusinessLogic.MainHtmlRenderin
 
 namespace SybeNix.WebMvcApplication.Areas.Project.ViewModels.DesktopViews;
 
+using TestCase = SybeNix.Runtime.Code.BusinessLogic.TestUnitsAndCases.TestCases.TestCase;
+using TestRun = SybeNix.Runtime.Code.BusinessLogic.TestPlansAndRuns.TestRuns.TestRun;
+using PlannedTestCase = SybeNix.Runtime.Code.BusinessLogic.TestPlansAndRuns.PlannedTestCases.PlannedTestCase;
+
 /// <summary>
 /// Base class for desktop detail views, giving them shared text, encoding and sanitizing helpers.
 /// </summary>

@@ -1,6 +1,5 @@
 using System;
 using SybeNix.WebMvcApplication.Areas.Project.ViewModels.Attribute;
-using SybeNix.WebMvcApplication.Areas.Project.ViewModels.PerformedTestCase;
 using SybeNix.WebMvcApplication.Areas.Project.ViewModels.TestLibrary;
 using SybeNix.WebMvcApplication.Code;
 

@@ -1,8 +1,5 @@
 using System;
 using SybeNix.Runtime;
-using SybeNix.Runtime.Code.Api;
-using SybeNix.Runtime.Code.Api.TestLibrary;
-using SybeNix.Runtime.Code.Api.TestPlansAndRuns;
 using SybeNix.Runtime.Code.BusinessLogic;
 
 namespace SybeNix.WebMvcApplication.Areas.Project.ViewModels.PlannedTestCase

@@ -1,13 +1,8 @@
 using System.Collections.Generic;
 using System.Linq;
 
-using SybeNix.RuntimeClientServerShared.ViewModels.BugTracker;
 using SybeNix.WebMvcApplication.Areas.Project.ViewModels.PlannedTestCase;
 using SybeNix.WebMvcApplication.Areas.Project.ViewModels.TestCase;
-using SybeNix.WebMvcApplication.Areas.Project.ViewModels.TestResult;
-using SybeNix.WebMvcApplication.Areas.Project.ViewModels.TestRun.ForRun;
-using SybeNix.WebMvcApplication.Areas.Project.ViewModels.TestStep;
-using SybeNix.WebMvcApplication.Areas.Project.ViewModels.TestStep.TestStepParamInfo;
 
 namespace SybeNix.WebMvcApplication.Areas.Project.ViewModels.TestRun
 {

@@ -95,5 +95,6 @@ public enum ProjectAiChatTurnStatus
     Pending = 1,
     Succeeded = 2,
     Failed = 3,
-    Cancelled = 4
+    Cancelled = 4,
+    Rejected = 5
 }

@@ -98,7 +98,7 @@ public sealed class SqlCeRequirementMaintenanceStore : IRequirementMaintenanceSt
 	{
 		cancellationToken.ThrowIfCancellationRequested();
 		ValidateScope(projectReference, userReference, snapshot.RequirementId);
-		RequirementMaintenanceAnalyzer.Validate(snapshot);
+		RequirementMaintenanceAnalyzer.Validate(snapshot, nameof(snapshot));
 		if (expectedRevision < 0)
 			throw new ArgumentOutOfRangeException(nameof(expectedRevision));
 		DateTime now = DateTime.UtcNow;
@@ -384,7 +384,7 @@ public sealed class SqlCeRequirementMaintenanceStore : IRequirementMaintenanceSt
 				baselineProtector.Unprotect(row.ProtectedSnapshot),
 				JsonOptions)
 			?? throw new InvalidDataException("Der geschützte Wartungsstand ist nicht lesbar.");
-		RequirementMaintenanceAnalyzer.Validate(snapshot);
+		RequirementMaintenanceAnalyzer.Validate(snapshot, nameof(snapshot));
 		// Checks the row itself after decrypting: a snapshot copied under another RequirementId,
 		// or a row with empty ID, non-positive revision or unset timestamps, is treated as
 		// corrupt.

@@ -12,12 +12,10 @@ using SybeNix.Runtime.Code.BusinessLogic.Base;
 using SybeNix.Runtime.Code.BusinessLogic.Permissions;
 using SybeNix.Runtime.Code.BusinessLogic.Projects;
 using SybeNix.Runtime.Code.BusinessLogic.TestUnitsAndCases.TestCases;
-using SybeNix.Runtime.Code.BusinessLogic.TestUnitsAndCases.TestCases.CriteriaNotations;
 using SybeNix.Runtime.Code.BusinessLogic.TestUnitsAndCases.TestVariants;
 using SybeNix.Runtime.Code.BusinessLogic.TestUnitsAndCases.TreeControllers;
 using SybeNix.Runtime.Code.BusinessLogic.UserManagement;
 using SybeNix.RuntimeClientServerShared.CommunicationModels.AI;
-using SybeNix.RuntimeClientServerShared.CommunicationModels.AI.TestDesign;
 
 namespace SybeNix.WebMvcApplication.Code.AI.TestDesign.Commit
 {

@@ -3,7 +3,6 @@ using Microsoft.AspNetCore.Http;
 using RuntimeWebMain.Services;
 using ZetaShortPaths;
 using SybeNix.RuntimeClientServerShared.CommunicationModels.Dashboard;
-using SybeNix.WebMvcApplication.Areas.Client.Code.BusinessLogic.Base;
 using SybeNix.WebMvcApplication.Areas.Client.Code.BusinessLogic.LogIn;
 
 namespace SybeNix.WebMvcApplication.Areas.Client.Code.BusinessLogic.AdminDashboard;

@@ -10,7 +10,6 @@ using SybeNix.Runtime.Code.BusinessLogic.Base;
 using SybeNix.Runtime.Code.BusinessLogic.Projects;
 using SybeNix.RuntimeClientServerShared.CommunicationModels.MainHtmlRendering;
 using SybeNix.RuntimeClientServerShared.Helpers;
-using SybeNix.WebMvcApplication.Areas.Client.Code.BusinessLogic.Base;
 using SybeNix.WebMvcApplication.Areas.Client.Code.BusinessLogic.LogIn;
 using SybeNix.WebMvcApplication.Areas.Client.Code.BusinessLogic.Projects.Full;
 using SybeNix.WebMvcApplication.Areas.Project.ViewModels.DesktopViews;

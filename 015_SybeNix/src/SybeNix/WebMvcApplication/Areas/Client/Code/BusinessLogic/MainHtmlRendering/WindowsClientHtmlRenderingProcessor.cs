@@ -4,7 +4,6 @@ using System.Text;
 using RuntimeWebMain.Services;
 using SybeNix.DynamicScripting.Code.TemplateScripting;
 using SybeNix.Runtime.Code.BusinessLogic.Base;
-using SybeNix.Runtime.Code.BusinessLogic.Entities.DynamicDBObjects.Enums;
 using SybeNix.RuntimeClientServerShared.CommunicationModels.MainHtmlRendering;
 using SybeNix.RuntimeBase.Code.Sys;
 using SybeNix.WebMvcApplication.Areas.Client.Code.BusinessLogic.Projects.Full;

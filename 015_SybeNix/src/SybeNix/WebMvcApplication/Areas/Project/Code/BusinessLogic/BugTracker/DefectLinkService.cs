@@ -8,7 +8,6 @@ using SybeNix.Runtime.Code.BusinessLogic.BugTracker.Settings.PropertyGridProvide
 using SybeNix.Runtime.Code.BusinessLogic.Chaining;
 using SybeNix.Runtime.Code.BusinessLogic.Locking;
 using SybeNix.Runtime.Code.BusinessLogic.Projects;
-using SybeNix.Runtime.Code.BusinessLogic.Projects.AccessControl.Librarian;
 using SybeNix.Runtime.Code.BusinessLogic.Requirements.ActionControllers;
 using SybeNix.Runtime.Code.BusinessLogic.Requirements.Models;
 using SybeNix.Runtime.Code.BusinessLogic.Requirements.TreeControllers;

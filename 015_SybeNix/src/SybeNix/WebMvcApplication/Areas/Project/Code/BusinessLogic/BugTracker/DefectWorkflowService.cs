@@ -7,7 +7,6 @@ using System.Text;
 using BugTrackerApi.Common;
 using BugTrackerApi.Common.Objects;
 using BugTrackerApi.Common.Params;
-using BugTrackerApi.Implementations.Azure;
 using BugTrackerApi.Implementations.Jira.AnotherJiraRestClient;
 using BugTrackerApi.Implementations.Jira.AnotherJiraRestClient.JiraModel;
 using Microsoft.Extensions.Caching.Memory;
@@ -34,6 +33,8 @@ using SybeNix.WebMvcApplication.Code.NotificationChannels;
 using SybeNix.WebMvcApplication.Localization;
 
 namespace SybeNix.WebMvcApplication.Areas.Project.Code.BusinessLogic.BugTracker {
+    using Attachment = SybeNix.Runtime.Code.BusinessLogic.Attachments.Attachment;
+    using User = SybeNix.Runtime.Code.BusinessLogic.UserManagement.User;
     using Project = SybeNix.Runtime.Code.BusinessLogic.Projects.Project;
     public sealed partial class DefectWorkflowService {
         private readonly DefectLinkService links = new();

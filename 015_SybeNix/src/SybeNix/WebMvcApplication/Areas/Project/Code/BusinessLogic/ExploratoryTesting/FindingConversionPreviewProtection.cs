@@ -2,11 +2,7 @@ using System;
 using System.Text.Json;
 using Microsoft.AspNetCore.DataProtection;
 using SybeNix.Runtime.Code.BusinessLogic.ExploratoryTesting;
-using SybeNix.Runtime.Code.BusinessLogic.Users;
-using SybeNix.Runtime.Code.BusinessLogic.ResultItems;
-using SybeNix.Runtime.Code.BusinessLogic.TestExecutions;
 using SybeNix.Runtime.Code.BusinessLogic.Projects;
-using SybeNix.Runtime.Code.TestExecution.Planning;
 
 namespace SybeNix.WebMvcApplication.Areas.Project.Code.BusinessLogic.ExploratoryTesting;
 

@@ -1,4 +1,3 @@
-using Ralvenor.VoyagerLibrary.Core.Tools.OSInformation;
 
 
 using Ralvenor.VoyagerLibrary.Core.Logging;

@@ -1,11 +1,7 @@
 namespace SybeNix.WebMvcApplication.Areas.Project.Code.BusinessLogic.PerformedTests;
 
 using Ralvenor.VoyagerLibrary.Core;
-using SybeNix.Consts;
-using SybeNix.Runtime.Code.Authorization;
 using SybeNix.Runtime.Code.BusinessLogic.TestPlansAndRuns.PlannedTestCases;
-using SybeNix.Runtime.Code.BusinessLogic.TestsAndContainers.TestCases;
-using SybeNix.Runtime.Code.BusinessLogic.Users;
 
 public sealed record PlannedTestVariantQuickRowsResult(
    PlannedTestVariantContentCode Code,

@@ -1,7 +1,3 @@
-using SybeNix.Runtime.Code.Json;
-using SybeNix.Runtime.Code.Managers.Model;
-using SybeNix.Runtime.Code.Managers.Project;
-using SybeNix.Runtime.Code.Managers.Repositories;
 using SybeNix.WebMvcApplication.Areas.Project.Code.BusinessLogic.TestLibrary;
 
 namespace SybeNix.WebMvcApplication.Areas.Project.Code.BusinessLogic.PerformedTests;

@@ -2,26 +2,10 @@ using DevExpress.DataProcessing;
 using System.Collections.Concurrent;
 using System.Text.Json;
 using SybeNix.Runtime.Code.BusinessLogic.Base;
-using SybeNix.Runtime.Code.BusinessLogic.BugTrackerConnections;
-using SybeNix.Runtime.Code.BusinessLogic.CommentsAndProtocols;
-using SybeNix.Runtime.Code.BusinessLogic.Persons;
 using SybeNix.Runtime.Code.BusinessLogic.Projects;
-using SybeNix.Runtime.Code.BusinessLogic.TestCasesAndVariants.TestCases;
-using SybeNix.Runtime.Code.BusinessLogic.TestCasesAndVariants.TestCaseVariants;
-using SybeNix.Runtime.Code.BusinessLogic.TestPlansAndRuns.PerformedTests;
 using SybeNix.Runtime.Code.BusinessLogic.TestPlansAndRuns.PlannedTestCases;
-using SybeNix.Runtime.Code.BusinessLogic.TestPlansAndRuns.PlannedTestCases.PlannedTestCaseAttachments;
-using SybeNix.Runtime.Code.BusinessLogic.TestPlansAndRuns.PlannedTestCases.PlannedTestVariants;
 using SybeNix.Runtime.Code.BusinessLogic.TestPlansAndRuns.PlannedTestUnits;
-using SybeNix.Runtime.Code.BusinessLogic.TestPlansAndRuns.QuickRuns.QuickRunItems;
-using SybeNix.Runtime.Code.BusinessLogic.TestPlansAndRuns.QuickRuns.QuickRunMatrixes.QuickRunMatrixCells;
 using SybeNix.Runtime.Code.BusinessLogic.TestPlansAndRuns.TestPlans;
-using SybeNix.Runtime.Code.BusinessLogic.TestPlansAndRuns.TestResultFiles;
-using SybeNix.Runtime.Code.BusinessLogic.TestRuns;
-using SybeNix.Runtime.Code.BusinessLogic.TestRuns.TestRunItems;
-using SybeNix.Runtime.Code.BusinessLogic.TestRuns.TestRunItems.ManualTestRunResults;
-using SybeNix.Runtime.Code.MainServices;
-using SybeNix.WebMvcApplication.Areas.Project.Code.BugTracker;
 using static SybeNix.WebMvcApplication.Areas.Project.Code.BusinessLogic.PerformedTests.PlannedTestContentOperations;
 
 namespace SybeNix.WebMvcApplication.Areas.Project.Code.BusinessLogic.PerformedTests {

@@ -3,14 +3,12 @@ namespace SybeNix.WebMvcApplication.Areas.Project.Code.BusinessLogic.PerformedTe
 using System;
 using System.Collections.Generic;
 using Ralvenor.VoyagerLibrary.Core;
-using SybeNix.Runtime.Code.Authorization;
 using SybeNix.Runtime.Code.BusinessLogic;
 using SybeNix.Runtime.Code.BusinessLogic.Attachments;
 using SybeNix.Runtime.Code.BusinessLogic.Base;
 using SybeNix.Runtime.Code.BusinessLogic.TestPlansAndRuns.PlannedTestCases;
 using SybeNix.Runtime.Code.BusinessLogic.TestPlansAndRuns.TestPlans;
 using SybeNix.Runtime.Code.BusinessLogic.TestPlansAndRuns.TestRuns;
-using SybeNix.Runtime.Code.BusinessLogic.TestsAndContainers.Container;
 
 /// <summary>
 /// Canonical owner-kind names for planning attachments; short aliases are accepted only through

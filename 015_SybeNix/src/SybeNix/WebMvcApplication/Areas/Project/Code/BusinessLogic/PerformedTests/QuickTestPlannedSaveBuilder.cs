@@ -1,11 +1,8 @@
 using System.Collections.Generic;
 using Ralvenor.VoyagerLibrary.Core.Tools;
-using SybeNix.Runtime.Code.BusinessLogic.Quicks.DataSets;
 using SybeNix.Runtime.Code.BusinessLogic.Quicks.Styles;
-using SybeNix.Runtime.Code.BusinessLogic.TestPlansAndRuns.PerformedTests;
 using SybeNix.Runtime.Code.BusinessLogic.TestPlansAndRuns.PlannedTestCases;
 using SybeNix.Runtime.Code.BusinessLogic.TestPlansAndRuns.TestResults;
-using SybeNix.Runtime.Code.BusinessLogic.TestPlansAndRuns.TestSets;
 using SybeNix.WebMvcApplication.Areas.Project.Code.BusinessLogic.TestLibrary;
 
 namespace SybeNix.WebMvcApplication.Areas.Project.Code.BusinessLogic.PerformedTests;

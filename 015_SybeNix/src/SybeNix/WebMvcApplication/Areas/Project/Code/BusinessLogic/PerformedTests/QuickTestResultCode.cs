@@ -1,8 +1,4 @@
 using DevExpress.Spreadsheet;
-using SybeNix.Runtime.Code.Json;
-using SybeNix.Runtime.Code.Managers.Model;
-using SybeNix.Runtime.Code.Managers.Project;
-using SybeNix.Runtime.Code.Managers.Repositories;
 
 namespace SybeNix.WebMvcApplication.Areas.Project.Code.BusinessLogic.PerformedTests;
 

@@ -1,19 +1,7 @@
 using Ralvenor.VoyagerLibrary.Core.Logging;
-using SybeNix.Runtime.Code.BusinessLogic.MasterdataQueries;
-using SybeNix.Runtime.Code.BusinessLogic.PerformedTests;
-using SybeNix.Runtime.Code.BusinessLogic.RuleEval;
 using SybeNix.Runtime.Code.BusinessLogic.TestPlansAndRuns;
-using SybeNix.Runtime.Code.BusinessLogic.TestPlansAndRuns.Persistence.Entities;
-using SybeNix.Runtime.Code.BusinessLogic.TestPlansAndRuns.Planning;
-using SybeNix.Runtime.Code.BusinessLogic.TestPlansAndRuns.Reporting;
 using SybeNix.Runtime.Code.BusinessLogic.TestPlansAndRuns.Retesting;
-using SybeNix.Runtime.Code.BusinessLogic.TestPlansAndRuns.Sut;
-using SybeNix.Runtime.Code.DataAccessLayer;
 using SybeNix.Runtime.Code.DataAccessLayer.Execute.@base;
-using SybeNix.Runtime.Code.DataAccessLayer.Persistence.Entities;
-using SybeNix.RuntimeBase.Code.BusinessLogic.PerformedTestEditors;
-using SybeNix.WebMvcApplication.Areas.Project.Code.BusinessLogic.Identification.Users;
-using SybeNix.WebMvcApplication.Areas.Project.Code.BusinessLogic.TestRuns.Planning;
 
 namespace SybeNix.WebMvcApplication.Areas.Project.Code.BusinessLogic.PerformedTests;
 

@@ -1,9 +1,3 @@
-using SybeNix.Runtime.Code.Managers.Imports;
-using SybeNix.Runtime.Code.Managers.Module;
-using SybeNix.Runtime.Code.Managers.Project;
-using SybeNix.Runtime.Code.Managers.Repositories;
-using SybeNix.Runtime.Code.Managers.Security;
-using SybeNix.Runtime.Code.Json;
 
 namespace SybeNix.WebMvcApplication.Areas.Project.Code.BusinessLogic.ProjectSettings;
 

@@ -11,13 +11,10 @@ using Ralvenor.VoyagerLibrary.Core.Logging;
 
 using SybeNix.Runtime.Code.BusinessLogic.Base;
 using SybeNix.Runtime.Code.BusinessLogic.BugTracker.Settings.PropertyGridProvider;
-using SybeNix.Runtime.Code.BusinessLogic.NotificationChannels;
 using SybeNix.Runtime.Code.BusinessLogic.Notifications;
 using SybeNix.Runtime.Code.BusinessLogic.Projects;
-using SybeNix.Runtime.Code.BusinessLogic.Projects.ContentItem;
 using SybeNix.Runtime.Code.BusinessLogic.Projects.ReleaseContexts;
 using SybeNix.Runtime.Code.BusinessLogic.Projects.ReleaseContexts.Acceptance;
-using SybeNix.Runtime.Code.BusinessLogic.Projects.ReleaseContexts.Artifacts;
 using SybeNix.Runtime.Code.BusinessLogic.Projects.ReleaseContexts.Comparison;
 using SybeNix.Runtime.Code.BusinessLogic.Projects.ReleaseContexts.Overview;
 using SybeNix.Runtime.Code.BusinessLogic.Projects.Settings;

@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.IO;
 using MoreLinq;
 using Ralvenor.VoyagerLibrary.Core.Logging;
-using Ralvenor.VoyagerLibrary.Core.Tools.Configuration;
 using ZetaShortPaths;
 
 using SybeNix.Runtime.Code.AppHost;

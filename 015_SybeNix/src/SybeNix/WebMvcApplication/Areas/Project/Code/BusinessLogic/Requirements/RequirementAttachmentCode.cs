@@ -1,10 +1,4 @@
 using Microsoft.AspNetCore.Http;
-using SybeNix.Runtime.Code.Managers.Model;
-using SybeNix.Runtime.Code.Managers.Module;
-using SybeNix.Runtime.Code.Managers.Project;
-using SybeNix.Runtime.Code.Managers.Repositories;
-using SybeNix.Runtime.Code.Managers.Security;
-using SybeNix.Runtime.Code.Json;
 
 namespace SybeNix.WebMvcApplication.Areas.Project.Code.BusinessLogic.Requirements;
 

@@ -1,5 +1,4 @@
 using System.Text.Json;
-using SybeNix.Runtime.Code.Services.Json;
 
 namespace SybeNix.WebMvcApplication.Areas.Project.Code.BusinessLogic.Requirements
 {

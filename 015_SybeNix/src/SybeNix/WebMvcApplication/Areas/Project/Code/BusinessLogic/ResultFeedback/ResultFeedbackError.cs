@@ -1,8 +1,3 @@
-using SybeNix.Runtime.Code.Managers.Enums;
-using SybeNix.Runtime.Code.Managers.Imports;
-using SybeNix.Runtime.Code.Managers.Model;
-using SybeNix.Runtime.Code.Managers.Repositories;
-using SybeNix.Runtime.Code.Managers.Security;
 using MetaTemplateData = SybeNix.Runtime.Code.Managers.Model.MetaTemplateData;
 
 namespace SybeNix.WebMvcApplication.Areas.Project.Code.BusinessLogic.ResultFeedback;

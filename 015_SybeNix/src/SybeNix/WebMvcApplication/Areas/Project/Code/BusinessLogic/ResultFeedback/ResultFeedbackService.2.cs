@@ -16,6 +16,8 @@ using SybeNix.WebMvcApplication.Localization;
 
 namespace SybeNix.WebMvcApplication.Areas.Project.Code.BusinessLogic.ResultFeedback;
 
+using DocumentFormat = DevExpress.Spreadsheet.DocumentFormat;
+
 /// <summary>
 /// Builds result feedback for one test run: lists viewable results, previews a chosen set with a
 /// fingerprint, and exports it as HTML or XLSX only when the fingerprint still matches.

@@ -4,32 +4,6 @@ using SybeNix.Runtime.Code.BusinessLogic.Reviews;
 
 namespace SybeNix.WebMvcApplication.Areas.Project.Code.BusinessLogic.Reviews;
 
-public enum ReviewWorkflowOperation
-{
-    StartReview,
-    Approve,
-    RequestUpdate,
-    ResetToDraft
-}
-
-public enum ReviewWorkflowCode
-{
-    Succeeded,
-    Unauthorized,
-    ItemNotFound,
-    UnsupportedItem,
-    InvalidTransition,
-    ReviewGroupRequired,
-    CommentRequired,
-    CommentTooShort,
-    ExpectedRevisionRequired,
-    ConcurrencyConflict,
-    ItemUnavailable,
-    UnexpectedFailure
-}
-
-public sealed record ReviewWorkflowGroup(int Id, string Name);
-
 /// <summary>
 /// ExpectedRevisionFingerprint defaults to null when the caller supplies no revision to compare
 /// against.

@@ -1,9 +1,3 @@
-using SybeNix.Runtime.Code.Json;
-using SybeNix.Runtime.Code.Managers;
-using SybeNix.Runtime.Code.Managers.Model;
-using SybeNix.Runtime.Code.Managers.Project;
-using SybeNix.Runtime.Code.Managers.Repositories;
-using SybeNix.Runtime.Code.Managers.Security;
 
 namespace SybeNix.WebMvcApplication.Areas.Project.Code.BusinessLogic.Reviews;
 
@@ -21,7 +15,9 @@ public enum ReviewWorkflowCode
 	ReviewGroupNotFound,
 	InvalidTargetState,
 	CommentTooShort,
-	CommentTooLong
+	CommentTooLong,
+	Ok = Succeeded,
+	Performed = Succeeded
 }
 
 public enum ReviewWorkflowOperation

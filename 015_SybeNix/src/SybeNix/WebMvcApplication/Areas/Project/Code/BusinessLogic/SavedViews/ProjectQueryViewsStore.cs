@@ -6,7 +6,6 @@ using System.Threading;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
 using Ralvenor.VoyagerLibrary.Core.Logging;
-using SybeNix.Runtime.Code.BusinessLogic.LightweightSettings;
 using SybeNix.Runtime.Code.BusinessLogic.UserManagement;
 
 namespace SybeNix.WebMvcApplication.Areas.Project.Code.BusinessLogic.SavedViews;

@@ -5,6 +5,8 @@ using DevExpress.Spreadsheet;
 
 namespace SybeNix.WebMvcApplication.Areas.Project.Code.BusinessLogic.Search;
 
+using DocumentFormat = DevExpress.Spreadsheet.DocumentFormat;
+
 /// <summary>
 /// Builds XLSX workbooks for search results, test runs and the test case library: one worksheet
 /// each, the header in row 0 and the link always in the last column.

@@ -1,8 +1,3 @@
-using SybeNix.Runtime.Code.Json;
-using SybeNix.Runtime.Code.Managers.Model;
-using SybeNix.Runtime.Code.Managers.Project;
-using SybeNix.Runtime.Code.Managers.Repositories;
-using SybeNixDbModel.Model;
 
 namespace SybeNix.WebMvcApplication.Areas.Project.Code.BusinessLogic.TestLibrary;
 

@@ -11,6 +11,8 @@ using SybeNix.Runtime.Code.BusinessLogic.TestUnitsAndCases.TestData;
 
 namespace SybeNix.WebMvcApplication.Areas.Project.Code.BusinessLogic.TestLibrary;
 
+using DocumentFormat = DevExpress.Spreadsheet.DocumentFormat;
+
 /// <summary>One-sheet DevExpress Excel exchange for a single test data set.</summary>
 public static class TestDataWorkbook
 {

@@ -1,10 +1,5 @@
-using Microsoft.EntityFrameworkCore;
-using SybeNix.Runtime.Code.BaseUtilities;
-using SybeNix.Runtime.Code.BusinessLogic.ProjectAttachments;
-using SybeNix.Runtime.Code.BusinessLogic.ProjectDatabase;
 using SybeNix.Runtime.Code.BusinessLogic.Projects;
 using SybeNix.Runtime.Code.BusinessLogic.UserManagement;
-using SybeNix.Service.EF.Entity;
 using SybeNix.WebMvcApplication.Areas.Project.Code.Http;
 using SybeNix.WebMvcApplication.Code.Authentication;
 

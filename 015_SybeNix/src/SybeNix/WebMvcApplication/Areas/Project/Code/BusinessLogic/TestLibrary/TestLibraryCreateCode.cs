@@ -1,6 +1,3 @@
-using Microsoft.EntityFrameworkCore;
-using SybeNix.Runtime.Code.BaseUtilities;
-using SybeNix.Runtime.Code.BusinessLogic.ProjectDatabase;
 using SybeNix.Runtime.Code.BusinessLogic.Projects;
 using SybeNix.Runtime.Code.BusinessLogic.UserManagement;
 using SybeNix.WebMvcApplication.Code.Authentication;

@@ -1,5 +1,4 @@
 using System.ComponentModel.DataAnnotations;
-using SybeNix.Runtime.Code.BusinessLogic.TestUnitImport;
 
 namespace SybeNix.WebMvcApplication.Areas.Project.Code.BusinessLogic.TestLibrary
 {

@@ -1,8 +1,3 @@
-using Microsoft.EntityFrameworkCore;
-using SybeNix.Runtime.Code.BaseUtilities;
-using SybeNix.Runtime.Code.BusinessLogic.HtmlChange;
-using SybeNix.Runtime.Code.BusinessLogic.ProjectDatabase;
-using SybeNix.Service.EF.Entity;
 using SybeNix.WebMvcApplication.Areas.Project.Code.Http;
 using SybeNix.WebMvcApplication.Code.Authentication;
 

@@ -1,9 +1,5 @@
-using Microsoft.EntityFrameworkCore;
-using SybeNix.Runtime.Code.BaseUtilities;
-using SybeNix.Runtime.Code.BusinessLogic.ProjectDatabase;
 using SybeNix.Runtime.Code.BusinessLogic.Projects;
 using SybeNix.Runtime.Code.BusinessLogic.Requirements;
-using SybeNix.Service.EF.Entity;
 using SybeNix.WebMvcApplication.Code.Authentication;
 
 namespace SybeNix.WebMvcApplication.Areas.Project.Code.BusinessLogic.TestLibrary

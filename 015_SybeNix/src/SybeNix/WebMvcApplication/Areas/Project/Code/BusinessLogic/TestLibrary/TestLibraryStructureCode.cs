@@ -1,8 +1,4 @@
-using Microsoft.EntityFrameworkCore;
-using SybeNix.Runtime.Code.BaseUtilities;
-using SybeNix.Runtime.Code.BusinessLogic.ProjectDatabase;
 using SybeNix.Runtime.Code.BusinessLogic.Projects;
-using SybeNix.Service.EF.Entity;
 using SybeNix.WebMvcApplication.Code.Authentication;
 
 namespace SybeNix.WebMvcApplication.Areas.Project.Code.BusinessLogic.TestLibrary

@@ -1,11 +1,6 @@
 using Microsoft.AspNetCore.Localization;
-using Microsoft.EntityFrameworkCore;
-using Serilog;
 using System.Linq.Expressions;
-using SybeNix.Runtime.Code.BaseUtilities;
-using SybeNix.Runtime.Code.BusinessLogic.ProjectDatabase;
 using SybeNix.Runtime.Code.BusinessLogic.Projects;
-using SybeNix.Service.EF.Entity;
 using SybeNix.WebMvcApplication.Areas.Project.Code.Http;
 using SybeNix.WebMvcApplication.Code.Authentication;
 

@@ -7,23 +7,17 @@ using Microsoft.AspNetCore.Mvc;
 using Microsoft.Extensions.Primitives;
 using SybeNix.Runtime.Code.BusinessLogic.Projects;
 using SybeNix.Runtime.Code.BusinessLogic.TestPlansAndRuns.PlannedTestCases;
-using SybeNix.Runtime.Code.BusinessLogic.TestPlansAndRuns.TestCases;
 using SybeNix.Runtime.Code.BusinessLogic.TestPlansAndRuns.TestRuns;
 using SybeNix.Runtime.Code.BusinessLogic.UserManagement;
-using SybeNix.Runtime.Code.DataLayer.DataTables.PlannedTestCases;
-using SybeNix.Runtime.Code.DataLayer.DataTables.TestCases;
-using SybeNix.Runtime.Code.Files.FileManagers.TestRunFileManagement;
-using SybeNix.Runtime.Code.Files.TestResults.Controller;
-using SybeNix.Runtime.Code.Files.TestResults.Container.Data;
-using SybeNix.Runtime.Code.Files.TestResults.Container.Files;
-using SybeNix.Runtime.Code.GlobalSettings;
 using SybeNix.WebMvcApplication.Areas.Project.Code.Authorization;
-using SybeNix.WebMvcApplication.Areas.Project.ViewModelHelpers.PlannedTestCase;
 using SybeNix.WebMvcApplication.Areas.Project.ViewModels.PlannedTestCase;
 using SybeNix.WebMvcApplication.Areas.Project.ViewModels.TestCase;
 using SybeNix.WebMvcApplication.Areas.Project.ViewModels.TestRun;
 
 namespace SybeNix.WebMvcApplication.Areas.Project.Code.BusinessLogic.TestRuns;
+
+using TestCasePosition = SybeNix.WebMvcApplication.ViewModels.TestRun.TestCasePosition;
+using NavigationDirection = SybeNix.WebMvcApplication.ViewModels.TestRun.NavigationDirection;
 
 public sealed record TestRunNavigationSelection
 {

@@ -9,13 +9,7 @@ using SybeNix.Runtime.Code.BusinessLogic.Projects;
 using SybeNix.Runtime.Code.BusinessLogic.TestPlansAndRuns.PlannedTestCases;
 using SybeNix.Runtime.Code.BusinessLogic.TestPlansAndRuns.TestRuns;
 using SybeNix.Runtime.Code.BusinessLogic.UserManagement;
-using SybeNix.Runtime.Code.DataLayer.DataTables.TestCases;
-using SybeNix.Runtime.Code.Files.FileManagers.TestRunFileManagement;
-using SybeNix.Runtime.Code.Files.TestResults.Controller;
-using SybeNix.Runtime.Code.Files.TestResults.Container.Data;
-using SybeNix.Runtime.Code.GlobalSettings;
 using SybeNix.WebMvcApplication.Areas.Project.Code.Authorization;
-using SybeNix.WebMvcApplication.Areas.Project.ViewModelHelpers.PlannedTestCase;
 using SybeNix.WebMvcApplication.Areas.Project.ViewModels.PlannedTestCase;
 
 namespace SybeNix.WebMvcApplication.Areas.Project.Code.BusinessLogic.TestRuns;

@@ -10,13 +10,7 @@ using SybeNix.Runtime.Code.BusinessLogic.Projects;
 using SybeNix.Runtime.Code.BusinessLogic.TestPlansAndRuns.PlannedTestCases;
 using SybeNix.Runtime.Code.BusinessLogic.TestPlansAndRuns.TestRuns;
 using SybeNix.Runtime.Code.BusinessLogic.UserManagement;
-using SybeNix.Runtime.Code.DataLayer.DataTables.PlannedTestCases;
-using SybeNix.Runtime.Code.DataLayer.DataTables.TestCases;
-using SybeNix.Runtime.Code.Files.FileManagers.TestRunFileManagement;
-using SybeNix.Runtime.Code.Files.TestResults.Container.Data;
-using SybeNix.Runtime.Code.GlobalSettings;
 using SybeNix.WebMvcApplication.Areas.Project.Code.Authorization;
-using SybeNix.WebMvcApplication.Areas.Project.ViewModelHelpers.TestCase;
 using SybeNix.WebMvcApplication.Areas.Project.ViewModels.PlannedTestCase;
 using SybeNix.WebMvcApplication.Areas.Project.ViewModels.TestRun;
 

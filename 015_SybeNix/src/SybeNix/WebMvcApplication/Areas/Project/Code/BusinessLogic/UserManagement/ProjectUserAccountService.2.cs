@@ -1,7 +1,4 @@
-using Microsoft.EntityFrameworkCore;
-using SybeNix.Runtime.Code.BusinessLogic.ProjectDatabase;
 using SybeNix.Runtime.Code.BusinessLogic.UserManagement;
-using SybeNix.Service.EF.Entity;
 using SybeNix.WebMvcApplication.Areas.Project.Code.Http;
 using SybeNix.WebMvcApplication.Code.Authentication;
 

@@ -6,7 +6,6 @@ using SybeNix.Runtime.Code.BusinessLogic.Base;
 using SybeNix.Runtime.Code.BusinessLogic.Locking;
 using SybeNix.Runtime.Code.BusinessLogic.Projects;
 using SybeNix.Runtime.Code.BusinessLogic.UserManagement;
-using SybeNix.WebMvcApplication.Areas.Client.Code.BusinessLogic.Licensing;
 using WebUiRes = SybeNix.WebMvcApplication.Localization.WebUiRes;
 
 namespace SybeNix.WebMvcApplication.Areas.Project.Code.BusinessLogic.UserManagement;

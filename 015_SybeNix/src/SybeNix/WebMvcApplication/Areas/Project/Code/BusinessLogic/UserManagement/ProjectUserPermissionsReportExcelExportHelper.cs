@@ -6,6 +6,8 @@ using DevExpress.Spreadsheet;
 
 namespace SybeNix.WebMvcApplication.Areas.Project.Code.BusinessLogic.UserManagement
 {
+    using DocumentFormat = DevExpress.Spreadsheet.DocumentFormat;
+
     /// <summary>
     /// Creates an Office-native user permissions workbook with separate user and group worksheets.
     /// </summary>

@@ -40,7 +40,7 @@ namespace SybeNix.WebMvcApplication.Areas.ReportDesigner.Code.BusinessLogic.Repo
         private const int MaximumVersionsPerReport = 40;
         private static readonly Lock VersionLock = new();
 
-        private static class ReportDesignerVersionReason
+        private static class ProjectReportDesignerVersionReason
         {
             public const string Layout = "layout";
             public const string Definition = "definition";

@@ -2,9 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using SybeNix.Runtime.Code.Helper;
-using SybeNix.WebMvcApplication.Areas.Project.Common.Base;
-using SybeNix.WebMvcApplication.Areas.Project.Controllers.Base;
-using SybeNix.WebMvcApplication.Areas.Project.Models.Javascript.BugTracker;
 using SybeNix.WebMvcApplication.Areas.Project.ViewModels.PerformedTests;
 
 namespace SybeNix.WebMvcApplication.Areas.Project.Code.BusinessLogic.Reports.Web;

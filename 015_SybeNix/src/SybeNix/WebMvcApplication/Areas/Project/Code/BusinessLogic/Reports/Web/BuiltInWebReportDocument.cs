@@ -1,5 +1,4 @@
 using System.Collections.Generic;
-using SybeNix.WebMvcApplication.Areas.Project.Code.Auditing;
 using SybeNix.WebMvcApplication.Areas.Project.ViewModels.PerformedTests;
 namespace SybeNix.WebMvcApplication.Areas.Project.Code.BusinessLogic.Reports.Web;
 

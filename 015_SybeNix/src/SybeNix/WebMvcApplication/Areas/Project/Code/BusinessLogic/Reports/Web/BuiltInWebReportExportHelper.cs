@@ -6,14 +6,13 @@ using System.Text;
 using DevExpress.Spreadsheet;
 using Ralvenor.VoyagerLibrary.Core.Logging;
 using SybeNix.Runtime.Code.Helper;
-using SybeNix.WebMvcApplication.Areas.Project.Code.BusinessLogic.Reports.Common;
 using SybeNix.PlugInConnector.Specific.Reporting;
 using SybeNix.PlugInConnector.Specific.Reporting.Web;
 using SybeNix.RuntimeBase.Code.HtmlToPdf;
-using SybeNix.WebMvcApplication.Areas.Project.Common.Base;
-using SybeNix.WebMvcApplication.Areas.Project.Controllers.Base;
 using SybeNix.WebMvcApplication.Areas.Project.ViewModels.PerformedTests;
 namespace SybeNix.WebMvcApplication.Areas.Project.Code.BusinessLogic.Reports.Web;
+
+using DocumentFormat = DevExpress.Spreadsheet.DocumentFormat;
 
 internal static class BuiltInWebReportExportHelper
 {

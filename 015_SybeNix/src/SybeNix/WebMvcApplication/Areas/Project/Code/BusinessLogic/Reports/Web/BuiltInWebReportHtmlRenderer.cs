@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.Net;
 using System.Text;
-using SybeNix.WebMvcApplication.Areas.Project.Controllers.Base;
 namespace SybeNix.WebMvcApplication.Areas.Project.Code.BusinessLogic.Reports.Web;
 
 internal static class BuiltInWebReportHtmlRenderer

@@ -1,0 +1,7 @@
+namespace SybeNix.WebMvcApplication.Areas.Project.Code.BusinessLogic.ExperimentalWebAreas;
+
+public sealed class ExperimentalWebAreaSettings
+{
+    public bool Enabled { get; set; }
+    public string[] DisabledAreas { get; set; } = [];
+}

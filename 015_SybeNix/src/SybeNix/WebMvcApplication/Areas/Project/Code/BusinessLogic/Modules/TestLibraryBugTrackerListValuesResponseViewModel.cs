@@ -1,0 +1,7 @@
+namespace SybeNix.WebMvcApplication.Areas.Project.Code.BusinessLogic.Modules;
+
+public sealed class TestLibraryBugTrackerListValuesResponseViewModel
+{
+    public bool IsSuccess { get; set; }
+    public string Values { get; set; }
+}

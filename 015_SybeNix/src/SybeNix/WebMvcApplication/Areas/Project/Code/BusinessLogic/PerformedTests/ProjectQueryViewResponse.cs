@@ -1,0 +1,5 @@
+namespace SybeNix.WebMvcApplication.Areas.Project.Code.BusinessLogic.PerformedTests;
+
+public sealed class ProjectQueryViewResponse
+{
+}

@@ -1,0 +1,6 @@
+namespace SybeNix.WebMvcApplication.Areas.Project.Code.BusinessLogic.Projects;
+
+public sealed class ProjectAttributeDeleteRequest
+{
+    public int Id { get; set; }
+}

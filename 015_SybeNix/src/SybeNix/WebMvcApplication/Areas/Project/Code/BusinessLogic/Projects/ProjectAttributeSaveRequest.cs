@@ -1,0 +1,10 @@
+namespace SybeNix.WebMvcApplication.Areas.Project.Code.BusinessLogic.Projects;
+
+public sealed class ProjectAttributeSaveRequest
+{
+    public string Name { get; set; }
+    public int Id { get; set; }
+    public string CategoryName { get; set; }
+    public string Value { get; set; }
+    public int AttributeStyleFieldId { get; set; }
+}

@@ -1,0 +1,6 @@
+namespace SybeNix.WebMvcApplication.Areas.Project.Code.BusinessLogic.Projects;
+
+public sealed class ProjectExternalToolIdRequest
+{
+    public int Id { get; set; }
+}

@@ -1,0 +1,9 @@
+namespace SybeNix.WebMvcApplication.Areas.Project.Code.BusinessLogic.Projects;
+
+public sealed class ProjectTextModuleDetailViewModel
+{
+    public int Category { get; set; }
+    public int Id { get; set; }
+    public string Name { get; set; }
+    public string Html { get; set; }
+}

@@ -1,0 +1,8 @@
+namespace SybeNix.WebMvcApplication.Areas.Project.Code.BusinessLogic.Search;
+
+public sealed class TestCaseListViewModel
+{
+    public int ElementId { get; set; }
+    public string Name { get; set; }
+    public string TestCases { get; set; }
+}

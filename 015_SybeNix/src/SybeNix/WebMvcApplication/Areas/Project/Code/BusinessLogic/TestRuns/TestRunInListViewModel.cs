@@ -1,0 +1,19 @@
+namespace SybeNix.WebMvcApplication.Areas.Project.Code.BusinessLogic.TestRuns;
+
+public sealed class TestRunInListViewModel
+{
+    public int ElementID { get; set; }
+    public string Name { get; set; }
+    public string FullVisualParentPath { get; set; }
+    public string State { get; set; }
+    public string TestEnvironmentName { get; set; }
+    public string DateStarted { get; set; }
+    public string DateFinished { get; set; }
+    public string Progress { get; set; }
+    public string CumulatedResultName { get; set; }
+    public int TestCasesCount { get; set; }
+    public string DateCreated { get; set; }
+    public string UserCreated { get; set; }
+    public string DateModified { get; set; }
+    public string UserModified { get; set; }
+}

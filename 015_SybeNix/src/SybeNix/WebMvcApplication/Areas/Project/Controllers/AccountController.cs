@@ -1,0 +1,98 @@
+using Microsoft.AspNetCore.Authorization;
+using Microsoft.AspNetCore.Mvc;
+using Ralvenor.VoyagerLibrary.Core.Data.Caching;
+using RuntimeWebMain.Services;
+using SybeNix.Runtime.Code.BusinessLogic.UserManagement;
+using SybeNix.WebLoginProtection;
+using SybeNix.WebMvcApplication.Areas.Client.Code.BusinessLogic.AppHostNew;
+using SybeNix.WebMvcApplication.Areas.Client.Code.BusinessLogic.Projects.Full;
+using SybeNix.WebMvcApplication.Areas.Project.Code.Authorization;
+using SybeNix.WebMvcApplication.Areas.Project.Code.Services;
+using SybeNix.WebMvcApplication.Areas.Project.ViewModels.Account;
+using SybeNix.WebMvcApplication.Code.Services;
+
+namespace SybeNix.WebMvcApplication.Areas.Project.Controllers;
+
+/// <summary>
+/// Sign-in to a project with the project user's name and password, and sign-out.
+/// </summary>
+[Area("Project")]
+[Route("project/account")]
+public sealed class AccountController(
+    IHttpContextAccessor httpContextAccessor,
+    IAppSettings settings,
+    IProjectAppRepositories repositories,
+    IAppEnvironment environment,
+    ILogger<AccountController> logger,
+    IMemoryCaching memoryCaching,
+    LoginProtectionService protection) : Controller
+{
+    public const string ProjectSharingCapabilityId = "project.account.sharing";
+    public const string ClientAccessCapabilityId = "project.account.client-access";
+    public const string GuestTesterInviteCapabilityId = "project.guest-tester.invite";
+    public const string GuestTesterRevokeCapabilityId = "project.guest-tester.revoke";
+    public const string AccountKeyCapabilityId = "project.account.key";
+
+    private ProjectAppManager Am { get; } = new(httpContextAccessor, settings, repositories, environment, logger, memoryCaching);
+
+    [AllowAnonymous]
+    [HttpGet("login")]
+    public IActionResult Login(string? projectId, string? returnUrl) =>
+        View(CreateModel(new ProjectLoginViewModel { ProjectId = projectId, ReturnUrl = returnUrl }));
+
+    [AllowAnonymous]
+    [HttpPost("login")]
+    [ValidateAntiForgeryToken]
+    public async Task<IActionResult> Login([FromForm] ProjectLoginViewModel model)
+    {
+        if (string.IsNullOrWhiteSpace(model.ProjectId) || string.IsNullOrWhiteSpace(model.UserName) || string.IsNullOrEmpty(model.Password))
+        {
+            model.Error = Resources.AccountRes.UserOrPasswordMissing;
+            return View(CreateModel(model));
+        }
+
+        string remote = HttpContext.Connection.RemoteIpAddress?.ToString() ?? "unknown";
+        using LoginAttempt attempt = protection.Begin("project:" + model.ProjectId.Trim(), model.UserName.Trim(), remote);
+        if (!attempt.IsAllowed)
+        {
+            model.Error = WebLoginProtectionIntegration.Reject(Response, attempt);
+            return View(CreateModel(model));
+        }
+
+        using FullLoadedProjectInfo loaded = FullProjectLoader.GetInfoByUnique(model.ProjectId.Trim(), Am,
+            new GetInfoOfProjectParameters { ThrowOnException = false, CheckForIgnore = true });
+        var project = loaded.Project;
+        User? user = project?.UserManager.GetUserBySamName(model.UserName.Trim(), DataCacheUsage.DefaultCacheUsage);
+        string hint = Resources.AccountRes.LoginError_WrongUserOrPass;
+        bool success = project != null && UserController.CanUserLogin(project, ref user, model.UserName, model.Password, false, out hint);
+        if (!attempt.Complete(success) || !success)
+        {
+            model.Error = string.IsNullOrWhiteSpace(hint) ? Resources.AccountRes.LoginError_WrongUserOrPass : hint;
+            Response.StatusCode = StatusCodes.Status401Unauthorized;
+            return View(CreateModel(model));
+        }
+
+        await ProjectSignInHelper.SignInProjectAsync(HttpContext, project!.UniqueIDAsString, user!.ID);
+        return LocalRedirect(Url.IsLocalUrl(model.ReturnUrl) ? model.ReturnUrl! : Url.Action("Index", "Home", new { area = "Project" })!);
+    }
+
+    [HttpPost("sign-out")]
+    [ValidateAntiForgeryToken]
+    public new async Task<IActionResult> SignOut(string? returnUrl)
+    {
+        await ProjectSignInHelper.SignOutProjectAsync(HttpContext);
+        return RedirectToAction(nameof(Login), new { returnUrl = Url.IsLocalUrl(returnUrl) ? returnUrl : null });
+    }
+
+    /// <summary>
+    /// The form with the projects this server holds to choose from.
+    /// </summary>
+    private ProjectLoginViewModel CreateModel(ProjectLoginViewModel model)
+    {
+        model.Projects = ServerProjectInfoCentral.GetAllAvailableProjects(Am)
+            .Select(p => new ProjectLoginProjectOption(p.ProjectUniqueID, Path.GetFileName(p.BaseFolderPath.TrimEnd('/', '\\'))))
+            .OrderBy(p => p.Name, StringComparer.CurrentCultureIgnoreCase)
+            .ToArray();
+        return model;
+    }
+}

@@ -1,0 +1,5 @@
+namespace SybeNix.WebMvcApplication.Areas.Project.ViewModelHelpers.PerformedTests;
+
+public sealed class PerformedTestsTreeViewModelHelper
+{
+}

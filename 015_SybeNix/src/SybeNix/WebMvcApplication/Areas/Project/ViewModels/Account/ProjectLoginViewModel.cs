@@ -1,0 +1,13 @@
+namespace SybeNix.WebMvcApplication.Areas.Project.ViewModels.Account;
+
+public sealed class ProjectLoginViewModel
+{
+    public string? ProjectId { get; set; }
+    public string? UserName { get; set; }
+    public string? Password { get; set; }
+    public string? ReturnUrl { get; set; }
+    public string? Error { get; set; }
+    public IReadOnlyList<ProjectLoginProjectOption> Projects { get; set; } = [];
+}
+
+public sealed record ProjectLoginProjectOption(string Id, string Name);

@@ -1,0 +1,5 @@
+namespace SybeNix.WebMvcApplication.Areas.Project.ViewModels.Home;
+
+public sealed class WebUserTool
+{
+}

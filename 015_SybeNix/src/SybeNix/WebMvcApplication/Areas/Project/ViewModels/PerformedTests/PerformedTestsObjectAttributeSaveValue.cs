@@ -1,0 +1,5 @@
+namespace SybeNix.WebMvcApplication.Areas.Project.ViewModels.PerformedTests;
+
+public sealed class PerformedTestsObjectAttributeSaveValue
+{
+}

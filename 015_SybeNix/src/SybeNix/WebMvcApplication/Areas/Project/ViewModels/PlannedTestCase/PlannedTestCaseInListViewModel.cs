@@ -1,0 +1,5 @@
+namespace SybeNix.WebMvcApplication.Areas.Project.ViewModels.PlannedTestCase;
+
+public sealed class PlannedTestCaseInListViewModel
+{
+}

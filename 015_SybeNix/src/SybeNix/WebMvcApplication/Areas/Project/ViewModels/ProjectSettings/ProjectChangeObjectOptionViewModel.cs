@@ -1,0 +1,8 @@
+namespace SybeNix.WebMvcApplication.Areas.Project.ViewModels.ProjectSettings;
+
+public sealed class ProjectChangeObjectOptionViewModel
+{
+    public int Id { get; set; }
+    public string Title { get; set; }
+    public bool IsSelected { get; set; }
+}

@@ -1,0 +1,9 @@
+namespace SybeNix.WebMvcApplication.Areas.Project.ViewModels.ProjectSettings;
+
+public sealed class ProjectTestVariantInformationItemViewModel
+{
+    public string Group { get; set; }
+    public string Key { get; set; }
+    public string Value { get; set; }
+    public string ToolTip { get; set; }
+}

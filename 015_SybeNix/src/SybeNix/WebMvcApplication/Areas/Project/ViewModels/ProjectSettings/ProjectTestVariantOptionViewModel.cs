@@ -1,0 +1,5 @@
+namespace SybeNix.WebMvcApplication.Areas.Project.ViewModels.ProjectSettings;
+
+public sealed class ProjectTestVariantOptionViewModel
+{
+}

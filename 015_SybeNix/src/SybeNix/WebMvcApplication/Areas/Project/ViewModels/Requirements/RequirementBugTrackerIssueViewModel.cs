@@ -1,0 +1,5 @@
+namespace SybeNix.WebMvcApplication.Areas.Project.ViewModels.Requirements;
+
+public sealed class RequirementBugTrackerIssueViewModel
+{
+}

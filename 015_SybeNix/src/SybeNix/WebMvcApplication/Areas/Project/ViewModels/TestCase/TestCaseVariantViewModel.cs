@@ -1,0 +1,5 @@
+namespace SybeNix.WebMvcApplication.Areas.Project.ViewModels.TestCase;
+
+public sealed class TestCaseVariantViewModel
+{
+}

@@ -1,0 +1,5 @@
+namespace SybeNix.WebMvcApplication.Areas.Project.ViewModels.TestLibrary;
+
+public sealed class TestLibraryExcelImportProfileViewModel
+{
+}

@@ -1,0 +1,5 @@
+namespace SybeNix.WebMvcApplication.Areas.Project.ViewModels.UserManagement;
+
+public sealed class ProjectUserGroupInformationItemViewModel
+{
+}
