@@ -100,7 +100,11 @@ namespace VelbeLio
         Decide = 2,
         SYNCHRONOUS = Synchronous,
         ASYNCHRONOUS = Asynchronous,
-        ASYNCHRONOUS_IF_FOREGROUND_THREAD = Decide
+        ASYNCHRONOUS_IF_FOREGROUND_THREAD = Decide,
+        // The callers' other names for running on the calling thread.
+        None = Synchronous,
+        UseCurrent = Synchronous,
+        Sequential = Synchronous
     }
 
     public interface IOrderPosition

@@ -117,7 +117,16 @@ namespace DevExpress.XtraReports.UI
 
 	public class XRLabel : XRControl { }
 
-	public class XRPictureBox : XRControl { }
+	public class XRPictureBox : XRControl
+	{
+		public System.Drawing.Image? Image { get; set; }
+	}
+
+	// A chart: its points are drawn by the client; CustomDrawSeriesPoint lets the report colour them.
+	public class XRChart : XRControl
+	{
+		public event EventHandler<DevExpress.XtraCharts.CustomDrawSeriesPointEventArgs>? CustomDrawSeriesPoint;
+	}
 
 	public class XRRichText : XRControl
 	{

@@ -22,6 +22,10 @@ namespace DevExpress.XtraReports.UI
 		public DevExpress.Drawing.DXMargins Margins { get; set; } = new(100, 100, 100, 100);
 		public ParameterCollection Parameters { get; } = new();
 		public bool RequestParameters { get; set; } = true;
+		// Named values kept with the report, e.g. which data serializer stores its data source.
+		public Dictionary<string, string> Extensions { get; } = new();
+		// Objects (such as a data set) kept in the layout in serialized form.
+		public List<ObjectStorageInfo> ObjectStorage { get; } = new();
 
 		public static XtraReport FromXmlFile(string fileName, bool loadState)
 		{
@@ -186,6 +190,57 @@ namespace DevExpress.XtraReports.UI
 				foreach (var descendant in Descendants(child)) yield return descendant;
 			}
 		}
+	}
+}
+
+namespace DevExpress.XtraReports.UI
+{
+	public sealed class ObjectStorageInfo
+	{
+		public string ObjectType { get; set; } = string.Empty;
+		public string Value { get; set; } = string.Empty;
+	}
+}
+
+namespace DevExpress.XtraReports.Native
+{
+	// Turns a report's data source into text and back, for layouts that carry their data.
+	public interface IDataSerializer
+	{
+		bool CanSerialize(object data, object extensionProvider);
+		string Serialize(object data, object extensionProvider);
+		bool CanDeserialize(string value, string typeName, object extensionProvider);
+		object Deserialize(string value, string typeName, object extensionProvider);
+	}
+
+	// The serializers known by name; a report names its serializer in Extensions["DataSerializationExtension"].
+	public static class SerializationService
+	{
+		private static readonly Dictionary<string, IDataSerializer> Serializers = new(StringComparer.Ordinal);
+
+		public static void RegisterSerializer(string name, IDataSerializer serializer)
+		{
+			lock (Serializers) Serializers[name] = serializer;
+		}
+	}
+}
+
+namespace DevExpress.XtraCharts
+{
+	public sealed class SeriesPoint
+	{
+		public object? Argument { get; set; }
+	}
+
+	public sealed class DrawOptions
+	{
+		public System.Drawing.Color Color { get; set; }
+	}
+
+	public sealed class CustomDrawSeriesPointEventArgs : EventArgs
+	{
+		public SeriesPoint SeriesPoint { get; set; } = new();
+		public DrawOptions SeriesDrawOptions { get; set; } = new();
 	}
 }
 

@@ -167,7 +167,7 @@ namespace VistaDB
 		static string TableName(List<Tok> s, int i)
 		{
 			string name = At(s, i)?.Text;
-			while (IsSym(At(s, i + 1), ".")) { i += 2; name = At(s, i)?.Text; }
+			while (IsSym(At(s, i + 1), ".")) { i = Next(s, i + 1); name = At(s, i)?.Text; }
 			return name == null ? null : Unquote(name);
 		}
 
@@ -270,7 +270,7 @@ namespace VistaDB
 		{
 			int i = Next(s, Next(s, 0));
 			string table = TableName(s, i);
-			while (IsSym(At(s, i + 1), ".")) i += 2;
+			while (IsSym(At(s, i + 1), ".")) i = Next(s, i + 1);
 			i = Next(s, i);
 			if (Is(At(s, i), "WITH")) i = Next(s, Next(s, i));
 			var action = At(s, i);
@@ -292,13 +292,36 @@ namespace VistaDB
 						string column = Unquote(item[0].Text);
 						if (Exec("DELETE FROM [__vdb_identity] WHERE [tbl]=@t AND [col]=@c", ("@t", table), ("@c", column)) > 0)
 							Exec("DROP TRIGGER IF EXISTS " + Quote("__vdb_identity_" + table));
+						// As in VistaDB the column's foreign keys go with it; SQLite refuses the drop while they stand.
+						if (Convert.ToInt32(Scalar("SELECT COUNT(*) FROM pragma_foreign_key_list(@t) WHERE [from]=@c COLLATE NOCASE", ("@t", table), ("@c", column))) > 0)
+							EditTable(table, items => items.RemoveAll(it =>
+							{
+								var t = Lex(it);
+								int key = t.FindIndex(x => Is(x, "FOREIGN")), open = key < 0 ? -1 : t.FindIndex(key, x => IsSym(x, "("));
+								if (open < 0 || !t.GetRange(open, Close(t, open) - open).Any(x => string.Equals(Unquote(x.Text), column, StringComparison.OrdinalIgnoreCase))) return false;
+								if (Is(t[0], "CONSTRAINT")) Exec("DELETE FROM [__vdb_objects] WHERE [name]=@n AND [tbl]=@t AND [typeid]=7", ("@n", Unquote(t[Next(t, 0)].Text)), ("@t", table));
+								return true;
+							}));
 						Exec("ALTER TABLE " + Quote(table) + " DROP COLUMN " + Quote(column));
 					}
 			}
 			else if (Is(action, "ALTER"))
 				AlterColumn(table, Is(rest[0], "COLUMN") ? Trim(rest.Skip(1).ToList()) : rest);
+			else if (Is(action, "RENAME"))
+				RenameTable(table, Unquote(rest[Is(rest[0], "TO") ? Next(rest, 0) : 0].Text));
 			// CHECK/NOCHECK CONSTRAINT switch checking on or off: nothing to do here.
 			return 0;
+		}
+
+		/// <summary>ALTER TABLE x RENAME TO y: the identity and the catalog entries move with the table.</summary>
+		void RenameTable(string table, string newName)
+		{
+			var identity = Rows("SELECT [col], [next] FROM [__vdb_identity] WHERE [tbl]=@t", ("@t", table)).FirstOrDefault();
+			Exec("DROP TRIGGER IF EXISTS " + Quote("__vdb_identity_" + table));
+			Exec("ALTER TABLE " + Quote(table) + " RENAME TO " + Quote(newName));
+			Exec("DELETE FROM [__vdb_identity] WHERE [tbl]=@t", ("@t", table));
+			Exec("UPDATE [__vdb_objects] SET [tbl]=@n WHERE [tbl]=@t", ("@n", newName), ("@t", table));
+			if (identity != null) AddIdentity(newName, Convert.ToString(identity[0]), Convert.ToInt64(identity[1]));
 		}
 
 		void AddColumn(string table, List<Tok> item)

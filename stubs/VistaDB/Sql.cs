@@ -132,6 +132,7 @@ namespace VistaDB
 		{
 			t = new List<Tok>(t);
 			MoveTop(t);
+			UnqualifySetTargets(t);
 			var sb = new StringBuilder();
 			for (int i = 0; i < t.Count; i++)
 			{
@@ -170,6 +171,25 @@ namespace VistaDB
 		static readonly Regex CallLiteral = new(@"^'\w+\(\)'$");
 
 		static int Prev(List<Tok> t, int i) { i--; while (i >= 0 && t[i].Kind == K.Space) i--; return i; }
+
+		/// <summary>UPDATE [T] SET [T].[Col]=… : SQLite takes the assigned columns unqualified.</summary>
+		static void UnqualifySetTargets(List<Tok> t)
+		{
+			int i = Next(t, -1);
+			if (!Is(At(t, i), "UPDATE")) return;
+			while (i < t.Count && !Is(t[i], "SET")) i++;
+			for (int depth = 0; i < t.Count; i++)
+			{
+				if (IsSym(t[i], "(")) depth++;
+				else if (IsSym(t[i], ")")) depth--;
+				else if (depth == 0 && (Is(t[i], "WHERE") || Is(t[i], "FROM"))) return;
+				else if (depth == 0 && (Is(t[i], "SET") || IsSym(t[i], ",")))
+				{
+					int name = Next(t, i);
+					if (At(t, name)?.Kind is K.Name or K.Word && IsSym(At(t, name + 1), ".")) { t[name] = new Tok(K.Space, ""); t[name + 1] = new Tok(K.Space, ""); }
+				}
+			}
+		}
 
 		/// <summary>SELECT [DISTINCT] TOP n … becomes SELECT [DISTINCT] … LIMIT n at the end of that SELECT.</summary>
 		static void MoveTop(List<Tok> t)

@@ -7,7 +7,7 @@ public static class HtmlConversionHelper
     /// The file names of all images that the HTML (or Markdown) refers to through the image folder
     /// placeholder, in order of appearance and as they are written there.
     /// </summary>
-    public static string[] GetContainedImageFileNames(string html) =>
+    public static string[] GetContainedImageFileNames(this string html) =>
         string.IsNullOrEmpty(html)
             ? []
             : HtmlImageHelper.ImageReference.Matches(html).Cast<System.Text.RegularExpressions.Match>().Select(m => m.Groups[1].Value).ToArray();

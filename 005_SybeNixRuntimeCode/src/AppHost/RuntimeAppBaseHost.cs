@@ -13,7 +13,6 @@ using SybeNix.PlugInConnector.Common;
 using SybeNix.RuntimeBase.Code.Config;
 using SybeNix.RuntimeBase.Code.Sys;
 using ZetaShortPaths;
-using SybeNix.Runtime.Code.ApplicationHelper;
 using SybeNix.Runtime.Code.App;
 using SybeNix.Runtime.Code.BusinessLogic;
 using SybeNix.Runtime.Code.BusinessLogic.Base;
@@ -22,15 +21,12 @@ using SybeNix.Runtime.Code.BusinessLogic.Projects;
 using SybeNix.Runtime.Code.BusinessLogic.UserManagement;
 using SybeNix.Runtime.Code.FolderStorages;
 using SybeNix.Runtime.Code.PlugIns;
-using SybeNix.Runtime.Code.Sys.AAA1_ImportingFirst;
-using SybeNix.Runtime.Code.Sys.AAA2_ImportingLate;
 using SybeNix.Runtime.Code.Sys.Events;
 using SybeNix.Runtime.Code.Sys.Properties;
 using SybeNix.AppVersion;
 using SybeNix.Runtime.Properties;
 using Ralvenor.VoyagerLibrary.Core.Logging;
 using Ralvenor.VoyagerLibrary.Core.Tools.Storage;
-using Ralvenor.VoyagerLibrary.Core.Common.Patterns;
 
 using Convert=System.Convert;
 using Ralvenor.VoyagerLibrary.Core.Common;
@@ -311,7 +307,7 @@ public abstract class RuntimeAppBaseHost : IPropertyGridInformationProvider, IPl
 
             var alternativeResourcesFolder = project.Settings.AlternativeResourcesFolderPath;
             if (alternativeResourcesFolder is {Exists: true})
-                return alternativeResourcesFolder;
+                return new DirectoryInfo(alternativeResourcesFolder.FullName);
 
             // return default resources folder
             return FolderStorageManager.ResourcesFolder;

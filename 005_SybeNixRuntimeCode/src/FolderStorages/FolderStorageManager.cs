@@ -162,7 +162,7 @@ namespace SybeNix.Runtime.Code.FolderStorages
                 DownloadedDynamicCodeBaseFolderPath,
                 ChromiumCacheFolder,
             };
-            LogCentral.Current.Info(list.Count > 0);
+            LogCentral.Current.Info((list.Count > 0).ToString());
         }
     }
 }

@@ -66,6 +66,7 @@ namespace SybeNix.Runtime.Properties
         public static string PrecalculationImplFactory_CreateInstance_PrecalculationNotsupported => ResourceManager.GetString("PrecalculationImplFactory_CreateInstance_PrecalculationNotsupported", Culture);
         public static string ProcessingTypeElement => ResourceManager.GetString("ProcessingTypeElement", Culture);
         public static string ProjectPropertyGridProvider_BugTrackerInformation__No_additional_information_available_ => ResourceManager.GetString("ProjectPropertyGridProvider_BugTrackerInformation__No_additional_information_available_", Culture);
+        public static string ProjectUpgradeConverter_CheckNeedUpgradeDatabase_TooOldClient => ResourceManager.GetString("ProjectUpgradeConverter_CheckNeedUpgradeDatabase_TooOldClient", Culture);
         public static string QueryDeletePlannedTestCase => ResourceManager.GetString("QueryDeletePlannedTestCase", Culture);
         public static string QueryDeletePlannedTestUnit => ResourceManager.GetString("QueryDeletePlannedTestUnit", Culture);
         public static string QueryDeleteReqChapter => ResourceManager.GetString("QueryDeleteReqChapter", Culture);
@@ -260,6 +261,7 @@ namespace SybeNix.Runtime.Properties
         public static string SR_ProjectMover_createAllTables_CreationOfDestinationTablesFinished => ResourceManager.GetString("SR_ProjectMover_createAllTables_CreationOfDestinationTablesFinished", Culture);
         public static string SR_ProjectMover_deleteAllTables_DeletingDestinationTables => ResourceManager.GetString("SR_ProjectMover_deleteAllTables_DeletingDestinationTables", Culture);
         public static string SR_ProjectMover_deleteAllTables_DeletionOfDestinationTablesFinished => ResourceManager.GetString("SR_ProjectMover_deleteAllTables_DeletionOfDestinationTablesFinished", Culture);
+        public static string SR_ProjectSettings_PrimaryTestCaseVariantName => ResourceManager.GetString("SR_ProjectSettings_PrimaryTestCaseVariantName", Culture);
         public static string SR_ProjectUpgradeConverter_PerformUpdateToVersion04_TestPlan => ResourceManager.GetString("SR_ProjectUpgradeConverter_PerformUpdateToVersion04_TestPlan", Culture);
         public static string SR_ProjectUpgradeConverter_PerformUpdateToVersion04_UpgradingPleaseAdjust => ResourceManager.GetString("SR_ProjectUpgradeConverter_PerformUpdateToVersion04_UpgradingPleaseAdjust", Culture);
         public static string SR_ProjectUpgradeConverter_PerformUpdateToVersion35_AutomaticallyGeneratesDuringUpgradingPleaseAdjust => ResourceManager.GetString("SR_ProjectUpgradeConverter_PerformUpdateToVersion35_AutomaticallyGeneratesDuringUpgradingPleaseAdjust", Culture);

@@ -301,11 +301,11 @@ public class RenderInterpreter : IInterpreterUser, IDisposable
         if (includeType == "file")
         {
             // A null expansion becomes an empty path, which Path.GetFullPath rejects.
-            return UnicodeString.ReadTextFile(new FileInfo(Path.GetFullPath(Project.Context.Host.ExpandPlaceHolders(includeName) ?? string.Empty)));
+            return UnicodeString.ReadTextFile(new FileInfo(Path.GetFullPath(((IPlaceholdersExpander)Project.Context.Host).ExpandPlaceHolders(includeName) ?? string.Empty)));
         }
         if (includeType == "base64")
         {
-            return Convert.ToBase64String(File.ReadAllBytes(Path.GetFullPath(Project.Context.Host.ExpandPlaceHolders(includeName) ?? string.Empty)));
+            return Convert.ToBase64String(File.ReadAllBytes(Path.GetFullPath(((IPlaceholdersExpander)Project.Context.Host).ExpandPlaceHolders(includeName) ?? string.Empty)));
         }
         throw new Exception(string.Format(Properties.Resources.DynamicScripting_SR_RenderInterpreter_OnNeedInclude_UnknownMacroIncludeType, includeType));
     }

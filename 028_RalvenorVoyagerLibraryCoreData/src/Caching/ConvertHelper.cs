@@ -77,7 +77,7 @@ namespace Ralvenor.VoyagerLibrary.Core.Common
         /// <returns>
         /// A bool by conversion. If the conversion cannot be done then the value of <paramref name="fallBackTo" /> is returned.
         /// </returns>
-        public static bool ToBoolean(object o, bool fallBackTo)
+        public static bool ToBoolean(this object o, bool fallBackTo)
         {
             return ToBoolean(o, fallBackTo, CultureInfo.CurrentCulture);
         }
@@ -146,7 +146,7 @@ namespace Ralvenor.VoyagerLibrary.Core.Common
         /// <returns>
         /// An <see langword="int"/> by conversion. If the conversion cannot be done then the value of <paramref name="fallBackTo"/> is returned.
         /// </returns>
-        public static int ToInt32(object o, int fallBackTo)
+        public static int ToInt32(this object o, int fallBackTo)
         {
             return ToInt32(o, fallBackTo, CultureInfo.CurrentCulture);
         }

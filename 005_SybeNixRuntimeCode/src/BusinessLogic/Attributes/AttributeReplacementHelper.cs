@@ -37,7 +37,7 @@ public static class AttributeReplacementHelper
                 {
                     foreach (Match m in mcs)
                     {
-                        GroupCollection mgs = SybeNixStringHelper.GetEffectiveMatchGroups(m);
+                        var mgs = SybeNixStringHelper.GetEffectiveMatchGroups(m);
                         string designation = mgs[1].Value;
                         // A null resolver or a null result removes the placeholder instead of
                         // leaving it in the text.

@@ -1,3 +1,4 @@
+using System.ComponentModel;
 using SybeNix.Runtime.Code.Localization;
 using SybeNix.Runtime.Properties;
 
@@ -52,6 +53,25 @@ namespace SybeNix.Runtime.Code.BusinessLogic.Attributes
         /// Read-only field whose text comes from an SQL source rather than user input.
         /// </summary>
         [LocalizableDescription("SR_AttributeStyleFieldType_ReadOnlyTextBoxSingleLineSqlSource", typeof(Resources))]
-        ReadOnlyTextBoxSingleLineSqlSource
+        ReadOnlyTextBoxSingleLineSqlSource,
+
+        [Browsable(false)]
+        String,
+        [Browsable(false)]
+        Number,
+        [Browsable(false)]
+        Boolean,
+        [Browsable(false)]
+        UserList,
+        [Browsable(false)]
+        UserDefinedList,
+        [Browsable(false)]
+        DateOrDateTime,
+        [Browsable(false)]
+        Time,
+        [Browsable(false)]
+        Markup,
+        [Browsable(false)]
+        VersionNumber
     }
 }

@@ -32,6 +32,11 @@ public class DependencyManager : DBObjectsManagerBase
 		_checkerRoutings.Add(new ObjectInvalidatedDependencyChecker(this));
 	}
 
+	/// <summary>
+	/// Checks with a new, empty context.
+	/// </summary>
+	public DependencyCheckContext CheckDependencies(DependencyCheckInformation information) => CheckDependencies(information, DependencyCheckContext.Empty);
+
 	public DependencyCheckContext CheckDependencies(DependencyCheckInformation information, DependencyCheckContext context)
 	{
 		// When disabled the null context is not rejected and no checker runs.

@@ -1,3 +1,4 @@
+using System.ComponentModel;
 using System;
 
 namespace SybeNix.Runtime.Code.BusinessLogic.Notifications
@@ -10,6 +11,9 @@ namespace SybeNix.Runtime.Code.BusinessLogic.Notifications
     {
         None = 0,
         Web = 1,
-        Email = 2
+        Email = 2,
+
+        [Browsable(false)]
+        All = Web | Email
     }
 }

@@ -28,6 +28,12 @@ namespace SybeNix.Runtime.Code.BusinessLogic.Permissions
         /// as a choice.
         /// </summary>
         [Browsable(false)]
-        Any = 3
+        Any = 3,
+
+        [Browsable(false)]
+        Write = FullAccess,
+
+        [Browsable(false)]
+        Execute = Read
     }
 }

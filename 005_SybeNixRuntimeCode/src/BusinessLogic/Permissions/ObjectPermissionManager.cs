@@ -634,7 +634,7 @@ WHERE m.[UserID]=@User AND p.[ObjectType] IN ('TestCases', 'TestSuits')",
 			return new ObjectPermissionCollection(
 				this.LoadArrayFromTable<ObjectPermission>(Project.DataQuerier.ExecuteTable($@"SELECT *
 									FROM [ObjectPermissions]
-									WHERE [ID] IN ({idsAsString})", cacheInformation: new DataCacheInformation("ObjectPermissions")))
+									WHERE [ID] IN ({idsAsString})", new DataCacheInformation("ObjectPermissions")))
 				);
 
 		}

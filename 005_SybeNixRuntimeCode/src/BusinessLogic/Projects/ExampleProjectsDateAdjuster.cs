@@ -236,10 +236,10 @@ namespace SybeNix.Runtime.Code.BusinessLogic.Projects
 			project.Initialize();
 			// Forces the open check to succeed, so loading never waits on an interactive
 			// confirmation.
-			project.CheckOpen += (_, args) =>
+			project.CheckOpen.Add((_, args) =>
 			{
 				args.Success = true;
-			};
+			});
 			project.Load(new DirectoryInfo(projectFolderPath), ProjectLoadMode.Normal);
 			return project;
 		}

@@ -14,7 +14,7 @@ namespace SybeNix.Runtime.Code.BusinessLogic.Projects
         /// </summary>
         internal const string ScheduledAuditName = "<GARRAVIO Scheduler>";
 
-        public RuntimeAppBaseHost Host { get; private set; }
+        public RuntimeAppBaseHost Host { get; internal set; }
 
         public bool IsScheduledMaintenance { get; private init; }
 

@@ -1,5 +1,6 @@
 using System;
 using System.Text.RegularExpressions;
+using SybeNix.Runtime.Code.AppHost;
 using SybeNix.Runtime.Code.BusinessLogic.Base;
 using SybeNix.Runtime.Code.BusinessLogic.Attributes;
 using SybeNix.Runtime.Code.Helper;
@@ -25,7 +26,7 @@ namespace SybeNix.Runtime.Code.BusinessLogic.Projects
 				return text;
 			}
 
-			text = this.Project.Context.Host.ExpandPlaceHolders(text);
+			text = ((IPlaceholdersExpander)this.Project.Context.Host).ExpandPlaceHolders(text);
 
 			if (text.IndexOf('{') >= 0)
 			{

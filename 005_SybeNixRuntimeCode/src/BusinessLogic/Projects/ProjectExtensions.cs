@@ -22,4 +22,12 @@ public static class ProjectExtensions
         // Uses a stable hash rather than string.GetHashCode, which can differ between processes.
         return SybeNixStringHelper.ComputeStableHashCode(projectBaseFolderPath);
     }
+
+    /// <summary>
+    /// Whether the bug tracker settings reuse the users' sign-in names of the project.
+    /// </summary>
+    internal static bool ReusesProjectCredentials(this Project project)
+    {
+        return BugTracker.Settings.PropertyGridProvider.ProjectPropertyGridProvider.ReusesProjectCredentials(project);
+    }
 }

@@ -1,3 +1,4 @@
+using System.ComponentModel;
 using SybeNix.Runtime.Code.Localization;
 using SybeNix.Runtime.Properties;
 
@@ -19,6 +20,9 @@ namespace SybeNix.Runtime.Code.BusinessLogic.Reviews
         ReadyToTest = 2,
 
         [LocalizableDescription("SR_ReviewEditState_Archived", typeof(global::SybeNix.Runtime.Properties.Resources))]
-        Archived = 3
+        Archived = 3,
+
+        [Browsable(false)]
+        NotInReview = Editing
     }
 }

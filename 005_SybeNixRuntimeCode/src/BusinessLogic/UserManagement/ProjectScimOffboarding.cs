@@ -319,7 +319,7 @@ namespace SybeNix.Runtime.Code.BusinessLogic.UserManagement
                 "GARRAVIO.SCIM.GroupMember.v1\n" + projectId.ToString("D") + "\n" + authority + "\n"
                 + binding.GroupId.ToString("D") + "\n" + binding.ExternalId + "\n" + userId.ToString("D")));
             // The first 16 of the 32 SHA-256 bytes form the membership GUID.
-            return new Guid(hash.AsSpan(0, 16));
+            return new Guid(hash.AsSpan(0, 16).ToArray());
         }
 
         /// <summary>

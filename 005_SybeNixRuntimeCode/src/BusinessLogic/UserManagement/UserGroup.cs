@@ -314,7 +314,7 @@ public class UserGroup : DBObjectBase, SybeNix.Runtime.Code.Sys.IDescriptionAwar
 	/// <param name="user"></param>
 	public void AddUser(User user)
 	{
-		this.UserManager.AddUserToGroup(user, this);
+		UserManager.AddUserToGroup(user, this);
 	}
 
 	/// <summary>
@@ -323,7 +323,7 @@ public class UserGroup : DBObjectBase, SybeNix.Runtime.Code.Sys.IDescriptionAwar
 	/// <param name="user"></param>
 	public void RemoveUser(User user)
 	{
-		this.UserManager.RemoveUserFromGroup(user, this);
+		UserManager.RemoveUserFromGroup(user, this);
 	}
 
 	/// <summary>
@@ -331,7 +331,7 @@ public class UserGroup : DBObjectBase, SybeNix.Runtime.Code.Sys.IDescriptionAwar
 	/// </summary>
 	public bool IsUserMember(User user)
 	{
-		return this.UserManager.IsUserMemberOfGroup(user, this);
+		return UserManager.IsUserMemberOfGroup(user, this);
 	}
 
     public override void Load(DataRow row)

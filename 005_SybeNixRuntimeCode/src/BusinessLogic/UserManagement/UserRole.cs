@@ -1,3 +1,4 @@
+using System.ComponentModel;
 using SybeNix.Runtime.Code.Localization;
 using SybeNix.Runtime.Properties;
 
@@ -25,6 +26,9 @@ namespace SybeNix.Runtime.Code.BusinessLogic.UserManagement
 		ProjectManager = 4,
 
 		[LocalizableDescription("SR_UserRole_ReqManager", typeof(Resources))]
-		ReqManager = 5
+		ReqManager = 5,
+
+		[Browsable(false)]
+		ReadOnlyAdministrator = 6
 	}
 }

@@ -458,7 +458,8 @@ namespace SybeNix.Runtime.Code.BusinessLogic.Projects.Compatibility {
 					// The staging file copies only the original's access rules. It is created new,
 					// so an existing file of that name makes the step fail instead of being
 					// overwritten.
-					using (FileStream checkpointFile = new FileInfo(staged).Create(FileMode.CreateNew, FileSystemRights.ListDirectory | FileSystemRights.CreateFiles | FileSystemRights.AppendData | FileSystemRights.ReadExtendedAttributes | FileSystemRights.WriteExtendedAttributes | FileSystemRights.ReadAttributes | FileSystemRights.WriteAttributes | FileSystemRights.ReadPermissions, FileShare.None, 81920, FileOptions.SequentialScan, VistaStagingPermissions(permissions.GetAccessControl()))) {
+					// Where the file system has no Windows access rules, the copy is made without them.
+					using (FileStream checkpointFile = Environment.OSVersion.Platform != PlatformID.Win32NT ? new FileStream(staged, FileMode.CreateNew, FileAccess.ReadWrite, FileShare.None, 81920, FileOptions.SequentialScan) : new FileInfo(staged).Create(FileMode.CreateNew, FileSystemRights.ListDirectory | FileSystemRights.CreateFiles | FileSystemRights.AppendData | FileSystemRights.ReadExtendedAttributes | FileSystemRights.WriteExtendedAttributes | FileSystemRights.ReadAttributes | FileSystemRights.WriteAttributes | FileSystemRights.ReadPermissions, FileShare.None, 81920, FileOptions.SequentialScan, VistaStagingPermissions(permissions.GetAccessControl()))) {
 						permissions.CopyTo(checkpointFile);
 						checkpointFile.Flush(true);
 					}

@@ -482,7 +482,7 @@ public class ProjectMover : IDisposable
     });
     errProj.Initialize();
     // Always accepts the open check so that a project needing repair can still be loaded.
-    errProj.CheckOpen += (_, args) => args.Success = true;
+    errProj.CheckOpen.Add((_, args) => args.Success = true);
     errProj.Load(projectBaseFolder, ProjectLoadMode.Normal);
 
     // Finds chapters whose DocumentID points to a requirement document that no longer exists.

@@ -22,7 +22,7 @@ public sealed class ProjectLocalSignInPolicy
     {
         // A new database always gets the table, without checking whether it already exists.
         if (newDatabase || !database.ContainsTable(Table)) {
-            _ = database.ExecuteNonQuery(
+            database.ExecuteNonQuery(
                 "CREATE TABLE [ProjectLocalSignInPolicy] (\r\n    [ID] INTEGER NOT NULL PRIMARY KEY,\r\n    [FactorRequired] BIT NOT NULL,\r\n    [MinimumPasswordLength] INTEGER NOT NULL,\r\n    [MaximumFailedAttempts] INTEGER NULL\r\n)");
         }
     }
@@ -83,12 +83,12 @@ public sealed class ProjectLocalSignInPolicy
         // The policy is a single row with ID 1, so it is inserted on first save and updated
         // afterwards.
         if (tx.Value("SELECT [ID] FROM [ProjectLocalSignInPolicy] WHERE [ID]=1") is null) {
-            _ = tx.Execute(
+            tx.Execute(
                 "INSERT INTO [ProjectLocalSignInPolicy] ([ID], [FactorRequired], [MinimumPasswordLength], [MaximumFailedAttempts])\r\nVALUES (1, @Required, @Length, @Attempts)",
                 policyParameters);
         }
         else {
-            _ = tx.Execute(
+            tx.Execute(
                 "UPDATE [ProjectLocalSignInPolicy] SET [FactorRequired]=@Required,\r\n    [MinimumPasswordLength]=@Length, [MaximumFailedAttempts]=@Attempts WHERE [ID]=1",
                 policyParameters);
         }

@@ -590,6 +590,16 @@ namespace SybeNix.Runtime.Code.BusinessLogic.Projects.Settings
 
         public bool IsSmtpClientConfigured => !string.IsNullOrWhiteSpace(SmtpServer);
 
+        public bool IsVistaDBDatabase => Project.ConnectionString.IsVistaDB();
+
+        /// <summary>
+        /// The name shown for a primary variant, which has no variant values to name it by.
+        /// </summary>
+        public string GetPrimaryTestCaseVariantName() =>
+            ConvertHelper.ToString(DynamicSettings["PrimaryTestCaseVariantName"], SybeNix.Runtime.Properties.Resources.SR_ProjectSettings_PrimaryTestCaseVariantName);
+
+        public bool IsSqlServerDatabase => !IsVistaDBDatabase;
+
         /// <summary>
         /// The folder of alternative resources; a relative path counts from the project folder. Null when none is set.
         /// </summary>
@@ -618,14 +628,47 @@ namespace SybeNix.Runtime.Code.BusinessLogic.Projects.Settings
         }
 
         /// <summary>
+        /// The lines of the desktop tools menu, "Title:=CommandLine" each.
+        /// </summary>
+        public string[] RawUserToolCommandLines
+        {
+            get => splitLines(ConvertHelper.ToString(DynamicSettings[nameof(RawUserToolCommandLines)], ""));
+            set => DynamicSettings[nameof(RawUserToolCommandLines)] = string.Join("\n", value ?? []);
+        }
+
+        public UserTool[] UserTools =>
+            RawUserToolCommandLines.Select(splitToolLine).Select(p => new UserTool { Title = p.Title, CommandLine = p.Target }).ToArray();
+
+        /// <summary>
+        /// The lines of the web client's tools menu, "Title:=Url" each.
+        /// </summary>
+        public string[] RawWebUserToolCommandLines
+        {
+            get => splitLines(ConvertHelper.ToString(DynamicSettings[nameof(RawWebUserToolCommandLines)], ""));
+            set => DynamicSettings[nameof(RawWebUserToolCommandLines)] = string.Join("\n", value ?? []);
+        }
+
+        public WebUserTool[] WebUserTools =>
+            RawWebUserToolCommandLines.Select(splitToolLine).Select(p => new WebUserTool { Title = p.Title, Url = p.Target }).ToArray();
+
+        private static string[] splitLines(string text) =>
+            text.Split(new[] { '\n' }, StringSplitOptions.RemoveEmptyEntries).Select(l => l.Trim()).Where(l => l.Length > 0 && !l.StartsWith("#", StringComparison.Ordinal)).ToArray();
+
+        private static (string Title, string Target) splitToolLine(string line)
+        {
+            var parts = line.Split(new[] { ":=" }, StringSplitOptions.RemoveEmptyEntries);
+            return parts.Length > 1 ? (parts[0].Trim(), parts[1].Trim()) : (line.Trim(), line.Trim());
+        }
+
+        /// <summary>
         /// The per-element role settings of the GUI; elements without an entry use their default role.
         /// </summary>
-        public GuiSetting[] GuiSettings
+        public ProjectGuiSettingItem[] GuiSettings
         {
             get
             {
                 var json = ConvertHelper.ToString(DynamicSettings[nameof(GuiSettings)], null);
-                return string.IsNullOrEmpty(json) ? [] : JsonConvert.DeserializeObject<GuiSetting[]>(json);
+                return string.IsNullOrEmpty(json) ? [] : JsonConvert.DeserializeObject<ProjectGuiSettingItem[]>(json);
             }
             set => DynamicSettings[nameof(GuiSettings)] = JsonConvert.SerializeObject(value ?? []);
         }
@@ -700,9 +743,9 @@ namespace SybeNix.Runtime.Code.BusinessLogic.Projects.Settings
                 settings.Store();
             }
 
-            public int Version
+            public string Version
             {
-                get => ConvertHelper.ToInt32(_storage.RetrieveValue(nameof(Version)), 0);
+                get => ConvertHelper.ToString(_storage.RetrieveValue(nameof(Version)), null);
                 set => _storage.PersistValue(nameof(Version), value);
             }
 
@@ -885,14 +928,5 @@ namespace SybeNix.Runtime.Code.BusinessLogic.Projects.Settings
                 set => this[nameof(ErrorMessageForNonMatchingPasswordCriteriaRegex)] = value;
             }
         }
-    }
-
-    /// <summary>
-    /// The role a GUI element is shown to.
-    /// </summary>
-    public class GuiSetting
-    {
-        public GuiElement Element { get; set; }
-        public GuiUserRole Role { get; set; }
     }
 }

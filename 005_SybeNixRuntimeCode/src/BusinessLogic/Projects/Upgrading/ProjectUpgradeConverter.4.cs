@@ -566,7 +566,8 @@ public sealed partial class ProjectUpgradeConverter : IDisposable
             // Rows with a NULL description are not selected and keep a NULL plain-text
             // description.
             var dtItems = querier.ExecuteTable(@"SELECT [ID],[Description] FROM [RunnableTestCaseResultItems] WHERE [Description] IS NOT NULL");
-            foreach (var drItem in dtItems.AsEnumerable())
+            // The querier gives null for no rows.
+            foreach (var drItem in dtItems?.AsEnumerable() ?? Enumerable.Empty<DataRow>())
             {
                 using (var updater = querier.CreateUpdater())
                 {

@@ -602,8 +602,8 @@ namespace SybeNix.Runtime.Code.BusinessLogic.Projects.Upgrading
             {
                 // "TOP 0" returns no rows, only the column layout, so all existing columns are
                 // fetched in one query instead of one ContainsTableColumn call per column.
-                DataColumnCollection columns = _project.DataQuerier.ExecuteTable(
-                    "SELECT TOP 0 * FROM [" + tableName + "]").Columns;
+                DataColumnCollection columns = _project.DataQuerier.ExecuteTable(_project.DataQuerier.ConnectionString,
+                    "SELECT TOP 0 * FROM [" + tableName + "]", 0, 0, Ralvenor.VoyagerLibrary.Core.Data.Common.AdoNetExecuteOption.DontNullEmptyResults, null).Columns;
                 foreach ((string columnName, string sqlType) in TestDataSchema.Columns)
                 {
                     if (!columns.Contains(columnName))

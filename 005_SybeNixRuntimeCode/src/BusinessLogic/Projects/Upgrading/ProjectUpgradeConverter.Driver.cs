@@ -142,4 +142,65 @@ public sealed partial class ProjectUpgradeConverter
         _totalErrorCount++;
         return _totalErrorCount > MaxTotalErrorCount;
     }
+    /// <summary>
+    /// Adds the UniqueID column (a GUID for each row) if the table lacks it.
+    /// </summary>
+    private void checkAddUniqueID(string tableName)
+    {
+        if (!_project.DataQuerier.ContainsTableColumn(tableName, "[UniqueID]"))
+        {
+            _project.DataQuerier.ExecuteNonQuery("ALTER TABLE " + tableName + " ADD [UniqueID] UNIQUEIDENTIFIER");
+            _project.DataQuerier.ExecuteNonQuery("UPDATE " + tableName + " SET [UniqueID]=NEWID() WHERE [UniqueID] IS NULL");
+        }
+    }
+
+    /// <summary>
+    /// Adds the columns that record who created and last changed a row, and when (as DBObjectBase reads them).
+    /// </summary>
+    private void checkAddChangeProtocolFields(string tableName)
+    {
+        foreach (var (column, type) in new[] { ("[DateCreated]", "DATETIME"), ("[DateModified]", "DATETIME"), ("[UserSamNameCreated]", "NVARCHAR(255)"), ("[UserSamNameModified]", "NVARCHAR(255)") })
+        {
+            if (!_project.DataQuerier.ContainsTableColumn(tableName, column))
+            {
+                _project.DataQuerier.ExecuteNonQuery("ALTER TABLE " + tableName + " ADD " + column + " " + type);
+            }
+        }
+    }
+
+    /// <summary>
+    /// Adds the columns of items ordered within a hierarchy: the order positions of the parents and the heading numbers.
+    /// </summary>
+    private void checkAddOrderPositionExtendedColumns(string tableName)
+    {
+        foreach (var column in new[] { "[ParentHierarchyOrderPositions]", "[HeadingNumbers]" })
+        {
+            // Callers name the table with its schema ("[dbo].[TestSuits]"); the lookup takes the bare name.
+            if (!_project.DataQuerier.ContainsTableColumn(tableName.Replace("[dbo].", string.Empty), column))
+            {
+                _project.DataQuerier.ExecuteNonQuery("ALTER TABLE " + tableName + " ADD " + column + " NVARCHAR(MAX)");
+            }
+        }
+    }
+
+    private void renameTable(string oldName, string newName)
+    {
+        _project.DataQuerier.ExecuteNonQuery(_project.ConnectionString.IsVistaDB()
+            ? "ALTER TABLE [" + oldName + "] RENAME TO [" + newName + "]"
+            : "EXEC sp_rename '" + oldName + "', '" + newName + "'");
+    }
+
+    /// <summary>
+    /// Whether the table has a primary key (in VistaDB's catalog an index with option 16).
+    /// </summary>
+    private bool containsPrimaryKey(string tableName)
+    {
+        string name = tableName.Trim('[', ']');
+        object count = _project.ConnectionString.IsVistaDB()
+            ? _project.DataQuerier.ExecuteValue("SELECT COUNT(*) FROM [database schema] WHERE [typeId]=2 AND [options]=16 AND [foreignReference] IN (SELECT [objectId] FROM [database schema] WHERE [typeId]=1 AND [name]=@Name)",
+                _project.DataQuerier.CreateParameterCollection(_project.DataQuerier.CreateParameter("@Name", name)))
+            : _project.DataQuerier.ExecuteValue("SELECT COUNT(*) FROM INFORMATION_SCHEMA.TABLE_CONSTRAINTS WHERE [CONSTRAINT_TYPE]='PRIMARY KEY' AND [TABLE_NAME]=@Name",
+                _project.DataQuerier.CreateParameterCollection(_project.DataQuerier.CreateParameter("@Name", name)));
+        return ConvertHelper.ToInt32(count, 0) > 0;
+    }
 }

@@ -347,6 +347,8 @@ public sealed partial class ProjectUpgradeConverter : IDisposable
             _project.DataQuerier.ExecuteNonQuery(@"ALTER TABLE [dbo].[TestPlans]
                     ADD
                     CONSTRAINT [Primary Key 57439574389] PRIMARY KEY ([ID])");
+            _project.DataQuerier.ExecuteNonQuery(@"ALTER TABLE [dbo].[TestPlans]
+                    ALTER COLUMN [ID] INTEGER NOT NULL IDENTITY (1, 1)");
             // ON DELETE CASCADE means deleting a test plan also deletes all of its test runs.
             _project.DataQuerier.ExecuteNonQuery(@"ALTER TABLE [dbo].[TestRuns]
                     ADD

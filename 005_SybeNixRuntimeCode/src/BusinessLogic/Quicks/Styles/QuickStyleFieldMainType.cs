@@ -1,3 +1,4 @@
+using System.ComponentModel;
 using SybeNix.Runtime.Code.Localization;
 using SybeNix.Runtime.Properties;
 
@@ -19,6 +20,9 @@ namespace SybeNix.Runtime.Code.BusinessLogic.Quicks.Styles
         ResultGeneric,
 
         [LocalizableDescription("SR_QuickStyleFieldMainType_InputGeneric", typeof(Resources))]
-        InputGeneric
+        InputGeneric,
+
+        [Browsable(false)]
+        CheckBox = ResultAsCheckBox
     }
 }

@@ -321,6 +321,32 @@ public static partial class PlaywrightImportParser
   }
 
   /// <summary>
+  /// Reads the URL of a "text/uri-list" attachment, whose body the report holds base64-encoded.
+  /// </summary>
+  /// <param name="attachment">Attachment JSON element.</param>
+  /// <returns>The link, or <c>null</c> when the attachment carries no usable one.</returns>
+  private static string? ReadEvidenceLink(JsonElement attachment)
+  {
+    if (attachment.ValueKind != JsonValueKind.Object
+        || !attachment.TryGetProperty("contentType", out var contentType)
+        || contentType.ValueKind != JsonValueKind.String
+        || !string.Equals(contentType.GetString(), "text/uri-list", StringComparison.OrdinalIgnoreCase)
+        || !attachment.TryGetProperty("body", out var body)
+        || body.ValueKind != JsonValueKind.String
+        || body.GetString() is not { Length: <= MaximumEncodedLinkLength } encoded)
+      return null;
+    try
+    {
+      var link = System.Text.Encoding.UTF8.GetString(Convert.FromBase64String(encoded)).Trim();
+      return IsEvidenceLink(link) ? link : null;
+    }
+    catch (FormatException)
+    {
+      return null;
+    }
+  }
+
+  /// <summary>
   /// Reads a required array property.
   /// </summary>
   /// <param name="item">Parent JSON element.</param>

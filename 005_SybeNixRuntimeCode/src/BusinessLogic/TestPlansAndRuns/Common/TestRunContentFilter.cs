@@ -1,3 +1,4 @@
+using System.ComponentModel;
 using System;
 using BugTrackerApi.Internals.Localization;
 using SybeNix.Runtime.Properties;
@@ -26,5 +27,8 @@ namespace SybeNix.Runtime.Code.BusinessLogic.TestPlansAndRuns.Common
 
         [LocalizableDescription("TestRunContentFilterErroneous", typeof(Resources))]
         Erroneous = 1 << 3,
+
+        [Browsable(false)]
+        None = All,
     }
 }

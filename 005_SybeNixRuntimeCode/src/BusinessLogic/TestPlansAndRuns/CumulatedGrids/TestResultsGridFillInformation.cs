@@ -538,7 +538,7 @@ namespace SybeNix.Runtime.Code.BusinessLogic.TestPlansAndRuns.CumulatedGrids
             {
                 // An attribute that DBObjectBase counts as empty, or one with a null value, is
                 // stored as DBNull, so the cell stays empty for later sources.
-                row[name] = DBObjectBase.IsNullOrEmpty(attribute) ? (object)DBNull.Value : attribute?.Value ?? DBNull.Value;
+                row[name] = DBObjectBase.IsNullOrEmpty(attribute) ? (object)DBNull.Value : (object)attribute?.Value ?? DBNull.Value;
             }
         }
 

@@ -288,7 +288,7 @@ namespace SybeNix.Runtime.Code.BusinessLogic.TestPlansAndRuns.PlannedTestCases
             foreach (PlannedTestCaseQuickRow sourceRow in sourceVariant.PlannedQuickRows)
             {
                 PlannedTestCaseQuickRow destinationRow = destinationProject.TestRunManager.CreateNewPlannedTestCaseQuickRow();
-                destinationRow.CopyFrom(sourceRow);
+                destinationRow.CopyFrom(sourceRow, AttributeMaterialization.Leave);
                 destinationRow.ResetID();
                 destinationRow.ResetUniqueID();
                 destinationRow.OrderPosition = DBObjectBase.GetOrderPositionForNewItem(sourceRow.GetType());
@@ -311,7 +311,7 @@ namespace SybeNix.Runtime.Code.BusinessLogic.TestPlansAndRuns.PlannedTestCases
             foreach (PlannedTestCaseQuickCell sourceCell in sourceQuickRow.PlannedCells)
             {
                 PlannedTestCaseQuickCell destinationCell = destinationProject.TestRunManager.CreateNewPlannedTestCaseQuickCell();
-                destinationCell.CopyFrom(sourceCell);
+                destinationCell.CopyFrom(sourceCell, AttributeMaterialization.Leave);
                 destinationCell.ResetID();
                 destinationCell.ResetUniqueID();
                 destinationCell.OrderPosition = DBObjectBase.GetOrderPositionForNewItem(sourceQuickRow.GetType());

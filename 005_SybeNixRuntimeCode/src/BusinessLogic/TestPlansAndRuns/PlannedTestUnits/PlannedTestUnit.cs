@@ -1297,7 +1297,7 @@ namespace SybeNix.Runtime.Code.BusinessLogic.TestPlansAndRuns.PlannedTestUnits
 
 				DataRow row = updater.CheckGetOrAddNewRow();
 				Store(row, null);
-				updater.Update(out _id, "RunnableTestSuits");
+				updater.Update(ref _id, "RunnableTestSuits");
 			}
 
 			// The base store runs after the row exists, so it sees the final ID.

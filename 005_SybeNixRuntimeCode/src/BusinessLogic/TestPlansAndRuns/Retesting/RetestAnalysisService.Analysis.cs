@@ -7,6 +7,7 @@ using SybeNix.Runtime.Code.BusinessLogic.TestPlansAndRuns.TestPlans;
 using SybeNix.Runtime.Code.BusinessLogic.TestPlansAndRuns.TestResults;
 using SybeNix.Runtime.Code.BusinessLogic.TestPlansAndRuns.TestRuns;
 using SybeNix.Runtime.Code.BusinessLogic.UserManagement;
+using SybeNix.Runtime.Code.BusinessLogic.TestUnitsAndCases.TestCases;
 
 /// <summary>Compares a source run with its template and prerequisite closure.</summary>
 public static partial class RetestAnalysisService
@@ -23,7 +24,7 @@ public static partial class RetestAnalysisService
         var environment = targetEnvironmentID ?? referenceRun?.TestEnvironmentID ?? 0;
         var snapshot = new RetestSnapshot(plan.Project, cancellationToken, plan.ID, referenceRun?.ID ?? 0, user: user);
         // TestRunID 0 selects template rows of the plan, not rows of executed runs.
-        var cases = snapshot.Rows("RunnableTestCases")
+        var cases = snapshot.Tables["RunnableTestCases"]
             .Where(r => RetestSnapshot.Int(r, "TestPlanID") == plan.ID
                 && RetestSnapshot.Int(r, "TestRunID") == 0).ToArray();
         var candidates = new List<RetestCandidate>();
@@ -50,7 +51,7 @@ public static partial class RetestAnalysisService
                 Fingerprint = RetestSnapshot.Hash(new
                 { evidence.Specification, evidence.Requirements, evidence.Variant,
                     evidence.Prerequisites, Library = specification, Rules = rules, Evidence = available }),
-                PrerequisiteCaseIDs = [.. prerequisites.Where(r => r.Rule != TestPrerequisiteCaseRuleType.NotSet).Select(r => r.TestCaseID).Distinct()]
+                PrerequisiteCaseIDs = [.. prerequisites.Where(r => r.Rule != TestCaseDependencyRule.None).Select(r => r.TestCaseID).Distinct()]
             };
             if (!available) candidate.Reasons.Add(RetestReason.SourceUnavailable);
             // The template differs from the library when either its specification or its

@@ -87,9 +87,9 @@ namespace SybeNix.Runtime.Code.BusinessLogic.TestPlansAndRuns.TestEnvironments
                     return GetConfiguredEnvironmentNames((IAllowedEnvironmentsProvider)lParent);
                 }
                 // At the root with nothing stored, every predefined environment name is allowed.
-                return SybeNixStringHelper.Trim(((DBObjectBase)provider).Project.TestEnvironmentManager.GetAllPredefinedEnvironments().Select(e => e.Name)).ToArray();
+                return SybeNixStringHelper.Trim(((DBObjectBase)provider).Project.TestEnvironmentManager.GetAllPredefinedEnvironments().Select(e => e.Name).ToList()).ToArray();
             }
-            var lValid = new List<string>(SybeNixStringHelper.Trim(((DBObjectBase)provider).Project.TestEnvironmentManager.GetAllPredefinedEnvironments().Select(e => e.Name)));
+            var lValid = new List<string>(SybeNixStringHelper.Trim(((DBObjectBase)provider).Project.TestEnvironmentManager.GetAllPredefinedEnvironments().Select(e => e.Name).ToList()));
             // Stored names that no longer match a predefined environment are dropped when read.
             return SybeNixStringHelper.Trim(names.Split(new[] { "---###---" }, System.StringSplitOptions.RemoveEmptyEntries)).Where(lValid.Contains).ToArray();
         }

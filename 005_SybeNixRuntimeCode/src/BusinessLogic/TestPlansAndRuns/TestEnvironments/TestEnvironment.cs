@@ -611,7 +611,7 @@ namespace SybeNix.Runtime.Code.BusinessLogic.TestPlansAndRuns.TestEnvironments
             foreach (TestRun testRun in itemGetInformation.IgnoreTestRunCumulationSettings
                 ? GetAllTestRunsDeepFlat(itemGetInformation.AdHocCache)
                 : Project.TestRunManager.GetLatestTestRunsIntelligent(this))
-                result.AddRange(testRun.GetAllPlannedTestCasesDeepFlat());
+                result.AddRange(testRun.GetAllPlannedTestCases());
 
             return result;
         }

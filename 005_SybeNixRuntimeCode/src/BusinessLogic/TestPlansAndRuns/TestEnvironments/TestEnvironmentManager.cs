@@ -64,7 +64,7 @@ namespace SybeNix.Runtime.Code.BusinessLogic.TestPlansAndRuns.TestEnvironments
 										{
 											pc.CreateParameter("@ID", id)
 										};
-            DbParameterCollection pars = Project.DataQuerier.CreateParameterCollection(parameters);
+            IAdoNetParameterCollection pars = Project.DataQuerier.CreateParameterCollection(parameters);
             const string SQL = @"SELECT *
 					FROM [TestEnvironments]
 					WHERE [ID]=@ID";
@@ -82,7 +82,7 @@ namespace SybeNix.Runtime.Code.BusinessLogic.TestPlansAndRuns.TestEnvironments
 										{
 											pc.CreateParameter("@ID", id)
 										};
-            DbParameterCollection pars = Project.DataQuerier.CreateParameterCollection(parameters);
+            IAdoNetParameterCollection pars = Project.DataQuerier.CreateParameterCollection(parameters);
             const string SQL = @"SELECT *
 					FROM [PredefinedTestEnvironments]
 					WHERE [ID]=@ID";
@@ -110,7 +110,7 @@ namespace SybeNix.Runtime.Code.BusinessLogic.TestPlansAndRuns.TestEnvironments
 											pc.CreateParameter("@Name", name),              
 											pc.CreateParameter("@ID", testPlan.ID)
 										};
-            DbParameterCollection pars = Project.DataQuerier.CreateParameterCollection(parameters);
+            IAdoNetParameterCollection pars = Project.DataQuerier.CreateParameterCollection(parameters);
             const string SQL = @"SELECT *
 					FROM [TestEnvironments]
 					WHERE [Name]=@Name
@@ -133,7 +133,7 @@ namespace SybeNix.Runtime.Code.BusinessLogic.TestPlansAndRuns.TestEnvironments
 										{
 											pc.CreateParameter("@Name", name)
 										};
-            DbParameterCollection pars = Project.DataQuerier.CreateParameterCollection(parameters);
+            IAdoNetParameterCollection pars = Project.DataQuerier.CreateParameterCollection(parameters);
             const string SQL = @"SELECT *
 					FROM [PredefinedTestEnvironments]
 					WHERE [Name]=@Name";
@@ -195,7 +195,7 @@ namespace SybeNix.Runtime.Code.BusinessLogic.TestPlansAndRuns.TestEnvironments
 											pc.CreateParameter("@ID", parent.ID)
 										};
 
-            DbParameterCollection pars = Project.DataQuerier.CreateParameterCollection(parameters);
+            IAdoNetParameterCollection pars = Project.DataQuerier.CreateParameterCollection(parameters);
             const string SQL = @"SELECT *
 							FROM [TestEnvironments]
 							WHERE [TestPlanID]=@ID";
@@ -217,7 +217,7 @@ namespace SybeNix.Runtime.Code.BusinessLogic.TestPlansAndRuns.TestEnvironments
 											pc.CreateParameter("@ID", parent.ID)
 										};
 
-            DbParameterCollection pars = Project.DataQuerier.CreateParameterCollection(parameters);
+            IAdoNetParameterCollection pars = Project.DataQuerier.CreateParameterCollection(parameters);
             // Only environments that have at least one run in any table row; environments without
             // runs are left out.
             const string SQL = @"SELECT *

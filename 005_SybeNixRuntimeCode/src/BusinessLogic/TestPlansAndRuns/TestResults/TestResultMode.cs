@@ -21,6 +21,22 @@ namespace SybeNix.Runtime.Code.BusinessLogic.TestPlansAndRuns.TestResults
 		Partially = 2, // means, in fine english, orange traffic light
 
 		[Description("Failure")] [ImageKey("failure")]
-		Failure = 3 // means, in fine english, red traffic light
+		Failure = 3, // means, in fine english, red traffic light
+
+		// Names other parts of the program use for the same outcomes.
+		[Browsable(false)] Pass = Success,
+		[Browsable(false)] Passed = Success,
+		[Browsable(false)] OK = Success,
+		[Browsable(false)] SuccessWithAmendments = Partially,
+		[Browsable(false)] Custom = Partially,
+		[Browsable(false)] Fail = Failure,
+		[Browsable(false)] Failed = Failure,
+		[Browsable(false)] FailureWithProblems = Failure,
+		[Browsable(false)] Blocked = Failure,
+		[Browsable(false)] NoResult = None,
+		[Browsable(false)] Unknown = None,
+		[Browsable(false)] Incomplete = None,
+		[Browsable(false)] NotExecutable = None,
+		[Browsable(false)] NotAssessed = None
 	}
 }

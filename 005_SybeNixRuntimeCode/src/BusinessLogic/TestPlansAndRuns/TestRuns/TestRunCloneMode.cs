@@ -1,3 +1,4 @@
+using System.ComponentModel;
 using SybeNix.Runtime.Code.Localization;
 using SybeNix.Runtime.Properties;
 
@@ -11,6 +12,9 @@ namespace SybeNix.Runtime.Code.BusinessLogic.TestPlansAndRuns.TestRuns
 		CloneNoTestCases,
 		CloneAllTestCases,
 		CloneOnlyFailedTestCases,
-		CloneOnlyTestCasesWithBugTrackerFeedback
+		CloneOnlyTestCasesWithBugTrackerFeedback,
+
+		[Browsable(false)]
+		CloneNothing = CloneNoTestCases
 	}
 }

@@ -434,7 +434,7 @@ namespace SybeNix.Runtime.Code.BusinessLogic.TestPlansAndRuns.TestRuns
             foreach (ITestResultAware resultAware in completed)
             {
                 // Recalculated eagerly so the queued state-image updates show the new results.
-                resultAware.GetCumulatedTestResult();
+                resultAware.GetCumulatedTestResult(null);
             }
 
             void notify()

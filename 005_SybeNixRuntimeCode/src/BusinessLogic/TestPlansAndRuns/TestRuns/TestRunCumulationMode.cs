@@ -1,3 +1,4 @@
+using System.ComponentModel;
 using SybeNix.Runtime.Code.Localization;
 using SybeNix.Runtime.Properties;
 
@@ -30,6 +31,11 @@ namespace SybeNix.Runtime.Code.BusinessLogic.TestPlansAndRuns.TestRuns
 		/// All by default merges repeated entries for the same case. This value keeps every entry.
 		/// </summary>
 		[LocalizableDescription("SR_TestRunCumulationMode_AllAllowDuplicates", typeof(Resources))]
-		AllAllowDuplicates = 4
+		AllAllowDuplicates = 4,
+
+		[Browsable(false)]
+		Single = Latest,
+		[Browsable(false)]
+		None = -1
 	}
 }

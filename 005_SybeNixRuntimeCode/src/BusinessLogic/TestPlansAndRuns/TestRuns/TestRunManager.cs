@@ -1837,7 +1837,7 @@ namespace SybeNix.Runtime.Code.BusinessLogic.TestPlansAndRuns.TestRuns
             // Takes the first variant in the order returned by the deep-flat loader, with the
             // cumulation settings applied and the given content filter. Returns null when the run
             // is null or has no matching variant. The cache argument is not used here.
-            var a = testRun?.GetAllPlannedTestCaseVariantsDeepFlat(new() { IgnoreTestRunCumulationSettings = false, ItemGetMethod = Common.ItemGetMethod.Native, Filter = contentFilter });
+            var a = testRun?.GetAllPlannedTestCaseVariantsDeepFlat(new() { IgnoreTestRunCumulationSettings = false, ItemGetMethod = Common.ItemGetMethod.Native, Filter = contentFilter ?? default });
             var b = a?.Count > 0 ? a[0] : null;
             return b;
         }

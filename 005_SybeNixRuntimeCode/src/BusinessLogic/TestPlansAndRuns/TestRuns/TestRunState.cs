@@ -1,3 +1,4 @@
+using System.ComponentModel;
 using SybeNix.Runtime.Code.Helper;
 using SybeNix.Runtime.Code.Localization;
 using SybeNix.Runtime.Properties;
@@ -16,6 +17,18 @@ namespace SybeNix.Runtime.Code.BusinessLogic.TestPlansAndRuns.TestRuns
 		Running = 1,
 
 		[LocalizableDescription("SR_TestRunState_Finished", typeof(Resources))]
-		Finished = 2
+		Finished = 2,
+
+		// Names other parts of the program use for the same states.
+		[Browsable(false)] New = Unstarted,
+		[Browsable(false)] Created = Unstarted,
+		[Browsable(false)] NotYetStarted = Unstarted,
+		[Browsable(false)] Planned = Unstarted,
+		[Browsable(false)] Pending = Unstarted,
+		[Browsable(false)] Empty = Unstarted,
+		[Browsable(false)] Free = Unstarted,
+		[Browsable(false)] Started = Running,
+		[Browsable(false)] Open = Running,
+		[Browsable(false)] Paused = Running
 	}
 }

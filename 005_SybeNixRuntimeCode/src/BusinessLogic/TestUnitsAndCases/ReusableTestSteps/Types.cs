@@ -70,4 +70,10 @@ public sealed class ReusableTestStepException : InvalidOperationException
 {
   /// <summary>Machine-readable failure category.</summary>
   public string Code { get; }
+
+  public ReusableTestStepException(string code)
+    : base(code)
+  {
+    Code = code;
+  }
 }

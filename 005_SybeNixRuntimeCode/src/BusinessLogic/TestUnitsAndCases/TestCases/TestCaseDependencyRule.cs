@@ -1,3 +1,4 @@
+using System.ComponentModel;
 namespace SybeNix.Runtime.Code.BusinessLogic.TestUnitsAndCases.TestCases
 {
 	public enum TestCaseDependencyRule
@@ -8,6 +9,9 @@ namespace SybeNix.Runtime.Code.BusinessLogic.TestUnitsAndCases.TestCases
 		/// </summary>
 		Hint,
 		RequireSuccess, 
-		RequireNonFailure, 
+		RequireNonFailure,
+
+		[Browsable(false)]
+		None = Hint
 	}
 }

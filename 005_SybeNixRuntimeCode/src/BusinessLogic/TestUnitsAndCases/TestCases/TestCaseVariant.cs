@@ -689,7 +689,7 @@ namespace SybeNix.Runtime.Code.BusinessLogic.TestUnitsAndCases.TestCases
 				// Validation runs before the change-log guard opens, so a rejected write leaves no
 				// change-log entry.
 				ValidateReusableStepWrite();
-				using (var guard = new ChangeLogItemGuard(this))
+				using (var guard = new ChangeLogItemGuard(this, ChangeLogOperationType.CreateOrUpdate))
 				{
 					try
 					{
@@ -962,10 +962,10 @@ namespace SybeNix.Runtime.Code.BusinessLogic.TestUnitsAndCases.TestCases
 				_copiedReusableImages?.Dispose();
 				_copiedReusableImages = materializedSteps.images;
 				_copiedReusableSections = materializedSteps.sections;
-				_testStepsDescription = materializedSteps.directSections.StepsHtml;
-				_testStepsDescriptionRaw = materializedSteps.directSections.StepsRaw;
-				_expectedResultsDescription = materializedSteps.directSections.ExpectedHtml;
-				_expectedResultsDescriptionRaw = materializedSteps.directSections.ExpectedRaw;
+				_testStepsDescription = materializedSteps.content.StepsHtml;
+				_testStepsDescriptionRaw = materializedSteps.content.StepsRaw;
+				_expectedResultsDescription = materializedSteps.content.ExpectedHtml;
+				_expectedResultsDescriptionRaw = materializedSteps.content.ExpectedRaw;
 				if (!copyStep)
 					_managedTestSteps = -1;
 				if (!copyExpected)

@@ -80,4 +80,10 @@ public sealed class TestDataBindingSnapshot
 public sealed class TestDataException : InvalidOperationException
 {
     public string Code { get; }
+
+    public TestDataException(string code)
+        : base(code)
+    {
+        Code = code;
+    }
 }

@@ -27,7 +27,7 @@ namespace SybeNix.Runtime.Code.BusinessLogic.TestUnitsAndCases.TestUnits
         /// </summary>
         internal static void DoGetTestUnitChildItems(Project project, ITree<TestUnitOrCaseOrVariantHolder> destination, INode<TestUnitOrCaseOrVariantHolder> parentDestinationNode, TestUnit parentItem)
         {
-            TestUnit[] childs = DBObjectBase.IsNullOrEmpty(parentItem) ? project.TestUnitManager.GetRootTestUnits() : parentItem.ChildTestUnits;
+            var childs = DBObjectBase.IsNullOrEmpty(parentItem) ? project.TestUnitManager.GetRootTestUnits() : parentItem.ChildTestUnits;
             foreach (TestUnit child in childs)
             {
                 if (DBObjectBase.IsNullOrEmpty(child))

@@ -189,7 +189,7 @@ public static class TestCaseVersionService
     /// <summary>
     /// A null parameter value is sent as DBNull.
     /// </summary>
-    internal static DataRow[] Rows(Project project, string sql, params (string Name, object? Value)[] parameters) => project.DataQuerier.ExecuteTable(sql, project.DataQuerier.CreateParameterCollection(parameters.Select(p => project.DataQuerier.CreateParameter(p.Name, p.Value ?? DBNull.Value)).ToArray())).AsEnumerable().ToArray();
+    internal static DataRow[] Rows(Project project, string sql, params (string Name, object? Value)[] parameters) => project.DataQuerier.ExecuteTable(sql, project.DataQuerier.CreateParameterCollection(parameters.Select(p => project.DataQuerier.CreateParameter(p.Name, p.Value ?? DBNull.Value)).ToArray()))?.AsEnumerable().ToArray() ?? [];
     internal static string Str(DataRow row, string name) => Convert.ToString(row[name]) ?? "";
     /// <summary>
     /// A DBNull value reads as 0.
@@ -520,6 +520,17 @@ public static class TestCaseVersionService
     /// before hashing. Restore writes images under fresh random disk names, so the same picture
     /// stored under another name still gives the same hash and MatchesLiveContent can match.
     /// </summary>
+    /// <summary>
+    /// The attributes of a snapshot and its variants as text to compare: compact JSON, or "Name: Value"
+    /// lines when readable. With effective set, the effective attributes are taken instead of the own ones.
+    /// </summary>
+    public static string Serialize(TestCaseVersionSnapshot snapshot, bool effective, bool readable = false)
+    {
+        var attributes = (effective ? snapshot.EffectiveAttributes : snapshot.Attributes)
+            .Concat(snapshot.Variants.SelectMany(v => effective ? v.EffectiveAttributes : v.Attributes))
+            .Select(a => new { a.Name, a.Value }).OrderBy(a => a.Name, StringComparer.Ordinal).ThenBy(a => a.Value, StringComparer.Ordinal).ToArray();
+        return readable ? string.Join("\n", attributes.Select(a => $"{a.Name}: {a.Value}")) : JsonConvert.SerializeObject(attributes);
+    }
     internal static string Hash(TestCaseVersionSnapshot value)
     {
         var clone = JsonConvert.DeserializeObject<TestCaseVersionSnapshot>(JsonConvert.SerializeObject(value))!;
@@ -572,7 +583,7 @@ public static class TestCaseVersionService
             var item = project.TestCaseManager.GetTestCaseByID(Int(row, "ID")); if (item != null && GetHeadCore(project, item.ID) == null) { using ReleaseReviewTransaction tx = new(project); CaptureCore(item, 0, Guid.NewGuid().ToString(), "", true, null); tx.Commit(); }
         }
     }
-    internal static TestCaseRevision? CaptureCore(TestCase item, int userID, string operationID, string? note, bool baseline, string? restoredFrom, bool recordOperation = false)
+    internal static TestCaseRevision? CaptureCore(TestCase item, int userID, string operationID, string? note, bool baseline, string? restoredFrom = null, bool recordOperation = false)
     {
         Project project = item.Project;
         // A capture must run inside an ambient transaction so that the revision row and its assets

@@ -252,6 +252,12 @@ public sealed class TestCaseVersionRestorePreview
 public sealed class TestCaseVersionException : Exception
 {
     public string Code { get; }
+
+    public TestCaseVersionException(string code)
+        : base(code)
+    {
+        Code = code;
+    }
 }
 
 public sealed class TestCaseVersionRestoreOptions

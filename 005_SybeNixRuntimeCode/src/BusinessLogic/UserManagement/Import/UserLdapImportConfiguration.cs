@@ -615,7 +615,7 @@ namespace SybeNix.Runtime.Code.BusinessLogic.UserManagement.Import
           // Each state is rebuilt from its rule alone, so other state values such as Applied are
           // not carried over from the source.
           this.RoleRules = this.RoleRules
-              .Select(r => new UserLdapRoleRuleState(r.Rule with { Id = Guid.NewGuid(), Enabled = false }))
+              .Select(r => new UserLdapRoleRuleState(r.Rule with { Id = Guid.NewGuid(), Enabled = false }, null, null, false))
               .ToList();
       }
       #endregion

@@ -15,6 +15,14 @@ public static class StatusShareText
         "SybeNix.WebMvcApplication.Localization.StatusShare",
         typeof(StatusShareText).Assembly);
 
+    // The keys the callers name.
+    public const string MailTitle = nameof(MailTitle);
+    public const string MailBody = nameof(MailBody);
+    public const string Target = nameof(Target);
+    public const string Progress = nameof(Progress);
+    public const string Failed = nameof(Failed);
+    public const string TrafficLight = nameof(TrafficLight);
+
     /// <summary>
     /// Returns one generated status-sharing string for the current UI culture.
     /// </summary>

@@ -742,7 +742,7 @@ public sealed class GuestTesterInvitationStore
                 var field = fields[fieldIndex];
                 var normalised = QuickResultRowValues.Normalize(
                     project, field, ParseGuestQuickValue(field, submitted[fieldIndex].Value));
-                if (normalised.Code != QuickResultRowValidationCode.Success)
+                if (normalised.Code != QuickResultCellCode.Succeeded)
                 {
                     throw InvalidQuickResult();
                 }

@@ -81,7 +81,7 @@ public sealed class ReportExportPreviewAttribute : ResultFilterAttribute
         {
             using var workbook = new Workbook(); using var upgraded = new MemoryStream();
             // If loading fails the upgraded stream stays empty and an empty xlsx is previewed.
-            if (workbook.LoadDocument(source, DocumentFormat.Xls)) workbook.SaveDocument(upgraded, DocumentFormat.Xlsx);
+            if (workbook.LoadDocument(source, DevExpress.Spreadsheet.DocumentFormat.Xls)) workbook.SaveDocument(upgraded, DevExpress.Spreadsheet.DocumentFormat.Xlsx);
             upgraded.Position = 0;
             preview = FilePreviewResponse.Read(upgraded, Path.ChangeExtension(fileName, ".xlsx"), "", logger, http.RequestAborted);
         }

@@ -191,7 +191,7 @@ WHERE [ProjectId] = @ProjectId AND [UserId] = @UserId AND [Id] <= @ThroughId",
         /// fields here; the false argument is fixed for every rebuilt entry.
         /// </summary>
         internal NotificationDigestEntry ToEntry() => new(Id,
-            new ProjectNotification((int)RecipientId, (NotificationKind)Kind, (int)ActorId,
+            new ProjectNotification(0, (int)RecipientId, (NotificationKind)Kind, (int)ActorId,
                 (NotificationTargetKind)TargetKind, (int)TargetId,
                 TargetUniqueId is null ? null : Guid.Parse(TargetUniqueId),
                 new DateTime(CreatedUtc, DateTimeKind.Utc),

@@ -9,6 +9,7 @@ using SybeNix.WebMvcApplication.Areas.Project.Code.BusinessLogic.BugTracker;
 using SybeNix.WebMvcApplication.Areas.Project.Code.BusinessLogic.Modules;
 using SybeNix.WebMvcApplication.Areas.Project.Code.BusinessLogic.PerformedTests;
 using SybeNix.WebMvcApplication.Code.AI.Demo;
+using SybeNix.Runtime.Code.BusinessLogic.BugTracker;
 using SybeNix.Runtime.Code.BusinessLogic.Projects.Upgrading;
 using SybeNix.Runtime.Code.BusinessLogic.TestPlansAndRuns.Retesting;
 namespace SybeNix.WebMvcApplication.Code.Scheduling;

@@ -21,6 +21,6 @@ internal sealed class ScheduledLdapSyncJob( AdminAppManager manager, DemoAiBudge
     if ( !job.LdapConfigurationId.HasValue || job.LdapConfigurationId.Value == Guid.Empty )
       throw new InvalidOperationException( "An LDAP configuration is required for scheduled synchronization." );
     // The result of the scheduled run is discarded, so a run counts as done unless it throws.
-    _ = new UserLdapRoleRuleService( project ).RunScheduled( job.LdapConfigurationId.Value, cancel );
+    _ = new UserLdapRoleRuleService( project, null ).RunScheduled( job.LdapConfigurationId.Value, cancel );
   }
 }

@@ -40,6 +40,6 @@ public static class StatusShareFiles
         // Title, names and values are all HTML-encoded because they come from project data.
         if (format == "html") { var b = new StringBuilder("<!doctype html><meta charset=utf-8><title>").Append(WebUtility.HtmlEncode(p.Title)).Append("</title><table>"); foreach (var row in rows) b.Append("<tr><th scope=row>").Append(WebUtility.HtmlEncode(row.Name)).Append("</th><td>").Append(WebUtility.HtmlEncode(row.Value)).Append("</td></tr>"); return Encoding.UTF8.GetBytes(b.Append("</table>").ToString()); }
         // Rows map one-to-one onto the first two columns of the first worksheet.
-        using var workbook = new Workbook(); var sheet = workbook.Worksheets[0]; for (var index = 0; index < rows.Count; index++) { sheet.Cells[index, 0].Value = rows[index].Name; sheet.Cells[index, 1].Value = rows[index].Value; } sheet.Columns[0].WidthInCharacters = 40; sheet.Columns[1].WidthInCharacters = 40; using var output = new MemoryStream(); workbook.SaveDocument(output, DocumentFormat.Xlsx); return output.ToArray();
+        using var workbook = new Workbook(); var sheet = workbook.Worksheets[0]; for (var index = 0; index < rows.Count; index++) { sheet.Cells[index, 0].Value = rows[index].Name; sheet.Cells[index, 1].Value = rows[index].Value; } sheet.Columns[0].WidthInCharacters = 40; sheet.Columns[1].WidthInCharacters = 40; using var output = new MemoryStream(); workbook.SaveDocument(output, DevExpress.Spreadsheet.DocumentFormat.Xlsx); return output.ToArray();
     }
 }

@@ -45,6 +45,8 @@ using LoggingStatus = SybeNix.WebMvcApplication.Code.Logging.WebLoggingStatus;
 
 namespace SybeNix.WebMvcApplication.Areas.Admin.Controllers;
 
+using Project = SybeNix.Runtime.Code.BusinessLogic.Projects.Project;
+
 public sealed partial class AdminController : AdminMvcBaseController
 {
     private AdminInfoViewModel CreateAdminInfoModel()

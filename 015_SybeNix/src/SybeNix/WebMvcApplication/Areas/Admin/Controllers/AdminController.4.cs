@@ -353,7 +353,7 @@ namespace SybeNix.WebMvcApplication.Areas.Admin.Controllers
 
         // A false return is logged at Info level with the Win32 error and is not thrown. The
         // archive simply lacks this channel.
-        if (exported && File.Exists(exportFilePath))
+        if (exported && System.IO.File.Exists(exportFilePath))
         {
           archive.CreateEntryFromFile(exportFilePath, archiveEntryName, CompressionLevel.Fastest);
         }
@@ -559,7 +559,7 @@ namespace SybeNix.WebMvcApplication.Areas.Admin.Controllers
     {
       try
       {
-        File.Delete(archivePath);
+        System.IO.File.Delete(archivePath);
       }
       catch (Exception exception) when (IsExpectedLogFileAccessException(exception))
       {

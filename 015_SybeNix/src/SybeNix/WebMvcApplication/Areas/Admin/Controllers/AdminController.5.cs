@@ -20,6 +20,8 @@ using SybeNix.WebMvcApplication.Localization;
 
 namespace SybeNix.WebMvcApplication.Areas.Admin.Controllers;
 
+using Project = SybeNix.Runtime.Code.BusinessLogic.Projects.Project;
+
 public sealed partial class AdminController : AdminMvcBaseController
 {
     [ValidateAntiForgeryToken]

@@ -18,6 +18,8 @@ using SybeNix.Runtime.Code.BusinessLogic.Projects.Upgrading;
 
 namespace SybeNix.WebMvcApplication.Areas.Admin.Controllers;
 
+using Project = SybeNix.Runtime.Code.BusinessLogic.Projects.Project;
+
 public sealed partial class AdminController : AdminMvcBaseController
 {
     /// <summary>

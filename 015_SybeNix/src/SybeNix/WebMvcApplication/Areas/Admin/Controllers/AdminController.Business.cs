@@ -234,7 +234,7 @@ namespace SybeNix.WebMvcApplication.Areas.Admin.Controllers
 
                     var candidate = new DirectoryInfo(Path.Combine(root, exampleFolderName));
                     if (ServerProjectInfoCentral.IsAllowedProjectFolderPath(candidate)
-                        && File.Exists(Path.Combine(candidate.FullName, exampleFolderName + ".ztproj")))
+                        && System.IO.File.Exists(Path.Combine(candidate.FullName, exampleFolderName + ".ztproj")))
                     {
                         return candidate;
                     }

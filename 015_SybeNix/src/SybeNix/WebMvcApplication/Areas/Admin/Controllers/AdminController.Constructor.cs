@@ -25,6 +25,17 @@ public sealed partial class AdminController
     /// </summary>
     private static readonly ProjectUpgradeProgress UpgradeProgress = new();
 
+    /// <summary>
+    /// The files of the server's log folders: the web log ("garravio-web.log") and its archives,
+    /// and the runtime's own log files.
+    /// </summary>
+    private static readonly string[] ServerLogFilePatterns = ["*.log", "*.txt"];
+
+    /// <summary>
+    /// The logger under the name the AI actions use.
+    /// </summary>
+    private ILogger<AdminController> abus => log;
+
     public AdminController(
         AdminAppManager manager,
         IToastNotification toastNotification,

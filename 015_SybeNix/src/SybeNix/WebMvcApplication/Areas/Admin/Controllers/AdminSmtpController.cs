@@ -106,7 +106,7 @@ public sealed class AdminSmtpController : Controller
         AdminSmtpTestResult result = await _mail.TestDeliveryAsync(recipient.Trim(), cancellationToken);
         // Each failure kind maps to its own message; any unlisted result falls back to the generic
         // failure text.
-        return result == AdminSmtpTestResult.Success
+        return result == AdminSmtpTestResult.Accepted
             ? Notice(AdminRes.SmtpSuccess)
             : Page(
                 error: result switch

@@ -38,7 +38,6 @@ using SybeNix.WebMvcApplication.Areas.Project.Code.Http;
 using SybeNix.WebMvcApplication.Areas.Project.ViewModels.PerformedTests;
 using SybeNix.WebMvcApplication.Areas.Project.ViewModels.TestLibrary;
 using SybeNix.WebMvcApplication.Localization;
-using ElriLin = SybeNix.Runtime.Code.BusinessLogic.TestPlansAndRuns.PlannedTestCases.Synchronizing.BugTrackerApiObjects.Spreadsheet;
 
 namespace SybeNix.WebMvcApplication.Areas.Project.Controllers
 {

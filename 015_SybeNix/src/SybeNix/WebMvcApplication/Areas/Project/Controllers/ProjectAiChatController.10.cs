@@ -9,9 +9,7 @@ using SybeNix.Runtime.Code.BusinessLogic.TestPlansAndRuns.TestPlans;
 using SybeNix.Runtime.Code.BusinessLogic.UserManagement;
 using SybeNix.WebMvcApplication.Areas.Project.Code.Http;
 using SybeNix.WebMvcApplication.Code.Http;
-using TestLogSequenceHtmlView = SybeNix.Runtime.Code.BusinessLogic.TestLogs.Sequence.TestLogSequenceHtmlView;
 using IOPath = System.IO.Path;
-using ApplicationPath = SybeNix.Runtime.Code.BusinessLogic.AccountManagement.AccountProvider.Path;
 
 namespace SybeNix.WebMvcApplication.Areas.Project.Controllers;
 

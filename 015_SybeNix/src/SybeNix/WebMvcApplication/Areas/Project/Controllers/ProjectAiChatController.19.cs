@@ -4,8 +4,6 @@ using System.Text.Json;
 using DevExpress.XtraRichEdit.API.Native;
 using RuntimeWebMain.AI.Capabilities;
 using RuntimeWebMain.AI.QualityLenses;
-using QualityLensMetadataDefinition = RuntimeWebMain.AI.QualityLenses.QualityLensMetadataDefinition;
-using QualityLensQuestionDefinition = RuntimeWebMain.AI.QualityLenses.QualityLensQuestionDefinition;
 using Microsoft.AspNetCore.Authorization;
 using Microsoft.AspNetCore.DataProtection;
 using Microsoft.AspNetCore.Http.Features;
@@ -44,7 +42,6 @@ using SybeNix.WebMvcApplication.Models;
 using SybeNix.WebMvcApplication.ViewModels;
 using System.Data;
 using Microsoft.AspNetCore.Http.HttpResults;
-using SybeNix.WebMvcApplication.Code.Base;
 using DevExpress.Office;
 
 namespace SybeNix.WebMvcApplication.Areas.Project.Controllers;

@@ -10,7 +10,6 @@ using Ralvenor.VoyagerLibrary.Core.Tools;
 using SybeNix.Runtime.Code.BusinessLogic.Projects;
 using SybeNix.Runtime.Code.BusinessLogic.Requirements.Models;
 using SybeNix.Runtime.Code.BusinessLogic.UserManagement;
-using RuntimeToastMessenger = SybeNix.Runtime.Code.BusinessLogic.Secondary.MessageNotifier.ToastMessenger;
 using SybeNix.WebMvcApplication.Areas.Project.Code.Http;
 namespace SybeNix.WebMvcApplication.Areas.Project.Controllers;
 

@@ -17,6 +17,8 @@ using SybeNix.WebMvcApplication.Localization;
 
 namespace SybeNix.WebMvcApplication.Areas.Project.Controllers;
 
+using Project = SybeNix.Runtime.Code.BusinessLogic.Projects.Project;
+
 public sealed partial class ProjectUsersController : ProjectMvcBaseController {
 	/// <summary>
 	/// Returns the selectable values of one bug tracker setting for a target user, sorted by their

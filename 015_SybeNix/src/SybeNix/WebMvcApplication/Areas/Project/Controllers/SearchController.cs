@@ -169,8 +169,8 @@ namespace SybeNix.WebMvcApplication.Areas.Project.Controllers
                     WebUiRes.UiLink_AA9460F2
                 ),
                     item => Url.Action(
-                        actionName: "Details",
-                        controllerName: "TestCase",
+                        action: "Details",
+                        controller: "TestCase",
                         new { area = "Project", id = item.ElementId }
                     ),
                     Resources.TestCaseRes.NotTested
@@ -1012,8 +1012,8 @@ namespace SybeNix.WebMvcApplication.Areas.Project.Controllers
             return factoredObject switch
             {
                 PlannedTestCaseVariant plannedCaseVariant => Url.Action(
-                    actionName: "Details",
-                    controllerName: "TestCase",
+                    action: "Details",
+                    controller: "TestCase",
                     new
                     {
                         area = "Project",
@@ -1023,8 +1023,8 @@ namespace SybeNix.WebMvcApplication.Areas.Project.Controllers
                 PlannedTestCase plannedCase => plannedCase.PrimaryVariant == null
                     ? null
                     : Url.Action(
-                        actionName: "Details",
-                        controllerName: "TestCase",
+                        action: "Details",
+                        controller: "TestCase",
                         new
                         {
                             area = "Project",
@@ -1034,8 +1034,8 @@ namespace SybeNix.WebMvcApplication.Areas.Project.Controllers
                 PlannedTestCaseResultItem plannedResult => plannedResult.PlannedTestCase.PrimaryVariant == null
                     ? null
                     : Url.Action(
-                        actionName: "Details",
-                        controllerName: "TestCase",
+                        action: "Details",
+                        controller: "TestCase",
                         new
                         {
                             area = "Project",
@@ -1044,8 +1044,8 @@ namespace SybeNix.WebMvcApplication.Areas.Project.Controllers
                     ),
 
                 TestRun testRun => Url.Action(
-                    actionName: "Details",
-                    controllerName: "TestRun",
+                    action: "Details",
+                    controller: "TestRun",
                     new
                     {
                         area = "Project",
@@ -1057,8 +1057,8 @@ namespace SybeNix.WebMvcApplication.Areas.Project.Controllers
                     ? null
                     : testCaseVariant.Project.Settings.UseTestVariants
                         ? Url.Action(
-                            actionName: "Case",
-                            controllerName: "TestLibrary",
+                            action: "Case",
+                            controller: "TestLibrary",
                             new
                             {
                                 area = "Project",
@@ -1067,8 +1067,8 @@ namespace SybeNix.WebMvcApplication.Areas.Project.Controllers
                             }
                         )
                         : Url.Action(
-                            actionName: "Case",
-                            controllerName: "TestLibrary",
+                            action: "Case",
+                            controller: "TestLibrary",
                             new
                             {
                                 area = "Project",
@@ -1077,8 +1077,8 @@ namespace SybeNix.WebMvcApplication.Areas.Project.Controllers
                         ),
 
                 TestCase testCase => Url.Action(
-                    actionName: "Case",
-                    controllerName: "TestLibrary",
+                    action: "Case",
+                    controller: "TestLibrary",
                     new
                     {
                         area = "Project",
@@ -1087,8 +1087,8 @@ namespace SybeNix.WebMvcApplication.Areas.Project.Controllers
                 ),
 
                 Unit unit => Url.Action(
-                    actionName: "Unit",
-                    controllerName: "TestLibrary",
+                    action: "Unit",
+                    controller: "TestLibrary",
                     new
                     {
                         area = "Project",
@@ -1097,8 +1097,8 @@ namespace SybeNix.WebMvcApplication.Areas.Project.Controllers
                 ),
 
                 ReqFolder folder => Url.Action(
-                    actionName: "Folder",
-                    controllerName: "Requirements",
+                    action: "Folder",
+                    controller: "Requirements",
                     new
                     {
                         area = "Project",
@@ -1107,8 +1107,8 @@ namespace SybeNix.WebMvcApplication.Areas.Project.Controllers
                 ),
 
                 ReqDocument document => Url.Action(
-                    actionName: "Document",
-                    controllerName: "Requirements",
+                    action: "Document",
+                    controller: "Requirements",
                     new
                     {
                         area = "Project",
@@ -1117,8 +1117,8 @@ namespace SybeNix.WebMvcApplication.Areas.Project.Controllers
                 ),
 
                 ReqChapter chapter => Url.Action(
-                    actionName: "Chapter",
-                    controllerName: "Requirements",
+                    action: "Chapter",
+                    controller: "Requirements",
                     new
                     {
                         area = "Project",

@@ -17,7 +17,6 @@ using Microsoft.AspNetCore.Mvc;
 using Microsoft.Extensions.DependencyInjection;
 using Microsoft.Extensions.Logging;
 using SybeNix.WebMvcApplication.ViewModels;
-using static SybeNix.WebMvcApplication.Areas.Project.Code.Http.ProjectMvcResponseFactory;
 
 namespace SybeNix.WebMvcApplication.Areas.Project.Controllers;
 

@@ -74,9 +74,9 @@ namespace SybeNix.WebMvcApplication.Areas.Project.Controllers
       string ResourceName,
       string CsvColumnName,
       string DocumentColumnName,
-      bool IsAttributes,
-      bool IsQuickRows,
-      bool IsHtmlColumn)
+      bool IsAttributes = false,
+      bool IsQuickRows = false,
+      bool IsHtmlColumn = false)
     {
       public string GetColumnName(TestLibraryUniversalExportMode mode)
       {

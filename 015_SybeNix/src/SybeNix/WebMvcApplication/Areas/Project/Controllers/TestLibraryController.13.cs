@@ -4,7 +4,6 @@ using System.Text.Encodings.Web;
 using System.Text.Json.Serialization;
 using DevExtreme.AspNet.Data;
 using DevExtreme.AspNet.Data.ResponseModel;
-using DevExpress.Data.Filtering;
 using DevExpress.XtraPrinting;
 using DevExpress.XtraReports.UI;
 using Microsoft.AspNetCore.Authorization;

@@ -32,13 +32,10 @@ using SybeNix.WebMvcApplication.Localization;
 using Microsoft.AspNetCore.Authorization;
 using Microsoft.AspNetCore.Mvc;
 
-using AppLogging = Ralvenor.VoyagerLibrary.Core.ApplicationLayer.Logging;
 using PicklistEntry = System.Collections.Generic.KeyValuePair<long, string>;
 using UserInfo = System.Collections.Generic.KeyValuePair<long, string>;
 using SeverityInfo = System.Collections.Generic.KeyValuePair<long, string>;
 using TestCaseInfo = System.Collections.Generic.KeyValuePair<long, string>;
-using ProjectTestRunRecord = System.ValueTuple<int, long, string, System.DateTime, SybeNix.WebMvcApplication.ViewModels.Services.TestCaseExecutionViewModel.ProjectTestRunResult>;
-using ExecutionHistoryData = System.ValueTuple<int, string, System.DateTime, string, System.Collections.Generic.List<SybeNix.WebMvcApplication.ViewModels.Services.TestCaseExecutionViewModel.ProjectTestRunResult>, System.Collections.Generic.List<int>>;
 
 namespace SybeNix.WebMvcApplication.Areas.Project.Controllers
 {

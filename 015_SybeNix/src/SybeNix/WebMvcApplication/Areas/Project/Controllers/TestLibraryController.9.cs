@@ -36,7 +36,6 @@ using SybeNix.WebMvcApplication.Areas.Project.ViewModels.UserManagement;
 using SybeNix.WebMvcApplication.Areas.Project.ViewModelHelpers.TestLibrary;
 using SybeNix.WebMvcApplication.Localization;
 using TestCase = SybeNix.Runtime.Code.BusinessLogic.TestUnitsAndCases.TestCases.TestCase;
-using TestCaseExcelExportImport = SybeNix.WebMvcApplication.Areas.Project.Code.BusinessLogic.TestUnitsAndCases.TestCases.TestCaseExcelExportImport;
 using TestUnit = SybeNix.Runtime.Code.BusinessLogic.TestUnitsAndCases.TestUnits.TestUnit;
 
 namespace SybeNix.WebMvcApplication.Areas.Project.Controllers

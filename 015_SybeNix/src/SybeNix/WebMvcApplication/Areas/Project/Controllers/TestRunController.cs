@@ -28,7 +28,6 @@ using SybeNix.WebMvcApplication.Areas.Project.ViewModels.TestLibrary;
 using SybeNix.WebMvcApplication.Areas.Project.ViewModelHelpers.TestLibrary;
 using SybeNix.WebMvcApplication.Areas.Project.ViewModelHelpers.TestRun;
 using SybeNix.WebMvcApplication.Localization;
-using NToastNotifyHelper = SybeNix.WebMvcApplication.Areas.Project.Code.Helper.NToastNotifyHelper;
 
 namespace SybeNix.WebMvcApplication.Areas.Project.Controllers
 {

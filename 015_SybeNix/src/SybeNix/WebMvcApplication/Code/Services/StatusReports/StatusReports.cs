@@ -123,7 +123,7 @@ internal sealed class StatusReportSubscriptions(
             "status-report",
             "status-report",
             project.UniqueID.ToString("D"),
-            CreatorUniqueId: null,
+            LdapConfigurationId: null,
             prepared.Cron,
             prepared.Input.TimeZoneId,
             true,

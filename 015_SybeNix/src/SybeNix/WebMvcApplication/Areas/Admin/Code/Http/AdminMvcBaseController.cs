@@ -39,6 +39,11 @@ public abstract class AdminMvcBaseController(
         }
     }
 
+    // For actions whose branches return different kinds of results.
+    protected Task<IActionResult> DoCallExceptionWrapped(Func<Task<IActionResult>> func) => DoCallExceptionWrapped<IActionResult>(func);
+
+    protected IActionResult DoCallExceptionWrapped(Func<IActionResult> func) => DoCallExceptionWrapped<IActionResult>(func);
+
     protected T DoCallExceptionWrapped<T>(Func<T> func) where T : IActionResult
     {
         try

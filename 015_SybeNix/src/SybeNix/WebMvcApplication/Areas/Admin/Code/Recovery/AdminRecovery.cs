@@ -152,9 +152,9 @@ internal sealed class AdminSmtpConfiguration {
   internal bool LegacyPlainRelay { get; init; }
   internal static AdminSmtpConfiguration FromHost(SmtpSettings settings) {
     var security=settings.UseSsl==false ? AdminSmtpSecurity.None : AdminSmtpSecurity.ImplicitTls;
-    var authentication=string.IsNullOrEmpty(settings.UserName) ? AdminSmtpAuthentication.Anonymous : AdminSmtpAuthentication.Password;
-    if(settings.Security!=null && !Enum.TryParse(settings.Security,true,out security)) security=(AdminSmtpSecurity)-1;
-    if(settings.Authentication!=null && !Enum.TryParse(settings.Authentication,true,out authentication)) authentication=(AdminSmtpAuthentication)-1;
+    var authentication=string.IsNullOrEmpty(settings.UserName) ? AdminSmtpAuthentication.None : AdminSmtpAuthentication.Password;
+    if(settings.Security!=null && !Enum.TryParse(settings.Security,true,out security)) security=(AdminSmtpSecurity)(-1);
+    if(settings.Authentication!=null && !Enum.TryParse(settings.Authentication,true,out authentication)) authentication=(AdminSmtpAuthentication)(-1);
     return new AdminSmtpConfiguration {
       Host=settings.Host,
       Port=settings.Port==0 ? security==AdminSmtpSecurity.ImplicitTls ? 465 : 587 : settings.Port,

@@ -25,6 +25,8 @@ using SybeNix.WebMvcApplication.Areas.Client.Code.BusinessLogic.Projects;
 
 namespace SybeNix.WebMvcApplication.Areas.Admin.Code.RestoreDrill;
 
+using Project = SybeNix.Runtime.Code.BusinessLogic.Projects.Project;
+
 public sealed record RestoreDrillResult(
     bool Passed,
     string Code,

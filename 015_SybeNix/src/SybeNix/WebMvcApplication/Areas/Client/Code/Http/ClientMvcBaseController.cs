@@ -99,6 +99,9 @@ public abstract class ClientMvcBaseController : Controller
         }
     }
 
+    // For actions whose branches return different kinds of results.
+    protected IActionResult DoCallExceptionWrapped(Func<IActionResult> func) => DoCallExceptionWrapped<IActionResult>(func);
+
     /// <summary>
     /// Synchronous counterpart with the same log-and-rethrow rule.
     /// </summary>

@@ -13,6 +13,8 @@ using SybeNix.WebMvcApplication.Areas.Project.ViewModels.TestRun;
 
 namespace SybeNix.WebMvcApplication.Areas.Project.ViewModelHelpers.Home;
 
+using TestRun = SybeNix.Runtime.Code.BusinessLogic.TestPlansAndRuns.TestRuns.TestRun;
+
 /// <summary>
 /// Builds the home "my work" summary: counts of all open test runs and reviews, plus a short
 /// preview of each.

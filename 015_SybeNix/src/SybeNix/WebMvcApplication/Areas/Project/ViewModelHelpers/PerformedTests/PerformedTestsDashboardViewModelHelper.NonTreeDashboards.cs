@@ -13,6 +13,8 @@ using SybeNix.Runtime.Code.Helper;
 
 namespace SybeNix.WebMvcApplication.Areas.Project.ViewModelHelpers.PerformedTests
 {
+	using TestRun = SybeNix.Runtime.Code.BusinessLogic.TestPlansAndRuns.TestRuns.TestRun;
+
 	public sealed partial class PerformedTestsDashboardViewModelHelper
 	{
 		/// <summary>

@@ -21,6 +21,8 @@ using SybeNix.WebMvcApplication.Localization;
 
 namespace SybeNix.WebMvcApplication.Areas.Project.ViewModelHelpers.TestLibrary;
 
+using ProjectSettings = SybeNix.Runtime.Code.BusinessLogic.Projects.Settings.ProjectSettings;
+
 public sealed class TestLibraryTreeViewModelHelper
 {
 	private SybeNix.Runtime.Code.BusinessLogic.Projects.Project _project;

@@ -22,7 +22,7 @@ internal sealed class ProjectCreationDefaultsStore
 	}
 
 	/// <summary>Reads the edit model and password blob; the plaintext browser model never receives a retained password.</summary>
-	internal (AdminProjectCreationDefaultsModel Form, string ProtectedPassword) Read()
+	internal (AdminProjectCreationDefaultsModel defaults, string ProtectedPassword) Read()
 	{
 		string? stored = AdminDatabaseSettingsManager.GetValue(SettingsKey);
 		if (stored == null)

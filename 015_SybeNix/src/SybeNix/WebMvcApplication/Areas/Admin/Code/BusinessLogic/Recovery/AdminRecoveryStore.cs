@@ -31,11 +31,14 @@ public sealed class AdminRecoveryStore
         _time = time;
     }
 
-    public (string? Confirmed, string? Pending) GetAddress()
+    /// <summary>
+    /// Effective is the address mail goes to: the confirmed one; a pending one is not used yet.
+    /// </summary>
+    public (string? Confirmed, string? Pending, string? Effective) GetAddress()
     {
         using SqliteConnection db = _connection();
         var state = ReadState(db);
-        return (state.Confirmed, state.Pending);
+        return (state.Confirmed, state.Pending, state.Confirmed);
     }
 
     public AdminRecoveryDelivery? BeginConfirmation(string email, string currentPassword)

@@ -1,5 +1,3 @@
 namespace SybeNix.WebMvcApplication.Areas.Project.Code.BusinessLogic.Modules;
 
-public sealed class TestLibraryBugTrackerListValueViewModel
-{
-}
+public sealed record TestLibraryBugTrackerListValueViewModel(string Key, string Value);

@@ -1,4 +1,3 @@
-using DevExpress.DataProcessing;
 using System.Collections.Concurrent;
 using System.Text.Json;
 using SybeNix.Runtime.Code.BusinessLogic.Base;
@@ -6,7 +5,6 @@ using SybeNix.Runtime.Code.BusinessLogic.Projects;
 using SybeNix.Runtime.Code.BusinessLogic.TestPlansAndRuns.PlannedTestCases;
 using SybeNix.Runtime.Code.BusinessLogic.TestPlansAndRuns.PlannedTestUnits;
 using SybeNix.Runtime.Code.BusinessLogic.TestPlansAndRuns.TestPlans;
-using static SybeNix.WebMvcApplication.Areas.Project.Code.BusinessLogic.PerformedTests.PlannedTestContentOperations;
 
 namespace SybeNix.WebMvcApplication.Areas.Project.Code.BusinessLogic.PerformedTests {
 	/// <summary>

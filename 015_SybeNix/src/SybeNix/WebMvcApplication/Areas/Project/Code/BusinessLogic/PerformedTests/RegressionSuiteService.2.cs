@@ -1,4 +1,3 @@
-using DevExpress.Data.Filtering;
 using Ralvenor.VoyagerLibrary.Core.Logging;
 using SybeNix.Runtime.Code.BusinessLogic.TestPlansAndRuns;
 using SybeNix.Runtime.Code.BusinessLogic.TestPlansAndRuns.Retesting;

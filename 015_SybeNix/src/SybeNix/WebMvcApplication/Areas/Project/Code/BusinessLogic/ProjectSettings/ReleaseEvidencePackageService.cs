@@ -7,6 +7,7 @@ using System.Text.Json.Serialization;
 using SybeNix.Runtime.Code.BusinessLogic.Projects.ReleaseContexts.Acceptance;
 using SybeNix.Runtime.Code.BusinessLogic.Projects.ReleaseContexts.Comparison;
 using SybeNix.Runtime.Code.BusinessLogic.UserManagement;
+using SybeNix.WebMvcApplication.Areas.Project.Code.BusinessLogic.ReleaseEvidence;
 using SybeNix.WebMvcApplication.Areas.Project.ViewModels.ReleaseReview;
 using SybeNix.WebMvcApplication.Localization;
 

@@ -173,7 +173,7 @@ public sealed class RequirementStructureService
             return new RequirementStructureResult<ReqFolder>(
                 RequirementStructureCode.Unchanged,
                 source,
-                Changed: false);
+                WasChanged: false);
         }
 
         source.ParentFolder = target;
@@ -206,7 +206,7 @@ public sealed class RequirementStructureService
             return new RequirementStructureResult<ReqDocument>(
                 RequirementStructureCode.Unchanged,
                 source,
-                Changed: false);
+                WasChanged: false);
         }
 
         source.Folder = target;
@@ -255,7 +255,7 @@ public sealed class RequirementStructureService
             return new RequirementStructureResult<ReqChapter>(
                 RequirementStructureCode.Unchanged,
                 source,
-                Changed: false);
+                WasChanged: false);
         }
 
         source.ParentChapter = targetChapter;
@@ -549,7 +549,7 @@ public sealed class RequirementStructureService
         // never reports Denied.
         if (source.ID == target.ID)
         {
-            return new RequirementStructureResult<ReqFolder>(RequirementStructureCode.Unchanged, source, Changed: false);
+            return new RequirementStructureResult<ReqFolder>(RequirementStructureCode.Unchanged, source, WasChanged: false);
         }
 
         var parent = target.ParentFolder;
@@ -586,7 +586,7 @@ public sealed class RequirementStructureService
         // index 1 both times.
         if (parentChanged is false && oldPosition == newPosition)
         {
-            return new RequirementStructureResult<ReqFolder>(RequirementStructureCode.Unchanged, source, Changed: false);
+            return new RequirementStructureResult<ReqFolder>(RequirementStructureCode.Unchanged, source, WasChanged: false);
         }
 
         // After a cross-parent drop, the new siblings are stored in drop order and the old
@@ -609,7 +609,7 @@ public sealed class RequirementStructureService
     {
         if (source.ID == target.ID)
         {
-            return new RequirementStructureResult<ReqDocument>(RequirementStructureCode.Unchanged, source, Changed: false);
+            return new RequirementStructureResult<ReqDocument>(RequirementStructureCode.Unchanged, source, WasChanged: false);
         }
 
         var parent = target.Folder;
@@ -634,7 +634,7 @@ public sealed class RequirementStructureService
         var newPosition = ordered.FindIndex(item => item.ID == source.ID);
         if (parentChanged is false && oldPosition == newPosition)
         {
-            return new RequirementStructureResult<ReqDocument>(RequirementStructureCode.Unchanged, source, Changed: false);
+            return new RequirementStructureResult<ReqDocument>(RequirementStructureCode.Unchanged, source, WasChanged: false);
         }
 
         StoreReorderedExtended(ordered.Cast<SybeNix.Runtime.Code.BusinessLogic.OrderPositions.IOrderPositionExtended>());
@@ -655,7 +655,7 @@ public sealed class RequirementStructureService
     {
         if (source.ID == target.ID)
         {
-            return new RequirementStructureResult<ReqChapter>(RequirementStructureCode.Unchanged, source, Changed: false);
+            return new RequirementStructureResult<ReqChapter>(RequirementStructureCode.Unchanged, source, WasChanged: false);
         }
 
         var document = target.Document;
@@ -697,7 +697,7 @@ public sealed class RequirementStructureService
         var newPosition = ordered.FindIndex(item => item.ID == source.ID);
         if (parentChanged is false && oldPosition == newPosition)
         {
-            return new RequirementStructureResult<ReqChapter>(RequirementStructureCode.Unchanged, source, Changed: false);
+            return new RequirementStructureResult<ReqChapter>(RequirementStructureCode.Unchanged, source, WasChanged: false);
         }
 
         StoreReorderedExtended(ordered.Cast<SybeNix.Runtime.Code.BusinessLogic.OrderPositions.IOrderPositionExtended>());

@@ -1,4 +1,3 @@
-using MetaTemplateData = SybeNix.Runtime.Code.Managers.Model.MetaTemplateData;
 
 namespace SybeNix.WebMvcApplication.Areas.Project.Code.BusinessLogic.ResultFeedback;
 

@@ -521,7 +521,7 @@ namespace SybeNix.WebMvcApplication.Areas.ReportDesigner.Code.BusinessLogic.Repo
             };
         }
 
-        public string CopyToProject(string token, string? requestedName)
+        public string CopyToProject(string token, string? requestedName = null)
         {
             var session = this.wlb.GetRequiredSession();
             FileInfo source = ResolvePath(session.Project, token, out _);

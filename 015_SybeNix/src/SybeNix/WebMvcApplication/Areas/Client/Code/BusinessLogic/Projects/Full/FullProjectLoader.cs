@@ -8,6 +8,8 @@ using SybeNix.WebMvcApplication.Areas.Client.Code.BusinessLogic.AppHostNew;
 
 namespace SybeNix.WebMvcApplication.Areas.Client.Code.BusinessLogic.Projects.Full
 {
+    using Project = SybeNix.Runtime.Code.BusinessLogic.Projects.Project;
+
     /// <summary>
     /// Opens a test project from its folder together with a freshly initialized host, keyed either
     /// by project unique ID or by folder path.

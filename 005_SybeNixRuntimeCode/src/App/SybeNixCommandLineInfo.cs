@@ -1,0 +1,54 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using SybeNix.Runtime.Code.AppHost;
+
+namespace SybeNix.Runtime.Code.App
+{
+    /// <summary>
+    /// The program's command line, e.g. "sybenix-scheduler -recalculate &lt;path to project&gt;":
+    /// flags ("-recalculate"), name/value pairs ("-language=de") and the first plain argument as
+    /// the project path. Empty for a host that does not want its command line parsed.
+    /// </summary>
+    public sealed class SybeNixCommandLineInfo
+    {
+        private readonly List<string> _flags = new List<string>();
+        private readonly List<KeyValuePair<string, string>> _nameValuePairs = new List<KeyValuePair<string, string>>();
+
+        public SybeNixCommandLineInfo(RuntimeAppBaseHost host)
+        {
+            var args = host.WantParseCommandLine ? Environment.GetCommandLineArgs().Skip(1) : Enumerable.Empty<string>();
+            foreach (var arg in args)
+            {
+                if (arg.StartsWith("-", StringComparison.Ordinal))
+                {
+                    var text = arg.TrimStart('-');
+                    var separator = text.IndexOf('=');
+                    if (separator > 0)
+                        _nameValuePairs.Add(new KeyValuePair<string, string>(text.Substring(0, separator), text.Substring(separator + 1)));
+                    else
+                        _flags.Add(text);
+                }
+                else if (ProjectFileOrFolderPath == null)
+                {
+                    ProjectFileOrFolderPath = arg;
+                }
+            }
+        }
+
+        public string ProjectFileOrFolderPath { get; }
+
+        public IEnumerable<KeyValuePair<string, string>> NameValuePairs => _nameValuePairs;
+
+        public bool IsPortable => HasFlag("portable");
+
+        public string Language2 => getValue("language");
+
+        public string AlternativeCurrentUserStorageBaseFolderPath => getValue("alternativeCurrentUserStorageBaseFolderPath");
+
+        public bool HasFlag(string flag) => _flags.Any(f => string.Equals(f, flag, StringComparison.OrdinalIgnoreCase));
+
+        private string getValue(string name) =>
+            _nameValuePairs.FirstOrDefault(p => string.Equals(p.Key, name, StringComparison.OrdinalIgnoreCase)).Value;
+    }
+}

@@ -1,5 +1,0 @@
-namespace SybeNix.WebMvcApplication.Areas.Project.Code.BusinessLogic.ProjectSettings;
-
-public sealed class AllowedTestEnvironmentSettingsService
-{
-}

@@ -1,5 +1,0 @@
-namespace SybeNix.WebMvcApplication.Areas.Project.Code.BusinessLogic.Reports;
-
-public sealed class ProjectGuiSettingItem
-{
-}

@@ -1,5 +1,0 @@
-namespace SybeNix.WebMvcApplication.Areas.Project.Code.BusinessLogic.UserManagement;
-
-public sealed class DorbevanValue
-{
-}

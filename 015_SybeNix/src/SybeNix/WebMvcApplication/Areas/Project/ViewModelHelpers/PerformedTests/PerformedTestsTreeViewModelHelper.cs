@@ -1,5 +1,0 @@
-namespace SybeNix.WebMvcApplication.Areas.Project.ViewModelHelpers.PerformedTests;
-
-public sealed class PerformedTestsTreeViewModelHelper
-{
-}

@@ -1,5 +1,0 @@
-namespace SybeNix.WebMvcApplication.Areas.Project.ViewModels.Home;
-
-public sealed class WebUserTool
-{
-}
