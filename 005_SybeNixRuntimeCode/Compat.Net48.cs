@@ -147,6 +147,14 @@ namespace SybeNix.Runtime
             public static bool TryParseExact(ReadOnlySpan<char> input, string format, out Guid result) => Guid.TryParseExact(input.ToString(), format, out result);
         }
 
+        public static bool Remove<TKey, TValue>(this SortedDictionary<TKey, TValue> dictionary, TKey key, out TValue value) =>
+            dictionary.TryGetValue(key, out value) && dictionary.Remove(key);
+
+        extension(System.Text.Encoding encoding)
+        {
+            public ReadOnlySpan<byte> Preamble => encoding.GetPreamble();
+        }
+
         public static string[] Split(this string s, char separator, StringSplitOptions options) => s.Split(new[] { separator }, options);
 
         public static string ReplaceLineEndings(this string s, string replacementText) =>
@@ -310,6 +318,36 @@ namespace System.Collections.Generic
         public IEnumerator<T> GetEnumerator() => _set.GetEnumerator();
 
         IEnumerator IEnumerable.GetEnumerator() => _set.GetEnumerator();
+    }
+
+    /// <summary>
+    /// The .NET 6 priority queue, lowest priority first, as far as callers use it.
+    /// </summary>
+    internal sealed class PriorityQueue<TElement, TPriority>
+    {
+        private readonly SortedDictionary<TPriority, Queue<TElement>> _queues = new SortedDictionary<TPriority, Queue<TElement>>();
+
+        public void Enqueue(TElement element, TPriority priority)
+        {
+            if (!_queues.TryGetValue(priority, out var queue))
+                _queues[priority] = queue = new Queue<TElement>();
+            queue.Enqueue(element);
+        }
+
+        public bool TryDequeue(out TElement element, out TPriority priority)
+        {
+            foreach (var pair in _queues)
+            {
+                element = pair.Value.Dequeue();
+                priority = pair.Key;
+                if (pair.Value.Count == 0) _queues.Remove(pair.Key);
+                return true;
+            }
+
+            element = default!;
+            priority = default!;
+            return false;
+        }
     }
 }
 #endif

@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using SybeNix.Runtime.Code.AppHost;
+using ZetaShortPaths;
 
 namespace SybeNix.Runtime.Code.App
 {
@@ -31,12 +32,12 @@ namespace SybeNix.Runtime.Code.App
                 }
                 else if (ProjectFileOrFolderPath == null)
                 {
-                    ProjectFileOrFolderPath = arg;
+                    ProjectFileOrFolderPath = new ZspFileOrDirectoryInfo(arg);
                 }
             }
         }
 
-        public string ProjectFileOrFolderPath { get; }
+        public ZspFileOrDirectoryInfo ProjectFileOrFolderPath { get; }
 
         public IEnumerable<KeyValuePair<string, string>> NameValuePairs => _nameValuePairs;
 

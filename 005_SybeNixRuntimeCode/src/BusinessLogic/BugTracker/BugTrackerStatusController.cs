@@ -40,8 +40,9 @@ public class BugTrackerStatusController
         BugTrackerRefreshAllResult batchResult = new BugTrackerRefreshAllResult();
         batchResult.Errors = new List<BugTrackerOneSyncError>();
 
-        // A disabled module yields an empty result with all counts zero, not an error.
-        if (bugTrackerModule.IsEnabled)
+        // A disabled or missing module (hosts without one) yields an empty result with all counts
+        // zero, not an error.
+        if (bugTrackerModule?.IsEnabled == true)
         {
             // Every callback returns CancelMode.None, so the whole iteration stops only through
             // the cancelable, not through a callback's return value.

@@ -7,5 +7,7 @@ public enum ProjectLoadMode
 {
     Normal,
 
-    Quick
+    Quick,
+
+    Default = Normal
 }

@@ -385,15 +385,35 @@ namespace SybeNix.Runtime.Code.BusinessLogic.Projects.Upgrading
             return false;
         }
 
+        /// <summary>
+        /// Attachments kept in the database or linked to a file.
+        /// </summary>
         [Obfuscation(Exclude = true)]
         private object performUpdateToVersion140()
         {
+            foreach (var definition in new[]
+                     {
+                         Tuple.Create("ImportedFromFilePath", "NVARCHAR(1000)"),
+                         Tuple.Create("IsDynamicallyLinked", "BIT"),
+                         Tuple.Create("LinkedToFilePath", "NVARCHAR(1000)"),
+                         Tuple.Create("Content", "VARBINARY(MAX)"),
+                         Tuple.Create("Type", "INTEGER"),
+                     })
+            {
+                if (!_project.DataQuerier.ContainsTableColumn("[Attachments]", "[" + definition.Item1 + "]"))
+                    _project.DataQuerier.ExecuteNonQuery("ALTER TABLE [dbo].[Attachments] ADD [" + definition.Item1 + "] " + definition.Item2 + " NULL");
+            }
             return false;
         }
 
+        /// <summary>
+        /// The review state an item had before each review.
+        /// </summary>
         [Obfuscation(Exclude = true)]
         private object performUpdateToVersion141()
         {
+            if (!_project.DataQuerier.ContainsTableColumn("[ReviewHistory]", "[PreviousReviewState]"))
+                _project.DataQuerier.ExecuteNonQuery("ALTER TABLE [dbo].[ReviewHistory] ADD [PreviousReviewState] INTEGER NULL");
             return false;
         }
 
@@ -601,9 +621,33 @@ namespace SybeNix.Runtime.Code.BusinessLogic.Projects.Upgrading
             return false;
         }
 
+        /// <summary>
+        /// Exploratory testing: sessions of a test plan, their entries and evidence.
+        /// </summary>
         [Obfuscation(Exclude = true)]
         private object performUpdateToVersion182()
         {
+            // The keys between the tables are added only together with the tables.
+            bool created = false;
+            foreach (string tableScript in ExploratoryTestingSchema.Tables)
+            {
+                string tableName = tableScript.Split('[')[1].Split(']')[0];
+                if (!_project.DataQuerier.ContainsTable(tableName))
+                {
+                    _project.DataQuerier.ExecuteNonQuery(tableScript);
+                    created = true;
+                }
+            }
+            if (created)
+            {
+                foreach (string foreignKey in ExploratoryTestingSchema.ForeignKeys)
+                    _project.DataQuerier.ExecuteNonQuery(foreignKey);
+            }
+            foreach (string indexScript in ExploratoryTestingSchema.Indexes)
+            {
+                if (!_project.DataQuerier.ContainsIndex("[" + indexScript.Split('[')[2].Split(']')[0] + "]", "[" + indexScript.Split('[')[1].Split(']')[0] + "]"))
+                    _project.DataQuerier.ExecuteNonQuery(indexScript);
+            }
             return false;
         }
 
@@ -620,9 +664,18 @@ namespace SybeNix.Runtime.Code.BusinessLogic.Projects.Upgrading
             return false;
         }
 
+        /// <summary>
+        /// Library baselines: captured states of the test library with their assets.
+        /// </summary>
         [Obfuscation(Exclude = true)]
         private object performUpdateToVersion191()
         {
+            foreach (string tableScript in LibraryBaselinesSchema.Tables)
+            {
+                string tableName = tableScript.Split('[')[1].Split(']')[0];
+                if (!_project.DataQuerier.ContainsTable(tableName))
+                    _project.DataQuerier.ExecuteNonQuery(tableScript);
+            }
             return false;
         }
 

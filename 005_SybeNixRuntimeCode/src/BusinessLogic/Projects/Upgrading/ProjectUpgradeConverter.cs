@@ -620,18 +620,18 @@ public sealed partial class ProjectUpgradeConverter : IDisposable
                         [ID] INTEGER NOT NULL,
                         [ObjectID] INTEGER,
                         [ObjectType] NVARCHAR(250),
-                        [GroupNumber] INTEGER,
+                        [GroupID] INTEGER,
                         [AllowedPermissions] INTEGER NOT NULL,
                         [DeniedPermissions] INTEGER NOT NULL
                     )");
             // Allows only one permission row per object, type and group.
             _project.DataQuerier.ExecuteNonQuery(@"CREATE UNIQUE INDEX [IX_ObjectPermissions_ObjectIDObjectTypeGroupID]
                     ON [ObjectPermissions]
-                    ([ObjectID] ,[ObjectType] ,[GroupNumber])");
+                    ([ObjectID] ,[ObjectType] ,[GroupID])");
             // Deleting or renumbering a user group cascades to its object permission rows.
             _project.DataQuerier.ExecuteNonQuery(@"ALTER TABLE [dbo].[ObjectPermissions]
                     ADD CONSTRAINT [ForeignKey342762]
-                    FOREIGN KEY ([GroupNumber]) REFERENCES [UserGroups] ([ID])
+                    FOREIGN KEY ([GroupID]) REFERENCES [UserGroups] ([ID])
                     ON UPDATE CASCADE
                     ON DELETE CASCADE");
             _project.DataQuerier.ExecuteNonQuery(@"ALTER TABLE [dbo].[ObjectPermissions]

@@ -1,0 +1,28 @@
+using SybeNix.RuntimeBase.Code.Config;
+using SybeNix.Tests.Runtime.Stage2;
+using Xunit;
+
+namespace SybeNix.Tests.Runtime;
+
+public class FolderStorageTests
+{
+    [Fact]
+    public void A_configured_projects_folder_is_used_while_it_exists_else_the_default()
+    {
+        var configured = Directory.CreateTempSubdirectory("projects-");
+        var settings = FlexibleConfigurationManager.AppSettings.All;
+        settings["alternativeProjectsFolderPath"] = configured.FullName;
+        try
+        {
+            Assert.Equal(configured.FullName, new TestRuntimeHost().FolderStorageManager.ProjectsFolder.FullName);
+
+            configured.Delete();
+            var host = new TestRuntimeHost();
+            Assert.Equal(Path.Combine(host.FolderStorageManager.CurrentUserStorageBaseFolderPath.FullName, "Projects"), host.FolderStorageManager.ProjectsFolder.FullName);
+        }
+        finally
+        {
+            settings.Remove("alternativeProjectsFolderPath");
+        }
+    }
+}

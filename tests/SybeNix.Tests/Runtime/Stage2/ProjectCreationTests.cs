@@ -1,0 +1,149 @@
+using SybeNix.Runtime.Code.BusinessLogic.Projects;
+using SybeNix.Runtime.Code.BusinessLogic.Projects.Upgrading;
+using SybeNix.Runtime.Code.BusinessLogic.TestUnitsAndCases.TestCases;
+using SybeNix.Runtime.Code.Helper;
+using VelbeLio;
+using Xunit;
+
+namespace SybeNix.Tests.Runtime.Stage2;
+
+public sealed class ProjectCreationTests : IDisposable
+{
+    static readonly TestRuntimeHost host = new();
+    readonly DirectoryInfo _root = Directory.CreateTempSubdirectory("stage2-");
+    readonly List<Project> _opened = [];
+
+    public void Dispose()
+    {
+        foreach (var project in _opened) project.Close(null, false);
+        _root.Delete(true);
+    }
+
+    // As the web server's create-project job: the blank stationary folder copied, its configuration
+    // named after the folder, the copy given its own unique ID.
+    DirectoryInfo createProject(string name)
+    {
+        var folder = new DirectoryInfo(Path.Combine(_root.FullName, name));
+        SybeNixFileHelper.CopyFolderTree(host.StationaryNewBlankFolder.FullName, folder.FullName);
+        folder.Refresh();
+        new ProjectHelper().AdjustConfigurationFileName(folder);
+        var project = open(folder, ProjectLoadMode.Quick);
+        project.ResetUniqueID();
+        project.Store(null);
+        project.Settings.Store();
+        return folder;
+    }
+
+    Project open(DirectoryInfo folder, ProjectLoadMode mode = ProjectLoadMode.Normal)
+    {
+        var project = new Project(new ProjectCreationInformation { Context = ProjectContext.Create(host) });
+        host.Project = project;
+        project.Load(folder, mode);
+        _opened.Add(project);
+        return project;
+    }
+
+    // A project of an older schema is opened quickly, upgraded, then opened for work.
+    Project openUpgraded(DirectoryInfo folder)
+    {
+        using (var converter = new ProjectUpgradeConverter(open(folder, ProjectLoadMode.Quick), host.BugTrackerModule, false))
+            converter.UpgradeDatabase();
+        return open(folder);
+    }
+
+    [Fact]
+    public void A_project_created_from_the_blank_stationary_is_upgraded_to_the_current_schema()
+    {
+        var folder = createProject("Alpha");
+        var project = open(folder, ProjectLoadMode.Quick);
+
+        Assert.True(File.Exists(Path.Combine(folder.FullName, "Alpha.ztproj")));
+        Assert.Equal(1, ProjectUpgradeConverter.ReadStatus(project).CurrentVersion);
+        using (var converter = new ProjectUpgradeConverter(project, host.BugTrackerModule, false))
+        {
+            Assert.True(converter.NeedUpgradeDatabase);
+            converter.UpgradeDatabase();
+            Assert.False(converter.NeedUpgradeDatabase);
+        }
+        Assert.Equal(new ProjectUpgradeStatus(199, 199, false), ProjectUpgradeConverter.ReadStatus(project));
+    }
+
+    static TestCase storeTestCase(Project project)
+    {
+        var unit = project.TestUnitManager.CreateNewTestUnit();
+        unit.Title = "Sign-in";
+        unit.Store();
+        var testCase = project.TestCaseManager.CreateNewTestCase();
+        testCase.Title = "Valid password";
+        testCase.TestUnit = unit;
+        TestCaseController.CreateDefaultVariants(testCase, null);
+        var variant = testCase.PrimaryVariant;
+        variant.TestStepsDescription = "Enter the password.";
+        variant.ExpectedResultsDescription = "The start page opens.";
+        variant.Store();
+        return testCase;
+    }
+
+    [Fact]
+    public void A_test_case_with_steps_and_attributes_is_stored_and_read_back()
+    {
+        var folder = createProject("Beta");
+        var project = openUpgraded(folder);
+        var testCase = storeTestCase(project);
+        var attribute = project.AttributeManager.CreateNewAttribute();
+        attribute.Name = "Priority";
+        attribute.Value = "High";
+        attribute.Object = testCase;
+        attribute.Store();
+
+        var reopened = open(folder);
+        var readBack = reopened.TestCaseManager.GetTestCaseByID(testCase.ID);
+
+        Assert.Equal("Valid password", readBack.Title);
+        Assert.Equal("Sign-in", readBack.TestUnit.Title);
+        Assert.Equal("Enter the password.", readBack.PrimaryVariant.TestStepsDescription);
+        Assert.Equal("The start page opens.", readBack.PrimaryVariant.ExpectedResultsDescription);
+        Assert.Equal("High", reopened.AttributeManager.GetAttributeValue(readBack, "Priority"));
+    }
+
+    [Fact]
+    public void The_recalculator_restores_the_numbering_of_a_test_run()
+    {
+        var project = openUpgraded(createProject("Gamma"));
+        var testCase = storeTestCase(project);
+        var container = project.TestContainerManager.CreateNewTestContainer();
+        container.Name = "Release 1";
+        container.Store();
+        var plan = project.TestRunManager.CreateNewTestPlan();
+        plan.Name = "Regression";
+        plan.TestContainer = container;
+        plan.Store();
+        var environment = project.TestEnvironmentManager.CreateNewTestEnvironment();
+        environment.Name = "Linux";
+        environment.TestPlan = plan;
+        environment.Store();
+        var run = project.TestRunManager.CreateNewTestRun();
+        run.Name = "Run 1";
+        run.TestPlan = plan;
+        run.TestEnvironment = environment;
+        run.Store();
+        var plannedUnit = project.TestRunManager.CreateNewPlannedTestUnit();
+        plannedUnit.TestPlan = plan;
+        plannedUnit.TestRun = run;
+        plannedUnit.TestUnit = testCase.TestUnit;
+        plannedUnit.Store();
+        var plannedCase = project.TestRunManager.CreateNewPlannedTestCase();
+        plannedCase.TestPlan = plan;
+        plannedCase.TestRun = run;
+        plannedCase.PlannedTestUnit = plannedUnit;
+        plannedCase.TestCase = testCase;
+        plannedCase.Store();
+        project.DataQuerier.ExecuteNonQuery("UPDATE [RunnableTestCases] SET [HeadingNumbers]=NULL, [ParentHierarchyIDs]=NULL");
+
+        new ProjectRecalculator(project, host.BugTrackerModule, null, null, AsynchronousMode.Synchronous, null, null).RecalculateCalculatedValues();
+
+        var row = project.DataQuerier.ExecuteRow("SELECT [HeadingNumbers], [ParentHierarchyIDs] FROM [RunnableTestCases]");
+        Assert.Equal("1.1", row["HeadingNumbers"]);
+        Assert.False(row["ParentHierarchyIDs"] is DBNull);
+    }
+}
