@@ -50,13 +50,17 @@ internal sealed class ReleaseReviewVistaAtomicFile : IDisposable
       // succeed.
       RemoveStagedFile();
       // The staged copy gets the source's access rules, so the published file keeps its
-      // permissions.
+      // permissions; where the file system has no Windows access rules, it is made without them.
+      bool windowsRules = Environment.OSVersion.Platform == PlatformID.Win32NT;
       FileSecurity security = new();
-      security.SetSecurityDescriptorSddlForm(
-        source.GetAccessControl().GetSecurityDescriptorSddlForm(
-          AccessControlSections.Access),
-        AccessControlSections.Access);
-      using FileStream destination = new FileInfo(StagedPath).Create(
+      if (windowsRules)
+        security.SetSecurityDescriptorSddlForm(
+          source.GetAccessControl().GetSecurityDescriptorSddlForm(
+            AccessControlSections.Access),
+          AccessControlSections.Access);
+      using FileStream destination = !windowsRules
+        ? new FileStream(StagedPath, FileMode.CreateNew, FileAccess.ReadWrite, FileShare.None, 81920, FileOptions.SequentialScan)
+        : new FileInfo(StagedPath).Create(
         FileMode.CreateNew,
         FileSystemRights.ListDirectory | FileSystemRights.CreateFiles |
           FileSystemRights.AppendData | FileSystemRights.ReadExtendedAttributes |
