@@ -4,6 +4,7 @@ using Xunit;
 
 namespace SybeNix.Tests.Runtime;
 
+[Collection("Application settings")]
 public class FolderStorageTests
 {
     [Fact]

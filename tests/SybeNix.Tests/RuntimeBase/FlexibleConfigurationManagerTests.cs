@@ -7,6 +7,7 @@ namespace SybeNix.Tests.RuntimeBase;
 /// <summary>
 /// The JSON files are read from the test's own output folder, the app settings from the test host's config file.
 /// </summary>
+[Collection("Application settings")]
 public sealed class FlexibleConfigurationManagerTests
 {
     private static readonly string BaseFolder = AppDomain.CurrentDomain.BaseDirectory;

@@ -52,7 +52,7 @@ internal sealed class ReleaseReviewVistaAtomicFile : IDisposable
       // The staged copy gets the source's access rules, so the published file keeps its
       // permissions; where the file system has no Windows access rules, it is made without them.
       bool windowsRules = Environment.OSVersion.Platform == PlatformID.Win32NT;
-      FileSecurity security = new();
+      FileSecurity security = windowsRules ? new() : null;
       if (windowsRules)
         security.SetSecurityDescriptorSddlForm(
           source.GetAccessControl().GetSecurityDescriptorSddlForm(
