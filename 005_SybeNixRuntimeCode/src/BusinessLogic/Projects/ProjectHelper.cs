@@ -119,6 +119,11 @@ public sealed class ProjectHelper
 	/// A file path becomes its project folder, while a folder path is returned as a new
 	/// DirectoryInfo. Null means the path is not a loadable project.
 	/// </summary>
+	public static DirectoryInfo? MakeLoadableFolderPath(string fileOrFolderPath)
+	{
+		return MakeLoadableFolderPath(new ZspFileOrDirectoryInfo(fileOrFolderPath));
+	}
+
 	public static DirectoryInfo? MakeLoadableFolderPath(ZspFileOrDirectoryInfo fileOrFolderPath)
 	{
 		if (new ProjectHelper().IsValidFileOrFolderPath(fileOrFolderPath))

@@ -230,7 +230,7 @@ namespace SybeNix.Runtime.Code.BusinessLogic.Projects.Upgrading
         {
             if (!_project.DataQuerier.ContainsTable("[ChainElements]"))
                 _project.DataQuerier.ExecuteNonQuery(@"CREATE TABLE [dbo].[ChainElements] (
-                    [ID] INTEGER IDENTITY(1,1) NOT NULL PRIMARY KEY, [ChainUniqueID] NVARCHAR(36) NOT NULL,
+                    [ID] INTEGER IDENTITY(1,1) NOT NULL PRIMARY KEY, [UniqueID] UNIQUEIDENTIFIER, [ChainUniqueID] NVARCHAR(36) NOT NULL,
                     [ObjectID] INTEGER NOT NULL, [ObjectType] NVARCHAR(100) NOT NULL)");
             return false;
         }
