@@ -50,7 +50,7 @@ public sealed class TestCaseCoverageReportTests : IDisposable
     // Pending: in a project upgraded from the version-1 blank stationary no test result can be stored: the
     // write guard put on RunnableTestCasesHistory before upgrade step 49 renamed it stays on
     // RunnableTestCaseResultItems with a revoked token.
-    [Fact(Skip = "Pending: stale write guard on RunnableTestCaseResultItems refuses test results")]
+    [Fact]
     public void Coverage_report_counts_the_uses_of_a_variant_by_result()
     {
         var project = createProject();

@@ -405,6 +405,8 @@ namespace SybeNix.Runtime.Code.BusinessLogic.Projects.Compatibility {
 					foreach (string table in tables) {
 						string guard = GuardName(table);
 						using (IVistaDBTable dbTable = database.OpenTable(table, false, false)) {
+							// A guard that a renamed table brought along under its old name holds a revoked token: it goes.
+							foreach (IVistaDBConstraintInformation stale in database.TableSchema(table).Constraints.Where(item => item.Name.StartsWith("GarravioP180_") && item.Name != guard).ToArray()) dbTable.DropConstraint(stale.Name);
 							IVistaDBConstraintInformation existing = database.TableSchema(table).Constraints.FirstOrDefault(item => item.Name == guard);
 							string expression = GuardFunction + "(" + Literal(guardToken) + ")";
 							// The checkpoint can have already installed this exact guard before a crash interrupted the ledger update.
