@@ -111,11 +111,6 @@ namespace SybeNix.Runtime
 
         public static bool Contains(this ReadOnlySpan<char> span, char value) => span.IndexOf(value) >= 0;
 
-        extension(System.Security.Cryptography.RandomNumberGenerator)
-        {
-            public static void Fill(Span<byte> data) => System.Security.Cryptography.RandomNumberGenerator.GetBytes(data.Length).CopyTo(data);
-        }
-
         extension(Convert)
         {
             public static string ToBase64String(Span<byte> bytes) => Convert.ToBase64String(bytes.ToArray());
@@ -177,6 +172,8 @@ namespace SybeNix.Runtime
 
         extension(System.Security.Cryptography.RandomNumberGenerator)
         {
+            public static void Fill(Span<byte> data) => System.Security.Cryptography.RandomNumberGenerator.GetBytes(data.Length).CopyTo(data);
+
             public static byte[] GetBytes(int count)
             {
                 var data = new byte[count];

@@ -1,5 +1,7 @@
 using System.Globalization;
+using Microsoft.AspNetCore.Authentication;
 using Microsoft.AspNetCore.Authentication.Cookies;
+using Microsoft.AspNetCore.Authorization;
 using Microsoft.AspNetCore.Localization;
 using Microsoft.AspNetCore.Mvc.Razor;
 using DevExpress.AspNetCore;
@@ -21,6 +23,7 @@ using SybeNix.WebMvcApplication.Areas.Admin.Code.Services;
 using SybeNix.WebMvcApplication.Areas.Client.Code.Services;
 using SybeNix.WebMvcApplication.Areas.Mcp.Code.Services;
 using SybeNix.WebMvcApplication.Areas.Project.Code.Authorization;
+using SybeNix.WebMvcApplication.Areas.Project.Code.Authorization.PolicyBased;
 using SybeNix.WebMvcApplication.Areas.Project.Code.BusinessLogic.Requirements;
 using SybeNix.WebMvcApplication.Areas.Project.Code.BusinessLogic.SavedViews;
 using SybeNix.WebMvcApplication.Areas.Project.Code.Services;

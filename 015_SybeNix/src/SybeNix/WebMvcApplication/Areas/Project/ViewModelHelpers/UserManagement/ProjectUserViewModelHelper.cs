@@ -2,7 +2,7 @@ using SybeNix.Runtime.Code.BusinessLogic.UserManagement;
 
 namespace SybeNix.WebMvcApplication.Areas.Project.ViewModelHelpers.UserManagement;
 
-public static class ProjectUserViewModelHelper
+public static partial class ProjectUserViewModelHelper
 {
     /// <summary>
     /// The roles a user holds through the groups, each once, e.g. "Tester, Test manager".
