@@ -32,6 +32,27 @@ public class ProviderMigrationTests
     }
 
     [Fact]
+    public void A_vendor_workbook_is_imported_into_a_project()
+    {
+        using var p = new Stage3Project();
+        var area = p.Project.TestUnitManager.CreateNewTestUnit();
+        area.Title = "Imported";
+        area.Store();
+        var package = VendorMigrationPackageReader.Read(Workbook(
+            ["ExternalId", "Name", "FolderPath", "Description", "Steps", "ExpectedResult"],
+            ["TC-1", "Login works", "Web", "Sign in with a valid account.", "Open the login page", "The dashboard is shown"]), "acme-export");
+
+        var preview = VendorMigrationService.Preview(p.Project, p.User, package, area.ID);
+        var receipt = VendorMigrationService.Apply(p.Project, p.User, package, area.ID, preview.Fingerprint, Guid.NewGuid());
+
+        Assert.True(preview.CanApply);
+        Assert.Equal("TC-1", Assert.Single(receipt.Items).ExternalId);
+        var imported = Assert.Single(p.Project.TestCaseManager.GetTestCasesDeepFlat(area));
+        Assert.Equal("Login works", imported.Title);
+        Assert.Equal("Web", imported.TestUnit.Title);
+    }
+
+    [Fact]
     public void A_workbook_without_case_names_blocks_the_import()
     {
         var package = VendorMigrationPackageReader.Read(Workbook(["ExternalId", "Description"], ["TC-1", "No name"]), "acme-export");
