@@ -465,7 +465,7 @@ public static class PortableArchiveService
             {
                 // Derive a stable identity from the project, the kind and the database ID.
                 id = new(SHA256.HashData(Encoding.UTF8.GetBytes(
-                    FormattableString.Invariant($"{project.UniqueID:D}:{kind}:{item.ID}"))).AsSpan(0, 16));
+                    FormattableString.Invariant($"{project.UniqueID:D}:{kind}:{item.ID}"))).AsSpan(0, 16).ToArray());
             }
             // The kind prefix keeps ids of different kinds distinct, even for derived ids built
             // from equal database IDs.
