@@ -1,0 +1,30 @@
+using Microsoft.AspNetCore.Http;
+using SybeNix.Runtime.Code.BusinessLogic.Locking;
+using SybeNix.Tests.Runtime.Stage3;
+using Xunit;
+
+namespace SybeNix.Tests.Runtime.Stage2;
+
+public class LockingTests
+{
+    sealed class WebSession : IHttpContextAccessor
+    {
+        public HttpContext? HttpContext { get; set; }
+    }
+
+    [Fact]
+    public void A_web_session_is_refused_an_item_that_a_desktop_window_holds()
+    {
+        using var p = new Stage3Project();
+        var unit = p.Project.TestUnitManager.CreateNewTestUnit();
+        unit.Title = "Checkout";
+        unit.Store();
+        p.Project.LockManager.ProcessKeepAlive();
+        using var held = p.Project.LockManager.Lock(unit);
+
+        var refused = Assert.Throws<LockException>(() => new LockManager(p.Project, new WebSession()).Lock(unit));
+
+        Assert.True(held.CanEdit);
+        Assert.Contains(Environment.MachineName, refused.Message);
+    }
+}
