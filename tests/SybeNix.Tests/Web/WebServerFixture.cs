@@ -1,0 +1,84 @@
+using System.Net;
+using System.Text.RegularExpressions;
+using Microsoft.AspNetCore.Hosting.Server;
+using Microsoft.AspNetCore.Hosting.Server.Features;
+using Microsoft.AspNetCore.Mvc.Testing;
+using Microsoft.Extensions.DependencyInjection;
+using Xunit;
+
+namespace SybeNix.Tests.Web;
+
+/// <summary>
+/// The web server started in-process through its own Program, on Kestrel at a free loopback port,
+/// with its data (admin database, projects, settings) in a temporary folder.
+/// </summary>
+public sealed partial class WebServerFixture : IDisposable
+{
+    public const string AdminPassword = "correct horse battery";
+
+    readonly WebApplicationFactory<SybeNix.WebMvcApplication.Areas.Admin.Controllers.AccountController> factory;
+
+    public WebServerFixture()
+    {
+        Data = Directory.CreateTempSubdirectory("sybenix-web-");
+        Projects = Data.CreateSubdirectory("Projects");
+        // Program reads its "Settings" before the host is built, so they come in as environment
+        // variables, which the builder reads first.
+        Environment.SetEnvironmentVariable("Settings__projectSearchFolderPaths", Projects.FullName);
+        Environment.SetEnvironmentVariable("Settings__alternativeProjectsFolderPath", Projects.FullName);
+        Environment.SetEnvironmentVariable("Settings__adminDatabaseFolderPath", Data.CreateSubdirectory("Admin").FullName);
+        Environment.SetEnvironmentVariable("Settings__alternativeSettingsFolderPath", Data.CreateSubdirectory("Settings").FullName);
+        factory = new WebApplicationFactory<SybeNix.WebMvcApplication.Areas.Admin.Controllers.AccountController>();
+        factory.UseKestrel(options => options.Listen(IPAddress.Loopback, 0));
+        factory.StartServer();
+        BaseAddress = new Uri(factory.Services.GetRequiredService<IServer>().Features.Get<IServerAddressesFeature>()!.Addresses.First());
+    }
+
+    public DirectoryInfo Data { get; }
+    public DirectoryInfo Projects { get; }
+    public Uri BaseAddress { get; }
+
+    /// <summary>
+    /// A browser-like client with its own cookies that does not follow redirects.
+    /// </summary>
+    public HttpClient CreateClient() =>
+        new(new HttpClientHandler { AllowAutoRedirect = false, CookieContainer = new CookieContainer() }) { BaseAddress = BaseAddress };
+
+    /// <summary>
+    /// Posts a form the way the browser does: the antiforgery token is read from the page first.
+    /// </summary>
+    public static async Task<HttpResponseMessage> PostFormAsync(HttpClient client, string pagePath, string postPath, Dictionary<string, string> fields)
+    {
+        string page = await client.GetStringAsync(pagePath);
+        fields["__RequestVerificationToken"] = AntiforgeryToken().Match(page).Groups[1].Value;
+        return await client.PostAsync(postPath, new FormUrlEncodedContent(fields));
+    }
+
+    /// <summary>
+    /// Sets the admin password on the first visit (from this machine) and signs the client in.
+    /// </summary>
+    public async Task SignInAdminAsync(HttpClient client)
+    {
+        using (HttpClient setup = CreateClient())
+        {
+            var initial = await setup.GetAsync("/admin/initial-settings");
+            if (initial.StatusCode == HttpStatusCode.OK)
+                await PostFormAsync(setup, "/admin/initial-settings", "/admin/initial-settings",
+                    new() { ["password"] = AdminPassword, ["repeatPassword"] = AdminPassword });
+        }
+        var response = await PostFormAsync(client, "/admin/account/login", "/admin/account/login", new() { ["password"] = AdminPassword });
+        Assert.Equal(HttpStatusCode.Redirect, response.StatusCode);
+    }
+
+    [GeneratedRegex("name=\"__RequestVerificationToken\" type=\"hidden\" value=\"([^\"]+)\"")]
+    private static partial Regex AntiforgeryToken();
+
+    public void Dispose()
+    {
+        factory.Dispose();
+        try { Data.Delete(true); } catch (IOException) { }
+    }
+}
+
+[CollectionDefinition("WebServer")]
+public sealed class WebServerCollection : ICollectionFixture<WebServerFixture>;
