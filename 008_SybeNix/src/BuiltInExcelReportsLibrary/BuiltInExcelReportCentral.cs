@@ -7,7 +7,6 @@ using ZetaShortPaths;
 using SybeNix.BuiltInExcelReportsLibrary.ExcelReports.Base;
 using SybeNix.BuiltInExcelReportsLibrary.ExcelReports.TestUnit.TestCaseCoverage;
 using SybeNix.BuiltInExcelReportsLibrary.Helper;
-using SybeNix.PlugInConnector.Base;
 using SybeNix.PlugInConnector.Specific.Reporting;
 using SybeNix.Runtime.Code.AppHost;
 using SybeNix.Runtime.Code.BusinessLogic.Base;

@@ -143,7 +143,7 @@ public static class PortableArchiveService
         if (!IsEmptyImportTarget(table => transaction.Value("SELECT TOP 1 1 FROM [" + table + "]")))
             throw new PortableArchiveException("TargetNotEmpty");
         // Each result mode maps to its lowest ID; when several definitions share a mode, the first
-        // by ID wins. For example, IDs 7 and 3 both Success gives Success → 3.
+        // by ID wins. For example, IDs 7 and 3 both Passed gives Passed → 3.
         var resultDefinitions = project.TestResultManager.GetAllTestResults()
             .OrderBy(result => result.ID)
             .GroupBy(result => result.Mode)
@@ -155,9 +155,9 @@ public static class PortableArchiveService
             if (execution.Outcome == null)
                 continue;
             // Every outcome is checked before anything is created, so a missing definition fails
-            // the restore with no partial import. None needs no definition because the
+            // the restore with no partial import. NotDefined needs no definition because the
             // lookup later falls back to 0.
-            if (!Enum.TryParse(execution.Outcome, out TestResultMode mode) || mode != TestResultMode.None && !resultDefinitions.ContainsKey(mode))
+            if (!Enum.TryParse(execution.Outcome, out TestResultMode mode) || mode != TestResultMode.NotDefined && !resultDefinitions.ContainsKey(mode))
                 throw new PortableArchiveException("ResultDefinitionMissing");
         }
         var objects = ImportArchiveNodes(project, archive.Nodes, cancellationToken);
@@ -309,7 +309,7 @@ public static class PortableArchiveService
                     try
                     {
                         var dependencyItem = project.TestCaseManager.CreateNewTestCaseDependency(testCase, dependency);
-                        // Export keeps only dependencies with OrderPosition 0 and rule Hint,
+                        // Export keeps only dependencies with OrderPosition 0 and rule MustPass,
                         // so import recreates that same shape.
                         dependencyItem.OrderPosition = 0;
                         dependencyItem.Store();
@@ -537,9 +537,9 @@ public static class PortableArchiveService
                 cancellationToken.ThrowIfCancellationRequested();
                 foreach (var dependency in project.TestCaseManager.GetTestCaseDependenciesTheTestCaseDependsUpon(testCase))
                 {
-                    // Only Hint dependencies at position 0 that point at an exported case are
+                    // Only MustPass dependencies at position 0 that point at an exported case are
                     // kept; everything else is recorded as one omission.
-                    if (dependency.Rule == TestCaseDependencyRule.Hint && dependency.OrderPosition == 0 &&
+                    if (dependency.Rule == TestCaseDependencyRule.MustPass && dependency.OrderPosition == 0 &&
                         cases.TryGetValue(dependency.DependsOnTestCaseID, out var dependsOn))
                         links.Add(new("depends-on", Id("case", testCase), Id("case", dependsOn)));
                     else
@@ -595,7 +595,7 @@ public static class PortableArchiveService
                 Plain(variant.GetEffectiveTestCasePrerequisitesDescription(default)),
                 Plain(variant.GetEffectiveTestCaseTestStepsDescription(default)),
                 Plain(variant.GetEffectiveTestCaseExpectedResultsDescription(default)),
-                outcome is TestResultMode.Success or TestResultMode.Failure or TestResultMode.Partially ? outcome.ToString() : null,
+                outcome is TestResultMode.Passed or TestResultMode.Failed or TestResultMode.Blocked ? outcome.ToString() : null,
                 Notes(result), ResultDate(result?.DateStarted), ResultDate(result?.DateFinished));
         }
 

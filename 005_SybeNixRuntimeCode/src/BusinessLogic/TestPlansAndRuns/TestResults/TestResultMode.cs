@@ -37,6 +37,7 @@ namespace SybeNix.Runtime.Code.BusinessLogic.TestPlansAndRuns.TestResults
 		[Browsable(false)] Unknown = None,
 		[Browsable(false)] Incomplete = None,
 		[Browsable(false)] NotExecutable = None,
-		[Browsable(false)] NotAssessed = None
+		[Browsable(false)] NotAssessed = None,
+		[Browsable(false)] NotDefined = None
 	}
 }

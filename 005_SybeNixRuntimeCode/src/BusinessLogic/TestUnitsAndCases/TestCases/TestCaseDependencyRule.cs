@@ -12,6 +12,9 @@ namespace SybeNix.Runtime.Code.BusinessLogic.TestUnitsAndCases.TestCases
 		RequireNonFailure,
 
 		[Browsable(false)]
-		None = Hint
+		None = Hint,
+
+		[Browsable(false)]
+		MustPass = RequireSuccess
 	}
 }

@@ -3,9 +3,7 @@ using SybeNix.BuiltInExcelReportsLibrary.Helper;
 using SybeNix.BuiltInReportsLibrary.Helper;
 using SybeNix.Runtime.Code.BusinessLogic.Base;
 using SybeNix.Runtime.Code.BusinessLogic.Projects;
-using SybeNix.Runtime.Code.BusinessLogic.Reports;
 using SybeNix.Runtime.Code.BusinessLogic.UserManagement;
-using SybeNix.RuntimeBase.Code.BusinessLogic.Reports;
 
 namespace SybeNix.BuiltInExcelReportsLibrary.ExcelReports.TestUnit.TestCaseCoverage
 {
