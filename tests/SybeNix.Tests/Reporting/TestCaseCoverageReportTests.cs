@@ -1,3 +1,4 @@
+using SybeNix.Scheduler.Code.AppHost;
 using ClosedXML.Excel;
 using SybeNix.BuiltInExcelReportsLibrary.ExcelReports.TestUnit.TestCaseCoverage;
 using SybeNix.Runtime.Code.BusinessLogic.Projects;
@@ -12,7 +13,7 @@ namespace SybeNix.Tests.Reporting;
 
 public sealed class TestCaseCoverageReportTests : IDisposable
 {
-    static readonly TestRuntimeHost host = new();
+    static readonly ServerSchedulerHost host = SchedulerHost.Create();
     readonly DirectoryInfo _root = Directory.CreateTempSubdirectory("coverage-");
     readonly List<Project> _opened = [];
 
@@ -41,7 +42,6 @@ public sealed class TestCaseCoverageReportTests : IDisposable
     Project open(DirectoryInfo folder, ProjectLoadMode mode)
     {
         var project = new Project(new ProjectCreationInformation { Context = ProjectContext.Create(host) });
-        host.Project = project;
         project.Load(folder, mode);
         _opened.Add(project);
         return project;

@@ -15,10 +15,10 @@ public class FolderStorageTests
         settings["alternativeProjectsFolderPath"] = configured.FullName;
         try
         {
-            Assert.Equal(configured.FullName, new TestRuntimeHost().FolderStorageManager.ProjectsFolder.FullName);
+            Assert.Equal(configured.FullName, SchedulerHost.Create().FolderStorageManager.ProjectsFolder.FullName);
 
             configured.Delete();
-            var host = new TestRuntimeHost();
+            var host = SchedulerHost.Create();
             Assert.Equal(Path.Combine(host.FolderStorageManager.CurrentUserStorageBaseFolderPath.FullName, "Projects"), host.FolderStorageManager.ProjectsFolder.FullName);
         }
         finally

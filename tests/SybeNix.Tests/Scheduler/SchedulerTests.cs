@@ -1,3 +1,4 @@
+using SybeNix.Scheduler.Code.AppHost;
 using System.Diagnostics;
 using System.Reflection;
 using System.Runtime.CompilerServices;
@@ -22,7 +23,7 @@ namespace SybeNix.Tests.Scheduler;
 /// </summary>
 public sealed class SchedulerTests : IDisposable
 {
-    static readonly TestRuntimeHost host = new();
+    static readonly ServerSchedulerHost host = SchedulerHost.Create();
     readonly DirectoryInfo _root = Directory.CreateTempSubdirectory("scheduler-");
 
     public void Dispose() => _root.Delete(true);
@@ -66,7 +67,6 @@ public sealed class SchedulerTests : IDisposable
     static Project open(string folder, ProjectLoadMode mode = ProjectLoadMode.Normal)
     {
         var project = new Project(new ProjectCreationInformation { Context = ProjectContext.Create(host) });
-        host.Project = project;
         project.Load(new DirectoryInfo(folder), mode);
         return project;
     }

@@ -1,3 +1,4 @@
+using SybeNix.Scheduler.Code.AppHost;
 using SybeNix.Runtime.Code.BusinessLogic.Projects;
 using SybeNix.Runtime.Code.BusinessLogic.Projects.Upgrading;
 using SybeNix.Runtime.Code.BusinessLogic.TestUnitsAndCases.TestCases;
@@ -9,7 +10,7 @@ namespace SybeNix.Tests.Runtime.Stage2;
 
 public sealed class ProjectCreationTests : IDisposable
 {
-    static readonly TestRuntimeHost host = new();
+    static readonly ServerSchedulerHost host = SchedulerHost.Create();
     readonly DirectoryInfo _root = Directory.CreateTempSubdirectory("stage2-");
     readonly List<Project> _opened = [];
 
@@ -37,7 +38,6 @@ public sealed class ProjectCreationTests : IDisposable
     Project open(DirectoryInfo folder, ProjectLoadMode mode = ProjectLoadMode.Normal)
     {
         var project = new Project(new ProjectCreationInformation { Context = ProjectContext.Create(host) });
-        host.Project = project;
         project.Load(folder, mode);
         _opened.Add(project);
         return project;

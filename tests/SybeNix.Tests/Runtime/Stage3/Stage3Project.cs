@@ -1,3 +1,4 @@
+using SybeNix.Scheduler.Code.AppHost;
 using Ralvenor.VoyagerLibrary.Core.Common.IO;
 using Ralvenor.VoyagerLibrary.Core.Data.Caching;
 using SybeNix.Runtime.Code.AppHost;
@@ -15,7 +16,7 @@ namespace SybeNix.Tests.Runtime.Stage3;
 /// </summary>
 sealed class Stage3Project : IDisposable
 {
-    static readonly TestRuntimeHost host = new();
+    static readonly ServerSchedulerHost host = SchedulerHost.Create();
 
     public readonly DirectoryInfo Root = Directory.CreateTempSubdirectory("stage3-");
     public readonly Cancelable Cancelable = new(_ => CancelMode.DoNotCancel);
@@ -46,7 +47,6 @@ sealed class Stage3Project : IDisposable
     public Project Load(DirectoryInfo folder, ProjectLoadMode mode = ProjectLoadMode.Normal)
     {
         var project = new Project(new ProjectCreationInformation { Context = ProjectContext.Create(host) });
-        host.Project = project;
         project.Load(folder, mode);
         opened.Add(project);
         return project;

@@ -1,0 +1,20 @@
+using System.Runtime.CompilerServices;
+using SybeNix.RuntimeBase.Code.Config;
+using SybeNix.Scheduler.Code.AppHost;
+
+namespace SybeNix.Tests.Runtime.Stage2;
+
+/// <summary>
+/// The scheduler's own host, made as its Main makes it; the packaging folder (the stationary templates)
+/// is 005's, as the web server's settings point it.
+/// </summary>
+static class SchedulerHost
+{
+    public static ServerSchedulerHost Create()
+    {
+        FlexibleConfigurationManager.AppSettings.All["alternativePackagingFolderPath"] = Path.Combine(repositoryFolder(), "005_SybeNixRuntimeCode", "Packaging");
+        return (ServerSchedulerHost)Activator.CreateInstance(typeof(ServerSchedulerHost), nonPublic: true)!;
+    }
+
+    static string repositoryFolder([CallerFilePath] string path = "") => Path.GetFullPath(Path.Combine(Path.GetDirectoryName(path)!, "../../../.."));
+}
