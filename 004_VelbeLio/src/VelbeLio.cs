@@ -104,7 +104,10 @@ namespace VelbeLio
         // The callers' other names for running on the calling thread.
         None = Synchronous,
         UseCurrent = Synchronous,
-        Sequential = Synchronous
+        Sequential = Synchronous,
+        Inline = Synchronous,
+        NowForeground = Synchronous,
+        Synchronously = Synchronous
     }
 
     public interface IOrderPosition

@@ -20,6 +20,23 @@ namespace DevExtreme.AspNet.Data
 		public bool RequireTotalCount { get; set; }
 		public SortingInfo[] Sort { get; set; }
 		public IList Filter { get; set; }
+		public string DefaultSort { get; set; }
+		public bool? SortByPrimaryKey { get; set; }
+		public GroupingInfo[] Group { get; set; }
+		public SummaryInfo[] TotalSummary { get; set; }
+		public SummaryInfo[] GroupSummary { get; set; }
+		public string[] Select { get; set; }
+		public bool IsCountQuery { get; set; }
+		// String filters here always compare without case, which is what this asks for.
+		public bool? StringToLower { get; set; }
+	}
+
+	public class GroupingInfo : SortingInfo
+	{
+	}
+
+	public class SummaryInfo
+	{
 	}
 
 	public static class DataSourceLoader

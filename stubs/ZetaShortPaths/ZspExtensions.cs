@@ -62,6 +62,17 @@ public static class ZspExtensions
 
     public static void SafeDelete(this FileInfo file) => ZspSafeFileOperations.SafeDeleteFile(file);
 
+    /// <summary>
+    /// True when the folder is gone afterwards.
+    /// </summary>
+    public static bool SafeDeleteDirectory(this DirectoryInfo folder) => folder.FullName.SafeDeleteDirectory();
+
+    public static bool SafeDeleteDirectory(this string folderPath)
+    {
+        ZspSafeFileOperations.SafeDeleteDirectory(folderPath);
+        return !Directory.Exists(folderPath);
+    }
+
     public static void SafeDeleteContents(this DirectoryInfo folder) => ZspSafeFileOperations.SafeDeleteDirectoryContents(folder.FullName);
 
     public static bool IsEmpty(this DirectoryInfo folder) => ZspIOHelper.IsDirectoryEmpty(folder.FullName);

@@ -469,6 +469,8 @@ public abstract class RuntimeAppBaseHost : IPropertyGridInformationProvider, IPl
         }
     }
 
+    public string ExpandPlaceHolders(string text) => ((IPlaceholdersExpander)this).ExpandPlaceHolders(text);
+
     string IPlaceholdersExpander.ExpandPlaceHolders(string text)
     {
         if (string.IsNullOrEmpty(text))

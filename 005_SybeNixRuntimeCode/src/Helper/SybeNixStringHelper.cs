@@ -304,12 +304,12 @@ namespace SybeNix.Runtime.Code.Helper
         /// <summary>
         /// Folders and files follow the same rules, with '-' replacing every disallowed character.
         /// </summary>
-        public static string MakeValidFolderName(string folderName, ValidFileOrFolderNameParameters info = null)
+        public static string MakeValidFolderName(this string folderName, ValidFileOrFolderNameParameters info = null)
         {
             return makeValidFileName(folderName, '-', info ?? new ValidFileOrFolderNameParameters());
         }
 
-        public static string MakeValidFileName(string fileName, ValidFileOrFolderNameParameters info = null)
+        public static string MakeValidFileName(this string fileName, ValidFileOrFolderNameParameters info = null)
         {
             return makeValidFileName(fileName, '-', info ?? new ValidFileOrFolderNameParameters());
         }

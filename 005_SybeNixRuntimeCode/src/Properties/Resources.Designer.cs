@@ -173,6 +173,7 @@ namespace SybeNix.Runtime.Properties
         public static string SR_AttributeStyleField_UserReadableObjectType_AttributeStyleField => ResourceManager.GetString("SR_AttributeStyleField_UserReadableObjectType_AttributeStyleField", Culture);
         public static string SR_BooleanLocalizedConverter_False => ResourceManager.GetString("SR_BooleanLocalizedConverter_False", Culture);
         public static string SR_BooleanLocalizedConverter_True => ResourceManager.GetString("SR_BooleanLocalizedConverter_True", Culture);
+        public static string SR_BugtrackerType_DisplayName => ResourceManager.GetString("SR_BugtrackerType_DisplayName", Culture);
         public static string SR_ChangeLogItem_UserReadableObjectType => ResourceManager.GetString("SR_ChangeLogItem_UserReadableObjectType", Culture);
         public static string SR_DBObjectBase_AddToPropertyGrid_CreationInformation => ResourceManager.GetString("SR_DBObjectBase_AddToPropertyGrid_CreationInformation", Culture);
         public static string SR_DBObjectBase_AddToPropertyGrid_CreationInformationUserName => ResourceManager.GetString("SR_DBObjectBase_AddToPropertyGrid_CreationInformationUserName", Culture);

@@ -10,7 +10,9 @@ public enum LocalBridgeExternalToolParseStatus
     Legacy,
     Structured,
     Invalid,
-    ConfiguredProcess,
-    Parsed,
-    Valid
+
+    // Names the desktop client and the web server use for a readable configuration.
+    ConfiguredProcess = Structured,
+    Parsed = Structured,
+    Valid = Structured
 }

@@ -28,4 +28,7 @@ public sealed record AiInvestigationPlanStep(
     string SourceKind,
     ProjectKnowledgeQueryStep Query,
     IReadOnlyList<string> DependsOn,
-    bool IsSelected = true);
+    bool IsSelected = true,
+    string CapabilityId = "project.knowledge.query",
+    string? Reason = null,
+    bool IsAdvisorySource = false);

@@ -80,7 +80,7 @@ public static class ProjectAiChatMemoryPolicy
     /// <returns>Resolved mode limits ready for retrieval and token-budget enforcement.</returns>
     public static ProjectAiChatMemoryLimits Resolve(
         ProjectAiChatMemoryConfiguration? configuration,
-        int? providerMaximumContextTokens)
+        int? providerMaximumContextTokens = null)
     {
         // A null configuration means the built-in default: Standard mode with default custom
         // bounds.

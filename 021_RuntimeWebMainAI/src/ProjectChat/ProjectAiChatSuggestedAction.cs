@@ -12,4 +12,7 @@ public sealed record ProjectAiChatSuggestedAction(
     string? Description,
     IReadOnlyDictionary<string, string> Arguments,
     bool RequiresProviderRequest,
-    bool RequiresConfirmation);
+    bool RequiresConfirmation)
+{
+    public string Id => ActionId;
+}

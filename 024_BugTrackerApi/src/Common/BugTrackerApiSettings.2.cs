@@ -30,12 +30,12 @@ namespace BugTrackerApi.Common
     /// </summary>
     public enum BugTrackerType
     {
+        // In value order, each alias after its member: Enum.ToString() then returns the member's own name (at most 32 names).
         /// <summary>MantisBT.</summary>
         [System.ComponentModel.Description("Mantis")]
         MantisBugTracker = 0,
-        /// <summary>JIRA.</summary>
-        [System.ComponentModel.Description("JIRA")]
-        JiraRest = 12,
+        [System.ComponentModel.Browsable(false)]
+        Mantis = MantisBugTracker,
         /// <summary>Redmine.</summary>
         [System.ComponentModel.Description("Redmine")]
         Redmine = 6,
@@ -48,15 +48,37 @@ namespace BugTrackerApi.Common
         /// <summary>Pivotal Tracker.</summary>
         [System.ComponentModel.Description("Pivotal Tracker")]
         PivotalTracker = 10,
+        /// <summary>JIRA.</summary>
+        [System.ComponentModel.Description("JIRA")]
+        JiraRest = 12,
+        [System.ComponentModel.Browsable(false)]
+        Jira = JiraRest,
         /// <summary>Azure DevOps.</summary>
         [System.ComponentModel.Description("Azure DevOps")]
         AzureDevOps = 13,
+        [System.ComponentModel.Browsable(false)]
+        TFS = AzureDevOps,
+        TfsConnector = AzureDevOps,
+        AzureDevOpsConnector = AzureDevOps,
         /// <summary>GitLab.</summary>
         [System.ComponentModel.Description("GitLab")]
         GitLab = 14,
+        GitLabIssueConnector = GitLab,
         /// <summary>GitHub.</summary>
         [System.ComponentModel.Description("GitHub")]
-        GitHub = 15
+        GitHub = 15,
+        GitHubIssueConnector = GitHub,
+        // Trackers that take retest notes but have no connector in this build.
+        [System.ComponentModel.Browsable(false)]
+        Bugla = 16,
+        [System.ComponentModel.Browsable(false)]
+        YouTrack = 17,
+        [System.ComponentModel.Browsable(false)]
+        Jiff = 18,
+        [System.ComponentModel.Browsable(false)]
+        Linear = 19,
+        [System.ComponentModel.Browsable(false)]
+        TestCollab = 20
     }
 
     /// <summary>

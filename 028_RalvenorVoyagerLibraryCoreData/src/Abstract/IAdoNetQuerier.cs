@@ -161,7 +161,7 @@ namespace Ralvenor.VoyagerLibrary.Core.Data.Abstract
         void ExecuteNonQuery(SmartConnectionString connectionString, string sql);
         void ExecuteNonQuery(SmartConnectionString connectionString, string sql, DataCacheInformation dataCacheInformation);
 
-        void ExecuteNonQuery(string spName, IAdoNetParameterCollection spParameters, DataCacheInformation dataCacheInformation);
+        void ExecuteNonQuery(string spName, IAdoNetParameterCollection spParameters, DataCacheInformation informationWithAffectedCacheHandles);
         void ExecuteNonQuery(string spName, IAdoNetParameterCollection spParameters);
         void ExecuteNonQuery(SmartConnectionString connectionString, string spName, IAdoNetParameterCollection spParameters);
         void ExecuteNonQuery(SmartConnectionString connectionString, string spName, IAdoNetParameterCollection spParameters, DataCacheInformation dataCacheInformation);

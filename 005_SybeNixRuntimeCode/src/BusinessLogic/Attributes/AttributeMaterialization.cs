@@ -4,6 +4,14 @@ namespace SybeNix.Runtime.Code.BusinessLogic.Attributes
     {
         Expand,
 
-        Leave
+        Leave,
+
+        All = Expand,
+        DatabaseWillAndDoesNotChange = Leave,
+        RuntimeInstance = Expand,
+        Definitions = Expand,
+        WithoutAttributes = Leave,
+        CopyValue = Expand,
+        CreateObjects = Expand
     }
 }

@@ -12,21 +12,26 @@ namespace SybeNix.Runtime.Code.BusinessLogic.Attributes
     {
         [LocalizableDescription("SR_AttributeStyleFieldType_TextBoxSingleLine", typeof(Resources))]
         TextBoxSingleLine,
+        [Browsable(false)] Text = TextBoxSingleLine,
 
         [LocalizableDescription("SR_AttributeStyleFieldType_NumericIntegerUpDown", typeof(Resources))]
         NumericIntegerUpDown,
+        [Browsable(false)] Integer = NumericIntegerUpDown,
 
         [LocalizableDescription("SR_AttributeStyleFieldType_TextBoxMultiLine", typeof(Resources))]
         TextBoxMultiLine,
+        [Browsable(false)] TextMultiline = TextBoxMultiLine,
 
         [LocalizableDescription("SR_AttributeStyleFieldType_DatePicker", typeof(Resources))]
         DatePicker,
+        [Browsable(false)] Date = DatePicker,
 
         [LocalizableDescription("SR_AttributeStyleFieldType_CheckBox", typeof(Resources))]
         CheckBox,
 
         [LocalizableDescription("SR_AttributeStyleFieldType_DropDownList", typeof(Resources))]
         DropDownList,
+        [Browsable(false)] List = DropDownList,
 
         [LocalizableDescription("SR_AttributeStyleFieldType_HyperLink", typeof(Resources))]
         HyperLink,
@@ -39,6 +44,8 @@ namespace SybeNix.Runtime.Code.BusinessLogic.Attributes
 
         [LocalizableDescription("SR_AttributeStyleFieldType_TextBoxSingleLinePassword", typeof(Resources))]
         TextBoxSingleLinePassword,
+        [Browsable(false)]
+        Password = TextBoxSingleLinePassword,
 
         [LocalizableDescription("SR_AttributeStyleFieldType_SimpleHtmlWysiwygEditor", typeof(Resources))]
         SimpleHtmlWysiwygEditor,
@@ -48,6 +55,8 @@ namespace SybeNix.Runtime.Code.BusinessLogic.Attributes
 
         [LocalizableDescription("SR_AttributeStyleFieldType_MultiSelectDropDownList", typeof(Resources))]
         MultiSelectDropDownList,
+        [Browsable(false)]
+        MultiSelectDropDown = MultiSelectDropDownList,
 
         /// <summary>
         /// Read-only field whose text comes from an SQL source rather than user input.
@@ -59,6 +68,8 @@ namespace SybeNix.Runtime.Code.BusinessLogic.Attributes
         String,
         [Browsable(false)]
         Number,
+        [Browsable(false)] Double = Number,
+        [Browsable(false)] Double3Digits = Number,
         [Browsable(false)]
         Boolean,
         [Browsable(false)]

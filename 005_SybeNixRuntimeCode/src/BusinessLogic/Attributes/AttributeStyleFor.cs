@@ -1,3 +1,4 @@
+using System.ComponentModel;
 using SybeNix.Runtime.Code.Localization;
 
 namespace SybeNix.Runtime.Code.BusinessLogic.Attributes
@@ -68,6 +69,10 @@ namespace SybeNix.Runtime.Code.BusinessLogic.Attributes
         ReqDocuments,
 
         [LocalizableDescription("ReqChapter", typeof(AttributeResources))]
-        ReqChapters
+        ReqChapters,
+
+        // Names other parts of the program use.
+        [Browsable(false)] PlannedTestCaseResultItem = PlannedTestCaseResultItems,
+        [Browsable(false)] MasterTestPlanRunWebView = PlannedTestCases
     }
 }

@@ -133,6 +133,8 @@ public abstract class DBObjectBase : ILockable, IPermittableObject, IPropertyGri
 
     public virtual Guid UniqueID => _uniqueID;
 
+    public string UniqueIDAsString => UniqueID.ToString();
+
     public virtual DeleteQueryInfos GetDeleteQueryInfos()
 	{
 		return null;
@@ -524,6 +526,11 @@ public abstract class DBObjectBase : ILockable, IPermittableObject, IPropertyGri
 		_uniqueID = source._uniqueID;
 		this.Tag = source.Tag;
     }
+
+	/// <summary>
+	/// Copies like the clones do, leaving the attributes as they are.
+	/// </summary>
+	public void CopyFrom(DBObjectBase source) => CopyFrom(source, AttributeMaterialization.Leave);
 
 	protected virtual string GetPermittableObjectType()
 	{

@@ -7,7 +7,7 @@ using SybeNix.Runtime.Code.BusinessLogic.Attributes;
 
 namespace SybeNix.Runtime.Code.BusinessLogic.BugTracker
 {
-    public interface IBugTrackerAware : IDynamicSettingsProvider
+    public interface IBugTrackerAware : IDynamicSettingsProvider, Chaining.IChainElement
     {
         int ID { get; }
         string Type { get; }

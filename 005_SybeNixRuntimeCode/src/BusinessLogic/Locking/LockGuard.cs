@@ -58,7 +58,7 @@ public class LockGuard : IDisposable
         Dispose();
     }
 
-    public void CheckCanEdit(bool throwException)
+    public void CheckCanEdit(bool throwException = true)
     {
         doCheckCanEdit(throwException);
     }

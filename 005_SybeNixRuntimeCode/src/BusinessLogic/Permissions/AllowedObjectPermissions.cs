@@ -34,6 +34,9 @@ namespace SybeNix.Runtime.Code.BusinessLogic.Permissions
         Write = FullAccess,
 
         [Browsable(false)]
-        Execute = Read
+        Execute = Read,
+
+        [Browsable(false)]
+        Edit = FullAccess
     }
 }

@@ -65,7 +65,7 @@ namespace SybeNix.Runtime.Code.BusinessLogic.Permissions
 			}
 		}
 
-		void IActivatableCache.ClearCache()
+		public void ClearCache()
 		{
 			lock (_cacheLock)
 			{

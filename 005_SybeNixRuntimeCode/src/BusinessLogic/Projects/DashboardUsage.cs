@@ -1,3 +1,4 @@
+using System.ComponentModel;
 using SybeNix.Runtime.Code.Localization;
 using SybeNix.Runtime.Properties;
 
@@ -16,6 +17,13 @@ namespace SybeNix.Runtime.Code.BusinessLogic.Projects
         [LocalizableDescription("SR_DashboardUsage_ShowFullDashboard", typeof(Resources))]
         ShowFullDashboard = 2,
         [LocalizableDescription("SR_DashboardUsage_ShowSimpleDashboard", typeof(Resources))]
-        ShowSimpleDashboard = 3
+        ShowSimpleDashboard = 3,
+
+        // Names other parts of the program use.
+        [Browsable(false)] NotSet = Default,
+        [Browsable(false)] NoDashboard = ShowNoDashboard,
+        [Browsable(false)] DisableDashboard = ShowNoDashboard,
+        [Browsable(false)] CumulatedAndAllPlans = ShowFullDashboard,
+        [Browsable(false)] CumulatedAndPerformedPlans = ShowSimpleDashboard
     }
 }

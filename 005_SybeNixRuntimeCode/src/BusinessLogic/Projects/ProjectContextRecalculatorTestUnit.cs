@@ -173,7 +173,7 @@ namespace SybeNix.Runtime.Code.BusinessLogic.Projects
             }
         }
 
-		public ProjectContextRecalculatorTestUnit(Project project, Cancelable cancelable, AsynchronousMode asynchronousMode)
+		public ProjectContextRecalculatorTestUnit(Project project, Cancelable cancelable = null, AsynchronousMode asynchronousMode = AsynchronousMode.Synchronous)
 		{      
 			this.project = project;
 			this.cancelable = cancelable;

@@ -9,5 +9,11 @@ public enum ProjectLoadMode
 
     Quick,
 
-    Default = Normal
+    Default = Normal,
+
+    All = Normal,
+
+    CheckOnly = Quick,
+    EmptyIfNonExisting = Normal,
+    DoNotModifyBlankStationaryData = Quick
 }

@@ -1680,6 +1680,11 @@ namespace SybeNix.Runtime.Code.BusinessLogic.UserManagement
             return UserManager.UserHasRole(this, userRole);
             }
 
+        public bool HasRole(UserRole userRole, params UserRole[] additionalRoles)
+            {
+            return UserManager.UserHasRole(this, userRole, additionalRoles);
+            }
+
         /// <summary>
         /// Die Identifizierung des Benutzers
         /// </summary>

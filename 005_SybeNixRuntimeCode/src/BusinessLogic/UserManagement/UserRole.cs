@@ -29,6 +29,18 @@ namespace SybeNix.Runtime.Code.BusinessLogic.UserManagement
 		ReqManager = 5,
 
 		[Browsable(false)]
-		ReadOnlyAdministrator = 6
+		ReadOnlyAdministrator = 6,
+
+		// No group may carry these: they revoke a user's access or mark the user deleted.
+		[Browsable(false)]
+		AccessDenied = 7,
+
+		[Browsable(false)]
+		Deleted = 8,
+
+		// Names other parts of the program use for the administrator role.
+		// Further names go to UserRoleNames: over 16 names here make ToString() (the [Role] text) return an alias.
+		[Browsable(false)] ADMIN = Administrator,
+		[Browsable(false)] ProjectAdministrator = Administrator
 	}
 }

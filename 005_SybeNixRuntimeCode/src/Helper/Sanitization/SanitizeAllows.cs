@@ -10,6 +10,8 @@ namespace SybeNix.Runtime.Code.Helper.Sanitization
 	{
 		None = 0,
 		Anchors = 1,
-		Images = 2
+		Images = 2,
+		Basic = Anchors,
+		Default = Anchors | Images
 	}
 }

@@ -20,12 +20,16 @@ using SybeNix.RuntimeBase.Code.Config;
 using SybeNix.WebMvcApplication.Areas.Admin.Code.BusinessLogic.Recovery;
 using SybeNix.WebMvcApplication.Areas.Admin.Code.Recovery;
 using SybeNix.WebMvcApplication.Areas.Admin.Code.Services;
+using SybeNix.WebMvcApplication.Areas.Client.Code.BusinessLogic.AppHostNew;
 using SybeNix.WebMvcApplication.Areas.Client.Code.Services;
 using SybeNix.WebMvcApplication.Areas.Mcp.Code.Services;
 using SybeNix.WebMvcApplication.Areas.Project.Code.Authorization;
 using SybeNix.WebMvcApplication.Areas.Project.Code.Authorization.PolicyBased;
+using SybeNix.WebMvcApplication.Areas.Project.Code.BusinessLogic.Attachments;
+using SybeNix.WebMvcApplication.Areas.Project.Code.BusinessLogic.ProjectSettings;
 using SybeNix.WebMvcApplication.Areas.Project.Code.BusinessLogic.Requirements;
 using SybeNix.WebMvcApplication.Areas.Project.Code.BusinessLogic.SavedViews;
+using SybeNix.WebMvcApplication.Areas.Project.Code.BusinessLogic.TestPlanning;
 using SybeNix.WebMvcApplication.Areas.Project.Code.Services;
 using SybeNix.WebMvcApplication.Areas.ReportDesigner.Code.BusinessLogic.Reports;
 using SybeNix.WebMvcApplication.Code.Administration;
@@ -43,9 +47,15 @@ using SybeNix.WebMvcApplication.Code.AI.Investigations;
 using SybeNix.WebMvcApplication.Code.AI.KnowledgeGuidelines;
 using SybeNix.WebMvcApplication.Code.AI.Persistence;
 using SybeNix.WebMvcApplication.Code.AI.ProjectChat;
+using SybeNix.WebMvcApplication.Code.AI.ProjectChat.Persistence;
 using SybeNix.WebMvcApplication.Code.AI.ProjectKnowledge;
 using SybeNix.WebMvcApplication.Code.AI.QualityLenses;
+using SybeNix.WebMvcApplication.Code.AI.QuestionPacks;
+using SybeNix.WebMvcApplication.Code.AI.RequirementReview.Persistence;
 using SybeNix.WebMvcApplication.Code.AI.Secrets;
+using SybeNix.WebMvcApplication.Code.AI.TestCaseGeneration.Persistence;
+using SybeNix.WebMvcApplication.Code.AI.TestCaseReview.Persistence;
+using SybeNix.WebMvcApplication.Code.AI.TestDesign.Persistence;
 using SybeNix.WebMvcApplication.Code.AI.TestPlanning;
 using SybeNix.WebMvcApplication.Code.AI.Workbenches;
 using SybeNix.WebMvcApplication.Code.Attachments;
@@ -303,6 +313,10 @@ services.AddScoped<McpToolService>();
 services.AddScoped<McpProtocolService>();
 
 var app = builder.Build();
+
+// The web host: a runtime host made at start opens the process's settings storages and sets up
+// logging and the UI language before the first request; requests and jobs make their own hosts.
+new FastWebApiHost(app.Services.GetRequiredService<IHttpContextAccessor>()).Initialize();
 
 app.UseMiddleware<ErrorHandlingMiddleware>();
 if (app.Environment.IsDevelopment())

@@ -9,7 +9,7 @@ namespace RuntimeWebMain.QualityReports;
 public static partial class TestStabilityAnalyzer {
     public const int MaximumResults = 20_000;
 
-    public static (IReadOnlyList<TestStabilitySeries> Series, IReadOnlyList<TestStabilityFailureGroup> FailureGroups) Analyze(
+    public static (IReadOnlyList<TestStabilitySeries> Trends, IReadOnlyList<TestStabilityFailureGroup> Failures) Analyze(
         IReadOnlyList<TestStabilityObservation> observations) {
         // Rejects the whole batch when it is over the limit, when any id or timestamp is unset,
         // when an enum value is undefined, or when a result id repeats.

@@ -13,6 +13,9 @@ namespace SybeNix.Runtime.Code.BusinessLogic.BugTracker.Properties
 
         [LocalizableDescription("SR_FieldType_BugTitle", typeof(Resources))]
         BugTitle,
+        // Names other parts of the program use. Each follows its member, so the values stay in declaration
+        // order and ToString() keeps returning the member's own name (at most 32 names in all).
+        [System.ComponentModel.Browsable(false)] Summary = BugTitle,
 
         #endregion
 
@@ -20,6 +23,9 @@ namespace SybeNix.Runtime.Code.BusinessLogic.BugTracker.Properties
 
         [LocalizableDescription("SR_FieldType_BugDescription", typeof(Resources))]
         BugDescription,
+        [System.ComponentModel.Browsable(false)] Description = BugDescription,
+        [System.ComponentModel.Browsable(false)] TextArea = BugDescription,
+        [System.ComponentModel.Browsable(false)] MultilineText = BugDescription,
 
         #endregion
 
@@ -27,6 +33,7 @@ namespace SybeNix.Runtime.Code.BusinessLogic.BugTracker.Properties
 
         [LocalizableDescription("SR_FieldType_Attachments", typeof(Resources))]
         Attachments,
+        [System.ComponentModel.Browsable(false)] Attachment = Attachments,
 
         #endregion
 
@@ -34,6 +41,7 @@ namespace SybeNix.Runtime.Code.BusinessLogic.BugTracker.Properties
 
         [LocalizableDescription("SR_FieldType_String", typeof(Resources))]
         String,
+        [System.ComponentModel.Browsable(false)] Text = String,
 
         #endregion
 
@@ -41,6 +49,8 @@ namespace SybeNix.Runtime.Code.BusinessLogic.BugTracker.Properties
 
         [LocalizableDescription("SR_FieldType_DropDownList", typeof(Resources))]
         DropDownList,
+        [System.ComponentModel.Browsable(false)] List = DropDownList,
+        [System.ComponentModel.Browsable(false)] ChoiceUserDefinedString = DropDownList,
 
         #endregion
 
@@ -48,6 +58,8 @@ namespace SybeNix.Runtime.Code.BusinessLogic.BugTracker.Properties
 
         [LocalizableDescription("SR_FieldType_MultiSelectDropDownList", typeof(Resources))]
         MultiSelectDropDownList,
+        [System.ComponentModel.Browsable(false)] List_MultiSelect = MultiSelectDropDownList,
+        [System.ComponentModel.Browsable(false)] ChoiceMultipleValues = MultiSelectDropDownList,
 
         #endregion
 
@@ -55,6 +67,7 @@ namespace SybeNix.Runtime.Code.BusinessLogic.BugTracker.Properties
 
         [LocalizableDescription("SR_FieldType_Integer", typeof(Resources))]
         Integer,
+        [System.ComponentModel.Browsable(false)] Number = Integer,
 
         #endregion
 
@@ -62,6 +75,7 @@ namespace SybeNix.Runtime.Code.BusinessLogic.BugTracker.Properties
 
         [LocalizableDescription("SR_FieldType_DateTime", typeof(Resources))]
         DateTime
+
         #endregion
     }
 }

@@ -12,6 +12,8 @@ public sealed class ProjectGlossarySettingsStore
     /// separate key.
     /// </summary>
     public const string RawSettingsKey = "Ai.ProjectGlossary.v1";
+
+    public const int MaxEntriesPerDocument = ProjectGlossaryContract.MaximumProjectEntries;
     private readonly ProjectGlossaryDocumentCodec codec;
 
     public ProjectGlossarySettingsStore(ProjectGlossaryDocumentCodec? codec = null)

@@ -16,4 +16,5 @@ public enum AiKnowledgeGuidelineProviderScope
 {
     ApprovedProfiles = 1,
     OnPremisesOnly = 2,
+    OnPremises = OnPremisesOnly,
 }

@@ -56,6 +56,46 @@ public static class PortableArchivePackage
         return output.ToArray();
     }
 
+    /// <summary>
+    /// Reads a package that Write produced: every zip entry must be listed in the manifest with its
+    /// size and checksum, and the data read back must pass Validate.
+    /// </summary>
+    public static PortableArchiveData Read(byte[] package)
+    {
+        if (package is null) throw Error("InvalidPackage");
+        if (package.Length > MaximumBytes) throw Error("TooLarge");
+        try
+        {
+            using ZipArchive zip = new(new MemoryStream(package), ZipArchiveMode.Read);
+            var entries = new Dictionary<string, ZipArchiveEntry>(StringComparer.Ordinal);
+            foreach (ZipArchiveEntry entry in zip.Entries)
+                if (!entries.TryAdd(entry.FullName, entry)) throw Error("InvalidPackage");
+            Manifest manifest = ReadJson<Manifest>(ReadEntry(entries, ManifestName, MaximumJsonBytes));
+            if (manifest.Format != Format || manifest.Version != 1 || manifest.Entries is null) throw Error("InvalidPackage");
+            var checksums = new Dictionary<string, ManifestEntry>(StringComparer.Ordinal);
+            foreach (ManifestEntry check in manifest.Entries)
+                if (check?.Path is null || !checksums.TryAdd(check.Path, check)) throw Error("InvalidPackage");
+            // The manifest itself is the one entry it does not list.
+            if (entries.Count != checksums.Count + 1 || checksums.ContainsKey(ManifestName)) throw Error("InvalidPackage");
+            Payload payload = ReadJson<Payload>(ReadVerified(entries, checksums, DataName, MaximumJsonBytes));
+            if (payload.Files is null || payload.Files.Length > MaximumFiles || payload.Files.Length + 1 != checksums.Count)
+                throw Error("InvalidPackage");
+            PortableFile[] files = new PortableFile[payload.Files.Length];
+            for (int index = 0; index < files.Length; index++)
+            {
+                FileMetadata metadata = payload.Files[index];
+                if (metadata is null || metadata.Entry != FileEntry(index)) throw Error("InvalidPackage");
+                files[index] = new PortableFile(metadata.Id, metadata.OwnerId, metadata.Name,
+                    ReadVerified(entries, checksums, metadata.Entry, MaximumFileBytes));
+            }
+            var archive = new PortableArchiveData(payload.SourceProjectId, payload.Nodes, payload.Links, payload.Run, files, payload.Omissions);
+            Validate(archive);
+            return archive;
+        }
+        catch (InvalidDataException exception) { throw Error("InvalidPackage", exception); }
+        catch (JsonException exception) { throw Error("InvalidPackage", exception); }
+    }
+
     private static ManifestEntry Put(ZipArchive zip, string name, byte[] content)
     {
         using Stream target = zip.CreateEntry(name).Open();

@@ -14,6 +14,15 @@ namespace SybeNix.Runtime.Code.BusinessLogic.Projects.Settings
         string OwnerTypeName { get; }
     }
 
+    public static class DynamicSettingsProviderExtensions
+    {
+        extension(IDynamicSettingsProvider provider)
+        {
+            /// <summary>Names the owner of the settings for messages, e.g. "TestRun 12".</summary>
+            public string ProvidingContextInfo => $"{provider.OwnerTypeName} {provider.OwnerID}";
+        }
+    }
+
     /// <summary>
     /// Settings are indexed by a name object. GetAll and SetAll exchange entries as two-object
     /// tuples, so SetAll takes the shape GetAll returns.

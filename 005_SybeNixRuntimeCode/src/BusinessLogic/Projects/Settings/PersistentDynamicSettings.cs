@@ -77,8 +77,8 @@ public class PersistentDynamicSettings : IPersistentPairStorage, ISettingsArrayA
     /// </summary>
     private static readonly HashSet<string> _fixDic = [];
 
-    public PersistentDynamicSettings(Project project, DBObjectBase? scopeElement, bool cacheInMemory,
-        SettingsModes mode)
+    public PersistentDynamicSettings(Project project, DBObjectBase? scopeElement, bool cacheInMemory = false,
+        SettingsModes mode = SettingsModes.Global)
     {
         if (project == null)
         {

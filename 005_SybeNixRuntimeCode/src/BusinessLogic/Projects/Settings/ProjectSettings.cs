@@ -6,6 +6,7 @@ using Ralvenor.VoyagerLibrary.Core.Data.Caching;
 using Ralvenor.VoyagerLibrary.Core.Tools.Storage;
 using ZetaLongPaths;
 using SybeNix.Runtime.Code.BusinessLogic.Attributes;
+using SybeNix.Runtime.Code.BusinessLogic.Projects.SettingProperties;
 using SybeNix.Runtime.Code.BusinessLogic.Projects.Settings.Gui;
 using SybeNix.Runtime.Code.BusinessLogic.Quicks.Styles;
 using SybeNix.Runtime.Code.BusinessLogic.Reviews;
@@ -14,6 +15,7 @@ using SybeNix.Runtime.Code.BusinessLogic.TestPlansAndRuns.TestRuns;
 using SybeNix.Runtime.Code.BusinessLogic.UserManagement;
 using SybeNix.Runtime.Code.BusinessLogic.UserManagement.Import;
 using SybeNix.Runtime.Code.Caching;
+using SybeNix.Runtime.Code.Helper;
 using SybeNix.Runtime.Code.Sys.Properties;
 
 namespace SybeNix.Runtime.Code.BusinessLogic.Projects.Settings
@@ -33,7 +35,7 @@ namespace SybeNix.Runtime.Code.BusinessLogic.Projects.Settings
         {
             Project = project;
             SettingsAttributeStyles = new AttributeStylesSettings(this);
-            SettingsQuickStyles = new QuickStylesSettings(this);
+            SettingsQuickStyles = new ProjectSettingsQuickStyles(this);
             ReportSettings = new ReportingSettings(this);
             ReviewSettings = new ReviewingSettings(this);
             UserManagementSettings = new PasswordSettings(this);
@@ -67,7 +69,7 @@ namespace SybeNix.Runtime.Code.BusinessLogic.Projects.Settings
         }
 
         public AttributeStylesSettings SettingsAttributeStyles { get; }
-        public QuickStylesSettings SettingsQuickStyles { get; }
+        public ProjectSettingsQuickStyles SettingsQuickStyles { get; }
         public ReportingSettings ReportSettings { get; }
         public ReviewingSettings ReviewSettings { get; }
         public PasswordSettings UserManagementSettings { get; }
@@ -557,6 +559,15 @@ namespace SybeNix.Runtime.Code.BusinessLogic.Projects.Settings
             set => DynamicSettings[nameof(TrashRetentionDays)] = value;
         }
 
+        /// <summary>
+        /// Most variants a test case may have after adding combinations; zero or less means no limit.
+        /// </summary>
+        public int TestVariantCombinationsAddMaximumAmount
+        {
+            get => ConvertHelper.ToInt32(DynamicSettings[nameof(TestVariantCombinationsAddMaximumAmount)], 0);
+            set => DynamicSettings[nameof(TestVariantCombinationsAddMaximumAmount)] = value;
+        }
+
         public bool AllowDisablingTestEnvironments
         {
             get => ConvertHelper.ToBoolean(DynamicSettings[nameof(AllowDisablingTestEnvironments)], false);
@@ -586,6 +597,141 @@ namespace SybeNix.Runtime.Code.BusinessLogic.Projects.Settings
 
         public bool UseTestVariants => RawUseTestVariants;
 
+        public bool ExploratoryTestingEnabled
+        {
+            get => ConvertHelper.ToBoolean(DynamicSettings[nameof(ExploratoryTestingEnabled)], false);
+            set => DynamicSettings[nameof(ExploratoryTestingEnabled)] = value;
+        }
+
+        public bool ReferenceBaselinesEnabled
+        {
+            get => ConvertHelper.ToBoolean(DynamicSettings[nameof(ReferenceBaselinesEnabled)], false);
+            set => DynamicSettings[nameof(ReferenceBaselinesEnabled)] = value;
+        }
+
+        public bool ReusableTestStepsEnabled
+        {
+            get => ConvertHelper.ToBoolean(DynamicSettings[nameof(ReusableTestStepsEnabled)], false);
+            set => DynamicSettings[nameof(ReusableTestStepsEnabled)] = value;
+        }
+
+        public bool LibraryHealthEnabled
+        {
+            get => ConvertHelper.ToBoolean(DynamicSettings[nameof(LibraryHealthEnabled)], false);
+            set => DynamicSettings[nameof(LibraryHealthEnabled)] = value;
+        }
+
+        public bool AllowOnlyOneActiveTestRunPerTestEnvironment
+        {
+            get => ConvertHelper.ToBoolean(DynamicSettings[nameof(AllowOnlyOneActiveTestRunPerTestEnvironment)], false);
+            set => DynamicSettings[nameof(AllowOnlyOneActiveTestRunPerTestEnvironment)] = value;
+        }
+
+        public bool UseSpellcheckingInRichEditor
+        {
+            get => ConvertHelper.ToBoolean(DynamicSettings[nameof(UseSpellcheckingInRichEditor)], false);
+            set => DynamicSettings[nameof(UseSpellcheckingInRichEditor)] = value;
+        }
+
+        /// <summary>
+        /// The web editors show their toolbar unless the project has stored IsHtmlEditorToolbarVisible as false.
+        /// </summary>
+        public bool IsHtmlEditorToolbarVisibleInWeb => ConvertHelper.ToBoolean(DynamicSettings[nameof(IsHtmlEditorToolbarVisible)], true);
+
+        public DashboardUsage DefaultDashboardUsageForProject
+        {
+            get => getEnum(nameof(DefaultDashboardUsageForProject), DashboardUsage.Default);
+            set => DynamicSettings[nameof(DefaultDashboardUsageForProject)] = value.ToString();
+        }
+
+        public DashboardUsage DefaultDashboardUsageForTestContainers
+        {
+            get => getEnum(nameof(DefaultDashboardUsageForTestContainers), DashboardUsage.Default);
+            set => DynamicSettings[nameof(DefaultDashboardUsageForTestContainers)] = value.ToString();
+        }
+
+        public DashboardUsage DefaultDashboardUsageForTestEnvironments
+        {
+            get => getEnum(nameof(DefaultDashboardUsageForTestEnvironments), DashboardUsage.Default);
+            set => DynamicSettings[nameof(DefaultDashboardUsageForTestEnvironments)] = value.ToString();
+        }
+
+        public DashboardUsage DefaultDashboardUsageForTestPlans
+        {
+            get => getEnum(nameof(DefaultDashboardUsageForTestPlans), DashboardUsage.Default);
+            set => DynamicSettings[nameof(DefaultDashboardUsageForTestPlans)] = value.ToString();
+        }
+
+        public DashboardUsage DefaultDashboardUsageForTestRuns
+        {
+            get => getEnum(nameof(DefaultDashboardUsageForTestRuns), DashboardUsage.Default);
+            set => DynamicSettings[nameof(DefaultDashboardUsageForTestRuns)] = value.ToString();
+        }
+
+        /// <summary>
+        /// The bug tracker states that count as resolved for retests, one per line.
+        /// </summary>
+        public string[] TrackerResolvedStatuses
+        {
+            get => splitLines(ConvertHelper.ToString(DynamicSettings[nameof(TrackerResolvedStatuses)], ""));
+            set => DynamicSettings[nameof(TrackerResolvedStatuses)] = string.Join("\n", value ?? []);
+        }
+
+        /// <summary>
+        /// Test results write notes to their tracker issues (not used for GitHub, see GitHubRetestNotesTarget).
+        /// </summary>
+        public bool TestResultTrackerNotesEnabled
+        {
+            get => ConvertHelper.ToBoolean(DynamicSettings[nameof(TestResultTrackerNotesEnabled)], false);
+            set => DynamicSettings[nameof(TestResultTrackerNotesEnabled)] = value;
+        }
+
+        /// <summary>
+        /// The GitHub repository that receives retest notes; empty turns the notes off.
+        /// </summary>
+        public string GitHubRetestNotesTarget
+        {
+            get => ConvertHelper.ToString(DynamicSettings[nameof(GitHubRetestNotesTarget)], "");
+            set => DynamicSettings[nameof(GitHubRetestNotesTarget)] = value ?? "";
+        }
+
+        /// <summary>
+        /// The trash keeps deleted items for one week up to one year.
+        /// </summary>
+        public static bool IsValidTrashRetentionDays(int days) => days is >= 7 and <= 365;
+
+        /// <summary>
+        /// "disabled", "optional" or "required": whether the project's users sign in through the company sign-in.
+        /// </summary>
+        public string CompanySignInMode
+        {
+            get => ConvertHelper.ToString(DynamicSettings[nameof(CompanySignInMode)], "disabled");
+            set => DynamicSettings[nameof(CompanySignInMode)] = value;
+        }
+
+        /// <summary>
+        /// The project description as the editor writes it; in Markdown mode Description holds its HTML.
+        /// </summary>
+        public string DescriptionRaw
+        {
+            get => ConvertHelper.ToString(DynamicSettings[nameof(DescriptionRaw)], null) ?? Description;
+            set
+            {
+                DynamicSettings[nameof(DescriptionRaw)] = value;
+                DynamicSettings[nameof(Description)] = TextEditorMode == TextEditorMode.Markdown ? MarkdownToHtmlConverter.Convert(value) : value;
+            }
+        }
+
+        public string Description => ConvertHelper.ToString(DynamicSettings[nameof(Description)], string.Empty);
+
+        public string GetDescription(ZetaHtmlEditControl.Code.Html.ImageExpandMode expandImagePaths) => Project.ExpandImageFolderPathPlaceHolders(Description, expandImagePaths);
+
+        public string PlainTextDescription => SybeNixHtmlHelper.CleanupHtmlEntities(SybeNixHtmlHelper.StripHtmlTags(Description));
+
+        public bool IsDescriptionEmpty => SybeNixHtmlHelper.IsHtmlEmpty(Description);
+
+        public ProjectSettingsPropertyGridProvider PropertyGridProvider => new(Project);
+
         public bool EnableStateImageBackgroundQueuing => ConfigurationSettings?.EnableStateImageBackgroundQueuing ?? false;
 
         public bool IsSmtpClientConfigured => !string.IsNullOrWhiteSpace(SmtpServer);
@@ -597,6 +743,22 @@ namespace SybeNix.Runtime.Code.BusinessLogic.Projects.Settings
         /// </summary>
         public string GetPrimaryTestCaseVariantName() =>
             ConvertHelper.ToString(DynamicSettings["PrimaryTestCaseVariantName"], SybeNix.Runtime.Properties.Resources.SR_ProjectSettings_PrimaryTestCaseVariantName);
+
+        public enum TestVariantNameGetMode
+        {
+            Default
+        }
+
+        /// <summary>
+        /// A variant is named by its values. One without values gets the primary variant's name,
+        /// numbered by its running index after the first.
+        /// </summary>
+        public string GetTestCaseVariantName(TestUnitsAndCases.TestCases.TestCaseVariant variant, TestVariantNameGetMode mode, int runningIndex)
+        {
+            var title = variant.Title;
+            if (!string.IsNullOrEmpty(title)) return title;
+            return runningIndex > 0 ? $"{GetPrimaryTestCaseVariantName()} {runningIndex + 1}" : GetPrimaryTestCaseVariantName();
+        }
 
         public bool IsSqlServerDatabase => !IsVistaDBDatabase;
 
@@ -844,24 +1006,22 @@ namespace SybeNix.Runtime.Code.BusinessLogic.Projects.Settings
                 var id = ConvertHelper.ToInt32(this["DefaultFor" + styleFor], 0);
                 return id > 0 ? Project.AttributeManager.GetAttributeStyleByID(id) : null;
             }
-        }
 
-        public class QuickStylesSettings(ProjectSettings owner) : SettingsGroup(owner, "QuickStyles")
-        {
-            public bool AllowQuickTestCases
+            /// <summary>
+            /// One entry per kind of object with its default style (null for none).
+            /// </summary>
+            public IEnumerable<ProjectSettingsAttributeStyle> All
             {
-                get => ConvertHelper.ToBoolean(this[nameof(AllowQuickTestCases)], false);
-                set => this[nameof(AllowQuickTestCases)] = value;
-            }
-
-            public QuickStyle QuickStyleForNewTestCases
-            {
-                get
+                get => Enum.GetValues(typeof(AttributeStyleFor)).Cast<AttributeStyleFor>().Distinct()
+                    .Select(f => new ProjectSettingsAttributeStyle { StyleFor = f, StyleValue = GetDefaultAttributeStyleFor(f) })
+                    .ToArray();
+                set
                 {
-                    var id = ConvertHelper.ToInt32(this[nameof(QuickStyleForNewTestCases)], 0);
-                    return id > 0 ? Project.QuickManager.GetQuickStyleByID(id) : null;
+                    foreach (var item in value)
+                    {
+                        this["DefaultFor" + item.StyleFor] = item.StyleValue?.ID ?? 0;
+                    }
                 }
-                set => this[nameof(QuickStyleForNewTestCases)] = value?.ID ?? 0;
             }
         }
 
@@ -871,6 +1031,12 @@ namespace SybeNix.Runtime.Code.BusinessLogic.Projects.Settings
             {
                 get => ConvertHelper.ToString(this[nameof(CompanyLogoBase64)], null);
                 set => this[nameof(CompanyLogoBase64)] = value;
+            }
+
+            public string StandardReportFooterName
+            {
+                get => ConvertHelper.ToString(this[nameof(StandardReportFooterName)], null);
+                set => this[nameof(StandardReportFooterName)] = value;
             }
         }
 
@@ -886,6 +1052,21 @@ namespace SybeNix.Runtime.Code.BusinessLogic.Projects.Settings
             {
                 get => ConvertHelper.ToBoolean(this[nameof(AllowUsageOfUnreviewedItems)], true);
                 set => this[nameof(AllowUsageOfUnreviewedItems)] = value;
+            }
+
+            /// <summary>
+            /// Name of the user group new reviews are assigned to; empty for none.
+            /// </summary>
+            public string DefaultReviewUserGroup
+            {
+                get => ConvertHelper.ToString(this[nameof(DefaultReviewUserGroup)], string.Empty);
+                set => this[nameof(DefaultReviewUserGroup)] = value;
+            }
+
+            public int ReviewCommentMinCharacters
+            {
+                get => ConvertHelper.ToInt32(this[nameof(ReviewCommentMinCharacters)], 0);
+                set => this[nameof(ReviewCommentMinCharacters)] = value;
             }
 
             /// <summary>

@@ -1,3 +1,4 @@
+using System.ComponentModel;
 using SybeNix.Runtime.Code.Localization;
 using SybeNix.Runtime.Properties;
 
@@ -13,5 +14,10 @@ namespace SybeNix.Runtime.Code.BusinessLogic.Projects.Settings
 
         [LocalizableDescription("SR_TextEditorMode_Markdown", typeof(Resources))]
         Markdown = 2,
+
+        [Browsable(false)] HTMLFirst = Rich,
+        [Browsable(false)] OlderHtmlEditor = Rich,
+        [Browsable(false)] Wiki = Markdown,
+        [Browsable(false)] RadEditor = Markdown,
     }
 }

@@ -35,7 +35,7 @@ public static partial class StatusShareTargets
     }
 
     public static StatusShareProjection? Read(Project project, User user, string kind,
-        string targetId, bool includeIssues, bool includeFindings)
+        string targetId, bool includeIssues = false, bool includeFindings = false)
         => Read(project, user, kind, targetId, includeIssues, includeFindings, false);
 
     public static StatusShareProjection? ReadReport(Project project, User user, string kind,

@@ -23,6 +23,22 @@ namespace SybeNix.Runtime.Code.BusinessLogic.Quicks.Styles
         InputGeneric,
 
         [Browsable(false)]
-        CheckBox = ResultAsCheckBox
+        CheckBox = ResultAsCheckBox,
+
+        [Browsable(false)]
+        ResultOnly = ResultGeneric,
+
+        [Browsable(false)] Bool = ResultAsCheckBox,
+        [Browsable(false)] Result = ResultAsDropDownList,
+        [Browsable(false)] EditorGrid = ResultGeneric,
+        [Browsable(false)] Input = InputGeneric,
+        [Browsable(false)] Label = InputGeneric,
+
+        // The quick style editor's names: a check box result field, a drop-down result field, a generic result
+        // field and an input field.
+        [Browsable(false)] CreateOutputField = ResultAsCheckBox,
+        [Browsable(false)] ProvideOutputData = ResultAsDropDownList,
+        [Browsable(false)] ProvideInputData = ResultGeneric,
+        [Browsable(false)] CreateInputField = InputGeneric
     }
 }

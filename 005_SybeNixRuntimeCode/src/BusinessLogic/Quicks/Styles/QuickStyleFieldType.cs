@@ -1,3 +1,4 @@
+using System.ComponentModel;
 using SybeNix.Runtime.Code.Localization;
 using SybeNix.Runtime.Properties;
 
@@ -13,26 +14,47 @@ namespace SybeNix.Runtime.Code.BusinessLogic.Quicks.Styles
         /// of unset fields.
         /// </summary>
         None = 0,
+        // Names other parts of the program use (the web editor's Generic_*, Result_OK among them). Each follows
+        // its member, so the values stay in declaration order and ToString() keeps the member's own name (at most 32 names in all).
+        [Browsable(false)] Result_OK = None,
 
         [LocalizableDescription("SR_AttributeStyleFieldType_TextBoxSingleLine", typeof(Resources))]
         TextBoxSingleLine = 1,
+        [Browsable(false)] Generic_TextBox = TextBoxSingleLine,
+        [Browsable(false)] Text = TextBoxSingleLine,
+        [Browsable(false)] TEXT = TextBoxSingleLine,
 
         [LocalizableDescription("SR_AttributeStyleFieldType_NumericIntegerUpDown", typeof(Resources))]
         NumericIntegerUpDown = 2,
+        [Browsable(false)] Integer = NumericIntegerUpDown,
+        [Browsable(false)] Generic_NumericUpDown = NumericIntegerUpDown,
 
         [LocalizableDescription("SR_AttributeStyleFieldType_TextBoxMultiLine", typeof(Resources))]
         TextBoxMultiLine = 3,
+        [Browsable(false)] Generic_Label = TextBoxMultiLine,
+        [Browsable(false)] Memo = TextBoxMultiLine,
+        [Browsable(false)] TEXTAREA = TextBoxMultiLine,
 
         [LocalizableDescription("SR_AttributeStyleFieldType_DatePicker", typeof(Resources))]
         DatePicker = 4,
+        [Browsable(false)] Date = DatePicker,
+        [Browsable(false)] Generic_AttachmentList = DatePicker,
 
         [LocalizableDescription("SR_AttributeStyleFieldType_CheckBox", typeof(Resources))]
         CheckBox = 5,
+        [Browsable(false)] Bool = CheckBox,
+        [Browsable(false)] Boolean = CheckBox,
+        [Browsable(false)] Generic_CheckBox = CheckBox,
+        [Browsable(false)] Radio = CheckBox,
 
         [LocalizableDescription("SR_AttributeStyleFieldType_DropDownList", typeof(Resources))]
         DropDownList = 6,
+        [Browsable(false)] TextListView = DropDownList,
+        [Browsable(false)] Generic_DropDown = DropDownList,
+        [Browsable(false)] Dropdown = DropDownList,
 
         [LocalizableDescription("SR_AttributeStyleFieldType_EditableHyperLink", typeof(Resources))]
-        EditableHyperLink = 7
+        EditableHyperLink = 7,
+        [Browsable(false)] Generic_Hyperlink = EditableHyperLink
     }
 }

@@ -374,7 +374,7 @@ public class ReqChapter : DBObjectBase,
 
     #region Implementation of ITitle
 
-    string ITitle.Title
+    public string Title
     {
         get => _title;
         set => _title = value;
@@ -384,7 +384,7 @@ public class ReqChapter : DBObjectBase,
     /// When numbers are shown, the result reads as the heading number, a dash and the title. For
     /// example, "2.1 – Scope".
     /// </summary>
-    string ITitle.TitleIntelligent => Project.Settings.ShowNumbersInTree ? ((IOrderPositionExtended)this).HeadingNumber + " – " + ((ITitle)this).Title : ((ITitle)this).Title;
+    public string TitleIntelligent => Project.Settings.ShowNumbersInTree ? ((IOrderPositionExtended)this).HeadingNumber + " – " + ((ITitle)this).Title : ((ITitle)this).Title;
 
     #endregion Implementation of ITitle
 
@@ -591,6 +591,8 @@ public class ReqChapter : DBObjectBase,
     #endregion Implementation of IHierarchy
 
     #region Implementation of IVisualPathProvider
+
+    public string FullVisualPath => ((IVisualPathProvider)this).FullVisualPath;
 
      string IVisualPathProvider.FullVisualPath
     {
@@ -885,7 +887,7 @@ public class ReqChapter : DBObjectBase,
             description = description.Trim();
     }
 
-     BugTrackerPropertyGridProviderBase IBugTrackerAware.CreatePropertyGridProvider(BugTrackerModuleBase bugTrackerModuleBase)
+     public BugTrackerPropertyGridProviderBase CreatePropertyGridProvider(BugTrackerModuleBase bugTrackerModuleBase)
     {
         return new ReqChapterPropertyGridProvider(bugTrackerModuleBase, this);
     }

@@ -347,6 +347,8 @@ namespace SybeNix.Runtime.Code.BusinessLogic.Requirements.Models
 
 		#region Interface ITitle
 
+		public string Title { get => _title; set => _title = value; }
+
 		string ITitle.Title
 		{
 			get { return _title; }
@@ -357,6 +359,8 @@ namespace SybeNix.Runtime.Code.BusinessLogic.Requirements.Models
 		{
 			get { return _title; }
 		}
+
+		public string TitleIntelligent => _title;
 
 		#endregion
 

@@ -318,6 +318,8 @@ namespace SybeNix.Runtime.Code.BusinessLogic.Requirements.Models
 
 		#region ITitle Members
 
+		public string Title { get => _title; set => _title = value; }
+
 		string ITitle.Title
 		{
 			get { return _title; }
@@ -331,6 +333,8 @@ namespace SybeNix.Runtime.Code.BusinessLogic.Requirements.Models
 		{
 			get { return _title; }
 		}
+
+		public string TitleIntelligent => _title;
 
 		#endregion
 

@@ -8,6 +8,11 @@ namespace SybeNix.Runtime.Code.BusinessLogic.Search.ForAll
         Globally,
         CurrentTreeNodeAndChildNodes,
         TestCaseLibrary,
-        Requirements
+        Requirements,
+        // The web search's names for the scopes above; it also offers the test runs on their own.
+        TestRuns,
+        All = Globally,
+        TestCases = TestCaseLibrary,
+        CurrentlySelectedObjectInTree = CurrentTreeNodeAndChildNodes
     }
 }

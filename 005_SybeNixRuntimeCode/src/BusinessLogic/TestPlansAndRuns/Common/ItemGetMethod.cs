@@ -5,6 +5,9 @@ namespace SybeNix.Runtime.Code.BusinessLogic.TestPlansAndRuns.Common
     /// </summary>
     public enum ItemGetMethod
     {
-        Native, Precalculated
+        Native, Precalculated,
+
+        // Names other parts of the program use.
+        Normal = Native, DbCache = Precalculated
     }
 }

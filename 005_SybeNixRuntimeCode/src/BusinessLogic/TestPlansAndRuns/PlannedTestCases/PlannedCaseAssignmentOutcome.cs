@@ -30,5 +30,10 @@ namespace SybeNix.Runtime.Code.BusinessLogic.TestPlansAndRuns.PlannedTestCases
 		InvalidSelection,
 
 		UpgradeRequired,
+		Assigned = Applied,
+		AlreadyAssigned = AlreadyApplied,
+		Unavailable = UpgradeRequired,
+		StaleTarget = Conflict,
+		ExpectationChanged = Conflict
 	}
 }

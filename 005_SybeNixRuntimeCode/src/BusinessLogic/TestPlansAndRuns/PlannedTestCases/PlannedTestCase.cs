@@ -1163,7 +1163,7 @@ namespace SybeNix.Runtime.Code.BusinessLogic.TestPlansAndRuns.PlannedTestCases
 			}
 		}
 
-		BugTrackerPropertyGridProviderBase IBugTrackerAware.CreatePropertyGridProvider(BugTrackerModuleBase bugTrackerModuleBase)
+		public BugTrackerPropertyGridProviderBase CreatePropertyGridProvider(BugTrackerModuleBase bugTrackerModuleBase)
 		{
 			return new TestCasePropertyGridProvider(bugTrackerModuleBase, this);
 		}

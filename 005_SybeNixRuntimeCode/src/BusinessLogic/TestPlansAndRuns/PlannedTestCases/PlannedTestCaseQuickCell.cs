@@ -107,6 +107,12 @@ namespace SybeNix.Runtime.Code.BusinessLogic.TestPlansAndRuns.PlannedTestCases
                 );
         }
 
+        public int OrderPosition
+        {
+            get => ((IOrderPosition)this).OrderPosition;
+            set => ((IOrderPosition)this).OrderPosition = value;
+        }
+
         int IOrderPosition.OrderPosition
         {
             get => _orderPosition;
@@ -173,7 +179,7 @@ namespace SybeNix.Runtime.Code.BusinessLogic.TestPlansAndRuns.PlannedTestCases
 
         public bool HasReferringElements => Project.TestRunManager.GetPlannedTestCaseResultItemDetailCellByQuickCell(this) != null;
 
-        public string GetValue(ImageExpandMode expandImagePaths)
+        public string GetValue(ImageExpandMode expandImagePaths = ImageExpandMode.ToAbsolutePath)
         {
             return ExpandImageFolderPathPlaceHolders(_value, expandImagePaths);
         }

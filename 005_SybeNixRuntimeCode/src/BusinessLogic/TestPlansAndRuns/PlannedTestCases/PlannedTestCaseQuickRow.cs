@@ -87,6 +87,12 @@ public class PlannedTestCaseQuickRow : DBObjectBase, IComparable<PlannedTestCase
                     WHERE [ID]={ID}", new DataCacheInformation(new[] { "RunnableTestCaseQuickRows" }));
 	}
 
+	public int OrderPosition
+	{
+		get => ((IOrderPosition)this).OrderPosition;
+		set => ((IOrderPosition)this).OrderPosition = value;
+	}
+
 	int IOrderPosition.OrderPosition
 	{
 		get => _orderPosition;

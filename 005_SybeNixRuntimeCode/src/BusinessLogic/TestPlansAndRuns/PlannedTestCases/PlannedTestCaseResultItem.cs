@@ -281,8 +281,10 @@ namespace SybeNix.Runtime.Code.BusinessLogic.TestPlansAndRuns.PlannedTestCases
     AttributeCollection IAttributeAware.PromotedAttributes => Project.AttributeManager.GetPromotedAttributesForObject(this);
 
     AttributeCollection IAttributeAware.PromotedAttributesDeep => Project.AttributeManager.GetPromotedAttributesForObjectDeep(this);
+    public AttributeCollection PromotedAttributesDeep => Project.AttributeManager.GetPromotedAttributesForObjectDeep(this);
 
     Attribute IAttributeAware.GetAttribute(AttributeStyleField field) => Project.AttributeManager.GetAttribute(this,field);
+    public Attribute GetAttribute(AttributeStyleField field) => Project.AttributeManager.GetAttribute(this, field);
     
     IAttributeAware IAttributeAware.ParentAttributeAware => this.PlannedTestCase;
 
@@ -371,8 +373,8 @@ namespace SybeNix.Runtime.Code.BusinessLogic.TestPlansAndRuns.PlannedTestCases
     }
 
     public string PlainTextDescription =>  GetPlainTextDescription(ImageExpandMode.ToAbsolute);
-    public string GetDescription(ImageExpandMode expandImagePaths) => ExpandImageFolderPathPlaceHolders(_description, expandImagePaths);
-    public string GetDescriptionRaw(ImageExpandMode expandImagePaths) => ExpandImageFolderPathPlaceHolders(_descriptionRaw, expandImagePaths);
+    public string GetDescription(ImageExpandMode expandImagePaths = ImageExpandMode.ToAbsolute) => ExpandImageFolderPathPlaceHolders(_description, expandImagePaths);
+    public string GetDescriptionRaw(ImageExpandMode expandImagePaths = ImageExpandMode.ToAbsolute) => ExpandImageFolderPathPlaceHolders(_descriptionRaw, expandImagePaths);
     
     public bool IsDescriptionEmpty => SybeNixHtmlHelper.IsHtmlEmpty(_description);
     public string GetPlainTextDescription(ImageExpandMode expandImagePaths) => SybeNixHtmlHelper.CleanupHtmlEntities(SybeNixHtmlHelper.StripHtmlTags(Description));
@@ -578,7 +580,7 @@ namespace SybeNix.Runtime.Code.BusinessLogic.TestPlansAndRuns.PlannedTestCases
       }
     }
 
-    BugTrackerPropertyGridProviderBase IBugTrackerAware.CreatePropertyGridProvider(BugTrackerModuleBase bugTrackerModuleBase) =>
+    public BugTrackerPropertyGridProviderBase CreatePropertyGridProvider(BugTrackerModuleBase bugTrackerModuleBase) =>
       new PlannedTestCaseResultItemPropertyGridProvider(bugTrackerModuleBase, this);
 
     BugTrackerPropertyGridProviderBase IBugTrackerAware.CreateChildPropertyGridProvider(BugTrackerModuleBase bugTrackerModuleBase) =>

@@ -422,6 +422,12 @@ namespace SybeNix.Runtime.Code.BusinessLogic.TestPlansAndRuns.PlannedTestCases
 				new DataCacheInformation(new string[] { this.TableName }));
 		}
 
+		public int OrderPosition
+		{
+			get => ((IOrderPosition)this).OrderPosition;
+			set => ((IOrderPosition)this).OrderPosition = value;
+		}
+
 		int IOrderPosition.OrderPosition
 		{
 			get { return this._orderPosition; }

@@ -916,6 +916,12 @@ namespace SybeNix.Runtime.Code.BusinessLogic.TestPlansAndRuns.PlannedTestCases
         #endregion
         #region IOrderPosition Members
 
+        public int OrderPosition
+        {
+            get => ((IOrderPosition)this).OrderPosition;
+            set => ((IOrderPosition)this).OrderPosition = value;
+        }
+
         int IOrderPosition.OrderPosition
         {
             get { return _orderPosition; }

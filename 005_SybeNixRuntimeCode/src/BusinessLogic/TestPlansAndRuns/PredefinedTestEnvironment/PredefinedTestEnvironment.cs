@@ -114,6 +114,8 @@ public class PredefinedTestEnvironment : DBObjectBase, IComparable<PredefinedTes
 		get { return _orderPosition; }
 		set { _orderPosition = value; }
 	}
+
+	public int OrderPosition => _orderPosition;
 	#endregion
 
 	#region Methods

@@ -736,6 +736,8 @@ namespace SybeNix.Runtime.Code.BusinessLogic.TestPlansAndRuns.TestContainers
 
         string IHierarchy.ParentHierarchyIDs => _parentHierarchyIDs;
 
+        public void RecalculateParentHierarchyIDs() => ((IHierarchy)this).RecalculateParentHierarchyIDs();
+
         void IHierarchy.RecalculateParentHierarchyIDs()
         {
             string IDs = HierarchyHelper.RecalculateParentHierarchyIDs(this);

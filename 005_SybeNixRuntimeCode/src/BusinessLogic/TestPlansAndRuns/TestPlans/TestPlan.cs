@@ -284,6 +284,12 @@ namespace SybeNix.Runtime.Code.BusinessLogic.TestPlansAndRuns.TestPlans
             set => AllowedTestEnvironmentHelper.SetAllowedEnvironmentNames(this, value);
         }
 
+        public string[] AllowedEnvironmentNames
+        {
+            get => AllowedTestEnvironmentHelper.GetAllowedEnvironmentNames(this);
+            set => AllowedTestEnvironmentHelper.SetAllowedEnvironmentNames(this, value);
+        }
+
         #endregion
 
         #region IAttachmentAware Members
@@ -600,6 +606,8 @@ namespace SybeNix.Runtime.Code.BusinessLogic.TestPlansAndRuns.TestPlans
         /// The in-memory value is set first, then written directly to the database with a
         /// parameterized update.
         /// </summary>
+        public void RecalculateParentHierarchyIDs() => ((IHierarchy)this).RecalculateParentHierarchyIDs();
+
         void IHierarchy.RecalculateParentHierarchyIDs()
         {
             string parentHierarchyIDs = HierarchyHelper.RecalculateParentHierarchyIDs(this);

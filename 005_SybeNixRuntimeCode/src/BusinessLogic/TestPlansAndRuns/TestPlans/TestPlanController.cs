@@ -57,6 +57,25 @@ namespace SybeNix.Runtime.Code.BusinessLogic.TestPlansAndRuns.TestPlans
             }
         }
 
+        /// <summary>
+        /// Moves a plan into an archive folder; like an archived folder, it loses its permissions.
+        /// </summary>
+        public void Archive(TestPlan testPlan, TestContainers.TestContainer archive)
+        {
+            new PermittableObjectController(this.Project).DeleteAllPermissionsRecursive(testPlan, false);
+            testPlan.TestContainer = archive;
+            testPlan.Store();
+        }
+
+        /// <summary>
+        /// A plan is archived when its folder is in an archive.
+        /// </summary>
+        public bool IsInArchive(TestPlan testPlan)
+        {
+            return !DBObjectBase.IsNullOrEmpty(testPlan.TestContainer)
+                && new TestContainers.TestContainerController(this.Project).IsInArchive(testPlan.TestContainer);
+        }
+
         public static bool HasAnyTemplateRunnableTestCases(TestPlan testPlan)
         {
             return testPlan.TemplateAllPlannedTestCasesDeepFlat.Count > 0;

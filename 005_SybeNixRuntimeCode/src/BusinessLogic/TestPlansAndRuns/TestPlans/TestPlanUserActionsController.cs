@@ -17,6 +17,21 @@ namespace SybeNix.Runtime.Code.BusinessLogic.TestPlansAndRuns.TestPlans
 		/// <summary>
 		/// Testers may edit plans, though they may not add to, copy or delete them.
 		/// </summary>
+		/// <summary>
+		/// Project managers and administrators, with an enabled bug tracker that imports comments.
+		/// </summary>
+		public bool CanImportCommentsFromBugTracker(TestPlan testPlan)
+		{
+			var bugTrackerModule = Project.Context.Host.BugTrackerModule;
+			return UserManager.UserHasRole(User, UserRole.ProjectManager, UserRole.Administrator)
+				&& bugTrackerModule != null && bugTrackerModule.IsEnabled && bugTrackerModule.EnableImportTestRunCommentsFromBugTracker;
+		}
+
+		public bool CanShowLastCommentImportResultsFromBugTracker(TestPlan testPlan)
+		{
+			return CanImportCommentsFromBugTracker(testPlan);
+		}
+
 		public bool CanEditTestPlan(TestPlan testPlan)
 		{
 			return UserManager.UserHasRole(User, UserRole.ProjectManager, UserRole.TestManager, UserRole.Administrator, UserRole.Tester);

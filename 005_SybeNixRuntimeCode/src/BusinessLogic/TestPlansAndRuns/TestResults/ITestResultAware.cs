@@ -48,7 +48,7 @@ namespace SybeNix.Runtime.Code.BusinessLogic.TestPlansAndRuns.TestResults
 		/// resultware tree the cumulated result should
 		/// be calculated.
 		/// </param>
-		TestResultCumulationInfo GetCumulatedTestResult(object userState);
+		TestResultCumulationInfo GetCumulatedTestResult(object userState = null);
 
 		/// <summary>
 		/// Gets a mathematical cumulated test result of all its child

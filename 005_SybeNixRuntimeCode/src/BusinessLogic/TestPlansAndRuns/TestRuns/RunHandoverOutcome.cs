@@ -26,5 +26,11 @@ namespace SybeNix.Runtime.Code.BusinessLogic.TestPlansAndRuns.TestRuns
 		/// The run cannot be handed over any more.
 		/// </summary>
 		Closed,
+
+		// Names the web controller uses.
+		Completed = Applied,
+		AlreadyCompleted = AlreadyApplied,
+		Appointed = Applied,
+		Unchanged = AlreadyApplied
 	}
 }

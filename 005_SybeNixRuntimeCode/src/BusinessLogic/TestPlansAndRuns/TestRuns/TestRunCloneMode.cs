@@ -15,6 +15,18 @@ namespace SybeNix.Runtime.Code.BusinessLogic.TestPlansAndRuns.TestRuns
 		CloneOnlyTestCasesWithBugTrackerFeedback,
 
 		[Browsable(false)]
-		CloneNothing = CloneNoTestCases
+		CloneNothing = CloneNoTestCases,
+		[Browsable(false)]
+		AllowChangedPlan = CloneAllTestCases,
+		[Browsable(false)]
+		DefectReportsOnly = CloneOnlyTestCasesWithBugTrackerFeedback,
+		[Browsable(false)]
+		ResetState = CloneAllTestCases,
+		[Browsable(false)]
+		CreateWithHistoryOnTestSteps = CloneAllTestCases,
+		[Browsable(false)]
+		CreateWithPartialHistory = CloneOnlyFailedTestCases,
+		[Browsable(false)]
+		CreateWithHistoryOnTestStepsAndComments = CloneOnlyTestCasesWithBugTrackerFeedback
 	}
 }

@@ -13,7 +13,7 @@ public static class TestRunCloseExtensions
 	/// Precondition is the test run close is even allowed (quick test cases were not uncompleted) and any usage plans have been iterated.
 	/// </summary>
 	public static bool AreAllPlannedTestCaseResultItemsFilledForClosing(this TestRun? testRun,
-		AdHocBusinessLogicCache? adHocCache)
+		AdHocBusinessLogicCache? adHocCache = null)
 	{
 		PlannedTestCaseVariantCollection? plannedTestCaseVariants = testRun?.GetAllPlannedTestCaseVariantsDeepFlat(new ItemGetInformation
 		{

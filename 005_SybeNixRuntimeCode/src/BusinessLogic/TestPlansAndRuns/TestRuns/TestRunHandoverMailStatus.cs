@@ -24,5 +24,10 @@ namespace SybeNix.Runtime.Code.BusinessLogic.TestPlansAndRuns.TestRuns
 		/// Sending was deliberately skipped, not a failure.
 		/// </summary>
 		Suppressed,
+
+		// Names the web controller uses.
+		MissingRecipientAddress = MissingAddress,
+		GlobalDisabled = NotConfigured,
+		MissingFrontendLink = MissingLink,
 	}
 }

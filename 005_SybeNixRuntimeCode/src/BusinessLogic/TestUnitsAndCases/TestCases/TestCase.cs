@@ -836,7 +836,7 @@ namespace SybeNix.Runtime.Code.BusinessLogic.TestUnitsAndCases.TestCases
                 return SybeNixHtmlHelper.IsHtmlEmpty(((IDescriptionAware)this).EffectiveInheritedDescription);
             }
         }
-        public string GetDescription(ImageExpandMode expandImagePaths)
+        public string GetDescription(ImageExpandMode expandImagePaths = ImageExpandMode.None)
         {
             return this.ExpandImageFolderPathPlaceHolders(
                 _description, expandImagePaths);
@@ -1602,6 +1602,17 @@ namespace SybeNix.Runtime.Code.BusinessLogic.TestUnitsAndCases.TestCases
             return null;
         }
         #endregion
+        #region Public aliases of interface members
+        public string HeadingNumber => ((IOrderPositionExtended)this).HeadingNumber;
+        public string FullOwnHierarchyOrderPositions => ((IOrderPositionExtended)this).FullOwnHierarchyOrderPositions;
+        public ReviewItemState ReviewState => ((IReviewable)this).ReviewState;
+        public int ReviewUserGroupID => ((IReviewable)this).ReviewUserGroupID;
+        public string ReviewMostRecentComment => ((IReviewable)this).ReviewMostRecentComment;
+        public TagCollection Tags => ((ITaggable)this).Tags;
+        public string Type => TableName;
+        public ISettingsArrayAccess DynamicSettings => ((IDynamicSettingsProvider)this).DynamicSettings;
+        #endregion
+
         #region IBugTrackerAware
 
         int IBugTrackerAware.ID
@@ -1757,7 +1768,7 @@ namespace SybeNix.Runtime.Code.BusinessLogic.TestUnitsAndCases.TestCases
             }
         }
 
-        BugTrackerPropertyGridProviderBase IBugTrackerAware.CreatePropertyGridProvider(BugTrackerModuleBase bugTrackerModuleBase)
+        public BugTrackerPropertyGridProviderBase CreatePropertyGridProvider(BugTrackerModuleBase bugTrackerModuleBase)
         {
             return new TestCasePropertyGridProvider(bugTrackerModuleBase, this);
         }

@@ -276,6 +276,12 @@ public class TestCaseQuickCell:
 
     int _orderPosition;
 
+    public int OrderPosition
+    {
+        get => ((IOrderPosition)this).OrderPosition;
+        set => ((IOrderPosition)this).OrderPosition = value;
+    }
+
     int IOrderPosition.OrderPosition
     {
         get

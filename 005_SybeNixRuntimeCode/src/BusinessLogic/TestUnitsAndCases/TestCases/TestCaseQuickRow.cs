@@ -138,6 +138,12 @@ namespace SybeNix.Runtime.Code.BusinessLogic.TestUnitsAndCases.TestCases
 
 		#region IOrderPosition Members
 
+		public int OrderPosition
+		{
+			get => ((IOrderPosition)this).OrderPosition;
+			set => ((IOrderPosition)this).OrderPosition = value;
+		}
+
 		int IOrderPosition.OrderPosition
 		{
 			get => _orderPosition;
@@ -176,6 +182,8 @@ namespace SybeNix.Runtime.Code.BusinessLogic.TestUnitsAndCases.TestCases
 				return $"{((parentPath == null) ? string.Empty : parentString)} {((parentPath == null) ? string.Empty : VisualPathHelper.VisualPathSeparator)} {_id}".Trim();
 			}
 		}
+
+		public string FullVisualPath => ((IVisualPathProvider)this).FullVisualPath;
 
 		/// <summary>
 		/// Vollständiger Eltern-Pfad.

@@ -464,6 +464,12 @@ namespace SybeNix.Runtime.Code.BusinessLogic.TestUnitsAndCases.TestCases
 
 		#region IOrderPosition Members
 
+		public int OrderPosition
+		{
+			get => ((IOrderPosition)this).OrderPosition;
+			set => ((IOrderPosition)this).OrderPosition = value;
+		}
+
 		int IOrderPosition.OrderPosition
 		{
 			get => _orderPosition;
@@ -515,6 +521,8 @@ namespace SybeNix.Runtime.Code.BusinessLogic.TestUnitsAndCases.TestCases
 
 			set => _headingNumbers = value;
 		}
+
+		public string HeadingNumber => ((IOrderPositionExtended)this).HeadingNumber;
 
 		/// <summary>
 		/// Returns the zero-based index among the test case's variants by ID, or -1 when the
@@ -1099,19 +1107,19 @@ namespace SybeNix.Runtime.Code.BusinessLogic.TestUnitsAndCases.TestCases
 
 		#region getter
 
-		public string GetTestStepsDescription(ImageExpandMode expandImagePaths) =>
+		public string GetTestStepsDescription(ImageExpandMode expandImagePaths = ImageExpandMode.None) =>
 			this.ExpandImageFolderPathPlaceHolders(_testStepsDescription, expandImagePaths);
 
 		public string GetTestStepsDescriptionRaw(ImageExpandMode expandImagePaths) =>
 			this.ExpandImageFolderPathPlaceHolders(_testStepsDescriptionRaw, expandImagePaths);
 
-		public string GetPrerequisitesDescription(ImageExpandMode expandImagePaths) =>
+		public string GetPrerequisitesDescription(ImageExpandMode expandImagePaths = ImageExpandMode.None) =>
 			this.ExpandImageFolderPathPlaceHolders(_prerequisitesDescription, expandImagePaths);
 
 		public string GetPrerequisitesDescriptionRaw(ImageExpandMode expandImagePaths) =>
 			this.ExpandImageFolderPathPlaceHolders(_prerequisitesDescriptionRaw, expandImagePaths);
 
-		public string GetExpectedResultsDescription(ImageExpandMode expandImagePaths) =>
+		public string GetExpectedResultsDescription(ImageExpandMode expandImagePaths = ImageExpandMode.None) =>
 			this.ExpandImageFolderPathPlaceHolders(_expectedResultsDescription, expandImagePaths);
 
 		public string GetExpectedResultsDescriptionRaw(ImageExpandMode expandImagePaths) =>

@@ -1013,6 +1013,10 @@ namespace SybeNix.Runtime.Code.BusinessLogic.TestUnitsAndCases.TestUnits
 			get { return ChildTestUnits.Cast<IQuickStyleDefaultAware>().ToArray(); }
 		}
 
+		public QuickStyle DefaultQuickStyleForNewTestCases => ((IQuickStyleDefaultAware)this).DefaultQuickStyleForNewTestCases;
+		public QuickStyle EffectiveDefaultQuickStyleForNewTestCases => ((IQuickStyleDefaultAware)this).EffectiveDefaultQuickStyleForNewTestCases;
+		public AttributeStyle DefaultAttributeStyleForChildElements => ((IAttributeAware)this).DefaultAttributeStyleForChildElements;
+
 		QuickStyle IQuickStyleDefaultAware.DefaultQuickStyleForNewTestCases
 		{
 			get

@@ -21,6 +21,7 @@ namespace SybeNix.Runtime.Code.BusinessLogic.UserManagement.Import
 		internal const string OwnershipKey = "LdapRoleRuleOwnerV1";
 		public UserLdapRoleRuleService(Project project, User actor)
 		{ this.project = project; this.actor = actor; DirectoryFactory = configuration => new LdapImportController(configuration); }
+		public static UserLdapRoleRuleService For(Project project, User actor) => new(project, actor);
 		/// <summary>
 		/// A missing setting hashes like an empty string, so a client that read "no configuration"
 		/// still gets a revision it can send back.

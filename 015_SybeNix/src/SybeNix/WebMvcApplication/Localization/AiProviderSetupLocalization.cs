@@ -446,6 +446,7 @@ public static class AiProviderSetupLocalization
     public static string TemplateDeleted => WorkflowText.AiProviderSetup_TemplateDeleted;
     public static string SetupSucceeded => WorkflowText.AiProviderSetup_SetupSucceeded;
     public static string SetupSavedInactive => WorkflowText.AiProviderSetup_SetupSavedInactive;
+    public static string Saved => WorkflowText.AiProviderSetup_Saved;
     public static string ConsentRequired => WorkflowText.AiProviderSetup_ConsentRequired;
     public static string InvalidTemplate => WorkflowText.AiProviderSetup_InvalidTemplate;
     public static string TemplateNotFound => WorkflowText.AiProviderSetup_TemplateNotFound;

@@ -64,6 +64,7 @@ public static class ProjectGlossaryLocalization
     public static string SelectImportFile => WorkflowText.ProjectGlossary_SelectImportFile;
     public static string ImportHint => WorkflowText.ProjectGlossary_ImportHint;
     public static string ImportInvalid => WorkflowText.ProjectGlossary_ImportInvalid;
+    public static string ImportTooLarge => WorkflowText.ProjectGlossary_ImportTooLarge;
     /// <summary>
     /// The count is formatted with the UI culture, so digit grouping follows the interface language
     /// rather than the server's formatting culture.

@@ -361,6 +361,12 @@ namespace SybeNix.WebMvcApplication.Localization {
             }
         }
         
+        public static string AiProviderSetup_Saved {
+            get {
+                return ResourceManager.GetString("AiProviderSetup_Saved", Culture);
+            }
+        }
+        
         public static string AiProviderSetup_SetupSubmit {
             get {
                 return ResourceManager.GetString("AiProviderSetup_SetupSubmit", Culture);

@@ -610,6 +610,12 @@ namespace SybeNix.WebMvcApplication.Localization {
             }
         }
         
+        public static string ProjectGlossary_ImportTooLarge {
+            get {
+                return ResourceManager.GetString("ProjectGlossary_ImportTooLarge", Culture);
+            }
+        }
+        
         public static string ProjectGlossary_ImportInvalid {
             get {
                 return ResourceManager.GetString("ProjectGlossary_ImportInvalid", Culture);

@@ -8,7 +8,12 @@ public enum WebReportParameterType
     Text,
     Boolean,
     Select,
-    MultiSelect
+    MultiSelect,
+    // Names the built-in web reports use.
+    String = Text,
+    Choice = Select,
+    MultiChoice = MultiSelect,
+    ChoiceList = MultiSelect
 }
 public sealed record WebReportParameterChoice(string Value, string Title);
 public sealed record WebReportParameterDefinition(

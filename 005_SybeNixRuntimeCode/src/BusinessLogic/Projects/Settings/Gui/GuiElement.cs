@@ -132,6 +132,9 @@ namespace SybeNix.Runtime.Code.BusinessLogic.Projects.Settings.Gui
         /// </summary>
         [GuiElementDefaultRole(GuiUserRole.Administrator),
             LocalizableDescription("ServerAdministration", typeof(GuiSettingsResources))]
-        ServerAdministration
+        ServerAdministration,
+
+        [GuiElementDefaultRole(GuiUserRole.Administrator)]
+        HamburgerMenuSuperReports
     }
 }

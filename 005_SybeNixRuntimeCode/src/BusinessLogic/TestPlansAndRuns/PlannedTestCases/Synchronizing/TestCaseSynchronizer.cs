@@ -18,6 +18,10 @@ public class TestCaseSynchronizer : BusinessLogicControllerBase
 
     public int SkippedFrozenRunCount { get; private set; }
 
+    public static string FrozenRunSkipMessage(int count) =>
+        string.Format(System.Globalization.CultureInfo.CurrentCulture,
+            "{0} test run case(s) with a frozen library definition kept their snapshot.", count);
+
     /// <summary>
     /// Cancellation is checked before each planned test case and before each associated test run case, so a
     /// cancel may leave the list only partly synchronized.
@@ -63,6 +67,18 @@ public class TestCaseSynchronizer : BusinessLogicControllerBase
             }
             synchronizeRunCase(target);
         }
+    }
+
+    /// <summary>
+    /// Synchronizes the targets in one transaction: nothing is stored unless all succeed. The check runs first,
+    /// inside the transaction, and aborts the whole update by throwing.
+    /// </summary>
+    public void SynchronizePreparedTargetsAtomically(PlannedTestCaseCollection targets, IAsynchronousCancel asynchronousCancel, Action check)
+    {
+        using var transaction = new Projects.ReleaseContexts.Acceptance.ReleaseReviewTransaction(Project);
+        check();
+        SynchronizePreparedTargets(targets, asynchronousCancel);
+        transaction.Commit();
     }
 
     private void synchronizeRunCase(PlannedTestCase runCase)

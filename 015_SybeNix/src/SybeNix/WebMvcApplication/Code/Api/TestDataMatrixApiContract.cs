@@ -12,7 +12,7 @@ internal static class TestDataMatrixApiContract
     /// </summary>
     public static void EnsureSuccess(TestDataMatrixCode code)
     {
-        if (code == TestDataMatrixCode.Success) return;
+        if (code == TestDataMatrixCode.Succeeded) return;
         // Codes without a dedicated mapping fall back to Unavailable, so new enum values still
         // fail instead of passing.
         var error = code switch

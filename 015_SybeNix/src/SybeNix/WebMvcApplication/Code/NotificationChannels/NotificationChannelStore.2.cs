@@ -134,6 +134,33 @@ VALUES (@Id, @ProjectId, @Name, @Kind, @Events, @Revision, @Destination)", row, 
       return new NotificationChannelSaveResult(info, generatedSecret);
    }
 
+   /// <summary>
+   /// Creates a channel under the id the form generated. An invalid draft or a taken id is reported, not
+   /// thrown.
+   /// </summary>
+   internal NotificationChannelOutcome Create(Guid projectId, Guid id, string name, string kind, string[] events, string address) =>
+      Outcome(() => Save(projectId, id, 0, name, kind, events, address));
+
+   /// <summary>
+   /// Updates the channel loaded at the given revision; a null address keeps the destination. A missing
+   /// channel still throws NotFound.
+   /// </summary>
+   internal NotificationChannelOutcome Update(Guid projectId, Guid id, long revision, string name, string kind, string[] events, string address) =>
+      Outcome(() => Save(projectId, id, revision, name, kind, events, address));
+
+   private static NotificationChannelOutcome Outcome(Func<NotificationChannelSaveResult> save)
+   {
+      try
+      {
+         return new NotificationChannelOutcome(NotificationChannelResult.Success, save());
+      }
+      catch (NotificationChannelStoreException exception) when (exception.Code is "Invalid" or "Conflict")
+      {
+         return new NotificationChannelOutcome(exception.Code == "Conflict"
+            ? NotificationChannelResult.Conflict : NotificationChannelResult.Invalid, null);
+      }
+   }
+
    internal bool Delete(Guid projectId, Guid id, long revision)
    {
       using var db = Open();

@@ -15,6 +15,17 @@ internal sealed record NotificationChannelSaveResult(
     NotificationChannelInfo Channel,
     string SigningSecret);
 
+internal enum NotificationChannelResult
+{
+    Success,
+    Invalid,
+    Conflict
+}
+
+internal sealed record NotificationChannelOutcome(
+    NotificationChannelResult Result,
+    NotificationChannelSaveResult? Saved);
+
 internal sealed record NotificationChannelHistoryItem(
     Guid DeliveryId,
     string EventKind,

@@ -22,6 +22,8 @@ public sealed class AppSettings : IAppSettings
 
     public LocalBridgeExtensionSettings LocalBridgeExtension { get; set; } = new();
 
+    public SybeNix.WebMvcApplication.Areas.Project.Code.BusinessLogic.ExperimentalWebAreas.ExperimentalWebAreaSettings ExperimentalWebAreas { get; set; } = new();
+
     public LoginProtectionOptions LoginProtection { get; set; } = new();
 
     /// <summary>

@@ -97,7 +97,7 @@ namespace SybeNix.WebMvcApplication.Areas.Admin.Controllers
       return await DoCallExceptionWrapped(async () =>
       {
         var report = await _aiConfigurationHealthService.InspectAsync(
-          onlyConnectionId: null,
+          projectReference: null,
           cancellationToken);
         return View(
           "~/Areas/Admin/Views/Home/AiHealth.cshtml",
@@ -532,8 +532,9 @@ namespace SybeNix.WebMvcApplication.Areas.Admin.Controllers
 
         try
         {
-          await _aiAdminService.SaveProviderSetupAsync(
+          await _aiAdminService.SetupProviderAsync(
             model,
+            AppSettings.BusinessLogic.AI,
             User.Identity?.Name,
             cancellationToken);
           ToastNotification.Erfolg(AiProviderSetupLocalization.Saved);
@@ -676,7 +677,7 @@ namespace SybeNix.WebMvcApplication.Areas.Admin.Controllers
     {
       return await DoCallExceptionWrapped(async () =>
       {
-        var model = await _aiAdminService.GetSetupTemplatesModelAsync(cancellationToken);
+        var model = await _aiAdminService.GetSetupTemplatesAsync(cancellationToken);
         return View("~/Areas/Admin/Views/Home/AiSetupTemplates.cshtml", model);
       });
     }

@@ -349,7 +349,7 @@ namespace SybeNix.WebMvcApplication.Areas.Admin.Controllers
             return DoCallExceptionWrapped<IActionResult>(async () =>
             {
                 // runId may be null. Choosing the run to show in that case is left to the service.
-                var model = await _aiAdminService.GetEvaluationAsync(runId, User.Identity?.Name, cancellationToken);
+                var model = await _aiAdminService.BuildEvaluationAsync(runId, User.Identity?.Name, cancellationToken);
                 return View("~/Areas/Admin/Views/Home/AiEvaluation.cshtml", model);
             });
         }

@@ -6,6 +6,7 @@ using SybeNix.WebMvcApplication.Areas.Mcp.Code.Models;
 using SybeNix.WebMvcApplication.Areas.Mcp.Code.Services;
 using SybeNix.WebMvcApplication.Localization;
 using SybeNix.WebMvcApplication.Code.AI.Actions;
+using SybeNix.Runtime.Code.BusinessLogic.UserManagement;
 
 namespace SybeNix.WebMvcApplication.Areas.Mcp.Controllers;
 

@@ -7,6 +7,7 @@ using Microsoft.Data.SqlClient;
 using VistaDB;
 using VistaDB.Provider;
 using Ralvenor.VoyagerLibrary.Core.Common.IO;
+using Ralvenor.VoyagerLibrary.Core.Common.IO.Compression;
 using Ralvenor.VoyagerLibrary.Core.Logging;
 using Ralvenor.VoyagerLibrary.Core.Tools.Text;
 using ZetaShortPaths;
@@ -139,7 +140,7 @@ public sealed class BackupController : ProjectMvcBaseController
         DirectoryInfo projectsFolder = backupEnvironment.FolderStorageManager.ProjectsFolder;
         // The display name comes from the web-style pattern in the file name. If that fails, the
         // whole file name is used.
-        string webProjectName = ProjectBackupController.ExtractWebProjectNameFromZipFileName(file.Name, usePatternWebLike: true);
+        string webProjectName = ProjectBackupController.ExtractWebProjectNameFromZipFileName(file.Name, removeDatePartToo: true);
         if (string.IsNullOrWhiteSpace(webProjectName))
         {
             webProjectName = file.Name;
@@ -699,7 +700,7 @@ public sealed class BackupController : ProjectMvcBaseController
             // This method always disposes the destination configuration it was given, whether it
             // succeeds or fails.
             destinationConfiguration.Dispose();
-            moveSourceProject?.Close(refreshUICache: false);
+            moveSourceProject?.Close(null, false);
 
             ServerProjectHelper.FullyCloseConnections();
         }
@@ -860,7 +861,7 @@ public sealed class BackupController : ProjectMvcBaseController
             }
 
             ProjectBackupSettings settings = new ProjectBackupSettings(project, backupEnvironment);
-            DirectoryInfo backupFolder = settings.GetDestinationFolderPath(createIfNotExist: false);
+            DirectoryInfo backupFolder = settings.GetDestinationFolderPath(checkCreate: false);
             FileInfo backupFile = GetBackupFileInFolder(backupFolder, fileName);
             if (backupFile == null || !backupFile.Exists)
             {
@@ -946,7 +947,7 @@ public sealed class BackupController : ProjectMvcBaseController
             FileInfo exportFile = CreateProjectExportArchive(
                 project,
                 appHost,
-                settings.GetDestinationFolderPath(createIfNotExist: true),
+                settings.GetDestinationFolderPath(checkCreate: true),
                 requestOrDefault.IncludeAttachments,
                 requestOrDefault.CreateZetaAdminUser);
             if (exportFile == null)
@@ -1013,7 +1014,7 @@ public sealed class BackupController : ProjectMvcBaseController
                 FileInfo destinationConfigFilePath = exportProject.ConfigFilePath;
                 // The project must be closed and its connections released before its files can be
                 // renamed and zipped. The finally block below closes it again on failure paths.
-                exportProject.Close(refreshUICache: false);
+                exportProject.Close(null, false);
                 ServerProjectHelper.FullyCloseConnections();
 
                 // The export's config file takes the source project's config file name.
@@ -1025,7 +1026,7 @@ public sealed class BackupController : ProjectMvcBaseController
             }
             finally
             {
-                exportProject.Close(refreshUICache: false);
+                exportProject.Close(null, false);
                 ServerProjectHelper.FullyCloseConnections();
             }
         }
@@ -1109,7 +1110,7 @@ public sealed class BackupController : ProjectMvcBaseController
         {
             sourceConfiguration?.Dispose();
             destinationConfiguration?.Dispose();
-            destinationProject?.Close(refreshUICache: false);
+            destinationProject?.Close(null, false);
             ServerProjectHelper.FullyCloseConnections();
         }
     }
@@ -1343,7 +1344,7 @@ public sealed class BackupController : ProjectMvcBaseController
                 BackupIncludeProjectResourcesPersistenceKey,
                 settings.ScheduledBackupIncludeProjectResources),
 
-            BackupDestinationFolderPath = settings.GetDestinationFolderPath(createIfNotExist: false).FullName,
+            BackupDestinationFolderPath = settings.GetDestinationFolderPath(checkCreate: false).FullName,
             BackupDefaultDestinationFolderPath = backupEnvironment.FolderStorageManager.BackupFolder.FullName,
             ScheduledBackupFrequencyDays = settings.ScheduledBackupFrequencyDays,
             ScheduledBackupDeleteOldBackups = settings.ScheduledBackupDeleteOldBackups,
@@ -1415,7 +1416,7 @@ public sealed class BackupController : ProjectMvcBaseController
         CoreBackupController backupController = new CoreBackupController(project, backupEnvironment, targetWriter);
         string archivePath = backupController.CreateBackup(new CoreBackupInformation
         {
-            BackupDestinationFolderPath = settings.GetDestinationFolderPath(createIfNotExist: true),
+            BackupDestinationFolderPath = settings.GetDestinationFolderPath(checkCreate: true),
             IncludeAttachment = includeAttachments,
             IncludeProjectResources = includeProjectResources,
             Progress = new Cancelable(_ => CancelMode.DoNotCancel),
@@ -2055,9 +2056,9 @@ public sealed class BackupController : ProjectMvcBaseController
             }
             finally
             {
-                // The project is closed here with a UI cache refresh. This happens whether the ID
-                // reset succeeds or fails.
-                restoredProject.Close(refreshUICache: true);
+                // The project is closed here as the primary one, so shared resources are freed. This
+                // happens whether the ID reset succeeds or fails.
+                restoredProject.Close(null, true);
             }
         }
         catch
@@ -2138,7 +2139,7 @@ public sealed class BackupController : ProjectMvcBaseController
             {
                 IsSuccess = true,
                 Message = WebUiRes.UiBackupSettingsSaved_Manual,
-                BackupDestinationFolderPath = settings.GetDestinationFolderPath(createIfNotExist: false).FullName
+                BackupDestinationFolderPath = settings.GetDestinationFolderPath(checkCreate: false).FullName
             });
         });
     }

@@ -37,6 +37,16 @@ public sealed class CiIntegrationController : ProjectMvcBaseController
 	private AutomationImportWebService Imports;
 	private DemoAiBudgetOptions DemoOptions;
 
+	public CiIntegrationController(ILogger<CiIntegrationController> logger, IWebHostEnvironment environment,
+		CiIntegrationService service, DemoAiBudgetOptions demoOptions)
+	{
+		Logger = logger;
+		Environment = environment;
+		Service = service;
+		Imports = new AutomationImportWebService();
+		DemoOptions = demoOptions;
+	}
+
 	[HttpGet("")]
 	public Task<IActionResult> Index(int testRunId, Guid? operationId = null)
 	{

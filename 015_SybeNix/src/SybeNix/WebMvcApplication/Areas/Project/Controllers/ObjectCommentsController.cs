@@ -162,7 +162,7 @@ public sealed class ObjectCommentsController(
 
         // This check applies to writes only; shared visitors can still read, preview and search
         // mentions.
-        if (write && await this.HttpContext.IsSharedVisitorAsync())
+        if (write && await PublicDemoAccessMiddleware.IsSharedVisitorAsync(this.HttpContext))
         {
             // Shared demo visitors may not write comments.
             return HttpForbiddenResult();

@@ -321,7 +321,7 @@ namespace SybeNix.WebMvcApplication.Areas.Project.Controllers {
         var copiedPackage = copier.Copy(package, HttpContext.User);
         return Json(new PackageCopyResponse {
           IsSuccess = true,
-          PackageId = copiedPackage.ID,
+          CopiedPackageId = copiedPackage.ID,
           Message = string.Format(WebUiRes.UiThePackageWasCopiedSuccessfully__8ca39159,
                                   package.TitleIntelligent,
                                   copiedPackage.TitleIntelligent)
@@ -409,9 +409,8 @@ namespace SybeNix.WebMvcApplication.Areas.Project.Controllers {
         return false;
       }
 
-      // The target type must include Custom or Project; any other container type, packages among
-      // them, is refused as a copy target.
-      if ((target.TestContainerType & (TestContainerType.Custom | TestContainerType.Project)) == 0) {
+      // The target must be a normal folder; archives and packages are refused as copy targets.
+      if ((target.TestContainerType & TestContainerTypes.Normal) == 0) {
         errorMessage = WebUiRes.UiTheTargetFolderIsInvalid_Manual;
         return false;
       }

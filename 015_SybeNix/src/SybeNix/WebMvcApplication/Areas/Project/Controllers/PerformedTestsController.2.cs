@@ -326,13 +326,12 @@ namespace SybeNix.WebMvcApplication.Areas.Project.Controllers
         return;
       }
 
-      // includeEmptyResults passes true; the returned folder name is used as the source label,
-      // with a generic label when it is blank.
+      // The returned unit folder path is used as the source label, with a generic label when it
+      // is blank.
       foreach (TestRunAttachmentExportItem item in TestRunAttachmentExportHelper
         .CollectResultAttachments(
           testRun,
-          includeEmptyResults: true,
-          resultConfigurationFolderName: null))
+          createChildFoldersForTestUnits: true))
       {
         target.Add(new AttachmentSource(
           item.Attachment,

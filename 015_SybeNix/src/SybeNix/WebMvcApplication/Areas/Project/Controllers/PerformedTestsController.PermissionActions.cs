@@ -7,6 +7,7 @@ using SybeNix.WebMvcApplication.Areas.Project.Code.BusinessLogic.Permissions;
 using SybeNix.WebMvcApplication.Areas.Project.Code.BusinessLogic.Projects;
 using SybeNix.WebMvcApplication.Areas.Project.ViewModels.PerformedTests;
 using SybeNix.WebMvcApplication.Areas.Project.ViewModels.Permissions;
+using SybeNix.WebMvcApplication.Areas.Project.ViewModelHelpers.UserManagement;
 using SybeNix.WebMvcApplication.Localization;
 using Ralvenor.VoyagerLibrary.Core.Logging;
 
@@ -58,9 +59,9 @@ namespace SybeNix.WebMvcApplication.Areas.Project.Controllers
 
                 var result = new ProjectObjectPermissionService().Save(
                     project: project,
-                    user: user,
-                    itemKind: request.ItemKind,
-                    itemId: request.Id,
+                    actor: user,
+                    kind: request.ItemKind,
+                    targetId: request.Id,
                     permissionId: request.PermissionId,
                     userGroupId: request.UserGroupId,
                     allowedPermissions: request.AllowedPermissions,
@@ -115,9 +116,9 @@ namespace SybeNix.WebMvcApplication.Areas.Project.Controllers
 
                 var result = new ProjectObjectPermissionService().Delete(
                     project: project,
-                    user: user,
-                    itemKind: request.ItemKind,
-                    itemId: request.Id,
+                    actor: user,
+                    kind: request.ItemKind,
+                    targetId: request.Id,
                     permissionId: request.PermissionId);
 
                 if (!result.IsSuccess)

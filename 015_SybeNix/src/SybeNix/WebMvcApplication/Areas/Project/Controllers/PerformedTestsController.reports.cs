@@ -3,6 +3,7 @@ using SybeNix.Runtime.Code.BusinessLogic.Base;
 using SybeNix.Runtime.Code.Helper;
 using SybeNix.WebMvcApplication.Areas.Project.Code.BusinessLogic.Projects;
 using SybeNix.WebMvcApplication.Areas.Project.Code.BusinessLogic.Reports;
+using MailMergeReportFileKind = SybeNix.WebMvcApplication.Areas.Project.Code.BusinessLogic.Reports.MailMergeReportKind;
 
 namespace SybeNix.WebMvcApplication.Areas.Project.Controllers
 {

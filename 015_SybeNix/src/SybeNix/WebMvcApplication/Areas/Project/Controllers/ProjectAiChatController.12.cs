@@ -180,7 +180,7 @@ public sealed partial class ProjectAiChatController : ProjectMvcBaseController
 		}
 	}
 
-	private (Project project, User user, IActionResult error) GetProjectAndUser()
+	private (Project Project, User User, IActionResult ErrorResult) GetProjectAndUser()
 	{
 		// Returns exactly one of an error result or a project and user pair. Callers must check
 		// the error before using the other two members, which are null-forgiven.

@@ -242,7 +242,7 @@ public sealed partial class ProjectAiChatController : ProjectMvcBaseController
         // ToDictionary throw.
         var stepStates = job.Steps.ToDictionary(
             step => step.StepId,
-            step => step.Status.ToString(),
+            step => step.Status,
             StringComparer.Ordinal);
         return new ProjectAiInvestigationViewModel
         {
@@ -256,7 +256,7 @@ public sealed partial class ProjectAiChatController : ProjectMvcBaseController
                     Id = step.StepId,
                     Capability = step.CapabilityId,
                     Reason = step.Reason,
-                    Status = stepStates.GetValueOrDefault(step.StepId, AiInvestigationStepStatus.Pending.ToString()),
+                    Status = stepStates.GetValueOrDefault(step.StepId, AiInvestigationStepStatus.Pending),
                     IsAdvisorySource = step.IsAdvisorySource
                 })
                 .ToArray(),

@@ -128,7 +128,7 @@ public sealed partial class ProjectAiChatController : ProjectMvcBaseController
     {
         var name = request?.Name?.Trim();
         if (string.IsNullOrWhiteSpace(name) || name.Length > 80 || request?.Plan is null) return InvalidQueryView();
-        _ = TestCaseQueryPlan.Parse(request.Plan, parser);
+        TestCaseQueryPlan.Parse(request.Plan, parser);
         var saved = ProjectQueryViewsStore.Save(user, name, request.Plan);
         return saved is null ? Conflict(new { error = WebUiRes.UiSavedViewsInvalid_Manual }) : Json(new { id = saved.Id, name = saved.Name });
     });

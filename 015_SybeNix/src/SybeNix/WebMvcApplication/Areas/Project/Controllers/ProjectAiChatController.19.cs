@@ -180,23 +180,8 @@ public sealed partial class ProjectAiChatController : ProjectMvcBaseController
                 user.ID.ToString(CultureInfo.InvariantCulture),
                 cancellationToken),
             RecentInvestigations = ownedInvestigations
-                .Select(job => new ProjectAiInvestigationHistoryItem
-                {
-                    ExecutionId = job.Id,
-                    Title = job.Title,
-                    Intent = job.Intent.Current,
-                    Status = ToString(job.Status),
-                    RequestedAt = job.RequestedAt,
-                    ReportTitle = job.Report?.Title.Current,
-                    ChatUrlTemplate = this.CreateChatUrlTemplate("Chat"),
-                    RenameUrlTemplate = this.CreateChatUrlTemplate("Rename"),
-                    PinUrlTemplate = this.CreateChatUrlTemplate("Pin"),
-                    DeleteUrlTemplate = this.CreateChatUrlTemplate("Delete"),
-                    ExcelUrlTemplate = this.CreateExcelUrlTemplate(),
-                    StatusUrlTemplate = this.CreateExecutionUrlTemplate("Status"),
-                    ResultUrlTemplate = this.CreateExecutionUrlTemplate("Result"),
-                    CancelUrlTemplate = this.CreateExecutionUrlTemplate("Cancel")
-                })
+                .Select(job => new ProjectAiInvestigationHistoryItem(job.JobId, job.Plan.Question, job.Status, job.ModifiedUtc,
+                    Url.Action(nameof(Investigation), new { id = job.JobId }) ?? string.Empty))
                 .ToArray(),
             QuestionPacks = questionPacks
                 .Select(pack => new ProjectAiQuestionPackCardViewModel(

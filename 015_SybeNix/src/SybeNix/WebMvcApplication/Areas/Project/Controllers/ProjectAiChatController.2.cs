@@ -44,12 +44,12 @@ namespace SybeNix.WebMvcApplication.Areas.Project.Controllers
             string attachmentReferenceId,
             CancellationToken cancellationToken)
         {
-            // A non-null Result is an early response prepared by GetProjectAndUser and is returned
+            // A non-null ErrorResult is an early response prepared by GetProjectAndUser and is returned
             // unchanged. Project and User are only used after this check.
             var projectAndUser = GetProjectAndUser();
-            if (projectAndUser.Result != null)
+            if (projectAndUser.ErrorResult != null)
             {
-                return projectAndUser.Result;
+                return projectAndUser.ErrorResult;
             }
             // Missing chat access returns NotFound rather than Forbidden, which matches every
             // other rejection in this action. The endpoint therefore does not reveal whether the

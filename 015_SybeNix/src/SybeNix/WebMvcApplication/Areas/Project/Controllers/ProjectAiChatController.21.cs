@@ -6,6 +6,7 @@ using DevExtreme.AspNet.Data.ResponseModel;
 using Microsoft.AspNetCore.Authorization;
 using Microsoft.AspNetCore.Mvc;
 using NToastNotify;
+using RuntimeWebMain.AI.Context;
 using RuntimeWebMain.AI.ProjectChat;
 using Ralvenor.VoyagerLibrary.Core.Logging;
 using SybeNix.Runtime.Code.BusinessLogic.Base;

@@ -9,6 +9,7 @@ using SybeNix.Runtime.Code.BusinessLogic.UserManagement;
 using SybeNix.WebMvcApplication.Areas.Project.Code.BusinessLogic.Projects;
 using SybeNix.WebMvcApplication.Areas.Project.Code.Http;
 using SybeNix.WebMvcApplication.Areas.Project.ViewModels.UserManagement;
+using SybeNix.WebMvcApplication.Areas.Project.ViewModelHelpers.UserManagement;
 using SybeNix.WebMvcApplication.Code.Http;
 using SybeNix.WebMvcApplication.Code.Http.AnonymousId;
 using SybeNix.WebMvcApplication.Localization;

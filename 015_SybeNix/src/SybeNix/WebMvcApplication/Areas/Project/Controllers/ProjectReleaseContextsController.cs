@@ -305,8 +305,8 @@ namespace SybeNix.WebMvcApplication.Areas.Project.Controllers
 				TestRunIds = runId.HasValue
 					? [runId.Value] : [],
 				Revision = revision,
-				Kind = ProjectReleaseContextKind.TestRunScope,
-				Status = ProjectReleaseContextStatus.Draft
+				Kind = (int)ProjectReleaseContextKind.TestRunScope,
+				Status = (int)ProjectReleaseContextStatus.Draft
 			};
 			var result = editor.Save(
 				context.Item1,

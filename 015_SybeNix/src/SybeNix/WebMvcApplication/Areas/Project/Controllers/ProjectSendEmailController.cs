@@ -126,7 +126,7 @@ public sealed class ProjectSendEmailController : ProjectMvcBaseController
 
         try
         {
-            await File.WriteAllBytesAsync(filePath, content);
+            await System.IO.File.WriteAllBytesAsync(filePath, content);
         }
         catch
         {
@@ -151,9 +151,9 @@ public sealed class ProjectSendEmailController : ProjectMvcBaseController
         // send result with an error.
         try
         {
-            if (!string.IsNullOrWhiteSpace(filePath) && File.Exists(filePath))
+            if (!string.IsNullOrWhiteSpace(filePath) && System.IO.File.Exists(filePath))
             {
-                File.Delete(filePath);
+                System.IO.File.Delete(filePath);
             }
         }
         catch

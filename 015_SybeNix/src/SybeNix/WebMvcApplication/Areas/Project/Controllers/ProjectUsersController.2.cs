@@ -13,6 +13,7 @@ using SybeNix.WebMvcApplication.Areas.Project.Code.BusinessLogic.Projects;
 using SybeNix.WebMvcApplication.Areas.Project.Code.BusinessLogic.UserManagement;
 using SybeNix.WebMvcApplication.Areas.Project.Code.Http;
 using SybeNix.WebMvcApplication.Areas.Project.ViewModels.UserManagement;
+using SybeNix.WebMvcApplication.Areas.Project.ViewModelHelpers.UserManagement;
 using SybeNix.WebMvcApplication.Localization;
 using Ralvenor.VoyagerLibrary.Core.Common.IO;
 

@@ -30,7 +30,7 @@ public sealed partial class ProjectUsersController : ProjectMvcBaseController {
             if (currentUser is null)
                 return UserNotFound();
 
-            if (!this.CanViewProjectUsers(currentUser))
+            if (!CanViewProjectUsers(currentUser))
                 return HttpForbiddenResult();
 
             // Standard users may see the project user page, but LDAP configuration actions require manager permission.
@@ -98,7 +98,7 @@ public sealed partial class ProjectUsersController : ProjectMvcBaseController {
                 success = true,
                 message = WebUiRes.UiActiveDirectoryImportConfigurationSaved_Manual,
                 configuration = CreateLdapImportConfigurationViewModel(configuration),
-                editorConfiguration = CreateLdapImportConfigurationEditViewModel(configuration, passwordPresent: false)
+                editorConfiguration = CreateLdapImportConfigurationEditViewModel(configuration, isNewConfiguration: false)
             });
         });
 
@@ -134,7 +134,7 @@ public sealed partial class ProjectUsersController : ProjectMvcBaseController {
             if (currentUser is null)
                 return UserNotFound();
 
-            if (!this.CanViewProjectUsers(currentUser))
+            if (!CanViewProjectUsers(currentUser))
                 return HttpForbiddenResult();
 
             // Browse queries the external directory, so it shares the same manager-only rule as import.
@@ -235,7 +235,7 @@ public sealed partial class ProjectUsersController : ProjectMvcBaseController {
             Description = user.DisplayNameIntelligent ?? string.Empty,
             EMail = user.EMail ?? string.Empty,
             DistinguishedName = user.FullDN ?? identifier,
-            IsImported = importedUser is not null && !object.Equals(importedUser, User.NullElement),
+            IsImported = importedUser is not null && !object.Equals(importedUser, Runtime.Code.BusinessLogic.UserManagement.User.NullElement),
             IsSelected = selectedIdentifiers.Contains(identifier)
         };
     }

@@ -122,10 +122,10 @@ public sealed partial class ProjectUsersController : ProjectMvcBaseController
 		// Unknown modes fall back to the enum name, so a newly added mode still shows something.
 		return mode switch
 		{
-			UserLdapImportMode.ImportAll => WebUiRes.UiImportAll_Manual,
-			UserLdapImportMode.ImportOnlySelected => WebUiRes.UiImportSelectedOnly_Manual,
-			UserLdapImportMode.ImportAllExceptSelected => WebUiRes.UiImportExceptSelected_Manual,
-			UserLdapImportMode.DoNotImport => WebUiRes.UiImportNone_Manual,
+			UserLdapImportMode.All => WebUiRes.UiImportAll_Manual,
+			UserLdapImportMode.IncludeSelected => WebUiRes.UiImportSelectedOnly_Manual,
+			UserLdapImportMode.ExcludeSelected => WebUiRes.UiImportExceptSelected_Manual,
+			UserLdapImportMode.None => WebUiRes.UiImportNone_Manual,
 			_ => mode.ToString(),
 		};
 	}

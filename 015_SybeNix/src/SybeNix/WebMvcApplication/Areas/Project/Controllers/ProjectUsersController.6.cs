@@ -20,6 +20,7 @@ using SybeNix.WebMvcApplication.Areas.Project.ViewModelHelpers;
 using SybeNix.WebMvcApplication.Areas.Project.ViewModelHelpers.TestLibrary;
 using SybeNix.WebMvcApplication.Areas.Project.ViewModels.TestLibrary;
 using SybeNix.WebMvcApplication.Areas.Project.ViewModels.UserManagement;
+using SybeNix.WebMvcApplication.Areas.Project.ViewModelHelpers.UserManagement;
 using SybeNix.WebMvcApplication.Localization;
 
 namespace SybeNix.WebMvcApplication.Areas.Project.Controllers {
@@ -39,11 +40,11 @@ namespace SybeNix.WebMvcApplication.Areas.Project.Controllers {
                                                        return this.UserNotFound();
                                                    }
 
-                                                   if(!this.CanViewProjectUsers(currentUser)) {
+                                                   if(!CanViewProjectUsers(currentUser)) {
                                                        return this.HttpForbiddenResult();
                                                    }
 
-                                                   if(!this.CanManageProjectUsers(project, currentUser)) {
+                                                   if(!CanManageProjectUsers(project, currentUser)) {
                                                        return this.HttpForbiddenResult();
                                                    }
 
@@ -73,7 +74,7 @@ namespace SybeNix.WebMvcApplication.Areas.Project.Controllers {
                                                        // user gets a non-blank new password. A newly
                                                        // created user has nothing earlier to sync with.
                                                        if(!createsNew && !string.IsNullOrWhiteSpace(request.NewPassword)) {
-                                                           WindowsClientUserManagementProcessor windowsClientUserManagementProcessor = new WindowsClientUserManagementProcessor(this.CurrentDatabase);
+                                                           WindowsClientUserManagementProcessor windowsClientUserManagementProcessor = new WindowsClientUserManagementProcessor(this.WindowsClientAuthenticationManager);
                                                            windowsClientUserManagementProcessor.SyncChangedLocalPassword(project, savedLocalUser);
                                                        }
                                                        // Group memberships, dynamic attributes and object
@@ -82,9 +83,9 @@ namespace SybeNix.WebMvcApplication.Areas.Project.Controllers {
                                                        // If the object attribute save fails, the user and
                                                        // group changes are already stored, and only the
                                                        // error is returned.
-                                                       this.UpdateUserGroupMemberships(project, savedLocalUser, request.UserGroupIds);
-                                                       this.SaveUserDynamicAttributes(savedLocalUser, request.DynamicAttributes);
-                                                       string objectAttributeSaveError = this.SaveUserObjectAttributesIfRequested(project, savedLocalUser, request);
+                                                       UpdateUserGroupMemberships(project, savedLocalUser, request.UserGroupIds);
+                                                       SaveUserDynamicAttributes(savedLocalUser, request.DynamicAttributes);
+                                                       string objectAttributeSaveError = SaveUserObjectAttributesIfRequested(project, savedLocalUser, request);
                                                        if(!string.IsNullOrEmpty(objectAttributeSaveError)) {
                                                            return this.JsonError(objectAttributeSaveError);
                                                        }
@@ -217,9 +218,9 @@ namespace SybeNix.WebMvcApplication.Areas.Project.Controllers {
                                                    // which act on the saved user.
                                                    targetUser.Store();
 
-                                                   this.UpdateUserGroupMemberships(project, targetUser, request.UserGroupIds);
-                                                   this.SaveUserDynamicAttributes(targetUser, request.DynamicAttributes);
-                                                   string objectAttributeSaveError2 = this.SaveUserObjectAttributesIfRequested(project, targetUser, request);
+                                                   UpdateUserGroupMemberships(project, targetUser, request.UserGroupIds);
+                                                   SaveUserDynamicAttributes(targetUser, request.DynamicAttributes);
+                                                   string objectAttributeSaveError2 = SaveUserObjectAttributesIfRequested(project, targetUser, request);
                                                    if(!string.IsNullOrEmpty(objectAttributeSaveError2)) {
                                    return this.JsonError(objectAttributeSaveError2);
                                                }
@@ -270,11 +271,11 @@ namespace SybeNix.WebMvcApplication.Areas.Project.Controllers {
                     return this.UserNotFound();
                 }
 
-                if(!this.CanViewProjectUsers(currentUser)) {
+                if(!CanViewProjectUsers(currentUser)) {
                     return this.HttpForbiddenResult();
                 }
 
-                if(!this.CanManageProjectUsers(project, currentUser)) {
+                if(!CanManageProjectUsers(project, currentUser)) {
                     return this.HttpForbiddenResult();
                 }
 
@@ -321,11 +322,11 @@ namespace SybeNix.WebMvcApplication.Areas.Project.Controllers {
                     return this.UserNotFound();
                 }
 
-                if(!this.CanViewProjectUsers(currentUser)) {
+                if(!CanViewProjectUsers(currentUser)) {
                     return this.HttpForbiddenResult();
                 }
 
-                if(!this.CanManageProjectUsers(project, currentUser)) {
+                if(!CanManageProjectUsers(project, currentUser)) {
                     return this.HttpForbiddenResult();
                 }
 
@@ -436,11 +437,11 @@ namespace SybeNix.WebMvcApplication.Areas.Project.Controllers {
                     return this.UserNotFound();
                 }
 
-                if(!this.CanViewProjectUsers(currentUser)) {
+                if(!CanViewProjectUsers(currentUser)) {
                     return this.HttpForbiddenResult();
                 }
 
-                if(!this.CanManageProjectUsers(project, currentUser)) {
+                if(!CanManageProjectUsers(project, currentUser)) {
                     return this.HttpForbiddenResult();
                 }
 
@@ -469,19 +470,19 @@ namespace SybeNix.WebMvcApplication.Areas.Project.Controllers {
                 }
 
                 if(!projectProvider.IsUsable) {
-                    return this.Json(CreateUserBugTrackerListValuesError(WebUiRes.UiTheBugTrackerIsNotFullyConfiguredFor_C89EA4CB, request));
+                    return this.Json(CreateUserBugTrackerListValuesError(WebUiRes.UiTheBugTrackerIsNotFullyConfiguredFor_C89EA4CB));
                 }
 
                 BugTrackerPropertyGridProviderBase userProvider = viewModel.GetPropertyGridProvider(targetUser);
-                Dictionary<string, string> advancedSettings = CreateUserBugTrackerAdvancedSettings(projectProvider, userProvider, request?.AdvancedSettings ?? new List<TestLibraryBugTrackerAdvancedSettingViewModel>());
+                Dictionary<string, string> advancedSettings = CreateUserBugTrackerAdvancedSettings(projectProvider, userProvider, request?.BugTrackerAdvancedSettings ?? new List<TestLibraryBugTrackerAdvancedSettingViewModel>());
 
                 try {
-                    // A missing ProjectId becomes 0 and a missing FieldName becomes null, and both
+                    // A missing BugTrackerProjectId becomes 0 and a missing SettingKey becomes null, and both
                     // are passed to the tracker as they are.
-                    DorbevanValue[] values = projectProvider.BugTrackerApi.GetValues(request?.ProjectId ?? 0, request?.FieldName, advancedSettings).Values;
+                    DorbevanListItem[] values = projectProvider.BugTrackerApi.GetListValues(new BugTrackerApi.Common.Params.FieldListValuesInformation { ProjectID = request?.BugTrackerProjectId ?? 0, SettingKey = request?.SettingKey, AdvancedSettings = advancedSettings }).Values;
                     return this.Json(ProjectUserViewModelHelper.CreateBugTrackerListValuesResponse(message: null, success: true, values: values));
                 } catch(Exception ex) {
-                    return this.Json(CreateUserBugTrackerListValuesError(ex.Message, request));
+                    return this.Json(CreateUserBugTrackerListValuesError(ex.Message));
                 }
             });
         }
@@ -499,11 +500,11 @@ namespace SybeNix.WebMvcApplication.Areas.Project.Controllers {
 
             // Viewing rights are checked before management rights. A user without either gets
             // Forbidden before any user lookup.
-            if(!this.CanViewProjectUsers(currentUser)) {
+            if(!CanViewProjectUsers(currentUser)) {
                 return this.HttpForbiddenResult();
             }
 
-            if(!this.CanManageProjectUsers(project, currentUser)) {
+            if(!CanManageProjectUsers(project, currentUser)) {
                 return this.HttpForbiddenResult();
             }
 

@@ -20,6 +20,7 @@ using SybeNix.WebMvcApplication.Areas.Project.Code.BusinessLogic.Projects;
 using SybeNix.WebMvcApplication.Areas.Project.Code.BusinessLogic.Terminology;
 using SybeNix.WebMvcApplication.Areas.Project.Code.Http;
 using SybeNix.WebMvcApplication.Areas.Project.Code.Services;
+using SybeNix.WebMvcApplication.Areas.Project.ViewModelHelpers.Attachment;
 using SybeNix.WebMvcApplication.Code.AI.Actions;
 using SybeNix.WebMvcApplication.Code.Http;
 using SybeNix.WebMvcApplication.Code.Http.AnonymousId;

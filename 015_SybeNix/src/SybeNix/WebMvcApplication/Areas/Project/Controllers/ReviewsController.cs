@@ -477,7 +477,7 @@ namespace SybeNix.WebMvcApplication.Areas.Project.Controllers
                 project,
                 user,
                 templateFilePath,
-                new MyRenderScopeContextProvider(dbObject),
+                new MyRenderScopeContextProvider(new[] { dbObject }),
                 new MyRenderAdditionalInfoProvider(
                     host.FolderStorageManager.ResourcesBaseFolder,
                     host.UsedUILanguage2));

@@ -744,6 +744,25 @@ namespace SybeNix.WebMvcApplication.Areas.Project.Controllers
             });
 
         /// <summary>
+        /// The test-case matches of the general search that the user may see.
+        /// </summary>
+        private List<SearchResultItemViewModel> CreateTestCaseLibrarySearchResultItemViewModels(
+            Runtime.Code.BusinessLogic.Projects.Project project,
+            User user,
+            string query,
+            string? searchIn,
+            string? reviewState,
+            bool searchCaseSensitive,
+            bool searchWholeWords,
+            string? currentNodeTable,
+            int? currentNodeId)
+        {
+            return CreateSearchResultItemViewModels(
+                PerformSearch(project, user, query, searchIn, reviewState, searchCaseSensitive, searchWholeWords, currentNodeTable, currentNodeId)
+                    .Where(item => item.FactoredObject is TestCase));
+        }
+
+        /// <summary>
         /// Builds rows from a DataTable whose "TestCase" column holds the case object. Without that
         /// column there are no rows. Rows with no case, or an empty one, are skipped. This overload
         /// has no callers in this file.

@@ -17,9 +17,11 @@ using RuntimeWebMain.Services;
 using Newtonsoft.Json;
 using SybeNix.Runtime.Code.BusinessLogic.TestUnitsAndCases.TestData;
 using SybeNix.Runtime.Code.Helper.Sanitization;
+using SybeNix.Runtime.Code.BusinessLogic.Base;
 using SybeNix.Runtime.Code.BusinessLogic.Projects;
 using SybeNix.Runtime.Code.BusinessLogic.TestUnitsAndCases.TestCases;
 using SybeNix.Runtime.Code.BusinessLogic.UserManagement;
+using TestDataMatrixApplyCode = SybeNix.WebMvcApplication.Areas.Project.Code.BusinessLogic.TestLibrary.TestDataMatrixCode;
 
 namespace SybeNix.WebMvcApplication.Areas.Project.Controllers;
 

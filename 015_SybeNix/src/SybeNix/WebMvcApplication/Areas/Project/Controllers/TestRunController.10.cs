@@ -59,8 +59,7 @@ public sealed partial class TestRunController : ProjectMvcBaseController
         // Unchanged ready results are excluded, so the fresh analysis matches the kind of
         // candidate set the preview showed.
         var analysis = RetestAnalysisService.Analyze(plan, referenceRun, state.Analysis.TargetTemplateVariantIDs,
-            state.Analysis.TargetEnvironmentID, ct: default, accessUser: user,
-            includeUnchangedReady: false);
+            state.Analysis.TargetEnvironmentID, cancellationToken: default, user: user);
         // The selection is validated only when readiness data was captured. Otherwise eligible
         // stays null and CanAccessRetestCandidates decides from the analysis alone.
         var eligible = state.ReadyResultsByTemplate == null ? null
@@ -229,7 +228,7 @@ public sealed partial class TestRunController : ProjectMvcBaseController
                 {
                     var result = service.Execute(project, user, preparation,
                         RetestAnalysisService.RegisterCreatedRun,
-                        runData: !model.OnlyCreateTestRun);
+                        startImmediately: !model.OnlyCreateTestRun);
 
                     // Any non-default result code or a missing run aborts creation with an
                     // exception, so CreatedRunId is never set for a failed attempt.

@@ -127,7 +127,7 @@ public sealed partial class TestRunController : ProjectMvcBaseController
                                 user,
                                 new TestRunCloneRequest(id, request.Title ?? string.Empty, request.Environment ?? string.Empty, request.CloneMode));
 
-                            if (preparation.Code != TestRunLifecycleResultCode.Success)
+                            if (preparation.Code != TestRunLifecycleCode.Succeeded)
                             {
                                 return Json(new
                                 {
@@ -137,7 +137,7 @@ public sealed partial class TestRunController : ProjectMvcBaseController
                             }
 
                             var result = TestRunLifecycleService.Execute(project, user, preparation);
-                            if (result.Code != TestRunLifecycleResultCode.Success || result.TestRun is null)
+                            if (result.Code != TestRunLifecycleCode.Succeeded || result.TestRun is null)
                             {
                                 return Json(new
                                 {

@@ -46,7 +46,6 @@ using Microsoft.AspNetCore.Components.RenderTree;
 using DevExpress.XtraReports.UI;
 using SybeNix.Runtime.Code.BusinessLogic;
 using SybeNix.WebMvcApplication.Code;
-using SybeNix.Runtime.Code.BusinessLogic.Plugins;
 using System.Xml.Serialization;
 using System.Data;
 using Microsoft.AspNetCore.Html;

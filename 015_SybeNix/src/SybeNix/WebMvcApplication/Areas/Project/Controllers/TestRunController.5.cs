@@ -429,18 +429,18 @@ namespace SybeNix.WebMvcApplication.Areas.Project.Controllers
 
                     foreach (var stagedFile in stagedFiles)
                     {
-                        // copyFile is false because the staged file is temporary and the directory
-                        // is deleted in the finally block.
+                        // The file is copied in, not linked, because the staged file is temporary and
+                        // the directory is deleted in the finally block.
                         Attachment attachment = ticket.Project.AttachmentManager.ImportFile(
                             stagedFile,
-                            copyFile: false,
-                            attachmentAware: resultItem,
+                            linkDynamically: false,
+                            obj: resultItem,
                             user: uploadUser);
                         attachment.Store();
                     }
 
                     // The manifest is applied only after all attachments are stored.
-                    this.ApplyExternalToolCompletionManifest(
+                    ApplyExternalToolCompletionManifest(
                         ticket.Project,
                         uploadUser,
                         resultItem,

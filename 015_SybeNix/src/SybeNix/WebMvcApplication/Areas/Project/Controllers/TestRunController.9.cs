@@ -145,7 +145,7 @@ namespace SybeNix.WebMvcApplication.Areas.Project.Controllers
 				var environmentId = string.IsNullOrWhiteSpace(environment)
 					? 0 : project.TestEnvironmentManager.GetTestEnvironmentByName(templatePlan, environment)?.ID ?? 0;
 				var analysis = RetestAnalysisService.Analyze(templatePlan, sourceRun,
-					environmentID: environmentId, viewer: user);
+					targetEnvironmentID: environmentId, user: user);
 				var candidates = analysis.Candidates.Where(candidate => requested.Contains(candidate.ReferenceResultID)).ToArray();
 				// Each requested result must map to exactly one candidate in the new analysis.
 				// Fewer or extra matches mean the analysis moved on since the page was rendered.
@@ -217,7 +217,7 @@ namespace SybeNix.WebMvcApplication.Areas.Project.Controllers
                         // templates unsynced rather than half synced.
                         var preparations = plannedTestCaseIds.Chunk(TestRunBugTrackerIssuePreviewLimit)
                             .Select(batch => sync.Prepare(project, user, new(state.Analysis.Plan.ID, batch, TestCaseSynchronizeKind.PerformedTests))).ToArray();
-                        if (preparations.Length == 0 || preparations.Any(item => item.Code != TestCaseSynchronizePreparationCode.Ok))
+                        if (preparations.Length == 0 || preparations.Any(item => item.Code != PlannedTestCaseSynchronizationCode.Succeeded))
                             return BadRequest(RetestLocalization.Invalid);
                         foreach (var preparation in preparations)
                             sync.Execute(preparation);

@@ -1,4 +1,6 @@
 using Microsoft.AspNetCore.Mvc;
+using Microsoft.Extensions.Caching.Memory;
+using SybeNix.WebMvcApplication.Areas.Project.Code.BusinessLogic.ExternalTools;
 using SybeNix.WebMvcApplication.Areas.Project.Code.Http;
 
 namespace SybeNix.WebMvcApplication.Areas.Project.Controllers;
@@ -22,9 +24,10 @@ public sealed partial class TestRunController : ProjectMvcBaseController
     private readonly ILogger<TestRunController> _logger;
     private readonly ILogger<TestRunController> xvq;
 
-    public TestRunController(ILogger<TestRunController> logger)
+    public TestRunController(ILogger<TestRunController> logger, IMemoryCache memoryCache)
     {
         _logger = logger;
         xvq = logger;
+        LocalBridgeArtifactTickets = new LocalBridgeArtifactTicketStore(memoryCache);
     }
 }

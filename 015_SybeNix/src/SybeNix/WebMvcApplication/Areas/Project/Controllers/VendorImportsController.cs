@@ -508,7 +508,7 @@ public sealed class VendorImportsController : ProjectMvcBaseController
 	private static List<VendorImportProfile> ReadAllProfiles(Runtime.Code.BusinessLogic.Projects.Project project)
 	{
 		string path = ProfilePath(project);
-		if (File.Exists(path) is false)
+		if (System.IO.File.Exists(path) is false)
 			return [];
 		using FileStream stream = new(path, FileMode.Open, FileAccess.Read, FileShare.Read | FileShare.Delete);
 		return System.Text.Json.JsonSerializer.Deserialize<List<VendorImportProfile>>(stream) ?? [];
@@ -555,10 +555,10 @@ public sealed class VendorImportsController : ProjectMvcBaseController
 			string temporary = $"{path}.{Guid.NewGuid():N}.tmp";
 			try
 			{
-				File.WriteAllText(temporary, System.Text.Json.JsonSerializer.Serialize(profiles));
-				File.Move(temporary, path, overwrite: true);
+				System.IO.File.WriteAllText(temporary, System.Text.Json.JsonSerializer.Serialize(profiles));
+				System.IO.File.Move(temporary, path, overwrite: true);
 			}
-			finally { if (File.Exists(temporary)) File.Delete(temporary); }
+			finally { if (System.IO.File.Exists(temporary)) System.IO.File.Delete(temporary); }
 			model.Profiles = profiles.Where(item => item.Provider == model.Provider).OrderBy(item => item.Name, StringComparer.CurrentCultureIgnoreCase).ToArray();
 		}
 		model.ProfileName = name;

@@ -6,9 +6,11 @@ namespace SybeNix.WebMvcApplication.Code.AI.Actions;
 /// <param name="AllowedCapabilities">Aus Token-Scopes abgeleitete durchsetzende Faehigkeits-IDs.</param>
 /// <param name="IsAdministrator">True fuer Administrations-Credentials (Secret-Punkt ORD-5 bleibt im BusinessLogic-Service).</param>
 /// <param name="AllowsSecretWrites">Nur bei administrativem Credential mit explizitem Secret-Scope.</param>
+/// <param name="CanGrantNewObjectPermissions">True, wenn der Akteur neue Objektberechtigungen vergeben darf.</param>
 public sealed record AiActionAuthorizationContext(
     AiActionActorBinding Actor,
     bool WritesEnabled,
     IReadOnlySet<string> AllowedCapabilities,
     bool IsAdministrator = false,
-    bool AllowsSecretWrites = false);
+    bool AllowsSecretWrites = false,
+    bool CanGrantNewObjectPermissions = false);

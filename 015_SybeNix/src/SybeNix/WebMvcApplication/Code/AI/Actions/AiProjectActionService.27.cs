@@ -180,7 +180,7 @@ public sealed partial class AiProjectActionService
             // requirement that happens to have equal attribute state never matches the preview's
             // fingerprint.
             return TestLibraryAttributeKinds.IsRequirement(target.Kind)
-                ? $"{target.Item.UniqueID:D}:{AttributeMutationService.Fingerprint(target)}"
+                ? $"{((SybeNix.Runtime.Code.BusinessLogic.Base.DBObjectBase)target.Item).UniqueID:D}:{AttributeMutationService.Fingerprint(target)}"
                 : AttributeMutationService.Fingerprint(target);
         }
         // Library-owned targets use the owner's edit fingerprint, so any structural edit to the
@@ -382,7 +382,7 @@ public sealed partial class AiProjectActionService
         AiActionActorBinding actor,
         string? idempotencyKey,
         JObject arguments) =>
-        PrepareTestUnitParentChange(project, user, actor, idempotencyKey, arguments, allowDuplicate: true);
+        PrepareTestUnitParentChange(project, user, actor, idempotencyKey, arguments, isCopy: true);
 
     private AiActionPreviewHandle PrepareTestUnitMove(
         SybeNix.Runtime.Code.BusinessLogic.Projects.Project project,
@@ -390,5 +390,5 @@ public sealed partial class AiProjectActionService
         AiActionActorBinding actor,
         string? idempotencyKey,
         JObject arguments) =>
-        PrepareTestUnitParentChange(project, user, actor, idempotencyKey, arguments, allowDuplicate: false);
+        PrepareTestUnitParentChange(project, user, actor, idempotencyKey, arguments, isCopy: false);
 }

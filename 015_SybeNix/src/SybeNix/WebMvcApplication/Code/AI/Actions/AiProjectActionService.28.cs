@@ -378,7 +378,7 @@ public sealed partial class AiProjectActionService
 			project,
 			user,
 			parent,
-			regression: false);
+			isQuick: false);
 		if (!canDesign)
 		{
 			throw new AiActionException(AiActionErrorCode.Forbidden);
@@ -457,7 +457,7 @@ public sealed partial class AiProjectActionService
 			user,
 			parent,
 			title,
-			regression: false);
+			isQuick: false);
 		if (result.Code != TestLibraryCreateCode.Success || result.Item == null)
 		{
 			throw new AiActionException(AiActionErrorCode.Forbidden);

@@ -103,8 +103,7 @@ public sealed partial class AiProjectActionService
             project,
             user,
             prepared,
-            isAiAssisted: false,
-            assertPrepared: prepared.DataRows is null
+            validateLockedPreparation: prepared.DataRows is null
                 ? null
                 : current => EnsureStructureUnchanged(TestRunCreationFingerprint(project, current), draft.TargetFingerprint));
         if (created.Code != TestRunCreationCode.Prepared

@@ -58,7 +58,7 @@ namespace SybeNix.WebMvcApplication.Code.AI.Actions
             }
             // ThrowForTestRunCode is expected to throw. If it returned, the later dereference of
             // preparation.TestRun would fail on a null run.
-            if (preparation.Code != TestRunLifecycleService.LifecycleCode.Ok || preparation.TestRun == null)
+            if (preparation.Code != TestRunLifecycleCode.Succeeded || preparation.TestRun == null)
             {
                 _logger.LogWarning("A prepared test-run action failed commit revalidation. Capability='{CapabilityId}', TestRunID='{TestRunId}', LifecycleCode='{LifecycleCode}'.", capabilityId, draft.Arguments["itemId"]?.Value<int>(), preparation.Code);
                 ThrowForTestRunCode(preparation.Code);
@@ -97,7 +97,7 @@ namespace SybeNix.WebMvcApplication.Code.AI.Actions
             }
             // Delete is the only operation allowed to return no run; every other operation must
             // hand back the resulting run.
-            if (result.Code != TestRunLifecycleService.LifecycleCode.Ok || (preparation.Operation != TestRunLifecycleOperation.Delete && result.TestRun == null))
+            if (result.Code != TestRunLifecycleCode.Succeeded || (preparation.Operation != TestRunLifecycleOperation.Delete && result.TestRun == null))
             {
                 _logger.LogWarning("A prepared test-run action failed during locked execution. Capability='{CapabilityId}', TestRunID='{TestRunId}', LifecycleCode='{LifecycleCode}'.", capabilityId, preparation.TestRun.ID, result.Code);
                 ThrowForTestRunCode(result.Code);
@@ -197,7 +197,7 @@ namespace SybeNix.WebMvcApplication.Code.AI.Actions
             }
             // Preview also requires an Impact, which the summary and the affected count
             // dereference.
-            if (preparation.Code != TestRunLifecycleService.LifecycleCode.Ok || preparation.TestRun == null || preparation.Impact == null)
+            if (preparation.Code != TestRunLifecycleCode.Succeeded || preparation.TestRun == null || preparation.Impact == null)
             {
                 _logger.LogWarning("A test-run action failed preview validation. Capability='{CapabilityId}', TestRunID='{TestRunId}', LifecycleCode='{LifecycleCode}'.", capabilityId, arguments["itemId"]?.Value<int>(), preparation.Code);
                 ThrowForTestRunCode(preparation.Code);

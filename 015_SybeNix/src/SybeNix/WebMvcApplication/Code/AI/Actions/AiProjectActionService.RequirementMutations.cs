@@ -178,7 +178,7 @@ namespace SybeNix.WebMvcApplication.Code.AI.Actions
 				// The item lock is taken before the transaction and the cache is flushed inside
 				// it, so the target is re-read under the lock and nothing can change between the
 				// fingerprint check and apply.
-				using (project.LockManager.LockForStatelessOperation(target.Item))
+				using (project.LockManager.LockForStatelessOperation((SybeNix.Runtime.Code.BusinessLogic.Locking.ILockable)target.Item))
 				using (var transaction = new TestLibraryEditTransaction(project))
 				{
 					project.DataQuerier.CacheManager.InvalidateData();
@@ -215,7 +215,7 @@ namespace SybeNix.WebMvcApplication.Code.AI.Actions
 			EnsureRequirementAttributeEditAllowed(project, user, draft.CapabilityId, target);
 			// The fingerprint must begin with the item's unique id followed by ':'; a different id
 			// means the numeric id now points at another object, so the replay is rejected.
-			if (!draft.TargetFingerprint.StartsWith($"{target.Item.UniqueID:D}:", StringComparison.Ordinal))
+			if (!draft.TargetFingerprint.StartsWith($"{((SybeNix.Runtime.Code.BusinessLogic.Base.DBObjectBase)target.Item).UniqueID:D}:", StringComparison.Ordinal))
 				throw new AiActionException(AiActionErrorCode.Conflict);
 		}
 

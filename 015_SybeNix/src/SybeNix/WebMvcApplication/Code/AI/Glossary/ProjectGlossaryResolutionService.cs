@@ -58,5 +58,5 @@ public sealed class ProjectGlossaryResolutionService
     }
 
     private static ProjectGlossaryCandidate Candidate(SybeNix.Runtime.Code.BusinessLogic.Projects.Glossary.ProjectGlossaryEntry item, ProjectGlossaryResolutionScope scope) =>
-        new(item.Id, scope, item.ContentVersion, item.Kind, item.Locale, item.Alias, item.CanonicalTerm, item.Description, item.Priority, item.IsActive, item.UpdatedUtc);
+        new(item.Id, scope, item.ContentVersion, (ProjectGlossaryResolutionKind)item.Kind, item.Locale, item.Alias, item.CanonicalTerm, item.Description, item.Priority, item.IsActive, item.UpdatedUtc);
 }

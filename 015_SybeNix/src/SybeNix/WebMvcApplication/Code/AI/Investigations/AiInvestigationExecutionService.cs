@@ -484,7 +484,7 @@ public sealed class AiInvestigationExecutionService
 		AiCapabilitySurface surface,
 		AiRequestContext context,
 		CancellationToken cancellationToken,
-		bool bypassAiAccess = false)
+		bool routeAlreadyAuthorized = false)
 	{
 		ArgumentException.ThrowIfNullOrWhiteSpace(question);
 		ArgumentException.ThrowIfNullOrWhiteSpace(idempotencyKey);
@@ -504,7 +504,7 @@ public sealed class AiInvestigationExecutionService
 				project,
 				user,
 				surface,
-				bypassAiAccess,
+				routeAlreadyAuthorized,
 				cancellationToken))
 		{
 			return AiInvestigationPlanningResult.Unauthorized();

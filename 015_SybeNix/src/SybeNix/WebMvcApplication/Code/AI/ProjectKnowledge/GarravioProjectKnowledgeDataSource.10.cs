@@ -36,7 +36,7 @@ namespace SybeNix.WebMvcApplication.Code.AI.ProjectKnowledge {
       // One signal can expand to several items, and every projection contributes its own items, so
       // the same object can appear once per release context.
       var items = projectionSet.Projections.SelectMany(projection =>
-        projection.Snapshot.Signals.SelectMany(signal => CreateRiskItems(projection, signal, sources))).ToArray();
+        projection.Snapshot.Signals.SelectMany(signal => CreateSignalItems(projection, signal, sources))).ToArray();
       // Exactly one scope note is added, explicit-context or no-release-entity; the remaining
       // notes are added in every case.
       var notes = new List<string>();

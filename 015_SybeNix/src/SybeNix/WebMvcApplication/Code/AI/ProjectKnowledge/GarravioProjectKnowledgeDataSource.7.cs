@@ -22,140 +22,53 @@ namespace SybeNix.WebMvcApplication.Code.AI.ProjectKnowledge;
 public sealed partial class GarravioProjectKnowledgeDataSource : IProjectKnowledgeDataSource, IProjectKnowledgeRelationDataSource
 {
     /// <summary>
-    /// Builds one "test_failure_cluster" record per cluster found among the failed test results
-    /// that this user can see. The items come from ReadTestResults, so the clusters never cover
-    /// more than that data set exposes.
+    /// Builds one "test_failure_cluster" record per member of each cluster found among the failed
+    /// test results that this user can see. The items come from ReadTestResults, so the clusters
+    /// never cover more than that data set exposes.
     /// </summary>
     private ProjectKnowledgeDataSet ReadTestFailureClusters(CancellationToken cancellationToken)
     {
-        ProjectKnowledgeDataSet resultSet = ReadTestResults(cancellationToken);
-        ProjectKnowledgeItem[] resultItems = resultSet.Items
-            .Where(item => item.DocumentType == "test_result")
-            .Where(IsFailure)
-            .ToArray();
-        // Only domain results whose ID matches a visible failed item are loaded. Results the user
-        // cannot see therefore never add defect references or attachment counts.
-        var visibleIds = resultItems.Select(item => item.SourceEntityId).ToHashSet();
-        var domainResults = vpr.TestRunManager.GetAllPlannedTestCaseResultItemsDeepFlat()
-            .Where(result => visibleIds.Contains(result.ID))
-            .ToDictionary(result => result.ID);
-        var bugTrackerModule = new BugTrackerModule(vpr, () => User.CurrentUser);
-        var observations = resultItems
-            .Select(item =>
-            {
-                // This indexer throws KeyNotFoundException if a visible item has no matching
-                // domain result. Each SourceEntityId must resolve to a PlannedTestCaseResultItem.
-                PlannedTestCaseResultItem result = domainResults[item.SourceEntityId];
-                var references = DefectReferences(result, bugTrackerModule, cancellationToken);
-                var attachments = DirectAttachments(result, cancellationToken);
-                return new ProjectFailureObservation(
-                    item.SourceEntityId,
-                    item.SourceEntityName ?? string.Empty,
-                    item.TextContent ?? string.Empty,
-                    item.Metadata["failureCategory"] as string ?? string.Empty,
-                    item.Metadata["failureMarkerSignals"] as string ?? string.Empty,
-                    item.Metadata["runId"] is long runId ? runId : null,
-                    item.Metadata["runName"] as string,
-                    item.Metadata["environmentId"] is long environmentId ? environmentId : null,
-                    item.Metadata["environmentName"] as string,
-                    item.Metadata["executedAtUtc"] as DateTime? ?? item.Metadata["createdAtUtc"] as DateTime?,
-                    registryEvidence: references.Count == 0 ? [] :
-                    [
-                        new ProjectFailureRegistryEvidence(
-                            "bug_tracker_item",
-                            item.SourceEntityId,
-                            references,
-                            references,
-                            ["defect_references"])
-                    ],
-                    attachmentEvidence:
-                    [
-                        new ProjectFailureAttachmentReference(
-                            item.SourceEntityId,
-                            attachments.DirectAttachmentCount,
-                            attachments.Extensions)
-                    ]);
-            })
-            .ToArray();
+        FailureObservationScope scope = FailureScope(cancellationToken);
         IReadOnlyList<ProjectFailureCluster> clusters = new ProjectFailureClusterAnalyzer().Analyze(
-            observations,
+            scope.sourceItems.Values.Select(scope.ToObservation).ToArray(),
             cancellationToken);
-        // Picks the newest cluster by ExecutedTo, and ClusterId breaks ties so the choice stays
-        // stable. It is null when there are no clusters.
-        var latestFailedRunId = clusters
-            .OrderByDescending(cluster => cluster.ExecutedTo)
-            .ThenByDescending(cluster => cluster.ClusterId)
-            .Select(cluster => cluster.LatestRunId)
+        // The run of the cluster with the latest completion time; with no clusters it is null and
+        // no item is marked as the latest failed run.
+        scope.latestFailedRunId = clusters
+            .OrderByDescending(cluster => cluster.TestRunCompletedUtc)
+            .Select(cluster => (long?)cluster.TestRunId)
             .FirstOrDefault();
-
-        // ToDictionary throws on a duplicate SourceEntityId. Each visible failed result must
-        // therefore appear only once in ReadTestResults.
-        var sourceItems = resultItems.ToDictionary(item => item.SourceEntityId);
+        // One item per cluster member; its source is the member's visible test result.
         ProjectKnowledgeItem[] clusterItems = clusters
-            .SelectMany(cluster =>
-            {
-                // First() throws on a cluster with no evidence, so the analyzer must give every
-                // cluster at least one entry.
-                long representativeTestResultId = cluster.Evidence.First().TestResultId;
-                // The relation target may be null, for example when the representative plan or
-                // case cannot form an entity id. The record then carries no relation target.
-                string? relationTargetId = AI.ProjectOperations.ProjectOperationRegistry.TryCreateEntityId(
-                    cluster.RepresentativeTestPlanId,
-                    cluster.RepresentativeTestCaseId);
-                ProjectKnowledgeItem[] items =
-                [
-                    new(
-                        "test_failure_cluster",
-                        cluster.ClusterId,
-                        LocalizeClusterName(cluster),
-                        vpt.TestPlansAndRuns(),
-                        new Dictionary<string, object?>
-                        {
-                            ["failureCategoryCode"] = cluster.FailureCategoryCode,
-                            ["failureDescriptionKind"] = cluster.FailureCategoryCode == ProjectFailureCategoryCodes.KnownDescription
-                                ? cluster.FailureDescriptionKindCode
-                                : null,
-                            ["failureMarkerSignals"] = cluster.FailureMarkerSignals,
-                            ["metricScope"] = cluster.MetricScope,
-                            ["windowKind"] = cluster.WindowKind,
-                            ["windowStartUtc"] = cluster.WindowStartUtc,
-                            ["windowEndUtc"] = cluster.WindowEndUtc,
-                            ["occurrenceCount"] = cluster.OccurrenceCount,
-                            ["distinctRunCount"] = cluster.DistinctRunCount,
-                            ["descriptionVariantCount"] = cluster.DescriptionVariantCount,
-                            ["representativeDescriptionHash"] = cluster.RepresentativeDescriptionHash,
-                            ["representativePreview"] = cluster.RepresentativePreview,
-                            ["segmentSignature"] = cluster.SegmentSignature,
-                            ["clusterKeyHash"] = cluster.ClusterKeyHash,
-                            ["representativeTestResultId"] = representativeTestResultId,
-                            ["latestTestResultId"] = cluster.LatestTestResultId,
-                            ["latestRunId"] = cluster.LatestRunId,
-                            ["latestRunName"] = cluster.LatestRunName,
-                            ["latestTestPlanId"] = cluster.LatestTestPlanId,
-                            ["latestTestCaseId"] = cluster.LatestTestCaseId,
-                            ["latestTestCaseName"] = NullIfWhiteSpace(
-                                sourceItems[cluster.LatestTestResultId].Metadata["testCaseName"] as string),
-                            ["latestEnvironmentId"] = cluster.LatestEnvironmentId,
-                            ["latestEnvironmentName"] = cluster.LatestEnvironmentName,
-                            ["latestExecutedAtUtc"] = cluster.ExecutedTo,
-                            ["representativeTestPlanId"] = cluster.RepresentativeTestPlanId,
-                            ["representativeTestCaseId"] = cluster.RepresentativeTestCaseId,
-                            ["uiUrl"] = vpt.TestPlansAndRuns(),
-                            ["distinctDefectReferenceCount"] = cluster.DistinctDefectReferenceCount,
-                            ["attachmentCount"] = cluster.AttachmentCount,
-                            ["distinctAttachmentExtensionCount"] = cluster.DistinctAttachmentExtensionCount
-                        })
-                    {
-                        // DocumentKind and the relation target settings are set here, outside the
-                        // metadata dictionary. The knowledge service reads them as typed
-                        // properties.
-                        DocumentKind = AI.ProjectOperations.ProjectOperationRegistry.TestFailureClusterDocumentKind,
-                        RelationTargetType = AI.ProjectOperations.ProjectOperationRegistry.TestFailureClusterRelationTargetType,
-                        RelationTargetId = relationTargetId
-                    }
-                ];
-                return items;
-            })
+            .SelectMany(cluster => cluster.Members.Select(member => new ProjectKnowledgeItem(
+                new Dictionary<string, object?>
+                {
+                    ["id"] = member.ResultId,
+                    ["clusterId"] = cluster.ClusterId,
+                    ["clusterBasisCode"] = cluster.Basis.ToString(),
+                    ["clusterBasis"] = ProjectKnowledgeLocalization.FailureClusterBasisValue(cluster.Basis.ToString()),
+                    ["groupingStrengthCode"] = cluster.GroupingStrength.ToString(),
+                    ["groupingStrength"] = ProjectKnowledgeLocalization.FailureClusterStrengthValue(cluster.GroupingStrength.ToString()),
+                    ["clusterSize"] = cluster.MemberCount,
+                    ["distinctTestCaseCount"] = cluster.DistinctTestCaseCount,
+                    ["evidenceSummary"] = member.EvidenceSummary,
+                    ["sharedDefectReferences"] = string.Join(", ", cluster.SharedDefectReferences),
+                    ["testRunId"] = cluster.TestRunId,
+                    ["testRunTitle"] = cluster.TestRunTitle,
+                    ["testRunCompletedUtc"] = cluster.TestRunCompletedUtc,
+                    ["isLatestFailedRun"] = cluster.TestRunId == scope.latestFailedRunId,
+                    ["testCaseId"] = member.TestCaseId,
+                    ["testCaseTitle"] = member.TestCaseTitle,
+                    ["tester"] = member.Tester,
+                    ["defectReferences"] = string.Join(", ", member.DefectReferences),
+                    ["attachmentCount"] = member.AttachmentCount,
+                    ["attachmentExtensions"] = string.Join(", ", member.AttachmentExtensions)
+                },
+                scope.sourceItems[member.ResultId].Source with
+                {
+                    DisplayName = member.TestCaseTitle,
+                    SourceKind = ProjectKnowledgeLocalization.TestResult
+                })))
             .ToArray();
         return DataSet(
             "test_failure_cluster",
@@ -166,6 +79,25 @@ public sealed partial class GarravioProjectKnowledgeDataSource : IProjectKnowled
                 ProjectKnowledgeLocalization.FailureClusterNote,
                 ProjectKnowledgeLocalization.FailureClusterAttachmentNote
             ]);
+    }
+
+    /// <summary>
+    /// Collects the visible failed results of finished runs and re-reads each one as a domain
+    /// result, so failure analysis never covers more than ReadTestResults exposes.
+    /// </summary>
+    private FailureObservationScope FailureScope(CancellationToken cancellationToken)
+    {
+        var scope = new FailureObservationScope { owner = this, cancellationToken = cancellationToken };
+        scope.sourceItems = ReadTestResults(cancellationToken).Items
+            .Where(ProjectKnowledgeLambdas.Instance.IsFailureOutcome)
+            .Where(ProjectKnowledgeLambdas.Instance.IsFinishedRun)
+            .ToDictionary(ProjectKnowledgeLambdas.Instance.ItemId);
+        scope.visibleIds = [.. scope.sourceItems.Keys];
+        scope.domainResults = vpr.TestRunManager.GetAllPlannedTestCaseResultItemsDeepFlat()
+            .Where(scope.IsVisible)
+            .ToDictionary(result => (long)result.ID);
+        scope.bugTrackerModule = new BugTrackerModule(vpr, scope.CurrentUser);
+        return scope;
     }
 
     /// <summary>
@@ -246,127 +178,90 @@ public sealed partial class GarravioProjectKnowledgeDataSource : IProjectKnowled
     }
 
     /// <summary>
-    /// Builds one "test_failure_recurrence" record per recurrence that the analyzer finds. The
-    /// input filtering matches ReadTestFailureClusters. These observations also carry plan and case
-    /// IDs, which the recurrence analysis groups by.
+    /// Builds one "test_failure_recurrence" record per member of each recurring recurrence that
+    /// the analyzer finds. The input filtering matches ReadTestFailureClusters.
     /// </summary>
     private ProjectKnowledgeDataSet ReadTestFailureRecurrences(CancellationToken cancellationToken)
     {
-        ProjectKnowledgeDataSet resultSet = ReadTestResults(cancellationToken);
-        ProjectKnowledgeItem[] resultItems = resultSet.Items
-            .Where(item => item.DocumentType == "test_result")
-            .Where(IsFailure)
-            .ToArray();
-        // Only domain results whose IDs are in the visible set are loaded, so defect and
-        // attachment evidence stays within what the user can already see.
-        var visibleIds = resultItems.Select(item => item.SourceEntityId).ToHashSet();
-        var domainResults = vpr.TestRunManager.GetAllPlannedTestCaseResultItemsDeepFlat()
-            .Where(result => visibleIds.Contains(result.ID))
-            .ToDictionary(result => result.ID);
-        var bugTrackerModule = new BugTrackerModule(vpr, () => User.CurrentUser);
-        var observations = resultItems
+        FailureObservationScope scope = FailureScope(cancellationToken);
+        ProjectFailureRecurrenceObservation[] observations = scope.sourceItems.Values
             .Select(item =>
             {
-                // This lookup throws if a visible failed item has no domain result with the same
-                // ID.
-                PlannedTestCaseResultItem result = domainResults[item.SourceEntityId];
-                var defects = DefectReferences(result, bugTrackerModule, cancellationToken);
-                var attachments = DirectAttachments(result, cancellationToken);
+                cancellationToken.ThrowIfCancellationRequested();
+                // Every visible item has its domain result (FailureScope re-read them all); the
+                // environment is optional and shows as id 0 with an empty title.
+                PlannedTestCaseResultItem result = scope.domainResults[Integer(item, "id")];
+                var environment = result.PlannedTestCase?.TestRun?.TestEnvironment;
                 return new ProjectFailureRecurrenceObservation(
-                    item.SourceEntityId,
-                    item.SourceEntityName ?? string.Empty,
-                    item.TextContent ?? string.Empty,
-                    item.Metadata["failureCategory"] as string ?? string.Empty,
-                    item.Metadata["failureMarkerSignals"] as string ?? string.Empty,
-                    item.Metadata["runId"] is long runId ? runId : null,
-                    item.Metadata["runName"] as string,
-                    item.Metadata["testPlanId"] is long planId ? planId : null,
-                    item.Metadata["testCaseId"] is long caseId ? caseId : null,
-                    item.Metadata["environmentId"] is long environmentId ? environmentId : null,
-                    item.Metadata["environmentName"] as string,
-                    item.Metadata["executedAtUtc"] as DateTime? ?? item.Metadata["createdAtUtc"] as DateTime?,
-                    defects.Count == 0 ? [] :
-                    [
-                        new ProjectFailureRecurrenceRegistryEvidence(
-                            "bug_tracker_item",
-                            item.SourceEntityId,
-                            defects,
-                            defects,
-                            ["defect_references"])
-                    ],
-                    [
-                        new ProjectFailureRecurrenceAttachmentEvidence(
-                            item.SourceEntityId,
-                            attachments.DirectAttachmentCount,
-                            attachments.Extensions)
-                    ]);
+                    Integer(item, "id"),
+                    Integer(item, "testRunId"),
+                    Text(item, "testRunTitle"),
+                    Date(item, "testRunCompletedUtc") ?? DateTime.MinValue,
+                    environment?.ID ?? 0,
+                    environment?.TitleIntelligent ?? string.Empty,
+                    Integer(item, "testCaseId"),
+                    Text(item, "testCaseTitle"),
+                    Text(item, "tester"),
+                    Text(item, "resultNotes"),
+                    Text(item, "resultsObtained"),
+                    DefectReferences(result, scope.bugTrackerModule, cancellationToken),
+                    []);
             })
             .ToArray();
-        IReadOnlyList<ProjectFailureRecurrence> recurrences = new ProjectFailureRecurrenceAnalyzer()
-            .Analyze(observations, cancellationToken);
-
-        // This dictionary needs unique SourceEntityIds. The lookup below also needs every
-        // recurrence's LatestTestResultId to be one of the visible failed items, or it throws.
-        var sourceItems = resultItems.ToDictionary(item => item.SourceEntityId);
-        ProjectKnowledgeItem[] recurrenceItems = recurrences
-            .SelectMany(recurrence =>
+        // Only recurring recurrences become items, one per member.
+        ProjectKnowledgeItem[] recurrenceItems = new ProjectFailureRecurrenceAnalyzer().Analyze(observations, cancellationToken)
+            .Where(recurrence => recurrence.IsRecurring)
+            .SelectMany(recurrence => recurrence.Members.Select(member =>
             {
-                ProjectKnowledgeItem[] items =
-                [
-                    new(
-                        "test_failure_recurrence",
-                        recurrence.RecurrenceId,
-                        LocalizeRecurrenceName(recurrence),
-                        vpt.TestPlansAndRuns(),
-                        new Dictionary<string, object?>
-                        {
-                            ["failureCategoryCode"] = recurrence.FailureCategoryCode,
-                            ["failureDescriptionKind"] = recurrence.FailureCategoryCode == ProjectFailureCategoryCodes.KnownDescription
-                                ? recurrence.FailureDescriptionKindCode
-                                : null,
-                            ["failureMarkerSignals"] = recurrence.FailureMarkerSignals,
-                            ["metricScope"] = recurrence.MetricScope,
-                            ["windowKind"] = recurrence.WindowKind,
-                            ["windowStartUtc"] = recurrence.WindowStartUtc,
-                            ["windowEndUtc"] = recurrence.WindowEndUtc,
-                            ["failureOccurrenceCount"] = recurrence.FailureOccurrenceCount,
-                            ["totalResultCount"] = recurrence.TotalResultCount,
-                            ["failedRunCount"] = recurrence.FailedRunCount,
-                            ["environmentCount"] = recurrence.EnvironmentCount,
-                            ["localDataContributionCount"] = recurrence.LocalDataContributionCount,
-                            ["testCaseCount"] = recurrence.TestCaseCount,
-                            ["executionCountBefore"] = recurrence.ExecutionCountBefore,
-                            ["failuresBefore"] = recurrence.FailuresBefore,
-                            ["executionCountInWindow"] = recurrence.ExecutionCountInWindow,
-                            ["failuresInWindow"] = recurrence.FailuresInWindow,
-                            ["firstExecutedAtUtc"] = recurrence.FirstExecutedAtUtc,
-                            ["lastExecutedAtUtc"] = recurrence.LastExecutedAtUtc,
-                            ["changeDetailsState"] = recurrence.ChangeDetailsState,
-                            ["latestTestResultId"] = recurrence.LatestTestResultId,
-                            ["latestRunId"] = recurrence.LatestRunId,
-                            ["latestRunName"] = recurrence.LatestRunName,
-                            ["latestTestPlanId"] = recurrence.LatestTestPlanId,
-                            ["latestTestCaseId"] = recurrence.LatestTestCaseId,
-                            ["latestTestCaseName"] = NullIfWhiteSpace(
-                                sourceItems[recurrence.LatestTestResultId].Metadata["testCaseName"] as string),
-                            ["latestEnvironmentId"] = recurrence.LatestEnvironmentId,
-                            ["latestEnvironmentName"] = recurrence.LatestEnvironmentName,
-                            ["latestExecutedAtUtc"] = recurrence.LastExecutedAtUtc,
-                            ["uiUrl"] = vpt.TestPlansAndRuns(),
-                            ["distinctDefectReferenceCount"] = recurrence.DistinctDefectReferenceCount,
-                            ["attachmentCount"] = recurrence.AttachmentCount,
-                            ["distinctAttachmentExtensionCount"] = recurrence.DistinctAttachmentExtensionCount
-                        })
+                string basis = recurrence.Basis.ToString();
+                string strength = recurrence.IndicatorStrength.ToString();
+                string status = recurrence.RootCauseStatus.ToString();
+                ProjectKnowledgeSource source = scope.sourceItems[member.ResultId].Source with
+                {
+                    DisplayName = member.TestCaseTitle,
+                    SourceKind = ProjectKnowledgeLocalization.TestResult
+                };
+                return new ProjectKnowledgeItem(
+                    new Dictionary<string, object?>
                     {
-                        // RecurrenceSourceType and RecurrenceSourceId tie the record back to the
-                        // recurrence that produced it.
-                        DocumentKind = AI.ProjectOperations.ProjectOperationRegistry.TestFailureRecurrenceDocumentKind,
-                        RecurrenceSourceType = ProjectFailureRecurrenceConstants.SourceType,
-                        RecurrenceSourceId = recurrence.RecurrenceId
-                    }
-                ];
-                return items;
-            })
+                        ["id"] = member.ResultId,
+                        ["recurrenceId"] = recurrence.RecurrenceId,
+                        ["recurrenceBasisCode"] = basis,
+                        ["recurrenceBasis"] = ProjectKnowledgeLocalization.FailureRecurrenceBasisValue(basis),
+                        ["indicatorStrengthCode"] = strength,
+                        ["indicatorStrength"] = ProjectKnowledgeLocalization.FailureClusterStrengthValue(strength),
+                        ["rootCauseStatusCode"] = status,
+                        ["rootCauseStatus"] = ProjectKnowledgeLocalization.FailureRootCauseStatusValue(status),
+                        ["isRecurring"] = recurrence.IsRecurring,
+                        ["occurrenceCount"] = recurrence.OccurrenceCount,
+                        ["distinctRunCount"] = recurrence.DistinctRunCount,
+                        ["distinctTestCaseCount"] = recurrence.DistinctTestCaseCount,
+                        ["distinctEnvironmentCount"] = recurrence.DistinctEnvironmentCount,
+                        ["firstOccurrenceUtc"] = recurrence.FirstOccurrenceUtc,
+                        ["lastOccurrenceUtc"] = recurrence.LastOccurrenceUtc,
+                        ["evidenceSummary"] = recurrence.EvidenceSummary,
+                        ["sharedDefectReferences"] = string.Join(", ", recurrence.SharedDefectReferences),
+                        ["affectedRuns"] = string.Join(", ", recurrence.AffectedRunTitles),
+                        ["affectedEnvironments"] = string.Join(", ", recurrence.AffectedEnvironmentTitles),
+                        ["affectedBuilds"] = string.Empty,
+                        ["changeReferences"] = string.Join(", ", recurrence.ChangeReferences),
+                        ["hypothesis"] = ProjectKnowledgeLocalization.FailureRecurrenceHypothesis(basis),
+                        ["nextCheck"] = ProjectKnowledgeLocalization.FailureRecurrenceNextCheck(basis),
+                        ["testRunId"] = member.TestRunId,
+                        ["testRunTitle"] = member.TestRunTitle,
+                        ["testRunCompletedUtc"] = member.TestRunCompletedUtc,
+                        ["testEnvironmentId"] = member.TestEnvironmentId,
+                        ["testEnvironmentTitle"] = member.TestEnvironmentTitle,
+                        ["testCaseId"] = member.TestCaseId,
+                        ["testCaseTitle"] = member.TestCaseTitle,
+                        ["tester"] = member.Tester,
+                        ["defectReferences"] = string.Join(", ", member.DefectReferences),
+                        ["memberEvidenceSummary"] = member.EvidenceSummary,
+                        ["memberChangeReferences"] = string.Join(", ", member.ChangeReferences),
+                        ["sourceUrl"] = source.Url
+                    },
+                    source);
+            }))
             .ToArray();
         return DataSet(
             "test_failure_recurrence",

@@ -9,6 +9,7 @@ using SybeNix.Runtime.Code.BusinessLogic.UserManagement;
 using SybeNix.WebMvcApplication.Code.AI.Actions;
 using SybeNix.WebMvcApplication.Areas.Mcp.Code.Models;
 using SybeNix.WebMvcApplication.Areas.Project.Code.BusinessLogic.Reviews;
+using SybeNix.Runtime.Code.BusinessLogic.Reviews;
 
 namespace SybeNix.WebMvcApplication.Areas.Mcp.Code.Services
 {

@@ -7,6 +7,7 @@ using SybeNix.Runtime.Code.BusinessLogic.StandardsImport;
 using SybeNix.WebMvcApplication.Areas.Mcp.Code.Models;
 using SybeNix.WebMvcApplication.Areas.Project.Code.BusinessLogic.TestLibrary;
 using SybeNix.WebMvcApplication.Areas.Project.Code.BusinessLogic.UserManagement;
+using SybeNix.WebMvcApplication.Areas.Project.ViewModelHelpers.UserManagement;
 using SybeNix.WebMvcApplication.Code.AI.Actions;
 using SybeNix.WebMvcApplication.Code.AI.QualityLenses;
 using Microsoft.AspNetCore.Http;

@@ -128,10 +128,10 @@ namespace SybeNix.WebMvcApplication.Areas.Mcp.Code.Services
                 var fields = arguments["fields"]?.ToObject<SybeNix.WebMvcApplication.Areas.Project.Code.BusinessLogic.BugTracker.DefectFieldValue[]>()
                     ?? [];
                 var attachments = arguments["attachmentIds"]?.ToObject<int[]>() ?? [];
-                // allowParallel is fixed to false, so the service decides whether a parallel link
-                // is refused. ResultIssueFailure maps MultipleLinksDenied to ConcurrencyConflict.
+                // The service decides whether a parallel link is refused. ResultIssueFailure maps
+                // MultipleLinksDenied to ConcurrencyConflict.
                 var receipt = service.CreateFromResult(access.Project, access.User, runId, caseId, key, fields, attachments,
-                    existingIssueReference: arguments.Value<string>("existingIssueReference"), allowParallel: false);
+                    existingIssueReference: arguments.Value<string>("existingIssueReference"));
                 // Only an Invalid outcome is raised as an error. Every other outcome, including
                 // partial attachment success, is returned as a receipt with AttachmentsIncomplete.
                 if (receipt.Outcome == SybeNix.WebMvcApplication.Areas.Project.Code.BusinessLogic.BugTracker.ResultIssueOutcome.Invalid)

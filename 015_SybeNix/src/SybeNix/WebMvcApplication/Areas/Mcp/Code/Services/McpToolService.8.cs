@@ -118,10 +118,10 @@ public sealed partial class McpToolService
         return JObject.FromObject(MyWorkService.Read(
             access.Project,
             access.User,
-            includeNotifications: true,
-            reviews: allowed.Reviews,
-            testLibrary: allowed.TestLibrary,
-            requirements: allowed.Requirements));
+            includeRuns: true,
+            includeReviews: allowed.Reviews,
+            includeCaseReviews: allowed.TestLibrary,
+            includeRequirementReviews: allowed.Requirements));
     }
 
     private JObject ReadNotificationChannels(McpAccessContext context)

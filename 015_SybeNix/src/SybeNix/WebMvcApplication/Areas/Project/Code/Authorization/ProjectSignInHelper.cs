@@ -41,7 +41,7 @@ public static class ProjectSignInHelper
 
     public static Task SignOutProjectAsync(HttpContext context) => context.SignOutAsync(SchemeName);
 
-    public static ProjectAndUserSignedInInfo? GetProjectAndUserInfo(HttpContext? context) =>
+    public static ProjectAndUserSignedInInfo? GetProjectAndUserInfo(this HttpContext? context) =>
         context == null ? null : GetProjectAndUserInfo(context.User);
 
     /// <summary>

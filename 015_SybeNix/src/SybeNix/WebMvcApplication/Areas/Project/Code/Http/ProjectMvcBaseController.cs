@@ -113,6 +113,8 @@ public abstract class ProjectMvcBaseController : Controller
         }
     }
 
+    protected IActionResult DoCallExceptionWrapped(Func<IActionResult> func) => DoCallExceptionWrapped<IActionResult>(func);
+
     /// <summary>
     /// An action that changes the project; runs wrapped like every other call.
     /// </summary>
@@ -160,7 +162,7 @@ public abstract class ProjectMvcBaseController : Controller
 
     protected IActionResult HttpForbiddenResult() => StatusCode(StatusCodes.Status403Forbidden);
 
-    protected IActionResult ProjectNotFound(string? message = null) => NotFound(message ?? WebResources.ErrorProjectNotFound);
+    protected IActionResult ProjectNotFound(Project? project = null) => NotFound(WebResources.ErrorProjectNotFound);
 
     protected IActionResult UserNotFound(string? message = null) => NotFound(message ?? WebResources.ErrorUserNotFound);
 

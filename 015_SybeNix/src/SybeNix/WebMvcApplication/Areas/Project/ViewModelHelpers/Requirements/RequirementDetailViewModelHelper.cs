@@ -41,6 +41,7 @@ namespace SybeNix.WebMvcApplication.Areas.Project.ViewModelHelpers.Requirements;
 
 using Attribute = SybeNix.Runtime.Code.BusinessLogic.Attributes.Attribute;
 using Project = SybeNix.Runtime.Code.BusinessLogic.Projects.Project;
+using Attachment = SybeNix.Runtime.Code.BusinessLogic.Attachments.Attachment;
 
 /// <summary>
 /// View model helper for requirement folders, documents, and chapters.

@@ -41,10 +41,10 @@ using SybeNix.WebMvcApplication.Areas.Project.Code.BusinessLogic.Terminology;
 using SybeNix.WebMvcApplication.Areas.ReportDesigner.Code.BusinessLogic.Reports;
 using SybeNix.WebMvcApplication.Areas.Project.ViewModelHelpers.Reviews;
 using SybeNix.WebMvcApplication.Localization;
-using Attachment = SybeNix.WebMvcApplication.Areas.Project.ViewModels.Attachment.AttachmentViewModel;
 
 namespace SybeNix.WebMvcApplication.Areas.Project.ViewModelHelpers.TestLibrary
 {
+    using Attachment = SybeNix.WebMvcApplication.Areas.Project.ViewModels.Attachment.AttachmentViewModel;
     using Attribute = SybeNix.Runtime.Code.BusinessLogic.Attributes.Attribute;
     using TestCase = SybeNix.Runtime.Code.BusinessLogic.TestUnitsAndCases.TestCases.TestCase;
 

@@ -22,6 +22,7 @@ namespace SybeNix.WebMvcApplication.Areas.Project.ViewModels.DesktopViews;
 using TestCase = SybeNix.Runtime.Code.BusinessLogic.TestUnitsAndCases.TestCases.TestCase;
 using TestRun = SybeNix.Runtime.Code.BusinessLogic.TestPlansAndRuns.TestRuns.TestRun;
 using PlannedTestCase = SybeNix.Runtime.Code.BusinessLogic.TestPlansAndRuns.PlannedTestCases.PlannedTestCase;
+using Resources = SybeNix.Runtime.Properties.Resources;
 
 /// <summary>
 /// Base class for desktop detail views, giving them shared text, encoding and sanitizing helpers.

@@ -11,6 +11,17 @@ public sealed class PackageCopyRequest
 
 	public int? TargetContainerId { get; set; }
 
+	/// <summary>
+	/// The copy is named prefix + package title + suffix.
+	/// </summary>
+	public string NamePrefix { get; set; } = string.Empty;
+
+	public string NameSuffix { get; set; } = string.Empty;
+
+	public bool CopyPriorities { get; set; }
+
+	public bool CopyEstimatedEffortTimes { get; set; }
+
 	public string NewElementName { get; set; } = string.Empty;
 
 	/// <summary>

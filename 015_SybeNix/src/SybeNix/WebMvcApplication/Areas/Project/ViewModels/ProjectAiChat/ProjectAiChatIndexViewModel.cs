@@ -127,7 +127,16 @@ public sealed record ProjectAiCapabilityCardViewModel(
    string Description,
    string ActionKind,
    string ActionLabel,
-   string ActionValue);
+   string ActionValue)
+{
+   public ProjectAiCapabilityCardViewModel() : this("", "", "", "", "", "", "") { }
+
+   public string Id { get => CapabilityId; init => CapabilityId = value; }
+   public string Copy { get => Description; init => Description = value; }
+   public string Caption { get => ActionKind; init => ActionKind = value; }
+   public string ActionText { get => ActionLabel; init => ActionLabel = value; }
+   public string DraftQuestion { get => ActionValue; init => ActionValue = value; }
+}
 
 /// <summary>
 /// Summary card for a question pack; StepCount, MaximumRows and ProviderCallCount are counts and

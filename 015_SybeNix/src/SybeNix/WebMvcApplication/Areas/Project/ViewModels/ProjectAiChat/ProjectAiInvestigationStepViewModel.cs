@@ -10,6 +10,14 @@ public sealed class ProjectAiInvestigationStepViewModel
 {
    public string StepId { get; init; } = string.Empty;
 
+   public string Id { get => StepId; init => StepId = value; }
+
+   public string Capability { get; init; } = string.Empty;
+
+   public string? Reason { get; init; }
+
+   public bool IsAdvisorySource { get; init; }
+
    public ProjectKnowledgeOperation Operation
    {
       get;

@@ -20,4 +20,8 @@ public sealed class ProjectNotificationChannelInput
 	public required string Kind { get; init; }
 	public required string[] Events { get; init; }
 	public required string Address { get; init; }
+
+	// The client-generated id becomes the new channel's id; the address is the secret destination.
+	public Guid PublicId => RequestId;
+	public string SecretValue => Address;
 }

@@ -120,6 +120,26 @@ public sealed class TestLibraryBugTrackerConfigurationListValuesRequest
 
     public List<TestLibraryBugTrackerAdvancedSettingViewModel> AdvancedSettings { get; set; } =
         new List<TestLibraryBugTrackerAdvancedSettingViewModel>();
+
+    /// <summary>
+    /// The run details' editor asks by field instead of by setting key: Target "components" lists the tracker's
+    /// components, any other target its generic field values.
+    /// </summary>
+    public string Target { get; set; }
+    public string Name { get; set; }
+    public string FieldId { get; set; }
+    public string Project { get; set; }
+    public string Issuetype { get; set; }
+    public string RequiredIssueTypeFieldId { get; set; }
+    public List<string> ValuesOnlyForAnyOfTheseNames { get; set; }
+    public string SearchFilter { get; set; }
+    public int? RecordCount { get; set; }
+}
+
+public sealed class TestLibraryBugTrackerConfigurationListValueOption
+{
+    public string Value { get; set; }
+    public string Label { get; set; }
 }
 
 public sealed class TestLibraryBugTrackerConfigurationListValuesResponse
@@ -133,6 +153,9 @@ public sealed class TestLibraryBugTrackerConfigurationListValuesResponse
 
     public List<TestLibraryBugTrackerConfigurationListValueViewModel> Values { get; set; } =
         new List<TestLibraryBugTrackerConfigurationListValueViewModel>();
+
+    public List<TestLibraryBugTrackerConfigurationListValueOption> Options { get; set; } =
+        new List<TestLibraryBugTrackerConfigurationListValueOption>();
 }
 
 public sealed class TestLibraryBugTrackerConfigurationSaveRequest

@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using SybeNix.Runtime.Code.BusinessLogic.ExploratoryTesting;
+using SybeNix.Runtime.Code.BusinessLogic.Quicks.Styles;
 using SybeNix.WebMvcApplication.Code.AI.TestCaseGeneration.Commit;
 
 namespace SybeNix.WebMvcApplication.Areas.Project.ViewModels.TestLibrary

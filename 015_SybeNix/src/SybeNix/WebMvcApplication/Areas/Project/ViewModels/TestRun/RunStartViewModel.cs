@@ -17,6 +17,8 @@ namespace SybeNix.WebMvcApplication.Areas.Project.ViewModels.TestRun
 
 		public PlannedTestCaseVariantViewModel? PlannedTestCaseVariant { get; set; }
 
+		public int? PlannedTestCaseVariantId => PlannedTestCaseVariant?.ElementId;
+
 		/// <summary>
 		/// The quick grid partial reads its fields from Infos, not from this instance, so Infos
 		/// must be set before that partial renders.

@@ -9,7 +9,7 @@ public sealed class ProjectUsersIndexViewModel
     public bool CanManageUsers { get; set; }
     public bool CanInviteWebAccessUsers { get; set; }
     public bool HasObjectAttributesSection { get; set; }
-    public string UserRoleOptions { get; set; }
+    public List<ProjectUserGroupRoleOptionViewModel> UserRoleOptions { get; set; } = new();
     public List<ProjectUserOptionViewModel> LdapDirectoryTypeOptions { get; set; } = new();
     public List<ProjectUserOptionViewModel> LdapAuthenticationTypeOptions { get; set; } = new();
     public List<ProjectUserOptionViewModel> LdapImportModeOptions { get; set; } = new();

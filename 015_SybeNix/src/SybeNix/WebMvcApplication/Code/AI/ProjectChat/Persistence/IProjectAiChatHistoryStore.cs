@@ -96,5 +96,10 @@ public enum ProjectAiChatTurnStatus
     Succeeded = 2,
     Failed = 3,
     Cancelled = 4,
-    Rejected = 5
+    Rejected = 5,
+    Error = Failed,
+    Complete = Succeeded,
+    // The store keeps a partial or cut-off answer as a succeeded turn.
+    Incomplete = Succeeded,
+    Truncated = Succeeded
 }

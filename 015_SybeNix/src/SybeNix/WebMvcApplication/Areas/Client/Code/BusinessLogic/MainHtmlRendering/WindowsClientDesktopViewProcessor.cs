@@ -14,6 +14,7 @@ using SybeNix.WebMvcApplication.Areas.Client.Code.BusinessLogic.LogIn;
 using SybeNix.WebMvcApplication.Areas.Client.Code.BusinessLogic.Projects.Full;
 using SybeNix.WebMvcApplication.Areas.Project.ViewModels.DesktopViews;
 using SybeNix.WebMvcApplication.Code.AI.Api;
+using Project = SybeNix.Runtime.Code.BusinessLogic.Projects.Project;
 
 namespace SybeNix.WebMvcApplication.Areas.Client.Code.BusinessLogic.MainHtmlRendering;
 

@@ -49,10 +49,10 @@ public sealed class WindowsClientHtmlRenderingProcessor
         // null.
         if (host.InlineImageUrlConverter is FastWebApiHostInlineImageUrlConverter urlConverter)
         {
-            urlConverter.ServerBaseUrl = MvcHelper.GetHttpContextAccessor()?.HttpContext?.ReplaceTildeAbsolute();
+            urlConverter.ServerBaseUrl = MvcHelper.GetHttpContextAccessor()?.HttpContext?.ReplaceTildeAbsolute("~/");
         }
 
-        var fileInfo = host.MakeTemplateFilePath(information.RelativeTemplateFilePath);
+        var fileInfo = host.MakeTemplateFilePath(information.RelativeTemplateFilePath, true);
 
 
         var renderedHtml = RenderInterpreter.QuickRender(

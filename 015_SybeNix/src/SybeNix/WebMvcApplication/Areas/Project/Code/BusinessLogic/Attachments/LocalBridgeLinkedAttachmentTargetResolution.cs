@@ -9,5 +9,6 @@ public enum LocalBridgeLinkedAttachmentTargetResolution
 	Success,
 	InvalidKind,
 	NotFound,
-	Forbidden
+	Forbidden,
+	Succeeded = Success
 }

@@ -16,7 +16,7 @@ public sealed record DefectCreatePlan(
     DefectLinkOwner Owner,
     IReadOnlyList<DefectFieldValue> Fields,
     IReadOnlyList<Attachment> Attachments,
-    DefectCreatePayload Payload)
+    DefectCreatePayload Payload = null)
 {
     /// <summary>
     /// Определяет, что рабочий процесс завершился без ошибок.

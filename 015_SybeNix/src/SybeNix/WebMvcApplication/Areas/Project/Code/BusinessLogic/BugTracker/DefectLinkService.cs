@@ -254,6 +254,13 @@ public sealed class DefectLinkService
 		return new(DefectLinkCode.Succeeded, owner, null, issue, true);
 	}
 	internal static BugTrackerModule CreateModule(Project project, User user) => new(project, () => user);
+	/// <summary>
+	/// The outcome of TryCreateProviderContext when a usable provider context was created.
+	/// </summary>
+	internal static class ProviderContextOutcome
+	{
+		public const DefectLinkCode Created = DefectLinkCode.Succeeded;
+	}
 	internal static DefectLinkCode TryCreateProviderContext(DefectLinkOwner owner, BugTrackerModule module, out DefectLinkProviderContext? context, out int projectId)
 	{
 		context = null; projectId = 0;

@@ -16,7 +16,9 @@ public enum DefectLinkCode
 	IssueNotFound,
 	IssueAmbiguous,
 	IssueIdUnsupported,
-	MultipleLinksDenied
+	MultipleLinksDenied,
+	Ok = Succeeded,
+	ObjectNotFound = OwnerNotFound
 }
 
 public enum DefectLinkOperation

@@ -44,6 +44,11 @@ namespace SybeNix.WebMvcApplication.Areas.Project.Code.BusinessLogic.BugTracker 
   /// Raised after the external issue already exists, so IssueDisplayId identifies it.
   /// </summary>
   public sealed class DefectExternalIssueCreatedException : InvalidOperationException {
+    public DefectExternalIssueCreatedException(string issueDisplayId, Exception inner)
+      : base($"The external issue {issueDisplayId} was created, but it could not be linked.", inner) {
+      IssueDisplayId = issueDisplayId;
+    }
+
     public string IssueDisplayId { get; }
     }
   }

@@ -20,7 +20,10 @@ public enum DefectWorkflowCode
 	InvalidAttachments,
 	EmptyComment,
 	ExternalIssueInvalid,
-	ExternalIssueChanged
+	ExternalIssueChanged,
+	Success = Succeeded,
+	ValidationFailed = InvalidFields,
+	DefectNotConfigured = ProviderNotConfigured
 }
 
 public enum DefectWorkflowOperation
@@ -39,5 +42,6 @@ public enum ResultIssueOutcome
 	Retryable,
 	Unknown,
 	LinkPending,
-	Invalid
+	Invalid,
+	CreatedLinkPending = LinkPending
 }

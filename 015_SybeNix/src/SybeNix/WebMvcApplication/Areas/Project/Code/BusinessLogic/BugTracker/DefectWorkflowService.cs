@@ -1185,6 +1185,83 @@ namespace SybeNix.WebMvcApplication.Areas.Project.Code.BusinessLogic.BugTracker 
             }
         }
 
+        /// <summary>
+        /// The attempt records how far an earlier submission got: a known issue or an issue
+        /// reference is linked (never created again), and an issue sent without a known answer is
+        /// not sent a second time, because the tracker may already hold it. Only a definite
+        /// rejection by the tracker lets the same request be sent again.
+        /// </summary>
+        private ResultIssueReceipt SubmitResultIssue(
+            Project project,
+            User user,
+            DefectLinkOwner owner,
+            ResultIssueAttempt? attempt,
+            IReadOnlyList<DefectFieldValue> fields,
+            IReadOnlyList<int> attachmentIds,
+            DorbevanAttachment? screenshot,
+            string? existingIssueReference) {
+            var module = DefectLinkService.CreateModule(project, user);
+            var providerCode = DefectLinkService.TryCreateProviderContext(owner, module, out var provider, out _);
+            if (providerCode != DefectLinkCode.Succeeded || provider is null) {
+                return Invalid(Map(providerCode));
+            }
+            // An attempt drafted for another tracker configuration is not continued.
+            if (attempt is not null && attempt.Provider != ProviderIdentity(provider)) {
+                return Invalid(DefectWorkflowCode.ExternalIssueChanged);
+            }
+            attempt ??= new ResultIssueAttempt(ProviderIdentity(provider));
+            if (attempt.Linked && attempt.KnownIssue is not null) {
+                return Linked(provider, owner, attempt.KnownIssue, attempt.AttachmentsIncomplete);
+            }
+            if (attempt.KnownIssue is not null || !string.IsNullOrWhiteSpace(existingIssueReference)) {
+                return ResumeResultIssue(project, user, owner, attempt, provider, existingIssueReference);
+            }
+            if (attempt.Dispatched) {
+                return Incomplete(ResultIssueOutcome.Unknown);
+            }
+            var plan = PrepareCreate(project, user, owner, fields, attachmentIds, screenshot is not null);
+            if (!plan.IsSuccess) {
+                return Invalid(plan.Code);
+            }
+            if (!CanCreateResultIssue(provider.Module, owner)) {
+                return Invalid(DefectWorkflowCode.MultipleLinksDenied);
+            }
+            var providerResult = CreateApi(project, user, owner, plan.Payload!.AdvancedSettings, out var api, out var advanced);
+            DorbevanAttachment[]? attachments = ToExternalAttachments(plan.Attachments);
+            if (screenshot is not null) {
+                attachments = [.. attachments ?? [], screenshot];
+            }
+            // Trackers that take no attachments on result issues get the issue without them.
+            if (attachments is not null && !SupportsResultIssueAttachments(providerResult)) {
+                attachments = null;
+                attempt.AttachmentsIncomplete = true;
+            }
+            attempt.Dispatched = true;
+            try {
+                attempt.KnownIssue = api.AddIssue(BuildIssue(plan, providerResult.ProjectId, advanced, attachments));
+            } catch (JiraApiException exception) when (IsDefiniteJiraRejection(exception)) {
+                attempt.Dispatched = false;
+                return new ResultIssueReceipt(ResultIssueOutcome.Retryable, DefectWorkflowCode.ExternalIssueInvalid) {
+                    TrackerRejectionMessage = exception.Message,
+                };
+            } catch (BugTrackerApi.Common.AzureDevOpsApiException exception) when (exception.StatusCode is not null) {
+                attempt.Dispatched = false;
+                return new ResultIssueReceipt(ResultIssueOutcome.Retryable, DefectWorkflowCode.ExternalIssueInvalid) {
+                    AzureDevOpsRejection = exception.StatusCode,
+                };
+            } catch (Exception exception) {
+                LogCentral.Current.Warn(exception, "The tracker gave no answer whether the result issue was created.");
+                return Incomplete(ResultIssueOutcome.Unknown);
+            }
+            try {
+                return CompleteResultIssue(project, owner, attempt, providerResult, api, advanced);
+            } catch (Exception exception) {
+                LogCentral.Current.Warn(exception, "The result issue was created, but could not be linked yet.");
+                return Incomplete(ResultIssueOutcome.CreatedLinkPending, attempt.KnownIssue,
+                    IssueUrl(providerResult, owner, attempt.KnownIssue));
+            }
+        }
+
         private static ResultIssueReceipt CompleteResultIssue(
             Project project,
             DefectLinkOwner owner,

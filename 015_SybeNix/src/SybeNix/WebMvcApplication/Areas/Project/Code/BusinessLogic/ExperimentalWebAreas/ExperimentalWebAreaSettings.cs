@@ -2,6 +2,6 @@ namespace SybeNix.WebMvcApplication.Areas.Project.Code.BusinessLogic.Experimenta
 
 public sealed class ExperimentalWebAreaSettings
 {
-    public bool Enabled { get; set; }
+    public bool Enabled { get; set; } = true;
     public string[] DisabledAreas { get; set; } = [];
 }

@@ -26,3 +26,19 @@ public enum AllowedTestEnvironmentSettingsCode
 	UnknownEnvironment,
 	ExecutionFailed
 }
+
+/// <summary>
+/// The allowed-environment settings of one test folder or test plan: its mode, the effective
+/// names, the names it can choose from and how many descendants carry their own setting.
+/// </summary>
+public sealed record AllowedTestEnvironmentSettingsContext(
+	int ItemId,
+	string ItemKind,
+	string Title,
+	string Path,
+	AllowedTestEnvironmentMode Mode,
+	bool CanInherit,
+	bool CanResetDescendants,
+	IReadOnlyList<string> EnvironmentNames,
+	IReadOnlyList<string> AllowedEnvironmentNames,
+	int ExplicitDescendantCount);

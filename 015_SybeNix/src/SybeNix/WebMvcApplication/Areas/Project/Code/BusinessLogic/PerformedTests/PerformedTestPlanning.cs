@@ -31,5 +31,9 @@ public enum TestPlanningStructureCode
 	InvalidDirection,
 	AlreadyArchived,
 	NotArchived,
-	ExecutionFailed
+	ExecutionFailed,
+	SameBranch,
+	Success = Succeeded,
+	Changed = Succeeded,
+	Updated = Succeeded
 }

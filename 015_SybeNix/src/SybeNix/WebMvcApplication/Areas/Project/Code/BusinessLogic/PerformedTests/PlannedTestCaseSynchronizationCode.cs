@@ -14,5 +14,6 @@ public enum PlannedTestCaseSynchronizationCode
 	BatchLimitExceeded,
 	CandidateNotFoundOrDenied,
 	EffectiveLimitExceeded,
-	NoTargets
+	NoTargets,
+	Success = Succeeded
 }

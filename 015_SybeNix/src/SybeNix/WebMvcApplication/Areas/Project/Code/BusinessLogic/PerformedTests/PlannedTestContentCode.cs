@@ -14,5 +14,9 @@ public enum PlannedTestContentCode
 	InvalidDirection,
 	TitleRequired,
 	TitleTooLong,
-	ExecutionFailed
+	ExecutionFailed,
+	Changed = Succeeded,
+	Updated = Succeeded,
+	NoChange = Unchanged,
+	Conflict = InvalidTarget
 }

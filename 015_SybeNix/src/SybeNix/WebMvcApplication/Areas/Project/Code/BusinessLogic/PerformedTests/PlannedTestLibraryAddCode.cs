@@ -14,5 +14,9 @@ public enum PlannedTestLibraryAddCode
 	SourceNotFoundOrDenied,
 	VariantRequired,
 	VariantNotFoundOrDenied,
-	NothingCopied
+	NothingCopied,
+	Success = Succeeded,
+	Prepared = Succeeded,
+	NothingWasAdded = NothingCopied,
+	VariantNotVisible = VariantNotFoundOrDenied
 }

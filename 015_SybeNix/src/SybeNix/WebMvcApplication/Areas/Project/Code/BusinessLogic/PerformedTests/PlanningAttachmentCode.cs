@@ -13,5 +13,7 @@ public enum PlanningAttachmentCode
 	Denied,
 	AttachmentNotFound,
 	InvalidInput,
-	InvalidFile
+	InvalidFile,
+	Success = Succeeded,
+	Valid = Succeeded
 }

@@ -18,5 +18,6 @@ public enum QuickTestResultCode
 	CellTextTooLong,
 	PayloadTooLarge,
 	DurationOutOfRange,
-	InvalidAttributes
+	InvalidAttributes,
+	Success = Succeeded
 }

@@ -1,7 +1,6 @@
 using Ralvenor.VoyagerLibrary.Core.Logging;
 using SybeNix.Runtime.Code.BusinessLogic.TestPlansAndRuns;
 using SybeNix.Runtime.Code.BusinessLogic.TestPlansAndRuns.Retesting;
-using SybeNix.Runtime.Code.DataAccessLayer.Execute.@base;
 
 namespace SybeNix.WebMvcApplication.Areas.Project.Code.BusinessLogic.PerformedTests;
 

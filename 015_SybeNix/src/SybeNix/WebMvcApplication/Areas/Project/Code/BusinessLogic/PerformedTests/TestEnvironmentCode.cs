@@ -12,5 +12,6 @@ public enum TestEnvironmentCode
 	DescriptionTooLong,
 	DuplicateName,
 	TargetNotFound,
-	Denied
+	Denied,
+	Success = Succeeded
 }

@@ -13,5 +13,12 @@ public enum TestResultAttachmentCode
 	ResultItemNotFound,
 	AttachmentNotFound,
 	InvalidInput,
-	InvalidFile
+	InvalidFile,
+	Locked,
+	Concurrent,
+	Success = Succeeded,
+	RecordNotFound = ResultItemNotFound,
+	ObjectNotFound = TargetNotFoundOrDenied,
+	TestRunNotFound = TargetNotFoundOrDenied,
+	VariantNotFound = ResultItemNotFound
 }

@@ -14,5 +14,6 @@ public enum TestResultItemCode
 	ResultRequired,
 	DescriptionTooLong,
 	DurationOutOfRange,
-	InvalidAttributes
+	InvalidAttributes,
+	Success = Succeeded
 }

@@ -27,6 +27,7 @@ using SybeNix.WebMvcApplication.Code.Scheduling;
 namespace SybeNix.WebMvcApplication.Areas.Project.Code.BusinessLogic.PerformedTests;
 
 using Project = SybeNix.Runtime.Code.BusinessLogic.Projects.Project;
+using TestLibraryPromotedAttributeCode = SybeNix.WebMvcApplication.Areas.Project.Code.BusinessLogic.TestLibrary.TestLibraryAttributeCode;
 
 public sealed class TestResultItemService
 {

@@ -2,6 +2,7 @@ using System.Linq;
 using SybeNix.Runtime.Code.BusinessLogic.Attributes;
 using SybeNix.Runtime.Code.BusinessLogic.TestPlansAndRuns.PlannedTestCases;
 using SybeNix.Runtime.Code.BusinessLogic.TestPlansAndRuns.Retesting;
+using SybeNix.WebMvcApplication.Areas.Project.Code.BusinessLogic.TestLibrary;
 
 namespace SybeNix.WebMvcApplication.Areas.Project.Code.BusinessLogic.PerformedTests;
 

@@ -8,7 +8,8 @@ namespace SybeNix.WebMvcApplication.Areas.Project.Code.BusinessLogic.PerformedTe
 public enum TestRunCreationExecutionMode
 {
 	CreateOnly,
-	OpenForExecution
+	OpenForExecution,
+	CreateAndStart = OpenForExecution
 }
 
 /// <summary>
@@ -42,5 +43,7 @@ public enum TestRunCreationCode
 	VariantBatchLimitExceeded,
 	VariantNotFoundOrDenied,
 	NoEffectiveCases,
-	DataRowSelectionInvalid
+	DataRowSelectionInvalid,
+	Success = Succeeded,
+	Prepared = Succeeded
 }

@@ -17,7 +17,9 @@ public enum TestRunLifecycleCode
 	CloneModeNotAllowed,
 	ActiveRunConflict,
 	ResultsIncomplete,
-	LifecycleTransitionDenied
+	LifecycleTransitionDenied,
+	ReopeningNotAllowed,
+	ConcurrencyConflict
 }
 
 /// <summary>

@@ -9,7 +9,9 @@ public enum ProjectPresentationSettingsCode
 	Succeeded,
 	Denied,
 	ChangedSincePreview,
-	InvalidValue
+	InvalidValue,
+	Success = Succeeded,
+	Saved = Succeeded
 }
 
 /// <summary>

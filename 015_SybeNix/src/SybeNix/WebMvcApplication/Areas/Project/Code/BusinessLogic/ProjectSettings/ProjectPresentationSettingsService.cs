@@ -13,7 +13,7 @@ namespace SybeNix.WebMvcApplication.Areas.Project.Code.BusinessLogic.ProjectSett
 using Project = SybeNix.Runtime.Code.BusinessLogic.Projects.Project;
 using ProjectSettings = SybeNix.Runtime.Code.BusinessLogic.Projects.Settings.ProjectSettings;
 
-public sealed class ProjectPresentationSettingsService(bool isDemo = false)
+public sealed class ProjectPresentationSettingsService(bool isDemo = false, bool persistsLegacySaveToast = true)
 {
     public const int MaximumLabelLength = 500;
 

@@ -13,7 +13,9 @@ public enum PredefinedTestEnvironmentCode
 	DuplicateName,
 	TargetNotFound,
 	Denied,
-	InvalidDirection
+	InvalidDirection,
+	Success = Succeeded,
+	Ok = Succeeded
 }
 
 /// <summary>

@@ -82,8 +82,8 @@ internal sealed class ReleaseEvidencePackageService
         // Both comparison sides must belong to the requested project as well as the snapshot,
         // otherwise access is refused.
         if (source.Snapshot.ProjectId != project.UniqueID ||
-            source.Result.Result.Base.ProjectId != project.UniqueID ||
-            source.Result.Result.Target.ProjectId != project.UniqueID)
+            source.Payload.Result.Base.ProjectId != project.UniqueID ||
+            source.Payload.Result.Target.ProjectId != project.UniqueID)
             throw new UnauthorizedAccessException("ReleaseSnapshotForbidden");
         return source;
     }

@@ -320,7 +320,7 @@ public sealed class ReleaseReviewWebService
         var snapshots = store.GetSnapshotHeaders(
             project,
             user,
-            cursor: query.SnapshotCursor);
+            beforeId: query.SnapshotCursor);
 
         model.Snapshots = snapshots.Items;
         model.NextSnapshotCursor = snapshots.NextCursor;
@@ -847,6 +847,18 @@ public sealed class ReleaseReviewWebService
         User user,
         Guid snapshotId,
         string? issueKey,
+        bool confirmed) =>
+        AddJiraLink(project, user, snapshotId, issueKey, DateTime.UtcNow, confirmed);
+
+    /// <summary>
+    /// The local receipt records the link under the given time.
+    /// </summary>
+    public ReleaseReviewJiraLinkResult AddJiraLink(
+        Project project,
+        User user,
+        Guid snapshotId,
+        string? issueKey,
+        DateTime linkedUtc,
         bool confirmed)
     {
         if (!user.IsActive ||
@@ -920,7 +932,7 @@ public sealed class ReleaseReviewWebService
                     project.UniqueID,
                     issueKey,
                     ci.Status,
-                    DateTime.UtcNow));
+                    linkedUtc));
         }
         catch (Exception exception)
             when (exception is DbException or
@@ -1264,7 +1276,7 @@ public sealed class ReleaseReviewWebService
             var snapshot = store.GetSnapshotHeaders(
                 project,
                 user,
-                contextId: context.Id,
+                targetContextId: context.Id,
                 pageSize: 1).Items.FirstOrDefault();
 
             if (snapshot is null)

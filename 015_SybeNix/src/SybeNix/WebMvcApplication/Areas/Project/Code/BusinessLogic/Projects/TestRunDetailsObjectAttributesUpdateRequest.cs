@@ -5,5 +5,5 @@ public sealed class TestRunDetailsObjectAttributesUpdateRequest
     public int TestRunId { get; set; }
     public string? ExpectedEditFingerprint { get; set; }
     public IReadOnlyCollection<int> DeletedAttributeIds { get; set; } = [];
-    public string Attributes { get; set; }
+    public List<TestRunDetailsObjectAttributeSaveItem> Attributes { get; set; } = [];
 }

@@ -1,7 +1,6 @@
+using SybeNix.Runtime.Code.BusinessLogic.TestPlansAndRuns.Retesting;
+
 namespace SybeNix.WebMvcApplication.Areas.Project.Code.BusinessLogic.Projects;
 
-public sealed class WebRetestExecution
-{
-    public int UserId { get; set; }
-    public string Evidence { get; set; }
-}
+/// <summary>A retest execution begun on the run screen, kept until its result is saved.</summary>
+public sealed record WebRetestExecution(Guid ProjectId, int UserId, RetestExecutionEvidence Evidence);

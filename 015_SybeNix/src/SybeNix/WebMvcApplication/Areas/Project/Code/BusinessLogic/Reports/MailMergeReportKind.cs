@@ -6,5 +6,8 @@ namespace SybeNix.WebMvcApplication.Areas.Project.Code.BusinessLogic.Reports;
 internal enum MailMergeReportKind
 {
 	WordToPdf,
-	Excel
+	Excel,
+	Pdf = WordToPdf,
+	// Shown in the browser rather than downloaded.
+	Preview = WordToPdf
 }

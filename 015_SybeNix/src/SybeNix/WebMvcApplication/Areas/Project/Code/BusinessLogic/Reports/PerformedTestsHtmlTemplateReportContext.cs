@@ -1,7 +1,11 @@
 namespace SybeNix.WebMvcApplication.Areas.Project.Code.BusinessLogic.Reports;
 
-public sealed class PerformedTestsHtmlTemplateReportContext
+/// <summary>
+/// The object an HTML template report of the performed-tests area renders, with its report kind
+/// (see PerformedTestsHtmlTemplateReportKinds).
+/// </summary>
+public sealed class PerformedTestsHtmlTemplateReportContext(SybeNix.Runtime.Code.BusinessLogic.Base.DBObjectBase scopeObject, string reportKind)
 {
-    public string ReportKind { get; set; }
-    public SybeNix.Runtime.Code.BusinessLogic.Base.DBObjectBase ScopeObject { get; set; }
+    public string ReportKind { get; } = reportKind;
+    public SybeNix.Runtime.Code.BusinessLogic.Base.DBObjectBase ScopeObject { get; } = scopeObject;
 }

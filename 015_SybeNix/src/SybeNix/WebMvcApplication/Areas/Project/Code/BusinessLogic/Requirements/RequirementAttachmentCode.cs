@@ -13,5 +13,6 @@ public enum RequirementAttachmentCode
 	AttachmentNotFound,
 	Denied,
 	InvalidInput,
-	InvalidFile
+	InvalidFile,
+	Success = Succeeded
 }

@@ -11,5 +11,6 @@ internal enum RequirementReviewSettingsCode
 	NotFound,
 	Denied,
 	Conflict,
-	InvalidGroup
+	InvalidGroup,
+	Updated = Succeeded
 }

@@ -28,5 +28,9 @@ public enum RequirementStructureCode
 	TargetNotFound,
 	Denied,
 	InvalidTarget,
-	ExecutionFailed
+	ExecutionFailed,
+	Success = Succeeded,
+	Changed = Succeeded,
+	Moved = Succeeded,
+	Deleted = Succeeded
 }

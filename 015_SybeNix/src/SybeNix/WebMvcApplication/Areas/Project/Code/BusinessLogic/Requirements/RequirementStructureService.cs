@@ -3,6 +3,7 @@ namespace SybeNix.WebMvcApplication.Areas.Project.Code.BusinessLogic.Requirement
 using Project = SybeNix.Runtime.Code.BusinessLogic.Projects.Project;
 using System.Collections.Generic;
 using System.Linq;
+using SybeNix.Runtime.Code.BusinessLogic;
 using SybeNix.Runtime.Code.BusinessLogic.Attributes;
 using SybeNix.Runtime.Code.BusinessLogic.Chaining;
 using SybeNix.Runtime.Code.BusinessLogic.Base;
@@ -47,11 +48,11 @@ public sealed class RequirementStructureService
         }
 
         var clone = ReqFolderCloneController.DeepClone(
-            cancel: Cancel(),
-            original: source,
-            project: project,
-            target: target,
-            itemsToLoadDeeper: AttributeMaterialization.Definitions);
+            Cancel(),
+            source,
+            project,
+            target,
+            AttributeMaterialization.Definitions);
 
         if (clone is null)
         {
@@ -78,11 +79,11 @@ public sealed class RequirementStructureService
         }
 
         var clone = ReqDocumentCloneController.DeepClone(
-            cancel: Cancel(),
-            original: source,
-            project: project,
-            target: target,
-            itemsToLoadDeeper: AttributeMaterialization.Definitions);
+            Cancel(),
+            source,
+            project,
+            target,
+            AttributeMaterialization.Definitions);
 
         if (clone is null)
         {
@@ -129,11 +130,11 @@ public sealed class RequirementStructureService
         }
 
         var clone = ReqChapterCloneController.DeepClone(
-            cancel: Cancel(),
-            original: source,
-            project: project,
-            parameters: new SybeNix.RuntimeBase.Code.Collections.MyTuple<ReqDocument, ReqChapter>(document, targetChapter),
-            itemsToLoadDeeper: AttributeMaterialization.Definitions);
+            Cancel(),
+            source,
+            project,
+            new SybeNix.RuntimeBase.Code.Collections.MyTuple<ReqDocument, ReqChapter>(document, targetChapter),
+            AttributeMaterialization.Definitions);
 
         if (clone is null)
         {
@@ -334,7 +335,7 @@ public sealed class RequirementStructureService
         User user,
         ReqFolder parent,
         string title,
-        string descriptionHtml)
+        string descriptionHtml = null)
     {
         var availability = ProjectAvailability(project, needsFolders: false);
         if (availability is not RequirementStructureCode.Succeeded)

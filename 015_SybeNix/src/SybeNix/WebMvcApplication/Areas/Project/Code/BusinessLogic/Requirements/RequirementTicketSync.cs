@@ -124,6 +124,35 @@ namespace SybeNix.WebMvcApplication.Areas.Project.Code.BusinessLogic.Requirement
 					string.Equals(issue.Type, request.IssueType.Trim(), StringComparison.OrdinalIgnoreCase))).ToArray();
 		}
 
+		/// <summary>
+		/// One ticket by its id; null when the tracker no longer has it (HTTP 404) or it belongs
+		/// to another project.
+		/// </summary>
+		public DorbevanIssue Read(string issueId)
+		{
+			if (!TryConfiguration(out var provider, out _, out var projectId))
+				throw new TicketRequirementImportException("NotAvailable");
+
+			var proxy = provider.CreateProjectConnection() ??
+				throw new TicketRequirementImportException("NotAvailable");
+			try
+			{
+				DorbevanIssue issue = proxy.GetIssue(new IssueInformation
+				{
+					ProjectID = projectId,
+					IssueID = issueId,
+					IncludeAttachments = false,
+					AdvancedSettings = Settings(provider)
+				}).Issue;
+				return issue != null && InScope(provider, projectId, issue) ? issue : null;
+			}
+			catch (System.Net.Http.HttpRequestException exception) when (exception.StatusCode == System.Net.HttpStatusCode.NotFound)
+			{
+				LogMissingTicket(exception);
+				return null;
+			}
+		}
+
 		private static void LogMissingTicket(Exception exception)
 		{
 			((Logger)LogCentral.Current).LogInfo(

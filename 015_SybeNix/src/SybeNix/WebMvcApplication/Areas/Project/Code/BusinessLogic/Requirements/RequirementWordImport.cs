@@ -21,5 +21,6 @@ public enum RequirementWordImportCode
 	InvalidSource,
 	InvalidSelection,
 	NotFoundOrDenied,
-	TargetChanged
+	TargetChanged,
+	Success = Succeeded
 }

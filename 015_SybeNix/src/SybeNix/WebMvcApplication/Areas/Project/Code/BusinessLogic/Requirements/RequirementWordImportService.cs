@@ -30,6 +30,8 @@ public sealed class RequirementWordImportService
 
 	public const long MaximumUploadBytes = 26214400L;
 
+	public const long MaximumFileBytes = MaximumUploadBytes;
+
 	public RequirementWordImportPreparation Prepare(Project project, User user, RequirementWordImportSource source,
 		RequirementWordImportRequest request)
 	{
@@ -62,7 +64,7 @@ public sealed class RequirementWordImportService
 			var requirementWordImportRequest2 = requirementWordImportRequest with { };
 
 			ExistingChapterHandling existingChapterHandling = ExistingChapterHandling.RequestedNumbering;
-			requirementWordImportRequest2.ExistingChapterHandling = existingChapterHandling.ToString();
+			requirementWordImportRequest2 = requirementWordImportRequest2 with { ExistingChapterHandling = existingChapterHandling.ToString() };
 			requirementWordImportRequest = requirementWordImportRequest2;
 		}
 
@@ -665,7 +667,7 @@ public sealed class RequirementWordImportService
 		// rollback items.
 		return new Runtime.Code.BusinessLogic.Chaining.ChainingManager(project)
 				.GetChainedItems(chapter.ChainUniqueIDs, ((Runtime.Code.BusinessLogic.Chaining.IChainElement)new Runtime.Code.BusinessLogic.TestUnitsAndCases.TestCases.TestCase())
-					.ChainItemTableName, includeRollbackItems: true, isFirstCall: true).Length != 0;
+					.ChainItemTableName, distinct: true, onlyWithPath: false).Length != 0;
 	}
 
 	private static string CreateFingerprint(Project project, RequirementWordImportSource source,

@@ -103,7 +103,7 @@ internal sealed class TicketRequirementImportService
         // Negative ids and invalid new titles are rejected. Zero with a valid title means a new
         // document.
         if (request.DocumentId != 0 ||
-            RequirementStructureService.ValidateAndNormalize(request.NewDocumentTitle, null, out _, out _) != RequirementValidationFailure.None)
+            RequirementStructureService.ValidateAndNormalize(request.NewDocumentTitle, null, out _, out _) != RequirementStructureCode.Succeeded)
         {
             throw new TicketRequirementImportException("InvalidSelection");
         }
@@ -208,7 +208,7 @@ internal sealed class TicketRequirementImportService
         // "<p>a<br>b</p>".
         var description = string.IsNullOrEmpty(rawDescription) ? string.Empty :
             "<p>" + System.Text.Encodings.Web.HtmlEncoder.Default.Encode(rawDescription.Replace("\r\n", "\n").Replace('\r', '\n')).Replace("\n", "<br>") + "</p>";
-        if (RequirementStructureService.ValidateAndNormalize(title, description, out _, out _) != RequirementValidationFailure.None)
+        if (RequirementStructureService.ValidateAndNormalize(title, description, out _, out _) != RequirementStructureCode.Succeeded)
         {
             throw new TicketRequirementImportException("InvalidSelection");
         }

@@ -22,5 +22,7 @@ public sealed record ResultFeedbackLabels(
 /// </summary>
 public sealed class ResultFeedbackException : ArgumentException
 {
+    public ResultFeedbackException(ResultFeedbackError code) : base(code.ToString()) => Code = code;
+
     public ResultFeedbackError Code { get; }
 }

@@ -17,7 +17,8 @@ public enum ReviewWorkflowCode
 	CommentTooShort,
 	CommentTooLong,
 	Ok = Succeeded,
-	Performed = Succeeded
+	Performed = Succeeded,
+	Success = Succeeded
 }
 
 public enum ReviewWorkflowOperation

@@ -4,5 +4,5 @@ public sealed class TestCaseListViewModel
 {
     public int ElementId { get; set; }
     public string Name { get; set; }
-    public string TestCases { get; set; }
+    public List<SybeNix.WebMvcApplication.Areas.Project.ViewModels.PlannedTestCase.PlannedTestCaseVariantViewModel> TestCases { get; set; }
 }

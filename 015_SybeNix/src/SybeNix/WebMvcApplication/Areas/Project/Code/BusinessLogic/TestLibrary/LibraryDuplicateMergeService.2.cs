@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.Data;
 using System.IO;
 using System.Linq;
+using SybeNix.Runtime.Code.BusinessLogic;
 using SybeNix.Runtime.Code.BusinessLogic.Base;
 using SybeNix.Runtime.Code.BusinessLogic.Chaining;
 using SybeNix.Runtime.Code.BusinessLogic.BugTracker;
@@ -67,7 +68,7 @@ public static class LibraryDuplicateMergeService {
     Guid? trashEntryId=null;
     if(plan.Archive is not null) {
      if(Structure.MoveTestCase(project,plan.Actor,plan.Source,plan.Archive).Code
-      !=TestLibraryStructureResultCode.Succeeded)
+      !=TestLibraryStructureCode.Succeeded)
       throw new TestCaseVersionException("Conflict");
      sourceScope.Complete(true);
     }
@@ -78,7 +79,7 @@ public static class LibraryDuplicateMergeService {
       throw new TestCaseVersionException("Conflict");
      var deleted=Structure.DeleteTestCase(project,plan.Actor,plan.Source);
      // A successful delete must also report a trash entry, which is returned to the caller.
-     if(deleted.Code!=TestLibraryStructureResultCode.Succeeded||deleted.TrashEntryId is null)
+     if(deleted.Code!=TestLibraryStructureCode.Succeeded||deleted.TrashEntryId is null)
       throw new TestCaseVersionException("Conflict");
      trashEntryId=deleted.TrashEntryId;
     }
@@ -117,10 +118,10 @@ public static class LibraryDuplicateMergeService {
      return new LibraryDuplicateMergeResult("invalid");
     using var scope=TestCaseVersionService.BeginChange(source,actor);
     if(Structure.MoveTestCase(project,actor,source,target).Code
-     !=TestLibraryStructureResultCode.Succeeded)
+     !=TestLibraryStructureCode.Succeeded)
      throw new TestCaseVersionException("Conflict");
     scope.Complete(true);
-    return new LibraryDuplicateMergeResult("succeeded",Root:"archive");
+    return new LibraryDuplicateMergeResult("succeeded",Disposition:"archive");
    },result=>result.Code=="succeeded");
   }
   catch(TestCaseVersionException ex) when(ex.Code is "Forbidden" or "Conflict")
@@ -232,7 +233,7 @@ public static class LibraryDuplicateMergeService {
    :archives.FirstOrDefault(unit=>unit.ID==request.ArchiveUnitId);
   var archiveOptions=archives.Select(ToArchiveOption).ToArray();
   if(request.ArchiveUnitId!=null&&archive is null)
-   return (new LibraryDuplicateMergeResult("invalid",ArchiveOptions:archiveOptions),null);
+   return (new LibraryDuplicateMergeResult("invalid",Archives:archiveOptions),null);
   var root=archive is null&&hasTrash?"trash":"archive";
   var sourceRevision=source.IsQuick?string.Empty:TestCaseVersionService.Head(project,actor,source.ID);
   var targetRevision=target.IsQuick?string.Empty:TestCaseVersionService.Head(project,actor,target.ID);

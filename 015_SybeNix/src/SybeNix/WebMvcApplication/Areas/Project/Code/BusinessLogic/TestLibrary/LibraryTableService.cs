@@ -10,6 +10,7 @@ using Newtonsoft.Json.Linq;
 using SybeNix.Runtime.Code.BusinessLogic.Attributes;
 using SybeNix.Runtime.Code.BusinessLogic.Attributes.StyleFieldTypeInfos;
 using SybeNix.Runtime.Code.BusinessLogic.Locking;
+using SybeNix.Runtime.Code.BusinessLogic.Projects.Settings;
 using SybeNix.Runtime.Code.BusinessLogic.TestUnitsAndCases;
 using SybeNix.Runtime.Code.BusinessLogic.TestUnitsAndCases.TestCases;
 using SybeNix.Runtime.Code.BusinessLogic.TestUnitsAndCases.TestUnits;
@@ -91,7 +92,7 @@ internal sealed class LibraryTableService(
         var result = TestLibraryAttributeService.ApplyPromotedValues(
             aware,
             TestLibraryPromotedAttributePlan.Succeeded(changes));
-        return result.Code == TestLibraryAttributeApplyCode.Success ? null : "Invalid";
+        return result.Code == TestLibraryAttributeCode.Succeeded ? null : "Invalid";
     }
 
     internal TestUnit FindUnit(int id)

@@ -8,5 +8,6 @@ namespace SybeNix.WebMvcApplication.Areas.Project.Code.BusinessLogic.TestLibrary
 public enum TestCaseDependencyOperation
 {
 	Create,
-	Delete
+	Delete,
+	Removal = Delete
 }

@@ -13,5 +13,6 @@ public enum TestDataMatrixCode
 	SelectionRequired,
 	InvalidValues,
 	CombinationLimitExceeded,
-	Conflict
+	Conflict,
+	Ok = Succeeded
 }

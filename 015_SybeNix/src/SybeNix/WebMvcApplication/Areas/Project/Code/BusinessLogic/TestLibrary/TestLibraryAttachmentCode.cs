@@ -17,5 +17,7 @@ namespace SybeNix.WebMvcApplication.Areas.Project.Code.BusinessLogic.TestLibrary
         Denied,
         InvalidInput,
         InvalidFile,
+        Success = Succeeded,
+        TestCaseNotFound = TargetNotFound
     }
 }

@@ -33,6 +33,9 @@ namespace SybeNix.WebMvcApplication.Areas.Project.Code.BusinessLogic.TestLibrary
     {
         TrustedWeb,
         Ai,
+        PublicGuestOnly,
+        // The signed-in web interface.
+        Interface = TrustedWeb,
     }
 
     /// <summary>

@@ -157,15 +157,14 @@ public sealed class TestLibraryAttributeService
     internal static bool IsPromotedFieldEditable(
         AttributeStyleField field,
         TestLibraryAttributeAccessMode accessMode)
-        => field.FieldType is AttributeStyleFieldType.SingleLine
-                              or AttributeStyleFieldType.MultiLine
+        => field.FieldType is AttributeStyleFieldType.TextBoxSingleLine
+                              or AttributeStyleFieldType.TextBoxMultiLine
                               or AttributeStyleFieldType.Date
-                              or AttributeStyleFieldType.Bool
-                              or AttributeStyleFieldType.DropDown
-                              or AttributeStyleFieldType.Numeric
-                              or AttributeStyleFieldType.Traffic
-                              or AttributeStyleFieldType.URL
-                              or AttributeStyleFieldType.MultiSelect
+                              or AttributeStyleFieldType.CheckBox
+                              or AttributeStyleFieldType.DropDownList
+                              or AttributeStyleFieldType.NumericIntegerUpDown
+                              or AttributeStyleFieldType.EditableHyperLink
+                              or AttributeStyleFieldType.MultiSelectDropDownList
            || accessMode == TestLibraryAttributeAccessMode.Interface
               && field.FieldType == AttributeStyleFieldType.Password;
 
@@ -197,14 +196,14 @@ public sealed class TestLibraryAttributeService
         AttributeStyleFieldTypeInfoNumericIntegerUpDown numeric = field.FieldInfo as AttributeStyleFieldTypeInfoNumericIntegerUpDown;
         return new TestLibraryPromotedFieldContext(
             Id: field.ID,
-            Label: AttributeStyleFieldTypeInfoBase.CheckRemoveColon(field.FieldInfo.PromotionTextLabelIntelli),
+            Title: AttributeStyleFieldTypeInfoBase.CheckRemoveColon(field.FieldInfo.PromotionTextLabelIntelli),
             FieldType: field.FieldType.ToString(),
             Value: attribute?.Value ?? string.Empty,
             IsRequired: field.FieldInfo.IsRequired,
-            NumericMinValue: numeric?.MinValue,
-            NumericMaxValue: numeric?.MaxValue,
-            DropDownItems: dropDownItems,
-            DropDownTextEnterable: field.FieldInfo is AttributeStyleFieldTypeInfoDropDownList { TextEnterable: true })
+            Minimum: numeric?.MinValue,
+            Maximum: numeric?.MaxValue,
+            Options: dropDownItems,
+            AllowCustomValue: field.FieldInfo is AttributeStyleFieldTypeInfoDropDownList { TextEnterable: true })
         {
             // Provenance is only computed when there is a target item.
             Metadata = target == null ? null : AttributeProvenance.Create(target, attribute, field)
@@ -619,7 +618,7 @@ public sealed class TestLibraryAttributeService
 
         switch (field.FieldType)
         {
-            case AttributeStyleFieldType.Numeric:
+            case AttributeStyleFieldType.NumericIntegerUpDown:
                 if (string.IsNullOrWhiteSpace(value)) return TestLibraryAttributeNormalization.Succeeded(string.Empty);
                 // Integers are parsed with invariant culture and must lie within the field's
                 // inclusive MinValue..MaxValue range. A numeric field whose info is not the
@@ -639,7 +638,7 @@ public sealed class TestLibraryAttributeService
                         System.Globalization.DateTimeStyles.None, out DateTime date))
                     return InvalidValue();
                 return TestLibraryAttributeNormalization.Succeeded(date.ToString("yyyy-MM-dd", System.Globalization.CultureInfo.InvariantCulture));
-            case AttributeStyleFieldType.Bool:
+            case AttributeStyleFieldType.CheckBox:
                 // Bool accepts "true"/"1" and "false"/"0" in any case, and an empty value means
                 // false. Anything else, e.g. "yes", is invalid.
                 if (value.Equals("true", StringComparison.OrdinalIgnoreCase) || value == "1")
@@ -647,11 +646,11 @@ public sealed class TestLibraryAttributeService
                 if (value.Equals("false", StringComparison.OrdinalIgnoreCase) || value == "0" || value.Length == 0)
                     return TestLibraryAttributeNormalization.Succeeded("false");
                 return InvalidValue();
-            case AttributeStyleFieldType.DropDown:
+            case AttributeStyleFieldType.DropDownList:
                 return NormalizeDropDown(project, field, value);
-            case AttributeStyleFieldType.MultiSelect:
+            case AttributeStyleFieldType.MultiSelectDropDownList:
                 return NormalizeMultiSelect(field, value);
-            case AttributeStyleFieldType.URL:
+            case AttributeStyleFieldType.EditableHyperLink:
                 // Links starting with javascript:, data: or vbscript: are rejected only in Ai
                 // mode. Values from the interface are stored as given.
                 if (accessMode == TestLibraryAttributeAccessMode.Ai

@@ -12,5 +12,6 @@ namespace SybeNix.WebMvcApplication.Areas.Project.Code.BusinessLogic.TestLibrary
         Created,
         Denied,
         MissingQuickStyle,
+        Success = Created
     }
 }

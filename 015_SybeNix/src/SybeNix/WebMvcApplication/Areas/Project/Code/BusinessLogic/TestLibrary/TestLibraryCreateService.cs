@@ -18,7 +18,7 @@ public sealed class TestLibraryCreateService
   /// parent's view and add rights.
   /// </summary>
   public bool CanCreateTestUnit(Runtime.Code.BusinessLogic.Projects.Project project,
-    User user, TestUnit parentUnit)
+    User user, TestUnit parentUnit = null)
   {
     if (parentUnit != null)
     {
@@ -36,7 +36,7 @@ public sealed class TestLibraryCreateService
   /// add right.
   /// </summary>
   public bool CanCreateTestCase(Runtime.Code.BusinessLogic.Projects.Project project,
-    User user, TestUnit parentUnit, bool isQuick)
+    User user, TestUnit parentUnit, bool isQuick = false)
   {
     var treeController = new TestUnitTreeController(project, user);
     if (!treeController.CanViewTestUnit(parentUnit))

@@ -12,5 +12,6 @@ namespace SybeNix.WebMvcApplication.Areas.Project.Code.BusinessLogic.TestLibrary
         NothingSelected,
         NotFoundOrDenied,
         TargetChanged,
+        Success = Succeeded
     }
 }

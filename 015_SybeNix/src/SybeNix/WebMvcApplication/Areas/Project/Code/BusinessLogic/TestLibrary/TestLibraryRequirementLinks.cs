@@ -11,6 +11,8 @@ namespace SybeNix.WebMvcApplication.Areas.Project.Code.BusinessLogic.TestLibrary
     {
         Link,
         Unlink,
+        Create = Link,
+        Remove = Unlink,
     }
 
     /// <summary>
@@ -23,5 +25,6 @@ namespace SybeNix.WebMvcApplication.Areas.Project.Code.BusinessLogic.TestLibrary
         TestCaseNotFound,
         RequirementChapterNotFound,
         Denied,
+        Success = Succeeded
     }
 }

@@ -15,5 +15,6 @@ namespace SybeNix.WebMvcApplication.Areas.Project.Code.BusinessLogic.TestLibrary
         InvalidTarget,
         Referenced,
         ExecutionFailed,
+        Success = Succeeded
     }
 }

@@ -163,7 +163,7 @@ public sealed class TestLibraryStructureService
     }
 
     /// <summary>Read-only copy preflight for a Test Unit (subtree) and a Test Unit target.</summary>
-    public bool CanCopy(Project project, User user, TestUnit source, TestUnit? target)
+    public bool CanCopy(Project project, User user, TestUnit source, TestUnit? target = null)
     {
         return CanCopySource(project, user, source)
             && CanPaste(project, user, target)
@@ -171,7 +171,7 @@ public sealed class TestLibraryStructureService
     }
 
     /// <summary>Read-only move preflight for a Test Unit (subtree) and a Test Unit target.</summary>
-    public bool CanMove(Project project, User user, TestUnit source, TestUnit? target)
+    public bool CanMove(Project project, User user, TestUnit source, TestUnit? target = null)
     {
         return CanMoveSource(project, user, source)
             && CanPaste(project, user, target)

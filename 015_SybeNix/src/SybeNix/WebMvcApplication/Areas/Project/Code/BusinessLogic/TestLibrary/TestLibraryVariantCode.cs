@@ -33,5 +33,6 @@ namespace SybeNix.WebMvcApplication.Areas.Project.Code.BusinessLogic.TestLibrary
         DuplicateQuickRowId,
         DuplicateQuickFieldId,
         TooManyQuickRows,
+        Success = Succeeded
     }
 }

@@ -63,7 +63,7 @@ namespace SybeNix.WebMvcApplication.Areas.Project.Code.BusinessLogic.TestLibrary
             if (requestedId > 0 && (!postedIds.Add(requestedId) || !existingById.ContainsKey(requestedId)))
             {
                return TestLibraryVariantReplacePlan.Failed(existingById.ContainsKey(requestedId)
-                  ? TestLibraryVariantCode.DuplicateValueSignature
+                  ? TestLibraryVariantCode.DuplicateVariantId
                   : TestLibraryVariantCode.VariantNotFound);
             }
             List<TestVariantValue> values = new List<TestVariantValue>();

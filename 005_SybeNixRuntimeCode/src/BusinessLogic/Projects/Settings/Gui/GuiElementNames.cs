@@ -1,0 +1,31 @@
+namespace SybeNix.Runtime.Code.BusinessLogic.Projects.Settings.Gui
+{
+    // The menu item names the web navigation uses. Static members, not enum aliases: GetValues
+    // lists every GuiElement and the default role is read by the name ToString() gives.
+    public static class GuiElementNames
+    {
+        extension(GuiElement)
+        {
+            public static GuiElement GuiMenuItemProjectSettings => GuiElement.GlobalSettings;
+            public static GuiElement GuiMenuItemExternalTools => GuiElement.EditCannedExternalTools;
+            public static GuiElement GuiMenuItemSearch => GuiElement.Search;
+            public static GuiElement GuiMenuItemReport => GuiElement.ReportDesigner;
+            public static GuiElement GuiMenuItemLinks => GuiElement.Tools;
+            public static GuiElement GuiMenuItemUserSettingsPersonal => GuiElement.UserSettings;
+            public static GuiElement GuiMenuItemBackup => GuiElement.CreateBackup;
+            public static GuiElement GuiMenuItemSendProjectByEmail => GuiElement.OpenProjectInWeb;
+            public static GuiElement GuiMenuItemProjectInfo => GuiElement.AboutInfo;
+            public static GuiElement GuiMenuItemOnlineManual => GuiElement.Manual;
+            public static GuiElement GuiMenuItemSupport => GuiElement.RemoteSupport;
+            public static GuiElement GuiMenuItemCloseProject => GuiElement.CloseProject;
+            public static GuiElement GuiMenuItemAboutInfo => GuiElement.AboutInfo;
+            public static GuiElement GuiMenuItemUpdateCheck => GuiElement.CheckForUpdates;
+            public static GuiElement GuiMenuItemReopenLastProject => GuiElement.StartCenter;
+            public static GuiElement GuiMenuItemOpenOtherProject => GuiElement.OpenFile;
+            public static GuiElement GuiMenuItemCreateNewProject => GuiElement.NewProject;
+            public static GuiElement GuiMenuItemSendProjectMessage => GuiElement.SendEMail;
+            public static GuiElement GuiMenuItemWebAccess => GuiElement.InviteToWebAccess;
+            public static GuiElement Reports => GuiElement.ReportMail;
+        }
+    }
+}

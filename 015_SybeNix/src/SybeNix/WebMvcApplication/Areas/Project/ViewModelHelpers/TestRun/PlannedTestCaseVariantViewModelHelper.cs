@@ -1,0 +1,94 @@
+using System.Data;
+using System.Globalization;
+using SybeNix.Runtime.Code.BusinessLogic;
+using SybeNix.Runtime.Code.BusinessLogic.TestPlansAndRuns.PlannedTestCases;
+using SybeNix.Runtime.Code.BusinessLogic.TestPlansAndRuns.TestRuns;
+using SybeNix.Runtime.Code.BusinessLogic.UserManagement;
+using SybeNix.WebMvcApplication.Areas.Project.ViewModels.PlannedTestCase;
+using SybeNix.WebMvcApplication.Areas.Project.ViewModels.TestCase;
+
+namespace SybeNix.WebMvcApplication.Areas.Project.ViewModels.TestRun;
+
+/// <summary>Normal views may take the edit lock of a variant; read-only views never do.</summary>
+public enum TestRunViewContext
+{
+    Normal,
+    ReadOnly
+}
+
+public static class PlannedTestCaseVariantViewModelHelper
+{
+    public static PlannedTestCaseVariantViewModel ToPlannedTextCaseVariantViewModel(this PlannedTestCaseVariant variant,
+        SybeNix.Runtime.Code.BusinessLogic.TestPlansAndRuns.TestRuns.TestRun testRun, User user, TestRunViewContext context,
+        AdHocBusinessLogicCache? cache = null)
+    {
+        var resultItem = variant.ResultItem;
+        bool hasResult = resultItem != null && !resultItem.IsEmpty;
+        var plannedTestCase = variant.PlannedTestCase;
+        return new PlannedTestCaseVariantViewModel
+        {
+            ElementId = variant.ID,
+            Title = variant.TitleIntelligent,
+            HierarchyString = variant.FullVisualParentPath,
+            CumulatedResultName = variant.CumulatedResultName,
+            DateModified = variant.DateModified.ToString("g", CultureInfo.CurrentCulture),
+            DateFinished = hasResult ? resultItem!.DateFinished.ToString("g", CultureInfo.CurrentCulture) : string.Empty,
+            ResultDescription = hasResult ? resultItem!.Description : string.Empty,
+            TestResultID = hasResult ? resultItem!.TestResult?.ID ?? 0 : 0,
+            IsQuick = plannedTestCase?.IsQuick ?? false,
+            QuickStyle = plannedTestCase?.QuickStyle is { } style
+                ? new QuickStyleViewModel
+                {
+                    Fields = style.Fields.Cast<SybeNix.Runtime.Code.BusinessLogic.Quicks.Styles.QuickStyleField>()
+                        .Select(field => new QuickStyleFieldViewModel { FieldMainType = field.FieldMainType })
+                        .ToList()
+                }
+                : null,
+            // Read-only views never allow editing; others only tell whether the lock is free (the run screen takes it).
+            LockItem = new LockItemViewModel(
+                context != TestRunViewContext.ReadOnly && testRun.State != TestRunState.Finished
+                && testRun.Project.LockManager.CanAcquireLock(variant), null)
+        };
+    }
+
+    public static RunStartViewModel ToTestCaseDetailsViewModel(this PlannedTestCaseVariant variant,
+        SybeNix.Runtime.Code.BusinessLogic.TestPlansAndRuns.TestRuns.TestRun testRun, User user, TestRunViewContext context,
+        PlannedTestCaseResultItem? resultItem)
+    {
+        var model = new RunStartViewModel
+        {
+            PlannedTestCaseVariant = variant.ToPlannedTextCaseVariantViewModel(testRun, user, context),
+            IsReadOnly = context == TestRunViewContext.ReadOnly
+        };
+        if (resultItem != null)
+        {
+            model.PlannedTestCaseVariant.ResultDescription = resultItem.Description;
+            model.PlannedTestCaseVariant.CumulatedResultName = resultItem.TestResult?.Name;
+        }
+        // A copy, so the record does not hold itself (its ToString and GetHashCode would recurse).
+        model.Infos = model with { };
+        return model;
+    }
+
+    /// <summary>One dictionary per row, column name to value; DBNull becomes null. A null table gives null.</summary>
+    public static List<Dictionary<string, object?>>? ConvertToDictionaryList(DataTable? table)
+    {
+        return table?.Rows.Cast<DataRow>()
+            .Select(row => table.Columns.Cast<DataColumn>()
+                .ToDictionary(column => column.ColumnName, column => row[column] is DBNull ? null : row[column]))
+            .ToList();
+    }
+}
+
+public static class PlannedTestCaseViewModelHelper
+{
+    public static PlannedTestCaseInListViewModel ToViewModel(SybeNix.Runtime.Code.BusinessLogic.TestPlansAndRuns.PlannedTestCases.PlannedTestCase item)
+    {
+        return new PlannedTestCaseInListViewModel
+        {
+            Id = item.ID,
+            Title = item.TitleIntelligent,
+            FullVisualParentPath = item.FullVisualParentPath
+        };
+    }
+}

@@ -1,0 +1,73 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.IO.Compression;
+
+namespace Ralvenor.VoyagerLibrary.Core.Common.IO.Compression
+{
+    public enum DeepMode
+    {
+        Deep,
+        Shallow
+    }
+
+    public enum PathSaveMode
+    {
+        /// <summary>
+        /// Entries are named by their path below the added folder, e.g. "a/b.txt".
+        /// </summary>
+        KeepRelativePathsFromStartFolder
+    }
+
+    public sealed class ZipEventSink
+    {
+        /// <summary>
+        /// Called with the file path and the entry name; false leaves the file out.
+        /// </summary>
+        public Func<string, string, bool> BeforeAddFile { get; set; }
+    }
+
+    /// <summary>
+    /// Files from different places, each with the entry name it gets in the archive.
+    /// </summary>
+    public sealed class CompressHeterogeneousInfos
+    {
+        internal List<KeyValuePair<string, string>> Items { get; } = new List<KeyValuePair<string, string>>();
+
+        public void AddFolder(string folderPath, ZipEventSink eventSink, DeepMode deepMode, PathSaveMode pathSaveMode)
+        {
+            var option = deepMode == DeepMode.Deep ? SearchOption.AllDirectories : SearchOption.TopDirectoryOnly;
+            string basePath = Path.GetFullPath(folderPath).TrimEnd(Path.DirectorySeparatorChar) + Path.DirectorySeparatorChar;
+            foreach (string filePath in Directory.GetFiles(folderPath, "*", option))
+            {
+                string entryName = Path.GetFullPath(filePath).Substring(basePath.Length).Replace(Path.DirectorySeparatorChar, '/');
+                if (eventSink?.BeforeAddFile == null || eventSink.BeforeAddFile(filePath, entryName))
+                {
+                    Items.Add(new KeyValuePair<string, string>(filePath, entryName));
+                }
+            }
+        }
+    }
+
+    public static class CompressionHelper
+    {
+        /// <summary>
+        /// Writes all items into one ZIP file; the cancelable is asked before each entry.
+        /// </summary>
+        public static void CompressHeterogeneousToFile(CompressHeterogeneousInfos infos, Cancelable cancelable, string destinationFilePath)
+        {
+            using (var archive = ZipFile.Open(destinationFilePath, ZipArchiveMode.Create))
+            {
+                foreach (var item in infos.Items)
+                {
+                    if (cancelable?.Invoke(null) == CancelMode.Cancel)
+                    {
+                        throw new OperationCanceledException();
+                    }
+
+                    archive.CreateEntryFromFile(item.Key, item.Value, CompressionLevel.Optimal);
+                }
+            }
+        }
+    }
+}
