@@ -97,17 +97,7 @@ namespace VelbeLio
         /// </summary>
         Synchronous = 0,
         Asynchronous = 1,
-        Decide = 2,
-        SYNCHRONOUS = Synchronous,
-        ASYNCHRONOUS = Asynchronous,
-        ASYNCHRONOUS_IF_FOREGROUND_THREAD = Decide,
-        // The callers' other names for running on the calling thread.
-        None = Synchronous,
-        UseCurrent = Synchronous,
-        Sequential = Synchronous,
-        Inline = Synchronous,
-        NowForeground = Synchronous,
-        Synchronously = Synchronous
+        Decide = 2
     }
 
     public interface IOrderPosition

@@ -207,6 +207,11 @@ namespace SybeNix.Runtime.Code.BusinessLogic.Reviews
             public static ReviewItemState PendingReview => ReviewItemState.ForReview;
             public static ReviewItemState Reviewing => ReviewItemState.ForReview;
             public static ReviewItemState ItemReviewedByAtLeastOneReviewer => ReviewItemState.ReadyToTest;
+            // The web review workflow's names; an item sent back for improvement is edited again.
+            public static ReviewItemState InReview => ReviewItemState.ForReview;
+            public static ReviewItemState StartReview => ReviewItemState.ForReview;
+            public static ReviewItemState Reviewed => ReviewItemState.ReadyToTest;
+            public static ReviewItemState Improved => ReviewItemState.Editing;
         }
     }
 }

@@ -416,7 +416,7 @@ namespace SybeNix.Runtime.Code.Helper
             return html;
         }
 
-        public static string ConvertHtmlToPlainText(string html)
+        public static string ConvertHtmlToPlainText(this string html)
         {
             if(string.IsNullOrEmpty(html))
             {

@@ -62,7 +62,7 @@ namespace SybeNix.Runtime.Code.Helper
             }
         }
 
-        public static string MakeMaxLength(string text, int maxChars)
+        public static string MakeMaxLength(this string text, int maxChars)
         {
             if(string.IsNullOrEmpty(text) || maxChars <= 0)
             {

@@ -9,10 +9,5 @@ public enum LocalBridgeExternalToolParseStatus
     /// </summary>
     Legacy,
     Structured,
-    Invalid,
-
-    // Names the desktop client and the web server use for a readable configuration.
-    ConfiguredProcess = Structured,
-    Parsed = Structured,
-    Valid = Structured
+    Invalid
 }

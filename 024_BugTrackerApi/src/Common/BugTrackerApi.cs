@@ -1,10 +1,12 @@
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using System.IO;
 using System.Net;
 using System.Net.Security;
 using System.Reflection;
 using System.Security.Cryptography.X509Certificates;
+using BugTrackerApi.Common.Objects;
 using BugTrackerApi.Common.Params;
 using BugTrackerApi.Implementations;
 using BugTrackerApi.Implementations.Jira;
@@ -80,6 +82,43 @@ namespace BugTrackerApi.Common
         public FieldListValuesResult GetListValues(FieldListValuesInformation information)
         {
             return _api.GetListValues(information);
+        }
+
+        public DorbevanBugTrackerSettings GetBugTrackerSettings(GetBugTrackerSettings information)
+        {
+            WorkflowListKeys.TryGetValue(Settings.Type, out string[] keys);
+            return new DorbevanBugTrackerSettings
+            {
+                States = information.WantStates ? GetWorkflowList(information, keys?[0]) : null,
+                Resolutions = information.WantResolutions ? GetWorkflowList(information, keys?[1]) : null,
+                Priorities = information.WantPriorities ? GetWorkflowList(information, keys?[2]) : null,
+                Severities = information.WantSeverities ? GetWorkflowList(information, keys?[3]) : null
+            };
+        }
+
+        // Each tracker's list key for states, resolutions, priorities and severities; null where it has no such list.
+        private static readonly Dictionary<BugTrackerType, string[]> WorkflowListKeys = new Dictionary<BugTrackerType, string[]>
+        {
+            { BugTrackerType.MantisBugTracker, new[] { "Mantis-Status", "Mantis-Resolution", "Mantis-Priority", "Mantis-Severity" } },
+            { BugTrackerType.JiraRest, new[] { "Jira-Status", "Jira-Resolution", "Jira-Priority", null } },
+            { BugTrackerType.Redmine, new[] { "Redmine-Status", null, "Redmine-Priority", null } },
+            { BugTrackerType.AzureDevOps, new[] { "System.State", null, "Microsoft.VSTS.Common.Priority", "Microsoft.VSTS.Common.Severity" } }
+        };
+
+        private DorbevanListItem[] GetWorkflowList(GetBugTrackerSettings information, string settingKey)
+        {
+            if (settingKey == null)
+            {
+                return Array.Empty<DorbevanListItem>();
+            }
+
+            int.TryParse(information.ProjectID, NumberStyles.Integer, CultureInfo.InvariantCulture, out int projectID);
+            return _api.GetListValues(new FieldListValuesInformation
+            {
+                ProjectID = projectID,
+                SettingKey = settingKey,
+                AdvancedSettings = information.AdvancedSettings
+            })?.Values ?? Array.Empty<DorbevanListItem>();
         }
 
         public ProjectResult GetProject(ProjectInformation information)

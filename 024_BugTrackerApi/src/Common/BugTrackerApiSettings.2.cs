@@ -30,7 +30,8 @@ namespace BugTrackerApi.Common
     /// </summary>
     public enum BugTrackerType
     {
-        // In value order, each alias after its member: Enum.ToString() then returns the member's own name (at most 32 names).
+        // The aliases below are names callers use as constants (case labels, patterns), so they stay members;
+        // the names used only as values are static members in EnumNames.cs. On Mono, ToString() may return an alias.
         /// <summary>MantisBT.</summary>
         [System.ComponentModel.Description("Mantis")]
         MantisBugTracker = 0,
@@ -56,10 +57,7 @@ namespace BugTrackerApi.Common
         /// <summary>Azure DevOps.</summary>
         [System.ComponentModel.Description("Azure DevOps")]
         AzureDevOps = 13,
-        [System.ComponentModel.Browsable(false)]
-        TFS = AzureDevOps,
         TfsConnector = AzureDevOps,
-        AzureDevOpsConnector = AzureDevOps,
         /// <summary>GitLab.</summary>
         [System.ComponentModel.Description("GitLab")]
         GitLab = 14,

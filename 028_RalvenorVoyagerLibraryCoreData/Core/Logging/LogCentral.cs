@@ -13,11 +13,7 @@ namespace Ralvenor.VoyagerLibrary.Core.Logging
         Info,
         Warning,
         Error,
-        Critical,
-        Information = Info,
-        Normal = Info,
-        Colored = Info,
-        HyperLink = Info
+        Critical
     }
 
     /// <summary>

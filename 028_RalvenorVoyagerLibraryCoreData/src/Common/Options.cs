@@ -24,14 +24,6 @@ namespace Ralvenor.VoyagerLibrary.Core.Data.Common
     public enum IdentityControl
     {
         Get,
-        DontGet,
-        None = Get,
-        On = Get,
-        NoIdentity = DontGet,
-        DontGetIdentity = DontGet,
-        OutputOnly = DontGet,
-        StoreEnforce = DontGet,
-        Throw = DontGet,
-        IgnoreRows = DontGet
+        DontGet
     }
 }

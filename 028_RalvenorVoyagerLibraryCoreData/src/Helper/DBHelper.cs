@@ -6,7 +6,7 @@ namespace Ralvenor.VoyagerLibrary.Core.Data
 {
     /// <summary>
     /// How WriteField turns "empty" values into database NULLs. The applications name the same
-    /// rule in many ways; each caller's name is an alias of one rule.
+    /// rule in many ways; each caller's other name (EnumNames.cs) stands for one rule.
     /// </summary>
     public enum NullBehaviour
     {
@@ -21,42 +21,7 @@ namespace Ralvenor.VoyagerLibrary.Core.Data
         /// <summary>null, "", 0, DateTime.MinValue and Guid.Empty become DBNull.</summary>
         ConvertDefaultValueToDBNull = 7,
         /// <summary>As ConvertDefaultValueToDBNull, and negative integers too.</summary>
-        ConvertZeroOrNegativeToDBNull = 8,
-
-        ConvertZeroToDBNull = ConvertDefaultValueToDBNull,
-        ConvertDefaultValueToNull = ConvertDefaultValueToDBNull,
-        DBNull = ConvertDefaultValueToDBNull,
-        DbNull = ConvertDefaultValueToDBNull,
-        DBEmpty = ConvertDefaultValueToDBNull,
-        DBEmptyForNull = ConvertDefaultValueToDBNull,
-        DBNullIfEmpty = ConvertDefaultValueToDBNull,
-        DbNullIfEmpty = ConvertDefaultValueToDBNull,
-        DbNullOnEmpty = ConvertDefaultValueToDBNull,
-        DBNullIfNull = ConvertDefaultValueToDBNull,
-        DBNullIfNullOrEmpty = ConvertDefaultValueToDBNull,
-        DBNullIfValueIsNullOrEmpty = ConvertDefaultValueToDBNull,
-        DBNullIfValueIsZero = ConvertDefaultValueToDBNull,
-        DBNullIfZero = ConvertDefaultValueToDBNull,
-        DbNullIfZero = ConvertDefaultValueToDBNull,
-        DBNullOnIntegerZero = ConvertDefaultValueToDBNull,
-        DBNullOnStringEmpty = ConvertDefaultValueToDBNull,
-        DBNullWhenReferenseTypeIsNull = ConvertDefaultValueToDBNull,
-        DefaultValue = ConvertDefaultValueToDBNull,
-        UseDefault = ConvertDefaultValueToDBNull,
-        EmptyString = ConvertDefaultValueToDBNull,
-        EmptyStringIfNull = ConvertDefaultValueToDBNull,
-        InsertNullReference = ConvertDefaultValueToDBNull,
-        LeaveDataSetNull = ConvertDefaultValueToDBNull,
-        PlaceNull = ConvertDefaultValueToDBNull,
-        SetNull = ConvertDefaultValueToDBNull,
-        SetVoidOnNull = ConvertDefaultValueToDBNull,
-        StoreDbNullIfEmpty = ConvertDefaultValueToDBNull,
-        StoreDbNullIfZeroOrEmpty = ConvertDefaultValueToDBNull,
-        ToDBNull = ConvertDefaultValueToDBNull,
-        UseDBNull = ConvertDefaultValueToDBNull,
-        ZeroOrEmptyIsNull = ConvertDefaultValueToDBNull,
-        DbNullOnNegative = ConvertZeroOrNegativeToDBNull,
-        DBNullForZeroOrZeroizedOrNegativeForInteger = ConvertZeroOrNegativeToDBNull
+        ConvertZeroOrNegativeToDBNull = 8
     }
 
     /// <summary>
@@ -67,8 +32,7 @@ namespace Ralvenor.VoyagerLibrary.Core.Data
     {
         Value,
         Name,
-        AssumeValidity,
-        Integer = Value
+        AssumeValidity
     }
 
     /// <summary>

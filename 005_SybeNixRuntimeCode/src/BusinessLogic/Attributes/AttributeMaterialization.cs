@@ -4,14 +4,6 @@ namespace SybeNix.Runtime.Code.BusinessLogic.Attributes
     {
         Expand,
 
-        Leave,
-
-        All = Expand,
-        DatabaseWillAndDoesNotChange = Leave,
-        RuntimeInstance = Expand,
-        Definitions = Expand,
-        WithoutAttributes = Leave,
-        CopyValue = Expand,
-        CreateObjects = Expand
+        Leave
     }
 }

@@ -20,7 +20,6 @@ namespace SybeNix.Runtime.Code.BusinessLogic.Attributes
 
         [LocalizableDescription("SR_AttributeStyleFieldType_TextBoxMultiLine", typeof(Resources))]
         TextBoxMultiLine,
-        [Browsable(false)] TextMultiline = TextBoxMultiLine,
 
         [LocalizableDescription("SR_AttributeStyleFieldType_DatePicker", typeof(Resources))]
         DatePicker,
@@ -31,7 +30,6 @@ namespace SybeNix.Runtime.Code.BusinessLogic.Attributes
 
         [LocalizableDescription("SR_AttributeStyleFieldType_DropDownList", typeof(Resources))]
         DropDownList,
-        [Browsable(false)] List = DropDownList,
 
         [LocalizableDescription("SR_AttributeStyleFieldType_HyperLink", typeof(Resources))]
         HyperLink,
@@ -68,8 +66,6 @@ namespace SybeNix.Runtime.Code.BusinessLogic.Attributes
         String,
         [Browsable(false)]
         Number,
-        [Browsable(false)] Double = Number,
-        [Browsable(false)] Double3Digits = Number,
         [Browsable(false)]
         Boolean,
         [Browsable(false)]

@@ -69,10 +69,6 @@ namespace SybeNix.Runtime.Code.BusinessLogic.Attributes
         ReqDocuments,
 
         [LocalizableDescription("ReqChapter", typeof(AttributeResources))]
-        ReqChapters,
-
-        // Names other parts of the program use.
-        [Browsable(false)] PlannedTestCaseResultItem = PlannedTestCaseResultItems,
-        [Browsable(false)] MasterTestPlanRunWebView = PlannedTestCases
+        ReqChapters
     }
 }

@@ -28,15 +28,6 @@ namespace SybeNix.Runtime.Code.BusinessLogic.Permissions
         /// as a choice.
         /// </summary>
         [Browsable(false)]
-        Any = 3,
-
-        [Browsable(false)]
-        Write = FullAccess,
-
-        [Browsable(false)]
-        Execute = Read,
-
-        [Browsable(false)]
-        Edit = FullAccess
-    }
+        Any = 3
+}
 }

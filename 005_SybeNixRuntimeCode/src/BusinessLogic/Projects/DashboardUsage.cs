@@ -17,13 +17,6 @@ namespace SybeNix.Runtime.Code.BusinessLogic.Projects
         [LocalizableDescription("SR_DashboardUsage_ShowFullDashboard", typeof(Resources))]
         ShowFullDashboard = 2,
         [LocalizableDescription("SR_DashboardUsage_ShowSimpleDashboard", typeof(Resources))]
-        ShowSimpleDashboard = 3,
-
-        // Names other parts of the program use.
-        [Browsable(false)] NotSet = Default,
-        [Browsable(false)] NoDashboard = ShowNoDashboard,
-        [Browsable(false)] DisableDashboard = ShowNoDashboard,
-        [Browsable(false)] CumulatedAndAllPlans = ShowFullDashboard,
-        [Browsable(false)] CumulatedAndPerformedPlans = ShowSimpleDashboard
+        ShowSimpleDashboard = 3
     }
 }

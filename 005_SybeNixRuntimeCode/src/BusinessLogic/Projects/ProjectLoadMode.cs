@@ -7,13 +7,5 @@ public enum ProjectLoadMode
 {
     Normal,
 
-    Quick,
-
-    Default = Normal,
-
-    All = Normal,
-
-    CheckOnly = Quick,
-    EmptyIfNonExisting = Normal,
-    DoNotModifyBlankStationaryData = Quick
+    Quick
 }

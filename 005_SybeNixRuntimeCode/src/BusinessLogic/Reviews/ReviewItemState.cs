@@ -23,11 +23,6 @@ namespace SybeNix.Runtime.Code.BusinessLogic.Reviews
         Archived = 3,
 
         [Browsable(false)]
-        NotInReview = Editing,
-        // Names the web review workflow uses; an item sent back for improvement is edited again.
-        InReview = ForReview,
-        StartReview = ForReview,
-        Reviewed = ReadyToTest,
-        Improved = Editing
+        NotInReview = Editing
     }
 }

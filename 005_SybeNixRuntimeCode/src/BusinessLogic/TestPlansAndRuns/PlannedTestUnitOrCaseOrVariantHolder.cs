@@ -12,8 +12,7 @@ public class PlannedTestUnitOrCaseOrVariantHolder
     {
         Unit,
         Case,
-        Variant,
-        HoldsTestUnitOrCase = Unit
+        Variant
     }
 
     /// <summary>

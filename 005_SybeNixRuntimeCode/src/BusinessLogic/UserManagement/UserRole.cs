@@ -36,11 +36,6 @@ namespace SybeNix.Runtime.Code.BusinessLogic.UserManagement
 		AccessDenied = 7,
 
 		[Browsable(false)]
-		Deleted = 8,
-
-		// Names other parts of the program use for the administrator role.
-		// Further names go to UserRoleNames: over 16 names here make ToString() (the [Role] text) return an alias.
-		[Browsable(false)] ADMIN = Administrator,
-		[Browsable(false)] ProjectAdministrator = Administrator
+		Deleted = 8
 	}
 }

@@ -7,6 +7,8 @@ namespace SybeNix.Runtime.Code.BusinessLogic.UserManagement
     {
         extension(UserRole)
         {
+            public static UserRole ADMIN => UserRole.Administrator;
+            public static UserRole ProjectAdministrator => UserRole.Administrator;
             public static UserRole Admin => UserRole.Administrator;
             public static UserRole AdministratorRole => UserRole.Administrator;
             public static UserRole ProjectAdmin => UserRole.Administrator;

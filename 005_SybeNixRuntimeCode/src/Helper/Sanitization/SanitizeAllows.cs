@@ -11,7 +11,6 @@ namespace SybeNix.Runtime.Code.Helper.Sanitization
 		None = 0,
 		Anchors = 1,
 		Images = 2,
-		Basic = Anchors,
 		Default = Anchors | Images
 	}
 }

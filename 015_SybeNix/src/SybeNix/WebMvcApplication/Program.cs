@@ -17,6 +17,7 @@ using RuntimeWebMain.AI.QualityLenses;
 using RuntimeWebMain.BusinessLogic.Internationalization;
 using RuntimeWebMain.Services;
 using SybeNix.RuntimeBase.Code.Config;
+using SybeNix.WebMvcApplication.Areas.Admin.Code.BusinessLogic.DatabaseStorage;
 using SybeNix.WebMvcApplication.Areas.Admin.Code.BusinessLogic.Recovery;
 using SybeNix.WebMvcApplication.Areas.Admin.Code.Recovery;
 using SybeNix.WebMvcApplication.Areas.Admin.Code.Services;
@@ -87,6 +88,9 @@ FlexibleConfigurationManager.AppSettings.Reload(() => configuration.GetSection("
         ? string.Join(";", (entry.Value ?? "").Split(';', StringSplitOptions.RemoveEmptyEntries | StringSplitOptions.TrimEntries)
             .Select(path => Path.GetFullPath(path, contentRoot)))
         : entry.Value));
+// A fresh data folder gets its projects folder, where new projects are created.
+if (FlexibleConfigurationManager.AppSettings["alternativeProjectsFolderPath"] is { Length: > 0 } projectsFolderPath)
+    Directory.CreateDirectory(projectsFolderPath);
 
 AppSettings settings = AppSettings.Current;
 IAppSettings appSettings = settings;
@@ -317,6 +321,8 @@ var app = builder.Build();
 // The web host: a runtime host made at start opens the process's settings storages and sets up
 // logging and the UI language before the first request; requests and jobs make their own hosts.
 new FastWebApiHost(app.Services.GetRequiredService<IHttpContextAccessor>()).Initialize();
+// The admin database (folder and tables) exists before the hosted services open it directly.
+AdminDatabaseStorageHelper.GetConnection().Dispose();
 
 app.UseMiddleware<ErrorHandlingMiddleware>();
 if (app.Environment.IsDevelopment())
@@ -333,7 +339,9 @@ app.UseRouting();
 // The Windows client posts its BSON calls without an antiforgery token.
 app.UseWhen(context => context.Request.Path.StartsWithSegments("/Client"), branch => branch.UseMiddleware<DisableAntiforgeryMiddleware>());
 app.UseAuthentication();
-app.UseMiddleware<PublicDemoAccessMiddleware>();
+// Shared demo visitors only: outside the public demo every signed-in user keeps the normal rights.
+if (app.Services.GetRequiredService<DemoAiBudgetOptions>().Enabled)
+    app.UseMiddleware<PublicDemoAccessMiddleware>();
 app.UseAuthorization();
 
 app.MapWebsiteOffline(WebsiteOfflineIntegration.CreateOptions());

@@ -27,6 +27,17 @@ namespace BugTrackerApi.Common.Objects
     }
 
     /// <summary>
+    /// Workflow lists of a tracker. A list not asked for is null; a list the tracker lacks is empty.
+    /// </summary>
+    public sealed class DorbevanBugTrackerSettings
+    {
+        public DorbevanListItem[] States { get; set; }
+        public DorbevanListItem[] Resolutions { get; set; }
+        public DorbevanListItem[] Priorities { get; set; }
+        public DorbevanListItem[] Severities { get; set; }
+    }
+
+    /// <summary>
     /// Custom field (as defined on "project level")
     /// </summary>
     [DebuggerDisplay("{Name} = {Value}")]

@@ -102,6 +102,20 @@ namespace BugTrackerApi.Common.Params
     }
 
     /// <summary>
+    /// Get the tracker's workflow lists; only the wanted ones are queried.
+    /// </summary>
+    public sealed class GetBugTrackerSettings
+    {
+        /// <summary>Can be null: the lists are then not narrowed to a project.</summary>
+        public string ProjectID { get; set; }
+        public Dictionary<string, string> AdvancedSettings { get; set; }
+        public bool WantStates { get; set; }
+        public bool WantResolutions { get; set; }
+        public bool WantPriorities { get; set; }
+        public bool WantSeverities { get; set; }
+    }
+
+    /// <summary>
     /// Add an issue
     /// </summary>
     public sealed class IssueAddInformation

@@ -8,19 +8,6 @@ namespace Ralvenor.VoyagerLibrary.Core.Common.IO
     public enum CancelMode
     {
         Continue,
-        Cancel,
-        None = Continue,
-        NONE = Continue,
-        Default = Continue,
-        NoCancel = Continue,
-        DoNotCancel = Continue,
-        CanContinue = Continue,
-        GoOn = Continue,
-        KeepRunning = Continue,
-        Abort = Cancel,
-        Canceled = Cancel,
-        UserCanceled = Cancel,
-        Kill = Cancel,
-        UserAborts = Cancel
+        Cancel
     }
 }

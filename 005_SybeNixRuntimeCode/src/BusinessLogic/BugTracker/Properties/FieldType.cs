@@ -13,8 +13,8 @@ namespace SybeNix.Runtime.Code.BusinessLogic.BugTracker.Properties
 
         [LocalizableDescription("SR_FieldType_BugTitle", typeof(Resources))]
         BugTitle,
-        // Names other parts of the program use. Each follows its member, so the values stay in declaration
-        // order and ToString() keeps returning the member's own name (at most 32 names in all).
+        // Names callers use as constants (case labels, patterns), so they stay members. On Mono, ToString() may
+        // return one of these for its member.
         [System.ComponentModel.Browsable(false)] Summary = BugTitle,
 
         #endregion

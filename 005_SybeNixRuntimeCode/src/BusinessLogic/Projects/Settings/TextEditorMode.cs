@@ -18,6 +18,6 @@ namespace SybeNix.Runtime.Code.BusinessLogic.Projects.Settings
         [Browsable(false)] HTMLFirst = Rich,
         [Browsable(false)] OlderHtmlEditor = Rich,
         [Browsable(false)] Wiki = Markdown,
-        [Browsable(false)] RadEditor = Markdown,
+        [Browsable(false)] RadEditor = Markdown
     }
 }

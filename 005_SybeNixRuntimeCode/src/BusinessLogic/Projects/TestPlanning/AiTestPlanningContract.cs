@@ -37,7 +37,7 @@ public enum ProjectAiTestPlanStatus
     ReadyForReview = 2,
     Approved = 3,
     Archived = 4,
-    Review = ReadyForReview,
+    Review = ReadyForReview
 }
 
 public enum ProjectAiTestPlanSourceKind
@@ -49,5 +49,5 @@ public enum ProjectAiTestPlanSourceKind
     ReleaseRisk = 5,
     ChangeManifest = 6,
     KnowledgeGuideline = 7,
-    RiskSet = ReleaseRisk,
+    RiskSet = ReleaseRisk
 }

@@ -22,17 +22,8 @@ namespace SybeNix.Runtime.Code.BusinessLogic.Quicks.Styles
         [LocalizableDescription("SR_QuickStyleFieldMainType_InputGeneric", typeof(Resources))]
         InputGeneric,
 
-        [Browsable(false)]
-        CheckBox = ResultAsCheckBox,
-
-        [Browsable(false)]
-        ResultOnly = ResultGeneric,
-
-        [Browsable(false)] Bool = ResultAsCheckBox,
+[Browsable(false)] Bool = ResultAsCheckBox,
         [Browsable(false)] Result = ResultAsDropDownList,
-        [Browsable(false)] EditorGrid = ResultGeneric,
-        [Browsable(false)] Input = InputGeneric,
-        [Browsable(false)] Label = InputGeneric,
 
         // The quick style editor's names: a check box result field, a drop-down result field, a generic result
         // field and an input field.

@@ -14,8 +14,8 @@ namespace SybeNix.Runtime.Code.BusinessLogic.Quicks.Styles
         /// of unset fields.
         /// </summary>
         None = 0,
-        // Names other parts of the program use (the web editor's Generic_*, Result_OK among them). Each follows
-        // its member, so the values stay in declaration order and ToString() keeps the member's own name (at most 32 names in all).
+        // Names callers use as constants (case labels, patterns), so they stay members; the names used only as values
+        // are static members in EnumAliasNames.cs. On Mono, ToString() may still return one of these for its member.
         [Browsable(false)] Result_OK = None,
 
         [LocalizableDescription("SR_AttributeStyleFieldType_TextBoxSingleLine", typeof(Resources))]
@@ -43,13 +43,11 @@ namespace SybeNix.Runtime.Code.BusinessLogic.Quicks.Styles
         [LocalizableDescription("SR_AttributeStyleFieldType_CheckBox", typeof(Resources))]
         CheckBox = 5,
         [Browsable(false)] Bool = CheckBox,
-        [Browsable(false)] Boolean = CheckBox,
         [Browsable(false)] Generic_CheckBox = CheckBox,
         [Browsable(false)] Radio = CheckBox,
 
         [LocalizableDescription("SR_AttributeStyleFieldType_DropDownList", typeof(Resources))]
         DropDownList = 6,
-        [Browsable(false)] TextListView = DropDownList,
         [Browsable(false)] Generic_DropDown = DropDownList,
         [Browsable(false)] Dropdown = DropDownList,
 

@@ -12,15 +12,6 @@ namespace SybeNix.Runtime.Code.BusinessLogic.Requirements.Models
     /// </summary>
     public static class RequirementModelExtensions
     {
-        extension(ITitle item)
-        {
-            public string Title
-            {
-                get => item.Title;
-                set => item.Title = value;
-            }
-        }
-
         extension(IAttachmentAware item)
         {
             public AttachmentCollection Attachments => item.Attachments;

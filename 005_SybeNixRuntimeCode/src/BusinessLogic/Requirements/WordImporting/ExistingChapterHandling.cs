@@ -7,11 +7,6 @@ namespace SybeNix.Runtime.Code.BusinessLogic.Requirements.WordImporting
     {
         OverwriteExisting,
         SkipExisting,
-        IgnoreExisting,
-        // The web import's names: existing chapters are overwritten, or the imported ones are
-        // added beside them (with the requested numbering, i.e. under new numbers).
-        Overwrite = OverwriteExisting,
-        RequestedNumbering = IgnoreExisting,
-        Rename = IgnoreExisting
+        IgnoreExisting
     }
 }

@@ -12,7 +12,6 @@ namespace SybeNix.Runtime.Code.BusinessLogic.Search.ForAll
         // The web search's names for the scopes above; it also offers the test runs on their own.
         TestRuns,
         All = Globally,
-        TestCases = TestCaseLibrary,
-        CurrentlySelectedObjectInTree = CurrentTreeNodeAndChildNodes
+        TestCases = TestCaseLibrary
     }
 }

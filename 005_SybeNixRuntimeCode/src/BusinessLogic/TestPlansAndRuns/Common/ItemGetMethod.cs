@@ -5,9 +5,6 @@ namespace SybeNix.Runtime.Code.BusinessLogic.TestPlansAndRuns.Common
     /// </summary>
     public enum ItemGetMethod
     {
-        Native, Precalculated,
-
-        // Names other parts of the program use.
-        Normal = Native, DbCache = Precalculated
+        Native, Precalculated
     }
 }

@@ -1,4 +1,5 @@
 using SybeNix.Runtime.Code.BusinessLogic.Base;
+using SybeNix.Runtime.Code.BusinessLogic.TestPlansAndRuns.Retesting;
 
 namespace SybeNix.Runtime.Code.BusinessLogic.TestPlansAndRuns.PlannedTestCases;
 
@@ -32,5 +33,15 @@ public class PlannedTestCaseVariantCollection : DBObjectCollectionBase<PlannedTe
 
       Add(item);
       return true;
+   }
+
+   /// <summary>
+   /// Whether the variant's current content gives the retest fingerprint of a candidate
+   /// (RetestCandidate.Fingerprint); a null variant or an empty fingerprint never matches.
+   /// </summary>
+   public static bool SameFingerprint(PlannedTestCaseVariant variant, string fingerprint)
+   {
+      return !DBObjectBase.IsNullOrEmpty(variant) && !string.IsNullOrEmpty(fingerprint)
+         && RetestAnalysisService.Fingerprint(variant) == fingerprint;
    }
 }

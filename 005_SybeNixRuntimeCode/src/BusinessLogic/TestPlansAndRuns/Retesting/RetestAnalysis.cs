@@ -1,6 +1,8 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
+using SybeNix.Runtime.Code.BusinessLogic.Projects;
+using SybeNix.Runtime.Code.BusinessLogic.TestPlansAndRuns.PlannedTestCases;
 using SybeNix.Runtime.Code.BusinessLogic.TestPlansAndRuns.TestPlans;
 using SybeNix.Runtime.Code.BusinessLogic.TestPlansAndRuns.TestRuns;
 using SybeNix.Runtime.Code.BusinessLogic.UserManagement;
@@ -53,11 +55,25 @@ public sealed class RetestCandidate
     public int ReferenceResultID { get; internal set; }
 
     /// <summary>
-    /// Being internal keeps this out of public serialization and out of the public API. The value
-    /// is fixed at creation because it is init-only, so code that matches candidates by fingerprint
-    /// can rely on it not changing afterwards.
+    /// Kept off the wire under both serializers, like the reference IDs. The value is fixed at
+    /// creation because it is init-only, so code that matches candidates by fingerprint (see
+    /// PlannedTestCaseVariantCollection.SameFingerprint) can rely on it not changing afterwards.
     /// </summary>
-    internal string Fingerprint { get; init; } = "";
+    [global::System.Text.Json.Serialization.JsonIgnore]
+    [Newtonsoft.Json.JsonIgnore]
+    public string Fingerprint { get; init; } = "";
+
+    /// <summary>Gets whether a retest run can be created: the candidate's source could be read completely.</summary>
+    public bool CanCreateRetest => !Reasons.Contains(RetestReason.SourceUnavailable);
+
+    /// <summary>Gets the plan's template variant this candidate stands for; its ID is <see cref="TemplateVariantID"/>.</summary>
+    [global::System.Text.Json.Serialization.JsonIgnore]
+    [Newtonsoft.Json.JsonIgnore]
+    public PlannedTestCaseVariant PlannedRun => _plannedRun ??= Project.TestRunManager.GetPlannedTestCaseVariantByID(TemplateVariantID);
+
+    internal Project Project { get; init; }
+
+    private PlannedTestCaseVariant _plannedRun;
 
     /// <summary>
     /// Gets server-side directed predecessor prerequisite IDs. Reports derive predecessors from these IDs.

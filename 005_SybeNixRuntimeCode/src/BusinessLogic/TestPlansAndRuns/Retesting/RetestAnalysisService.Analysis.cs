@@ -44,7 +44,7 @@ public static partial class RetestAnalysisService
             var prerequisites = snapshot.GetRules(plannedCase);
             var candidate = new RetestCandidate
             {
-                TemplateVariantID = variantId, PlannedTestCaseID = RetestSnapshot.Int(plannedCase, "ID"),
+                Project = plan.Project, TemplateVariantID = variantId, PlannedTestCaseID = RetestSnapshot.Int(plannedCase, "ID"),
                 TestCaseID = RetestSnapshot.Int(plannedCase, "TestCaseID"),
                 TestCaseVariantID = RetestSnapshot.Int(planned, "TestCaseVariantID"),
                 Title = RetestSnapshot.Str(plannedCase, "TestCaseTitle"), VariantTitle = snapshot.VariantTitle(planned),
@@ -205,5 +205,25 @@ public static partial class RetestAnalysisService
                 if (changed.Add(candidate.TestCaseID)) queue.Enqueue(candidate.TestCaseID);
             }
         }
+    }
+
+    /// <summary>
+    /// The fingerprint <see cref="Analyze"/> gives a candidate, read afresh for any planned variant,
+    /// so an executed variant can be matched with the template it still equals. As in
+    /// <see cref="BeginExecution"/>, the host's current user decides requirement visibility.
+    /// </summary>
+    internal static string Fingerprint(PlannedTestCaseVariant variant)
+    {
+        var snapshot = new RetestSnapshot(variant.Project, default, executionVariantID: variant.ID);
+        var planned = snapshot.Find("RunnableTestCaseVariants", variant.ID);
+        var plannedCase = planned is null ? null : snapshot.Find("RunnableTestCases", RetestSnapshot.Int(planned, "RunnableTestCaseID"));
+        if (plannedCase is null) return "";
+        var evidence = snapshot.Capture(plannedCase, planned!);
+        var available = evidence.Complete;
+        var specification = snapshot.Specification(plannedCase, planned!, true, ref available);
+        var rules = snapshot.LibraryRules(RetestSnapshot.Int(plannedCase, "TestCaseID"));
+        return RetestSnapshot.Hash(new
+        { evidence.Specification, evidence.Requirements, evidence.Variant,
+            evidence.Prerequisites, Library = specification, Rules = rules, Evidence = available });
     }
 }

@@ -13,16 +13,13 @@ namespace SybeNix.Runtime.Code.BusinessLogic.TestPlansAndRuns.TestResults
 		/// </summary>
 		[Browsable(false)]
 		None = 0, // this one's just like a null - there is no (real) TestResult
-		// Names other parts of the program use for the same outcomes. Each follows its member, so the values stay in
-		// declaration order and ToString() keeps returning the member's own name (at most 32 names in all).
+		// Names callers use as constants (case labels, patterns), so they stay members; the names used only as values
+		// are static members in EnumAliasNames.cs. On Mono, ToString() may still return one of these for its member.
 		[Browsable(false)] NoResult = None,
-		[Browsable(false)] Unknown = None,
 		[Browsable(false)] Incomplete = None,
 		[Browsable(false)] NotExecutable = None,
 		[Browsable(false)] NotAssessed = None,
-		[Browsable(false)] NotDefined = None,
 		[Browsable(false)] NotFilled = None,
-		[Browsable(false)] Open = None,
 
 		[Description("Success")] [ImageKey("success")]
 		Success = 1, // means, in fine english, green traffic light

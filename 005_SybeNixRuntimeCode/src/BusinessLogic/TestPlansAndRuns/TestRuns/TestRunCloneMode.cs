@@ -12,21 +12,6 @@ namespace SybeNix.Runtime.Code.BusinessLogic.TestPlansAndRuns.TestRuns
 		CloneNoTestCases,
 		CloneAllTestCases,
 		CloneOnlyFailedTestCases,
-		CloneOnlyTestCasesWithBugTrackerFeedback,
-
-		[Browsable(false)]
-		CloneNothing = CloneNoTestCases,
-		[Browsable(false)]
-		AllowChangedPlan = CloneAllTestCases,
-		[Browsable(false)]
-		DefectReportsOnly = CloneOnlyTestCasesWithBugTrackerFeedback,
-		[Browsable(false)]
-		ResetState = CloneAllTestCases,
-		[Browsable(false)]
-		CreateWithHistoryOnTestSteps = CloneAllTestCases,
-		[Browsable(false)]
-		CreateWithPartialHistory = CloneOnlyFailedTestCases,
-		[Browsable(false)]
-		CreateWithHistoryOnTestStepsAndComments = CloneOnlyTestCasesWithBugTrackerFeedback
+		CloneOnlyTestCasesWithBugTrackerFeedback
 	}
 }

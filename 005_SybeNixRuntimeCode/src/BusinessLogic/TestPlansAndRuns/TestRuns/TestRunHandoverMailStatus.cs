@@ -23,11 +23,6 @@ namespace SybeNix.Runtime.Code.BusinessLogic.TestPlansAndRuns.TestRuns
 		/// <summary>
 		/// Sending was deliberately skipped, not a failure.
 		/// </summary>
-		Suppressed,
-
-		// Names the web controller uses.
-		MissingRecipientAddress = MissingAddress,
-		GlobalDisabled = NotConfigured,
-		MissingFrontendLink = MissingLink,
+		Suppressed
 	}
 }

@@ -12,17 +12,13 @@ namespace SybeNix.Runtime.Code.BusinessLogic.TestPlansAndRuns.TestRuns
 	{
 		[LocalizableDescription("SR_TestRunState_Unstarted", typeof(Resources))]
 		Unstarted = 0,
-		// Names other parts of the program use for the same states. Each follows its member, so the values stay in
-		// declaration order and ToString() keeps returning the member's own name (at most 32 names in all).
+		// Names callers use as constants (case labels, patterns), so they stay members; the names used only as values
+		// are static members in EnumAliasNames.cs. On Mono, ToString() may still return one of these for its member.
 		[Browsable(false)] New = Unstarted,
 		[Browsable(false)] Created = Unstarted,
-		[Browsable(false)] NotYetStarted = Unstarted,
 		[Browsable(false)] NotStarted = Unstarted,
 		[Browsable(false)] Planned = Unstarted,
-		[Browsable(false)] Pending = Unstarted,
 		[Browsable(false)] Empty = Unstarted,
-		[Browsable(false)] Free = Unstarted,
-		[Browsable(false)] NotFinished = Unstarted,
 
 		[LocalizableDescription("SR_TestRunState_Running", typeof(Resources))]
 		Running = 1,
@@ -33,9 +29,6 @@ namespace SybeNix.Runtime.Code.BusinessLogic.TestPlansAndRuns.TestRuns
 		[Browsable(false)] InProgress = Running,
 
 		[LocalizableDescription("SR_TestRunState_Finished", typeof(Resources))]
-		Finished = 2,
-		[Browsable(false)] Done = Finished,
-		[Browsable(false)] Completed = Finished,
-		[Browsable(false)] Released = Finished
+		Finished = 2
 	}
 }

@@ -38,6 +38,8 @@ public static class RetestLocalization
 
     public static string Invalid => WorkflowText.Retest_Invalid;
 
+    public static string ReleaseContextInvalid => WorkflowText.Retest_ReleaseContextInvalid;
+
     public static string Required => WorkflowText.Retest_Required;
 
     public static string Search => WorkflowText.Retest_Search;

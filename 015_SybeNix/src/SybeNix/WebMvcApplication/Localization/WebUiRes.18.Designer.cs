@@ -51,5 +51,11 @@ namespace SybeNix.WebMvcApplication.Localization
         public static string UiOfficeZoomOut { get { return ResourceManager.GetString("UiOfficeZoomOut", resourceCulture); } }
 
         public static string UiContactProjectAdministration_Manual { get { return ResourceManager.GetString("UiContactProjectAdministration_Manual", resourceCulture); } }
+
+        public static string UiBugTrackerItemLinked_31A759B9 { get { return ResourceManager.GetString("UiBugTrackerItemLinked_31A759B9", resourceCulture); } }
+
+        public static string UiErrorWhileLinkingIssue_DB512712 { get { return ResourceManager.GetString("UiErrorWhileLinkingIssue_DB512712", resourceCulture); } }
+
+        public static string UiNoBugTrackerIssuesSelected_6A11FB2D { get { return ResourceManager.GetString("UiNoBugTrackerIssuesSelected_6A11FB2D", resourceCulture); } }
     }
 }

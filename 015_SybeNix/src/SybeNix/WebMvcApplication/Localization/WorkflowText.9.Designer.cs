@@ -916,6 +916,12 @@ namespace SybeNix.WebMvcApplication.Localization {
             }
         }
         
+        public static string Retest_ReleaseContextInvalid {
+            get {
+                return ResourceManager.GetString("Retest_ReleaseContextInvalid", Culture);
+            }
+        }
+        
         public static string Retest_NoReference {
             get {
                 return ResourceManager.GetString("Retest_NoReference", Culture);

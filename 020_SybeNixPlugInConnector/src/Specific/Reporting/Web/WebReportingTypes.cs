@@ -8,12 +8,7 @@ public enum WebReportParameterType
     Text,
     Boolean,
     Select,
-    MultiSelect,
-    // Names the built-in web reports use.
-    String = Text,
-    Choice = Select,
-    MultiChoice = MultiSelect,
-    ChoiceList = MultiSelect
+    MultiSelect
 }
 public sealed record WebReportParameterChoice(string Value, string Title);
 public sealed record WebReportParameterDefinition(

@@ -381,6 +381,19 @@ namespace SybeNix.Runtime.Code.BusinessLogic.BugTracker.Settings.PropertyGridPro
          get { return new BugTrackerApi.Common.BugTrackerApi( TryToGetRealisticBtas( withLogging: false ) ); }
       }
 
+      // Workflow lists the project keeps instead of the tracker's own (semicolon-separated); null when none is stored.
+      [Browsable( false )]
+      public string[] OverrideStates => BugTrackerHelper.GetStringArray( Settings.DynamicSettings["BugTracker-OverrideStates"] as string );
+
+      [Browsable( false )]
+      public string[] OverrideResolutions => BugTrackerHelper.GetStringArray( Settings.DynamicSettings["BugTracker-OverrideResolutions"] as string );
+
+      [Browsable( false )]
+      public string[] OverridePriorities => BugTrackerHelper.GetStringArray( Settings.DynamicSettings["BugTracker-OverridePriorities"] as string );
+
+      [Browsable( false )]
+      public string[] OverrideSeverities => BugTrackerHelper.GetStringArray( Settings.DynamicSettings["BugTracker-OverrideSeverities"] as string );
+
       public override ProjectPropertyGridProvider GetProjectPropertyGridProvider()
       {
          return this;

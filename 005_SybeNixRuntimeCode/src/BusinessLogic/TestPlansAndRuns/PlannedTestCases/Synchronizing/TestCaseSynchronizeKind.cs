@@ -22,12 +22,8 @@ namespace SybeNix.Runtime.Code.BusinessLogic.TestPlansAndRuns.PlannedTestCases.S
 		[LocalizableDescription("SR_TestCaseSynchronizeKind_All", typeof(Resources))]
 		All = 2,
 
-		// Templates and the performed tests in the runs.
-		PerformedTests = All,
-
-		// Names the web server uses: template cases only, run cases only, or both.
+// Names the web server uses: template cases only, run cases only, or both.
 		OnlyMissingResultsStatementsAndAttachments = OnlyTemplate,
-		OnlyManualTestCaseChanges = OnlyTemplate,
 		OnlyMissingAttachments = OnlyTestRuns,
 		FrozenResultsFixedMissingResultsStatementsAndAttachments = All
 	}

@@ -14,6 +14,7 @@ using SybeNix.Runtime.Code.BusinessLogic.Projects.Settings;
 using SybeNix.Runtime.Code.BusinessLogic.TestPlansAndRuns.TestContainers;
 using SybeNix.Runtime.Code.BusinessLogic.TestPlansAndRuns.TestPlans;
 using SybeNix.Runtime.Code.BusinessLogic.UserManagement;
+using SybeNix.WebMvcApplication.Areas.Project.Code.BusinessLogic.BugTracker;
 using SybeNix.WebMvcApplication.Areas.Project.Code.BusinessLogic.ExperimentalWebAreas;
 using SybeNix.WebMvcApplication.Areas.Project.Code.BusinessLogic.Modules;
 using SybeNix.WebMvcApplication.Areas.Project.Code.BusinessLogic.Projects;

@@ -479,13 +479,12 @@ public sealed partial class ProjectAiChatController : ProjectMvcBaseController
         [FromBody] ProjectQualityLensFromTurnRequest request,
         CancellationToken cancellationToken)
     {
-        // The pattern "is not > 0" rejects a null request, a null SourceTurnId, and zero or
-        // negative ids in one test.
-        if (request?.SourceTurnId is not > 0)
+        // A null request, or one without its chat and turn ids, is rejected before any lookup.
+        if (request is null || request.ChatId == Guid.Empty || request.TurnId == Guid.Empty)
         {
             return BadRequest(new
             {
-                error = ProjectQualityLensLocalization.InvalidRequest
+                error = RuntimeWebMain.AI.QualityLenses.QualityLensLocalization.SourceAnswerUnavailable
             });
         }
 
@@ -509,41 +508,8 @@ public sealed partial class ProjectAiChatController : ProjectMvcBaseController
             return NotFound();
         }
 
-        var result = await _aiQualityLensPreparationService.PrepareFromTurnAsync(
-            request.SourceTurnId,
-            request.IdempotencyKey,
-            AiCapabilitySurface.ProjectAssistant,
-            project!,
-            user!,
-            aiRequestContext,
-            cancellationToken,
-            routeAlreadyAuthorized: false);
-        // References are invalidated whenever the network call started, including when the
-        // preparation then failed or conflicted. This must run before the result is mapped,
-        // because every branch of the switch returns.
-        if (result.NetworkCallStarted)
-        {
-            InvalidateLiveProjectAiReferences(project!.Id);
-        }
-
-        return result.Status switch
-        {
-            AiQualityLensPreparationStatus.Started when result.Run is not null =>
-                Ok(new{ success = true, runId = result.Run.RunId.Value, result.WasExisting }),
-            AiQualityLensPreparationStatus.Conflict =>
-                Conflict(new{ error = result.ErrorMessage ?? ProjectQualityLensLocalization.RequestConflict }),
-            AiQualityLensPreparationStatus.NotFound => NotFound(),
-            AiQualityLensPreparationStatus.RequestInvalid or AiQualityLensPreparationStatus.InputRejected =>
-                BadRequest(new{ error = result.ErrorMessage ?? ProjectQualityLensLocalization.InvalidRequest }),
-            AiQualityLensPreparationStatus.Unavailable when result.Error is not null =>
-                MapGatewayError(result.Error, getRetryAfter: m => m.RetryAfterSeconds),
-            AiQualityLensPreparationStatus.Unavailable =>
-                StatusCode(
-                    StatusCodes.Status503ServiceUnavailable,
-                    new{ error = result.ErrorMessage ?? ProjectQualityLensLocalization.PrepareFailed }),
-            _ => StatusCode(
-                StatusCodes.Status500InternalServerError,
-                new{ error = result.ErrorMessage ?? ProjectQualityLensLocalization.PrepareFailed })
-        };
+        // The lens is prepared from the chat turn through the action service, as CreateQualityLens
+        // does (idempotency key, replay flag).
+        return await CreateQualityLens(request, cancellationToken);
     }
 }

@@ -439,7 +439,7 @@ namespace SybeNix.WebMvcApplication.Areas.Project.Controllers
                 project,
                 user,
                 report.FilePath,
-                new Areas.Client.Code.BusinessLogic.MainHtmlRendering.MyRenderScopeContextProvider(project),
+                new Areas.Client.Code.BusinessLogic.MainHtmlRendering.MyRenderScopeContextProvider([project]),
                 new Areas.Client.Code.BusinessLogic.MainHtmlRendering.MyRenderAdditionalInfoProvider(
                     host.FolderStorageManager.ResourcesBaseFolder,
                     host.UsedUILanguage2));

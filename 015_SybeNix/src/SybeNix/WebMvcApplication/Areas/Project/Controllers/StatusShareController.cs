@@ -100,8 +100,8 @@ public sealed class StatusShareController : ProjectMvcBaseController
 	}
 
 	/// <summary>
-	/// Queues the exact status version computed from the submitted
-	/// configuration and expiration. Recipients receive no token in mail.
+	/// Creates a status link from the submitted configuration and
+	/// expiration. Recipients receive no token in mail.
 	/// </summary>
 	[HttpPost("share/{kind}/{id}")]
 	[ValidateAntiForgeryToken]
@@ -112,74 +112,35 @@ public sealed class StatusShareController : ProjectMvcBaseController
 		var (project, user, error) = Actor();
 		if (error != null) { return error; }
 		var model = new StatusShareDialogModel { Kind = kind, TargetId = id, Days = days, RequestId = requestId, IncludeErrors = includeErrors, IncludeFindings = includeFindings, Email = email };
-		// The literal id "schedule" marks a request to save the user's standing report preference
-		// rather than a link for one target.
+		// The literal id "schedule" marks a request to save a standing report preference rather
+		// than a link for one target. Reports are saved per target (SaveReport) and no standing
+		// preference is kept, so such a request is refused as invalid.
 		bool scheduleRequest = id == "schedule";
 		bool schedulingAvailable = await CanUseReports();
-		int savedStatusReporting = 0;
-		// On a schedule request, the email field holds an index into the recipient choices, not an
-		// address. It must parse and lie in [0, Choices.Count); with 3 choices, "2" passes and "3"
-		// fails.
-		if (scheduleRequest
-			&& (!schedulingAvailable
-			|| !int.TryParse(email, out savedStatusReporting)
-			|| savedStatusReporting < 0
-			|| savedStatusReporting >= RalvenorStatusReportRecipientPolicy.Choices.Count))
+		if (scheduleRequest)
 		{
-			model.Error = StatusReportUiText.Get("Invalid");
-			model.Report = new StatusReportInput { Preference = 0 };
+			model.ReportError = StatusReportUiText.Get("Invalid");
 			return RenderDialog(model);
 		}
-		// Link creation only sends mail when this is not a schedule request and reports are
-		// allowed. Schedule requests pass no e-mail, since their email field carried a choice
-		// index.
-		var stored = store.Create(project, user, kind, id, days, requestId, includeErrors, includeFindings,
-			!scheduleRequest && schedulingAvailable, scheduleRequest ? 1 : 0, scheduleRequest ? null : email);
-		if (stored == null) { return HttpForbiddenResult(); }
-		model.Token = stored.Token; model.ExpiresAtUtc = stored.ExpiresAtUtc;
-		model.Revision = stored.Revision; model.ExpectedRevision = stored.Id; model.Report = stored.Input;
-		// Only schedule requests need the version bounds. The subscription below ends at
-		// ActiveUntilInclusiveUtcTicks, read as a UTC instant.
-		var versionForSchedule = scheduleRequest ? store.Options(project, user, kind, id) : null;
-		// Without a version there is nothing to schedule, so the link just created is revoked
-		// again rather than left live.
-		if (scheduleRequest && versionForSchedule == null)
+		// Link creation only sends mail when reports are allowed.
+		StatusShareCreated stored;
+		try
 		{
-			store.Revoke(project, user, stored.Id);
+			stored = store.Create(project, user, kind, id, includeErrors, includeFindings, email,
+				DateTime.UtcNow.AddDays(days), requestId);
+		}
+		catch (Exception ex) when (ex is UnauthorizedAccessException or ReleaseReviewConflictException or
+			ProjectSchemaUpgradeRequiredException)
+		{
+			logger.LogInformation(ex, "Status link creation rejected.");
+			if (ex is ProjectSchemaUpgradeRequiredException) { return Conflict(WorkflowText.AdminWeb_ProjectUpgradeRequired); }
 			return HttpForbiddenResult();
 		}
-		// Dialog POSTs and schedule requests both reach this block only when reports are allowed.
-		// A dialog POST gets a default report tied to the new link's id. A schedule request loads
-		// the user's saved report settings instead.
-		if ((scheduleRequest || IsDialogRequest) && schedulingAvailable)
+		var link = $"/shared-status/{project.UniqueID:D}/{stored.Summary.Id:D}";
+		model.CreatedLink = link + "#s=" + Uri.EscapeDataString(stored.Token);
+		if (schedulingAvailable && stored.Summary.RecipientEmail.Length > 0)
 		{
-			var target = scheduleRequest ? null : StatusShareTargets.Read(project, user, kind, id);
-			StatusReportInput reportInput = scheduleRequest
-				? SybeNix.WebMvcApplication.Code.Configuration.RalvenorConfigurationOptions.LoadStatusReportInput(
-					UserExtensions.GetUserConfiguration(project, user))
-				: StatusShare.CreateDefaultReport(project, user, model.ExpectedRevision);
-			// For a schedule request the recipient is the saved choice, already range-checked as
-			// an index into Choices. Otherwise it is the stored link id. versionForSchedule is
-			// null for non-schedule requests, so this line dereferences it on every dialog POST.
-			bool scheduled = Subscriptions.TryCreate(project, user, kind, id, target?.Title,
-				scheduleRequest ? RalvenorStatusReportRecipientPolicy.Choices[savedStatusReporting] : model.ExpectedRevision.ToString(),
-				new DateTime(versionForSchedule.ActiveUntilInclusiveUtcTicks, DateTimeKind.Utc), reportInput,
-				out var storedSchedule, out string scheduleError);
-			// A failed subscription must not leave a link behind. Revoke it before refusing.
-			if (!scheduled)
-			{
-				store.Revoke(project, user, stored.Id);
-				return HttpForbiddenResult();
-			}
-			// A schedule request only borrows the stored link to compute its version. The link is
-			// revoked once the subscription exists, so no public link remains.
-			if (scheduleRequest)
-			{
-				store.Revoke(project, user, stored.Id);
-				return ReportResult("Saved");
-			}
-			if (scheduleError != null) { model.ReportError = scheduleError; }
-			else if (storedSchedule != null) { model.ReportSaved = true; model.Report = storedSchedule.Input; model.NextReport = storedSchedule.Next; }
+			StatusShareDelivery.TrySend(project, stored.Summary.RecipientEmail, link, logger);
 		}
 		return RenderDialog(model);
 	}

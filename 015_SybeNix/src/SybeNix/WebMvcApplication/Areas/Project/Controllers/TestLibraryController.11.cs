@@ -99,6 +99,13 @@ namespace SybeNix.WebMvcApplication.Areas.Project.Controllers
       public TestLibraryHtmlTemplateReportContext(IActionResult result) : this(null, null, null, result)
       {
       }
+
+      public TestLibraryHtmlTemplateReportContext(
+        Runtime.Code.BusinessLogic.Projects.Project project,
+        Runtime.Code.BusinessLogic.UserManagement.User user,
+        Runtime.Code.BusinessLogic.Base.DBObjectBase scopeObject) : this(project, user, scopeObject, null)
+      {
+      }
     }
 
     private sealed record CoverageReportContext(

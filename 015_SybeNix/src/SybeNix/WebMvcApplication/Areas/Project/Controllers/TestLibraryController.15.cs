@@ -193,7 +193,7 @@ namespace SybeNix.WebMvcApplication.Areas.Project.Controllers
             // the request before the audit scope is completed.
             var result = addService.Execute(preparation);
             var plannedCases = new TestRunCreationService().GetAvailableCases(project, user, plan);
-            if (result.Code != PlannedTestLibraryAddResultCode.Success
+            if (result.Code != PlannedTestLibraryAddCode.Succeeded
                 || result.AddedCaseCount != testCases.Length
                 || plannedCases.Length != testCases.Length)
             {

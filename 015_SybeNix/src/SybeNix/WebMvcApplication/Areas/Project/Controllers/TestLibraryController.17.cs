@@ -6,6 +6,7 @@ using System.Linq;
 using System.Net;
 using Microsoft.AspNetCore.Http;
 using Microsoft.AspNetCore.Mvc;
+using RuntimeWebMain.AI.TestDesign;
 using SybeNix.Runtime.Code.BusinessLogic.Attributes;
 using SybeNix.Runtime.Code.BusinessLogic.BugTracker;
 using SybeNix.Runtime.Code.BusinessLogic.Quicks.Styles;
@@ -94,7 +95,7 @@ public sealed partial class TestLibraryController : ProjectMvcBaseController
         {
             var target = AttributeService.ResolveTarget(project, request!.ItemKind, request.Id);
             if (!AttributeService.CanUseObjectAttributes(project, user, target)) return JsonForbidden();
-            var existing = target.Item.Attributes.Where(x => x.AttributeStyleFieldID <= 0).ToDictionary(x => x.ID);
+            var existing = target.Item.Attributes.ToDictionary(x => x.ID);
             if (request.Attributes.Count > TestLibraryAttributeService.MaximumObjectAttributeCount
                 || request.Attributes.Any(x => x.Id > 0 && !existing.ContainsKey(x.Id))
                 || request.DeletedAttributeIds.Any(id => !existing.ContainsKey(id)))
@@ -113,7 +114,8 @@ public sealed partial class TestLibraryController : ProjectMvcBaseController
                 Attribute attribute = input.Id > 0 ? existing[input.Id] : project.AttributeManager.CreateNewAttribute();
                 attribute.ObjectID = target.Item.ID;
                 attribute.ObjectType = target.Item.Type;
-                attribute.Name = input.Name.Trim();
+                // An attribute of a style field keeps the field's name.
+                if (attribute.AttributeStyleFieldID <= 0) attribute.Name = input.Name.Trim();
                 attribute.Value = input.Value ?? string.Empty;
                 attribute.UICategoryName = input.CategoryName;
                 attribute.Entail = input.Entail;
@@ -433,9 +435,72 @@ public sealed partial class TestLibraryController : ProjectMvcBaseController
 
     #endregion
 
+    /// <summary>
+    /// A root import creates test units, so it needs an enabled tracker and the import/export,
+    /// add-unit and bug-tracker-import rights at the root together.
+    /// </summary>
+    public static bool CanImportFromBugTrackerAtRoot(Project project, User user)
+    {
+        var bugTrackerModule = project.Context.Host.BugTrackerModule;
+        var rootActions = new TestUnitRootUserActionsController(project, user);
+        return bugTrackerModule != null && bugTrackerModule.IsEnabled
+            && rootActions.CanImportExport() && rootActions.CanAddNewTestUnit() && rootActions.CanImportTestCasesFromBugTracker();
+    }
+
     private static List<BugTrackerItemViewModel> CreateBugTrackerItemModels(Project project, User user, TestCase testCase)
     {
         return new TestLibraryDetailViewModelHelper(project, user).CreateBugTrackerItemModels(testCase);
+    }
+
+    private IActionResult MapRequirementLinkError(TestLibraryRequirementLinkCode code)
+    {
+        return code switch
+        {
+            TestLibraryRequirementLinkCode.Denied => JsonForbidden(),
+            TestLibraryRequirementLinkCode.RequirementsDisabled => JsonError(WebUiRes.UiRequirementsAreDisabledForThisProject_7F5C21E7),
+            TestLibraryRequirementLinkCode.TestCaseNotFound => JsonError(WebUiRes.UiTheTestCaseWasNotFound_003D5394),
+            _ => JsonError(WebUiRes.UiTheRequirementChapterWasNotFound_880548CF),
+        };
+    }
+
+    /// <summary>
+    /// The test case an attachment belongs to, or null when it belongs to none the user may see
+    /// (or, with <paramref name="editable"/>, edit).
+    /// </summary>
+    private static TestCase? GetAttachmentTestCaseAccess(Project project, User user, Runtime.Code.BusinessLogic.Attachments.Attachment attachment, bool editable)
+    {
+        var testCase = attachment == null ? null : project.TestCaseManager.GetTestCaseByID(attachment.ObjectID);
+        if (testCase == null || !string.Equals(attachment!.ObjectType, testCase.TableName, StringComparison.OrdinalIgnoreCase)
+            || !new TestCaseTreeController(project, user).CanViewTestCase(testCase))
+        {
+            return null;
+        }
+
+        return !editable || AttachmentMutationService.CanEdit(project, user, testCase) ? testCase : null;
+    }
+
+    private static TestDesignTechniqueResponse ToTechnique(TestDesignTechnique technique)
+    {
+        return new TestDesignTechniqueResponse(technique.ToString().ToLowerInvariant(), TestDesignLocalization.Technique(technique));
+    }
+
+    /// <summary>
+    /// The library page opened on a unit.
+    /// </summary>
+    [HttpGet("unit/{id:int}")]
+    public IActionResult Unit([FromRoute] int id)
+    {
+        return DoCallExceptionWrapped(() =>
+        {
+            Project project = GetCurrentProject();
+            if (project is null) return ProjectNotFound();
+            User user = project.UserManager.GetUserByID(GetCurrentUserId());
+            if (user is null) return UserNotFound();
+            TestUnit unit = project.TestUnitManager.GetTestUnitByID(id);
+            if (unit is null) return NotFound();
+            if (!new TestUnitTreeController(project, user).CanViewTestUnit(unit)) return HttpForbiddenResult();
+            return View("Index", new TestLibraryDetailViewModelHelper(project, user).CreateUnitModel(unit));
+        });
     }
 
     #region Import helpers

@@ -73,9 +73,9 @@ namespace SybeNix.WebMvcApplication.Areas.Project.Controllers
 				// array is passed through unchanged.
 				var rows = GenerateTestLibraryExportDataTable(
 					project,
-					selectedTestUnitId: null,
+					testUnit: null,
 					testCase,
-					selectedColumns: columns,
+					columns: columns,
 					TestLibraryUniversalExportMode.Csv);
 
 				// The fallback file-name part is the localized "test case" label, lower-cased with
@@ -117,9 +117,9 @@ namespace SybeNix.WebMvcApplication.Areas.Project.Controllers
 
 				var rows = GenerateTestLibraryExportDataTable(
 					project,
-					selectedTestUnitId: null,
+					testUnit: null,
 					testCase,
-					selectedColumns: columns,
+					columns: columns,
 					TestLibraryUniversalExportMode.Xlsx);
 
 				var fileName = MakeLocalizedDownloadFileName(

@@ -430,7 +430,7 @@ namespace SybeNix.WebMvcApplication.Areas.Project.Controllers
                     project,
                     user,
                     report.FilePath,
-                    new MyRenderScopeContextProvider(scopeObject),
+                    new MyRenderScopeContextProvider([scopeObject]),
                     new MyRenderAdditionalInfoProvider(
                         runtimeAppBaseHost.FolderStorageManager.ResourcesBaseFolder,
                         runtimeAppBaseHost.UsedUILanguage2));

@@ -34,6 +34,7 @@ using SybeNix.WebMvcApplication.Areas.Project.ViewModels.Permissions;
 using SybeNix.WebMvcApplication.Areas.Project.ViewModels.TestLibrary;
 using SybeNix.WebMvcApplication.Areas.Project.ViewModels.UserManagement;
 using SybeNix.WebMvcApplication.Areas.Project.ViewModelHelpers.TestLibrary;
+using SybeNix.WebMvcApplication.Areas.Project.ViewModelHelpers.UserManagement;
 using SybeNix.WebMvcApplication.Localization;
 using TestCase = SybeNix.Runtime.Code.BusinessLogic.TestUnitsAndCases.TestCases.TestCase;
 using TestUnit = SybeNix.Runtime.Code.BusinessLogic.TestUnitsAndCases.TestUnits.TestUnit;

@@ -138,7 +138,7 @@ namespace SybeNix.WebMvcApplication.Areas.Project.Controllers
                         project,
                         report,
                         RenderTestLibraryHtmlTemplateReport(project, user, scopeObject, report),
-                        HttpContext.ReplaceTildeAbsolute());
+                        HttpContext.ReplaceTildeAbsolute("~/"));
                     return File(content, "application/pdf", HtmlTemplateReportPdfHelper.CreateFileName(project, report));
                 });
         }
@@ -332,7 +332,7 @@ namespace SybeNix.WebMvcApplication.Areas.Project.Controllers
                         testCase.ID,
                         requirement.ID,
                         TestLibraryRequirementLinkOperation.Unlink);
-                    if (result.Code != TestLibraryRequirementLinkErrorCode.None)
+                    if (result.Code != TestLibraryRequirementLinkCode.Succeeded)
                     {
                         return MapRequirementLinkError(result.Code);
                     }

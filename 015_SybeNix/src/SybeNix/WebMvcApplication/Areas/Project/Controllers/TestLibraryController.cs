@@ -250,6 +250,19 @@ namespace SybeNix.WebMvcApplication.Areas.Project.Controllers {
         /// This is the error shape for the list-values endpoint, so the client always gets the same
         /// response type with IsSuccess false.
         /// </summary>
+        /// <summary>
+        /// Value to text of one workflow list. A stored override list replaces the tracker's list; its
+        /// values keep the tracker's text where the tracker knows them (by value or text, ignoring case).
+        /// </summary>
+        private static System.Text.Json.Nodes.JsonObject CreateBugTrackerConfigurationListLookup(string[] overrides, List<BugTrackerIssueSearchOptionViewModel> options) {
+            System.Text.Json.Nodes.JsonObject lookup = new System.Text.Json.Nodes.JsonObject();
+            foreach (string value in overrides ?? options.Select(x => x.Value).ToArray()) {
+                lookup[value] = options.FirstOrDefault(x => string.Equals(x.Value, value, StringComparison.OrdinalIgnoreCase)
+                    || string.Equals(x.Text, value, StringComparison.OrdinalIgnoreCase))?.Text ?? value;
+            }
+            return lookup;
+        }
+
         private static TestLibraryBugTrackerConfigurationListValuesResponse CreateBugTrackerConfigurationListValuesError(string message) {
             return new TestLibraryBugTrackerConfigurationListValuesResponse() {
                 IsSuccess = false,

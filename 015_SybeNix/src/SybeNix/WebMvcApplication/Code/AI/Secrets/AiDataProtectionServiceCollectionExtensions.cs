@@ -16,10 +16,12 @@ public static class AiDataProtectionServiceCollectionExtensions
 
         // Application name and protector purpose must stay stable, or stored secrets can no longer
         // be unprotected.
-        services.AddDataProtection()
+        IDataProtectionBuilder builder = services.AddDataProtection()
             .SetApplicationName("SybeNixManagement")
-            .PersistKeysToFileSystem(keyDirectory)
-            .ProtectKeysWithDpapi(true);
+            .PersistKeysToFileSystem(keyDirectory);
+        // DPAPI exists on Windows only; elsewhere the key files stay unencrypted at rest.
+        if (OperatingSystem.IsWindows())
+            builder.ProtectKeysWithDpapi(true);
 
         return services;
     }

@@ -8,6 +8,7 @@ using SybeNix.Runtime.Code.BusinessLogic.Projects;
 using SybeNix.Runtime.Code.BusinessLogic.Requirements.ActionControllers;
 using SybeNix.Runtime.Code.BusinessLogic.Requirements.Models;
 using SybeNix.Runtime.Code.BusinessLogic.Requirements.TreeControllers;
+using SybeNix.Runtime.Code.BusinessLogic.Reviews;
 using SybeNix.Runtime.Code.BusinessLogic.UserManagement;
 using SybeNix.WebMvcApplication.Areas.Project.ViewModels.Requirements;
 using SybeNix.WebMvcApplication.Localization;

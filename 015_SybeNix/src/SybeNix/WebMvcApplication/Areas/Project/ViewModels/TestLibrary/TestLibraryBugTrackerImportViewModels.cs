@@ -156,6 +156,12 @@ public sealed class TestLibraryBugTrackerConfigurationListValuesResponse
 
     public List<TestLibraryBugTrackerConfigurationListValueOption> Options { get; set; } =
         new List<TestLibraryBugTrackerConfigurationListValueOption>();
+
+    // Workflow lists as JSON objects of value to text.
+    public string StatesStatus { get; set; }
+    public string ResolutionsStatus { get; set; }
+    public string PrioritiesStatus { get; set; }
+    public string SeveritiesStatus { get; set; }
 }
 
 public sealed class TestLibraryBugTrackerConfigurationSaveRequest

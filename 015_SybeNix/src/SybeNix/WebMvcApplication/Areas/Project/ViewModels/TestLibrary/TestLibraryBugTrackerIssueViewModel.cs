@@ -8,5 +8,5 @@ public sealed class TestLibraryBugTrackerIssueViewModel
     public string Summary { get; set; }
     public string Type { get; set; }
     public string State { get; set; }
-    public string Details { get; set; }
+    public List<SybeNix.WebMvcApplication.Areas.Project.ViewModels.BugTracker.BugTrackerIssueDetailViewModel> Details { get; set; } = new();
 }

@@ -153,7 +153,9 @@ public sealed class TestLibraryItemMoveRequest
 public sealed class TestLibraryUniversalExportColumnOptionViewModel
 {
     public string Key { get; set; } = string.Empty;
+    public string Id { get; set; } = string.Empty;
     public string Text { get; set; } = string.Empty;
+    public bool IsDefaultSelected { get; set; }
 }
 
 /// <summary>

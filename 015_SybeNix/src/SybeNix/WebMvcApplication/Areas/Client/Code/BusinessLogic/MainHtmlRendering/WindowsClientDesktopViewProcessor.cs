@@ -14,9 +14,10 @@ using SybeNix.WebMvcApplication.Areas.Client.Code.BusinessLogic.LogIn;
 using SybeNix.WebMvcApplication.Areas.Client.Code.BusinessLogic.Projects.Full;
 using SybeNix.WebMvcApplication.Areas.Project.ViewModels.DesktopViews;
 using SybeNix.WebMvcApplication.Code.AI.Api;
-using Project = SybeNix.Runtime.Code.BusinessLogic.Projects.Project;
 
 namespace SybeNix.WebMvcApplication.Areas.Client.Code.BusinessLogic.MainHtmlRendering;
+
+using Project = SybeNix.Runtime.Code.BusinessLogic.Projects.Project;
 
 /// <summary>
 /// Provider supplying the resources-folder path and

@@ -134,6 +134,20 @@ public sealed class DefectLinkService
 		// keeps out of issue references.
 		return Convert.ToHexString(SHA256.HashData(System.Text.Encoding.UTF8.GetBytes(string.Join('\u001F', values))));
 	}
+	/// <summary>
+	/// Links the issues one after the other and stops at the first that fails; links made before it
+	/// stay. An empty list links nothing and counts as an invalid reference.
+	/// </summary>
+	public DefectLinkBatchResult LinkIssues(Project project, User user, string parentKind, int parentId, IReadOnlyList<int> issueIds)
+	{
+		if (issueIds.Count == 0) return new DefectLinkBatchResult { Code = DefectLinkCode.InvalidReference };
+		foreach (var issueId in issueIds)
+		{
+			var result = Link(project, user, parentKind, parentId, issueId.ToString(System.Globalization.CultureInfo.InvariantCulture));
+			if (result.Code != DefectLinkCode.Succeeded) return new DefectLinkBatchResult { Code = result.Code };
+		}
+		return new DefectLinkBatchResult { IsSuccess = true, Code = DefectLinkCode.Succeeded };
+	}
 	public DefectLinkResult Link(Project project, User user, string parentKind, int parentId, string? issueReference)
 	{
 		var plan = PrepareLink(project, user, parentKind, parentId, issueReference);

@@ -3,5 +3,5 @@ namespace SybeNix.WebMvcApplication.Areas.Project.Code.BusinessLogic.Modules;
 public sealed class TestLibraryBugTrackerListValuesResponseViewModel
 {
     public bool IsSuccess { get; set; }
-    public string Values { get; set; }
+    public List<TestLibraryBugTrackerListValueViewModel> Values { get; set; } = new();
 }

@@ -172,7 +172,7 @@ public sealed class ReviewWorkflowService
     /// </summary>
     public static bool TryParsePerformTargetState(string? value, out ReviewItemState state)
         => Enum.TryParse(value, ignoreCase: true, out state)
-           && state is ReviewItemState.Reviewed or ReviewItemState.InReview or ReviewItemState.Improved;
+           && (state == ReviewItemState.Reviewed || state == ReviewItemState.InReview || state == ReviewItemState.Improved);
 
     public static ReviewWorkflowCode ValidateComment(int minimumLength, string? comment, out string normalizedComment)
     {

@@ -1,0 +1,229 @@
+// Other names callers use for members of these enums. They are static members, not enum aliases:
+// with duplicate values Enum.ToString()/GetName may return an alias instead of the member's own name.
+// They are in the global namespace, so callers that name the enum fully qualified or through a using alias find them.
+using AllowedObjectPermissions = SybeNix.Runtime.Code.BusinessLogic.Permissions.AllowedObjectPermissions;
+using AttributeMaterialization = SybeNix.Runtime.Code.BusinessLogic.Attributes.AttributeMaterialization;
+using AttributeStyleFieldType = SybeNix.Runtime.Code.BusinessLogic.Attributes.AttributeStyleFieldType;
+using AttributeStyleFor = SybeNix.Runtime.Code.BusinessLogic.Attributes.AttributeStyleFor;
+using ChildCheckMode = SybeNix.Runtime.Code.BusinessLogic.Permissions.ChildCheckMode;
+using DashboardUsage = SybeNix.Runtime.Code.BusinessLogic.Projects.DashboardUsage;
+using ExistingChapterHandling = SybeNix.Runtime.Code.BusinessLogic.Requirements.WordImporting.ExistingChapterHandling;
+using HolderMode = SybeNix.Runtime.Code.BusinessLogic.TestPlansAndRuns.PlannedTestUnitOrCaseOrVariantHolder.HolderMode;
+using ItemGetMethod = SybeNix.Runtime.Code.BusinessLogic.TestPlansAndRuns.Common.ItemGetMethod;
+using ProjectLoadMode = SybeNix.Runtime.Code.BusinessLogic.Projects.ProjectLoadMode;
+using QuickStyleFieldMainType = SybeNix.Runtime.Code.BusinessLogic.Quicks.Styles.QuickStyleFieldMainType;
+using QuickStyleFieldType = SybeNix.Runtime.Code.BusinessLogic.Quicks.Styles.QuickStyleFieldType;
+using SanitizeAllows = SybeNix.Runtime.Code.Helper.Sanitization.SanitizeAllows;
+using SearchForAllInWhat = SybeNix.Runtime.Code.BusinessLogic.Search.ForAll.SearchForAllInWhat;
+using TestCaseSynchronizeKind = SybeNix.Runtime.Code.BusinessLogic.TestPlansAndRuns.PlannedTestCases.Synchronizing.TestCaseSynchronizeKind;
+using TestResultMode = SybeNix.Runtime.Code.BusinessLogic.TestPlansAndRuns.TestResults.TestResultMode;
+using TestRunCloneMode = SybeNix.Runtime.Code.BusinessLogic.TestPlansAndRuns.TestRuns.TestRunCloneMode;
+using TestRunHandoverMailStatus = SybeNix.Runtime.Code.BusinessLogic.TestPlansAndRuns.TestRuns.TestRunHandoverMailStatus;
+using TestRunState = SybeNix.Runtime.Code.BusinessLogic.TestPlansAndRuns.TestRuns.TestRunState;
+
+public static class AttributeMaterializationNames
+{
+    extension(AttributeMaterialization)
+    {
+        public static AttributeMaterialization All => AttributeMaterialization.Expand;
+        public static AttributeMaterialization DatabaseWillAndDoesNotChange => AttributeMaterialization.Leave;
+        public static AttributeMaterialization RuntimeInstance => AttributeMaterialization.Expand;
+        public static AttributeMaterialization Definitions => AttributeMaterialization.Expand;
+        public static AttributeMaterialization WithoutAttributes => AttributeMaterialization.Leave;
+        public static AttributeMaterialization CopyValue => AttributeMaterialization.Expand;
+        public static AttributeMaterialization CreateObjects => AttributeMaterialization.Expand;
+    }
+}
+
+public static class AttributeStyleFieldTypeNames
+{
+    extension(AttributeStyleFieldType)
+    {
+        public static AttributeStyleFieldType TextMultiline => AttributeStyleFieldType.TextBoxMultiLine;
+        public static AttributeStyleFieldType List => AttributeStyleFieldType.DropDownList;
+        public static AttributeStyleFieldType Double => AttributeStyleFieldType.Number;
+        public static AttributeStyleFieldType Double3Digits => AttributeStyleFieldType.Number;
+    }
+}
+
+public static class AttributeStyleForNames
+{
+    extension(AttributeStyleFor)
+    {
+        public static AttributeStyleFor PlannedTestCaseResultItem => AttributeStyleFor.PlannedTestCaseResultItems;
+        public static AttributeStyleFor MasterTestPlanRunWebView => AttributeStyleFor.PlannedTestCases;
+    }
+}
+
+public static class AllowedObjectPermissionsNames
+{
+    extension(AllowedObjectPermissions)
+    {
+        public static AllowedObjectPermissions Write => AllowedObjectPermissions.FullAccess;
+        public static AllowedObjectPermissions Execute => AllowedObjectPermissions.Read;
+        public static AllowedObjectPermissions Edit => AllowedObjectPermissions.FullAccess;
+    }
+}
+
+public static class ChildCheckModeNames
+{
+    extension(ChildCheckMode)
+    {
+        public static ChildCheckMode IncludeChildren => ChildCheckMode.Shallow;
+        public static ChildCheckMode RestrictionsCauseNoAccess => ChildCheckMode.Deep;
+        public static ChildCheckMode ChildSameOrHigher => ChildCheckMode.Shallow;
+        public static ChildCheckMode Check => ChildCheckMode.Shallow;
+        public static ChildCheckMode CheckChildObjectsIfChildPermissionIsSet => ChildCheckMode.Shallow;
+        public static ChildCheckMode CheckChildren => ChildCheckMode.Deep;
+        public static ChildCheckMode DontCheckChildObjects => ChildCheckMode.Shallow;
+        public static ChildCheckMode OwningChildren => ChildCheckMode.Shallow;
+        public static ChildCheckMode SelfOnly => ChildCheckMode.Deep;
+        public static ChildCheckMode Current => ChildCheckMode.Deep;
+        public static ChildCheckMode CheckOnlyDisallowedPermissions => ChildCheckMode.Deep;
+    }
+}
+
+public static class DashboardUsageNames
+{
+    extension(DashboardUsage)
+    {
+        public static DashboardUsage NotSet => DashboardUsage.Default;
+        public static DashboardUsage NoDashboard => DashboardUsage.ShowNoDashboard;
+        public static DashboardUsage DisableDashboard => DashboardUsage.ShowNoDashboard;
+        public static DashboardUsage CumulatedAndAllPlans => DashboardUsage.ShowFullDashboard;
+        public static DashboardUsage CumulatedAndPerformedPlans => DashboardUsage.ShowSimpleDashboard;
+    }
+}
+
+public static class ProjectLoadModeNames
+{
+    extension(ProjectLoadMode)
+    {
+        public static ProjectLoadMode Default => ProjectLoadMode.Normal;
+        public static ProjectLoadMode All => ProjectLoadMode.Normal;
+        public static ProjectLoadMode CheckOnly => ProjectLoadMode.Quick;
+        public static ProjectLoadMode EmptyIfNonExisting => ProjectLoadMode.Normal;
+        public static ProjectLoadMode DoNotModifyBlankStationaryData => ProjectLoadMode.Quick;
+    }
+}
+
+public static class QuickStyleFieldMainTypeNames
+{
+    extension(QuickStyleFieldMainType)
+    {
+        public static QuickStyleFieldMainType CheckBox => QuickStyleFieldMainType.ResultAsCheckBox;
+        public static QuickStyleFieldMainType ResultOnly => QuickStyleFieldMainType.ResultGeneric;
+        public static QuickStyleFieldMainType EditorGrid => QuickStyleFieldMainType.ResultGeneric;
+        public static QuickStyleFieldMainType Input => QuickStyleFieldMainType.InputGeneric;
+        public static QuickStyleFieldMainType Label => QuickStyleFieldMainType.InputGeneric;
+    }
+}
+
+public static class QuickStyleFieldTypeNames
+{
+    extension(QuickStyleFieldType)
+    {
+        public static QuickStyleFieldType Boolean => QuickStyleFieldType.CheckBox;
+        public static QuickStyleFieldType TextListView => QuickStyleFieldType.DropDownList;
+    }
+}
+
+public static class ExistingChapterHandlingNames
+{
+    extension(ExistingChapterHandling)
+    {
+        public static ExistingChapterHandling Overwrite => ExistingChapterHandling.OverwriteExisting;
+        public static ExistingChapterHandling RequestedNumbering => ExistingChapterHandling.IgnoreExisting;
+        public static ExistingChapterHandling Rename => ExistingChapterHandling.IgnoreExisting;
+    }
+}
+
+public static class SearchForAllInWhatNames
+{
+    extension(SearchForAllInWhat)
+    {
+        public static SearchForAllInWhat CurrentlySelectedObjectInTree => SearchForAllInWhat.CurrentTreeNodeAndChildNodes;
+    }
+}
+
+public static class ItemGetMethodNames
+{
+    extension(ItemGetMethod)
+    {
+        public static ItemGetMethod Normal => ItemGetMethod.Native;
+        public static ItemGetMethod DbCache => ItemGetMethod.Precalculated;
+    }
+}
+
+public static class TestCaseSynchronizeKindNames
+{
+    extension(TestCaseSynchronizeKind)
+    {
+        public static TestCaseSynchronizeKind PerformedTests => TestCaseSynchronizeKind.All;
+        public static TestCaseSynchronizeKind OnlyManualTestCaseChanges => TestCaseSynchronizeKind.OnlyTemplate;
+    }
+}
+
+public static class HolderModeNames
+{
+    extension(HolderMode)
+    {
+        public static HolderMode HoldsTestUnitOrCase => HolderMode.Unit;
+    }
+}
+
+public static class TestResultModeNames
+{
+    extension(TestResultMode)
+    {
+        public static TestResultMode Unknown => TestResultMode.None;
+        public static TestResultMode NotDefined => TestResultMode.None;
+        public static TestResultMode Open => TestResultMode.None;
+    }
+}
+
+public static class TestRunCloneModeNames
+{
+    extension(TestRunCloneMode)
+    {
+        public static TestRunCloneMode CloneNothing => TestRunCloneMode.CloneNoTestCases;
+        public static TestRunCloneMode AllowChangedPlan => TestRunCloneMode.CloneAllTestCases;
+        public static TestRunCloneMode DefectReportsOnly => TestRunCloneMode.CloneOnlyTestCasesWithBugTrackerFeedback;
+        public static TestRunCloneMode ResetState => TestRunCloneMode.CloneAllTestCases;
+        public static TestRunCloneMode CreateWithHistoryOnTestSteps => TestRunCloneMode.CloneAllTestCases;
+        public static TestRunCloneMode CreateWithPartialHistory => TestRunCloneMode.CloneOnlyFailedTestCases;
+        public static TestRunCloneMode CreateWithHistoryOnTestStepsAndComments => TestRunCloneMode.CloneOnlyTestCasesWithBugTrackerFeedback;
+    }
+}
+
+public static class TestRunHandoverMailStatusNames
+{
+    extension(TestRunHandoverMailStatus)
+    {
+        public static TestRunHandoverMailStatus MissingRecipientAddress => TestRunHandoverMailStatus.MissingAddress;
+        public static TestRunHandoverMailStatus GlobalDisabled => TestRunHandoverMailStatus.NotConfigured;
+        public static TestRunHandoverMailStatus MissingFrontendLink => TestRunHandoverMailStatus.MissingLink;
+    }
+}
+
+public static class TestRunStateNames
+{
+    extension(TestRunState)
+    {
+        public static TestRunState NotYetStarted => TestRunState.Unstarted;
+        public static TestRunState Pending => TestRunState.Unstarted;
+        public static TestRunState Free => TestRunState.Unstarted;
+        public static TestRunState NotFinished => TestRunState.Unstarted;
+        public static TestRunState Done => TestRunState.Finished;
+        public static TestRunState Completed => TestRunState.Finished;
+        public static TestRunState Released => TestRunState.Finished;
+    }
+}
+
+public static class SanitizeAllowsNames
+{
+    extension(SanitizeAllows)
+    {
+        public static SanitizeAllows Basic => SanitizeAllows.Anchors;
+    }
+}
