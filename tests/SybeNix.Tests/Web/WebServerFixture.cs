@@ -1,5 +1,6 @@
 using System.Net;
 using System.Text.RegularExpressions;
+using Microsoft.AspNetCore.Hosting;
 using Microsoft.AspNetCore.Hosting.Server;
 using Microsoft.AspNetCore.Hosting.Server.Features;
 using Microsoft.AspNetCore.Mvc.Testing;
@@ -16,7 +17,7 @@ public sealed partial class WebServerFixture : IDisposable
 {
     public const string AdminPassword = "correct horse battery";
 
-    readonly WebApplicationFactory<SybeNix.WebMvcApplication.Areas.Admin.Controllers.AccountController> factory;
+    WebApplicationFactory<SybeNix.WebMvcApplication.Areas.Admin.Controllers.AccountController> factory;
 
     public WebServerFixture()
     {
@@ -28,7 +29,9 @@ public sealed partial class WebServerFixture : IDisposable
         Environment.SetEnvironmentVariable("Settings__alternativeProjectsFolderPath", Projects.FullName);
         Environment.SetEnvironmentVariable("Settings__adminDatabaseFolderPath", Data.CreateSubdirectory("Admin").FullName);
         Environment.SetEnvironmentVariable("Settings__alternativeSettingsFolderPath", Data.CreateSubdirectory("Settings").FullName);
-        factory = new WebApplicationFactory<SybeNix.WebMvcApplication.Areas.Admin.Controllers.AccountController>();
+        // Production, as the README's start command runs it.
+        factory = new WebApplicationFactory<SybeNix.WebMvcApplication.Areas.Admin.Controllers.AccountController>()
+            .WithWebHostBuilder(builder => builder.UseEnvironment("Production"));
         factory.UseKestrel(options => options.Listen(IPAddress.Loopback, 0));
         factory.StartServer();
         BaseAddress = new Uri(factory.Services.GetRequiredService<IServer>().Features.Get<IServerAddressesFeature>()!.Addresses.First());

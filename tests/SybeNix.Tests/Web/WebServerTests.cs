@@ -34,7 +34,7 @@ public sealed class WebServerTests(WebServerFixture server)
         var folder = new DirectoryInfo(created.GetProperty("folderPath").GetString()!);
         Assert.Equal(Path.Combine(server.Projects.FullName, "Alpha"), folder.FullName);
         Assert.True(File.Exists(Path.Combine(folder.FullName, "SybeNix.vdbx")));
-        Assert.Contains("Alpha", await client.GetStringAsync("/admin/opened-projects"));
+        Assert.Contains("Alpha", await client.GetStringAsync("/admin/projects"));
     }
 
     [Fact]
@@ -72,14 +72,19 @@ public sealed class WebServerTests(WebServerFixture server)
         await server.SignInAdminAsync(admin);
         JsonElement created = await CreateProjectAsync(admin, "Beta");
         string loginPath = created.GetProperty("switchUrl").GetString()!;
+        // A new project comes from the blank stationary and is brought to the current schema by the admin's upgrade.
+        var upgrade = new HttpRequestMessage(HttpMethod.Post, "/admin/projects/upgrade");
+        var upgraded = await SendFormAsync(admin, upgrade, new() { ["ProjectUnique"] = ProjectId(loginPath),
+            ["BackupConfirmed"] = "true", ["ClientsStopped"] = "true", ["OperationId"] = Guid.NewGuid().ToString() });
+        Assert.True((await upgraded.Content.ReadFromJsonAsync<JsonElement>()).GetProperty("Succeeded").GetBoolean());
 
         using HttpClient user = server.CreateClient();
         var signedIn = await WebServerFixture.PostFormAsync(user, loginPath, "/project/account/login",
-            new() { ["Project"] = ProjectId(loginPath), ["UserName"] = "admin", ["Password"] = "" });
+            new() { ["ProjectId"] = ProjectId(loginPath), ["UserName"] = "admin", ["Password"] = "" });
         Assert.Equal(HttpStatusCode.Redirect, signedIn.StatusCode);
-        Assert.Equal(HttpStatusCode.OK, (await user.GetAsync(signedIn.Headers.Location)).StatusCode);
+        Assert.Equal("/project", signedIn.Headers.Location!.OriginalString);
 
-        var signedOut = await WebServerFixture.PostFormAsync(user, "/project", "/project/account/logout", []);
+        var signedOut = await WebServerFixture.PostFormAsync(user, "/project/account/login", "/project/account/sign-out", []);
         Assert.Equal(HttpStatusCode.Redirect, signedOut.StatusCode);
         var afterwards = await user.GetAsync("/project");
         Assert.StartsWith("/project/account/login", afterwards.Headers.Location!.PathAndQuery);

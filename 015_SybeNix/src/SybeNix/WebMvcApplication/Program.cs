@@ -128,6 +128,8 @@ services.AddControllersWithViews(options => options.AddBsonInputOutputFormatter(
     // The DevExtreme widgets read the models' property names as they are written.
     .AddJsonOptions(options => options.JsonSerializerOptions.PropertyNamingPolicy = null)
     .AddNToastNotifyToastr();
+// The controllers' base classes allow calls from any origin ("AllowAll").
+services.AddCors(options => options.AddPolicy("AllowAll", policy => policy.AllowAnyOrigin().AllowAnyHeader().AllowAnyMethod()));
 services.AddAntiforgery(options => options.Cookie.SetDefaultSettings(allowInsecureCookies));
 
 // Languages: English and the cultures that have web resources and are active in the settings.
@@ -195,7 +197,7 @@ services.AddSingleton<IAiAdminDatabaseConnectionFactory>(new AiAdminDatabaseConn
 services.AddAiExecutionFoundation(appSettings.BusinessLogic.AI);
 services.AddScheduledJobs();
 
-services.AddSingleton<ServerAdministrationStatusService>();
+services.AddScoped<ServerAdministrationStatusService>();
 services.AddSingleton<ProjectServerAdministrationAccessResolver>();
 services.AddSingleton(provider => new WebLoggingConfigurationManager(configuration, contentRoot));
 services.AddSingleton<AdminSmtpStore>();
@@ -208,7 +210,7 @@ services.AddSingleton<StatusShareSession>();
 services.AddSingleton<GuestTesterSession>();
 services.AddSingleton<GuestTesterInvitations>();
 services.AddSingleton<CiIntegrationStore>();
-services.AddSingleton<CiIntegrationAdminService>();
+services.AddScoped<CiIntegrationAdminService>();
 services.AddSingleton<LocalBridgeLinkedAttachmentTicketStore>();
 services.AddSingleton<LocalBridgeLinkedFileTicketStore>();
 services.AddSingleton<ProjectSavedViewsStore>();
@@ -266,6 +268,7 @@ services.AddSingleton<IProjectAiChatLinkBuilder, ProjectAiChatLinkBuilder>();
 services.AddSingleton<ProjectAiChatSuggestedActionResolver>();
 services.AddSingleton<ProjectKnowledgeCatalog>();
 services.AddSingleton<ProjectKnowledgePlanValidator>();
+services.AddSingleton<ProjectKnowledgePlanJsonParser>();
 services.AddSingleton<ProjectKnowledgeQuestionPlanner>();
 services.AddSingleton<ProjectKnowledgeEvidenceBuilder>();
 services.AddSingleton<ProjectKnowledgeExecutionService>();
@@ -336,6 +339,7 @@ app.UseRequestLocalization();
 app.UseMiddleware<AnonymousIdMiddleware>();
 app.UseMiddleware<AcceptanceInvitationSecurityMiddleware>();
 app.UseRouting();
+app.UseCors();
 // The Windows client posts its BSON calls without an antiforgery token.
 app.UseWhen(context => context.Request.Path.StartsWithSegments("/Client"), branch => branch.UseMiddleware<DisableAntiforgeryMiddleware>());
 app.UseAuthentication();

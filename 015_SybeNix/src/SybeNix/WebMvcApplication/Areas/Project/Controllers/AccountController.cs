@@ -37,15 +37,15 @@ public sealed class AccountController(
 
     [AllowAnonymous]
     [HttpGet("login")]
-    public IActionResult Login(string? projectId, string? returnUrl) =>
-        View(CreateModel(new ProjectLoginViewModel { ProjectId = projectId, ReturnUrl = returnUrl }));
+    public IActionResult Login(string? projectId, string? project, string? projectUnique, string? returnUrl) =>
+        View(CreateModel(new ProjectLoginViewModel { ProjectId = projectId ?? project ?? projectUnique, ReturnUrl = returnUrl }));
 
     [AllowAnonymous]
     [HttpPost("login")]
     [ValidateAntiForgeryToken]
     public async Task<IActionResult> Login([FromForm] ProjectLoginViewModel model)
     {
-        if (string.IsNullOrWhiteSpace(model.ProjectId) || string.IsNullOrWhiteSpace(model.UserName) || string.IsNullOrEmpty(model.Password))
+        if (string.IsNullOrWhiteSpace(model.ProjectId) || string.IsNullOrWhiteSpace(model.UserName))
         {
             model.Error = Resources.AccountRes.UserOrPasswordMissing;
             return View(CreateModel(model));
@@ -64,7 +64,7 @@ public sealed class AccountController(
         var project = loaded.Project;
         User? user = project?.UserManager.GetUserBySamName(model.UserName.Trim(), DataCacheUsage.DefaultCacheUsage);
         string hint = Resources.AccountRes.LoginError_WrongUserOrPass;
-        bool success = project != null && UserController.CanUserLogin(project, ref user, model.UserName, model.Password, false, out hint);
+        bool success = project != null && UserController.CanUserLogin(project, ref user, model.UserName, model.Password ?? string.Empty, false, out hint);
         if (!attempt.Complete(success) || !success)
         {
             model.Error = string.IsNullOrWhiteSpace(hint) ? Resources.AccountRes.LoginError_WrongUserOrPass : hint;

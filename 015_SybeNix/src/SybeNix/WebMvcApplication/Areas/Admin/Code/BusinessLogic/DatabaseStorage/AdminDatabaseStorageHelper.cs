@@ -119,7 +119,8 @@ public static class AdminDatabaseStorageHelper
 
     private const string Schema = """
         CREATE TABLE IF NOT EXISTS [Values] (
-            [Name] TEXT NOT NULL PRIMARY KEY,
+            [ID] INTEGER PRIMARY KEY AUTOINCREMENT,
+            [Name] TEXT NOT NULL UNIQUE,
             [Value] TEXT NULL);
         CREATE TABLE IF NOT EXISTS [ScheduledJobs] (
             [Id] INTEGER PRIMARY KEY AUTOINCREMENT,
