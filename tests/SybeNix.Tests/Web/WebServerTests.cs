@@ -83,6 +83,7 @@ public sealed class WebServerTests(WebServerFixture server)
             new() { ["ProjectId"] = ProjectId(loginPath), ["UserName"] = "admin", ["Password"] = "" });
         Assert.Equal(HttpStatusCode.Redirect, signedIn.StatusCode);
         Assert.Equal("/project", signedIn.Headers.Location!.OriginalString);
+        Assert.Contains("<h1>Beta</h1>", await user.GetStringAsync("/project"));
 
         var signedOut = await WebServerFixture.PostFormAsync(user, "/project/account/login", "/project/account/sign-out", []);
         Assert.Equal(HttpStatusCode.Redirect, signedOut.StatusCode);

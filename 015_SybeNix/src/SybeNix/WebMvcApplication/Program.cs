@@ -124,7 +124,13 @@ services.AddSingleton<IAdminAppRepositories, AdminAppRepositories>();
 services.AddSingleton<IProjectAppRepositories, ProjectAppRepositories>();
 services.AddSingleton<IClientAppRepositories, ClientAppRepositories>();
 
-services.AddControllersWithViews(options => options.AddBsonInputOutputFormatter())
+// The code is built with nullable annotations, but a plain `string` parameter or property is
+// optional there, as it was written.
+services.AddControllersWithViews(options =>
+{
+    options.AddBsonInputOutputFormatter();
+    options.SuppressImplicitRequiredAttributeForNonNullableReferenceTypes = true;
+})
     // The DevExtreme widgets read the models' property names as they are written.
     .AddJsonOptions(options => options.JsonSerializerOptions.PropertyNamingPolicy = null)
     .AddNToastNotifyToastr();
@@ -279,6 +285,7 @@ services.AddSingleton<ProjectKnowledgeSemanticPlannerOptions>();
 services.AddSingleton<IProjectKnowledgeSemanticPlanner, ProjectKnowledgeSemanticPlanner>();
 services.AddSingleton<ProjectAiContextResolver>();
 services.AddSingleton<IAiAnswerPassportBuilder, AiAnswerPassportBuilder>();
+services.AddSingleton<RuntimeWebMain.AI.AnswerChallenge.IAiAnswerChallengeAnalyzer, RuntimeWebMain.AI.AnswerChallenge.AiAnswerChallengeAnalyzer>();
 services.AddSingleton<AiAnswerChallengeExecutionService>();
 services.AddSingleton<AiInvestigationPlanFactory>();
 services.AddSingleton<AiInvestigationPlanValidator>();

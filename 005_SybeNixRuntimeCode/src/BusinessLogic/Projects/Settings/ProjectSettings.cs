@@ -537,7 +537,7 @@ namespace SybeNix.Runtime.Code.BusinessLogic.Projects.Settings
 
         public string[] AllowedAttachmentExtensions
         {
-            get => ConvertHelper.ToString(DynamicSettings[nameof(AllowedAttachmentExtensions)], null)?.Split(new[] { ';', ',' }, StringSplitOptions.RemoveEmptyEntries);
+            get => ConvertHelper.ToString(DynamicSettings[nameof(AllowedAttachmentExtensions)], "").Split(new[] { ';', ',' }, StringSplitOptions.RemoveEmptyEntries);
             set => DynamicSettings[nameof(AllowedAttachmentExtensions)] = value == null ? null : string.Join(";", value);
         }
 

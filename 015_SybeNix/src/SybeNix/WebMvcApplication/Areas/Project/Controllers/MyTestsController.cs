@@ -31,6 +31,22 @@ namespace SybeNix.WebMvcApplication.Areas.Project.Controllers
         private ProjectAiChatAvailabilityService aiChatAvailabilityService;
         private ServerAdministrationStatusService administrationStatusService;
 
+        public MyTestsController(IHttpContextAccessor httpContextAccessor, IAppEnvironment appEnvironment, IAppSettings appSettings,
+            IProjectAppRepositories repositories, IAuthorizationService authorizationService, ILogger<MyTestsController> logger,
+            IMemoryCaching memoryCaching, ProjectAiChatAvailabilityService aiChatAvailabilityService,
+            ServerAdministrationStatusService administrationStatusService)
+        {
+            this.httpContextAccessor = httpContextAccessor;
+            this.appEnvironment = appEnvironment;
+            this.appSettings = appSettings;
+            this.repositories = repositories;
+            this.authorizationService = authorizationService;
+            this.logger = logger;
+            this.memoryCaching = memoryCaching;
+            this.aiChatAvailabilityService = aiChatAvailabilityService;
+            this.administrationStatusService = administrationStatusService;
+        }
+
         [HttpGet("")]
         [ResponseCache(Location = ResponseCacheLocation.None, NoStore = true)]
         public Task<IActionResult> Index()
