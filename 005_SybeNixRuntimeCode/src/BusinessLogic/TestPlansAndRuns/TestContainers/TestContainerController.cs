@@ -67,8 +67,14 @@ namespace SybeNix.Runtime.Code.BusinessLogic.TestPlansAndRuns.TestContainers
         /// </summary>
         public void EnsureTesterUserPermissionsSet(User user, int[] testContainerIDs)
         {
-            TestContainerCollection testContainers = this.Project.TestContainerManager.GetTestContainersByIDs(testContainerIDs);
+            EnsureTesterUserPermissionsSet(user, this.Project.TestContainerManager.GetTestContainersByIDs(testContainerIDs).Cast<IPermittableObject>().ToList());
+        }
 
+        /// <summary>
+        /// The same for any permittable objects (test containers, test plans).
+        /// </summary>
+        internal void EnsureTesterUserPermissionsSet(User user, System.Collections.Generic.IList<IPermittableObject> testContainers)
+        {
             if (testContainers.Count > 0)
             {
                 UserGroup userGroup = this.Project.UserManager.CreateNewUserGroup();
@@ -80,7 +86,7 @@ namespace SybeNix.Runtime.Code.BusinessLogic.TestPlansAndRuns.TestContainers
                 userGroup.Store();
                 userGroup.AddUser(user);
 
-                foreach (TestContainer testContainer in testContainers)
+                foreach (IPermittableObject testContainer in testContainers)
                 {
                     ObjectPermission objectPermission = this.Project.ObjectPermissionManager.CreateNewObjectPermission();
                     objectPermission.UserGroup = userGroup;

@@ -4,7 +4,6 @@ using SybeNix.Runtime.Code.BusinessLogic.Base;
 using SybeNix.Runtime.Code.BusinessLogic.Permissions;
 using SybeNix.Runtime.Code.BusinessLogic.Projects;
 using SybeNix.Runtime.Code.BusinessLogic.UserManagement;
-using SybeNix.Runtime.Properties;
 
 namespace SybeNix.Runtime.Code.BusinessLogic.TestPlansAndRuns.TestPlans
 {
@@ -36,25 +35,8 @@ namespace SybeNix.Runtime.Code.BusinessLogic.TestPlansAndRuns.TestPlans
         /// </summary>
         public void EnsureTesterUserPermissionsSet(User user, int[] testPlanIDs)
         {
-            TestPlanCollection testPlans = this.Project.TestPlanManager.GetTestPlansByIDs(testPlanIDs);
-            if (testPlans.Count > 0)
-            {
-                UserGroup userGroup = this.Project.UserManager.CreateNewUserGroup();
-                userGroup.Name = String.Format(Resources.TestContainerController_EnsureTesterUserPermissionsSet_Group_for_user__0____1__, user.NameIntelli, Guid.NewGuid());
-                userGroup.Role = UserRole.Tester;
-                userGroup.Description = String.Format(Resources.TestContainerController_EnsureTesterUserPermissionsSet_Automatically_generated_at__0_, DateTime.Now);
-                userGroup.Store();
-                userGroup.AddUser(user);
-
-                foreach (TestPlan testPlan in testPlans)
-                {
-                    ObjectPermission objectPermission = this.Project.ObjectPermissionManager.CreateNewObjectPermission();
-                    objectPermission.UserGroup = userGroup;
-                    objectPermission.Object = testPlan;
-                    objectPermission.Entail = true;
-                    objectPermission.Store();
-                }
-            }
+            new TestContainers.TestContainerController(this.Project).EnsureTesterUserPermissionsSet(user,
+                this.Project.TestPlanManager.GetTestPlansByIDs(testPlanIDs).Cast<IPermittableObject>().ToList());
         }
 
         /// <summary>
