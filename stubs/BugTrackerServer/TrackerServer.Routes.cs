@@ -1,4 +1,5 @@
 // Stand-in bug tracker server: the route table, one block per tracker, with the reply shapes each client reads.
+using System.Collections.Generic;
 using System.Linq;
 using System.Text.RegularExpressions;
 using System.Xml.Linq;
@@ -15,6 +16,7 @@ namespace BugTrackerServer
 			// MantisBT REST (JSON)
 			new Route("mantis", "POST", @"issues", c => Json(new JObject { ["issue"] = Mantis(c.Add((string)c.Json["project"]?["id"], (string)c.Json["summary"], (string)c.Json["description"])) }, 201)),
 			new Route("mantis", "GET", @"issues/(\d+)", c => Json(Mantis(c.Issue()))),
+			new Route("mantis", "GET", @"issues", c => Json(new JObject { ["issues"] = new JArray(c.Page(c.Of(c.Query["project_id"]), out _).Select(Mantis)) })),
 			new Route("mantis", "POST", @"issues/(\d+)/notes", c => Json(new JObject { ["note"] = MantisNote(c.Note(c.Issue(), (string)c.Json["note"]?["text"])) }, 201)),
 			new Route("mantis", "GET", @"issues/(\d+)/notes", c => Json(new JObject { ["notes"] = new JArray(c.Issue().Notes.Select(MantisNote)) })),
 
@@ -22,6 +24,7 @@ namespace BugTrackerServer
 			new Route("redmine", "POST", @"issues\.xml", c => Xml(new XElement("issue", new XElement("id", c.Add((string)c.Xml.Element("project_id"), (string)c.Xml.Element("subject"), (string)c.Xml.Element("description")).Id)), 201)),
 			new Route("redmine", "PUT", @"issues/(\d+)\.xml", c => { c.Note(c.Issue(), (string)c.Xml.Element("notes")); return Text(""); }),
 			new Route("redmine", "GET", @"issues/(\d+)\.xml", c => Xml(Redmine(c.Issue()))),
+			new Route("redmine", "GET", @"issues\.xml", c => Xml(new XElement("issues", new XAttribute("type", "array"), c.Of(c.Query["project_id"]).Select(Redmine)))),
 
 			// FogBugz: api.xml names the endpoint, whose "cmd" picks the command
 			new Route("fogbugz", "GET", @"api\.xml", c => Xml(new XElement("response", new XElement("version", 8), new XElement("url", "api.asp?")))),
@@ -48,17 +51,22 @@ namespace BugTrackerServer
 			new Route("jira", "GET", @"issue/(?:SN-)?(\d+)", c => Json(Jira(c.Issue()))),
 			new Route("jira", "POST", @"issue/(?:SN-)?(\d+)/comment", c => Json(JiraComment(c.Note(c.Issue(), (string)c.Json["body"])), 201)),
 			new Route("jira", "GET", @"issue/(?:SN-)?(\d+)/comment", c => Json(new JObject { ["comments"] = new JArray(c.Issue().Notes.Select(JiraComment)) })),
+			new Route("jira", "GET", @"search", JiraSearch),
 
 			// Azure DevOps (JSON); a project's name is its id, work items are created from a JSON patch
 			new Route("azure", "GET", @"_apis/projects/([0-9a-f-]{36})", c => Json(new JObject { ["id"] = c[1], ["name"] = c[1] })),
 			new Route("azure", "POST", @"([0-9a-f-]{36})/_apis/wit/workitems/\$[^/]+", c => Json(Azure(c.Add(c[1], PatchValue(c.Json, "System.Title"), PatchValue(c.Json, "System.Description"))))),
 			new Route("azure", "GET", @"([0-9a-f-]{36})/_apis/wit/workitems/(\d+)", c => Json(Azure(c.Issue(2)))),
+			new Route("azure", "POST", @"([0-9a-f-]{36})/_apis/wit/wiql", c => Json(new JObject { ["workItems"] = new JArray(c.Of(c[1]).Where(i => WiqlMatches((string)c.Json["query"], c[1], i))
+				.Take(int.TryParse(c.Query["$top"], out var top) ? top : int.MaxValue).Select(i => new JObject { ["id"] = i.Id })) })),
+			new Route("azure", "GET", @"([0-9a-f-]{36})/_apis/wit/workitems", c => Json(new JObject { ["value"] = new JArray((c.Query["ids"] ?? "").Split(',').Select(c.Find).Where(i => i != null).Select(Azure)) })),
 			new Route("azure", "POST", @"([0-9a-f-]{36})/_apis/wit/workitems/(\d+)/comments", c => Json(AzureComment(c.Note(c.Issue(2), (string)c.Json["text"])))),
 			new Route("azure", "GET", @"([0-9a-f-]{36})/_apis/wit/workitems/(\d+)/comments", c => Json(new JObject { ["comments"] = new JArray(c.Issue(2).Notes.Select(AzureComment)) })),
 
 			// GitLab v4 (JSON)
 			new Route("gitlab", "POST", @"projects/(\d+)/issues", c => Json(GitLab(c.Add(c[1], (string)c.Json["title"], (string)c.Json["description"])), 201)),
 			new Route("gitlab", "GET", @"projects/(\d+)/issues/(\d+)", c => Json(GitLab(c.Issue(2)))),
+			new Route("gitlab", "GET", @"projects/(\d+)/issues", c => Listed(c, c.Of(c[1]).Where(i => GitLabFilter(c.Query, i)), GitLab)),
 			new Route("gitlab", "POST", @"projects/(\d+)/issues/(\d+)/notes", c => Json(GitLabNote(c.Note(c.Issue(2), (string)c.Json["body"])), 201)),
 			new Route("gitlab", "GET", @"projects/(\d+)/issues/(\d+)/notes", c => Json(new JArray(c.Issue(2).Notes.Select(GitLabNote)))),
 
@@ -66,6 +74,7 @@ namespace BugTrackerServer
 			new Route("github", "GET", @"repositories/(\d+)", c => Json(new JObject { ["id"] = long.Parse(c[1]), ["full_name"] = "sybenix/repo" + c[1], ["permissions"] = new JObject { ["push"] = true } })),
 			new Route("github", "POST", @"repos/sybenix/repo(\d+)/issues", c => Json(GitHub(c.Add(c[1], (string)c.Json["title"], (string)c.Json["body"])), 201)),
 			new Route("github", "GET", @"repos/sybenix/repo(\d+)/issues/(\d+)", c => Json(GitHub(c.Issue(2)))),
+			new Route("github", "GET", @"repos/sybenix/repo(\d+)/issues", c => Listed(c, c.Of(c[1]).Where(i => c.Query["labels"] == null), GitHub)),
 			new Route("github", "POST", @"repos/sybenix/repo(\d+)/issues/(\d+)/comments", c => Json(GitHubComment(c.Note(c.Issue(2), (string)c.Json["body"])), 201)),
 			new Route("github", "GET", @"repos/sybenix/repo(\d+)/issues/(\d+)/comments", c => Json(new JArray(c.Issue(2).Notes.Select(GitHubComment)))),
 		};
@@ -105,12 +114,37 @@ namespace BugTrackerServer
 			new XElement("noted_at", n.Created.ToString("yyyy/MM/dd HH:mm:ss") + " UTC"));
 
 		/// <summary>
-		/// Only the "id:1,2" part of a filter is applied.
+		/// A filter such as "id:1,2 type:bug login": the ids, the story type (all stories are bugs) and the words, each found in
+		/// the name or the description.
 		/// </summary>
-		private static bool PivotalFilter(string filter, StoredIssue i)
+		private static bool PivotalFilter(string filter, StoredIssue i) => (filter ?? "").Split(' ').Where(term => term.Length > 0).All(term =>
+			term.StartsWith("id:") ? term.Substring(3).Split(',').Contains(i.Id.ToString())
+			: term.StartsWith("type:") ? term.Substring(5) == "bug"
+			: Contains(i.Summary, term) || Contains(i.Description, term));
+
+		private static bool Contains(string text, string part) => text != null && text.IndexOf(part, StringComparison.OrdinalIgnoreCase) >= 0;
+
+		/// <summary>
+		/// A JQL search whose clauses are joined by "and": "field = value", "field ~ text" (a trailing * is a prefix match)
+		/// and "field in (a, b)", over project, summary, description, key (the key or the id), issuetype and status.
+		/// A field the stand-in doesn't keep (labels, sprint …) matches no issue.
+		/// </summary>
+		private static Reply JiraSearch(Call c)
 		{
-			var ids = Regex.Match(filter ?? "", @"\bid:([\d,]+)");
-			return !ids.Success || ids.Groups[1].Value.Split(',').Contains(i.Id.ToString());
+			var clauses = Regex.Matches(c.Query["jql"] ?? "", @"(\w+)\s*(=|~|\bin\b)\s*(""(?:[^""\\]|\\.)*""|\([^)]*\)|[^\s()]+)", RegexOptions.IgnoreCase).Cast<Match>().ToList();
+			var found = c.All.Where(i => clauses.All(clause =>
+			{
+				string field = clause.Groups[1].Value.ToLowerInvariant(), op = clause.Groups[2].Value.ToLowerInvariant(), value = clause.Groups[3].Value;
+				string[] own = field switch
+				{
+					"project" => new[] { i.Project }, "summary" => new[] { i.Summary }, "description" => new[] { i.Description },
+					"issuekey" or "key" or "id" => new[] { "SN-" + i.Id, i.Id.ToString() }, "issuetype" => new[] { "Bug" }, "status" => new[] { "Open" }, _ => new string[0],
+				};
+				var values = (op == "in" ? value.Trim('(', ')').Split(',') : new[] { value }).Select(v => Regex.Unescape(v.Trim().Trim('"')));
+				return values.Any(v => own.Any(o => op == "~" ? Contains(o, v.TrimEnd('*')) : string.Equals(o, v, StringComparison.OrdinalIgnoreCase)));
+			})).OrderBy(i => i.Id).ToList();
+			int start = int.TryParse(c.Query["startAt"], out var s) ? s : 0, max = int.TryParse(c.Query["maxResults"], out var m) ? m : 50;
+			return Json(new JObject { ["startAt"] = start, ["maxResults"] = max, ["total"] = found.Count, ["issues"] = new JArray(found.Skip(start).Take(max).Select(Jira)) });
 		}
 
 		private static JObject JiraRef(StoredIssue i) => new JObject { ["id"] = i.Id.ToString(), ["key"] = "SN-" + i.Id };
@@ -127,6 +161,42 @@ namespace BugTrackerServer
 		}
 
 		private static JObject JiraComment(StoredNote n) => new JObject { ["id"] = n.Id.ToString(), ["body"] = n.Text, ["created"] = Iso(n.Created), ["author"] = new JObject { ["name"] = User, ["displayName"] = User } };
+
+		/// <summary>
+		/// A WIQL query's conditions, all joined by AND: "[field] = 'value'", "[field] CONTAINS 'text'" and "[System.Id] > n",
+		/// over the fields a work item is answered with; @project is the project in the path.
+		/// </summary>
+		private static bool WiqlMatches(string query, string project, StoredIssue i)
+		{
+			var fields = (JObject)Azure(i)["fields"];
+			return Regex.Matches(query ?? "", @"\[([\w.]+)\]\s*(=|>|CONTAINS)\s*('(?:[^']|'')*'|@\w+|\d+)", RegexOptions.IgnoreCase).Cast<Match>().All(condition =>
+			{
+				string field = condition.Groups[1].Value, value = condition.Groups[3].Value;
+				value = value == "@project" ? project : value.StartsWith("'") ? value.Substring(1, value.Length - 2).Replace("''", "'") : value;
+				if (field == "System.Id") return condition.Groups[2].Value == ">" ? i.Id > int.Parse(value) : i.Id.ToString() == value;
+				return condition.Groups[2].Value == "=" ? string.Equals((string)fields[field], value, StringComparison.OrdinalIgnoreCase) : Contains((string)fields[field], value);
+			});
+		}
+
+		/// <summary>
+		/// GitLab's issue list filters: "iids[]" (several), "search" in the title or description; no issue has labels.
+		/// </summary>
+		private static bool GitLabFilter(System.Collections.Specialized.NameValueCollection query, StoredIssue i)
+			=> (query.GetValues("iids[]") is not { } iids || iids.Contains(i.Id.ToString()))
+				&& (query["search"] is not { } search || Contains(i.Summary, search) || Contains(i.Description, search))
+				&& query["labels"] == null;
+
+		/// <summary>
+		/// A page of a JSON list; GitLab reads whether another follows from X-Next-Page, GitHub from the Link header.
+		/// </summary>
+		private static Reply Listed(Call c, IEnumerable<StoredIssue> issues, Func<StoredIssue, JObject> shape)
+		{
+			var reply = Json(new JArray(c.Page(issues, out bool more).Select(shape)));
+			string next = ((int.TryParse(c.Query["page"], out var page) && page > 0 ? page : 1) + 1).ToString();
+			reply.Headers["X-Next-Page"] = more ? next : "";
+			if (more) reply.Headers["Link"] = "<?page=" + next + ">; rel=\"next\"";
+			return reply;
+		}
 
 		private static string PatchValue(JToken patch, string field) => (string)patch.FirstOrDefault(op => (string)op["path"] == "/fields/" + field)?["value"];
 

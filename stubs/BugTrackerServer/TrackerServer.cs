@@ -79,11 +79,14 @@ namespace BugTrackerServer
 
 		public void Dispose() => _listener.Close();
 
+		/// <summary>
+		/// Serves until the process is stopped (Ctrl+C or a signal), so it also runs in the background with no console input.
+		/// </summary>
 		private static void Main(string[] args)
 		{
 			using var server = new TrackerServer(args.Length > 0 ? int.Parse(args[0]) : 0);
-			Console.WriteLine("Bug tracker stand-in at " + server.BaseUrl + " (" + string.Join(", ", Paths.Select(p => p.Key + ": " + p.Value)) + "); Enter stops it.");
-			Console.ReadLine();
+			Console.WriteLine("Bug tracker stand-in at " + server.BaseUrl + " (" + string.Join(", ", Paths.Select(p => p.Key + ": " + p.Value)) + "); Ctrl+C stops it.");
+			Thread.Sleep(Timeout.Infinite);
 		}
 
 		private void serve()
@@ -113,6 +116,7 @@ namespace BugTrackerServer
 			var response = context.Response;
 			response.StatusCode = reply.Status;
 			response.ContentType = reply.ContentType;
+			foreach (var header in reply.Headers) response.AddHeader(header.Key, header.Value);
 			byte[] bytes = Encoding.UTF8.GetBytes(reply.Body ?? "");
 			response.ContentLength64 = bytes.Length;
 			response.OutputStream.Write(bytes, 0, bytes.Length);
@@ -127,7 +131,7 @@ namespace BugTrackerServer
 				if ((r.Method == method || r.Method == "*") && (match = Regex.Match(path, "^" + Regex.Escape(Paths[r.Tracker]) + r.Pattern + "$")).Success)
 				{
 					if (!_issues.TryGetValue(r.Tracker, out var issues)) _issues[r.Tracker] = issues = new List<StoredIssue>();
-					return r.Handle(new Call(this, issues, match, query, body));
+					return r.Handle(new Call(this, r.Tracker, issues, match, query, body));
 				}
 			}
 
@@ -148,20 +152,25 @@ namespace BugTrackerServer
 			public int Status { get; set; } = 200;
 			public string ContentType { get; set; }
 			public string Body { get; set; }
+			public Dictionary<string, string> Headers { get; } = new Dictionary<string, string>();
 		}
 
 		/// <summary>
 		/// One request: the route's match, the query, the body and the tracker's issue list.
+		/// GitLab and GitHub number issues per project (repository), named by the route's first group; the others number
+		/// them across the tracker.
 		/// </summary>
 		private sealed class Call
 		{
 			private readonly TrackerServer _server;
 			private readonly List<StoredIssue> _issues;
 			private readonly Match _match;
+			private readonly bool _numberedPerProject;
 
-			public Call(TrackerServer server, List<StoredIssue> issues, Match match, NameValueCollection query, string body)
+			public Call(TrackerServer server, string tracker, List<StoredIssue> issues, Match match, NameValueCollection query, string body)
 			{
 				_server = server; _issues = issues; _match = match; Query = query; Body = body;
+				_numberedPerProject = tracker == "gitlab" || tracker == "github";
 			}
 
 			public NameValueCollection Query { get; }
@@ -178,7 +187,23 @@ namespace BugTrackerServer
 			public Dictionary<string, string> RtContent => Body.Substring(Body.IndexOf('=') + 1).TrimEnd('&').Split('\n')
 				.Where(line => line.Contains(": ")).ToDictionary(line => HttpUtility.UrlDecode(line.Substring(0, line.IndexOf(": "))), line => HttpUtility.UrlDecode(line.Substring(line.IndexOf(": ") + 2)));
 
-			public StoredIssue Find(string id) => _issues.FirstOrDefault(i => i.Id.ToString() == id);
+			public StoredIssue Find(string id) => _issues.FirstOrDefault(i => i.Id.ToString() == id && (!_numberedPerProject || i.Project == this[1]));
+
+			/// <summary>
+			/// The issues of the given project, by id.
+			/// </summary>
+			public IEnumerable<StoredIssue> Of(string project) => _issues.Where(i => i.Project == project).OrderBy(i => i.Id);
+
+			/// <summary>
+			/// One page of a list, as the query's "page" (from 1) and "per_page" ask; also tells whether another page follows.
+			/// </summary>
+			public List<StoredIssue> Page(IEnumerable<StoredIssue> issues, out bool more)
+			{
+				int page = int.TryParse(Query["page"], out var p) && p > 0 ? p : 1, size = int.TryParse(Query["per_page"], out var s) && s > 0 ? s : 20;
+				var all = issues.ToList();
+				more = all.Count > page * size;
+				return all.Skip((page - 1) * size).Take(size).ToList();
+			}
 
 			/// <summary>
 			/// The issue whose id the given group (or value) holds; a missing one answers 404.
@@ -189,7 +214,7 @@ namespace BugTrackerServer
 
 			public StoredIssue Add(string project, string summary, string description)
 			{
-				var issue = new StoredIssue { Id = _issues.Count + 1, Project = project, Summary = summary, Description = description };
+				var issue = new StoredIssue { Id = (_numberedPerProject ? _issues.Count(i => i.Project == project) : _issues.Count) + 1, Project = project, Summary = summary, Description = description };
 				_issues.Add(issue);
 				return issue;
 			}

@@ -72,6 +72,29 @@ public class BugTrackerApiTests
         Assert.Equal("Seen again in build 7.", note.NoteText);
     }
 
+    // FogBugz and Request Tracker have no issue list in their clients.
+    [Theory]
+    [InlineData(BugTrackerType.MantisBugTracker)]
+    [InlineData(BugTrackerType.Redmine)]
+    [InlineData(BugTrackerType.PivotalTracker)]
+    [InlineData(BugTrackerType.JiraRest)]
+    [InlineData(BugTrackerType.AzureDevOps)]
+    [InlineData(BugTrackerType.GitLab)]
+    [InlineData(BugTrackerType.GitHub)]
+    public void Lists_a_projects_issues_and_searches_them(BugTrackerType type)
+    {
+        using var server = new TrackerServer();
+        var api = new Api(Settings(type, server.BaseUrl));
+        const int project = 42;
+        int Add(string summary) => api.AddIssue(new IssueAddInformation { ProjectID = project, Issue = new DorbevanIssue { Summary = summary, Description = "Seen in build 7." } }).IssueID;
+        var ids = new[] { Add("Login fails"), Add("Crash on save") }.Select(id => id.ToString()).ToArray();
+
+        var all = api.GetIssuesForProject(new IssuesForProjectInformation { ProjectID = project }).Issues;
+        Assert.Equal(ids, all.Select(i => i.IssueID).OrderBy(id => id));
+        var found = Assert.Single(api.GetIssuesForProject(new IssuesForProjectInformation { ProjectID = project, SearchText = "login" }).Issues);
+        Assert.Equal((ids[0], "Login fails"), (found.IssueID, found.Summary));
+    }
+
     [Fact]
     public void Plain_http_is_allowed_only_for_loopback_addresses()
     {
