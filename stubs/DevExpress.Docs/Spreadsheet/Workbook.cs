@@ -1,5 +1,5 @@
 // Stand-in for the vendor's spreadsheet document API: reads and writes real .xlsx through ClosedXML,
-// reads legacy .xls through ExcelDataReader. Only what the program calls.
+// legacy .xls through NPOI's HSSF. Only what the program calls.
 using System.Collections;
 using System.Net;
 using System.Text;
@@ -50,7 +50,7 @@ namespace DevExpress.Spreadsheet
 		{
 			if (content.Length > Options.SecurityLoadingLimits.MaxFileSize) { SecurityLoadingLimitExceeded?.Invoke(this, EventArgs.Empty); return false; }
 			XLWorkbook book;
-			try { book = format == DocumentFormat.Xls ? ReadXls(content) : new XLWorkbook(new MemoryStream(content, false)); }
+			try { book = format == DocumentFormat.Xls ? XtraSpreadsheet.Import.Xls.XlsFormat.Read(content) : new XLWorkbook(new MemoryStream(content, false)); }
 			catch (Exception) { return false; }
 			var limits = Options.SecurityLoadingLimits;
 			if (book.Worksheets.Count > limits.MaxWorksheetCount
@@ -64,27 +64,6 @@ namespace DevExpress.Spreadsheet
 			Book = book;
 			_worksheets = null;
 			return true;
-		}
-
-		// ExcelDataReader gives values only (no formats, no formulas), which is what the callers read.
-		private static XLWorkbook ReadXls(byte[] content)
-		{
-#if NET
-			Encoding.RegisterProvider(CodePagesEncodingProvider.Instance);
-#endif
-			var book = new XLWorkbook();
-			using var reader = ExcelDataReader.ExcelReaderFactory.CreateBinaryReader(new MemoryStream(content, false));
-			do
-			{
-				var sheet = book.Worksheets.Add(reader.Name);
-				if (reader.VisibleState == "hidden") sheet.Visibility = XLWorksheetVisibility.Hidden;
-				else if (reader.VisibleState == "veryhidden") sheet.Visibility = XLWorksheetVisibility.VeryHidden;
-				for (var row = 1; reader.Read(); row++)
-					for (var column = 0; column < reader.FieldCount; column++)
-						if (!reader.IsDBNull(column)) sheet.Cell(row, column + 1).Value = Worksheet.ToCellValue(reader.GetValue(column));
-			}
-			while (reader.NextResult());
-			return book;
 		}
 
 		public void SaveDocument(string fileName)
@@ -233,8 +212,11 @@ namespace DevExpress.XtraSpreadsheet.Export.OpenXml
 
 	internal static class WorkbookWriter
 	{
-		// Legacy .xls is not written by the stand-in; an OpenXML workbook is written instead.
-		public static void Save(Workbook workbook, Stream stream, DocumentFormat format) => workbook.Book.SaveAs(stream);
+		public static void Save(Workbook workbook, Stream stream, DocumentFormat format)
+		{
+			if (format == DocumentFormat.Xls) Import.Xls.XlsFormat.Write(workbook.Book, stream);
+			else workbook.Book.SaveAs(stream);
+		}
 	}
 }
 

@@ -91,7 +91,7 @@ public sealed class WebServerTests(WebServerFixture server)
         Assert.StartsWith("/project/account/login", afterwards.Headers.Location!.PathAndQuery);
     }
 
-    static string ProjectId(string loginPath) =>
+    internal static string ProjectId(string loginPath) =>
         Uri.UnescapeDataString(loginPath.Split("Project=")[1].Split('&')[0]);
 
     static Task<HttpResponseMessage> PostCreateAsync(HttpClient client, string name)
@@ -101,7 +101,7 @@ public sealed class WebServerTests(WebServerFixture server)
         return SendFormAsync(client, request, new() { ["ProjectName"] = name, ["DatabaseKind"] = "vistadb" });
     }
 
-    static async Task<HttpResponseMessage> SendFormAsync(HttpClient client, HttpRequestMessage request, Dictionary<string, string> fields)
+    internal static async Task<HttpResponseMessage> SendFormAsync(HttpClient client, HttpRequestMessage request, Dictionary<string, string> fields)
     {
         string page = await client.GetStringAsync("/admin/opened-projects");
         fields["__RequestVerificationToken"] = System.Text.RegularExpressions.Regex.Match(page,
@@ -110,7 +110,7 @@ public sealed class WebServerTests(WebServerFixture server)
         return await client.SendAsync(request);
     }
 
-    static async Task<JsonElement> CreateProjectAsync(HttpClient client, string name)
+    internal static async Task<JsonElement> CreateProjectAsync(HttpClient client, string name)
     {
         var response = await PostCreateAsync(client, name);
         Assert.Equal(HttpStatusCode.OK, response.StatusCode);

@@ -1,0 +1,34 @@
+using System.Net;
+using System.Net.Http.Json;
+using System.Text.Json;
+using Xunit;
+
+namespace SybeNix.Tests.Web;
+
+[Collection("WebServer")]
+public sealed class TestLibraryExportTests(WebServerFixture server)
+{
+    [Fact]
+    public async Task TestLibraryExportsLegacyExcelThatItsPreviewReadsBack()
+    {
+        using HttpClient admin = server.CreateClient();
+        await server.SignInAdminAsync(admin);
+        JsonElement created = await WebServerTests.CreateProjectAsync(admin, "Gamma");
+        string loginPath = created.GetProperty("switchUrl").GetString()!;
+        string projectId = WebServerTests.ProjectId(loginPath);
+        await WebServerTests.SendFormAsync(admin, new HttpRequestMessage(HttpMethod.Post, "/admin/projects/upgrade"), new() { ["ProjectUnique"] = projectId,
+            ["BackupConfirmed"] = "true", ["ClientsStopped"] = "true", ["OperationId"] = Guid.NewGuid().ToString() });
+        using HttpClient user = server.CreateClient();
+        await WebServerFixture.PostFormAsync(user, loginPath, "/project/account/login", new() { ["ProjectId"] = projectId, ["UserName"] = "admin", ["Password"] = "" });
+
+        var export = await user.GetAsync("/project/test-library/export/xls");
+        Assert.Equal(HttpStatusCode.OK, export.StatusCode);
+        // A legacy .xls file is an OLE2 compound document.
+        Assert.Equal(new byte[] { 0xD0, 0xCF, 0x11, 0xE0 }, (await export.Content.ReadAsByteArrayAsync())[..4]);
+
+        // The report preview loads the .xls, upgrades it to .xlsx and shows the sheet with its header row.
+        JsonElement preview = await user.GetFromJsonAsync<JsonElement>("/project/test-library/export/xls?reportPreview=1");
+        JsonElement sheet = Assert.Single(preview.GetProperty("preview").GetProperty("sheets").EnumerateArray());
+        Assert.Contains("TestCase_Title", sheet.GetProperty("Rows")[0].EnumerateArray().Select(cell => cell.GetString()));
+    }
+}
