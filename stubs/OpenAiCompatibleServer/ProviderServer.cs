@@ -1,7 +1,7 @@
 // Stand-in OpenAI-compatible provider: one loopback HttpListener that answers GET {base}/models,
 // POST {base}/chat/completions and POST {base}/embeddings the way such a provider does, with
-// answers made from the request itself (no model behind it). The base URL ends in "/v1/". A
-// configured API key is checked as bearer token; requests are kept for tests to look at.
+// answers made from the request itself (no model behind it; see ProviderServer.Replies.cs). The base URL ends
+// in "/v1/". A configured API key is checked as bearer token; requests are kept for tests to look at.
 using System.Net;
 using System.Net.Sockets;
 using System.Security.Cryptography;
@@ -11,7 +11,7 @@ using System.Text.Json.Nodes;
 
 namespace OpenAiCompatibleServer;
 
-public sealed class ProviderServer : IDisposable
+public sealed partial class ProviderServer : IDisposable
 {
 	public const string ModelId = "stand-in-model";
 
@@ -54,8 +54,8 @@ public sealed class ProviderServer : IDisposable
 	private static void Main(string[] args)
 	{
 		using var server = new ProviderServer(args.Length > 0 ? int.Parse(args[0]) : 0, args.Length > 1 ? args[1] : null);
-		Console.WriteLine("OpenAI-compatible stand-in at " + server.BaseUrl + " (model " + ModelId + "); Enter stops it.");
-		Console.ReadLine();
+		Console.WriteLine("OpenAI-compatible stand-in at " + server.BaseUrl + " (model " + ModelId + "); Ctrl+C stops it.");
+		Thread.Sleep(Timeout.Infinite);
 	}
 
 	private void Serve()
@@ -104,8 +104,8 @@ public sealed class ProviderServer : IDisposable
 	}
 
 	/// <summary>
-	/// Answers "OK" to a probe, an empty JSON object when a JSON answer is asked for, and else
-	/// repeats the last user message; usage counts words.
+	/// Answers with a JSON object built from the request when a JSON answer is asked for, and else
+	/// with a text naming the last user message; usage counts words.
 	/// </summary>
 	private string Chat(JsonObject request)
 	{
@@ -118,10 +118,12 @@ public sealed class ProviderServer : IDisposable
 			JsonArray parts => string.Join(" ", parts.Select(p => p?["text"]?.GetValue<string>()).Where(t => t != null)),
 			_ => string.Empty
 		};
-		string? format = request["response_format"]?["type"]?.GetValue<string>();
-		string answer = format is "json_object" or "json_schema" ? "{}"
-			: lastUser.Contains("Reply with OK", StringComparison.OrdinalIgnoreCase) ? "OK"
-			: "Stand-in answer: " + lastUser;
+		string answer = request["response_format"]?["type"]?.GetValue<string>() switch
+		{
+			"json_schema" => JsonReply(request["response_format"]!["json_schema"]?["schema"], messages, lastUser),
+			"json_object" => JsonReply(null, messages, lastUser),
+			_ => "Stand-in answer: " + lastUser
+		};
 		int promptTokens = messages.Sum(m => Words(m?["content"]?.ToJsonString() ?? string.Empty));
 		int completionTokens = Words(answer);
 		return new JsonObject

@@ -1,5 +1,6 @@
 using OpenAiCompatibleServer;
 using RuntimeWebMain.AI;
+using RuntimeWebMain.AI.TestCaseGeneration;
 using SybeNix.RuntimeClientServerShared.CommunicationModels.AI;
 using SybeNix.WebMvcApplication.Code.AI.Administration;
 using SybeNix.WebMvcApplication.Code.AI.Providers.Discovery;
@@ -51,6 +52,26 @@ public sealed class OpenAiCompatibleProviderAdapterTests : IDisposable
         Assert.Equal(ProviderServer.ModelId, result.EffectiveModelId);
         Assert.True(result.Usage.TotalTokens > 0);
         Assert.Equal(64, _server.ChatRequests.Single()["max_tokens"]!.GetValue<int>());
+    }
+
+    [Fact]
+    public async Task RequirementTestGenerationGetsTheRequestedCandidatesCitingTheRequirement()
+    {
+        const string requirement = "requirement:42";
+        var input = new RequirementTestGenerationInput
+        {
+            ProjectReference = "project:alpha", RequirementReference = requirement, ObjectVersion = "3", PrimarySourceId = requirement,
+            Title = "Three wrong passwords lock the account", RequestedCandidateCount = 3, OutputLanguage = "en",
+            Sources = [new RequirementTestGenerationSource { SourceId = requirement, DisplayName = "REQ-42", SourceKind = "requirement", ProjectReference = "project:alpha",
+                ObjectReference = requirement, Content = "After three wrong passwords the account is locked for 15 minutes." }]
+        };
+        var request = new RequirementTestGenerationRequestFactory().Create(input, "generation-1", "generation-1");
+
+        var result = await new OpenAiCompatibleProviderAdapter(new Clients()).ExecuteAsync(AiProviderRequestMapper.From(request), Profile(), CancellationToken.None);
+        var parsed = new RequirementTestGenerationResponseParser().Parse(Assert.Single(result.OutputParts).Json!, new HashSet<string> { requirement }, requirement);
+
+        Assert.Equal(3, parsed.Candidates.Count);
+        Assert.All(parsed.Candidates, candidate => Assert.Contains(input.Title, candidate.Title));
     }
 
     [Fact]
