@@ -401,7 +401,7 @@ namespace SybeNix.Scheduler.Code.Tasks
             // only the bug-tracker status sync.
             var recalculator = new ProjectRecalculator(_project, _bugTrackerModule, _bugTrackerModule.Proxy, _bugTrackerModule.DoProxyProtect, VelbeLio.AsynchronousMode.Synchronous, null, null);
             recalculator.SyncBugTrackerStatus();
-            Console.WriteLine("Finished recalculation task.");
+            Console.WriteLine("Finished bug tracker sync task.");
         }
 
         #endregion Methods 
@@ -597,12 +597,12 @@ namespace SybeNix.Scheduler.Code.AppHost
             // below.
             new ServerSchedulerHost();
 
+            // Subscribed before InitializeInstance, whose first log entry configures logging: the
+            // handler names the logging configuration in Current.MiscSettingsFolderPath.
+            LogCentral.FindConfigurationFilePath += logCentralFindConfigurationFilePath;
             // process() calls InitializeInstance again, so the instance is initialised twice per
             // run. The ThreadPoolManager handlers are added once per call.
             Current.InitializeInstance();
-            // Subscribed after InitializeInstance, because the handler builds the path from
-            // Current.MiscSettingsFolderPath.
-            LogCentral.FindConfigurationFilePath += logCentralFindConfigurationFilePath;
             LogCentral.Current.Info($"Started Server Scheduler application {AppVersionInfo.Version}.");
             Current.process();
         }

@@ -15,6 +15,7 @@ using SybeNix.Runtime.Code.BusinessLogic.TestUnitsAndCases.TestCases;
 using SybeNix.Runtime.Code.Helper;
 using SybeNix.Tests.Runtime.Stage2;
 using Xunit;
+using ZetaHtmlEditControl.Code.Html;
 
 namespace SybeNix.Tests.Scheduler;
 
@@ -131,6 +132,35 @@ public sealed class SchedulerTests : IDisposable
 
         Assert.True(exitCode == 0, output);
         Assert.Equal("opened", read(folder, p => p.DataQuerier.ExecuteRow("SELECT [State] FROM [BugTrackerItems]")["State"]));
+    }
+
+    [Fact]
+    public void Adjust_inline_images_turns_local_image_links_into_the_image_folder_placeholder()
+    {
+        var folder = createProject(project =>
+        {
+            var testCase = storeTestCase(project);
+            testCase.Description = "<p><img src=\"file:///C:/Old/Attachments/HtmlImages/TestCase/shot.png\"></p>";
+            testCase.Store();
+        });
+
+        var (exitCode, output) = runScheduler("-adjust-inline-images", folder);
+
+        Assert.True(exitCode == 0, output);
+        Assert.Contains("src=\"http://pseudo-image-folder-path/shot.png\"",
+            read(folder, p => p.TestCaseManager.GetAllTestCasesDeepFlat().Single().GetDescription(ImageExpandMode.None)));
+    }
+
+    [Fact]
+    public void Logs_go_to_the_file_the_logging_configuration_in_the_settings_folder_names()
+    {
+        var log = Path.Combine(_root.FullName, "scheduler.log");
+        File.WriteAllText(Path.Combine(_root.CreateSubdirectory("Settings").FullName, "SybeNix.Scheduler.logging.config"),
+            $"<configuration><log4net><appender name=\"File\"><param name=\"File\" value=\"{log}\" /></appender><root><appender-ref ref=\"File\" /></root></log4net></configuration>");
+
+        runScheduler();
+
+        Assert.Contains("Started Server Scheduler application", File.ReadAllText(log));
     }
 
     [Fact]
