@@ -42,8 +42,8 @@ namespace SybeNix.Runtime.Code.ThreadPooling
 
         public ThreadPoolManagerStatusInformation StatusInformation
         {
-            // Each counter is optional: if its category or counter cannot be opened, the field
-            // reports -1 instead of failing the whole status read.
+            // Each counter is optional: if its category or counter cannot be opened, or the platform
+            // has no performance counters, the field reports -1 instead of failing the whole status read.
             get
             {
                 using var scope = _thisLock.EnterScope();
@@ -60,11 +60,17 @@ namespace SybeNix.Runtime.Code.ThreadPooling
                 catch (InvalidOperationException)
                 {
                 }
+                catch (PlatformNotSupportedException)
+                {
+                }
                 try
                 {
                     pcThreadsInUse = new PerformanceCounter("SmartThreadPool", "In use threads", null, true);
                 }
                 catch (InvalidOperationException)
+                {
+                }
+                catch (PlatformNotSupportedException)
                 {
                 }
                 try
@@ -74,6 +80,9 @@ namespace SybeNix.Runtime.Code.ThreadPooling
                 catch (InvalidOperationException)
                 {
                 }
+                catch (PlatformNotSupportedException)
+                {
+                }
                 try
                 {
                     pcWorkItemsProcessed = new PerformanceCounter("SmartThreadPool", "Work Items processed", null, true);
@@ -81,11 +90,17 @@ namespace SybeNix.Runtime.Code.ThreadPooling
                 catch (InvalidOperationException)
                 {
                 }
+                catch (PlatformNotSupportedException)
+                {
+                }
                 try
                 {
                     pcWorkItemsGroups = new PerformanceCounter("SmartThreadPool", "Work Items Groups", null, true);
                 }
                 catch (InvalidOperationException)
+                {
+                }
+                catch (PlatformNotSupportedException)
                 {
                 }
                 // NextValue is read once per counter, so rate-type counters can report 0 on this

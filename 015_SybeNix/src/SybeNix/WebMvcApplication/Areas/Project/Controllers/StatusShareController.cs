@@ -157,9 +157,13 @@ public sealed class StatusShareController : ProjectMvcBaseController
 		var titles = links.Select(link => (link.TargetKind, link.TargetId)).Distinct()
 			.ToDictionary(key => key, key => StatusShareTargets.GetTitle(project, user, key.TargetKind, key.TargetId));
 		bool reports = await CanUseReports();
-		var subscriptions = reports ? Subscriptions.List(project, user) : Array.Empty<StatusReportSubscription>();
-		return View("Links", new StatusShareListPage(links.Select(link =>
-			new StatusShareListRow(link, titles[(link.TargetKind, link.TargetId)])).ToList(), subscriptions));
+		try
+		{
+			var subscriptions = reports ? Subscriptions.List(project, user) : Array.Empty<StatusReportSubscription>();
+			return View("Links", new StatusShareListPage(links.Select(link =>
+				new StatusShareListRow(link, titles[(link.TargetKind, link.TargetId)])).ToList(), subscriptions));
+		}
+		catch (UnauthorizedAccessException ex) { LogReportRejection(ex); return HttpForbiddenResult(); }
 	}
 
 	[HttpPost("shared-links/{id:guid}/revoke")]

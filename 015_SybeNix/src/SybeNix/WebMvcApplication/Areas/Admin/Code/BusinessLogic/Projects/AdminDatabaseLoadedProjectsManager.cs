@@ -27,6 +27,17 @@ public static class AdminDatabaseLoadedProjectsManager
             "SELECT [ProjectUnique], [TimeStamp], [ClientMachineUnique], [UserUnique] FROM [LoadedProjects]").AsList();
     }
 
+    /// <summary>
+    /// Reports a project as opened on this server: its row gets the current time stamp, or is added.
+    /// </summary>
+    public static void Report(string projectUnique)
+    {
+        using SqliteConnection db = AdminDatabaseStorageHelper.GetConnection();
+        var row = new { ProjectUnique = projectUnique, TimeStamp = DateTime.Now };
+        if (db.Execute("UPDATE [LoadedProjects] SET [TimeStamp]=@TimeStamp WHERE [ProjectUnique]=@ProjectUnique AND [ClientMachineUnique] IS NULL", row) == 0)
+            db.Execute("INSERT INTO [LoadedProjects] ([ProjectUnique], [TimeStamp]) VALUES (@ProjectUnique, @TimeStamp)", row);
+    }
+
     public static int CountAll()
     {
         using SqliteConnection db = AdminDatabaseStorageHelper.GetConnection();

@@ -6,6 +6,7 @@ using System.Linq;
 using Ralvenor.VoyagerLibrary.Core.Logging;
 using RuntimeWebMain.Services;
 using SybeNix.RuntimeBase.Code.Config;
+using SybeNix.WebMvcApplication.Areas.Admin.Code.BusinessLogic.Projects;
 using SybeNix.WebMvcApplication.Areas.Client.Code.BusinessLogic.Projects;
 
 namespace SybeNix.WebMvcApplication.Areas.Client.Code.BusinessLogic.AppHostNew
@@ -64,11 +65,14 @@ namespace SybeNix.WebMvcApplication.Areas.Client.Code.BusinessLogic.AppHostNew
         }
 
         /// <summary>
-        /// Reads the project in the folder and registers it; throws if the folder holds no project.
+        /// Reads the project in the folder and registers it, and reports it in the admin's list of opened
+        /// projects; throws if the folder holds no project.
         /// </summary>
         public static void AddProject(string folderPath, IAppManager am)
         {
-            register(ServerProjectHelper.GetInfo(folderPath, am, true, true));
+            ServerProjectInfo info = ServerProjectHelper.GetInfo(folderPath, am, true, true);
+            if (register(info))
+                AdminDatabaseLoadedProjectsManager.Report(info.ProjectUniqueID);
         }
 
         /// <summary>
