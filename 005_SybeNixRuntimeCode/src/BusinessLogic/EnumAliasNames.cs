@@ -114,7 +114,6 @@ public static class QuickStyleFieldMainTypeNames
         public static QuickStyleFieldMainType CheckBox => QuickStyleFieldMainType.ResultAsCheckBox;
         public static QuickStyleFieldMainType ResultOnly => QuickStyleFieldMainType.ResultGeneric;
         public static QuickStyleFieldMainType EditorGrid => QuickStyleFieldMainType.ResultGeneric;
-        public static QuickStyleFieldMainType Input => QuickStyleFieldMainType.InputGeneric;
         public static QuickStyleFieldMainType Label => QuickStyleFieldMainType.InputGeneric;
     }
 }

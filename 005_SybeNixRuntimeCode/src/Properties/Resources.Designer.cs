@@ -334,5 +334,16 @@ namespace SybeNix.Runtime.Properties
         public static string WeakEventHandler_VerifyDelegate => ResourceManager.GetString("WeakEventHandler_VerifyDelegate", Culture);
         public static string WebAccessController_CheckCreateTesterUser_Automatically_created_by_SybeNix_Web_Access_invite_on__0__ => ResourceManager.GetString("WebAccessController_CheckCreateTesterUser_Automatically_created_by_SybeNix_Web_Access_invite_on__0__", Culture);
         public static string WrongUserOrPassword => ResourceManager.GetString("WrongUserOrPassword", Culture);
+        public static string SR_ApplyingPresetRemovesOtherVariants_DisplayName => ResourceManager.GetString("SR_ApplyingPresetRemovesOtherVariants_DisplayName", Culture);
+        public static string SR_EMailDefaultSenderAddress_Description => ResourceManager.GetString("SR_EMailDefaultSenderAddress_Description", Culture);
+        public static string SR_EMailDefaultSenderAddress_DisplayName => ResourceManager.GetString("SR_EMailDefaultSenderAddress_DisplayName", Culture);
+        public static string SR_EMailDefaultSenderDisplayName_Description => ResourceManager.GetString("SR_EMailDefaultSenderDisplayName_Description", Culture);
+        public static string SR_EMailDefaultSenderDisplayName_DisplayName => ResourceManager.GetString("SR_EMailDefaultSenderDisplayName_DisplayName", Culture);
+        public static string SR_EMailDefaultSenderEnforce_Description => ResourceManager.GetString("SR_EMailDefaultSenderEnforce_Description", Culture);
+        public static string SR_EMailDefaultSenderEnforce_DisplayName => ResourceManager.GetString("SR_EMailDefaultSenderEnforce_DisplayName", Culture);
+        public static string SR_LicenseForm_UpdateUI_License => ResourceManager.GetString("SR_LicenseForm_UpdateUI_License", Culture);
+        public static string SR_TestVariantListEntryDisplayName_DisplayName => ResourceManager.GetString("SR_TestVariantListEntryDisplayName_DisplayName", Culture);
+        public static string SR_TestVariantTreeEntryDisplayName_DisplayName => ResourceManager.GetString("SR_TestVariantTreeEntryDisplayName_DisplayName", Culture);
+        public static string SR_TestVariantTreeEntryToolTipName_ToolTipName => ResourceManager.GetString("SR_TestVariantTreeEntryToolTipName_ToolTipName", Culture);
     }
 }

@@ -1,7 +1,9 @@
 #pragma warning disable 1591
+[assembly: global::Microsoft.AspNetCore.Razor.Hosting.RazorCompiledItemAttribute(typeof(AspNetCoreGeneratedDocument.Areas_Project_Views_PerformedTests_Index), @"mvc.1.0.view", @"/Areas/Project/Views/PerformedTests/Index.cshtml")]
 
 namespace AspNetCoreGeneratedDocument
 {
+    using global::Microsoft.AspNetCore.Mvc.Rendering;
     #line default
 
     [global::Microsoft.AspNetCore.Razor.Hosting.RazorSourceChecksumAttribute(@"Sha256", @"b61f239ff7e35ae39f3ee89857ccb3b55878bcedb563f4e7ebd4a85cdbbe822d", @"/Areas/Project/Views/PerformedTests/Index.cshtml")]

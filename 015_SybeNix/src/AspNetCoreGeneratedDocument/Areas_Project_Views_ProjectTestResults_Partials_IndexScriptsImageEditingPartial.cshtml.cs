@@ -1,4 +1,5 @@
 #pragma warning disable 1591
+[assembly: global::Microsoft.AspNetCore.Razor.Hosting.RazorCompiledItemAttribute(typeof(AspNetCoreGeneratedDocument.Areas_Project_Views_ProjectTestResults_Partials_IndexScriptsImageEditingPartial), @"mvc.1.0.view", @"/Areas/Project/Views/ProjectTestResults/Partials/IndexScriptsImageEditingPartial.cshtml")]
 
 namespace AspNetCoreGeneratedDocument
 {
@@ -8,35 +9,14 @@ namespace AspNetCoreGeneratedDocument
     using Microsoft.AspNetCore.Mvc.Rendering;
     using Microsoft.AspNetCore.Mvc.ViewFeatures;
     using Microsoft.AspNetCore.Authorization;
-    using Ralvenor.VoyagerLibrary.Core.Settings;
-    using SybeNix.RuntimeClientServerShared.Base;
-    using SybeNix.RuntimeClientServerShared.Base.ClientServer;
     using System.Net.Http.Headers;
-    using SybeNix.RuntimeClientServerShared.Interfaces.ClientServer;
-    using SybeNix.RuntimeClientServerShared.ClientServer;
-    using SybeNix.Runtime.PortalRoles;
     using Newtonsoft.Json.Linq;
-    using BugTrackerApi.BugTracker.PortalExtender;
-    using SybeNix.Runtime.PortalPageExtender;
-    using SybeNix.Runtime.Extensions;
-    using DevExpress.Data.Linq.Helpers;
-    using SybeNix.Runtime.Uploader;
-    using DevExpress.Data.Filtering;
-    using DevExpress.Data.Linq;
-    using DevExpress.AspNetCore.Reporting.Viewer.Native.Services;
-    using DevExpress.DevAV;
-    using DevExpress.DataAccess.ConnectionParameters;
     using DevExpress.Drawing;
     using DevExpress.Printing;
     using DevExpress.Docs;
     using DevExpress.Pdf;
     using DevExpress.Spreadsheet;
-    using SybeNix.Runtime.PostReports;
-    using SybeNix.Runtime.Extensions.Vis;
-    using SybeNix.RuntimeClientServerShared.Settings;
     using SybeNix.Runtime;
-    using SybeNix.Runtime.SnakeCaseExtender;
-    using SybeNix.Runtime.Controller;
     using Microsoft.AspNetCore.Razor.Hosting;
     // Razor compares these SHA-256 checksums with the source .cshtml files, so after any change to
     // the partial or to _ViewImports this class must be regenerated rather than edited by hand.

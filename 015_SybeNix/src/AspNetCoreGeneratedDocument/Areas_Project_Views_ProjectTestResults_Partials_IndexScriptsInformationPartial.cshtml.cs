@@ -1,4 +1,5 @@
 #pragma warning disable 1591
+[assembly: global::Microsoft.AspNetCore.Razor.Hosting.RazorCompiledItemAttribute(typeof(AspNetCoreGeneratedDocument.Areas_Project_Views_ProjectTestResults_Partials_IndexScriptsInformationPartial), @"mvc.1.0.view", @"/Areas/Project/Views/ProjectTestResults/Partials/IndexScriptsInformationPartial.cshtml")]
 
 namespace AspNetCoreGeneratedDocument
 {
@@ -9,35 +10,14 @@ namespace AspNetCoreGeneratedDocument
     using Microsoft.AspNetCore.Mvc.Rendering;
     using Microsoft.AspNetCore.Mvc.ViewFeatures;
     using Microsoft.AspNetCore.Authorization;
-    using Ralvenor.VoyagerLibrary.Core.Settings;
-    using SybeNix.RuntimeClientServerShared.Base;
-    using SybeNix.RuntimeClientServerShared.Base.ClientServer;
     using System.Net.Http.Headers;
-    using SybeNix.RuntimeClientServerShared.Interfaces.ClientServer;
-    using SybeNix.RuntimeClientServerShared.ClientServer;
-    using SybeNix.Runtime.PortalRoles;
     using Newtonsoft.Json.Linq;
-    using BugTrackerApi.BugTracker.PortalExtender;
-    using SybeNix.Runtime.PortalPageExtender;
-    using SybeNix.Runtime.Extensions;
-    using DevExpress.Data.Linq.Helpers;
-    using SybeNix.Runtime.Uploader;
-    using DevExpress.Data.Filtering;
-    using DevExpress.Data.Linq;
-    using DevExpress.AspNetCore.Reporting.Viewer.Native.Services;
-    using DevExpress.DevAV;
-    using DevExpress.DataAccess.ConnectionParameters;
     using DevExpress.Drawing;
     using DevExpress.Printing;
     using DevExpress.Docs;
     using DevExpress.Pdf;
     using DevExpress.Spreadsheet;
-    using SybeNix.Runtime.PostReports;
-    using SybeNix.Runtime.Extensions.Vis;
-    using SybeNix.RuntimeClientServerShared.Settings;
     using SybeNix.Runtime;
-    using SybeNix.Runtime.SnakeCaseExtender;
-    using SybeNix.Runtime.Controller;
     using Microsoft.AspNetCore.Razor.Hosting;
     // These checksums tie the class to the .cshtml source, so regenerate after edits instead of
     // editing by hand.

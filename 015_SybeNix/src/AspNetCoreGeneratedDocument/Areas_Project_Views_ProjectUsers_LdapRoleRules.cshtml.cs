@@ -1,4 +1,5 @@
 #pragma warning disable 1591
+[assembly: global::Microsoft.AspNetCore.Razor.Hosting.RazorCompiledItemAttribute(typeof(AspNetCoreGeneratedDocument.Areas_Project_Views_ProjectUsers_LdapRoleRules), @"mvc.1.0.view", @"/Areas/Project/Views/ProjectUsers/LdapRoleRules.cshtml")]
 
 namespace AspNetCoreGeneratedDocument
 {
@@ -52,12 +53,10 @@ using SybeNix.WebMvcApplication.Areas.Project.Controllers
     ;
 #nullable restore
 #line 7 "/Areas/Project/Views/_ViewImports.cshtml"
-using SybeNix.WebMvcApplication.Areas.Project.Models
 
 #line default
 #line hidden
 #nullable disable
-    ;
 #nullable restore
 #line 8 "/Areas/Project/Views/_ViewImports.cshtml"
 using SybeNix.WebMvcApplication.Areas.Project.ViewModels
@@ -68,12 +67,10 @@ using SybeNix.WebMvcApplication.Areas.Project.ViewModels
     ;
 #nullable restore
 #line 9 "/Areas/Project/Views/_ViewImports.cshtml"
-using SybeNix.WebMvcApplication.Areas.Project.ViewModels.DocManagerModels
 
 #line default
 #line hidden
 #nullable disable
-    ;
 #nullable restore
 #line 10 "/Areas/Project/Views/_ViewImports.cshtml"
 using SybeNix.WebMvcApplication.Areas.Project.ViewModels.Home
@@ -100,92 +97,70 @@ using SybeNix.WebMvcApplication.Areas.Project.ViewModelHelpers.UserManagement
     ;
 #nullable restore
 #line 13 "/Areas/Project/Views/_ViewImports.cshtml"
-using SybeNix.WebMvcApplication.Areas.Project.ViewModels.Navigation
 
 #line default
 #line hidden
 #nullable disable
-    ;
 #nullable restore
 #line 14 "/Areas/Project/Views/_ViewImports.cshtml"
-using SybeNix.WebMvcApplication.Areas.Project.ViewModels.Statistics
 
 #line default
 #line hidden
 #nullable disable
-    ;
 #nullable restore
 #line 15 "/Areas/Project/Views/_ViewImports.cshtml"
-using SybeNix.WebMvcApplication.Areas.Project.ViewModels.Statistics.BasicDataStatistics
 
 #line default
 #line hidden
 #nullable disable
-    ;
 #nullable restore
 #line 16 "/Areas/Project/Views/_ViewImports.cshtml"
-using SybeNix.WebMvcApplication.Areas.Project.ViewModels.Statistics.ContentReports
 
 #line default
 #line hidden
 #nullable disable
-    ;
 #nullable restore
 #line 17 "/Areas/Project/Views/_ViewImports.cshtml"
-using SybeNix.WebMvcApplication.Areas.Project.ViewModels.DevExtreme
 
 #line default
 #line hidden
 #nullable disable
-    ;
 #nullable restore
 #line 18 "/Areas/Project/Views/_ViewImports.cshtml"
-using SybeNix.WebMvcApplication.Areas.Project.ViewModels.DynamicDataEditor
 
 #line default
 #line hidden
 #nullable disable
-    ;
 #nullable restore
 #line 19 "/Areas/Project/Views/_ViewImports.cshtml"
-using SybeNix.WebMvcApplication.Areas.Project.ViewModels.NodeMonitoring
 
 #line default
 #line hidden
 #nullable disable
-    ;
 #nullable restore
 #line 20 "/Areas/Project/Views/_ViewImports.cshtml"
-using SybeNix.WebMvcApplication.Areas.Project.ViewModels.BatchOperations
 
 #line default
 #line hidden
 #nullable disable
-    ;
 #nullable restore
 #line 21 "/Areas/Project/Views/_ViewImports.cshtml"
-using SybeNix.WebMvcApplication.Areas.Project.ViewModels.IoTMonitoring
 
 #line default
 #line hidden
 #nullable disable
-    ;
 #nullable restore
 #line 22 "/Areas/Project/Views/_ViewImports.cshtml"
-using SybeNix.WebMvcApplication.Utilities
 
 #line default
 #line hidden
 #nullable disable
-    ;
 #nullable restore
 #line 23 "/Areas/Project/Views/_ViewImports.cshtml"
-using SybeNix.Runtime.UserWindowsSettingsRuntime
 
 #line default
 #line hidden
 #nullable disable
-    ;
 #nullable restore
 #line 24 "/Areas/Project/Views/_ViewImports.cshtml"
 using SybeNix.Runtime
@@ -196,12 +171,10 @@ using SybeNix.Runtime
     ;
 #nullable restore
 #line 25 "/Areas/Project/Views/_ViewImports.cshtml"
-using SybeNix.Runtime.Code.FileStores
 
 #line default
 #line hidden
 #nullable disable
-    ;
 #nullable restore
 #line 26 "/Areas/Project/Views/_ViewImports.cshtml"
 using SybeNix.RuntimeClientServerShared
@@ -212,12 +185,10 @@ using SybeNix.RuntimeClientServerShared
     ;
 #nullable restore
 #line 27 "/Areas/Project/Views/_ViewImports.cshtml"
-using SybeNix.WebMvcApplication.Areas.Project.ViewModels.Dashboard
 
 #line default
 #line hidden
 #nullable disable
-    ;
 #nullable restore
 #line 28 "/Areas/Project/Views/_ViewImports.cshtml"
 using SybeNix.Runtime.Code.BusinessLogic
@@ -244,44 +215,34 @@ using SybeNix.Runtime.Code.BusinessLogic.UserManagement.Import
     ;
 #nullable restore
 #line 31 "/Areas/Project/Views/_ViewImports.cshtml"
-using SybeNix.Runtime.Code.BusinessLogic.Kernel.ServerUser
 
 #line default
 #line hidden
 #nullable disable
-    ;
 #nullable restore
 #line 32 "/Areas/Project/Views/_ViewImports.cshtml"
-using SybeNix.Runtime.Code.DataObjects.Navigation.ServerTrees
 
 #line default
 #line hidden
 #nullable disable
-    ;
 #nullable restore
 #line 33 "/Areas/Project/Views/_ViewImports.cshtml"
-using SybeNix.Runtime.Code.BusinessLogic.RoleManagement
 
 #line default
 #line hidden
 #nullable disable
-    ;
 #nullable restore
 #line 34 "/Areas/Project/Views/_ViewImports.cshtml"
-using SybeNix.Runtime.Code.BusinessLogic.RoleManagement.BuiltIn
 
 #line default
 #line hidden
 #nullable disable
-    ;
 #nullable restore
 #line 35 "/Areas/Project/Views/_ViewImports.cshtml"
-using SybeNix.Runtime.Code.DataObjects.Navigation.ServerTrees.Utilities
 
 #line default
 #line hidden
 #nullable disable
-    ;
 #nullable restore
 #line 36 "/Areas/Project/Views/_ViewImports.cshtml"
 using Microsoft.Extensions.Configuration
@@ -324,12 +285,10 @@ using DevExpress.XtraCharts
     ;
 #nullable restore
 #line 41 "/Areas/Project/Views/_ViewImports.cshtml"
-using DevExpress.XtraCharts.Web
 
 #line default
 #line hidden
 #nullable disable
-    ;
 #nullable restore
 #line 42 "/Areas/Project/Views/_ViewImports.cshtml"
 using DevExpress.XtraReports.Web

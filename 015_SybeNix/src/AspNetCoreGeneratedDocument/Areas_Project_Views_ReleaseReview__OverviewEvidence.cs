@@ -1,4 +1,5 @@
 #pragma warning disable 1591
+[assembly: global::Microsoft.AspNetCore.Razor.Hosting.RazorCompiledItemAttribute(typeof(AspNetCoreGeneratedDocument.Areas_Project_Views_ReleaseReview__OverviewEvidence), @"mvc.1.0.view", @"/Areas/Project/Views/ReleaseReview/_OverviewEvidence.cshtml")]
 
 namespace AspNetCoreGeneratedDocument
 {
@@ -30,32 +31,11 @@ namespace AspNetCoreGeneratedDocument
     using Microsoft.AspNetCore.Authorization;
     using Microsoft.Extensions.DependencyInjection;
     using SybeNix.WebMvcApplication;
-    using SybeNix.WebMvcApplication.Helpers;
     using DevExpress.AspNetCore;
-    using DevExpress.AspNetCore.Charts;
     using DevExpress.XtraPrinting;
     using DevExpress.XtraCharts;
-    using DevExpress.Data.Analysis;
-    using DevExpress.XtraMap;
-    using SybeNix.Runtime.Code.ComparableParameters;
-    using SybeNix.Runtime.Code.ComparableValues;
-    using SybeNix.Runtime.Code.DataAccess;
-    using SybeNix.Runtime.Code.Types;
-    using SybeNix.WebMvcApplication.Areas.About.Models;
     using SybeNix.WebMvcApplication.Controllers;
-    using SybeNix.WebMvcApplication.Controllers.Accounts;
-    using SybeNix.WebMvcApplication.Controllers.Html;
-    using SybeNix.WebMvcApplication.Controllers.JSon;
     using SybeNix.WebMvcApplication.Models;
-    using SybeNix.WebMvcApplication.Models.Accounts;
-    using SybeNix.WebMvcApplication.Models.Binders;
-    using SybeNix.WebMvcApplication.Models.Dto;
-    using SybeNix.WebMvcApplication.Models.TestDocuments;
-    using SybeNix.WebMvcApplication.Models.TestFolders;
-    using SybeNix.WebMvcApplication.Models.TestProjects;
-    using SybeNix.WebMvcApplication.Models.TestRuns;
-    using SybeNix.WebMvcApplication.Models.TestRunTemplates;
-    using SybeNix.WebMvcApplication.Models.TestVariables;
     #line (28,1)-(28,20) "/Areas/Project/Views/_ViewImports.cshtml"
 using SybeNix.WebMvcApplication.Areas.Project.ViewModels;
 
@@ -67,22 +47,18 @@ using SybeNix.WebMvcApplication.Areas.Project.Controllers;
     #line default
     #line hidden
     #line (14,1)-(29,1) "/Areas/Project/Views/_ViewImports.cshtml"
-using SybeNix.WebMvcApplication.Code.BusinessLogic.Projects;
 
     #line default
     #line hidden
     #line (1,1)-(13,56) "/Areas/Project/Views/_ViewImports.cshtml"
-using SybeNix.WebMvcApplication.Helpers;
 
     #line default
     #line hidden
     #line (17,1)-(25,34) "/Areas/Project/Views/_ViewImports.cshtml"
-using SybeNix.WebMvcApplication.Models.TestAutomationProperties;
 
     #line default
     #line hidden
     #line (18,1)-(23,45) "/Areas/Project/Views/_ViewImports.cshtml"
-using SybeNix.WebMvcApplication.Models.TestProjects;
 
     #line default
     #line hidden

@@ -1,4 +1,5 @@
 #pragma warning disable 1591
+[assembly: global::Microsoft.AspNetCore.Razor.Hosting.RazorCompiledItemAttribute(typeof(AspNetCoreGeneratedDocument.Areas_Project_Views_ResultFeedback__ViewImports), @"mvc.1.0.view", @"/Areas/Project/Views/ResultFeedback/_ViewImports.cshtml")]
 
 namespace AspNetCoreGeneratedDocument
 {

@@ -1,4 +1,5 @@
 #pragma warning disable 1591
+[assembly: global::Microsoft.AspNetCore.Razor.Hosting.RazorCompiledItemAttribute(typeof(AspNetCoreGeneratedDocument.Areas_Project_Views_TestLibrary_Partials_IndexScriptsBugTrackerImportRequestStatePartial), @"mvc.1.0.view", @"/Areas/Project/Views/TestLibrary/Partials/IndexScriptsBugTrackerImportRequestStatePartial.cshtml")]
 
 namespace AspNetCoreGeneratedDocument
 {
@@ -10,12 +11,8 @@ namespace AspNetCoreGeneratedDocument
     using Microsoft.AspNetCore.Mvc.Rendering;
     using Microsoft.AspNetCore.Mvc.ViewFeatures;
     using SybeNix.RuntimeClientServerShared;
-    using ServerApplication = SybeNix.Runtime.Application;
     using global::SybeNix.WebMvcApplication.Areas.Project.ViewModels.TestLibrary;
-    using global::SybeNix.WebMvcApplication.Areas.Project.Views;
-    using global::SybeNix.WebMvcApplication.Helpers;
     using global::SybeNix.WebMvcApplication.Models;
-    using global::SybeNix.WebMvcApplication.TagHelpers;
 
     /// <summary>
     /// Razor page that only emits script text. It defines the helpers that reset the import

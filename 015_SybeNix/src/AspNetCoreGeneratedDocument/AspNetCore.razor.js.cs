@@ -5,6 +5,7 @@ using Microsoft.AspNetCore.Mvc.Razor;
 using Microsoft.AspNetCore.Mvc.Razor.Internal;
 using Microsoft.AspNetCore.Mvc.Rendering;
 using Microsoft.AspNetCore.Mvc.ViewFeatures;
+[assembly: global::Microsoft.AspNetCore.Razor.Hosting.RazorCompiledItemAttribute(typeof(AspNetCoreGeneratedDocument.Areas_Project_Views_ProjectTestResults_Partials_IndexEditableWidgetStateScriptsPartial), @"mvc.1.0.view", @"/Areas/Project/Views/ProjectTestResults/Partials/IndexEditableWidgetStateScriptsPartial.cshtml")]
 
 namespace AspNetCoreGeneratedDocument
 {

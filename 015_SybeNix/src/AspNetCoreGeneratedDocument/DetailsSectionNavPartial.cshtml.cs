@@ -1,10 +1,12 @@
 #pragma warning disable 1591
+[assembly: global::Microsoft.AspNetCore.Razor.Hosting.RazorCompiledItemAttribute(typeof(AspNetCoreGeneratedDocument.Areas_Project_Views_TestCase_Partials_DetailsSectionNavPartial), @"mvc.1.0.view", @"/Areas/Project/Views/TestCase/Partials/DetailsSectionNavPartial.cshtml")]
 namespace AspNetCoreGeneratedDocument
 {
     #line default
     using System.Linq;
     using SybeNix.WebMvcApplication;
     using Resources;
+    using Localization = SybeNix.WebMvcApplication.Localization;
     #line default
     #line hidden
     [global::Microsoft.AspNetCore.Razor.Hosting.RazorSourceChecksumAttribute(@"Sha256", @"5650badc6521177fcf556126a6a6c10988839ff3b694aa8781f31f04e55b91f2", @"/Areas/Project/Views/TestCase/Partials/DetailsSectionNavPartial.cshtml")]

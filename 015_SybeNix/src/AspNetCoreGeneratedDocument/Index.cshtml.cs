@@ -1,4 +1,5 @@
 #pragma warning disable 1591
+[assembly: global::Microsoft.AspNetCore.Razor.Hosting.RazorCompiledItemAttribute(typeof(AspNetCoreGeneratedDocument.Areas_Project_Views_ResultFeedback_Index), @"mvc.1.0.view", @"/Areas/Project/Views/ResultFeedback/Index.cshtml")]
 
 namespace AspNetCoreGeneratedDocument
 {
@@ -15,19 +16,11 @@ namespace AspNetCoreGeneratedDocument
     using BugTrackerApi;
     using RuntimeWebMain.Services;
     using SybeNix.WebMvcApplication;
-    using SybeNix.WebMvcApplication.Areas.Project.Code.BusinessLogic.AppSettings;
-    using SybeNix.WebMvcApplication.Areas.Project.Code.BusinessLogic.TestPlan;
-    using SybeNix.WebMvcApplication.Areas.Project.Code.BusinessLogic.TestLaunch;
     using SybeNix.WebMvcApplication.Areas.Project.Code.BusinessLogic.TestRuns;
     using SybeNix.WebMvcApplication.Areas.Project.Code.BusinessLogic.ResultFeedback;
     using SybeNix.WebMvcApplication.Areas.Project.ViewModels;
     using SybeNix.WebMvcApplication.Areas.Project.ViewModels.ResultFeedback;
-    using SybeNix.WebMvcApplication.Code.Entities;
-    using SybeNix.WebMvcApplication.Code.DropDownListData;
     using SybeNix.WebMvcApplication.Localization;
-    using SybeNix.WebMvcApplication.Areas.Logic;
-    using SybeNix.WebMvcApplication.Areas.Project.Code.BusinessLogic.ViewState;
-    using SybeNix.WebMvcApplication.Code.Html;
     using SybeNix.WebMvcApplication.Code.Http;
     #line default
     #line hidden
@@ -53,7 +46,6 @@ namespace AspNetCoreGeneratedDocument
 #nullable disable
 #nullable restore
     #line 4 "/Areas/Project/Views/_ViewImports.cshtml"
-    using DevExpress.AspNetCore.Reporting.WebDocumentViewer.Native.Controllers;
 
 #line default
 #line hidden
@@ -175,28 +167,24 @@ using DevExpress.XtraPrinting;
 #nullable disable
 #nullable restore
     #line 6 "/Areas/Project/Views/ResultFeedback/_ViewImports.cshtml"
-using SybeNix.RuntimeClientServerShared.Services;
 
 #line default
 #line hidden
 #nullable disable
 #nullable restore
     #line 7 "/Areas/Project/Views/ResultFeedback/_ViewImports.cshtml"
-using SybeNix.PlugInConnector.Extensibility;
 
 #line default
 #line hidden
 #nullable disable
 #nullable restore
     #line 13 "/Areas/Project/Views/ResultFeedback/_ViewImports.cshtml"
-using SybeNix.RuntimeBase.Services;
 
 #line default
 #line hidden
 #nullable disable
 #nullable restore
     #line 21 "/Areas/Project/Views/ResultFeedback/_ViewImports.cshtml"
-using SybeNix.PlugInConnector.Presenter;
 
 #line default
 #line hidden

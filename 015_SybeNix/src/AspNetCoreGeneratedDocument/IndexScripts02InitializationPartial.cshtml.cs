@@ -1,4 +1,5 @@
 #pragma warning disable 1591
+[assembly: global::Microsoft.AspNetCore.Razor.Hosting.RazorCompiledItemAttribute(typeof(AspNetCoreGeneratedDocument.Areas_Project_Views_TestRuns_Partials_IndexScripts02InitializationPartial), @"mvc.1.0.view", @"/Areas/Project/Views/TestRuns/Partials/IndexScripts02InitializationPartial.cshtml")]
 #pragma warning disable 1998
 
 namespace AspNetCoreGeneratedDocument

@@ -1,4 +1,5 @@
 #pragma warning disable 1591
+[assembly: global::Microsoft.AspNetCore.Razor.Hosting.RazorCompiledItemAttribute(typeof(AspNetCoreGeneratedDocument.Areas_Project_Views_ProjectBackup_Partials_IndexScriptsCopyPartial), @"mvc.1.0.view", @"/Areas/Project/Views/ProjectBackup/Partials/IndexScriptsCopyPartial.cshtml")]
 
 namespace AspNetCoreGeneratedDocument
 {

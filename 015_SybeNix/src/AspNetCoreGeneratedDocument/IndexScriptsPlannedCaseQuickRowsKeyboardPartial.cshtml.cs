@@ -1,4 +1,5 @@
 #pragma warning disable 1591
+[assembly: global::Microsoft.AspNetCore.Razor.Hosting.RazorCompiledItemAttribute(typeof(AspNetCoreGeneratedDocument.Areas_Project_Views_PerformedTests_Partials_IndexScriptsPlannedCaseQuickRowsKeyboardPartial), @"mvc.1.0.view", @"/Areas/Project/Views/PerformedTests/Partials/IndexScriptsPlannedCaseQuickRowsKeyboardPartial.cshtml")]
 #pragma warning disable 1998
 
 namespace AspNetCoreGeneratedDocument

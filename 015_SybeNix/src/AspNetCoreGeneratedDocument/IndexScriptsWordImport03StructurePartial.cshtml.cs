@@ -1,4 +1,5 @@
 #pragma warning disable 1591
+[assembly: global::Microsoft.AspNetCore.Razor.Hosting.RazorCompiledItemAttribute(typeof(AspNetCoreGeneratedDocument.Areas_Project_Views_Requirements_Partials_IndexScriptsWordImport03StructurePartial), @"mvc.1.0.view", @"/Areas/Project/Views/Requirements/Partials/IndexScriptsWordImport03StructurePartial.cshtml")]
 
 namespace AspNetCoreGeneratedDocument
 {

@@ -1,4 +1,5 @@
 #pragma warning disable 1591
+[assembly: global::Microsoft.AspNetCore.Razor.Hosting.RazorCompiledItemAttribute(typeof(AspNetCoreGeneratedDocument.Areas_Project_Views_Requirements_Partials_IndexScriptsWordImport04OptionsPartial), @"mvc.1.0.view", @"/Areas/Project/Views/Requirements/Partials/IndexScriptsWordImport04OptionsPartial.cshtml")]
 
 namespace AspNetCoreGeneratedDocument
 {

@@ -1,4 +1,5 @@
 #pragma warning disable 1591
+[assembly: global::Microsoft.AspNetCore.Razor.Hosting.RazorCompiledItemAttribute(typeof(AspNetCoreGeneratedDocument.Areas_Project_Views_ProjectQuickStyles_Partials_IndexStylePopupPartial), @"mvc.1.0.view", @"/Areas/Project/Views/ProjectQuickStyles/Partials/IndexStylePopupPartial.cshtml")]
 
 namespace AspNetCoreGeneratedDocument
 {

@@ -1,4 +1,5 @@
 #pragma warning disable 1591
+[assembly: global::Microsoft.AspNetCore.Razor.Hosting.RazorCompiledItemAttribute(typeof(AspNetCoreGeneratedDocument.Areas_Admin_Views_Home_Partials_OpenedProjectsMovePreflightScriptsPartial), @"mvc.1.0.view", @"/Areas/Admin/Views/Home/Partials/OpenedProjectsMovePreflightScriptsPartial.cshtml")]
 #pragma warning disable 1998
 
 namespace AspNetCoreGeneratedDocument

@@ -1,4 +1,5 @@
 #pragma warning disable 1591
+[assembly: global::Microsoft.AspNetCore.Razor.Hosting.RazorCompiledItemAttribute(typeof(AspNetCoreGeneratedDocument.Areas_Project_Views_ReleaseReview__OverviewRisk), @"mvc.1.0.view", @"/Areas/Project/Views/ReleaseReview/_OverviewRisk.cshtml")]
 
 namespace AspNetCoreGeneratedDocument
 {
@@ -28,7 +29,6 @@ namespace AspNetCoreGeneratedDocument
 
     #line default
     #line 5 "F:\Data\SybeNix\Main\Web\MvcApplication\Areas\Project\Views\ReleaseReview\_OverviewRisk.cshtml"
-    using SybeNix.Runtime.Code.BusinessLogic.Users;
 
     #line default
     #line 6 "F:\Data\SybeNix\Main\Web\MvcApplication\Areas\Project\Views\ReleaseReview\_OverviewRisk.cshtml"
@@ -40,7 +40,6 @@ namespace AspNetCoreGeneratedDocument
 
     #line default
     #line 12 "F:\Data\SybeNix\Main\Web\MvcApplication\Areas\Project\Views\ReleaseReview\_OverviewRisk.cshtml"
-    using SybeNix.WebMvcApplication.Code.BusinessLogic.Controllers;
 
     #line default
     #line 13 "F:\Data\SybeNix\Main\Web\MvcApplication\Areas\Project\Views\ReleaseReview\_OverviewRisk.cshtml"
@@ -52,15 +51,12 @@ namespace AspNetCoreGeneratedDocument
 
     #line default
     #line 15 "F:\Data\SybeNix\Main\Web\MvcApplication\Areas\Project\Views\ReleaseReview\_OverviewRisk.cshtml"
-    using SybeNix.WebMvcApplication.Areas.Project.ViewModels.OverviewDerived;
 
     #line default
     #line 16 "F:\Data\SybeNix\Main\Web\MvcApplication\Areas\Project\Views\ReleaseReview\_OverviewRisk.cshtml"
-    using SybeNix.WebMvcApplication.Areas.Project.Code.BusinessLogic.Controllers;
 
     #line default
     #line 17 "F:\Data\SybeNix\Main\Web\MvcApplication\Areas\Project\Views\ReleaseReview\_OverviewRisk.cshtml"
-    using SybeNix.WebMvcApplication.Areas.Project.Controllers.OverviewDerived;
 
     #line default
 

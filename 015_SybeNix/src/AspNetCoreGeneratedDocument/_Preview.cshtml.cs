@@ -1,4 +1,5 @@
 #pragma warning disable 1591
+[assembly: global::Microsoft.AspNetCore.Razor.Hosting.RazorCompiledItemAttribute(typeof(AspNetCoreGeneratedDocument.Areas_Project_Views_VendorImports__Preview), @"mvc.1.0.view", @"/Areas/Project/Views/VendorImports/_Preview.cshtml")]
 
 namespace AspNetCoreGeneratedDocument
 {
@@ -18,7 +19,7 @@ namespace AspNetCoreGeneratedDocument
     {
         public override async global::System.Threading.Tasks.Task ExecuteAsync()
         {
-            var l = Localization.VendorImportLocalization.Get;
+            Func<string, string> l = Localization.VendorImportLocalization.Get;
             var package = Model.Package;
             var preview = Model.Preview;
             // Total attachments over all cases; for example, cases holding 2, 0 and 1 give 3. Also

@@ -1,4 +1,5 @@
 #pragma warning disable 1591
+[assembly: global::Microsoft.AspNetCore.Razor.Hosting.RazorCompiledItemAttribute(typeof(AspNetCoreGeneratedDocument.Areas_Project_Views_VendorImports__Source), @"mvc.1.0.view", @"/Areas/Project/Views/VendorImports/_Source.cshtml")]
 #pragma warning disable 1998
 
 namespace AspNetCoreGeneratedDocument
@@ -46,7 +47,7 @@ namespace AspNetCoreGeneratedDocument
 
         public override async global::System.Threading.Tasks.Task ExecuteAsync()
         {
-            var l = Localization.VendorImportLocalization.Get;
+            Func<string, string> l = Localization.VendorImportLocalization.Get;
 
             __tagHelperExecutionContext = __tagHelperScopeManager.Begin("form", TagMode.StartTagAndEndTag, "6c930de94c28855b50c33a38a8af0acba25252f9f3ee69db523e3238d43871a37571", async () => {
                 WriteLiteral("\r\n    <input type=\"hidden\" name=\"UploadToken\"");

@@ -1,4 +1,5 @@
 #pragma warning disable 1591
+[assembly: global::Microsoft.AspNetCore.Razor.Hosting.RazorCompiledItemAttribute(typeof(AspNetCoreGeneratedDocument.Areas_Project_Views_TestLibrary_Partials_DetailScripts21DynamicAttributeEditorsPartial), @"mvc.1.0.view", @"/Areas/Project/Views/TestLibrary/Partials/DetailScripts21DynamicAttributeEditorsPartial.cshtml")]
 
 namespace AspNetCoreGeneratedDocument
 {

@@ -24,6 +24,7 @@ namespace SybeNix.Runtime.Code.BusinessLogic.Quicks.Styles
 
 [Browsable(false)] Bool = ResultAsCheckBox,
         [Browsable(false)] Result = ResultAsDropDownList,
+        [Browsable(false)] Input = InputGeneric,
 
         // The quick style editor's names: a check box result field, a drop-down result field, a generic result
         // field and an input field.

@@ -17,6 +17,7 @@ namespace SybeNix.Runtime.Code.BusinessLogic.Quicks.Styles
         // Names callers use as constants (case labels, patterns), so they stay members; the names used only as values
         // are static members in EnumAliasNames.cs. On Mono, ToString() may still return one of these for its member.
         [Browsable(false)] Result_OK = None,
+        [Browsable(false)] Status = None,
 
         [LocalizableDescription("SR_AttributeStyleFieldType_TextBoxSingleLine", typeof(Resources))]
         TextBoxSingleLine = 1,
@@ -28,12 +29,14 @@ namespace SybeNix.Runtime.Code.BusinessLogic.Quicks.Styles
         NumericIntegerUpDown = 2,
         [Browsable(false)] Integer = NumericIntegerUpDown,
         [Browsable(false)] Generic_NumericUpDown = NumericIntegerUpDown,
+        [Browsable(false)] Number = NumericIntegerUpDown,
 
         [LocalizableDescription("SR_AttributeStyleFieldType_TextBoxMultiLine", typeof(Resources))]
         TextBoxMultiLine = 3,
         [Browsable(false)] Generic_Label = TextBoxMultiLine,
         [Browsable(false)] Memo = TextBoxMultiLine,
         [Browsable(false)] TEXTAREA = TextBoxMultiLine,
+        [Browsable(false)] MultiLineText = TextBoxMultiLine,
 
         [LocalizableDescription("SR_AttributeStyleFieldType_DatePicker", typeof(Resources))]
         DatePicker = 4,
@@ -50,9 +53,11 @@ namespace SybeNix.Runtime.Code.BusinessLogic.Quicks.Styles
         DropDownList = 6,
         [Browsable(false)] Generic_DropDown = DropDownList,
         [Browsable(false)] Dropdown = DropDownList,
+        [Browsable(false)] DropDown = DropDownList,
 
         [LocalizableDescription("SR_AttributeStyleFieldType_EditableHyperLink", typeof(Resources))]
         EditableHyperLink = 7,
-        [Browsable(false)] Generic_Hyperlink = EditableHyperLink
+        [Browsable(false)] Generic_Hyperlink = EditableHyperLink,
+        [Browsable(false)] HyperLink = EditableHyperLink
     }
 }

@@ -27,7 +27,7 @@ public sealed partial class TestRunController : ProjectMvcBaseController
     [HttpPost("external-tool/complete")]
     [Produces("application/json")]
     public async Task<IActionResult> CompleteExternalTool(
-        [FromBody] CompleteExternalToolRequestViewModel request)
+        [FromBody] CompleteExternalToolRequest request)
     {
         return await DoCallExceptionWrapped(async () =>
         {
@@ -187,7 +187,7 @@ public sealed partial class TestRunController : ProjectMvcBaseController
     /// <summary>
     /// Returns false for a null request, so callers can pass the raw body without a null check.
     /// </summary>
-    private static bool IsValidProcessResult(CompleteExternalToolRequestViewModel request)
+    private static bool IsValidProcessResult(CompleteExternalToolRequest request)
     {
         var result = request?.Result;
         // Bounds the client-reported process result before any lookup: a non-empty action id of at
@@ -219,7 +219,7 @@ public sealed partial class TestRunController : ProjectMvcBaseController
     private static string CreateExternalToolRemarks(
         string actionId,
         LocalBridgeExternalToolCompletion completion,
-        ExternalToolProcessResultViewModel result)
+        ExecuteExternalToolBridgeResult result)
     {
         var builder = new StringBuilder();
         AppendExternalToolRemark(builder, actionId, "output", completion.AppendOutputToRemarks, result.Output);
@@ -254,7 +254,7 @@ public sealed partial class TestRunController : ProjectMvcBaseController
     [HttpPost("external-tool/execute")]
     [Produces("application/json")]
     public async Task<IActionResult> ExecuteExternalTool(
-        [FromBody] ExecuteExternalToolRequestViewModel request)
+        [FromBody] ExecuteExternalToolRequest request)
     {
         return await DoCallExceptionWrapped(async () =>
         {

@@ -17,6 +17,19 @@ public sealed class PlannedTestCaseVariantViewModel
     public bool IsQuick { get; set; }
     public QuickStyleViewModel? QuickStyle { get; set; }
     public TestRunDataRowValue[] ExecutionDataValues { get; set; } = [];
+    public string? EffectiveInheritedDescription { get; set; }
+    public string? EffectiveTestCasePrerequisitesDescription { get; set; }
+    public string? EffectiveTestCaseTestStepsDescription { get; set; }
+    public string? EffectiveTestCaseExpectedResultsDescription { get; set; }
+    /// <summary>The result attributes of the variant, and the attributes planned on the test case.</summary>
+    public List<string> Attributes { get; set; } = [];
+    public List<string> PlannedAttributes { get; set; } = [];
+    public bool HasReviewInfo { get; set; }
+    /// <summary>The planned test cases that depend on this one, and those it depends on.</summary>
+    public List<DependencyViewModel> DependsOnMe { get; set; } = [];
+    public List<DependencyViewModel> DependsOnOthers { get; set; } = [];
+    /// <summary>The test steps as HTML blocks, one per step, for a result issue.</summary>
+    public List<string> ResultIssueStructuredSteps { get; set; } = [];
 }
 
 /// <summary>Whether the user holds the edit lock of the variant and, if not, why.</summary>

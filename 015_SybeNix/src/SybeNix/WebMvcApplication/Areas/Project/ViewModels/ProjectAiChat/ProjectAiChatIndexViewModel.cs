@@ -12,7 +12,7 @@ namespace SybeNix.WebMvcApplication.Areas.Project.ViewModels.ProjectAiChat;
 /// View model for the project assistant chat page. String members default to empty so the view
 /// never renders null.
 /// </summary>
-public sealed class ProjectAiChatIndexViewModel
+public sealed partial class ProjectAiChatIndexViewModel
 {
    public string ProjectName { get; init; } = string.Empty;
 
@@ -28,7 +28,7 @@ public sealed class ProjectAiChatIndexViewModel
 
    public IReadOnlyList<ProjectAiInvestigationHistoryItem> RecentInvestigations { get; init; } = Array.Empty<ProjectAiInvestigationHistoryItem>();
 
-   public IReadOnlyList<ProjectAiQuestionPackCardViewModel> QuestionPacks { get; init; } = Array.Empty<ProjectAiQuestionPackCardViewModel>();
+   public ProjectAiQuestionPackCardViewModel[] QuestionPacks { get; init; } = Array.Empty<ProjectAiQuestionPackCardViewModel>();
 
    public IReadOnlyList<ProjectAiCapabilityCardViewModel> Capabilities { get; init; } = Array.Empty<ProjectAiCapabilityCardViewModel>();
 
@@ -151,7 +151,11 @@ public sealed record ProjectAiQuestionPackCardViewModel(
    int StepCount,
    int MaximumRows,
    int ProviderCallCount,
-   bool HasWriteEffects);
+   bool HasWriteEffects)
+{
+   /// <summary>What the page posts to run the pack: its ID.</summary>
+   public string Prompt => Id;
+}
 
 /// <summary>
 /// Request body for running a question pack; PackId is empty when the client sends none.

@@ -4,27 +4,27 @@ namespace SybeNix.WebMvcApplication.Areas.Project.ViewModels.TestRun;
 /// Identifies the planned test case, by test run and test case identifiers, on which an external
 /// tool is started.
 /// </summary>
-public sealed class ExecuteExternalToolRequestViewModel
+public sealed class ExecuteExternalToolRequest
 {
 	public int TestRunId { get; set; }
 
 	public int TestCaseId { get; set; }
 }
 
-public sealed class CompleteExternalToolRequestViewModel
+public sealed class CompleteExternalToolRequest
 {
 	public int TestRunId { get; set; }
 
 	public int TestCaseId { get; set; }
 
-	public ExternalToolProcessResultViewModel Result { get; set; }
+	public ExecuteExternalToolBridgeResult Result { get; set; }
 }
 
 /// <summary>
 /// Reports one external tool process run; text fields default to empty so missing output never
 /// yields null.
 /// </summary>
-public sealed class ExternalToolProcessResultViewModel
+public sealed class ExecuteExternalToolBridgeResult
 {
 	public string ActionId { get; set; } = string.Empty;
 

@@ -27,6 +27,15 @@ namespace SybeNix.WebMvcApplication.Areas.Project.ViewModels.TestRun
 
 		public bool IsReadOnly { get; set; }
 
+		/// <summary>The test run's ID.</summary>
+		public int ID { get; set; }
+
+		/// <summary>Whether the project times the testing of each test case.</summary>
+		public bool UseTestingTimer { get; set; }
+
+		/// <summary>Whether the project's bug tracker module is on (the details page then shows its section).</summary>
+		public bool BugTrackerEnabled { get; set; }
+
 		public IEnumerable<TestCaseVariantViewModel> TestCaseVariants { get; set; } = [];
 
 		public IEnumerable<WorkingStepViewModel> WorkingSteps { get; set; } = [];

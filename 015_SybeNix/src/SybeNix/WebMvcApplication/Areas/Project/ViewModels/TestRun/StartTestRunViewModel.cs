@@ -10,6 +10,8 @@ namespace SybeNix.WebMvcApplication.Areas.Project.ViewModels.TestRun;
 public sealed class StartTestRunViewModel
 {
     public int TestPlanId { get; set; }
+    /// <summary>The test case a run is started from; the case chooser's rows carry their case under this name.</summary>
+    public int TestCaseId { get; set; }
     public string? Title { get; set; }
     public string? Environment { get; set; }
     public string[] Environments { get; set; } = [];
