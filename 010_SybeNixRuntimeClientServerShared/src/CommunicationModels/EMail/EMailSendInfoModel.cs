@@ -11,4 +11,11 @@ public sealed class EMailSendInfoModel : ClientServerCommunicationToServerBaseMo
     public string MessageSubject { get; set; }
     public string MessageBody { get; set; }
     public EMailAttachmentModel[] Attachments { get; set; }
+
+    /// <summary>
+    /// The sender and the SMTP server; the server takes them from the project's mail settings.
+    /// </summary>
+    public string EMailDefaultSenderAddress { get; set; }
+    public string EMailDefaultSenderDisplayName { get; set; }
+    public EMailSmtpServerModel SmtpServerInformation { get; set; }
 }

@@ -7,6 +7,27 @@ namespace Ralvenor.VoyagerLibrary.Core.Tools.Web
     {
         private readonly List<KeyValuePair<string, string>> _parameters = new List<KeyValuePair<string, string>>();
 
+        public QueryString()
+        {
+        }
+
+        /// <summary>
+        /// With <paramref name="parseParameters"/> the query part of the URL becomes the parameters;
+        /// without, the whole URL is the base part.
+        /// </summary>
+        public QueryString(string url, bool parseParameters = true)
+        {
+            int query = parseParameters ? url.IndexOf('?') : -1;
+            BeforeUrl = query < 0 ? url : url.Substring(0, query);
+            if (query < 0) return;
+            foreach (string pair in url.Substring(query + 1).Split(new[] { '&' }, StringSplitOptions.RemoveEmptyEntries))
+            {
+                int equals = pair.IndexOf('=');
+                SetParameter(Uri.UnescapeDataString(equals < 0 ? pair : pair.Substring(0, equals)),
+                    equals < 0 ? string.Empty : Uri.UnescapeDataString(pair.Substring(equals + 1)));
+            }
+        }
+
         public string BeforeUrl { get; set; }
 
         public QueryString SetParameter(string name, string value)

@@ -21,6 +21,8 @@ public static class AiWindowsSessionBinding
             UserReference = userId.ToString(CultureInfo.InvariantCulture)
         });
 
+    public static void Unbind(IMemoryCaching cache, string sessionId) => cache.RemoveValue(Key(sessionId));
+
     /// <summary>Null for an empty, unknown or expired session.</summary>
     public static AiRequestContext? Resolve(IMemoryCaching cache, string? sessionId) =>
         string.IsNullOrWhiteSpace(sessionId) ? null : cache.GetValue<AiRequestContext>(Key(sessionId));

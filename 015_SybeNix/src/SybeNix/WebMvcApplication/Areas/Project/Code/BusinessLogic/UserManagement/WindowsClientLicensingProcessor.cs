@@ -1,6 +1,8 @@
 using Dapper;
 using Microsoft.Data.Sqlite;
+using System.Globalization;
 using SybeNix.LicensingV05;
+using SybeNix.RuntimeClientServerShared.CommunicationModels.Project;
 using SybeNix.WebMvcApplication.Areas.Admin.Code.BusinessLogic.DatabaseStorage;
 using SybeNix.WebMvcApplication.Areas.Admin.Code.BusinessLogic.Settings;
 
@@ -29,6 +31,47 @@ public sealed class WindowsClientLicensingProcessor(Func<SqliteConnection> datab
         bool expired = license != null && license.LicenseExpireDate > DateTime.MinValue && license.LicenseExpireDate < DateTime.MaxValue
                        && license.LicenseExpireDate.Date < DateTime.Today;
         return license == null || expired ? 0 : Math.Max(0, license.MaxUsers);
+    }
+
+    /// <summary>
+    /// The licence key the Windows clients of this server use, and the day their trial began: the
+    /// first time a client asked.
+    /// </summary>
+    public static Dictionary<string, string> ReadLicenseKey()
+    {
+        string trialStartedDate = AdminDatabaseSettingsManager.GetValue("TrialStartedDate");
+        if (string.IsNullOrEmpty(trialStartedDate))
+        {
+            trialStartedDate = DateTime.Today.ToString("s", CultureInfo.InvariantCulture);
+            AdminDatabaseSettingsManager.SetValue("TrialStartedDate", trialStartedDate);
+        }
+        return new Dictionary<string, string>
+        {
+            ["LicenseKey"] = AdminDatabaseSettingsManager.GetValue("LicenseNumber"),
+            ["TrialStartedDate"] = trialStartedDate
+        };
+    }
+
+    public static void StoreLicenseKey(string licenseKey) => AdminDatabaseSettingsManager.SetValue("LicenseNumber", licenseKey);
+
+    /// <summary>
+    /// The licence figures a client gets when it opens a project; an expired licence makes the
+    /// answer unsuccessful, which the client shows.
+    /// </summary>
+    public ProjectLoadedResultModel ProjectLoaded(string sessionId)
+    {
+        LicenseKeyContent license = LicensingManager.ExtractLicenseKey(AdminDatabaseSettingsManager.GetValue("LicenseNumber"), false);
+        bool expires = license != null && license.LicenseExpireDate > DateTime.MinValue && license.LicenseExpireDate < DateTime.MaxValue;
+        bool expired = expires && license.LicenseExpireDate.Date < DateTime.Today;
+        return new ProjectLoadedResultModel
+        {
+            IsSuccess = !expired,
+            SessionID = sessionId,
+            MaxUserCount = GetMaxUsableLicenseCount(),
+            InUseUserCount = GetCurrentlyInUseLicenseCount(),
+            LicenseExpired = expired,
+            LicenseExpirationDate = expires ? license.LicenseExpireDate.Date : DateTime.MinValue
+        };
     }
 
     public static int ReadCurrentlyInUseLicenseCount() =>

@@ -1,0 +1,209 @@
+using Microsoft.AspNetCore.Authorization;
+using Microsoft.AspNetCore.Hosting;
+using Microsoft.AspNetCore.Http;
+using Microsoft.AspNetCore.Mvc;
+using Microsoft.Extensions.Logging;
+using NToastNotify;
+using Ralvenor.VoyagerLibrary.Core.Logging;
+using RuntimeWebMain.Services;
+using SybeNix.RuntimeClientServerShared.CommunicationModels.Base;
+using SybeNix.RuntimeClientServerShared.CommunicationModels.Client;
+using SybeNix.RuntimeClientServerShared.CommunicationModels.Dashboard;
+using SybeNix.RuntimeClientServerShared.CommunicationModels.Generic;
+using SybeNix.RuntimeClientServerShared.CommunicationModels.LogIn;
+using SybeNix.RuntimeClientServerShared.CommunicationModels.MainDashboardCalculation;
+using SybeNix.RuntimeClientServerShared.CommunicationModels.MainHtmlRendering;
+using SybeNix.RuntimeClientServerShared.CommunicationModels.MainTreeStateCalculation;
+using SybeNix.RuntimeClientServerShared.CommunicationModels.Ping;
+using SybeNix.RuntimeClientServerShared.CommunicationModels.Project;
+using SybeNix.RuntimeClientServerShared.Helpers;
+using SybeNix.WebMvcApplication.Areas.Admin.Code.BusinessLogic.DatabaseStorage;
+using SybeNix.WebMvcApplication.Areas.Client.Code;
+using SybeNix.WebMvcApplication.Areas.Client.Code.BusinessLogic.AdminDashboard;
+using SybeNix.WebMvcApplication.Areas.Client.Code.BusinessLogic.General;
+using SybeNix.WebMvcApplication.Areas.Client.Code.BusinessLogic.LogIn;
+using SybeNix.WebMvcApplication.Areas.Client.Code.BusinessLogic.MainDashboardCalculation;
+using SybeNix.WebMvcApplication.Areas.Client.Code.BusinessLogic.MainHtmlRendering;
+using SybeNix.WebMvcApplication.Areas.Client.Code.BusinessLogic.MainTreeStateCalculation;
+using SybeNix.WebMvcApplication.Areas.Client.Code.BusinessLogic.Projects;
+using SybeNix.WebMvcApplication.Areas.Client.Code.BusinessLogic.Projects.Full;
+using SybeNix.WebMvcApplication.Areas.Client.Code.Services;
+using SybeNix.WebMvcApplication.Areas.Project.Code.BusinessLogic.UserManagement;
+using SybeNix.WebMvcApplication.Code.Http;
+using SybeNix.WebMvcApplication.Code.Http.AnonymousId;
+using ZetaShortPaths;
+
+namespace SybeNix.WebMvcApplication.Areas.Client.Controllers;
+
+/// <summary>
+/// The calls of the Windows client (016's backend caller, JSON or BSON): each checks the service
+/// API key the client sends and hands on to its processor. A failure is answered as an
+/// unsuccessful result with its message, which the client shows.
+/// </summary>
+public partial class WindowsClientServiceController
+{
+    public WindowsClientServiceController(IHttpContextAccessor httpContextAccessor, IAppEnvironment environment, IAppSettings settings,
+        IClientAppRepositories repositories, IAuthorizationService authorizationService, ILogger<WindowsClientServiceController> logger,
+        IToastNotification toastNotification, IViewRenderService viewRenderer, IWebHostEnvironment webHostEnvironment,
+        IMemoryCaching memoryCaching, IAnonymousIdFeature anonymousIdFeature)
+        : base(httpContextAccessor, environment, settings, repositories, authorizationService, logger, toastNotification, viewRenderer,
+            webHostEnvironment, memoryCaching, anonymousIdFeature)
+    {
+    }
+
+    [HttpPost]
+    public PingResultModel Ping(PingInfoModel information) =>
+        call(information, () => new PingResultModel { IsSuccess = true, SessionID = information.SessionID });
+
+    [HttpPost]
+    public ClientStartedResultModel ClientStarted(ClientStartedInfoModel information) =>
+        call(information, () => new WindowsClientLifecycleProcessor().ClientStarted(information));
+
+    [HttpPost]
+    public ClientExitedResultModel ClientExited(ClientExitedInfoModel information) =>
+        call(information, () => new WindowsClientLifecycleProcessor().ClientExited(information));
+
+    [HttpPost]
+    public ProjectLoadedResultModel ProjectLoaded(ProjectLoadedInfoModel information) =>
+        call(information, () => new WindowsClientLicensingProcessor(AdminDatabaseStorageHelper.GetConnection).ProjectLoaded(information.SessionID));
+
+    [HttpPost]
+    public ProjectClosedResultModel ProjectClosed(ProjectClosedInfoModel information) =>
+        call(information, () => new ProjectClosedResultModel { IsSuccess = true, SessionID = information.SessionID });
+
+    [HttpPost]
+    public UserLogInResultModel LogIn(UserLogInInfoModel information) =>
+        call(information, () => logInProcessor.LogIn(information));
+
+    [HttpPost]
+    public UserLogOffResultModel LogOff(UserLogOffInfoModel information) =>
+        call(information, () => logInProcessor.LogOff(information));
+
+    [HttpPost]
+    public UserLogInAutoCheckResultModel CheckAutoLogIn(UserLogInAutoCheckInfoModel information) =>
+        call(information, () => logInProcessor.CheckAutoLogIn(information));
+
+    [HttpPost]
+    public UserLogInGetHistoryResultModel GetHistory(UserLogInGetHistoryInfoModel information) =>
+        call(information, () => logInProcessor.GetHistory(information));
+
+    [HttpPost]
+    public UserLogInSetHistoryResultModel SetHistory(UserLogInSetHistoryInfoModel information) =>
+        call(information, () => logInProcessor.SetHistory(information));
+
+    [HttpPost]
+    public MainTreeStateCalculationResultModel CalculateMainTreeState(MainTreeStateCalculationInfoModel information) =>
+        call(information, () => new WindowsClientMainTreeStateCalculationProcessor(Am).CalculateMainTreeState(information));
+
+    [HttpPost]
+    public MainDashboardCalculationResultModel CalculateMainDashboard(MainDashboardCalculationInfoModel information) =>
+        call(information, () => new WindowsClientMainDashboardCalculationProcessor(Am).CalculateMainDashboard(information));
+
+    [HttpPost]
+    public PrepareShowServerAdminDashboardResultModel PrepareShowAdminServerDashboard(PrepareShowServerAdminDashboardInfoModel information) =>
+        call(information, () => new WindowsClientDashboardProcessor(Am.MemoryCaching, Am).PrepareShowAdminServerDashboard(HttpContext, information));
+
+    [HttpPost]
+    public PrepareShowServerAdminDashboardResultModel PrepareShowAdminSystemHealth(PrepareShowServerAdminDashboardInfoModel information) =>
+        call(information, () => new WindowsClientDashboardProcessor(Am.MemoryCaching, Am).PrepareShowAdminSystemHealth(HttpContext, information));
+
+    [HttpPost]
+    public MainHtmlRenderingResultModel RenderMainHtml(MainHtmlRenderingInfoModel information) =>
+        call(information, () => new WindowsClientHtmlRenderingProcessor(Am).RenderMainHtml(information));
+
+    [HttpPost]
+    public MainHtmlRenderingResultModel OpenDesktopView(MainHtmlRenderingInfoModel information) =>
+        call(information, () => new WindowsClientDesktopViewProcessor(Am.MemoryCaching, Am).Open(HttpContext, information));
+
+    /// <summary>
+    /// Keeps the HTML and images of a desktop preview (or the report images of the signed-in
+    /// user's selection) for the session; the answer is the base URL they are served under.
+    /// </summary>
+    [HttpPost]
+    public DesktopResourceUploadResultModel UploadDesktopResources(DesktopResourceUploadModel information) =>
+        call(information, () =>
+        {
+            DesktopReportImageManifest reportImages = null;
+            if (information.ReportImageRoot != null)
+            {
+                WinWebInitiateLogInInformation identity = WindowsClientDesktopViewProcessor.ResolveIdentity(Am.MemoryCaching, Am, information)
+                    ?? throw new UnauthorizedAccessException(DesktopPreviewText.Get("LoginRequired"));
+                using FullLoadedProjectInfo loaded = FullProjectLoader.GetInfoByUnique(identity.ProjectUnique, Am);
+                reportImages = DesktopReportImageManifest.Create(loaded.Project, loaded.Project.UserManager.GetUserByID(identity.ProjectUserID), information);
+            }
+            string token = DesktopResourceStore.Shared.Put(information, reportImages);
+            return new DesktopResourceUploadResultModel
+            {
+                IsSuccess = true,
+                SessionID = information.SessionID,
+                BaseUrl = ZspPathHelper.CombineVirtual(BaseWindowsClientServiceController.GetBaseUrl(HttpContext), "desktop/resources", token) + "/"
+            };
+        });
+
+    /// <summary>
+    /// The licence key and trial date of this server's clients, and closing the pooled project
+    /// database connections before a client copies or backs up a project.
+    /// </summary>
+    [HttpPost]
+    public GenericActionResultModel GenericAction(GenericActionInfoModel information) =>
+        call(information, () =>
+        {
+            var result = new GenericActionResultModel { IsSuccess = true, SessionID = information.SessionID };
+            switch (information.Action)
+            {
+                case PredefinedGenericActions.ReadLicenseKey:
+                    result.Values = WindowsClientLicensingProcessor.ReadLicenseKey();
+                    break;
+                case PredefinedGenericActions.StoreLicenseKey:
+                    WindowsClientLicensingProcessor.StoreLicenseKey(information.Values?["LicenseKey"]);
+                    break;
+                case PredefinedGenericActions.FullyCloseConnections:
+                    ServerProjectHelper.FullyCloseConnections();
+                    break;
+                default:
+                    throw new NotSupportedException($"Unknown action '{information.Action}'.");
+            }
+            return result;
+        });
+
+    /// <summary>
+    /// The file of an attachment, by project and attachment unique ID; the API key comes as the
+    /// "api-key" header.
+    /// </summary>
+    [HttpGet("/Client/DownloadAttachment")]
+    public IActionResult DownloadAttachment([FromQuery] string pu, [FromQuery] string au)
+    {
+        try
+        {
+            checkApiKey(Request.Headers["api-key"]);
+            using FullLoadedProjectInfo loaded = FullProjectLoader.GetInfoByUnique(pu, Am);
+            var attachment = loaded.Project.AttachmentManager.GetAttachmentByUniqueID(Guid.Parse(au));
+            if (attachment == null || attachment.IsEmpty || attachment.FilePath?.Exists != true)
+                return NotFound();
+            return PhysicalFile(attachment.FilePath.FullName, MimeMapping.MimeUtility.GetMimeMapping(attachment.FileName), attachment.FileName);
+        }
+        catch (Exception x)
+        {
+            LogCentral.Current.Error(x, "Error during Web API call.");
+            return NotFound(x.Message);
+        }
+    }
+
+    private WindowsClientLogInProcessor logInProcessor => new(Am, Am.MemoryCaching);
+
+    private U call<T, U>(T information, Func<U> process)
+        where T : ClientServerCommunicationToServerBaseModel
+        where U : ClientServerCommunicationFromServerBaseModel, new()
+    {
+        try
+        {
+            checkApiKey(information.ApiKey);
+            return process();
+        }
+        catch (Exception x)
+        {
+            LogCentral.Current.Error(x, "Error during Web API call.");
+            return new U { IsSuccess = false, SessionID = information?.SessionID, ErrorMessage = x.Message, StackTrace = x.StackTrace };
+        }
+    }
+}
