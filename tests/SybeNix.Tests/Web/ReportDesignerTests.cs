@@ -1,0 +1,35 @@
+using System.Net;
+using System.Text.RegularExpressions;
+using Xunit;
+
+namespace SybeNix.Tests.Web;
+
+/// <summary>
+/// The project's report designer pages, saving through the program's report storage.
+/// </summary>
+[Collection("WebServer")]
+public sealed class ReportDesignerTests(WebServerFixture server)
+{
+    [Fact]
+    public async Task AReportIsSavedListedAndItsDefinitionVersioned()
+    {
+        var (projectId, folderPath) = await server.CreateUpgradedProjectAsync("Reporting");
+        using HttpClient user = server.CreateClient();
+        await server.SignInProjectAdminAsync(user, projectId);
+
+        var created = await WebServerFixture.PostFormAsync(user, "/project/report-designer", "/project/report-designer/create",
+            new() { ["category"] = "TestRun", ["name"] = "Weekly status" });
+        Assert.Equal(HttpStatusCode.Redirect, created.StatusCode);
+        Assert.Single(Directory.GetFiles(folderPath, "*.repx", SearchOption.AllDirectories));
+
+        string list = await user.GetStringAsync("/project/report-designer");
+        Assert.Contains("Weekly status", list);
+        Assert.Contains("</html>", list);
+        string report = Regex.Match(list, "edit\\?report=([^\"]+)\"").Groups[1].Value;
+
+        var saved = await WebServerFixture.PostFormAsync(user, "/project/report-designer/definition?report=" + report, "/project/report-designer/definition",
+            new() { ["Report"] = report, ["Permissions.CanRoleTester"] = "true" });
+        Assert.Equal(HttpStatusCode.Redirect, saved.StatusCode);
+        Assert.Contains("version-restore", await user.GetStringAsync("/project/report-designer/versions?report=" + report));
+    }
+}
