@@ -1,0 +1,108 @@
+using System.IO.Compression;
+using System.Net;
+using System.Net.Http.Json;
+using System.Text.Json;
+using System.Text.RegularExpressions;
+using Xunit;
+
+namespace SybeNix.Tests.Web;
+
+[Collection("WebServer")]
+public sealed class ProjectPagesTests(WebServerFixture server)
+{
+    [Fact]
+    public async Task AProjectSettingIsSavedAndReadBackOnItsPage()
+    {
+        var (id, _) = await server.CreateUpgradedProjectAsync("Delta");
+        using HttpClient user = server.CreateClient();
+        await server.SignInProjectAdminAsync(user, id);
+
+        var saved = await user.PostAsJsonAsync("/project/system-settings/save",
+            new { AlternativeTitle = "Nightly regression", PreventXss = true, AlternativeConnectionStringMode = "keep" });
+        Assert.True((await saved.Content.ReadFromJsonAsync<JsonElement>()).GetProperty("success").GetBoolean());
+
+        string page = await user.GetStringAsync("/project/system-settings");
+        Assert.Contains("name=\"AlternativeTitle\" value=\"Nightly regression\"", page);
+        Assert.Contains("name=\"PreventXss\" checked=\"checked\"", page);
+    }
+
+    [Fact]
+    public async Task AUserAddedToAGroupWithARoleSignsInAndIsRefusedTheAdministratorsSettings()
+    {
+        var (id, folder) = await server.CreateUpgradedProjectAsync("Epsilon");
+        server.AddProjectUser(folder, "tess", "Tess-password-1");
+        using HttpClient tess = server.CreateClient();
+        // Without a group that has a role, the user may not sign in.
+        Assert.Equal(HttpStatusCode.Unauthorized, (await WebServerFixture.SignInProjectAsync(tess, id, "tess", "Tess-password-1")).StatusCode);
+
+        using HttpClient projectAdmin = server.CreateClient();
+        await server.SignInProjectAdminAsync(projectAdmin, id);
+        var group = await (await projectAdmin.PostAsJsonAsync("/project/users/groups/save",
+            new { Id = 0, Name = "Testers", Role = "Tester", IsActive = true })).Content.ReadFromJsonAsync<JsonElement>();
+        var users = await projectAdmin.GetFromJsonAsync<JsonElement>("/project/users/load");
+        int tessId = users.GetProperty("data").EnumerateArray().Single(row => row.GetProperty("SamName").GetString() == "tess").GetProperty("Id").GetInt32();
+        var added = await projectAdmin.PostAsJsonAsync("/project/users/groups/members/add",
+            new { GroupId = group.GetProperty("group").GetProperty("Id").GetInt32(), UserIds = new[] { tessId } });
+        Assert.True((await added.Content.ReadFromJsonAsync<JsonElement>()).GetProperty("success").GetBoolean());
+
+        var signedIn = await WebServerFixture.SignInProjectAsync(tess, id, "tess", "Tess-password-1");
+        Assert.Equal(HttpStatusCode.Redirect, signedIn.StatusCode);
+        Assert.Equal(HttpStatusCode.Forbidden, (await tess.GetAsync("/project/system-settings")).StatusCode);
+    }
+
+    [Fact]
+    public async Task AProjectIsBackedUpAsAPortableArchiveAndRestoredIntoAnEmptyProject()
+    {
+        string source = await server.CreateExampleProjectAsync("Zeta");
+        using HttpClient user = server.CreateClient();
+        await server.SignInProjectAdminAsync(user, source);
+        string page = await user.GetStringAsync("/project/backup/portable");
+        string runId = Regex.Match(page, "<option value=\"(\\d+)\">").Groups[1].Value;
+        var export = await WebServerFixture.PostFormAsync(user, "/project/backup/portable", "/project/backup/portable/export", new() { ["runId"] = runId });
+        byte[] archive = await export.Content.ReadAsByteArrayAsync();
+        using (var zip = new ZipArchive(new MemoryStream(archive)))
+            Assert.NotEmpty(zip.Entries);
+
+        var (target, targetFolder) = await server.CreateUpgradedProjectAsync("Eta");
+        server.DeleteUpgradePlaceholderPlan(targetFolder);
+        using HttpClient restorer = server.CreateClient();
+        await server.SignInProjectAdminAsync(restorer, target);
+        // The results the archive's executions have: success, partial success, failure.
+        foreach (var (mode, name) in new[] { (1, "Passed"), (2, "Partially passed"), (3, "Failed") })
+            await restorer.PostAsJsonAsync("/project/results/save", new { Id = 0, Name = name, Mode = mode, IsSelectableByEndUser = true });
+        string importPage = await restorer.GetStringAsync("/project/backup/portable");
+        using var form = new MultipartFormDataContent
+        {
+            { new StringContent(Regex.Match(importPage, "name=\"__RequestVerificationToken\" type=\"hidden\" value=\"([^\"]+)\"").Groups[1].Value), "__RequestVerificationToken" },
+            { new StringContent("true"), "confirmed" },
+            { new ByteArrayContent(archive), "archive", "archive.zip" },
+        };
+        var restored = await restorer.PostAsync("/project/backup/portable/import", form);
+
+        Assert.Equal(HttpStatusCode.OK, restored.StatusCode);
+        Assert.Contains("4 test cases", await restored.Content.ReadAsStringAsync());
+        // The project is no longer empty: a second import is refused.
+        Assert.DoesNotContain("name=\"archive\"", await restorer.GetStringAsync("/project/backup/portable"));
+    }
+
+    [Fact]
+    public async Task TheAdminsProjectListShowsACreatedProjectAndItsPageUpgradesIt()
+    {
+        using HttpClient admin = server.CreateClient();
+        await server.SignInAdminAsync(admin);
+        var create = new HttpRequestMessage(HttpMethod.Post, "/admin/opened-projects/create");
+        create.Headers.Accept.ParseAdd("application/json");
+        var created = await (await WebServerTests.SendFormAsync(admin, create, new() { ["ProjectName"] = "Theta" })).Content.ReadFromJsonAsync<JsonElement>();
+        string id = WebServerTests.ProjectId(created.GetProperty("switchUrl").GetString()!);
+
+        string list = await admin.GetStringAsync("/admin/opened-projects");
+        Assert.Contains("<td>Theta</td>", list);
+        Assert.Contains("/admin/projects?projectUnique=" + id, list);
+        Assert.Matches("Schema version 1 of \\d+, upgrade required", await admin.GetStringAsync("/admin/projects?projectUnique=" + id));
+
+        var upgraded = await WebServerTests.SendFormAsync(admin, new HttpRequestMessage(HttpMethod.Post, "/admin/projects/upgrade"), new() { ["ProjectUnique"] = id,
+            ["BackupConfirmed"] = "true", ["ClientsStopped"] = "true", ["OperationId"] = Guid.NewGuid().ToString() });
+        Assert.True((await upgraded.Content.ReadFromJsonAsync<JsonElement>()).GetProperty("Succeeded").GetBoolean());
+        Assert.Matches("Schema version (\\d+) of \\1\\.", await admin.GetStringAsync("/admin/projects?projectUnique=" + id));
+    }
+}

@@ -1,0 +1,75 @@
+using System.Net.Http.Json;
+using System.Text.Json;
+using Microsoft.AspNetCore.Http;
+using Microsoft.Extensions.DependencyInjection;
+using SybeNix.Runtime.Code.BusinessLogic.Projects;
+using SybeNix.WebMvcApplication.Areas.Client.Code.BusinessLogic.AppHostNew;
+
+namespace SybeNix.Tests.Web;
+
+/// <summary>
+/// Projects made from the "Example values" template, project users signed in, and what the tests set up past the web
+/// pages: a user past the licence check, an empty project.
+/// </summary>
+public sealed partial class WebServerFixture
+{
+    /// <summary>
+    /// The admin creates the project from the "Example values" template (of the current schema); the answer is its
+    /// unique ID.
+    /// </summary>
+    public async Task<string> CreateExampleProjectAsync(string name)
+    {
+        using HttpClient admin = CreateClient();
+        await SignInAdminAsync(admin);
+        var create = new HttpRequestMessage(HttpMethod.Post, "/admin/opened-projects/create");
+        create.Headers.Accept.ParseAdd("application/json");
+        JsonElement created = await (await SendAdminFormAsync(admin, create, new() { ["ProjectName"] = name, ["FillWithExampleValues"] = "true" }))
+            .Content.ReadFromJsonAsync<JsonElement>();
+        return WebServerTests.ProjectId(created.GetProperty("switchUrl").GetString()!);
+    }
+
+    public static Task<HttpResponseMessage> SignInProjectAsync(HttpClient client, string projectId, string userName, string password) =>
+        PostFormAsync(client, "/project/account/login?Project=" + projectId, "/project/account/login",
+            new() { ["ProjectId"] = projectId, ["UserName"] = userName, ["Password"] = password });
+
+    /// <summary>
+    /// Stores a project user as the project's own user manager does, past the web editor's licence check (the
+    /// licensing stand-in allows no seat): the project opened as the web server opens it.
+    /// </summary>
+    public void AddProjectUser(string folderPath, string userName, string password) => WithProject(folderPath, project =>
+    {
+        var user = project.UserManager.CreateNewUser();
+        user.SamName = userName;
+        user.Name = userName;
+        user.IsActive = true;
+        user.Password = password;
+        user.Store();
+    });
+
+    /// <summary>
+    /// Deletes the test plan that upgrading the blank template leaves ("Created automatically while upgrading"),
+    /// which no page deletes yet, so that the project is empty again.
+    /// </summary>
+    public void DeleteUpgradePlaceholderPlan(string folderPath) => WithProject(folderPath, project =>
+    {
+        foreach (var plan in project.TestPlanManager.GetAllTestPlansDeepFlat())
+            plan.Delete();
+    });
+
+    void WithProject(string folderPath, Action<Project> action)
+    {
+        var host = new FastWebApiHost(factory.Services.GetRequiredService<IHttpContextAccessor>());
+        host.Initialize();
+        var project = new Project(new ProjectCreationInformation { Context = ProjectContext.Create(host) });
+        try
+        {
+            host.SetCurrentProject(project);
+            project.Load(new DirectoryInfo(folderPath));
+            action(project);
+        }
+        finally
+        {
+            project.Close(null, false);
+        }
+    }
+}
