@@ -124,4 +124,31 @@ namespace System.Text.RegularExpressions
         public GeneratedRegexAttribute(string pattern, RegexOptions options) { }
     }
 }
+
+#if WINFORMS_COMPAT
+namespace System.Windows.Forms
+{
+    /// <summary>The DPI awareness modes of newer WinForms (projects that define WINFORMS_COMPAT).</summary>
+    internal enum HighDpiMode
+    {
+        DpiUnaware,
+        SystemAware,
+        PerMonitor,
+        PerMonitorV2,
+        DpiUnawareGdiScaled,
+    }
+
+    internal static class Net48WinFormsCompatExtensions
+    {
+        extension(Application)
+        {
+            /// <summary>
+            /// net48's WinForms (and Mono's) has no DPI mode to switch at run time: the process keeps the
+            /// awareness its manifest or runtime gives it, which under Mono is the screens' real pixels.
+            /// </summary>
+            public static bool SetHighDpiMode(HighDpiMode highDpiMode) => true;
+        }
+    }
+}
+#endif
 #endif
