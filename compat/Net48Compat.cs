@@ -103,6 +103,15 @@ namespace System
             public static string ToHexString(byte[] inArray) => BitConverter.ToString(inArray).Replace("-", "");
         }
 
+        extension(System.IO.File)
+        {
+            public static System.Threading.Tasks.Task WriteAllBytesAsync(string path, byte[] bytes, System.Threading.CancellationToken cancellationToken = default)
+            {
+                System.IO.File.WriteAllBytes(path, bytes);
+                return System.Threading.Tasks.Task.CompletedTask;
+            }
+        }
+
         extension(System.Security.Cryptography.SHA256)
         {
             public static byte[] HashData(byte[] source)

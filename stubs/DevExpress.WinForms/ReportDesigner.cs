@@ -1,6 +1,7 @@
 // Stand-in for the vendor's report designer window: a ribbon form with a design panel per report. The designer
-// surface itself is not rebuilt; the panel lists the report's bands and controls and runs the commands through
-// the registered command handlers (new, open, save, close).
+// surface itself is not rebuilt; the panel lists the report's bands and controls and runs the commands (the
+// ribbon's new, open, save, save as, save all, data schema and query buttons) through the registered command
+// handlers, else itself (save, close).
 using System.ComponentModel;
 using System.IO;
 using System.Windows.Forms;
@@ -27,20 +28,29 @@ namespace DevExpress.XtraReports.UserDesigner
 		public XRDesignPanel() { Controls.Add(outline); }
 		public XtraReport Report { get; private set; }
 		public string FileName { get; set; }
-		public ReportState ReportState { get => reportState; set { reportState = value; ReportStateChanged?.Invoke(this, EventArgs.Empty); } }
+		public ReportState ReportState { get => reportState; set { reportState = value; ShowOutline(); ReportStateChanged?.Invoke(this, EventArgs.Empty); } }
 		public event EventHandler ReportStateChanged;
 
 		public void OpenReport(XtraReport report)
 		{
 			Report = report;
+			ReportState = ReportState.Opened;
+		}
+
+		/// <summary>The report's name, bands and controls, and the tables of its data source.</summary>
+		void ShowOutline()
+		{
 			outline.Items.Clear();
+			if (Report == null) return;
 			void Show(XRControl control, int depth)
 			{
 				outline.Items.Add(new string(' ', depth * 2) + (string.IsNullOrEmpty(control.Name) ? control.GetType().Name : control.Name));
 				foreach (XRControl child in control.Controls) Show(child, depth + 1);
 			}
-			foreach (Band band in report.Bands) Show(band, 0);
-			ReportState = ReportState.Opened;
+			outline.Items.Add($"{(string.IsNullOrEmpty(Report.Name) ? "Report" : Report.Name)} ({(string.IsNullOrEmpty(FileName) ? "not saved" : FileName)})");
+			foreach (Band band in Report.Bands) Show(band, 1);
+			if (Report.DataSource is System.Data.DataSet data)
+				foreach (System.Data.DataTable table in data.Tables) outline.Items.Add($"  Data: {table.TableName} ({table.Rows.Count} rows)");
 		}
 		public void OpenReport(string fileName)
 		{
@@ -72,12 +82,13 @@ namespace DevExpress.XtraReports.UserDesigner
 					break;
 			}
 		}
-		/// <summary>Saves a changed report under its file name; returns false when there is none to save to.</summary>
-		public bool SaveChangedReport()
+		/// <summary>Asks whether to save a changed report and saves it on Yes; No when nothing has changed.</summary>
+		public DialogResult SaveChangedReport()
 		{
-			if (ReportState != ReportState.Changed) return true;
-			ExecCommand(ReportCommand.SaveFile);
-			return ReportState == ReportState.Saved;
+			if (ReportState != ReportState.Changed) return DialogResult.No;
+			var answer = MessageBox.Show(FindForm(), $"Save the changes of '{FileName ?? Report?.Name}'?", "Report Designer", MessageBoxButtons.YesNoCancel, MessageBoxIcon.Question);
+			if (answer == DialogResult.Yes) ExecCommand(ReportCommand.SaveFile);
+			return answer;
 		}
 	}
 
@@ -110,17 +121,23 @@ namespace DevExpress.XtraReports.UserDesigner
 		public void RestoreLayoutFromStream(Stream stream) { }
 	}
 
-	public class XRDesignRibbonForm : RibbonForm
+	/// <summary>The designer window: the ribbon with the designer's commands and one document, starting with a blank report.</summary>
+	public partial class XRDesignRibbonForm : RibbonForm
 	{
 		public XRDesignRibbonForm()
 		{
-			var panel = new XRDesignPanel { Dock = DockStyle.Fill, Controller = DesignMdiController };
+			var panel = new XRDesignPanel { Controller = DesignMdiController };
 			DesignMdiController.Panels.Add(panel);
 			DesignMdiController.ActiveDesignPanel = panel;
 			Ribbon = new XRDesignRibbonControl();
-			foreach (string page in new[] { "Home", "Layout", "Page", "Tools" }) Ribbon.Pages.Add(new RibbonPage(page));
-			Controls.Add(panel);
+			AddDesignerPages();
+			Controls.Add(new XRDesignDocument(panel) { Dock = DockStyle.Fill });
 			Controls.Add(Ribbon);
+			var report = new XtraReport();
+			report.Bands.Add(new TopMarginBand { Name = "TopMargin" });
+			report.Bands.Add(new DetailBand { Name = "Detail" });
+			report.Bands.Add(new BottomMarginBand { Name = "BottomMargin" });
+			panel.OpenReport(report);
 		}
 		public XRDesignMdiController DesignMdiController { get; } = new XRDesignMdiController();
 		public XRDesignDockManager DesignDockManager { get; } = new XRDesignDockManager();

@@ -27,7 +27,8 @@ namespace Ralvenor.VoyagerLibrary.Core.Tools.Storage
         InterruptLoop,
         DoLoop,
         IgnoreException,
-        Retry = DoLoop
+        Retry = DoLoop,
+        Ignore = IgnoreException
     }
 
     public class PersistentPairStorageErrorEventArgs : EventArgs

@@ -14,7 +14,6 @@ using SybeNix.ReportDesigner.Code;
 using SybeNix.ReportDesigner.Properties;
 using SybeNix.ReportRuntime.Code;
 using SybeNix.RuntimeBase.Code.Sys;
-using SybeNix.RuntimeBase.Code.Sys.Threads;
 
 namespace SybeNix.ReportDesigner.UI.DataSetEditing;
 

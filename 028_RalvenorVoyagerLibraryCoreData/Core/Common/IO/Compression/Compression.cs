@@ -49,8 +49,42 @@ namespace Ralvenor.VoyagerLibrary.Core.Common.IO.Compression
         }
     }
 
+    /// <summary>
+    /// Texts that become the entries of a ZIP archive, each under its own entry name.
+    /// </summary>
+    public sealed class CompressStringsInfo
+    {
+        internal List<KeyValuePair<string, string>> Items { get; } = new List<KeyValuePair<string, string>>();
+
+        public void AddString(string text, string entryName)
+        {
+            Items.Add(new KeyValuePair<string, string>(text ?? string.Empty, entryName));
+        }
+    }
+
     public static class CompressionHelper
     {
+        /// <summary>
+        /// The ZIP archive of the texts, each entry UTF-8.
+        /// </summary>
+        public static byte[] CompressStrings(CompressStringsInfo info)
+        {
+            using (var stream = new MemoryStream())
+            {
+                using (var archive = new ZipArchive(stream, ZipArchiveMode.Create, true))
+                {
+                    foreach (var item in info.Items)
+                    {
+                        using (var writer = new StreamWriter(archive.CreateEntry(item.Value, CompressionLevel.Optimal).Open(), new System.Text.UTF8Encoding(false)))
+                        {
+                            writer.Write(item.Key);
+                        }
+                    }
+                }
+                return stream.ToArray();
+            }
+        }
+
         /// <summary>
         /// Writes all items into one ZIP file; the cancelable is asked before each entry.
         /// </summary>
