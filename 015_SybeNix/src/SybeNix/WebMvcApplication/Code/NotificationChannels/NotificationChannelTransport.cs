@@ -12,7 +12,7 @@ namespace SybeNix.WebMvcApplication.Code.NotificationChannels;
 /// Posts one channel event to its destination: a message text for Teams and Slack, the event as
 /// JSON for a webhook, signed with HMAC-SHA256 over the body when the channel has a secret.
 /// </summary>
-internal sealed class NotificationChannelTransport(IHttpClientFactory httpClientFactory)
+public sealed class NotificationChannelTransport(IHttpClientFactory httpClientFactory)
 {
     /// <summary>
     /// An absolute http(s) address.

@@ -41,6 +41,7 @@ internal static class ScheduledJobServiceCollection
         services.TryAddSingleton<NotificationChannelStore>();
         services.TryAddSingleton<NotificationChannelTransport>();
         services.AddSingleton<NotificationChannelJob>();
+        services.AddSingleton<ScheduledJobFailureNotifications>();
         services.AddScheduledJobEngine();
     }
 

@@ -48,6 +48,11 @@ public sealed class BackupController : ProjectMvcBaseController
     private const string CopyDestinationSqlServerKind = "sql-server";
     private ILogger<BackupController> logger;
 
+    public BackupController(ILogger<BackupController> logger)
+    {
+        this.logger = logger;
+    }
+
     private sealed record ProjectExportUploadResult(
         bool Uploaded,
         string ReceiverEMail,

@@ -26,6 +26,11 @@ public sealed class ChangeImpactController : ProjectMvcBaseController
 {
    ILogger<ChangeImpactController> _logger;
 
+   public ChangeImpactController(ILogger<ChangeImpactController> logger)
+   {
+      _logger = logger;
+   }
+
    [HttpGet("")]
    public IActionResult Index([FromQuery] ViewModels.ChangeImpact.ChangeImpactQuery selection)
    {

@@ -32,6 +32,11 @@ namespace SybeNix.WebMvcApplication.Areas.Project.Controllers {
     public sealed class DesktopViewsController : ProjectMvcBaseController {
         private IViewRenderService viewRenderService;
 
+        public DesktopViewsController(IViewRenderService viewRenderService)
+        {
+            this.viewRenderService = viewRenderService;
+        }
+
         [HttpGet("render/{key}")]
         public IActionResult Render(string key, Guid project, int user, int id = 0, string revision = null, bool review = false, string reportFile = null, bool projectReport = false) {
             if (!DesktopViewCatalog.TryGetTable(key, out string table)) return NotFound();

@@ -25,6 +25,11 @@ namespace SybeNix.WebMvcApplication.Areas.Project.Controllers
     public sealed class LibraryBaselinesController : ProjectMvcBaseController
     {
         private readonly ILogger<LibraryBaselinesController> _logger;
+
+        public LibraryBaselinesController(ILogger<LibraryBaselinesController> logger)
+        {
+            _logger = logger;
+        }
         private const string Views = "~/Areas/Project/Views/LibraryBaselines/";
 
         [HttpGet("{id:guid}/asset")]

@@ -30,6 +30,11 @@ namespace SybeNix.WebMvcApplication.Areas.Project.Controllers
         { ContractResolver = new Newtonsoft.Json.Serialization.CamelCasePropertyNamesContractResolver() };
         private readonly ILogger<LibraryMaintenanceActionsController> _logger;
 
+        public LibraryMaintenanceActionsController(ILogger<LibraryMaintenanceActionsController> logger)
+        {
+            _logger = logger;
+        }
+
         [HttpPost("options"), ValidateAntiForgeryToken, RequestSizeLimit(64 * 1024)]
         public Task<IActionResult> Options([FromBody] LibraryMaintenanceActionRequest request) => Invoke(request, nameof(Options));
 

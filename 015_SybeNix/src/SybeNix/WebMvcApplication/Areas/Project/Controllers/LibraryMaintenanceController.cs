@@ -38,6 +38,11 @@ public sealed class LibraryMaintenanceController : ProjectMvcBaseController
 {
     // Logs rejected and failed library maintenance requests.
     private ILogger<LibraryMaintenanceController> _logger;
+
+    public LibraryMaintenanceController(ILogger<LibraryMaintenanceController> logger)
+    {
+        _logger = logger;
+    }
     private const string DuplicatesView = "~/Areas/Project/Views/LibraryMaintenance/Index.cshtml";
 
     [HttpGet("")]

@@ -20,5 +20,10 @@ namespace SybeNix.WebMvcApplication.Areas.Project.Controllers
         /// Logger for this controller, typed to it so log entries carry the controller's category.
         /// </summary>
         private ILogger<ObjectHistoryController> _logger;
+
+        public ObjectHistoryController(ILogger<ObjectHistoryController> logger)
+        {
+            _logger = logger;
+        }
     }
 }

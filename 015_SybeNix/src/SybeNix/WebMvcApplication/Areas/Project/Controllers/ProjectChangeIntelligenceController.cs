@@ -26,6 +26,13 @@ public sealed class ProjectChangeIntelligenceController : Code.Http.ProjectMvcBa
     private IAiAuditStore auditStore;
     private readonly ProjectChangeIntelligenceEditorService editor;
 
+    public ProjectChangeIntelligenceController(ILogger<ProjectChangeIntelligenceController> logger, IAiAuditStore auditStore, ProjectChangeIntelligenceEditorService editor)
+    {
+        this.logger = logger;
+        this.auditStore = auditStore;
+        this.editor = editor;
+    }
+
     [HttpGet("")]
     public IActionResult Index([FromQuery] Guid? editManifest = null, [FromQuery] Guid? editMapping = null)
     {

@@ -27,6 +27,14 @@ public sealed class ProjectNotificationChannelsController : ProjectMvcBaseContro
     private NotificationChannelStore _store;
     private NotificationChannelTransport _transport;
     private DemoAiBudgetOptions _demo;
+
+    public ProjectNotificationChannelsController(ILogger<ProjectNotificationChannelsController> logger, NotificationChannelStore store, NotificationChannelTransport transport, DemoAiBudgetOptions demo)
+    {
+        _logger = logger;
+        _store = store;
+        _transport = transport;
+        _demo = demo;
+    }
     [HttpGet("")]
     public IActionResult Index()
     {

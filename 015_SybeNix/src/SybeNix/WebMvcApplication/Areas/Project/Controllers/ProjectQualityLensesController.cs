@@ -24,6 +24,16 @@ public sealed class ProjectQualityLensesController : ProjectMvcBaseController
     private readonly QualityFlightRecorderService flightRecorder;
     private readonly AiProjectActionFeatureSettingsService featureSettingsService;
 
+    public ProjectQualityLensesController(ILogger<ProjectQualityLensesController> logger, AiAccessEvaluator accessEvaluator, IQualityLensStore lensStore, QualityLensExecutionService execution, QualityFlightRecorderService flightRecorder, AiProjectActionFeatureSettingsService featureSettingsService)
+    {
+        this.logger = logger;
+        this.accessEvaluator = accessEvaluator;
+        this.lensStore = lensStore;
+        this.execution = execution;
+        this.flightRecorder = flightRecorder;
+        this.featureSettingsService = featureSettingsService;
+    }
+
     /// <summary>
     /// Lists the repository lenses available to the caller's current project scope.
     /// </summary>

@@ -36,6 +36,13 @@ namespace SybeNix.WebMvcApplication.Areas.Project.Controllers
 		private IAiAuditStore auditStore;
 		private readonly ProjectReleaseContextEditorService editor;
 
+		public ProjectReleaseContextsController(ILogger<ProjectReleaseContextsController> logger, IAiAuditStore auditStore, ProjectReleaseContextEditorService editor)
+		{
+			this.logger = logger;
+			this.auditStore = auditStore;
+			this.editor = editor;
+		}
+
 		[HttpGet("")]
 		public IActionResult LegacyIndex([FromQuery] Guid? edit = null)
 		{

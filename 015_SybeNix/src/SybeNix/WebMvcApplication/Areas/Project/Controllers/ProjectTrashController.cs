@@ -28,6 +28,11 @@ public sealed class ProjectTrashController : ProjectMvcBaseController
 {
     private ILogger<ProjectTrashController> _logger = null!;
 
+    public ProjectTrashController(ILogger<ProjectTrashController> logger)
+    {
+        _logger = logger;
+    }
+
     private const string FlashMessage = "ProjectTrash.Message";
     private const string FlashError = "ProjectTrash.Error";
     private const string IndexView = "~/Areas/Project/Views/ProjectTrash/Index.cshtml";

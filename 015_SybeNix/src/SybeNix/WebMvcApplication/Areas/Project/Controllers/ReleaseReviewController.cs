@@ -34,6 +34,12 @@ namespace SybeNix.WebMvcApplication.Areas.Project.Controllers
     {
         private ILogger<ReleaseReviewController> logger;
         private IViewRenderService viewRenderService;
+
+        public ReleaseReviewController(ILogger<ReleaseReviewController> logger, IViewRenderService viewRenderService)
+        {
+            this.logger = logger;
+            this.viewRenderService = viewRenderService;
+        }
         readonly ReleaseReviewWebService service = new();
         const string ViewPath = "~/Areas/Project/Views/ReleaseReview/Index.cshtml";
         const string EvidenceView = "~/Areas/Project/Views/ReleaseReview/Evidence.cshtml";

@@ -40,6 +40,11 @@ namespace SybeNix.WebMvcApplication.Areas.Project.Controllers
     public sealed class ReportsController : ProjectMvcBaseController
     {
         private IAppSettings appSettings;
+
+        public ReportsController(IAppSettings appSettings)
+        {
+            this.appSettings = appSettings;
+        }
         internal const string ProjectHtmlTemplateReportKind = "project";
         internal const string TestLibraryRootHtmlTemplateReportKind = "test-library-root";
         internal const string PerformedTestsRootHtmlTemplateReportKind = "performed-tests-root";

@@ -27,6 +27,13 @@ namespace SybeNix.WebMvcApplication.Areas.Project.Controllers
         private IAppSettings appSettings;
         private ILogger<StandardsController> logger;
         private TestLibraryProjectImportSourceResolver sourceResolver;
+
+        public StandardsController(IAppSettings appSettings, ILogger<StandardsController> logger, TestLibraryProjectImportSourceResolver sourceResolver)
+        {
+            this.appSettings = appSettings;
+            this.logger = logger;
+            this.sourceResolver = sourceResolver;
+        }
         private const string ViewPath = "~/Areas/Project/Views/Standards/Index.cshtml";
 
         /// <summary>

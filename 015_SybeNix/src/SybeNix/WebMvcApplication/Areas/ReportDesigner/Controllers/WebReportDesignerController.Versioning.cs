@@ -86,6 +86,7 @@ public partial class WebReportDesignerController
         return DoCallExceptionWrapped(() =>
         {
             EnsureCanDesignReports();
+            if (string.IsNullOrWhiteSpace(report)) return BadRequest();
             var item = storage.GetRequiredItem(report);
             if (!item.IsProjectReport) return HttpForbiddenResult();
             return View(
