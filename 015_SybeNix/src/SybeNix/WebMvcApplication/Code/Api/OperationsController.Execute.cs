@@ -35,7 +35,7 @@ public sealed partial class OperationsController
             catch (KeyNotFoundException) { return Failure(StatusCodes.Status404NotFound, "not_found"); }
             catch (BadHttpRequestException exception) { return Failure(exception.StatusCode, exception.Message); }
             catch (AiActionException exception) { return Failure(StatusFor(exception.Code), exception.Code.ToString()); }
-            catch (ArgumentException) { return Failure(StatusCodes.Status400BadRequest, "invalid_request"); }
+            catch (Exception exception) when (exception is ArgumentException or McpInvalidParamsException) { return Failure(StatusCodes.Status400BadRequest, "invalid_request"); }
             catch (Exception exception) when (exception is not OperationCanceledException)
             {
                 logger.LogError(exception, "Operation failed.");

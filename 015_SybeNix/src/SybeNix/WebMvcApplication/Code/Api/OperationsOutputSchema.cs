@@ -139,7 +139,7 @@ internal static class OperationsOutputSchema
             "garravio_exploratory_finding_conversion_context" => FindingConversionContextOutput(),
             "garravio_exploratory_finding_conversion_origin" => Model(typeof(ExploratoryFindingConversionOrigin)),
             "garravio_test_selection_read" => TestSelectionOutput(),
-            _ when operation.StartsWith("garravio_test_data_set_", StringComparison.Ordinal) => TestDataSetOutput(operation[18..]),
+            _ when operation.StartsWith("garravio_test_data_set_", StringComparison.Ordinal) => TestDataSetOutput(operation[23..]),
             "garravio_project_attachments_read" => new()
             {
                 ["oneOf"] = new JArray(
