@@ -19,7 +19,7 @@ namespace SybeNix.WebMvcApplication.Code.AI.Persistence
 
         public static SqlCeNTextParameter Create(string? value) => new(value);
 
-        void SqlMapper.ICustomQueryParameter.AddParameter(IDbCommand command, string name)
+        public void AddParameter(IDbCommand command, string name)
         {
             IDbDataParameter parameter = command.CreateParameter();
             parameter.ParameterName = name;
