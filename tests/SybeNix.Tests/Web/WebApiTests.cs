@@ -1,0 +1,89 @@
+using System.Net;
+using System.Net.Http.Headers;
+using System.Net.Http.Json;
+using System.Text.Json;
+using Xunit;
+
+namespace SybeNix.Tests.Web;
+
+/// <summary>
+/// The programmatic surface: MCP's JSON-RPC endpoint and the operations API over the same tools,
+/// with a project API key made on the project's key page.
+/// </summary>
+[Collection("WebServer")]
+public sealed class WebApiTests(WebServerFixture server)
+{
+    static async Task<JsonElement> RpcAsync(HttpClient client, string? key, string projectId, object request)
+    {
+        var message = new HttpRequestMessage(HttpMethod.Post, "/mcp") { Content = JsonContent.Create(request) };
+        if (key != null)
+            message.Headers.Authorization = new AuthenticationHeaderValue("Bearer", key);
+        message.Headers.Add("X-GARRAVIO-Project-UniqueId", projectId);
+        var response = await client.SendAsync(message);
+        Assert.Equal(HttpStatusCode.OK, response.StatusCode);
+        return await response.Content.ReadFromJsonAsync<JsonElement>();
+    }
+
+    static HttpRequestMessage Operation(HttpMethod method, string path, string key, string projectId, object? body = null)
+    {
+        var message = new HttpRequestMessage(method, path);
+        message.Headers.Authorization = new AuthenticationHeaderValue("Bearer", key);
+        message.Headers.Add("X-GARRAVIO-Project-UniqueId", projectId);
+        if (body != null)
+            message.Content = JsonContent.Create(body);
+        return message;
+    }
+
+    [Fact]
+    public async Task McpListsAndCallsToolsWithTheProjectsKeyAndRefusesOtherCallers()
+    {
+        using HttpClient admin = server.CreateClient();
+        await server.SignInAdminAsync(admin);
+        string projectId = await server.CreateUpgradedProjectAsync(admin, "McpOwn");
+        string otherId = await server.CreateUpgradedProjectAsync(admin, "McpOther");
+        using HttpClient user = await server.SignInProjectAsync(projectId);
+        string key = await server.CreateProjectApiKeyAsync(admin, user);
+        using HttpClient client = server.CreateClient();
+
+        JsonElement initialized = await RpcAsync(client, key, projectId, new { jsonrpc = "2.0", id = 1, method = "initialize" });
+        Assert.Equal("2024-11-05", initialized.GetProperty("result").GetProperty("protocolVersion").GetString());
+        JsonElement tools = await RpcAsync(client, key, projectId, new { jsonrpc = "2.0", id = 2, method = "tools/list" });
+        Assert.Contains(tools.GetProperty("result").GetProperty("tools").EnumerateArray(), tool => tool.GetProperty("name").GetString() == "garravio_my_work_read");
+        JsonElement called = await RpcAsync(client, key, projectId, new { jsonrpc = "2.0", id = 3, method = "tools/call",
+            @params = new { name = "garravio_my_work_read", arguments = new { } } });
+        Assert.False(called.GetProperty("result").GetProperty("isError").GetBoolean());
+        Assert.Equal(0, called.GetProperty("result").GetProperty("structuredContent").GetProperty("OpenRuns").GetArrayLength());
+
+        JsonElement keyless = await RpcAsync(client, null, projectId, new { jsonrpc = "2.0", id = 4, method = "tools/list" });
+        Assert.Equal(-32001, keyless.GetProperty("error").GetProperty("code").GetInt32());
+        JsonElement foreign = await RpcAsync(client, key, otherId, new { jsonrpc = "2.0", id = 5, method = "tools/list" });
+        Assert.Equal(-32001, foreign.GetProperty("error").GetProperty("code").GetInt32());
+    }
+
+    [Fact]
+    public async Task OperationsApiListsTheToolsAndInvokesAProjectAction()
+    {
+        using HttpClient admin = server.CreateClient();
+        await server.SignInAdminAsync(admin);
+        string projectId = await server.CreateUpgradedProjectAsync(admin, "Operations");
+        using HttpClient user = await server.SignInProjectAsync(projectId);
+        string key = await server.CreateProjectApiKeyAsync(admin, user, "project.test-unit.create");
+        using HttpClient client = server.CreateClient();
+
+        var list = await client.SendAsync(Operation(HttpMethod.Get, "/api/v1/operations", key, projectId));
+        Assert.Equal(HttpStatusCode.OK, list.StatusCode);
+        Assert.Contains((await list.Content.ReadFromJsonAsync<JsonElement>()).GetProperty("operations").EnumerateArray(),
+            operation => operation.GetProperty("name").GetString() == "garravio_project_action_prepare");
+        Assert.Equal(HttpStatusCode.Unauthorized, (await client.GetAsync("/api/v1/operations")).StatusCode);
+
+        var prepared = await client.SendAsync(Operation(HttpMethod.Post, "/api/v1/operations/garravio_project_action_prepare", key, projectId,
+            new { capabilityId = "project.test-unit.create", idempotencyKey = "create-unit-" + Guid.NewGuid().ToString("N"), arguments = new { title = "Sign-in" } }));
+        Assert.Equal(HttpStatusCode.OK, prepared.StatusCode);
+        string token = (await prepared.Content.ReadFromJsonAsync<JsonElement>()).GetProperty("data").GetProperty("previewToken").GetString()!;
+        var committed = await client.SendAsync(Operation(HttpMethod.Post, "/api/v1/operations/garravio_project_action_commit", key, projectId,
+            new { capabilityId = "project.test-unit.create", previewToken = token }));
+        Assert.Equal(HttpStatusCode.OK, committed.StatusCode);
+
+        Assert.Equal("Sign-in", server.WithProject(projectId, project => project.DataQuerier.ExecuteRow("SELECT [Title] FROM [TestSuits]")["Title"]));
+    }
+}

@@ -1,0 +1,54 @@
+using System.Net;
+using System.Text.RegularExpressions;
+using Xunit;
+
+namespace SybeNix.Tests.Web;
+
+[Collection("WebServer")]
+public sealed class WebScheduleTests(WebServerFixture server)
+{
+    /// <summary>
+    /// A recalculation saved and run on the Schedules pages goes through Hangfire and restores the
+    /// project's heading numbers.
+    /// </summary>
+    [Fact]
+    public async Task ScheduledRecalculationRunsThroughHangfireAndRestoresTheHeadingNumbers()
+    {
+        using HttpClient admin = server.CreateClient();
+        await server.SignInAdminAsync(admin);
+        string projectId = await server.CreateUpgradedProjectAsync(admin, "Scheduled");
+        server.WithProject(projectId, project =>
+        {
+            var unit = project.TestUnitManager.CreateNewTestUnit();
+            unit.Title = "Sign-in";
+            unit.Store();
+            var testCase = project.TestCaseManager.CreateNewTestCase();
+            testCase.Title = "Valid password";
+            testCase.TestUnit = unit;
+            testCase.Store();
+            project.DataQuerier.ExecuteNonQuery("UPDATE [TestCases] SET [HeadingNumbers]=NULL");
+            return testCase.ID;
+        });
+
+        var saved = await WebServerFixture.PostFormAsync(admin, "/admin/schedules/new", "/admin/schedules/save", new()
+        {
+            ["Name"] = "Nightly recalculation", ["Kind"] = "recalculate", ["ProjectUniqueId"] = projectId,
+            ["Mode"] = "daily", ["Time"] = "03:00", ["TimeZoneId"] = "UTC", ["Enabled"] = "true"
+        });
+        Assert.Equal(HttpStatusCode.Redirect, saved.StatusCode);
+        string list = await admin.GetStringAsync("/admin/schedules");
+        Match row = Regex.Match(list, "action=\"/admin/schedules/(\\d+)/run\"><input type=\"hidden\" name=\"revision\" value=\"(\\d+)\"");
+        var run = await WebServerFixture.PostFormAsync(admin, "/admin/schedules", $"/admin/schedules/{row.Groups[1].Value}/run",
+            new() { ["revision"] = row.Groups[2].Value });
+        Assert.Equal(HttpStatusCode.Redirect, run.StatusCode);
+
+        string history = "";
+        for (int attempt = 0; attempt < 60 && !history.Contains("<td>Succeeded</td>") && !history.Contains("<td>Failed</td>"); attempt++)
+        {
+            await Task.Delay(1000);
+            history = await admin.GetStringAsync($"/admin/schedules/{row.Groups[1].Value}/history");
+        }
+        Assert.Contains("<td>Succeeded</td>", history);
+        Assert.Equal("1.1", server.WithProject(projectId, project => project.DataQuerier.ExecuteRow("SELECT [HeadingNumbers] FROM [TestCases]")["HeadingNumbers"]));
+    }
+}
