@@ -54,6 +54,11 @@ namespace Ralvenor.VoyagerLibrary.Core.Data.Abstract
         void Initialize(DataCacheManager cacheManager);
         IAdoNetUpdater CreateUpdater();
         /// <summary>
+        /// Opens a transaction on one connection; until the scope is disposed every command of
+        /// this querier runs in it.
+        /// </summary>
+        IAdoNetTransactionScope CreateTransactionScope();
+        /// <summary>
         /// The out flag tells the caller whether closing the returned connection is its job.
         /// Closing it when the flag is false could break whoever else owns the connection.
         /// </summary>
@@ -155,6 +160,11 @@ namespace Ralvenor.VoyagerLibrary.Core.Data.Abstract
         object ExecuteValue(string spName, IAdoNetParameterCollection spParameters, DataCacheInformation dataCacheInformation);
         object ExecuteValue(string spName, IAdoNetParameterCollection spParameters);
         object ExecuteValue(SmartConnectionString connectionString, string spName, IAdoNetParameterCollection spParameters);
+        /// <summary>
+        /// The scope forms run inside the transaction of a scope that CreateTransactionScope opened
+        /// on this querier.
+        /// </summary>
+        object ExecuteValue(IAdoNetTransactionScope scope, string sql, DataCacheInformation dataCacheInformation);
 
         void ExecuteNonQuery(string sql, DataCacheInformation dataCacheInformation);
         void ExecuteNonQuery(string sql);
@@ -165,6 +175,7 @@ namespace Ralvenor.VoyagerLibrary.Core.Data.Abstract
         void ExecuteNonQuery(string spName, IAdoNetParameterCollection spParameters);
         void ExecuteNonQuery(SmartConnectionString connectionString, string spName, IAdoNetParameterCollection spParameters);
         void ExecuteNonQuery(SmartConnectionString connectionString, string spName, IAdoNetParameterCollection spParameters, DataCacheInformation dataCacheInformation);
+        void ExecuteNonQuery(IAdoNetTransactionScope scope, string sql, DataCacheInformation dataCacheInformation);
         /// <summary>
         /// These overloads run against a connection the caller already holds. No
         /// SmartConnectionString is involved here.

@@ -48,6 +48,10 @@ namespace Ralvenor.VoyagerLibrary.Core.Data.Base
         public void Initialize(DataCacheManager cacheManager) => CacheManager = cacheManager;
 
         public abstract IAdoNetUpdater CreateUpdater();
+
+        public virtual IAdoNetTransactionScope CreateTransactionScope() => new TransactionScope(this);
+
+        private sealed class TransactionScope(IAdoNetQuerier querier) : AdoNetBaseTransactionScope<TConnection>(querier);
         public abstract IAdoNetParameterCollection CreateParameterCollection(params DbParameter[] parameters);
 
         public virtual DbParameter CreateParameter(string name, object value) =>
@@ -159,6 +163,10 @@ namespace Ralvenor.VoyagerLibrary.Core.Data.Base
         public object ExecuteValue(string spName, IAdoNetParameterCollection spParameters) => ExecuteValue(null, spName, spParameters, null);
         public object ExecuteValue(SmartConnectionString connectionString, string spName, IAdoNetParameterCollection spParameters) => ExecuteValue(connectionString, spName, spParameters, null);
 
+        // The scope has made itself this querier's connection provider, so the command runs on its
+        // connection and in its transaction.
+        public object ExecuteValue(IAdoNetTransactionScope scope, string sql, DataCacheInformation dataCacheInformation) => ExecuteValue(sql, dataCacheInformation);
+
         /// <summary>
         /// The first column of the first row (DBNull for a NULL value), or null when there is no
         /// row.
@@ -182,6 +190,7 @@ namespace Ralvenor.VoyagerLibrary.Core.Data.Base
         public void ExecuteNonQuery(string spName, IAdoNetParameterCollection spParameters, DataCacheInformation dataCacheInformation) => ExecuteNonQuery((SmartConnectionString)null, spName, spParameters, dataCacheInformation);
         public void ExecuteNonQuery(string spName, IAdoNetParameterCollection spParameters) => ExecuteNonQuery((SmartConnectionString)null, spName, spParameters, null);
         public void ExecuteNonQuery(SmartConnectionString connectionString, string spName, IAdoNetParameterCollection spParameters) => ExecuteNonQuery(connectionString, spName, spParameters, null);
+        public void ExecuteNonQuery(IAdoNetTransactionScope scope, string sql, DataCacheInformation dataCacheInformation) => ExecuteNonQuery(sql, dataCacheInformation);
 
         public void ExecuteNonQuery(SmartConnectionString connectionString, string spName, IAdoNetParameterCollection spParameters, DataCacheInformation dataCacheInformation)
         {

@@ -19,6 +19,10 @@ namespace SybeNix.Runtime.Code.BusinessLogic.Notifications
         ReminderDue           = 12,
         ReviewRequested       = 13,
         ReviewResultChanged   = 14,
+        ItemConflictHighRisk  = 15,
+        ItemConflictLowRisk   = 16,
+        ItemPendingTooLong    = 17,
+        TestRunFinished       = 18,
     }
 
     /// <summary>
@@ -33,6 +37,16 @@ namespace SybeNix.Runtime.Code.BusinessLogic.Notifications
         TestResult       = 5,
         Release          = 6,
         ObjectOwnedByUser = 7,
-        RelatedObject    = 8
+        RelatedObject    = 8,
+        Requirement      = 9,
+        Requirements     = 10,
+        Task             = 11,
+        Tasks            = 12,
+        SoftwareItem     = 13,
+        SoftwareItems    = 14,
+        Issue            = 15,
+        Issues           = 16,
+        Test             = 17,
+        Tests            = 18
     }
 }

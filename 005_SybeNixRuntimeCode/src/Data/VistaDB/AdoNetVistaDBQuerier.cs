@@ -39,6 +39,11 @@ namespace SybeNix.Runtime.Code.Data.VistaDB
             return new AdoNetVistaDBUpdater(this);
         }
 
+        public override IAdoNetTransactionScope CreateTransactionScope()
+        {
+            return new AdoNetVistaDBTransactionScope(this);
+        }
+
         public override string[] GetTableNames(SmartConnectionString connectionString)
         {
             var schemas = ExecuteTable(connectionString, "select * from [database schema] where typeid = 1");

@@ -42,4 +42,9 @@ public enum ProjectChangeManifestStatus
     UnderReview = 3,
     Recorded = 4,
     Valid = 5,
+    Planned = 6,
+    InDelivery = 7,
+    Delivered = 8,
+    Verified = 9,
+    Abandoned = 10,
 }

@@ -7,6 +7,7 @@ using Ralvenor.VoyagerLibrary.Core.Data.Caching;
 using SybeNix.RuntimeBase.Code.Collections;
 using SybeNix.Runtime.Code.BusinessLogic.Base;
 using SybeNix.Runtime.Code.BusinessLogic.Hierarchy;
+using SybeNix.Runtime.Code.BusinessLogic.TestUnitsAndCases.TestUnits;
 using SybeNix.Runtime.Code.BusinessLogic.Permissions;
 using SybeNix.Runtime.Code.BusinessLogic.Projects;
 using SybeNix.Runtime.Code.BusinessLogic.TestPlansAndRuns.PlannedTestUnits;
@@ -189,12 +190,13 @@ namespace SybeNix.Runtime.Code.BusinessLogic.TestUnitsAndCases.TestUnits
 		/// <returns></returns>
 		public bool HasElementOrChildrenTestPlanReferences(TestUnit element)
 		{
-			// The three counts run one after the other.
+			// All three counts run in one transaction scope so they see the same data.
+			using (IAdoNetTransactionScope scope = Project.DataQuerier.CreateTransactionScope())
 			{
 				// Suites are matched by hierarchy prefix for descendants plus an explicit ID test,
 				// because the element itself does not carry its own ID in its ParentHierarchyIDs.
 				bool hasTestUnitReferences =
-					ConvertHelper.ToInt32(Project.DataQuerier.ExecuteValue(
+					ConvertHelper.ToInt32(Project.DataQuerier.ExecuteValue(scope,
 							string.Format(@"SELECT COUNT(*)
 								FROM [RunnableTestSuits]
 								WHERE [RunnableTestSuits].[TestSuitID] IN
@@ -214,7 +216,7 @@ namespace SybeNix.Runtime.Code.BusinessLogic.TestUnitsAndCases.TestUnits
 				// Cases and variants are matched by hierarchy prefix only, as none of them is the
 				// element itself.
 				bool hasTestCaseReferences =
-					ConvertHelper.ToInt32(Project.DataQuerier.ExecuteValue(
+					ConvertHelper.ToInt32(Project.DataQuerier.ExecuteValue(scope,
 							string.Format(@"SELECT COUNT(*)
 									FROM [RunnableTestCases]
 									WHERE [RunnableTestCases].[TestCaseID] IN
@@ -229,7 +231,7 @@ namespace SybeNix.Runtime.Code.BusinessLogic.TestUnitsAndCases.TestUnits
 				if (hasTestCaseReferences)
 					return true;
 
-				return ConvertHelper.ToInt32(Project.DataQuerier.ExecuteValue(
+				return ConvertHelper.ToInt32(Project.DataQuerier.ExecuteValue(scope,
 					 string.Format(@"SELECT COUNT(*)
 										FROM [RunnableTestCaseVariants]
 										WHERE [RunnableTestCaseVariants].[TestCaseVariantID] IN
@@ -250,11 +252,12 @@ namespace SybeNix.Runtime.Code.BusinessLogic.TestUnitsAndCases.TestUnits
 		public void NullifyElementOrChildrenTestPlanReferences(TestUnit element)
 		{
 			// Runnable test units
+			using (IAdoNetTransactionScope scope = Project.DataQuerier.CreateTransactionScope())
 			{
 				// Clears references rather than deleting the runnable rows, so run history is kept
 				// with an empty link; the same three table selections are used as in
 				// HasElementOrChildrenTestPlanReferences and must be kept in step with it.
-				Project.DataQuerier.ExecuteNonQuery(
+				Project.DataQuerier.ExecuteNonQuery(scope,
 						string.Format(@"UPDATE [RunnableTestSuits]
 						SET [RunnableTestSuits].[TestSuitID]=NULL
 						WHERE [RunnableTestSuits].[TestSuitID] IN
@@ -268,7 +271,7 @@ namespace SybeNix.Runtime.Code.BusinessLogic.TestUnitsAndCases.TestUnits
 						HierarchyHelper.RecalculateMyHierarchyIDs(element), element.ID), new DataCacheInformation("TestSuits", "RunnableTestSuits"));
 
 				// Runnable test cases
-				Project.DataQuerier.ExecuteNonQuery(
+				Project.DataQuerier.ExecuteNonQuery(scope,
 						string.Format(@"UPDATE [RunnableTestCases]
 						SET [RunnableTestCases].[TestCaseID]=NULL
 						WHERE [RunnableTestCases].[TestCaseID] IN
@@ -281,7 +284,7 @@ namespace SybeNix.Runtime.Code.BusinessLogic.TestUnitsAndCases.TestUnits
 						HierarchyHelper.RecalculateMyHierarchyIDs(element)), new DataCacheInformation("TestCases", "RunnableTestCases"));
 
 				// Runnable test variants
-				Project.DataQuerier.ExecuteNonQuery(
+				Project.DataQuerier.ExecuteNonQuery(scope,
 						string.Format(@"UPDATE [RunnableTestCaseVariants]
 						SET [RunnableTestCaseVariants].[TestCaseVariantID]=NULL
 						WHERE [RunnableTestCaseVariants].[TestCaseVariantID] IN

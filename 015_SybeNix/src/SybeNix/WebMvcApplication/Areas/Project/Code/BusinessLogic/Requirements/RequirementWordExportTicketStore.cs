@@ -11,7 +11,15 @@ public sealed record RequirementWordExportTarget(
     string Title,
     string Path,
     int ChapterCount,
-    string Fingerprint);
+    string Fingerprint)
+{
+    // The names and members of the second copy in RequirementWordExportService.cs.
+    public string VisualPath => Path;
+
+    public bool IsChapter => Kind == RequirementWordExportService.ChapterKind;
+
+    public string KindResourceText => IsChapter ? SybeNix.WebMvcApplication.Localization.WebUiRes.UiRequirementChapter_78341250 : SybeNix.WebMvcApplication.Localization.WebUiRes.UiRequirements_E1BB1EEC;
+}
 
 public sealed record RequirementWordExportArtifact(
     RequirementWordExportTarget Target,
@@ -19,7 +27,12 @@ public sealed record RequirementWordExportArtifact(
     string FileName,
     string ContentType,
     byte[] Content,
-    string Sha256);
+    string Sha256)
+{
+    public string NormalizedFormat => Format;
+
+    public string ContentFingerprint => Sha256;
+}
 
 public sealed record RequirementWordExportTicket(
     AiActionActorBinding Actor,

@@ -16,6 +16,16 @@ public enum ReviewWorkflowCode
 	InvalidTargetState,
 	CommentTooShort,
 	CommentTooLong,
+	Unauthorized,
+	ItemNotFound,
+	UnsupportedItem,
+	InvalidTransition,
+	ReviewGroupRequired,
+	CommentRequired,
+	ExpectedRevisionRequired,
+	ConcurrencyConflict,
+	ItemUnavailable,
+	UnexpectedFailure,
 	Ok = Succeeded,
 	Performed = Succeeded,
 	Success = Succeeded
@@ -24,5 +34,9 @@ public enum ReviewWorkflowCode
 public enum ReviewWorkflowOperation
 {
 	Start,
-	Perform
+	Perform,
+	StartReview,
+	Approve,
+	RequestUpdate,
+	ResetToDraft
 }
