@@ -10,6 +10,7 @@ using DashboardUsage = SybeNix.Runtime.Code.BusinessLogic.Projects.DashboardUsag
 using ExistingChapterHandling = SybeNix.Runtime.Code.BusinessLogic.Requirements.WordImporting.ExistingChapterHandling;
 using HolderMode = SybeNix.Runtime.Code.BusinessLogic.TestPlansAndRuns.PlannedTestUnitOrCaseOrVariantHolder.HolderMode;
 using ItemGetMethod = SybeNix.Runtime.Code.BusinessLogic.TestPlansAndRuns.Common.ItemGetMethod;
+using LicenseCodes = SybeNix.Runtime.Code.Licensing.LicenseCodes;
 using ProjectLoadMode = SybeNix.Runtime.Code.BusinessLogic.Projects.ProjectLoadMode;
 using QuickStyleFieldMainType = SybeNix.Runtime.Code.BusinessLogic.Quicks.Styles.QuickStyleFieldMainType;
 using QuickStyleFieldType = SybeNix.Runtime.Code.BusinessLogic.Quicks.Styles.QuickStyleFieldType;
@@ -225,5 +226,14 @@ public static class SanitizeAllowsNames
     extension(SanitizeAllows)
     {
         public static SanitizeAllows Basic => SanitizeAllows.Anchors;
+    }
+}
+
+public static class LicenseCodesNames
+{
+    extension(LicenseCodes)
+    {
+        public static LicenseCodes WebServer => LicenseCodes.WebAccess;
+        public static LicenseCodes WebUserPlugin => LicenseCodes.WebAccess;
     }
 }

@@ -192,11 +192,11 @@ namespace SybeNix.Runtime.Code.Licensing
             LicenseKeyer k = new LicenseKeyer();
             k.Initialize(licenseName, licenseNo);
 
-            if ((LicenseCodes.WebAccess & code) != 0)
+            if ((LicenseCodes.WebServer & code) != 0)
                 if (k.ApplicationIsLicensed(ApplicationID.SybeNixWebServer))
                     return true;
 
-            if ((LicenseCodes.WebAccess & code) != 0)
+            if ((LicenseCodes.WebUserPlugin & code) != 0)
                 if (k.ApplicationIsLicensed(ApplicationID.SybeNixTfsClientPlugin))
                     return true;
 

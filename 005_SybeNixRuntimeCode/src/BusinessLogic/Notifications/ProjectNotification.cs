@@ -19,7 +19,7 @@ public sealed record ProjectNotification(
 
 // A second copy of the two enums in NotificationKind.cs, which builds and holds all their members
 // (README, "Left out of the build").
-#if SYBENIX_SECOND_COPY
+#if SYBENIX_LEFT_OUT
 /// <summary>
 /// The nature of an event a notification reports.
 /// </summary>

@@ -25,6 +25,9 @@ public static partial class ProjectStandardImportService
         /// </summary>
         internal PortableUnit[] Units { get; init; } = [];
         internal ProjectStandardImportSelection[] Selections { get; init; } = [];
+        // The members of the second copy in ProjectStandardImportService.11.cs.
+        internal Guid Actor { get; init; }
+        internal Guid SourceProjectId => ProjectId;
     }
 
     /// <summary>

@@ -150,9 +150,11 @@ public static partial class ProjectStandardImportService
             LogCentral.Current.Warn(exception, $"Source reference for standard case {testCaseId} is unavailable.");
             return UnavailableOrigin(local);
         }
-        // SingleOrDefault throws if the baseline lists the same source case twice, so duplicates
-        // surface as an error instead of an arbitrary pick.
-        var item = baseline.Items.SingleOrDefault(item => item.ObjectType == "TestCases" && item.ObjectID == local.SourceTestCaseId);
+        // SingleOrDefault throws if the baseline lists the same target and revision twice, so
+        // duplicates surface as an error instead of an arbitrary pick.
+        var identity = baseline.Sources.SingleOrDefault(item =>
+            item.TargetObject == local.TargetUniqueId && item.Revision == local.AppliedRevisionId);
+        var item = identity == null ? null : baseline.Items.SingleOrDefault(item => item.ObjectUniqueId == identity.SourceObject && item.ObjectID == identity.SourceId);
         if (item == null) return UnavailableOrigin(local);
         // The origin is read again after the source lookup in a fresh transaction; if it changed
         // meanwhile, the source details are withheld.

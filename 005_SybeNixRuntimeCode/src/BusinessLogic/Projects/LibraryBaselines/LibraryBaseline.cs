@@ -27,4 +27,13 @@ public sealed record LibraryBaselineSource(string ObjectType, int ObjectID)
     readonly string _ReferenceID = "";
 
     public string ReferenceID { get => _ReferenceID; init => _ReferenceID = value; }
+
+    /// <summary>
+    /// The identity of an adopted copy: the source object (unique ID and ID) and the target object
+    /// with the revision applied to it; the standards import looks origins up by them.
+    /// </summary>
+    public Guid SourceObject { get; init; }
+    public int SourceId { get; init; }
+    public Guid TargetObject { get; init; }
+    public string Revision { get; init; }
 }

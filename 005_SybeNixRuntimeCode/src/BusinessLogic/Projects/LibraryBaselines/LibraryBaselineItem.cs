@@ -1,3 +1,5 @@
+using System;
+
 namespace SybeNix.Runtime.Code.BusinessLogic.Projects.LibraryBaselines;
 
 /// <summary>
@@ -31,6 +33,11 @@ public sealed record LibraryBaselineItem
     public string ObjectType { get; init; }
 
     public int ObjectID { get; init; }
+
+    /// <summary>
+    /// The UniqueID of the captured object.
+    /// </summary>
+    public Guid ObjectUniqueId { get; init; }
 
     public string Title { get; init; }
 

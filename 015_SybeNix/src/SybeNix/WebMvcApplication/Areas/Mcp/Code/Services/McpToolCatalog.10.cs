@@ -158,7 +158,7 @@ public sealed partial class McpToolCatalog
 
 	// A second declaration of the two fields that McpToolCatalog.cs declares and builds (README, "Left out of
 	// the build").
-#if SYBENIX_SECOND_COPY
+#if SYBENIX_LEFT_OUT
 	// The backend runs the same typed plan as the authenticated Web screen; its
 	// validators are deliberately closed and do not need a parallel regex subset.
 	private static readonly string[] queryCaseFields = ["id", "name", "unitId", "unitName", "shortDescription", "scheduleEnabled", "scheduleType", "versionNumber", "createdUtc", "modifiedUtc", "tags", "description", "preconditions", "assumptions"];

@@ -21,7 +21,7 @@ namespace SybeNix.WebMvcApplication.Areas.Project.Code.BusinessLogic.Requirement
 {
     // Second copies of the enum in RequirementWordExportCode.cs and the records in RequirementWordExportTicketStore.cs,
     // which build and hold all their members (README, "Left out of the build").
-#if SYBENIX_SECOND_COPY
+#if SYBENIX_LEFT_OUT
     public enum RequirementWordExportCode
     {
         Succeeded,
@@ -52,7 +52,7 @@ namespace SybeNix.WebMvcApplication.Areas.Project.Code.BusinessLogic.Requirement
         RequirementWordExportCode Code,
         RequirementWordExportTarget Target);
 
-#if SYBENIX_SECOND_COPY
+#if SYBENIX_LEFT_OUT
     public sealed record RequirementWordExportArtifact(
         RequirementWordExportTarget Target,
         string NormalizedFormat,

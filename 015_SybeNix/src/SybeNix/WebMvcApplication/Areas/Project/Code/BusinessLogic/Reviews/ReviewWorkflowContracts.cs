@@ -6,7 +6,7 @@ namespace SybeNix.WebMvcApplication.Areas.Project.Code.BusinessLogic.Reviews;
 
 // Second copies of the two enums in ReviewWorkflowService.2.cs and of the record in ReviewWorkflowTarget.cs,
 // which build and hold all their members (README, "Left out of the build").
-#if SYBENIX_SECOND_COPY
+#if SYBENIX_LEFT_OUT
 public enum ReviewWorkflowOperation
 {
     StartReview,
