@@ -11,6 +11,7 @@ namespace RuntimeWebMain.AI;
 public interface IAiProfileStore {
     Task<IReadOnlyList<AiProviderProfile>> ListAsync(CancellationToken cancellationToken);
     Task<AiProviderProfile> GetAsync(string profileId, CancellationToken cancellationToken);
+    Task UpsertAsync(AiProviderProfile profile, CancellationToken cancellationToken);
 }
 
 /// <summary>

@@ -21,6 +21,7 @@ using TestResultMode = SybeNix.Runtime.Code.BusinessLogic.TestPlansAndRuns.TestR
 using TestRunCloneMode = SybeNix.Runtime.Code.BusinessLogic.TestPlansAndRuns.TestRuns.TestRunCloneMode;
 using TestRunHandoverMailStatus = SybeNix.Runtime.Code.BusinessLogic.TestPlansAndRuns.TestRuns.TestRunHandoverMailStatus;
 using TestRunState = SybeNix.Runtime.Code.BusinessLogic.TestPlansAndRuns.TestRuns.TestRunState;
+using TestContainerTypes = SybeNix.Runtime.Code.BusinessLogic.TestPlansAndRuns.TestContainers.TestContainerTypes;
 
 public static class AttributeMaterializationNames
 {
@@ -235,5 +236,15 @@ public static class LicenseCodesNames
     {
         public static LicenseCodes WebServer => LicenseCodes.WebAccess;
         public static LicenseCodes WebUserPlugin => LicenseCodes.WebAccess;
+    }
+}
+
+public static class TestContainerTypesNames
+{
+    extension(TestContainerTypes)
+    {
+        // Custom folders and the project's own folders are both normal containers.
+        public static TestContainerTypes Custom => TestContainerTypes.Normal;
+        public static TestContainerTypes Project => TestContainerTypes.Normal;
     }
 }

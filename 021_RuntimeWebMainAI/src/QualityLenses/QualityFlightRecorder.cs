@@ -50,7 +50,16 @@ public enum QualityFlightMilestone
 /// <summary>
 /// Stable and Changed are the only kinds that carry counts; the rest leave the delta fields null.
 /// </summary>
-public enum QualityFlightDiffKind { NoPrevious = 1, Stable = 2, Changed = 3, DifferentLensVersion = 4, Redacted = 5, AccessContextChanged = 6, PermissionRedacted = 7 }
+public enum QualityFlightDiffKind { NoPrevious = 1, Stable = 2, Changed = 3, DifferentLensVersion = 4, Redacted = 5, AccessContextChanged = 6, PermissionRedacted = 7,
+  /// <summary>Only one authorized execution and semantic snapshot exists.</summary>
+  FirstSnapshot = 8,
+  /// <summary>Execution state, authoritative subscription scope, and bounded effective answer are identical.</summary>
+  Unchanged = 9,
+  /// <summary>The qualified question, bounded execution limit, or technical lens definition changed.</summary>
+  DefinitionChanged = 10,
+  /// <summary>The authoritative project/admin subscription projection changed while the qualified answer and evidence remained identical.</summary>
+  PermissionChanged = 11
+}
 
 public sealed record QualityFlightTrigger(
   QualityFlightTriggerKind Kind,

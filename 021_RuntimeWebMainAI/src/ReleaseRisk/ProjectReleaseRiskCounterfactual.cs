@@ -40,20 +40,32 @@ public enum ProjectReleaseRiskCounterfactualChange
 /// </summary>
 public sealed record ProjectReleaseRiskCounterfactualComparison(
     string SignalCode,
-    ProjectReleaseRiskSignal? Before,
-    ProjectReleaseRiskSignal? After,
-    ProjectReleaseRiskCounterfactualChange Change);
+    ProjectReleaseRiskSignal? Current,
+    ProjectReleaseRiskSignal? Simulated,
+    ProjectReleaseRiskCounterfactualChange Change)
+{
+    /// <summary>The names of the second copy of this record: before and after values of the signal.</summary>
+    public ProjectReleaseRiskSignal? Before => Current;
+    public ProjectReleaseRiskSignal? After => Simulated;
+}
 
 /// <summary>Counterfactual result. Current data is never mutated.</summary>
 public sealed record ProjectReleaseRiskCounterfactualResult(
     ProjectReleaseRiskCounterfactualAssumption Assumption,
     ProjectReleaseRiskCounterfactualStatus Status,
     string ReasonCode,
-    long TargetCount,
+    long SimulatedTargetCount,
     ProjectReleaseRiskSnapshot Current,
     ProjectReleaseRiskSnapshot? Simulated,
     IReadOnlyList<ProjectReleaseRiskCounterfactualComparison> Comparisons)
 {
+    /// <summary>
+    /// The names of the second copy of this record: the Baseline snapshot (the current one) and the
+    /// count of targets.
+    /// </summary>
+    public ProjectReleaseRiskSnapshot Baseline => Current;
+    public long TargetCount => SimulatedTargetCount;
+
     /// <summary>
     /// True only when the current snapshot reports a real problem and the simulated classification
     /// ranks strictly lower; NoMeaningfulChange and InsufficientData never count as resolved.

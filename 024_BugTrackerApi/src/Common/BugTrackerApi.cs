@@ -84,6 +84,14 @@ namespace BugTrackerApi.Common
             return _api.GetListValues(information);
         }
 
+        /// <summary>
+        /// The list values of one field (setting key) in one tracker project.
+        /// </summary>
+        public FieldListValuesResult GetValues(int projectId, string fieldName, Dictionary<string, string> advancedSettings)
+        {
+            return GetListValues(new FieldListValuesInformation { ProjectID = projectId, SettingKey = fieldName, AdvancedSettings = advancedSettings });
+        }
+
         public DorbevanBugTrackerSettings GetBugTrackerSettings(GetBugTrackerSettings information)
         {
             WorkflowListKeys.TryGetValue(Settings.Type, out string[] keys);

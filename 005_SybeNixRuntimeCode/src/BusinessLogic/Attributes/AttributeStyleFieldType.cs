@@ -13,13 +13,16 @@ namespace SybeNix.Runtime.Code.BusinessLogic.Attributes
         [LocalizableDescription("SR_AttributeStyleFieldType_TextBoxSingleLine", typeof(Resources))]
         TextBoxSingleLine,
         [Browsable(false)] Text = TextBoxSingleLine,
+        [Browsable(false)] SingleLine = TextBoxSingleLine,
 
         [LocalizableDescription("SR_AttributeStyleFieldType_NumericIntegerUpDown", typeof(Resources))]
         NumericIntegerUpDown,
         [Browsable(false)] Integer = NumericIntegerUpDown,
+        [Browsable(false)] Numeric = NumericIntegerUpDown,
 
         [LocalizableDescription("SR_AttributeStyleFieldType_TextBoxMultiLine", typeof(Resources))]
         TextBoxMultiLine,
+        [Browsable(false)] MultiLine = TextBoxMultiLine,
 
         [LocalizableDescription("SR_AttributeStyleFieldType_DatePicker", typeof(Resources))]
         DatePicker,
@@ -27,9 +30,11 @@ namespace SybeNix.Runtime.Code.BusinessLogic.Attributes
 
         [LocalizableDescription("SR_AttributeStyleFieldType_CheckBox", typeof(Resources))]
         CheckBox,
+        [Browsable(false)] Bool = CheckBox,
 
         [LocalizableDescription("SR_AttributeStyleFieldType_DropDownList", typeof(Resources))]
         DropDownList,
+        [Browsable(false)] DropDown = DropDownList,
 
         [LocalizableDescription("SR_AttributeStyleFieldType_HyperLink", typeof(Resources))]
         HyperLink,
@@ -50,11 +55,14 @@ namespace SybeNix.Runtime.Code.BusinessLogic.Attributes
 
         [LocalizableDescription("SR_AttributeStyleFieldType_EditableHyperLink", typeof(Resources))]
         EditableHyperLink,
+        [Browsable(false)] URL = EditableHyperLink,
 
         [LocalizableDescription("SR_AttributeStyleFieldType_MultiSelectDropDownList", typeof(Resources))]
         MultiSelectDropDownList,
         [Browsable(false)]
         MultiSelectDropDown = MultiSelectDropDownList,
+        [Browsable(false)]
+        MultiSelect = MultiSelectDropDownList,
 
         /// <summary>
         /// Read-only field whose text comes from an SQL source rather than user input.
@@ -79,6 +87,11 @@ namespace SybeNix.Runtime.Code.BusinessLogic.Attributes
         [Browsable(false)]
         Markup,
         [Browsable(false)]
-        VersionNumber
+        VersionNumber,
+        /// <summary>
+        /// A traffic-light value that the test library's promoted fields edit.
+        /// </summary>
+        [Browsable(false)]
+        Traffic
     }
 }

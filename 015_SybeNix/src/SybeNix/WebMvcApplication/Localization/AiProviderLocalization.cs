@@ -77,6 +77,7 @@ public static class AiProviderLocalization
 	/// </summary>
 	public static string DemoAiUnavailable => WorkflowText.AiProvider_DemoAiUnavailable;
 	public static string DemoAiBudgetExceeded => WorkflowText.AiProvider_DemoAiBudgetExceeded;
+	public static string DemoAiOutOfBudget => DemoAiBudgetExceeded;
 	public static string DemoAiOperationNotAllowed => WorkflowText.AiProvider_DemoAiOperationNotAllowed;
 
 	public static string GeminiProbeSucceeded => WorkflowText.AiProvider_GeminiProbeSucceeded;

@@ -28,6 +28,8 @@ using SybeNix.WebMvcApplication.Code.Http;
 using SybeNix.WebMvcApplication.Code.Http.AnonymousId;
 using SybeNix.WebMvcApplication.Localization;
 
+using TestContainerType = SybeNix.Runtime.Code.BusinessLogic.TestPlansAndRuns.TestContainers.TestContainerTypes;
+
 namespace SybeNix.WebMvcApplication.Areas.Project.Controllers {
   //////////////////////////////////////////////////////
   /// <summary>Handles package list actions.</summary>
@@ -321,7 +323,7 @@ namespace SybeNix.WebMvcApplication.Areas.Project.Controllers {
         var copiedPackage = copier.Copy(package, HttpContext.User);
         return Json(new PackageCopyResponse {
           IsSuccess = true,
-          CopiedPackageId = copiedPackage.ID,
+          PackageId = copiedPackage.ID,
           Message = string.Format(WebUiRes.UiThePackageWasCopiedSuccessfully__8ca39159,
                                   package.TitleIntelligent,
                                   copiedPackage.TitleIntelligent)
@@ -409,8 +411,9 @@ namespace SybeNix.WebMvcApplication.Areas.Project.Controllers {
         return false;
       }
 
-      // The target must be a normal folder; archives and packages are refused as copy targets.
-      if ((target.TestContainerType & TestContainerTypes.Normal) == 0) {
+      // The target type must include Custom or Project; any other container type, packages among
+      // them, is refused as a copy target.
+      if ((target.TestContainerType & (TestContainerType.Custom | TestContainerType.Project)) == 0) {
         errorMessage = WebUiRes.UiTheTargetFolderIsInvalid_Manual;
         return false;
       }

@@ -156,6 +156,46 @@ public sealed partial class ProjectAiChatController : ProjectMvcBaseController
         };
     }
 
+    // A second version of the answer challenge, written for a chat service that this server does not
+    // have; ChallengeAnswer in ProjectAiChatController.Answers.cs builds (README, "Left out of the build").
+#if SYBENIX_LEFT_OUT
+    // Challenges one displayed answer of a chat turn.
+    [HttpPost("chats/{chatId:guid}/turns/{turnId:guid}/challenge")]
+    [ValidateAntiForgeryToken]
+    [Produces("application/json")]
+    public async Task<IActionResult> ChallengeAnswer(Guid chatId, Guid turnId, CancellationToken cancellationToken)
+    {
+        // An unreadable or empty body is rejected before any project or user lookup happens.
+        var request = await ReadJsonAsync<AnswerChallengeRequest>(cancellationToken);
+        if (request is null) return BadRequest();
+        var validation = ProjectAuthorizationValidationContextFactory.ViewProject(HttpContext, SettingsSet, SharedObjects);
+        var project = validation.Project;
+        var user = validation.CurrentUser;
+        // A missing project or user is reported as 404 rather than 403, so the reply does not show
+        // whether the project exists.
+        if (project is null || user is null) return NotFound();
+        var result = new ProjectAiChatService(
+            SharedObjects,
+            SettingsSet,
+            new RequestDevExpressReportLocalizationScope(),
+            new MelneLiaLinkedChainMcpToolService(SharedObjects, CreateKnowledgeBaseFulltextRuntimeFactory().CreateSearchService(KnowledgeBaseFulltextSearchSource.ProjectChat)),
+            new ProjectToolCapabilityContextService(SharedObjects, SettingsSet, HttpContext.RequestServices),
+            HttpContext.RequestServices.GetRequiredService<ProjectAiRoutingService>())
+            .ChallengeAnswer(project, user, chatId, turnId, request.AnswerText, request.RequestText, request.ConsistencyToken, cancellationToken);
+        // MethodNotAllowed is sent as 409 because the turn exists but is not in a state that can
+        // be challenged. Any status not listed becomes 500.
+        return result.StatusCode switch
+        {
+            ProjectAiChatOperationStatus.Forbidden => Forbid(),
+            ProjectAiChatOperationStatus.NotFound => NotFound(),
+            ProjectAiChatOperationStatus.MethodNotAllowed => StatusCode(StatusCodes.Status409Conflict),
+            ProjectAiChatOperationStatus.BadRequest => BadRequest(),
+            ProjectAiChatOperationStatus.Ok => Ok(result.Value),
+            _ => StatusCode(StatusCodes.Status500InternalServerError)
+        };
+    }
+#endif
+
     // Returns whether a succeeded turn holds no protocol-check rich result
     // and can therefore be challenged.
     private static bool CanChallenge(ProjectAiChatTurn turn) =>

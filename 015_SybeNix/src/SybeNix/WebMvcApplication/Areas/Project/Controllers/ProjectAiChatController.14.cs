@@ -472,6 +472,9 @@ public sealed partial class ProjectAiChatController : ProjectMvcBaseController
         return context is null ? NotFound() : Ok(context);
     }
 
+    // Two versions of this body: the first prepares the lens through a preparation service keyed by a
+    // numeric source turn, which this server does not have; the second, which builds, hands on to
+    // CreateQualityLens in ProjectAiChatController.20.cs (README, "Left out of the build").
     [HttpPost("quality-lenses/prepare-from-turn")]
     [ValidateAntiForgeryToken]
     [Produces("application/json")]
@@ -479,6 +482,17 @@ public sealed partial class ProjectAiChatController : ProjectMvcBaseController
         [FromBody] ProjectQualityLensFromTurnRequest request,
         CancellationToken cancellationToken)
     {
+#if SYBENIX_LEFT_OUT
+        // The pattern "is not > 0" rejects a null request, a null SourceTurnId, and zero or
+        // negative ids in one test.
+        if (request?.SourceTurnId is not > 0)
+        {
+            return BadRequest(new
+            {
+                error = ProjectQualityLensLocalization.InvalidRequest
+            });
+        }
+#else
         // A null request, or one without its chat and turn ids, is rejected before any lookup.
         if (request is null || request.ChatId == Guid.Empty || request.TurnId == Guid.Empty)
         {
@@ -487,6 +501,7 @@ public sealed partial class ProjectAiChatController : ProjectMvcBaseController
                 error = RuntimeWebMain.AI.QualityLenses.QualityLensLocalization.SourceAnswerUnavailable
             });
         }
+#endif
 
         var (project, user, errorResult) = GetProjectAndUser();
         if (errorResult is not null)
@@ -508,8 +523,47 @@ public sealed partial class ProjectAiChatController : ProjectMvcBaseController
             return NotFound();
         }
 
+#if SYBENIX_LEFT_OUT
+        var result = await _aiQualityLensPreparationService.PrepareFromTurnAsync(
+            request.SourceTurnId,
+            request.IdempotencyKey,
+            AiCapabilitySurface.ProjectAssistant,
+            project!,
+            user!,
+            aiRequestContext,
+            cancellationToken,
+            routeAlreadyAuthorized: false);
+        // References are invalidated whenever the network call started, including when the
+        // preparation then failed or conflicted. This must run before the result is mapped,
+        // because every branch of the switch returns.
+        if (result.NetworkCallStarted)
+        {
+            InvalidateLiveProjectAiReferences(project!.Id);
+        }
+
+        return result.Status switch
+        {
+            AiQualityLensPreparationStatus.Started when result.Run is not null =>
+                Ok(new{ success = true, runId = result.Run.RunId.Value, result.WasExisting }),
+            AiQualityLensPreparationStatus.Conflict =>
+                Conflict(new{ error = result.ErrorMessage ?? ProjectQualityLensLocalization.RequestConflict }),
+            AiQualityLensPreparationStatus.NotFound => NotFound(),
+            AiQualityLensPreparationStatus.RequestInvalid or AiQualityLensPreparationStatus.InputRejected =>
+                BadRequest(new{ error = result.ErrorMessage ?? ProjectQualityLensLocalization.InvalidRequest }),
+            AiQualityLensPreparationStatus.Unavailable when result.Error is not null =>
+                MapGatewayError(result.Error, getRetryAfter: m => m.RetryAfterSeconds),
+            AiQualityLensPreparationStatus.Unavailable =>
+                StatusCode(
+                    StatusCodes.Status503ServiceUnavailable,
+                    new{ error = result.ErrorMessage ?? ProjectQualityLensLocalization.PrepareFailed }),
+            _ => StatusCode(
+                StatusCodes.Status500InternalServerError,
+                new{ error = result.ErrorMessage ?? ProjectQualityLensLocalization.PrepareFailed })
+        };
+#else
         // The lens is prepared from the chat turn through the action service, as CreateQualityLens
         // does (idempotency key, replay flag).
         return await CreateQualityLens(request, cancellationToken);
+#endif
     }
 }

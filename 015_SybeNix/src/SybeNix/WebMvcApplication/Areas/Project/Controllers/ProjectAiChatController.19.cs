@@ -180,8 +180,31 @@ public sealed partial class ProjectAiChatController : ProjectMvcBaseController
                 user.ID.ToString(CultureInfo.InvariantCulture),
                 cancellationToken),
             RecentInvestigations = ownedInvestigations
+                // Two versions of the history row: the first fills a row of another shape (titles,
+                // intents and URL templates of another investigation model); the second, which
+                // builds, fills ProjectAiInvestigationHistoryItem (README, "Left out of the build").
+#if SYBENIX_LEFT_OUT
+                .Select(job => new ProjectAiInvestigationHistoryItem
+                {
+                    ExecutionId = job.Id,
+                    Title = job.Title,
+                    Intent = job.Intent.Current,
+                    Status = ToString(job.Status),
+                    RequestedAt = job.RequestedAt,
+                    ReportTitle = job.Report?.Title.Current,
+                    ChatUrlTemplate = this.CreateChatUrlTemplate("Chat"),
+                    RenameUrlTemplate = this.CreateChatUrlTemplate("Rename"),
+                    PinUrlTemplate = this.CreateChatUrlTemplate("Pin"),
+                    DeleteUrlTemplate = this.CreateChatUrlTemplate("Delete"),
+                    ExcelUrlTemplate = this.CreateExcelUrlTemplate(),
+                    StatusUrlTemplate = this.CreateExecutionUrlTemplate("Status"),
+                    ResultUrlTemplate = this.CreateExecutionUrlTemplate("Result"),
+                    CancelUrlTemplate = this.CreateExecutionUrlTemplate("Cancel")
+                })
+#else
                 .Select(job => new ProjectAiInvestigationHistoryItem(job.JobId, job.Plan.Question, job.Status, job.ModifiedUtc,
                     Url.Action(nameof(Investigation), new { id = job.JobId }) ?? string.Empty))
+#endif
                 .ToArray(),
             QuestionPacks = questionPacks
                 .Select(pack => new ProjectAiQuestionPackCardViewModel(

@@ -23,6 +23,8 @@ using SybeNix.WebMvcApplication.Areas.Project.ViewModels.UserManagement;
 using SybeNix.WebMvcApplication.Areas.Project.ViewModelHelpers.UserManagement;
 using SybeNix.WebMvcApplication.Localization;
 
+using DorbevanValue = BugTrackerApi.Common.Objects.DorbevanListItem;
+
 namespace SybeNix.WebMvcApplication.Areas.Project.Controllers {
     public sealed partial class ProjectUsersController : ProjectMvcBaseController {
         #region Methods
@@ -470,19 +472,19 @@ namespace SybeNix.WebMvcApplication.Areas.Project.Controllers {
                 }
 
                 if(!projectProvider.IsUsable) {
-                    return this.Json(CreateUserBugTrackerListValuesError(WebUiRes.UiTheBugTrackerIsNotFullyConfiguredFor_C89EA4CB));
+                    return this.Json(CreateUserBugTrackerListValuesError(WebUiRes.UiTheBugTrackerIsNotFullyConfiguredFor_C89EA4CB, request));
                 }
 
                 BugTrackerPropertyGridProviderBase userProvider = viewModel.GetPropertyGridProvider(targetUser);
-                Dictionary<string, string> advancedSettings = CreateUserBugTrackerAdvancedSettings(projectProvider, userProvider, request?.BugTrackerAdvancedSettings ?? new List<TestLibraryBugTrackerAdvancedSettingViewModel>());
+                Dictionary<string, string> advancedSettings = CreateUserBugTrackerAdvancedSettings(projectProvider, userProvider, request?.AdvancedSettings ?? new List<TestLibraryBugTrackerAdvancedSettingViewModel>());
 
                 try {
-                    // A missing BugTrackerProjectId becomes 0 and a missing SettingKey becomes null, and both
+                    // A missing ProjectId becomes 0 and a missing FieldName becomes null, and both
                     // are passed to the tracker as they are.
-                    DorbevanListItem[] values = projectProvider.BugTrackerApi.GetListValues(new BugTrackerApi.Common.Params.FieldListValuesInformation { ProjectID = request?.BugTrackerProjectId ?? 0, SettingKey = request?.SettingKey, AdvancedSettings = advancedSettings }).Values;
+                    DorbevanValue[] values = projectProvider.BugTrackerApi.GetValues(request?.ProjectId ?? 0, request?.FieldName, advancedSettings).Values;
                     return this.Json(ProjectUserViewModelHelper.CreateBugTrackerListValuesResponse(message: null, success: true, values: values));
                 } catch(Exception ex) {
-                    return this.Json(CreateUserBugTrackerListValuesError(ex.Message));
+                    return this.Json(CreateUserBugTrackerListValuesError(ex.Message, request));
                 }
             });
         }

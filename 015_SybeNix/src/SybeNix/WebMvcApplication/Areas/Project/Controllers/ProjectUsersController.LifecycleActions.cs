@@ -27,6 +27,11 @@ namespace SybeNix.WebMvcApplication.Areas.Project.Controllers
             };
         }
 
+        // The same error for a list-values request; the response carries no request values.
+        private static TestLibraryBugTrackerConfigurationListValuesResponse CreateUserBugTrackerListValuesError(string message,
+            SybeNix.WebMvcApplication.Areas.Project.ViewModels.UserManagement.ProjectUserBugTrackerConfigurationListValuesRequest? request)
+            => CreateUserBugTrackerListValuesError(message);
+
         [HttpPost("delete")]
         [Produces("application/json")]
         public IActionResult DeleteUser([FromBody] ProjectUserDeleteRequest request)

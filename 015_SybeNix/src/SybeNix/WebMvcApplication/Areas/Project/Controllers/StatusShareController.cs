@@ -8,6 +8,9 @@ using SybeNix.Runtime.Code.BusinessLogic.Projects.Upgrading;
 using SybeNix.Runtime.Code.BusinessLogic.UserManagement;
 using SybeNix.WebMvcApplication.Areas.Project.ViewModels;
 using SybeNix.WebMvcApplication.Code.AI.Demo;
+#if SYBENIX_LEFT_OUT
+using SybeNix.WebMvcApplication.Code.Configuration;
+#endif
 using SybeNix.WebMvcApplication.Code.Services;
 using SybeNix.WebMvcApplication.Code.Services.StatusReports;
 using SybeNix.WebMvcApplication.Localization;
@@ -17,6 +20,9 @@ using Microsoft.AspNetCore.Mvc;
 using Microsoft.Extensions.DependencyInjection;
 using Microsoft.Extensions.Logging;
 using SybeNix.WebMvcApplication.ViewModels;
+#if SYBENIX_LEFT_OUT
+using static SybeNix.WebMvcApplication.Areas.Project.Code.Http.ProjectMvcResponseFactory;
+#endif
 
 namespace SybeNix.WebMvcApplication.Areas.Project.Controllers;
 
@@ -100,8 +106,8 @@ public sealed class StatusShareController : ProjectMvcBaseController
 	}
 
 	/// <summary>
-	/// Creates a status link from the submitted configuration and
-	/// expiration. Recipients receive no token in mail.
+	/// Queues the exact status version computed from the submitted
+	/// configuration and expiration. Recipients receive no token in mail.
 	/// </summary>
 	[HttpPost("share/{kind}/{id}")]
 	[ValidateAntiForgeryToken]
@@ -112,6 +118,82 @@ public sealed class StatusShareController : ProjectMvcBaseController
 		var (project, user, error) = Actor();
 		if (error != null) { return error; }
 		var model = new StatusShareDialogModel { Kind = kind, TargetId = id, Days = days, RequestId = requestId, IncludeErrors = includeErrors, IncludeFindings = includeFindings, Email = email };
+		// Two versions of the creation: the first is written for a share store that takes the
+		// literal target "schedule", link options with version bounds, a recipient policy and the
+		// user's saved report settings, which this server's store (StatusShareStore in 005) and
+		// report subscriptions do not have; the second, which builds, creates the link through that
+		// store and refuses a "schedule" request (README, "Left out of the build").
+#if SYBENIX_LEFT_OUT
+		// The literal id "schedule" marks a request to save the user's standing report preference
+		// rather than a link for one target.
+		bool scheduleRequest = id == "schedule";
+		bool schedulingAvailable = await CanUseReports();
+		int savedStatusReporting = 0;
+		// On a schedule request, the email field holds an index into the recipient choices, not an
+		// address. It must parse and lie in [0, Choices.Count); with 3 choices, "2" passes and "3"
+		// fails.
+		if (scheduleRequest
+			&& (!schedulingAvailable
+			|| !int.TryParse(email, out savedStatusReporting)
+			|| savedStatusReporting < 0
+			|| savedStatusReporting >= RalvenorStatusReportRecipientPolicy.Choices.Count))
+		{
+			model.Error = StatusReportUiText.Get("Invalid");
+			model.Report = new StatusReportInput { Preference = 0 };
+			return RenderDialog(model);
+		}
+		// Link creation only sends mail when this is not a schedule request and reports are
+		// allowed. Schedule requests pass no e-mail, since their email field carried a choice
+		// index.
+		var stored = store.Create(project, user, kind, id, days, requestId, includeErrors, includeFindings,
+			!scheduleRequest && schedulingAvailable, scheduleRequest ? 1 : 0, scheduleRequest ? null : email);
+		if (stored == null) { return HttpForbiddenResult(); }
+		model.Token = stored.Token; model.ExpiresAtUtc = stored.ExpiresAtUtc;
+		model.Revision = stored.Revision; model.ExpectedRevision = stored.Id; model.Report = stored.Input;
+		// Only schedule requests need the version bounds. The subscription below ends at
+		// ActiveUntilInclusiveUtcTicks, read as a UTC instant.
+		var versionForSchedule = scheduleRequest ? store.Options(project, user, kind, id) : null;
+		// Without a version there is nothing to schedule, so the link just created is revoked
+		// again rather than left live.
+		if (scheduleRequest && versionForSchedule == null)
+		{
+			store.Revoke(project, user, stored.Id);
+			return HttpForbiddenResult();
+		}
+		// Dialog POSTs and schedule requests both reach this block only when reports are allowed.
+		// A dialog POST gets a default report tied to the new link's id. A schedule request loads
+		// the user's saved report settings instead.
+		if ((scheduleRequest || IsDialogRequest) && schedulingAvailable)
+		{
+			var target = scheduleRequest ? null : StatusShareTargets.Read(project, user, kind, id);
+			StatusReportInput reportInput = scheduleRequest
+				? SybeNix.WebMvcApplication.Code.Configuration.RalvenorConfigurationOptions.LoadStatusReportInput(
+					UserExtensions.GetUserConfiguration(project, user))
+				: StatusShare.CreateDefaultReport(project, user, model.ExpectedRevision);
+			// For a schedule request the recipient is the saved choice, already range-checked as
+			// an index into Choices. Otherwise it is the stored link id. versionForSchedule is
+			// null for non-schedule requests, so this line dereferences it on every dialog POST.
+			bool scheduled = Subscriptions.TryCreate(project, user, kind, id, target?.Title,
+				scheduleRequest ? RalvenorStatusReportRecipientPolicy.Choices[savedStatusReporting] : model.ExpectedRevision.ToString(),
+				new DateTime(versionForSchedule.ActiveUntilInclusiveUtcTicks, DateTimeKind.Utc), reportInput,
+				out var storedSchedule, out string scheduleError);
+			// A failed subscription must not leave a link behind. Revoke it before refusing.
+			if (!scheduled)
+			{
+				store.Revoke(project, user, stored.Id);
+				return HttpForbiddenResult();
+			}
+			// A schedule request only borrows the stored link to compute its version. The link is
+			// revoked once the subscription exists, so no public link remains.
+			if (scheduleRequest)
+			{
+				store.Revoke(project, user, stored.Id);
+				return ReportResult("Saved");
+			}
+			if (scheduleError != null) { model.ReportError = scheduleError; }
+			else if (storedSchedule != null) { model.ReportSaved = true; model.Report = storedSchedule.Input; model.NextReport = storedSchedule.Next; }
+		}
+#else
 		// The literal id "schedule" marks a request to save a standing report preference rather
 		// than a link for one target. Reports are saved per target (SaveReport) and no standing
 		// preference is kept, so such a request is refused as invalid.
@@ -142,6 +224,7 @@ public sealed class StatusShareController : ProjectMvcBaseController
 		{
 			StatusShareDelivery.TrySend(project, stored.Summary.RecipientEmail, link, logger);
 		}
+#endif
 		return RenderDialog(model);
 	}
 

@@ -31,23 +31,23 @@ public sealed partial class AiAdminService
     /// </summary>
     public async Task<AdminAiEvaluationViewModel> BuildEvaluationAsync(Guid? selectedRunId, string? currentReviewer, CancellationToken cancellationToken = default)
     {
-        var suite = await feedbackEvaluationSuiteBuilder.BuildAsync(cancellationToken);
+        var suite = await aiFeedbackEvaluationSuiteBuilder.BuildAsync(cancellationToken);
         var manifest = suite.Manifest;
-        var runs = await evaluationReportStore.ListRecentRunsAsync(50, cancellationToken);
+        var runs = await aiEvaluationAdminService.ListRecentRunsAsync(50, cancellationToken);
         // An explicit run id is looked up directly even when it is not among the 50 recent runs.
         // Without an id the first listed run is chosen, and with no runs there is no selection.
         var selectedRun = selectedRunId.HasValue
-            ? await evaluationReportStore.GetRunAsync(selectedRunId.Value, cancellationToken)
+            ? await aiEvaluationAdminService.GetRunAsync(selectedRunId.Value, cancellationToken)
             : runs.FirstOrDefault();
         // With no selected run the ratings are empty, which also leaves the current reviewer
         // without a rating.
         var ratings = selectedRun == null
             ? Array.Empty<AiEvaluationStoredRating>()
-            : await evaluationReportStore.ListRatingsAsync(selectedRun.RunId, cancellationToken);
+            : await aiEvaluationAdminService.ListRatingsAsync(selectedRun.RunId, cancellationToken);
         var reviewer = NormalizeActor(currentReviewer);
         // The reviewer match ignores case, and only the first matching rating is used if a
         // reviewer appears twice.
-        var currentReviewerRating = ratings.FirstOrDefault(item => string.Equals(item.ReviewerReference, reviewer, StringComparison.OrdinalIgnoreCase));
+        var currentReviewerRating = ratings.FirstOrDefault(item => string.Equals(item.Reviewer, reviewer, StringComparison.OrdinalIgnoreCase));
 
         // ToDictionary throws on a repeated dimension id within one rating. The ordinal key
         // comparer makes ids differing only in case separate scores.
@@ -59,7 +59,7 @@ public sealed partial class AiAdminService
             Ratings = ratings.Select(ToEvaluationRatingViewModel).ToArray(),
             CurrentReviewerScores = currentReviewerRating?.Result.Scores.ToDictionary(item => item.DimensionId, item => item.Score, StringComparer.Ordinal) ?? new Dictionary<string, int>(),
             FeedbackTrends = await GetFeedbackTrendsAsync(cancellationToken),
-            EvaluationCandidates = (await evaluationCandidateStore.ListAsync(100, cancellationToken)).Select(ToEvaluationCandidateViewModel).ToArray()
+            EvaluationCandidates = (await aiFeedbackEvaluationCandidateStore.ListAsync(100, cancellationToken)).Select(ToEvaluationCandidateViewModel).ToArray()
         };
     }
 }

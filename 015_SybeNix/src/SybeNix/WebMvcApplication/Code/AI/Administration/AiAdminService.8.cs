@@ -28,14 +28,14 @@ public sealed partial class AiAdminService
         // The provider-kind check runs before any lookup; whether a kind is allowed may depend on
         // running in the Development environment.
         AiAdminProviderPolicy.EnsureCanConfigure(model.ProviderKind,
-                                                 hostEnvironment.IsDevelopment());
+                                                 env.IsDevelopment());
 
         // A blank or missing ID becomes the empty string and skips the lookup, so such a model
         // counts as new.
         string profileId = model.ProfileId?.Trim() ?? string.Empty;
         AiProviderProfile? existing = string.IsNullOrWhiteSpace(profileId)
             ? null
-            : await profileStore.GetAsync(profileId, cancellationToken);
+            : await profiles.GetAsync(profileId, cancellationToken);
         // New profiles must not reuse an ID, and edits must target a stored profile; both cases
         // are rejected before anything is written.
         if(model.IsNew && existing is not null)
@@ -92,7 +92,7 @@ public sealed partial class AiAdminService
         };
         // The audit entry is written only after a successful upsert; if auditing fails, the
         // profile remains saved.
-        await profileAdministrationStore.UpsertAsync(profile, cancellationToken);
+        await profileStore.UpsertAsync(profile, cancellationToken);
         await WriteAuditAsync("profile-saved", profileId, actor, new Dictionary<string, string>
         {
             ["providerKind"] = profile.ProviderKind.ToString(),
@@ -165,16 +165,16 @@ public sealed partial class AiAdminService
         };
         // The connection is stored before its bindings are walked, so each profile is rebuilt from
         // the saved values; a binding whose profile no longer exists is skipped silently.
-        await providerSetupStore.UpsertConnectionAsync(next, cancellationToken);
+        await connections.UpsertConnectionAsync(next, cancellationToken);
         IReadOnlyList<AiProviderProfileBinding> bindings =
-            await providerSetupStore.ListBindingsAsync(existing.ConnectionId, cancellationToken);
+            await connections.ListBindingsAsync(existing.ConnectionId, cancellationToken);
         foreach(AiProviderProfileBinding binding in bindings)
         {
             AiProviderProfile? profile =
-                await profileStore.GetAsync(binding.ProfileId, cancellationToken);
+                await profiles.GetAsync(binding.ProfileId, cancellationToken);
             if(profile is not null)
             {
-                await profileAdministrationStore.UpsertAsync(CloneForConnection(profile, next,
+                await profileStore.UpsertAsync(CloneForConnection(profile, next,
                                                                   routingChanged),
                                                cancellationToken);
             }
@@ -198,7 +198,7 @@ public sealed partial class AiAdminService
         {
             // Discovery failure is absorbed only when the provider allows manual entry and a model
             // ID was typed; otherwise the exception reaches the caller.
-            discovery = await providerDiscoveryClient.DiscoverAsync(
+            discovery = await providerDiscoveryOrchestrator.DiscoverAsync(
                 CreateDiscoveryRequest(model, provider, template),
                 cancellationToken);
         }
@@ -224,7 +224,7 @@ public sealed partial class AiAdminService
         // The chosen ID is matched case-insensitively, so "GPT-X" selects a discovered entry
         // listed as "gpt-x".
         AiDiscoveredModelInfo? discovered = discovery?.Models.FirstOrDefault(
-            candidate => string.Equals(candidate.ModelId, modelId,
+            candidate => string.Equals(candidate.Model.ModelId, modelId,
                                        StringComparison.OrdinalIgnoreCase));
         if(discovered is not null)
         {

@@ -16,6 +16,18 @@ namespace SybeNix.WebMvcApplication.Code.AI.Demo
     }
 
     /// <summary>
+    /// The name the budget handler checks a granted reservation by (a static name, so the enum's
+    /// own names stay unique).
+    /// </summary>
+    public static class DemoAiBudgetReservationStatusNames
+    {
+        extension(DemoAiBudgetReservationStatus)
+        {
+            public static DemoAiBudgetReservationStatus Accepted => DemoAiBudgetReservationStatus.Reserved;
+        }
+    }
+
+    /// <summary>
     /// Reserves demo budget against the limits passed in.
     /// </summary>
     public interface IAiDemoBudgetStore

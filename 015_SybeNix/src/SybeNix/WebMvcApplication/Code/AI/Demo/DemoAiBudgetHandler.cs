@@ -57,7 +57,7 @@ public sealed partial class DemoAiBudgetHandler(DemoAiBudgetOptions options, ISe
 		byte[] body = request.Content is null
 			? []
 			: await request.Content.ReadAsByteArrayAsync(cancellationToken).ConfigureAwait(false);
-		ValidateRequest(body);
+		DemoAiRequestPolicy.Validate(request, body, scope.Profile, options.MaximumRequestBytes, options.MaximumOutputTokens);
 		// Reserves the full output cap, not the expected output, so the reserved amount is a
 		// worst-case ceiling.
 		long tokens = CheckedAdd(EstimateInputTokens(body), options.MaximumOutputTokens);
@@ -97,9 +97,9 @@ public sealed partial class DemoAiBudgetHandler(DemoAiBudgetOptions options, ISe
 		// other non-accepted status is treated as unavailable.
 		if (result.Status == DemoAiBudgetReservationStatus.LimitExceeded)
 		{
-			throw new AiProviderException(AiErrorCode.RateLimited, AiProviderLocalization.DemoAiBudgetExceeded, true);
+			throw new AiProviderException(AiErrorCode.RateLimited, AiProviderLocalization.DemoAiOutOfBudget, true);
 		}
-		if (result.Status != DemoAiBudgetReservationStatus.Reserved)
+		if (result.Status != DemoAiBudgetReservationStatus.Accepted)
 		{
 			throw Unavailable();
 		}
@@ -123,24 +123,6 @@ public sealed partial class DemoAiBudgetHandler(DemoAiBudgetOptions options, ISe
 			logger.LogWarning(exception, "AI demo budget could not finalize a reservation.");
 		}
 		return response;
-	}
-
-	/// <summary>
-	/// Only a body within the size limit that passes the demo whitelist may reach the provider.
-	/// </summary>
-	private void ValidateRequest(byte[] body)
-	{
-		if (body.Length == 0 || body.Length > options.MaximumRequestBytes)
-			throw NotAllowed();
-		try
-		{
-			using JsonDocument document = JsonDocument.Parse(body);
-			DemoAiRequestValidator.Validate(document.RootElement, options, DemoAiBudgetScope.Current!.Profile.ProviderKind);
-		}
-		catch (JsonException)
-		{
-			throw NotAllowed();
-		}
 	}
 
 	// Every UTF-8 byte of the body is counted as one token, an upper bound for the prompt.

@@ -27,6 +27,9 @@ public sealed record AiEvaluationStoredRun
 /// </summary>
 public sealed record AiEvaluationStoredRating
 {
+    /// <summary>The reviewer under the name the admin pages read.</summary>
+    public string Reviewer => ReviewerReference;
+
     public Guid RatingId { get; init; }
     public Guid RunId { get; init; }
     /// <summary>

@@ -16,6 +16,12 @@ namespace SybeNix.WebMvcApplication.Code.AI.Persistence
         public required string ConfigurationSnapshotJson { get; init; }
 
         /// <summary>
+        /// The configuration snapshot the run was accepted with, read from its JSON.
+        /// </summary>
+        public SybeNix.WebMvcApplication.Code.AI.Execution.AiExecutionConfigurationSnapshot Snapshot
+            => SybeNix.WebMvcApplication.Code.AI.Execution.AiExecutionConfigurationSnapshot.Deserialize(ConfigurationSnapshotJson);
+
+        /// <summary>
         /// Identifies the worker that owns this attempt.
         /// </summary>
         public required string WorkerId { get; init; }

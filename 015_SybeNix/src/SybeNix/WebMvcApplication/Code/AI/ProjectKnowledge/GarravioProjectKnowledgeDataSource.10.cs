@@ -36,7 +36,7 @@ namespace SybeNix.WebMvcApplication.Code.AI.ProjectKnowledge {
       // One signal can expand to several items, and every projection contributes its own items, so
       // the same object can appear once per release context.
       var items = projectionSet.Projections.SelectMany(projection =>
-        projection.Snapshot.Signals.SelectMany(signal => CreateSignalItems(projection, signal, sources))).ToArray();
+        projection.Snapshot.Signals.SelectMany(signal => CreateRiskItems(projection, signal, sources))).ToArray();
       // Exactly one scope note is added, explicit-context or no-release-entity; the remaining
       // notes are added in every case.
       var notes = new List<string>();
@@ -122,6 +122,34 @@ namespace SybeNix.WebMvcApplication.Code.AI.ProjectKnowledge {
         .ToArray();
       return new ReleaseRiskProjectionSet(true, true, data, projections);
     }
+    // Second copies of the records in GarravioProjectKnowledgeDataSource.14.cs and .15.cs, which build
+    // (README, "Left out of the build").
+#if SYBENIX_LEFT_OUT
+    private sealed record ReleaseRiskProjectionData(
+      ProjectKnowledgeDataSet RequirementData,
+      ProjectKnowledgeDataSet TestCaseData,
+      ProjectKnowledgeDataSet HistoryData,
+      ProjectKnowledgeDataSet ResultData,
+      ProjectKnowledgeDataSet PlannedData,
+      ProjectKnowledgeRelationDataSet RelationData,
+      ProjectKnowledgeDataSet ChangeData,
+      IReadOnlyList<ProjectReleaseRiskObject> Requirements,
+      IReadOnlyList<ProjectReleaseRiskObject> TestCases,
+      IReadOnlyList<ProjectHistoryPoint> History,
+      IReadOnlyList<ProjectReleaseRiskResult> Results) {
+      public bool ChangeIntelligenceAuthorized { get; init; }
+
+      public ProjectReleaseRiskChangeCoverage ChangeCoverage { get; init; }
+    }
+
+    private sealed record ReleaseRiskProjectionSet(
+      bool StoredDocumentIsValid,
+      bool HasExplicitContexts,
+      ReleaseRiskProjectionData Data,
+      IReadOnlyList<ProjectReleaseRiskProjection> Projections) {
+      public static ReleaseRiskProjectionSet Invalid => new(false, false, null, []);
+    }
+#endif
 
     private ProjectReleaseRiskProjection LegacyProjection(
       ReleaseRiskProjectionData data,

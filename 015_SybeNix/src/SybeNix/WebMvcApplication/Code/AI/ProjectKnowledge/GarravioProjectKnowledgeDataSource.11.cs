@@ -23,8 +23,31 @@ public sealed partial class GarravioProjectKnowledgeDataSource : IProjectKnowled
         ProjectKnowledgeSource contextSource,
         CancellationToken cancellationToken)
     {
+        // Two versions of these readings (coverage links and planned cases here, the coverage copy and
+        // the result details below): the first is written for knowledge items of another model
+        // (item types and states, connected object references, result details with protocols); the
+        // second, which builds, uses the closures in GarravioProjectKnowledgeDataSource.16.cs (README,
+        // "Left out of the build").
         // Narrows every input to the plans, runs and requirements visible in this context before
         // analysis, so the projection never reflects objects outside the caller's scope. Only
+#if SYBENIX_LEFT_OUT
+        // available "test_execution" items become planned test cases; other planned items are
+        // ignored.
+        var scoped = new ProjectReleaseRiskScopeProjector().Project(new ProjectReleaseRiskScope(
+            scope.VisibleTestPlanIds.Select(id => (long)id).ToArray(),
+            scope.VisibleTestRunIds.Select(id => (long)id).ToArray(),
+            scope.VisibleRequirementIds.Select(id => (long)id).ToArray()),
+            data.Requirements,
+            data.TestCases,
+            data.RelationData.Links.Select(link => new ProjectReleaseRiskCoverageLink(link.Source, link.Target, link.RelationType)).ToArray(),
+            data.PlannedData.Items
+                .Where(item => item.ItemType == "test_execution" && item.Status == ProjectKnowledgeItemStatus.Available)
+                .Select(item => new ProjectReleaseRiskPlannedTestCase(
+                    ProjectKnowledgeSupport.ConnectedObjectRef(item, ProjectKnowledgeSchemaIdentifiers.RelationData.ConnectedTestCase, ProjectKnowledgeSchemaIdentifiers.ObjectData.TestCase),
+                    ProjectKnowledgeSupport.ConnectedObjectRef(item, ProjectKnowledgeSchemaIdentifiers.RelationData.ConnectedTestRun, ProjectKnowledgeSchemaIdentifiers.ObjectData.TestRun),
+                    ProjectKnowledgeSupport.ConnectedObjectRef(item, ProjectKnowledgeSchemaIdentifiers.RelationData.ConnectedTestPlan, ProjectKnowledgeSchemaIdentifiers.ObjectData.TestPlan)))
+                .ToArray(),
+#else
         // planned items with a test plan and a test case become planned test cases; other planned
         // items are ignored.
         var scoped = new ProjectReleaseRiskScopeProjector().Project(new ProjectReleaseRiskScope(
@@ -38,6 +61,7 @@ public sealed partial class GarravioProjectKnowledgeDataSource : IProjectKnowled
                 .Where(ProjectKnowledgeLambdas.Instance.HasPlanAndCase)
                 .Select(ProjectKnowledgeLambdas.Instance.ToPlannedTestCase)
                 .ToArray(),
+#endif
             data.History,
             data.Results,
             cancellationToken);
@@ -96,12 +120,21 @@ public sealed partial class GarravioProjectKnowledgeDataSource : IProjectKnowled
                     .OfType<DateTime>().DefaultIfEmpty().Min(),
             changes)
         {
+#if SYBENIX_LEFT_OUT
+            // Coverage is a value type copied with "with", so the caller's flag overrides whatever
+            // IsContextBound the stored coverage carried.
+            ChangeIntelligenceAuthorized = changeIntelligenceAuthorized,
+            ChangeCoverage = changeCoverage is null
+                ? null
+                : changeCoverage.Value with { IsContextBound = changeCoverageIsContextBound },
+#else
             // Coverage is copied with "with", so the caller's flag overrides whatever
             // IsContextBound the stored coverage carried.
             ChangeIntelligenceAuthorized = changeIntelligenceAuthorized,
             ChangeCoverage = changeCoverage is null
                 ? null
                 : changeCoverage with { IsContextBound = changeCoverageIsContextBound },
+#endif
         };
         return input;
     }
@@ -194,11 +227,28 @@ public sealed partial class GarravioProjectKnowledgeDataSource : IProjectKnowled
         // reusing its visibility rules; result IDs are cast to int to match those keys.
         var visibleResultIds = this.ReadTestResults(cancellationToken).Items
             .Select(item => Convert.ToInt32(item.Values["id"], CultureInfo.InvariantCulture)).ToHashSet();
+#if SYBENIX_LEFT_OUT
+        var items = project.TestRunManager.GetAllPlannedTestCaseResultItemsDeepFlat()
+            .Where(result => visibleResultIds.Contains((int)result.ID))
+            .SelectMany(result => result.Details.Select(detail => new { result, detail }))
+            .Select(item => Item("test_result_detail", $"{item.result.ID}:{item.detail.ID}", item.result.TestCase?.Title, linkBuilder.DashboardResult((int)item.result.ID), new Dictionary<string, object?>
+            {
+                ["resultId"] = item.result.ID,
+                ["detailId"] = item.detail.ID,
+                ["testRunId"] = item.result.TestRun.ID,
+                ["testCaseId"] = item.result.TestCase?.ID,
+                ["outcome"] = item.detail.Result.ToString(),
+                ["message"] = item.detail.ErrorMessage ?? string.Empty,
+                ["protocol"] = item.detail.ExecutionLog ?? string.Empty,
+                ["createdUtc"] = item.detail.CreatedDate.ToUniversalTime(),
+            })).ToList();
+#else
         var scope = new ResultDetailScope { visibleResultIds = visibleResultIds, cancellationToken = cancellationToken, owner = this };
         var items = project.TestRunManager.GetAllPlannedTestCaseResultItemsDeepFlat()
             .Where(scope.IsVisibleResult)
             .SelectMany(result => result.Details.Select(detail => (result, detail)))
             .Select(scope.ToDetailItem).ToList();
+#endif
         return DataSet("test_result_detail", ProjectKnowledgeLocalization.TestResultDetail,
             items, linkBuilder.TestPlansAndRuns());
     }

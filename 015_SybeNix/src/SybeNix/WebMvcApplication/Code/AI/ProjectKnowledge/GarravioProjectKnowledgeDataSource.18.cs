@@ -109,14 +109,14 @@ public sealed partial class GarravioProjectKnowledgeDataSource :
                         ["change"] =
                                 ProjectReleaseRiskCounterfactualLocalization.Change(
                                     comparison.Change),
-                        ["dataAsOfUtc"] = result.Current.GeneratedUtc,
-                        ["focusRunId"] = result.Current.FocusRun?.TestRunId ?? 0,
+                        ["dataAsOfUtc"] = result.Baseline.GeneratedUtc,
+                        ["focusRunId"] = result.Baseline.FocusRun?.TestRunId ?? 0,
                         ["focusRunTitle"] =
-                                result.Current.FocusRun?.Title ?? string.Empty,
+                                result.Baseline.FocusRun?.Title ?? string.Empty,
                         ["baselineRunId"] =
-                                result.Current.BaselineRun?.TestRunId ?? 0,
+                                result.Baseline.BaselineRun?.TestRunId ?? 0,
                         ["baselineRunTitle"] =
-                                result.Current.BaselineRun?.Title ?? string.Empty,
+                                result.Baseline.BaselineRun?.Title ?? string.Empty,
                         ["simulationNotice"] =
                                 ProjectReleaseRiskCounterfactualLocalization.
                                         NoteNoPrediction,

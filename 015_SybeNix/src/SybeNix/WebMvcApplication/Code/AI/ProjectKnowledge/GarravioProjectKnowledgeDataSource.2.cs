@@ -177,11 +177,11 @@ namespace SybeNix.WebMvcApplication.Code.AI.ProjectKnowledge
                         projection.Input,
                         projection.Context != null),
                     cancellationToken: cancellationToken);
-                return result.Signals.SelectMany(signal => BuildProjectBlindSpotSignalItems(
-                    signal,
-                    sources,
+                return result.Signals.SelectMany(signal => CreateBlindSpotItems(
                     projection,
-                    result.DefinitionVersion));
+                    result.DefinitionVersion,
+                    signal,
+                    sources));
             }).ToArray();
 
             return DataSet(

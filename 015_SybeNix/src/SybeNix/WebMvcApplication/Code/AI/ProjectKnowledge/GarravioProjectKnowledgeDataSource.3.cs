@@ -197,7 +197,7 @@ public sealed partial class GarravioProjectKnowledgeDataSource :
         vpr = project;
         vps = user;
         vpt = links;
-        this.logger = logger;
+        vpu = logger;
         // Evaluated once at construction, so a role change for this user during the object's
         // lifetime is not picked up.
         isAdministrator = SybeNix.Runtime.Code.BusinessLogic.UserManagement.UserManager.UserHasRole(vps, UserRole.Administrator);

@@ -14,6 +14,13 @@ using SybeNix.Runtime.Code.BusinessLogic.UserManagement;
 using SybeNix.WebMvcApplication.Areas.Project.Code.BusinessLogic.Modules;
 using SybeNix.WebMvcApplication.Code.AI.ProjectChat;
 
+#if SYBENIX_LEFT_OUT
+using RuntimeWebMain.AI.AgentRuntime;
+using SybeNix.Areas.Project.Code.BusinessLogic.Http;
+using SybeNix.WebMvcApplication.Code.BugTrackers;
+using SybeNix.WebMvcApplication.Code.Web;
+using SybeNix.WebMvcApplication.Code.Web.Session;
+#endif
 namespace SybeNix.WebMvcApplication.Code.AI.ProjectKnowledge;
 
 /// <summary>
@@ -21,6 +28,161 @@ namespace SybeNix.WebMvcApplication.Code.AI.ProjectKnowledge;
 /// </summary>
 public sealed partial class GarravioProjectKnowledgeDataSource : IProjectKnowledgeDataSource, IProjectKnowledgeRelationDataSource
 {
+    // Two versions of the failure-cluster and failure-recurrence readings: the first is written for
+    // failure analyzers that group failures by category, description and time window, with registry
+    // and attachment evidence (types 021 does not have: ProjectFailureRegistryEvidence,
+    // ProjectFailureCategoryCodes, the clusters' window and latest-result members), and for
+    // description-style knowledge items; the second, which builds, reads the clusters and
+    // recurrences of 021's run-based analyzers, as GarravioProjectKnowledgeDataSource.Items.cs does
+    // (README, "Left out of the build").
+#if SYBENIX_LEFT_OUT
+    /// <summary>
+    /// Builds one "test_failure_cluster" record per cluster found among the failed test results
+    /// that this user can see. The items come from ReadTestResults, so the clusters never cover
+    /// more than that data set exposes.
+    /// </summary>
+    private ProjectKnowledgeDataSet ReadTestFailureClusters(CancellationToken cancellationToken)
+    {
+        ProjectKnowledgeDataSet resultSet = ReadTestResults(cancellationToken);
+        ProjectKnowledgeItem[] resultItems = resultSet.Items
+            .Where(item => item.DocumentType == "test_result")
+            .Where(IsFailure)
+            .ToArray();
+        // Only domain results whose ID matches a visible failed item are loaded. Results the user
+        // cannot see therefore never add defect references or attachment counts.
+        var visibleIds = resultItems.Select(item => item.SourceEntityId).ToHashSet();
+        var domainResults = vpr.TestRunManager.GetAllPlannedTestCaseResultItemsDeepFlat()
+            .Where(result => visibleIds.Contains(result.ID))
+            .ToDictionary(result => result.ID);
+        var bugTrackerModule = new BugTrackerModule(vpr, () => User.CurrentUser);
+        var observations = resultItems
+            .Select(item =>
+            {
+                // This indexer throws KeyNotFoundException if a visible item has no matching
+                // domain result. Each SourceEntityId must resolve to a PlannedTestCaseResultItem.
+                PlannedTestCaseResultItem result = domainResults[item.SourceEntityId];
+                var references = DefectReferences(result, bugTrackerModule, cancellationToken);
+                var attachments = DirectAttachments(result, cancellationToken);
+                return new ProjectFailureObservation(
+                    item.SourceEntityId,
+                    item.SourceEntityName ?? string.Empty,
+                    item.TextContent ?? string.Empty,
+                    item.Metadata["failureCategory"] as string ?? string.Empty,
+                    item.Metadata["failureMarkerSignals"] as string ?? string.Empty,
+                    item.Metadata["runId"] is long runId ? runId : null,
+                    item.Metadata["runName"] as string,
+                    item.Metadata["environmentId"] is long environmentId ? environmentId : null,
+                    item.Metadata["environmentName"] as string,
+                    item.Metadata["executedAtUtc"] as DateTime? ?? item.Metadata["createdAtUtc"] as DateTime?,
+                    registryEvidence: references.Count == 0 ? [] :
+                    [
+                        new ProjectFailureRegistryEvidence(
+                            "bug_tracker_item",
+                            item.SourceEntityId,
+                            references,
+                            references,
+                            ["defect_references"])
+                    ],
+                    attachmentEvidence:
+                    [
+                        new ProjectFailureAttachmentReference(
+                            item.SourceEntityId,
+                            attachments.DirectAttachmentCount,
+                            attachments.Extensions)
+                    ]);
+            })
+            .ToArray();
+        IReadOnlyList<ProjectFailureCluster> clusters = new ProjectFailureClusterAnalyzer().Analyze(
+            observations,
+            cancellationToken);
+        // Picks the newest cluster by ExecutedTo, and ClusterId breaks ties so the choice stays
+        // stable. It is null when there are no clusters.
+        var latestFailedRunId = clusters
+            .OrderByDescending(cluster => cluster.ExecutedTo)
+            .ThenByDescending(cluster => cluster.ClusterId)
+            .Select(cluster => cluster.LatestRunId)
+            .FirstOrDefault();
+
+        // ToDictionary throws on a duplicate SourceEntityId. Each visible failed result must
+        // therefore appear only once in ReadTestResults.
+        var sourceItems = resultItems.ToDictionary(item => item.SourceEntityId);
+        ProjectKnowledgeItem[] clusterItems = clusters
+            .SelectMany(cluster =>
+            {
+                // First() throws on a cluster with no evidence, so the analyzer must give every
+                // cluster at least one entry.
+                long representativeTestResultId = cluster.Evidence.First().TestResultId;
+                // The relation target may be null, for example when the representative plan or
+                // case cannot form an entity id. The record then carries no relation target.
+                string? relationTargetId = AI.ProjectOperations.ProjectOperationRegistry.TryCreateEntityId(
+                    cluster.RepresentativeTestPlanId,
+                    cluster.RepresentativeTestCaseId);
+                ProjectKnowledgeItem[] items =
+                [
+                    new(
+                        "test_failure_cluster",
+                        cluster.ClusterId,
+                        LocalizeClusterName(cluster),
+                        vpt.TestPlansAndRuns(),
+                        new Dictionary<string, object?>
+                        {
+                            ["failureCategoryCode"] = cluster.FailureCategoryCode,
+                            ["failureDescriptionKind"] = cluster.FailureCategoryCode == ProjectFailureCategoryCodes.KnownDescription
+                                ? cluster.FailureDescriptionKindCode
+                                : null,
+                            ["failureMarkerSignals"] = cluster.FailureMarkerSignals,
+                            ["metricScope"] = cluster.MetricScope,
+                            ["windowKind"] = cluster.WindowKind,
+                            ["windowStartUtc"] = cluster.WindowStartUtc,
+                            ["windowEndUtc"] = cluster.WindowEndUtc,
+                            ["occurrenceCount"] = cluster.OccurrenceCount,
+                            ["distinctRunCount"] = cluster.DistinctRunCount,
+                            ["descriptionVariantCount"] = cluster.DescriptionVariantCount,
+                            ["representativeDescriptionHash"] = cluster.RepresentativeDescriptionHash,
+                            ["representativePreview"] = cluster.RepresentativePreview,
+                            ["segmentSignature"] = cluster.SegmentSignature,
+                            ["clusterKeyHash"] = cluster.ClusterKeyHash,
+                            ["representativeTestResultId"] = representativeTestResultId,
+                            ["latestTestResultId"] = cluster.LatestTestResultId,
+                            ["latestRunId"] = cluster.LatestRunId,
+                            ["latestRunName"] = cluster.LatestRunName,
+                            ["latestTestPlanId"] = cluster.LatestTestPlanId,
+                            ["latestTestCaseId"] = cluster.LatestTestCaseId,
+                            ["latestTestCaseName"] = NullIfWhiteSpace(
+                                sourceItems[cluster.LatestTestResultId].Metadata["testCaseName"] as string),
+                            ["latestEnvironmentId"] = cluster.LatestEnvironmentId,
+                            ["latestEnvironmentName"] = cluster.LatestEnvironmentName,
+                            ["latestExecutedAtUtc"] = cluster.ExecutedTo,
+                            ["representativeTestPlanId"] = cluster.RepresentativeTestPlanId,
+                            ["representativeTestCaseId"] = cluster.RepresentativeTestCaseId,
+                            ["uiUrl"] = vpt.TestPlansAndRuns(),
+                            ["distinctDefectReferenceCount"] = cluster.DistinctDefectReferenceCount,
+                            ["attachmentCount"] = cluster.AttachmentCount,
+                            ["distinctAttachmentExtensionCount"] = cluster.DistinctAttachmentExtensionCount
+                        })
+                    {
+                        // DocumentKind and the relation target settings are set here, outside the
+                        // metadata dictionary. The knowledge service reads them as typed
+                        // properties.
+                        DocumentKind = AI.ProjectOperations.ProjectOperationRegistry.TestFailureClusterDocumentKind,
+                        RelationTargetType = AI.ProjectOperations.ProjectOperationRegistry.TestFailureClusterRelationTargetType,
+                        RelationTargetId = relationTargetId
+                    }
+                ];
+                return items;
+            })
+            .ToArray();
+        return DataSet(
+            "test_failure_cluster",
+            ProjectKnowledgeLocalization.TestFailureClusters,
+            clusterItems,
+            vpt.TestPlansAndRuns(),
+            [
+                ProjectKnowledgeLocalization.FailureClusterNote,
+                ProjectKnowledgeLocalization.FailureClusterAttachmentNote
+            ]);
+    }
+#else
     /// <summary>
     /// Builds one "test_failure_cluster" record per member of each cluster found among the failed
     /// test results that this user can see. The items come from ReadTestResults, so the clusters
@@ -80,6 +242,7 @@ public sealed partial class GarravioProjectKnowledgeDataSource : IProjectKnowled
                 ProjectKnowledgeLocalization.FailureClusterAttachmentNote
             ]);
     }
+#endif
 
     /// <summary>
     /// Collects the visible failed results of finished runs and re-reads each one as a domain
@@ -177,6 +340,142 @@ public sealed partial class GarravioProjectKnowledgeDataSource : IProjectKnowled
         return new DirectAttachmentMetadata(extensions.Length, normalized);
     }
 
+#if SYBENIX_LEFT_OUT
+    /// <summary>
+    /// Builds one "test_failure_recurrence" record per recurrence that the analyzer finds. The
+    /// input filtering matches ReadTestFailureClusters. These observations also carry plan and case
+    /// IDs, which the recurrence analysis groups by.
+    /// </summary>
+    private ProjectKnowledgeDataSet ReadTestFailureRecurrences(CancellationToken cancellationToken)
+    {
+        ProjectKnowledgeDataSet resultSet = ReadTestResults(cancellationToken);
+        ProjectKnowledgeItem[] resultItems = resultSet.Items
+            .Where(item => item.DocumentType == "test_result")
+            .Where(IsFailure)
+            .ToArray();
+        // Only domain results whose IDs are in the visible set are loaded, so defect and
+        // attachment evidence stays within what the user can already see.
+        var visibleIds = resultItems.Select(item => item.SourceEntityId).ToHashSet();
+        var domainResults = vpr.TestRunManager.GetAllPlannedTestCaseResultItemsDeepFlat()
+            .Where(result => visibleIds.Contains(result.ID))
+            .ToDictionary(result => result.ID);
+        var bugTrackerModule = new BugTrackerModule(vpr, () => User.CurrentUser);
+        var observations = resultItems
+            .Select(item =>
+            {
+                // This lookup throws if a visible failed item has no domain result with the same
+                // ID.
+                PlannedTestCaseResultItem result = domainResults[item.SourceEntityId];
+                var defects = DefectReferences(result, bugTrackerModule, cancellationToken);
+                var attachments = DirectAttachments(result, cancellationToken);
+                return new ProjectFailureRecurrenceObservation(
+                    item.SourceEntityId,
+                    item.SourceEntityName ?? string.Empty,
+                    item.TextContent ?? string.Empty,
+                    item.Metadata["failureCategory"] as string ?? string.Empty,
+                    item.Metadata["failureMarkerSignals"] as string ?? string.Empty,
+                    item.Metadata["runId"] is long runId ? runId : null,
+                    item.Metadata["runName"] as string,
+                    item.Metadata["testPlanId"] is long planId ? planId : null,
+                    item.Metadata["testCaseId"] is long caseId ? caseId : null,
+                    item.Metadata["environmentId"] is long environmentId ? environmentId : null,
+                    item.Metadata["environmentName"] as string,
+                    item.Metadata["executedAtUtc"] as DateTime? ?? item.Metadata["createdAtUtc"] as DateTime?,
+                    defects.Count == 0 ? [] :
+                    [
+                        new ProjectFailureRecurrenceRegistryEvidence(
+                            "bug_tracker_item",
+                            item.SourceEntityId,
+                            defects,
+                            defects,
+                            ["defect_references"])
+                    ],
+                    [
+                        new ProjectFailureRecurrenceAttachmentEvidence(
+                            item.SourceEntityId,
+                            attachments.DirectAttachmentCount,
+                            attachments.Extensions)
+                    ]);
+            })
+            .ToArray();
+        IReadOnlyList<ProjectFailureRecurrence> recurrences = new ProjectFailureRecurrenceAnalyzer()
+            .Analyze(observations, cancellationToken);
+
+        // This dictionary needs unique SourceEntityIds. The lookup below also needs every
+        // recurrence's LatestTestResultId to be one of the visible failed items, or it throws.
+        var sourceItems = resultItems.ToDictionary(item => item.SourceEntityId);
+        ProjectKnowledgeItem[] recurrenceItems = recurrences
+            .SelectMany(recurrence =>
+            {
+                ProjectKnowledgeItem[] items =
+                [
+                    new(
+                        "test_failure_recurrence",
+                        recurrence.RecurrenceId,
+                        LocalizeRecurrenceName(recurrence),
+                        vpt.TestPlansAndRuns(),
+                        new Dictionary<string, object?>
+                        {
+                            ["failureCategoryCode"] = recurrence.FailureCategoryCode,
+                            ["failureDescriptionKind"] = recurrence.FailureCategoryCode == ProjectFailureCategoryCodes.KnownDescription
+                                ? recurrence.FailureDescriptionKindCode
+                                : null,
+                            ["failureMarkerSignals"] = recurrence.FailureMarkerSignals,
+                            ["metricScope"] = recurrence.MetricScope,
+                            ["windowKind"] = recurrence.WindowKind,
+                            ["windowStartUtc"] = recurrence.WindowStartUtc,
+                            ["windowEndUtc"] = recurrence.WindowEndUtc,
+                            ["failureOccurrenceCount"] = recurrence.FailureOccurrenceCount,
+                            ["totalResultCount"] = recurrence.TotalResultCount,
+                            ["failedRunCount"] = recurrence.FailedRunCount,
+                            ["environmentCount"] = recurrence.EnvironmentCount,
+                            ["localDataContributionCount"] = recurrence.LocalDataContributionCount,
+                            ["testCaseCount"] = recurrence.TestCaseCount,
+                            ["executionCountBefore"] = recurrence.ExecutionCountBefore,
+                            ["failuresBefore"] = recurrence.FailuresBefore,
+                            ["executionCountInWindow"] = recurrence.ExecutionCountInWindow,
+                            ["failuresInWindow"] = recurrence.FailuresInWindow,
+                            ["firstExecutedAtUtc"] = recurrence.FirstExecutedAtUtc,
+                            ["lastExecutedAtUtc"] = recurrence.LastExecutedAtUtc,
+                            ["changeDetailsState"] = recurrence.ChangeDetailsState,
+                            ["latestTestResultId"] = recurrence.LatestTestResultId,
+                            ["latestRunId"] = recurrence.LatestRunId,
+                            ["latestRunName"] = recurrence.LatestRunName,
+                            ["latestTestPlanId"] = recurrence.LatestTestPlanId,
+                            ["latestTestCaseId"] = recurrence.LatestTestCaseId,
+                            ["latestTestCaseName"] = NullIfWhiteSpace(
+                                sourceItems[recurrence.LatestTestResultId].Metadata["testCaseName"] as string),
+                            ["latestEnvironmentId"] = recurrence.LatestEnvironmentId,
+                            ["latestEnvironmentName"] = recurrence.LatestEnvironmentName,
+                            ["latestExecutedAtUtc"] = recurrence.LastExecutedAtUtc,
+                            ["uiUrl"] = vpt.TestPlansAndRuns(),
+                            ["distinctDefectReferenceCount"] = recurrence.DistinctDefectReferenceCount,
+                            ["attachmentCount"] = recurrence.AttachmentCount,
+                            ["distinctAttachmentExtensionCount"] = recurrence.DistinctAttachmentExtensionCount
+                        })
+                    {
+                        // RecurrenceSourceType and RecurrenceSourceId tie the record back to the
+                        // recurrence that produced it.
+                        DocumentKind = AI.ProjectOperations.ProjectOperationRegistry.TestFailureRecurrenceDocumentKind,
+                        RecurrenceSourceType = ProjectFailureRecurrenceConstants.SourceType,
+                        RecurrenceSourceId = recurrence.RecurrenceId
+                    }
+                ];
+                return items;
+            })
+            .ToArray();
+        return DataSet(
+            "test_failure_recurrence",
+            ProjectKnowledgeLocalization.TestFailureRecurrences,
+            recurrenceItems,
+            vpt.TestPlansAndRuns(),
+            [
+                ProjectKnowledgeLocalization.RecurrenceNote,
+                ProjectKnowledgeLocalization.RecurrenceScopeNote,
+                ProjectKnowledgeLocalization.RecurrenceIntegrationNote
+            ]);
+    }
+#else
     /// <summary>
     /// Builds one "test_failure_recurrence" record per member of each recurring recurrence that
     /// the analyzer finds. The input filtering matches ReadTestFailureClusters.
@@ -274,6 +573,7 @@ public sealed partial class GarravioProjectKnowledgeDataSource : IProjectKnowled
                 ProjectKnowledgeLocalization.RecurrenceIntegrationNote
             ]);
     }
+#endif
 
     #region Administration objects
 

@@ -1,23 +1,69 @@
 using Microsoft.Extensions.Caching.Memory;
+#if SYBENIX_LEFT_OUT
+using RuntimeWebMain.AI.Traceability;
+#endif
+#if SYBENIX_LEFT_OUT
+using SybeNix.Runtime.Code.BusinessLogic.Traceability;
+#endif
 using RuntimeWebMain.AI.FailureAnalysis;
 using RuntimeWebMain.AI.ProjectKnowledge;
 using RuntimeWebMain.AI.ReleaseRisk;
+#if SYBENIX_LEFT_OUT
+using SybeNix.Runtime.Code.BusinessLogic.AIIntelligence.TestCases.Sequences;
+#endif
 using SybeNix.Runtime.Code.BusinessLogic.Base;
+#if SYBENIX_LEFT_OUT
+using SybeNix.Runtime.Code.BusinessLogic.AIIntelligence.Projects.CreatedKnowledge;
+#endif
 using SybeNix.Runtime.Code.BusinessLogic.Projects;
 using SybeNix.Runtime.Code.BusinessLogic.Projects.ReleaseContexts;
+#if SYBENIX_LEFT_OUT
+using SybeNix.Runtime.Code.BusinessLogic.Templates.TestSpecification;
+#endif
 using SybeNix.Runtime.Code.BusinessLogic.TestPlansAndRuns.PlannedTestCases;
+#if SYBENIX_LEFT_OUT
+using SybeNix.Runtime.Code.BusinessLogic.TestPlansAndRuns.RoleAssignments;
+#endif
+#if SYBENIX_LEFT_OUT
+using SybeNix.Runtime.Code.BusinessLogic.TestPlansAndRuns.TestCases;
+#endif
 using SybeNix.Runtime.Code.BusinessLogic.TestPlansAndRuns.TestEnvironments;
+#if SYBENIX_LEFT_OUT
+using SybeNix.Runtime.Code.BusinessLogic.TestPlansAndRuns.TestPasses;
+#endif
 using SybeNix.Runtime.Code.BusinessLogic.TestPlansAndRuns.TestPlans;
 using SybeNix.Runtime.Code.BusinessLogic.TestPlansAndRuns.TestRuns;
+#if SYBENIX_LEFT_OUT
+using SybeNix.WebMvcApplication.Areas.Project.Code.BusinessLogic.General;
+#endif
 using SybeNix.WebMvcApplication.Areas.Project.Code.BusinessLogic.Modules;
+#if SYBENIX_LEFT_OUT
+using SybeNix.WebMvcApplication.Code.AI.FailureAnalysis;
+#endif
+#if SYBENIX_LEFT_OUT
+using SybeNix.WebMvcApplication.Code.AI.ReleaseRisk;
+#endif
+#if SYBENIX_LEFT_OUT
+using SybeNix.WebMvcApplication.Code.AI.Traceability;
+#endif
+#if SYBENIX_LEFT_OUT
+using SybeNix.WebMvcApplication.Code.MvcRelated.Base;
+#endif
 using SybeNix.Runtime.Code.BusinessLogic.UserManagement;
 using RuntimeWebMain.AI.BlindSpots;
 using System.Linq;
+#if SYBENIX_LEFT_OUT
+using RuntimeWebMain.AI.Resilience;
+#endif
 
 namespace SybeNix.WebMvcApplication.Code.AI.ProjectKnowledge;
 
 public sealed partial class GarravioProjectKnowledgeDataSource
 {
+    // BuildProjectBlindSpotSignalItems builds; the other methods of this piece are written for
+    // data sources and a counterfactual model that this server does not have (README, "Left out of
+    // the build").
+#if SYBENIX_LEFT_OUT
     /// <summary>
     /// Builds one knowledge item per member of each retained failure cluster. Results are gathered
     /// page by page following the snapshot planner, so the same result can appear once for each
@@ -257,6 +303,78 @@ public sealed partial class GarravioProjectKnowledgeDataSource
         }
     }
 
+#endif
+    /// <summary>
+    /// Expands one blind-spot signal into one item per listed driver. All items share the signal's
+    /// fields and differ only in the driver fields and the source.
+    /// </summary>
+    private static IEnumerable<ProjectKnowledgeItem> BuildProjectBlindSpotSignalItems(
+        ProjectBlindSpotSignal signal,
+        IReadOnlyDictionary<(string Entity, long Id), ProjectKnowledgeSource> sources,
+        ProjectReleaseRiskProjection projection,
+        string definitionVersion)
+    {
+        // A signal with no drivers still yields exactly one item, with driver null, so it is never
+        // dropped from the knowledge set.
+        ProjectBlindSpotDriver?[] drivers = signal.Drivers.Count == 0
+            ? [null]
+            : [.. signal.Drivers.Cast<ProjectBlindSpotDriver>()];
+
+        // driverIndex is used in the item id, so ids depend on the order of signal.Drivers.
+        foreach ((int driverIndex, ProjectBlindSpotDriver? driver) in drivers.Index())
+        {
+            // A driver whose (Entity, Id) has no entry in sources, and the driverless case, link
+            // to the projection's fallback source.
+            ProjectKnowledgeSource source = driver is not null
+                && sources.TryGetValue((driver.Entity, driver.Id), out ProjectKnowledgeSource? driverSource)
+                ? driverSource
+                : projection.FallbackSource;
+
+            yield return new ProjectKnowledgeItem(
+                new Dictionary<string, object?>
+                {
+                    ["id"] = $"{projection.Context?.Id.ToString("D") ?? "legacy"}:{signal.Code}:{driverIndex + 1}",
+                    ["contextId"] = projection.Context?.Id.ToString("D") ?? string.Empty,
+                    ["contextTitle"] = projection.Context?.Title ?? string.Empty,
+                    ["hasExplicitContext"] = projection.Context is not null,
+                    ["definitionVersion"] = definitionVersion,
+                    ["signalId"] = signal.Code,
+                    ["signalOrder"] = signal.Order,
+                    ["title"] = ProjectBlindSpotLocalization.Title(signal.Code),
+                    ["statusCode"] = signal.Status.ToString(),
+                    ["status"] = ProjectBlindSpotLocalization.Status(signal.Status),
+                    ["priorityCode"] = signal.Priority.ToString(),
+                    ["priority"] = ProjectBlindSpotLocalization.Priority(signal.Priority),
+                    ["canAssess"] = signal.CanAssess,
+                    ["affectedCount"] = signal.AffectedCount,
+                    ["totalCount"] = signal.TotalCount,
+                    ["observedValue"] = ProjectBlindSpotLocalization.ObservedValue(signal),
+                    ["observedPercent"] = signal.ObservedPercent,
+                    ["thresholdCode"] = signal.ThresholdCode,
+                    ["thresholdValue"] = signal.ThresholdValue,
+                    ["threshold"] = ProjectBlindSpotLocalization.Threshold(signal),
+                    ["dataQualityCode"] = signal.DataQuality.ToString(),
+                    ["dataQuality"] = ProjectReleaseRiskLocalization.DataQuality(signal.DataQuality),
+                    ["limitationCode"] = signal.LimitationCode,
+                    ["limitation"] = ProjectBlindSpotLocalization.Limitation(signal.LimitationCode),
+                    ["nextCheckCode"] = signal.NextCheckCode,
+                    ["nextCheck"] = ProjectBlindSpotLocalization.NextCheck(signal.NextCheckCode),
+                    ["dataAsOfUtc"] = signal.DataAsOfUtc,
+                    ["driverType"] = driver?.Entity ?? string.Empty,
+                    ["driverId"] = driver?.Id.ToString(System.Globalization.CultureInfo.InvariantCulture) ?? string.Empty,
+                    ["driverTitle"] = driver?.Title ?? string.Empty,
+                    ["driverDetailCode"] = driver?.DetailCode ?? string.Empty,
+                    ["driverDetail"] = driver is null ? string.Empty : ProjectBlindSpotLocalization.DriverDetail(driver.DetailCode),
+                    ["driverUrl"] = driver is null ? string.Empty : source.Url,
+                    ["displayedDriverCount"] = signal.Drivers.Count,
+                    ["driversTruncated"] = signal.DriversTruncated,
+                    ["sourceUrl"] = projection.FallbackSource.Url
+                },
+                source);
+        }
+    }
+
+#if SYBENIX_LEFT_OUT
     /// <summary>
     /// Returns the lazy sequence from the static builder; the projection itself is fetched
     /// immediately.
@@ -317,4 +435,5 @@ public sealed partial class GarravioProjectKnowledgeDataSource
                 });
         }
     }
+#endif
 }

@@ -239,6 +239,6 @@ public sealed partial class GarravioProjectKnowledgeDataSource : IProjectKnowled
                 });
             }).ToList();
 
-        return DataSet("custom_attribute", ProjectKnowledgeLocalization.CustomAttribute, items, linkBuilder.ProjectHome(), ["Passwortfelder und technische Stilkonfigurationen sind ausgeschlossen."]);
+        return DataSet("custom_attribute", ProjectKnowledgeLocalization.CustomAttribute, items, linkBuilder.ProjectHome(), "Passwortfelder und technische Stilkonfigurationen sind ausgeschlossen.");
     }
 }

@@ -79,6 +79,25 @@ public sealed class ProjectKnowledgeSemanticPlanner : IProjectKnowledgeSemanticP
         // Options are checked on every call, so a bad configuration fails here instead of looping
         // or never waiting.
         ValidateOptions();
+        // Two versions of the gateway call and of the result reading: the first is written for a gateway
+        // that creates invocations with sequence-numbered, logically identified results and a wire-level
+        // plan parser, which this server does not have; the second, on IAiGateway.SubmitAsync and the
+        // query-plan parser, builds (README, "Left out of the build").
+#if SYBENIX_LEFT_OUT
+        var admittedModifiers = ProjectKnowledgeExplicitModifierAllowlist
+            .Admit(question, includeClarification);
+        var request = _requestFactory.Create(
+            question,
+            previousTurns,
+            AiCapabilities.ProjectKnowledgePlanning,
+            admittedModifiers);
+        var receipt = await _gateway.CreateAsync(request, context, cancellationToken);
+        // A receipt without an invocation already carries its final execution, so polling is only
+        // needed when work was started.
+        var snapshot = receipt.Invocation is null
+            ? receipt.Execution
+            : await WaitForCompletionAsync(receipt.Execution.Id, context, cancellationToken);
+#else
         // A fresh key per question: a repeated question is planned again, not answered from an
         // earlier execution.
         string key = "project-knowledge-plan-" + Guid.NewGuid().ToString("N");
@@ -91,6 +110,7 @@ public sealed class ProjectKnowledgeSemanticPlanner : IProjectKnowledgeSemanticP
             includeClarification);
         var receipt = await _gateway.SubmitAsync(request, context, cancellationToken);
         var snapshot = await WaitForCompletionAsync(receipt.ExecutionId, context, cancellationToken);
+#endif
 
         if (snapshot.Status != AiExecutionStatus.Succeeded)
         {
@@ -98,12 +118,25 @@ public sealed class ProjectKnowledgeSemanticPlanner : IProjectKnowledgeSemanticP
                 CreateExecutionError(snapshot.Status));
         }
 
+#if SYBENIX_LEFT_OUT
+        // The result must belong to this execution and sequence number and have a logical ID;
+        // otherwise it is treated as incomplete and retryable, not parsed.
+        if (snapshot.Result is null
+            || snapshot.Result.ExecutionId != snapshot.Id
+            || snapshot.Result.SequenceNumber != snapshot.SequenceNumber
+            || string.IsNullOrWhiteSpace(snapshot.Result.LogicalResultId))
+        {
+            _logger.LogWarning(
+                "Die semantische KI-Ausführung {ExecutionId} hatte kein passendes Ergebnis.",
+                snapshot.Id);
+#else
         // A succeeded execution without a result is treated as incomplete and retryable.
         if (snapshot.Result is null)
         {
             _logger.LogWarning(
                 "Die semantische KI-Ausführung {ExecutionId} hatte kein passendes Ergebnis.",
                 snapshot.ExecutionId);
+#endif
             return ProjectKnowledgeSemanticPlanningResult.Unavailable(
                 new AiErrorModel
                 {
@@ -120,6 +153,16 @@ public sealed class ProjectKnowledgeSemanticPlanner : IProjectKnowledgeSemanticP
             return ProjectKnowledgeSemanticPlanningResult.NotMapped();
         }
 
+#if SYBENIX_LEFT_OUT
+        SemanticPlanWire? wire;
+        try
+        {
+            // A schema failure is logged with the logical result ID only, never the payload, and
+            // reported as retryable.
+            wire = _parser.Parse(rawPayload);
+        }
+        catch (ProjectKnowledgeParseException exception)
+#else
         ProjectKnowledgeQueryPlan? parsed;
         string? unmappedPhrase;
         try
@@ -129,11 +172,17 @@ public sealed class ProjectKnowledgeSemanticPlanner : IProjectKnowledgeSemanticP
             parsed = _parser.Parse(rawPayload, question, out unmappedPhrase);
         }
         catch (ProjectKnowledgeQueryException exception)
+#endif
         {
             _logger.LogInformation(
                 exception,
+#if SYBENIX_LEFT_OUT
+                "Das semantische Abfrageplan-Ergebnis {LogicalResultId} enthielt kein gültiges Schema.",
+                snapshot.Result.LogicalResultId);
+#else
                 "Das semantische Abfrageplan-Ergebnis der Ausführung {ExecutionId} enthielt kein gültiges Schema.",
                 snapshot.ExecutionId);
+#endif
             return ProjectKnowledgeSemanticPlanningResult.Unavailable(
                 new AiErrorModel
                 {
@@ -143,11 +192,25 @@ public sealed class ProjectKnowledgeSemanticPlanner : IProjectKnowledgeSemanticP
                 });
         }
 
+#if SYBENIX_LEFT_OUT
+        if (wire is null)
+        {
+            return ProjectKnowledgeSemanticPlanningResult.NotMapped();
+        }
+
+        // A null plan after normalization means the question was understood but could not be
+        // mapped; the model's unmapped phrase is passed along.
+        var plan = _normalizer.Normalize(wire);
+        return plan is null
+            ? ProjectKnowledgeSemanticPlanningResult.NotMapped(wire.UnmappedPhrase)
+            : ProjectKnowledgeSemanticPlanningResult.Planned(plan);
+#else
         // No plan means the question was understood but could not be mapped; the model's
         // unmapped phrase is passed along.
         return parsed is null
             ? ProjectKnowledgeSemanticPlanningResult.NotMapped(unmappedPhrase)
             : ProjectKnowledgeSemanticPlanningResult.Planned(_normalizer.Normalize(parsed));
+#endif
     }
 
     private async Task<AiExecutionSnapshotModel> WaitForCompletionAsync(

@@ -15,4 +15,15 @@ public sealed record AiWorkbenchLaunchTicket(
     string ScopeCaption,
     AiDataZone DataZone,
     Guid? SourceChatId,
-    Guid? SourceTurnId);
+    Guid? SourceTurnId)
+{
+    /// <summary>
+    /// A ticket not launched from a chat turn (internal, so the serializers keep the one public
+    /// constructor).
+    /// </summary>
+    internal AiWorkbenchLaunchTicket(string CapabilityId, string ProjectReference, string UserReference,
+        ProjectAiContextEnvelope Context, string ScopeCaption, AiDataZone DataZone)
+        : this(CapabilityId, ProjectReference, UserReference, Context, ScopeCaption, DataZone, null, null)
+    {
+    }
+}

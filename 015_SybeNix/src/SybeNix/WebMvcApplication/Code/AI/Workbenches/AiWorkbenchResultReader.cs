@@ -22,6 +22,9 @@ public sealed class AiWorkbenchResultReader(
     /// Returns the run snapshot only when the run belongs to this project and user under the given
     /// capability, otherwise null.
     /// </summary>
+    public Task<AiExecutionSnapshotModel?> GetAsync(string capabilityId, Guid executionId, Project project, User user)
+        => GetAsync(capabilityId, executionId, project, user, CancellationToken.None);
+
     public async Task<AiExecutionSnapshotModel?> GetAsync(string capabilityId, Guid executionId,
         Project project, User user, CancellationToken cancellationToken)
     {

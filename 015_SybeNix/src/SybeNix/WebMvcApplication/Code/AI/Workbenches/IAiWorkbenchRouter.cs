@@ -14,4 +14,10 @@ public interface IAiWorkbenchRouter
         Project project,
         User user,
         CancellationToken cancellationToken);
+
+    /// <summary>
+    /// The same preparation without a cancellation token.
+    /// </summary>
+    Task<AiWorkbenchPrepareResult> PrepareAsync(AiWorkbenchLaunchRequest request, Project project, User user)
+        => PrepareAsync(request, project, user, CancellationToken.None);
 }

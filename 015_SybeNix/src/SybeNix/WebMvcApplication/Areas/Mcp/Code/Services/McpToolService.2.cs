@@ -19,7 +19,7 @@ public sealed partial class McpToolService
         var query = McpToolCatalog.NormalizeSearchText(arguments["query"]?.Value<string>());
         var includePlanned = arguments["includePlanned"]?.Value<bool?>() ?? false;
         var limit = arguments["limit"]?.Value<int?>() ?? 10;
-        var visibleTools = _catalog.GetTools(context).ToArray();
+        var visibleTools = _toolCatalog.GetTools(context).ToArray();
         // Only capabilities with a positive score are returned. Ties are ordered by ordinal id so
         // results are stable across calls, and then the list is cut to "limit" (default 10).
         var matches = GetVisibleCapabilityDefinitions(context, includePlanned)
@@ -131,7 +131,7 @@ public sealed partial class McpToolService
     private McpToolDefinition[] CapabilityTools(McpAccessContext context, string? capabilityId) =>
         string.IsNullOrWhiteSpace(capabilityId)
             ? []
-            : CapabilityTools(_catalog.GetTools(context), capabilityId);
+            : CapabilityTools(_toolCatalog.GetTools(context), capabilityId);
 
     private static McpToolDefinition[] CapabilityTools(IReadOnlyList<McpToolDefinition> tools, string capabilityId) =>
         tools

@@ -27,7 +27,7 @@ public sealed partial class McpToolService
             PersonalWriteActor(context);
         var project = access.Project;
         var user = access.User;
-        var http = _httpContextAccessor.HttpContext!;
+        var http = _httpAccessor.HttpContext!;
         try
         {
             if (toolName == "garravio_team_query_views_list")

@@ -52,7 +52,7 @@ public sealed partial class McpToolService
         Guid Id(string key) => Guid.Parse(args.Value<string>(key)!);
         string Revision() => args.Value<string>("expectedRevision")!;
         McpProjectAccessContext access = context.ProjectAccess;
-        var http = _httpContextAccessor.HttpContext ?? throw new InvalidOperationException("Request scope required.");
+        var http = _httpAccessor.HttpContext ?? throw new InvalidOperationException("Request scope required.");
         // Whether an operation is a write comes from the capability list, keyed as
         // "project.test-data-set.<operation>".
         bool writes = RuntimeWebMain.AI.Capabilities.TestDataSetCapabilities.Writes.Contains($"project.test-data-set.{operation}");

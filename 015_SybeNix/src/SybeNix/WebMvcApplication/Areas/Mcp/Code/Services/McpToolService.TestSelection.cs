@@ -17,9 +17,9 @@ public sealed partial class McpToolService
     private JObject TestSelectionRead(McpAccessContext context, JObject arguments)
     {
         McpProjectAccessContext access = context.ProjectAccess;
-        var http = _httpContextAccessor.HttpContext ?? throw new InvalidOperationException(
+        var http = _httpAccessor.HttpContext ?? throw new InvalidOperationException(
             "Test selection requires a request service scope.");
-        var decision = _aiAccessEvaluator.EvaluateAsync(access.Project, access.User, AiAccessAction.Execution, true,
+        var decision = _access.EvaluateAsync(access.Project, access.User, AiAccessAction.Execution, true,
             http.RequestAborted).GetAwaiter().GetResult();
         if (!decision.IsAllowed) throw new AiActionException(AiActionErrorCode.CapabilityForbidden);
         try

@@ -11,5 +11,9 @@ public sealed class PackageCopyResponse
 
 	public int CopiedPackageId { get; set; }
 
+	/// <summary>The copied package's id under the name the copy action sets it by.</summary>
+	[System.Text.Json.Serialization.JsonIgnore]
+	public int PackageId { get => CopiedPackageId; set => CopiedPackageId = value; }
+
 	public string CopiedPackageTitle { get; set; } = string.Empty;
 }

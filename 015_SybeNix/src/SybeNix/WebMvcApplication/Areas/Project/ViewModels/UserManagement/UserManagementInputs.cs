@@ -64,6 +64,11 @@ public sealed class ProjectUserBugTrackerConfigurationListValuesRequest
     public int BugTrackerProjectId { get; set; }
     public string? SettingKey { get; set; }
     public List<Areas.Project.ViewModels.TestLibrary.TestLibraryBugTrackerAdvancedSettingViewModel> BugTrackerAdvancedSettings { get; set; } = new();
+
+    // The names the user controller reads these values by.
+    public int ProjectId => BugTrackerProjectId;
+    public string? FieldName => SettingKey;
+    public List<Areas.Project.ViewModels.TestLibrary.TestLibraryBugTrackerAdvancedSettingViewModel> AdvancedSettings => BugTrackerAdvancedSettings;
 }
 
 /// <summary>

@@ -32,6 +32,8 @@ public sealed class AiDiscoveredModelInfo
     public decimal? CompletionPricePerMillion { get; init; }
     public IReadOnlyList<string> InputModalities { get; init; } = [];
     public AiProviderCapabilitiesModel Capabilities { get; init; } = new();
+    /// <summary>The model itself, as the profile setup reads a discovered entry.</summary>
+    public AiDiscoveredModelInfo Model => this;
 }
 
 public sealed class AiProviderDiscoveryResult

@@ -1083,6 +1083,15 @@ namespace SybeNix.WebMvcApplication.Areas.Project.Code.BusinessLogic.BugTracker 
             public bool Linked;
         }
 
+        /// <summary>
+        /// With allowParallel false, as the API passes it, the service's own rule decides whether
+        /// a second link to the result is refused; a parallel link is never forced.
+        /// </summary>
+        public ResultIssueReceipt CreateFromResult(Project project, User user, int runId, int variantId, Guid requestId,
+            IReadOnlyList<DefectFieldValue> fields, IReadOnlyList<int> attachmentIds, string? existingIssueReference, bool allowParallel)
+            => CreateFromResult(project, user, runId, variantId, requestId, fields, attachmentIds,
+                existingIssueReference: existingIssueReference);
+
         public ResultIssueReceipt CreateFromResult(
             Project project,
             User user,

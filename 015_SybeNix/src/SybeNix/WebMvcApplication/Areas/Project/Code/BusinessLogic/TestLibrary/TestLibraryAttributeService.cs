@@ -157,14 +157,15 @@ public sealed class TestLibraryAttributeService
     internal static bool IsPromotedFieldEditable(
         AttributeStyleField field,
         TestLibraryAttributeAccessMode accessMode)
-        => field.FieldType is AttributeStyleFieldType.TextBoxSingleLine
-                              or AttributeStyleFieldType.TextBoxMultiLine
+        => field.FieldType is AttributeStyleFieldType.SingleLine
+                              or AttributeStyleFieldType.MultiLine
                               or AttributeStyleFieldType.Date
-                              or AttributeStyleFieldType.CheckBox
-                              or AttributeStyleFieldType.DropDownList
-                              or AttributeStyleFieldType.NumericIntegerUpDown
-                              or AttributeStyleFieldType.EditableHyperLink
-                              or AttributeStyleFieldType.MultiSelectDropDownList
+                              or AttributeStyleFieldType.Bool
+                              or AttributeStyleFieldType.DropDown
+                              or AttributeStyleFieldType.Numeric
+                              or AttributeStyleFieldType.Traffic
+                              or AttributeStyleFieldType.URL
+                              or AttributeStyleFieldType.MultiSelect
            || accessMode == TestLibraryAttributeAccessMode.Interface
               && field.FieldType == AttributeStyleFieldType.Password;
 
@@ -196,14 +197,14 @@ public sealed class TestLibraryAttributeService
         AttributeStyleFieldTypeInfoNumericIntegerUpDown numeric = field.FieldInfo as AttributeStyleFieldTypeInfoNumericIntegerUpDown;
         return new TestLibraryPromotedFieldContext(
             Id: field.ID,
-            Title: AttributeStyleFieldTypeInfoBase.CheckRemoveColon(field.FieldInfo.PromotionTextLabelIntelli),
+            Label: AttributeStyleFieldTypeInfoBase.CheckRemoveColon(field.FieldInfo.PromotionTextLabelIntelli),
             FieldType: field.FieldType.ToString(),
             Value: attribute?.Value ?? string.Empty,
             IsRequired: field.FieldInfo.IsRequired,
-            Minimum: numeric?.MinValue,
-            Maximum: numeric?.MaxValue,
-            Options: dropDownItems,
-            AllowCustomValue: field.FieldInfo is AttributeStyleFieldTypeInfoDropDownList { TextEnterable: true })
+            NumericMinValue: numeric?.MinValue,
+            NumericMaxValue: numeric?.MaxValue,
+            DropDownItems: dropDownItems,
+            DropDownTextEnterable: field.FieldInfo is AttributeStyleFieldTypeInfoDropDownList { TextEnterable: true })
         {
             // Provenance is only computed when there is a target item.
             Metadata = target == null ? null : AttributeProvenance.Create(target, attribute, field)
@@ -618,7 +619,7 @@ public sealed class TestLibraryAttributeService
 
         switch (field.FieldType)
         {
-            case AttributeStyleFieldType.NumericIntegerUpDown:
+            case AttributeStyleFieldType.Numeric:
                 if (string.IsNullOrWhiteSpace(value)) return TestLibraryAttributeNormalization.Succeeded(string.Empty);
                 // Integers are parsed with invariant culture and must lie within the field's
                 // inclusive MinValue..MaxValue range. A numeric field whose info is not the
@@ -638,7 +639,7 @@ public sealed class TestLibraryAttributeService
                         System.Globalization.DateTimeStyles.None, out DateTime date))
                     return InvalidValue();
                 return TestLibraryAttributeNormalization.Succeeded(date.ToString("yyyy-MM-dd", System.Globalization.CultureInfo.InvariantCulture));
-            case AttributeStyleFieldType.CheckBox:
+            case AttributeStyleFieldType.Bool:
                 // Bool accepts "true"/"1" and "false"/"0" in any case, and an empty value means
                 // false. Anything else, e.g. "yes", is invalid.
                 if (value.Equals("true", StringComparison.OrdinalIgnoreCase) || value == "1")
@@ -646,11 +647,11 @@ public sealed class TestLibraryAttributeService
                 if (value.Equals("false", StringComparison.OrdinalIgnoreCase) || value == "0" || value.Length == 0)
                     return TestLibraryAttributeNormalization.Succeeded("false");
                 return InvalidValue();
-            case AttributeStyleFieldType.DropDownList:
+            case AttributeStyleFieldType.DropDown:
                 return NormalizeDropDown(project, field, value);
-            case AttributeStyleFieldType.MultiSelectDropDownList:
+            case AttributeStyleFieldType.MultiSelect:
                 return NormalizeMultiSelect(field, value);
-            case AttributeStyleFieldType.EditableHyperLink:
+            case AttributeStyleFieldType.URL:
                 // Links starting with javascript:, data: or vbscript: are rejected only in Ai
                 // mode. Values from the interface are stored as given.
                 if (accessMode == TestLibraryAttributeAccessMode.Ai

@@ -19,5 +19,15 @@ public sealed record TestLibraryPromotedFieldContext(
   IReadOnlyList<string> Options,
   bool AllowCustomValue)
 {
+  /// <summary>
+  /// The same field under the parameter names the attribute service passes (label, numeric bounds,
+  /// drop-down items and whether text may be entered).
+  /// </summary>
+  public TestLibraryPromotedFieldContext(int Id, string Label, string FieldType, string? Value, bool IsRequired,
+    int? NumericMinValue, int? NumericMaxValue, string[] DropDownItems, bool DropDownTextEnterable)
+    : this(Id, Label, FieldType, Value, IsRequired, NumericMinValue, NumericMaxValue, (IReadOnlyList<string>)DropDownItems, DropDownTextEnterable)
+  {
+  }
+
   public AttributeProvenanceMetadata? Metadata { get; init; }
 }
