@@ -1,7 +1,13 @@
+#if SYBENIX_LEFT_OUT
+using RuntimeWebMain.AI.AgentRuntime;
+#endif
 using RuntimeWebMain.AI.FailureAnalysis;
 using RuntimeWebMain.AI.ProjectKnowledge;
 using Ralvenor.VoyagerLibrary.Core.Tools;
 using Ralvenor.VoyagerLibrary.Core.Logging;
+#if SYBENIX_LEFT_OUT
+using SybeNix.Areas.Project.Code.BusinessLogic.Http;
+#endif
 using SybeNix.Runtime;
 using SybeNix.Runtime.Code.BusinessLogic.Attachments;
 using SybeNix.Runtime.Code.BusinessLogic.BugTracker;
@@ -12,15 +18,17 @@ using SybeNix.Runtime.Code.BusinessLogic.TestPlansAndRuns;
 using SybeNix.Runtime.Code.BusinessLogic.TestPlansAndRuns.PlannedTestCases;
 using SybeNix.Runtime.Code.BusinessLogic.UserManagement;
 using SybeNix.WebMvcApplication.Areas.Project.Code.BusinessLogic.Modules;
-using SybeNix.WebMvcApplication.Code.AI.ProjectChat;
-
 #if SYBENIX_LEFT_OUT
-using RuntimeWebMain.AI.AgentRuntime;
-using SybeNix.Areas.Project.Code.BusinessLogic.Http;
 using SybeNix.WebMvcApplication.Code.BugTrackers;
+#endif
+using SybeNix.WebMvcApplication.Code.AI.ProjectChat;
+#if SYBENIX_LEFT_OUT
 using SybeNix.WebMvcApplication.Code.Web;
+#endif
+#if SYBENIX_LEFT_OUT
 using SybeNix.WebMvcApplication.Code.Web.Session;
 #endif
+
 namespace SybeNix.WebMvcApplication.Code.AI.ProjectKnowledge;
 
 /// <summary>
