@@ -316,7 +316,7 @@ public sealed partial class ProjectUsersController : Code.Http.ProjectMvcBaseCon
             };
         }
 
-        static void UpdateUserGroupMemberships(Runtime.Code.BusinessLogic.Projects.Project project, Runtime.Code.BusinessLogic.UserManagement.User targetUser,
+        internal static void UpdateUserGroupMemberships(Runtime.Code.BusinessLogic.Projects.Project project, Runtime.Code.BusinessLogic.UserManagement.User targetUser,
             IEnumerable<int> selectedUserGroupIds)
         {
             // Every user group is visited, and the user is removed from each group that is not
@@ -344,7 +344,7 @@ public sealed partial class ProjectUsersController : Code.Http.ProjectMvcBaseCon
         /// submitted value keeps its stored value. If an id is submitted twice, the first value
         /// wins.
         /// </summary>
-        static void SaveUserDynamicAttributes(IAttributeAware attributeAware, IReadOnlyCollection<ProjectUserDynamicAttributeSaveValue> values)
+        internal static void SaveUserDynamicAttributes(IAttributeAware attributeAware, IReadOnlyCollection<ProjectUserDynamicAttributeSaveValue> values)
         {
             var fields = attributeAware.EffectiveDefaultAttributeStyleForThisElement?.PromotedFields;
             // With no promoted fields or no submitted values, nothing is stored.

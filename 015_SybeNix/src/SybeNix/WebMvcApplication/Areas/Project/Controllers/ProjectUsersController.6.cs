@@ -42,11 +42,11 @@ namespace SybeNix.WebMvcApplication.Areas.Project.Controllers {
                                                        return this.UserNotFound();
                                                    }
 
-                                                   if(!CanViewProjectUsers(currentUser)) {
+                                                   if(!this.CanViewProjectUsers(currentUser)) {
                                                        return this.HttpForbiddenResult();
                                                    }
 
-                                                   if(!CanManageProjectUsers(project, currentUser)) {
+                                                   if(!this.CanManageProjectUsers(project, currentUser)) {
                                                        return this.HttpForbiddenResult();
                                                    }
 
@@ -85,9 +85,9 @@ namespace SybeNix.WebMvcApplication.Areas.Project.Controllers {
                                                        // If the object attribute save fails, the user and
                                                        // group changes are already stored, and only the
                                                        // error is returned.
-                                                       UpdateUserGroupMemberships(project, savedLocalUser, request.UserGroupIds);
-                                                       SaveUserDynamicAttributes(savedLocalUser, request.DynamicAttributes);
-                                                       string objectAttributeSaveError = SaveUserObjectAttributesIfRequested(project, savedLocalUser, request);
+                                                       this.UpdateUserGroupMemberships(project, savedLocalUser, request.UserGroupIds);
+                                                       this.SaveUserDynamicAttributes(savedLocalUser, request.DynamicAttributes);
+                                                       string objectAttributeSaveError = this.SaveUserObjectAttributesIfRequested(project, savedLocalUser, request);
                                                        if(!string.IsNullOrEmpty(objectAttributeSaveError)) {
                                                            return this.JsonError(objectAttributeSaveError);
                                                        }
@@ -220,9 +220,9 @@ namespace SybeNix.WebMvcApplication.Areas.Project.Controllers {
                                                    // which act on the saved user.
                                                    targetUser.Store();
 
-                                                   UpdateUserGroupMemberships(project, targetUser, request.UserGroupIds);
-                                                   SaveUserDynamicAttributes(targetUser, request.DynamicAttributes);
-                                                   string objectAttributeSaveError2 = SaveUserObjectAttributesIfRequested(project, targetUser, request);
+                                                   this.UpdateUserGroupMemberships(project, targetUser, request.UserGroupIds);
+                                                   this.SaveUserDynamicAttributes(targetUser, request.DynamicAttributes);
+                                                   string objectAttributeSaveError2 = this.SaveUserObjectAttributesIfRequested(project, targetUser, request);
                                                    if(!string.IsNullOrEmpty(objectAttributeSaveError2)) {
                                    return this.JsonError(objectAttributeSaveError2);
                                                }
@@ -273,11 +273,11 @@ namespace SybeNix.WebMvcApplication.Areas.Project.Controllers {
                     return this.UserNotFound();
                 }
 
-                if(!CanViewProjectUsers(currentUser)) {
+                if(!this.CanViewProjectUsers(currentUser)) {
                     return this.HttpForbiddenResult();
                 }
 
-                if(!CanManageProjectUsers(project, currentUser)) {
+                if(!this.CanManageProjectUsers(project, currentUser)) {
                     return this.HttpForbiddenResult();
                 }
 
@@ -324,11 +324,11 @@ namespace SybeNix.WebMvcApplication.Areas.Project.Controllers {
                     return this.UserNotFound();
                 }
 
-                if(!CanViewProjectUsers(currentUser)) {
+                if(!this.CanViewProjectUsers(currentUser)) {
                     return this.HttpForbiddenResult();
                 }
 
-                if(!CanManageProjectUsers(project, currentUser)) {
+                if(!this.CanManageProjectUsers(project, currentUser)) {
                     return this.HttpForbiddenResult();
                 }
 
@@ -439,11 +439,11 @@ namespace SybeNix.WebMvcApplication.Areas.Project.Controllers {
                     return this.UserNotFound();
                 }
 
-                if(!CanViewProjectUsers(currentUser)) {
+                if(!this.CanViewProjectUsers(currentUser)) {
                     return this.HttpForbiddenResult();
                 }
 
-                if(!CanManageProjectUsers(project, currentUser)) {
+                if(!this.CanManageProjectUsers(project, currentUser)) {
                     return this.HttpForbiddenResult();
                 }
 
@@ -502,11 +502,11 @@ namespace SybeNix.WebMvcApplication.Areas.Project.Controllers {
 
             // Viewing rights are checked before management rights. A user without either gets
             // Forbidden before any user lookup.
-            if(!CanViewProjectUsers(currentUser)) {
+            if(!this.CanViewProjectUsers(currentUser)) {
                 return this.HttpForbiddenResult();
             }
 
-            if(!CanManageProjectUsers(project, currentUser)) {
+            if(!this.CanManageProjectUsers(project, currentUser)) {
                 return this.HttpForbiddenResult();
             }
 

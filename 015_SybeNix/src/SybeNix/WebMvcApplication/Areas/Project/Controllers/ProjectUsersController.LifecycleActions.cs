@@ -100,7 +100,7 @@ namespace SybeNix.WebMvcApplication.Areas.Project.Controllers
         /// message to show; a request with no additions and no deletions succeeds even when the
         /// attributes section is disabled.
         /// </summary>
-        private static string SaveUserObjectAttributesIfRequested(
+        internal static string SaveUserObjectAttributesIfRequested(
             Runtime.Code.BusinessLogic.Projects.Project project,
             Runtime.Code.BusinessLogic.Attributes.IAttributeAware attributeAware,
             ProjectUserUpdateBasicsRequest request)
