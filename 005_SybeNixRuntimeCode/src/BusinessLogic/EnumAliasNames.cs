@@ -10,6 +10,7 @@ using DashboardUsage = SybeNix.Runtime.Code.BusinessLogic.Projects.DashboardUsag
 using ExistingChapterHandling = SybeNix.Runtime.Code.BusinessLogic.Requirements.WordImporting.ExistingChapterHandling;
 using HolderMode = SybeNix.Runtime.Code.BusinessLogic.TestPlansAndRuns.PlannedTestUnitOrCaseOrVariantHolder.HolderMode;
 using ItemGetMethod = SybeNix.Runtime.Code.BusinessLogic.TestPlansAndRuns.Common.ItemGetMethod;
+using LicenseCodes = SybeNix.Runtime.Code.Licensing.LicenseCodes;
 using ProjectLoadMode = SybeNix.Runtime.Code.BusinessLogic.Projects.ProjectLoadMode;
 using QuickStyleFieldMainType = SybeNix.Runtime.Code.BusinessLogic.Quicks.Styles.QuickStyleFieldMainType;
 using QuickStyleFieldType = SybeNix.Runtime.Code.BusinessLogic.Quicks.Styles.QuickStyleFieldType;
@@ -20,6 +21,7 @@ using TestResultMode = SybeNix.Runtime.Code.BusinessLogic.TestPlansAndRuns.TestR
 using TestRunCloneMode = SybeNix.Runtime.Code.BusinessLogic.TestPlansAndRuns.TestRuns.TestRunCloneMode;
 using TestRunHandoverMailStatus = SybeNix.Runtime.Code.BusinessLogic.TestPlansAndRuns.TestRuns.TestRunHandoverMailStatus;
 using TestRunState = SybeNix.Runtime.Code.BusinessLogic.TestPlansAndRuns.TestRuns.TestRunState;
+using TestContainerTypes = SybeNix.Runtime.Code.BusinessLogic.TestPlansAndRuns.TestContainers.TestContainerTypes;
 
 public static class AttributeMaterializationNames
 {
@@ -224,5 +226,24 @@ public static class SanitizeAllowsNames
     extension(SanitizeAllows)
     {
         public static SanitizeAllows Basic => SanitizeAllows.Anchors;
+    }
+}
+
+public static class LicenseCodesNames
+{
+    extension(LicenseCodes)
+    {
+        public static LicenseCodes WebServer => LicenseCodes.WebAccess;
+        public static LicenseCodes WebUserPlugin => LicenseCodes.WebAccess;
+    }
+}
+
+public static class TestContainerTypesNames
+{
+    extension(TestContainerTypes)
+    {
+        // Custom folders and the project's own folders are both normal containers.
+        public static TestContainerTypes Custom => TestContainerTypes.Normal;
+        public static TestContainerTypes Project => TestContainerTypes.Normal;
     }
 }
