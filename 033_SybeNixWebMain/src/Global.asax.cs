@@ -1,8 +1,8 @@
 using System;
 using System.Web;
 using Microsoft.AspNet.FriendlyUrls;
-using Ralvenor.VoyagerLibrary.Common;
-using Ralvenor.VoyagerLibrary.Logging;
+using Ralvenor.VoyagerLibrary.Core.Common;
+using Ralvenor.VoyagerLibrary.Core.Logging;
 using Ralvenor.VoyagerLibrary.WebForms;
 using SybeNix.RuntimeBase.Code.Config;
 using SybeNix.WebMain.App_Start;

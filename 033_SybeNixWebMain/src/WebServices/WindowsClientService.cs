@@ -4,7 +4,7 @@ using System.IO;
 using System.Net;
 using System.Net.Mail;
 using System.Text;
-using Ralvenor.VoyagerLibrary.Logging;
+using Ralvenor.VoyagerLibrary.Core.Logging;
 using SybeNix.RuntimeBase.Code.Config;
 using SybeNix.WebMain.Code.WebServices;
 using SybeNix.WebMain.Code.WebServices.Information;

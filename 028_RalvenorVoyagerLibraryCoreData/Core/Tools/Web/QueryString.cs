@@ -16,6 +16,24 @@ namespace Ralvenor.VoyagerLibrary.Core.Tools.Web
             return this;
         }
 
+        public QueryString RemoveParameter(string name)
+        {
+            _parameters.RemoveAll(p => string.Equals(p.Key, name, StringComparison.OrdinalIgnoreCase));
+            return this;
+        }
+
+        public QueryString RemoveAllParameters()
+        {
+            _parameters.Clear();
+            return this;
+        }
+
+        /// <summary>
+        /// The value set for a parameter, or null.
+        /// </summary>
+        public string GetParameter(string name)
+            => _parameters.FirstOrDefault(p => string.Equals(p.Key, name, StringComparison.OrdinalIgnoreCase)).Value;
+
         /// <summary>
         /// The base part, then "?" and the escaped name=value pairs joined by "&amp;".
         /// </summary>

@@ -1,6 +1,6 @@
 using System;
 using DevExpress.Web;
-using Ralvenor.VoyagerLibrary.Common;
+using Ralvenor.VoyagerLibrary.Core.Common;
 using Ralvenor.VoyagerLibrary.Common.Collections;
 using Ralvenor.VoyagerLibrary.WebForms.Base;
 using Ralvenor.VoyagerLibrary.WebForms;
@@ -12,7 +12,7 @@ using System.Web.UI;
 using System.Web.UI.HtmlControls;
 using System.Web.UI.WebControls;
 using System.Web.UI.WebControls.WebParts;
-using Ralvenor.VoyagerLibrary.Logging;
+using Ralvenor.VoyagerLibrary.Core.Logging;
 using SybeNix.WebMain.Code.AppHost;
 using SybeNix.WebMain.Code.Base;
 using SybeNix.WebMain.Code.UI;

@@ -1,16 +1,16 @@
 using System;
 using System.Linq;
 using System.Collections.Generic;
-using Ralvenor.VoyagerLibrary.Data;
-using Ralvenor.VoyagerLibrary.Data.Caching;
+using Ralvenor.VoyagerLibrary.Core.Data;
+using Ralvenor.VoyagerLibrary.Core.Data.Caching;
 using System.Data;
-using Ralvenor.VoyagerLibrary.Common;
+using Ralvenor.VoyagerLibrary.Core.Common;
 using Ralvenor.VoyagerLibrary.Common.Collections;
 using SybeNix.Runtime.Code.BusinessLogic.Base;
 using SybeNix.Runtime.Code.BusinessLogic.Reviews;
 using SybeNix.WebMain.Code.RepeaterItems.Base;
 using SybeNix.WebMain.Code.RepeaterItems.TestCases;
-using Ralvenor.VoyagerLibrary.Tools;
+using Ralvenor.VoyagerLibrary.Core.Tools;
 using System.Text.RegularExpressions;
 using SybeNix.Runtime.Code.BusinessLogic.UserManagement;
 using SybeNix.Runtime.Code.BusinessLogic.Permissions;
@@ -23,7 +23,7 @@ using SybeNix.WebMain.Code.RepeaterItems.Reports;
 using SybeNix.WebMain.Code.AppHost;
 using ZetaLongPaths;
 using SybeNix.BuiltInReportsLibrary.Helper;
-using Ralvenor.VoyagerLibrary.Logging;
+using Ralvenor.VoyagerLibrary.Core.Logging;
 
 namespace SybeNix.WebMain.Code.BusinessLogic
 {

@@ -2,35 +2,20 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Web;
-using Ralvenor.VoyagerLibrary.Common;
-using SybeNix.Runtime.Code.BusinessLogic.LinkedData;
-using SybeNix.Runtime.Code.BusinessLogic.TestSteps;
+using Ralvenor.VoyagerLibrary.Core.Common;
 using SybeNix.Runtime.Code.BusinessLogic.TestPlansAndRuns.TestRuns;
 using SybeNix.Runtime.Code.BusinessLogic.TestPlansAndRuns.PlannedTestCases;
 using SybeNix.Runtime.Code.BusinessLogic.Base;
 using SybeNix.Runtime.Code.BusinessLogic.Projects;
-using SybeNix.Runtime.Code.BusinessLogic.TestPlansAndRuns.ObjectProviders;
 using SybeNix.Runtime.Code.BusinessLogic.TestPlansAndRuns.Common;
-using SybeNix.Runtime.Code.BusinessLogic.MasterData;
-using SybeNix.Runtime.Code.ScriptLanguage;
-using SybeNix.Runtime.Code.ScriptLanguage.CustomProcedures;
-using SybeNix.Runtime.Code.BusinessLogic.Loggers;
-using Ralvenor.VoyagerLibrary.Logging;
+using Ralvenor.VoyagerLibrary.Core.Logging;
 using System.Web.Script.Serialization;
 using SybeNix.WebMain.Code.AppHost;
-using SybeNix.WebMain.Code.Helpers;
-using Ralvenor.VoyagerLibrary.Common.CodeHelpers;
 using DevExpress.Web;
 using SybeNix.Runtime.Code.BusinessLogic.Locking;
-using SybeNix.Runtime.Code.ScriptLanguage.Types;
 using SybeNix.Runtime.Code.BusinessLogic.Attributes;
 using SybeNix.Runtime.Code.BusinessLogic.BugTracker;
 using SybeNix.Runtime.Code.BusinessLogic.BugTracker.Settings.PropertyGridProvider;
-using SybeNix.Runtime.Code.BusinessLogic.TestPlansAndRuns.TestCases;
-using SybeNix.Runtime.Code.BusinessLogic.TestPlansAndRuns.PlannedTestCases.PlannedTestSteps;
-using SybeNix.Runtime.Code.BusinessLogic.Paths;
-using SybeNix.Runtime.Code.ScriptLanguage.Interpretation.Data;
-using SybeNix.WebMain.Code.Extensions;
 
 
 namespace SybeNix.WebMain.Code.BusinessLogic

@@ -1,9 +1,6 @@
-using SybeNix.Runtime.Code.BugTracker.Exceptions;
 using SybeNix.Runtime.Code.BusinessLogic.Attachments;
 using SybeNix.Runtime.Code.BusinessLogic.BugTracker;
-using SybeNix.Runtime.Code.BusinessLogic.BugTracker.Exceptions;
 using SybeNix.Runtime.Code.BusinessLogic.BugTracker.Settings.PropertyGridProvider;
-using SybeNix.Runtime.Code.BusinessLogic.Helper;
 using SybeNix.Runtime.Code.BusinessLogic.Projects;
 using SybeNix.Runtime.Code.Http;
 using SybeNix.WebMain.Code.AppHost;

@@ -1,7 +1,6 @@
 namespace SybeNix.WebMain.Code.UI
 {
     using SybeNix.Runtime.Code.BusinessLogic.Base;
-    using SybeNix.Runtime.Code.UIHelpers;
     using SybeNix.WebMain.Code.Base;
 
     /// <summary>

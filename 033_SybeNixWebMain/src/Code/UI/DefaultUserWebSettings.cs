@@ -1,6 +1,6 @@
 namespace SybeNix.WebMain.Code.UI
 {
-    using Ralvenor.VoyagerLibrary.Common;
+    using Ralvenor.VoyagerLibrary.Core.Common;
 
     /// <summary>
     /// Web-Setting "Bekannten" Keys.

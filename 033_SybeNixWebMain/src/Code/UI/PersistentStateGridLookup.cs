@@ -6,7 +6,7 @@ namespace SybeNix.WebMain.Code.UI
 
     using DevExpress.Web;
 
-    using Ralvenor.VoyagerLibrary.Common;
+    using Ralvenor.VoyagerLibrary.Core.Common;
     using Ralvenor.VoyagerLibrary.WebForms;
 
     using SybeNix.Runtime.Code.BusinessLogic.UserManagement;

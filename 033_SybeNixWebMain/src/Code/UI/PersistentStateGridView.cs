@@ -2,7 +2,7 @@ using System.ComponentModel;
 using DevExpress.Web;
 
 using SybeNix.Runtime.Code.BusinessLogic.UserManagement;
-using Ralvenor.VoyagerLibrary.Common;
+using Ralvenor.VoyagerLibrary.Core.Common;
 using Ralvenor.VoyagerLibrary.WebForms;
 using SybeNix.WebMain.Code.AppHost;
 

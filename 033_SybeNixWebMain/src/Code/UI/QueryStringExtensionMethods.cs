@@ -1,7 +1,7 @@
 using System;
 using System.Web;
 using System.Web.UI;
-using Ralvenor.VoyagerLibrary.Logging;
+using Ralvenor.VoyagerLibrary.Core.Logging;
 using Ralvenor.VoyagerLibrary.WebForms;
 using DevExpress.Web;
 using SybeNix.Runtime.Code.BusinessLogic.UserManagement;

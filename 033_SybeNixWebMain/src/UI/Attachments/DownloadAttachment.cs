@@ -2,8 +2,8 @@ namespace SybeNix.WebMain.UI.Attachments
 {
     using System.IO;
 
-    using Ralvenor.VoyagerLibrary.Common;
-    using Ralvenor.VoyagerLibrary.Common.IO;
+    using Ralvenor.VoyagerLibrary.Core.Common;
+    using Ralvenor.VoyagerLibrary.Core.Common.IO;
 
     using SybeNix.WebMain.Code.AppHost;
     using SybeNix.WebMain.Code.Base;

@@ -3,7 +3,7 @@ using System.Globalization;
 using System.Web;
 using System.Web.UI.WebControls;
 using DevExpress.Web;
-using Ralvenor.VoyagerLibrary.Common;
+using Ralvenor.VoyagerLibrary.Core.Common;
 using SybeNix.Runtime.Code.BusinessLogic.Attributes;
 using SybeNix.Runtime.Code.BusinessLogic.Attributes.StyleFieldTypeInfos;
 using SybeNix.WebMain.Code.Base;

@@ -7,7 +7,7 @@ using DevExpress.Web;
 using SybeNix.Runtime.Code.BusinessLogic.BugTracker.Properties;
 using SybeNix.Runtime.Code.BusinessLogic.BugTracker.Settings;
 using SybeNix.WebMain.Code.Base;
-using Ralvenor.VoyagerLibrary.Common;
+using Ralvenor.VoyagerLibrary.Core.Common;
 
 #endregion
 

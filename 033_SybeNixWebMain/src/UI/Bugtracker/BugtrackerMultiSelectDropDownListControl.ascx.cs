@@ -5,7 +5,7 @@ namespace SybeNix.WebMain.UI.Bugtracker
 
     using DevExpress.Web;
 
-    using Ralvenor.VoyagerLibrary.Common;
+    using Ralvenor.VoyagerLibrary.Core.Common;
 
     using SybeNix.WebMain.Code.Base;
 

@@ -8,14 +8,12 @@ using System.Collections.Generic;
 using SybeNix.Runtime.Code.BusinessLogic.BugTracker.Settings.PropertyGridProvider;
 using SybeNix.Runtime.Code.BusinessLogic.TestPlansAndRuns.PlannedTestCases;
 using SybeNix.WebMain.Code;
-using SybeNix.WebMain.UI.RepeaterItems.PropertyGrid.WPGControls;
-using SybeNix.WebMain.UI.RepeaterItems.PropertyGrid.WPGItems;
 using SybeNix.WebMain.Code.Base;
 using SybeNix.WebMain.Code.AppHost;
 using System.Web.UI;
 using System.Web.UI.WebControls;
-using Ralvenor.VoyagerLibrary.Common;
-using Ralvenor.VoyagerLibrary.Logging;
+using Ralvenor.VoyagerLibrary.Core.Common;
+using Ralvenor.VoyagerLibrary.Core.Logging;
 
 
 namespace SybeNix.WebMain.UI.Bugtracker

@@ -7,7 +7,7 @@ namespace SybeNix.WebMain.UI.Bugtracker
 
     using DevExpress.Web;
 
-    using Ralvenor.VoyagerLibrary.Common;
+    using Ralvenor.VoyagerLibrary.Core.Common;
 
     using SybeNix.Runtime.Code.BusinessLogic.TestPlansAndRuns.PlannedTestCases;
     using SybeNix.Runtime.Code.BusinessLogic.UserManagement;

@@ -4,7 +4,7 @@ namespace SybeNix.WebMain.UI.Bugtracker
 
     using DevExpress.Web;
 
-    using Ralvenor.VoyagerLibrary.Common;
+    using Ralvenor.VoyagerLibrary.Core.Common;
 
     using SybeNix.Runtime.Code.BusinessLogic.BugTracker;
     using SybeNix.WebMain.Code.AppHost;

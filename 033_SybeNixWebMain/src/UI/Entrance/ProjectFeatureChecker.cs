@@ -1,6 +1,6 @@
 using SybeNix.Runtime.Code.BusinessLogic.Projects;
 using SybeNix.RuntimeBase.Code.Config;
-using Ralvenor.VoyagerLibrary.Common;
+using Ralvenor.VoyagerLibrary.Core.Common;
 
 namespace SybeNix.WebMain.UI.Entrance
 {

@@ -1,9 +1,9 @@
 using System;
 using System.Web;
 
-using Ralvenor.VoyagerLibrary.Logging;
-using Ralvenor.VoyagerLibrary.Tools;
-using Ralvenor.VoyagerLibrary.Common;
+using Ralvenor.VoyagerLibrary.Core.Logging;
+using Ralvenor.VoyagerLibrary.Core.Tools;
+using Ralvenor.VoyagerLibrary.Core.Common;
 using SybeNix.Runtime.Code.Helper;
 
 namespace SybeNix.WebMain.UI.Reporting

@@ -2,7 +2,6 @@ using System;
 using SybeNix.WebMain.Code.RepeaterItems.Base;
 using SybeNix.Runtime.Code.BusinessLogic.BugTracker;
 using SybeNix.WebMain.Code.AppHost;
-using SybeNix.Runtime.Code.BusinessLogic.BugTracker.Exceptions;
 using SybeNix.Runtime.Code.BusinessLogic.BugTracker.Settings.PropertyGridProvider;
 using SybeNix.Runtime.Code.BusinessLogic.Projects.Settings;
 

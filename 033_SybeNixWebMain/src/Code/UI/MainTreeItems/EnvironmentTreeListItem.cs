@@ -9,7 +9,6 @@ using SybeNix.Runtime.Code.BusinessLogic.Base;
 using SybeNix.Runtime.Code.BusinessLogic.Hierarchy;
 using SybeNix.Runtime.Code.BusinessLogic.Projects;
 using SybeNix.Runtime.Code.BusinessLogic.TestPlansAndRuns.TestContainers;
-using SybeNix.Runtime.Code.BusinessLogic.TestPlansAndRuns.TestERBindings;
 using SybeNix.Runtime.Code.BusinessLogic.TestPlansAndRuns.TestEnvironments;
 using SybeNix.Runtime.Code.BusinessLogic.TestPlansAndRuns.TestPlans;
 using SybeNix.Runtime.Code.BusinessLogic.TestPlansAndRuns.TestRuns;
@@ -18,7 +17,6 @@ using SybeNix.WebMain.Code.AppHost;
 using SybeNix.WebMain.Code.UI.MainTreeItems.Base;
 using SybeNix.WebMain.Code.UI.MainTreeUserActions;
 using SybeNix.WebMain.Code.UI.MainTreeUserActions.Factory;
-using SybeNix.WebMain.Code.UI.MainTreeUserActions.Factory.CSharp;
 
 namespace SybeNix.WebMain.Code.UI.MainTreeItems
 {

@@ -8,7 +8,6 @@ using SybeNix.Runtime.Code.BusinessLogic.Projects;
 using SybeNix.Runtime.Code.BusinessLogic.TestUnitsAndCases.TestUnits;
 using SybeNix.WebMain.Code.AppHost;
 using SybeNix.WebMain.Code.Base;
-using SybeNix.WebMain.Code.UI.Base.TreeView;
 using SybeNix.WebMain.Code.UI.MainTreeItems.Base;
 using SybeNix.WebMain.Code.UI.MainTreeUserActions;
 using SybeNix.WebMain.Code.UI.MainTreeUserActions.Factory;

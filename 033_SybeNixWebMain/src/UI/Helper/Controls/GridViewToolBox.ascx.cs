@@ -1,7 +1,7 @@
 using System;
 using System.Web.UI;
 using System.Web.UI.WebControls;
-using Ralvenor.VoyagerLibrary.Common;
+using Ralvenor.VoyagerLibrary.Core.Common;
 using Ralvenor.VoyagerLibrary.WebForms.Base;
 using SybeNix.Runtime.Code.BusinessLogic.UserManagement;
 using SybeNix.WebMain.Code.AppHost;

@@ -1,12 +1,9 @@
 using System;
 using System.Web.UI;
 using System.Web.UI.WebControls;
-using SybeNix.Runtime.Code.BusinessLogic.CustomizationAndBranding.Brandings;
 using SybeNix.Runtime.Code.BusinessLogic.Projects.Settings;
-using SybeNix.Runtime.Code.Types;
 using SybeNix.WebMain.Code.Base;
 using SybeNix.WebMain.Code.UI;
-using Page = SybeNix.WebMain.Code.Base.Page;
 
 namespace SybeNix.WebMain.UI.Helper.MasterPages
 {

@@ -5,7 +5,6 @@ using SybeNix.Runtime.Code.BusinessLogic.Projects.Settings;
 using SybeNix.WebMain.Code.AppHost;
 using SybeNix.WebMain.Code.Base;
 using SybeNix.WebMain.Code.UI;
-using Page = SybeNix.WebMain.Code.Base.Page;
 
 namespace SybeNix.WebMain.UI.Helper.MasterPages
 {

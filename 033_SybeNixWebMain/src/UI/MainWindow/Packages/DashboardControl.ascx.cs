@@ -9,7 +9,7 @@ namespace SybeNix.WebMain.UI.MainWindow.Packages
     using DevExpress.Web;
     using DevExpress.XtraCharts;
 	using DevExpress.XtraCharts.Web;
-	using Ralvenor.VoyagerLibrary.Common;
+	using Ralvenor.VoyagerLibrary.Core.Common;
 	using SybeNix.Runtime.Code.Helper;
 	using SybeNix.Runtime.Code.ThreadPooling;
 	using SybeNix.Runtime.Code.BusinessLogic.TestPlansAndRuns.TestResults;

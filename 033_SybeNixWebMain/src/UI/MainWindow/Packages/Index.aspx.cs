@@ -7,7 +7,7 @@ namespace SybeNix.WebMain.UI.MainWindow.Packages
     using System.Web.Script.Serialization;
     using System.Web.UI;
     using System.Web.UI.WebControls;
-    using Ralvenor.VoyagerLibrary.Common;
+    using Ralvenor.VoyagerLibrary.Core.Common;
     using Ralvenor.VoyagerLibrary.WebForms.Base;
     using SybeNix.WebMain.Code.AppHost;
     using SybeNix.WebMain.Code.Base;

@@ -9,7 +9,7 @@ using SybeNix.Runtime.Code.BusinessLogic.TestUnitsAndCases.TestCases;
 using SybeNix.Runtime.Code.BusinessLogic.UserManagement;
 using SybeNix.WebMain.Code.AppHost;
 using SybeNix.WebMain.Code.Base;
-using Ralvenor.VoyagerLibrary.Common;
+using Ralvenor.VoyagerLibrary.Core.Common;
 using SybeNix.WebMain.UI.TestUnitsAndCases.TestCases;
 
 namespace SybeNix.WebMain.UI.MainWindow.Reviews

@@ -7,8 +7,8 @@ using Microsoft.AspNet.FriendlyUrls;
 using SybeNix.WebMain.Code.AppHost;
 using SybeNix.WebMain.Code.Base;
 using SybeNix.Runtime.Code.BusinessLogic.Reviews;
-using Ralvenor.VoyagerLibrary.Common;
-using Ralvenor.VoyagerLibrary.Tools;
+using Ralvenor.VoyagerLibrary.Core.Common;
+using Ralvenor.VoyagerLibrary.Core.Tools;
 
 namespace SybeNix.WebMain.UI.MainWindow.Reviews
 {

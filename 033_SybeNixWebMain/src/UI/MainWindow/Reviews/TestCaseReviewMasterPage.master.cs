@@ -4,16 +4,9 @@ using DevExpress.Web;
 
 using JetBrains.Annotations;
 
-using Ralvenor.VoyagerLibrary.Common.ZenviBex;
-using Ralvenor.VoyagerLibrary.Common.ZetaScripter.Extensions;
 
-using SybeNix.Runtime.Code.BusinessLogic.Information;
-using SybeNix.Runtime.Code.BusinessLogic.Resources;
 using SybeNix.WebMain.Code.AppHost;
 using SybeNix.WebMain.Code.Base;
-using SybeNix.WebMain.Code.BusinessLogic.Security;
-using SybeNix.WebMain.Code.UI.MainWindow;
-using SybeNix.WebMain.UI.Workarounds;
 
 namespace SybeNix.WebMain.UI.MainWindow.Reviews
 {

@@ -3,7 +3,6 @@ using System;
 using JetBrains.Annotations;
 
 using SybeNix.WebMain.Code.Base;
-using SybeNix.WebMain.Code.EventStuff.ActionPanel;
 
 namespace SybeNix.WebMain.UI.MainWindow.Reviews
 {

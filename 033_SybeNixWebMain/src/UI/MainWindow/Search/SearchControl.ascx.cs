@@ -11,7 +11,7 @@ using SybeNix.Runtime.Code.BusinessLogic.Projects;
 using SybeNix.Runtime.Code.BusinessLogic.Search;
 using SybeNix.WebMain.Code.BusinessLogic;
 using SybeNix.Runtime.Code.BusinessLogic.UserManagement;
-using Ralvenor.VoyagerLibrary.Common;
+using Ralvenor.VoyagerLibrary.Core.Common;
 
 namespace SybeNix.WebMain.UI.MainWindow.Search
 {

@@ -1,6 +1,6 @@
 using System.Collections.Generic;
 using DevExpress.Web;
-using Ralvenor.VoyagerLibrary.Common;
+using Ralvenor.VoyagerLibrary.Core.Common;
 using SybeNix.WebMain.Code.Base;
 using SybeNix.WebMain.Code.RepeaterItems.Reports;
 

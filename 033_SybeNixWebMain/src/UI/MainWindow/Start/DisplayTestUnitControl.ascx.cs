@@ -6,7 +6,6 @@ namespace SybeNix.WebMain.UI.MainWindow.Start
 	using System.Web.UI.HtmlControls;
 	using System.Web.UI.WebControls;
 
-	using Common.GlobalVar;
 
 	using Runtime.Code.BusinessLogic.Base;
 	using Runtime.Code.BusinessLogic.TestPlansAndRuns.PlannedTestCases;

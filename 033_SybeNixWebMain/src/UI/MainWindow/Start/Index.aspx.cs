@@ -3,7 +3,7 @@ using System.Web.Script.Serialization;
 using System.Web.UI;
 using System.Web.UI.WebControls;
 using DevExpress.Web;
-using Ralvenor.VoyagerLibrary.Common;
+using Ralvenor.VoyagerLibrary.Core.Common;
 using Ralvenor.VoyagerLibrary.WebForms;
 using SybeNix.Runtime.Code.BusinessLogic.Filtering;
 using SybeNix.WebMain.Code.AppHost;

@@ -1,6 +1,6 @@
 using System.Globalization;
 using System.Web;
-using Ralvenor.VoyagerLibrary.Common;
+using Ralvenor.VoyagerLibrary.Core.Common;
 using SybeNix.Runtime.Code.BusinessLogic.TestPlansAndRuns.Common;
 using SybeNix.Runtime.Code.Helper;
 using SybeNix.WebMain.Code.AppHost;

@@ -18,7 +18,7 @@ using SybeNix.WebMain.Code.AppHost;
 using SybeNix.WebMain.Code.Base;
 using SybeNix.WebMain.Code.BusinessLogic;
 using SybeNix.WebMain.Code.UI.MainTreeItems.Base;
-using Ralvenor.VoyagerLibrary.Common;
+using Ralvenor.VoyagerLibrary.Core.Common;
 using System.Data.SqlTypes;
 using SybeNix.Runtime.Code.Helper;
 using SybeNix.Runtime.Code.BusinessLogic.Hierarchy;

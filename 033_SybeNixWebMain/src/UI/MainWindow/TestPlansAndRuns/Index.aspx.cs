@@ -7,7 +7,7 @@ using DevExpress.Web;
 using Resources;
 using System.Web.Script.Serialization;
 using SybeNix.Runtime;
-using Ralvenor.VoyagerLibrary.Common;
+using Ralvenor.VoyagerLibrary.Core.Common;
 using SybeNix.WebMain.Code.AppHost;
 using SybeNix.WebMain.Code.Base;
 using Ralvenor.VoyagerLibrary.WebForms.Base;

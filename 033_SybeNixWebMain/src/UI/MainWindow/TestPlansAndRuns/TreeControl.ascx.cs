@@ -7,9 +7,9 @@ using DevExpress.Utils;
 using DevExpress.Web;
 using DevExpress.Web.ASPxTreeList;
 
-using Ralvenor.VoyagerLibrary.Common;
-using Ralvenor.VoyagerLibrary.Data;
-using Ralvenor.VoyagerLibrary.Logging;
+using Ralvenor.VoyagerLibrary.Core.Common;
+using Ralvenor.VoyagerLibrary.Core.Data;
+using Ralvenor.VoyagerLibrary.Core.Logging;
 using Ralvenor.VoyagerLibrary.WebForms;
 
 using SybeNix.Runtime.Properties;
@@ -19,14 +19,11 @@ using SybeNix.WebMain.Code.UI.MainTreeItems.Base;
 using SybeNix.WebMain.Code.AppHost;
 using SybeNix.WebMain.Code.Base;
 
-using SybeNix.Runtime.Code.BusinessLogic.Application;
 using SybeNix.Runtime.Code.BusinessLogic.Permissions;
 using SybeNix.Runtime.Code.BusinessLogic.Projects;
 using SybeNix.Runtime.Code.BusinessLogic.TestPlansAndRuns.TestContainers;
 using SybeNix.Runtime.Code.BusinessLogic.TestPlansAndRuns.TestPlans;
 using SybeNix.Runtime.Code.BusinessLogic.TestPlansAndRuns.TestRuns;
-using SybeNix.Runtime.Code.BusinessLogic.TestPlansAndRuns.TestRunsToStart;
-using SybeNix.Runtime.Code.BusinessLogic.TestPlansAndRuns.TestRunsToStart.TestRunPackages;
 using SybeNix.Runtime.Code.BusinessLogic.UserManagement;
 
 #endregion

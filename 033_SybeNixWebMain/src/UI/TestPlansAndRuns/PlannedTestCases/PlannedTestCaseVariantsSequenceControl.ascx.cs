@@ -6,7 +6,7 @@ using System.Web.UI.WebControls;
 using MoreLinq;
 using Resources;
 using DevExpress.Web;
-using Ralvenor.VoyagerLibrary.Common;
+using Ralvenor.VoyagerLibrary.Core.Common;
 using SybeNix.Runtime.Code.BusinessLogic.TestPlansAndRuns.PlannedTestCases;
 using SybeNix.Runtime.Code.BusinessLogic.TestPlansAndRuns.TestPlans;
 using SybeNix.WebMain.Code.AppHost;

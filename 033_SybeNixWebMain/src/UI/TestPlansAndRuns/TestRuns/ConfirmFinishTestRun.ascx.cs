@@ -1,4 +1,4 @@
-using Ralvenor.VoyagerLibrary.Common;
+using Ralvenor.VoyagerLibrary.Core.Common;
 using SybeNix.WebMain.Code.Base;
 
 namespace SybeNix.WebMain.UI.TestPlansAndRuns.TestRuns

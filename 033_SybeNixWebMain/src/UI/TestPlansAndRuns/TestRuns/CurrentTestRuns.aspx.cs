@@ -6,7 +6,7 @@ using System.Web.UI.WebControls;
 
 using DevExpress.Web;
 
-using Ralvenor.VoyagerLibrary.Common;
+using Ralvenor.VoyagerLibrary.Core.Common;
 using Ralvenor.VoyagerLibrary.WebForms;
 
 using SybeNix.Runtime.Code.BusinessLogic.Locking;

@@ -3,7 +3,7 @@ using System.Collections.Generic;
 using System.Globalization;
 using System.Linq;
 using DevExpress.Web;
-using Ralvenor.VoyagerLibrary.Common;
+using Ralvenor.VoyagerLibrary.Core.Common;
 using Ralvenor.VoyagerLibrary.WebForms;
 using Ralvenor.VoyagerLibrary.WebForms.Base;
 using SybeNix.Runtime.Code.BusinessLogic.Base;

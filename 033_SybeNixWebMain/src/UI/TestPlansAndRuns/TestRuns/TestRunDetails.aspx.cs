@@ -1,6 +1,6 @@
 using System;
 using System.Web;
-using Ralvenor.VoyagerLibrary.Common;
+using Ralvenor.VoyagerLibrary.Core.Common;
 using SybeNix.Runtime.Code.BusinessLogic.TestPlansAndRuns.Common;
 using SybeNix.WebMain.Code.RepeaterItems.TestPlansAndRuns;
 using SybeNix.WebMain.Code.AppHost;

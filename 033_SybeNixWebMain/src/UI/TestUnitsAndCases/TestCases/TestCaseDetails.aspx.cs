@@ -3,7 +3,7 @@ using SybeNix.Runtime.Code.Helper;
 using SybeNix.WebMain.Code.AppHost;
 using SybeNix.WebMain.Code.Base;
 using SybeNix.WebMain.Code.UI;
-using Ralvenor.VoyagerLibrary.Common;
+using Ralvenor.VoyagerLibrary.Core.Common;
 
 namespace SybeNix.WebMain.UI.TestUnitsAndCases.TestCases
 {

@@ -1,6 +1,6 @@
 using System;
 using DevExpress.Web;
-using Ralvenor.VoyagerLibrary.Common;
+using Ralvenor.VoyagerLibrary.Core.Common;
 using Ralvenor.VoyagerLibrary.WebForms;
 using SybeNix.WebMain.Code.UI;
 using SybeNix.Runtime.Code.BusinessLogic.TestUnitsAndCases.TestUnits;
@@ -8,8 +8,7 @@ using SybeNix.Runtime.Code.BusinessLogic.TestUnitsAndCases.TestCases;
 using SybeNix.WebMain.Code.AppHost;
 using Ralvenor.VoyagerLibrary.WebForms.Base;
 using SybeNix.WebMain.Code.RepeaterItems.Attributes;
-using Ralvenor.VoyagerLibrary.Tools;
-using SybeNix.WebMain.Code.Helper;
+using Ralvenor.VoyagerLibrary.Core.Tools;
 using SybeNix.Runtime.Code.BusinessLogic.Attributes;
 using Ralvenor.VoyagerLibrary.Common.CollectionsHelper;
 

@@ -1,11 +1,9 @@
 using System;
 using DevExpress.Web;
-using Ralvenor.VoyagerLibrary.Common;
+using Ralvenor.VoyagerLibrary.Core.Common;
 using Ralvenor.VoyagerLibrary.WebForms;
 using SybeNix.WebMain.Code.UI;
-using SybeNix.Runtime.Code.BusinessLogic.Security;
-using SybeNix.WebMain.Code.RepeaterItems.ProjectRoles;
-using Ralvenor.VoyagerLibrary.Tools;
+using Ralvenor.VoyagerLibrary.Core.Tools;
 using Ralvenor.VoyagerLibrary.WebForms.Base;
 using SybeNix.Runtime.Code.BusinessLogic.Attributes;
 

@@ -9,8 +9,7 @@ using SybeNix.WebMain.Code.Base;
 using SybeNix.WebMain.Code.UI;
 using SybeNix.WebMain.UI.Entrance;
 using SybeNix.WebMain.UI.Helper.MasterPages;
-using SybeNix.WebMain.UI.MainWindow.TestUnitsAndCases;
-using Ralvenor.VoyagerLibrary.Common;
+using Ralvenor.VoyagerLibrary.Core.Common;
 using Ralvenor.VoyagerLibrary.WebForms;
 using Ralvenor.VoyagerLibrary.WebForms.Base;
 

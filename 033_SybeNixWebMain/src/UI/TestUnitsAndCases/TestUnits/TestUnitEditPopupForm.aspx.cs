@@ -6,8 +6,7 @@ using SybeNix.Runtime.Code.Helper;
 using SybeNix.WebMain.Code.AppHost;
 using SybeNix.WebMain.Code.Base;
 using SybeNix.WebMain.UI.Entrance;
-using SybeNix.WebMain.UI.MainWindow.TestUnitsAndCases;
-using Ralvenor.VoyagerLibrary.Common;
+using Ralvenor.VoyagerLibrary.Core.Common;
 using Ralvenor.VoyagerLibrary.WebForms;
 using Ralvenor.VoyagerLibrary.WebForms.Base;
 

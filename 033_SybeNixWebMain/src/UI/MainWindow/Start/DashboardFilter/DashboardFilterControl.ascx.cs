@@ -9,7 +9,7 @@ using SybeNix.WebMain.Code.UI.MainTreeItems.Base;
 using SybeNix.WebMain.UI.Entrance;
 using SybeNix.Runtime.Code.BusinessLogic.Filtering;
 using SybeNix.WebMain.Code.AppHost;
-using Ralvenor.VoyagerLibrary.Common;
+using Ralvenor.VoyagerLibrary.Core.Common;
 using Ralvenor.VoyagerLibrary.WebForms;
 using MenuItem = DevExpress.Web.MenuItem;
 

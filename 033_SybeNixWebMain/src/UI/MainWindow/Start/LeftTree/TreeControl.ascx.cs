@@ -7,11 +7,10 @@ using Microsoft.AspNet.SignalR;
 using SybeNix.WebMain.Code.UI.MainTreeItems;
 using SybeNix.WebMain.Code.UI.MainTreeItems.Base;
 using SybeNix.WebMain.Code.AppHost;
-using SybeNix.WebMain.UI.MainWindow.TestUnitsAndCases;
 using System.Web.Script.Serialization;
 using SybeNix.Runtime.Code.BusinessLogic.TestUnitsAndCases.TestUnits;
-using Ralvenor.VoyagerLibrary.Common;
-using Ralvenor.VoyagerLibrary.Logging;
+using Ralvenor.VoyagerLibrary.Core.Common;
+using Ralvenor.VoyagerLibrary.Core.Logging;
 using DevExpress.Web;
 
 namespace SybeNix.WebMain.UI.MainWindow.Start.LeftTree
