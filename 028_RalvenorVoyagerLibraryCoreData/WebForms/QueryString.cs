@@ -45,6 +45,15 @@ namespace Ralvenor.VoyagerLibrary.WebForms
             }
         }
 
+        /// <summary>
+        /// A parameter's value; setting it replaces the parameter.
+        /// </summary>
+        public string this[string name]
+        {
+            get => GetParameter(name);
+            set => SetParameter(name, value);
+        }
+
         public new QueryString SetParameter(string name, string value)
         {
             base.SetParameter(name, value);

@@ -415,6 +415,10 @@ public abstract class RuntimeAppBaseHost : IPropertyGridInformationProvider, IPl
         return new DirectoryInfo(ZspPathHelper.Combine(ResourcesFolder.FullName, relativeFolderPath) ?? string.Empty);
     }
 
+    public bool CheckTemplateFolderPath(string relativeFolderPath) => makeTemplateFolderpathSilent(relativeFolderPath).Exists;
+
+    public string GetMakeTemplateFolderPathExceptionMessage(string relativeFolderPath) => GetMakeTemplateFolderPathExceptionMessage(makeTemplateFolderpathSilent(relativeFolderPath));
+
     private static string GetMakeTemplateFolderPathExceptionMessage(DirectoryInfo fullDirectoryPath)
     {
         return string.Format(Resources.SR_Host_MakeTemplateFolderPath_TemplateFolderNotFound, fullDirectoryPath);

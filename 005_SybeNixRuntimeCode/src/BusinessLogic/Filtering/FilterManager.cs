@@ -5,7 +5,7 @@ using SybeNix.Runtime.Code.BusinessLogic.Projects;
 
 namespace SybeNix.Runtime.Code.BusinessLogic.Filtering
 {
-    public class FilterManager : DBObjectsManagerBase
+    public partial class FilterManager : DBObjectsManagerBase
     {
         private TreeFilterInformation _noFilter;
 

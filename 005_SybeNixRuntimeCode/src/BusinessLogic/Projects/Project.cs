@@ -251,6 +251,8 @@ namespace SybeNix.Runtime.Code.BusinessLogic.Projects
         /// <summary>
         /// Creates a new project with the given creation information.
         /// </summary>
+        public Project(ProjectContext context) : this(new ProjectCreationInformation { Context = context }) { }
+
         public Project(ProjectCreationInformation creationInformation)
         {
             // Only stores the creation information; loading happens later through Load.

@@ -1,7 +1,6 @@
 using System;
 using DevExpress.Web;
 using Ralvenor.VoyagerLibrary.Core.Common;
-using Ralvenor.VoyagerLibrary.Common.Collections;
 using Ralvenor.VoyagerLibrary.WebForms.Base;
 using Ralvenor.VoyagerLibrary.WebForms;
 using System.Web;

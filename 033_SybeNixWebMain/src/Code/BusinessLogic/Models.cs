@@ -5,7 +5,6 @@ using Ralvenor.VoyagerLibrary.Core.Data;
 using Ralvenor.VoyagerLibrary.Core.Data.Caching;
 using System.Data;
 using Ralvenor.VoyagerLibrary.Core.Common;
-using Ralvenor.VoyagerLibrary.Common.Collections;
 using SybeNix.Runtime.Code.BusinessLogic.Base;
 using SybeNix.Runtime.Code.BusinessLogic.Reviews;
 using SybeNix.WebMain.Code.RepeaterItems.Base;

@@ -375,7 +375,7 @@ namespace SybeNix.WebMain.Code.BusinessLogic
 
 		public void GoToItem(dynamic input)
 		{
-			int variantID = Ralvenor.VoyagerLibrary.Common.ConvertHelper.ToInt32(input["data"]["VariantID"]);
+			int variantID = Ralvenor.VoyagerLibrary.Core.Common.ConvertHelper.ToInt32(input["data"]["VariantID"]);
 
 			GoToItem(variantID);
 		}

@@ -24,7 +24,7 @@ namespace SybeNix.Runtime.Code.BusinessLogic.Projects.Settings
     /// The settings of a project. They are kept in the project database's Settings table (project scope, cached in
     /// memory until Store), except the few that the configuration file in the project folder holds.
     /// </summary>
-    public class ProjectSettings : IActivatableCache
+    public partial class ProjectSettings : IActivatableCache
     {
         private PersistentDynamicSettings _dynamicSettings;
         private PersistentDynamicSettings _dynamicSettingsUser;

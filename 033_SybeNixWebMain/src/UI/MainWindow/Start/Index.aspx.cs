@@ -96,7 +96,7 @@ namespace SybeNix.WebMain.UI.MainWindow.Start {
             }
         }
 
-        private bool hasFilterPermissions(DashboardFilter filter) {
+        private bool hasFilterPermissions(Runtime.Code.BusinessLogic.Filtering.DashboardFilter filter) {
             // The creator of the filter always has access; anyone else needs read permission on
             // the filter object, with semantic children taken into account.
             return (filter.UserCreated.SamName == WebFormsHost.Current.CurrentProject.Settings.CurrentUserSamName || WebFormsHost.Current.CurrentProject.ObjectPermissionManager.HasUserPermissionOnObject(WebFormsHost.Current.CurrentProject.Settings.CurrentUser, filter, Runtime.Code.BusinessLogic.Permissions.AllowedObjectPermissions.Read, Runtime.Code.BusinessLogic.Permissions.ChildCheckMode.SemanticChild));

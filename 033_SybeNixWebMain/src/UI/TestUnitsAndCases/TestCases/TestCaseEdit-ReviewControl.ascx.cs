@@ -10,7 +10,6 @@ using Ralvenor.VoyagerLibrary.WebForms.Base;
 using SybeNix.WebMain.Code.RepeaterItems.Attributes;
 using Ralvenor.VoyagerLibrary.Core.Tools;
 using SybeNix.Runtime.Code.BusinessLogic.Attributes;
-using Ralvenor.VoyagerLibrary.Common.CollectionsHelper;
 
 namespace SybeNix.WebMain.UI.TestUnitsAndCases.TestCases
 {

@@ -12,7 +12,7 @@ namespace SybeNix.WebMain.UI.MainWindow.Start.DashboardFilter
         {                        
             // A missing or unparsable "filter" parameter gives an empty response rather than an
             // error.
-            SybeNix.Runtime.Code.BusinessLogic.Filtering.DashboardFilter filter = WebFormsHost.Current.CurrentProject.FilterManager.GetFilterByID(Ralvenor.VoyagerLibrary.Common.ConvertHelper.ToInt32(context.Request["filter"]));
+            SybeNix.Runtime.Code.BusinessLogic.Filtering.DashboardFilter filter = WebFormsHost.Current.CurrentProject.FilterManager.GetFilterByID(Ralvenor.VoyagerLibrary.Core.Common.ConvertHelper.ToInt32(context.Request["filter"]));
             if (filter != null)
             {
                 string xml = filter.ToXml();
