@@ -54,6 +54,20 @@ namespace Ralvenor.VoyagerLibrary.WebForms
             set => SetParameter(name, value);
         }
 
+        /// <summary>
+        /// The parameters, to add to.
+        /// </summary>
+        public ParameterCollection Parameters => new ParameterCollection(this);
+
+        public sealed class ParameterCollection
+        {
+            private readonly QueryString _owner;
+
+            internal ParameterCollection(QueryString owner) => _owner = owner;
+
+            public void Add(string name, object value) => _owner.SetParameter(name, Convert.ToString(value, System.Globalization.CultureInfo.InvariantCulture));
+        }
+
         public new QueryString SetParameter(string name, string value)
         {
             base.SetParameter(name, value);

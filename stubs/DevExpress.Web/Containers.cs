@@ -164,6 +164,7 @@ namespace DevExpress.Web
         public Orientation Orientation { get; set; } = Orientation.Horizontal;
         public bool FullscreenMode { get; set; }
         public bool AllowResize { get; set; }
+        public bool EnableHierarchyRecreation { get; set; }
 
         public ChildCollection<SplitterPane> Panes => new ChildCollection<SplitterPane>(this);
 

@@ -185,7 +185,7 @@ namespace DevExpress.Web
 
         public decimal MinValue { get; set; }
         public decimal MaxValue { get; set; }
-        public NumberType NumberType { get; set; }
+        public SpinEditNumberType NumberType { get; set; }
 
         public override object Value
         {
@@ -194,12 +194,16 @@ namespace DevExpress.Web
         }
     }
 
-    public enum NumberType { Float, Integer }
+    public enum SpinEditNumberType { Float, Integer }
+
+    public enum EditFormat { Date, DateTime, Time, Custom }
 
     public class ASPxDateEdit : ASPxTextBox
     {
-        protected virtual string Format => "yyyy-MM-dd";
-        protected virtual string InputType => "date";
+        public EditFormat EditFormat { get; set; }
+
+        protected virtual string Format => EditFormat == EditFormat.DateTime ? "yyyy-MM-ddTHH:mm" : "yyyy-MM-dd";
+        protected virtual string InputType => EditFormat == EditFormat.DateTime ? "datetime-local" : "date";
 
         public DateTime Date
         {
@@ -311,6 +315,8 @@ namespace DevExpress.Web
             Add(item);
             return item;
         }
+
+        public ListEditItem Add(string text) => Add(text, text);
 
         public new void Add(ListEditItem item)
         {
@@ -474,6 +480,12 @@ namespace DevExpress.Web
         protected override string ClientType => "ListEdit";
 
         public IEnumerable<ListEditItem> SelectedItems => Items.Where(i => i.Selected);
+
+        public void SelectAll()
+        {
+            foreach (var item in Items)
+                item.Selected = true;
+        }
 
         public IEnumerable<object> SelectedValues => SelectedItems.Select(i => i.Value);
 

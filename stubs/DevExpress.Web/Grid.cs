@@ -34,8 +34,17 @@ namespace DevExpress.Web
         internal virtual string Key => Name ?? Caption;
     }
 
+    public enum AutoFilterCondition { Default, BeginsWith, EndsWith, Contains, DoesNotContain, Equals, Less, LessOrEqual, Greater, GreaterOrEqual, NotEqual, Like }
+
+    public class GridViewDataColumnSettings
+    {
+        public AutoFilterCondition AutoFilterCondition { get; set; }
+        public DevExpress.Utils.DefaultBoolean AllowSort { get; set; }
+    }
+
     public class GridViewDataColumn : GridViewColumn
     {
+        public GridViewDataColumnSettings Settings { get; } = new GridViewDataColumnSettings();
         public string FieldName { get; set; }
         public bool ReadOnly { get; set; }
         internal override string Key => Name ?? FieldName ?? Caption;
@@ -181,6 +190,21 @@ namespace DevExpress.Web
                 return _rows.Count;
             }
         }
+
+        /// <summary>The rows whose keys were selected (posted with the form).</summary>
+        public GridViewSelection Selection => new GridViewSelection(this);
+
+        internal HashSet<int> SelectedRows { get; private set; } = new HashSet<int>();
+
+        /// <summary>Kept for the layout; the stand-in does not filter rows.</summary>
+        public string FilterExpression { get; set; }
+
+        public void BeginUpdate() { }
+
+        public void EndUpdate() => _rowsBuilt = false;
+
+        public List<object> GetSelectedFieldValues(params string[] fieldNames)
+            => SelectedRows.OrderBy(i => i).Select(i => GetRowValues(i, fieldNames)).ToList();
 
         public event ASPxGridViewTableRowEventHandler HtmlRowPrepared;
         public event ASPxGridViewCustomCallbackEventHandler CustomCallback;
@@ -336,6 +360,9 @@ namespace DevExpress.Web
         {
             if (int.TryParse(postCollection[postDataKey + "$F"], out var focused))
                 FocusedRowIndex = focused;
+            var selected = postCollection.GetValues(postDataKey + "$S");
+            if (selected != null)
+                SelectedRows = new HashSet<int>(selected.Select(v => int.TryParse(v, out var row) ? row : -1).Where(row => row >= 0));
             return false;
         }
 
@@ -382,6 +409,8 @@ namespace DevExpress.Web
                     row.Attributes["class"] = "dx-focused";
                 foreach (var column in columns)
                     row.Cells.Add(new HtmlTableCell());
+                if (columns.FirstOrDefault() is GridViewCommandColumn)
+                    row.Cells[0].InnerHtml = "<input type=\"checkbox\" name=\"" + UniqueID + "$S\" value=\"" + i + "\"" + (SelectedRows.Contains(i) ? " checked=\"checked\"" : string.Empty) + " />";
                 HtmlRowPrepared?.Invoke(this, new ASPxGridViewTableRowEventArgs(this, GridViewRowType.Data, i, row));
                 for (var c = 0; c < columns.Count; c++)
                 {
@@ -396,6 +425,23 @@ namespace DevExpress.Web
 
             table.RenderControl(writer);
         }
+    }
+
+    public class GridViewSelection
+    {
+        private readonly ASPxGridView _grid;
+
+        internal GridViewSelection(ASPxGridView grid) => _grid = grid;
+
+        public void SelectAll()
+        {
+            for (var i = 0; i < _grid.VisibleRowCount; i++)
+                _grid.SelectedRows.Add(i);
+        }
+
+        public void UnselectAll() => _grid.SelectedRows.Clear();
+
+        public int Count => _grid.SelectedRows.Count;
     }
 
     /// <summary>A combo box whose drop-down is a grid view; the value is the focused row's key.</summary>

@@ -199,24 +199,15 @@ namespace DevExpress.XtraCharts
         public int MaxWidth { get; set; }
     }
 
-    public class SeriesPoint
-    {
-        public SeriesPoint(object argument, double[] values)
-        {
-            Argument = argument;
-            Values = values;
-        }
-
-        public object Argument { get; }
-        public double[] Values { get; }
-        public object Tag { get; set; }
-        public Color Color { get; set; }
-    }
-
     public class SeriesViewBase { }
+
+    public enum FillMode { Empty, Solid, Gradient, Hatch }
+
+    public class FillStyle { public FillMode FillMode { get; set; } }
 
     public class PieSeriesView : SeriesViewBase
     {
+        public FillStyle FillStyle { get; } = new FillStyle();
         public int HoleRadiusPercent { get; set; }
         public bool RuntimeExploding { get; set; }
     }

@@ -229,7 +229,18 @@ namespace DevExpress.XtraCharts
 {
 	public sealed class SeriesPoint
 	{
+		public SeriesPoint() { }
+
+		public SeriesPoint(object argument, params double[] values)
+		{
+			Argument = argument;
+			Values = values;
+		}
+
 		public object? Argument { get; set; }
+		public double[] Values { get; } = new double[0];
+		public object? Tag { get; set; }
+		public System.Drawing.Color Color { get; set; }
 	}
 
 	public sealed class DrawOptions

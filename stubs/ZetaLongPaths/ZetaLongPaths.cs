@@ -33,6 +33,8 @@ public sealed class ZlpDirectoryInfo(string fullName)
 
     public ZlpFileInfo[] GetFiles(string searchPattern) => ZlpIOHelper.GetFiles(FullName, searchPattern);
 
+    public static implicit operator DirectoryInfo(ZlpDirectoryInfo folder) => folder == null ? null : new DirectoryInfo(folder.FullName);
+
     public ZlpDirectoryInfo[] GetDirectories() => _info.GetDirectories().Select(d => new ZlpDirectoryInfo(d.FullName)).ToArray();
 
     public override string ToString() => FullName;

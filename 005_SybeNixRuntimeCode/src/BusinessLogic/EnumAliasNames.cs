@@ -20,6 +20,10 @@ using TestResultMode = SybeNix.Runtime.Code.BusinessLogic.TestPlansAndRuns.TestR
 using TestRunCloneMode = SybeNix.Runtime.Code.BusinessLogic.TestPlansAndRuns.TestRuns.TestRunCloneMode;
 using TestRunHandoverMailStatus = SybeNix.Runtime.Code.BusinessLogic.TestPlansAndRuns.TestRuns.TestRunHandoverMailStatus;
 using TestRunState = SybeNix.Runtime.Code.BusinessLogic.TestPlansAndRuns.TestRuns.TestRunState;
+using TestRunContentFilter = SybeNix.Runtime.Code.BusinessLogic.TestPlansAndRuns.Common.TestRunContentFilter;
+using SearchIn = SybeNix.Runtime.Code.BusinessLogic.Search.SearchIn;
+using ReviewItemState = SybeNix.Runtime.Code.BusinessLogic.Reviews.ReviewItemState;
+using HtmlExcerptOptions = SybeNix.Runtime.Code.Sys.HtmlExcerptOptions;
 
 public static class AttributeMaterializationNames
 {
@@ -43,6 +47,7 @@ public static class AttributeStyleFieldTypeNames
         public static AttributeStyleFieldType List => AttributeStyleFieldType.DropDownList;
         public static AttributeStyleFieldType Double => AttributeStyleFieldType.Number;
         public static AttributeStyleFieldType Double3Digits => AttributeStyleFieldType.Number;
+        public static AttributeStyleFieldType Check => AttributeStyleFieldType.CheckBox;
     }
 }
 
@@ -52,6 +57,7 @@ public static class AttributeStyleForNames
     {
         public static AttributeStyleFor PlannedTestCaseResultItem => AttributeStyleFor.PlannedTestCaseResultItems;
         public static AttributeStyleFor MasterTestPlanRunWebView => AttributeStyleFor.PlannedTestCases;
+        public static AttributeStyleFor TestResult => AttributeStyleFor.PlannedTestCaseResultItems;
     }
 }
 
@@ -62,6 +68,9 @@ public static class AllowedObjectPermissionsNames
         public static AllowedObjectPermissions Write => AllowedObjectPermissions.FullAccess;
         public static AllowedObjectPermissions Execute => AllowedObjectPermissions.Read;
         public static AllowedObjectPermissions Edit => AllowedObjectPermissions.FullAccess;
+        public static AllowedObjectPermissions DoEdit => AllowedObjectPermissions.FullAccess;
+        public static AllowedObjectPermissions DoView => AllowedObjectPermissions.Read;
+        public static AllowedObjectPermissions ReadAndEdit => AllowedObjectPermissions.FullAccess;
     }
 }
 
@@ -80,6 +89,9 @@ public static class ChildCheckModeNames
         public static ChildCheckMode SelfOnly => ChildCheckMode.Deep;
         public static ChildCheckMode Current => ChildCheckMode.Deep;
         public static ChildCheckMode CheckOnlyDisallowedPermissions => ChildCheckMode.Deep;
+        public static ChildCheckMode CheckFullTree => ChildCheckMode.Deep;
+        public static ChildCheckMode DeniedByParent => ChildCheckMode.Deep;
+        public static ChildCheckMode SemanticChild => ChildCheckMode.Shallow;
     }
 }
 
@@ -152,6 +164,8 @@ public static class ItemGetMethodNames
     {
         public static ItemGetMethod Normal => ItemGetMethod.Native;
         public static ItemGetMethod DbCache => ItemGetMethod.Precalculated;
+        public static ItemGetMethod OnlyGetTestCaseFolderContent => ItemGetMethod.Native;
+        public static ItemGetMethod LazyReload => ItemGetMethod.Native;
     }
 }
 
@@ -217,6 +231,8 @@ public static class TestRunStateNames
         public static TestRunState Done => TestRunState.Finished;
         public static TestRunState Completed => TestRunState.Finished;
         public static TestRunState Released => TestRunState.Finished;
+        public static TestRunState UnderTest => TestRunState.Running;
+        public static TestRunState Closed => TestRunState.Finished;
     }
 }
 
@@ -225,5 +241,38 @@ public static class SanitizeAllowsNames
     extension(SanitizeAllows)
     {
         public static SanitizeAllows Basic => SanitizeAllows.Anchors;
+    }
+}
+
+public static class TestRunContentFilterNames
+{
+    extension(TestRunContentFilter)
+    {
+        public static TestRunContentFilter AllPlannedTestCaseVariants => TestRunContentFilter.All;
+    }
+}
+
+public static class SearchInNames
+{
+    extension(SearchIn)
+    {
+        public static SearchIn All => SearchIn.Globally;
+    }
+}
+
+public static class ReviewItemStateNames
+{
+    extension(ReviewItemState)
+    {
+        public static ReviewItemState IN_WORK => ReviewItemState.Editing;
+        public static ReviewItemState IN_ACCEPTANCE => ReviewItemState.ForReview;
+    }
+}
+
+public static class HtmlExcerptOptionsNames
+{
+    extension(HtmlExcerptOptions)
+    {
+        public static HtmlExcerptOptions ConvertNewLinesToWhitespaceFirst => HtmlExcerptOptions.ReplaceLineBreaks;
     }
 }

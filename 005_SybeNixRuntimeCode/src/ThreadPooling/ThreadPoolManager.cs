@@ -12,6 +12,8 @@ namespace SybeNix.Runtime.Code.ThreadPooling
 
 		public static ThreadPoolManagerImpl Instance => PrivateInstance.Value;
 
+		public static void CheckWantCancel() => Instance.CheckWantCancel();
+
 		public static ThreadQueueWorkItemCallbackParameters MakePostExecuteCallback(ThreadQueuePostExecuteCallback postExecuteCallback) {
 			return new ThreadQueueWorkItemCallbackParameters {
 				PostExecute = postExecuteCallback

@@ -40,7 +40,10 @@ namespace Ralvenor.VoyagerLibrary.Core.Logging
         public string LogFileConfigurationPath { get; set; }
     }
 
-    public delegate LogCentralFindConfigurationFilePathResult LogCentralFindConfigurationFilePathEventHandler(object sender);
+    /// <summary>
+    /// Answers a <see cref="LogCentralFindConfigurationFilePathResult"/> or the path itself as a string.
+    /// </summary>
+    public delegate object LogCentralFindConfigurationFilePathEventHandler(object sender);
 
     public class LogCentralRequestMoreInformationEventArgs : EventArgs
     {
@@ -132,7 +135,8 @@ namespace Ralvenor.VoyagerLibrary.Core.Logging
             {
                 foreach (LogCentralFindConfigurationFilePathEventHandler handler in handlers.GetInvocationList())
                 {
-                    var p = handler(this)?.LogFileConfigurationPath;
+                    var answer = handler(this);
+                    var p = answer as string ?? (answer as LogCentralFindConfigurationFilePathResult)?.LogFileConfigurationPath;
                     if (p != null)
                     {
                         path = p;

@@ -5,7 +5,7 @@ namespace Ralvenor.VoyagerLibrary.Core.Logging
     /// <summary>
     /// The environment a log was written in, as plain text for support archives.
     /// </summary>
-    public static class LoggingInformation
+    public static partial class LoggingInformation
     {
         public static string All
         {

@@ -126,6 +126,11 @@ namespace SybeNix.Runtime.Code.BusinessLogic.BugTracker
                     text) as string;
         }
 
+        protected BugTrackerModuleBase(Func<IWebProxy?>? proxy, Func<User> getUser, Project project)
+            : this(proxy, getUser, null, project)
+        {
+        }
+
         protected BugTrackerModuleBase(Func<IWebProxy?>? proxy, Func<User> getUser, Action<Action>? doProxyProtect, Project project)
         {
             this.Proxy = proxy;

@@ -14,5 +14,20 @@ namespace SybeNix.WebMain.Code.Base
         /// The page's unique ID and the control's client ID: a key for values the control keeps in the session.
         /// </summary>
         public string UniqueControlID => Page.UniquePageID + "." + ClientID;
+
+        /// <summary>
+        /// A text of the control's local resources (App_LocalResources); the key itself when there is none.
+        /// </summary>
+        protected string SafeGetLocalResourceObject(string resourceKey)
+        {
+            try
+            {
+                return GetLocalResourceObject(resourceKey) as string ?? resourceKey;
+            }
+            catch (System.Exception)
+            {
+                return resourceKey;
+            }
+        }
     }
 }

@@ -9,7 +9,7 @@ using SybeNix.Runtime.Code.BusinessLogic.Base;
 using SybeNix.Runtime.Code.BusinessLogic.Reviews;
 using SybeNix.WebMain.Code.RepeaterItems.Base;
 using SybeNix.WebMain.Code.RepeaterItems.TestCases;
-using Ralvenor.VoyagerLibrary.Core.Tools;
+using Ralvenor.VoyagerLibrary.Core.Tools.Text;
 using System.Text.RegularExpressions;
 using SybeNix.Runtime.Code.BusinessLogic.UserManagement;
 using SybeNix.Runtime.Code.BusinessLogic.Permissions;
@@ -20,6 +20,7 @@ using SybeNix.Runtime.Code.BusinessLogic.TestUnitsAndCases.TestCases;
 using SybeNix.Runtime.Code.BusinessLogic.TestUnitsAndCases.TestUnits;
 using SybeNix.WebMain.Code.RepeaterItems.Reports;
 using SybeNix.WebMain.Code.AppHost;
+using SybeNix.RuntimeBase.Code.Collections;
 using ZetaLongPaths;
 using SybeNix.BuiltInReportsLibrary.Helper;
 using Ralvenor.VoyagerLibrary.Core.Logging;
@@ -87,7 +88,7 @@ namespace SybeNix.WebMain.Code.BusinessLogic
 			var templateFolderPath = WebFormsHost.Current.CurrentProject.MakeTemplateFolderPath(relativeFolderPath);
 			if (templateFolderPath != null)
 			{
-				ZlpFileInfo[] reportFiles = templateFolderPath.GetFiles($"report-*.{extension}");
+				ZlpFileInfo[] reportFiles = new ZlpDirectoryInfo(templateFolderPath.FullName).GetFiles($"report-*.{extension}");
 				result.AddRange(reportFiles.Where(file => !file.Name.StartsWith("report-win-")));
 			}
 
@@ -98,7 +99,7 @@ namespace SybeNix.WebMain.Code.BusinessLogic
 
 			if (templateFolderPath != null)
 			{
-				ZlpFileInfo[] reportFiles = templateFolderPath.GetFiles($"report-*.{extension}");
+				ZlpFileInfo[] reportFiles = new ZlpDirectoryInfo(templateFolderPath.FullName).GetFiles($"report-*.{extension}");
 				foreach (var reportFile in reportFiles)
 				{
 					ZlpFileInfo reportFile1 = reportFile;

@@ -2,7 +2,7 @@ using System;
 using System.Web;
 
 using Ralvenor.VoyagerLibrary.Core.Logging;
-using Ralvenor.VoyagerLibrary.Core.Tools;
+using Ralvenor.VoyagerLibrary.Core.Tools.Imaging;
 using Ralvenor.VoyagerLibrary.Core.Common;
 using SybeNix.Runtime.Code.Helper;
 

@@ -60,6 +60,7 @@ namespace SybeNix.Runtime.Code.BusinessLogic.BugTracker.Properties
         MultiSelectDropDownList,
         [System.ComponentModel.Browsable(false)] List_MultiSelect = MultiSelectDropDownList,
         [System.ComponentModel.Browsable(false)] ChoiceMultipleValues = MultiSelectDropDownList,
+        [System.ComponentModel.Browsable(false)] MultiSelect = MultiSelectDropDownList,
 
         #endregion
 
@@ -74,8 +75,12 @@ namespace SybeNix.Runtime.Code.BusinessLogic.BugTracker.Properties
         #region DateTime
 
         [LocalizableDescription("SR_FieldType_DateTime", typeof(Resources))]
-        DateTime
+        DateTime,
 
         #endregion
+
+        // Types of older trackers' fields, edited as text.
+        [System.ComponentModel.Browsable(false)] Boolean,
+        [System.ComponentModel.Browsable(false)] Date
     }
 }

@@ -54,6 +54,14 @@ namespace SybeNix.WebMain.Code.RepeaterItems.Base
         /// <summary>
         /// Unlike the array overload, null input throws here.
         /// </summary>
+        /// <summary>
+        /// Null input gives an empty array; items are wrapped in input order.
+        /// </summary>
+        public static T[] GetItemsFromArray(IEnumerable<TD> items)
+        {
+            return GetItems(items == null ? null : items.ToArray());
+        }
+
         public static T[] GetItems(DBObjectCollectionBase<TD> items)
         {
             return GetItems(items.ToArray());

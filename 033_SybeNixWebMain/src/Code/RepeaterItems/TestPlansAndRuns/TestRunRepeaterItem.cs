@@ -1,6 +1,6 @@
 using SybeNix.WebMain.Code.RepeaterItems.Base;
 using SybeNix.Runtime.Code.BusinessLogic.TestPlansAndRuns.TestRuns;
-using Ralvenor.VoyagerLibrary.Core.Tools;
+using Ralvenor.VoyagerLibrary.Core.Tools.Text;
 using SybeNix.Runtime.Code.BusinessLogic.TestPlansAndRuns.PlannedTestCases;
 using SybeNix.WebMain.Code.AppHost;
 

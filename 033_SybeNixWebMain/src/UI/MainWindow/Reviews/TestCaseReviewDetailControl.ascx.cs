@@ -8,7 +8,7 @@ using SybeNix.WebMain.Code.AppHost;
 using SybeNix.WebMain.Code.Base;
 using SybeNix.Runtime.Code.BusinessLogic.Reviews;
 using Ralvenor.VoyagerLibrary.Core.Common;
-using Ralvenor.VoyagerLibrary.Core.Tools;
+using Ralvenor.VoyagerLibrary.Core.Tools.Text;
 
 namespace SybeNix.WebMain.UI.MainWindow.Reviews
 {

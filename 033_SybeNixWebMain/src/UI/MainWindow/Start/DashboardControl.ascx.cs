@@ -16,7 +16,7 @@ using DevExpress.XtraReports;
 using DevExpress.XtraReports.UI;
 using Ralvenor.VoyagerLibrary.Core.Common;
 using Ralvenor.VoyagerLibrary.Core.Data;
-using Ralvenor.VoyagerLibrary.Core.Tools;
+using Ralvenor.VoyagerLibrary.Core.Tools.Text;
 using Ralvenor.VoyagerLibrary.WebForms;
 using SybeNix.Runtime.Code.BusinessLogic.Attributes;
 using SybeNix.Runtime.Code.BusinessLogic.Base;

@@ -3,7 +3,7 @@ using System.Globalization;
 using System.Web;
 using DevExpress.Web;
 using Ralvenor.VoyagerLibrary.Core.Common;
-using Ralvenor.VoyagerLibrary.Core.Tools;
+using Ralvenor.VoyagerLibrary.Core.Tools.Text;
 using Ralvenor.VoyagerLibrary.WebForms;
 using SybeNix.Runtime.Code.BusinessLogic.Attachments;
 using SybeNix.Runtime.Code.BusinessLogic.Attributes;

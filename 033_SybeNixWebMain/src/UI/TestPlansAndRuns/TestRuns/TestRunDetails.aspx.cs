@@ -1,6 +1,7 @@
 using System;
 using System.Web;
 using Ralvenor.VoyagerLibrary.Core.Common;
+using Ralvenor.VoyagerLibrary.WebForms;
 using SybeNix.Runtime.Code.BusinessLogic.TestPlansAndRuns.Common;
 using SybeNix.WebMain.Code.RepeaterItems.TestPlansAndRuns;
 using SybeNix.WebMain.Code.AppHost;

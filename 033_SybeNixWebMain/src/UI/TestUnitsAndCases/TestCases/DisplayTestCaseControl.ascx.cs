@@ -5,7 +5,7 @@ using System.Text;
 using System.Web.UI.WebControls;
 using DevExpress.Web;
 using Ralvenor.VoyagerLibrary.Core.Common;
-using Ralvenor.VoyagerLibrary.Core.Tools;
+using Ralvenor.VoyagerLibrary.Core.Tools.Text;
 using Ralvenor.VoyagerLibrary.WebForms;
 using Ralvenor.VoyagerLibrary.WebForms.Base;
 using SybeNix.Runtime.Code.BusinessLogic.Attributes;

@@ -1,6 +1,6 @@
 using Microsoft.AspNet.SignalR;
 
-namespace SybeNix.WebMain.Code.UI
+namespace SybeNix.WebMain
 {
     /// <summary>
     /// Tells the browsers showing the test case tree that a node changed or was removed.

@@ -1,0 +1,178 @@
+// Members that callers written against an older version of the runtime use (the WebForms front end, 033), each
+// handing on to the current member that does the same. Like EnumAliasNames.cs they are in the global namespace,
+// so every caller finds them.
+using System.Collections.Generic;
+using System.Linq;
+using SybeNix.Runtime.Code.BusinessLogic.Attachments;
+using SybeNix.Runtime.Code.BusinessLogic.Attributes;
+using SybeNix.Runtime.Code.BusinessLogic.Base;
+using SybeNix.Runtime.Code.BusinessLogic.BugTracker;
+using SybeNix.Runtime.Code.BusinessLogic.Hierarchy;
+using SybeNix.Runtime.Code.BusinessLogic.Permissions;
+using SybeNix.Runtime.Code.BusinessLogic.Projects.Settings;
+using SybeNix.Runtime.Code.BusinessLogic.Reviews;
+using SybeNix.Runtime.Code.BusinessLogic.TestPlansAndRuns.PlannedTestCases;
+using SybeNix.Runtime.Code.BusinessLogic.TestPlansAndRuns.TestPlans;
+using SybeNix.Runtime.Code.BusinessLogic.TestPlansAndRuns.TestResults;
+using SybeNix.Runtime.Code.BusinessLogic.TestPlansAndRuns.TestRuns;
+using SybeNix.Runtime.Code.BusinessLogic.TestUnitsAndCases.TestCases;
+using SybeNix.Runtime.Code.BusinessLogic.UserManagement;
+using SybeNix.Runtime.Code.Helper;
+using SybeNix.Runtime.Code.Sys;
+
+public static class DBObjectBaseOlderNames
+{
+    extension(DBObjectBase)
+    {
+        /// <summary>The length of the text excerpts the lists show.</summary>
+        public static int DefaultExcerptLength => 250;
+    }
+}
+
+public static class HierarchyOlderNames
+{
+    extension(IHierarchy item)
+    {
+        public int ParentHierarchyItemID => item.ParentHierarchyItemID;
+    }
+}
+
+public static class AttributeAwareOlderNames
+{
+    extension(IAttributeAware item)
+    {
+        public AttributeStyle EffectiveDefaulAttributeStyleForThisElement => item.EffectiveDefaultAttributeStyleForThisElement;
+    }
+}
+
+public static class TestRunManagerOlderNames
+{
+    extension(TestRunManager manager)
+    {
+        public TestResultCollection GetAllTestResults() => manager.Project.TestResultManager.GetAllTestResults();
+
+        public TestResult GetTestResultByName(string name) => manager.Project.TestResultManager.GetTestResultByName(name);
+
+        /// <summary>A result item of the host's current user.</summary>
+        public PlannedTestCaseResultItem CreateNewPlannedTestCaseResultItem() => manager.CreateNewPlannedTestCaseResultItem(manager.Project.Context.Host.CurrentUser);
+    }
+}
+
+public static class TestCaseOlderNames
+{
+    extension(TestCase testCase)
+    {
+        /// <summary>The IDs of the test cases this one depends upon, in their order.</summary>
+        public int[] DependsUponTestCaseIDs => testCase.Project.TestCaseManager.GetTestCaseDependenciesTheTestCaseDependsUpon(testCase).Select(d => d.DependsOnTestCaseID).ToArray();
+
+        public string ReviewItemTableName => ((IReviewable)testCase).ReviewItemTableName;
+    }
+}
+
+public static class PlannedTestCaseVariantOlderNames
+{
+    extension(PlannedTestCaseVariant variant)
+    {
+        public string GetTitleWithOptions(string separator) => variant.GetTitleWithOptions(separator, false);
+    }
+}
+
+public static class BugTrackerModuleBaseOlderNames
+{
+    extension(BugTrackerModuleBase module)
+    {
+        public void DoAddBugTrackerItem(IBugTrackerAware bugTrackerAware, string summary, string description, AttachmentCollection attachments, Dictionary<string, string> advancedSettings)
+            => module.DoAddBugTrackerItem(bugTrackerAware, summary, description, attachments, advancedSettings, bugTrackerAware?.Project.Context.Host.LinkToDBObjectGenerator);
+    }
+}
+
+public static class ObjectPermissionManagerOlderNames
+{
+    extension(ObjectPermissionManager manager)
+    {
+        /// <summary>Whether the user may see the object.</summary>
+        public bool HasUserPermissionOnObject(User user, IPermittableObject obj) => manager.HasUserPermissionOnObject(user, obj, AllowedObjectPermissions.Read);
+    }
+}
+
+public static class UserControllerOlderNames
+{
+    extension(UserController)
+    {
+        /// <summary>Whether the user may sign in to the user's project with the password.</summary>
+        public static bool CanUserLogin(User user, string password, out string errorText)
+            => UserController.CanUserLogin(user.Project, ref user, user.SamName, password, false, out errorText);
+    }
+}
+
+public static class TestPlanControllerOlderNames
+{
+    extension(TestPlanController controller)
+    {
+        public bool MustShowVariantsSelectionForStartingNewTestRun(TestPlan testPlan) => new TestRunController(controller.Project).MustShowVariantsSelectionForCreatingNewTestRun(testPlan);
+
+        /// <summary>
+        /// Whether a new run asks for its environment: not when the user hides the environment level while the
+        /// project has at most one.
+        /// </summary>
+        public bool MustShowEnvironmentSelectionForStartingNewTestRun(User user)
+            => !(user?.ProjectSettings.TreeHideEnvironmentIfOnlyOne == true && controller.Project.TestEnvironmentManager.GetAllPredefinedEnvironments().Count <= 1);
+    }
+}
+
+public static class TestRunControllerOlderNames
+{
+    extension(TestRunController)
+    {
+        /// <summary>Fills the run from its plan for the host's current user.</summary>
+        public static void FillTestRunFromTemplate(TestRun testRun, PlannedTestCaseVariantValueCollectionCollection matchingPlannedTestCaseVariantValues)
+            => TestRunController.FillTestRunFromTemplate(testRun, matchingPlannedTestCaseVariantValues, testRun.Project.Context.Host.CurrentUser);
+    }
+}
+
+public static class ProjectSettingsOlderNames
+{
+    extension(ProjectSettings settings)
+    {
+        public string GetNewTestRunDefaultName(TestPlan testPlan) => settings.GetNewTestRunDefaultName(testPlan, settings.CurrentUser);
+    }
+}
+
+public static class AttachmentManagerOlderNames
+{
+    extension(AttachmentManager manager)
+    {
+        public Attachment ImportFile(byte[] fileContent, string fileName, IAttachmentAware obj) => manager.ImportFile(fileContent, fileName, obj, manager.Project.Context.Host.CurrentUser);
+    }
+}
+
+public static class StringOlderNames
+{
+    extension(string html)
+    {
+        public string GetHtmlExcerpt() => SybeNixHtmlHelper.GetHtmlExcerpt(html, 250, HtmlExcerptOptions.ReplaceLineBreaks);
+    }
+}
+
+public static class TestResultsGridFillInformationOlderNames
+{
+    extension(SybeNix.Runtime.Code.BusinessLogic.TestPlansAndRuns.CumulatedGrids.TestResultsGridFillInformation grid)
+    {
+        /// <summary>
+        /// The dashboard's rows: also the variants not tested yet (for the dashboard), for the host's current user,
+        /// kept to the results a saved dashboard filter lets pass.
+        /// </summary>
+        public void AddCumulatedRows(System.Action<SybeNix.Runtime.Code.BusinessLogic.TestPlansAndRuns.CumulatedGrids.RowInformation> addCumulatedRowInfoDoubleClickHandler,
+            PlannedTestCaseVariantCollection plannedTestCaseVariants, SybeNix.Runtime.Code.BusinessLogic.Path.IVisualPathProvider relativeTo,
+            bool forDashboard, out System.TimeSpan duration, SybeNix.Runtime.Code.BusinessLogic.Filtering.DashboardFilter filter)
+        {
+            var results = filter != null && filter.ParameterCollection.TryGetValue("TestResult", out var list) && list.Count > 0 && !list.Contains("all-items-selected")
+                ? new HashSet<string>(list)
+                : null;
+            var project = plannedTestCaseVariants?.FirstOrDefault()?.Project;
+            grid.AddCumulatedRows(addCumulatedRowInfoDoubleClickHandler, plannedTestCaseVariants, relativeTo, forDashboard, out duration,
+                project?.Context.Host.CurrentUser,
+                wantAdd: results == null ? null : item => results.Contains(item.TestResultID.ToString(System.Globalization.CultureInfo.InvariantCulture)));
+        }
+    }
+}
