@@ -1,0 +1,136 @@
+using System.Data;
+using System.Linq;
+using System.Threading;
+using System.Web;
+using DevExpress.Web;
+using SybeNix.Runtime.Code.BusinessLogic.Hierarchy;
+using SybeNix.Runtime.Code.BusinessLogic.TestPlansAndRuns.TestResults;
+using SybeNix.WebMain.Code.AppHost;
+using SybeNix.WebMain.Code.BusinessLogic;
+using SybeNix.WebMain.Code.WebServices.Information;
+using SybeNix.WebMain.UI.Entrance;
+using SybeNix.WebMain.UI.MainWindow.TestPlansAndRuns;
+using SybeNix.WebMain.WebServices;
+using Xunit;
+
+namespace SybeNix.Tests.Net48.WebForms;
+
+public class WebFormsTests
+{
+    /// <summary>The sign-in page with the controls its markup declares.</summary>
+    private sealed class SignInPage : LogIn
+    {
+        public SignInPage(string userName, string password)
+        {
+            projectComboBox = new ASPxComboBox { Visible = false };
+            userNameTextBox = new ASPxTextBox { Text = userName };
+            passwordTextBox = new ASPxTextBox { Text = password };
+            var form = new System.Web.UI.HtmlControls.HtmlForm();
+            Controls.Add(form);
+            form.Controls.Add(projectComboBox);
+            form.Controls.Add(userNameTextBox);
+            form.Controls.Add(passwordTextBox);
+            // As the request starts the page: the page handles the current request, and the form of the master
+            // page registers itself.
+            var flags = System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance;
+            typeof(System.Web.UI.Page).GetMethod("SetContext", flags)!.Invoke(this, new object[] { HttpContext.Current });
+            HttpContext.Current.Handler = this;
+            typeof(System.Web.UI.Page).GetMethod("RegisterForm", flags)!.Invoke(this, new object[] { form });
+        }
+
+        public bool ShowsError => ClientScript.IsStartupScriptRegistered(GetType(), "ErrorText");
+
+        public void ClickLogIn()
+        {
+            try
+            {
+                logInButton_Click(this, EventArgs.Empty);
+            }
+            catch (ThreadAbortException)
+            {
+                // Ends the response after the redirect to the start page.
+                Thread.ResetAbort();
+            }
+        }
+    }
+
+    [Fact]
+    public void The_sign_in_page_refuses_a_wrong_password_and_signs_the_user_in_with_the_right_one()
+    {
+        using var session = new WebFormsSession();
+        var admin = session.SignIn("admin").UserManager.GetUserBySamName("admin");
+        admin.Password = "secret";
+        admin.Store();
+        WebFormsHost.Current.CloseCurrentProject();
+
+        var wrong = new SignInPage("admin", "wrong");
+        wrong.ClickLogIn();
+        Assert.True(wrong.ShowsError);
+        Assert.Null(WebFormsHost.Current.CurrentUser);
+
+        session.Request("/login");
+        var right = new SignInPage("admin", "secret");
+        right.ClickLogIn();
+        Assert.False(right.ShowsError);
+        Assert.Equal("admin", WebFormsHost.Current.CurrentUser.SamName);
+        Assert.EndsWith("/start", HttpContext.Current.Response.RedirectLocation);
+    }
+
+    [Fact]
+    public void The_perform_tests_controller_stores_the_chosen_result_on_the_run()
+    {
+        using var session = new WebFormsSession();
+        var project = session.SignIn("admin");
+        var data = new TestRunWithResult(project);
+        var passed = data.Passed;
+
+        var controller = new PerformTestController(project, data.Run.ID, "page.PerformTests.Controller");
+        controller.Initialize();
+        var args = new CallbackEventArgs("{\"command\":6,\"data\":{\"ResultID\":" + passed.ID + ",\"Description\":\"<p>Works.</p>\",\"PromotedAttributeCollection\":[]}}");
+        controller.HandleCallback(args);
+
+        var resultItem = project.TestRunManager.GetPlannedTestCaseVariantByID(data.Variant.ID).ResultItem;
+        Assert.Equal(passed.ID, resultItem.TestResultID);
+        Assert.Equal("<p>Works.</p>", resultItem.DescriptionRaw);
+        Assert.Equal(data.Variant.ID, project.TestRunManager.GetTestRunByID(data.Run.ID).LastPerformedPlannedTestCaseVariant.ID);
+    }
+
+    [Fact]
+    public void The_dashboard_query_counts_the_results_of_a_package()
+    {
+        using var session = new WebFormsSession();
+        var project = session.SignIn("admin");
+        var data = new TestRunWithResult(project);
+        var passed = data.Passed;
+        var resultItem = project.TestRunManager.CreateNewPlannedTestCaseResultItem();
+        resultItem.PlannedTestCaseVariant = data.Variant;
+        resultItem.TestResultID = passed.ID;
+        resultItem.Store();
+
+        var sql = DashboardQueryController.GetQuery(data.Package.ID, HierarchyHelper.RecalculateMyHierarchyIDs(data.Package));
+        var rows = project.DataQuerier.ExecuteTable(sql).Rows.Cast<DataRow>().ToArray();
+
+        var row = Assert.Single(rows);
+        Assert.Equal(passed.Name, row["Result"]);
+        Assert.Equal(1, Convert.ToInt32(row["Count"]));
+        Assert.Equal(100.0, Convert.ToDouble(row["Percent"]));
+    }
+
+    [Fact]
+    public void The_windows_client_service_refuses_a_wrong_api_key()
+    {
+        SybeNix.RuntimeBase.Code.Config.FlexibleConfigurationManager.AppSettings.All["serviceApiKey"] = "the-key";
+        try
+        {
+            var service = new WindowsClientService();
+            var refused = Assert.ThrowsAny<Exception>(() => service.DoWork("another-key"));
+            Assert.StartsWith("5000:", refused.Message);
+            Assert.ThrowsAny<Exception>(() => service.SendEMailMessage(new SvcEMailSendInformation { ApiKey = "another-key", ReceiverEMailAddresses = new[] { "tester@example.invalid" } }));
+            Assert.False(string.IsNullOrEmpty(service.DoWork("the-key")));
+        }
+        finally
+        {
+            SybeNix.RuntimeBase.Code.Config.FlexibleConfigurationManager.AppSettings.All.Remove("serviceApiKey");
+        }
+    }
+}
