@@ -1,0 +1,31 @@
+<%@ Control Language="C#" AutoEventWireup="true" Inherits="SybeNix.WebMain.UI.MainWindow.Packages.DashboardControl" %>
+<dx:WebChartControl ID="DashboardTestResultsChartControl" runat="server" />
+<table><tr id="PackageNamePanel" runat="server"><td></td></tr></table>
+<asp:Localize ID="Localize1" runat="server" Text="" />
+<asp:Literal ID="PackageNameLabel" runat="server" />
+<table><tr id="TestPlansSummaryPanel" runat="server"><td></td></tr></table>
+<asp:Localize ID="Localize2" runat="server" Text="" />
+<asp:Literal ID="TestPlansSummaryLabel" runat="server" />
+<table><tr id="TestPackagesSummaryPanel" runat="server"><td></td></tr></table>
+<asp:Localize ID="Localize3" runat="server" Text="" />
+<asp:Literal ID="TestPackagesSummaryLabel" runat="server" />
+<table><tr id="TestRunsSummaryPanel" runat="server"><td></td></tr></table>
+<asp:Localize ID="Localize4" runat="server" Text="" />
+<asp:Literal ID="TestRunsSummaryLabel" runat="server" />
+<table><tr id="ModifiedPanel" runat="server"><td></td></tr></table>
+<asp:Localize ID="Localize5" runat="server" Text="" />
+<asp:Literal ID="ModifiedLabel" runat="server" />
+<table><tr id="CreatedPanel" runat="server"><td></td></tr></table>
+<asp:Localize ID="Localize6" runat="server" Text="" />
+<asp:Literal ID="CreatedLabel" runat="server" />
+<asp:Localize ID="Localize8" runat="server" Text="" />
+<asp:Localize ID="Localize9" runat="server" Text="" />
+<asp:Localize ID="Localize10" runat="server" Text="" />
+<asp:Repeater ID="DashboardChartLegendRepeater" runat="server"><ItemTemplate><div><%# Container.DataItem %></div></ItemTemplate></asp:Repeater>
+<table><tr id="ChartLegendSummary" runat="server"><td></td></tr></table>
+<asp:Localize ID="Localize11" runat="server" Text="" />
+<asp:Literal ID="ChartLegendSummaryTotalSummaryCountItemsControl" runat="server" />
+<asp:Literal ID="ChartLegendSummaryTotalSummaryPercentControl" runat="server" />
+<table><tr id="DashboardMenuCell" runat="server"><td></td></tr></table>
+<dx:ASPxButton ID="ASPxPopupMenuClientLinkControl" runat="server" />
+<dx:ASPxPopupMenu ID="ASPxPopupMenu1" runat="server" />

@@ -1,0 +1,70 @@
+// The perform-tests page: sends the tester's commands with the current result (result, notes, promoted
+// attributes) to the page's callback and shows what it answers.
+var performTests = {
+    commands: { Next: 0, Previous: 1, Direct: 2, Update: 3, Close: 4, Finish: 5, Store: 6, Redirect: 7, ShowFinishDialog: 8, Alert: 9, Load: 10, Initialize: 11, KeepAlive: 12 },
+    settings: {},
+    notes: function () { return window.ResultNotesEditor; },
+
+    data: function () {
+        var value = TestResultComboBox.GetValue();
+        var notes = performTests.notes();
+        return {
+            ResultID: value == null || value === '' ? 0 : parseInt(value, 10),
+            VariantID: DirectJumpComboBox.GetValue(),
+            Description: notes ? (notes.GetHtml ? notes.GetHtml() : notes.GetText()) : '',
+            PromotedAttributeCollection: []
+        };
+    },
+
+    send: function (command) {
+        if (window.MainLoadingPanel) MainLoadingPanel.Show();
+        AsyncServerCallback.PerformCallback(JSON.stringify({ command: command, data: performTests.data() }));
+    },
+
+    received: function (result) {
+        if (window.MainLoadingPanel) MainLoadingPanel.Hide();
+        if (!result) return;
+        var answer = JSON.parse(result), c = performTests.commands, data = answer.data || {};
+        switch (answer.command) {
+            case c.Initialize:
+                performTests.settings = data;
+                if (data.KeepAliveInterval > 0)
+                    setInterval(function () { performTests.send(c.KeepAlive); }, data.KeepAliveInterval);
+                break;
+            case c.Load:
+                TestResultComboBox.SetValue(data.ResultID);
+                DirectJumpComboBox.SetValue(data.VariantID);
+                var notes = performTests.notes();
+                if (notes) { if (notes.SetHtml) notes.SetHtml(data.Description); else notes.SetText(data.Description); }
+                TestCasePathLabel.SetText(data.TestCaseTitle);
+                performTests.update(data);
+                DisplayTestCaseCallbackPanel.PerformCallback('');
+                break;
+            case c.Update:
+                performTests.update(data);
+                break;
+            case c.ShowFinishDialog:
+                ConfirmFinishDialog.Show();
+                break;
+            case c.Redirect:
+                window.location.href = performTests.closeUrl;
+                break;
+            case c.Alert:
+                alert(answer.message);
+                break;
+        }
+    },
+
+    update: function (data) {
+        NextButton.SetEnabled(!!data.HasNext);
+        PreviousButton.SetEnabled(!!data.HasPrevious);
+    },
+
+    finish: function (finish) {
+        ConfirmFinishDialog.Hide();
+        if (finish) performTests.send(performTests.commands.Finish);
+        else window.location.href = performTests.closeUrl;
+    }
+};
+performTests.closeUrl = (document.querySelector('a.brand') || { href: '/' }).href.replace(/start$/, 'testruns');
+document.addEventListener('DOMContentLoaded', function () { performTests.send(performTests.commands.Initialize); });

@@ -1,0 +1,19 @@
+<%@ Page Language="C#" AutoEventWireup="true" Inherits="SybeNix.WebMain.UI.TestUnitsAndCases.TestUnits.TestUnitEditPopupForm" MasterPageFile="~/UI/Helper/MasterPages/AuthenticatedBlankForPopupMasterPage.master" %>
+<asp:Content ContentPlaceHolderID="MCPH" runat="server">
+<dx:ASPxSplitter ID="MS" runat="server">
+  <dx:SplitterPane runat="server" Name="Pane1">
+    <dx:SplitterContentControl ID="SplitterContentControl3" runat="server">
+      <asp:Localize ID="Localize1" runat="server" Text="" />
+      <asp:Label ID="VisualPathControl" runat="server" />
+      <asp:Localize ID="Localize2" runat="server" Text="" />
+      <dx:ASPxTextBox ID="TitleControl" runat="server" />
+    </dx:SplitterContentControl>
+  </dx:SplitterPane>
+  <dx:SplitterPane runat="server" Name="Pane2">
+    <dx:SplitterContentControl ID="SplitterContentControl4" runat="server">
+      <dx:ASPxButton ID="OKButton" runat="server" OnClick="OKButton_Click" />
+      <dx:ASPxButton ID="CancelButton" runat="server" />
+    </dx:SplitterContentControl>
+  </dx:SplitterPane>
+</dx:ASPxSplitter>
+</asp:Content>
