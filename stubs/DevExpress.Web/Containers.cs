@@ -226,6 +226,8 @@ namespace DevExpress.Web
         public TabPage FindByName(string name) => this.FirstOrDefault(t => t.Name == name);
     }
 
+    [ParseChildren(false)]
+    [PersistChildren(true)]
     public class ASPxPageControl : ASPxWebControl, IPostBackDataHandler
     {
         public TabPageCollection TabPages => new TabPageCollection(this);

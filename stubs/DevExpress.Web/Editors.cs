@@ -437,22 +437,9 @@ namespace DevExpress.Web
                 writer.AddAttribute(HtmlTextWriterAttribute.Size, size.ToString(CultureInfo.InvariantCulture));
             writer.RenderBeginTag(HtmlTextWriterTag.Select);
             if (!multiple)
-            {
-                writer.AddAttribute(HtmlTextWriterAttribute.Value, "-1");
-                writer.RenderBeginTag(HtmlTextWriterTag.Option);
-                writer.WriteEncodedText(NullText ?? string.Empty);
-                writer.RenderEndTag();
-            }
-
+                writer.Write("<option value=\"-1\">" + System.Web.HttpUtility.HtmlEncode(NullText ?? string.Empty) + "</option>");
             foreach (var item in Items)
-            {
-                writer.AddAttribute(HtmlTextWriterAttribute.Value, item.Index.ToString(CultureInfo.InvariantCulture));
-                if (item.Selected)
-                    writer.AddAttribute(HtmlTextWriterAttribute.Selected, "selected");
-                writer.RenderBeginTag(HtmlTextWriterTag.Option);
-                writer.WriteEncodedText(item.Text ?? string.Empty);
-                writer.RenderEndTag();
-            }
+                writer.Write("<option value=\"" + item.Index.ToString(CultureInfo.InvariantCulture) + "\"" + (item.Selected ? " selected=\"selected\"" : string.Empty) + ">" + System.Web.HttpUtility.HtmlEncode(item.Text ?? string.Empty) + "</option>");
 
             writer.RenderEndTag();
         }

@@ -57,13 +57,8 @@ namespace DevExpress.Web.ASPxHtmlEditor
             writer.AddAttribute(HtmlTextWriterAttribute.Value, Html);
             writer.RenderBeginTag(HtmlTextWriterTag.Input);
             writer.RenderEndTag();
-            writer.AddAttribute(HtmlTextWriterAttribute.Id, ClientID + "_A");
-            writer.AddAttribute(HtmlTextWriterAttribute.Class, "dx-html-editor");
-            if (editable)
-                writer.AddAttribute("contenteditable", "true");
-            writer.RenderBeginTag(HtmlTextWriterTag.Div);
-            writer.Write(Html);
-            writer.RenderEndTag();
+            // Written as it is: the writer's indentation would become part of the edited HTML.
+            writer.Write("<div id=\"" + ClientID + "_A\" class=\"dx-html-editor\"" + (editable ? " contenteditable=\"true\"" : string.Empty) + ">" + Html + "</div>");
         }
 
         public bool LoadPostData(string postDataKey, NameValueCollection postCollection)

@@ -53,7 +53,25 @@ namespace DevExpress.Web.ASPxTreeList
         public TreeListNode Node { get; }
         public TreeListColumn Column { get; }
         public string NodeKey => Node.Key;
-        public object DataItem => Node;
+        private object _dataItem;
+
+        /// <summary>The node's values as a row, so that Eval("Field") in the template reads them.</summary>
+        public object DataItem
+        {
+            get
+            {
+                if (_dataItem == null)
+                {
+                    var table = new System.Data.DataTable();
+                    foreach (var value in Node.Values)
+                        table.Columns.Add(value.Key, typeof(object));
+                    table.Rows.Add(Node.Values.Values.ToArray());
+                    _dataItem = table.DefaultView[0];
+                }
+
+                return _dataItem;
+            }
+        }
         public int DataItemIndex => Node.Index;
         public int DisplayIndex => Node.Index;
         public string Text => Convert.ToString(Node.GetValue((Column as TreeListDataColumn)?.FieldName ?? string.Empty), CultureInfo.CurrentCulture);

@@ -32,7 +32,8 @@ namespace Xsp4Host
             var bin = Path.Combine(root, "bin");
             Directory.CreateDirectory(bin);
             File.Copy(typeof(Program).Assembly.Location, Path.Combine(bin, Path.GetFileName(typeof(Program).Assembly.Location)), true);
-            var application = (Application)ApplicationHost.CreateApplicationHost(typeof(Application), "/", root);
+            _root = root;
+            _application = createApplication();
 
             var listener = new HttpListener();
             listener.Prefixes.Add($"http://{(address == "0.0.0.0" ? "*" : address)}:{port}/");
@@ -43,11 +44,38 @@ namespace Xsp4Host
             while (true)
             {
                 var context = listener.GetContext();
-                ThreadPool.QueueUserWorkItem(_ => serve(application, context));
+                ThreadPool.QueueUserWorkItem(_ => serve(context));
             }
         }
 
-        private static void serve(Application application, HttpListenerContext context)
+        private static string _root;
+        private static Application _application;
+
+        private static Application createApplication() => (Application)ApplicationHost.CreateApplicationHost(typeof(Application), "/", _root);
+
+        /// <summary>
+        /// ASP.NET ends the application's domain when its files change; the next request starts it again.
+        /// </summary>
+        private static Answer process(string method, string rawUrl, string[][] headers, byte[] body, string remoteAddress, int localPort)
+        {
+            var application = _application;
+            try
+            {
+                return application.Process(method, rawUrl, headers, body, remoteAddress, localPort);
+            }
+            catch (AppDomainUnloadedException)
+            {
+                lock (typeof(Program))
+                {
+                    if (_application == application)
+                        _application = createApplication();
+                }
+
+                return _application.Process(method, rawUrl, headers, body, remoteAddress, localPort);
+            }
+        }
+
+        private static void serve(HttpListenerContext context)
         {
             try
             {
@@ -59,7 +87,7 @@ namespace Xsp4Host
                 }
 
                 var headers = context.Request.Headers.AllKeys.Select(name => new[] { name, context.Request.Headers[name] }).ToArray();
-                var answer = application.Process(context.Request.HttpMethod, context.Request.RawUrl, headers, body,
+                var answer = process(context.Request.HttpMethod, context.Request.RawUrl, headers, body,
                     context.Request.RemoteEndPoint?.Address.ToString() ?? "127.0.0.1", context.Request.LocalEndPoint?.Port ?? 80);
                 context.Response.StatusCode = answer.Status;
                 foreach (var header in answer.Headers)
@@ -67,7 +95,12 @@ namespace Xsp4Host
                     if (string.Equals(header[0], "Content-Length", StringComparison.OrdinalIgnoreCase))
                         continue;
                     if (string.Equals(header[0], "Content-Type", StringComparison.OrdinalIgnoreCase))
+                    {
                         context.Response.ContentType = header[1];
+                        // ASP.NET writes its pages in UTF-8.
+                        if (header[1].StartsWith("text/", StringComparison.OrdinalIgnoreCase))
+                            context.Response.ContentEncoding = System.Text.Encoding.UTF8;
+                    }
                     else
                         context.Response.Headers.Add(header[0], header[1]);
                 }
@@ -78,11 +111,23 @@ namespace Xsp4Host
             catch (Exception exception)
             {
                 Console.Error.WriteLine(exception);
-                context.Response.StatusCode = 500;
+                try
+                {
+                    context.Response.StatusCode = 500;
+                }
+                catch (Exception)
+                {
+                }
             }
             finally
             {
-                context.Response.Close();
+                try
+                {
+                    context.Response.Close();
+                }
+                catch (Exception)
+                {
+                }
             }
         }
     }
@@ -147,6 +192,9 @@ namespace Xsp4Host
         public override string GetRawUrl() => _rawUrl;
         public override string GetUriPath() => _path;
         public override string GetQueryString() => _query;
+        public override string GetFilePath() => _path;
+        public override string GetPathInfo() => string.Empty;
+        public override string GetFilePathTranslated() => Path.Combine(HttpRuntime.AppDomainAppPath, _path.TrimStart('/'));
         public override string GetRemoteAddress() => _remoteAddress;
         public override string GetLocalAddress() => "127.0.0.1";
         public override int GetLocalPort() => _localPort;

@@ -126,8 +126,11 @@ namespace SybeNix.Runtime.Code.BusinessLogic.BugTracker
                     text) as string;
         }
 
-        protected BugTrackerModuleBase(Func<IWebProxy?>? proxy, Func<User> getUser, Project project)
-            : this(proxy, getUser, null, project)
+        /// <summary>
+        /// A module whose user is the project host's current user.
+        /// </summary>
+        protected BugTrackerModuleBase(Func<IWebProxy?>? proxy, Action<Action>? doProxyProtect, Project project)
+            : this(proxy, () => project?.Context.Host.CurrentUser, doProxyProtect, project)
         {
         }
 

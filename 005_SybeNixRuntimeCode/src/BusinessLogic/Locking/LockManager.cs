@@ -33,8 +33,23 @@ public class LockManager : DBObjectsManagerBase
 	private readonly IHttpContextAccessor _webContext;
 	private int? _activeFormWindowHandle;
 
-	[DllImport("user32.dll")]
-	private static extern bool IsWindow(IntPtr hWnd);
+	[DllImport("user32.dll", EntryPoint = "IsWindow")]
+	private static extern bool isWindowNative(IntPtr hWnd);
+
+	/// <summary>
+	/// Whether the window exists; where there are no Windows windows (Mono on Linux), none does.
+	/// </summary>
+	private static bool IsWindow(IntPtr hWnd)
+	{
+		try
+		{
+			return hWnd != IntPtr.Zero && isWindowNative(hWnd);
+		}
+		catch (Exception exception) when (exception is EntryPointNotFoundException or DllNotFoundException)
+		{
+			return false;
+		}
+	}
 
 	public TimeSpan KeepAliveInterval { get; }
 	public bool IsKeepAliveActive { get; set; }

@@ -1,2 +1,2 @@
 <%@ Control Language="C#" AutoEventWireup="true" Inherits="SybeNix.WebMain.UI.MainWindow.Start.LeftTree.PopupMenus.TestUnitTreeMenu" %>
-<sn:TreePopupMenu ID="TestUnitPopupMenu" runat="server" />
+<sn:TreePopupMenu ID="TestUnitPopupMenu" runat="server" ClientInstanceName="TestUnitPopupMenu"><Items><dx:MenuItem Name="AddTestCase" Text="Add test case" /><dx:MenuItem Name="AddTestUnit" Text="Add test unit" /><dx:MenuItem Name="EditTestUnit" Text="Edit test unit" /><dx:MenuItem Name="DeleteTestUnit" Text="Delete test unit" /></Items></sn:TreePopupMenu>

@@ -1,0 +1,11 @@
+// The start page: the focused tree node's details are loaded into the content panel.
+var startTree = {
+    focusedNodeChanged: function (nodeKey) {
+        var row = document.querySelector('tr[data-key="' + nodeKey + '"] span[data-type]');
+        if (!row) return;
+        if (window.MainLoadingPanel) MainLoadingPanel.Show();
+        ContentCallbackPanel.PerformCallback(JSON.stringify({
+            Command: 'refresh', FocusedNodeKey: nodeKey, Type: row.getAttribute('data-type'), ID: row.getAttribute('data-id')
+        }));
+    }
+};
