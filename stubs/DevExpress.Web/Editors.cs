@@ -81,6 +81,8 @@ namespace DevExpress.Web
 
         public event EventHandler ValueChanged;
 
+        public event EventHandler SelectedIndexChanged;
+
         /// <summary>The value as it is posted and rendered.</summary>
         protected abstract string PostedText { get; set; }
 
@@ -96,6 +98,7 @@ namespace DevExpress.Web
         {
             properties["input"] = ClientID + "_I";
             properties["readOnly"] = ReadOnly;
+            properties["autoPostBack"] = AutoPostBack;
         }
 
         protected override void OnPreRender(EventArgs e)
@@ -115,7 +118,11 @@ namespace DevExpress.Web
             return true;
         }
 
-        public void RaisePostDataChangedEvent() => ValueChanged?.Invoke(this, EventArgs.Empty);
+        public void RaisePostDataChangedEvent()
+        {
+            ValueChanged?.Invoke(this, EventArgs.Empty);
+            SelectedIndexChanged?.Invoke(this, EventArgs.Empty);
+        }
 
         protected void AddInputAttributes(HtmlTextWriter writer)
         {

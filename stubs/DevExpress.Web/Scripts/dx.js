@@ -105,7 +105,14 @@
         SetChecked: function (v) { var i = this.input(); if (i) i.checked = !!v; }
     });
     type('ListEdit', {
-        init: function () { var self = this, i = this.input(); if (i) i.addEventListener('change', function () { self.raise('SelectedIndexChanged'); self.raise('ValueChanged'); }); },
+        init: function () {
+            var self = this, i = this.input();
+            if (i) i.addEventListener('change', function () {
+                self.raise('SelectedIndexChanged');
+                self.raise('ValueChanged');
+                if (self.p.autoPostBack) window.__doPostBack(self.p.uniqueId, '');
+            });
+        },
         GetSelectedIndex: function () { var i = this.input(); return i ? parseInt(i.value, 10) : -1; },
         SetSelectedIndex: function (index) { var i = this.input(); if (i) i.value = String(index); },
         GetValue: function () { var index = this.GetSelectedIndex(); return index >= 0 ? this.p.values[index] : null; },

@@ -1,4 +1,6 @@
 <%@ Control Language="C#" AutoEventWireup="true" Inherits="SybeNix.WebMain.UI.MainWindow.Start.DashboardControl" %>
+<%@ Register Src="~/UI/MainWindow/Start/DashboardFilter/DashboardFilterControl.ascx" TagPrefix="uc" TagName="DashboardFilterControl" %>
+<%@ Register Src="~/UI/MainWindow/Start/DashboardReportControl.ascx" TagPrefix="uc" TagName="DashboardReportControl" %>
 <dx:ASPxPageControl ID="DashboardTabControl" runat="server">
   <dx:WebChartControl ID="DashboardTestResultsChartControl" runat="server" />
   <table><tr id="PackageNamePanel" runat="server"><td></td></tr></table>
@@ -39,5 +41,7 @@
   <asp:Localize ID="Localize11" runat="server" Text="" />
   <asp:Literal ID="ChartLegendSummaryTotalSummaryCountItemsControl" runat="server" />
   <asp:Literal ID="ChartLegendSummaryTotalSummaryPercentControl" runat="server" />
+  <uc:DashboardReportControl ID="Report" runat="server" />
+  <uc:DashboardFilterControl ID="Filter" runat="server" />
   <sn:PersistentStateGridView ID="PlannedTestCaseVariantsGridView" runat="server" />
 </dx:ASPxPageControl>

@@ -3,7 +3,7 @@
 <asp:Content ContentPlaceHolderID="MCPH" runat="server">
 <asp:Localize ID="Localize1" runat="server" Text="" />
 <asp:Localize ID="Localize2" runat="server" Text="" />
-<dx:ASPxComboBox ID="testPlanComboBox" runat="server" OnSelectedIndexChanged="testPlanComboBox_SelectedIndexChanged" />
+<dx:ASPxComboBox ID="testPlanComboBox" runat="server" TextField="Name" ValueField="ID" AutoPostBack="true" OnSelectedIndexChanged="testPlanComboBox_SelectedIndexChanged" />
 <asp:Localize ID="Localize3" runat="server" Text="" />
 <dx:ASPxTextBox ID="titleTextBox" runat="server" />
 <table><tr id="EnvPanel1" runat="server"><td></td></tr></table>
