@@ -809,7 +809,7 @@ namespace DevExpress.XtraGrid.Views.Grid
 		public int GetVisibleRowHandle(int visibleIndex) => IsDataRow(visibleIndex) ? visibleIndex : InvalidRowHandle;
 		public int GetVisibleIndex(int rowHandle) => IsDataRow(rowHandle) ? rowHandle : -1;
 		int GetRowHandleOf(object row) { int index = list?.IndexOf(row) ?? -1; return index < 0 ? InvalidRowHandle : GetRowHandle(index); }
-		public override object GetRow(int rowHandle) => IsDataRow(rowHandle) ? list[rows[rowHandle]] : null;
+		public override object GetRow(int rowHandle) => IsDataRow(rowHandle) && rows[rowHandle] < (list?.Count ?? 0) ? list[rows[rowHandle]] : null;
 		public void Focus() => GridControl?.Table.Focus();
 		public System.Data.DataRow GetDataRow(int rowHandle) => (GetRow(rowHandle) as System.Data.DataRowView)?.Row;
 		public object GetFocusedRow() => GetRow(focusedRowHandle);

@@ -1,5 +1,6 @@
 // Stand-in for the vendor's report designer window, continued: the document that holds a design panel, and the
 // ribbon pages and groups with the designer's command buttons.
+using System.Windows.Forms;
 
 namespace DevExpress.XtraReports.UserDesigner
 {
