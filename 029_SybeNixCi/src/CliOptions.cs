@@ -7,8 +7,17 @@ internal sealed record CliOptions(string Command, Uri BaseUrl, Guid Project, int
     private static readonly string[] UploadOptions =
         ["--run", "--file", "--format", "--source", "--build-id", "--mappings", "--project-mappings", "--dry-run", "--fail-on-unmapped"];
 
-    internal static CliOptions Parse(string[] args)
+    /// <summary>
+    /// The environment variable that holds the project API key; the key is never taken from the command line.
+    /// </summary>
+    internal string KeyEnvironmentName => "GARRAVIO_API_KEY";
+
+    /// <summary>
+    /// Null when help is asked for: no arguments, or "--help" or "-h" anywhere.
+    /// </summary>
+    internal static CliOptions? Parse(string[] args)
     {
+        if (args.Length == 0 || args.Any(arg => arg is "--help" or "-h")) return null;
         var upload = args.Length >= 2 && args[0] == "results" && args[1] == "upload";
         var list = args.Length >= 2 && args[0] == "runs" && args[1] == "list";
         var release = args.Length >= 2 && args[0] == "release" && args[1] == "status";
@@ -70,7 +79,7 @@ internal sealed record CliOptions(string Command, Uri BaseUrl, Guid Project, int
         else build = build.Trim();
         if (upload && (source.Length == 0 || source.Length > 200 || build.Length > 200))
             throw new InputException(CliText.Get("Source"));
-        return new(upload ? "upload" : list ? "list" : "release-status", baseUrl, project, run, [.. files],
+        return new(upload ? "upload" : list ? "list-runs" : "release-status", baseUrl, project, run, [.. files],
             format, source, build, values.GetValueOrDefault("--mappings"),
             TimeSpan.FromSeconds(seconds), projectMappings, values.ContainsKey("--dry-run"),
             values.ContainsKey("--fail-on-unmapped"), values.ContainsKey("--json"), snapshot);
@@ -79,3 +88,5 @@ internal sealed record CliOptions(string Command, Uri BaseUrl, Guid Project, int
 
 internal sealed class InputException(string message, Exception? cause = null) : Exception(message, cause);
 internal sealed class TransferException(string message, Exception? cause = null) : Exception(message, cause);
+/// <summary>The work was done as asked, but its result fails the run (e.g. unmapped cases with --fail-on-unmapped).</summary>
+internal sealed class WorkloadException(string message, Exception? cause = null) : Exception(message, cause);

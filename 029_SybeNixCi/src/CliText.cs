@@ -12,6 +12,11 @@ internal static class CliText
     /// </summary>
     internal static string Get(string key) => Text.GetString(key, Culture)!;
 
+    /// <summary>
+    /// The usage text, printed for --help.
+    /// </summary>
+    internal static string Help() => Get("Help");
+
     private static CultureInfo SelectCulture()
     {
         // The first variable that is set wins, even if empty or not German. LANG=de_DE.UTF-8

@@ -18,6 +18,61 @@ internal sealed class ImportCommand
         this.client = client;
     }
 
+    /// <summary>
+    /// "results upload": each report file, split into batches, is previewed once without mappings to
+    /// learn its cases, mapped (from the mapping file or the project's saved rules), previewed again
+    /// with those mappings under an import ID made from its content, and committed unless it is a dry
+    /// run. One receipt per batch goes to <paramref name="writeReport"/>; unmapped cases fail the run
+    /// afterwards when --fail-on-unmapped is given.
+    /// </summary>
+    public async Task Run(Action<object> writeReport)
+    {
+        var files = ReportFiles.Match(options.Files).ToArray();
+        var selection = LoadMappings();
+        var defaultDefinitions = selection.Count == 0 ? new Dictionary<string, int>() : await DefaultDefinitions();
+        var receipts = new List<Receipt>();
+        foreach (var file in files)
+            foreach (var xml in ReportFiles.Batches(file, options.Format))
+            {
+                var discoveryId = ImportId(xml, []);
+                var discovery = await Preview(xml, discoveryId, [], options.ProjectMappings);
+                var mappings = ParseRows(discovery).Select(row => options.ProjectMappings ? ProjectMapping(row) : FileMapping(row, selection, defaultDefinitions))
+                    .OfType<Mapping>().ToArray();
+                var id = ImportId(xml, mappings);
+                // Without mappings the discovery preview is already the one to commit.
+                var preview = mappings.Length == 0 && !options.ProjectMappings ? discovery : await Preview(xml, id, mappings);
+                var batch = new Batch(xml, id, mappings, ParseRows(preview));
+                if (options.Preview)
+                {
+                    receipts.Add(new Receipt(id, batch.PreviewRows));
+                    continue;
+                }
+                var outcome = await client.Post(Prefix + "commit", new { PreviewToken = preview.GetProperty("Token").GetString() });
+                VerifyIdentity(outcome, id);
+                var outcomes = ParseRows(outcome);
+                if (!MatchesOutcome(batch, outcomes))
+                    throw new TransferException(CliText.Get("InvalidResponse"), null);
+                receipts.Add(new Receipt(id, outcomes));
+            }
+        writeReport(new { run = options.Run, dryRun = options.Preview, receipts });
+        if (options.FailOnUnmapped && receipts.Any(receipt => receipt.Rows.Any(row => row.Code == Unmapped)))
+            throw new WorkloadException(CliText.Get("UnmappedCases"));
+    }
+
+    /// <summary>
+    /// The run's result definition taken for a mapped case without its own: the first success
+    /// definition for "Success", the first failure definition for "Failure".
+    /// </summary>
+    private async Task<Dictionary<string, int>> DefaultDefinitions()
+    {
+        var context = await client.Post(Prefix + "read", new { TestRunId = options.Run });
+        return context.GetProperty("ResultDefinitions").EnumerateArray()
+            .OrderBy(definition => definition.GetProperty("OrderPosition").GetInt32())
+            .GroupBy(definition => definition.GetProperty("Mode").GetString() ?? "")
+            .Where(group => group.Key is "Success" or "Failure")
+            .ToDictionary(group => group.Key, group => group.First().GetProperty("Id").GetInt32());
+    }
+
     private static Mapping? ProjectMapping(ResultRow row)
     {
         if (row.Code is not ("Ready" or "AlreadyImported" or "ExistingResult"))

@@ -49,7 +49,7 @@ internal static class Program
     {
         // The gate outcome becomes the exit code, so every field is validated before anything is
         // printed.
-        var result = await client.Post("garravio_release_gate_read", new { Snapshot = options.Snapshot, Build = options.Build });
+        var result = await client.Post("garravio_release_gate_read", new { SnapshotId = options.Snapshot, BuildId = options.Build });
 
         var snapshot = result.GetProperty("SnapshotId").GetGuid();
         var status = result.GetProperty("Status").GetString();
@@ -84,10 +84,10 @@ internal static class Program
     }
     private static async Task ListRuns(OperationsClient client, bool json, string key)
     {
-        var snapshot = await client.Post("garravio_project_query", new { Query = "List open test runs" });
+        var snapshot = await client.Post("garravio_project_query", new { Question = "List open test runs" });
         // Single throws InvalidOperationException when there is not exactly one step, which maps
         // to exit 22.
-        var step = snapshot.GetProperty("data").GetProperty("Steps").EnumerateArray().Single();
+        var step = snapshot.GetProperty("data").GetProperty("steps").EnumerateArray().Single();
         var rows = step.GetProperty("Rows").EnumerateArray().Select(row => row.GetProperty("Values"))
             .Select(values => new RunEntry(
                 int.Parse(values.GetProperty("id").GetString()!, System.Globalization.CultureInfo.InvariantCulture),
