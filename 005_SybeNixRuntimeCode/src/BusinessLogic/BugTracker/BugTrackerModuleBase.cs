@@ -126,6 +126,14 @@ namespace SybeNix.Runtime.Code.BusinessLogic.BugTracker
                     text) as string;
         }
 
+        /// <summary>
+        /// A module whose user is the project host's current user.
+        /// </summary>
+        protected BugTrackerModuleBase(Func<IWebProxy?>? proxy, Action<Action>? doProxyProtect, Project project)
+            : this(proxy, () => project?.Context.Host.CurrentUser, doProxyProtect, project)
+        {
+        }
+
         protected BugTrackerModuleBase(Func<IWebProxy?>? proxy, Func<User> getUser, Action<Action>? doProxyProtect, Project project)
         {
             this.Proxy = proxy;

@@ -1,16 +1,15 @@
 using System;
 using System.Linq;
 using System.Collections.Generic;
-using Ralvenor.VoyagerLibrary.Data;
-using Ralvenor.VoyagerLibrary.Data.Caching;
+using Ralvenor.VoyagerLibrary.Core.Data;
+using Ralvenor.VoyagerLibrary.Core.Data.Caching;
 using System.Data;
-using Ralvenor.VoyagerLibrary.Common;
-using Ralvenor.VoyagerLibrary.Common.Collections;
+using Ralvenor.VoyagerLibrary.Core.Common;
 using SybeNix.Runtime.Code.BusinessLogic.Base;
 using SybeNix.Runtime.Code.BusinessLogic.Reviews;
 using SybeNix.WebMain.Code.RepeaterItems.Base;
 using SybeNix.WebMain.Code.RepeaterItems.TestCases;
-using Ralvenor.VoyagerLibrary.Tools;
+using Ralvenor.VoyagerLibrary.Core.Tools.Text;
 using System.Text.RegularExpressions;
 using SybeNix.Runtime.Code.BusinessLogic.UserManagement;
 using SybeNix.Runtime.Code.BusinessLogic.Permissions;
@@ -21,9 +20,10 @@ using SybeNix.Runtime.Code.BusinessLogic.TestUnitsAndCases.TestCases;
 using SybeNix.Runtime.Code.BusinessLogic.TestUnitsAndCases.TestUnits;
 using SybeNix.WebMain.Code.RepeaterItems.Reports;
 using SybeNix.WebMain.Code.AppHost;
+using SybeNix.RuntimeBase.Code.Collections;
 using ZetaLongPaths;
 using SybeNix.BuiltInReportsLibrary.Helper;
-using Ralvenor.VoyagerLibrary.Logging;
+using Ralvenor.VoyagerLibrary.Core.Logging;
 
 namespace SybeNix.WebMain.Code.BusinessLogic
 {
@@ -88,7 +88,7 @@ namespace SybeNix.WebMain.Code.BusinessLogic
 			var templateFolderPath = WebFormsHost.Current.CurrentProject.MakeTemplateFolderPath(relativeFolderPath);
 			if (templateFolderPath != null)
 			{
-				ZlpFileInfo[] reportFiles = templateFolderPath.GetFiles($"report-*.{extension}");
+				ZlpFileInfo[] reportFiles = new ZlpDirectoryInfo(templateFolderPath.FullName).GetFiles($"report-*.{extension}");
 				result.AddRange(reportFiles.Where(file => !file.Name.StartsWith("report-win-")));
 			}
 
@@ -99,7 +99,7 @@ namespace SybeNix.WebMain.Code.BusinessLogic
 
 			if (templateFolderPath != null)
 			{
-				ZlpFileInfo[] reportFiles = templateFolderPath.GetFiles($"report-*.{extension}");
+				ZlpFileInfo[] reportFiles = new ZlpDirectoryInfo(templateFolderPath.FullName).GetFiles($"report-*.{extension}");
 				foreach (var reportFile in reportFiles)
 				{
 					ZlpFileInfo reportFile1 = reportFile;

@@ -23,6 +23,8 @@ using SybeNix.WebMvcApplication.Areas.Project.ViewModels.UserManagement;
 using SybeNix.WebMvcApplication.Areas.Project.ViewModelHelpers.UserManagement;
 using SybeNix.WebMvcApplication.Localization;
 
+using DorbevanValue = BugTrackerApi.Common.Objects.DorbevanListItem;
+
 namespace SybeNix.WebMvcApplication.Areas.Project.Controllers {
     public sealed partial class ProjectUsersController : ProjectMvcBaseController {
         #region Methods
@@ -40,11 +42,11 @@ namespace SybeNix.WebMvcApplication.Areas.Project.Controllers {
                                                        return this.UserNotFound();
                                                    }
 
-                                                   if(!CanViewProjectUsers(currentUser)) {
+                                                   if(!this.CanViewProjectUsers(currentUser)) {
                                                        return this.HttpForbiddenResult();
                                                    }
 
-                                                   if(!CanManageProjectUsers(project, currentUser)) {
+                                                   if(!this.CanManageProjectUsers(project, currentUser)) {
                                                        return this.HttpForbiddenResult();
                                                    }
 
@@ -83,9 +85,9 @@ namespace SybeNix.WebMvcApplication.Areas.Project.Controllers {
                                                        // If the object attribute save fails, the user and
                                                        // group changes are already stored, and only the
                                                        // error is returned.
-                                                       UpdateUserGroupMemberships(project, savedLocalUser, request.UserGroupIds);
-                                                       SaveUserDynamicAttributes(savedLocalUser, request.DynamicAttributes);
-                                                       string objectAttributeSaveError = SaveUserObjectAttributesIfRequested(project, savedLocalUser, request);
+                                                       this.UpdateUserGroupMemberships(project, savedLocalUser, request.UserGroupIds);
+                                                       this.SaveUserDynamicAttributes(savedLocalUser, request.DynamicAttributes);
+                                                       string objectAttributeSaveError = this.SaveUserObjectAttributesIfRequested(project, savedLocalUser, request);
                                                        if(!string.IsNullOrEmpty(objectAttributeSaveError)) {
                                                            return this.JsonError(objectAttributeSaveError);
                                                        }
@@ -218,9 +220,9 @@ namespace SybeNix.WebMvcApplication.Areas.Project.Controllers {
                                                    // which act on the saved user.
                                                    targetUser.Store();
 
-                                                   UpdateUserGroupMemberships(project, targetUser, request.UserGroupIds);
-                                                   SaveUserDynamicAttributes(targetUser, request.DynamicAttributes);
-                                                   string objectAttributeSaveError2 = SaveUserObjectAttributesIfRequested(project, targetUser, request);
+                                                   this.UpdateUserGroupMemberships(project, targetUser, request.UserGroupIds);
+                                                   this.SaveUserDynamicAttributes(targetUser, request.DynamicAttributes);
+                                                   string objectAttributeSaveError2 = this.SaveUserObjectAttributesIfRequested(project, targetUser, request);
                                                    if(!string.IsNullOrEmpty(objectAttributeSaveError2)) {
                                    return this.JsonError(objectAttributeSaveError2);
                                                }
@@ -271,11 +273,11 @@ namespace SybeNix.WebMvcApplication.Areas.Project.Controllers {
                     return this.UserNotFound();
                 }
 
-                if(!CanViewProjectUsers(currentUser)) {
+                if(!this.CanViewProjectUsers(currentUser)) {
                     return this.HttpForbiddenResult();
                 }
 
-                if(!CanManageProjectUsers(project, currentUser)) {
+                if(!this.CanManageProjectUsers(project, currentUser)) {
                     return this.HttpForbiddenResult();
                 }
 
@@ -322,11 +324,11 @@ namespace SybeNix.WebMvcApplication.Areas.Project.Controllers {
                     return this.UserNotFound();
                 }
 
-                if(!CanViewProjectUsers(currentUser)) {
+                if(!this.CanViewProjectUsers(currentUser)) {
                     return this.HttpForbiddenResult();
                 }
 
-                if(!CanManageProjectUsers(project, currentUser)) {
+                if(!this.CanManageProjectUsers(project, currentUser)) {
                     return this.HttpForbiddenResult();
                 }
 
@@ -437,11 +439,11 @@ namespace SybeNix.WebMvcApplication.Areas.Project.Controllers {
                     return this.UserNotFound();
                 }
 
-                if(!CanViewProjectUsers(currentUser)) {
+                if(!this.CanViewProjectUsers(currentUser)) {
                     return this.HttpForbiddenResult();
                 }
 
-                if(!CanManageProjectUsers(project, currentUser)) {
+                if(!this.CanManageProjectUsers(project, currentUser)) {
                     return this.HttpForbiddenResult();
                 }
 
@@ -470,19 +472,19 @@ namespace SybeNix.WebMvcApplication.Areas.Project.Controllers {
                 }
 
                 if(!projectProvider.IsUsable) {
-                    return this.Json(CreateUserBugTrackerListValuesError(WebUiRes.UiTheBugTrackerIsNotFullyConfiguredFor_C89EA4CB));
+                    return this.Json(CreateUserBugTrackerListValuesError(WebUiRes.UiTheBugTrackerIsNotFullyConfiguredFor_C89EA4CB, request));
                 }
 
                 BugTrackerPropertyGridProviderBase userProvider = viewModel.GetPropertyGridProvider(targetUser);
-                Dictionary<string, string> advancedSettings = CreateUserBugTrackerAdvancedSettings(projectProvider, userProvider, request?.BugTrackerAdvancedSettings ?? new List<TestLibraryBugTrackerAdvancedSettingViewModel>());
+                Dictionary<string, string> advancedSettings = CreateUserBugTrackerAdvancedSettings(projectProvider, userProvider, request?.AdvancedSettings ?? new List<TestLibraryBugTrackerAdvancedSettingViewModel>());
 
                 try {
-                    // A missing BugTrackerProjectId becomes 0 and a missing SettingKey becomes null, and both
+                    // A missing ProjectId becomes 0 and a missing FieldName becomes null, and both
                     // are passed to the tracker as they are.
-                    DorbevanListItem[] values = projectProvider.BugTrackerApi.GetListValues(new BugTrackerApi.Common.Params.FieldListValuesInformation { ProjectID = request?.BugTrackerProjectId ?? 0, SettingKey = request?.SettingKey, AdvancedSettings = advancedSettings }).Values;
+                    DorbevanValue[] values = projectProvider.BugTrackerApi.GetValues(request?.ProjectId ?? 0, request?.FieldName, advancedSettings).Values;
                     return this.Json(ProjectUserViewModelHelper.CreateBugTrackerListValuesResponse(message: null, success: true, values: values));
                 } catch(Exception ex) {
-                    return this.Json(CreateUserBugTrackerListValuesError(ex.Message));
+                    return this.Json(CreateUserBugTrackerListValuesError(ex.Message, request));
                 }
             });
         }
@@ -500,11 +502,11 @@ namespace SybeNix.WebMvcApplication.Areas.Project.Controllers {
 
             // Viewing rights are checked before management rights. A user without either gets
             // Forbidden before any user lookup.
-            if(!CanViewProjectUsers(currentUser)) {
+            if(!this.CanViewProjectUsers(currentUser)) {
                 return this.HttpForbiddenResult();
             }
 
-            if(!CanManageProjectUsers(project, currentUser)) {
+            if(!this.CanManageProjectUsers(project, currentUser)) {
                 return this.HttpForbiddenResult();
             }
 

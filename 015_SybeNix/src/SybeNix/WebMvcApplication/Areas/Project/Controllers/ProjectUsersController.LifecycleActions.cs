@@ -27,6 +27,11 @@ namespace SybeNix.WebMvcApplication.Areas.Project.Controllers
             };
         }
 
+        // The same error for a list-values request; the response carries no request values.
+        private static TestLibraryBugTrackerConfigurationListValuesResponse CreateUserBugTrackerListValuesError(string message,
+            SybeNix.WebMvcApplication.Areas.Project.ViewModels.UserManagement.ProjectUserBugTrackerConfigurationListValuesRequest? request)
+            => CreateUserBugTrackerListValuesError(message);
+
         [HttpPost("delete")]
         [Produces("application/json")]
         public IActionResult DeleteUser([FromBody] ProjectUserDeleteRequest request)
@@ -95,7 +100,7 @@ namespace SybeNix.WebMvcApplication.Areas.Project.Controllers
         /// message to show; a request with no additions and no deletions succeeds even when the
         /// attributes section is disabled.
         /// </summary>
-        private static string SaveUserObjectAttributesIfRequested(
+        internal static string SaveUserObjectAttributesIfRequested(
             Runtime.Code.BusinessLogic.Projects.Project project,
             Runtime.Code.BusinessLogic.Attributes.IAttributeAware attributeAware,
             ProjectUserUpdateBasicsRequest request)
