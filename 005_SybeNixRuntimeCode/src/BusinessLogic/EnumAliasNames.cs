@@ -10,6 +10,7 @@ using DashboardUsage = SybeNix.Runtime.Code.BusinessLogic.Projects.DashboardUsag
 using ExistingChapterHandling = SybeNix.Runtime.Code.BusinessLogic.Requirements.WordImporting.ExistingChapterHandling;
 using HolderMode = SybeNix.Runtime.Code.BusinessLogic.TestPlansAndRuns.PlannedTestUnitOrCaseOrVariantHolder.HolderMode;
 using ItemGetMethod = SybeNix.Runtime.Code.BusinessLogic.TestPlansAndRuns.Common.ItemGetMethod;
+using LicenseCodes = SybeNix.Runtime.Code.Licensing.LicenseCodes;
 using ProjectLoadMode = SybeNix.Runtime.Code.BusinessLogic.Projects.ProjectLoadMode;
 using QuickStyleFieldMainType = SybeNix.Runtime.Code.BusinessLogic.Quicks.Styles.QuickStyleFieldMainType;
 using QuickStyleFieldType = SybeNix.Runtime.Code.BusinessLogic.Quicks.Styles.QuickStyleFieldType;
@@ -20,6 +21,11 @@ using TestResultMode = SybeNix.Runtime.Code.BusinessLogic.TestPlansAndRuns.TestR
 using TestRunCloneMode = SybeNix.Runtime.Code.BusinessLogic.TestPlansAndRuns.TestRuns.TestRunCloneMode;
 using TestRunHandoverMailStatus = SybeNix.Runtime.Code.BusinessLogic.TestPlansAndRuns.TestRuns.TestRunHandoverMailStatus;
 using TestRunState = SybeNix.Runtime.Code.BusinessLogic.TestPlansAndRuns.TestRuns.TestRunState;
+using TestContainerTypes = SybeNix.Runtime.Code.BusinessLogic.TestPlansAndRuns.TestContainers.TestContainerTypes;
+using TestRunContentFilter = SybeNix.Runtime.Code.BusinessLogic.TestPlansAndRuns.Common.TestRunContentFilter;
+using SearchIn = SybeNix.Runtime.Code.BusinessLogic.Search.SearchIn;
+using ReviewItemState = SybeNix.Runtime.Code.BusinessLogic.Reviews.ReviewItemState;
+using HtmlExcerptOptions = SybeNix.Runtime.Code.Sys.HtmlExcerptOptions;
 
 public static class AttributeMaterializationNames
 {
@@ -43,6 +49,7 @@ public static class AttributeStyleFieldTypeNames
         public static AttributeStyleFieldType List => AttributeStyleFieldType.DropDownList;
         public static AttributeStyleFieldType Double => AttributeStyleFieldType.Number;
         public static AttributeStyleFieldType Double3Digits => AttributeStyleFieldType.Number;
+        public static AttributeStyleFieldType Check => AttributeStyleFieldType.CheckBox;
     }
 }
 
@@ -52,6 +59,7 @@ public static class AttributeStyleForNames
     {
         public static AttributeStyleFor PlannedTestCaseResultItem => AttributeStyleFor.PlannedTestCaseResultItems;
         public static AttributeStyleFor MasterTestPlanRunWebView => AttributeStyleFor.PlannedTestCases;
+        public static AttributeStyleFor TestResult => AttributeStyleFor.PlannedTestCaseResultItems;
     }
 }
 
@@ -62,6 +70,9 @@ public static class AllowedObjectPermissionsNames
         public static AllowedObjectPermissions Write => AllowedObjectPermissions.FullAccess;
         public static AllowedObjectPermissions Execute => AllowedObjectPermissions.Read;
         public static AllowedObjectPermissions Edit => AllowedObjectPermissions.FullAccess;
+        public static AllowedObjectPermissions DoEdit => AllowedObjectPermissions.FullAccess;
+        public static AllowedObjectPermissions DoView => AllowedObjectPermissions.Read;
+        public static AllowedObjectPermissions ReadAndEdit => AllowedObjectPermissions.FullAccess;
     }
 }
 
@@ -80,6 +91,9 @@ public static class ChildCheckModeNames
         public static ChildCheckMode SelfOnly => ChildCheckMode.Deep;
         public static ChildCheckMode Current => ChildCheckMode.Deep;
         public static ChildCheckMode CheckOnlyDisallowedPermissions => ChildCheckMode.Deep;
+        public static ChildCheckMode CheckFullTree => ChildCheckMode.Deep;
+        public static ChildCheckMode DeniedByParent => ChildCheckMode.Deep;
+        public static ChildCheckMode SemanticChild => ChildCheckMode.Shallow;
     }
 }
 
@@ -151,6 +165,8 @@ public static class ItemGetMethodNames
     {
         public static ItemGetMethod Normal => ItemGetMethod.Native;
         public static ItemGetMethod DbCache => ItemGetMethod.Precalculated;
+        public static ItemGetMethod OnlyGetTestCaseFolderContent => ItemGetMethod.Native;
+        public static ItemGetMethod LazyReload => ItemGetMethod.Native;
     }
 }
 
@@ -216,6 +232,8 @@ public static class TestRunStateNames
         public static TestRunState Done => TestRunState.Finished;
         public static TestRunState Completed => TestRunState.Finished;
         public static TestRunState Released => TestRunState.Finished;
+        public static TestRunState UnderTest => TestRunState.Running;
+        public static TestRunState Closed => TestRunState.Finished;
     }
 }
 
@@ -224,5 +242,57 @@ public static class SanitizeAllowsNames
     extension(SanitizeAllows)
     {
         public static SanitizeAllows Basic => SanitizeAllows.Anchors;
+    }
+}
+
+public static class LicenseCodesNames
+{
+    extension(LicenseCodes)
+    {
+        public static LicenseCodes WebServer => LicenseCodes.WebAccess;
+        public static LicenseCodes WebUserPlugin => LicenseCodes.WebAccess;
+    }
+}
+
+public static class TestContainerTypesNames
+{
+    extension(TestContainerTypes)
+    {
+        // Custom folders and the project's own folders are both normal containers.
+        public static TestContainerTypes Custom => TestContainerTypes.Normal;
+        public static TestContainerTypes Project => TestContainerTypes.Normal;
+    }
+}
+
+public static class TestRunContentFilterNames
+{
+    extension(TestRunContentFilter)
+    {
+        public static TestRunContentFilter AllPlannedTestCaseVariants => TestRunContentFilter.All;
+    }
+}
+
+public static class SearchInNames
+{
+    extension(SearchIn)
+    {
+        public static SearchIn All => SearchIn.Globally;
+    }
+}
+
+public static class ReviewItemStateNames
+{
+    extension(ReviewItemState)
+    {
+        public static ReviewItemState IN_WORK => ReviewItemState.Editing;
+        public static ReviewItemState IN_ACCEPTANCE => ReviewItemState.ForReview;
+    }
+}
+
+public static class HtmlExcerptOptionsNames
+{
+    extension(HtmlExcerptOptions)
+    {
+        public static HtmlExcerptOptions ConvertNewLinesToWhitespaceFirst => HtmlExcerptOptions.ReplaceLineBreaks;
     }
 }
