@@ -30,6 +30,7 @@ var performTests = {
                 performTests.settings = data;
                 if (data.KeepAliveInterval > 0)
                     setInterval(function () { performTests.send(c.KeepAlive); }, data.KeepAliveInterval);
+                DisplayTestCaseCallbackPanel.PerformCallback('');
                 break;
             case c.Load:
                 TestResultComboBox.SetValue(data.ResultID);
