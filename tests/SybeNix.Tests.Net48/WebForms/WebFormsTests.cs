@@ -7,6 +7,8 @@ using SybeNix.Runtime.Code.BusinessLogic.Hierarchy;
 using SybeNix.Runtime.Code.BusinessLogic.TestPlansAndRuns.TestResults;
 using SybeNix.WebMain.Code.AppHost;
 using SybeNix.WebMain.Code.BusinessLogic;
+using SybeNix.WebMain.Code.RepeaterItems.Base;
+using SybeNix.WebMain.Code.RepeaterItems.TestPlansAndRuns;
 using SybeNix.WebMain.Code.WebServices.Information;
 using SybeNix.WebMain.UI.Entrance;
 using SybeNix.WebMain.UI.MainWindow.TestPlansAndRuns;
@@ -114,6 +116,26 @@ public class WebFormsTests
         Assert.Equal(passed.Name, row["Result"]);
         Assert.Equal(1, Convert.ToInt32(row["Count"]));
         Assert.Equal(100.0, Convert.ToDouble(row["Percent"]));
+    }
+
+    [Fact]
+    public void The_test_runs_list_shows_a_run_whose_cached_result_a_stored_result_cleared()
+    {
+        using var session = new WebFormsSession();
+        var project = session.SignIn("admin");
+        var data = new TestRunWithResult(project);
+        var runs = new Runtime.Code.BusinessLogic.TestPlansAndRuns.TestRuns.TestRunController(project).GetAllTestRunsForUser(project.Settings.CurrentUser);
+        var item = Assert.Single(RepeaterItemCollectionBase<TestRunRepeaterItem, Runtime.Code.BusinessLogic.TestPlansAndRuns.TestRuns.TestRun>.GetItemsFromArray(runs));
+        var before = item.Result;
+
+        // Storing a result clears the run's cached result (kept as NULL).
+        var resultItem = project.TestRunManager.CreateNewPlannedTestCaseResultItem();
+        resultItem.PlannedTestCaseVariant = data.Variant;
+        resultItem.TestResultID = data.Passed.ID;
+        resultItem.Store();
+        Assert.Equal(DBNull.Value, project.DataQuerier.ExecuteValue("SELECT [ValueInteger] FROM [PersistentCache] WHERE [ObjectType]='TestRuns'"));
+
+        Assert.Null(Record.Exception(() => before = item.Result));
     }
 
     [Fact]

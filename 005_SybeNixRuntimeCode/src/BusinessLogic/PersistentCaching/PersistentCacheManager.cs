@@ -227,10 +227,10 @@ namespace SybeNix.Runtime.Code.BusinessLogic.PersistentCaching
 									Project?.DataQuerier?.CreateParameter( "@Name", key ) ),
 						new DataCacheInformation( "PersistentCache" ) );
 
-				// A missing row gives null here and returns default(T), for example 0, false or
-				// DateTime.MinValue. A caller cannot tell that apart from a stored default. The
-				// direct cast requires that the column type matches T exactly.
-				return val != null ? (T)val : default( T );
+				// A missing row gives null here, and a stored default (written as NULL) gives DBNull;
+				// both return default(T), for example 0, false or DateTime.MinValue. The direct cast
+				// requires that the column type matches T exactly.
+				return val != null && val != DBNull.Value ? (T)val : default( T );
 			}
 		}
 
