@@ -1,0 +1,1 @@
+<%@ WebHandler Language="C#" Class="SybeNix.WebMain.UI.Reporting.GetReportInlineImage" %>
