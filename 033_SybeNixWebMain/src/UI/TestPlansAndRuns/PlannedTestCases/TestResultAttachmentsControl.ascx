@@ -2,10 +2,11 @@
 <dx:ASPxPanel ID="TestResultAttachmentsPanel" runat="server">
     <dx:ASPxGridView ID="AttachmentsGridView" runat="server" DataSourceID="AttachmentsDataSource" KeyFieldName="ID">
         <Columns>
-            <dx:GridViewDataTextColumn FieldName="FileName" Caption="File" />
-            <dx:GridViewDataTextColumn Name="Actions" Caption="">
-                <DataItemTemplate><a href='<%# ResolveUrl("~/UI/Attachments/DownloadAttachment.ashx?id=" + Eval("ID")) %>'>Download</a></DataItemTemplate>
+            <dx:GridViewDataTextColumn Caption="File">
+                <DataItemTemplate><a href='<%# Eval("DownloadUrl") %>'><%# HttpUtility.HtmlEncode(Eval("UserReadableName")) %></a></DataItemTemplate>
             </dx:GridViewDataTextColumn>
+            <dx:GridViewDataTextColumn FieldName="PrintableFileSize" Caption="Size" />
+            <dx:GridViewDataTextColumn FieldName="FileChangeDate" Caption="Changed" />
         </Columns>
     </dx:ASPxGridView>
     <asp:ObjectDataSource ID="AttachmentsDataSource" runat="server" TypeName="SybeNix.WebMain.Code.BusinessLogic.AttachmentsController" SelectMethod="SelectAttachments" OnSelecting="AttachmentsDataSource_Selecting">

@@ -48,7 +48,7 @@ var performTests = {
                 ConfirmFinishDialog.Show();
                 break;
             case c.Redirect:
-                window.location.href = performTests.closeUrl;
+                window.location.href = performTests.closeUrl();
                 break;
             case c.Alert:
                 alert(answer.message);
@@ -64,8 +64,9 @@ var performTests = {
     finish: function (finish) {
         ConfirmFinishDialog.Hide();
         if (finish) performTests.send(performTests.commands.Finish);
-        else window.location.href = performTests.closeUrl;
+        else window.location.href = performTests.closeUrl();
     }
 };
-performTests.closeUrl = (document.querySelector('a.brand') || { href: '/' }).href.replace(/start$/, 'testruns');
+// The test runs list, beside the start page that the top bar links to (read once the page is there).
+performTests.closeUrl = function () { return (document.querySelector('a.brand') || { href: '/' }).href.replace(/start$/, 'testruns'); };
 document.addEventListener('DOMContentLoaded', function () { performTests.send(performTests.commands.Initialize); });
