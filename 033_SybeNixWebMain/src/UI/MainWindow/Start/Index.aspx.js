@@ -4,8 +4,11 @@ var startTree = {
         var row = document.querySelector('tr[data-key="' + nodeKey + '"] span[data-type]');
         if (!row) return;
         if (window.MainLoadingPanel) MainLoadingPanel.Show();
+        // The overview and the dashboard size themselves to the content panel.
+        var panel = ContentCallbackPanel.GetMainElement().parentNode;
         ContentCallbackPanel.PerformCallback(JSON.stringify({
-            Command: 'refresh', FocusedNodeKey: nodeKey, Type: row.getAttribute('data-type'), ID: row.getAttribute('data-id')
+            Command: 'refresh', FocusedNodeKey: nodeKey, Type: row.getAttribute('data-type'), ID: row.getAttribute('data-id'),
+            Width: panel.clientWidth + 'px', Height: panel.clientHeight + 'px'
         }));
     }
 };
