@@ -42,6 +42,6 @@
   <asp:Literal ID="ChartLegendSummaryTotalSummaryCountItemsControl" runat="server" />
   <asp:Literal ID="ChartLegendSummaryTotalSummaryPercentControl" runat="server" />
   <uc:DashboardReportControl ID="Report" runat="server" />
-  <uc:DashboardFilterControl ID="Filter" runat="server" />
-  <sn:PersistentStateGridView ID="PlannedTestCaseVariantsGridView" runat="server" />
+  <uc:DashboardFilterControl ID="Filter" runat="server" OnNeedTreeNode="OnFilterNeedAttributeAwareItem" />
+  <sn:PersistentStateGridView ID="PlannedTestCaseVariantsGridView" runat="server" OnCustomCallback="OnPlannedTestCaseVariantsGridViewCallback" />
 </dx:ASPxPageControl>
