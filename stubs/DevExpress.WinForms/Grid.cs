@@ -1,5 +1,6 @@
 // Stand-in for the vendor's data grid: GridControl hosts a DataGridView in virtual mode; GridView keeps the
-// columns, the sorted and filtered rows over the bound list, the focus and the selection, and raises the events.
+// columns, the sorted and filtered rows over the bound list, their group rows, the focus, the selection and the
+// active editor (the DataGridView's cell in edit mode), and raises the events.
 using System.Collections;
 using System.ComponentModel;
 using System.Drawing;
@@ -173,7 +174,7 @@ namespace DevExpress.XtraGrid.Columns
 	/// <summary>A column: the bound field, caption, width, editor and sort.</summary>
 	public class GridColumn
 	{
-		bool visible; int visibleIndex = -1; ColumnSortOrder sortOrder; string caption; int width = 75;
+		bool visible; int visibleIndex = -1; ColumnSortOrder sortOrder; string caption; int width = 75; int groupIndex = -1;
 		internal ColumnView View;
 		public string Name { get; set; }
 		public string FieldName { get; set; }
@@ -184,7 +185,8 @@ namespace DevExpress.XtraGrid.Columns
 		public int MinWidth { get; set; } = 20;
 		public int MaxWidth { get; set; }
 		public int AbsoluteIndex => View?.Columns.IndexOf(this) ?? -1;
-		public int GroupIndex { get; set; } = -1;
+		/// <summary>The column's grouping level; -1 leaves it ungrouped. A grouped column leaves the column headers.</summary>
+		public int GroupIndex { get => groupIndex; set { if (groupIndex == value) return; groupIndex = value; View?.GroupingChanged(); } }
 		public int SortIndex { get; set; } = -1;
 		public ColumnSortOrder SortOrder { get => sortOrder; set { sortOrder = value; if (value == ColumnSortOrder.None) SortIndex = -1; else if (SortIndex < 0) SortIndex = 0; View?.RefreshData(); } }
 		public ColumnSortMode SortMode { get; set; }
@@ -246,6 +248,7 @@ namespace DevExpress.XtraGrid.Columns
 		{
 			foreach (GridColumnSortInfo info in infos) { Add(info); info.Column.SortIndex = Count - 1; }
 			foreach (GridColumnSortInfo info in infos) info.Column.SortOrder = info.SortOrder;
+			view.ApplyGroupCount();
 			view.RefreshData();
 		}
 		public new void Clear() { foreach (GridColumnSortInfo info in this) info.Column.SortOrder = ColumnSortOrder.None; base.Clear(); }
@@ -361,6 +364,7 @@ namespace DevExpress.XtraGrid.Views.Base
 		protected ColumnView() { Columns = new GridColumnCollection(this); }
 		public GridColumnCollection Columns { get; }
 		internal virtual void ColumnsChanged() { }
+		internal virtual void GroupingChanged() { }
 	}
 }
 
@@ -545,6 +549,33 @@ namespace DevExpress.XtraGrid.Views.Grid
 		int focusedRowHandle = InvalidRowHandle;
 		bool filling;
 		int dataUpdates;
+		// Grouping: group rows have the handles -1, -2 … (groups[-handle - 1]); shownRows lists the row handles in the
+		// DataGridView's order, the group rows with the rows of their expanded groups.
+		readonly List<GroupRow> groups = new List<GroupRow>();
+		readonly List<int> shownRows = new List<int>();
+		readonly Dictionary<string, bool> expanded = new Dictionary<string, bool>();
+		int declaredGroupCount;
+		bool rejected, pushing, replacing;
+		BaseEdit cellEditor;
+		Font groupFont;
+
+		sealed class GroupRow
+		{
+			public GridColumn Column;
+			public int Level;
+			public object Value;
+			public string Key;
+			public GroupRow Parent;
+			public readonly List<int> Children = new List<int>();
+		}
+
+		/// <summary>The active editor: the DataGridView cell in edit mode; its edit value is the cell's edited value.</summary>
+		sealed class CellEditor : BaseEdit
+		{
+			readonly DataGridView table;
+			internal CellEditor(DataGridView table) { this.table = table; }
+			public override object EditValue => table.CurrentCell?.EditedFormattedValue;
+		}
 
 		public GridView() { SortInfo = new GridColumnSortInfoCollection(this); }
 		public GridView(GridControl grid) : this() { GridControl = grid; }
@@ -565,11 +596,12 @@ namespace DevExpress.XtraGrid.Views.Grid
 		public int GroupRowHeight { get; set; } = -1;
 		public int ColumnPanelRowHeight { get; set; } = -1;
 		public int IndicatorWidth { get; set; } = -1;
-		public int GroupCount => 0;
+		/// <summary>The number of grouped columns; set, it groups the first columns of <see cref="SortInfo"/>.</summary>
+		public int GroupCount { get => Columns.Count(c => c.GroupIndex >= 0); set { declaredGroupCount = value; ApplyGroupCount(); } }
 		public int UserCellPadding { get; set; }
 		public BorderStyles BorderStyle { get; set; }
 		public Rectangle CustomizationFormBounds { get; set; }
-		public string GetGroupRowDisplayText(int rowHandle) => "";
+		public string GetGroupRowDisplayText(int rowHandle) => GroupOf(rowHandle) is { } group ? $"{group.Column.GetTextCaption()}: {group.Column.DisplayFormat.GetDisplayText(group.Value)}" : "";
 		public bool IsBusy => false;
 		public object Images { get; set; }
 		public StyleFormatConditionCollection FormatConditions { get; } = new StyleFormatConditionCollection();
@@ -620,14 +652,26 @@ namespace DevExpress.XtraGrid.Views.Grid
 			DataGridView table = Table;
 			if (table == null || table.Tag == this) return;
 			table.Tag = this;
-			table.CellValueNeeded += (_, e) => e.Value = DisplayValue(e.RowIndex, VisibleColumnAt(e.ColumnIndex));
-			table.CellValuePushed += (_, e) => SetRowCellValue(e.RowIndex, VisibleColumnAt(e.ColumnIndex), e.Value);
+			table.CellValueNeeded += (_, e) => e.Value = IsDataRow(HandleAt(e.RowIndex)) ? DisplayValue(HandleAt(e.RowIndex), VisibleColumnAt(e.ColumnIndex)) : null;
+			table.CellValuePushed += (_, e) =>
+			{
+				if (replacing) return; // a pending edit of rows that are being replaced
+				pushing = true;
+				try { SetRowCellValue(HandleAt(e.RowIndex), VisibleColumnAt(e.ColumnIndex), e.Value); }
+				finally { pushing = false; }
+			};
+			table.CellPainting += (_, e) => PaintGroupCell(e);
 			table.CellFormatting += (_, e) => FormatCell(e);
-			table.CurrentCellChanged += (_, _) => { if (!filling) MoveFocus(table.CurrentCell?.RowIndex ?? InvalidRowHandle); };
+			table.CurrentCellChanged += (_, _) => { if (!filling) MoveFocus(HandleAt(table.CurrentCell?.RowIndex ?? -1)); };
 			table.SelectionChanged += (_, _) => { if (!filling) SelectionChanged?.Invoke(this, new SelectionChangedEventArgs(CollectionChangeAction.Refresh, InvalidRowHandle)); };
 			table.ColumnHeaderMouseClick += (_, e) => SortByHeader(VisibleColumnAt(e.ColumnIndex));
-			table.CellMouseClick += (_, e) => { if (e.RowIndex >= 0) RowClick?.Invoke(this, new RowClickEventArgs(new MouseEventArgs(e.Button, e.Clicks, e.X, e.Y, e.Delta), e.RowIndex)); };
-			table.CellBeginEdit += (_, e) => { var args = new CancelEventArgs(); ShowingEditor?.Invoke(this, args); e.Cancel = args.Cancel; };
+			table.CellMouseClick += (_, e) =>
+			{
+				int handle = HandleAt(e.RowIndex);
+				if (IsGroupRow(handle) && e.Button == MouseButtons.Left) SetExpanded(handle, !IsExpanded(GroupOf(handle)));
+				else if (e.RowIndex >= 0) RowClick?.Invoke(this, new RowClickEventArgs(new MouseEventArgs(e.Button, e.Clicks, e.X, e.Y, e.Delta), handle));
+			};
+			table.CellBeginEdit += (_, e) => { var args = new CancelEventArgs { Cancel = !IsDataRow(HandleAt(e.RowIndex)) }; if (!args.Cancel) ShowingEditor?.Invoke(this, args); e.Cancel = args.Cancel; };
 			table.CurrentCellDirtyStateChanged += (_, _) => { if (table.CurrentCell is DataGridViewCheckBoxCell && table.IsCurrentCellDirty) table.CommitEdit(DataGridViewDataErrorContexts.Commit); };
 			table.MouseUp += (_, e) =>
 			{
@@ -659,7 +703,7 @@ namespace DevExpress.XtraGrid.Views.Grid
 			_ => properties?.Find(column.FieldName ?? "", true)?.PropertyType ?? typeof(object),
 		};
 
-		IEnumerable<GridColumn> ShownColumns => Columns.Where(c => c.Visible).OrderBy(c => c.VisibleIndex).ThenBy(c => Columns.IndexOf(c));
+		IEnumerable<GridColumn> ShownColumns => Columns.Where(c => c.Visible && c.GroupIndex < 0).OrderBy(c => c.VisibleIndex).ThenBy(c => Columns.IndexOf(c));
 		public List<GridColumn> VisibleColumns => ShownColumns.ToList();
 		GridColumn VisibleColumnAt(int index) => index >= 0 && index < Table.Columns.Count ? Table.Columns[index].Tag as GridColumn : null;
 
@@ -670,6 +714,7 @@ namespace DevExpress.XtraGrid.Views.Grid
 			ColumnChanged?.Invoke(this, EventArgs.Empty);
 			if (table == null || filling) return;
 			filling = true;
+			table.RowCount = 0; // Mono: clearing the columns under a current cell in a later row fails
 			table.Columns.Clear();
 			foreach (GridColumn column in ShownColumns)
 			{
@@ -714,20 +759,120 @@ namespace DevExpress.XtraGrid.Views.Grid
 				CustomRowFilter?.Invoke(this, e);
 				if (!e.Handled || e.Visible) visible.Add(i);
 			}
-			var sorts = Columns.Where(c => c.SortOrder != ColumnSortOrder.None).OrderBy(c => c.SortIndex).ToList();
+			List<GridColumn> grouped = Columns.Where(c => c.GroupIndex >= 0).OrderBy(c => c.GroupIndex).ToList();
+			var sorts = grouped.Concat(Columns.Where(c => c.GroupIndex < 0 && c.SortOrder != ColumnSortOrder.None).OrderBy(c => c.SortIndex)).ToList();
 			if (sorts.Count > 0) visible.Sort((a, b) => CompareRows(sorts, a, b));
 			rows = visible;
-			filling = true;
-			table.RowCount = 0;
-			table.RowCount = rows.Count;
+			groups.Clear();
+			if (grouped.Count > 0) AddGroups(grouped, 0, rows.Count, null);
+			FillTable();
 			foreach (DataGridViewColumn shown in table.Columns)
 				if (shown.Tag is GridColumn column) shown.HeaderCell.SortGlyphDirection = column.SortOrder == ColumnSortOrder.Ascending ? SortOrder.Ascending : column.SortOrder == ColumnSortOrder.Descending ? SortOrder.Descending : SortOrder.None;
-			filling = false;
-			int handle = focused == null ? (rows.Count > 0 ? 0 : InvalidRowHandle) : GetRowHandleOf(focused);
-			if (handle == InvalidRowHandle && rows.Count > 0) handle = 0;
+			int handle = focused == null ? InvalidRowHandle : GetRowHandleOf(focused);
+			if (handle == InvalidRowHandle && shownRows.Count > 0) handle = shownRows[0];
 			focusedRowHandle = InvalidRowHandle - 1;
 			FocusedRowHandle = handle;
 			table.Invalidate();
+		}
+
+		/// <summary>Makes a group row for each run of equal values of the level's column among the sorted rows.</summary>
+		void AddGroups(List<GridColumn> grouped, int start, int end, GroupRow parent)
+		{
+			int level = parent == null ? 0 : parent.Level + 1;
+			for (int first = start, last; first < end; first = last)
+			{
+				object value = GetListSourceRowCellValue(rows[first], grouped[level]);
+				for (last = first + 1; last < end && Equals(Plain(GetListSourceRowCellValue(rows[last], grouped[level])), Plain(value)); last++) { }
+				var group = new GroupRow { Column = grouped[level], Level = level, Value = value, Parent = parent, Key = parent?.Key + "\n" + value };
+				groups.Add(group);
+				parent?.Children.Add(-groups.Count);
+				if (level + 1 < grouped.Count) AddGroups(grouped, first, last, group);
+				else for (int row = first; row < last; row++) group.Children.Add(row);
+			}
+		}
+		static object Plain(object value) => value is DBNull ? null : value;
+
+		/// <summary>Shows the top group rows and the rows of expanded groups (or, ungrouped, the data rows) in the DataGridView.</summary>
+		void FillTable()
+		{
+			DataGridView table = Table;
+			if (table == null) return;
+			if (!filling && !pushing && table.IsCurrentCellInEditMode) table.EndEdit();
+			shownRows.Clear();
+			if (groups.Count == 0) shownRows.AddRange(Enumerable.Range(0, rows.Count));
+			for (int i = 0; i < groups.Count; i++) if (groups[i].Parent == null) Show(-i - 1);
+			filling = replacing = true;
+			table.RowCount = 0;
+			replacing = false;
+			table.RowCount = shownRows.Count;
+			for (int i = 0; i < shownRows.Count; i++)
+				if (IsGroupRow(shownRows[i]))
+				{
+					var e = new RowHeightEventArgs(shownRows[i], GroupRowHeight > 0 ? GroupRowHeight : table.RowTemplate.Height);
+					CalcRowHeight?.Invoke(this, e);
+					table.Rows[i].Height = Math.Max(2, e.RowHeight);
+				}
+			filling = false;
+		}
+		void Show(int rowHandle)
+		{
+			shownRows.Add(rowHandle);
+			if (GroupOf(rowHandle) is { } group && IsExpanded(group)) foreach (int child in group.Children) Show(child);
+		}
+		bool IsExpanded(GroupRow group) => expanded.TryGetValue(group.Key, out bool value) ? value : OptionsBehavior.AutoExpandAllGroups;
+		GroupRow GroupOf(int rowHandle) => rowHandle < 0 && rowHandle >= -groups.Count ? groups[-rowHandle - 1] : null;
+		int HandleAt(int index) => index >= 0 && index < shownRows.Count ? shownRows[index] : InvalidRowHandle;
+		int IndexOfRow(int rowHandle) => groups.Count == 0 ? (IsDataRow(rowHandle) && rowHandle < shownRows.Count ? rowHandle : -1) : shownRows.IndexOf(rowHandle);
+
+		/// <summary>Expands or (unless GroupRowCollapsing forbids it) collapses a group row; focus moves to it when its focused row hides.</summary>
+		void SetExpanded(int groupHandle, bool value)
+		{
+			if (!value)
+			{
+				var args = new RowAllowEventArgs(groupHandle, true);
+				GroupRowCollapsing?.Invoke(this, args);
+				if (!args.Allow) return;
+			}
+			expanded[GroupOf(groupHandle).Key] = value;
+			Reshow(groupHandle);
+		}
+		public void ExpandAllGroups() { foreach (GroupRow group in groups) expanded[group.Key] = true; Reshow(focusedRowHandle); }
+		void Reshow(int fallback)
+		{
+			int keep = focusedRowHandle;
+			FillTable();
+			FocusedRowHandle = IndexOfRow(keep) >= 0 ? keep : fallback;
+			Table?.Invalidate();
+		}
+		void ExpandTo(int rowHandle)
+		{
+			for (GroupRow group = GroupOf(rowHandle)?.Parent ?? groups.FirstOrDefault(g => g.Children.Contains(rowHandle)); group != null; group = group.Parent) expanded[group.Key] = true;
+			FillTable();
+		}
+
+		internal void ApplyGroupCount()
+		{
+			for (int i = 0; i < SortInfo.Count && declaredGroupCount > 0; i++) SortInfo[i].Column.GroupIndex = i < declaredGroupCount ? i : -1;
+		}
+		internal override void GroupingChanged() { ColumnsChanged(); EndGrouping?.Invoke(this, EventArgs.Empty); }
+
+		/// <summary>Paints a group row across its cells: the group back colour, and the group text from the row's left edge.</summary>
+		void PaintGroupCell(DataGridViewCellPaintingEventArgs e)
+		{
+			int handle = HandleAt(e.RowIndex);
+			if (e.ColumnIndex < 0 || !IsGroupRow(handle)) return;
+			DataGridView table = Table;
+			AppearanceObject appearance = Appearance.GroupRow;
+			using (var back = new SolidBrush(appearance.Options.UseBackColor ? appearance.BackColor : SystemColors.Control)) e.Graphics.FillRectangle(back, e.CellBounds);
+			Rectangle row = table.GetRowDisplayRectangle(e.RowIndex, false);
+			int left = table.RowHeadersVisible ? table.RowHeadersWidth : 0;
+			string glyph = IsExpanded(GroupOf(handle)) ? "\u25BE " : "\u25B8 ";
+			var text = new Rectangle(left + 4 + 16 * GroupOf(handle).Level, e.CellBounds.Top, Math.Max(1, row.Right - left), e.CellBounds.Height);
+			e.Graphics.SetClip(e.CellBounds);
+			TextRenderer.DrawText(e.Graphics, glyph + GetGroupRowDisplayText(handle), appearance.Options.UseFont ? appearance.Font : groupFont ??= new Font(table.Font, FontStyle.Bold), text,
+				appearance.Options.UseForeColor ? appearance.ForeColor : SystemColors.ControlText, TextFormatFlags.VerticalCenter | TextFormatFlags.Left | TextFormatFlags.NoPrefix | TextFormatFlags.EndEllipsis);
+			e.Graphics.ResetClip();
+			e.Handled = true;
 		}
 
 		int CompareRows(List<GridColumn> sorts, int a, int b)
@@ -785,29 +930,30 @@ namespace DevExpress.XtraGrid.Views.Grid
 
 		void FormatCell(DataGridViewCellFormattingEventArgs e)
 		{
-			if (e.RowIndex < 0 || (RowStyle == null && RowCellStyle == null && FormatConditions.Count == 0)) return;
+			int handle = HandleAt(e.RowIndex);
+			if (!IsDataRow(handle) || (RowStyle == null && RowCellStyle == null && FormatConditions.Count == 0)) return;
 			GridColumn column = VisibleColumnAt(e.ColumnIndex);
 			var appearance = new AppearanceObject();
 			foreach (StyleFormatCondition condition in FormatConditions)
-				if ((condition.ApplyToRow || condition.Column == column) && condition.Matches(GetRowCellValue(e.RowIndex, condition.Column)))
+				if ((condition.ApplyToRow || condition.Column == column) && condition.Matches(GetRowCellValue(handle, condition.Column)))
 					condition.Appearance.CopyUsedTo(appearance);
-			RowStyle?.Invoke(this, new RowStyleEventArgs(e.RowIndex, appearance));
-			RowCellStyle?.Invoke(this, new RowCellStyleEventArgs(e.RowIndex, column, GetRowCellValue(e.RowIndex, column), appearance));
+			RowStyle?.Invoke(this, new RowStyleEventArgs(handle, appearance));
+			RowCellStyle?.Invoke(this, new RowCellStyleEventArgs(handle, column, GetRowCellValue(handle, column), appearance));
 			if (appearance.Options.UseBackColor) e.CellStyle.BackColor = appearance.BackColor;
 			if (appearance.Options.UseForeColor) e.CellStyle.ForeColor = appearance.ForeColor;
 			if (appearance.Options.UseFont) e.CellStyle.Font = appearance.Font;
 		}
 
-		public int RowCount => rows.Count;
+		public int RowCount => shownRows.Count;
 		public override int DataRowCount => rows.Count;
 		public int SelectedRowsCount => Table?.SelectedRows.Count ?? 0;
 		public bool IsDataRow(int rowHandle) => rowHandle >= 0 && rowHandle < rows.Count;
-		public bool IsGroupRow(int rowHandle) => false;
+		public bool IsGroupRow(int rowHandle) => GroupOf(rowHandle) != null;
 		public int GetDataSourceRowIndex(int rowHandle) => IsDataRow(rowHandle) ? rows[rowHandle] : -1;
 		public int ViewRowHandleToDataSourceIndex(int rowHandle) => GetDataSourceRowIndex(rowHandle);
 		public int GetRowHandle(int dataSourceIndex) => rows.IndexOf(dataSourceIndex) is var handle && handle >= 0 ? handle : InvalidRowHandle;
-		public int GetVisibleRowHandle(int visibleIndex) => IsDataRow(visibleIndex) ? visibleIndex : InvalidRowHandle;
-		public int GetVisibleIndex(int rowHandle) => IsDataRow(rowHandle) ? rowHandle : -1;
+		public int GetVisibleRowHandle(int visibleIndex) => HandleAt(visibleIndex);
+		public int GetVisibleIndex(int rowHandle) => IndexOfRow(rowHandle);
 		int GetRowHandleOf(object row) { int index = list?.IndexOf(row) ?? -1; return index < 0 ? InvalidRowHandle : GetRowHandle(index); }
 		public override object GetRow(int rowHandle) => IsDataRow(rowHandle) && rows[rowHandle] < (list?.Count ?? 0) ? list[rows[rowHandle]] : null;
 		public void Focus() => GridControl?.Table.Focus();
@@ -834,12 +980,12 @@ namespace DevExpress.XtraGrid.Views.Grid
 				if (property == null || property.IsReadOnly) return;
 				object converted = value;
 				Type target = Nullable.GetUnderlyingType(property.PropertyType) ?? property.PropertyType;
-				if (value != null && !target.IsInstanceOfType(value)) try { converted = value is string text && text.Length == 0 && target != typeof(string) ? null : Convert.ChangeType(value, target); } catch (Exception) { return; }
+				if (value != null && !target.IsInstanceOfType(value)) try { converted = value is string text && text.Length == 0 && target != typeof(string) ? null : Convert.ChangeType(value, target); } catch (Exception) { rejected = true; return; }
 				property.SetValue(row, converted);
 			}
 			CellValueChanged?.Invoke(this, new CellValueChangedEventArgs(rowHandle, column, value));
 			RowUpdated?.Invoke(this, new RowObjectEventArgs(rowHandle, row));
-			Table?.InvalidateRow(rowHandle);
+			if (IndexOfRow(rowHandle) >= 0) Table?.InvalidateRow(IndexOfRow(rowHandle));
 		}
 		public void SetRowCellValue(int rowHandle, string fieldName, object value) => SetRowCellValue(rowHandle, Columns.ColumnByFieldName(fieldName), value);
 		public void SetFocusedRowCellValue(GridColumn column, object value) => SetRowCellValue(focusedRowHandle, column, value);
@@ -851,10 +997,12 @@ namespace DevExpress.XtraGrid.Views.Grid
 			set
 			{
 				DataGridView table = Table;
-				if (table != null && IsDataRow(value) && table.Columns.Count > 0 && (table.CurrentCell == null || table.CurrentCell.RowIndex != value))
+				if (table != null && groups.Count > 0 && IndexOfRow(value) < 0 && (IsDataRow(value) || IsGroupRow(value))) ExpandTo(value);
+				int index = IndexOfRow(value);
+				if (table != null && index >= 0 && table.Columns.Count > 0 && (table.CurrentCell == null || table.CurrentCell.RowIndex != index))
 				{
 					filling = true;
-					try { table.CurrentCell = table.Rows[value].Cells[Math.Max(0, table.CurrentCell?.ColumnIndex ?? FirstVisibleCell(table))]; }
+					try { table.CurrentCell = table.Rows[index].Cells[Math.Max(0, table.CurrentCell?.ColumnIndex ?? FirstVisibleCell(table))]; }
 					catch (InvalidOperationException) { }
 					finally { filling = false; }
 				}
@@ -877,8 +1025,8 @@ namespace DevExpress.XtraGrid.Views.Grid
 			{
 				DataGridView table = Table;
 				GridColumn previous = FocusedColumn;
-				if (table == null || value == null || !IsDataRow(focusedRowHandle)) return;
-				foreach (DataGridViewColumn shown in table.Columns) if (shown.Tag == value) table.CurrentCell = table.Rows[focusedRowHandle].Cells[shown.Index];
+				if (table == null || value == null || !IsDataRow(focusedRowHandle) || IndexOfRow(focusedRowHandle) < 0) return;
+				foreach (DataGridViewColumn shown in table.Columns) if (shown.Tag == value) table.CurrentCell = table.Rows[IndexOfRow(focusedRowHandle)].Cells[shown.Index];
 				FocusedColumnChanged?.Invoke(this, new FocusedColumnChangedEventArgs(previous, value));
 			}
 		}
@@ -887,21 +1035,21 @@ namespace DevExpress.XtraGrid.Views.Grid
 		{
 			DataGridView table = Table;
 			if (table == null) return new int[0];
-			var handles = table.SelectedRows.Cast<DataGridViewRow>().Select(r => r.Index).ToList();
+			var handles = table.SelectedRows.Cast<DataGridViewRow>().Select(r => HandleAt(r.Index)).Where(IsDataRow).ToList();
 			if (handles.Count == 0 && IsDataRow(focusedRowHandle)) handles.Add(focusedRowHandle);
 			handles.Sort();
 			return handles.ToArray();
 		}
 		public int GetSelectedDataRowCount() => GetSelectedRows().Length;
-		public bool IsRowSelected(int rowHandle) => IsDataRow(rowHandle) && Table != null && Table.Rows[rowHandle].Selected;
-		public void SelectRow(int rowHandle) { if (IsDataRow(rowHandle)) Table.Rows[rowHandle].Selected = true; }
-		public void UnselectRow(int rowHandle) { if (IsDataRow(rowHandle)) Table.Rows[rowHandle].Selected = false; }
+		public bool IsRowSelected(int rowHandle) => IndexOfRow(rowHandle) >= 0 && Table != null && Table.Rows[IndexOfRow(rowHandle)].Selected;
+		public void SelectRow(int rowHandle) { if (IndexOfRow(rowHandle) >= 0) Table.Rows[IndexOfRow(rowHandle)].Selected = true; }
+		public void UnselectRow(int rowHandle) { if (IndexOfRow(rowHandle) >= 0) Table.Rows[IndexOfRow(rowHandle)].Selected = false; }
 		public void ClearSelection() => Table?.ClearSelection();
 		public void SelectAll() => Table?.SelectAll();
 		public void BeginSelection() => filling = true;
 		public void EndSelection() { filling = false; SelectionChanged?.Invoke(this, new SelectionChangedEventArgs()); }
-		public void MakeRowVisible(int rowHandle) { if (IsDataRow(rowHandle)) try { Table.FirstDisplayedScrollingRowIndex = rowHandle; } catch (InvalidOperationException) { } }
-		public int TopRowIndex { get => Table?.FirstDisplayedScrollingRowIndex ?? 0; set { if (IsDataRow(value)) Table.FirstDisplayedScrollingRowIndex = value; } }
+		public void MakeRowVisible(int rowHandle) { if (IndexOfRow(rowHandle) >= 0) try { Table.FirstDisplayedScrollingRowIndex = IndexOfRow(rowHandle); } catch (InvalidOperationException) { } }
+		public int TopRowIndex { get => Table?.FirstDisplayedScrollingRowIndex ?? 0; set { if (value >= 0 && value < shownRows.Count) Table.FirstDisplayedScrollingRowIndex = value; } }
 		public void BeginUpdate() => dataUpdates++;
 		public void EndUpdate() { if (--dataUpdates <= 0) { dataUpdates = 0; RefreshData(); } }
 		public void BeginDataUpdate() => BeginUpdate();
@@ -909,11 +1057,16 @@ namespace DevExpress.XtraGrid.Views.Grid
 		public void BeginSort() => BeginUpdate();
 		public void EndSort() => EndUpdate();
 		public override void LayoutChanged() { ColumnsChanged(); Layout?.Invoke(this, EventArgs.Empty); }
-		public void UpdateCurrentRow() { if (IsDataRow(focusedRowHandle)) Table?.InvalidateRow(focusedRowHandle); }
-		public bool PostEditor() => Table?.EndEdit() ?? true;
+		public bool UpdateCurrentRow() { if (IndexOfRow(focusedRowHandle) >= 0) Table?.InvalidateRow(IndexOfRow(focusedRowHandle)); return true; }
+		/// <summary>Commits the edited cell's value to the row and leaves the editor open; false when the row refuses the value.</summary>
+		public bool PostEditor()
+		{
+			if (ActiveEditor == null) return true;
+			rejected = false;
+			return Table.CommitEdit(DataGridViewDataErrorContexts.Commit) && !rejected;
+		}
 		public void CloseEditor() => Table?.EndEdit();
-		public BaseEdit ActiveEditor => null;
-		public void ExpandAllGroups() { }
+		public BaseEdit ActiveEditor => Table is { IsCurrentCellInEditMode: true } table ? cellEditor ??= new CellEditor(table) : null;
 		public void BestFitColumns() => Table?.AutoResizeColumns(DataGridViewAutoSizeColumnsMode.AllCells);
 		internal void BestFitColumn(GridColumn column) { foreach (DataGridViewColumn shown in Table?.Columns ?? new DataGridViewColumnCollection(new DataGridView())) if (shown.Tag == column) Table.AutoResizeColumn(shown.Index); }
 		public int CalcColumnBestWidth(GridColumn column) => column.Width;
@@ -933,7 +1086,7 @@ namespace DevExpress.XtraGrid.Views.Grid
 			DataGridView table = Table;
 			if (table == null) return info;
 			DataGridView.HitTestInfo hit = table.HitTest(point.X, point.Y);
-			info.RowHandle = hit.Type == DataGridViewHitTestType.Cell ? hit.RowIndex : InvalidRowHandle;
+			info.RowHandle = hit.Type == DataGridViewHitTestType.Cell ? HandleAt(hit.RowIndex) : InvalidRowHandle;
 			info.Column = hit.ColumnIndex >= 0 ? VisibleColumnAt(hit.ColumnIndex) : null;
 			info.HitTest = hit.Type == DataGridViewHitTestType.Cell ? GridHitTest.RowCell : hit.Type == DataGridViewHitTestType.ColumnHeader ? GridHitTest.Column : GridHitTest.EmptyRow;
 			return info;
@@ -1006,6 +1159,6 @@ namespace DevExpress.XtraGrid.Views.Grid.ViewInfo
 		public GridViewRects ViewRects => new GridViewRects { Rows = Table?.DisplayRectangle ?? Rectangle.Empty };
 		public GridColumnsInfo ColumnsInfo => new GridColumnsInfo(Table);
 		public int CalcRowHeight(Graphics graphics, int rowHandle, int visibleIndex, int level) =>
-			Table != null && View.IsDataRow(rowHandle) ? Table.Rows[rowHandle].GetPreferredHeight(rowHandle, DataGridViewAutoSizeRowMode.AllCells, true) : 0;
+			Table != null && View.GetVisibleIndex(rowHandle) is var index && index >= 0 ? Table.Rows[index].GetPreferredHeight(index, DataGridViewAutoSizeRowMode.AllCells, true) : 0;
 	}
 }
