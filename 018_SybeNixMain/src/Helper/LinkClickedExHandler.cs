@@ -1,5 +1,4 @@
 using System.Windows.Forms;
-using SybeNix.Runtime.Code.BusinessLogic.TestUnitsAndCases.Files;
 
 namespace SybeNix.Main.Helper
 {

@@ -14,12 +14,8 @@ using ExtendedControlsLibrary.Skinning;
 using DevExpress.XtraEditors;
 using DevExpress.XtraWizard;
 using Ralvenor.VoyagerLibrary.Core;
-using SybeNix.Main.Controls;
-using SybeNix.Main.Dialogs;
-using SybeNix.Main.Documents;
 using SybeNix.Main.Properties;
 using SybeNix.RuntimeClientServerShared;
-using SybeNix.RuntimeFrontend.Views;
 
 namespace SybeNix.Main.Helper
 {

@@ -14,7 +14,6 @@ using DevExpress.Utils.Layout;
 using DevExpress.XtraBars;
 using DevExpress.XtraEditors;
 using SybeNix.Main.AppHost;
-using SybeNix.Main.Helper.Configuration;
 using SybeNix.Main.Properties;
 
 namespace SybeNix.Main.Licensing;

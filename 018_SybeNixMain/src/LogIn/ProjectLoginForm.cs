@@ -22,6 +22,7 @@ using ExtendedControlsLibrary.Skinning.CustomPanel;
 using ExtendedControlsLibrary.Skinning.CustomTextEdit;
 
 namespace SybeNix.Main.LogIn;
+using Project = SybeNix.Runtime.Code.BusinessLogic.Projects.Project;
 
 public class ProjectLoginForm : ExtendedFormBase
 {

@@ -7,6 +7,7 @@ using SybeNix.Main.WebAccess;
 using SybeNix.Runtime.Code.BusinessLogic.Projects;
 
 namespace SybeNix.Main.LogIn;
+using Project = SybeNix.Runtime.Code.BusinessLogic.Projects.Project;
 
 /// <summary>
 /// Keeps one DPAPI-protected token per server URL and project, readable only by the current Windows

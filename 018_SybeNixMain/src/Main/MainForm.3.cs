@@ -11,7 +11,6 @@ using DevExpress.XtraEditors;
 
 using ExtendedControlsLibrary.Specialized.MessageBox;
 
-using Ralvenor.VoyagerLibrary.Core.Classes;
 using Ralvenor.VoyagerLibrary.Core.Logging;
 
 
@@ -24,7 +23,6 @@ using SybeNix.Main.CommandRouting;
 using SybeNix.Main.EMail;
 using SybeNix.Main.ExternalTools;
 using SybeNix.Main.Helper.Base;
-using SybeNix.Main.LeftTree;
 using SybeNix.Main.LogIn;
 using SybeNix.Main.Licensing;
 using SybeNix.Main.Main.RightArea.Main;
@@ -37,7 +35,6 @@ using SybeNix.Main.TestUnitsAndCases.TestVariants;
 using SybeNix.Main.UserManagement;
 using SybeNix.Main.WebAccess;
 using SybeNix.Main.WebAccess.BackendContracts;
-using SybeNix.Main.WebAccess.Exceptions;
 using SybeNix.RuntimeWindowsMain.Code.BusinessLogic.Base;
 using SybeNix.RuntimeWindowsMain.Code.BusinessLogic.Locking;
 using SybeNix.Runtime.Code;
@@ -45,17 +42,13 @@ using SybeNix.Runtime.Code.App;
 using SybeNix.Runtime.Code.BusinessLogic.Base;
 using SybeNix.Runtime.Code.BusinessLogic.Hierarchy;
 using SybeNix.Runtime.Code.BusinessLogic.Locking;
-using SybeNix.Runtime.Code.BusinessLogic.Locking.LockBehaviors;
 using SybeNix.Runtime.Code.BusinessLogic.Projects;
 using SybeNix.Runtime.Code.BusinessLogic.Reporting;
-using SybeNix.Runtime.Code.BusinessLogic.Settings.Application;
-using SybeNix.Runtime.Code.BusinessLogic.Synchronization;
 using SybeNix.Runtime.Code.BusinessLogic.UserManagement;
 using SybeNix.Runtime.Code.ThreadPooling;
 using SybeNix.Main.Updating.Program;
 using SybeNix.Main.Main.LeftTree.TreeItemHoldersNew;
 using SybeNix.RuntimeWindowsMain.Code.UI;
-using SybeNix.Runtime.Code.BusinessLogic.Testing;
 
 namespace SybeNix.Main.Main {
     /// <summary>

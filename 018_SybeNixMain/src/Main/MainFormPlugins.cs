@@ -25,14 +25,11 @@ using SybeNix.Runtime.Code.AppHost;
 using SybeNix.Main.TestPlansAndRuns.TestRuns;
 using SybeNix.Main.TestPlansAndRuns.TestRuns.Wizard;
 using SybeNix.Runtime.Code.BusinessLogic.Chaining;
-using SybeNix.Main.Property.Generic;
 using SybeNix.Runtime.Code.BusinessLogic.TestPlansAndRuns.TestRuns;
 using SybeNix.Main.Helper.Base;
 using ExtendedControlsLibrary.Specialized.MessageBox;
 using Ralvenor.VoyagerLibrary.Core.Logging;
-using SybeNix.Runtime.Operations;
 using Ralvenor.VoyagerLibrary.Core.Data.Caching;
-using SybeNix.Main.LogIn.OTP;
 namespace SybeNix.Main.Main
 {
     public partial class MainForm

@@ -5,6 +5,7 @@ using SybeNix.RuntimeFrontend.BackendCommunication;
 
 namespace SybeNix.Main.ServerBackend
 {
+    using Project = SybeNix.Runtime.Code.BusinessLogic.Projects.Project;
     /// <summary>
     /// Describes one UI-driven JSON call; the handlers and ThreadPoolDescription matter only for
     /// some call kinds.

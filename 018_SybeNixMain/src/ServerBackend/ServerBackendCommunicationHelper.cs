@@ -11,6 +11,7 @@ using SybeNix.Runtime.Code.BusinessLogic.Projects;
 
 namespace SybeNix.Main.ServerBackend
 {
+    using Project = SybeNix.Runtime.Code.BusinessLogic.Projects.Project;
     /// <summary>
     /// Helper for backend communication.
     /// </summary>

@@ -4,6 +4,7 @@ using SybeNix.Runtime.Code.BusinessLogic.Projects;
 
 namespace SybeNix.Main.ServerBackend
 {
+    using Project = SybeNix.Runtime.Code.BusinessLogic.Projects.Project;
     public class ServerBackendDashboardShower
     {
         public void ShowDashboard(Project project)

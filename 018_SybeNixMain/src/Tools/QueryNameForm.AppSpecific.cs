@@ -4,8 +4,6 @@ using Ralvenor.VoyagerLibrary.Core.WinForms.Persistance;
 using SybeNix.Main.Helper.Base;
 using SybeNix.Main.Helper.Layout;
 using SybeNix.Runtime;
-using SybeNix.Runtime.Gui;
-using SybeNix.Runtime.Qa;
 
 namespace SybeNix.Main.Tools;
 

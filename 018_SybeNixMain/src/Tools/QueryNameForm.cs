@@ -6,8 +6,6 @@ using System.Windows.Forms;
 using SybeNix.Main.Helper.Base;
 using SybeNix.Main.Helper.Layout;
 using SybeNix.Runtime;
-using SybeNix.Runtime.Qa;
-using SybeNix.Runtime.Gui;
 using DevExpress.Utils.Layout;
 namespace SybeNix.Main.Tools;
 

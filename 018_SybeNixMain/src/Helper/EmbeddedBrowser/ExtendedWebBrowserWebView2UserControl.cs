@@ -11,7 +11,6 @@ using SybeNix.Main.AppHost;
 using SybeNix.Main.Helper.Base;
 using SybeNix.Main.Helper.EmbeddedBrowser.AppCommand;
 using SybeNix.RuntimeClientServerShared.Helpers;
-using SybeNix.Runtime.Code.FileSystem;
 
 namespace SybeNix.Main.Helper.EmbeddedBrowser;
 

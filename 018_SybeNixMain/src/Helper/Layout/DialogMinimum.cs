@@ -7,6 +7,7 @@ using System.Windows.Forms;
 using DevExpress.Utils.Layout;
 using DevExpress.XtraTab;
 using ExtendedControlsLibrary.Specialized;
+using Timer = System.Windows.Forms.Timer;
 
 namespace SybeNix.Main.Helper.Layout;
 

@@ -2,8 +2,6 @@ using DevExpress.Utils.Layout;
 using ExtendedControlsLibrary;
 using ExtendedControlsLibrary.Skinning.CustomButton;
 using SybeNix.AppVersion;
-using SybeNix.Events;
-using SybeNix.Global;
 using SybeNix.Main.Helper.Base;
 using ExtendedControlsLibrary.Skinning.CustomLabelEdit;
 using System.Windows.Forms;

@@ -1,5 +1,3 @@
-using SybeNix.Events;
-using SybeNix.Global;
 using SybeNix.AppVersion;
 
 namespace SybeNix.Main.Helper.Progress;

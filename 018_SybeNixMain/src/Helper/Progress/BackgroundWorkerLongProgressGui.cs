@@ -5,7 +5,6 @@ using System.Threading;
 using System.Windows.Forms;
 using Ralvenor.VoyagerLibrary.Core.Logging;
 using Ralvenor.VoyagerLibrary.Core.WinForms.Common;
-using Ralvenor.VoyagerLibrary.Core.WinForms.Runtime;
 using SybeNix.Main.AppHost;
 using SybeNix.Main.CommandRouting;
 using SybeNix.Main.Properties;

@@ -11,7 +11,7 @@ namespace SybeNix.Main.Tools.Splash
     /// Borderless startup screen. Logo and text sizes are derived from the form font and the
     /// current DPI, and the window is kept inside the working area of its screen.
     /// </summary>
-    public class SplashScreenForm : Form
+    public class SplashScreenForm : DevExpress.XtraEditors.XtraForm
     {
         private TableLayoutPanel _splashContent;
         private PictureBox _splashLogo;

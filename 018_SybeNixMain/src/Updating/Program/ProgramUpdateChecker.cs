@@ -15,7 +15,6 @@ using Ralvenor.VoyagerLibrary.Core.WinForms.Common;
 using SybeNix.AppVersion;
 using SybeNix.BackendRuntime;
 using SybeNix.Main.AppHost;
-using SybeNix.Main.Forms.MainForm;
 using SybeNix.Main.Licensing;
 using SybeNix.Main.Properties;
 using SybeNix.Main.UriSchemeHandling;

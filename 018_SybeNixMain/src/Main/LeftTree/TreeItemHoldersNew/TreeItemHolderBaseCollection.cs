@@ -4,7 +4,6 @@ using SybeNix.Main.AppHost;
 using SybeNix.Main.Clipboard;
 using SybeNix.Main.Helper.ExtendedTree;
 using SybeNix.Main.Helper.Progress;
-using SybeNix.Main.Main.LeftTree.TreeItemHoldersNew.Workbook.Review;
 using SybeNix.Runtime.Code.BusinessLogic.Base;
 using SybeNix.Runtime.Code.BusinessLogic.Locking;
 using SybeNix.Runtime.Code.ThreadPooling;

@@ -3,7 +3,6 @@ using System.Windows.Forms;
 using VelbeLio;
 using SybeNix.Main.CommandRouting;
 using SybeNix.Main.Main.LeftTree.TreeImages;
-using SybeNix.Main.Main.LeftTree.TreeItemHolders;
 using SybeNix.Main.Main.LeftTree.TreeItemPopupMenus;
 using SybeNix.Main.Main.LeftTree.TreeItemPopupMenus.Requirements;
 using SybeNix.Runtime.Code.BusinessLogic.Hierarchy;

@@ -2,7 +2,6 @@ using System;
 using System.Windows.Forms;
 using VelbeLio;
 using SybeNix.Main.CommandRouting;
-using SybeNix.Main.Main.LeftTree.TreeItemHolders;
 using SybeNix.Main.Main.LeftTree.TreeItemPopupMenus;
 using SybeNix.Main.Main.LeftTree.TreeItemPopupMenus.Requirements;
 using SybeNix.Runtime.Code.BusinessLogic.OrderPositions;

@@ -3,7 +3,6 @@ using System.Windows.Forms;
 using DevExpress.XtraBars;
 using SybeNix.Main.CommandRouting;
 using SybeNix.Main.Helper.ExtendedTree;
-using SybeNix.Main.GeneratedApiClient;
 using SybeNix.Main.Main.LeftTree.TreeImages;
 using SybeNix.Main.Main.LeftTree.TreeItemPopupMenus;
 using SybeNix.Main.Main.LeftTree.TreeItemPopupMenus.TestPlansAndRuns;
@@ -15,7 +14,6 @@ using SybeNix.Runtime.Code.BusinessLogic.TestPlansAndRuns.TestContainers;
 using SybeNix.Runtime.Code.BusinessLogic.TestPlansAndRuns.TestPlans;
 using SybeNix.Runtime.Code.BusinessLogic.TestPlansAndRuns.TreeControllers;
 using SybeNix.Runtime.Code.BusinessLogic.UserManagement;
-using SybeNix.Runtime.Code.Generic.DataStructures.Collection.Sorted;
 using SybeNix.RuntimeWindowsMain.Code.UI;
 
 namespace SybeNix.Main.Main.LeftTree.TreeItemHoldersNew.TestPlansAndRuns

@@ -10,7 +10,6 @@ using SybeNix.Runtime.Code.BusinessLogic.TestPlansAndRuns.TestEnvironments;
 using SybeNix.Runtime.Code.BusinessLogic.TestPlansAndRuns.TestRuns;
 using SybeNix.Runtime.Code.BusinessLogic.TestPlansAndRuns.TreeControllers;
 using SybeNix.Runtime.Code.BusinessLogic.UserManagement;
-using SybeNix.Runtime.Code.Generic.DataStructures.Collection.Sorted;
 using SybeNix.RuntimeWindowsMain.Code.UI;
 using SybeNix.Main.Main.LeftTree.TreeImages;
 using SybeNix.Main.AppHost;

@@ -8,13 +8,10 @@ using DevExpress.XtraBars;
 
 using VelbeLio;
 
-using SybeNix.LegacyUi.Code.UI;
 using SybeNix.Main.AppHost;
 using SybeNix.Main.CommandRouting;
 using SybeNix.Main.Helper.ExtendedTree;
-using SybeNix.Main.Main.LeftTree.InitialSynchronizedTreeStates;
 using SybeNix.Main.Main.LeftTree.TreeImages;
-using SybeNix.Main.Main.LeftTree.TreeItemHolders;
 using SybeNix.Main.Main.LeftTree.TreeItemPopupMenus;
 using SybeNix.Main.Main.LeftTree.TreeItemPopupMenus.TestPlansAndRuns;
 using SybeNix.Runtime.Code.BusinessLogic;
@@ -26,10 +23,7 @@ using SybeNix.Runtime.Code.BusinessLogic.TestPlansAndRuns.TestPlans;
 using SybeNix.Runtime.Code.BusinessLogic.TestPlansAndRuns.TestRuns;
 using SybeNix.Runtime.Code.BusinessLogic.TestPlansAndRuns.TreeControllers;
 using SybeNix.Runtime.Code.BusinessLogic.UserManagement;
-using SybeNix.Runtime.GlobalSettings.GlobalSettingsProjectSettings;
-using SybeNix.RuntimeClientServerShared.Code.Testing;
 using SybeNix.RuntimeWindowsMain.Code.UI;
-using SybeNix.WinFormsToolsLocal;
 
 #endregion
 

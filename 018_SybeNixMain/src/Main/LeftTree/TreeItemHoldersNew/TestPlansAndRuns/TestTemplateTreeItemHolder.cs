@@ -3,15 +3,10 @@ using System.Windows.Forms;
 using VelbeLio;
 using SybeNix.Main.AppHost;
 using SybeNix.Main.CommandRouting;
-using SybeNix.Main.Main.BaseValueControllers.BaseFields.Common;
 using SybeNix.Main.Main.LeftTree.TreeImages;
 using SybeNix.Main.Main.LeftTree.TreeItemPopupMenus.TestPlansAndRuns;
-using SybeNix.Main.Main.LeftTree.UserControls;
-using SybeNix.Main.Main.RightSide;
 using SybeNix.Main.Properties;
-using SybeNix.Main.Windows.Details;
 using SybeNix.Runtime.Code.BusinessLogic.TestPlansAndRuns.TestPlans;
-using SybeNix.Runtime.Code.BusinessLogic.User;
 using SybeNix.RuntimeWindowsMain.Code.UI;
 
 namespace SybeNix.Main.Main.LeftTree.TreeItemHoldersNew.TestPlansAndRuns

@@ -5,7 +5,6 @@ using SybeNix.Main.AppHost;
 using SybeNix.Main.Main.LeftTree.TreeItemPopupMenus;
 using SybeNix.Main.Main.LeftTree.TreeItemPopupMenus.Workbook;
 using SybeNix.Main.Main.LeftTree.TreeImages;
-using SybeNix.Main.Main.LeftTree.TreeItemHoldersNew.Workbook.Review;
 using SybeNix.Main.Main.RightArea.Dashboard.Instances;
 using SybeNix.Main.Properties;
 using SybeNix.RuntimeClientServerShared.CommunicationModels.MainDashboardCalculation;

@@ -1,0 +1,40 @@
+using System;
+using System.Diagnostics;
+using System.Linq;
+using SybeNix.Main.Main;
+
+namespace SybeNix.Main.AppHost;
+
+/// <summary>The host's part that knows the main window.</summary>
+public sealed partial class MainHost
+{
+    public MainForm MainForm { get; internal set; }
+
+    partial void getMainFormHandle(ref IntPtr handle)
+    {
+        if (MainForm is { IsHandleCreated: true }) handle = MainForm.Handle;
+    }
+
+    /// <summary>The form a dialog should belong to: the active one, else the topmost visible one, else the main window.</summary>
+    public static Form GetIntelligentActiveForm() =>
+        Form.ActiveForm ?? Application.OpenForms.Cast<Form>().LastOrDefault(f => f.Visible) ?? Current?.MainForm;
+
+    /// <summary>Closes the main window and starts the program again with the same command line.</summary>
+    public void Restart()
+    {
+        IsRestarting = true;
+        MainForm?.Close();
+        if (!ForcedApplicationExit)
+        {
+            Process.Start(new ProcessStartInfo(EntryAssemblyLocation, string.Join(" ", CommandLine.Select(a => $"\"{a}\""))) { UseShellExecute = false });
+        }
+    }
+
+    /// <summary>Ends the program at once, without asking the open forms.</summary>
+    public void CloseApplicationForced()
+    {
+        ForcedApplicationExit = true;
+        MainForm?.Close();
+        Application.Exit();
+    }
+}
