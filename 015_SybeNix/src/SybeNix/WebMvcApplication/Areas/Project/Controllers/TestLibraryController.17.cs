@@ -499,7 +499,77 @@ public sealed partial class TestLibraryController : ProjectMvcBaseController
             TestUnit unit = project.TestUnitManager.GetTestUnitByID(id);
             if (unit is null) return NotFound();
             if (!new TestUnitTreeController(project, user).CanViewTestUnit(unit)) return HttpForbiddenResult();
-            return View("Index", new TestLibraryDetailViewModelHelper(project, user).CreateUnitModel(unit));
+            return View("Detail", new TestLibraryDetailViewModelHelper(project, user).CreateUnitModel(unit));
+        });
+    }
+
+    /// <summary>
+    /// The library page: the tree of the units and cases the user may see.
+    /// </summary>
+    [HttpGet("")]
+    public IActionResult Index()
+    {
+        return DoCallExceptionWrapped(() =>
+        {
+            Project project = GetCurrentProject();
+            if (project is null) return ProjectNotFound();
+            User user = project.UserManager.GetUserByID(GetCurrentUserId());
+            if (user is null) return UserNotFound();
+            ViewData["Tree"] = new TestLibraryTreeViewModelHelper(project, user).CreateTreeItems();
+            return View(new TestLibraryIndexViewModel
+            {
+                ProjectUniqueId = project.UniqueID.ToString(),
+                ProjectName = project.Name,
+                CanAddRootTestUnit = new TestLibraryCreateService().CanCreateTestUnit(project, user),
+                CanExportRootTestLibrary = new TestUnitRootUserActionsController(project, user).CanImportExport(),
+            });
+        });
+    }
+
+    /// <summary>
+    /// The library page opened on a case (and one of its variants).
+    /// </summary>
+    [HttpGet("case/{id:int}")]
+    public IActionResult Case([FromRoute] int id, [FromQuery] int variantId = 0)
+    {
+        return DoCallExceptionWrapped(() =>
+        {
+            Project project = GetCurrentProject();
+            if (project is null) return ProjectNotFound();
+            User user = project.UserManager.GetUserByID(GetCurrentUserId());
+            if (user is null) return UserNotFound();
+            TestCase testCase = project.TestCaseManager.GetTestCaseByID(id);
+            if (testCase is null) return TestCaseNotFound(id);
+            if (!new TestCaseTreeController(project, user).CanViewTestCase(testCase)) return HttpForbiddenResult();
+            return View("Detail", new TestLibraryDetailViewModelHelper(project, user).CreateCaseModel(testCase, variantId));
+        });
+    }
+
+    /// <summary>
+    /// A new unit (at the top or in a unit) or case (in a unit), then its page.
+    /// </summary>
+    [HttpPost("create")]
+    [ValidateAntiForgeryToken]
+    public IActionResult Create([FromForm] TestLibraryCreateRequest request)
+    {
+        return DoCallExceptionWrapped(() =>
+        {
+            Project project = GetCurrentProject();
+            if (project is null) return ProjectNotFound();
+            User user = project.UserManager.GetUserByID(GetCurrentUserId());
+            if (user is null) return UserNotFound();
+            if (string.IsNullOrWhiteSpace(request.Title)) return BadRequest();
+            TestUnit parent = request.ParentUnitId > 0 ? project.TestUnitManager.GetTestUnitByID(request.ParentUnitId) : null;
+            if (request.ParentUnitId > 0 && parent is null) return NotFound();
+            var create = new TestLibraryCreateService();
+            if (request.ItemKind == TestLibraryCreateRequest.UnitKind)
+            {
+                TestUnit unit = create.CreateTestUnit(project, user, parent, request.Title.Trim()).Item;
+                return unit is null ? HttpForbiddenResult() : RedirectToAction(nameof(Unit), new { id = unit.ID });
+            }
+            if (parent is null) return BadRequest();
+            TestCase testCase = create.CreateTestCase(project, user, parent, request.Title.Trim(), request.ItemKind == TestLibraryCreateRequest.QuickCaseKind).Item;
+            return testCase is null ? HttpForbiddenResult() : RedirectToAction(nameof(Case), new { id = testCase.ID });
         });
     }
 

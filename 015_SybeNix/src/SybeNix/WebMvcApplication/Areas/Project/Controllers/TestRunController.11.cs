@@ -18,6 +18,7 @@ using SybeNix.Runtime.Code.BusinessLogic.UserManagement;
 using SybeNix.WebMvcApplication.Areas.Project.Code.Authorization;
 using SybeNix.WebMvcApplication.Areas.Project.Code.BusinessLogic.PerformedTests;
 using SybeNix.WebMvcApplication.Areas.Project.Code.BusinessLogic.Projects;
+using SybeNix.WebMvcApplication.Areas.Project.Code.BusinessLogic.TestLibrary;
 using SybeNix.WebMvcApplication.Areas.Project.Code.Http;
 using SybeNix.WebMvcApplication.Areas.Project.ViewModelHelpers.TestRun;
 using SybeNix.WebMvcApplication.Areas.Project.ViewModels.TestRun;
@@ -290,4 +291,77 @@ public sealed partial class TestRunController : ProjectMvcBaseController {
         return model;
     }
 
+
+    #region ActionResult New
+
+    [HttpGet("new")]
+    public IActionResult New(int? h) => this.DoCallExceptionWrapped(() => {
+        SybeNix.Runtime.Code.BusinessLogic.Projects.Project currentProject = this.GetCurrentProject();
+        if (currentProject is null)
+            return this.ProjectNotFound();
+        User currentUser = currentProject.UserManager.GetUserByID(this.GetCurrentUserId());
+        if (currentUser is null)
+            return this.UserNotFound();
+
+        var helper = new TestRunStartViewModelHelper(currentProject, currentUser);
+        var model = helper.CreateStartTestRunViewModel(h);
+        return View("Start", HydrateInvalidStartModel(currentProject, currentUser, helper, model, new TestRunCreationService().ResolvePlan(currentProject, currentUser, model.TestPlanId)));
+    });
+
+    [HttpPost("new")]
+    [ValidateAntiForgeryToken]
+    public IActionResult New(StartTestRunViewModel model, string dummy) => this.DoCallExceptionWrapped(() => {
+        SybeNix.Runtime.Code.BusinessLogic.Projects.Project project = this.GetCurrentProject();
+        if (project is null)
+            return this.ProjectNotFound();
+        User user = project.UserManager.GetUserByID(this.GetCurrentUserId());
+        if (user is null)
+            return this.UserNotFound();
+        if (!string.IsNullOrEmpty(model.RetestToken))
+            return CreateRetestRun(project, user, model);
+
+        var service = new TestRunCreationService();
+        var preparation = service.Prepare(project, user, CreateTestRunRequest(model, model.TestCaseIds, model.VariantIds));
+        AddTestRunCreationError(preparation.Code);
+
+        if (ModelState.IsValid)
+        {
+            var testRun = service.Execute(project, user, preparation, startImmediately: !model.OnlyCreateTestRun).TestRun;
+            if (testRun != null)
+                return model.OnlyCreateTestRun
+                    ? RedirectToAction("Details", new { id = testRun.ID })
+                    : RedirectToAction("Run", new { testRunId = testRun.ID });
+        }
+
+        // If we got this far, something failed, redisplay form
+        return View("Start", HydrateInvalidStartModel(project, user, new TestRunStartViewModelHelper(project, user), model, service.ResolvePlan(project, user, model.TestPlanId)));
+    });
+
+    #endregion
+
+    #region ActionResult Save
+
+    /// <summary>
+    /// The result of one planned test case variant of the run, with its notes and duration, as the run page posts it.
+    /// </summary>
+    [HttpPost("save")]
+    [ValidateAntiForgeryToken]
+    public IActionResult Save(int testRunId, int testCaseId, int resultId, string? resultDescription, int duration = 0) => this.DoCallExceptionWrapped(() => {
+        SybeNix.Runtime.Code.BusinessLogic.Projects.Project project = this.GetCurrentProject();
+        if (project is null)
+            return this.ProjectNotFound();
+        User user = project.UserManager.GetUserByID(this.GetCurrentUserId());
+        if (user is null)
+            return this.UserNotFound();
+
+        var service = new TestResultItemService();
+        var preparation = service.Prepare(project, user, new TestResultItemRequest(testCaseId, resultId, resultDescription ?? string.Empty, duration, [],
+            AttributeAccessMode: TestLibraryAttributeAccessMode.TrustedWeb));
+        var result = preparation.Code == TestResultItemCode.Succeeded ? service.Execute(project, user, preparation).Code : preparation.Code;
+        if (result != TestResultItemCode.Succeeded)
+            return this.BadRequest(result.ToString());
+        return RedirectToAction("Run", new { testRunId, testCaseId });
+    });
+
+    #endregion
 }

@@ -32,6 +32,7 @@ namespace SybeNix.WebMvcApplication.Areas.Project.Controllers
 {
     public sealed partial class TestRunController : ProjectMvcBaseController
     {
+        [HttpPost(nameof(LinkBugTrackerIssues))]
         public async Task<IActionResult> LinkBugTrackerIssues(int testRunId, int testCaseId, BugTrackerIssueLinkRequest request)
         {
             var project = this.GetCurrentProject();
@@ -132,6 +133,7 @@ namespace SybeNix.WebMvcApplication.Areas.Project.Controllers
                 });
         }
 
+        [HttpPost(nameof(PlanRetest))]
         public async Task<IActionResult> PlanRetest(Guid releaseId, int requirementId, int? sourceRunId)
         {
             // A source run id is optional, but when given it must be positive, just like the

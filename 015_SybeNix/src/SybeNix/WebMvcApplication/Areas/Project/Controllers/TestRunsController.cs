@@ -1,13 +1,31 @@
 using SybeNix.Runtime.Code.BusinessLogic.BugTracker;
 using SybeNix.Runtime.Code.BusinessLogic.UserManagement;
+using Microsoft.AspNetCore.Authorization;
+using Microsoft.AspNetCore.Mvc;
+using SybeNix.WebMvcApplication.Areas.Project.Code.Http;
 
 namespace SybeNix.WebMvcApplication.Areas.Project.Controllers;
 
 /// <summary>
 /// Who may use the run-level bug tracker commands, answered from the role and the project's bug tracker module.
+/// The runs list (the older version's Index) is this controller's page.
 /// </summary>
-public static class TestRunsController
+[Area("Project")]
+[Authorize(Policy = "project")]
+[Route("project/TestRuns")]
+public sealed class TestRunsController : ProjectMvcBaseController
 {
+    [HttpGet("")]
+    public IActionResult Index() => DoCallExceptionWrapped(() =>
+    {
+        var project = GetCurrentProject();
+        if (project is null) return ProjectNotFound();
+        User user = project.UserManager.GetUserByID(GetCurrentUserId());
+        if (user is null) return UserNotFound();
+        var runs = new SybeNix.Runtime.Code.BusinessLogic.TestPlansAndRuns.TestRuns.TestRunController(project).GetAllTestRunsForUser(user);
+        return View(runs.OrderByDescending(x => x.DateCreated).ToList());
+    });
+
     /// <summary>Everyone who executes runs may refresh the issue states of results.</summary>
     public static bool CanRefreshBugTrackerStatus(User user, BugTrackerModuleBase module) =>
         module is { IsEnabled: true }
