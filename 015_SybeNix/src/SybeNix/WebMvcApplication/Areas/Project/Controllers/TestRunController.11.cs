@@ -305,6 +305,8 @@ public sealed partial class TestRunController : ProjectMvcBaseController {
 
         var helper = new TestRunStartViewModelHelper(currentProject, currentUser);
         var model = helper.CreateStartTestRunViewModel(h);
+        helper.FillTestPlansAndEnvironments(new StartTestRunViewModel(), out TestPlanCollection testPlans);
+        ViewData["TestPlans"] = testPlans;
         return View("Start", HydrateInvalidStartModel(currentProject, currentUser, helper, model, new TestRunCreationService().ResolvePlan(currentProject, currentUser, model.TestPlanId)));
     });
 
@@ -334,7 +336,10 @@ public sealed partial class TestRunController : ProjectMvcBaseController {
         }
 
         // If we got this far, something failed, redisplay form
-        return View("Start", HydrateInvalidStartModel(project, user, new TestRunStartViewModelHelper(project, user), model, service.ResolvePlan(project, user, model.TestPlanId)));
+        var helper = new TestRunStartViewModelHelper(project, user);
+        helper.FillTestPlansAndEnvironments(new StartTestRunViewModel(), out TestPlanCollection testPlans);
+        ViewData["TestPlans"] = testPlans;
+        return View("Start", HydrateInvalidStartModel(project, user, helper, model, service.ResolvePlan(project, user, model.TestPlanId)));
     });
 
     #endregion
