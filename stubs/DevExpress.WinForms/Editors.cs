@@ -543,7 +543,28 @@ namespace DevExpress.XtraEditors
 
 	public class MemoEdit : TextEdit
 	{
-		public MemoEdit() { Box.Multiline = true; Box.ScrollBars = ScrollBars.Vertical; Box.AcceptsReturn = true; }
+		public MemoEdit()
+		{
+			Box.Multiline = true; Box.ScrollBars = ScrollBars.Vertical; Box.AcceptsReturn = true;
+			Box.MouseUp += (_, e) => { if (e.Button == MouseButtons.Right) ShowMenu(e.Location); };
+		}
+
+		/// <summary>The edit menu (undo, cut, copy, paste, delete, select all), with the items BeforeShowMenu adds.</summary>
+		void ShowMenu(Point location)
+		{
+			bool editable = !Box.ReadOnly, selected = Box.SelectionLength > 0;
+			var menu = new Utils.Menu.DXPopupMenu();
+			menu.Items.Add(new Utils.Menu.DXMenuItem("Undo", (_, _) => Box.Undo()) { Enabled = editable && Box.CanUndo });
+			menu.Items.Add(new Utils.Menu.DXMenuItem("Cut", (_, _) => Box.Cut()) { Enabled = editable && selected, BeginGroup = true });
+			menu.Items.Add(new Utils.Menu.DXMenuItem("Copy", (_, _) => Box.Copy()) { Enabled = selected });
+			menu.Items.Add(new Utils.Menu.DXMenuItem("Paste", (_, _) => Box.Paste()) { Enabled = editable && Clipboard.ContainsText() });
+			menu.Items.Add(new Utils.Menu.DXMenuItem("Delete", (_, _) => Box.SelectedText = "") { Enabled = editable && selected });
+			menu.Items.Add(new Utils.Menu.DXMenuItem("Select All", (_, _) => Box.SelectAll()) { BeginGroup = true });
+			var args = new BeforeShowMenuEventArgs(menu, location);
+			Properties.RaiseBeforeShowMenu(this, args);
+			if (!args.Cancel) menu.ShowPopup(Box, location);
+		}
+
 		public new RepositoryItemMemoEdit Properties => (RepositoryItemMemoEdit)base.Properties;
 		protected override RepositoryItem CreateRepositoryItem() => new RepositoryItemMemoEdit();
 		protected override Size DefaultSize => new Size(100, 96);
@@ -989,6 +1010,15 @@ namespace DevExpress.XtraEditors
 
 namespace DevExpress.XtraEditors.Controls
 {
+	/// <summary>The context menu an editor is about to show; handlers add or remove its items, or cancel it.</summary>
+	public class BeforeShowMenuEventArgs : CancelEventArgs
+	{
+		public BeforeShowMenuEventArgs(Utils.Menu.DXPopupMenu menu, Point location) { Menu = menu; Location = location; }
+		public Utils.Menu.DXPopupMenu Menu { get; }
+		public Point Location { get; }
+	}
+	public delegate void BeforeShowMenuEventHandler(object sender, BeforeShowMenuEventArgs e);
+
 	public enum BorderStyles { Default, NoBorder, Simple, Flat, HotFlat, UltraFlat, Style3D, Office2003, Office, Style }
 	public enum ButtonPredefines { Glyph, Close, Right, Left, Up, Down, Ellipsis, Combo, SpinUp, SpinDown, SpinRight, SpinLeft, Plus, Minus, Redo, Undo, Delete, OK, Search, Clear, Separator, DropDown }
 	public enum TextEditStyles { Standard, DisableTextEditor, HideTextEditor }

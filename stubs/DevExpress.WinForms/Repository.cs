@@ -159,7 +159,9 @@ namespace DevExpress.XtraEditors.Repository
 		public bool AcceptsReturn { get => acceptsReturn; set { acceptsReturn = value; OnChanged(); } }
 		public bool AcceptsTab { get => acceptsTab; set { acceptsTab = value; OnChanged(); } }
 		public ScrollBars ScrollBars { get => scrollBars; set { scrollBars = value; OnChanged(); } }
-		public event EventHandler BeforeShowMenu;
+		/// <summary>Raised before the editor's context menu opens, to change its items.</summary>
+		public event BeforeShowMenuEventHandler BeforeShowMenu;
+		internal void RaiseBeforeShowMenu(object sender, BeforeShowMenuEventArgs e) => BeforeShowMenu?.Invoke(sender, e);
 	}
 
 	public class CheckBoxOptions

@@ -54,6 +54,8 @@ public static class ZspExtensions
     /// </summary>
     public static void SafeCheckCreate(this DirectoryInfo folder) => folder?.CheckCreate();
 
+    public static FileInfo CopyTo(this FileInfo file, FileInfo destination, bool overwrite) => file.CopyTo(destination.FullName, overwrite);
+
     public static bool SafeExists(this DirectoryInfo folder) => folder != null && Directory.Exists(folder.FullName);
 
     public static bool SafeExists(this FileInfo file) => file != null && File.Exists(file.FullName);

@@ -1,3 +1,5 @@
+using Ralvenor.VoyagerLibrary.Core.WinForms.Common;
+
 namespace SybeNix.Main.Helper;
 
 public static class FormHelper
@@ -27,4 +29,16 @@ public static class FormHelper
 
         return control.Handle;
     }
+
+    /// <summary>Runs the action on the control's UI thread in the given mode (see <see cref="ControlInvokeExtensions.InvokeOnUiThread"/>).</summary>
+    public static void InvokeOnUiThread(System.Windows.Forms.Control control, InvokeMode mode, Action action) =>
+        ControlInvokeExtensions.InvokeOnUiThread(control, mode, action);
+
+    /// <summary>Queues the action on the control's UI thread and returns at once; on that thread it runs at once.</summary>
+    public static void InvokeOnUiThread(this System.Windows.Forms.Control control, Action action) =>
+        ControlInvokeExtensions.InvokeOnUiThread(control, InvokeMode.BeginInvoke, action);
+
+    /// <summary>Runs the action on the control's UI thread and waits until it is done.</summary>
+    public static void InvokeBlockingOnUiThread(this System.Windows.Forms.Control control, Action action) =>
+        ControlInvokeExtensions.InvokeOnUiThread(control, InvokeMode.Synchronous, action);
 }

@@ -1,7 +1,8 @@
 using System.Diagnostics;
-using AppHost = SybeNix.Main.AppHost.MainHost;
 
 namespace SybeNix.Main.Helper;
+
+using AppHost = SybeNix.Main.AppHost.MainHost;
 
 public static class ImmediateQuitter
 {

@@ -2,6 +2,7 @@ using System;
 using System.ComponentModel;
 using ExtendedControlsLibrary.General.Base;
 using ExtendedControlsLibrary.General.UIUpdating;
+using DesignModeHelper = ExtendedControlsLibrary.DesignModeHelper;
 using Ralvenor.VoyagerLibrary.Core.WinForms.Persistance;
 using SybeNix.Runtime.Code.BusinessLogic.Base;
 

@@ -11,6 +11,7 @@ using SybeNix.Main.AppHost;
 using SybeNix.Main.Helper.Base;
 using SybeNix.Main.Helper.EmbeddedBrowser.AppCommand;
 using SybeNix.RuntimeClientServerShared.Helpers;
+using DesignModeHelper = ExtendedControlsLibrary.DesignModeHelper;
 
 namespace SybeNix.Main.Helper.EmbeddedBrowser;
 

@@ -243,12 +243,12 @@ static class XtraGridHelper
             AddExtension = true,
             DefaultExt = ".xlsx",
             DereferenceLinks = true,
-            FileName = Main.Print.PrintingHelper.CurrentDateAsFileName + ".xlsx",
+            FileName = Print.PrintingHelper.CurrentDateAsFileName + ".xlsx",
             ValidateNames = true,
             OverwritePrompt = true,
         };
 
-        string initialStoreFolderPath = Main.Print.PrintingHelper.InitialStoreFolderPath;
+        string initialStoreFolderPath = Print.PrintingHelper.InitialStoreFolderPath;
         // The stored folder is used only if it still exists; otherwise the dialog picks its own
         // start folder.
         if (!string.IsNullOrEmpty(initialStoreFolderPath) && Directory.Exists(initialStoreFolderPath))
@@ -267,7 +267,7 @@ static class XtraGridHelper
                 // The file is opened only when it exists after the export.
                 if (File.Exists(saveFileDlg.FileName))
                 {
-                    Main.AppHost.MainHost.Current.ShellExecute(saveFileDlg.FileName);
+                    AppHost.MainHost.Current.ShellExecute(saveFileDlg.FileName);
                 }
             }
         }

@@ -357,6 +357,9 @@ internal static class DialogTableLayout
         return table;
     }
 
+    internal static void KeepLabelHeightsCurrent(this TablePanel table, params Control[] labels) =>
+        KeepLabelHeightsCurrent(table, (IReadOnlyList<Control>)labels);
+
     internal static void KeepLabelHeightsCurrent(
         TablePanel table,
         IReadOnlyList<Control> labels)
@@ -500,7 +503,7 @@ internal static class DialogTableLayout
                 var minimum = _button.LogicalToDeviceUnits(_logicalMinimum);
                 var textWidth = TextRenderer.MeasureText(_button.Text.Replace("&", string.Empty),
                     _button.Appearance.GetFont(), Size.Empty,
-                    TextFormatFlags.NoPadding | TextFormatFlags.NoPrefix | TextFormatFlags.SingleLine).Size;
+                    TextFormatFlags.NoPadding | TextFormatFlags.NoPrefix | TextFormatFlags.SingleLine);
                 // Width is text plus 30 scaled units and height is text plus 8, each no smaller
                 // than the scaled floor.
                 minimum = new Size(Math.Max(minimum.Width, textWidth.Width + _button.LogicalToDeviceUnits(30)),

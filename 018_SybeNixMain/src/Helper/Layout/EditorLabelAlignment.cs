@@ -12,7 +12,7 @@ internal static class EditorLabelAlignment
 	/// <summary>
 	/// Weak keys let the fit state, and the handlers it attaches, go away with the label.
 	/// </summary>
-	private static readonly ConditionalWeakTable<LabelControl, LabelFitState> Fits = [];
+	private static readonly ConditionalWeakTable<LabelControl, LabelFitState> Fits = new();
 
 	internal static int Measure(LabelControl label)
 	{

@@ -11,7 +11,7 @@ internal sealed class HostedContentPadding
 	/// Keyed weakly by owner so the static lookups in Refresh and UseHostInset keep no disposed
 	/// control alive.
 	/// </summary>
-	private static readonly ConditionalWeakTable<Control, HostedContentPadding> Instances = [];
+	private static readonly ConditionalWeakTable<Control, HostedContentPadding> Instances = new();
 
 	private readonly Control _owner;
 	private readonly Control _content;

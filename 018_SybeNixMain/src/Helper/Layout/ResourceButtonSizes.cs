@@ -49,6 +49,26 @@ internal static class ResourceButtonSizes
 		return Measure;
 	}
 
+	/// <summary>
+	/// A dialog's button row, equally wide. With <paramref name="updateHandleStyles"/> the buttons are measured
+	/// again whenever their window is created or their text, font or DPI changes (as <see cref="Bind(Type, SimpleButton[], bool, bool)"/>),
+	/// else once now; with <paramref name="refreshButtonsWhenResizing"/> also when their parent changes size.
+	/// </summary>
+	internal static Action Bind(Type resourceType, IReadOnlyList<SimpleButton> group, bool updateHandleStyles = true, bool refreshButtonsWhenResizing = false)
+	{
+		var buttons = group.ToArray();
+		Action measure = () => MeasureGroup(resourceType, buttons, true);
+		if (updateHandleStyles)
+			measure = Bind(resourceType, buttons, true);
+		else
+			measure();
+
+		if (refreshButtonsWhenResizing)
+			foreach (var parent in buttons.Select(b => b.Parent).Where(p => p is not null).Distinct())
+				parent!.SizeChanged += (_, _) => measure();
+		return measure;
+	}
+
 	internal static void MeasureGroup(Type resourceType, SimpleButton[] group, bool equalWidth,
 		Padding? logicalMargin = null, bool alwaysEqualWidth = false)
 	{

@@ -15,6 +15,7 @@ namespace SybeNix.Runtime.Code.BusinessLogic.Projects.Settings
         [LocalizableDescription("SR_TextEditorMode_Markdown", typeof(Resources))]
         Markdown = 2,
 
+        [Browsable(false)] Html = Rich,
         [Browsable(false)] HTMLFirst = Rich,
         [Browsable(false)] OlderHtmlEditor = Rich,
         [Browsable(false)] Wiki = Markdown,

@@ -34,6 +34,23 @@ namespace Ralvenor.VoyagerLibrary.Core.Common.IO.Compression
     {
         internal List<KeyValuePair<string, string>> Items { get; } = new List<KeyValuePair<string, string>>();
 
+        /// <summary>Texts, each with its entry name, written as UTF-8 entries.</summary>
+        internal List<KeyValuePair<string, string>> Strings { get; } = new List<KeyValuePair<string, string>>();
+
+        /// <summary>Adds each file under its own file name.</summary>
+        public void AddFiles(string[] filePaths)
+        {
+            foreach (string filePath in filePaths)
+            {
+                Items.Add(new KeyValuePair<string, string>(filePath, Path.GetFileName(filePath)));
+            }
+        }
+
+        public void AddString(string text, string entryName)
+        {
+            Strings.Add(new KeyValuePair<string, string>(text ?? string.Empty, entryName));
+        }
+
         public void AddFolder(string folderPath, ZipEventSink eventSink, DeepMode deepMode, PathSaveMode pathSaveMode)
         {
             var option = deepMode == DeepMode.Deep ? SearchOption.AllDirectories : SearchOption.TopDirectoryOnly;
@@ -100,6 +117,14 @@ namespace Ralvenor.VoyagerLibrary.Core.Common.IO.Compression
                     }
 
                     archive.CreateEntryFromFile(item.Key, item.Value, CompressionLevel.Optimal);
+                }
+
+                foreach (var item in infos.Strings)
+                {
+                    using (var writer = new StreamWriter(archive.CreateEntry(item.Value, CompressionLevel.Optimal).Open(), new System.Text.UTF8Encoding(false)))
+                    {
+                        writer.Write(item.Key);
+                    }
                 }
             }
         }
