@@ -37,6 +37,7 @@ using SybeNix.Runtime.Code.ThreadPooling;
 #endregion
 
 namespace SybeNix.Main.Main;
+using Project = SybeNix.Runtime.Code.BusinessLogic.Projects.Project;
 
 	public class LiveStatisticsForm : ExtendedFormBase
 	{

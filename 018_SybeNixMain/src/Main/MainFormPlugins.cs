@@ -32,6 +32,7 @@ using Ralvenor.VoyagerLibrary.Core.Logging;
 using Ralvenor.VoyagerLibrary.Core.Data.Caching;
 namespace SybeNix.Main.Main
 {
+    using Project = SybeNix.Runtime.Code.BusinessLogic.Projects.Project;
     public partial class MainForm
     {
         /// <summary>

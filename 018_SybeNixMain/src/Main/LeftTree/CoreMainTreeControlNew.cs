@@ -35,6 +35,7 @@ using Ralvenor.VoyagerLibrary.Core.Tools.Storage;
 using Ralvenor.VoyagerLibrary.Core.WinForms.Common;
 
 namespace SybeNix.Main.Main.LeftTree;
+using Project = SybeNix.Runtime.Code.BusinessLogic.Projects.Project;
 
 public class CoreMainTreeControlNew : ExtendedTreeListControl
 {
@@ -761,6 +762,8 @@ public class CoreMainTreeControlNew : ExtendedTreeListControl
         }
         return new MyTreeListNodeList((TreeList)this);
     }
+
+    public override MyTreeListNodeList SelectOneObjectIntelligent(DBObjectBase obj) => SelectOneObjectIntelligent(obj, null);
 
     /// <summary>
     /// Lookup runs from cheapest to most expensive: the locator map, then the hierarchy walk, then

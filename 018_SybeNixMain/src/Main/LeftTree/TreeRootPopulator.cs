@@ -11,6 +11,7 @@ using SybeNix.Runtime.Code.BusinessLogic.Projects;
 using SybeNix.Runtime.Code.BusinessLogic.UserManagement;
 
 namespace SybeNix.Main.Main.LeftTree;
+using Project = SybeNix.Runtime.Code.BusinessLogic.Projects.Project;
 
 /// <summary>
 /// Adds the top-level tree nodes for the current project and user.

@@ -38,6 +38,7 @@ using SybeNix.RuntimeWindowsMain.Code.UI;
 using DataTableExtensions = SybeNix.Runtime.Code.Sys.DataTableExtensions;
 
 namespace SybeNix.Main.Main.LeftTree.TreeItemHoldersNew;
+using Project = SybeNix.Runtime.Code.BusinessLogic.Projects.Project;
 
 /// <summary>
 /// Base for every entry in the navigation tree. An entry wraps one DBObjectBase in Item, is bound

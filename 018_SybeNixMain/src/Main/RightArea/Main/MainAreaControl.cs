@@ -27,6 +27,7 @@ using SybeNix.Main.Properties;
 
 namespace SybeNix.Main.Main.RightArea.Main
 {
+    using Project = SybeNix.Runtime.Code.BusinessLogic.Projects.Project;
     /// <summary>
     /// Right-hand area for the item selected in the project tree. It holds three tabs: the overview
     /// page and the details page, both rendered as HTML in embedded browsers, and the dashboard.

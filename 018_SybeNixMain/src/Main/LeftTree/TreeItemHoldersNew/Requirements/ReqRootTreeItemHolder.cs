@@ -14,6 +14,7 @@ using SybeNix.RuntimeWindowsMain.Code.UI.Images;
 using SybeNix.RuntimeWindowsMain.Views.Models;
 
 namespace SybeNix.Main.Main.LeftTree.TreeItemHoldersNew.Requirements;
+using Project = SybeNix.Runtime.Code.BusinessLogic.Projects.Project;
 
 /// <summary>
 /// This tree item holder holds the root point for all the requirements items in the tree.

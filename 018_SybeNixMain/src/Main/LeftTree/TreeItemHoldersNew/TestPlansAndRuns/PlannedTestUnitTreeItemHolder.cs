@@ -18,6 +18,7 @@ using SybeNix.RuntimeWindowsMain.Code.UI;
 
 namespace SybeNix.Main.Main.LeftTree.TreeItemHoldersNew.TestPlansAndRuns
 {
+	using Project = SybeNix.Runtime.Code.BusinessLogic.Projects.Project;
 	public class PlannedTestUnitTreeItemHolder : TreeItemHolderBase, IOrderPositionExtended, IOrderPosition, IHierarchy
 	{
 		/// <summary>

@@ -18,6 +18,7 @@ using SybeNix.RuntimeWindowsMain.Code.UI;
 
 namespace SybeNix.Main.Main.LeftTree.TreeItemHoldersNew.TestPlansAndRuns
 {
+  using Project = SybeNix.Runtime.Code.BusinessLogic.Projects.Project;
   /// <summary>
   /// Tree node for a test folder (TestContainer); hierarchy and order-position members forward to
   /// Item, so moving or reordering the node changes the stored container.

@@ -16,6 +16,7 @@ using SybeNix.Main.AppHost;
 
 namespace SybeNix.Main.Main.LeftTree.TreeItemHoldersNew.TestPlansAndRuns
 {
+    using Project = SybeNix.Runtime.Code.BusinessLogic.Projects.Project;
 
   /// <summary>
   /// Tree node for a test environment; lists the test runs that pass the tree's current filter,

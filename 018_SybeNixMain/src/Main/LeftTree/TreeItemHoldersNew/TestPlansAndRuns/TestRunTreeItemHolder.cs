@@ -13,6 +13,7 @@ using SybeNix.RuntimeWindowsMain.Code.UI;
 
 namespace SybeNix.Main.Main.LeftTree.TreeItemHoldersNew.TestPlansAndRuns
 {
+    using Project = SybeNix.Runtime.Code.BusinessLogic.Projects.Project;
     /// <summary>
     /// Tree node for a single test run; its icon follows the run state and its menu commands,
     /// shortcuts and double-click all go through the run's context menu.

@@ -20,6 +20,7 @@ using SybeNix.Runtime.Code.ThreadPooling;
 using SybeNix.RuntimeWindowsMain.Code.UI;
 
 namespace SybeNix.Main.Main.LeftTree.TreeItemHoldersNew.TestUnitsAndCases;
+using Project = SybeNix.Runtime.Code.BusinessLogic.Projects.Project;
 
 public class TestCaseTreeItemHolder : TreeItemHolderBase, IOrderPositionExtended, IOrderPosition, IHierarchy
 {

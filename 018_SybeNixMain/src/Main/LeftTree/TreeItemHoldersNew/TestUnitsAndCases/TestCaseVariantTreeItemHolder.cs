@@ -15,6 +15,7 @@ using VelbeLio;
 
 namespace SybeNix.Main.Main.LeftTree.TreeItemHoldersNew.TestUnitsAndCases
 {
+	using Project = SybeNix.Runtime.Code.BusinessLogic.Projects.Project;
 	/// <summary>
 	/// Tree node for one test case variant. The hierarchy and order-position members pass through
 	/// to Item, so Item must be a TestCaseVariant before any of them is read.

@@ -27,6 +27,7 @@ using SybeNix.Main.CommandRouting;
 
 namespace SybeNix.Main.Main.LeftTree.TreeItemHoldersNew.TestUnitsAndCases
 {
+    using Project = SybeNix.Runtime.Code.BusinessLogic.Projects.Project;
     /// <summary>
     /// Tree node for one test unit. Hierarchy and order-position members pass straight through to
     /// the wrapped TestUnit, so this node can stand in for its item in reorder and reparent code.

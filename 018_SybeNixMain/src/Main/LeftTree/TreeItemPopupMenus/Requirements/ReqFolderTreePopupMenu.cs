@@ -13,6 +13,7 @@ using SybeNix.Main.Reporting.TreeItemPopupMenusInformation.Requirements;
 
 namespace SybeNix.Main.Main.LeftTree.TreeItemPopupMenus.Requirements
 {
+    using Project = SybeNix.Runtime.Code.BusinessLogic.Projects.Project;
     /// <summary>
     /// Context menu for a requirement folder node; every enabled state is recomputed in UpdateUI
     /// from the current project and user, so items are never left enabled from an earlier opening.

@@ -16,6 +16,7 @@ using SybeNix.Main.WebAccess;
 
 namespace SybeNix.Main.Main.LeftTree.TreeItemPopupMenus.Requirements
 {
+    using Project = SybeNix.Runtime.Code.BusinessLogic.Projects.Project;
     /// <summary>
     /// Context menu for the requirements root node; unlike the folder menu it offers no edit,
     /// delete, cut, copy or move, only creation, import, paste, reports and refresh.

@@ -28,6 +28,7 @@ using SybeNix.Runtime.Code.ThreadPooling;
 
 namespace SybeNix.Main.Main.LeftTree.TreeItemPopupMenus.TestPlansAndRuns
 {
+    using Project = SybeNix.Runtime.Code.BusinessLogic.Projects.Project;
     internal static class ClipboardHelper
     {
         #region methods

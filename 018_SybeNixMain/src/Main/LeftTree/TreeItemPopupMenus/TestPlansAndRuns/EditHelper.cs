@@ -43,6 +43,7 @@ using AppVersionInfo = SybeNix.AppVersion.AppVersionInfo;
 
 
 namespace SybeNix.Main.Main.LeftTree.TreeItemPopupMenus.TestPlansAndRuns;
+using Project = SybeNix.Runtime.Code.BusinessLogic.Projects.Project;
 
 
 internal static class EditHelper

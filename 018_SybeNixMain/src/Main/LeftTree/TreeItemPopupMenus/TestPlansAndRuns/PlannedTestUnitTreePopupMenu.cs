@@ -38,6 +38,7 @@ using SybeNix.Main.TestUnitsAndCases.TestUnits;
 
 namespace SybeNix.Main.Main.LeftTree.TreeItemPopupMenus.TestPlansAndRuns
 {
+    using Project = SybeNix.Runtime.Code.BusinessLogic.Projects.Project;
     public class PlannedTestUnitTreePopupMenu : TreeItemHolderBasePopupMenu
     {
         #region Event Handler

@@ -24,6 +24,7 @@ using System.Windows.Forms;
 
 namespace SybeNix.Main.Main.RightArea.Dashboard.Instances
 {
+    using Project = SybeNix.Runtime.Code.BusinessLogic.Projects.Project;
     public class PersonalWorkbookControl : MainWindowRightAreaDashboardBase, IUICommandRoutingTarget
     {
         private bool _workbookMetricsQueued;
