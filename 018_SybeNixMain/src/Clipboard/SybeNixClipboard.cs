@@ -12,6 +12,7 @@ using SybeNix.Runtime.Code.BusinessLogic.TestUnitsAndCases.TestUnits;
 
 namespace SybeNix.Main.Clipboard
 {
+	using Main = SybeNix.Main;
 	/// <summary>
 	/// For putting Sybenix-Elements to the clipboard and back again.
 	/// </summary>

@@ -13,6 +13,7 @@ using SybeNix.Runtime.Code.BusinessLogic.Requirements.Models;
 using SybeNix.Runtime.Code.BusinessLogic.TestUnitsAndCases.TestUnits;
 
 namespace SybeNix.Main.Clipboard;
+using Clipboard = System.Windows.Forms.Clipboard;
 
 /// <summary>
 ///     For putting Sybenix-Elements to the clipboard and back again.

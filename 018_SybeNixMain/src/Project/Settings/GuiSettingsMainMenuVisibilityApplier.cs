@@ -17,6 +17,11 @@ public static class GuiSettingsMainMenuVisibilityApplier
         coreApply(delegate (bool sv) { item.Visible = sv; }, element);
     }
 
+    public static void ApplyGuiVisiblity(this BarItem item, GuiElement element)
+    {
+        coreApply(delegate (bool sv) { item.Visibility = sv ? BarItemVisibility.Always : BarItemVisibility.Never; }, element);
+    }
+
     /// <summary>
     /// If no setting matches the element, or a project is loaded but no user is set, setVisible is
     /// never called and the page keeps its current visibility.

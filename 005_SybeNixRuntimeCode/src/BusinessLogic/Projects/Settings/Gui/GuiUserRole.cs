@@ -11,6 +11,10 @@ namespace SybeNix.Runtime.Code.BusinessLogic.Projects.Settings.Gui
         [LocalizableDescription(nameof(All), typeof(GuiSettingsResources))]
         All,
 
+        /// <summary>The desktop client's name for <see cref="All"/>.</summary>
+        [System.ComponentModel.Browsable(false)]
+        AllUsers = All,
+
         [LocalizableDescription(nameof(None), typeof(GuiSettingsResources))]
         None,
 
