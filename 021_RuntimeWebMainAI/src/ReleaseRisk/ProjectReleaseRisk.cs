@@ -1,41 +1,5 @@
 namespace RuntimeWebMain.AI.ReleaseRisk;
 
-// Second copies of the enums in ProjectReleaseRiskCounterfactual.cs, which build with the same members
-// (README, "Left out of the build").
-#if SYBENIX_LEFT_OUT
-/// <summary>Assumption applied by a release-risk counterfactual.</summary>
-public enum ProjectReleaseRiskCounterfactualAssumption
-{
-    /// <summary>All not-tested results are assumed to succeed.</summary>
-    AllNotTestedResultsSucceed = 1,
-    /// <summary>All failed results are assumed to succeed.</summary>
-    AllFailedResultsSucceed = 2,
-    /// <summary>All visible requirements are assumed to be covered.</summary>
-    AllVisibleRequirementsCovered = 3,
-    /// <summary>All changed paths are assumed to be mapped.</summary>
-    AllChangedPathsMapped = 4
-}
-
-/// <summary>Change of the release risk under a counterfactual assumption.</summary>
-public enum ProjectReleaseRiskCounterfactualChange
-{
-    /// <summary>The risk is unchanged.</summary>
-    Unchanged = 1,
-    /// <summary>The risk improved.</summary>
-    Improved = 2,
-    /// <summary>The risk worsened.</summary>
-    Worsened = 3,
-    /// <summary>The risk changed without a clear direction.</summary>
-    Changed = 4,
-    /// <summary>The risk became assessable.</summary>
-    BecameAssessable = 5,
-    /// <summary>The risk became unassessable.</summary>
-    BecameUnassessable = 6,
-    /// <summary>The assumption was not simulated.</summary>
-    NotSimulated = 7
-}
-
-#endif
 
 /// <summary>Stable reason identifiers of a release-risk counterfactual.</summary>
 public static class ProjectReleaseRiskCounterfactualReasons
@@ -54,18 +18,6 @@ public static class ProjectReleaseRiskCounterfactualReasons
     public const string NoActiveChangeManifest = "no_active_change_manifest";
 }
 
-#if SYBENIX_LEFT_OUT
-/// <summary>Simulation status of a release-risk counterfactual.</summary>
-public enum ProjectReleaseRiskCounterfactualStatus
-{
-    /// <summary>The assumption was simulated.</summary>
-    Simulated = 1,
-    /// <summary>The assumption already holds.</summary>
-    AlreadySatisfied = 2,
-    /// <summary>The assumption cannot be simulated.</summary>
-    NotSimulatable = 3
-}
-#endif
 
 /// <summary>Overall reading of a release-risk snapshot, from no finding to action required.</summary>
 public enum ProjectReleaseRiskClassification

@@ -16,11 +16,6 @@ public static partial class ProjectStandardImportService {
   /// </summary>
   private sealed record PreparedUnit(PortableUnit Source, string Key, TestUnit Target,
     bool Skip, ProjectStandardImportContainerPreview Preview, TestUnit PermissionUnit);
-  // A second copy of the record in ProjectStandardImportService.9.cs, which builds.
-#if SYBENIX_LEFT_OUT
-  private sealed partial record AttributeOwnership(int Version, Guid ProjectId,
-    Guid ObjectUniqueId, OwnedAttribute[] Items);
-#endif
   private sealed partial record OriginRecord(Guid Target, string Key);
   /// <summary>
   /// Record equality compares Variants by reference, not by contents, so two lineages holding equal

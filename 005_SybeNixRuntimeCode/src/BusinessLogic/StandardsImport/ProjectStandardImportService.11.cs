@@ -64,13 +64,4 @@ public static partial class ProjectStandardImportService
       Dictionary<int, Guid> VariantIdentities,
       string[] Blockers);
 
-   // A second copy of the record in ProjectStandardImportService.12.cs, which builds with all its members.
-#if SYBENIX_LEFT_OUT
-   private sealed partial record PortableSource(
-      Guid Actor,
-      Guid SourceProjectId,
-      PortableItem[] Items,
-      PortableUnit[] Units,
-      ProjectStandardImportSelection[] Selections);
-#endif
 }

@@ -3,11 +3,6 @@ using System.Collections.Generic;
 
 namespace SybeNix.Runtime.Code.BusinessLogic.Projects.ChangeIntelligence;
 
-// A second copy of the enum in ProjectChangeIntelligenceContract.cs, which builds and holds all its members
-// (README, "Left out of the build").
-#if SYBENIX_LEFT_OUT
-public enum ProjectChangeManifestStatus { Planned, InDelivery, Delivered, Verified, Abandoned }
-#endif
 
 public sealed record ProjectChangeManifest(
     Guid Id,

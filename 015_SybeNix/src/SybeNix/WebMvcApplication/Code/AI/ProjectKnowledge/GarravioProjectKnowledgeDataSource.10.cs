@@ -122,34 +122,6 @@ namespace SybeNix.WebMvcApplication.Code.AI.ProjectKnowledge {
         .ToArray();
       return new ReleaseRiskProjectionSet(true, true, data, projections);
     }
-    // Second copies of the records in GarravioProjectKnowledgeDataSource.14.cs and .15.cs, which build
-    // (README, "Left out of the build").
-#if SYBENIX_LEFT_OUT
-    private sealed record ReleaseRiskProjectionData(
-      ProjectKnowledgeDataSet RequirementData,
-      ProjectKnowledgeDataSet TestCaseData,
-      ProjectKnowledgeDataSet HistoryData,
-      ProjectKnowledgeDataSet ResultData,
-      ProjectKnowledgeDataSet PlannedData,
-      ProjectKnowledgeRelationDataSet RelationData,
-      ProjectKnowledgeDataSet ChangeData,
-      IReadOnlyList<ProjectReleaseRiskObject> Requirements,
-      IReadOnlyList<ProjectReleaseRiskObject> TestCases,
-      IReadOnlyList<ProjectHistoryPoint> History,
-      IReadOnlyList<ProjectReleaseRiskResult> Results) {
-      public bool ChangeIntelligenceAuthorized { get; init; }
-
-      public ProjectReleaseRiskChangeCoverage ChangeCoverage { get; init; }
-    }
-
-    private sealed record ReleaseRiskProjectionSet(
-      bool StoredDocumentIsValid,
-      bool HasExplicitContexts,
-      ReleaseRiskProjectionData Data,
-      IReadOnlyList<ProjectReleaseRiskProjection> Projections) {
-      public static ReleaseRiskProjectionSet Invalid => new(false, false, null, []);
-    }
-#endif
 
     private ProjectReleaseRiskProjection LegacyProjection(
       ReleaseRiskProjectionData data,

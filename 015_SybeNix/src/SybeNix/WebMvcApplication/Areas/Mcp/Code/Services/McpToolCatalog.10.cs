@@ -156,18 +156,6 @@ public sealed partial class McpToolCatalog
 		["description"] = "UTC ISO 8601 timestamp ending in Z, for example 2026-11-08T12:00:00Z."
 	};
 
-	// A second declaration of the two fields that McpToolCatalog.cs declares and builds (README, "Left out of
-	// the build").
-#if SYBENIX_LEFT_OUT
-	// The backend runs the same typed plan as the authenticated Web screen; its
-	// validators are deliberately closed and do not need a parallel regex subset.
-	private static readonly string[] queryCaseFields = ["id", "name", "unitId", "unitName", "shortDescription", "scheduleEnabled", "scheduleType", "versionNumber", "createdUtc", "modifiedUtc", "tags", "description", "preconditions", "assumptions"];
-	/// <summary>
-	/// Every name here becomes an allowed field, filter and sort key for test_result steps. Adding
-	/// or removing one changes what agents can request.
-	/// </summary>
-	private static readonly string[] queryResultFields = ["runId", "runNumber", "testEnvironmentId", "testEnvironmentName", "completedUtc", "origin", "outcomeModeCode", "outcomeModeName", "errorMessage", "testCaseId", "testCaseVersionNumber", "testCaseVersionDisplayName", "testCaseName", "testCaseDescription", "testCasePreconditions", "testCaseAssumptions", "testCaseUnitId", "testCaseUnitName", "testCaseShortDescription", "testCaseTags"];
-#endif
 
 	internal static McpToolDefinition CreateQueryPlanTool() => new() {
 		Name = "garravio_query_plan_run",

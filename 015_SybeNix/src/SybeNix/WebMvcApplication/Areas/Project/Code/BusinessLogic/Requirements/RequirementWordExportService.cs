@@ -19,49 +19,10 @@ using SybeNix.WebMvcApplication.Localization;
 
 namespace SybeNix.WebMvcApplication.Areas.Project.Code.BusinessLogic.Requirements
 {
-    // Second copies of the enum in RequirementWordExportCode.cs and the records in RequirementWordExportTicketStore.cs,
-    // which build and hold all their members (README, "Left out of the build").
-#if SYBENIX_LEFT_OUT
-    public enum RequirementWordExportCode
-    {
-        Succeeded,
-        RequirementsDisabled,
-        NotFound,
-        Forbidden,
-        RestrictedSubtree,
-        UnsupportedFormat,
-        GenerationFailed
-    }
-
-    public sealed record RequirementWordExportTarget(
-        string Kind,
-        int Id,
-        int DocumentId,
-        string Title,
-        string VisualPath,
-        int ChapterCount,
-        string Fingerprint)
-    {
-        public bool IsChapter => Kind == RequirementWordExportService.ChapterKind;
-
-        public string KindResourceText => IsChapter ? WebUiRes.UiRequirementChapter_78341250 : WebUiRes.UiRequirements_E1BB1EEC;
-    }
-
-#endif
     public sealed record RequirementWordExportAccess(
         RequirementWordExportCode Code,
         RequirementWordExportTarget Target);
 
-#if SYBENIX_LEFT_OUT
-    public sealed record RequirementWordExportArtifact(
-        RequirementWordExportTarget Target,
-        string NormalizedFormat,
-        string FileName,
-        string ContentType,
-        byte[] Content,
-        string ContentFingerprint);
-
-#endif
     public sealed record RequirementWordExportGeneration(
         RequirementWordExportCode Code,
         RequirementWordExportArtifact Artifact);

@@ -4,35 +4,6 @@ using SybeNix.Runtime.Code.BusinessLogic.Reviews;
 
 namespace SybeNix.WebMvcApplication.Areas.Project.Code.BusinessLogic.Reviews;
 
-// Second copies of the two enums in ReviewWorkflowService.2.cs and of the record in ReviewWorkflowTarget.cs,
-// which build and hold all their members (README, "Left out of the build").
-#if SYBENIX_LEFT_OUT
-public enum ReviewWorkflowOperation
-{
-    StartReview,
-    Approve,
-    RequestUpdate,
-    ResetToDraft
-}
-
-public enum ReviewWorkflowCode
-{
-    Succeeded,
-    Unauthorized,
-    ItemNotFound,
-    UnsupportedItem,
-    InvalidTransition,
-    ReviewGroupRequired,
-    CommentRequired,
-    CommentTooShort,
-    ExpectedRevisionRequired,
-    ConcurrencyConflict,
-    ItemUnavailable,
-    UnexpectedFailure
-}
-
-public sealed record ReviewWorkflowGroup(int Id, string Name);
-#endif
 
 /// <summary>
 /// ExpectedRevisionFingerprint defaults to null when the caller supplies no revision to compare

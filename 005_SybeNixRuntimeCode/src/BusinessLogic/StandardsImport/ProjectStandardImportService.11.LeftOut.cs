@@ -1,0 +1,7 @@
+// Left out of the build (README): second copies of types that build elsewhere with all these members; moved here from ProjectStandardImportService.11.cs.
+   private sealed partial record PortableSource(
+      Guid Actor,
+      Guid SourceProjectId,
+      PortableItem[] Items,
+      PortableUnit[] Units,
+      ProjectStandardImportSelection[] Selections);

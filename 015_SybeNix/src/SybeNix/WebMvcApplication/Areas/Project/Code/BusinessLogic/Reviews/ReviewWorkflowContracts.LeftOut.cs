@@ -1,0 +1,26 @@
+// Left out of the build (README): second copies of types that build elsewhere with all these members; moved here from ReviewWorkflowContracts.cs.
+public enum ReviewWorkflowOperation
+{
+    StartReview,
+    Approve,
+    RequestUpdate,
+    ResetToDraft
+}
+
+public enum ReviewWorkflowCode
+{
+    Succeeded,
+    Unauthorized,
+    ItemNotFound,
+    UnsupportedItem,
+    InvalidTransition,
+    ReviewGroupRequired,
+    CommentRequired,
+    CommentTooShort,
+    ExpectedRevisionRequired,
+    ConcurrencyConflict,
+    ItemUnavailable,
+    UnexpectedFailure
+}
+
+public sealed record ReviewWorkflowGroup(int Id, string Name);
