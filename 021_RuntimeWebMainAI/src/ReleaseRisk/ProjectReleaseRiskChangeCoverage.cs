@@ -9,3 +9,12 @@ public sealed record ProjectReleaseRiskChangeCoverage(
     int ChangedPathCount,
     IReadOnlyList<string> UnmappedPaths,
     bool IsContextBound);
+
+public static class ProjectReleaseRiskChangeCoverageExtensions
+{
+    extension(ProjectReleaseRiskChangeCoverage coverage)
+    {
+        /// <summary>The coverage itself, as callers holding it as a nullable value read it.</summary>
+        public ProjectReleaseRiskChangeCoverage Value => coverage;
+    }
+}

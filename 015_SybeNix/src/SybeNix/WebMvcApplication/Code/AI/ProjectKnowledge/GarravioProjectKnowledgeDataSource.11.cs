@@ -120,21 +120,12 @@ public sealed partial class GarravioProjectKnowledgeDataSource : IProjectKnowled
                     .OfType<DateTime>().DefaultIfEmpty().Min(),
             changes)
         {
-#if SYBENIX_LEFT_OUT
             // Coverage is a value type copied with "with", so the caller's flag overrides whatever
             // IsContextBound the stored coverage carried.
             ChangeIntelligenceAuthorized = changeIntelligenceAuthorized,
             ChangeCoverage = changeCoverage is null
                 ? null
                 : changeCoverage.Value with { IsContextBound = changeCoverageIsContextBound },
-#else
-            // Coverage is copied with "with", so the caller's flag overrides whatever
-            // IsContextBound the stored coverage carried.
-            ChangeIntelligenceAuthorized = changeIntelligenceAuthorized,
-            ChangeCoverage = changeCoverage is null
-                ? null
-                : changeCoverage with { IsContextBound = changeCoverageIsContextBound },
-#endif
         };
         return input;
     }
