@@ -4,6 +4,7 @@
 // carries (e.g. its sourceIds), an array gets as many items as the payload's "requested...Count" asks, a field
 // the payload holds by the same name is copied, and text names the property and the payload's title. Without a
 // schema the object holds the contract version the instructions name, a summary and the arrays they name.
+// A free-text request whose instructions show whole JSON objects as its format gets the closest of them.
 using System.Text.Json.Nodes;
 using System.Text.RegularExpressions;
 
@@ -29,6 +30,28 @@ public sealed partial class ProviderServer
 		foreach (Match array in Regex.Matches(instructions, @"\b([a-z][A-Za-z]*)[- ][Aa]rray\b"))
 			answer[array.Groups[1].Value] = new JsonArray();
 		return answer.ToJsonString();
+	}
+
+	/// <summary>
+	/// Free-text instructions that show whole JSON objects (one a line) as the answer's format: the
+	/// example without nulls whose strings share the most words with the question; null without one.
+	/// </summary>
+	private static string? ExampleReply(JsonArray messages, string lastUser)
+	{
+		string instructions = string.Join("\n", messages.Where(m => m?["role"]?.GetValue<string>() == "system").Select(m => m?["content"] is JsonValue v ? v.GetValue<string>() : ""));
+		var words = Regex.Matches(lastUser.ToLowerInvariant(), @"\w{3,}").Select(m => m.Value.TrimEnd('s')).ToHashSet();
+		JsonObject? best = null;
+		int bestScore = -1;
+		foreach (string line in instructions.Split('\n').Select(l => l.Trim()).Where(l => l.StartsWith('{') && l.EndsWith('}')))
+		{
+			JsonObject? example;
+			try { example = JsonNode.Parse(line) as JsonObject; }
+			catch (System.Text.Json.JsonException) { continue; }
+			if (example == null || example.ToJsonString().Contains("null")) continue;
+			int score = Regex.Matches(example.ToJsonString().ToLowerInvariant(), @"[a-z]{3,}").Select(m => m.Value.TrimEnd('s')).Distinct().Count(words.Contains);
+			if (score > bestScore) (best, bestScore) = (example, score);
+		}
+		return best?.ToJsonString();
 	}
 
 	/// <summary>The string values of every property of that name (or ending in it, e.g. primarySourceId for sourceId).</summary>

@@ -104,8 +104,9 @@ public sealed partial class ProviderServer : IDisposable
 	}
 
 	/// <summary>
-	/// Answers with a JSON object built from the request when a JSON answer is asked for, and else
-	/// with a text naming the last user message; usage counts words.
+	/// Answers with a JSON object built from the request when a JSON answer is asked for, or when
+	/// free-text instructions show the JSON objects to answer with; else with a text naming the last
+	/// user message; usage counts words.
 	/// </summary>
 	private string Chat(JsonObject request)
 	{
@@ -122,7 +123,7 @@ public sealed partial class ProviderServer : IDisposable
 		{
 			"json_schema" => JsonReply(request["response_format"]!["json_schema"]?["schema"], messages, lastUser),
 			"json_object" => JsonReply(null, messages, lastUser),
-			_ => "Stand-in answer: " + lastUser
+			_ => ExampleReply(messages, lastUser) ?? "Stand-in answer: " + lastUser
 		};
 		int promptTokens = messages.Sum(m => Words(m?["content"]?.ToJsonString() ?? string.Empty));
 		int completionTokens = Words(answer);

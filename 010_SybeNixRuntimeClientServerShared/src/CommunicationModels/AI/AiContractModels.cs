@@ -297,18 +297,18 @@ public enum AiCallerKind
     McpTool = 11,
     OwnedUi = 12,
     PlugInLive = 13,
-    Product = 14,
+    Product = Web,
     Rest = 15,
-    RuntimeServer = 16,
-    System = 17,
+    RuntimeServer = Web,
+    System = Web,
     TestGeneration = 18,
     TrustedHuman = 19,
     Ui = 20,
-    User = 21,
+    User = Web,
     UserSession = 22,
     WebApp = 23,
     WebApplicationUserInterface = 24,
-    WebDirect = 25
+    WebDirect = Web
 }
 
 [Newtonsoft.Json.JsonConverter(typeof(AiNewtonsoftStringEnumConverter))]

@@ -373,6 +373,8 @@ var app = builder.Build();
 new FastWebApiHost(app.Services.GetRequiredService<IHttpContextAccessor>()).Initialize();
 // The admin database (folder and tables) exists before the hosted services open it directly.
 AdminDatabaseStorageHelper.GetConnection().Dispose();
+// The AI switches saved on the admin page count from the start, as they do from the moment they are saved.
+app.Services.GetRequiredService<IAiFeatureSettingsStore>().ApplyTo(app.Services.GetRequiredService<IAiSettings>());
 
 app.UseMiddleware<ErrorHandlingMiddleware>();
 if (app.Environment.IsDevelopment())
