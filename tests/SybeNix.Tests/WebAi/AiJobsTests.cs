@@ -25,22 +25,23 @@ public sealed class AiJobsTests(WebServerFixture server) : IDisposable
     /// <summary>AI switched on, a profile made and probed on the admin pages, the scenarios assigned to the project.</summary>
     async Task<HttpClient> SetUpProviderAsync(string projectId, params string[] scenarios)
     {
+        string profileId = "stand-in-" + projectId[..8];
         HttpClient admin = server.CreateClient();
         await server.SignInAdminAsync(admin);
         await WebServerFixture.PostFormAsync(admin, "/admin/ai", "/admin/ai/settings", new() { ["Settings.Enabled"] = "true" });
         var saved = await WebServerFixture.PostFormAsync(admin, "/admin/ai/profile", "/admin/ai/profile/save", new()
         {
-            ["IsNew"] = "True", ["ProfileId"] = "stand-in", ["DisplayName"] = "Stand-in", ["ProviderKind"] = "OpenAiCompatible",
+            ["IsNew"] = "True", ["ProfileId"] = profileId, ["DisplayName"] = "Stand-in", ["ProviderKind"] = "OpenAiCompatible",
             ["DataZone"] = "OnPremises", ["OpenAiApiMode"] = "ChatCompletions", ["IsEnabled"] = "true", ["BaseUrl"] = provider.BaseUrl,
             ["ModelId"] = ProviderServer.ModelId, ["MaximumOutputTokens"] = "4000", ["SupportsStructuredOutput"] = "true",
             ["SupportsJsonSchema"] = "true", ["SecretSourceKind"] = "None"
         });
         Assert.Equal(HttpStatusCode.Redirect, saved.StatusCode);
-        await WebServerFixture.PostFormAsync(admin, "/admin/ai/profile?profileId=stand-in", "/admin/ai/profile/probe", new() { ["profileId"] = "stand-in" });
+        await WebServerFixture.PostFormAsync(admin, "/admin/ai/profile?profileId=" + profileId, "/admin/ai/profile/probe", new() { ["profileId"] = profileId });
         foreach (string scenario in scenarios)
             await WebServerFixture.PostFormAsync(admin, "/admin/ai/assignment", "/admin/ai/assignment/save", new()
             {
-                ["AssignmentId"] = Guid.Empty.ToString(), ["ScenarioId"] = scenario, ["ProfileId"] = "stand-in", ["ScopeKind"] = "1",
+                ["AssignmentId"] = Guid.Empty.ToString(), ["ScenarioId"] = scenario, ["ProfileId"] = profileId, ["ScopeKind"] = "1",
                 ["ProjectReference"] = projectId, ["IsEnabled"] = "true", ["MaximumSensitivity"] = "30"
             });
         return admin;
@@ -78,7 +79,7 @@ public sealed class AiJobsTests(WebServerFixture server) : IDisposable
     }
 
     [Fact]
-    public async Task AChatQuestionIsAnsweredWithEvidenceFromTheProject()
+    public async Task AChatQuestionIsPlannedOverTheProjectAndAnswered()
     {
         string id = await server.CreateExampleProjectAsync("AiChat");
         using HttpClient admin = await SetUpProviderAsync(id, "project-ai-chat-v1");
@@ -96,6 +97,8 @@ public sealed class AiJobsTests(WebServerFixture server) : IDisposable
         for (int i = 0; (result = await user.GetAsync($"/project/ai-chat/executions/{executionId}/result")).StatusCode == HttpStatusCode.Accepted && i < 100; i++)
             await Task.Delay(200);
         string answer = (await result.Content.ReadFromJsonAsync<JsonElement>()).GetProperty("Answer").GetString()!;
-        Assert.Contains("Passed", answer);
+        Assert.Contains("How often did the test results pass or fail?", answer);
+        // First the question is planned against the project's knowledge catalog, then answered.
+        Assert.Contains(provider.ChatRequests, request => request.ToJsonString().Contains("allowed-catalog"));
     }
 }
