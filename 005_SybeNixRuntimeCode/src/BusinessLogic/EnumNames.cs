@@ -237,6 +237,8 @@ namespace SybeNix.Runtime.Code.BusinessLogic.Projects.HtmlEditorTextModules
         {
             // The test case modules; callers fall back to the general ones themselves.
             public static TextModuleCategory TestCasePlusGeneral => TextModuleCategory.TestCases;
+            // Every category: reading by it matches all text modules.
+            public static TextModuleCategory Any => (TextModuleCategory)(-1);
         }
     }
 }

@@ -1,7 +1,11 @@
 using System;
+using System.Collections.Generic;
 using System.Diagnostics;
+using System.Globalization;
 using System.IO;
 using System.Linq;
+using System.Net;
+using System.Web;
 using ZetaShortPaths;
 using Ralvenor.VoyagerLibrary.Core.Common;
 using Ralvenor.VoyagerLibrary.Core.Data.Caching;
@@ -9,19 +13,24 @@ using Ralvenor.VoyagerLibrary.Core.Logging;
 using Ralvenor.VoyagerLibrary.Core.Tools.Storage;
 using SybeNix.AppVersion;
 using SybeNix.BuiltInReportsLibrary;
+using SybeNix.Main.AppHost.Kestrel;
 using SybeNix.Main.Helper.EmbeddedBrowser;
 using SybeNix.Main.Modules;
 using SybeNix.Main.ServerBackend;
 using SybeNix.Main.UriSchemeHandling;
+using SybeNix.Main.WebAccess;
 using SybeNix.PlugInConnector.Common;
 using SybeNix.Runtime.Code.App;
 using SybeNix.Runtime.Code.AppHost;
 using SybeNix.Runtime.Code.BusinessLogic.Base;
 using SybeNix.Runtime.Code.BusinessLogic.BugTracker;
 using SybeNix.Runtime.Code.BusinessLogic.Projects;
+using SybeNix.Runtime.Code.BusinessLogic.TestPlansAndRuns.TestRuns;
 using SybeNix.Runtime.Code.BusinessLogic.UserManagement;
 using SybeNix.RuntimeBase.Code.Config;
+using SybeNix.RuntimeClientServerShared.CommunicationModels.Generic;
 using SybeNix.RuntimeFrontend.Environment;
+using SybeNix.RuntimeFrontend.Helper;
 
 namespace SybeNix.Main.AppHost;
 using Project = SybeNix.Runtime.Code.BusinessLogic.Projects.Project;
@@ -32,7 +41,8 @@ using Project = SybeNix.Runtime.Code.BusinessLogic.Projects.Project;
 /// the bug-tracker module, the settings storages, the IPC server for link openers and the backend's
 /// keep-alive.
 /// </summary>
-public sealed partial class MainHost : RuntimeAppBaseHost, IPlugInHost, IFrontendEnvironment
+public sealed partial class MainHost : RuntimeAppBaseHost, IPlugInHost, IFrontendEnvironment, IApplicationServerInformationProvider,
+    ITestRunCompletionNotification
 {
     private readonly MainHostOptions _options;
     private readonly string[] _commandLine;
@@ -44,6 +54,7 @@ public sealed partial class MainHost : RuntimeAppBaseHost, IPlugInHost, IFronten
     private BuiltInReportCentral _builtInReportCentral;
     private BuiltInExcelReportsLibrary.BuiltInExcelReportCentral _builtInExcelReportCentral;
     private DataCacheManager _memCacheManager;
+    private KestrelProcessController _localIisServiceController;
 
     public MainHost(string[] commandLine)
         : base(null)
@@ -83,6 +94,17 @@ public sealed partial class MainHost : RuntimeAppBaseHost, IPlugInHost, IFronten
     public ServerBackendKeepAliveManager ServerBackendKeepAliveManager { get; } = new();
 
     public IpcCommunicationController IpcCommunicationController { get; private set; }
+
+    /// <summary>Whether the global settings file existed when the host started (it does not on a first start).</summary>
+    public bool GlobalSettingsFilePathExistsOnStartup { get; private set; }
+
+    /// <summary>The web server on this machine: the backend when no server URL is set.</summary>
+    public KestrelProcessController LocalIisServiceController => _localIisServiceController ??= new KestrelProcessController();
+
+    #region IApplicationServerInformationProvider
+    string IApplicationServerInformationProvider.Url => IntelligentServerBackendManager.IntelliServerUrl;
+    IWebProxy IApplicationServerInformationProvider.Proxy => WebServiceManager.Current.WebProxy;
+    #endregion
 
     public DataCacheManager MemCacheManager => _memCacheManager ??= new DataCacheManager();
 
@@ -145,6 +167,73 @@ public sealed partial class MainHost : RuntimeAppBaseHost, IPlugInHost, IFronten
         Process.Start(new ProcessStartInfo(fileOrUrl) { UseShellExecute = true });
     }
 
+    /// <summary>
+    /// Opens the maker's page for an online command (help, shop, introductions) in the browser; returns at once.
+    /// </summary>
+    public void ExecuteOnlineCommand(string command) => ShellExecute(GetOnlineCommandUrl(command));
+
+    /// <summary>The backend's dispatch address with the command, this program's version and its languages.</summary>
+    public string GetOnlineCommandUrl(string command)
+    {
+        var values = new Dictionary<string, string>
+        {
+            { "Cmd", command.Trim() },
+            { "VersionNo", ApplicationBuildVersion.ToString() },
+            { "VersionDate", ApplicationBuildDate.ToString("O", CultureInfo.InvariantCulture) },
+            { "CurrentCulture", CultureInfo.CurrentCulture.Name },
+            { "CurrentUICulture", CultureInfo.CurrentUICulture.Name },
+        };
+        return BackendDispatchUrlHelper.DispatchUrl + "?" +
+               string.Join("&", values.Select(v => v.Key + "=" + HttpUtility.UrlEncode(v.Value)));
+    }
+
+    /// <summary>Remembers a finished run for the backend, then hands on what is pending.</summary>
+    void ITestRunCompletionNotification.NotifyRunCompleted(TestRun run)
+    {
+        getRunCompletionOutbox(run.Project).Remember(run.ID, DateTime.UtcNow.Ticks);
+        CheckRunCompletions(run.Project);
+    }
+
+    /// <summary>
+    /// Hands the project's run completions that the backend did not get yet on to it; what fails stays for the next
+    /// keep-alive.
+    /// </summary>
+    public void CheckRunCompletions(Project project)
+    {
+        var outbox = getRunCompletionOutbox(project);
+        if (!outbox.HasPending) return;
+        outbox.Deliver((runId, finishedTicks) =>
+        {
+            try
+            {
+                return ServerBackendCallerUiHelper.CallServerBackendService(
+                    new ServerBackendCallerUiJsonInformation<GenericActionInfoModel, GenericActionResultModel>
+                    {
+                        CallKind = ServerBackendCallKind.CallDirectlyBlocking,
+                        MethodName = "GenericAction",
+                        InputModel = new GenericActionInfoModel
+                        {
+                            Action = PredefinedGenericActions.DeliverPendingRunCompletion,
+                            Values = new Dictionary<string, string>
+                            {
+                                { "RunID", runId.ToString(CultureInfo.InvariantCulture) },
+                                { "FinishedTicks", finishedTicks.ToString(CultureInfo.InvariantCulture) },
+                            }
+                        }
+                    })?.IsSuccess == true;
+            }
+            catch (Exception x)
+            {
+                LogCentral.Current.Warn(x, $"Run completion of run {runId} not delivered.");
+                return false;
+            }
+        }, DateTime.UtcNow);
+    }
+
+    private WindowsRunCompletionOutbox getRunCompletionOutbox(Project project) =>
+        new(Path.Combine(MiscSettingsFolderPath.FullName, "RunCompletions"), WebServiceManager.Current.ServerUrl ?? string.Empty,
+            project.UniqueID, CurrentUser?.ID ?? 0);
+
     /// <summary>Starts the IPC server through which link openers reach this instance.</summary>
     public void StartIpcCommunicationController() => IpcCommunicationController ??= new IpcCommunicationController();
 
@@ -202,6 +291,7 @@ public sealed partial class MainHost : RuntimeAppBaseHost, IPlugInHost, IFronten
     {
         var settingsFolder = MiscSettingsFolderPath.FullName;
         Directory.CreateDirectory(settingsFolder);
+        GlobalSettingsFilePathExistsOnStartup = File.Exists(Path.Combine(settingsFolder, "settings.xml"));
         _globalPersistentStorage = new PersistentXmlFilePairStorage { FilePath = Path.Combine(settingsFolder, "settings.xml") };
         _userPersistentStorage = new PersistentXmlFilePairStorage
         {

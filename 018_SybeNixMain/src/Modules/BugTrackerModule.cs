@@ -7,6 +7,7 @@ using Ralvenor.VoyagerLibrary.Core.Logging;
 using Ralvenor.VoyagerLibrary.Core.Tools.Text;
 using SybeNix.Main.AppHost;
 using SybeNix.Main.BugTracker.Settings;
+using PropertyGridProviderWrapper = SybeNix.Main.BugTracker.Settings.PropertyGridProviderWrapper;
 using SybeNix.Main.Properties;
 using SybeNix.Main.WebAccess;
 using SybeNix.Runtime.Code.BusinessLogic.BugTracker;

@@ -15,6 +15,16 @@ namespace SybeNix.Main.ServerBackend
         /// <summary>
         /// Runs on the calling thread and blocks until the call returns.
         /// </summary>
-        CallDirectlyBlocking
+        CallDirectlyBlocking,
+
+        /// <summary>
+        /// On a background thread a blocking call; otherwise the kind is left as it is.
+        /// </summary>
+        CheckDependingOnCurrentThread,
+
+        /// <summary>
+        /// Starts the call without waiting for the result, like <see cref="FireAndForgetInThreadPool"/>.
+        /// </summary>
+        CallDirectlyFireAndForget
     }
 }

@@ -81,6 +81,7 @@ namespace SybeNix.Main.ServerBackend
                 // The call runs later on the thread pool, so the caller always gets default and
                 // learns of the outcome only through the handlers.
                 case ServerBackendCallKind.FireAndForgetInThreadPool:
+                case ServerBackendCallKind.CallDirectlyFireAndForget:
                     ThreadPoolManager.Instance.QueueWorkItem(
                         string.IsNullOrEmpty(info.ThreadPoolDescription) ? "JSON calling server backend API '" + info.MethodName + "'." : info.ThreadPoolDescription,
                         parameters =>

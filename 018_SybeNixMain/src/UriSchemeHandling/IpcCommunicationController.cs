@@ -1,4 +1,6 @@
 using Newtonsoft.Json;
+using Ralvenor.VoyagerLibrary.Core.Logging;
+using SybeNix.Runtime.Code.BusinessLogic.Projects;
 
 
 namespace SybeNix.Main.UriSchemeHandling;

@@ -69,7 +69,7 @@ namespace SybeNix.Main.BugTracker.Settings
             _information.BugTrackerApi.Settings.Logging = (x, s) => _soapLoggingText.AppendLine(string.Format("[{1}] {0}", x, s));
             try
             {
-                BugTrackerApi.Common.Results.ProjectsResult resultProjects =
+                BugTrackerApi.Common.Params.ProjectsResult resultProjects =
                     _information.BugTrackerApi.GetProjects(
                         new BugTrackerApi.Common.Params.ProjectsInformation()
                         {

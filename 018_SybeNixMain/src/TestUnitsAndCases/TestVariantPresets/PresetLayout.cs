@@ -227,7 +227,7 @@ internal static class PresetLayout
             // flush with the bottom edge. If the panel is too short, they can overlap the top
             // buttons.
             y = ClientSize.Height;
-            foreach (var button in _bottom.Reverse())
+            foreach (var button in _bottom.AsEnumerable().Reverse())
             {
                 var height = ButtonHeight(button);
                 y -= height;
@@ -382,7 +382,7 @@ internal static class PresetLayout
                 y += height + Gap;
             }
             y = ClientSize.Height;
-            foreach (var button in _bottom.Reverse())
+            foreach (var button in _bottom.AsEnumerable().Reverse())
             {
                 var height = ButtonHeight(button);
                 y -= height;
@@ -569,7 +569,7 @@ internal static class PresetLayout
         bottom.Padding = Padding.Empty;
         bottom.Rows.Add(new TablePanelRow(TablePanelEntityStyle.AutoSize, 1));
         var column = 1;
-        foreach (var button in buttons.Reverse())
+        foreach (var button in buttons.AsEnumerable().Reverse())
         {
             bottom.Columns.Add(new TablePanelColumn(TablePanelEntityStyle.AutoSize, 1));
             DialogTableLayout.AddCell(bottom, button, 0, column++, new Padding(6, 0, 0, 0));

@@ -9,6 +9,7 @@ using System.Windows.Forms;
 using ExtendedControlsLibrary.Specialized.MessageBox;
 
 using Ralvenor.VoyagerLibrary.Core.Common;
+using Ralvenor.VoyagerLibrary.Core.Logging;
 using Ralvenor.VoyagerLibrary.Core.Tools.Storage;
 using Ralvenor.VoyagerLibrary.Core.WinForms.Common;
 

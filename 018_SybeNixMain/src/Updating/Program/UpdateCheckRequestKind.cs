@@ -18,6 +18,11 @@ namespace SybeNix.Main.Updating.Program
         /// <summary>
         /// We tried to install something silently, and it fails, so we want to activate the manual download
         /// </summary>
-        AcceptedDownload
+        AcceptedDownload,
+
+        /// <summary>
+        /// The regular, automatic check: it sends the versions the user declined.
+        /// </summary>
+        Regular = Automatic
     }
 }

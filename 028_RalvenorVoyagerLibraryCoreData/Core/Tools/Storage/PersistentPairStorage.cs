@@ -135,6 +135,15 @@ namespace Ralvenor.VoyagerLibrary.Core.Tools.Storage
             }
         }
 
+        /// <summary>
+        /// Drops the values in memory and reads the file again, so that they are the file's.
+        /// </summary>
+        public void RefreshFromFile()
+        {
+            var fromFile = load();
+            lock (_sync) _values = fromFile;
+        }
+
         public virtual void Flush()
         {
             if (string.IsNullOrEmpty(FilePath)) return;

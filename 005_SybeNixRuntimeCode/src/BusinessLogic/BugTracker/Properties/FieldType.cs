@@ -26,6 +26,7 @@ namespace SybeNix.Runtime.Code.BusinessLogic.BugTracker.Properties
         [System.ComponentModel.Browsable(false)] Description = BugDescription,
         [System.ComponentModel.Browsable(false)] TextArea = BugDescription,
         [System.ComponentModel.Browsable(false)] MultilineText = BugDescription,
+        [System.ComponentModel.Browsable(false)] TextMultiline = BugDescription,
 
         #endregion
 
@@ -42,6 +43,7 @@ namespace SybeNix.Runtime.Code.BusinessLogic.BugTracker.Properties
         [LocalizableDescription("SR_FieldType_String", typeof(Resources))]
         String,
         [System.ComponentModel.Browsable(false)] Text = String,
+        [System.ComponentModel.Browsable(false)] TextSingleline = String,
 
         #endregion
 
@@ -51,6 +53,7 @@ namespace SybeNix.Runtime.Code.BusinessLogic.BugTracker.Properties
         DropDownList,
         [System.ComponentModel.Browsable(false)] List = DropDownList,
         [System.ComponentModel.Browsable(false)] ChoiceUserDefinedString = DropDownList,
+        [System.ComponentModel.Browsable(false)] ComboBox = DropDownList,
 
         #endregion
 
@@ -81,6 +84,13 @@ namespace SybeNix.Runtime.Code.BusinessLogic.BugTracker.Properties
 
         // Types of older trackers' fields, edited as text.
         [System.ComponentModel.Browsable(false)] Boolean,
-        [System.ComponentModel.Browsable(false)] Date
+        [System.ComponentModel.Browsable(false)] Date,
+
+        // Types of the desktop's bug-entering form: fixed texts, check boxes and a choice shown as radio buttons.
+        ReadOnlyText,
+        ReadOnlyTextMultiline,
+        WorkaroundCheckBox,
+        RadioButtons,
+        WorkTimeCheckBox
     }
 }

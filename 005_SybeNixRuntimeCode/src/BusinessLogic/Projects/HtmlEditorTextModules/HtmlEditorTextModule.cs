@@ -351,13 +351,13 @@ public sealed class HtmlEditorTextModuleController : DBObjectsManagerBase
   /// <returns>A collection containing all matching text modules.</returns>
   public HtmlEditorTextModuleCollection GetHtmlEditorTextModulesByCategory(TextModuleCategory category)
   {
-    // The category is compared as its integer value.
+    // The category is compared as its integer value; Any is the pattern that matches every category.
     return new HtmlEditorTextModuleCollection(LoadArrayFromTable<HtmlEditorTextModule>(
       Project.DataQuerier.ExecuteTable(@"SELECT *
 							FROM [HtmlEditorTextModules]
 							WHERE [Category] LIKE @Cat",
         Project.DataQuerier.CreateParameterCollection(
-          Project.DataQuerier.CreateParameter("@Cat", (int)category)
+          Project.DataQuerier.CreateParameter("@Cat", category == TextModuleCategory.Any ? "%" : (object)(int)category)
         ), new DataCacheInformation(new[]
         {
           "HtmlEditorTextModules"
