@@ -7,6 +7,7 @@ using SybeNix.Runtime.Code.AppHost;
 using SybeNix.Runtime.Code.BusinessLogic.Projects;
 using SybeNix.Runtime.Code.App;
 using SybeNix.Main.AppHost;
+using Ralvenor.VoyagerLibrary.Core.Logging;
 
 
 namespace SybeNix.Main.UriSchemeHandling;

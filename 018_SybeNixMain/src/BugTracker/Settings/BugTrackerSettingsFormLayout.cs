@@ -11,13 +11,13 @@ namespace SybeNix.Main.BugTracker.Settings
 {
     internal static class BugTrackerSettingsFormLayout
     {
-        internal static TablePanel Content(Control panel, string name, bool scroll = false)
+        internal static TablePanel Content(Control panel, string name, bool growContent = false)
         {
             panel.Dock = DockStyle.Fill;
             panel.Padding = Padding.Empty;
             panel.TabIndex = 0;
             Control surface = panel;
-            if (scroll)
+            if (growContent)
             {
                 XtraScrollableControl scrollable = new XtraScrollableControl();
                 scrollable.Name = name + "Scroll";
@@ -34,8 +34,8 @@ namespace SybeNix.Main.BugTracker.Settings
             {
                 UseSkinIndents = false,
                 Name = name,
-                Dock = scroll ? DockStyle.Top : DockStyle.Fill,
-                AutoSize = scroll,
+                Dock = growContent ? DockStyle.Top : DockStyle.Fill,
+                AutoSize = growContent,
                 AutoSizeMode = AutoSizeMode.GrowAndShrink,
                 Padding = Padding.Empty,
                 Margin = Padding.Empty
@@ -56,10 +56,12 @@ namespace SybeNix.Main.BugTracker.Settings
             DialogTableLayout.AddCell(table, control, row, 0, new Padding(0, 0, 0, bottom));
         }
 
-        /// <summary>A row with the given space below the control.</summary>
+        /// <summary>A row with the given space above the control.</summary>
         internal static void Row(TablePanel table, Control control, int topSpace)
         {
-            Row(table, control, false, topSpace);
+            int row = table.Rows.Count;
+            table.Rows.Add(new TablePanelRow(TablePanelEntityStyle.Absolute, 1));
+            DialogTableLayout.AddCell(table, control, row, 0, new Padding(0, topSpace, 0, 0));
         }
 
         /// <summary>
@@ -93,7 +95,7 @@ namespace SybeNix.Main.BugTracker.Settings
             table.Columns.Insert(0, new TablePanelColumn(TablePanelEntityStyle.Absolute, 1));
         }
 
-        internal static TablePanel ActionColumn(string name, SimpleButton[] top, SimpleButton[] bottom)
+        internal static TablePanel ActionColumn(string name, SimpleButton[] topButtons, SimpleButton[] bottomButtons)
         {
             TablePanel column = new TablePanel
             {
@@ -105,22 +107,22 @@ namespace SybeNix.Main.BugTracker.Settings
                 Margin = Padding.Empty
             };
             column.Columns.Add(new TablePanelColumn(TablePanelEntityStyle.Absolute, 1));
-            foreach (var current in top)
+            foreach (var current in topButtons)
             {
                 AddActionRow(column, current);
             }
             // This relative row takes the spare height, pushing the bottom buttons to the foot of
             // the column.
             column.Rows.Add(new TablePanelRow(TablePanelEntityStyle.Relative, 100));
-            foreach (var current in bottom)
+            foreach (var current in bottomButtons)
             {
                 AddActionRow(column, current);
             }
             // With no bottom buttons, nothing is changed. Otherwise the last button gets no
             // margin, so no gap follows it.
-            if (bottom.Length != 0)
+            if (bottomButtons.Length != 0)
             {
-                bottom[bottom.Length - 1].Margin = Padding.Empty;
+                bottomButtons[bottomButtons.Length - 1].Margin = Padding.Empty;
             }
             return column;
         }
@@ -171,14 +173,14 @@ namespace SybeNix.Main.BugTracker.Settings
             return panel;
         }
 
-        internal static void Finish<T>(T form, FormBottomPanel footer, SimpleButton primary, SimpleButton cancel, Size size, Size minimum) where T : Form
+        internal static void Finish<T>(T form, FormBottomPanel footer, SimpleButton primary, SimpleButton cancel, Size minimumClientSize, Size minimumFormSize) where T : Form
         {
             DialogTableLayout.AddFooter(form, footer, primary, cancel, true, typeof(T));
             form.FormBorderStyle = FormBorderStyle.Sizable;
             // The minimum is set before the client size, so a requested size below the minimum is
             // raised to it.
-            form.MinimumSize = form.LogicalToDeviceUnits(minimum);
-            form.ClientSize = form.LogicalToDeviceUnits(size);
+            form.MinimumSize = form.LogicalToDeviceUnits(minimumFormSize);
+            form.ClientSize = form.LogicalToDeviceUnits(minimumClientSize);
         }
 
         internal static void FollowVisibility(Control control)
