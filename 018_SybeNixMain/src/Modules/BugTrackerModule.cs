@@ -7,6 +7,7 @@ using Ralvenor.VoyagerLibrary.Core.Logging;
 using Ralvenor.VoyagerLibrary.Core.Tools.Text;
 using SybeNix.Main.AppHost;
 using SybeNix.Main.BugTracker.Settings;
+using PropertyGridProviderWrapper = SybeNix.Main.BugTracker.Settings.PropertyGridProviderWrapper;
 using SybeNix.Main.Properties;
 using SybeNix.Main.WebAccess;
 using SybeNix.Runtime.Code.BusinessLogic.BugTracker;
@@ -25,6 +26,7 @@ using SybeNix.Runtime.Code.BusinessLogic.TestUnitsAndCases.TestUnits;
 using SybeNix.Runtime.Code.BusinessLogic.UserManagement;
 
 namespace SybeNix.Main.Modules;
+using Project = SybeNix.Runtime.Code.BusinessLogic.Projects.Project;
 
 /// <summary>
 /// Connects project items to an external bug tracker, building property grid providers and text

@@ -9,13 +9,13 @@ using System.Windows.Forms;
 using ExtendedControlsLibrary.Specialized.MessageBox;
 
 using Ralvenor.VoyagerLibrary.Core.Common;
+using Ralvenor.VoyagerLibrary.Core.Logging;
 using Ralvenor.VoyagerLibrary.Core.Tools.Storage;
 using Ralvenor.VoyagerLibrary.Core.WinForms.Common;
 
 using SybeNix.AppVersion;
 using SybeNix.BackendRuntime;
 using SybeNix.Main.AppHost;
-using SybeNix.Main.Forms.MainForm;
 using SybeNix.Main.Licensing;
 using SybeNix.Main.Properties;
 using SybeNix.Main.UriSchemeHandling;

@@ -10,8 +10,6 @@ using ExtendedControlsLibrary.Skinning.CustomTabControl;
 using Ralvenor.VoyagerLibrary.Core.Common;
 using Ralvenor.VoyagerLibrary.Core.Logging;
 using Ralvenor.VoyagerLibrary.Core.WinForms.Common;
-using Ralvenor.VoyagerLibrary.Core.WinForms.Controls;
-using Ralvenor.VoyagerLibrary.Core.WinForms.ExtendedStatusBars;
 using SybeNix.Main.AppHost;
 using SybeNix.Main.CommandRouting;
 using SybeNix.Main.Helper.Base;
@@ -19,9 +17,7 @@ using SybeNix.Main.Helper.EmbeddedBrowser;
 using SybeNix.Main.Helper.Layout;
 using SybeNix.Main.Main.LeftTree.TreeItemHoldersNew;
 using SybeNix.Main.Main.RightArea.Dashboard.Common;
-using SybeNix.Main.Main.StatusBars.Navigate;
 using SybeNix.Main.ServerBackend;
-using SybeNix.RuntimeBase.Code.BusinessLogic.Execution;
 using SybeNix.RuntimeClientServerShared.CommunicationModels.MainDashboardCalculation;
 using SybeNix.Runtime.Code.BusinessLogic.Projects;
 using SybeNix.Runtime.Code.BusinessLogic.TestPlansAndRuns.CumulatedGrids;
@@ -31,6 +27,7 @@ using SybeNix.Main.Properties;
 
 namespace SybeNix.Main.Main.RightArea.Main
 {
+    using Project = SybeNix.Runtime.Code.BusinessLogic.Projects.Project;
     /// <summary>
     /// Right-hand area for the item selected in the project tree. It holds three tabs: the overview
     /// page and the details page, both rendered as HTML in embedded browsers, and the dashboard.

@@ -3,7 +3,6 @@ using System.Windows.Forms;
 using DevExpress.XtraBars;
 using SybeNix.Main.CommandRouting;
 using SybeNix.Main.Helper.ExtendedTree;
-using SybeNix.Main.GeneratedApiClient;
 using SybeNix.Main.Main.LeftTree.TreeImages;
 using SybeNix.Main.Main.LeftTree.TreeItemPopupMenus;
 using SybeNix.Main.Main.LeftTree.TreeItemPopupMenus.TestPlansAndRuns;
@@ -15,11 +14,11 @@ using SybeNix.Runtime.Code.BusinessLogic.TestPlansAndRuns.TestContainers;
 using SybeNix.Runtime.Code.BusinessLogic.TestPlansAndRuns.TestPlans;
 using SybeNix.Runtime.Code.BusinessLogic.TestPlansAndRuns.TreeControllers;
 using SybeNix.Runtime.Code.BusinessLogic.UserManagement;
-using SybeNix.Runtime.Code.Generic.DataStructures.Collection.Sorted;
 using SybeNix.RuntimeWindowsMain.Code.UI;
 
 namespace SybeNix.Main.Main.LeftTree.TreeItemHoldersNew.TestPlansAndRuns
 {
+  using Project = SybeNix.Runtime.Code.BusinessLogic.Projects.Project;
   /// <summary>
   /// Tree node for a test folder (TestContainer); hierarchy and order-position members forward to
   /// Item, so moving or reordering the node changes the stored container.
