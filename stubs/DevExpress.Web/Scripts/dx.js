@@ -302,7 +302,25 @@
         init: function () { var self = this; setInterval(function () { self.raise('Tick'); }, this.p.interval); }
     });
     type('Splitter', {});
-    type('Upload', {});
+    // The upload button posts the form with the file in the background, as the vendor's control does, so the page
+    // stays as it is; the control's client event tells the page when the file is there.
+    type('Upload', {
+        init: function () {
+            var self = this, button = this.el && this.el.querySelector('button');
+            if (button) button.addEventListener('click', function (event) { event.preventDefault(); self.Upload(); });
+        },
+        Upload: function () {
+            var self = this, form = document.forms[0], file = this.el.querySelector('input[type=file]');
+            dx.syncAll();
+            var request = new XMLHttpRequest();
+            request.open('POST', form.action, true);
+            request.onload = function () {
+                if (request.status === 200) file.value = '';
+                self.raise('FileUploadComplete', { isValid: request.status === 200 });
+            };
+            request.send(new FormData(form));
+        }
+    });
     type('Chart', {});
 
     dx.create = function (p) {

@@ -40,6 +40,7 @@ var performTests = {
                 TestCasePathLabel.SetText(data.TestCaseTitle);
                 performTests.update(data);
                 DisplayTestCaseCallbackPanel.PerformCallback('');
+                if (window.AttachmentsGridView) AttachmentsGridView.Refresh();
                 break;
             case c.Update:
                 performTests.update(data);
