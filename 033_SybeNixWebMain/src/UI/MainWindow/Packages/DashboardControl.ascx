@@ -21,7 +21,7 @@
 <asp:Localize ID="Localize8" runat="server" Text="" />
 <asp:Localize ID="Localize9" runat="server" Text="" />
 <asp:Localize ID="Localize10" runat="server" Text="" />
-<asp:Repeater ID="DashboardChartLegendRepeater" runat="server"><ItemTemplate><div><%# Container.DataItem %></div></ItemTemplate></asp:Repeater>
+<asp:Repeater ID="DashboardChartLegendRepeater" runat="server"><ItemTemplate><div><span style='display:inline-block;width:10px;height:10px;background-color:<%# System.Drawing.ColorTranslator.ToHtml((System.Drawing.Color)Eval("Color")) %>'></span> <%# HttpUtility.HtmlEncode(Eval("TestResultName")) %>: <%# Eval("Count") %> (<%# Eval("Percent") %>)</div></ItemTemplate></asp:Repeater>
 <table><tr id="ChartLegendSummary" runat="server"><td></td></tr></table>
 <asp:Localize ID="Localize11" runat="server" Text="" />
 <asp:Literal ID="ChartLegendSummaryTotalSummaryCountItemsControl" runat="server" />

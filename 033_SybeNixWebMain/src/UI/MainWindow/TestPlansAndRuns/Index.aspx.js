@@ -5,10 +5,11 @@ var testPlansAndRuns = {
         var row = document.querySelector('tr[data-key="' + nodeKey + '"] span[data-type]');
         if (!row) return;
         if (window.MainLoadingPanel) MainLoadingPanel.Show();
+        // The chart takes the panel's width and a third of it as height; the summary and legend go below it.
         var panel = DashboardCallbackPanel.GetMainElement().parentNode;
         DashboardCallbackPanel.PerformCallback(JSON.stringify({
             command: 'refresh', PackageId: nodeKey, TypeName: row.getAttribute('data-type'),
-            Width: panel.clientWidth + 'px', Height: panel.clientHeight + 'px'
+            Width: panel.clientWidth + 'px', Height: Math.round(panel.clientWidth / 3) + 'px'
         }));
     }
 };
