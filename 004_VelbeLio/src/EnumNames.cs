@@ -16,5 +16,9 @@ public static class AsynchronousModeNames
         public static AsynchronousMode Inline => AsynchronousMode.Synchronous;
         public static AsynchronousMode NowForeground => AsynchronousMode.Synchronous;
         public static AsynchronousMode Synchronously => AsynchronousMode.Synchronous;
+        public static AsynchronousMode Synchron => AsynchronousMode.Synchronous;
+        public static AsynchronousMode NotAsynchronous => AsynchronousMode.Synchronous;
+        public static AsynchronousMode TryRunSynchronous => AsynchronousMode.Synchronous;
+        public static AsynchronousMode Legacy => AsynchronousMode.Synchronous;
     }
 }

@@ -97,7 +97,35 @@ namespace VelbeLio
         /// </summary>
         Synchronous = 0,
         Asynchronous = 1,
-        Decide = 2
+        Decide = 2,
+
+        /// <summary>
+        /// The desktop client's further non-blocking modes: callers take every mode above
+        /// Synchronous and not above WaitUntilFinished as asynchronous, and the thread pool runs
+        /// them like Decide. The blocking names are the static aliases of Synchronous (EnumNames.cs).
+        /// </summary>
+        NonBlocking,
+        QueueOnSameThread,
+        AsyncForEverybody,
+        Background,
+        BackgroundCurrentThreadPool,
+        ThreadPool,
+        NormalAsync,
+        NormalPriority,
+        Automatic,
+        AutoDetect,
+        MayBeAsynchronous,
+        EnsureAsyncIfOnUiThread,
+        Asynchronous_NoExpandState,
+        Deferred,
+        FireAndForget,
+        AsyncItself,
+        AlwaysAsynchronous,
+        DifferentThreadNoProgressDialogSynchTreeNodeOperations,
+        DifferentThreadWithProgressDialogSynchTreeNodeOperations,
+
+        /// <summary>Asynchronous, with the caller waiting for the result: the last of the non-blocking modes.</summary>
+        WaitUntilFinished
     }
 
     public interface IOrderPosition

@@ -408,6 +408,33 @@ namespace DevExpress.XtraPrinting.Preview
 	/// <summary>Shows a document source; the stand-in has no print renderer and shows an empty page area.</summary>
 	public class DocumentViewer : BaseControl
 	{
+		private object _documentSource;
+
 		public void HideWaitIndicator() { }
+
+		/// <summary>
+		/// Setting a report creates its document (here: its PDF export, which binds its data); a failure goes to
+		/// OnCreateDocumentException and is thrown on unless that marks it handled.
+		/// </summary>
+		public object DocumentSource
+		{
+			get => _documentSource;
+			set
+			{
+				_documentSource = value;
+				if (value is DevExpress.XtraReports.UI.XtraReport report)
+				{
+					try { using var stream = new System.IO.MemoryStream(); report.ExportToPdf(stream); }
+					catch (Exception exception)
+					{
+						var args = new DevExpress.XtraPrinting.ExceptionEventArgs(exception);
+						OnCreateDocumentException(args);
+						if (!args.Handled) throw;
+					}
+				}
+			}
+		}
+
+		protected virtual void OnCreateDocumentException(DevExpress.XtraPrinting.ExceptionEventArgs args) { }
 	}
 }

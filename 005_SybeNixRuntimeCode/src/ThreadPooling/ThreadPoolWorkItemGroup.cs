@@ -174,6 +174,12 @@ namespace SybeNix.Runtime.Code.ThreadPooling
 
 		private static AsynchronousMode GetEffectiveAsynchronousMode(AsynchronousMode asynchronousMode)
 		{
+			// The desktop client's further non-blocking modes (up to WaitUntilFinished) go to the
+			// pool like Decide.
+			if (asynchronousMode > AsynchronousMode.Decide && asynchronousMode <= AsynchronousMode.WaitUntilFinished)
+			{
+				asynchronousMode = AsynchronousMode.ASYNCHRONOUS_IF_FOREGROUND_THREAD;
+			}
 			if (asynchronousMode != AsynchronousMode.ASYNCHRONOUS_IF_FOREGROUND_THREAD)
 			{
 				return asynchronousMode;

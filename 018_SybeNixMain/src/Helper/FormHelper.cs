@@ -39,6 +39,6 @@ public static class FormHelper
         ControlInvokeExtensions.InvokeOnUiThread(control, InvokeMode.BeginInvoke, action);
 
     /// <summary>Runs the action on the control's UI thread and waits until it is done.</summary>
-    public static void InvokeBlockingOnUiThread(this System.Windows.Forms.Control control, Action action) =>
-        ControlInvokeExtensions.InvokeOnUiThread(control, InvokeMode.Synchronous, action);
+    public static void InvokeBlockingOnUiThread(System.Windows.Forms.Control control, Action action) =>
+        control.InvokeBlockingOnUiThread(action);
 }

@@ -8,6 +8,8 @@ using SybeNix.Runtime.Code.BusinessLogic.Projects;
 
 namespace SybeNix.Main.Reporting
 {
+    using Project = SybeNix.Runtime.Code.BusinessLogic.Projects.Project;
+
     /// <summary>
     /// Runs report queries against the current project's database: VistaDB when the project says
     /// so, otherwise SQL Server.

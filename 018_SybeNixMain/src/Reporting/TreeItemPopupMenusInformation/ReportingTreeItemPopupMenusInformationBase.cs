@@ -17,7 +17,6 @@ using SybeNix.Runtime.Code.BusinessLogic.Base;
 using SybeNix.Runtime.Code.BusinessLogic.Hierarchy;
 using SybeNix.Runtime.Code.BusinessLogic.Permissions;
 using SybeNix.Runtime.Code.BusinessLogic.Reporting;
-using SybeNix.Runtime.Code.BusinessLogic.Tools;
 using SybeNix.RuntimeBase.Code.Collections;
 using SybeNix.RuntimeClientServerShared.CommunicationModels.MainHtmlRendering;
 using Ralvenor.VoyagerLibrary.Core.Common;
