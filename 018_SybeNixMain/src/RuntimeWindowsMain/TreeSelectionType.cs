@@ -22,4 +22,6 @@ public enum TreeSelectionType
     PlannedTestCase,
     ReqRoot,
     ReqChapter,
+    ReqFolder,
+    ReqDocument,
 }

@@ -258,7 +258,7 @@ public abstract class TreeItemHolderBase : IRenderScopeContextProvider, IUIComma
 
     public event WantAddItemDelegate WantAddItem;
 
-    protected bool CheckWantAddTih(DBObjectBase item, object userState)
+    protected bool CheckWantAddTih(DBObjectBase item, object userState = null)
     {
         WantAddItemDelegate wantAddItem = WantAddItem;
         // With no subscribers, every item is allowed.
@@ -426,7 +426,7 @@ public abstract class TreeItemHolderBase : IRenderScopeContextProvider, IUIComma
         return string.Compare(a.Text, b.Text, StringComparison.OrdinalIgnoreCase);
     }
 
-    internal virtual void UpdateNodeStateImage(object threadPoolManager, AsynchronousMode asynchronous)
+    internal virtual void UpdateNodeStateImage(object threadPoolManager, AsynchronousMode asynchronous = AsynchronousMode.WaitUntilFinished)
     {
         updateNodeStateImage(threadPoolManager, ConnectedNode, asynchronous);
     }
@@ -597,7 +597,7 @@ public abstract class TreeItemHolderBase : IRenderScopeContextProvider, IUIComma
         }
     }
 
-    public void UpdateToNode(AsynchronousMode asynchronous)
+    public void UpdateToNode(AsynchronousMode asynchronous = AsynchronousMode.WaitUntilFinished)
     {
         UpdateToNode(ThreadPoolManager.Instance, ConnectedNode, asynchronous);
     }
@@ -709,12 +709,12 @@ public abstract class TreeItemHolderBase : IRenderScopeContextProvider, IUIComma
         }
     }
 
-    public void IntelligentUpdateNodeNumbering(AsynchronousMode asynchronous)
+    public void IntelligentUpdateNodeNumbering(AsynchronousMode asynchronous = AsynchronousMode.WaitUntilFinished)
     {
         IntelligentUpdateNodeNumbering((TreeItemHolderBase)null, asynchronous);
     }
 
-    public void IntelligentUpdateNodeNumbering(IEnumerable<TreeItemHolderBase> sourceTih, AsynchronousMode asynchronous)
+    public void IntelligentUpdateNodeNumbering(IEnumerable<TreeItemHolderBase> sourceTih, AsynchronousMode asynchronous = AsynchronousMode.WaitUntilFinished)
     {
         if (sourceTih != null)
         {

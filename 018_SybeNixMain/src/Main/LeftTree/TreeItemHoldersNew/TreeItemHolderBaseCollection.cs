@@ -7,6 +7,7 @@ using SybeNix.Main.Helper.Progress;
 using SybeNix.Runtime.Code.BusinessLogic.Base;
 using SybeNix.Runtime.Code.BusinessLogic.Locking;
 using SybeNix.Runtime.Code.ThreadPooling;
+using VelbeLio;
 
 #pragma warning disable CS0436 // Type conflicts with imported type
 
