@@ -19,6 +19,19 @@ namespace SybeNix.Runtime.Code.BusinessLogic.TestPlansAndRuns.TestRuns;
 
 public static class MyWorkService
 {
+    /// <summary>
+    /// The MCP tool's form: notifications stand for the personal runs, and the review areas are
+    /// named by their source.
+    /// </summary>
+    public static MyWorkSnapshot Read(
+        Project project,
+        User? user,
+        bool? includeNotifications,
+        bool reviews,
+        bool testLibrary,
+        bool requirements) =>
+        Read(project, user, includeNotifications ?? true, reviews, testLibrary, requirements);
+
     public static MyWorkSnapshot Read(
         Project project,
         User? user,

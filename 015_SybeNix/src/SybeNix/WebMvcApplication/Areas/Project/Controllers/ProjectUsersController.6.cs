@@ -11,6 +11,7 @@ using SybeNix.Runtime.Code.BusinessLogic.BugTracker;
 using SybeNix.Runtime.Code.BusinessLogic.BugTracker.Settings.PropertyGridProvider;
 using SybeNix.Runtime.Code.BusinessLogic.Projects;
 using SybeNix.Runtime.Code.BusinessLogic.UserManagement;
+using SybeNix.WebMvcApplication.Areas.Client.Code.BusinessLogic.Database;
 using SybeNix.WebMvcApplication.Areas.Client.Code.BusinessLogic.Users;
 using SybeNix.WebMvcApplication.Areas.Project.Code.BusinessLogic.Modules;
 using SybeNix.WebMvcApplication.Areas.Project.Code.BusinessLogic.Projects;
@@ -18,9 +19,9 @@ using SybeNix.WebMvcApplication.Areas.Project.Code.BusinessLogic.UserManagement;
 using SybeNix.WebMvcApplication.Areas.Project.Code.Http;
 using SybeNix.WebMvcApplication.Areas.Project.ViewModelHelpers;
 using SybeNix.WebMvcApplication.Areas.Project.ViewModelHelpers.TestLibrary;
+using SybeNix.WebMvcApplication.Areas.Project.ViewModelHelpers.UserManagement;
 using SybeNix.WebMvcApplication.Areas.Project.ViewModels.TestLibrary;
 using SybeNix.WebMvcApplication.Areas.Project.ViewModels.UserManagement;
-using SybeNix.WebMvcApplication.Areas.Project.ViewModelHelpers.UserManagement;
 using SybeNix.WebMvcApplication.Localization;
 
 using DorbevanValue = BugTrackerApi.Common.Objects.DorbevanListItem;
@@ -76,7 +77,7 @@ namespace SybeNix.WebMvcApplication.Areas.Project.Controllers {
                                                        // user gets a non-blank new password. A newly
                                                        // created user has nothing earlier to sync with.
                                                        if(!createsNew && !string.IsNullOrWhiteSpace(request.NewPassword)) {
-                                                           WindowsClientUserManagementProcessor windowsClientUserManagementProcessor = new WindowsClientUserManagementProcessor(this.WindowsClientAuthenticationManager);
+                                                           WindowsClientUserManagementProcessor windowsClientUserManagementProcessor = new WindowsClientUserManagementProcessor(this.CurrentDatabase);
                                                            windowsClientUserManagementProcessor.SyncChangedLocalPassword(project, savedLocalUser);
                                                        }
                                                        // Group memberships, dynamic attributes and object

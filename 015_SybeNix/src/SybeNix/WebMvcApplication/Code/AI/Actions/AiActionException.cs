@@ -20,6 +20,8 @@ public sealed class AiActionException : Exception
     {
     }
 
+    /// <remarks>Preferred over the message form when the second argument is a bare null.</remarks>
+    [System.Runtime.CompilerServices.OverloadResolutionPriority(1)]
     public AiActionException(AiActionErrorCode code, Exception? innerException = null)
         : base(AiActionLocalization.Error(code), innerException)
         => Code = code;

@@ -105,6 +105,27 @@ public sealed class DemoAiBudgetScope : IDisposable
 		previous = Slot.Value;
 		Slot.Value = this;
 	}
+	/// <summary>
+	/// The budget scope of one account as a provider call carries it, not entered yet: the call
+	/// enters it with the profile it runs against.
+	/// </summary>
+	public DemoAiBudgetScope(string accountKey, string AccountKind, decimal MonthlyLimitUsd, decimal RunningAverageCostUsd,
+		string? expectedProjectReference, int expectedUserId)
+	{
+		AccountKey = accountKey;
+		this.AccountKind = AccountKind;
+		this.MonthlyLimitUsd = MonthlyLimitUsd;
+		this.RunningAverageCostUsd = RunningAverageCostUsd;
+		ExpectedProjectReference = expectedProjectReference;
+		ExpectedUserId = expectedUserId;
+		Profile = null!;
+		previous = Slot.Value;
+	}
+	public string AccountKind { get; } = string.Empty;
+	public decimal MonthlyLimitUsd { get; }
+	public decimal RunningAverageCostUsd { get; }
+	public string? ExpectedProjectReference { get; }
+	public int ExpectedUserId { get; }
 	public static DemoAiBudgetScope? Current
 	{
 		// A disposed scope still sitting in the slot is reported as null, so it can never

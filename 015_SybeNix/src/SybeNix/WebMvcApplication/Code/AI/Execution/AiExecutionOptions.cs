@@ -61,5 +61,13 @@ namespace SybeNix.WebMvcApplication.Code.AI.Execution
     /// Verhindert, dass einzelne Nutzer Worker oder Providergrenzen dominieren.
     /// </summary>
     public int MaximumConcurrentExecutionsPerUser { get; init; } = 1;
+
+    /// <summary>
+    /// The monthly demo budget of one account in USD and the running average cost of a demo
+    /// request, handed to the account's budget scope.
+    /// </summary>
+    public decimal DemoMonthlyLimitUsd { get; init; }
+
+    public decimal DemoRunningAverageCostUsd { get; init; }
   }
 }

@@ -13,7 +13,7 @@ namespace SybeNix.WebMvcApplication.Code.AI.Execution;
 /// Führt einmal übernommene, persistierte KI-Arbeit ohne vorhandene
 /// Websitzung aus.
 /// </summary>
-public sealed class AiExecutionProcessor
+public sealed partial class AiExecutionProcessor
 {
     private readonly IAiExecutionStore executionStore;
     private readonly IReadOnlyDictionary<AiProviderKind, IAiProviderAdapter> adapters;
@@ -77,21 +77,13 @@ public sealed class AiExecutionProcessor
 
             monitor = MonitorAsync(claim, providerCancellation, stateGate, stoppingToken);
             var secret = await ResolveSecretAsync(snapshot.Profile, providerCancellation.Token);
-            // Two versions of the provider call (resolving, budget scope, request): the first is written for
-            // a provider request that carries the configuration snapshot and the budget scope, which this
-            // server's adapters do not take; the second builds (README, "Left out of the build").
-#if SYBENIX_LEFT_OUT
             var messages = await contentResolver.ResolveAsync(claim.Execution, providerCancellation.Token);
-#else
-            var messages = await contentResolver.ResolveAsync(claim.Request, CreateContext(claim.Execution), claim.Execution.ExecutionId, providerCancellation.Token);
-#endif
             DemoAiBudgetScope? budgetScope = null;
             var budgetAccountKey = CreateDemoBudgetAccountKey(claim.Execution);
             // An empty key means the execution has no usable project or a user reference that is
             // not a positive integer; then no demo budget is enforced.
             if (budgetAccountKey.Length > 0)
             {
-#if SYBENIX_LEFT_OUT
                 budgetScope = new DemoAiBudgetScope(
                     budgetAccountKey,
                     AccountKind: "UserProject",
@@ -101,13 +93,7 @@ public sealed class AiExecutionProcessor
                     expectedUserId: int.Parse(
                         claim.Execution.UserReference,
                         System.Globalization.CultureInfo.InvariantCulture));
-#else
-                budgetScope = DemoAiBudgetScope.Enter(budgetAccountKey, snapshot.Profile);
-#endif
             }
-#if !SYBENIX_LEFT_OUT
-            using var budgetScopeLifetime = budgetScope;
-#endif
 
             if (!await WithStateGateAsync(
                     stateGate,
@@ -123,7 +109,6 @@ public sealed class AiExecutionProcessor
                 return;
             }
 
-#if SYBENIX_LEFT_OUT
             var request = new AiProviderRequest(
                 snapshot,
                 CreateContext(claim.Execution),
@@ -134,13 +119,6 @@ public sealed class AiExecutionProcessor
                 claim.Execution.ExecutionId.ToString("N"),
                 BudgetScope: budgetScope);
             var result = await adapter.ExecuteAsync(request, providerCancellation.Token);
-#else
-            var request = new AiProviderRequest { Request = claim.Request, Messages = messages };
-            var result = await adapter.ExecuteAsync(
-                request,
-                new AiResolvedProfile { Profile = snapshot.Profile, Secret = secret, ConfigurationVersion = snapshot.ConfigurationVersion.ToString("N") },
-                providerCancellation.Token);
-#endif
 
             var completedUtc = timeProvider.GetUtcNow().UtcDateTime;
             // Completion is stored with stoppingToken, not the provider token, so a lease loss or
@@ -398,7 +376,7 @@ public sealed class AiExecutionProcessor
         };
     }
 
-    private static AiRequestContext CreateContext(AiStoredExecution execution)
+    internal static AiRequestContext CreateContext(AiStoredExecution execution)
     {
         return new AiRequestContext
         {

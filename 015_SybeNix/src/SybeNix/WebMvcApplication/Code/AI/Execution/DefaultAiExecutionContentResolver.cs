@@ -21,6 +21,27 @@ namespace SybeNix.WebMvcApplication.Code.AI.Execution
       this.attachmentStore = attachmentStore;
       this.timeProvider = timeProvider;
     }
+
+    /// <summary>
+    /// With the execution store, a stored execution's request can be resolved by its id.
+    /// </summary>
+    public DefaultAiExecutionContentResolver(IAiExecutionAttachmentStore attachmentStore, System.TimeProvider timeProvider, IAiExecutionStore executionStore)
+      : this(attachmentStore, timeProvider)
+    {
+      this.executionStore = executionStore;
+    }
+
+    private readonly IAiExecutionStore? executionStore;
+
+    /// <inheritdoc/>
+    public async System.Threading.Tasks.Task<AiResolvedExecutionMessages> ResolveAsync(AiStoredExecution execution, System.Threading.CancellationToken cancellationToken)
+    {
+      ArgumentNullException.ThrowIfNull(execution, nameof(execution));
+      var request = (executionStore is null ? null : await executionStore.GetRequestAsync(execution.ExecutionId, cancellationToken))
+        ?? throw new InvalidOperationException("Der geschützte KI-Request fehlt.");
+      return new AiResolvedExecutionMessages(request,
+        await ResolveAsync(request, AiExecutionProcessor.CreateContext(execution), execution.ExecutionId, cancellationToken));
+    }
     /// <inheritdoc/>
     public async System.Threading.Tasks.Task<System.Collections.Generic.IReadOnlyList<AiProviderMessage>> ResolveAsync(AiExecutionRequestModel request, RuntimeWebMain.AI.AiRequestContext context, System.Guid executionId, System.Threading.CancellationToken cancellationToken)
     {

@@ -17,5 +17,11 @@ namespace SybeNix.WebMvcApplication.Code.AI.Execution
     {
         Task<IReadOnlyList<AiProviderMessage>> ResolveAsync(AiExecutionRequestModel request, AiRequestContext context, Guid executionId,
             CancellationToken cancellationToken);
+
+        /// <summary>
+        /// Resolves a claimed execution from its stored request, in the context the execution
+        /// was accepted in.
+        /// </summary>
+        Task<AiResolvedExecutionMessages> ResolveAsync(AiStoredExecution execution, CancellationToken cancellationToken);
     }
 }

@@ -13,6 +13,11 @@ namespace SybeNix.WebMvcApplication.Code.AI.Persistence
 
         public string ScenarioId { get; init; } = string.Empty;
 
+        /// <summary>
+        /// The kind of request is its scenario.
+        /// </summary>
+        public string RequestKind => ScenarioId;
+
         public string ProfileId { get; init; } = string.Empty;
 
         /// <summary>

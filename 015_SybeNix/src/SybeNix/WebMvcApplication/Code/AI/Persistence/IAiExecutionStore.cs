@@ -18,6 +18,10 @@ namespace SybeNix.WebMvcApplication.Code.AI.Persistence
         Task<AiExecutionSubmitResult> SubmitAsync(AiExecutionSubmission submission, CancellationToken cancellationToken);
         Task<AiStoredExecution?> GetAsync(Guid executionId, CancellationToken cancellationToken);
         /// <summary>
+        /// The stored request of an execution; null once its payload is gone.
+        /// </summary>
+        Task<AiExecutionRequestModel?> GetRequestAsync(Guid executionId, CancellationToken cancellationToken);
+        /// <summary>
         /// Returns null when nothing can be claimed; the lease runs leaseDuration from nowUtc.
         /// </summary>
         Task<AiExecutionClaim?> TryClaimNextAsync(string workerId, DateTime nowUtc, TimeSpan leaseDuration, CancellationToken cancellationToken);

@@ -398,6 +398,16 @@ namespace SybeNix.WebMvcApplication.Code.AI.Persistence
 			return Task.FromResult(Get(executionId));
 		}
 
+		public Task<AiExecutionRequestModel?> GetRequestAsync(Guid executionId, CancellationToken cancellationToken)
+		{
+			cancellationToken.ThrowIfCancellationRequested();
+			using var db = connectionFactory.CreateConnection();
+			var protectedRequest = db.QuerySingleOrDefault<string?>(
+				"SELECT [ProtectedRequest] FROM [AiExecutionPayloads] WHERE [ExecutionId] = @ExecutionId",
+				new { ExecutionId = executionId });
+			return Task.FromResult(Unprotect<AiExecutionRequestModel>(protectedRequest));
+		}
+
 		private AiStoredExecution GetRequired(Guid executionId)
 			=> Get(executionId) ?? throw new InvalidOperationException("Die gespeicherte KI-Ausführung wurde nicht gefunden.");
 

@@ -55,7 +55,7 @@ namespace SybeNix.WebMvcApplication.Areas.Mcp.Code.Services
 					// A missing receipt is reported as NotFound instead of serialising a null
 					// result.
 					return JObject.FromObject(ProjectStandardImportService.GetReceipt(access.Project, access.User,
-						ProjectStandardsApiContract.GuidValue(args, "operationId")) ?? throw new AiActionException(AiActionErrorCode.NotFound));
+						ProjectStandardsApiContract.GuidValue(args, "operationId")) ?? throw new AiActionException(AiActionErrorCode.NotFound, null));
 				});
 		private JObject StandardsLookup(McpAccessContext context, JObject args) =>
 			ProjectStandardsApiContract.Execute(() =>

@@ -45,7 +45,7 @@ public sealed partial class McpToolService
             case "garravio_capability_search": return CapabilitySearch(context, arguments);
             case "garravio_capability_get": return CapabilityGet(context, arguments);
             case "garravio_catalog_call": return CatalogCall(context, arguments);
-            case "garravio_entity_operation_coverage": return EntityOperationCoverage(arguments, includeAll: false);
+            case "garravio_entity_operation_coverage": return EntityOperationCoverage(arguments, includeUnsupported: false);
             case "garravio_usage_guide": return UsageGuide(context);
             case "garravio_acceptance_invitation_preview": return AcceptanceInvitationRead(context, arguments, true);
             case "garravio_acceptance_invitations_list": return AcceptanceInvitationRead(context, arguments, false);

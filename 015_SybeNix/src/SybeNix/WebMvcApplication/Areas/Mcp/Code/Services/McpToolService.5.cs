@@ -94,6 +94,12 @@ public sealed partial class McpToolService
         return EntityOperationCoverage(new JObject(), includeAll: true);
     }
 
+    /// <summary>
+    /// The tool's form: includeUnsupported is includeAll, every filtered entry in one page.
+    /// </summary>
+    private JObject EntityOperationCoverage(JObject arguments, bool? includeUnsupported) =>
+        EntityOperationCoverage(arguments, includeAll: includeUnsupported == true);
+
     private JObject EntityOperationCoverage(JObject arguments, bool includeAll = false)
     {
         IEnumerable<AiEntityOperationCoverageEntry> entries =

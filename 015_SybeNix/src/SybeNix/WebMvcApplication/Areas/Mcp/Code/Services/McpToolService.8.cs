@@ -118,10 +118,10 @@ public sealed partial class McpToolService
         return JObject.FromObject(MyWorkService.Read(
             access.Project,
             access.User,
-            includeRuns: true,
-            includeReviews: allowed.Reviews,
-            includeCaseReviews: allowed.TestLibrary,
-            includeRequirementReviews: allowed.Requirements));
+            includeNotifications: true,
+            reviews: allowed.Reviews,
+            testLibrary: allowed.TestLibrary,
+            requirements: allowed.Requirements));
     }
 
     private JObject ReadNotificationChannels(McpAccessContext context)
@@ -161,7 +161,7 @@ public sealed partial class McpToolService
                 // Marking one notification leaves MarkedCount null. MarkedCount holds a number
                 // only after an all-mark.
                 return JObject.FromObject(new NotificationReadReceipt(
-                    MarkedRead: true, UnreadCleared: id.HasValue ? null
+                    Changed: true, MarkedCount: id.HasValue ? null
                         : ProjectNotificationService.MarkAllRead(access.Project, access.User)));
             }
             var kindText = arguments.Value<string>("kind");

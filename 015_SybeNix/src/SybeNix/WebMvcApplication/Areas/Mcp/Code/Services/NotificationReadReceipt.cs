@@ -6,5 +6,15 @@ namespace SybeNix.WebMvcApplication.Areas.Mcp.Code.Services
     /// UnreadCleared is the number of unread rows cleared, or null when no
     /// count is available.
     /// </summary>
-    public sealed record NotificationReadReceipt(bool MarkedRead, int? UnreadCleared);
+    public sealed record NotificationReadReceipt(bool MarkedRead, int? UnreadCleared)
+    {
+        /// <summary>
+        /// The names the MCP tool writes the receipt with: Changed is MarkedRead, MarkedCount is
+        /// UnreadCleared.
+        /// </summary>
+        public NotificationReadReceipt(bool Changed, long? MarkedCount)
+            : this(Changed, (int?)MarkedCount)
+        {
+        }
+    }
 }

@@ -1,3 +1,4 @@
+using SybeNix.WebMvcApplication.Areas.Client.Code.BusinessLogic.Database;
 using Dapper;
 using Microsoft.Data.Sqlite;
 using System.Globalization;
@@ -14,6 +15,14 @@ namespace SybeNix.WebMvcApplication.Areas.Project.Code.BusinessLogic.UserManagem
 /// </summary>
 public sealed class WindowsClientLicensingProcessor(Func<SqliteConnection> database)
 {
+    /// <summary>
+    /// Counts the users of the controller's current database.
+    /// </summary>
+    public WindowsClientLicensingProcessor(WindowsClientDatabase database)
+        : this(database.GetConnection)
+    {
+    }
+
     private const string CountActiveUsersSql = "SELECT COUNT(*) FROM [Users] WHERE [IsActive] = 1";
 
     public int GetMaxUsableLicenseCount() => ReadMaxUsableLicenseCount();

@@ -1,3 +1,4 @@
+using SybeNix.WebMvcApplication.Areas.Client.Code.BusinessLogic.Database;
 using RuntimeWebMain.Services;
 using SybeNix.Runtime.Code.BusinessLogic.UserManagement;
 using SybeNix.WebMvcApplication.Areas.Client.Code.BusinessLogic.AppHostNew;
@@ -13,6 +14,14 @@ using Project = SybeNix.Runtime.Code.BusinessLogic.Projects.Project;
 /// </summary>
 public sealed class WindowsClientUserManagementProcessor(IAppManager appManager)
 {
+    /// <summary>
+    /// Works on the server that the controller's current database belongs to.
+    /// </summary>
+    public WindowsClientUserManagementProcessor(WindowsClientDatabase database)
+        : this(database.AppManager)
+    {
+    }
+
     /// <summary>
     /// Hands the changed password on to the user with the same login in every other available
     /// project; the user model refuses unrelated users and stale revisions itself. A project
