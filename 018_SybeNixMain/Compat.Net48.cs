@@ -140,6 +140,12 @@ namespace SybeNix.Main
                 Regex.Match(exception.Message, @"\b([1-5]\d\d) \(") is { Success: true } match ? (HttpStatusCode)int.Parse(match.Groups[1].Value) : null;
         }
 
+        extension<TKey, TValue>(Dictionary<TKey, TValue> dictionary)
+        {
+            public TValue GetValueOrDefault(TKey key, TValue defaultValue = default) =>
+                dictionary.TryGetValue(key, out TValue value) ? value : defaultValue;
+        }
+
         extension(HttpClient client)
         {
             public HttpResponseMessage Send(HttpRequestMessage request) => Task.Run(() => client.SendAsync(request)).GetAwaiter().GetResult();

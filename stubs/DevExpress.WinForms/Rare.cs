@@ -116,14 +116,7 @@ namespace DevExpress.XtraCharts
 		public ResolveOverlappingMode ResolveOverlappingMode { get; set; }
 	}
 
-	public class SeriesPoint
-	{
-		public SeriesPoint(object argument, double[] values) { Argument = argument; Values = values; }
-		public object Argument { get; }
-		public double[] Values { get; }
-		public object Tag { get; set; }
-		public Color Color { get; set; }
-	}
+	// SeriesPoint: the reports stand-in's (DevExpress.XtraReports), one type for charts and reports.
 
 	public class SeriesViewBase { }
 	public class PieSeriesView : SeriesViewBase
@@ -156,6 +149,12 @@ namespace DevExpress.XtraCharts
 		public string Name { get; }
 		public List<Color> Colors { get; } = new List<Color>();
 		public void Add(Color color) => Colors.Add(color);
+		public void Add(PaletteEntry entry) => Colors.Add(entry.Color);
+	}
+	public class PaletteEntry
+	{
+		public PaletteEntry(Color color) { Color = color; }
+		public Color Color { get; }
 	}
 	public class PaletteRepository : Dictionary<string, Palette>
 	{

@@ -35,8 +35,13 @@ namespace SybeNix.Runtime.Code.AppHost
         #region ShowProjectOpenForm
 
         [LocalizableDescription("SR_StartupBehaviour_ShowProjectOpenForm", typeof(Resources))]
-        ShowProjectOpenForm
-
+        ShowProjectOpenForm,
         #endregion
+
+        // The names the main window's start switches over; hidden from lists of the options.
+        [System.ComponentModel.Browsable(false)]
+        StartupCenter = ShowStartupCenter,
+        [System.ComponentModel.Browsable(false)]
+        ShowOpenDialog = ShowProjectOpenForm
     }
 }

@@ -26,6 +26,10 @@ using TestRunContentFilter = SybeNix.Runtime.Code.BusinessLogic.TestPlansAndRuns
 using SearchIn = SybeNix.Runtime.Code.BusinessLogic.Search.SearchIn;
 using ReviewItemState = SybeNix.Runtime.Code.BusinessLogic.Reviews.ReviewItemState;
 using HtmlExcerptOptions = SybeNix.Runtime.Code.Sys.HtmlExcerptOptions;
+using HierarchyRootType = SybeNix.Runtime.Code.BusinessLogic.Hierarchy.HierarchyRootType;
+using ThreadQueueWorkItemPriority = SybeNix.Runtime.Code.ThreadPooling.ThreadQueueWorkItemPriority;
+using StartupBehaviour = SybeNix.Runtime.Code.AppHost.StartupBehaviour;
+using ProjectPasswordMigrationStatus = SybeNix.Runtime.Code.BusinessLogic.Projects.Compatibility.ProjectPasswordMigrationStatus;
 
 public static class AttributeMaterializationNames
 {
@@ -38,6 +42,7 @@ public static class AttributeMaterializationNames
         public static AttributeMaterialization WithoutAttributes => AttributeMaterialization.Leave;
         public static AttributeMaterialization CopyValue => AttributeMaterialization.Expand;
         public static AttributeMaterialization CreateObjects => AttributeMaterialization.Expand;
+        public static AttributeMaterialization KeySurrogate => AttributeMaterialization.Expand;
     }
 }
 
@@ -94,6 +99,7 @@ public static class ChildCheckModeNames
         public static ChildCheckMode CheckFullTree => ChildCheckMode.Deep;
         public static ChildCheckMode DeniedByParent => ChildCheckMode.Deep;
         public static ChildCheckMode SemanticChild => ChildCheckMode.Shallow;
+        public static ChildCheckMode Ignore => ChildCheckMode.Shallow;
     }
 }
 
@@ -106,6 +112,17 @@ public static class DashboardUsageNames
         public static DashboardUsage DisableDashboard => DashboardUsage.ShowNoDashboard;
         public static DashboardUsage CumulatedAndAllPlans => DashboardUsage.ShowFullDashboard;
         public static DashboardUsage CumulatedAndPerformedPlans => DashboardUsage.ShowSimpleDashboard;
+        public static DashboardUsage Off => DashboardUsage.ShowNoDashboard;
+        public static DashboardUsage HideDashboard => DashboardUsage.ShowNoDashboard;
+        public static DashboardUsage DontShow => DashboardUsage.ShowNoDashboard;
+        public static DashboardUsage Invalid => DashboardUsage.Default;
+        public static DashboardUsage Undefined => DashboardUsage.Default;
+        public static DashboardUsage Unknown => DashboardUsage.Default;
+        public static DashboardUsage All => DashboardUsage.ShowFullDashboard;
+        public static DashboardUsage Show => DashboardUsage.ShowFullDashboard;
+        public static DashboardUsage Summary => DashboardUsage.ShowFullDashboard;
+        public static DashboardUsage DashboardAndHtml => DashboardUsage.ShowFullDashboard;
+        public static DashboardUsage FillAndConfigureWorkbook => DashboardUsage.ShowFullDashboard;
     }
 }
 
@@ -286,6 +303,7 @@ public static class ReviewItemStateNames
     {
         public static ReviewItemState IN_WORK => ReviewItemState.Editing;
         public static ReviewItemState IN_ACCEPTANCE => ReviewItemState.ForReview;
+        public static ReviewItemState ReadyForEdit => ReviewItemState.ForReview;
     }
 }
 
@@ -294,5 +312,40 @@ public static class HtmlExcerptOptionsNames
     extension(HtmlExcerptOptions)
     {
         public static HtmlExcerptOptions ConvertNewLinesToWhitespaceFirst => HtmlExcerptOptions.ReplaceLineBreaks;
+    }
+}
+
+public static class HierarchyRootTypeNames
+{
+    extension(HierarchyRootType)
+    {
+        public static HierarchyRootType None => HierarchyRootType.TestCaseLibrary;
+        public static HierarchyRootType Application => HierarchyRootType.TestPlanSection;
+        public static HierarchyRootType Project => HierarchyRootType.TestPlanSection;
+        public static HierarchyRootType ProjectFileTree => HierarchyRootType.TestPlanSection;
+    }
+}
+
+public static class ThreadQueueWorkItemPriorityNames
+{
+    extension(ThreadQueueWorkItemPriority)
+    {
+        public static ThreadQueueWorkItemPriority Low => ThreadQueueWorkItemPriority.BelowNormal;
+    }
+}
+
+public static class StartupBehaviourNames
+{
+    extension(StartupBehaviour)
+    {
+        public static StartupBehaviour OpenLastProject => StartupBehaviour.LoadLastProject;
+    }
+}
+
+public static class ProjectPasswordMigrationStatusNames
+{
+    extension(ProjectPasswordMigrationStatus)
+    {
+        public static ProjectPasswordMigrationStatus NoActionRequired => ProjectPasswordMigrationStatus.Protected;
     }
 }

@@ -9,6 +9,10 @@ namespace SybeNix.Main.CommandRouting
         /// <summary>
         /// Passes the command on to the next target.
         /// </summary>
-        ContinueRouting
+        ContinueRouting,
+        /// <summary>
+        /// The target executed the command: as <see cref="WasProcessed"/>.
+        /// </summary>
+        CommandExecuted = WasProcessed
     }
 }

@@ -17,6 +17,17 @@ namespace SybeNix.Runtime.Code.BusinessLogic.Projects
         [LocalizableDescription("SR_DashboardUsage_ShowFullDashboard", typeof(Resources))]
         ShowFullDashboard = 2,
         [LocalizableDescription("SR_DashboardUsage_ShowSimpleDashboard", typeof(Resources))]
-        ShowSimpleDashboard = 3
+        ShowSimpleDashboard = 3,
+
+        // The names the desktop client's tree switches over; hidden from lists of the settings.
+        [Browsable(false)]
+        None = ShowNoDashboard,
+        [Browsable(false)]
+        FullDashboard = ShowFullDashboard,
+        [Browsable(false)]
+        SimplestDashboard = ShowSimpleDashboard,
+        /// <summary>Shows no dashboard, as <see cref="None"/>.</summary>
+        [Browsable(false)]
+        ExecutablesInPlan = 4
     }
 }

@@ -18,6 +18,7 @@ namespace SybeNix.Runtime.Code.BusinessLogic.UserManagement
             public static UserRole TechnologyLead => UserRole.Administrator;
             public static UserRole ProjectRead => UserRole.ReadOnlyAdministrator;
             public static UserRole Manager => UserRole.ProjectManager;
+            public static UserRole ProjectMaster => UserRole.ProjectManager;
             public static UserRole ProjectManagerRole => UserRole.ProjectManager;
             public static UserRole Project_Manager => UserRole.ProjectManager;
             public static UserRole ProjectOwner => UserRole.ProjectManager;

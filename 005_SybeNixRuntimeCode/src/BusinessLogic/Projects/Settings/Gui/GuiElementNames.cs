@@ -26,6 +26,24 @@ namespace SybeNix.Runtime.Code.BusinessLogic.Projects.Settings.Gui
             public static GuiElement GuiMenuItemSendProjectMessage => GuiElement.SendEMail;
             public static GuiElement GuiMenuItemWebAccess => GuiElement.InviteToWebAccess;
             public static GuiElement Reports => GuiElement.ReportMail;
+            public static GuiElement OpenProjectInWebUi => GuiElement.OpenProjectInWeb;
+            public static GuiElement OpenProject => GuiElement.OpenFile;
+            public static GuiElement CreateNewProject => GuiElement.NewProject;
+            public static GuiElement Find => GuiElement.Search;
+            public static GuiElement UserTools => GuiElement.Tools;
+            public static GuiElement OnlineManual => GuiElement.Manual;
+            public static GuiElement ProjectSettings => GuiElement.GlobalSettings;
+            public static GuiElement PersonalProjectSettings => GuiElement.UserSettings;
+            public static GuiElement InviteToWeb => GuiElement.InviteToWebAccess;
+            public static GuiElement Options => GuiElement.ProgramOptions;
+            public static GuiElement StartupCenter => GuiElement.StartCenter;
+            public static GuiElement LicensesToA => GuiElement.Licensing;
+            public static GuiElement VersionInfo => GuiElement.AboutInfo;
+            public static GuiElement MainPageRibbonStart => GuiElement.StartTab;
+            public static GuiElement MainPageRibbonManage => GuiElement.ManageTab;
+            public static GuiElement MainPageRibbonHelp => GuiElement.HelpTab;
+            public static GuiElement ProjectBackup => GuiElement.CreateBackup;
+            public static GuiElement CannedExternalTools => GuiElement.EditCannedExternalTools;
         }
     }
 }
