@@ -9,5 +9,6 @@ public static class BugTrackerTypeNames
     {
         public static BugTrackerType TFS => BugTrackerType.AzureDevOps;
         public static BugTrackerType AzureDevOpsConnector => BugTrackerType.AzureDevOps;
+        public static BugTrackerType JiraCloud => BugTrackerType.JiraRest;
     }
 }

@@ -388,12 +388,13 @@ namespace DevExpress.XtraBars
 		public void ShowPopup(BarManager manager, Point screenPoint)
 		{
 			var e = new CancelEventArgs();
-			BeforePopup?.Invoke(this, e);
+			OnBeforePopup(e);
 			if (e.Cancel) return;
 			shown?.Dispose();
 			shown = BuildMenu();
 			shown.Show(screenPoint);
 		}
+		protected virtual void OnBeforePopup(CancelEventArgs e) => BeforePopup?.Invoke(this, e);
 		public void Show(Control control, Point location) => ShowPopup(control.PointToScreen(location));
 		public void HidePopup() => shown?.Close();
 		void IDXDropDownControl.Hide() => HidePopup();

@@ -78,6 +78,7 @@ public static class AllowedObjectPermissionsNames
         public static AllowedObjectPermissions DoEdit => AllowedObjectPermissions.FullAccess;
         public static AllowedObjectPermissions DoView => AllowedObjectPermissions.Read;
         public static AllowedObjectPermissions ReadAndEdit => AllowedObjectPermissions.FullAccess;
+        public static AllowedObjectPermissions Use_Write => AllowedObjectPermissions.FullAccess;
     }
 }
 
@@ -323,6 +324,10 @@ public static class HierarchyRootTypeNames
         public static HierarchyRootType Application => HierarchyRootType.TestPlanSection;
         public static HierarchyRootType Project => HierarchyRootType.TestPlanSection;
         public static HierarchyRootType ProjectFileTree => HierarchyRootType.TestPlanSection;
+        public static HierarchyRootType TestPlan => HierarchyRootType.TestPlanSection;
+        public static HierarchyRootType Plan => HierarchyRootType.TestPlanSection;
+        public static HierarchyRootType NonRootElement => HierarchyRootType.TestCaseLibrary;
+        public static HierarchyRootType AbsoluteRoot => HierarchyRootType.TestCaseLibrary;
     }
 }
 
@@ -347,5 +352,14 @@ public static class ProjectPasswordMigrationStatusNames
     extension(ProjectPasswordMigrationStatus)
     {
         public static ProjectPasswordMigrationStatus NoActionRequired => ProjectPasswordMigrationStatus.Protected;
+    }
+}
+
+public static class TestVariantNameGetModeNames
+{
+    extension(SybeNix.Runtime.Code.BusinessLogic.Projects.Settings.ProjectSettings.TestVariantNameGetMode)
+    {
+        public static SybeNix.Runtime.Code.BusinessLogic.Projects.Settings.ProjectSettings.TestVariantNameGetMode FromAttiributeOrDefaultName =>
+            SybeNix.Runtime.Code.BusinessLogic.Projects.Settings.ProjectSettings.TestVariantNameGetMode.Default;
     }
 }

@@ -20,6 +20,7 @@ public enum TreeSelectionType
     TestEnvironment,
     PlannedTestUnit,
     PlannedTestCase,
+    PlannedTestCaseVariant,
     ReqRoot,
     ReqChapter,
     ReqFolder,

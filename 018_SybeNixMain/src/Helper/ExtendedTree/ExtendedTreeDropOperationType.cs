@@ -13,6 +13,14 @@ namespace SybeNix.Main.Helper.ExtendedTree
         /// <summary>
         /// Places the node directly after the target, at the same level.
         /// </summary>
-        ReorderAsSiblingAfter
+        ReorderAsSiblingAfter,
+
+        // The names the tree item holders use.
+        Append = MoveIntoAsChild,
+        Before = ReorderAsSiblingBefore,
+        After = ReorderAsSiblingAfter,
+        DropBefore = ReorderAsSiblingBefore,
+        DropAfter = ReorderAsSiblingAfter,
+        ShiftItems = ReorderAsSiblingBefore
     }
 }

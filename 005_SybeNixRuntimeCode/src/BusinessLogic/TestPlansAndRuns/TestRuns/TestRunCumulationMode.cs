@@ -36,6 +36,13 @@ namespace SybeNix.Runtime.Code.BusinessLogic.TestPlansAndRuns.TestRuns
 		[Browsable(false)]
 		Single = Latest,
 		[Browsable(false)]
-		None = -1
+		None = -1,
+
+		// The names the desktop client's tree switches over; hidden from lists of the settings.
+		[Browsable(false)] DoNotCumulateTestRuns = LatestFinished,
+		[Browsable(false)] ShowLatestAndUnfinishedTestRunOnly = Latest,
+		[Browsable(false)] ShowAllExceptUnfinished = AllFinished,
+		[Browsable(false)] ShowAllTestRuns = All,
+		[Browsable(false)] ShowAllFinishedTestRunsAndLatestAlways = AllAllowDuplicates
 	}
 }

@@ -29,6 +29,10 @@ namespace SybeNix.Runtime.Code.BusinessLogic.TestPlansAndRuns.TestRuns
 		[Browsable(false)] InProgress = Running,
 
 		[LocalizableDescription("SR_TestRunState_Finished", typeof(Resources))]
-		Finished = 2
+		Finished = 2,
+
+		// The name the desktop client's tree switches over.
+		[System.ComponentModel.Browsable(false)]
+		Prepared = Unstarted
 	}
 }

@@ -44,6 +44,7 @@ namespace SybeNix.Runtime.Code.BusinessLogic.Projects.Settings.Gui
             public static GuiElement MainPageRibbonHelp => GuiElement.HelpTab;
             public static GuiElement ProjectBackup => GuiElement.CreateBackup;
             public static GuiElement CannedExternalTools => GuiElement.EditCannedExternalTools;
+            public static GuiElement MailSendButton => GuiElement.SendEMail;
         }
     }
 }

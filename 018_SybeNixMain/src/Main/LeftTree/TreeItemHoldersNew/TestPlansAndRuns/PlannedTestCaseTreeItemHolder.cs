@@ -1,6 +1,7 @@
 using System;
 using System.Windows.Forms;
 using VelbeLio;
+using SybeNix.Main.Main.LeftTree.TreeItemPopupMenus;
 using SybeNix.Main.AppHost;
 using SybeNix.Main.CommandRouting;
 using SybeNix.Main.Helper.ExtendedTree;

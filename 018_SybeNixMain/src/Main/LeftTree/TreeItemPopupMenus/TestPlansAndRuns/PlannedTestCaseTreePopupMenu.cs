@@ -22,7 +22,7 @@ namespace SybeNix.Main.Main.LeftTree.TreeItemPopupMenus.TestPlansAndRuns
     /// Right-click menu for a planned test case node; item enabled states are recomputed from the
     /// current project and user each time UpdateUI runs.
     /// </summary>
-    public class PlannedTestCaseTreePopupMenu : SybeNix.Main.Main.LeftTree.TreeItemHoldersNew.TreeItemHolderBasePopupMenu
+    public class PlannedTestCaseTreePopupMenu : SybeNix.Main.Main.LeftTree.TreeItemPopupMenus.TreeItemHolderBasePopupMenu
     {
 
         public PlannedTestCaseTreePopupMenu(BarManager manager, SybeNix.Main.Main.LeftTree.TreeItemHoldersNew.TreeItemHolderBase owner)

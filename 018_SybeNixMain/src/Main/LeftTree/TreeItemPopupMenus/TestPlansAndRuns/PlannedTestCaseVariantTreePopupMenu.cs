@@ -14,7 +14,7 @@ namespace SybeNix.Main.Main.LeftTree.TreeItemPopupMenus.TestPlansAndRuns
     /// Right-click menu for a variant node of a planned test case, offering only edit, continue,
     /// reporting and refresh.
     /// </summary>
-    public class PlannedTestCaseVariantTreePopupMenu : SybeNix.Main.Main.LeftTree.TreeItemHoldersNew.TreeItemHolderBasePopupMenu
+    public class PlannedTestCaseVariantTreePopupMenu : SybeNix.Main.Main.LeftTree.TreeItemPopupMenus.TreeItemHolderBasePopupMenu
     {
 
         public PlannedTestCaseVariantTreePopupMenu(BarManager manager, SybeNix.Main.Main.LeftTree.TreeItemHoldersNew.TreeItemHolderBase owner)
