@@ -19,6 +19,9 @@ public sealed partial class MainHost
     public static Form GetIntelligentActiveForm() =>
         Form.ActiveForm ?? Application.OpenForms.Cast<Form>().LastOrDefault(f => f.Visible) ?? Current?.MainForm;
 
+    /// <summary>The given owner when it is a form, else <see cref="GetIntelligentActiveForm()"/>.</summary>
+    public static Form GetIntelligentActiveForm(IWin32Window owner) => owner as Form ?? GetIntelligentActiveForm();
+
     /// <summary>Closes the main window and starts the program again with the same command line.</summary>
     public void Restart()
     {

@@ -24,6 +24,7 @@ using SybeNix.Runtime.Code.BusinessLogic.TestPlansAndRuns.CumulatedGrids;
 using SybeNix.Runtime.Code.ThreadPooling;
 using SybeNix.RuntimeWindowsMain.Code.UI;
 using SybeNix.Main.Properties;
+using Timer = System.Windows.Forms.Timer;
 
 namespace SybeNix.Main.Main.RightArea.Main
 {

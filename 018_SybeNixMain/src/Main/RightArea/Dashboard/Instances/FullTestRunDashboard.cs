@@ -37,6 +37,7 @@ using SybeNix.Main.Main.RightArea.Dashboard.Common;
 using Ralvenor.VoyagerLibrary.Core.Tools;
 using Ralvenor.VoyagerLibrary.Core.Tools.Storage;
 using SybeNix.Main.Properties;
+using Padding = System.Windows.Forms.Padding;
 using SybeNix.Main.Print;
 using SybeNix.Main.TestPlansAndRuns.PlannedTestCases.ForWizard;
 using SybeNix.Runtime.Code.BusinessLogic.Base;
