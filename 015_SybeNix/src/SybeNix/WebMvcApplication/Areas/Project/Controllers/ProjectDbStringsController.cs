@@ -106,9 +106,9 @@ namespace SybeNix.WebMvcApplication.Areas.Project.Controllers
 
                 return Json(new
                 {
-                    success = true,
-                    message = WebUiRes.UiDatabaseStringsSaved_Manual,
-                    model = CreateModel(project, user)
+                    IsSuccess = true,
+                    Message = WebUiRes.UiDatabaseStringsSaved_Manual,
+                    Model = CreateModel(project, user)
                 });
             });
         }
@@ -138,9 +138,9 @@ namespace SybeNix.WebMvcApplication.Areas.Project.Controllers
 
                 return Json(new
                 {
-                    success = true,
-                    message = WebUiRes.UiDatabaseStringsRefreshed_Manual,
-                    model = CreateModel(project, user)
+                    IsSuccess = true,
+                    Message = WebUiRes.UiDatabaseStringsRefreshed_Manual,
+                    Model = CreateModel(project, user)
                 });
             });
         }
@@ -213,12 +213,12 @@ namespace SybeNix.WebMvcApplication.Areas.Project.Controllers
 
         private IActionResult JsonError(string message)
         {
-            return Json(new { success = false, message });
+            return Json(new { IsSuccess = false, Message = message });
         }
 
         private IActionResult JsonForbidden()
         {
-            return StatusCode(403, new { success = false, message = WebUiRes.UiYouDoNotHaveSufficientPermissionsForThis_D8B79F6C });
+            return StatusCode(403, new { IsSuccess = false, Message = WebUiRes.UiYouDoNotHaveSufficientPermissionsForThis_D8B79F6C });
         }
     }
 }

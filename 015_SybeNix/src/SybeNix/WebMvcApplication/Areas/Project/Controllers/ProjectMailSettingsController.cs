@@ -83,7 +83,7 @@ namespace SybeNix.WebMvcApplication.Areas.Project.Controllers
         }
 
         /// <summary>
-        /// Failures are returned as JSON with success false. Only a permission failure uses status
+        /// Failures are returned as JSON with IsSuccess false. Only a permission failure uses status
         /// 403; validation errors still return an OK status with a message.
         /// </summary>
         [HttpPost("save")]
@@ -205,8 +205,8 @@ namespace SybeNix.WebMvcApplication.Areas.Project.Controllers
                 // values, including normalised port and trimmed text.
                 return Json(new
                 {
-                    success = true,
-                    message = WebUiRes.UiMailSettingsSaved_Manual,
+                    IsSuccess = true,
+                    Message = WebUiRes.UiMailSettingsSaved_Manual,
                     Model = CreateModel(project, currentUser)
                 });
             });
@@ -239,8 +239,8 @@ namespace SybeNix.WebMvcApplication.Areas.Project.Controllers
 
                 return Json(new
                 {
-                    success = true,
-                    message = WebUiRes.UiMailSettingsRefreshed_Manual,
+                    IsSuccess = true,
+                    Message = WebUiRes.UiMailSettingsRefreshed_Manual,
                     Model = CreateModel(project, currentUser)
                 });
             });
@@ -345,15 +345,15 @@ namespace SybeNix.WebMvcApplication.Areas.Project.Controllers
         }
 
         /// <summary>
-        /// The anonymous payload keeps the success and message shape that the client reads from
+        /// The anonymous payload keeps the IsSuccess and Message shape that the client reads from
         /// every response.
         /// </summary>
         private IActionResult JsonError(string message)
         {
             return Json(new
             {
-                success = false,
-                message
+                IsSuccess = false,
+                Message = message
             });
         }
 
@@ -361,8 +361,8 @@ namespace SybeNix.WebMvcApplication.Areas.Project.Controllers
         {
             return StatusCode(403, new
             {
-                success = false,
-                message = WebUiRes.UiYouDoNotHaveSufficientPermissionsForThis_D8B79F6C
+                IsSuccess = false,
+                Message = WebUiRes.UiYouDoNotHaveSufficientPermissionsForThis_D8B79F6C
             });
         }
     }
