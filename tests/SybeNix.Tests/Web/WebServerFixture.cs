@@ -29,6 +29,7 @@ public sealed partial class WebServerFixture : IDisposable
         Environment.SetEnvironmentVariable("Settings__alternativeProjectsFolderPath", Projects.FullName);
         Environment.SetEnvironmentVariable("Settings__adminDatabaseFolderPath", Data.CreateSubdirectory("Admin").FullName);
         Environment.SetEnvironmentVariable("Settings__alternativeSettingsFolderPath", Data.CreateSubdirectory("Settings").FullName);
+        Environment.SetEnvironmentVariable("Settings__alternativeCurrentUserStorageBaseFolderPath", Data.CreateSubdirectory("User").FullName);
         // Production, as the README's start command runs it.
         factory = new WebApplicationFactory<SybeNix.WebMvcApplication.Areas.Admin.Controllers.AccountController>()
             .WithWebHostBuilder(builder => builder.UseEnvironment("Production"));

@@ -27,7 +27,7 @@ window.App = (function () {
 	}
 
 	return {
-		showLoadingPanelSimple() { showLoadingPanel(''); },
+		showLoadingPanelSimple(message) { showLoadingPanel(message); },
 		hideLoadingPanel() { if (loadPanel) loadPanel.hide(); },
 		getXHRErrorMessage,
 		handleErrorXHR(xhr) { toastr.error(getXHRErrorMessage(xhr)); },

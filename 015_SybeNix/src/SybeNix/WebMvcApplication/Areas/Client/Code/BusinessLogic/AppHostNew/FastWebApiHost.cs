@@ -4,6 +4,7 @@ using Microsoft.AspNetCore.Http;
 using Ralvenor.VoyagerLibrary.Core.Data.Caching;
 using Ralvenor.VoyagerLibrary.Core.Tools.Storage;
 using SybeNix.PlugInConnector.Common;
+using SybeNix.Runtime.Code.BackupAndRestore.Backup;
 using SybeNix.Runtime.Code.AppHost;
 using SybeNix.Runtime.Code.BusinessLogic.Base;
 using SybeNix.Runtime.Code.BusinessLogic.BugTracker;
@@ -18,9 +19,10 @@ namespace SybeNix.WebMvcApplication.Areas.Client.Code.BusinessLogic.AppHostNew
 
     /// <summary>
     /// A light runtime host made for one request or job: it carries one project and one user,
-    /// shares the settings storages of the process and hands links to inline images out signed.
+    /// shares the settings storages of the process and hands links to inline images out signed. Backups and copies of the
+    /// project go to its folder storage's backup and projects folders.
     /// </summary>
-    public sealed class FastWebApiHost : RuntimeAppBaseHost
+    public sealed class FastWebApiHost : RuntimeAppBaseHost, IBackupEnvironment
     {
         private static readonly object StorageLock = new();
         private static IPersistentPairStorage _globalStorage;
@@ -88,6 +90,8 @@ namespace SybeNix.WebMvcApplication.Areas.Client.Code.BusinessLogic.AppHostNew
         public override IntPtr MainFormHandle => IntPtr.Zero;
 
         public override IInlineImageUrlConverter InlineImageUrlConverter => _inlineImageUrlConverter;
+
+        public bool ReloadWebProjectOnFolderPathChange { get; set; }
     }
 
     public sealed class FastWebApiHostOptions(RuntimeAppBaseHost host) : RuntimeAppBaseHostOptions(host);
