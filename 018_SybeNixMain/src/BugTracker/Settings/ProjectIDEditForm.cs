@@ -8,9 +8,7 @@ using Ralvenor.VoyagerLibrary.Core.WinForms.Common;
 using Ralvenor.VoyagerLibrary.Core.Logging;
 using SybeNix.Main.Helper;
 using SybeNix.Runtime.Code.BusinessLogic.BugTracker.Properties;
-using SybeNix.Runtime.Code.BusinessLogic.BugTracker.BugTracker;
 using SybeNix.Main.Helper.Base;
-using SybeNix.Runtime.Code.BusinessLogic.BugTracker.BugTracker.Params;
 using System.Globalization;
 using SybeNix.Runtime.Code.BusinessLogic.BugTracker.Settings.PropertyGridProvider;
 using SybeNix.Main.Helper.Layout;
@@ -71,7 +69,7 @@ namespace SybeNix.Main.BugTracker.Settings
             _information.BugTrackerApi.Settings.Logging = (x, s) => _soapLoggingText.AppendLine(string.Format("[{1}] {0}", x, s));
             try
             {
-                BugTrackerApi.Common.Results.ProjectsResult resultProjects =
+                BugTrackerApi.Common.Params.ProjectsResult resultProjects =
                     _information.BugTrackerApi.GetProjects(
                         new BugTrackerApi.Common.Params.ProjectsInformation()
                         {

@@ -38,6 +38,7 @@ using SybeNix.RuntimeWindowsMain.Code.UI;
 using DataTableExtensions = SybeNix.Runtime.Code.Sys.DataTableExtensions;
 
 namespace SybeNix.Main.Main.LeftTree.TreeItemHoldersNew;
+using Project = SybeNix.Runtime.Code.BusinessLogic.Projects.Project;
 
 /// <summary>
 /// Base for every entry in the navigation tree. An entry wraps one DBObjectBase in Item, is bound
@@ -257,7 +258,7 @@ public abstract class TreeItemHolderBase : IRenderScopeContextProvider, IUIComma
 
     public event WantAddItemDelegate WantAddItem;
 
-    protected bool CheckWantAddTih(DBObjectBase item, object userState)
+    protected bool CheckWantAddTih(DBObjectBase item, object userState = null)
     {
         WantAddItemDelegate wantAddItem = WantAddItem;
         // With no subscribers, every item is allowed.
@@ -425,7 +426,7 @@ public abstract class TreeItemHolderBase : IRenderScopeContextProvider, IUIComma
         return string.Compare(a.Text, b.Text, StringComparison.OrdinalIgnoreCase);
     }
 
-    internal virtual void UpdateNodeStateImage(object threadPoolManager, AsynchronousMode asynchronous)
+    internal virtual void UpdateNodeStateImage(object threadPoolManager, AsynchronousMode asynchronous = AsynchronousMode.WaitUntilFinished)
     {
         updateNodeStateImage(threadPoolManager, ConnectedNode, asynchronous);
     }
@@ -596,7 +597,7 @@ public abstract class TreeItemHolderBase : IRenderScopeContextProvider, IUIComma
         }
     }
 
-    public void UpdateToNode(AsynchronousMode asynchronous)
+    public void UpdateToNode(AsynchronousMode asynchronous = AsynchronousMode.WaitUntilFinished)
     {
         UpdateToNode(ThreadPoolManager.Instance, ConnectedNode, asynchronous);
     }
@@ -708,12 +709,12 @@ public abstract class TreeItemHolderBase : IRenderScopeContextProvider, IUIComma
         }
     }
 
-    public void IntelligentUpdateNodeNumbering(AsynchronousMode asynchronous)
+    public void IntelligentUpdateNodeNumbering(AsynchronousMode asynchronous = AsynchronousMode.WaitUntilFinished)
     {
         IntelligentUpdateNodeNumbering((TreeItemHolderBase)null, asynchronous);
     }
 
-    public void IntelligentUpdateNodeNumbering(IEnumerable<TreeItemHolderBase> sourceTih, AsynchronousMode asynchronous)
+    public void IntelligentUpdateNodeNumbering(IEnumerable<TreeItemHolderBase> sourceTih, AsynchronousMode asynchronous = AsynchronousMode.WaitUntilFinished)
     {
         if (sourceTih != null)
         {

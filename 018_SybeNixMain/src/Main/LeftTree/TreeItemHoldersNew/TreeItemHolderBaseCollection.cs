@@ -4,10 +4,10 @@ using SybeNix.Main.AppHost;
 using SybeNix.Main.Clipboard;
 using SybeNix.Main.Helper.ExtendedTree;
 using SybeNix.Main.Helper.Progress;
-using SybeNix.Main.Main.LeftTree.TreeItemHoldersNew.Workbook.Review;
 using SybeNix.Runtime.Code.BusinessLogic.Base;
 using SybeNix.Runtime.Code.BusinessLogic.Locking;
 using SybeNix.Runtime.Code.ThreadPooling;
+using VelbeLio;
 
 #pragma warning disable CS0436 // Type conflicts with imported type
 

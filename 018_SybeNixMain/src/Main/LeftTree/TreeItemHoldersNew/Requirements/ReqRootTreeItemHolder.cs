@@ -2,24 +2,19 @@ using DevExpress.XtraBars;
 using System;
 using System.Windows.Forms;
 using SybeNix.Main.CommandRouting;
-using SybeNix.Main.Configuration;
 using SybeNix.Main.Helper.ExtendedTree;
-using SybeNix.Main.InteropLayers.Ui;
-using SybeNix.Main.Main.LeftTree.TreeItemHolders;
 using SybeNix.Main.Main.LeftTree.TreeItemPopupMenus;
 using SybeNix.Main.Main.LeftTree.TreeItemPopupMenus.Requirements;
-using SybeNix.Runtime.Code.BusinessLogic.Authorization;
 using SybeNix.Runtime.Code.BusinessLogic.Projects;
 using SybeNix.Runtime.Code.BusinessLogic.Requirements.Models;
 using SybeNix.Runtime.Code.BusinessLogic.Requirements.TreeControllers;
 using SybeNix.Runtime.Code.BusinessLogic.UserManagement;
-using SybeNix.Runtime.CompilerSettings.Main;
-using SybeNix.Runtime.RuntimeUserSettings;
 using SybeNix.RuntimeWindowsMain.Code.UI;
 using SybeNix.RuntimeWindowsMain.Code.UI.Images;
 using SybeNix.RuntimeWindowsMain.Views.Models;
 
 namespace SybeNix.Main.Main.LeftTree.TreeItemHoldersNew.Requirements;
+using Project = SybeNix.Runtime.Code.BusinessLogic.Projects.Project;
 
 /// <summary>
 /// This tree item holder holds the root point for all the requirements items in the tree.

@@ -10,13 +10,13 @@ using SybeNix.Runtime.Code.BusinessLogic.TestPlansAndRuns.TestEnvironments;
 using SybeNix.Runtime.Code.BusinessLogic.TestPlansAndRuns.TestRuns;
 using SybeNix.Runtime.Code.BusinessLogic.TestPlansAndRuns.TreeControllers;
 using SybeNix.Runtime.Code.BusinessLogic.UserManagement;
-using SybeNix.Runtime.Code.Generic.DataStructures.Collection.Sorted;
 using SybeNix.RuntimeWindowsMain.Code.UI;
 using SybeNix.Main.Main.LeftTree.TreeImages;
 using SybeNix.Main.AppHost;
 
 namespace SybeNix.Main.Main.LeftTree.TreeItemHoldersNew.TestPlansAndRuns
 {
+    using Project = SybeNix.Runtime.Code.BusinessLogic.Projects.Project;
 
   /// <summary>
   /// Tree node for a test environment; lists the test runs that pass the tree's current filter,

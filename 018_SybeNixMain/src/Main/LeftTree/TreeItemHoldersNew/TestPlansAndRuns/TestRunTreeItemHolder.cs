@@ -4,20 +4,16 @@ using System.Windows.Forms;
 using VelbeLio;
 using SybeNix.Main.AppHost;
 using SybeNix.Main.CommandRouting;
-using SybeNix.Main.Main.BaseValueControllers.BaseFields.Common;
 using SybeNix.Main.Main.LeftTree.TreeImages;
 using SybeNix.Main.Main.LeftTree.TreeItemPopupMenus.TestPlansAndRuns;
-using SybeNix.Main.Main.LeftTree.UserControls;
-using SybeNix.Main.Main.RightSide;
-using SybeNix.Main.Windows.Details;
 using SybeNix.Runtime.Code.BusinessLogic.Base;
 using SybeNix.Runtime.Code.BusinessLogic.Projects;
 using SybeNix.Runtime.Code.BusinessLogic.TestPlansAndRuns.TestRuns;
-using SybeNix.Runtime.Code.BusinessLogic.User;
 using SybeNix.RuntimeWindowsMain.Code.UI;
 
 namespace SybeNix.Main.Main.LeftTree.TreeItemHoldersNew.TestPlansAndRuns
 {
+    using Project = SybeNix.Runtime.Code.BusinessLogic.Projects.Project;
     /// <summary>
     /// Tree node for a single test run; its icon follows the run state and its menu commands,
     /// shortcuts and double-click all go through the run's context menu.
