@@ -9,7 +9,14 @@ using Microsoft.AspNetCore.Mvc;
 using Microsoft.AspNetCore.Mvc.Localization;
 using Microsoft.Extensions.Logging;
 using Newtonsoft.Json;
+using System.Web;
+using Ralvenor.VoyagerLibrary.Core.Common;
 using Ralvenor.VoyagerLibrary.Core.Logging;
+using SybeNix.Runtime.Code.BusinessLogic.Attributes;
+using SybeNix.Runtime.Code.BusinessLogic.Chaining;
+using SybeNix.Runtime.Code.BusinessLogic.TestPlansAndRuns.Common;
+using SybeNix.Runtime.Code.BusinessLogic.TestPlansAndRuns.TestResults;
+using SybeNix.Runtime.Code.BusinessLogic.TestPlansAndRuns.TestRuns;
 using SybeNix.Runtime.Code.BusinessLogic;
 using SybeNix.Runtime.Code.BusinessLogic.TestPlansAndRuns.PlannedTestCases;
 using SybeNix.Runtime.Code.BusinessLogic.TestPlansAndRuns.TestPlans;
@@ -346,27 +353,109 @@ public sealed partial class TestRunController : ProjectMvcBaseController {
 
     #region ActionResult Save
 
-    /// <summary>
-    /// The result of one planned test case variant of the run, with its notes and duration, as the run page posts it.
-    /// </summary>
-    [HttpPost("save")]
-    [ValidateAntiForgeryToken]
-    public IActionResult Save(int testRunId, int testCaseId, int resultId, string? resultDescription, int duration = 0) => this.DoCallExceptionWrapped(() => {
-        SybeNix.Runtime.Code.BusinessLogic.Projects.Project project = this.GetCurrentProject();
-        if (project is null)
-            return this.ProjectNotFound();
-        User user = project.UserManager.GetUserByID(this.GetCurrentUserId());
-        if (user is null)
-            return this.UserNotFound();
+    private class JsonPostModel
+    {
+      public int TestRunId { get; set; }
+      public int TestCaseId { get; set; }
+      public int ResultId { get; set; }
+      public string Duration { get; set; }
+      public string ResultDescription { get; set; }
+      public bool CanEdit { get; set; }
+      public bool Unlock { get; set; }
+      public Dictionary<int, string> AttributeList { get; set; }
+      public DataTable QuickGridView { get; set; }
+      public Dictionary<string, string> QuickCaptionOrigins { get; set; }
+    }
 
-        var service = new TestResultItemService();
-        var preparation = service.Prepare(project, user, new TestResultItemRequest(testCaseId, resultId, resultDescription ?? string.Empty, duration, [],
-            AttributeAccessMode: TestLibraryAttributeAccessMode.TrustedWeb));
-        var result = preparation.Code == TestResultItemCode.Succeeded ? service.Execute(project, user, preparation).Code : preparation.Code;
-        if (result != TestResultItemCode.Succeeded)
-            return this.BadRequest(result.ToString());
-        return RedirectToAction("Run", new { testRunId, testCaseId });
-    });
+    // Joined from the older version: the run page posts its result as one JSON form field.
+    private SybeNix.Runtime.Code.BusinessLogic.Projects.Project CurrentProject => this.GetCurrentProject();
+
+    [HttpPost("save")]
+    public ActionResult Save(string jsonModel)
+    {
+      try
+      {
+        var model = JsonConvert.DeserializeObject<JsonPostModel>(jsonModel);
+
+        TestResult[] testResultCollection =
+          CurrentProject.TestRunManager.GetAllTestResults().Where(t => t.IsSelectableByEndUser).ToArray();
+
+        TestRun testRun =
+          CurrentProject.TestRunManager.GetTestRunByID(ConvertHelper.ToInt32(model.TestRunId));
+
+        PlannedTestCaseVariantCollection plannedTestCaseVariants =
+          testRun.GetAllPlannedTestCaseVariantsDeepFlat(new ItemGetInformation());
+
+        PlannedTestCaseVariant plannedTestCaseVariant =
+          plannedTestCaseVariants.First(x => x.ID == ConvertHelper.ToInt32(model.TestCaseId));
+
+        if (testRun.State != TestRunState.Finished)
+        {
+          testRun.LastPerformedPlannedTestCaseVariant = plannedTestCaseVariant;
+          testRun.State = TestRunState.Running;
+          testRun.Store();
+        }
+
+        if (model.Unlock)
+        {
+          CurrentProject.LockManager.Lock(plannedTestCaseVariant, false).Unlock();
+        }
+
+        if (!model.CanEdit)
+        {
+          return Json("OK");
+        }
+
+        PlannedTestCaseResultItem resultItem = plannedTestCaseVariant.ResultItem;
+
+        if (resultItem == null)
+        {
+          resultItem = plannedTestCaseVariant.Project.TestRunManager.CreateNewPlannedTestCaseResultItem();
+          resultItem.PlannedTestCaseVariant = plannedTestCaseVariant;
+          resultItem.Store();
+
+          var chainer = new ChainingManager(plannedTestCaseVariant.Project);
+          chainer.LinkChainElementToOtherChainElement(resultItem, plannedTestCaseVariant.PlannedTestCase);
+        }
+
+        {
+          resultItem.Description = HttpUtility.HtmlDecode(model.ResultDescription);
+          resultItem.Duration = ConvertHelper.ToTimeSpan(model.Duration);
+          resultItem.TestResult =
+            testResultCollection.FirstOrDefault(x => x.ID == ConvertHelper.ToInt32(model.ResultId));
+
+          resultItem.Store();
+        }
+
+        // attributes
+        IAttributeAware attributeAware = resultItem;
+        var style = attributeAware.EffectiveDefaulAttributeStyleForThisElement;
+        var promotedFields = style?.PromotedFields;
+
+        if (promotedFields != null && promotedFields.Count > 0)
+        {
+          foreach (AttributeStyleField field in promotedFields)
+          {
+            if (model.AttributeList.Any(x => x.Key == field.ID))
+            {
+              var pair = model.AttributeList.First(x => x.Key == field.ID);
+              SybeNix.Runtime.Code.BusinessLogic.Attributes.Attribute attribute = attributeAware.GetAttribute(field);
+              attribute.Value = pair.Value;
+              attribute.Store();
+            }
+          }
+        }
+
+        return Json("OK");
+      }
+      catch (Exception ex)
+      {
+        LogCentral.Current.Error(ex, "Error during TestRunController.Save.");
+
+        return Json(ex.Message);
+      }
+
+    }
 
     #endregion
 }

@@ -70,7 +70,9 @@ public sealed class TestRunRunViewModelHelper
 
         var model = new TestRunViewRunModel
         {
-            IsReadOnly = context == TestRunViewContext.ReadOnly || testRun.State == TestRunState.Finished
+            IsReadOnly = context == TestRunViewContext.ReadOnly || testRun.State == TestRunState.Finished,
+            TestResultCollection = project.TestRunManager.GetAllTestResults().Where(x => x.IsSelectableByEndUser)
+                .Select(x => new SybeNix.WebMvcApplication.Areas.Project.ViewModels.TestCase.TestResultViewModel { ID = x.ID, Name = x.Name }).ToList()
         };
         if (index >= 0)
         {
