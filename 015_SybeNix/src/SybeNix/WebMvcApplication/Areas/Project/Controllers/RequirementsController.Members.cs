@@ -68,6 +68,7 @@ namespace SybeNix.WebMvcApplication.Areas.Project.Controllers
             var chapter = project.Settings.RequirementsEnabled ? project.RequirementsManager.GetChapterByID(id) : null;
             if (chapter == null) return NotFound();
             if (!new ReqChapterTreeController(project, user).CanViewChapter(chapter)) return HttpForbiddenResult();
+            ViewData["CoveringTestCases"] = CoveringTestCases(chapter);
             return View(new RequirementDetailViewModelHelper(project, user).CreateChapterModel(chapter));
          });
       }
