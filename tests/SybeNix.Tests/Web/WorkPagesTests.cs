@@ -1,4 +1,6 @@
+using System.IO.Compression;
 using System.Net;
+using System.Net.Http.Json;
 using System.Text.RegularExpressions;
 using Xunit;
 
@@ -36,5 +38,72 @@ public sealed class WorkPagesTests(WebServerFixture server)
         Assert.Contains("Login</a>", library);
         Assert.Contains($"href=\"{casePath}\"", library);
         Assert.Contains("<li>Open the page</li><li>Enter the password</li>", await user.GetStringAsync(casePath));
+    }
+
+    [Fact]
+    public async Task ARunCreatedFromAPlanTakesAResultAndItsFiguresChange()
+    {
+        string id = await server.CreateExampleProjectAsync("Kappa");
+        using HttpClient user = server.CreateClient();
+        await server.SignInProjectAdminAsync(user, id);
+        // The library's two units go into the template of the plan "Regression" (ID 2).
+        var added = await user.PostAsJsonAsync("/project/performed-tests/library-add", new
+        {
+            TargetKind = "test-plan-template", TargetId = 2, SelectionMode = "tree", KeepTreeStructure = true,
+            TestUnitIds = new[] { 1, 2 }, TestCaseIds = Array.Empty<int>(), TestCaseVariantIds = Array.Empty<int>(),
+        });
+        Assert.Contains("\"AddedCaseCount\":4", await added.Content.ReadAsStringAsync());
+
+        var created = await WebServerFixture.PostFormAsync(user, "/project/TestRun/new", "/project/TestRun/new", new()
+        {
+            ["TestPlanId"] = "2", ["Title"] = "Nightly", ["Environment"] = "Standard", ["AllTestCases"] = "true", ["AllVariants"] = "true",
+        });
+        string runPath = created.Headers.Location!.OriginalString;
+        string runId = runPath.Split('/').Last();
+        string runPage = await user.GetStringAsync(runPath);
+        string caseId = Regex.Match(runPage, "TestCaseId: (\\d+)").Groups[1].Value;
+        string failed = Regex.Match(runPage, "<option value=\"(\\d+)\">Failed</option>").Groups[1].Value;
+        Assert.Contains("class=\"tested-count\">0<", await user.GetStringAsync("/project/TestRun/details/" + runId));
+
+        var saved = await WebServerFixture.PostFormAsync(user, runPath, "/project/TestRun/save", new()
+        {
+            ["jsonModel"] = $$"""{"TestRunId":{{runId}},"TestCaseId":{{caseId}},"CanEdit":true,"AttributeList":{},"ResultId":{{failed}},"ResultDescription":"Crashes","Duration":"00:01:00"}""",
+        });
+        Assert.Equal("\"OK\"", await saved.Content.ReadAsStringAsync());
+        string details = await user.GetStringAsync("/project/TestRun/details/" + runId);
+        Assert.Contains("class=\"tested-count\">1<", details);
+        Assert.Contains("class=\"problem-count\">1<", details);
+    }
+
+    [Fact]
+    public async Task ARequirementChapterIsAddedAndATestCaseCoversIt()
+    {
+        string id = await server.CreateExampleProjectAsync("Lambda");
+        using HttpClient user = server.CreateClient();
+        await server.SignInProjectAdminAsync(user, id);
+        await WebServerFixture.PostFormAsync(user, "/project/requirements", "/project/requirements/create",
+            new() { ["ItemKind"] = "document", ["ParentItemKind"] = "root", ["ParentId"] = "0", ["Title"] = "Specification" });
+        string documentId = Regex.Match(await user.GetStringAsync("/project/requirements"),
+            "value=\"document\" />\\s*<input type=\"hidden\" name=\"ParentId\" value=\"(\\d+)\"").Groups[1].Value;
+        await WebServerFixture.PostFormAsync(user, "/project/requirements", "/project/requirements/create",
+            new() { ["ItemKind"] = "chapter", ["ParentItemKind"] = "document", ["ParentId"] = documentId, ["Title"] = "Sign-in" });
+        string chapterId = Regex.Match(await user.GetStringAsync("/project/requirements"), "/project/requirements/chapter/(\\d+)\">[^<]*Sign-in<").Groups[1].Value;
+
+        var linked = await user.PostAsJsonAsync("/project/requirements/link-test-case", new { ChapterId = int.Parse(chapterId), TestCaseId = 1 });
+        Assert.Contains("\"IsSuccess\":true", await linked.Content.ReadAsStringAsync());
+        Assert.Contains("href=\"/project/test-library/case/1\">Valid password</a>", await user.GetStringAsync("/project/requirements/chapter/" + chapterId));
+    }
+
+    [Fact]
+    public async Task TheLibraryIsExportedToAnXlsxFileThatHoldsItsCases()
+    {
+        string id = await server.CreateExampleProjectAsync("Mu");
+        using HttpClient user = server.CreateClient();
+        await server.SignInProjectAdminAsync(user, id);
+        var export = await user.GetAsync("/project/test-library/export/xlsx");
+        Assert.Equal(HttpStatusCode.OK, export.StatusCode);
+        using var workbook = new ZipArchive(await export.Content.ReadAsStreamAsync());
+        using var strings = new StreamReader(workbook.GetEntry("xl/sharedStrings.xml")!.Open());
+        Assert.Contains("Valid password", await strings.ReadToEndAsync());
     }
 }
