@@ -204,6 +204,7 @@ namespace SybeNix.Runtime.Code.BusinessLogic.Projects.Upgrading
         private object performUpdateToVersion190()
         {
             ProjectTrashSchema.EnsureCreated(_project.DataQuerier, false);
+            TestUnitsAndCases.TestCases.DuplicateTestCaseDismissalStore.EnsureCreated(_project.DataQuerier, false);
             return false;
         }
 
