@@ -404,7 +404,9 @@ public enum AiCapabilitySurface {
     ProjectAssistant = 1 << 7,
     ProjectChat = 1 << 8,
     ProjectDescription = 1 << 9,
-    Web = 1 << 10,
+    // The web pages' own actions (chat, glossary, reusable steps, versions) name the web surface Web; the catalog
+    // offers it as WebChat.
+    Web = WebChat,
     Workbench = 1 << 11
 }
 

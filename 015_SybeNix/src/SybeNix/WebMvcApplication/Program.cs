@@ -141,7 +141,11 @@ services.AddControllersWithViews(options =>
     options.SuppressImplicitRequiredAttributeForNonNullableReferenceTypes = true;
 })
     // The DevExtreme widgets read the models' property names as they are written.
-    .AddJsonOptions(options => options.JsonSerializerOptions.PropertyNamingPolicy = null)
+    .AddJsonOptions(options =>
+    {
+        options.JsonSerializerOptions.PropertyNamingPolicy = null;
+        options.JsonSerializerOptions.Converters.Add(new SybeNix.WebMvcApplication.Code.Http.NewtonsoftTokenJsonConverter());
+    })
     .AddNToastNotifyToastr();
 // The controllers' base classes allow calls from any origin ("AllowAll").
 services.AddCors(options => options.AddPolicy("AllowAll", policy => policy.AllowAnyOrigin().AllowAnyHeader().AllowAnyMethod()));
