@@ -3,6 +3,7 @@ using System.Text.Json;
 using Microsoft.AspNetCore.Http;
 using Microsoft.Extensions.DependencyInjection;
 using SybeNix.Runtime.Code.BusinessLogic.Projects;
+using SybeNix.WebMvcApplication.Areas.Project.Code.BusinessLogic.Requirements;
 using SybeNix.WebMvcApplication.Areas.Client.Code.BusinessLogic.AppHostNew;
 
 namespace SybeNix.Tests.Web;
@@ -55,6 +56,23 @@ public sealed partial class WebServerFixture
         foreach (var plan in project.TestPlanManager.GetAllTestPlansDeepFlat())
             plan.Delete();
     });
+
+    /// <summary>
+    /// A requirements document holding one requirement, made by the web server's own requirement structure service as the
+    /// project's admin user (no project page creates requirements yet); the answer is the requirement's ID.
+    /// </summary>
+    public int AddRequirement(string folderPath, string title, string descriptionHtml)
+    {
+        int id = 0;
+        WithProject(folderPath, project =>
+        {
+            var service = new RequirementStructureService();
+            var admin = project.UserManager.GetAllUsers().First(user => user.SamName == "admin");
+            var document = service.CreateDocument(project, admin, null, "Specification").Item;
+            id = service.CreateChapter(project, admin, document, null, title, descriptionHtml).Item.ID;
+        });
+        return id;
+    }
 
     void WithProject(string folderPath, Action<Project> action)
     {

@@ -33,7 +33,7 @@ public sealed class AiJobsTests(WebServerFixture server) : IDisposable
         {
             ["IsNew"] = "True", ["ProfileId"] = profileId, ["DisplayName"] = "Stand-in", ["ProviderKind"] = "OpenAiCompatible",
             ["DataZone"] = "OnPremises", ["OpenAiApiMode"] = "ChatCompletions", ["IsEnabled"] = "true", ["BaseUrl"] = provider.BaseUrl,
-            ["ModelId"] = ProviderServer.ModelId, ["MaximumOutputTokens"] = "4000", ["SupportsStructuredOutput"] = "true",
+            ["ModelId"] = ProviderServer.ModelId, ["MaximumOutputTokens"] = "16000", ["SupportsStructuredOutput"] = "true",
             ["SupportsJsonSchema"] = "true", ["SecretSourceKind"] = "None"
         });
         Assert.Equal(HttpStatusCode.Redirect, saved.StatusCode);
@@ -97,8 +97,49 @@ public sealed class AiJobsTests(WebServerFixture server) : IDisposable
         for (int i = 0; (result = await user.GetAsync($"/project/ai-chat/executions/{executionId}/result")).StatusCode == HttpStatusCode.Accepted && i < 100; i++)
             await Task.Delay(200);
         string answer = (await result.Content.ReadFromJsonAsync<JsonElement>()).GetProperty("Answer").GetString()!;
+        File.WriteAllLines("/tmp/ai29b-chat-requests.txt", provider.ChatRequests.Select(r => r.ToJsonString()));
         Assert.Contains("How often did the test results pass or fail?", answer);
         // First the question is planned against the project's knowledge catalog, then answered.
         Assert.Contains(provider.ChatRequests, request => request.ToJsonString().Contains("allowed-catalog"));
+    }
+
+    [Fact]
+    public async Task TestCasesGeneratedFromARequirementAreStoredOnTheProject()
+    {
+        string id = await server.CreateExampleProjectAsync("AiTestGeneration");
+        int requirementId = server.AddRequirement(Path.Combine(server.Projects.FullName, "AiTestGeneration"), "Password reset",
+            "<p>A user who forgot the password receives a reset link by e-mail that is valid for one hour.</p>");
+        using HttpClient admin = await SetUpProviderAsync(id, "generate/tests-from-requirement-v1");
+        using HttpClient user = server.CreateClient();
+        await server.SignInProjectAdminAsync(user, id);
+        string token = Regex.Match(await user.GetStringAsync("/project/ai-chat"), "name=\"__RequestVerificationToken\" type=\"hidden\" value=\"([^\"]+)\"").Groups[1].Value;
+        user.DefaultRequestHeaders.Add("RequestVerificationToken", token);
+
+        var submitted = await user.PostAsJsonAsync("/project/requirements/ai-test-generation",
+            new { RequirementId = requirementId, ClientRequestId = Guid.NewGuid(), RequestedCandidateCount = 3 });
+        Assert.Equal(HttpStatusCode.Accepted, submitted.StatusCode);
+        string executionId = (await submitted.Content.ReadFromJsonAsync<JsonElement>()).GetProperty("ExecutionId").GetString()!;
+        JsonElement status;
+        for (int i = 0; (status = await user.GetFromJsonAsync<JsonElement>($"/project/requirements/ai-test-generation/{executionId}?requirementId={requirementId}")).GetProperty("CanCancel").GetBoolean() && i < 100; i++)
+            await Task.Delay(200);
+        var candidates = status.GetProperty("Candidates").EnumerateArray().ToArray();
+        Assert.Equal(3, candidates.Length);
+        int unitId = (await user.GetFromJsonAsync<JsonElement>($"/project/requirements/ai-test-generation/targets?requirementId={requirementId}"))[0].GetProperty("TestUnitId").GetInt32();
+
+        var committed = await user.PostAsJsonAsync($"/project/requirements/ai-test-generation/{executionId}/commit", new
+        {
+            RequirementId = requirementId, TargetTestUnitId = unitId, Confirmed = true,
+            Candidates = candidates.Take(2).Select(candidate => new
+            {
+                CandidateId = candidate.GetProperty("CandidateId").GetString(), Title = candidate.GetProperty("Title").GetString(),
+                Description = candidate.GetProperty("Description").GetString(), Preconditions = candidate.GetProperty("Preconditions"),
+                Steps = candidate.GetProperty("Steps")
+            })
+        });
+        File.WriteAllText("/tmp/ai29b-commit.txt", await committed.Content.ReadAsStringAsync());
+        JsonElement result = await committed.Content.ReadFromJsonAsync<JsonElement>();
+        Assert.Equal(2, result.GetProperty("CreatedCount").GetInt32());
+        string testCase = await user.GetStringAsync(result.GetProperty("Items")[0].GetProperty("DetailsUrl").GetString());
+        Assert.Contains("Password reset", testCase);
     }
 }

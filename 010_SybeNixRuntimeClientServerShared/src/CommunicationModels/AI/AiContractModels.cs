@@ -441,12 +441,13 @@ public enum AiOutputPartKind
     Text = 1,
     Json = 2,
     Artifact = 3,
-    Structured = 4,
-    StructuredData = 5,
-    StructuredJson = 6,
-    StructuredObject = 7,
-    StructuredOutput = 8,
-    StructuredText = 9
+    // The names other callers give the structured (JSON) output part.
+    Structured = Json,
+    StructuredData = Json,
+    StructuredJson = Json,
+    StructuredObject = Json,
+    StructuredOutput = Json,
+    StructuredText = Json
 }
 
 [Newtonsoft.Json.JsonConverter(typeof(AiNewtonsoftStringEnumConverter))]

@@ -153,13 +153,13 @@ ORDER BY [CreatedUtc] DESC LIMIT 1
 		Required(binding.ContractVersion, 100);
 		Required(binding.PrimarySourceId, 160);
 		// The requirement reference must be exactly "requirement:" plus the id, e.g. id 42 gives
-		// "requirement:42", and the primary source id must differ from it.
+		// "requirement:42", and the primary source id must equal it (the requirement itself is the primary source).
 		if (binding.Focus?.Length > 1_000 || binding.ExecutionId == Guid.Empty || binding.RequirementId <= 0 ||
 			binding.CreatedUtc == default || binding.OutputLanguage is not ("de" or "en") ||
 			binding.RequestedCandidateCount is < 2 or > 10 ||
 			!string.Equals(binding.ContractVersion, "requirement-test-generation/v1", StringComparison.Ordinal) ||
 			!string.Equals(binding.RequirementReference, $"requirement:{binding.RequirementId}", StringComparison.Ordinal) ||
-			string.Equals(binding.PrimarySourceId, binding.RequirementReference, StringComparison.Ordinal) ||
+			!string.Equals(binding.PrimarySourceId, binding.RequirementReference, StringComparison.Ordinal) ||
 			binding.Sources.Count is < 1 or > 12)
 		{
 			throw new ArgumentException("Die Testfallgenerierungsbindung ist ungültig.", nameof(binding));

@@ -218,8 +218,8 @@ public sealed class SqlCeTestDesignRunStore : ITestDesignRunStore
         Required(binding.ContractVersion, 100);
         Required(binding.PrimarySourceId, 160);
         // The test case reference must be exactly "test-case:" followed by the id, e.g. id 42
-        // gives "test-case:42"; the primary source id must differ from that reference while the
-        // primary source's object reference must equal it.
+        // gives "test-case:42"; the primary source id and the primary source's object reference
+        // must equal that reference.
         if (binding.Focus?.Length > 1000
             || binding.ExecutionId == Guid.Empty
             || binding.TestCaseId <= 0
@@ -227,7 +227,7 @@ public sealed class SqlCeTestDesignRunStore : ITestDesignRunStore
             || binding.OutputLanguage is not ("de" or "en")
             || !string.Equals(binding.ContractVersion, "test-design-data/v1", StringComparison.Ordinal)
             || !string.Equals(binding.TestCaseReference, $"test-case:{binding.TestCaseId}", StringComparison.Ordinal)
-            || string.Equals(binding.PrimarySourceId, binding.TestCaseReference, StringComparison.Ordinal)
+            || !string.Equals(binding.PrimarySourceId, binding.TestCaseReference, StringComparison.Ordinal)
             || binding.Sources.Count is < 1 or > 12)
         {
             throw new ArgumentException("Die Testentwurfsbindung ist ungültig.", nameof(binding));
