@@ -79,7 +79,7 @@ public sealed class AiJobsTests(WebServerFixture server) : IDisposable
     }
 
     [Fact]
-    public async Task AChatQuestionIsPlannedOverTheProjectAndAnswered()
+    public async Task AChatQuestionIsPlannedOverTheProjectAndAnsweredWithItsEvidence()
     {
         string id = await server.CreateExampleProjectAsync("AiChat");
         using HttpClient admin = await SetUpProviderAsync(id, "project-ai-chat-v1");
@@ -97,10 +97,13 @@ public sealed class AiJobsTests(WebServerFixture server) : IDisposable
         for (int i = 0; (result = await user.GetAsync($"/project/ai-chat/executions/{executionId}/result")).StatusCode == HttpStatusCode.Accepted && i < 100; i++)
             await Task.Delay(200);
         string answer = (await result.Content.ReadFromJsonAsync<JsonElement>()).GetProperty("Answer").GetString()!;
-        File.WriteAllLines("/tmp/ai29b-chat-requests.txt", provider.ChatRequests.Select(r => r.ToJsonString()));
         Assert.Contains("How often did the test results pass or fail?", answer);
         // First the question is planned against the project's knowledge catalog, then answered.
         Assert.Contains(provider.ChatRequests, request => request.ToJsonString().Contains("allowed-catalog"));
+        // The answer request carries the planned query's results: the example run's outcomes (two passed, one failed,
+        // one partially passed) with their source; the stand-in's answer repeats them.
+        Assert.Equal(1, Regex.Matches(answer, @": 2\. Quellen: \[test_result:collection\]").Count);
+        Assert.Equal(2, Regex.Matches(answer, @": 1\. Quellen: \[test_result:collection\]").Count);
     }
 
     [Fact]
@@ -126,17 +129,20 @@ public sealed class AiJobsTests(WebServerFixture server) : IDisposable
         Assert.Equal(3, candidates.Length);
         int unitId = (await user.GetFromJsonAsync<JsonElement>($"/project/requirements/ai-test-generation/targets?requirementId={requirementId}"))[0].GetProperty("TestUnitId").GetInt32();
 
-        var committed = await user.PostAsJsonAsync($"/project/requirements/ai-test-generation/{executionId}/commit", new
+        var chosen = new
         {
-            RequirementId = requirementId, TargetTestUnitId = unitId, Confirmed = true,
+            RequirementId = requirementId, TargetTestUnitId = unitId, Confirmed = true, ReviewFingerprint = (string?)null,
             Candidates = candidates.Take(2).Select(candidate => new
             {
                 CandidateId = candidate.GetProperty("CandidateId").GetString(), Title = candidate.GetProperty("Title").GetString(),
                 Description = candidate.GetProperty("Description").GetString(), Preconditions = candidate.GetProperty("Preconditions"),
                 Steps = candidate.GetProperty("Steps")
-            })
-        });
-        File.WriteAllText("/tmp/ai29b-commit.txt", await committed.Content.ReadAsStringAsync());
+            }).ToArray()
+        };
+        // The chosen candidates are reviewed (possible duplicates, a signed fingerprint), then stored.
+        var reviewed = await (await user.PostAsJsonAsync($"/project/requirements/ai-test-generation/{executionId}/review", chosen)).Content.ReadFromJsonAsync<JsonElement>();
+        var committed = await user.PostAsJsonAsync($"/project/requirements/ai-test-generation/{executionId}/commit",
+            chosen with { ReviewFingerprint = reviewed.GetProperty("ReviewFingerprint").GetString() });
         JsonElement result = await committed.Content.ReadFromJsonAsync<JsonElement>();
         Assert.Equal(2, result.GetProperty("CreatedCount").GetInt32());
         string testCase = await user.GetStringAsync(result.GetProperty("Items")[0].GetProperty("DetailsUrl").GetString());

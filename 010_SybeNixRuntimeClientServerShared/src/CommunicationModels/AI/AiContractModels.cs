@@ -400,8 +400,9 @@ public enum AiExecutionStatus
     Cancelled = 5,
     Expired = 6,
     OutcomeUnknown = 7,
-    Accepted = 8,
-    Completed = 9
+    // Other callers' names of the same states.
+    Accepted = Queued,
+    Completed = Succeeded
 }
 
 [Newtonsoft.Json.JsonConverter(typeof(AiNewtonsoftStringEnumConverter))]
@@ -416,12 +417,13 @@ public enum AiFinishReason
     Error = 5,
     Cancelled = 6,
     Blocked = 7,
-    Completed = 8,
+    // Other callers' names of the same reasons.
+    Completed = Stop,
     CompletedWithSafetyNote = 9,
-    Failed = 10,
+    Failed = Error,
     Other = 11,
     Timeout = 12,
-    ToolCall = 13
+    ToolCall = ToolCalls
 }
 
 [Newtonsoft.Json.JsonConverter(typeof(AiNewtonsoftStringEnumConverter))]

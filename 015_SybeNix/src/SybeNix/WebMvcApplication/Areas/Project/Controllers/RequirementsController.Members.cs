@@ -3,6 +3,8 @@ namespace SybeNix.WebMvcApplication.Areas.Project.Controllers
    using System;
    using System.Globalization;
    using System.Linq;
+   using System.Threading;
+   using System.Threading.Tasks;
    using Microsoft.AspNetCore.Authorization;
    using Microsoft.AspNetCore.Http;
    using Microsoft.AspNetCore.Mvc;
@@ -17,6 +19,7 @@ namespace SybeNix.WebMvcApplication.Areas.Project.Controllers
    using SybeNix.WebMvcApplication.Areas.Project.ViewModelHelpers.Requirements;
    using SybeNix.WebMvcApplication.Areas.Project.ViewModels.Requirements;
    using SybeNix.WebMvcApplication.Code.AI.Access;
+   using SybeNix.WebMvcApplication.Code.AI.Execution;
    using SybeNix.WebMvcApplication.Code.AI.RequirementMaintenance;
    using SybeNix.WebMvcApplication.Code.AI.TestCaseGeneration;
    using SybeNix.WebMvcApplication.Code.AI.TestCaseGeneration.Commit;
@@ -70,6 +73,36 @@ namespace SybeNix.WebMvcApplication.Areas.Project.Controllers
             if (!new ReqChapterTreeController(project, user).CanViewChapter(chapter)) return HttpForbiddenResult();
             return View(new RequirementDetailViewModelHelper(project, user).CreateChapterModel(chapter));
          });
+      }
+
+      /// <summary>
+      /// The review step before a commit: the chosen candidates with their possible duplicates and the signed review
+      /// fingerprint that the commit request must carry (the commit answers ReviewChanged without it).
+      /// </summary>
+      [HttpPost("ai-test-generation/{executionId:guid}/review")]
+      [ValidateAntiForgeryToken]
+      [Produces("application/json")]
+      public async Task<IActionResult> AiTestGenerationReview([FromRoute] Guid executionId, [FromBody] RequirementAiTestGenerationCommitRequest request, CancellationToken cancellationToken)
+      {
+         if (request == null) return BadRequest(new { Text = RequirementTestGenerationLocalization.CommitInvalid });
+         var projectAndUser = GetAiTestGenerationProjectAndUser();
+         if (projectAndUser.FailureResult != null) return projectAndUser.FailureResult;
+         if (!await IsRequirementTestGenerationAvailableAsync(projectAndUser, auditDenied: true, cancellationToken)) return NotFound();
+         try
+         {
+            var review = await requirementTestGenerationCommitService.ReviewAsync(executionId, ToCommitCommand(request), RequirementTestGenerationLocalization.LanguageCode,
+               projectAndUser.Project!, projectAndUser.User!, HttpContext, cancellationToken);
+            return Ok(new RequirementAiTestGenerationReviewResponse(review.ReviewFingerprint, review.SourceTitle,
+               review.Items.Select(item => new RequirementAiTestGenerationReviewItemResponse(item.CandidateId, item.Title,
+                  item.PossibleDuplicates.Select(match => new RequirementAiTestGenerationDuplicateResponse(match.TestCaseId, match.Title, match.Similarity,
+                     Url.Content($"~/project/test-library/case/{match.TestCaseId}"))).ToArray())).ToArray()));
+         }
+         catch (RequirementTestGenerationCommitException exception) { return TestGenerationCommitFailure(exception); }
+         catch (AiGatewayException exception)
+         {
+            AiControllerExceptionDiagnostics.LogHandledAiException(logger, exception, nameof(RequirementsController), nameof(AiTestGenerationReview));
+            return MapRequirementTestGenerationGatewayError(exception.Error);
+         }
       }
 
       /// <summary>
