@@ -222,9 +222,13 @@ namespace SybeNix.WebMvcApplication.Areas.Project.Controllers
     }
 
     internal sealed record ProjectQueryViewResponse(JObject Plan, ProjectKnowledgeResult Result, string? Question, string? Backend, string? Model,
-        IReadOnlyList<Runtime.Code.BusinessLogic.TestPlansAndRuns.TestPlans.TestPlan> AvailablePlans, bool HadInvalidOptionalFields, ProjectKnowledgeSemanticPlanInvocation Invocation,
+        [property: System.Text.Json.Serialization.JsonIgnore] IReadOnlyList<Runtime.Code.BusinessLogic.TestPlansAndRuns.TestPlans.TestPlan> AvailablePlans, bool HadInvalidOptionalFields, ProjectKnowledgeSemanticPlanInvocation Invocation,
         AgentChatExecutionCostResult? Cost, bool? IsCorrection, string? UndoToken, bool ScenarioPlan, AgentChatExecutionCostResult? AggregateCost,
-        string? ResultToken, string scope);
+        string? ResultToken, string scope)
+    {
+        // The plans a retest may go into, as the page lists them (the plan objects hold the whole project).
+        public object[] RetestPlans => [.. AvailablePlans.Select(plan => new { plan.ID, Title = plan.TitleIntelligent, Path = plan.FullVisualPath })];
+    }
 }
 
 namespace SybeNix.WebMvcApplication.Areas.Project.Code.AI.Capabilities
