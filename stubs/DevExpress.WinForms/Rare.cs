@@ -116,14 +116,7 @@ namespace DevExpress.XtraCharts
 		public ResolveOverlappingMode ResolveOverlappingMode { get; set; }
 	}
 
-	public class SeriesPoint
-	{
-		public SeriesPoint(object argument, double[] values) { Argument = argument; Values = values; }
-		public object Argument { get; }
-		public double[] Values { get; }
-		public object Tag { get; set; }
-		public Color Color { get; set; }
-	}
+	// SeriesPoint: the reports stand-in's (DevExpress.XtraReports), one type for charts and reports.
 
 	public class SeriesViewBase { }
 	public class PieSeriesView : SeriesViewBase
@@ -156,6 +149,12 @@ namespace DevExpress.XtraCharts
 		public string Name { get; }
 		public List<Color> Colors { get; } = new List<Color>();
 		public void Add(Color color) => Colors.Add(color);
+		public void Add(PaletteEntry entry) => Colors.Add(entry.Color);
+	}
+	public class PaletteEntry
+	{
+		public PaletteEntry(Color color) { Color = color; }
+		public Color Color { get; }
 	}
 	public class PaletteRepository : Dictionary<string, Palette>
 	{
@@ -408,6 +407,33 @@ namespace DevExpress.XtraPrinting.Preview
 	/// <summary>Shows a document source; the stand-in has no print renderer and shows an empty page area.</summary>
 	public class DocumentViewer : BaseControl
 	{
+		private object _documentSource;
+
 		public void HideWaitIndicator() { }
+
+		/// <summary>
+		/// Setting a report creates its document (here: its PDF export, which binds its data); a failure goes to
+		/// OnCreateDocumentException and is thrown on unless that marks it handled.
+		/// </summary>
+		public object DocumentSource
+		{
+			get => _documentSource;
+			set
+			{
+				_documentSource = value;
+				if (value is DevExpress.XtraReports.UI.XtraReport report)
+				{
+					try { using var stream = new System.IO.MemoryStream(); report.ExportToPdf(stream); }
+					catch (Exception exception)
+					{
+						var args = new DevExpress.XtraPrinting.ExceptionEventArgs(exception);
+						OnCreateDocumentException(args);
+						if (!args.Handled) throw;
+					}
+				}
+			}
+		}
+
+		protected virtual void OnCreateDocumentException(DevExpress.XtraPrinting.ExceptionEventArgs args) { }
 	}
 }

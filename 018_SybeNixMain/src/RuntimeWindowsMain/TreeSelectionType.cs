@@ -20,6 +20,9 @@ public enum TreeSelectionType
     TestEnvironment,
     PlannedTestUnit,
     PlannedTestCase,
+    PlannedTestCaseVariant,
     ReqRoot,
     ReqChapter,
+    ReqFolder,
+    ReqDocument,
 }
