@@ -280,6 +280,9 @@ namespace DevExpress.Utils.Svg
 
 namespace DevExpress.Utils.Menu
 {
+	/// <summary>What hands out the menus of an editor (the bar manager).</summary>
+	public interface IDXMenuManager { }
+
 	public class DXMenuItem
 	{
 		public DXMenuItem() { }

@@ -4,6 +4,7 @@ using System.Linq;
 using System.Windows.Forms;
 
 namespace SybeNix.Main.Attachments;
+using Main = SybeNix.Main;
 
 /// <summary>
 /// Attachment editing dialog. The designer footer is replaced at construction by a FormBottomPanel,

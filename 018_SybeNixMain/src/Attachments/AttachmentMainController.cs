@@ -6,7 +6,6 @@ using System.Windows.Forms;
 using SybeNix.Main.AppHost;
 using SybeNix.Runtime.Code.BusinessLogic.Attachments;
 using SybeNix.RuntimeClientServerShared.CommunicationModels.Attachments;
-using Ralvenor.VoyagerLibrary.Core.IO;
 using Ralvenor.VoyagerLibrary.Core.Logging;
 using SybeNix.Main.ServerBackend;
 using Ralvenor.VoyagerLibrary.Core.Tools.Imaging;
@@ -14,6 +13,7 @@ using SybeNix.Main.TemporaryFiles;
 using SybeNix.Runtime.Code.BusinessLogic.Projects;
 
 namespace SybeNix.Main.Attachments;
+using Main = SybeNix.Main;
 
 public static class AttachmentMainController
 {

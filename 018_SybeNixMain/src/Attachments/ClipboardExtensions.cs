@@ -3,7 +3,6 @@ using System.Runtime.InteropServices;
 using System.Windows.Forms;
 
 using Ralvenor.VoyagerLibrary.Core.Common;
-using Ralvenor.VoyagerLibrary.Core.Exceptions;
 using Ralvenor.VoyagerLibrary.Core.Logging;
 
 namespace SybeNix.Main.Attachments

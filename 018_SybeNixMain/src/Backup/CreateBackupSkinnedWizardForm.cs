@@ -11,8 +11,6 @@ using ExtendedControlsLibrary.General.UIUpdating;
 using ExtendedControlsLibrary.Specialized.MessageBox;
 using Ralvenor.VoyagerLibrary.Core.Common;
 using Ralvenor.VoyagerLibrary.Core.Logging;
-using Ralvenor.VoyagerLibrary.Core.Tools.FileSystem;
-using Ralvenor.VoyagerLibrary.Core.Exceptions;
 using SybeNix.AppVersion;
 using System.Threading;
 using ExtendedControlsLibrary.Skinning.CustomCheckEdit;
@@ -30,6 +28,7 @@ using SybeNix.Runtime.Code.ThreadPooling;
 using SybeNix.RuntimeClientServerShared.CommunicationModels.Generic;
 namespace SybeNix.Main.Backup
 {
+	using Main = SybeNix.Main;
 	/// <summary>
 	/// Wizard that backs up the current project. The pages are options, progress, error and
 	/// success. The attachment size is calculated in the background, and the options are stored per

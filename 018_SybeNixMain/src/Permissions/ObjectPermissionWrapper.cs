@@ -5,6 +5,7 @@ using Ralvenor.VoyagerLibrary.Core.Tools.Text;
 using SybeNix.Runtime.Code.BusinessLogic.Permissions;
 
 namespace SybeNix.Main.Permissions;
+using Main = SybeNix.Main;
 
 /// <summary>
 /// Wraps an ObjectPermission as one display row: group name, category, granted rights as a comma

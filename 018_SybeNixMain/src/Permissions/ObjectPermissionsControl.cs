@@ -983,7 +983,7 @@ namespace SybeNix.Main.Permissions
 
     protected virtual bool ReadObjectPermissionsClipboard(out ObjectPermissionCollection items, out bool isCopy)
     {
-      return SybeNixClipboard.GetFromClipboard<ObjectPermissionCollection>(out items, out isCopy);
+      return SybeNixClipboard.GetFromClipboard(out items, out isCopy);
     }
 
     protected virtual void WriteObjectPermissionsClipboard(ObjectPermissionCollection items)

@@ -16,15 +16,12 @@ using SybeNix.Main.Helper;
 using SybeNix.Main.Helper.Base;
 using SybeNix.Main.Helper.ExtendedControl;
 using SybeNix.Main.AppHost;
-using SybeNix.Runtime.Exceptions;
 using SybeNix.Main.Helper.Layout;
-using SybeNix.Main.Helper.Properties;
 using SybeNix.Main.UserManagement;
 
 using SybeNix.Runtime.Code.BusinessLogic.Base;
 using SybeNix.Runtime.Code.BusinessLogic.UserManagement;
 using SybeNix.Runtime.Code.BusinessLogic.Reviews;
-using SybeNix.Runtime.Code.BusinessLogic.Reviews.ReviewComment;
 #endregion
 
 #pragma warning disable ZTAPIV001

@@ -17,10 +17,7 @@ using ExtendedControlsLibrary.Skinning.CustomTabControl;
 using ExtendedControlsLibrary.Skinning.CustomTextEdit;
 using SybeNix.Runtime.Code;
 using SybeNix.Runtime.Code.BusinessLogic;
-using SybeNix.Runtime.Code.BusinessLogic.DataAccess;
 using SybeNix.Runtime.Code.BusinessLogic.UserManagement.Import;
-using SybeNix.Runtime.Code.ExtendedControlsLibrary;
-using SybeNix.Runtime.Code.ExtendedForm.XtraForm;
 using SybeNix.Runtime.Code.LdapServices;
 using SybeNix.Runtime.Code.ThreadPooling;
 using SybeNix.Main;
@@ -33,7 +30,6 @@ using Ralvenor.VoyagerLibrary.Core.Common;
 using Ralvenor.VoyagerLibrary.Core.Common.IO;
 using DevExpress.XtraBars;
 using DevExpress.Utils.Layout;
-using Ralvenor.VoyagerLibrary.Core.Common.WinForms;
 
 namespace SybeNix.Main.UserManagement;
 

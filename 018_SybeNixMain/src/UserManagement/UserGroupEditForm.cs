@@ -34,7 +34,6 @@ using SybeNix.RuntimeBase.Code.Collections;
 using SybeNix.RuntimeWindowsMain.Code.UI;
 using Ralvenor.VoyagerLibrary.Core.Tools.Text;
 using Ralvenor.VoyagerLibrary.Core.WinForms.Persistance;
-using SybeNix.Runtime.Code.Types;
 
 namespace SybeNix.Main.UserManagement
 {

@@ -6,7 +6,6 @@ using System.Drawing;
 using System.Linq;
 using System.Windows.Forms;
 using Ralvenor.VoyagerLibrary.Core.Logging;
-using Ralvenor.VoyagerLibrary.Core.Tools.Controls;
 using DevExpress.Utils;
 using DevExpress.Utils.Layout;
 using DevExpress.XtraBars;

@@ -5,6 +5,7 @@ using System.Windows.Forms;
 
 namespace SybeNix.Main.Search.ForTestCases
 {
+    using Main = SybeNix.Main;
     partial class SearchForTestCasesForm
     {
         /// <summary>

@@ -17,6 +17,7 @@ using SybeNix.Runtime.Code.BusinessLogic.Base;
 namespace SybeNix.Main.Search.ForTestCases
 
 {
+    using Main = SybeNix.Main;
     public partial class SearchForTestCasesForm
         : SybeNix.Main.Helper.Base.ExtendedFormBase
     {

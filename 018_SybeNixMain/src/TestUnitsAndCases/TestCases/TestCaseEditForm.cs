@@ -24,7 +24,6 @@ using Ralvenor.VoyagerLibrary.Core.WinForms.Persistance;
 using SybeNix.Main.Attachments;
 using SybeNix.Main.Attributes;
 using SybeNix.Main.BugTracker.BugTrackerItemEditing;
-using SybeNix.Main.Communication;
 using SybeNix.Main.ExternalTools;
 using SybeNix.Main.Helper;
 using SybeNix.Main.Helper.Base;
@@ -45,12 +44,8 @@ using SybeNix.Runtime.Code.BusinessLogic.Projects;
 using SybeNix.Runtime.Code.BusinessLogic.Projects.Settings;
 using SybeNix.Runtime.Code.BusinessLogic.Projects.HtmlEditorTextModules;
 using SybeNix.Runtime.Code.BusinessLogic.Tags;
-using SybeNix.Runtime.Code.BusinessLogic.TestCaseFilter;
-using SybeNix.Runtime.Code.BusinessLogic.TestRuns;
 using SybeNix.Runtime.Code.BusinessLogic.TestUnitsAndCases.TestCases;
-using SybeNix.Runtime.Code.BusinessLogic.TestUnitsAndCases.Attributes;
 using SybeNix.Runtime.Code.BusinessLogic.TestUnitsAndCases.Versioning;
-using SybeNix.Runtime.Resources;
 
 namespace SybeNix.Main.TestUnitsAndCases.TestCases
 	{

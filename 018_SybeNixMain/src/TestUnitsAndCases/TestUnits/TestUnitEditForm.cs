@@ -16,6 +16,7 @@ using SybeNix.Runtime.Code.BusinessLogic.Permissions.ActionControllers;
 using SybeNix.Runtime.Code.BusinessLogic.TestUnitsAndCases.TestUnits;
 
 namespace SybeNix.Main.TestUnitsAndCases.TestUnits;
+using Main = SybeNix.Main;
 public class TestUnitEditForm : ExtendedFormBase
 {
     private readonly DevExpress.XtraEditors.CheckEdit archiveCheckBox = new();

@@ -31,7 +31,6 @@ using SybeNix.Main.Properties;
 using SybeNix.Main.TestUnitsAndCases.TestVariantPresets;
 using SybeNix.RuntimeBase.Code.Collections;
 using SybeNix.Runtime.Code.BusinessLogic.Attributes;
-using SybeNix.Runtime.Code.BusinessLogic.Projects.Settings.Review;
 using SybeNix.Runtime.Code.BusinessLogic.Reviews;
 using SybeNix.Runtime.Code.BusinessLogic.Search.ForAll;
 using SybeNix.Runtime.Code.BusinessLogic.TestUnitsAndCases;

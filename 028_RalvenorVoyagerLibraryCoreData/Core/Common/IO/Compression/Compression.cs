@@ -129,4 +129,42 @@ namespace Ralvenor.VoyagerLibrary.Core.Common.IO.Compression
             }
         }
     }
+
+    public static class DecompressionHelper
+    {
+        /// <summary>
+        /// Extracts every entry of the ZIP file below the folder, keeping the entries' paths and
+        /// overwriting files that are there; an entry that would land outside the folder is refused.
+        /// The cancelable (may be null) is asked before each entry.
+        /// </summary>
+        public static void DecompressFolder(string zipFilePath, string destinationFolderPath, Cancelable cancelable)
+        {
+            string basePath = Path.GetFullPath(destinationFolderPath).TrimEnd(Path.DirectorySeparatorChar) + Path.DirectorySeparatorChar;
+            using (var archive = ZipFile.OpenRead(zipFilePath))
+            {
+                foreach (var entry in archive.Entries)
+                {
+                    if (cancelable?.Invoke(null) == CancelMode.Cancel)
+                    {
+                        throw new OperationCanceledException();
+                    }
+
+                    string targetPath = Path.GetFullPath(Path.Combine(basePath, entry.FullName));
+                    if (!targetPath.StartsWith(basePath, StringComparison.OrdinalIgnoreCase))
+                    {
+                        throw new InvalidOperationException($"The entry '{entry.FullName}' lies outside the target folder.");
+                    }
+
+                    if (entry.FullName.EndsWith("/", StringComparison.Ordinal))
+                    {
+                        Directory.CreateDirectory(targetPath);
+                        continue;
+                    }
+
+                    Directory.CreateDirectory(Path.GetDirectoryName(targetPath));
+                    entry.ExtractToFile(targetPath, true);
+                }
+            }
+        }
+    }
 }
