@@ -75,6 +75,8 @@ namespace SybeNix.Main
                 if ((count = stream.Read(buffer, read, buffer.Length - read)) == 0) throw new EndOfStreamException();
         }
 
+        public static Task WriteAsync(this Stream stream, byte[] buffer) => stream.WriteAsync(buffer, 0, buffer.Length);
+
         extension(File)
         {
             public static void Move(string sourceFileName, string destFileName, bool overwrite)
@@ -200,6 +202,23 @@ namespace SybeNix.Main
         public static DpiChangeEvent<THandler> operator +(DpiChangeEvent<THandler> dpiEvent, THandler handler) => dpiEvent;
 
         public static DpiChangeEvent<THandler> operator -(DpiChangeEvent<THandler> dpiEvent, THandler handler) => dpiEvent;
+    }
+}
+
+namespace SybeNix.Main.HttpWebServer
+{
+    /// <summary>
+    /// net48's FileStream has no DisposeAsync, which "await using" needs and finds on the type itself only (not as an
+    /// extension): in this namespace FileStream is this one, which closes synchronously.
+    /// </summary>
+    internal sealed class FileStream(string path, FileMode mode, FileAccess access, FileShare share)
+        : System.IO.FileStream(path, mode, access, share)
+    {
+        public Task DisposeAsync()
+        {
+            Dispose();
+            return Task.CompletedTask;
+        }
     }
 }
 #endif

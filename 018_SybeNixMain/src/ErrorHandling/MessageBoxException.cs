@@ -10,6 +10,14 @@ namespace SybeNix.Main.ErrorHandling
             this.Icon = icon;
         }
 
+        /// <summary>
+        /// An operation the user cancelled: it ends with no text to show.
+        /// </summary>
+        public MessageBoxException(System.Windows.Forms.IWin32Window parent)
+            : this(parent, string.Empty, System.Windows.Forms.MessageBoxIcon.None)
+        {
+        }
+
         public System.Windows.Forms.IWin32Window Parent { get; }
         /// <summary>
         /// Overridden so the text passed in is reported; the base constructor receives none.

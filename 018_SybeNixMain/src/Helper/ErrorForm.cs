@@ -20,6 +20,9 @@ using SybeNix.Runtime.Code.Helper;
 
 namespace SybeNix.Main.Helper
 {
+    // The program's own SybeNix.Main.Clipboard namespace would hide the WinForms clipboard here.
+    using Clipboard = System.Windows.Forms.Clipboard;
+
     public class ErrorForm
         : ExtendedFormBase
     {

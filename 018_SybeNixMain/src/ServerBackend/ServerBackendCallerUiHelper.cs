@@ -18,6 +18,8 @@ namespace SybeNix.Main.ServerBackend
         /// <summary>
         /// Calls the server backend service.
         /// </summary>
+        // JSON is the backend's usual wire format, so a target-typed "new()" of the call information means this one.
+        [System.Runtime.CompilerServices.OverloadResolutionPriority(1)]
         public static U CallServerBackendService<T, U>(ServerBackendCallerUiJsonInformation<T, U> info)
             where T : ClientServerCommunicationToServerBaseModel
             where U : ClientServerCommunicationFromServerBaseModel

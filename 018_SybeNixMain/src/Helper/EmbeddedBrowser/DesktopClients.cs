@@ -225,6 +225,18 @@ internal static class EmbeddedBrowserTheme
         if (generatedPreview) browser.NavigationCompleted += (_, _) => ApplyPreviewDocument(browser);
         Apply();
     }
+    /// <summary>As above; with disableNavigationIcons the browser's context menu loses its back, forward and reload items.</summary>
+    internal static void Bind(Control owner, WebView2 browser, bool disableNavigationIcons, bool generatedPreview = false)
+    {
+        Bind(owner, browser, generatedPreview);
+        if (!disableNavigationIcons) return;
+        void RemoveNavigationItems(object? sender, CoreWebView2ContextMenuRequestedEventArgs e)
+        {
+            foreach (var item in e.MenuItems.Where(i => i.Name is "back" or "forward" or "reload").ToList()) e.MenuItems.Remove(item);
+        }
+        browser.CoreWebView2InitializationCompleted += (_, e) => { if (e.IsSuccess) browser.CoreWebView2.ContextMenuRequested += RemoveNavigationItems; };
+        if (browser.CoreWebView2 != null) browser.CoreWebView2.ContextMenuRequested += RemoveNavigationItems;
+    }
     internal static void Apply(WebView2 browser)
     {
         browser.DefaultBackgroundColor = GarravioSkinHelper.DialogBackgroundColor;

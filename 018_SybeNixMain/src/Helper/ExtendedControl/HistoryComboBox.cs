@@ -16,6 +16,13 @@ public class HistoryComboBox : MyComboBoxEdit
     private string HistoryKey => $"{FindForm()?.Name}.{Name}.History";
     private string StateKey => $"{FindForm()?.Name}.{Name}.Text";
 
+    /// <summary>The entered text, as the designer sets it.</summary>
+    public string ControlValue
+    {
+        get => Text;
+        set => Text = value;
+    }
+
     /// <summary>Puts the current text on top of the list (once).</summary>
     public void AddHistoryItem()
     {

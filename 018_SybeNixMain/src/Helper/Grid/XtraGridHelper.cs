@@ -189,6 +189,16 @@ static class XtraGridHelper
     } // MoveItemDownByOne(...)
 
     /// <summary>
+    /// Moves a row whose data object is an IOrderPosition, storing synchronously, so that a refill
+    /// right after the call reads the new order.
+    /// </summary>
+    public static int[] MoveItemUpByOne(this GridView gridView, int rowHandle, object threadPoolManager) =>
+        MoveItemUpByOne(gridView, rowHandle, threadPoolManager, null, AsynchronousMode.Synchronous);
+
+    public static int[] MoveItemDownByOne(this GridView gridView, int rowHandle, object threadPoolManager) =>
+        MoveItemDownByOne(gridView, rowHandle, threadPoolManager, null, AsynchronousMode.Synchronous);
+
+    /// <summary>
     /// Walks the rows top-down and makes order positions strictly increasing, storing each row it
     /// changes. For example, 1, 1, 1, 5 becomes 1, 2, 3, 5.
     /// </summary>

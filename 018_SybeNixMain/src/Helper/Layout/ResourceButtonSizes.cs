@@ -69,6 +69,43 @@ internal static class ResourceButtonSizes
 		return measure;
 	}
 
+	/// <summary>
+	/// A dialog's footer buttons, equally wide and measured again as <see cref="Bind(Type, SimpleButton[], bool, bool)"/>.
+	/// With <paramref name="verticalPadding"/> each keeps 4 logical pixels above and below it in its row (its side
+	/// margins stay). With <paramref name="minimumHeightForViewportButtons"/> the measured height stays each button's
+	/// minimum height; without it only the width is pinned, and the row may size the height.
+	/// </summary>
+	internal static Action Bind(Type resourceType, IEnumerable<SimpleButton> group, bool verticalPadding, bool minimumHeightForViewportButtons)
+	{
+		var buttons = group.ToArray();
+		var measure = Bind(resourceType, buttons, true);
+		void MeasureAndPad()
+		{
+			measure();
+			foreach (var button in buttons)
+			{
+				if (verticalPadding)
+				{
+					var vertical = button.LogicalToDeviceUnits(4);
+					var margin = new Padding(button.Margin.Left, vertical, button.Margin.Right, vertical);
+					if (button.Margin != margin) button.Margin = margin;
+				}
+				if (!minimumHeightForViewportButtons && button.MinimumSize.Height != 0)
+					button.MinimumSize = new Size(button.MinimumSize.Width, 0);
+			}
+		}
+
+		// Added after the measuring handlers of Bind, so these run after them.
+		foreach (var button in buttons)
+		{
+			button.HandleCreated += (_, _) => MeasureAndPad();
+			button.TextChanged += (_, _) => MeasureAndPad();
+			button.FontChanged += (_, _) => MeasureAndPad();
+		}
+		MeasureAndPad();
+		return MeasureAndPad;
+	}
+
 	internal static void MeasureGroup(Type resourceType, SimpleButton[] group, bool equalWidth,
 		Padding? logicalMargin = null, bool alwaysEqualWidth = false)
 	{

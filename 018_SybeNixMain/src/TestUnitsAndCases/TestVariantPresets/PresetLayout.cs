@@ -15,7 +15,7 @@ namespace SybeNix.Main.TestUnitsAndCases.TestVariantPresets;
 /// Builds the TablePanel layouts, wrapping button rows, side button columns and dialog footers used
 /// by the preset dialogs, with sizes given in logical units and scaled to the control's DPI.
 /// </summary>
-internal static class PresetLayout
+internal static partial class PresetLayout
 {
     /// <summary>
     /// Adds a single-column, fill-docked TablePanel to the host and clears the host's own padding
@@ -156,7 +156,7 @@ internal static class PresetLayout
     /// bottom buttons stacked up from the bottom edge. All buttons share one width and the panel
     /// sizes its parent column to match.
     /// </summary>
-    internal sealed class SideActionsPanel : Panel
+    internal sealed partial class SideActionsPanel : Panel
     {
         private readonly SimpleButton[] _top;
         private readonly SimpleButton[] _bottom;
@@ -279,7 +279,7 @@ internal static class PresetLayout
     /// per-button logical minimums taken from a resource type, and the widest preferred width seen
     /// so far.
     /// </summary>
-    internal sealed class VariantActionsPanel : Panel
+    internal sealed partial class VariantActionsPanel : Panel
     {
         private readonly SimpleButton[] _top;
         private readonly SimpleButton[] _bottom;
