@@ -6,6 +6,7 @@ namespace SybeNix.Main.EMail
     using SybeNix.Main.AppHost;
     using SybeNix.Main.Properties;
     using SybeNix.Runtime.Code.BusinessLogic.Base;
+    using SybeNix.Runtime.Code.BusinessLogic.UserManagement;
 
     static class EMailConfigurationController
     {

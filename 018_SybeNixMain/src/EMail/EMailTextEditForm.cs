@@ -6,12 +6,8 @@ using Ralvenor.VoyagerLibrary.Core.WinForms.Persistance;
 using SybeNix.Main.Helper.Base;
 using ExtendedControlsLibrary.Specialized.MessageBox;
 using ExtendedControlsLibrary;
-using Ralvenor.VoyagerLibrary.Core.WinForms.Helper.Language;
-using SybeNix.LanguageManagement;
-using SybeNix.LegacyUi.Dialog;
 using ZetaShortPaths;
 using SybeNix.Main.AppHost;
-using SybeNix.LegacyUi.Core;
 using SybeNix.Runtime.Code.BusinessLogic.EMails;
 
 namespace SybeNix.Main.EMail;

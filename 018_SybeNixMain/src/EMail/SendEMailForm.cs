@@ -7,16 +7,12 @@ using ExtendedControlsLibrary.General.Base;
 using Ralvenor.VoyagerLibrary.Core.Tools.Storage;
 using SybeNix.Main.AppHost;
 
-using SybeNix.Main.GuiHelper;
 using SybeNix.Main.Helper;
-using SybeNix.Main.Helper.Extensions;
-using SybeNix.Main.Helper.Int;
 using SybeNix.Main.Properties;
 using SybeNix.Main.UserManagement;
 using SybeNix.Runtime.Code.BusinessLogic.Attachments;
 using SybeNix.Runtime.Code.BusinessLogic.EMails;
 using SybeNix.Runtime.Code.BusinessLogic.UserManagement;
-using SybeNix.Runtime.Code.Runtime.Base.Project;
 using SybeNix.RuntimeBase.Code.Collections;
 using Ralvenor.VoyagerLibrary.Core.WinForms.Persistance;
 using SybeNix.AppVersion;

@@ -7,7 +7,6 @@ using ExtendedControlsLibrary.Skinning.CustomPanel;
 using ExtendedControlsLibrary.Skinning.CustomTextEdit;
 using SybeNix.Main.AppHost;
 using SybeNix.Main.Helper.Base;
-using SybeNix.Main.Helper.Interfaces;
 using SybeNix.Main.Helper.Layout;
 using SybeNix.Runtime.Code.BusinessLogic.Projects.Settings;
 using Ralvenor.VoyagerLibrary.Core.Common;

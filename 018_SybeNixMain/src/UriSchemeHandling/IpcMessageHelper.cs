@@ -12,6 +12,9 @@ using Ralvenor.VoyagerLibrary.Core.Logging;
 
 namespace SybeNix.Main.UriSchemeHandling;
 
+// The program's own SybeNix.Main.Project namespace would hide the project class here.
+using Project = SybeNix.Runtime.Code.BusinessLogic.Projects.Project;
+
 internal static class IpcMessageHelper
 {
     /// <summary>

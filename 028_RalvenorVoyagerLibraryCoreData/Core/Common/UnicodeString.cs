@@ -12,5 +12,13 @@ namespace Ralvenor.VoyagerLibrary.Core.Common
         {
             return File.ReadAllText(filePath.FullName, Encoding.UTF8);
         }
+
+        /// <summary>
+        /// Writes a whole text file in the given encoding (with its byte order mark), replacing the file.
+        /// </summary>
+        public static void WriteTextFile(FileInfo filePath, string text, Encoding encoding)
+        {
+            File.WriteAllText(filePath.FullName, text, encoding);
+        }
     }
 }

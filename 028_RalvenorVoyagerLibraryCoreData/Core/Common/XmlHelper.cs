@@ -37,6 +37,13 @@ namespace Ralvenor.VoyagerLibrary.Core.Common
             return document;
         }
 
+        public static XmlDocument LoadXmlDocumentFromFile(string filePath)
+        {
+            var document = new XmlDocument();
+            document.Load(filePath);
+            return document;
+        }
+
         // Enums are stored as their integer value; names are read too.
         public static void ReadAttribute<T>(out T value, XmlAttribute attribute, T defaultValue) where T : struct, Enum =>
             value = attribute != null && Enum.TryParse(attribute.Value, out T e) ? e : defaultValue;

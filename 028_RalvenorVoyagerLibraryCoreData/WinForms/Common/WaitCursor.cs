@@ -45,7 +45,7 @@ namespace Ralvenor.VoyagerLibrary.Core.WinForms.Common
         }
 
         /// <summary>For an owner window given as IWin32Window (a form or control; otherwise only the cursor changes).</summary>
-        public WaitCursor(IWin32Window owner, WaitCursorOption option) : this(owner as Control, option)
+        public WaitCursor(IWin32Window owner, WaitCursorOption waitCursorOption) : this(owner as Control, waitCursorOption)
         {
         }
 

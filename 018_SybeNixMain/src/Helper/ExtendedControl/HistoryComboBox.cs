@@ -34,6 +34,13 @@ public class HistoryComboBox : MyComboBoxEdit
         foreach (var item in items) Properties.Items.Add(item);
     }
 
+    /// <summary>Adds further choices after the history, each once.</summary>
+    public void AddRange(IEnumerable<string> items)
+    {
+        foreach (var item in items)
+            if (!string.IsNullOrEmpty(item) && !Properties.Items.Cast<object>().Any(i => i?.ToString() == item)) Properties.Items.Add(item);
+    }
+
     public void LoadHistory(IPersistentPairStorage storage = null)
     {
         var stored = (storage ?? PersistanceHelper.Storage)?.RetrieveValue(HistoryKey) as string;

@@ -736,6 +736,10 @@ namespace SybeNix.Runtime.Code.BusinessLogic.Projects.Settings
 
         public bool IsSmtpClientConfigured => !string.IsNullOrWhiteSpace(SmtpServer);
 
+        /// <summary>Whether the SMTP settings being entered name both a sender address and a server.</summary>
+        public static bool CheckIsSmtpClientConfigured(string defaultEMailAddress, string smtpServer) =>
+            !string.IsNullOrWhiteSpace(defaultEMailAddress) && !string.IsNullOrWhiteSpace(smtpServer);
+
         public bool IsVistaDBDatabase => Project.ConnectionString.IsVistaDB();
 
         /// <summary>

@@ -26,6 +26,7 @@ namespace SybeNix.Runtime.Code.BusinessLogic.Projects.Settings.Gui
             public static GuiElement GuiMenuItemSendProjectMessage => GuiElement.SendEMail;
             public static GuiElement GuiMenuItemWebAccess => GuiElement.InviteToWebAccess;
             public static GuiElement Reports => GuiElement.ReportMail;
+            public static GuiElement MailSendButton => GuiElement.ReportMail;
         }
     }
 }
