@@ -228,6 +228,7 @@ namespace DevExpress.Utils.Svg
 	{
 		internal string Xml { get; }
 		internal SvgImage(string xml) { Xml = xml; }
+		public SvgImage Clone() => new SvgImage(Xml);
 		public static SvgImage FromStream(Stream stream)
 		{
 			using StreamReader reader = new StreamReader(stream);

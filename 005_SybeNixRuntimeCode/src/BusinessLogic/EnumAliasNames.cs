@@ -38,6 +38,7 @@ public static class AttributeMaterializationNames
         public static AttributeMaterialization WithoutAttributes => AttributeMaterialization.Leave;
         public static AttributeMaterialization CopyValue => AttributeMaterialization.Expand;
         public static AttributeMaterialization CreateObjects => AttributeMaterialization.Expand;
+        public static AttributeMaterialization Materialize => AttributeMaterialization.Expand;
     }
 }
 

@@ -1,4 +1,8 @@
 using System.Drawing;
+using System.Drawing.Imaging;
+using System.IO;
+using System.Text;
+using DevExpress.Utils.Svg;
 using DevExpress.XtraEditors;
 using DevExpress.XtraEditors.Controls;
 
@@ -11,7 +15,17 @@ public static class SemanticIcons
 {
     private static readonly Dictionary<(string, int), Image> Cache = new();
 
-    public static Image Get(string name) => Get(name, 16);
+    /// <summary>
+    /// The icon at 16 logical pixels for an image collection of vector pictures: an SVG that holds the drawn icon.
+    /// </summary>
+    public static SvgImage Get(string name)
+    {
+        using var png = new MemoryStream();
+        Get(name, 16).Save(png, ImageFormat.Png);
+        var svg = "<svg xmlns=\"http://www.w3.org/2000/svg\" xmlns:xlink=\"http://www.w3.org/1999/xlink\" width=\"16\" height=\"16\">"
+                  + "<image width=\"16\" height=\"16\" xlink:href=\"data:image/png;base64," + Convert.ToBase64String(png.ToArray()) + "\"/></svg>";
+        return SvgImage.FromStream(new MemoryStream(Encoding.UTF8.GetBytes(svg)));
+    }
 
     private static Image Get(string name, int size)
     {

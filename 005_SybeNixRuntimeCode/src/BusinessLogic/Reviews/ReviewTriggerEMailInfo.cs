@@ -9,5 +9,16 @@ namespace SybeNix.Runtime.Code.BusinessLogic.Reviews
         public ReviewItemState ToState { get; set; }
         public string Subject { get; set; }
         public string Content { get; set; }
+
+        public object Clone() => MemberwiseClone();
+
+        /// <summary>Takes over the other's states and texts; it has no attributes to materialize.</summary>
+        public void CopyFrom(ReviewTriggerEMailInfo source, Attributes.AttributeMaterialization attributeMaterialization)
+        {
+            FromState = source.FromState;
+            ToState = source.ToState;
+            Subject = source.Subject;
+            Content = source.Content;
+        }
     }
 }

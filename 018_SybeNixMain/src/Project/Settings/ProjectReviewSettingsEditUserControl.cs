@@ -22,6 +22,7 @@ using SybeNix.Main.Properties;
 using SybeNix.Runtime.Code.BusinessLogic.Attributes;
 using SybeNix.Runtime.Code.BusinessLogic.Projects.SettingProperties;
 using SybeNix.Runtime.Code.BusinessLogic.Projects.Settings.Review;
+using SybeNix.Runtime.Code.BusinessLogic.Reviews;
 using SybeNix.RuntimeWindowsMain.Code.UI;
 
 namespace SybeNix.Main.Project.Settings;

@@ -8,6 +8,7 @@ using ZetaLongPaths;
 using SybeNix.Runtime.Code.BusinessLogic.Attributes;
 using SybeNix.Runtime.Code.BusinessLogic.Projects.SettingProperties;
 using SybeNix.Runtime.Code.BusinessLogic.Projects.Settings.Gui;
+using SybeNix.Runtime.Code.BusinessLogic.Projects.Settings.Review;
 using SybeNix.Runtime.Code.BusinessLogic.Quicks.Styles;
 using SybeNix.Runtime.Code.BusinessLogic.Reviews;
 using SybeNix.Runtime.Code.BusinessLogic.TestPlansAndRuns.TestPlans;
@@ -37,7 +38,7 @@ namespace SybeNix.Runtime.Code.BusinessLogic.Projects.Settings
             SettingsAttributeStyles = new AttributeStylesSettings(this);
             SettingsQuickStyles = new ProjectSettingsQuickStyles(this);
             ReportSettings = new ReportingSettings(this);
-            ReviewSettings = new ReviewingSettings(this);
+            ReviewSettings = new ProjectReviewSettings(this);
             UserManagementSettings = new PasswordSettings(this);
         }
 
@@ -71,7 +72,7 @@ namespace SybeNix.Runtime.Code.BusinessLogic.Projects.Settings
         public AttributeStylesSettings SettingsAttributeStyles { get; }
         public ProjectSettingsQuickStyles SettingsQuickStyles { get; }
         public ReportingSettings ReportSettings { get; }
-        public ReviewingSettings ReviewSettings { get; }
+        public ProjectReviewSettings ReviewSettings { get; }
         public PasswordSettings UserManagementSettings { get; }
 
         /// <summary>
@@ -974,7 +975,7 @@ namespace SybeNix.Runtime.Code.BusinessLogic.Projects.Settings
                 _prefix = prefix + ".";
             }
 
-            protected Project Project => _owner.Project;
+            public Project Project => _owner.Project;
 
             protected object this[string name]
             {
@@ -1041,49 +1042,6 @@ namespace SybeNix.Runtime.Code.BusinessLogic.Projects.Settings
             {
                 get => ConvertHelper.ToString(this[nameof(StandardReportFooterName)], null);
                 set => this[nameof(StandardReportFooterName)] = value;
-            }
-        }
-
-        public class ReviewingSettings(ProjectSettings owner) : SettingsGroup(owner, "Reviews")
-        {
-            public bool EnableReview
-            {
-                get => ConvertHelper.ToBoolean(this[nameof(EnableReview)], false);
-                set => this[nameof(EnableReview)] = value;
-            }
-
-            public bool AllowUsageOfUnreviewedItems
-            {
-                get => ConvertHelper.ToBoolean(this[nameof(AllowUsageOfUnreviewedItems)], true);
-                set => this[nameof(AllowUsageOfUnreviewedItems)] = value;
-            }
-
-            /// <summary>
-            /// Name of the user group new reviews are assigned to; empty for none.
-            /// </summary>
-            public string DefaultReviewUserGroup
-            {
-                get => ConvertHelper.ToString(this[nameof(DefaultReviewUserGroup)], string.Empty);
-                set => this[nameof(DefaultReviewUserGroup)] = value;
-            }
-
-            public int ReviewCommentMinCharacters
-            {
-                get => ConvertHelper.ToInt32(this[nameof(ReviewCommentMinCharacters)], 0);
-                set => this[nameof(ReviewCommentMinCharacters)] = value;
-            }
-
-            /// <summary>
-            /// The e-mails sent when a review item changes from one state to another.
-            /// </summary>
-            public ReviewTriggerEMailInfo[] TriggerEMailInfos
-            {
-                get
-                {
-                    var json = ConvertHelper.ToString(this[nameof(TriggerEMailInfos)], null);
-                    return string.IsNullOrEmpty(json) ? [] : JsonConvert.DeserializeObject<ReviewTriggerEMailInfo[]>(json);
-                }
-                set => this[nameof(TriggerEMailInfos)] = JsonConvert.SerializeObject(value ?? []);
             }
         }
 
