@@ -28,6 +28,12 @@ namespace SybeNix.Main
                 if (min > max) throw new ArgumentException($"'{min}' cannot be greater than {max}.");
                 return value < min ? min : value > max ? max : value;
             }
+
+            public static float Clamp(float value, float min, float max)
+            {
+                if (min > max) throw new ArgumentException($"'{min}' cannot be greater than {max}.");
+                return value < min ? min : value > max ? max : value;
+            }
         }
 
         extension(Environment)

@@ -39,6 +39,7 @@ public static class AttributeMaterializationNames
         public static AttributeMaterialization CopyValue => AttributeMaterialization.Expand;
         public static AttributeMaterialization CreateObjects => AttributeMaterialization.Expand;
         public static AttributeMaterialization Materialize => AttributeMaterialization.Expand;
+        public static AttributeMaterialization Basic => AttributeMaterialization.Leave;
     }
 }
 

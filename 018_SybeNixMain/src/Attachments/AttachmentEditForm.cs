@@ -5,6 +5,9 @@ using System.Windows.Forms;
 
 namespace SybeNix.Main.Attachments;
 
+// "Main" means the program's namespace here, not its SybeNix.Main.Main part.
+using Main = global::SybeNix.Main;
+
 /// <summary>
 /// Attachment editing dialog. The designer footer is replaced at construction by a FormBottomPanel,
 /// and all spacing is recomputed in device units whenever fonts, DPI or captions change.

@@ -6,7 +6,6 @@ using System.Windows.Forms;
 using SybeNix.Main.AppHost;
 using SybeNix.Runtime.Code.BusinessLogic.Attachments;
 using SybeNix.RuntimeClientServerShared.CommunicationModels.Attachments;
-using Ralvenor.VoyagerLibrary.Core.IO;
 using Ralvenor.VoyagerLibrary.Core.Logging;
 using SybeNix.Main.ServerBackend;
 using Ralvenor.VoyagerLibrary.Core.Tools.Imaging;
@@ -14,6 +13,11 @@ using SybeNix.Main.TemporaryFiles;
 using SybeNix.Runtime.Code.BusinessLogic.Projects;
 
 namespace SybeNix.Main.Attachments;
+
+// The program's own SybeNix.Main.Project, Main and Clipboard namespaces would hide these here.
+using Project = SybeNix.Runtime.Code.BusinessLogic.Projects.Project;
+using Main = global::SybeNix.Main;
+using Clipboard = System.Windows.Forms.Clipboard;
 
 public static class AttachmentMainController
 {

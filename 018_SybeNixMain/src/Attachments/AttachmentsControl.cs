@@ -266,6 +266,9 @@ public partial class AttachmentsControl : ExtendedUserControlBase
 		}
 	}
 
+	private Attachment[] SelectedAttachments() =>
+		attachmentsGridView.GetSelectedRows().Select(rowHandle => attachmentsGridView.GetRow(rowHandle)).OfType<Attachment>().ToArray();
+
 	private void buttonOpen_Click(object sender, EventArgs e)
 	{
 		UpdateUI();

@@ -4,20 +4,13 @@ using DevExpress.Utils.Layout;
 using DevExpress.XtraGrid.Columns;
 using DevExpress.XtraGrid.Views.Base;
 using DevExpress.XtraGrid.Views.Grid;
-using Ralvenor.VoyagerLibrary.Core.Tools.TimeMeasurement;
 using SybeNix.AppVersion;
 using SybeNix.Main.Helper.Base;
-using SybeNix.Main.LocalBridge;
-using SybeNix.Main.Models;
 using Ralvenor.VoyagerLibrary.Core.Tools;
-using Ralvenor.VoyagerLibrary.Core.Extensions;
 using Ralvenor.VoyagerLibrary.Core.Common;
 using Ralvenor.VoyagerLibrary.Core.Logging;
-using SybeNix.Main.Tools.Security;
 using System.Collections.Generic;
 using SybeNix.Runtime.Code.BusinessLogic.Attachments;
-using SybeNix.Runtime.Code.ClientServer.ClientOnly.NetworkUtil;
-using SybeNix.Runtime.Code.ClientServer.ClientOnly;
 using DesignModeHelper = ExtendedControlsLibrary.DesignModeHelper;
 
 namespace SybeNix.Main.Attachments
@@ -156,6 +149,15 @@ namespace SybeNix.Main.Attachments
 						tabPage.Text = string.Format(SybeNix.Main.Properties.Resources.AttachmentCount, AttachmentCount);
 					}
 				}
+			}
+		}
+
+		/// <summary>Opens the attachment of the row that was double-clicked (the focused one).</summary>
+		private void doOpen()
+		{
+			if (attachmentsGridView.GetRow(attachmentsGridView.FocusedRowHandle) is Attachment attachment)
+			{
+				OpenAttachment(attachment);
 			}
 		}
 

@@ -3,11 +3,13 @@ using System.Runtime.InteropServices;
 using System.Windows.Forms;
 
 using Ralvenor.VoyagerLibrary.Core.Common;
-using Ralvenor.VoyagerLibrary.Core.Exceptions;
 using Ralvenor.VoyagerLibrary.Core.Logging;
 
 namespace SybeNix.Main.Attachments
 {
+	// The program's own SybeNix.Main.Clipboard namespace would hide the WinForms clipboard here.
+	using Clipboard = System.Windows.Forms.Clipboard;
+
 	/// <summary>
 	/// Some extension methods for the Clipboard class.
 	/// Not defined as Clipboard extensions to make using them more logical.

@@ -25,6 +25,10 @@ public class ExtendedUserControlBase : DevExpressXtraUserControlBase
 
     public virtual void UpdateUI() { }
 
+    /// <summary>Whether the controls may change the item: as the form holding this control decides.</summary>
+    public virtual bool ControlsAreWritable(SybeNix.Runtime.Code.BusinessLogic.Base.DBObjectBase item) =>
+        (FindForm() as ExtendedFormBase)?.ControlsAreWritable(item) ?? true;
+
     /// <summary>Updates this control and the form holding it.</summary>
     public void PerformUpdateUI()
     {

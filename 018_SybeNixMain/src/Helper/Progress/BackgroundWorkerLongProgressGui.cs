@@ -81,6 +81,7 @@ namespace SybeNix.Main.Helper.Progress
 							WorkerReportsProgress = true,
 							WorkerSupportsCancellation = true
 						};
+						information.RunningWorker = _centralBackgroundWorker;
 						_centralBackgroundWorker.DoWork += (sender, e) =>
 						{
 							try

@@ -54,5 +54,18 @@ namespace SybeNix.Main.Helper.Progress
 		/// Public mutable static field, so changing it affects every caller that reads it.
 		/// </summary>
 		public static TimeSpan DefaultShowDelay = TimeSpan.FromSeconds(2);
+
+		/// <summary>
+		/// The worker running these parameters' work, while it runs with the progress dialog.
+		/// </summary>
+		internal BackgroundWorker RunningWorker { get; set; }
+
+		/// <summary>
+		/// For the work itself: throws OperationCanceledException once the user has cancelled the progress dialog.
+		/// </summary>
+		public void ThrowIfCancellationPending()
+		{
+			if (RunningWorker?.CancellationPending == true) throw new OperationCanceledException();
+		}
 	}
 }
