@@ -36,6 +36,11 @@ namespace SybeNix.Main
             }
         }
 
+        extension(Enum)
+        {
+            public static TEnum[] GetValues<TEnum>() where TEnum : struct, Enum => (TEnum[])Enum.GetValues(typeof(TEnum));
+        }
+
         extension(Environment)
         {
             /// <summary>Milliseconds of a monotonic clock that, unlike TickCount, doesn't wrap.</summary>

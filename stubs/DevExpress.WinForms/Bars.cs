@@ -294,7 +294,7 @@ namespace DevExpress.XtraBars
 	}
 
 	/// <summary>The form's bar and menu manager: items, bars shown in its dock controls, and a shared ItemClick.</summary>
-	public class BarManager : Component, ISupportInitialize
+	public class BarManager : Component, ISupportInitialize, DevExpress.Utils.Menu.IDXMenuManager
 	{
 		public BarManager() { Items = new BarItems(this); }
 		public BarManager(IContainer container) : this() { container.Add(this); }

@@ -961,6 +961,8 @@ namespace DevExpress.XtraEditors
 		void BeginInvokeIfCreated(Action action) { if (IsHandleCreated) BeginInvoke(action); else action(); }
 		public event Controls.ItemCheckEventHandler ItemCheck;
 		public event ItemCheckingEventHandler ItemChecking;
+		/// <summary>The items; Add(item, isChecked) adds one checked or not.</summary>
+		public new CheckedListBox.ObjectCollection Items => Checked.Items;
 		public CheckStyles CheckStyle { get; set; }
 		public CheckEditImageOptions ImageOptions { get; } = new CheckEditImageOptions();
 		public bool CheckOnClick { get => Checked.CheckOnClick; set => Checked.CheckOnClick = value; }

@@ -281,6 +281,9 @@ namespace DevExpress.Utils.Svg
 
 namespace DevExpress.Utils.Menu
 {
+	/// <summary>What shows a control's context menus (a bar manager).</summary>
+	public interface IDXMenuManager { }
+
 	public class DXMenuItem
 	{
 		public DXMenuItem() { }

@@ -267,6 +267,20 @@ namespace SybeNix.Main.Clipboard
 			item = null;
 			return false;
 		}
+
+		/// <summary>
+		/// The typed reading above, for the type given as type argument (GetFromClipboard&lt;ObjectPermissionCollection&gt;(out …)).
+		/// </summary>
+		public static bool GetFromClipboard<T>(out T item, out bool isCopy) where T : class
+		{
+			var reader = typeof(SybeNixClipboard).GetMethod(nameof(GetFromClipboard), new[] { typeof(T).MakeByRefType(), typeof(bool).MakeByRefType() })
+				?? throw new System.NotSupportedException($"The clipboard holds no '{typeof(T).Name}'.");
+			var arguments = new object[] { null, false };
+			var result = (bool)reader.Invoke(null, arguments);
+			item = (T)arguments[0];
+			isCopy = (bool)arguments[1];
+			return result;
+		}
 		#endregion
 	}
 }

@@ -419,7 +419,7 @@ namespace SybeNix.Main.Permissions
     }
     #endregion
 
-    private System.Collections.IContainer components;
+    private System.ComponentModel.IContainer components;
     private MySimpleButton buttonCancel;
     private MySimpleButton buttonOK;
     private MyLabelControl label2;

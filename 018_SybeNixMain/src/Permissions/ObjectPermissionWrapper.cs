@@ -6,6 +6,9 @@ using SybeNix.Runtime.Code.BusinessLogic.Permissions;
 
 namespace SybeNix.Main.Permissions;
 
+// "Main" means the program's namespace here, not its SybeNix.Main.Main part.
+using Main = global::SybeNix.Main;
+
 /// <summary>
 /// Wraps an ObjectPermission as one display row: group name, category, granted rights as a comma
 /// list, and whether the right is inherited.
