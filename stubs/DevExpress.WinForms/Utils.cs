@@ -228,6 +228,7 @@ namespace DevExpress.Utils.Svg
 	{
 		internal string Xml { get; }
 		internal SvgImage(string xml) { Xml = xml; }
+		public SvgImage Clone() => new SvgImage(Xml);
 		public static SvgImage FromStream(Stream stream)
 		{
 			using StreamReader reader = new StreamReader(stream);
@@ -280,7 +281,7 @@ namespace DevExpress.Utils.Svg
 
 namespace DevExpress.Utils.Menu
 {
-	/// <summary>What hands out the menus of an editor (the bar manager).</summary>
+	/// <summary>What shows a control's context menus (a bar manager).</summary>
 	public interface IDXMenuManager { }
 
 	public class DXMenuItem

@@ -4,7 +4,9 @@ using System.Linq;
 using System.Windows.Forms;
 
 namespace SybeNix.Main.Attachments;
-using Main = SybeNix.Main;
+
+// "Main" means the program's namespace here, not its SybeNix.Main.Main part.
+using Main = global::SybeNix.Main;
 
 /// <summary>
 /// Attachment editing dialog. The designer footer is replaced at construction by a FormBottomPanel,

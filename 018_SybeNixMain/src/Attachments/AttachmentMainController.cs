@@ -13,7 +13,11 @@ using SybeNix.Main.TemporaryFiles;
 using SybeNix.Runtime.Code.BusinessLogic.Projects;
 
 namespace SybeNix.Main.Attachments;
-using Main = SybeNix.Main;
+
+// The program's own SybeNix.Main.Project, Main and Clipboard namespaces would hide these here.
+using Project = SybeNix.Runtime.Code.BusinessLogic.Projects.Project;
+using Main = global::SybeNix.Main;
+using Clipboard = System.Windows.Forms.Clipboard;
 
 public static class AttachmentMainController
 {

@@ -152,6 +152,15 @@ namespace SybeNix.Main.Attachments
 			}
 		}
 
+		/// <summary>Opens the attachment of the row that was double-clicked (the focused one).</summary>
+		private void doOpen()
+		{
+			if (attachmentsGridView.GetRow(attachmentsGridView.FocusedRowHandle) is Attachment attachment)
+			{
+				OpenAttachment(attachment);
+			}
+		}
+
 		protected virtual void OpenAttachment(Attachment a)
 		{
 			AttachmentMainController.OpenAttachmentLocally(a);

@@ -7,6 +7,9 @@ using Ralvenor.VoyagerLibrary.Core.Logging;
 
 namespace SybeNix.Main.Attachments
 {
+	// The program's own SybeNix.Main.Clipboard namespace would hide the WinForms clipboard here.
+	using Clipboard = System.Windows.Forms.Clipboard;
+
 	/// <summary>
 	/// Some extension methods for the Clipboard class.
 	/// Not defined as Clipboard extensions to make using them more logical.

@@ -5,7 +5,9 @@ using Ralvenor.VoyagerLibrary.Core.Tools.Text;
 using SybeNix.Runtime.Code.BusinessLogic.Permissions;
 
 namespace SybeNix.Main.Permissions;
-using Main = SybeNix.Main;
+
+// "Main" means the program's namespace here, not its SybeNix.Main.Main part.
+using Main = global::SybeNix.Main;
 
 /// <summary>
 /// Wraps an ObjectPermission as one display row: group name, category, granted rights as a comma
