@@ -138,7 +138,7 @@ public sealed partial class MainHost : RuntimeAppBaseHost, IPlugInHost, IFronten
     #endregion
 
     /// <summary>Sets the signed-in user (null: signed out).</summary>
-    public void SetCurrentUser(User user) => _currentUser = user;
+    public User SetCurrentUser(User user) => _currentUser = user;
 
     /// <summary>Makes a new, unloaded project object with the desktop's context.</summary>
     public Project ManufactureNewProject() => new(ProjectContext.Create(this));

@@ -20,6 +20,7 @@ using SybeNix.Main.Properties;
 
 namespace SybeNix.Main.Attributes
 {
+	using Project = SybeNix.Runtime.Code.BusinessLogic.Projects.Project;
 	public partial class AttributeEditForm : ExtendedFormBase
 	{
 		bool _updatingValueEditorSize;

@@ -18,6 +18,7 @@ using SybeNix.RuntimeBase.Code.Config;
 using SybeNix.RuntimeClientServerShared.CommunicationModels.Generic;
 
 namespace SybeNix.Main.Backup;
+using Project = SybeNix.Runtime.Code.BusinessLogic.Projects.Project;
 
 internal class HighLevelBackupController
 {
@@ -69,7 +70,7 @@ internal class HighLevelBackupController
 
         var parameters = new BackgroundWorkerLongProgressGuiParameters
         {
-            Worker = (sender, _) =>
+            Worker = (sender, e) =>
             {
                 var worker = (BackgroundWorker)sender;
                 try

@@ -5,6 +5,7 @@ using SybeNix.RuntimeClientServerShared.CommunicationModels.Users;
 
 namespace SybeNix.Main.UserManagement
 {
+	using Project = SybeNix.Runtime.Code.BusinessLogic.Projects.Project;
 	public sealed class UserBackendCommunicationController
 	{
     /// <summary>

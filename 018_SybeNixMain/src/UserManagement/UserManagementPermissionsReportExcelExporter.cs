@@ -9,6 +9,7 @@ using SybeNix.Runtime.Code.BusinessLogic.Reporting;
 using SybeNix.Runtime.Code.BusinessLogic.UserManagement;
 
 namespace SybeNix.Main.UserManagement;
+using Project = SybeNix.Runtime.Code.BusinessLogic.Projects.Project;
 
 internal class UserManagementPermissionsReportExcelExporter : ExcelExporterWithDevExpressBase
 {

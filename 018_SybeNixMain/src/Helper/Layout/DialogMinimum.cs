@@ -225,6 +225,8 @@ internal static class DialogMinimum
     /// Sets the minimum to the resource client size, enlarged to any required client width or
     /// height, plus the frame.
     /// </summary>
+    internal static void Fit(Form form, Type resourceType, Size originalClient) => Fit(form, resourceType, originalClient, 0);
+
     internal static void Fit(Form form, Type resourceType, Size originalClient, int requiredClientHeight, int requiredClientWidth = 0)
     {
         if (!form.IsHandleCreated || form.IsDisposed || form.Disposing)

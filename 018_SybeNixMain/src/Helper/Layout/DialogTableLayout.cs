@@ -149,6 +149,8 @@ internal static class DialogTableLayout
 
     internal static void ConfigureDialogTabFrames(Form form) => DialogTabChrome.Apply(form);
 
+    internal static void AddCell(TablePanel table, Control control, int row, int column) => AddCell(table, control, row, column, Padding.Empty);
+
     internal static void AddCell(TablePanel table, Control control, int row, int column, Padding margin)
     {
         table.Controls.Add(control);

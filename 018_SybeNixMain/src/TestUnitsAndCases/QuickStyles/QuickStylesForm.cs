@@ -12,6 +12,7 @@ using SybeNix.Main.Helper.Base;
 using SybeNix.Main.Helper.Layout;
 
 namespace SybeNix.Main.TestUnitsAndCases.QuickStyles;
+using Project = SybeNix.Runtime.Code.BusinessLogic.Projects.Project;
 
 public class QuickStylesForm : ExtendedFormBase
 {

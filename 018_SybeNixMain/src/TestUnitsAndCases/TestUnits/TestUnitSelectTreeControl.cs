@@ -52,6 +52,7 @@ using DesignModeHelper = ExtendedControlsLibrary.DesignModeHelper;
 
 namespace SybeNix.Main.TestUnitsAndCases.TestUnits
 {
+    using Project = SybeNix.Runtime.Code.BusinessLogic.Projects.Project;
     /// <summary>
     /// A tree of test suits, just for selection.
     /// </summary>

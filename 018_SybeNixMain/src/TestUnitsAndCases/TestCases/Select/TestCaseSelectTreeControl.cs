@@ -25,6 +25,7 @@ using SybeNix.Runtime.Code.BusinessLogic.TestUnitsAndCases.TestUnits;
 using SybeNix.Runtime.Code.BusinessLogic.TestUnitsAndCases.TreeControllers;
 
 namespace SybeNix.Main.TestUnitsAndCases.TestCases.Select;
+using Project = SybeNix.Runtime.Code.BusinessLogic.Projects.Project;
 
 /// <summary>
 /// Picker over the current project's visible root test units. A selection counts only when exactly
