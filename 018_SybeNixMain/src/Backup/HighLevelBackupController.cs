@@ -91,7 +91,7 @@ internal class HighLevelBackupController
 
                     // The force flag is passed again so the backup is built even when the schedule
                     // alone would not call for one, matching the check that opened this dialog.
-                    _ = new ProjectBackupController(_webProject, _backupEnvironment).CreateScheduledBackup(
+                    new ProjectBackupController(_webProject, _backupEnvironment).CreateScheduledBackup(
                         worker.ToCancelable(), forceCreateBackup);
                     success = true;
                 }

@@ -9,6 +9,13 @@ namespace SybeNix.Runtime.Code.BusinessLogic.Search.ForTestCases
         Running,
         Canceling,
         Cancelled,
-        Finished
+        Finished,
+
+        // The names the desktop's test-case search form gives these states.
+        Request = Initial,
+        Searching = Running,
+        StopRequested = Canceling,
+        Stopped = Cancelled,
+        Done = Finished
     }
 }
