@@ -47,6 +47,9 @@ namespace SybeNix.Main
             public static long TickCount64 => Stopwatch.GetTimestamp() / (Stopwatch.Frequency / 1000);
         }
 
+        /// <summary>Enumerable.Order of newer .NET: the elements in ascending order of the default comparer.</summary>
+        public static IOrderedEnumerable<T> Order<T>(this IEnumerable<T> source) => source.OrderBy(item => item);
+
         public static IEnumerable<T> TakeLast<T>(this IEnumerable<T> source, int count)
         {
             var last = new Queue<T>();

@@ -67,6 +67,7 @@ public static class AttributeStyleForNames
         public static AttributeStyleFor PlannedTestCaseResultItem => AttributeStyleFor.PlannedTestCaseResultItems;
         public static AttributeStyleFor MasterTestPlanRunWebView => AttributeStyleFor.PlannedTestCases;
         public static AttributeStyleFor TestResult => AttributeStyleFor.PlannedTestCaseResultItems;
+        public static AttributeStyleFor TestCase => AttributeStyleFor.TestCases;
     }
 }
 

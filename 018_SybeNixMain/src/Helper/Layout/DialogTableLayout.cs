@@ -151,7 +151,7 @@ internal static class DialogTableLayout
 
     internal static void AddCell(TablePanel table, Control control, int row, int column) => AddCell(table, control, row, column, Padding.Empty);
 
-    internal static void AddCell(TablePanel table, Control control, int row, int column, Padding margin)
+    internal static void AddCell(this TablePanel table, Control control, int row, int column, Padding margin)
     {
         table.Controls.Add(control);
         table.SetCell(control, row, column);
