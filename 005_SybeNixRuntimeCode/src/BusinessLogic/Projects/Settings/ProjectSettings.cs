@@ -569,6 +569,15 @@ namespace SybeNix.Runtime.Code.BusinessLogic.Projects.Settings
             set => DynamicSettings[nameof(TestVariantCombinationsAddMaximumAmount)] = value;
         }
 
+        /// <summary>
+        /// From how many variants added at once the variant editors ask before adding them (20 unless set).
+        /// </summary>
+        public int TestVariantCombinationsAddWarningThreshold
+        {
+            get => ConvertHelper.ToInt32(DynamicSettings[nameof(TestVariantCombinationsAddWarningThreshold)], 20);
+            set => DynamicSettings[nameof(TestVariantCombinationsAddWarningThreshold)] = value;
+        }
+
         public bool AllowDisablingTestEnvironments
         {
             get => ConvertHelper.ToBoolean(DynamicSettings[nameof(AllowDisablingTestEnvironments)], false);
