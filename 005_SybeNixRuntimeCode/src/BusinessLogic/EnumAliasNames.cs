@@ -43,6 +43,8 @@ public static class AttributeMaterializationNames
         public static AttributeMaterialization CopyValue => AttributeMaterialization.Expand;
         public static AttributeMaterialization CreateObjects => AttributeMaterialization.Expand;
         public static AttributeMaterialization KeySurrogate => AttributeMaterialization.Expand;
+        public static AttributeMaterialization Materialize => AttributeMaterialization.Expand;
+        public static AttributeMaterialization Basic => AttributeMaterialization.Leave;
     }
 }
 
@@ -65,6 +67,7 @@ public static class AttributeStyleForNames
         public static AttributeStyleFor PlannedTestCaseResultItem => AttributeStyleFor.PlannedTestCaseResultItems;
         public static AttributeStyleFor MasterTestPlanRunWebView => AttributeStyleFor.PlannedTestCases;
         public static AttributeStyleFor TestResult => AttributeStyleFor.PlannedTestCaseResultItems;
+        public static AttributeStyleFor TestCase => AttributeStyleFor.TestCases;
     }
 }
 

@@ -16,6 +16,13 @@ public class HistoryComboBox : MyComboBoxEdit
     private string HistoryKey => $"{FindForm()?.Name}.{Name}.History";
     private string StateKey => $"{FindForm()?.Name}.{Name}.Text";
 
+    /// <summary>The entered text, as the designer sets it.</summary>
+    public string ControlValue
+    {
+        get => Text;
+        set => Text = value;
+    }
+
     /// <summary>Puts the current text on top of the list (once).</summary>
     public void AddHistoryItem()
     {
@@ -25,6 +32,13 @@ public class HistoryComboBox : MyComboBoxEdit
         Properties.Items.Clear();
         Properties.Items.Add(text);
         foreach (var item in items) Properties.Items.Add(item);
+    }
+
+    /// <summary>Adds further choices after the history, each once.</summary>
+    public void AddRange(IEnumerable<string> items)
+    {
+        foreach (var item in items)
+            if (!string.IsNullOrEmpty(item) && !Properties.Items.Cast<object>().Any(i => i?.ToString() == item)) Properties.Items.Add(item);
     }
 
     public void LoadHistory(IPersistentPairStorage storage = null)
