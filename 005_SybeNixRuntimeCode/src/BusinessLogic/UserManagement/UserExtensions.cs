@@ -22,5 +22,14 @@ namespace SybeNix.Runtime.Code.BusinessLogic.UserManagement
         {
             return UserManager.UserHasRole(user, userRole, additionalRoles);
         }
+
+        /// <summary>
+        /// The user's own configuration in the project: their dynamic settings, read from and written to the
+        /// database directly.
+        /// </summary>
+        public static Projects.Settings.PersistentDynamicSettings GetUserConfiguration(Projects.Project project, User user)
+        {
+            return new Projects.Settings.PersistentDynamicSettings(project, user);
+        }
     }
 }

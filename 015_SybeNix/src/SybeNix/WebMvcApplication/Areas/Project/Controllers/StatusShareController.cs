@@ -8,9 +8,7 @@ using SybeNix.Runtime.Code.BusinessLogic.Projects.Upgrading;
 using SybeNix.Runtime.Code.BusinessLogic.UserManagement;
 using SybeNix.WebMvcApplication.Areas.Project.ViewModels;
 using SybeNix.WebMvcApplication.Code.AI.Demo;
-#if SYBENIX_LEFT_OUT
 using SybeNix.WebMvcApplication.Code.Configuration;
-#endif
 using SybeNix.WebMvcApplication.Code.Services;
 using SybeNix.WebMvcApplication.Code.Services.StatusReports;
 using SybeNix.WebMvcApplication.Localization;
@@ -20,9 +18,7 @@ using Microsoft.AspNetCore.Mvc;
 using Microsoft.Extensions.DependencyInjection;
 using Microsoft.Extensions.Logging;
 using SybeNix.WebMvcApplication.ViewModels;
-#if SYBENIX_LEFT_OUT
 using static SybeNix.WebMvcApplication.Areas.Project.Code.Http.ProjectMvcResponseFactory;
-#endif
 
 namespace SybeNix.WebMvcApplication.Areas.Project.Controllers;
 
@@ -118,12 +114,6 @@ public sealed class StatusShareController : ProjectMvcBaseController
 		var (project, user, error) = Actor();
 		if (error != null) { return error; }
 		var model = new StatusShareDialogModel { Kind = kind, TargetId = id, Days = days, RequestId = requestId, IncludeErrors = includeErrors, IncludeFindings = includeFindings, Email = email };
-		// Two versions of the creation: the first is written for a share store that takes the
-		// literal target "schedule", link options with version bounds, a recipient policy and the
-		// user's saved report settings, which this server's store (StatusShareStore in 005) and
-		// report subscriptions do not have; the second, which builds, creates the link through that
-		// store and refuses a "schedule" request (README, "Left out of the build").
-#if SYBENIX_LEFT_OUT
 		// The literal id "schedule" marks a request to save the user's standing report preference
 		// rather than a link for one target.
 		bool scheduleRequest = id == "schedule";
@@ -150,6 +140,7 @@ public sealed class StatusShareController : ProjectMvcBaseController
 		if (stored == null) { return HttpForbiddenResult(); }
 		model.Token = stored.Token; model.ExpiresAtUtc = stored.ExpiresAtUtc;
 		model.Revision = stored.Revision; model.ExpectedRevision = stored.Id; model.Report = stored.Input;
+		model.CreatedLink = $"/shared-status/{project.UniqueID:D}/{stored.Id:D}#s=" + Uri.EscapeDataString(stored.Token);
 		// Only schedule requests need the version bounds. The subscription below ends at
 		// ActiveUntilInclusiveUtcTicks, read as a UTC instant.
 		var versionForSchedule = scheduleRequest ? store.Options(project, user, kind, id) : null;
@@ -171,11 +162,10 @@ public sealed class StatusShareController : ProjectMvcBaseController
 					UserExtensions.GetUserConfiguration(project, user))
 				: StatusShare.CreateDefaultReport(project, user, model.ExpectedRevision);
 			// For a schedule request the recipient is the saved choice, already range-checked as
-			// an index into Choices. Otherwise it is the stored link id. versionForSchedule is
-			// null for non-schedule requests, so this line dereferences it on every dialog POST.
+			// an index into Choices. Otherwise it is the stored link id.
 			bool scheduled = Subscriptions.TryCreate(project, user, kind, id, target?.Title,
 				scheduleRequest ? RalvenorStatusReportRecipientPolicy.Choices[savedStatusReporting] : model.ExpectedRevision.ToString(),
-				new DateTime(versionForSchedule.ActiveUntilInclusiveUtcTicks, DateTimeKind.Utc), reportInput,
+				new DateTime(versionForSchedule?.ActiveUntilInclusiveUtcTicks ?? stored.ExpiresAtUtc.Ticks, DateTimeKind.Utc), reportInput,
 				out var storedSchedule, out string scheduleError);
 			// A failed subscription must not leave a link behind. Revoke it before refusing.
 			if (!scheduled)
@@ -193,38 +183,6 @@ public sealed class StatusShareController : ProjectMvcBaseController
 			if (scheduleError != null) { model.ReportError = scheduleError; }
 			else if (storedSchedule != null) { model.ReportSaved = true; model.Report = storedSchedule.Input; model.NextReport = storedSchedule.Next; }
 		}
-#else
-		// The literal id "schedule" marks a request to save a standing report preference rather
-		// than a link for one target. Reports are saved per target (SaveReport) and no standing
-		// preference is kept, so such a request is refused as invalid.
-		bool scheduleRequest = id == "schedule";
-		bool schedulingAvailable = await CanUseReports();
-		if (scheduleRequest)
-		{
-			model.ReportError = StatusReportUiText.Get("Invalid");
-			return RenderDialog(model);
-		}
-		// Link creation only sends mail when reports are allowed.
-		StatusShareCreated stored;
-		try
-		{
-			stored = store.Create(project, user, kind, id, includeErrors, includeFindings, email,
-				DateTime.UtcNow.AddDays(days), requestId);
-		}
-		catch (Exception ex) when (ex is UnauthorizedAccessException or ReleaseReviewConflictException or
-			ProjectSchemaUpgradeRequiredException)
-		{
-			logger.LogInformation(ex, "Status link creation rejected.");
-			if (ex is ProjectSchemaUpgradeRequiredException) { return Conflict(WorkflowText.AdminWeb_ProjectUpgradeRequired); }
-			return HttpForbiddenResult();
-		}
-		var link = $"/shared-status/{project.UniqueID:D}/{stored.Summary.Id:D}";
-		model.CreatedLink = link + "#s=" + Uri.EscapeDataString(stored.Token);
-		if (schedulingAvailable && stored.Summary.RecipientEmail.Length > 0)
-		{
-			StatusShareDelivery.TrySend(project, stored.Summary.RecipientEmail, link, logger);
-		}
-#endif
 		return RenderDialog(model);
 	}
 

@@ -20,6 +20,12 @@ public sealed class StatusShareDialogModel
     public string Notice { get; set; }
     public string Email { get; set; }
     public string CreatedLink { get; set; }
+    public string Error { get; set; }
+    /// <summary>The created link's token, shown once.</summary>
+    public string Token { get; set; }
+    public DateTime? ExpiresAtUtc { get; set; }
+    /// <summary>The created link's id, which a report made with it refers to.</summary>
+    public Guid ExpectedRevision { get; set; }
     /// <summary>
     /// Each new model gets a fresh id; a value bound from a request replaces it.
     /// </summary>

@@ -35,4 +35,7 @@ public sealed class StatusReportInput
 
     /// <summary>Whether the report includes findings and risks.</summary>
     public bool IncludeFindings { get; set; }
+
+    /// <summary>Saved recipient choice, an index into <see cref="RalvenorStatusReportRecipientPolicy.Choices"/>.</summary>
+    public int Preference { get; set; }
 }

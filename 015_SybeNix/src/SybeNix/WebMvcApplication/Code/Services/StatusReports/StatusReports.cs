@@ -6,8 +6,11 @@ using SybeNix.Runtime.Code.BusinessLogic.Projects;
 using SybeNix.Runtime.Code.BusinessLogic.Projects.StatusSharing;
 using SybeNix.Runtime.Code.BusinessLogic.Projects.Upgrading;
 using SybeNix.Runtime.Code.BusinessLogic.UserManagement;
+using SybeNix.Runtime.Code.BusinessLogic.Projects.ReleaseContexts.Acceptance;
 using SybeNix.WebMvcApplication.Code.AI.Demo;
+using SybeNix.WebMvcApplication.Code.Configuration;
 using SybeNix.WebMvcApplication.Code.Scheduling;
+using SybeNix.WebMvcApplication.Localization;
 
 namespace SybeNix.WebMvcApplication.Code.Services.StatusReports;
 
@@ -134,6 +137,61 @@ internal sealed class StatusReportSubscriptions(
         };
         job = schedules.SaveStatusReport(job, actor.UniqueID.ToString("D"));
         return Describe(job, definition, prepared.Title);
+    }
+
+    /// <summary>
+    /// Saves a new report that ends with <paramref name="activeUntilUtc"/>, for a recipient of
+    /// <see cref="RalvenorStatusReportRecipientPolicy"/>. The target "schedule" stands for the target of the
+    /// user's latest live link of the kind; such a standing report is kept as the user's report settings too.
+    /// False when the report is refused; true with an error when it cannot be saved, and true with no
+    /// schedule when the recipient has no address.
+    /// </summary>
+    internal bool TryCreate(Project project, User user, string kind, string id, string? title, string recipient,
+        DateTime activeUntilUtc, StatusReportInput input, out StatusReportSubscription? stored, out string? error)
+    {
+        stored = null;
+        error = null;
+        var target = id == "schedule" ? new StatusShareStore().Options(project, user, kind, id)?.TargetId : id;
+        if (target is null)
+        {
+            return false;
+        }
+
+        input.Recipients = RalvenorStatusReportRecipientPolicy.Resolve(project, user, recipient);
+        if (input.Recipients.Length == 0)
+        {
+            return true;
+        }
+
+        input.EndMode = "date";
+        input.EndDate = DateOnly.FromDateTime(activeUntilUtc);
+        try
+        {
+            stored = Save(project, user, kind, target, 0, 0, input);
+            if (target != id)
+            {
+                input.Preference = RalvenorStatusReportRecipientPolicy.Choices.ToList().IndexOf(recipient);
+                RalvenorConfigurationOptions.SaveStatusReportInput(UserExtensions.GetUserConfiguration(project, user), input);
+            }
+        }
+        catch (UnauthorizedAccessException)
+        {
+            return false;
+        }
+        catch (ProjectSchemaUpgradeRequiredException)
+        {
+            error = WorkflowText.AdminWeb_ProjectUpgradeRequired;
+        }
+        catch (StatusReportConfigurationException)
+        {
+            error = StatusReportUiText.Get("MailConfiguration");
+        }
+        catch (ArgumentException)
+        {
+            error = StatusReportUiText.Get("Invalid");
+        }
+
+        return true;
     }
 
     internal long SendNow(Project project, User user, long id, long revision)
