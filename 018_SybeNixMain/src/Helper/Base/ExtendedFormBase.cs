@@ -5,6 +5,10 @@ using ExtendedControlsLibrary.General.UIUpdating;
 using DesignModeHelper = ExtendedControlsLibrary.DesignModeHelper;
 using Ralvenor.VoyagerLibrary.Core.WinForms.Persistance;
 using SybeNix.Runtime.Code.BusinessLogic.Base;
+using DevExpress.XtraTab;
+using DevExpress.XtraEditors;
+using Ralvenor.VoyagerLibrary.Core.Tools.Storage;
+using SybeNix.Main.AppHost;
 
 namespace SybeNix.Main.Helper.Base;
 
@@ -90,6 +94,82 @@ public class ExtendedFormBase : DevExpressXtraFormBase
     public static void SaveState(Control control, SaveInformation information) => WinFormsPersistanceHelper.SaveState(control, information?.AdditionalPrefix);
     public static RestoreResult RestoreState(Control control) => WinFormsPersistanceHelper.RestoreState(control);
     public static RestoreResult RestoreState(Control control, RestoreInformation information) => WinFormsPersistanceHelper.RestoreState(control, information);
+    // The optional tab pages of the edit forms: each is removed from its tab control when it has nothing to show.
+
+    /// <summary>Keeps the information page only when the current user shows information pages; true when it stays.</summary>
+    public static bool CheckHideInformationTabPage(XtraTabPage page)
+    {
+        if (MainHost.Current.CurrentUser?.ProjectSettings.ShowInformationTabPages == true) return true;
+        RemoveTabPage(page);
+        return false;
+    }
+
+    /// <summary>Keeps the attributes page only when the project uses attributes and shows them on tabs.</summary>
+    public static void CheckHideAttributesTabPage(XtraTabPage page)
+    {
+        var settings = MainHost.Current.CurrentProject?.Settings.SettingsAttributeStyles;
+        if (settings == null || !settings.AttributesEnabled || !settings.AttributeTabsEnabled) RemoveTabPage(page);
+    }
+
+    /// <summary>Keeps the bug-tracker page only when a bug-tracker module is enabled.</summary>
+    public static void CheckHideBugTrackerTabPage(XtraTabPage page) => CheckHideBugTrackerOnlyTabPage(page);
+
+    /// <summary>Keeps the bug-tracker page only when a bug-tracker module is enabled; true when it stays.</summary>
+    public static bool CheckHideBugTrackerOnlyTabPage(XtraTabPage page)
+    {
+        if (MainHost.Current.BugTrackerModule?.IsEnabled == true) return true;
+        RemoveTabPage(page);
+        return false;
+    }
+
+    private static void RemoveTabPage(XtraTabPage page) => page?.TabControl?.TabPages.Remove(page);
+
+    /// <summary>Shows the item's properties, read only, on an information page.</summary>
+    public static void BindInformationsToPropertyGrid(object item, Helper.ExtendedControl.ExtendedPropertyGridControl grid)
+    {
+        grid.SelectedObject = item;
+    }
+
+    // The settings dialogs list their tab pages in a side list instead of the tab strip.
+    private XtraTabControl _navigationTabControl;
+    private BaseListBoxControl _navigationListBox;
+
+    /// <summary>Hides the tab strip and lists the visible pages in the side list; selecting an entry shows its page.</summary>
+    public void PutTabNavigationToListView(XtraTabControl tabControl, BaseListBoxControl listBox)
+    {
+        _navigationTabControl = tabControl;
+        _navigationListBox = listBox;
+        ((TabControl)tabControl).Appearance = TabAppearance.FlatButtons;
+        tabControl.ItemSize = new Size(0, 1);
+        tabControl.SizeMode = TabSizeMode.Fixed;
+        listBox.DisplayMember = nameof(XtraTabPage.Text);
+        listBox.Items.Clear();
+        foreach (var page in tabControl.TabPages) if (page.PageVisible) listBox.Items.Add(page);
+        listBox.SelectedIndex = listBox.Items.IndexOf(tabControl.SelectedTabPage);
+        listBox.SelectedIndexChanged += (_, _) => RefreshTabNavigationFromSelection(tabControl, listBox);
+    }
+
+    /// <summary>Shows the page of the side list's selected entry.</summary>
+    public void RefreshTabNavigationFromSelection(XtraTabControl tabControl, BaseListBoxControl listBox)
+    {
+        if (listBox.SelectedItem is XtraTabPage page) tabControl.SelectedTabPage = page;
+    }
+
+    private string TabPageSelectorKey => $"{Name}.TabPageSelector";
+
+    /// <summary>Stores the selected page of the side navigation under the form's name.</summary>
+    public void SaveTabPageSelector()
+    {
+        if (_navigationListBox != null) PersistanceHelper.SaveValue(TabPageSelectorKey, _navigationListBox.SelectedIndex);
+    }
+
+    /// <summary>Selects the page of the side navigation stored by <see cref="SaveTabPageSelector"/>.</summary>
+    public void RestoreTabPageSelector()
+    {
+        if (_navigationListBox == null) return;
+        var index = Convert.ToInt32(PersistanceHelper.RestoreValue(TabPageSelectorKey, _navigationListBox.SelectedIndex));
+        if (index >= 0 && index < _navigationListBox.Items.Count) _navigationListBox.SelectedIndex = index;
+    }
 }
 
 /// <summary>Decides whether an update request is processed.</summary>
