@@ -212,6 +212,12 @@ namespace SybeNix.Runtime.Code.BusinessLogic.Reviews
             public static ReviewItemState StartReview => ReviewItemState.ForReview;
             public static ReviewItemState Reviewed => ReviewItemState.ReadyToTest;
             public static ReviewItemState Improved => ReviewItemState.Editing;
+            // The desktop review dialogs' names: not yet in review, in review with no verdict, accepted, rejected.
+            public static ReviewItemState Unreviewed => ReviewItemState.Editing;
+            public static ReviewItemState ReviewInProcess => ReviewItemState.ForReview;
+            public static ReviewItemState Unknown => ReviewItemState.ForReview;
+            public static ReviewItemState ReviewedAndAccepted => ReviewItemState.ReadyToTest;
+            public static ReviewItemState ReviewedAndRejected => ReviewItemState.Editing;
         }
     }
 }

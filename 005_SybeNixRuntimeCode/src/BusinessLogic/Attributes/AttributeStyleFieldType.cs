@@ -23,6 +23,7 @@ namespace SybeNix.Runtime.Code.BusinessLogic.Attributes
         [LocalizableDescription("SR_AttributeStyleFieldType_TextBoxMultiLine", typeof(Resources))]
         TextBoxMultiLine,
         [Browsable(false)] MultiLine = TextBoxMultiLine,
+        [Browsable(false)] MultiLineText = TextBoxMultiLine,
 
         [LocalizableDescription("SR_AttributeStyleFieldType_DatePicker", typeof(Resources))]
         DatePicker,
@@ -56,6 +57,7 @@ namespace SybeNix.Runtime.Code.BusinessLogic.Attributes
         [LocalizableDescription("SR_AttributeStyleFieldType_EditableHyperLink", typeof(Resources))]
         EditableHyperLink,
         [Browsable(false)] URL = EditableHyperLink,
+        [Browsable(false)] Url = EditableHyperLink,
 
         [LocalizableDescription("SR_AttributeStyleFieldType_MultiSelectDropDownList", typeof(Resources))]
         MultiSelectDropDownList,

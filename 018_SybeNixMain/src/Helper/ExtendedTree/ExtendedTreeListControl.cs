@@ -427,8 +427,17 @@ public class ExtendedTreeListControl : TreeList
         }
     }
 
+    /// <summary>Moves the node one place up among its siblings and stores the new order.</summary>
+    public void MoveItemUpByOne(TreeListNode node) => DoMoveElement(node, MoveDirection.Up);
+
+    /// <summary>Moves the node one place down among its siblings and stores the new order.</summary>
+    public void MoveItemDownByOne(TreeListNode node) => DoMoveElement(node, MoveDirection.Down);
+
+    /// <summary>Numbers the top-level items' order positions in tree order, so that two items never share one.</summary>
+    public void EnsureItemsOrderPositionsSet(object threadPoolManager) => storeOrderPositions(Nodes, threadPoolManager);
+
     /// <summary>Numbers the siblings' order positions in their tree order and stores the ones that changed.</summary>
-    private static void storeOrderPositions(TreeListNodes siblings)
+    private static void storeOrderPositions(TreeListNodes siblings, object threadPoolManager = null)
     {
         int position = 0;
         foreach (TreeListNode sibling in siblings)
@@ -439,7 +448,7 @@ public class ExtendedTreeListControl : TreeList
                 if (orderPosition.OrderPosition != position)
                 {
                     orderPosition.OrderPosition = position;
-                    orderPosition.StoreOrderPosition(new OrderPositionStoreInformation { AsynchronousMode = AsynchronousMode.Synchronous });
+                    orderPosition.StoreOrderPosition(new OrderPositionStoreInformation { ThreadPoolManager = threadPoolManager, AsynchronousMode = AsynchronousMode.Synchronous });
                 }
             }
         }

@@ -8,6 +8,14 @@ namespace SybeNix.Runtime.Code.BusinessLogic.UserManagement.Import
 		All = 0,
 		IncludeSelected = 1,
 		ExcludeSelected = 2,
-		None = 3
+		None = 3,
+
+		// The LDAP import dialog's names for the same modes.
+		[System.ComponentModel.Browsable(false)] AllUsers = All,
+		[System.ComponentModel.Browsable(false)] Include = IncludeSelected,
+		[System.ComponentModel.Browsable(false)] IincludeUsers = IncludeSelected,
+		[System.ComponentModel.Browsable(false)] Exclude = ExcludeSelected,
+		[System.ComponentModel.Browsable(false)] ExcludeUsers = ExcludeSelected,
+		[System.ComponentModel.Browsable(false)] NoUser = None
 	}
 }
