@@ -520,7 +520,12 @@ namespace DevExpress.XtraTreeList.Columns
 		public int MaxWidth { get; set; }
 		public XtraGrid.ColumnSortMode SortMode { get; set; }
 		public void BestFit() { }
-		public int AbsoluteIndex => Tree?.Columns.IndexOf(this) ?? -1;
+		/// <summary>The column's place in the tree's column list; setting it moves the column there.</summary>
+		public int AbsoluteIndex
+		{
+			get => Tree?.Columns.IndexOf(this) ?? -1;
+			set { TreeList tree = Tree; if (tree == null || value == AbsoluteIndex) return; tree.Columns.Remove(this); tree.Columns.Insert(Math.Min(Math.Max(value, 0), tree.Columns.Count), this); }
+		}
 		public RepositoryItem ColumnEdit { get; set; }
 		public TreeListOptionsColumn OptionsColumn { get; } = new TreeListOptionsColumn();
 		public AppearanceObject AppearanceCell { get; } = new AppearanceObject();

@@ -124,10 +124,19 @@ public class ExtendedFormBase : DevExpressXtraFormBase
 
     private static void RemoveTabPage(XtraTabPage page) => page?.TabControl?.TabPages.Remove(page);
 
-    /// <summary>Shows the item's properties, read only, on an information page.</summary>
+    /// <summary>Shows the information that the item gives (or else its properties) on an information page.</summary>
     public static void BindInformationsToPropertyGrid(object item, Helper.ExtendedControl.ExtendedPropertyGridControl grid)
     {
-        grid.SelectedObject = item;
+        if (item is SybeNix.Runtime.Code.BusinessLogic.IPropertyGridInformationProvider provider)
+        {
+            var table = new SybeNix.Runtime.Code.Sys.Properties.ExtendedPropertyTable();
+            provider.AddToPropertyGrid(table);
+            grid.SelectedObject = table;
+        }
+        else
+        {
+            grid.SelectedObject = item;
+        }
     }
 
     // The settings dialogs list their tab pages in a side list instead of the tab strip.

@@ -19,6 +19,8 @@ public class EnumComboBox : MyComboBoxEdit
 {
     private string? _emptyItemText;
 
+    public DevExpress.Utils.AppearanceObject Appearance => Properties.Appearance;
+
     [Browsable(false)]
     [EditorBrowsable(EditorBrowsableState.Never)]
     [DesignerSerializationVisibility(DesignerSerializationVisibility.Hidden)]

@@ -21,7 +21,7 @@ internal static partial class PresetLayout
     /// Adds a single-column, fill-docked TablePanel to the host and clears the host's own padding
     /// so the only inset is the table's padding.
     /// </summary>
-    internal static TablePanel Content(Control host, string name, int padding = 16)
+    internal static TablePanel Content(this Control host, string name, int padding = 16)
     {
         host.Padding = Padding.Empty;
         var table = new TablePanel
@@ -44,12 +44,35 @@ internal static partial class PresetLayout
     /// height; any other row sizes to its content. The gap is bottom padding only, so with gap 0 no
     /// space is left below the row.
     /// </summary>
-    internal static void Row(TablePanel table, Control control, bool fill = false, int gap = 8)
+    internal static void Row(this TablePanel table, Control control, bool fill = false, int gap = 8)
     {
         // Reads the row index before adding, so the new row's index is the old count.
         var row = table.Rows.Count;
         table.Rows.Add(new TablePanelRow(fill ? TablePanelEntityStyle.Relative : TablePanelEntityStyle.AutoSize, fill ? 100 : 1));
         DialogTableLayout.AddCell(table, control, row, 0, new Padding(0, 0, 0, gap));
+    }
+
+    /// <summary>
+    /// Appends the control as a new row: a fill row takes the given share of the remaining height,
+    /// any other row sizes to its content.
+    /// </summary>
+    internal static void Row(TablePanel table, Control control, bool? isFillRow, int heightPercent = 100)
+    {
+        var row = table.Rows.Count;
+        var fill = isFillRow == true;
+        table.Rows.Add(new TablePanelRow(fill ? TablePanelEntityStyle.Relative : TablePanelEntityStyle.AutoSize, fill ? heightPercent : 1));
+        DialogTableLayout.AddCell(table, control, row, 0, new Padding(0, 0, 0, 8));
+    }
+
+    /// <summary>
+    /// Appends the control as a new row with space above it: an auto-height row sizes to its content,
+    /// any other row keeps the control's own height.
+    /// </summary>
+    internal static void Row(TablePanel table, Control control, bool autoHeight, int spacingBefore, int gap = 8)
+    {
+        var row = table.Rows.Count;
+        table.Rows.Add(autoHeight ? new TablePanelRow(TablePanelEntityStyle.AutoSize, 1) : new TablePanelRow(TablePanelEntityStyle.Absolute, control.Height + spacingBefore + gap));
+        DialogTableLayout.AddCell(table, control, row, 0, new Padding(0, spacingBefore, 0, gap));
     }
 
     internal static FlowLayoutPanel Actions(string name, params SimpleButton[] buttons)
@@ -128,7 +151,7 @@ internal static partial class PresetLayout
     /// Walks the whole control tree under root and runs the stored measurement for each registered
     /// button. Buttons never registered are skipped.
     /// </summary>
-    internal static void RemeasureActions(Control root)
+    internal static void RemeasureActions(this Control root)
     {
         foreach (var button in root.Controls.OfType<Control>().SelectMany(Flatten).OfType<SimpleButton>())
             if (Measurers.TryGetValue(button, out var measure)) measure();
@@ -444,8 +467,8 @@ internal static partial class PresetLayout
             PerformLayout();
         }
     }
-    internal static SideActionsPanel SideActions(string name, SimpleButton[] top, SimpleButton[] bottom)
-        => new(name, top, bottom);
+    internal static SideActionsPanel SideActions(string name, SimpleButton[] top, SimpleButton[] bottom = null)
+        => new(name, top, bottom ?? []);
     internal static VariantActionsPanel VariantActions(string name, SimpleButton[] top, SimpleButton[] bottom, Type resourceType = null)
         => new(name, top, bottom, resourceType);
 
@@ -545,7 +568,7 @@ internal static partial class PresetLayout
         bottom.PerformLayout();
     }
 
-    internal static void Footer(Control footer, Type resourceType, params SimpleButton[] buttons)
+    internal static void Footer(this Control footer, Type resourceType, params SimpleButton[] buttons)
         => FooterCore(footer, resourceType, buttons);
     internal static void Footer(Control footer, params SimpleButton[] buttons)
         => FooterCore(footer, null, buttons);
