@@ -323,6 +323,9 @@ namespace SybeNix.Main.UserManagement
       PlaceLdapControl(table, control, row, 0);
       table.SetColumnSpan(control, table.Columns.Count);
     }
+    /// <summary>Places the control in the first column of a one-column table's row.</summary>
+    static void PlaceLdapControl(TablePanel table, Control control, int row) => PlaceLdapControl(table, control, row, 0);
+
     static void PlaceLdapControl(TablePanel table, Control control, int row, int column)
     {
       table.Controls.Add(control);
