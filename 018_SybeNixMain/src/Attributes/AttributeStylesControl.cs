@@ -42,7 +42,6 @@ namespace SybeNix.Main.Attributes
 
     using ExtendedControlsLibrary.Disposers;
     using VelbeLio;
-    using Ralvenor.VoyagerLibrary.Core.WinForms.RootApp;
     using Ralvenor.VoyagerLibrary.Core.Tools;
     using ExtendedControlsLibrary.Controls.TreeListControls;
     using Ralvenor.VoyagerLibrary.Core.Data;
@@ -50,12 +49,9 @@ namespace SybeNix.Main.Attributes
     using System.ComponentModel;
     using ExtendedControlsLibrary.Skinning.CustomUserControl;
     using SybeNix.Main.AppHost;
-    using Ralvenor.VoyagerLibrary.Core.Common.CloneHelpers;
     using Ralvenor.VoyagerLibrary.Core.Common;
     using SybeNix.Runtime.Code;
-    using SybeNix.Runtime.Code.CoreAppLib.SandboxCode;
     using SybeNix.Main.Properties;
-    using SybeNix.Main.Misc;
 
     #endregion Using
 

@@ -13,6 +13,9 @@ using SybeNix.Main.Helper.Layout;
 
 namespace SybeNix.Main.TestUnitsAndCases.QuickStyles;
 
+// The program's own Project namespaces would hide the project class here.
+using Project = SybeNix.Runtime.Code.BusinessLogic.Projects.Project;
+
 public class QuickStylesForm : ExtendedFormBase
 {
     bool _loadingManagement, _savingManagement, _managementReady;

@@ -31,6 +31,9 @@ using Attribute = SybeNix.Runtime.Code.BusinessLogic.Attributes.Attribute;
 using TestCase = SybeNix.Runtime.Code.BusinessLogic.TestUnitsAndCases.TestCases.TestCase;
 
 namespace SybeNix.Main.TestUnitsAndCases.ExportImport.BugTracker {
+	// The program's own Project namespaces would hide the project class here.
+	using Project = SybeNix.Runtime.Code.BusinessLogic.Projects.Project;
+
 	internal sealed class BugTrackerImportIntoTestCasesImportController {
 		
 		private Project anp;

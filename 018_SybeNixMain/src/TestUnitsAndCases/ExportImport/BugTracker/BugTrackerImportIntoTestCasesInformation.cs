@@ -6,6 +6,9 @@ using SybeNix.Runtime.Code.BusinessLogic.TestUnitsAndCases.TestUnits;
 
 namespace SybeNix.Main.TestUnitsAndCases.ExportImport.BugTracker
 {
+	// The program's own Project namespaces would hide the project class here.
+	using Project = SybeNix.Runtime.Code.BusinessLogic.Projects.Project;
+
 	/// <summary>
 	/// Import settings for turning bug tracker issues into test cases; only the text fields, the
 	/// attachment flag and the associations are written to or read from XML.

@@ -22,19 +22,12 @@ using ExtendedControlsLibrary.Skinning.CustomPanel;
 using ExtendedControlsLibrary.Skinning.CustomTabControl;
 using ExtendedControlsLibrary.Skinning.CustomTextEdit;
 using ExtendedControlsLibrary.Skinning.CustomWizard;
-using SybeNix.Main.ExtendedIssueTracking;
-using SybeNix.Main.Gui.Helper.ExtraControl.BugTracker;
 using SybeNix.Main.Helper.Base;
 using SybeNix.Main.Helper.ExtendedControl;
 using SybeNix.Main.Helper.ExtendedTree;
 using SybeNix.Runtime;
-using SybeNix.Runtime.Code.Access;
 using SybeNix.Runtime.Code.BusinessLogic.Quicks.Styles;
 using SybeNix.Runtime.Code.BusinessLogic.TestUnitsAndCases.TestUnits;
-using SybeNix.Runtime.Code.Client.ExtendedTestsAuxiliaryClasses.Client;
-using SybeNix.Runtime.Code.Client.XmlRpc.CheckedMethodCall;
-using SybeNix.Runtime.Code.DataContract.Altova.BugLogs;
-using SybeNix.Runtime.Code.ExtendedIssueTracking;
 using Ralvenor.VoyagerLibrary.Core.Tools.Text;
 
 namespace SybeNix.Main.TestUnitsAndCases.ExportImport.BugTracker

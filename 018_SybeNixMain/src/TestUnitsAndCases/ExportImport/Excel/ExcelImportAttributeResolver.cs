@@ -11,6 +11,9 @@ using SybeNix.Runtime.Code.BusinessLogic.TestUnitsAndCases.TestUnits;
 
 namespace SybeNix.Main.TestUnitsAndCases.ExportImport.Excel;
 
+// The program's own Project namespaces would hide the project class here.
+using Project = SybeNix.Runtime.Code.BusinessLogic.Projects.Project;
+
 public sealed class ExcelImportAttributeResolver
 {
 	private readonly Project _project;

@@ -8,13 +8,6 @@ using DevExpress.XtraEditors;
 using DevExpress.XtraGrid;
 using DevExpress.XtraGrid.Views.Grid;
 using SybeNix.Main.Helper.Base;
-using SybeNix.Main.Helper.DevExHelper;
-using SybeNix.Main.Helper.DevExHelper.TreeView;
-using SybeNix.Main.Helper.Extensions;
-using SybeNix.Main.Helper.UI.Controls;
-using SybeNix.Main.Helper.UI.NativeControls;
-using SybeNix.Main.Resources.Resources;
-using SybeNix.Runtime.DynamicScripting.Extension.CustomScripting.Macros.EngineInfo;
 
 public partial class ImportTestCasesFromExcelWizardForm : ExtendedFormBase
 {

@@ -28,6 +28,9 @@ using Attribute = SybeNix.Runtime.Code.BusinessLogic.Attributes.Attribute;
 namespace SybeNix.Main.TestUnitsAndCases.ExportImport.Excel
 
 {
+	// The program's own Project namespaces would hide the project class here.
+	using Project = SybeNix.Runtime.Code.BusinessLogic.Projects.Project;
+
     /// <summary>
     /// Imports spreadsheet rows as test cases under one parent test unit. Each table row becomes
     /// one test case unless an earlier row's quick group has already taken it in.

@@ -16,6 +16,9 @@ using SybeNix.Runtime.Code.BusinessLogic.Reporting;
 
 namespace SybeNix.Main.TestUnitsAndCases.ExportImport.Excel
 {
+	// The program's own Project namespaces would hide the project class here.
+	using Project = SybeNix.Runtime.Code.BusinessLogic.Projects.Project;
+
     /// <summary>
     /// Imports one tabular XML data table into a test unit. Rows whose TestCase_ID values match as
     /// strings form a group that becomes one test case.

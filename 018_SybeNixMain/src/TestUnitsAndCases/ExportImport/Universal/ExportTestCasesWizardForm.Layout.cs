@@ -4,10 +4,7 @@ using System.Windows.Forms;
 using DevExpress.Utils.Layout;
 using DevExpress.XtraEditors;
 using SybeNix.Main.Helper;
-using SybeNix.Main.Helper.Controls.DevExpress;
 using SybeNix.Main.Helper.Layout;
-using SybeNix.Main.Helper.Properties;
-using SybeNix.Main.Helper.Properties.Controls;
 using SybeNix.Main.TestUnitsAndCases.TestVariantPresets;
 
 namespace SybeNix.Main.TestUnitsAndCases.ExportImport.Universal;

@@ -15,7 +15,6 @@ using SybeNix.Runtime.Code.BusinessLogic.TestUnitsAndCases.TestUnits;
 using SybeNix.Runtime.Code.ThreadPooling;
 using SybeNix.Main.Helper;
 using SybeNix.Main.Helper.Base;
-using SybeNix.Main.Helper.Controls.DevExpress;
 using SybeNix.Main.Print;
 using SybeNix.Main.Properties;
 using SybeNix.RuntimeBase.Code.Collections;
@@ -25,7 +24,6 @@ using Ralvenor.VoyagerLibrary.Core.Common;
 using Ralvenor.VoyagerLibrary.Core.Logging;
 using Ralvenor.VoyagerLibrary.Core.Tools.Storage;
 using Ralvenor.VoyagerLibrary.Core.Tools.Text;
-using SybeNix.Main.Helper.DxExtensions;
 
 namespace SybeNix.Main.TestUnitsAndCases.ExportImport.Universal
 {

@@ -2,7 +2,6 @@
 
 // Warnings about obsolete enum values are disabled in order to give obsolete enum values unique names.
 #pragma warning disable 612
-using SybeNix.BackendRuntime.Plugins.Base;
 using SybeNix.Runtime.Code.BusinessLogic.Base;
 using SybeNix.Runtime.Code.Localization;
 
