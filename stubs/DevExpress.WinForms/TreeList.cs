@@ -352,6 +352,7 @@ namespace DevExpress.XtraTreeList
 			(newParent?.Nodes ?? Nodes).AddNode(node);
 		}
 		public void SetNodeIndex(TreeListNode node, int index) => (node.ParentNode?.Nodes ?? Nodes).Move(node, index);
+		public void ClearSelection() => Selection.Clear();
 		public int GetNodeIndex(TreeListNode node) => (node.ParentNode?.Nodes ?? Nodes).IndexOf(node);
 		public TreeListNode FindNodeByID(int id) => AllNodes().FirstOrDefault(n => n.Id == id);
 		public TreeListNode GetNodeByVisibleIndex(int index) => VisibleNodes().ElementAtOrDefault(index);

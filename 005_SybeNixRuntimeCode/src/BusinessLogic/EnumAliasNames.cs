@@ -40,6 +40,7 @@ public static class AttributeMaterializationNames
         public static AttributeMaterialization CreateObjects => AttributeMaterialization.Expand;
         public static AttributeMaterialization Materialize => AttributeMaterialization.Expand;
         public static AttributeMaterialization Basic => AttributeMaterialization.Leave;
+        public static AttributeMaterialization ReferencesAndChilds => AttributeMaterialization.Expand;
     }
 }
 
@@ -62,6 +63,7 @@ public static class AttributeStyleForNames
         public static AttributeStyleFor PlannedTestCaseResultItem => AttributeStyleFor.PlannedTestCaseResultItems;
         public static AttributeStyleFor MasterTestPlanRunWebView => AttributeStyleFor.PlannedTestCases;
         public static AttributeStyleFor TestResult => AttributeStyleFor.PlannedTestCaseResultItems;
+        public static AttributeStyleFor Case => AttributeStyleFor.TestCases;
     }
 }
 

@@ -20,6 +20,9 @@ using SybeNix.Main.Properties;
 
 namespace SybeNix.Main.Attributes
 {
+	// The program's own Project namespaces would hide the project class here.
+	using Project = SybeNix.Runtime.Code.BusinessLogic.Projects.Project;
+
 	public partial class AttributeEditForm : ExtendedFormBase
 	{
 		bool _updatingValueEditorSize;

@@ -523,6 +523,9 @@ namespace SybeNix.Main.Attributes
             }
         }
 
+        private AttributeStyle[] GetSelectedAttributeStyles() =>
+            stylesGridView.GetSelectedRows().Select(rowHandle => stylesGridView.GetRow(rowHandle)).OfType<AttributeStyle>().ToArray();
+
         private void buttonEdit_Click(object sender, EventArgs e)
         {
             var selectedStyles = this.GetSelectedAttributeStyles();

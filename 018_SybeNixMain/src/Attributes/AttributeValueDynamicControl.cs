@@ -38,6 +38,9 @@ public class AttributeValueDynamicControl : ExtendedUserControlBase
     /// <summary>Multi-line editors take the height they are given; the others their own.</summary>
     public bool FillsAvailableHeight { get; private set; }
 
+    /// <summary>The width the editor needs: its own for check boxes, links and buttons, 120 logical pixels for text.</summary>
+    public int MinimumContentWidth => _editor is BaseEdit and not CheckEdit ? LogicalToDeviceUnits(120) : _editor?.GetPreferredSize(Size.Empty).Width ?? 0;
+
     public bool IsReadOnly
     {
         get => _isReadOnly;

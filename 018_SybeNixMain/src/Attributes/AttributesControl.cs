@@ -390,6 +390,9 @@ namespace SybeNix.Main.Attributes {
             _initialized = true;
         }
 
+        private Runtime.Code.BusinessLogic.Attributes.Attribute[] SelectedAttributes() =>
+            attributesGridView.GetSelectedRows().Select(rowHandle => attributesGridView.GetRow(rowHandle)).OfType<Runtime.Code.BusinessLogic.Attributes.Attribute>().ToArray();
+
         private void refillGrid() {
             var attributes = GetEffectiveAttributes().ToArray();
             attributesGridControl.DataSource = attributes;

@@ -354,7 +354,7 @@ namespace SybeNix.Main.Attributes
         /// Only fields that show a label are measured, and with none the width is 0.
         /// </summary>
         internal int PreferredLabelWidth => _fields
-            .Select((field, index) => new { field, index })
+            .Select((@field, index) => new { @field, index })
             .Where(item => item.field.FieldInfo.ShowPromotionTextLabel)
             .Select(item => EditorLabelAlignment.Measure(_labels[item.index]))
             .DefaultIfEmpty(0)

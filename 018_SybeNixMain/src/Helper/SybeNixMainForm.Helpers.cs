@@ -366,6 +366,9 @@ namespace SybeNix.Main.Helper
                 return SvgImage.FromStream(stream);
         }
 
+        /// <summary>As below; the tables are drawn with square corners, rounded ones being a look the panels here don't draw.</summary>
+        public static TablePanel CreateTable(Control page, bool roundCorners, bool scroll = false) => CreateTable(page, scroll);
+
         public static TablePanel CreateTable(Control page, bool scroll = false)
         {
             // Without scrolling, the table fills the page directly. With scrolling, it docks to

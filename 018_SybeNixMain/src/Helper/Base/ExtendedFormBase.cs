@@ -62,6 +62,24 @@ public class ExtendedFormBase : DevExpressXtraFormBase
     /// <summary>Writes the controls back into the edited item.</summary>
     protected virtual void FillControlsToItem() { }
 
+    /// <summary>
+    /// Keeps an item's information tab page only for a user who shows information pages (a user setting); true when it stays.
+    /// </summary>
+    public static bool CheckHideInformationTabPage(DevExpress.XtraTab.XtraTabPage informationTabPage)
+    {
+        var show = SybeNix.Main.AppHost.MainHost.Current.CurrentUser?.ProjectSettings.ShowInformationTabPages ?? false;
+        informationTabPage.PageVisible = show;
+        return show;
+    }
+
+    /// <summary>Shows the item's technical information (ID, type …) in the grid.</summary>
+    public static void BindInformationsToPropertyGrid(DBObjectBase item, SybeNix.Main.Helper.ExtendedControl.ExtendedPropertyGridControl propertyGrid)
+    {
+        var information = new SybeNix.Runtime.Code.Sys.Properties.ExtendedPropertyTable();
+        item.AddToPropertyGrid(information);
+        propertyGrid.SelectedObject = information;
+    }
+
     /// <summary>Whether the controls may change the item (the current user may write it).</summary>
     public virtual bool ControlsAreWritable(DBObjectBase item) => true;
 

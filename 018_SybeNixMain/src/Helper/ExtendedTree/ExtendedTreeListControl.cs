@@ -467,4 +467,52 @@ public class ExtendedTreeListControl : TreeList
         Form form = FindForm();
         return form != null && form.IsHandleCreated ? form.Handle : (IntPtr?)null;
     }
+
+    /// <summary>
+    /// Makes the order positions of each node's children (items that are IOrderPosition) strictly increasing top-down,
+    /// storing each one it changes: 1, 1, 1, 5 becomes 1, 2, 3, 5. Then adjacent nodes hold adjacent positions.
+    /// </summary>
+    public void EnsureItemsOrderPositionsSet(object threadPoolManager)
+    {
+        void Ensure(TreeListNodes nodes)
+        {
+            var previous = -1;
+            foreach (TreeListNode node in nodes)
+            {
+                if (node.Tag is IOrderPosition item)
+                {
+                    if (item.OrderPosition <= previous)
+                    {
+                        item.OrderPosition = previous + 1;
+                        item.StoreOrderPosition(new OrderPositionStoreInformation { ThreadPoolManager = threadPoolManager, AsynchronousMode = AsynchronousMode.Synchronous });
+                    }
+                    previous = item.OrderPosition;
+                }
+                Ensure(node.Nodes);
+            }
+        }
+        Ensure(Nodes);
+    }
+
+    /// <summary>Swaps the node's order position with the sibling above and moves it there.</summary>
+    public void MoveItemUpByOne(TreeListNode node) => MoveItemBy(node, -1);
+
+    /// <summary>Swaps the node's order position with the sibling below and moves it there.</summary>
+    public void MoveItemDownByOne(TreeListNode node) => MoveItemBy(node, 1);
+
+    private void MoveItemBy(TreeListNode node, int step)
+    {
+        var siblings = node.ParentNode?.Nodes ?? Nodes;
+        var index = siblings.IndexOf(node);
+        if (index + step < 0 || index + step >= siblings.Count) return;
+        var other = siblings[index + step];
+        if (node.Tag is IOrderPosition a && other.Tag is IOrderPosition b)
+        {
+            (a.OrderPosition, b.OrderPosition) = (b.OrderPosition, a.OrderPosition);
+            var store = new OrderPositionStoreInformation { AsynchronousMode = AsynchronousMode.Synchronous };
+            a.StoreOrderPosition(store);
+            b.StoreOrderPosition(store);
+        }
+        SetNodeIndex(node, index + step);
+    }
 }

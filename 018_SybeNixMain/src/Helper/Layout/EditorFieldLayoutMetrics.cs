@@ -2,7 +2,11 @@ namespace SybeNix.Main.Helper.Layout;
 
 internal static class EditorFieldLayoutMetrics
 {
-	internal static (int Columns, int LabelWidth) Calculate(int width, int configuredColumns, int minimumGroupWidth,
+	/// <summary>As below, for a label beside editors of no minimum width and no gap.</summary>
+	internal static (int ColumnCount, int LabelWidth) Calculate(int width, int configuredColumns, int minimumGroupWidth, int preferredLabelWidth) =>
+		Calculate(width, configuredColumns, minimumGroupWidth, preferredLabelWidth, 0, 0);
+
+	internal static (int ColumnCount, int LabelWidth) Calculate(int width, int configuredColumns, int minimumGroupWidth,
 		int preferredLabelWidth, int minimumEditorWidth, int gap)
 	{
 		width = Math.Max(1, width);

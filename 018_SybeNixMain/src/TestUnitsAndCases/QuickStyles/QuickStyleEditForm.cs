@@ -878,7 +878,7 @@ namespace SybeNix.Main.TestUnitsAndCases.QuickStyles
             WizardPageLayout.AddRow(_stylePageTables[^1], propertyGrid, true);
 
             DialogTableLayout.BindLabelColumn(table,
-                new z<Control>(new Control[] { label11, label2 }), 0, 0.4);
+                new List<Control>(new Control[] { label11, label2 }), 0, 0.4);
             textBoxName.UseContentBasedHeight = true;
             textBoxName.Properties.AutoHeight = categoryComboBox.Properties.AutoHeight = true;
             categoryComboBox.QueryPopUp += (_, _) => ComboBoxLayoutHelper

@@ -166,12 +166,12 @@ namespace SybeNix.Main.TestUnitsAndCases.QuickStyles {
         /// </summary>
         /// <param name="quickStyleDefaultAware">The instance, for which this control shows the QuickStyles (normally a TestCode, Artefact SAE or TCSM).</param>
         /// <param name="selectedStyle">The desired style to select.</param>
-        /// <param name="firstItemIsInherited">if the first item of controll is an inherited from parent or none.</param>
-        public void Initialize(IQuickStyleDefaultAware quickStyleDefaultAware, QuickStyle? selectedStyle, bool firstItemIsInherited) {
+        /// <param name="withOrWithoutNoQuickStyle">if the first item of controll is an inherited from parent (true) or none (false).</param>
+        public void Initialize(IQuickStyleDefaultAware quickStyleDefaultAware, QuickStyle? selectedStyle, bool withOrWithoutNoQuickStyle) {
             // Design mode crash related:
             if (!DesignModeHelper.IsDesignMode) {
                 // fill styles
-                FillStyles(quickStyleDefaultAware, selectedStyle, firstItemIsInherited);
+                FillStyles(quickStyleDefaultAware, selectedStyle, withOrWithoutNoQuickStyle);
             }
         }
 

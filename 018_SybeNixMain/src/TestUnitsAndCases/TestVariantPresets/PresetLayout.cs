@@ -446,6 +446,8 @@ internal static partial class PresetLayout
     }
     internal static SideActionsPanel SideActions(string name, SimpleButton[] top, SimpleButton[] bottom)
         => new(name, top, bottom);
+    internal static SideActionsPanel SideActions(string name, SimpleButton[] top)
+        => new(name, top, Array.Empty<SimpleButton>());
     internal static VariantActionsPanel VariantActions(string name, SimpleButton[] top, SimpleButton[] bottom, Type resourceType = null)
         => new(name, top, bottom, resourceType);
 
