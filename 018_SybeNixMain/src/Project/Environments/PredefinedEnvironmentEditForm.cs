@@ -15,7 +15,6 @@ using System.Linq;
 using System.Text;
 using System.Windows.Forms;
 using SybeNix.Main.Helper.Base;
-using SybeNix.Main.Helper.Badges;
 using SybeNix.Main.Helper.Layout;
 using SybeNix.Main.Properties;
 using ZetaShortPaths;
@@ -23,10 +22,12 @@ using SybeNix.AppVersion;
 using SybeNix.Runtime.Code.BusinessLogic.Base;
 using SybeNix.Runtime.Code.BusinessLogic.TestPlansAndRuns.PredefinedTestEnvironment;
 using SybeNix.Runtime.Code.Sys;
-using SybeNix.Runtime.Helper;
 
 namespace SybeNix.Main.Project.Environments
 {
+	// "Main" means the program's namespace here, not its SybeNix.Main.Main part.
+	using Main = global::SybeNix.Main;
+
     public class PredefinedEnvironmentEditForm : ExtendedFormBase
     {
         private PredefinedTestEnvironment _predefinedTestEnvironment;

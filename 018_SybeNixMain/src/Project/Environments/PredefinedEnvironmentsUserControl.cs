@@ -1,5 +1,8 @@
 namespace SybeNix.Main.Project.Environments;
 
+// "Main" means the program's namespace here, not its SybeNix.Main.Main part.
+using Main = global::SybeNix.Main;
+
 using System;
 using System.Drawing;
 using System.Linq;

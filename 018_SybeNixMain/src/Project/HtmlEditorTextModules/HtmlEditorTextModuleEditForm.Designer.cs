@@ -1,5 +1,8 @@
 namespace SybeNix.Main.Project.HtmlEditorTextModules
 {
+    // "Main" means the program's namespace here, not its SybeNix.Main.Main part.
+    using Main = global::SybeNix.Main;
+
     using DevExpress.Utils;
     using DevExpress.Utils.Layout;
     using DevExpress.XtraEditors.Controls;
@@ -9,7 +12,6 @@ namespace SybeNix.Main.Project.HtmlEditorTextModules
 
     using System.ComponentModel;
 
-    using SybeNix.BackendRuntime.Services.DesktopResources;
     using SybeNix.Main.AppHost;
 
     partial class HtmlEditorTextModuleEditForm

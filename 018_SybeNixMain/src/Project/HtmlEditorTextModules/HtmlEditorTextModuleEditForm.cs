@@ -12,8 +12,6 @@ using System.ComponentModel;
 using System.Windows.Forms;
 
 using SybeNix.AppVersion;
-using SybeNix.AppVersion.Helper;
-using SybeNix.BackendRuntime.Services.DesktopResources;
 using SybeNix.Main.AppHost;
 using SybeNix.Main.Helper.Base;
 using SybeNix.Main.Helper.ExtendedControl;

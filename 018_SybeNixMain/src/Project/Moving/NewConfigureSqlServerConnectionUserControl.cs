@@ -11,7 +11,6 @@ using Ralvenor.VoyagerLibrary.Core.Tools.Storage;
 using Ralvenor.VoyagerLibrary.Core.WinForms.Common;
 using ZetaShortPaths;
 using SybeNix.Main.Helper.Base;
-using SybeNix.Main.Helper.Persistence;
 using SybeNix.Main.Helper.Progress;
 using SybeNix.Runtime.Code.BusinessLogic.Encryption;
 using SybeNix.Runtime.Code.BusinessLogic.Projects.Moving;

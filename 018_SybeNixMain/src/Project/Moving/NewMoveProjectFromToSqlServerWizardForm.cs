@@ -26,7 +26,6 @@ using SybeNix.Main.Helper;
 using SybeNix.Main.Helper.Base;
 using SybeNix.Main.Helper.Layout;
 using SybeNix.Main.Helper.Progress;
-using SybeNix.Main.Project.Create;
 using SybeNix.Main.ServerBackend;
 using SybeNix.Main.TestUnitsAndCases.TestVariantPresets;
 using SybeNix.Runtime.Code.AppHost;

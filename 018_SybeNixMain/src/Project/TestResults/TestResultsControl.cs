@@ -11,7 +11,6 @@ using SybeNix.Main.AppHost;
 using SybeNix.Main.Helper.Base;
 using SybeNix.Main.Properties;
 using SybeNix.Runtime.Code.BusinessLogic.TestPlansAndRuns.TestResults;
-using SybeNix.Runtime.Code.Project;
 using SybeNix.RuntimeWindowsMain.Code.UI;
 
 namespace SybeNix.Main.Project.TestResults
