@@ -25,6 +25,11 @@ public sealed partial class ProjectFailureClusterAnalyzer
 		{
 			throw new ArgumentException($"Es dürfen höchstens {MaximumObservations} Fehlerbeobachtungen ausgewertet werden.", nameof(observations));
 		}
+		// Described failures (category, description, window) group across runs.
+		if (observations.Count > 0 && observations.All(item => item.FailureCategory is not null))
+		{
+			return AnalyzeDescribed(observations, cancellationToken);
+		}
 		Validate(observations);
 		return observations
 			.Select(observation =>

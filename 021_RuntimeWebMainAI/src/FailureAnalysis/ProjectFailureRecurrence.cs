@@ -81,6 +81,38 @@ public sealed record ProjectFailureRecurrence
 		this.Members = Members;
 	}
 
+	// Set for a recurrence of described failures (category, description and time window).
+	public string FailureCategoryCode { get; init; } = string.Empty;
+	public string FailureDescriptionKindCode { get; init; } = string.Empty;
+	public string FailureMarkerSignals { get; init; } = string.Empty;
+	public string MetricScope { get; init; } = string.Empty;
+	public string WindowKind { get; init; } = string.Empty;
+	public DateTime? WindowStartUtc { get; init; }
+	public DateTime? WindowEndUtc { get; init; }
+	public int FailureOccurrenceCount { get; init; }
+	public int TotalResultCount { get; init; }
+	public int FailedRunCount { get; init; }
+	public int EnvironmentCount { get; init; }
+	public int LocalDataContributionCount { get; init; }
+	public int TestCaseCount { get; init; }
+	public int ExecutionCountBefore { get; init; }
+	public int FailuresBefore { get; init; }
+	public int ExecutionCountInWindow { get; init; }
+	public int FailuresInWindow { get; init; }
+	public DateTime? FirstExecutedAtUtc { get; init; }
+	public DateTime? LastExecutedAtUtc { get; init; }
+	public string ChangeDetailsState { get; init; } = string.Empty;
+	public int LatestTestResultId { get; init; }
+	public long? LatestRunId { get; init; }
+	public string? LatestRunName { get; init; }
+	public long? LatestTestPlanId { get; init; }
+	public long? LatestTestCaseId { get; init; }
+	public long? LatestEnvironmentId { get; init; }
+	public string? LatestEnvironmentName { get; init; }
+	public int DistinctDefectReferenceCount { get; init; }
+	public int AttachmentCount { get; init; }
+	public int DistinctAttachmentExtensionCount { get; init; }
+
 	/// <summary>
 	/// Outputs follow the constructor order exactly; keep the two signatures in step so positional
 	/// deconstruction still lines up field for field.

@@ -58,6 +58,61 @@ public sealed record ProjectFailureRecurrenceObservation
 	}
 
 	/// <summary>
+	/// A failed result read as a described failure, with its plan and case, for the grouping by
+	/// category and description; its defect references are those of its registry evidence.
+	/// </summary>
+	public ProjectFailureRecurrenceObservation(
+			long resultId,
+			string testCaseTitle,
+			string description,
+			string failureCategory,
+			string failureMarkerSignals,
+			long? runId,
+			string? runName,
+			long? testPlanId,
+			long? testCaseId,
+			long? environmentId,
+			string? environmentName,
+			DateTime? executedAtUtc,
+			IReadOnlyList<ProjectFailureRecurrenceRegistryEvidence> registryEvidence,
+			IReadOnlyList<ProjectFailureRecurrenceAttachmentEvidence> attachmentEvidence)
+		: this(
+			resultId,
+			runId ?? 0,
+			runName ?? string.Empty,
+			executedAtUtc ?? DateTime.MinValue,
+			environmentId ?? 0,
+			environmentName ?? string.Empty,
+			testCaseId ?? 0,
+			testCaseTitle,
+			string.Empty,
+			description,
+			string.Empty,
+			registryEvidence.SelectMany(item => item.DefectReferences).Distinct(StringComparer.OrdinalIgnoreCase).ToArray(),
+			[])
+	{
+		FailureCategory = failureCategory ?? string.Empty;
+		FailureMarkerSignals = failureMarkerSignals ?? string.Empty;
+		RunId = runId == 0 ? null : runId;
+		TestPlanId = testPlanId == 0 ? null : testPlanId;
+		TestCaseIdOrNull = testCaseId == 0 ? null : testCaseId;
+		EnvironmentId = environmentId == 0 ? null : environmentId;
+		ExecutedAtUtc = executedAtUtc;
+		RegistryEvidence = registryEvidence;
+		AttachmentEvidence = attachmentEvidence;
+	}
+
+	public string FailureCategory { get; init; } = string.Empty;
+	public string FailureMarkerSignals { get; init; } = string.Empty;
+	public long? RunId { get; init; }
+	public long? TestPlanId { get; init; }
+	public long? TestCaseIdOrNull { get; init; }
+	public long? EnvironmentId { get; init; }
+	public DateTime? ExecutedAtUtc { get; init; }
+	public IReadOnlyList<ProjectFailureRecurrenceRegistryEvidence> RegistryEvidence { get; init; } = [];
+	public IReadOnlyList<ProjectFailureRecurrenceAttachmentEvidence> AttachmentEvidence { get; init; } = [];
+
+	/// <summary>
 	/// Field order matches the constructor, so positional patterns depend on it; reordering
 	/// parameters in one place must be mirrored in the other.
 	/// </summary>
@@ -90,4 +145,24 @@ public sealed record ProjectFailureRecurrenceObservation
 		DefectReferences = this.DefectReferences;
 		ChangeReferences = this.ChangeReferences;
 	}
+}
+
+/// <summary>Registry entries (e.g. bug-tracker items) linked to a failed result.</summary>
+public sealed record ProjectFailureRecurrenceRegistryEvidence(
+	string RegistryType,
+	long TestResultId,
+	IReadOnlyList<string> References,
+	IReadOnlyList<string> DefectReferences,
+	IReadOnlyList<string> EvidenceKinds);
+
+/// <summary>The attachments stored directly on a failed result.</summary>
+public sealed record ProjectFailureRecurrenceAttachmentEvidence(
+	long TestResultId,
+	int DirectAttachmentCount,
+	IReadOnlyList<string> Extensions);
+
+public static class ProjectFailureRecurrenceConstants
+{
+	/// <summary>The source type that ties a knowledge record to the recurrence it came from.</summary>
+	public const string SourceType = "test_failure_recurrence";
 }

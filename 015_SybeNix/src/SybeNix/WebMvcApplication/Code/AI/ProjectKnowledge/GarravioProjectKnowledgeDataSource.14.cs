@@ -14,7 +14,7 @@ namespace SybeNix.WebMvcApplication.Code.AI.ProjectKnowledge
         /// <summary>
         /// Count and Extensions describe attachments held directly by one object.
         /// </summary>
-        private sealed record DirectAttachmentMetadata(int Count, IReadOnlyList<string> Extensions);
+        private sealed partial record DirectAttachmentMetadata(int Count, IReadOnlyList<string> Extensions);
 
         private sealed partial record ChangeKnowledgeContext;
 

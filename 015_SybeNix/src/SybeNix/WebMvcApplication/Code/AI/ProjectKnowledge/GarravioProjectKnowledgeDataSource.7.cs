@@ -1,13 +1,9 @@
-#if SYBENIX_LEFT_OUT
 using RuntimeWebMain.AI.AgentRuntime;
-#endif
 using RuntimeWebMain.AI.FailureAnalysis;
 using RuntimeWebMain.AI.ProjectKnowledge;
 using Ralvenor.VoyagerLibrary.Core.Tools;
 using Ralvenor.VoyagerLibrary.Core.Logging;
-#if SYBENIX_LEFT_OUT
 using SybeNix.Areas.Project.Code.BusinessLogic.Http;
-#endif
 using SybeNix.Runtime;
 using SybeNix.Runtime.Code.BusinessLogic.Attachments;
 using SybeNix.Runtime.Code.BusinessLogic.BugTracker;
@@ -18,16 +14,10 @@ using SybeNix.Runtime.Code.BusinessLogic.TestPlansAndRuns;
 using SybeNix.Runtime.Code.BusinessLogic.TestPlansAndRuns.PlannedTestCases;
 using SybeNix.Runtime.Code.BusinessLogic.UserManagement;
 using SybeNix.WebMvcApplication.Areas.Project.Code.BusinessLogic.Modules;
-#if SYBENIX_LEFT_OUT
 using SybeNix.WebMvcApplication.Code.BugTrackers;
-#endif
 using SybeNix.WebMvcApplication.Code.AI.ProjectChat;
-#if SYBENIX_LEFT_OUT
 using SybeNix.WebMvcApplication.Code.Web;
-#endif
-#if SYBENIX_LEFT_OUT
 using SybeNix.WebMvcApplication.Code.Web.Session;
-#endif
 
 namespace SybeNix.WebMvcApplication.Code.AI.ProjectKnowledge;
 
@@ -36,14 +26,6 @@ namespace SybeNix.WebMvcApplication.Code.AI.ProjectKnowledge;
 /// </summary>
 public sealed partial class GarravioProjectKnowledgeDataSource : IProjectKnowledgeDataSource, IProjectKnowledgeRelationDataSource
 {
-    // Two versions of the failure-cluster and failure-recurrence readings: the first is written for
-    // failure analyzers that group failures by category, description and time window, with registry
-    // and attachment evidence (types 021 does not have: ProjectFailureRegistryEvidence,
-    // ProjectFailureCategoryCodes, the clusters' window and latest-result members), and for
-    // description-style knowledge items; the second, which builds, reads the clusters and
-    // recurrences of 021's run-based analyzers, as GarravioProjectKnowledgeDataSource.Items.cs does
-    // (README, "Left out of the build").
-#if SYBENIX_LEFT_OUT
     /// <summary>
     /// Builds one "test_failure_cluster" record per cluster found among the failed test results
     /// that this user can see. The items come from ReadTestResults, so the clusters never cover
@@ -190,86 +172,6 @@ public sealed partial class GarravioProjectKnowledgeDataSource : IProjectKnowled
                 ProjectKnowledgeLocalization.FailureClusterAttachmentNote
             ]);
     }
-#else
-    /// <summary>
-    /// Builds one "test_failure_cluster" record per member of each cluster found among the failed
-    /// test results that this user can see. The items come from ReadTestResults, so the clusters
-    /// never cover more than that data set exposes.
-    /// </summary>
-    private ProjectKnowledgeDataSet ReadTestFailureClusters(CancellationToken cancellationToken)
-    {
-        FailureObservationScope scope = FailureScope(cancellationToken);
-        IReadOnlyList<ProjectFailureCluster> clusters = new ProjectFailureClusterAnalyzer().Analyze(
-            scope.sourceItems.Values.Select(scope.ToObservation).ToArray(),
-            cancellationToken);
-        // The run of the cluster with the latest completion time; with no clusters it is null and
-        // no item is marked as the latest failed run.
-        scope.latestFailedRunId = clusters
-            .OrderByDescending(cluster => cluster.TestRunCompletedUtc)
-            .Select(cluster => (long?)cluster.TestRunId)
-            .FirstOrDefault();
-        // One item per cluster member; its source is the member's visible test result.
-        ProjectKnowledgeItem[] clusterItems = clusters
-            .SelectMany(cluster => cluster.Members.Select(member => new ProjectKnowledgeItem(
-                new Dictionary<string, object?>
-                {
-                    ["id"] = member.ResultId,
-                    ["clusterId"] = cluster.ClusterId,
-                    ["clusterBasisCode"] = cluster.Basis.ToString(),
-                    ["clusterBasis"] = ProjectKnowledgeLocalization.FailureClusterBasisValue(cluster.Basis.ToString()),
-                    ["groupingStrengthCode"] = cluster.GroupingStrength.ToString(),
-                    ["groupingStrength"] = ProjectKnowledgeLocalization.FailureClusterStrengthValue(cluster.GroupingStrength.ToString()),
-                    ["clusterSize"] = cluster.MemberCount,
-                    ["distinctTestCaseCount"] = cluster.DistinctTestCaseCount,
-                    ["evidenceSummary"] = member.EvidenceSummary,
-                    ["sharedDefectReferences"] = string.Join(", ", cluster.SharedDefectReferences),
-                    ["testRunId"] = cluster.TestRunId,
-                    ["testRunTitle"] = cluster.TestRunTitle,
-                    ["testRunCompletedUtc"] = cluster.TestRunCompletedUtc,
-                    ["isLatestFailedRun"] = cluster.TestRunId == scope.latestFailedRunId,
-                    ["testCaseId"] = member.TestCaseId,
-                    ["testCaseTitle"] = member.TestCaseTitle,
-                    ["tester"] = member.Tester,
-                    ["defectReferences"] = string.Join(", ", member.DefectReferences),
-                    ["attachmentCount"] = member.AttachmentCount,
-                    ["attachmentExtensions"] = string.Join(", ", member.AttachmentExtensions)
-                },
-                scope.sourceItems[member.ResultId].Source with
-                {
-                    DisplayName = member.TestCaseTitle,
-                    SourceKind = ProjectKnowledgeLocalization.TestResult
-                })))
-            .ToArray();
-        return DataSet(
-            "test_failure_cluster",
-            ProjectKnowledgeLocalization.TestFailureClusters,
-            clusterItems,
-            vpt.TestPlansAndRuns(),
-            [
-                ProjectKnowledgeLocalization.FailureClusterNote,
-                ProjectKnowledgeLocalization.FailureClusterAttachmentNote
-            ]);
-    }
-#endif
-
-    /// <summary>
-    /// Collects the visible failed results of finished runs and re-reads each one as a domain
-    /// result, so failure analysis never covers more than ReadTestResults exposes.
-    /// </summary>
-    private FailureObservationScope FailureScope(CancellationToken cancellationToken)
-    {
-        var scope = new FailureObservationScope { owner = this, cancellationToken = cancellationToken };
-        scope.sourceItems = ReadTestResults(cancellationToken).Items
-            .Where(ProjectKnowledgeLambdas.Instance.IsFailureOutcome)
-            .Where(ProjectKnowledgeLambdas.Instance.IsFinishedRun)
-            .ToDictionary(ProjectKnowledgeLambdas.Instance.ItemId);
-        scope.visibleIds = [.. scope.sourceItems.Keys];
-        scope.domainResults = vpr.TestRunManager.GetAllPlannedTestCaseResultItemsDeepFlat()
-            .Where(scope.IsVisible)
-            .ToDictionary(result => (long)result.ID);
-        scope.bugTrackerModule = new BugTrackerModule(vpr, scope.CurrentUser);
-        return scope;
-    }
 
     /// <summary>
     /// Turns an empty or whitespace-only name into null. The metadata then records a missing test
@@ -348,7 +250,6 @@ public sealed partial class GarravioProjectKnowledgeDataSource : IProjectKnowled
         return new DirectAttachmentMetadata(extensions.Length, normalized);
     }
 
-#if SYBENIX_LEFT_OUT
     /// <summary>
     /// Builds one "test_failure_recurrence" record per recurrence that the analyzer finds. The
     /// input filtering matches ReadTestFailureClusters. These observations also carry plan and case
@@ -483,105 +384,6 @@ public sealed partial class GarravioProjectKnowledgeDataSource : IProjectKnowled
                 ProjectKnowledgeLocalization.RecurrenceIntegrationNote
             ]);
     }
-#else
-    /// <summary>
-    /// Builds one "test_failure_recurrence" record per member of each recurring recurrence that
-    /// the analyzer finds. The input filtering matches ReadTestFailureClusters.
-    /// </summary>
-    private ProjectKnowledgeDataSet ReadTestFailureRecurrences(CancellationToken cancellationToken)
-    {
-        FailureObservationScope scope = FailureScope(cancellationToken);
-        ProjectFailureRecurrenceObservation[] observations = scope.sourceItems.Values
-            .Select(item =>
-            {
-                cancellationToken.ThrowIfCancellationRequested();
-                // Every visible item has its domain result (FailureScope re-read them all); the
-                // environment is optional and shows as id 0 with an empty title.
-                PlannedTestCaseResultItem result = scope.domainResults[Integer(item, "id")];
-                var environment = result.PlannedTestCase?.TestRun?.TestEnvironment;
-                return new ProjectFailureRecurrenceObservation(
-                    Integer(item, "id"),
-                    Integer(item, "testRunId"),
-                    Text(item, "testRunTitle"),
-                    Date(item, "testRunCompletedUtc") ?? DateTime.MinValue,
-                    environment?.ID ?? 0,
-                    environment?.TitleIntelligent ?? string.Empty,
-                    Integer(item, "testCaseId"),
-                    Text(item, "testCaseTitle"),
-                    Text(item, "tester"),
-                    Text(item, "resultNotes"),
-                    Text(item, "resultsObtained"),
-                    DefectReferences(result, scope.bugTrackerModule, cancellationToken),
-                    []);
-            })
-            .ToArray();
-        // Only recurring recurrences become items, one per member.
-        ProjectKnowledgeItem[] recurrenceItems = new ProjectFailureRecurrenceAnalyzer().Analyze(observations, cancellationToken)
-            .Where(recurrence => recurrence.IsRecurring)
-            .SelectMany(recurrence => recurrence.Members.Select(member =>
-            {
-                string basis = recurrence.Basis.ToString();
-                string strength = recurrence.IndicatorStrength.ToString();
-                string status = recurrence.RootCauseStatus.ToString();
-                ProjectKnowledgeSource source = scope.sourceItems[member.ResultId].Source with
-                {
-                    DisplayName = member.TestCaseTitle,
-                    SourceKind = ProjectKnowledgeLocalization.TestResult
-                };
-                return new ProjectKnowledgeItem(
-                    new Dictionary<string, object?>
-                    {
-                        ["id"] = member.ResultId,
-                        ["recurrenceId"] = recurrence.RecurrenceId,
-                        ["recurrenceBasisCode"] = basis,
-                        ["recurrenceBasis"] = ProjectKnowledgeLocalization.FailureRecurrenceBasisValue(basis),
-                        ["indicatorStrengthCode"] = strength,
-                        ["indicatorStrength"] = ProjectKnowledgeLocalization.FailureClusterStrengthValue(strength),
-                        ["rootCauseStatusCode"] = status,
-                        ["rootCauseStatus"] = ProjectKnowledgeLocalization.FailureRootCauseStatusValue(status),
-                        ["isRecurring"] = recurrence.IsRecurring,
-                        ["occurrenceCount"] = recurrence.OccurrenceCount,
-                        ["distinctRunCount"] = recurrence.DistinctRunCount,
-                        ["distinctTestCaseCount"] = recurrence.DistinctTestCaseCount,
-                        ["distinctEnvironmentCount"] = recurrence.DistinctEnvironmentCount,
-                        ["firstOccurrenceUtc"] = recurrence.FirstOccurrenceUtc,
-                        ["lastOccurrenceUtc"] = recurrence.LastOccurrenceUtc,
-                        ["evidenceSummary"] = recurrence.EvidenceSummary,
-                        ["sharedDefectReferences"] = string.Join(", ", recurrence.SharedDefectReferences),
-                        ["affectedRuns"] = string.Join(", ", recurrence.AffectedRunTitles),
-                        ["affectedEnvironments"] = string.Join(", ", recurrence.AffectedEnvironmentTitles),
-                        ["affectedBuilds"] = string.Empty,
-                        ["changeReferences"] = string.Join(", ", recurrence.ChangeReferences),
-                        ["hypothesis"] = ProjectKnowledgeLocalization.FailureRecurrenceHypothesis(basis),
-                        ["nextCheck"] = ProjectKnowledgeLocalization.FailureRecurrenceNextCheck(basis),
-                        ["testRunId"] = member.TestRunId,
-                        ["testRunTitle"] = member.TestRunTitle,
-                        ["testRunCompletedUtc"] = member.TestRunCompletedUtc,
-                        ["testEnvironmentId"] = member.TestEnvironmentId,
-                        ["testEnvironmentTitle"] = member.TestEnvironmentTitle,
-                        ["testCaseId"] = member.TestCaseId,
-                        ["testCaseTitle"] = member.TestCaseTitle,
-                        ["tester"] = member.Tester,
-                        ["defectReferences"] = string.Join(", ", member.DefectReferences),
-                        ["memberEvidenceSummary"] = member.EvidenceSummary,
-                        ["memberChangeReferences"] = string.Join(", ", member.ChangeReferences),
-                        ["sourceUrl"] = source.Url
-                    },
-                    source);
-            }))
-            .ToArray();
-        return DataSet(
-            "test_failure_recurrence",
-            ProjectKnowledgeLocalization.TestFailureRecurrences,
-            recurrenceItems,
-            vpt.TestPlansAndRuns(),
-            [
-                ProjectKnowledgeLocalization.RecurrenceNote,
-                ProjectKnowledgeLocalization.RecurrenceScopeNote,
-                ProjectKnowledgeLocalization.RecurrenceIntegrationNote
-            ]);
-    }
-#endif
 
     #region Administration objects
 
