@@ -45,6 +45,7 @@ public static class AttributeMaterializationNames
         public static AttributeMaterialization KeySurrogate => AttributeMaterialization.Expand;
         public static AttributeMaterialization Materialize => AttributeMaterialization.Expand;
         public static AttributeMaterialization Basic => AttributeMaterialization.Leave;
+        public static AttributeMaterialization ReferencesAndChilds => AttributeMaterialization.Expand;
     }
 }
 
@@ -67,6 +68,7 @@ public static class AttributeStyleForNames
         public static AttributeStyleFor PlannedTestCaseResultItem => AttributeStyleFor.PlannedTestCaseResultItems;
         public static AttributeStyleFor MasterTestPlanRunWebView => AttributeStyleFor.PlannedTestCases;
         public static AttributeStyleFor TestResult => AttributeStyleFor.PlannedTestCaseResultItems;
+        public static AttributeStyleFor Case => AttributeStyleFor.TestCases;
         public static AttributeStyleFor TestCase => AttributeStyleFor.TestCases;
     }
 }

@@ -66,6 +66,30 @@ public class ExtendedFormBase : DevExpressXtraFormBase
     /// <summary>Writes the controls back into the edited item.</summary>
     protected virtual void FillControlsToItem() { }
 
+    /// <summary>
+    /// Keeps an item's information tab page only for a user who shows information pages (a user setting); true when it stays.
+    /// </summary>
+    public static bool CheckHideInformationTabPage(DevExpress.XtraTab.XtraTabPage informationTabPage)
+    {
+        var show = SybeNix.Main.AppHost.MainHost.Current.CurrentUser?.ProjectSettings.ShowInformationTabPages ?? false;
+        informationTabPage.PageVisible = show;
+        return show;
+    }
+
+    /// <summary>Shows the item's technical information (ID, type …) in the grid.</summary>
+    public static void BindInformationsToPropertyGrid(object item, SybeNix.Main.Helper.ExtendedControl.ExtendedPropertyGridControl propertyGrid)
+    {
+        // An item that gives no information of its own (the host, the options) shows its properties.
+        if (item is not SybeNix.Runtime.Code.BusinessLogic.IPropertyGridInformationProvider provider)
+        {
+            propertyGrid.SelectedObject = item;
+            return;
+        }
+        var information = new SybeNix.Runtime.Code.Sys.Properties.ExtendedPropertyTable();
+        provider.AddToPropertyGrid(information);
+        propertyGrid.SelectedObject = information;
+    }
+
     /// <summary>Whether the controls may change the item (the current user may write it).</summary>
     public virtual bool ControlsAreWritable(DBObjectBase item) => true;
 
@@ -94,21 +118,14 @@ public class ExtendedFormBase : DevExpressXtraFormBase
     public static void SaveState(Control control, SaveInformation information) => WinFormsPersistanceHelper.SaveState(control, information?.AdditionalPrefix);
     public static RestoreResult RestoreState(Control control) => WinFormsPersistanceHelper.RestoreState(control);
     public static RestoreResult RestoreState(Control control, RestoreInformation information) => WinFormsPersistanceHelper.RestoreState(control, information);
-    // The optional tab pages of the edit forms: each is removed from its tab control when it has nothing to show.
 
-    /// <summary>Keeps the information page only when the current user shows information pages; true when it stays.</summary>
-    public static bool CheckHideInformationTabPage(XtraTabPage page)
-    {
-        if (MainHost.Current.CurrentUser?.ProjectSettings.ShowInformationTabPages == true) return true;
-        RemoveTabPage(page);
-        return false;
-    }
+    // The optional tab pages of the edit forms: each is hidden when it has nothing to show.
 
     /// <summary>Keeps the attributes page only when the project uses attributes and shows them on tabs.</summary>
     public static void CheckHideAttributesTabPage(XtraTabPage page)
     {
         var settings = MainHost.Current.CurrentProject?.Settings.SettingsAttributeStyles;
-        if (settings == null || !settings.AttributesEnabled || !settings.AttributeTabsEnabled) RemoveTabPage(page);
+        if (settings == null || !settings.AttributesEnabled || !settings.AttributeTabsEnabled) HideTabPage(page);
     }
 
     /// <summary>Keeps the bug-tracker page only when a bug-tracker module is enabled.</summary>
@@ -118,35 +135,18 @@ public class ExtendedFormBase : DevExpressXtraFormBase
     public static bool CheckHideBugTrackerOnlyTabPage(XtraTabPage page)
     {
         if (MainHost.Current.BugTrackerModule?.IsEnabled == true) return true;
-        RemoveTabPage(page);
+        HideTabPage(page);
         return false;
     }
 
-    private static void RemoveTabPage(XtraTabPage page) => page?.TabControl?.TabPages.Remove(page);
-
-    /// <summary>Shows the information that the item gives (or else its properties) on an information page.</summary>
-    public static void BindInformationsToPropertyGrid(object item, Helper.ExtendedControl.ExtendedPropertyGridControl grid)
-    {
-        if (item is SybeNix.Runtime.Code.BusinessLogic.IPropertyGridInformationProvider provider)
-        {
-            var table = new SybeNix.Runtime.Code.Sys.Properties.ExtendedPropertyTable();
-            provider.AddToPropertyGrid(table);
-            grid.SelectedObject = table;
-        }
-        else
-        {
-            grid.SelectedObject = item;
-        }
-    }
+    private static void HideTabPage(XtraTabPage page) => page.PageVisible = false;
 
     // The settings dialogs list their tab pages in a side list instead of the tab strip.
-    private XtraTabControl _navigationTabControl;
     private BaseListBoxControl _navigationListBox;
 
     /// <summary>Hides the tab strip and lists the visible pages in the side list; selecting an entry shows its page.</summary>
     public void PutTabNavigationToListView(XtraTabControl tabControl, BaseListBoxControl listBox)
     {
-        _navigationTabControl = tabControl;
         _navigationListBox = listBox;
         ((TabControl)tabControl).Appearance = TabAppearance.FlatButtons;
         tabControl.ItemSize = new Size(0, 1);
