@@ -57,9 +57,9 @@ public sealed class ExploratoryFindingConversionController(IAppSettings settings
         var selected = source.SelectedDestination;
         return selected is null
           ? NotFound(new { message = ExploratoryFindingConversionLocalization.Get("DestinationUnavailable") })
-          : Json(new { testUnitId = selected.TestUnitId, path = selected.Path });
+          : Json(new { id = selected.TestUnitId, title = selected.Path });
       }
-      return Json(new { items = source.Destinations.Select(item => new { testUnitId = item.TestUnitId, path = item.Path }), hasMore = source.HasMore });
+      return Json(new { items = source.Destinations.Select(item => new { id = item.TestUnitId, title = item.Path }), hasMore = source.HasMore });
     }
     catch (Exception exception) when (IsExpected(exception))
     {

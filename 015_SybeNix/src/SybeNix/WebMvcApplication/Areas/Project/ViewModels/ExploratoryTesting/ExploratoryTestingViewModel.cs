@@ -64,5 +64,9 @@ public sealed class ExploratoryEntryRequest : ExploratoryMutationRequest
 public sealed class ExploratoryTransitionRequest : ExploratoryMutationRequest
 {
 	public ExploratoryTransition Transition { get; set; }
-	[ValidateNever] public string Summary { get; set; } = "";
+	/// <summary>
+	/// Start, pause and resume post an empty summary; it is kept as an empty string, which the
+	/// service takes, instead of being bound as null, which it refuses.
+	/// </summary>
+	[ValidateNever, DisplayFormat(ConvertEmptyStringToNull = false)] public string Summary { get; set; } = "";
 }
