@@ -2,7 +2,8 @@
 // the schema names is filled by its type and name from the user message (a JSON payload as the program sends
 // it): enums take their listed values, "...Id" fields number the items, "...Ids" lists cite the ids the payload
 // carries (e.g. its sourceIds), an array gets as many items as the payload's "requested...Count" asks, a field
-// the payload holds by the same name is copied, and text names the property and the payload's title. Without a
+// the payload holds by the same name is copied, a list of enum values has one value per item of the payload's
+// first list (a classification of its items), and text names the property and the payload's title. Without a
 // schema the object holds the contract version the instructions name, a summary and the arrays they name.
 // A free-text request whose instructions show whole JSON objects as its format gets the closest of them.
 using System.Text.Json.Nodes;
@@ -90,7 +91,8 @@ public sealed partial class ProviderServer
 						string[] cited = [.. Find(payload, item).Distinct().Take(6)];
 						return new JsonArray([.. (cited.Length > 0 ? cited : [item[..^2] + "-1"]).Select(id => (JsonNode)id)]);
 					}
-					int count = RequestedCount(item) ?? (TypeOf(items) == "object" ? 2 : 1);
+					// A list of listed values classifies the payload's items: one value an item.
+					int count = RequestedCount(item) ?? (items["enum"] != null ? InputCount() : null) ?? (TypeOf(items) == "object" ? 2 : 1);
 					return new JsonArray([.. Enumerable.Range(0, count).Select(i => Fill(items, item, i))]);
 				case "boolean": return true;
 				case "integer": return Math.Max(index, 0) + 1;
@@ -109,6 +111,9 @@ public sealed partial class ProviderServer
 			string words = Regex.Replace(name, "(?<=[a-z])([A-Z])", m => " " + char.ToLowerInvariant(m.Value[0]));
 			return char.ToUpperInvariant(words[0]) + words[1..] + (index >= 0 ? " " + (index + 1) : "") + ": " + subject;
 		}
+
+		/// <summary>The number of items of the payload's first list, such as the steps to classify.</summary>
+		private int? InputCount() => payload?.Select(p => p.Value).OfType<JsonArray>().FirstOrDefault()?.Count;
 
 		private int? RequestedCount(string item)
 		{
