@@ -34,8 +34,9 @@ public sealed class StatusShareTests(WebServerFixture server)
         Assert.Equal(HttpStatusCode.Forbidden, refused.StatusCode);
 
         // The link is stored before the dialog page renders.
-        await WebServerFixture.PostFormAsync(user, "/project/shared-links", $"/project/share/plan/{planId}",
+        var created = await WebServerFixture.PostFormAsync(user, "/project/shared-links", $"/project/share/plan/{planId}",
             new(fields) { ["requestId"] = Guid.NewGuid().ToString(), ["email"] = "" });
+        Assert.Equal(HttpStatusCode.OK, created.StatusCode);
         var saved = await WebServerFixture.PostFormAsync(user, "/project/shared-links", "/project/share/plan/schedule",
             new(fields) { ["requestId"] = Guid.NewGuid().ToString(), ["email"] = "0" });
         Assert.Equal(HttpStatusCode.Redirect, saved.StatusCode);
