@@ -17,6 +17,7 @@ using SybeNix.Runtime.Code.BusinessLogic.UserManagement;
 
 namespace SybeNix.Main.TestPlansAndRuns.TestPlans;
 
+using Project = SybeNix.Runtime.Code.BusinessLogic.Projects.Project;
 partial class CopyPackageWizardForm
 {
     /// <summary>

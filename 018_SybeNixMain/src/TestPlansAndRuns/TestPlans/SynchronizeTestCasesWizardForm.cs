@@ -38,6 +38,7 @@ using DevExpress.XtraEditors.Controls;
 
 namespace SybeNix.Main.TestPlansAndRuns.TestPlans
 {
+    using Project = SybeNix.Runtime.Code.BusinessLogic.Projects.Project;
     public class SynchronizeTestCasesWizardForm : ExtendedFormBase
     {
         /// <summary>

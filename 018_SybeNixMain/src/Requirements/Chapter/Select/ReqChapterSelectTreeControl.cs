@@ -18,6 +18,7 @@ using DevExpress.Utils.Layout;
 
 namespace SybeNix.Main.Requirements.Chapter.Select
 {
+    using Project = SybeNix.Runtime.Code.BusinessLogic.Projects.Project;
     /// <summary>
     /// Picker tree that lists the requirement documents the current user may view. A selection only
     /// counts when it is a single ReqChapter node.

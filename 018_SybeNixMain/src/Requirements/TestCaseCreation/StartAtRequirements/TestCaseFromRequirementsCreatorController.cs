@@ -13,6 +13,7 @@ using System.Collections.Generic;
 
 namespace SybeNix.Main.Requirements.TestCaseCreation.StartAtRequirements;
 
+using Project = SybeNix.Runtime.Code.BusinessLogic.Projects.Project;
 public sealed class TestCaseFromRequirementsCreatorController
 {
     private readonly Project _project;

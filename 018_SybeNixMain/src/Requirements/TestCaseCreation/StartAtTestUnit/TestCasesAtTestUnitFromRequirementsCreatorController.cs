@@ -7,6 +7,7 @@ using SybeNix.Runtime.Code.BusinessLogic.TestUnitsAndCases.TestUnits;
 
 namespace SybeNix.Main.Requirements.TestCaseCreation.StartAtTestUnit;
 
+using Project = SybeNix.Runtime.Code.BusinessLogic.Projects.Project;
 /// <summary>
 /// Creates test cases under one test unit by delegating each requirement chapter to the
 /// requirement-driven creator, then copying its tallies.

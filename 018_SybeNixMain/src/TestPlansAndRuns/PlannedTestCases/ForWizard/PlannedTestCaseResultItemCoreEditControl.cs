@@ -51,6 +51,7 @@ using Attribute = SybeNix.Runtime.Code.BusinessLogic.Attributes.Attribute;
 
 namespace SybeNix.Main.TestPlansAndRuns.PlannedTestCases.ForWizard
 {
+    using Project = SybeNix.Runtime.Code.BusinessLogic.Projects.Project;
     /// <summary>
     /// The full result editor for one planned test case result. The owning
     /// PlannedTestCaseResultItemEditControl holds the item and drives this control through the
