@@ -231,6 +231,7 @@ public static class TestRunCloneModeNames
         public static TestRunCloneMode CreateWithHistoryOnTestSteps => TestRunCloneMode.CloneAllTestCases;
         public static TestRunCloneMode CreateWithPartialHistory => TestRunCloneMode.CloneOnlyFailedTestCases;
         public static TestRunCloneMode CreateWithHistoryOnTestStepsAndComments => TestRunCloneMode.CloneOnlyTestCasesWithBugTrackerFeedback;
+        public static TestRunCloneMode CopyOnlyTestCasesWithBugTrackerFeedback => TestRunCloneMode.CloneOnlyTestCasesWithBugTrackerFeedback;
     }
 }
 
@@ -257,6 +258,7 @@ public static class TestRunStateNames
         public static TestRunState Released => TestRunState.Finished;
         public static TestRunState UnderTest => TestRunState.Running;
         public static TestRunState Closed => TestRunState.Finished;
+        public static TestRunState OnGoing => TestRunState.Running;
     }
 }
 
@@ -292,6 +294,10 @@ public static class TestRunContentFilterNames
     extension(TestRunContentFilter)
     {
         public static TestRunContentFilter AllPlannedTestCaseVariants => TestRunContentFilter.All;
+        public static TestRunContentFilter FilledPlannedTestCases => TestRunContentFilter.Filled;
+        public static TestRunContentFilter UnfilledPlannedTestCases => TestRunContentFilter.Unfilled;
+        public static TestRunContentFilter SuccessfulPlannedTestCases => TestRunContentFilter.Successful;
+        public static TestRunContentFilter ErroneousPlannedTestCases => TestRunContentFilter.Erroneous;
     }
 }
 
@@ -310,6 +316,7 @@ public static class ReviewItemStateNames
         public static ReviewItemState IN_WORK => ReviewItemState.Editing;
         public static ReviewItemState IN_ACCEPTANCE => ReviewItemState.ForReview;
         public static ReviewItemState ReadyForEdit => ReviewItemState.ForReview;
+        public static ReviewItemState Approved => ReviewItemState.ReadyToTest;
     }
 }
 

@@ -6,6 +6,10 @@ namespace SybeNix.Main.Helper.Progress
         /// The progress dialog offers a way to cancel.
         /// </summary>
         Cancelable,
-        NotCancelable
+        NotCancelable,
+
+        // The names the external-tool progress uses: cancelable where the tool's action heeds a cancel, else not.
+        ExternalActionAware = Cancelable,
+        NotAllowed = NotCancelable
     }
 }
