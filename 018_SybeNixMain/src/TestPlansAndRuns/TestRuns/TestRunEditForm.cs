@@ -1339,6 +1339,13 @@ namespace SybeNix.Main.TestPlansAndRuns.TestRuns
 			((BugTrackerModule)MainHost.Current.BugTrackerModule).Configure(this, TestRun);
 		}
 
+		// An unset date (none, or DateTime.MinValue as a run stores it) shows as an empty picker, and reads back as MinValue.
+		private static void FillToDateTimePicker(DateEdit picker, DateTime? value)
+			=> picker.EditValue = value is { } date && date != DateTime.MinValue ? date : null;
+
+		private static DateTime FillFromDateTimePicker(DateEdit picker)
+			=> picker.EditValue is DateTime date ? date : DateTime.MinValue;
+
 		protected virtual DateTime ReadRunFinishTime()
 		{
 			// The finish time uses local time, the same as the date pickers show.
