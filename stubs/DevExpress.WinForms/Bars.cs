@@ -175,6 +175,8 @@ namespace DevExpress.XtraBars
 		public BarItemLinkCollection ItemLinks { get; }
 		public LinksInfo LinksPersistInfo => new LinksInfo(ItemLinks);
 		public event EventHandler Popup;
+		/// <summary>Raised before the sub menu opens, so its handler can set up the items shown.</summary>
+		public event EventHandler GetItemData;
 		public BarItemLink AddItem(BarItem item) => ItemLinks.Add(item);
 		public void AddItems(BarItem[] items) { foreach (BarItem item in items) ItemLinks.Add(item); }
 		public void ClearLinks() => ItemLinks.Clear();
@@ -185,6 +187,7 @@ namespace DevExpress.XtraBars
 			item.DropDownItems.Add(new ToolStripSeparator());
 			item.DropDownOpening += (_, _) =>
 			{
+				GetItemData?.Invoke(this, EventArgs.Empty);
 				Popup?.Invoke(this, EventArgs.Empty);
 				item.DropDownItems.Clear();
 				ItemLinks.Fill(item.DropDownItems);

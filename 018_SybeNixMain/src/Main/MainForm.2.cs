@@ -61,7 +61,7 @@ namespace SybeNix.Main.Main
         /// Upgrades the database only after the user confirms. Declining throws SilentException so
         /// the caller aborts opening the project without showing an error.
         /// </summary>
-        private void checkUpgradeAllProjects(SybeNix.Runtime.Code.BusinessLogic.Projects.Project project, bool force)
+        private void checkUpgradeAllProjects(SybeNix.Runtime.Code.BusinessLogic.Projects.Project project, bool force = false)
         {
             using (new WaitCursor(this))
             {
@@ -267,10 +267,23 @@ namespace SybeNix.Main.Main
         /// DoEvents lets the UI process pending messages from the close, such as forms just closed,
         /// before the caller continues.
         /// </summary>
-        public void CloseProjectIntelligent(IAsynchronousCancel cancel, bool closeOpenForms = true)
+        public void CloseProjectIntelligent(IAsynchronousCancel cancel, bool closeOpenForms = true, bool blockUntilCloseExecuted = true)
         {
+            // From another thread the close runs on the UI thread; the caller waits for it only
+            // when blockUntilCloseExecuted is set.
+            if (InvokeRequired)
+            {
+                Action close = () => CloseProjectIntelligent(cancel, closeOpenForms);
+                if (blockUntilCloseExecuted) Invoke(close); else BeginInvoke(close);
+                return;
+            }
             closeProject(cancel, closeOpenForms);
             Application.DoEvents();
+        }
+
+        public void CloseProjectIntelligent()
+        {
+            CloseProjectIntelligent(new AsynchronousCancelTimeOutWrapper(AsynchronousCancelTimeOutWrapper.Normal));
         }
 
         /// <summary>

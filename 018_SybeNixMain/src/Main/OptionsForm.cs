@@ -24,6 +24,7 @@ using SybeNix.Main.AppHost.Kestrel;
 using SybeNix.Main.App.Theme;
 using SybeNix.Main.BugTracker.StatusSyncingFromBugTracker;
 using SybeNix.Main.DynamicModules;
+using SybeNix.Main.Helper;
 using SybeNix.Main.Helper.Base;
 using SybeNix.Main.Helper.ExtendedControl;
 using SybeNix.Main.Helper.Progress;

@@ -13,6 +13,20 @@ public static class BarItemVisibilityExtensions
         item.Visibility = visible ? BarItemVisibility.Always : BarItemVisibility.Never;
     }
 
+    public static bool IsVisible(this BarItem item)
+    {
+        return item.Visibility is BarItemVisibility.Always or BarItemVisibility.OnlyInRuntime;
+    }
+
+    /// <summary>Items that a menu did not create (left null) are skipped.</summary>
+    public static void SetEnable(this BarItem item, bool enable)
+    {
+        if (item != null)
+        {
+            item.Enabled = enable;
+        }
+    }
+
     public static void SetVisibleIfAlreadyVisible(this BarItem item, bool visible)
     {
         if (!visible)

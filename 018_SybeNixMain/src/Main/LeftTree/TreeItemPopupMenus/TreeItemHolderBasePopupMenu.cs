@@ -172,7 +172,7 @@ namespace SybeNix.Main.Main.LeftTree.TreeItemPopupMenus
         /// <summary>
         /// Deletes the tree item after asking the user
         /// </summary>
-        protected void DeleteItem()
+        public void DeleteItem()
         {
             DeleteItem(true);
         }

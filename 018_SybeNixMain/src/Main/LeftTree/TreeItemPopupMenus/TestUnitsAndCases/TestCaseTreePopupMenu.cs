@@ -8,6 +8,7 @@ using SybeNix.Main.AppHost;
 using SybeNix.Main.Clipboard;
 using SybeNix.Main.GeneralHelpers.Users;
 using SybeNix.Main.Helper;
+using ExtendedControl = SybeNix.Main.Helper.ExtendedControl;
 using SybeNix.Main.Main.LeftTree.TreeItemHoldersNew;
 using SybeNix.Main.Main.LeftTree.TreeItemHoldersNew.TestUnitsAndCases;
 using SybeNix.Main.Main.LeftTree.TreeItemPopupMenus.TestPlansAndRuns;

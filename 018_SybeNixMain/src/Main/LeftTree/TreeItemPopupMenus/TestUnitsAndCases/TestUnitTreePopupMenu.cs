@@ -7,6 +7,7 @@ using SybeNix.AppVersion;
 using SybeNix.Main.Clipboard;
 using SybeNix.Main.ExtendedControls;
 using SybeNix.Main.Helper;
+using ExtendedControl = SybeNix.Main.Helper.ExtendedControl;
 using SybeNix.Main.Main;
 using SybeNix.Main.Main.LeftTree.TreeItemHoldersNew;
 using SybeNix.Main.Main.LeftTree.TreeItemHoldersNew.TestUnitsAndCases;
