@@ -68,6 +68,18 @@ namespace SybeNix.Main
                 if (seen.Add(keySelector(item))) yield return item;
         }
 
+        extension(ArgumentOutOfRangeException)
+        {
+            public static void ThrowIfNegativeOrZero(int value, string? paramName = null)
+            {
+                if (value <= 0) throw new ArgumentOutOfRangeException(paramName ?? nameof(value), value, "The value must be greater than zero.");
+            }
+        }
+
+        /// <summary>CollectionExtensions.GetValueOrDefault of newer .NET: the key's value, or the type's default.</summary>
+        public static TValue? GetValueOrDefault<TKey, TValue>(this Dictionary<TKey, TValue> dictionary, TKey key) where TKey : notnull =>
+            dictionary.TryGetValue(key, out var value) ? value : default;
+
         public static void Deconstruct<TKey, TValue>(this KeyValuePair<TKey, TValue> pair, out TKey key, out TValue value)
         {
             key = pair.Key;

@@ -4,7 +4,6 @@ using System.Linq;
 using ExtendedControlsLibrary.Specialized.MessageBox;
 using System.Windows.Forms;
 using SybeNix.Main.Helper.Base;
-using SybeNix.Main.Interfaces;
 using SybeNix.Runtime.Code.BusinessLogic.ExternalTools;
 using DevExpress.XtraEditors;
 using SybeNix.Main.AppHost;

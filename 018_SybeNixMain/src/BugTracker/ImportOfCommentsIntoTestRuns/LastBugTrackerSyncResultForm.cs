@@ -23,6 +23,7 @@ using SybeNix.RuntimeWindowsMain.Code.UI;
 
 namespace SybeNix.Main.BugTracker.ImportOfCommentsIntoTestRuns
 {
+    using Project = SybeNix.Runtime.Code.BusinessLogic.Projects.Project;
     public class LastBugTrackerSyncResultForm : ExtendedFormBase
     {
         private BugTrackerModificationResult _bugTrackerModificationResult;

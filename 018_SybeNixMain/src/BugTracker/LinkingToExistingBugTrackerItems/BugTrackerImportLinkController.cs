@@ -9,6 +9,7 @@ using BugTrackerApi.Common.Params;
 
 namespace SybeNix.Main.BugTracker.LinkingToExistingBugTrackerItems
 {
+    using Project = SybeNix.Runtime.Code.BusinessLogic.Projects.Project;
     /// <summary>
     /// Links existing tracker issues to one test item, creating a local tracker item per issue.
     /// </summary>

@@ -1,4 +1,4 @@
-using ExtendedControlsLibrary.General.Base;
+using ExtendedControlsLibrary.Skinning.CustomUserControl;
 using Ralvenor.VoyagerLibrary.Core.Common;
 using Ralvenor.VoyagerLibrary.Core.Tools.Storage;
 
@@ -8,7 +8,7 @@ namespace SybeNix.Main.Helper.Base;
 /// The base of the desktop client's user controls: the same fill and update steps as
 /// <see cref="ExtendedFormBase"/>, run by the form or control that holds them.
 /// </summary>
-public class ExtendedUserControlBase : DevExpressXtraUserControlBase
+public class ExtendedUserControlBase : MyUserControl
 {
     /// <summary>Whether test packages (containers) are shown; a user setting.</summary>
     public static bool ShowPackages
@@ -18,10 +18,6 @@ public class ExtendedUserControlBase : DevExpressXtraUserControlBase
     }
 
     public virtual void InitiallyFillLists() { }
-
-    public virtual void FillItemToControls() { }
-
-    public virtual void FillControlsToItem() { }
 
     public virtual void UpdateUI() { }
 

@@ -6,4 +6,7 @@ namespace SybeNix.Main.Helper.Base;
 public class RibbonFormBase : DevExpressRibbonFormBase
 {
     public virtual void UpdateUI() { }
+
+    /// <summary>Stores a control's layout (such as a splitter's position), as the edit forms do.</summary>
+    protected static void SaveState(System.Windows.Forms.Control control) => ExtendedFormBase.SaveState(control);
 }
