@@ -106,4 +106,15 @@ public sealed class WorkPagesTests(WebServerFixture server)
         using var strings = new StreamReader(workbook.GetEntry("xl/sharedStrings.xml")!.Open());
         Assert.Contains("Valid password", await strings.ReadToEndAsync());
     }
+
+    [Fact]
+    public async Task TheSearchFindsTheCase()
+    {
+        string id = await server.CreateExampleProjectAsync("Nu");
+        using HttpClient user = server.CreateClient();
+        await server.SignInProjectAdminAsync(user, id);
+        string found = await user.GetStringAsync("/project/Search/load-general-list?query=Valid");
+        Assert.Contains("\"Name\":\"Valid password\"", found);
+        Assert.Contains("\"Url\":\"/project/test-library/case/1\"", found);
+    }
 }
