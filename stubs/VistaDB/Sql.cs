@@ -133,6 +133,7 @@ namespace VistaDB
 			t = new List<Tok>(t);
 			MoveTop(t);
 			UnqualifySetTargets(t);
+			DropTargetJoin(t);
 			var sb = new StringBuilder();
 			for (int i = 0; i < t.Count; i++)
 			{
@@ -189,6 +190,34 @@ namespace VistaDB
 					if (At(t, name)?.Kind is K.Name or K.Word && IsSym(At(t, name + 1), ".")) { t[name] = new Tok(K.Space, ""); t[name + 1] = new Tok(K.Space, ""); }
 				}
 			}
+		}
+
+		/// <summary>
+		/// UPDATE [T] SET … FROM A [INNER] JOIN [T] ON c [WHERE w]: T-SQL's join names the target itself, which SQLite's
+		/// UPDATE … FROM refuses; the join's condition moves into the WHERE.
+		/// </summary>
+		static void DropTargetJoin(List<Tok> t)
+		{
+			int i = Next(t, -1);
+			if (!Is(At(t, i), "UPDATE")) return;
+			string target = Unquote(At(t, Next(t, i))?.Text ?? "");
+			int from = -1, join = -1, where = -1;
+			for (int k = Next(t, i), depth = 0; k < t.Count; k++)
+			{
+				if (IsSym(t[k], "(")) depth++;
+				else if (IsSym(t[k], ")")) depth--;
+				else if (depth != 0) continue;
+				else if (Is(t[k], "FROM") && from < 0) from = k;
+				else if (from >= 0 && join < 0 && Is(t[k], "JOIN") && string.Equals(Unquote(At(t, Next(t, k))?.Text ?? ""), target, StringComparison.OrdinalIgnoreCase)
+					&& Is(At(t, Next(t, Next(t, k))), "ON")) join = k;
+				else if (Is(t[k], "WHERE")) { where = k; break; }
+			}
+			if (join < 0) return;
+			int on = Next(t, Next(t, join)), end = where < 0 ? t.Count : where, start = Is(At(t, Prev(t, join)), "INNER") ? Prev(t, join) : join;
+			string condition = Join(t.GetRange(on + 1, end - on - 1));
+			string rest = where < 0 ? "" : " AND (" + Join(t.GetRange(where + 1, t.Count - where - 1)) + ")";
+			t.RemoveRange(start, t.Count - start);
+			t.AddRange(Lex(" WHERE (" + condition + ")" + rest));
 		}
 
 		/// <summary>SELECT [DISTINCT] TOP n … becomes SELECT [DISTINCT] … LIMIT n at the end of that SELECT.</summary>

@@ -117,4 +117,27 @@ public sealed class WorkPagesTests(WebServerFixture server)
         Assert.Contains("\"Name\":\"Valid password\"", found);
         Assert.Contains("\"Url\":\"/project/test-library/case/1\"", found);
     }
+
+    [Fact]
+    public async Task ThePerformedTestsPageListsAPlansCasesAddedFromTheLibraryAndRemovesOne()
+    {
+        string id = await server.CreateExampleProjectAsync("Xi");
+        using HttpClient user = server.CreateClient();
+        await server.SignInProjectAdminAsync(user, id);
+        // The first plan (no runs) gets the unit "Sign-in" through the page's library dialog.
+        string offered = await user.GetStringAsync("/project/performed-tests/library-items?targetKind=test-plan-template&targetId=1");
+        Assert.Contains("\"Kind\":\"test-unit\",\"Title\":\"Sign-in\"", offered);
+        await user.PostAsJsonAsync("/project/performed-tests/library-add", new
+        {
+            TargetKind = "test-plan-template", TargetId = 1, SelectionMode = "tree", KeepTreeStructure = true,
+            TestUnitIds = new[] { 1 }, TestCaseIds = Array.Empty<int>(), TestCaseVariantIds = Array.Empty<int>(),
+        });
+        string page = await user.GetStringAsync("/project/performed-tests");
+        string caseId = Regex.Match(page, "data-performed-tests-delete=\"planned-case\" data-id=\"(\\d+)\"").Groups[1].Value;
+        Assert.Contains("Wrong password</span>", page);
+
+        var removed = await user.PostAsJsonAsync("/project/performed-tests/delete", new { Id = int.Parse(caseId), ItemKind = "planned-case" });
+        Assert.Contains("\"IsSuccess\":true", await removed.Content.ReadAsStringAsync());
+        Assert.DoesNotContain($"data-id=\"{caseId}\"", await user.GetStringAsync("/project/performed-tests"));
+    }
 }

@@ -116,7 +116,9 @@ public sealed class PerformedTestsTreeViewModelHelper
 	{
 		if (!new TestPlanTreeController(_project, _user).CanViewTestPlan(plan))
 			return;
-		var id = Add(result, PerformedTestsTreeItemViewModel.PlanKind, plan, parentId, plan.TitleIntelligent).Id;
+		var planModel = Add(result, PerformedTestsTreeItemViewModel.PlanKind, plan, parentId, plan.TitleIntelligent);
+		planModel.TestPlanHash = plan.Hash;
+		var id = planModel.Id;
 		if (_lazy)
 			return;
 

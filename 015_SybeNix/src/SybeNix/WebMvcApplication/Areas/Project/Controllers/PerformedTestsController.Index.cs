@@ -1,0 +1,84 @@
+#nullable enable
+using Microsoft.AspNetCore.Mvc;
+using SybeNix.Runtime.Code.BusinessLogic.Base;
+using SybeNix.Runtime.Code.BusinessLogic.TestPlansAndRuns.PlannedTestCases;
+using SybeNix.Runtime.Code.BusinessLogic.TestPlansAndRuns.PlannedTestUnits;
+using SybeNix.WebMvcApplication.Areas.Project.Code.BusinessLogic.PerformedTests;
+using SybeNix.WebMvcApplication.Areas.Project.ViewModelHelpers.PerformedTests;
+using SybeNix.WebMvcApplication.Areas.Project.ViewModels.PerformedTests;
+
+namespace SybeNix.WebMvcApplication.Areas.Project.Controllers
+{
+    /// <summary>
+    /// The performed-tests page (the home page's and the views' "Index" link), the library items its library-add dialog
+    /// offers, and removing planned units and cases from its tree.
+    /// </summary>
+    public sealed partial class PerformedTestsController
+    {
+        [HttpGet("")]
+        public IActionResult Index() => DoCallExceptionWrapped(() =>
+        {
+            var project = GetCurrentProject();
+            if (project == null) return ProjectNotFound();
+            var user = project.UserManager.GetUserByID(GetCurrentUserId());
+            if (user == null) return UserNotFound();
+
+            var tree = new PerformedTestsTreeViewModelHelper(project, user, false, null, null);
+            var model = new PerformedTestsIndexViewModel
+            {
+                ProjectUniqueId = project.UniqueID.ToString(),
+                ProjectName = project.Name,
+                AreaTitle = PerformedTestsTreeViewModelHelper.GetAreaTitle(project),
+                TreeFilters = tree.CreateTreeFilterItems(),
+                CanUseTreeFilters = PerformedTestsTreeViewModelHelper.CanUseTreeFilters(project, user),
+            };
+            model.CurrentTreeFilterObjectId = model.TreeFilters.FirstOrDefault(x => x.IsCurrent)?.ObjectId ?? string.Empty;
+            PerformedTestsEditorHeightPreferences.Apply(project, user, model);
+            ViewData["TreeItems"] = tree.CreateTreeItems();
+            return View(model);
+        });
+
+        [HttpGet("library-items")]
+        public IActionResult LibraryItems(string targetKind, int targetId, string? query = null, int offset = 0) => DoCallExceptionWrapped(() =>
+        {
+            var project = GetCurrentProject();
+            if (project == null) return ProjectNotFound();
+            var user = project.UserManager.GetUserByID(GetCurrentUserId());
+            if (user == null) return UserNotFound();
+
+            var context = new PlannedTestLibraryAddService().CreateContext(project, user, targetKind, targetId, query, offset);
+            return context == null ? NotFound() : Json(context);
+        });
+
+        /// <summary>
+        /// Removes a planned unit or case, as far as the user may delete it (a plan with runs only with the project's
+        /// late add and remove setting).
+        /// </summary>
+        [HttpPost("delete")]
+        public IActionResult Delete([FromBody] PerformedTestsItemActionRequest request) => DoCallExceptionWrapped(() =>
+        {
+            var project = GetCurrentProject();
+            if (project == null) return ProjectNotFound();
+            var user = project.UserManager.GetUserByID(GetCurrentUserId());
+            if (user == null) return UserNotFound();
+
+            if (request.ItemKind == PerformedTestsTreeItemViewModel.PlannedCaseKind)
+            {
+                PlannedTestCase plannedCase = project.TestRunManager.GetPlannedTestCaseByID(request.Id);
+                if (DBObjectBase.IsNullOrEmpty(plannedCase) || !CanViewPlannedTestCase(project, user, plannedCase)) return NotFound();
+                if (!new PlannedTestCaseUserActionsController(project, user).CanDeletePlannedTestCase(plannedCase)) return Forbid();
+                plannedCase.Delete();
+            }
+            else if (request.ItemKind == PerformedTestsTreeItemViewModel.PlannedUnitKind)
+            {
+                PlannedTestUnit plannedUnit = project.TestRunManager.GetPlannedTestUnitByID(request.Id);
+                if (DBObjectBase.IsNullOrEmpty(plannedUnit) || !CanViewPlannedTestUnit(project, user, plannedUnit)) return NotFound();
+                if (!new PlannedTestUnitUserActionsController(project, user).CanDeletePlannedTestUnit(plannedUnit)) return Forbid();
+                plannedUnit.Delete();
+            }
+            else
+                return BadRequest();
+            return Json(new { IsSuccess = true });
+        });
+    }
+}
