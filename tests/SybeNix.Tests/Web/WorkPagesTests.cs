@@ -140,4 +140,16 @@ public sealed class WorkPagesTests(WebServerFixture server)
         Assert.Contains("\"IsSuccess\":true", await removed.Content.ReadAsStringAsync());
         Assert.DoesNotContain($"data-id=\"{caseId}\"", await user.GetStringAsync("/project/performed-tests"));
     }
+
+    [Fact]
+    public async Task AnOutcomeAddedOnTheResultsPageIsListed()
+    {
+        string id = await server.CreateExampleProjectAsync("Omicron");
+        using HttpClient user = server.CreateClient();
+        await server.SignInProjectAdminAsync(user, id);
+        Assert.Contains("id=\"projectTestResultsCreateForm\"", await user.GetStringAsync("/project/results"));
+        var saved = await user.PostAsJsonAsync("/project/results/save", new { Id = 0, Name = "Blocked", Mode = 3, OrderPosition = 3, IsSelectableByEndUser = true });
+        Assert.Contains("\"IsSuccess\":true", await saved.Content.ReadAsStringAsync());
+        Assert.Contains("\"Name\":\"Blocked\"", await user.GetStringAsync("/project/results/load"));
+    }
 }
