@@ -28,6 +28,17 @@ namespace SybeNix.Main
                 if (min > max) throw new ArgumentException($"'{min}' cannot be greater than {max}.");
                 return value < min ? min : value > max ? max : value;
             }
+
+            public static float Clamp(float value, float min, float max)
+            {
+                if (min > max) throw new ArgumentException($"'{min}' cannot be greater than {max}.");
+                return value < min ? min : value > max ? max : value;
+            }
+        }
+
+        extension(Enum)
+        {
+            public static TEnum[] GetValues<TEnum>() where TEnum : struct, Enum => (TEnum[])Enum.GetValues(typeof(TEnum));
         }
 
         extension(Environment)
@@ -35,6 +46,9 @@ namespace SybeNix.Main
             /// <summary>Milliseconds of a monotonic clock that, unlike TickCount, doesn't wrap.</summary>
             public static long TickCount64 => Stopwatch.GetTimestamp() / (Stopwatch.Frequency / 1000);
         }
+
+        /// <summary>Enumerable.Order of newer .NET: the elements in ascending order of the default comparer.</summary>
+        public static IOrderedEnumerable<T> Order<T>(this IEnumerable<T> source) => source.OrderBy(item => item);
 
         public static IEnumerable<T> TakeLast<T>(this IEnumerable<T> source, int count)
         {
@@ -74,6 +88,8 @@ namespace SybeNix.Main
             for (int read = 0, count; read < buffer.Length; read += count)
                 if ((count = stream.Read(buffer, read, buffer.Length - read)) == 0) throw new EndOfStreamException();
         }
+
+        public static Task WriteAsync(this Stream stream, byte[] buffer) => stream.WriteAsync(buffer, 0, buffer.Length);
 
         extension(File)
         {
@@ -140,12 +156,6 @@ namespace SybeNix.Main
                 Regex.Match(exception.Message, @"\b([1-5]\d\d) \(") is { Success: true } match ? (HttpStatusCode)int.Parse(match.Groups[1].Value) : null;
         }
 
-        extension<TKey, TValue>(Dictionary<TKey, TValue> dictionary)
-        {
-            public TValue GetValueOrDefault(TKey key, TValue defaultValue = default) =>
-                dictionary.TryGetValue(key, out TValue value) ? value : defaultValue;
-        }
-
         extension(HttpClient client)
         {
             public HttpResponseMessage Send(HttpRequestMessage request) => Task.Run(() => client.SendAsync(request)).GetAwaiter().GetResult();
@@ -206,6 +216,23 @@ namespace SybeNix.Main
         public static DpiChangeEvent<THandler> operator +(DpiChangeEvent<THandler> dpiEvent, THandler handler) => dpiEvent;
 
         public static DpiChangeEvent<THandler> operator -(DpiChangeEvent<THandler> dpiEvent, THandler handler) => dpiEvent;
+    }
+}
+
+namespace SybeNix.Main.HttpWebServer
+{
+    /// <summary>
+    /// net48's FileStream has no DisposeAsync, which "await using" needs and finds on the type itself only (not as an
+    /// extension): in this namespace FileStream is this one, which closes synchronously.
+    /// </summary>
+    internal sealed class FileStream(string path, FileMode mode, FileAccess access, FileShare share)
+        : System.IO.FileStream(path, mode, access, share)
+    {
+        public Task DisposeAsync()
+        {
+            Dispose();
+            return Task.CompletedTask;
+        }
     }
 }
 #endif

@@ -352,6 +352,7 @@ namespace DevExpress.XtraTreeList
 			(newParent?.Nodes ?? Nodes).AddNode(node);
 		}
 		public void SetNodeIndex(TreeListNode node, int index) => (node.ParentNode?.Nodes ?? Nodes).Move(node, index);
+		public void ClearSelection() => Selection.Clear();
 		public int GetNodeIndex(TreeListNode node) => (node.ParentNode?.Nodes ?? Nodes).IndexOf(node);
 		public TreeListNode FindNodeByID(int id) => AllNodes().FirstOrDefault(n => n.Id == id);
 		public TreeListNode GetNodeByVisibleIndex(int index) => VisibleNodes().ElementAtOrDefault(index);
@@ -520,7 +521,12 @@ namespace DevExpress.XtraTreeList.Columns
 		public int MaxWidth { get; set; }
 		public XtraGrid.ColumnSortMode SortMode { get; set; }
 		public void BestFit() { }
-		public int AbsoluteIndex => Tree?.Columns.IndexOf(this) ?? -1;
+		/// <summary>The column's place in the tree's column list; setting it moves the column there.</summary>
+		public int AbsoluteIndex
+		{
+			get => Tree?.Columns.IndexOf(this) ?? -1;
+			set { TreeList tree = Tree; if (tree == null || value == AbsoluteIndex) return; tree.Columns.Remove(this); tree.Columns.Insert(Math.Min(Math.Max(value, 0), tree.Columns.Count), this); }
+		}
 		public RepositoryItem ColumnEdit { get; set; }
 		public TreeListOptionsColumn OptionsColumn { get; } = new TreeListOptionsColumn();
 		public AppearanceObject AppearanceCell { get; } = new AppearanceObject();

@@ -43,6 +43,9 @@ public static class AttributeMaterializationNames
         public static AttributeMaterialization CopyValue => AttributeMaterialization.Expand;
         public static AttributeMaterialization CreateObjects => AttributeMaterialization.Expand;
         public static AttributeMaterialization KeySurrogate => AttributeMaterialization.Expand;
+        public static AttributeMaterialization Materialize => AttributeMaterialization.Expand;
+        public static AttributeMaterialization Basic => AttributeMaterialization.Leave;
+        public static AttributeMaterialization ReferencesAndChilds => AttributeMaterialization.Expand;
     }
 }
 
@@ -65,6 +68,8 @@ public static class AttributeStyleForNames
         public static AttributeStyleFor PlannedTestCaseResultItem => AttributeStyleFor.PlannedTestCaseResultItems;
         public static AttributeStyleFor MasterTestPlanRunWebView => AttributeStyleFor.PlannedTestCases;
         public static AttributeStyleFor TestResult => AttributeStyleFor.PlannedTestCaseResultItems;
+        public static AttributeStyleFor Case => AttributeStyleFor.TestCases;
+        public static AttributeStyleFor TestCase => AttributeStyleFor.TestCases;
     }
 }
 

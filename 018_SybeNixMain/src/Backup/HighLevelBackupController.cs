@@ -18,6 +18,7 @@ using SybeNix.RuntimeBase.Code.Config;
 using SybeNix.RuntimeClientServerShared.CommunicationModels.Generic;
 
 namespace SybeNix.Main.Backup;
+using Project = SybeNix.Runtime.Code.BusinessLogic.Projects.Project;
 
 internal class HighLevelBackupController
 {
@@ -69,7 +70,7 @@ internal class HighLevelBackupController
 
         var parameters = new BackgroundWorkerLongProgressGuiParameters
         {
-            Worker = (sender, _) =>
+            Worker = (sender, e) =>
             {
                 var worker = (BackgroundWorker)sender;
                 try
@@ -90,7 +91,7 @@ internal class HighLevelBackupController
 
                     // The force flag is passed again so the backup is built even when the schedule
                     // alone would not call for one, matching the check that opened this dialog.
-                    _ = new ProjectBackupController(_webProject, _backupEnvironment).CreateScheduledBackup(
+                    new ProjectBackupController(_webProject, _backupEnvironment).CreateScheduledBackup(
                         worker.ToCancelable(), forceCreateBackup);
                     success = true;
                 }
