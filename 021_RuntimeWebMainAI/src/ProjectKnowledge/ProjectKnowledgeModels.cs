@@ -55,6 +55,15 @@ public sealed record ProjectKnowledgeItem(
     /// </summary>
     public ProjectKnowledgeMetadata Metadata => new(Values);
 
+    /// <summary>
+    /// The item's type under the older names: a planned test case is a "test_execution"; every
+    /// other item keeps its document type.
+    /// </summary>
+    public string ItemType => DocumentType == ProjectKnowledgeEntities.PlannedTestCase ? "test_execution" : DocumentType;
+
+    /// <summary>Items read from the project are available unless their reader marks them otherwise.</summary>
+    public ProjectKnowledgeItemStatus Status { get; init; }
+
     public string? DocumentKind { get; init; }
     public string? RelationTargetType { get; init; }
     public string? RelationTargetId { get; init; }
@@ -104,4 +113,16 @@ public sealed record ProjectKnowledgeRelationDataSet(
 /// <summary>
 /// Links pair identifiers as strings, in the order source then target.
 /// </summary>
-public sealed record ProjectKnowledgeRelationLink(string SourceId, string TargetId);
+public sealed record ProjectKnowledgeRelationLink(string SourceId, string TargetId)
+{
+    public string Source => SourceId;
+    public string Target => TargetId;
+
+    /// <summary>The relation's type; the links read from the project carry none.</summary>
+    public string? RelationType { get; init; }
+}
+
+public enum ProjectKnowledgeItemStatus
+{
+    Available
+}

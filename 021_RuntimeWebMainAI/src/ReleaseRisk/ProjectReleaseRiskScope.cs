@@ -11,7 +11,16 @@ public sealed record ProjectReleaseRiskScope(
 /// <summary>
 /// Links a test case to the plan that schedules it; used only to pull plan members into scope.
 /// </summary>
-public sealed record ProjectReleaseRiskPlannedTestCase(long TestPlanId, long TestCaseId);
+public sealed record ProjectReleaseRiskPlannedTestCase(long TestPlanId, long TestCaseId)
+{
+    /// <summary>
+    /// A test case planned in a run of a plan; the run pulls nothing into scope (its results do).
+    /// </summary>
+    public ProjectReleaseRiskPlannedTestCase(long testCaseId, long testRunId, long testPlanId)
+        : this(testPlanId, testCaseId)
+    {
+    }
+}
 
 public sealed record ProjectReleaseRiskScopedData(
     IReadOnlyList<ProjectReleaseRiskObject> Requirements,

@@ -14,4 +14,16 @@ public sealed record ProjectReleaseRiskObject(
 /// </summary>
 public sealed record ProjectReleaseRiskCoverageLink(
     long RequirementId,
-    long TestCaseId);
+    long TestCaseId)
+{
+    /// <summary>
+    /// A link of the requirement-to-test-case relation from its string ids, which must be plain
+    /// integers in invariant format; every relation type counts as coverage.
+    /// </summary>
+    public ProjectReleaseRiskCoverageLink(string requirementId, string testCaseId, string? relationType)
+        : this(
+            long.Parse(requirementId, System.Globalization.NumberStyles.Integer, System.Globalization.CultureInfo.InvariantCulture),
+            long.Parse(testCaseId, System.Globalization.NumberStyles.Integer, System.Globalization.CultureInfo.InvariantCulture))
+    {
+    }
+}

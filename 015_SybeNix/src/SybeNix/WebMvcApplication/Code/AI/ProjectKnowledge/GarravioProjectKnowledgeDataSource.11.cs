@@ -23,14 +23,8 @@ public sealed partial class GarravioProjectKnowledgeDataSource : IProjectKnowled
         ProjectKnowledgeSource contextSource,
         CancellationToken cancellationToken)
     {
-        // Two versions of these readings (coverage links and planned cases here, the coverage copy and
-        // the result details below): the first is written for knowledge items of another model
-        // (item types and states, connected object references, result details with protocols); the
-        // second, which builds, uses the closures in GarravioProjectKnowledgeDataSource.16.cs (README,
-        // "Left out of the build").
         // Narrows every input to the plans, runs and requirements visible in this context before
         // analysis, so the projection never reflects objects outside the caller's scope. Only
-#if SYBENIX_LEFT_OUT
         // available "test_execution" items become planned test cases; other planned items are
         // ignored.
         var scoped = new ProjectReleaseRiskScopeProjector().Project(new ProjectReleaseRiskScope(
@@ -47,21 +41,6 @@ public sealed partial class GarravioProjectKnowledgeDataSource : IProjectKnowled
                     ProjectKnowledgeSupport.ConnectedObjectRef(item, ProjectKnowledgeSchemaIdentifiers.RelationData.ConnectedTestRun, ProjectKnowledgeSchemaIdentifiers.ObjectData.TestRun),
                     ProjectKnowledgeSupport.ConnectedObjectRef(item, ProjectKnowledgeSchemaIdentifiers.RelationData.ConnectedTestPlan, ProjectKnowledgeSchemaIdentifiers.ObjectData.TestPlan)))
                 .ToArray(),
-#else
-        // planned items with a test plan and a test case become planned test cases; other planned
-        // items are ignored.
-        var scoped = new ProjectReleaseRiskScopeProjector().Project(new ProjectReleaseRiskScope(
-            scope.VisibleTestPlanIds.Select(id => (long)id).ToArray(),
-            scope.VisibleTestRunIds.Select(id => (long)id).ToArray(),
-            scope.VisibleRequirementIds.Select(id => (long)id).ToArray()),
-            data.Requirements,
-            data.TestCases,
-            data.RelationData.Links.Select(ProjectKnowledgeLambdas.Instance.ToCoverageLink).ToArray(),
-            data.PlannedData.Items
-                .Where(ProjectKnowledgeLambdas.Instance.HasPlanAndCase)
-                .Select(ProjectKnowledgeLambdas.Instance.ToPlannedTestCase)
-                .ToArray(),
-#endif
             data.History,
             data.Results,
             cancellationToken);
