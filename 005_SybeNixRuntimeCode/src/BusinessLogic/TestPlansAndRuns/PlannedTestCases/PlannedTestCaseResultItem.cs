@@ -590,6 +590,11 @@ namespace SybeNix.Runtime.Code.BusinessLogic.TestPlansAndRuns.PlannedTestCases
     
     public string Title => PlannedTestCase?.TitleIntelligent;
 
+    /// <summary>The planned test case's test case and test run, under the names older readers use.</summary>
+    public TestUnitsAndCases.TestCases.TestCase TestCase => PlannedTestCase?.TestCase;
+
+    public TestRun TestRun => PlannedTestCase?.TestRun;
+
     DateTime ISimpleResultItem.CumulationRelevantDate => _dateStarted;
 
     string[] IChainElement.ChainUniqueIDs

@@ -110,6 +110,22 @@ namespace SybeNix.Runtime.Code.BusinessLogic.TestPlansAndRuns.PlannedTestCases
       set { _testResultID = value != null ? value.ID : 0; }
     }
 
+    /// <summary>The test result's mode, under the name older readers use; Unkown without a test result.</summary>
+    public TestResultMode Result => TestResult?.Mode ?? TestResultMode.Unkown;
+
+    /// <summary>The detail's message, under the name older readers use: its value.</summary>
+    public string ErrorMessage => Value;
+
+    /// <summary>
+    /// The detail's protocol, under the name older readers use: one "field: value" line per cell,
+    /// the field's name (else its id) and the raw value (else the formatted one).
+    /// </summary>
+    public string ExecutionLog => string.Join(Environment.NewLine, Cells.Select(cell =>
+      (cell.QuickStyleField?.Name ?? cell.QuickStyleFieldID.ToString(System.Globalization.CultureInfo.InvariantCulture)) + ": " + (cell.ValueRaw ?? cell.Value ?? string.Empty)));
+
+    /// <summary>When the detail was made, under the name older readers use: a new detail starts then.</summary>
+    public DateTime CreatedDate => DateStarted;
+
     /// <summary>
     /// Returns zero while the detail is unfinished, which means DateFinished is MinValue. It also
     /// returns zero when the finish is earlier than the start, so a negative duration never reaches

@@ -197,7 +197,6 @@ public sealed partial class GarravioProjectKnowledgeDataSource : IProjectKnowled
         // reusing its visibility rules; result IDs are cast to int to match those keys.
         var visibleResultIds = this.ReadTestResults(cancellationToken).Items
             .Select(item => Convert.ToInt32(item.Values["id"], CultureInfo.InvariantCulture)).ToHashSet();
-#if SYBENIX_LEFT_OUT
         var items = project.TestRunManager.GetAllPlannedTestCaseResultItemsDeepFlat()
             .Where(result => visibleResultIds.Contains((int)result.ID))
             .SelectMany(result => result.Details.Select(detail => new { result, detail }))
@@ -212,13 +211,6 @@ public sealed partial class GarravioProjectKnowledgeDataSource : IProjectKnowled
                 ["protocol"] = item.detail.ExecutionLog ?? string.Empty,
                 ["createdUtc"] = item.detail.CreatedDate.ToUniversalTime(),
             })).ToList();
-#else
-        var scope = new ResultDetailScope { visibleResultIds = visibleResultIds, cancellationToken = cancellationToken, owner = this };
-        var items = project.TestRunManager.GetAllPlannedTestCaseResultItemsDeepFlat()
-            .Where(scope.IsVisibleResult)
-            .SelectMany(result => result.Details.Select(detail => (result, detail)))
-            .Select(scope.ToDetailItem).ToList();
-#endif
         return DataSet("test_result_detail", ProjectKnowledgeLocalization.TestResultDetail,
             items, linkBuilder.TestPlansAndRuns());
     }

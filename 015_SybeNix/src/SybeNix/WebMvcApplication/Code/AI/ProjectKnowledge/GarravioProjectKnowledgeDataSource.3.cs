@@ -198,6 +198,11 @@ public sealed partial class GarravioProjectKnowledgeDataSource :
         vps = user;
         vpt = links;
         vpu = logger;
+        // The readings written with the longer field names read the same values.
+        this.project = project;
+        this.user = user;
+        linkBuilder = links;
+        this.logger = logger;
         // Evaluated once at construction, so a role change for this user during the object's
         // lifetime is not picked up.
         isAdministrator = SybeNix.Runtime.Code.BusinessLogic.UserManagement.UserManager.UserHasRole(vps, UserRole.Administrator);
