@@ -33,9 +33,9 @@ public sealed partial class GarravioProjectKnowledgeDataSource : IProjectKnowled
 {
     private const int MaximumChangeImpactItems = 10000;
     private const int MaximumChangeLogEntries = 5000;
-    private Project project => vpr;
-    private User user => vps;
-    private IProjectAiChatLinkBuilder linkBuilder => vpt;
+    private Project project;
+    private User user;
+    private IProjectAiChatLinkBuilder linkBuilder;
     private ILogger<GarravioProjectKnowledgeDataSource> logger;
     private readonly bool isAdministrator;
     private const int MaximumProjectPermissionEntries = 10000;
