@@ -1,0 +1,33 @@
+using DevExpress.Utils.Layout;
+
+namespace SybeNix.Main.Helper
+{
+    // The forms call WizardPageLayout's table helpers under several argument names. Each name
+    // gets its own extension block here, since overloads on one type cannot differ by name alone.
+
+    /// <summary><c>growsWithForm</c>: the table fills its page; a row with it set takes the height left.</summary>
+    internal static class WizardPageLayoutGrowsWithForm
+    {
+        extension(WizardPageLayout)
+        {
+            public static TablePanel CreateTable(Control page, bool growsWithForm) =>
+                WizardPageLayout.CreateTable(page, growsWithForm, false);
+
+            public static void AddRow(TablePanel table, Control control, bool growsWithForm) =>
+                WizardPageLayout.AddRow(table, control, growsWithForm);
+        }
+    }
+
+    /// <summary><c>fill</c> on a table: it scrolls over its content; <c>width</c> on a row: the row takes the height left.</summary>
+    internal static class WizardPageLayoutFillWidth
+    {
+        extension(WizardPageLayout)
+        {
+            public static TablePanel CreateTable(Control page, bool fill) =>
+                WizardPageLayout.CreateTable(page, scroll: fill);
+
+            public static void AddRow(TablePanel table, Control control, bool width) =>
+                WizardPageLayout.AddRow(table, control, fill: width);
+        }
+    }
+}
