@@ -356,6 +356,7 @@ namespace DevExpress.XtraTreeList
 		public int GetNodeIndex(TreeListNode node) => (node.ParentNode?.Nodes ?? Nodes).IndexOf(node);
 		public TreeListNode FindNodeByID(int id) => AllNodes().FirstOrDefault(n => n.Id == id);
 		public TreeListNode GetNodeByVisibleIndex(int index) => VisibleNodes().ElementAtOrDefault(index);
+		public int TopVisibleNodeIndex => View.TopNode == null ? 0 : VisibleNodes().TakeWhile(n => n.ViewNode != View.TopNode).Count();
 		internal IEnumerable<TreeListNode> AllNodes() => Nodes.SelectMany(n => n.SelfAndDescendants());
 		IEnumerable<TreeListNode> VisibleNodes()
 		{
@@ -792,6 +793,7 @@ namespace DevExpress.XtraTreeList.ViewInfo
 		public int HierarchyColumnIndent => TreeList.View.Indent;
 		public int ColumnPanelHeight => TreeList.OptionsView.ShowColumns ? TreeList.Font.Height + 8 : 0;
 		public int GetTotalNodeHeight() => TreeList.View.ItemHeight * TreeList.View.GetNodeCount(true);
+		public int GetTotalNodeHeight(TreeListNode node) => TreeList.View.ItemHeight;
 		protected virtual void CalcSelectImageBounds(RowInfo rInfo, Rectangle indentBounds) { }
 		protected virtual void CalcStateImageBounds(RowInfo rInfo, Rectangle indentBounds) { }
 	}

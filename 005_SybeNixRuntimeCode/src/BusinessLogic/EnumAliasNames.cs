@@ -171,6 +171,8 @@ public static class ExistingChapterHandlingNames
         public static ExistingChapterHandling Overwrite => ExistingChapterHandling.OverwriteExisting;
         public static ExistingChapterHandling RequestedNumbering => ExistingChapterHandling.IgnoreExisting;
         public static ExistingChapterHandling Rename => ExistingChapterHandling.IgnoreExisting;
+        public static ExistingChapterHandling Skip => ExistingChapterHandling.SkipExisting;
+        public static ExistingChapterHandling Ignore => ExistingChapterHandling.IgnoreExisting;
     }
 }
 
@@ -373,5 +375,14 @@ public static class TestVariantNameGetModeNames
     {
         public static SybeNix.Runtime.Code.BusinessLogic.Projects.Settings.ProjectSettings.TestVariantNameGetMode FromAttiributeOrDefaultName =>
             SybeNix.Runtime.Code.BusinessLogic.Projects.Settings.ProjectSettings.TestVariantNameGetMode.Default;
+    }
+}
+
+public static class InlineImageCopyRenameKindNames
+{
+    extension(SybeNix.Runtime.Code.BusinessLogic.Attachments.InlineImageCopyController.RenameKind)
+    {
+        public static SybeNix.Runtime.Code.BusinessLogic.Attachments.InlineImageCopyController.RenameKind None =>
+            SybeNix.Runtime.Code.BusinessLogic.Attachments.InlineImageCopyController.RenameKind.No;
     }
 }

@@ -139,6 +139,14 @@ public class ExtendedFormBase : DevExpressXtraFormBase
         return false;
     }
 
+    /// <summary>Keeps the permissions page while it is still on its tab control (the edit-permission check removes it); true when it stays.</summary>
+    public static bool CheckHidePermissionsTabPage(XtraTabPage page)
+    {
+        if (page.TabControl != null && page.TabControl.TabPages.Contains(page)) return true;
+        HideTabPage(page);
+        return false;
+    }
+
     private static void HideTabPage(XtraTabPage page) => page.PageVisible = false;
 
     // The settings dialogs list their tab pages in a side list instead of the tab strip.

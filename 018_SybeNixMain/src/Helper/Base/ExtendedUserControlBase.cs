@@ -23,7 +23,31 @@ public class ExtendedUserControlBase : DevExpressXtraUserControlBase
 
     public virtual void FillControlsToItem() { }
 
-    public virtual void UpdateUI() { }
+    /// <summary>The holder's handlers, told each time this control updates its UI (its state changed).</summary>
+    public List<EventHandler> NeedUpdateUI { get; } = new List<EventHandler>();
+
+    private bool _notifyingNeedUpdateUI;
+
+    public virtual void UpdateUI()
+    {
+        // A holder whose UpdateUI updates this control again is not told twice.
+        if (_notifyingNeedUpdateUI)
+        {
+            return;
+        }
+        _notifyingNeedUpdateUI = true;
+        try
+        {
+            foreach (EventHandler handler in NeedUpdateUI.ToArray())
+            {
+                handler(this, EventArgs.Empty);
+            }
+        }
+        finally
+        {
+            _notifyingNeedUpdateUI = false;
+        }
+    }
 
     /// <summary>Whether the controls may change the item: as the form holding this control decides.</summary>
     public virtual bool ControlsAreWritable(SybeNix.Runtime.Code.BusinessLogic.Base.DBObjectBase item) =>

@@ -457,6 +457,39 @@ public class ExtendedTreeListControl : TreeList
         }
     }
 
+    /// <summary>Takes the bold mark off the node again.</summary>
+    public void SetNodeNonBold(TreeListNode node)
+    {
+        if (node != null)
+        {
+            _boldNodes.Remove(node);
+        }
+    }
+
+    /// <summary>The checked nodes at every level, in tree order.</summary>
+    public List<TreeListNode> CheckedNodes
+    {
+        get
+        {
+            var result = new List<TreeListNode>();
+            void Collect(TreeListNodes nodes)
+            {
+                foreach (TreeListNode node in nodes)
+                {
+                    if (node.Checked)
+                    {
+                        result.Add(node);
+                    }
+                    Collect(node.Nodes);
+                }
+            }
+            Collect(Nodes);
+            return result;
+        }
+    }
+
+    public int CheckedNodeCount => CheckedNodes.Count;
+
     /// <summary>The handle of the form the tree sits on, read on the UI thread.</summary>
     public IntPtr? GetFormHandleThreadSafe()
     {

@@ -55,6 +55,7 @@ namespace SybeNix.Main.Helper.MultiLineEditors
     public enum OldImagesDeletion
     {
         CanDelete,
-        CannotDelete
+        CannotDelete,
+        None = CannotDelete
     }
 }

@@ -25,6 +25,10 @@ namespace SybeNix.Runtime.Code.BusinessLogic.Quicks.Styles
 [Browsable(false)] Bool = ResultAsCheckBox,
         [Browsable(false)] Result = ResultAsDropDownList,
         [Browsable(false)] Input = InputGeneric,
+        // The planned quick grid's names: a check box result, a drop-down list result and a text or error result.
+        [Browsable(false)] Check = ResultAsCheckBox,
+        [Browsable(false)] List = ResultAsDropDownList,
+        [Browsable(false)] TextOrError = ResultGeneric,
 
         // The quick style editor's names: a check box result field, a drop-down result field, a generic result
         // field and an input field.
