@@ -78,4 +78,8 @@ internal static class WizardOriginalSize
 {
     internal static void Load(Form form, Type resourceType, Size fallback, Action restoreState) =>
         DialogTableLayout.LoadWithOriginalSize(form, resourceType, fallback, restoreState);
+
+    /// <summary>As above, for the forms' own <c>RestoreState</c>, whose result (a state was found) is not needed here.</summary>
+    internal static void Load(Form form, Type resourceType, Size fallback, Func<bool> restoreState) =>
+        DialogTableLayout.LoadWithOriginalSize(form, resourceType, fallback, () => restoreState());
 }
