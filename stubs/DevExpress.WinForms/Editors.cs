@@ -947,7 +947,7 @@ namespace DevExpress.XtraEditors
 	public class CheckedListBoxControl : BaseListBoxControl
 	{
 		CheckedListBox Checked => (CheckedListBox)List;
-		public CheckedListBoxControl() : base(new CheckedListBox { CheckOnClick = true })
+		public CheckedListBoxControl() : base(new UpdatableCheckedListBox { CheckOnClick = true })
 		{
 			Checked.ItemCheck += (_, e) =>
 			{
@@ -962,7 +962,7 @@ namespace DevExpress.XtraEditors
 		public event Controls.ItemCheckEventHandler ItemCheck;
 		public event ItemCheckingEventHandler ItemChecking;
 		/// <summary>The items; Add(item, isChecked) adds one checked or not.</summary>
-		public new CheckedListBox.ObjectCollection Items => Checked.Items;
+		public new CheckedListBoxItemCollection Items => (CheckedListBoxItemCollection)Checked.Items;
 		public CheckStyles CheckStyle { get; set; }
 		public CheckEditImageOptions ImageOptions { get; } = new CheckEditImageOptions();
 		public bool CheckOnClick { get => Checked.CheckOnClick; set => Checked.CheckOnClick = value; }
@@ -977,6 +977,20 @@ namespace DevExpress.XtraEditors
 		/// <summary>Sets each CheckedListBoxItem's own state on the list once the items are in.</summary>
 		public void ApplyItemStates() { for (int i = 0; i < Checked.Items.Count; i++) if (Checked.Items[i] is CheckedListBoxItem item) Checked.SetItemCheckState(i, item.CheckState); }
 		protected override void OnHandleCreated(EventArgs e) { base.OnHandleCreated(e); ApplyItemStates(); }
+	}
+
+	/// <summary>The list under CheckedListBoxControl: its items batch the repaints of a refill.</summary>
+	sealed class UpdatableCheckedListBox : CheckedListBox
+	{
+		protected override ListBox.ObjectCollection CreateItemCollection() => new CheckedListBoxItemCollection(this);
+	}
+
+	public class CheckedListBoxItemCollection : CheckedListBox.ObjectCollection
+	{
+		readonly CheckedListBox owner;
+		public CheckedListBoxItemCollection(CheckedListBox owner) : base(owner) { this.owner = owner; }
+		public void BeginUpdate() => owner.BeginUpdate();
+		public void EndUpdate() => owner.EndUpdate();
 	}
 
 	public enum SplitFixedPanel { None, Panel1, Panel2 }

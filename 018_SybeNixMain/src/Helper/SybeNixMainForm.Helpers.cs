@@ -369,6 +369,18 @@ namespace SybeNix.Main.Helper
         /// <summary>As below; the tables are drawn with square corners, rounded ones being a look the panels here don't draw.</summary>
         public static TablePanel CreateTable(Control page, bool roundCorners, bool scroll = false) => CreateTable(page, scroll);
 
+        /// <summary>As below; without growHeight the table keeps its content's height at the top of the page instead of filling it.</summary>
+        public static TablePanel CreateTable(Control page, bool growHeight, bool scroll = false, bool roundCorners = false)
+        {
+            var table = CreateTable(page, scroll);
+            if (!growHeight && !scroll)
+            {
+                table.Dock = DockStyle.Top;
+                table.AutoSize = true;
+            }
+            return table;
+        }
+
         public static TablePanel CreateTable(Control page, bool scroll = false)
         {
             // Without scrolling, the table fills the page directly. With scrolling, it docks to
@@ -402,6 +414,9 @@ namespace SybeNix.Main.Helper
             table.BringToFront();
             return table;
         }
+
+        /// <summary>As below; a growing row takes the height the table has left.</summary>
+        public static void AddRow(TablePanel table, Control control, bool grow, bool fill = false) => AddRow(table, control, fill: grow || fill);
 
         public static void AddRow(TablePanel table, Control control, bool fill = false)
         {

@@ -199,6 +199,16 @@ static class XtraGridHelper
         MoveItemDownByOne(gridView, rowHandle, threadPoolManager, null, AsynchronousMode.Synchronous);
 
     /// <summary>
+    /// The form of the calls that name a transaction: each row stores its order position in its own
+    /// store call, so no caller hands one in (all pass null).
+    /// </summary>
+    public static int[] MoveItemUpByOne(GridView gridView, int rowHandle, object threadPoolManager, System.Data.IDbTransaction transaction, AsynchronousMode asynchronousMode, Func<object, IOrderPosition> makeOrderPositionFromRow = null) =>
+        MoveItemUpByOne(gridView, rowHandle, threadPoolManager, (object)null, asynchronousMode, makeOrderPositionFromRow);
+
+    public static int[] MoveItemDownByOne(GridView gridView, int rowHandle, object threadPoolManager, System.Data.IDbTransaction transaction, AsynchronousMode asynchronousMode, Func<object, IOrderPosition> makeOrderPositionFromRow = null) =>
+        MoveItemDownByOne(gridView, rowHandle, threadPoolManager, (object)null, asynchronousMode, makeOrderPositionFromRow);
+
+    /// <summary>
     /// Walks the rows top-down and makes order positions strictly increasing, storing each row it
     /// changes. For example, 1, 1, 1, 5 becomes 1, 2, 3, 5.
     /// </summary>

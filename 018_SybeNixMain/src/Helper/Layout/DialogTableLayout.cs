@@ -314,6 +314,13 @@ internal static class DialogTableLayout
         ConfigureDialogTabFrames(form);
     }
 
+    /// <summary>As below; with sizeGrip the form shows its size grip in the corner beside the buttons.</summary>
+    internal static void AddFooter(Form form, FormBottomPanel panel, SimpleButton primary, SimpleButton cancel, bool sizeGrip, Type? resourceType, bool paddingOnPanel = false)
+    {
+        AddFooter(form, panel, primary, cancel, paddingOnPanel, resourceType);
+        form.SizeGripStyle = sizeGrip ? SizeGripStyle.Show : SizeGripStyle.Hide;
+    }
+
     internal static void AddFooter(
         Form form,
         FormBottomPanel panel,
