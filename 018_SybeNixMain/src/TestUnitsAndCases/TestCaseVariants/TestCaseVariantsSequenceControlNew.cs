@@ -344,6 +344,21 @@ public partial class TestCaseVariantsSequenceControlNew : ExtendedUserControlBas
         return SybeNix.Main.AppHost.MainHost.Current.CurrentProject.TestCaseManager.GetAllDistinctTestCaseVariants();
     }
 
+    /// <summary>
+    /// Selects the rows whose variant values the selection holds; a null entry selects the rows
+    /// without a model, a null selection none.
+    /// </summary>
+    private void SelectVariantValues(TestCaseVariantValueCollectionCollection selection)
+    {
+        variantsGridView.ClearSelection();
+        if (selection == null) return;
+        for (var handle = 0; handle < variantsGridView.DataRowCount; handle++)
+        {
+            var model = VariantsSequenceHelper.GetModel(((DataRowView)variantsGridView.GetRow(handle)).Row);
+            if (selection.HasSameContent(model != null ? ReadCaseVariantValues(model) : null)) variantsGridView.SelectRow(handle);
+        }
+    }
+
     protected virtual TestVariantCollection ReadVariants()
     {
         return SybeNix.Main.AppHost.MainHost.Current.CurrentProject.TestVariantManager.GetAllTestVariants();

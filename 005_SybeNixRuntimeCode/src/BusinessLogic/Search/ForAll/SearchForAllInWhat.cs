@@ -12,6 +12,10 @@ namespace SybeNix.Runtime.Code.BusinessLogic.Search.ForAll
         // The web search's names for the scopes above; it also offers the test runs on their own.
         TestRuns,
         All = Globally,
-        TestCases = TestCaseLibrary
+        TestCases = TestCaseLibrary,
+        // The desktop search form's names: the test library, the requirements, the selected tree node.
+        InTestCasesFolders = TestCaseLibrary,
+        InRequirements = Requirements,
+        InFolder = CurrentTreeNodeAndChildNodes
     }
 }

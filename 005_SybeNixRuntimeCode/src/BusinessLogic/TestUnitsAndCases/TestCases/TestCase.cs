@@ -599,6 +599,8 @@ namespace SybeNix.Runtime.Code.BusinessLogic.TestUnitsAndCases.TestCases
         {
             return Project.AttributeManager.GetAttribute((IAttributeAware)this, field);
         }
+        public Attribute GetAttribute(AttributeStyleField field) => ((IAttributeAware)this).GetAttribute(field);
+
         public Attribute GetAttribute(string attributeName, AttributeStyleField field)
         {
             return Project.AttributeManager.GetAttribute((IAttributeAware)this, attributeName, field);
