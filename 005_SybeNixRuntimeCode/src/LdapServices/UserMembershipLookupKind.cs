@@ -14,6 +14,10 @@ namespace SybeNix.Runtime.Code.LdapServices
 
 		[LocalizableDescription("SR_UserMembershipLookupKind_UserReferingGroups",
 			typeof(Resources))]
-		UserReferingGroups
+		UserReferingGroups,
+
+		// The LDAP import form's name: each user's membership attribute names its groups.
+		[System.ComponentModel.Browsable(false)]
+		UsersHaveMembershipAttribute = UserReferingGroups
 	}
 }

@@ -23,6 +23,13 @@ namespace SybeNix.Runtime.Code.BusinessLogic.Reviews
         Archived = 3,
 
         [Browsable(false)]
-        NotInReview = Editing
+        NotInReview = Editing,
+
+        // The desktop client's names for a case whose review passed.
+        [Browsable(false)]
+        Ok = ReadyToTest,
+
+        [Browsable(false)]
+        Accepted = ReadyToTest
     }
 }

@@ -1,3 +1,4 @@
+using System;
 using ExtendedControlsLibrary.General.Base;
 using Ralvenor.VoyagerLibrary.Core.Common;
 using Ralvenor.VoyagerLibrary.Core.Tools.Storage;
@@ -29,10 +30,14 @@ public class ExtendedUserControlBase : DevExpressXtraUserControlBase
     public virtual bool ControlsAreWritable(SybeNix.Runtime.Code.BusinessLogic.Base.DBObjectBase item) =>
         (FindForm() as ExtendedFormBase)?.ControlsAreWritable(item) ?? true;
 
-    /// <summary>Updates this control and the form holding it.</summary>
+    /// <summary>The holders that update their own state when this control's changes (weakly held).</summary>
+    public readonly SybeNix.Runtime.Code.Sys.Events.FastSmartWeakEvent<EventHandler> NeedUpdateUI = new();
+
+    /// <summary>Updates this control, its holders and the form holding it.</summary>
     public void PerformUpdateUI()
     {
         UpdateUI();
+        NeedUpdateUI.Raise(this, EventArgs.Empty);
         (FindForm() as ExtendedFormBase)?.PerformUpdateUI();
     }
 }
