@@ -160,6 +160,11 @@ partial class LdapImportConfigurationEditForm
 		fit();
 	}
 
+	// The drawn width of a one-line caption in the control's font; ampersands are mnemonic markers, not drawn.
+	static int TextWidth(Control control, string text) =>
+		TextRenderer.MeasureText((text ?? string.Empty).Replace("&", string.Empty), control.Font, Size.Empty,
+			TextFormatFlags.NoPadding | TextFormatFlags.SingleLine).Width;
+
 	static void AddLdapSeparator(TablePanel table, LineUserControl line)
 	{
 		line.Visible = true;

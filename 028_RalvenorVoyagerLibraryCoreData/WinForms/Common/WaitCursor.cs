@@ -40,6 +40,10 @@ namespace Ralvenor.VoyagerLibrary.Core.WinForms.Common
         {
         }
 
+        public WaitCursor(IWin32Window owner) : this(owner as Control, WaitCursorOption.Default)
+        {
+        }
+
         public WaitCursor(WaitCursorOption option) : this(null, option)
         {
         }

@@ -36,6 +36,10 @@ internal static class DialogMinimum
         public bool Rechecking;
     }
 
+    /// <summary>As below, with the page panels listed one by one.</summary>
+    internal static void Update(Form form, Type resourceType, Size originalClient, XtraTabControl tabs, FormBottomPanel footer, params TablePanel[] pagePanels) =>
+        Update(form, resourceType, originalClient, tabs, footer, (IReadOnlyList<TablePanel>)pagePanels);
+
     internal static void Update(Form form, Type resourceType, Size originalClient, XtraTabControl tabs, FormBottomPanel footer, IReadOnlyList<TablePanel> pagePanels)
     {
         if (!form.IsHandleCreated || form.IsDisposed || form.Disposing || tabs.IsDisposed || footer.IsDisposed)
@@ -183,6 +187,10 @@ internal static class DialogMinimum
         // 300 + padding 32 = 348.
         return panel.Top + panel.Height + (panel.Parent?.Padding.Vertical ?? 0);
     }
+
+    /// <summary>As below, with the page panels listed one by one.</summary>
+    internal static void Track(Form form, Action update, XtraTabControl tabs, FormBottomPanel footer, params TablePanel[] pagePanels) =>
+        Track(form, update, tabs, footer, (IReadOnlyList<TablePanel>)pagePanels);
 
     internal static void Track(Form form, Action update, XtraTabControl tabs, FormBottomPanel footer, IReadOnlyList<TablePanel> pagePanels)
     {

@@ -47,7 +47,7 @@ internal static class DialogTableLayout
         TablePanel table,
         IReadOnlyList<Control> labels,
         int minimumLogical,
-        double maximumFraction)
+        double maximumFraction = 0.4)
     {
         var updating = false;
         // The factor is a single consistent horizontal text scale for this table, never a per-label padding.
@@ -261,7 +261,7 @@ internal static class DialogTableLayout
         form.MinimumSize = ResourceMinimumOuter(form, resourceType, fallback);
     }
 
-    internal static void KeepCaptionVisible(SimpleButton button, Size logicalMinimum)
+    internal static void KeepCaptionVisible(this SimpleButton button, Size logicalMinimum)
     {
         var adjusting = false;
         void Update()
