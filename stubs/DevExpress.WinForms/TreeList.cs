@@ -420,6 +420,7 @@ namespace DevExpress.XtraTreeList
 		public void CollapseAll() { syncing = true; View.CollapseAll(); syncing = false; }
 		public void MakeNodeVisible(TreeListNode node) => node?.ViewNode.EnsureVisible();
 		public void BestFitColumns() { }
+		public void BestFitColumns(bool applyAutoWidth) => BestFitColumns();
 		public bool PostEditor() => true;
 		public void CloseEditor() { }
 		public new void Refresh() { foreach (TreeListNode node in AllNodes()) node.Refresh(); base.Refresh(); }

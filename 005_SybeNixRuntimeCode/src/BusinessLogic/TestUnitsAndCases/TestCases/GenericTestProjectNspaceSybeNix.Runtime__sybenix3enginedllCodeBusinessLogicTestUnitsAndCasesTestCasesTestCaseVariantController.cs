@@ -57,9 +57,9 @@ namespace SybeNix.Runtime.Code.BusinessLogic.TestUnitsAndCases.TestCases
 
             return textToSet;
         }
-        static public string GetTextIntelligent(string textToGet, string fallBackIfIsEmpty, bool allowFallbackIfIsEmpty, out bool didUseFallback)
+        static public string GetTextIntelligent(string textToGet, string fallBackIfIsEmpty, bool allowFallbackIfIsEmpty, ref bool didUseFallback)
         {
-            // Fallback is used only when allowed and the text counts as empty HTML. The out flag
+            // Fallback is used only when allowed and the text counts as empty HTML. The ref flag
             // tells which value came back.
             if (allowFallbackIfIsEmpty && ( SybeNixHtmlHelper.IsHtmlEmpty(textToGet)))
             {

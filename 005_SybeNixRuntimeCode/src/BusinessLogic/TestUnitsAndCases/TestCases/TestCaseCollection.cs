@@ -25,6 +25,12 @@ public class TestCaseCollection : DBObjectCollectionBase<TestCase>
 		}
 	}
 
+	/// <summary>As above; with removeDuplicates a test case listed twice is kept once.</summary>
+	public TestCaseCollection(IEnumerable<TestCase> collection, bool removeDuplicates, bool autoSort = true)
+		: this(removeDuplicates && collection != null ? System.Linq.Enumerable.Distinct(collection) : collection, autoSort)
+	{
+	}
+
 	public TestCaseCollection(TestUnit parent)
 	{
 		this.TestUnit = parent;
