@@ -11,6 +11,8 @@ namespace SybeNix.Main.Helper.Grid;
 /// <summary>Raised when rows were checked or unchecked.</summary>
 public class CheckMarkSelectionChangedEventArgs : EventArgs
 {
+    /// <summary>The row objects this change unchecked.</summary>
+    public List<object> RemovedRows { get; } = new();
 }
 
 /// <summary>
@@ -77,6 +79,7 @@ public class GridCheckMarksSelection
 
     public void SelectAll(GridView view)
     {
+        _removed.AddRange(_selection);
         _selection.Clear();
         for (var rowHandle = 0; rowHandle < view.DataRowCount; rowHandle++) _selection.Add(view.GetRow(rowHandle));
         Changed(view);
@@ -84,6 +87,7 @@ public class GridCheckMarksSelection
 
     public void ClearSelection(GridView view)
     {
+        _removed.AddRange(_selection);
         _selection.Clear();
         Changed(view);
     }
@@ -92,21 +96,36 @@ public class GridCheckMarksSelection
     {
         if (row == null || _selection.Contains(row) == select) return false;
         if (select) _selection.Add(row);
-        else _selection.Remove(row);
+        else
+        {
+            _selection.Remove(row);
+            _removed.Add(row);
+        }
         return true;
+    }
+
+    // The rows unchecked since the last event, less those checked again since.
+    private readonly List<object> _removed = new();
+
+    private CheckMarkSelectionChangedEventArgs TakeChange()
+    {
+        var args = new CheckMarkSelectionChangedEventArgs();
+        args.RemovedRows.AddRange(_removed.Where(row => !_selection.Contains(row)).Distinct());
+        _removed.Clear();
+        return args;
     }
 
     private void Changed(GridView view)
     {
         view?.RefreshData();
-        SelectionChanged?.Invoke(this, new CheckMarkSelectionChangedEventArgs());
+        SelectionChanged?.Invoke(this, TakeChange());
     }
 
     private void view_CustomUnboundColumnData(object sender, CustomColumnDataEventArgs e)
     {
         if (e.Column != CheckMarkColumn) return;
         if (e.IsGetData) e.Value = _selection.Contains(e.Row);
-        else if (SetSelected(e.Row, e.Value is true)) SelectionChanged?.Invoke(this, new CheckMarkSelectionChangedEventArgs());
+        else if (SetSelected(e.Row, e.Value is true)) SelectionChanged?.Invoke(this, TakeChange());
     }
 
     private void view_RowClick(object sender, RowClickEventArgs e)
@@ -118,6 +137,7 @@ public class GridCheckMarksSelection
         }
         else if (WantClearSelectionOnClick)
         {
+            _removed.AddRange(_selection);
             _selection.Clear();
             SelectRow(e.RowHandle, true, _view);
         }
