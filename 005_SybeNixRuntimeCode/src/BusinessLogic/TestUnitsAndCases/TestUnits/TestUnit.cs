@@ -1013,9 +1013,17 @@ namespace SybeNix.Runtime.Code.BusinessLogic.TestUnitsAndCases.TestUnits
 			get { return ChildTestUnits.Cast<IQuickStyleDefaultAware>().ToArray(); }
 		}
 
-		public QuickStyle DefaultQuickStyleForNewTestCases => ((IQuickStyleDefaultAware)this).DefaultQuickStyleForNewTestCases;
+		public QuickStyle DefaultQuickStyleForNewTestCases
+		{
+			get => ((IQuickStyleDefaultAware)this).DefaultQuickStyleForNewTestCases;
+			set => ((IQuickStyleDefaultAware)this).DefaultQuickStyleForNewTestCases = value;
+		}
 		public QuickStyle EffectiveDefaultQuickStyleForNewTestCases => ((IQuickStyleDefaultAware)this).EffectiveDefaultQuickStyleForNewTestCases;
-		public AttributeStyle DefaultAttributeStyleForChildElements => ((IAttributeAware)this).DefaultAttributeStyleForChildElements;
+		public AttributeStyle DefaultAttributeStyleForChildElements
+		{
+			get => ((IAttributeAware)this).DefaultAttributeStyleForChildElements;
+			set => ((IAttributeAware)this).DefaultAttributeStyleForChildElements = value;
+		}
 
 		QuickStyle IQuickStyleDefaultAware.DefaultQuickStyleForNewTestCases
 		{
