@@ -1,3 +1,5 @@
+using System;
+using ExtendedControlsLibrary.General.Base;
 using ExtendedControlsLibrary.Skinning.CustomUserControl;
 using Ralvenor.VoyagerLibrary.Core.Common;
 using Ralvenor.VoyagerLibrary.Core.Tools.Storage;
@@ -49,9 +51,10 @@ public class ExtendedUserControlBase : MyUserControl
     public virtual bool ControlsAreWritable(SybeNix.Runtime.Code.BusinessLogic.Base.DBObjectBase item) =>
         (FindForm() as ExtendedFormBase)?.ControlsAreWritable(item) ?? true;
 
-    /// <summary>Updates this control and the form holding it.</summary>
+    /// <summary>Updates this control, its holders and the form holding it.</summary>
     public void PerformUpdateUI()
     {
+        // UpdateUI tells the holders registered on NeedUpdateUI.
         UpdateUI();
         (FindForm() as ExtendedFormBase)?.PerformUpdateUI();
     }

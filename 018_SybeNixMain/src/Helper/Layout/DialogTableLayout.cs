@@ -47,7 +47,7 @@ internal static class DialogTableLayout
         TablePanel table,
         IReadOnlyList<Control> labels,
         int minimumLogical,
-        double maximumFraction)
+        double maximumFraction = 0.4)
     {
         var updating = false;
         // The factor is a single consistent horizontal text scale for this table, never a per-label padding.
@@ -261,7 +261,7 @@ internal static class DialogTableLayout
         form.MinimumSize = ResourceMinimumOuter(form, resourceType, fallback);
     }
 
-    internal static void KeepCaptionVisible(SimpleButton button, Size logicalMinimum)
+    internal static void KeepCaptionVisible(this SimpleButton button, Size logicalMinimum)
     {
         var adjusting = false;
         void Update()
@@ -312,6 +312,13 @@ internal static class DialogTableLayout
         KeepCaptionVisible(primary, ResourceButtonSize(resourceType, primary));
         form.AcceptButton = primary;
         ConfigureDialogTabFrames(form);
+    }
+
+    /// <summary>As below; with sizeGrip the form shows its size grip in the corner beside the buttons.</summary>
+    internal static void AddFooter(Form form, FormBottomPanel panel, SimpleButton primary, SimpleButton cancel, bool sizeGrip, Type? resourceType, bool paddingOnPanel = false)
+    {
+        AddFooter(form, panel, primary, cancel, paddingOnPanel, resourceType);
+        form.SizeGripStyle = sizeGrip ? SizeGripStyle.Show : SizeGripStyle.Hide;
     }
 
     internal static void AddFooter(
