@@ -27,6 +27,33 @@ public sealed class ProjectPagesTests(WebServerFixture server)
     }
 
     [Fact]
+    public async Task AQuickStyleIsAddedWithAnInputAndAResultFieldAndIsThenComplete()
+    {
+        var (id, _) = await server.CreateUpgradedProjectAsync("Quickstyle");
+        using HttpClient user = server.CreateClient();
+        await server.SignInProjectAdminAsync(user, id);
+        // Styles can be edited once quick test cases are on.
+        await user.PostAsJsonAsync("/project/quick-tests/save", new { AllowQuickTestCases = true, DefaultQuickStyleId = 0 });
+
+        var style = await (await user.PostAsJsonAsync("/project/quick-styles/save-style", new { Id = 0, Name = "Checklist" })).Content.ReadFromJsonAsync<JsonElement>();
+        int styleId = style.GetProperty("model").GetProperty("Id").GetInt32();
+        await user.PostAsJsonAsync("/project/quick-styles/save-field", new
+        {
+            StyleId = styleId, IsForInput = true, Name = "Step", FieldMainType = "InputGeneric", FieldType = "DropDownList", DropDownItemsText = "a\nb"
+        });
+        var saved = await (await user.PostAsJsonAsync("/project/quick-styles/save-field", new
+        {
+            StyleId = styleId, IsForInput = false, Name = "Done", FieldMainType = "ResultAsCheckBox", FieldType = "None", DefaultValue = "Unchecked"
+        })).Content.ReadFromJsonAsync<JsonElement>();
+
+        Assert.True(saved.GetProperty("styleInList").GetProperty("IsComplete").GetBoolean());
+        var detail = await user.GetFromJsonAsync<JsonElement>("/project/quick-styles/detail?id=" + styleId);
+        var input = detail.GetProperty("model").GetProperty("InputFields")[0];
+        Assert.Equal("a" + Environment.NewLine + "b", input.GetProperty("DropDownItemsText").GetString());
+        Assert.Equal("Unchecked", detail.GetProperty("model").GetProperty("ResultFields")[0].GetProperty("DefaultValue").GetString());
+    }
+
+    [Fact]
     public async Task AUserAddedToAGroupWithARoleSignsInAndIsRefusedTheAdministratorsSettings()
     {
         var (id, folder) = await server.CreateUpgradedProjectAsync("Epsilon");
