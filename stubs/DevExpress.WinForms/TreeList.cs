@@ -352,9 +352,11 @@ namespace DevExpress.XtraTreeList
 			(newParent?.Nodes ?? Nodes).AddNode(node);
 		}
 		public void SetNodeIndex(TreeListNode node, int index) => (node.ParentNode?.Nodes ?? Nodes).Move(node, index);
+		public void ClearSelection() => Selection.Clear();
 		public int GetNodeIndex(TreeListNode node) => (node.ParentNode?.Nodes ?? Nodes).IndexOf(node);
 		public TreeListNode FindNodeByID(int id) => AllNodes().FirstOrDefault(n => n.Id == id);
 		public TreeListNode GetNodeByVisibleIndex(int index) => VisibleNodes().ElementAtOrDefault(index);
+		public int TopVisibleNodeIndex => View.TopNode == null ? 0 : VisibleNodes().TakeWhile(n => n.ViewNode != View.TopNode).Count();
 		internal IEnumerable<TreeListNode> AllNodes() => Nodes.SelectMany(n => n.SelfAndDescendants());
 		IEnumerable<TreeListNode> VisibleNodes()
 		{
@@ -520,7 +522,12 @@ namespace DevExpress.XtraTreeList.Columns
 		public int MaxWidth { get; set; }
 		public XtraGrid.ColumnSortMode SortMode { get; set; }
 		public void BestFit() { }
-		public int AbsoluteIndex => Tree?.Columns.IndexOf(this) ?? -1;
+		/// <summary>The column's place in the tree's column list; setting it moves the column there.</summary>
+		public int AbsoluteIndex
+		{
+			get => Tree?.Columns.IndexOf(this) ?? -1;
+			set { TreeList tree = Tree; if (tree == null || value == AbsoluteIndex) return; tree.Columns.Remove(this); tree.Columns.Insert(Math.Min(Math.Max(value, 0), tree.Columns.Count), this); }
+		}
 		public RepositoryItem ColumnEdit { get; set; }
 		public TreeListOptionsColumn OptionsColumn { get; } = new TreeListOptionsColumn();
 		public AppearanceObject AppearanceCell { get; } = new AppearanceObject();
@@ -786,6 +793,7 @@ namespace DevExpress.XtraTreeList.ViewInfo
 		public int HierarchyColumnIndent => TreeList.View.Indent;
 		public int ColumnPanelHeight => TreeList.OptionsView.ShowColumns ? TreeList.Font.Height + 8 : 0;
 		public int GetTotalNodeHeight() => TreeList.View.ItemHeight * TreeList.View.GetNodeCount(true);
+		public int GetTotalNodeHeight(TreeListNode node) => TreeList.View.ItemHeight;
 		protected virtual void CalcSelectImageBounds(RowInfo rInfo, Rectangle indentBounds) { }
 		protected virtual void CalcStateImageBounds(RowInfo rInfo, Rectangle indentBounds) { }
 	}

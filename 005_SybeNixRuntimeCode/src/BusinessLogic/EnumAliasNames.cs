@@ -43,6 +43,9 @@ public static class AttributeMaterializationNames
         public static AttributeMaterialization CopyValue => AttributeMaterialization.Expand;
         public static AttributeMaterialization CreateObjects => AttributeMaterialization.Expand;
         public static AttributeMaterialization KeySurrogate => AttributeMaterialization.Expand;
+        public static AttributeMaterialization Materialize => AttributeMaterialization.Expand;
+        public static AttributeMaterialization Basic => AttributeMaterialization.Leave;
+        public static AttributeMaterialization ReferencesAndChilds => AttributeMaterialization.Expand;
     }
 }
 
@@ -65,6 +68,8 @@ public static class AttributeStyleForNames
         public static AttributeStyleFor PlannedTestCaseResultItem => AttributeStyleFor.PlannedTestCaseResultItems;
         public static AttributeStyleFor MasterTestPlanRunWebView => AttributeStyleFor.PlannedTestCases;
         public static AttributeStyleFor TestResult => AttributeStyleFor.PlannedTestCaseResultItems;
+        public static AttributeStyleFor Case => AttributeStyleFor.TestCases;
+        public static AttributeStyleFor TestCase => AttributeStyleFor.TestCases;
     }
 }
 
@@ -166,6 +171,8 @@ public static class ExistingChapterHandlingNames
         public static ExistingChapterHandling Overwrite => ExistingChapterHandling.OverwriteExisting;
         public static ExistingChapterHandling RequestedNumbering => ExistingChapterHandling.IgnoreExisting;
         public static ExistingChapterHandling Rename => ExistingChapterHandling.IgnoreExisting;
+        public static ExistingChapterHandling Skip => ExistingChapterHandling.SkipExisting;
+        public static ExistingChapterHandling Ignore => ExistingChapterHandling.IgnoreExisting;
     }
 }
 
@@ -226,6 +233,7 @@ public static class TestRunCloneModeNames
         public static TestRunCloneMode CreateWithHistoryOnTestSteps => TestRunCloneMode.CloneAllTestCases;
         public static TestRunCloneMode CreateWithPartialHistory => TestRunCloneMode.CloneOnlyFailedTestCases;
         public static TestRunCloneMode CreateWithHistoryOnTestStepsAndComments => TestRunCloneMode.CloneOnlyTestCasesWithBugTrackerFeedback;
+        public static TestRunCloneMode CopyOnlyTestCasesWithBugTrackerFeedback => TestRunCloneMode.CloneOnlyTestCasesWithBugTrackerFeedback;
     }
 }
 
@@ -252,6 +260,7 @@ public static class TestRunStateNames
         public static TestRunState Released => TestRunState.Finished;
         public static TestRunState UnderTest => TestRunState.Running;
         public static TestRunState Closed => TestRunState.Finished;
+        public static TestRunState OnGoing => TestRunState.Running;
     }
 }
 
@@ -287,6 +296,10 @@ public static class TestRunContentFilterNames
     extension(TestRunContentFilter)
     {
         public static TestRunContentFilter AllPlannedTestCaseVariants => TestRunContentFilter.All;
+        public static TestRunContentFilter FilledPlannedTestCases => TestRunContentFilter.Filled;
+        public static TestRunContentFilter UnfilledPlannedTestCases => TestRunContentFilter.Unfilled;
+        public static TestRunContentFilter SuccessfulPlannedTestCases => TestRunContentFilter.Successful;
+        public static TestRunContentFilter ErroneousPlannedTestCases => TestRunContentFilter.Erroneous;
     }
 }
 
@@ -305,6 +318,7 @@ public static class ReviewItemStateNames
         public static ReviewItemState IN_WORK => ReviewItemState.Editing;
         public static ReviewItemState IN_ACCEPTANCE => ReviewItemState.ForReview;
         public static ReviewItemState ReadyForEdit => ReviewItemState.ForReview;
+        public static ReviewItemState Approved => ReviewItemState.ReadyToTest;
     }
 }
 
@@ -361,5 +375,14 @@ public static class TestVariantNameGetModeNames
     {
         public static SybeNix.Runtime.Code.BusinessLogic.Projects.Settings.ProjectSettings.TestVariantNameGetMode FromAttiributeOrDefaultName =>
             SybeNix.Runtime.Code.BusinessLogic.Projects.Settings.ProjectSettings.TestVariantNameGetMode.Default;
+    }
+}
+
+public static class InlineImageCopyRenameKindNames
+{
+    extension(SybeNix.Runtime.Code.BusinessLogic.Attachments.InlineImageCopyController.RenameKind)
+    {
+        public static SybeNix.Runtime.Code.BusinessLogic.Attachments.InlineImageCopyController.RenameKind None =>
+            SybeNix.Runtime.Code.BusinessLogic.Attachments.InlineImageCopyController.RenameKind.No;
     }
 }

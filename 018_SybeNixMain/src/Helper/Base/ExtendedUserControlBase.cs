@@ -1,4 +1,4 @@
-using ExtendedControlsLibrary.General.Base;
+using ExtendedControlsLibrary.Skinning.CustomUserControl;
 using Ralvenor.VoyagerLibrary.Core.Common;
 using Ralvenor.VoyagerLibrary.Core.Tools.Storage;
 
@@ -8,7 +8,7 @@ namespace SybeNix.Main.Helper.Base;
 /// The base of the desktop client's user controls: the same fill and update steps as
 /// <see cref="ExtendedFormBase"/>, run by the form or control that holds them.
 /// </summary>
-public class ExtendedUserControlBase : DevExpressXtraUserControlBase
+public class ExtendedUserControlBase : MyUserControl
 {
     /// <summary>Whether test packages (containers) are shown; a user setting.</summary>
     public static bool ShowPackages
@@ -19,11 +19,35 @@ public class ExtendedUserControlBase : DevExpressXtraUserControlBase
 
     public virtual void InitiallyFillLists() { }
 
-    public virtual void FillItemToControls() { }
+    /// <summary>The holder's handlers, told each time this control updates its UI (its state changed).</summary>
+    public List<EventHandler> NeedUpdateUI { get; } = new List<EventHandler>();
 
-    public virtual void FillControlsToItem() { }
+    private bool _notifyingNeedUpdateUI;
 
-    public virtual void UpdateUI() { }
+    public virtual void UpdateUI()
+    {
+        // A holder whose UpdateUI updates this control again is not told twice.
+        if (_notifyingNeedUpdateUI)
+        {
+            return;
+        }
+        _notifyingNeedUpdateUI = true;
+        try
+        {
+            foreach (EventHandler handler in NeedUpdateUI.ToArray())
+            {
+                handler(this, EventArgs.Empty);
+            }
+        }
+        finally
+        {
+            _notifyingNeedUpdateUI = false;
+        }
+    }
+
+    /// <summary>Whether the controls may change the item: as the form holding this control decides.</summary>
+    public virtual bool ControlsAreWritable(SybeNix.Runtime.Code.BusinessLogic.Base.DBObjectBase item) =>
+        (FindForm() as ExtendedFormBase)?.ControlsAreWritable(item) ?? true;
 
     /// <summary>Updates this control and the form holding it.</summary>
     public void PerformUpdateUI()
