@@ -13,7 +13,7 @@ public sealed class ExploratoryTestingTests(WebServerFixture server)
     [Fact]
     public async Task ASessionIsStartedAndItsFindingBecomesATestCase()
     {
-        string id = await server.CreateExampleProjectAsync("Lambda");
+        string id = await server.CreateExampleProjectAsync("Exploratory");
         using HttpClient user = server.CreateClient();
         await server.SignInProjectAdminAsync(user, id);
         var saved = await user.PostAsJsonAsync("/project/ui-settings/save", new
