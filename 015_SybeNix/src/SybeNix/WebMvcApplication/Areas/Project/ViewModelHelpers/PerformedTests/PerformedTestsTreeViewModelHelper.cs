@@ -105,7 +105,9 @@ public sealed class PerformedTestsTreeViewModelHelper
 	{
 		if (!new TestContainerTreeController(_project, _user).CanViewTestContainer(container))
 			return;
-		var id = Add(result, PerformedTestsTreeItemViewModel.ContainerKind, container, parentId, container.TitleIntelligent).Id;
+		var model = Add(result, PerformedTestsTreeItemViewModel.ContainerKind, container, parentId, container.TitleIntelligent);
+		model.CanOpenDashboard = true;
+		var id = model.Id;
 		foreach (TestContainer child in container.ChildTestContainers)
 			AddContainer(result, child, id);
 		foreach (TestPlan plan in container.ChildTestPlans)
@@ -118,18 +120,26 @@ public sealed class PerformedTestsTreeViewModelHelper
 			return;
 		var planModel = Add(result, PerformedTestsTreeItemViewModel.PlanKind, plan, parentId, plan.TitleIntelligent);
 		planModel.TestPlanHash = plan.Hash;
+		var planActions = new TestPlanUserActionsController(_project, _user);
+		planModel.CanOpenDashboard = true;
+		planModel.CanStartNewTestRun = planActions.CanStartNewTestRunOnTestPlan(plan);
+		planModel.CanSynchronizeTestCases = planActions.CanAddTestUnitsAndTestCasesToTestPlan(plan);
 		var id = planModel.Id;
 		if (_lazy)
 			return;
 
 		var template = Add(result, PerformedTestsTreeItemViewModel.TemplateKind, plan, id, WebUiRes.UiTemplate_76D71DFF);
+		template.CanOpenDashboard = true;
+		template.CanAddLibraryItems = planModel.CanSynchronizeTestCases;
 		foreach (PlannedTestUnit unit in plan.TemplateRootPlannedTestUnits)
 			AddUnit(result, unit, template.Id, null);
 
 		var runs = _treeFilter.GetFilteredTestRuns(plan).Where(CanShow).ToList();
 		foreach (var environment in plan.TestEnvironments)
 		{
-			var environmentId = Add(result, PerformedTestsTreeItemViewModel.EnvironmentKind, environment, id, environment.TitleIntelligent).Id;
+			var environmentModel = Add(result, PerformedTestsTreeItemViewModel.EnvironmentKind, environment, id, environment.TitleIntelligent);
+			environmentModel.CanOpenDashboard = true;
+			var environmentId = environmentModel.Id;
 			foreach (TestRun run in runs.Where(run => run.TestEnvironment?.ID == environment.ID))
 				AddRun(result, run, environmentId);
 		}
@@ -147,6 +157,9 @@ public sealed class PerformedTestsTreeViewModelHelper
 	{
 		var model = Add(result, PerformedTestsTreeItemViewModel.RunKind, run, parentId, run.TitleIntelligent);
 		model.TestRunId = run.ID;
+		var runActions = new TestRunUserActionsController(_project, _user);
+		model.CanOpenDashboard = model.CanOpenTestRunDetails = model.CanExportTestUnitProgress = true;
+		model.CanContinueTestRun = runActions.CanContinueTestRun(run);
 		foreach (PlannedTestUnit unit in run.GetRootPlannedTestUnits())
 			AddUnit(result, unit, model.Id, run);
 	}
@@ -160,6 +173,10 @@ public sealed class PerformedTestsTreeViewModelHelper
 			return;
 		var model = Add(result, PerformedTestsTreeItemViewModel.PlannedUnitKind, unit, parentId, unit.TitleIntelligent);
 		model.TestRunId = run?.ID;
+		var unitActions = new PlannedTestUnitUserActionsController(_project, _user);
+		model.CanOpenDashboard = true;
+		model.CanAddLibraryItems = run == null && unitActions.CanAddTestUnitsAndTestCasesToTestPlan(unit);
+		model.CanDelete = run == null && unitActions.CanDeletePlannedTestUnit(unit);
 		foreach (PlannedTestUnit child in unit.GetChildPlannedTestUnits(false))
 			AddUnit(result, child, model.Id, run);
 		foreach (PlannedTestCase plannedCase in unit.GetChildPlannedTestCases(false))
@@ -174,6 +191,8 @@ public sealed class PerformedTestsTreeViewModelHelper
 		var model = Add(result, PerformedTestsTreeItemViewModel.PlannedCaseKind, plannedCase, parentId, plannedCase.TitleIntelligent);
 		model.TestRunId = run?.ID;
 		model.PlannedTestCaseId = plannedCase.ID;
+		model.CanDelete = run == null && new PlannedTestCaseUserActionsController(_project, _user).CanDeletePlannedTestCase(plannedCase);
+		model.CanContinueTestRun = run != null && new PlannedTestCaseUserActionsController(_project, _user).CanContinueTestRun(plannedCase);
 		var variants = plannedCase.Variants;
 		if (variants.Count < 2)
 			return;
