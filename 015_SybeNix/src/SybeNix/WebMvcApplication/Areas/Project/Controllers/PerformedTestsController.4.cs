@@ -351,12 +351,12 @@ namespace SybeNix.WebMvcApplication.Areas.Project.Controllers
                 .Where(x => x.ID != source.ID)
                 .ToList();
 
+            bool sameScope = oldSiblings.Select(x => x.ID).SequenceEqual(newSiblings.Select(x => x.ID));
             StoreDroppedItemOrder(newSiblings, source, target, insertAfter);
-            // Renumbering the old scope closes the gap left by the source. When old and new scope
-            // are the same list, this second pass rewrites the same items with the old order minus
-            // the source, which the new order already excludes, so order within one scope relies
-            // on both lists holding the same items apart from the source.
-            StoreOrderPositions(oldSiblings);
+            // Renumbering the old scope closes the gap left by the source; within one scope the new
+            // order is already stored.
+            if (!sameScope)
+                StoreOrderPositions(oldSiblings);
 
             return JsonSuccess(WebUiRes.UiThePlannedTestUnitOrderWasChanged_37281173);
         }
@@ -431,10 +431,12 @@ namespace SybeNix.WebMvcApplication.Areas.Project.Controllers
                 .Where(x => x.ID != source.ID)
                 .ToList();
 
+            bool sameScope = oldSiblings.Select(x => x.ID).SequenceEqual(newSiblings.Select(x => x.ID));
             StoreDroppedItemOrder(newSiblings, source, target, insertAfter);
-            // When the source stays in the same unit, the old list is renumbered after the new one
-            // and its positions win.
-            StoreOrderPositions(oldSiblings);
+            // The old unit's list is renumbered when the source left it; within one unit the new
+            // order is already stored.
+            if (!sameScope)
+                StoreOrderPositions(oldSiblings);
 
             return JsonSuccess(WebUiRes.UiThePlannedTestCaseOrderWasChanged_9BB6670B);
         }

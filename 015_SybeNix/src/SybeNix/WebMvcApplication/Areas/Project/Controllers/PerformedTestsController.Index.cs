@@ -31,6 +31,8 @@ namespace SybeNix.WebMvcApplication.Areas.Project.Controllers
                 AreaTitle = PerformedTestsTreeViewModelHelper.GetAreaTitle(project),
                 TreeFilters = tree.CreateTreeFilterItems(),
                 CanUseTreeFilters = PerformedTestsTreeViewModelHelper.CanUseTreeFilters(project, user),
+                CanPasteToRoot = project.Settings.TestContainersEnabled && new RootNodeTreeController(project, user).CanViewTestPlanRoot(),
+                CanDragDropInMainTree = user.ProjectSettings.CanDragDropInMainTree,
             };
             model.CurrentTreeFilterObjectId = model.TreeFilters.FirstOrDefault(x => x.IsCurrent)?.ObjectId ?? string.Empty;
             PerformedTestsEditorHeightPreferences.Apply(project, user, model);

@@ -81,6 +81,13 @@ public sealed class PerformedTestsTreeViewModelHelper
 			foreach (TestPlan plan in _project.TestPlanManager.GetAllTestPlansDeepFlat())
 				AddPlan(result, plan, null);
 		}
+		// Planned units and cases that may be dragged move up and down among their siblings of the same kind.
+		foreach (var siblings in result.Where(x => x.CanDrag).GroupBy(x => (x.ParentId, x.ItemKind)).Select(g => result.Where(x => x.ParentId == g.Key.ParentId && x.ItemKind == g.Key.ItemKind).ToList()))
+			for (int i = 0; i < siblings.Count; i++)
+			{
+				siblings[i].CanMoveUp = siblings[i].CanDrag && i > 0;
+				siblings[i].CanMoveDown = siblings[i].CanDrag && i < siblings.Count - 1;
+			}
 		return result;
 	}
 
@@ -106,7 +113,11 @@ public sealed class PerformedTestsTreeViewModelHelper
 		if (!new TestContainerTreeController(_project, _user).CanViewTestContainer(container))
 			return;
 		var model = Add(result, PerformedTestsTreeItemViewModel.ContainerKind, container, parentId, container.TitleIntelligent);
+		var containerActions = new TestContainerUserActionsController(_project, _user);
 		model.CanOpenDashboard = true;
+		model.CanCopy = containerActions.CanCopyTestContainer(container);
+		model.CanCut = containerActions.CanCutTestContainer(container);
+		model.CanPaste = containerActions.CanPasteToTestContainer(container);
 		var id = model.Id;
 		foreach (TestContainer child in container.ChildTestContainers)
 			AddContainer(result, child, id);
@@ -124,14 +135,16 @@ public sealed class PerformedTestsTreeViewModelHelper
 		planModel.CanOpenDashboard = true;
 		planModel.CanStartNewTestRun = planActions.CanStartNewTestRunOnTestPlan(plan);
 		planModel.CanSynchronizeTestCases = planActions.CanAddTestUnitsAndTestCasesToTestPlan(plan);
+		planModel.CanCopy = planActions.CanCopyTestPlan(plan);
+		planModel.CanCut = planActions.CanCutTestPlan(plan);
 		var id = planModel.Id;
 		if (_lazy)
 			return;
 
 		var template = Add(result, PerformedTestsTreeItemViewModel.TemplateKind, plan, id, WebUiRes.UiTemplate_76D71DFF);
 		template.CanOpenDashboard = true;
-		template.CanAddLibraryItems = planModel.CanSynchronizeTestCases;
-		foreach (PlannedTestUnit unit in plan.TemplateRootPlannedTestUnits)
+		template.CanAddLibraryItems = template.CanPaste = planModel.CanSynchronizeTestCases;
+		foreach (PlannedTestUnit unit in plan.TemplateRootPlannedTestUnits.OrderBy(x => x))
 			AddUnit(result, unit, template.Id, null);
 
 		var runs = _treeFilter.GetFilteredTestRuns(plan).Where(CanShow).ToList();
@@ -160,7 +173,7 @@ public sealed class PerformedTestsTreeViewModelHelper
 		var runActions = new TestRunUserActionsController(_project, _user);
 		model.CanOpenDashboard = model.CanOpenTestRunDetails = model.CanExportTestUnitProgress = true;
 		model.CanContinueTestRun = runActions.CanContinueTestRun(run);
-		foreach (PlannedTestUnit unit in run.GetRootPlannedTestUnits())
+		foreach (PlannedTestUnit unit in run.GetRootPlannedTestUnits().OrderBy(x => x))
 			AddUnit(result, unit, model.Id, run);
 	}
 
@@ -177,9 +190,13 @@ public sealed class PerformedTestsTreeViewModelHelper
 		model.CanOpenDashboard = true;
 		model.CanAddLibraryItems = run == null && unitActions.CanAddTestUnitsAndTestCasesToTestPlan(unit);
 		model.CanDelete = run == null && unitActions.CanDeletePlannedTestUnit(unit);
-		foreach (PlannedTestUnit child in unit.GetChildPlannedTestUnits(false))
+		model.CanCopy = unitActions.CanCopyPlannedTestUnit(unit);
+		model.CanCut = unitActions.CanCutPlannedTestUnit(unit);
+		model.CanPaste = unitActions.CanPastePlannedTestUnit(unit);
+		model.CanDrag = unitActions.CanDragPlannedTestUnit(unit);
+		foreach (PlannedTestUnit child in unit.GetChildPlannedTestUnits(false).OrderBy(x => x))
 			AddUnit(result, child, model.Id, run);
-		foreach (PlannedTestCase plannedCase in unit.GetChildPlannedTestCases(false))
+		foreach (PlannedTestCase plannedCase in unit.GetChildPlannedTestCases(false).OrderBy(x => x))
 			AddCase(result, plannedCase, model.Id, run);
 	}
 
@@ -191,8 +208,12 @@ public sealed class PerformedTestsTreeViewModelHelper
 		var model = Add(result, PerformedTestsTreeItemViewModel.PlannedCaseKind, plannedCase, parentId, plannedCase.TitleIntelligent);
 		model.TestRunId = run?.ID;
 		model.PlannedTestCaseId = plannedCase.ID;
-		model.CanDelete = run == null && new PlannedTestCaseUserActionsController(_project, _user).CanDeletePlannedTestCase(plannedCase);
-		model.CanContinueTestRun = run != null && new PlannedTestCaseUserActionsController(_project, _user).CanContinueTestRun(plannedCase);
+		var caseActions = new PlannedTestCaseUserActionsController(_project, _user);
+		model.CanDelete = run == null && caseActions.CanDeletePlannedTestCase(plannedCase);
+		model.CanContinueTestRun = run != null && caseActions.CanContinueTestRun(plannedCase);
+		model.CanCopy = caseActions.CanCopyPlannedTestCase(plannedCase);
+		model.CanCut = caseActions.CanCutPlannedTestCase(plannedCase);
+		model.CanDrag = caseActions.CanDragPlannedTestCase(plannedCase);
 		var variants = plannedCase.Variants;
 		if (variants.Count < 2)
 			return;
