@@ -142,6 +142,36 @@ public sealed class WorkPagesTests(WebServerFixture server)
     }
 
     [Fact]
+    public async Task ThePerformedTestsTreePastesAndMovesAPlannedCaseAndIsExported()
+    {
+        string id = await server.CreateExampleProjectAsync("Pi");
+        using HttpClient user = server.CreateClient();
+        await server.SignInProjectAdminAsync(user, id);
+        await user.PostAsJsonAsync("/project/performed-tests/library-add", new
+        {
+            TargetKind = "test-plan-template", TargetId = 1, SelectionMode = "tree", KeepTreeStructure = true,
+            TestUnitIds = new[] { 1 }, TestCaseIds = Array.Empty<int>(), TestCaseVariantIds = Array.Empty<int>(),
+        });
+        string page = await user.GetStringAsync("/project/performed-tests");
+        string unitId = Regex.Match(page, "data-item-kind=\"planned-unit\" data-item-id=\"(\\d+)\"").Groups[1].Value;
+        string caseId = Regex.Matches(page, "data-item-kind=\"planned-case\" data-item-id=\"(\\d+)\"")[1].Groups[1].Value;
+
+        var pasted = await user.PostAsJsonAsync("/project/performed-tests/paste", new
+        {
+            SourceId = int.Parse(caseId), SourceItemKind = "planned-case", TargetParentId = int.Parse(unitId), TargetParentItemKind = "planned-unit", Operation = "copy",
+        });
+        Assert.Contains("\"success\":true", await pasted.Content.ReadAsStringAsync());
+        string copyId = Regex.Matches(await user.GetStringAsync("/project/performed-tests"), "data-item-kind=\"planned-case\" data-item-id=\"(\\d+)\"")[2].Groups[1].Value;
+        var moved = await user.PostAsJsonAsync("/project/performed-tests/move", new { Id = int.Parse(copyId), ItemKind = "planned-case", Direction = "up" });
+        Assert.Contains("\"success\":true", await moved.Content.ReadAsStringAsync());
+        Assert.Matches("Copy of Wrong password</span>[\\s\\S]*&#x2013; Wrong password</span>", await user.GetStringAsync("/project/performed-tests"));
+
+        using var workbook = new ZipArchive(await (await user.GetAsync("/project/performed-tests/export/tree")).Content.ReadAsStreamAsync());
+        using var strings = new StreamReader(workbook.GetEntry("xl/sharedStrings.xml")!.Open());
+        Assert.Contains("Copy of Wrong password", await strings.ReadToEndAsync());
+    }
+
+    [Fact]
     public async Task AnOutcomeAddedOnTheResultsPageIsListed()
     {
         string id = await server.CreateExampleProjectAsync("Omicron");

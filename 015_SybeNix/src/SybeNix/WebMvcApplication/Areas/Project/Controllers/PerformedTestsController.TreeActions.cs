@@ -11,7 +11,7 @@ using SybeNix.WebMvcApplication.Localization;
 namespace SybeNix.WebMvcApplication.Areas.Project.Controllers
 {
     /// <summary>
-    /// The tree's toolbar actions the page's scripts post: paste, move up and down, and the tree's Excel export.
+    /// The tree's toolbar actions the page's scripts post: paste, move up and down, and the tree's and the dashboard's Excel exports.
     /// </summary>
     public sealed partial class PerformedTestsController
     {
@@ -93,6 +93,31 @@ namespace SybeNix.WebMvcApplication.Areas.Project.Controllers
             var labels = new PerformedTestsTreeCsvExportLabels("Path", WebUiRes.UiDesignation_362B481D, "Type", WebUiRes.UiState_96366425, "Progress", WebUiRes.UiDetails_7DCF41A4);
             return File(PerformedTestsTreeCsvExportHelper.CreateXlsx(items, labels), ExcelExportContentType,
                 PerformedTestsTreeViewModelHelper.GetAreaTitle(project) + ".xlsx");
+        });
+
+        /// <summary>
+        /// The dashboard dialog's exports: its result rows (ExportDashboardExcel) or, with summary and result
+        /// distribution, the whole dashboard (ExportDashboardWorkbook).
+        /// </summary>
+        [HttpGet("dashboard/export/xlsx")]
+        public IActionResult ExportDashboardExcel([FromQuery] string itemKind, [FromQuery] int itemId) => ExportDashboard(itemKind, itemId, false);
+
+        [HttpGet("dashboard/export/workbook")]
+        public IActionResult ExportDashboardWorkbook([FromQuery] string itemKind, [FromQuery] int itemId) => ExportDashboard(itemKind, itemId, true);
+
+        private IActionResult ExportDashboard(string itemKind, int itemId, bool complete) => DoCallExceptionWrapped(() =>
+        {
+            var project = GetCurrentProject();
+            if (project == null) return ProjectNotFound();
+            var user = project.UserManager.GetUserByID(GetCurrentUserId());
+            if (user == null) return UserNotFound();
+
+            var model = new PerformedTestsDashboardViewModelHelper(project, user).CreateDashboard(itemKind, itemId);
+            if (model == null) return NotFound();
+            var labels = new PerformedTestsDashboardCsvExportLabels(WebUiRes.UiDashboard_D3951D86, WebUiRes.UiName_0B8FEC79, WebUiRes.UiValue_7A3EA124,
+                "Result distribution", "Result", "Count", "%", "Results", "Date", WebUiRes.UiEnvironment_BDF4469D, "Path", "Test case", "Variant",
+                "Description", "Bug tracker ID", "Duration", "Tester");
+            return File(PerformedTestsDashboardExcelExportHelper.CreateXlsx(model, labels, complete), ExcelExportContentType, model.Title + ".xlsx");
         });
     }
 }
