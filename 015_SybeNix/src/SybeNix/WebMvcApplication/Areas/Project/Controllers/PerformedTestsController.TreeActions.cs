@@ -3,6 +3,7 @@ using Microsoft.AspNetCore.Mvc;
 using SybeNix.Runtime.Code.BusinessLogic.Base;
 using SybeNix.Runtime.Code.BusinessLogic.TestPlansAndRuns.PlannedTestCases;
 using SybeNix.Runtime.Code.BusinessLogic.TestPlansAndRuns.PlannedTestUnits;
+using SybeNix.Runtime.Code.BusinessLogic.TestPlansAndRuns.TestContainers;
 using SybeNix.WebMvcApplication.Areas.Project.Code.BusinessLogic.PerformedTests;
 using SybeNix.WebMvcApplication.Areas.Project.ViewModelHelpers.PerformedTests;
 using SybeNix.WebMvcApplication.Areas.Project.ViewModels.PerformedTests;
@@ -11,7 +12,8 @@ using SybeNix.WebMvcApplication.Localization;
 namespace SybeNix.WebMvcApplication.Areas.Project.Controllers
 {
     /// <summary>
-    /// The tree's toolbar actions the page's scripts post: paste, move up and down, and the tree's and the dashboard's Excel exports.
+    /// The tree's toolbar actions the page's scripts post: paste, move up and down, archive, and the tree's and the dashboard's
+    /// Excel exports.
     /// </summary>
     public sealed partial class PerformedTestsController
     {
@@ -47,7 +49,20 @@ namespace SybeNix.WebMvcApplication.Areas.Project.Controllers
             bool up = request.Direction == PerformedTestsItemMoveRequest.UpDirection;
             if (!up && request.Direction != PerformedTestsItemMoveRequest.DownDirection) return JsonError(WebUiRes.UiTheActionCouldNotBeCompleted_51910132);
 
+            var direction = up ? TestPlanningReorderDirection.Up : TestPlanningReorderDirection.Down;
             List<int> siblingIds;
+            if (request.ItemKind == PerformedTestsTreeItemViewModel.ContainerKind)
+            {
+                var container = project.TestContainerManager.GetTestContainerByID(request.Id);
+                if (DBObjectBase.IsNullOrEmpty(container)) return JsonError(WebUiRes.UiTheTestFolderWasNotFound_CA783D04);
+                return MovedResponse(PlanningStructureService.Reorder(project, user, container, direction).Code, WebUiRes.UiTheTestFolderOrderWasChanged_03B14A08);
+            }
+            if (request.ItemKind == PerformedTestsTreeItemViewModel.PlanKind)
+            {
+                var plan = project.TestPlanManager.GetTestPlanByID(request.Id);
+                if (DBObjectBase.IsNullOrEmpty(plan)) return JsonError(WebUiRes.UiTheTestPlanWasNotFound_FDE3D852);
+                return MovedResponse(PlanningStructureService.Reorder(project, user, plan, direction).Code, WebUiRes.UiTheTestPlanOrderWasChanged_5DE48459);
+            }
             if (request.ItemKind == PerformedTestsTreeItemViewModel.PlannedUnitKind)
             {
                 PlannedTestUnit unit = project.TestRunManager.GetPlannedTestUnitByID(request.Id);
@@ -76,6 +91,80 @@ namespace SybeNix.WebMvcApplication.Areas.Project.Controllers
                 TargetItemKind = request.ItemKind,
                 InsertAfter = !up
             });
+        });
+
+        private IActionResult MovedResponse(TestPlanningStructureCode code, string changedMessage) => code switch
+        {
+            TestPlanningStructureCode.Succeeded => JsonSuccess(changedMessage),
+            TestPlanningStructureCode.Unchanged => JsonSuccess(WebUiRes.UiTheChildItemOrderWasUnchanged_9E45FBBC),
+            _ => PlanningStructureFailure(code)
+        };
+
+        /// <summary>
+        /// The archives (archive root folders) a folder or plan may be moved into, for the archive dialog.
+        /// </summary>
+        [HttpGet("archive-targets")]
+        [Produces("application/json")]
+        public IActionResult ArchiveTargets([FromQuery] string itemKind, [FromQuery] int id) => DoCallExceptionWrapped(() =>
+        {
+            var project = GetCurrentProject();
+            if (project == null) return ProjectNotFound();
+            var user = project.UserManager.GetUserByID(GetCurrentUserId());
+            if (user == null) return UserNotFound();
+
+            IReadOnlyList<TestContainer> targets;
+            if (itemKind == PerformedTestsTreeItemViewModel.ContainerKind)
+            {
+                var container = project.TestContainerManager.GetTestContainerByID(id);
+                if (DBObjectBase.IsNullOrEmpty(container)) return JsonError(WebUiRes.UiTheTestFolderWasNotFound_CA783D04);
+                if (!PlanningStructureService.CanArchive(project, user, container)) return JsonForbidden();
+                targets = PlanningStructureService.GetArchiveTargets(project, user, container);
+            }
+            else if (itemKind == PerformedTestsTreeItemViewModel.PlanKind)
+            {
+                var plan = project.TestPlanManager.GetTestPlanByID(id);
+                if (DBObjectBase.IsNullOrEmpty(plan)) return JsonError(WebUiRes.UiTheTestPlanWasNotFound_FDE3D852);
+                if (!PlanningStructureService.CanArchive(project, user, plan)) return JsonForbidden();
+                targets = PlanningStructureService.GetArchiveTargets(project, user);
+            }
+            else
+                return JsonError(WebUiRes.UiTheItemTypeIsInvalid_0F09AD48);
+
+            return Json(new
+            {
+                IsSuccess = true,
+                Items = targets.Select(x => new PerformedTestsArchiveTargetViewModel { Id = x.ID, Text = x.TitleIntelligent }).ToList()
+            });
+        });
+
+        [HttpPost("archive")]
+        [Produces("application/json")]
+        public IActionResult Archive([FromBody] PerformedTestsArchiveRequest? request) => DoCallExceptionWrapped(() =>
+        {
+            var project = GetCurrentProject();
+            if (project == null) return ProjectNotFound();
+            var user = project.UserManager.GetUserByID(GetCurrentUserId());
+            if (user == null) return UserNotFound();
+            if (request == null) return JsonError(WebUiRes.UiTheItemWasNotFound_F120834D);
+
+            var archive = project.TestContainerManager.GetTestContainerByID(request.ArchiveId);
+            if (DBObjectBase.IsNullOrEmpty(archive)) return JsonError(WebUiRes.UiTheTargetTestFolderWasNotFound_68343EC4);
+            TestPlanningStructureCode code;
+            if (request.ItemKind == PerformedTestsTreeItemViewModel.ContainerKind)
+            {
+                var container = project.TestContainerManager.GetTestContainerByID(request.Id);
+                if (DBObjectBase.IsNullOrEmpty(container)) return JsonError(WebUiRes.UiTheTestFolderWasNotFound_CA783D04);
+                code = PlanningStructureService.Archive(project, user, container, archive).Code;
+            }
+            else if (request.ItemKind == PerformedTestsTreeItemViewModel.PlanKind)
+            {
+                var plan = project.TestPlanManager.GetTestPlanByID(request.Id);
+                if (DBObjectBase.IsNullOrEmpty(plan)) return JsonError(WebUiRes.UiTheTestPlanWasNotFound_FDE3D852);
+                code = PlanningStructureService.Archive(project, user, plan, archive).Code;
+            }
+            else
+                return JsonError(WebUiRes.UiTheItemTypeIsInvalid_0F09AD48);
+            return code == TestPlanningStructureCode.Succeeded ? JsonSuccess(WebUiRes.UiArchive_3D46DFDC) : PlanningStructureFailure(code);
         });
 
         /// <summary>

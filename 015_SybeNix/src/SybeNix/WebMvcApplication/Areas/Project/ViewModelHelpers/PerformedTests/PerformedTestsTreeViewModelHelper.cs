@@ -7,6 +7,7 @@ using SybeNix.Runtime.Code.BusinessLogic.TestPlansAndRuns.TestPlans;
 using SybeNix.Runtime.Code.BusinessLogic.TestPlansAndRuns.TestRuns;
 using SybeNix.Runtime.Code.BusinessLogic.TestPlansAndRuns.TreeControllers;
 using SybeNix.Runtime.Code.BusinessLogic.UserManagement;
+using SybeNix.WebMvcApplication.Areas.Project.Code.BusinessLogic.PerformedTests;
 using SybeNix.WebMvcApplication.Areas.Project.Code.BusinessLogic.Terminology;
 using SybeNix.WebMvcApplication.Areas.Project.ViewModels.PerformedTests;
 using SybeNix.WebMvcApplication.Localization;
@@ -71,9 +72,9 @@ public sealed class PerformedTestsTreeViewModelHelper
 		var result = new List<PerformedTestsTreeItemViewModel>();
 		if (_project.Settings.TestContainersEnabled)
 		{
-			foreach (TestContainer container in _project.TestContainerManager.GetRootTestContainers())
+			foreach (TestContainer container in _project.TestContainerManager.GetRootTestContainers().OrderBy(x => x))
 				AddContainer(result, container, null);
-			foreach (TestPlan plan in _project.TestPlanManager.GetAllRootTestPlans())
+			foreach (TestPlan plan in _project.TestPlanManager.GetAllRootTestPlans().OrderBy(x => x))
 				AddPlan(result, plan, null);
 		}
 		else
@@ -82,7 +83,7 @@ public sealed class PerformedTestsTreeViewModelHelper
 				AddPlan(result, plan, null);
 		}
 		// Planned units and cases that may be dragged move up and down among their siblings of the same kind.
-		foreach (var siblings in result.Where(x => x.CanDrag).GroupBy(x => (x.ParentId, x.ItemKind)).Select(g => result.Where(x => x.ParentId == g.Key.ParentId && x.ItemKind == g.Key.ItemKind).ToList()))
+		foreach (var siblings in result.Where(x => x.CanDrag && x.ItemKind is PerformedTestsTreeItemViewModel.PlannedUnitKind or PerformedTestsTreeItemViewModel.PlannedCaseKind).GroupBy(x => (x.ParentId, x.ItemKind)).Select(g => result.Where(x => x.ParentId == g.Key.ParentId && x.ItemKind == g.Key.ItemKind).ToList()))
 			for (int i = 0; i < siblings.Count; i++)
 			{
 				siblings[i].CanMoveUp = siblings[i].CanDrag && i > 0;
@@ -90,6 +91,8 @@ public sealed class PerformedTestsTreeViewModelHelper
 			}
 		return result;
 	}
+
+	private static readonly TestPlanningStructureService Structure = new();
 
 	private static string Id(string kind, int id) => $"{kind}:{id}";
 
@@ -118,10 +121,15 @@ public sealed class PerformedTestsTreeViewModelHelper
 		model.CanCopy = containerActions.CanCopyTestContainer(container);
 		model.CanCut = containerActions.CanCutTestContainer(container);
 		model.CanPaste = containerActions.CanPasteToTestContainer(container);
+		model.CanArchive = Structure.CanArchive(_project, _user, container);
+		model.CanDrag = Structure.CanReorder(_project, _user, container);
+		int position = TestPlanningStructureService.GetPosition(_project, container);
+		model.CanMoveUp = model.CanDrag && position > 0;
+		model.CanMoveDown = model.CanDrag && position >= 0 && position < TestPlanningStructureService.ContainerSiblings(_project, container.Parent).Count - 1;
 		var id = model.Id;
-		foreach (TestContainer child in container.ChildTestContainers)
+		foreach (TestContainer child in container.ChildTestContainers.OrderBy(x => x))
 			AddContainer(result, child, id);
-		foreach (TestPlan plan in container.ChildTestPlans)
+		foreach (TestPlan plan in container.ChildTestPlans.OrderBy(x => x))
 			AddPlan(result, plan, id);
 	}
 
@@ -137,6 +145,11 @@ public sealed class PerformedTestsTreeViewModelHelper
 		planModel.CanSynchronizeTestCases = planActions.CanAddTestUnitsAndTestCasesToTestPlan(plan);
 		planModel.CanCopy = planActions.CanCopyTestPlan(plan);
 		planModel.CanCut = planActions.CanCutTestPlan(plan);
+		planModel.CanArchive = Structure.CanArchive(_project, _user, plan);
+		planModel.CanDrag = Structure.CanReorder(_project, _user, plan);
+		int position = TestPlanningStructureService.GetPosition(_project, plan);
+		planModel.CanMoveUp = planModel.CanDrag && position > 0;
+		planModel.CanMoveDown = planModel.CanDrag && position >= 0 && position < TestPlanningStructureService.PlanSiblings(_project, plan.TestContainer).Count - 1;
 		var id = planModel.Id;
 		if (_lazy)
 			return;
