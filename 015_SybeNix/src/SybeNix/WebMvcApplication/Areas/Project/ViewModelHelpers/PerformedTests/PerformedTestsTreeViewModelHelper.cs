@@ -186,6 +186,10 @@ public sealed class PerformedTestsTreeViewModelHelper
 		var runActions = new TestRunUserActionsController(_project, _user);
 		model.CanOpenDashboard = model.CanOpenTestRunDetails = model.CanExportTestUnitProgress = true;
 		model.CanContinueTestRun = runActions.CanContinueTestRun(run);
+		model.CanFinishTestRun = runActions.CanFinishTestRun(run) && run.AreAllPlannedTestCaseResultItemsFilledForClosing();
+		model.CanReopenTestRun = runActions.CanReopenTestRun(run);
+		model.CanCloneTestRun = runActions.CanCloneTestRun(run);
+		model.CanDeleteTestRun = runActions.CanDeleteTestRun(run);
 		foreach (PlannedTestUnit unit in run.GetRootPlannedTestUnits().OrderBy(x => x))
 			AddUnit(result, unit, model.Id, run);
 	}
