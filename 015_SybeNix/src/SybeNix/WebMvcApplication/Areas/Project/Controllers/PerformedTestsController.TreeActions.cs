@@ -12,7 +12,7 @@ using SybeNix.WebMvcApplication.Localization;
 namespace SybeNix.WebMvcApplication.Areas.Project.Controllers
 {
     /// <summary>
-    /// The tree's toolbar actions the page's scripts post: paste, move up and down, archive, and the tree's and the dashboard's
+    /// The tree's toolbar actions the page's scripts post: paste, duplicate, move up and down, archive, and the tree's and the dashboard's
     /// Excel exports.
     /// </summary>
     public sealed partial class PerformedTestsController
@@ -30,6 +30,40 @@ namespace SybeNix.WebMvcApplication.Areas.Project.Controllers
 
             return PastePerformedTestsItem(project, user, request.SourceId, request.SourceItemKind,
                 request.TargetParentId, request.TargetParentItemKind, request.Operation);
+        });
+
+        /// <summary>
+        /// Duplicates a planned unit or case in place: a copy pasted into its own parent (a planned unit, or the plan's
+        /// template for a root unit).
+        /// </summary>
+        [HttpPost("duplicate")]
+        [Produces("application/json")]
+        public IActionResult Duplicate([FromBody] PerformedTestsItemActionRequest? request) => DoCallExceptionWrapped(() =>
+        {
+            var project = GetCurrentProject();
+            if (project == null) return ProjectNotFound();
+            var user = project.UserManager.GetUserByID(GetCurrentUserId());
+            if (user == null) return UserNotFound();
+            if (request == null || request.Id <= 0) return JsonError(WebUiRes.UiTheItemWasNotFound_F120834D);
+
+            if (request.ItemKind == PerformedTestsTreeItemViewModel.PlannedCaseKind)
+            {
+                PlannedTestCase plannedCase = project.TestRunManager.GetPlannedTestCaseByID(request.Id);
+                if (DBObjectBase.IsNullOrEmpty(plannedCase) || DBObjectBase.IsNullOrEmpty(plannedCase.PlannedTestUnit))
+                    return JsonError(WebUiRes.UiThePlannedTestCaseWasNotFound_DB428A1E);
+                return PastePerformedTestsItem(project, user, plannedCase.ID, request.ItemKind,
+                    plannedCase.PlannedTestUnit.ID, PerformedTestsTreeItemViewModel.PlannedUnitKind, PerformedTestsPasteRequest.CopyOperation);
+            }
+            if (request.ItemKind == PerformedTestsTreeItemViewModel.PlannedUnitKind)
+            {
+                PlannedTestUnit unit = project.TestRunManager.GetPlannedTestUnitByID(request.Id);
+                if (DBObjectBase.IsNullOrEmpty(unit) || DBObjectBase.IsNullOrEmpty(unit.TestPlan))
+                    return JsonError(WebUiRes.UiThePlannedTestUnitWasNotFound_A81698BD);
+                return DBObjectBase.IsNullOrEmpty(unit.Parent)
+                    ? PastePerformedTestsItem(project, user, unit.ID, request.ItemKind, unit.TestPlan.ID, PerformedTestsTreeItemViewModel.TemplateKind, PerformedTestsPasteRequest.CopyOperation)
+                    : PastePerformedTestsItem(project, user, unit.ID, request.ItemKind, unit.Parent.ID, PerformedTestsTreeItemViewModel.PlannedUnitKind, PerformedTestsPasteRequest.CopyOperation);
+            }
+            return JsonError(WebUiRes.UiTheItemTypeIsInvalid_0F09AD48);
         });
 
         /// <summary>

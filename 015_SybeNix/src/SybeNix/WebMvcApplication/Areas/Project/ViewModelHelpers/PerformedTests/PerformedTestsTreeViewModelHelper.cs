@@ -208,6 +208,7 @@ public sealed class PerformedTestsTreeViewModelHelper
 		model.CanAddLibraryItems = run == null && unitActions.CanAddTestUnitsAndTestCasesToTestPlan(unit);
 		model.CanDelete = run == null && unitActions.CanDeletePlannedTestUnit(unit);
 		model.CanCopy = unitActions.CanCopyPlannedTestUnit(unit);
+		model.CanDuplicate = run == null && model.CanCopy;
 		model.CanCut = unitActions.CanCutPlannedTestUnit(unit);
 		model.CanPaste = unitActions.CanPastePlannedTestUnit(unit);
 		model.CanDrag = unitActions.CanDragPlannedTestUnit(unit);
@@ -229,6 +230,7 @@ public sealed class PerformedTestsTreeViewModelHelper
 		model.CanDelete = run == null && caseActions.CanDeletePlannedTestCase(plannedCase);
 		model.CanContinueTestRun = run != null && caseActions.CanContinueTestRun(plannedCase);
 		model.CanCopy = caseActions.CanCopyPlannedTestCase(plannedCase);
+		model.CanDuplicate = run == null && model.CanCopy;
 		model.CanCut = caseActions.CanCutPlannedTestCase(plannedCase);
 		model.CanDrag = caseActions.CanDragPlannedTestCase(plannedCase);
 		var variants = plannedCase.Variants;
