@@ -88,9 +88,9 @@ public sealed partial class PerformedTestsController : ProjectMvcBaseController
         var sources = CreateAttachmentSources(project, user, itemKind, id);
         return sources.Result ?? Json(new
         {
-            success = true,
-            title = sources.Title,
-            attachments = CreateAttachmentModels(sources.Attachments)
+            IsSuccess = true,
+            Title = sources.Title,
+            Attachments = CreateAttachmentModels(sources.Attachments)
         });
     }
 
