@@ -10,6 +10,7 @@ using SybeNix.Runtime.Code.BusinessLogic.TestPlansAndRuns.TestRuns;
 using SybeNix.Runtime.Code.BusinessLogic.UserManagement;
 using SybeNix.WebMvcApplication.Areas.Project.Code.BusinessLogic.PerformedTests;
 using SybeNix.WebMvcApplication.Areas.Project.ViewModelHelpers.Attribute;
+using SybeNix.WebMvcApplication.Areas.Project.ViewModelHelpers.PerformedTests;
 using SybeNix.WebMvcApplication.Areas.Project.ViewModels.PerformedTests;
 using SybeNix.WebMvcApplication.Localization;
 
@@ -80,6 +81,7 @@ namespace SybeNix.WebMvcApplication.Areas.Project.Controllers
                 model.DefaultAttributeStyleId = attributeAware.DefaultAttributeStyleForChildElements?.ID ?? 0;
             }
             model.DynamicAttributes = AttributeViewModelHelper.CreatePromotedAttributes(project, attributeAware);
+            model.InformationItems = PerformedTestsInformationViewModelHelper.CreateInformationItems((DBObjectBase)attributeAware, user.ProjectSettings.ShowInformationTabPages);
             var environments = EnvironmentSettings.IsAvailable(project) ? EnvironmentSettings.CreateContext(project, user, (DBObjectBase)attributeAware) : null;
             if (environments != null)
             {
@@ -229,7 +231,8 @@ namespace SybeNix.WebMvcApplication.Areas.Project.Controllers
                 CanAddLibraryItems = DBObjectBase.IsNullOrEmpty(run),
                 TestRunId = DBObjectBase.IsNullOrEmpty(run) ? null : run.ID,
                 ShowDescriptionEditor = true,
-                DescriptionHtml = unit.DescriptionRaw ?? string.Empty
+                DescriptionHtml = unit.DescriptionRaw ?? string.Empty,
+                InformationItems = PerformedTestsInformationViewModelHelper.CreateInformationItems(unit, user.ProjectSettings.ShowInformationTabPages)
             });
         });
 
@@ -279,6 +282,7 @@ namespace SybeNix.WebMvcApplication.Areas.Project.Controllers
                 Title = plannedCase.Title ?? string.Empty,
                 Path = plannedCase.NumberedFullVisualPath ?? string.Empty,
                 CanOpenAttachments = true,
+                CanShowLinkedItems = new PlannedTestCaseUserActionsController(project, user).CanShowLinkedItems(plannedCase),
                 TestRunId = inRun ? run.ID : null,
                 PlannedTestCaseVariantId = primary?.ID,
                 CanContinueTestRun = canContinue,
@@ -287,7 +291,8 @@ namespace SybeNix.WebMvcApplication.Areas.Project.Controllers
                 SelectedVariantId = primary?.ID ?? 0,
                 ShowPrerequisitesEditor = true,
                 ShowTestStepsEditor = true,
-                ShowExpectedResultsEditor = true
+                ShowExpectedResultsEditor = true,
+                InformationItems = PerformedTestsInformationViewModelHelper.CreateInformationItems(plannedCase, user.ProjectSettings.ShowInformationTabPages)
             };
             foreach (PlannedTestCaseVariant variant in plannedCase.Variants)
             {

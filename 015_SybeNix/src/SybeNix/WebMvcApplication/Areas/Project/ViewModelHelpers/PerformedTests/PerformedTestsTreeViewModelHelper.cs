@@ -106,7 +106,8 @@ public sealed class PerformedTestsTreeViewModelHelper
 		if (!new TestContainerTreeController(_project, _user).CanViewTestContainer(container))
 			return;
 		var model = Add(result, PerformedTestsTreeItemViewModel.ContainerKind, container, parentId, container.TitleIntelligent);
-		model.CanOpenDashboard = true;
+		model.CanOpenDashboard = model.CanOpenAttachments = true;
+		model.CanEdit = new TestContainerUserActionsController(_project, _user).CanEditTestContainer(container);
 		var id = model.Id;
 		foreach (TestContainer child in container.ChildTestContainers)
 			AddContainer(result, child, id);
@@ -121,7 +122,8 @@ public sealed class PerformedTestsTreeViewModelHelper
 		var planModel = Add(result, PerformedTestsTreeItemViewModel.PlanKind, plan, parentId, plan.TitleIntelligent);
 		planModel.TestPlanHash = plan.Hash;
 		var planActions = new TestPlanUserActionsController(_project, _user);
-		planModel.CanOpenDashboard = true;
+		planModel.CanOpenDashboard = planModel.CanOpenAttachments = true;
+		planModel.CanEdit = planActions.CanEditTestPlan(plan);
 		planModel.CanStartNewTestRun = planActions.CanStartNewTestRunOnTestPlan(plan);
 		planModel.CanSynchronizeTestCases = planActions.CanAddTestUnitsAndTestCasesToTestPlan(plan);
 		var id = planModel.Id;
@@ -158,7 +160,7 @@ public sealed class PerformedTestsTreeViewModelHelper
 		var model = Add(result, PerformedTestsTreeItemViewModel.RunKind, run, parentId, run.TitleIntelligent);
 		model.TestRunId = run.ID;
 		var runActions = new TestRunUserActionsController(_project, _user);
-		model.CanOpenDashboard = model.CanOpenTestRunDetails = model.CanExportTestUnitProgress = true;
+		model.CanOpenDashboard = model.CanOpenTestRunDetails = model.CanExportTestUnitProgress = model.CanOpenAttachments = true;
 		model.CanContinueTestRun = runActions.CanContinueTestRun(run);
 		foreach (PlannedTestUnit unit in run.GetRootPlannedTestUnits())
 			AddUnit(result, unit, model.Id, run);
@@ -174,7 +176,8 @@ public sealed class PerformedTestsTreeViewModelHelper
 		var model = Add(result, PerformedTestsTreeItemViewModel.PlannedUnitKind, unit, parentId, unit.TitleIntelligent);
 		model.TestRunId = run?.ID;
 		var unitActions = new PlannedTestUnitUserActionsController(_project, _user);
-		model.CanOpenDashboard = true;
+		model.CanOpenDashboard = model.CanOpenAttachments = true;
+		model.CanEdit = unitActions.CanEditPlannedTestUnit(unit);
 		model.CanAddLibraryItems = run == null && unitActions.CanAddTestUnitsAndTestCasesToTestPlan(unit);
 		model.CanDelete = run == null && unitActions.CanDeletePlannedTestUnit(unit);
 		foreach (PlannedTestUnit child in unit.GetChildPlannedTestUnits(false))
@@ -193,6 +196,9 @@ public sealed class PerformedTestsTreeViewModelHelper
 		model.PlannedTestCaseId = plannedCase.ID;
 		model.CanDelete = run == null && new PlannedTestCaseUserActionsController(_project, _user).CanDeletePlannedTestCase(plannedCase);
 		model.CanContinueTestRun = run != null && new PlannedTestCaseUserActionsController(_project, _user).CanContinueTestRun(plannedCase);
+		model.CanEdit = new PlannedTestCaseUserActionsController(_project, _user).CanEditPlannedTestCase(plannedCase);
+		model.CanShowLinkedItems = new PlannedTestCaseUserActionsController(_project, _user).CanShowLinkedItems(plannedCase);
+		model.CanOpenAttachments = true;
 		var variants = plannedCase.Variants;
 		if (variants.Count < 2)
 			return;
