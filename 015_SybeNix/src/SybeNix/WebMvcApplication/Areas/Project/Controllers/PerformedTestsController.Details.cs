@@ -2,6 +2,8 @@
 using Microsoft.AspNetCore.Mvc;
 using SybeNix.Runtime.Code.BusinessLogic.Attributes;
 using SybeNix.Runtime.Code.BusinessLogic.Base;
+using SybeNix.Runtime.Code.BusinessLogic.Permissions;
+using SybeNix.Runtime.Code.BusinessLogic.Permissions.ActionControllers;
 using SybeNix.Runtime.Code.BusinessLogic.TestPlansAndRuns.PlannedTestCases;
 using SybeNix.Runtime.Code.BusinessLogic.TestPlansAndRuns.PlannedTestUnits;
 using SybeNix.Runtime.Code.BusinessLogic.TestPlansAndRuns.TestContainers;
@@ -82,6 +84,20 @@ namespace SybeNix.WebMvcApplication.Areas.Project.Controllers
             }
             model.DynamicAttributes = AttributeViewModelHelper.CreatePromotedAttributes(project, attributeAware);
             model.InformationItems = PerformedTestsInformationViewModelHelper.CreateInformationItems((DBObjectBase)attributeAware, user.ProjectSettings.ShowInformationTabPages);
+            var permittable = (IPermittableObject)attributeAware;
+            model.ShowPermissions = true;
+            model.CanEditPermissions = new PermissionUserActionsController(project, user).CanEditPermissions(permittable);
+            model.AllowPermissionEntail = permittable.AllowEntail;
+            model.Permissions = CreatePerformedTestsPermissionModels(project, user, permittable);
+            model.PermissionUserGroupOptions = project.UserManager.GetAllUserGroups()
+                .OrderBy(x => x.UICategoryName)
+                .ThenBy(x => x.Name)
+                .Select(x => new PerformedTestsSelectItemViewModel
+                {
+                    Id = x.ID,
+                    Text = string.IsNullOrWhiteSpace(x.UICategoryName) ? x.Name ?? string.Empty : x.UICategoryName + " / " + x.Name
+                })
+                .ToList();
             var environments = EnvironmentSettings.IsAvailable(project) ? EnvironmentSettings.CreateContext(project, user, (DBObjectBase)attributeAware) : null;
             if (environments != null)
             {

@@ -107,7 +107,9 @@ public sealed class PerformedTestsTreeViewModelHelper
 			return;
 		var model = Add(result, PerformedTestsTreeItemViewModel.ContainerKind, container, parentId, container.TitleIntelligent);
 		model.CanOpenDashboard = model.CanOpenAttachments = true;
-		model.CanEdit = new TestContainerUserActionsController(_project, _user).CanEditTestContainer(container);
+		var containerActions = new TestContainerUserActionsController(_project, _user);
+		model.CanEdit = containerActions.CanEditTestContainer(container);
+		model.CanCopyPackage = container.IsPackage && containerActions.CanCopyPackage(container);
 		var id = model.Id;
 		foreach (TestContainer child in container.ChildTestContainers)
 			AddContainer(result, child, id);
