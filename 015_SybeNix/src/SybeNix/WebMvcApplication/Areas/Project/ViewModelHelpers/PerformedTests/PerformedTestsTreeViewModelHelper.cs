@@ -117,7 +117,9 @@ public sealed class PerformedTestsTreeViewModelHelper
 			return;
 		var model = Add(result, PerformedTestsTreeItemViewModel.ContainerKind, container, parentId, container.TitleIntelligent);
 		var containerActions = new TestContainerUserActionsController(_project, _user);
-		model.CanOpenDashboard = true;
+		model.CanOpenDashboard = model.CanOpenAttachments = true;
+		model.CanEdit = containerActions.CanEditTestContainer(container);
+		model.CanCopyPackage = container.IsPackage && containerActions.CanCopyPackage(container);
 		model.CanCopy = containerActions.CanCopyTestContainer(container);
 		model.CanCut = containerActions.CanCutTestContainer(container);
 		model.CanPaste = containerActions.CanPasteToTestContainer(container);
@@ -140,7 +142,8 @@ public sealed class PerformedTestsTreeViewModelHelper
 		var planModel = Add(result, PerformedTestsTreeItemViewModel.PlanKind, plan, parentId, plan.TitleIntelligent);
 		planModel.TestPlanHash = plan.Hash;
 		var planActions = new TestPlanUserActionsController(_project, _user);
-		planModel.CanOpenDashboard = true;
+		planModel.CanOpenDashboard = planModel.CanOpenAttachments = true;
+		planModel.CanEdit = planActions.CanEditTestPlan(plan);
 		planModel.CanStartNewTestRun = planActions.CanStartNewTestRunOnTestPlan(plan);
 		planModel.CanSynchronizeTestCases = planActions.CanAddTestUnitsAndTestCasesToTestPlan(plan);
 		planModel.CanCopy = planActions.CanCopyTestPlan(plan);
@@ -184,7 +187,7 @@ public sealed class PerformedTestsTreeViewModelHelper
 		var model = Add(result, PerformedTestsTreeItemViewModel.RunKind, run, parentId, run.TitleIntelligent);
 		model.TestRunId = run.ID;
 		var runActions = new TestRunUserActionsController(_project, _user);
-		model.CanOpenDashboard = model.CanOpenTestRunDetails = model.CanExportTestUnitProgress = true;
+		model.CanOpenDashboard = model.CanOpenTestRunDetails = model.CanExportTestUnitProgress = model.CanOpenAttachments = true;
 		model.CanContinueTestRun = runActions.CanContinueTestRun(run);
 		model.CanFinishTestRun = runActions.CanFinishTestRun(run) && run.AreAllPlannedTestCaseResultItemsFilledForClosing();
 		model.CanReopenTestRun = runActions.CanReopenTestRun(run);
@@ -204,7 +207,8 @@ public sealed class PerformedTestsTreeViewModelHelper
 		var model = Add(result, PerformedTestsTreeItemViewModel.PlannedUnitKind, unit, parentId, unit.TitleIntelligent);
 		model.TestRunId = run?.ID;
 		var unitActions = new PlannedTestUnitUserActionsController(_project, _user);
-		model.CanOpenDashboard = true;
+		model.CanOpenDashboard = model.CanOpenAttachments = true;
+		model.CanEdit = unitActions.CanEditPlannedTestUnit(unit);
 		model.CanAddLibraryItems = run == null && unitActions.CanAddTestUnitsAndTestCasesToTestPlan(unit);
 		model.CanDelete = run == null && unitActions.CanDeletePlannedTestUnit(unit);
 		model.CanCopy = unitActions.CanCopyPlannedTestUnit(unit);
@@ -233,6 +237,9 @@ public sealed class PerformedTestsTreeViewModelHelper
 		model.CanDuplicate = run == null && model.CanCopy;
 		model.CanCut = caseActions.CanCutPlannedTestCase(plannedCase);
 		model.CanDrag = caseActions.CanDragPlannedTestCase(plannedCase);
+		model.CanEdit = caseActions.CanEditPlannedTestCase(plannedCase);
+		model.CanShowLinkedItems = caseActions.CanShowLinkedItems(plannedCase);
+		model.CanOpenAttachments = true;
 		var variants = plannedCase.Variants;
 		if (variants.Count < 2)
 			return;
