@@ -37,7 +37,7 @@ public sealed partial class TestRunController
         return RedirectToAction(nameof(ReleaseReviewController.Snapshot), "ReleaseReview", new { area = "Project", id = reportId });
     }
 
-    private static string TestRunLifecycleFailureMessage(TestRunLifecycleCode code, TestRunLifecycleOperation operation) =>
+    internal static string TestRunLifecycleFailureMessage(TestRunLifecycleCode code, TestRunLifecycleOperation operation) =>
         code switch
         {
             TestRunLifecycleCode.TitleRequired or TestRunLifecycleCode.TitleTooLong => WebUiRes.UiTheDesignationIsRequired_C94070AB,

@@ -192,6 +192,7 @@ public sealed class PerformedTestsTreeViewModelHelper
 		model.CanFinishTestRun = runActions.CanFinishTestRun(run) && run.AreAllPlannedTestCaseResultItemsFilledForClosing();
 		model.CanReopenTestRun = runActions.CanReopenTestRun(run);
 		model.CanCloneTestRun = runActions.CanCloneTestRun(run);
+		model.CanEditTestRun = runActions.CanEditTestRun(run);
 		model.CanDeleteTestRun = runActions.CanDeleteTestRun(run);
 		foreach (PlannedTestUnit unit in run.GetRootPlannedTestUnits().OrderBy(x => x))
 			AddUnit(result, unit, model.Id, run);
