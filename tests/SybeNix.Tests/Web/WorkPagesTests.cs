@@ -172,6 +172,35 @@ public sealed class WorkPagesTests(WebServerFixture server)
     }
 
     [Fact]
+    public async Task ARunIsClonedEditedAndDeletedFromThePerformedTestsPage()
+    {
+        string id = await server.CreateExampleProjectAsync("Rho");
+        using HttpClient user = server.CreateClient();
+        await server.SignInProjectAdminAsync(user, id);
+        Assert.Contains("\"Environments\":[\"Standard\"]", await user.GetStringAsync("/project/TestRun/CloneTestRunInfo/1"));
+        var cloned = await user.PostAsJsonAsync("/project/TestRun/CloneTestRun/1", new { Title = "Retest", Environment = "Standard", CloneMode = 1 });
+        string cloneId = Regex.Match(await cloned.Content.ReadAsStringAsync(), "\"Id\":(\\d+)").Groups[1].Value;
+
+        string info = await user.GetStringAsync($"/project/performed-tests/test-run/{cloneId}/edit-info");
+        string fingerprint = Regex.Match(info, "\"ExpectedEditFingerprint\":\"([^\"]*)\"").Groups[1].Value;
+        var edited = await user.PostAsJsonAsync($"/project/performed-tests/test-run/{cloneId}/edit", new
+        {
+            Title = "Retest on Monday", Environment = "Standard", State = 0, ExpectedEditFingerprint = fingerprint,
+        });
+        Assert.Contains("\"IsSuccess\":true", await edited.Content.ReadAsStringAsync());
+        var stale = await user.PostAsJsonAsync($"/project/performed-tests/test-run/{cloneId}/edit", new
+        {
+            Title = "Retest on Tuesday", Environment = "Standard", State = 0, ExpectedEditFingerprint = fingerprint,
+        });
+        Assert.Equal(HttpStatusCode.Conflict, stale.StatusCode);
+        Assert.Contains($"/project/TestRun/details/{cloneId}\">Retest on Monday</a>", await user.GetStringAsync("/project/performed-tests"));
+
+        var deleted = await user.PostAsync($"/project/TestRun/Delete/{cloneId}", null);
+        Assert.Contains("\"Result\":true", await deleted.Content.ReadAsStringAsync());
+        Assert.DoesNotContain("Retest on Monday", await user.GetStringAsync("/project/performed-tests"));
+    }
+
+    [Fact]
     public async Task AnOutcomeAddedOnTheResultsPageIsListed()
     {
         string id = await server.CreateExampleProjectAsync("Omicron");
