@@ -23,7 +23,9 @@ public sealed class AiJobsTests(WebServerFixture server) : IDisposable
     public void Dispose() => provider.Dispose();
 
     /// <summary>AI switched on, a profile made and probed on the admin pages, the scenarios assigned to the project.</summary>
-    async Task<HttpClient> SetUpProviderAsync(string projectId, params string[] scenarios)
+    Task<HttpClient> SetUpProviderAsync(string projectId, params string[] scenarios) => SetUpProviderAtAsync(provider.BaseUrl, projectId, scenarios);
+
+    async Task<HttpClient> SetUpProviderAtAsync(string baseUrl, string projectId, params string[] scenarios)
     {
         string profileId = "stand-in-" + projectId[..8];
         HttpClient admin = server.CreateClient();
@@ -32,7 +34,7 @@ public sealed class AiJobsTests(WebServerFixture server) : IDisposable
         var saved = await WebServerFixture.PostFormAsync(admin, "/admin/ai/profile", "/admin/ai/profile/save", new()
         {
             ["IsNew"] = "True", ["ProfileId"] = profileId, ["DisplayName"] = "Stand-in", ["ProviderKind"] = "OpenAiCompatible",
-            ["DataZone"] = "OnPremises", ["OpenAiApiMode"] = "ChatCompletions", ["IsEnabled"] = "true", ["BaseUrl"] = provider.BaseUrl,
+            ["DataZone"] = "OnPremises", ["OpenAiApiMode"] = "ChatCompletions", ["IsEnabled"] = "true", ["BaseUrl"] = baseUrl,
             ["ModelId"] = ProviderServer.ModelId, ["MaximumOutputTokens"] = "16000", ["SupportsStructuredOutput"] = "true",
             ["SupportsJsonSchema"] = "true", ["SecretSourceKind"] = "None"
         });
@@ -147,5 +149,144 @@ public sealed class AiJobsTests(WebServerFixture server) : IDisposable
         Assert.Equal(2, result.GetProperty("CreatedCount").GetInt32());
         string testCase = await user.GetStringAsync(result.GetProperty("Items")[0].GetProperty("DetailsUrl").GetString());
         Assert.Contains("Password reset", testCase);
+    }
+
+    /// <summary>A signed-in project user whose requests carry the page's antiforgery token.</summary>
+    async Task<HttpClient> ProjectUserAsync(string projectId)
+    {
+        HttpClient user = server.CreateClient();
+        await server.SignInProjectAdminAsync(user, projectId);
+        string token = Regex.Match(await user.GetStringAsync("/project/ai-chat"), "name=\"__RequestVerificationToken\" type=\"hidden\" value=\"([^\"]+)\"").Groups[1].Value;
+        user.DefaultRequestHeaders.Add("RequestVerificationToken", token);
+        return user;
+    }
+
+    /// <summary>Submits an AI job of an item's page and polls it until it is done.</summary>
+    static async Task<JsonElement> RunAsync(HttpClient user, string path, string idName, int id)
+    {
+        var submitted = await user.PostAsJsonAsync(path, new Dictionary<string, object> { [idName] = id, ["ClientRequestId"] = Guid.NewGuid() });
+        Assert.Equal(HttpStatusCode.Accepted, submitted.StatusCode);
+        string executionId = (await submitted.Content.ReadFromJsonAsync<JsonElement>()).GetProperty("ExecutionId").GetString()!;
+        JsonElement status;
+        for (int i = 0; (status = await user.GetFromJsonAsync<JsonElement>($"{path}/{executionId}?{char.ToLowerInvariant(idName[0])}{idName[1..]}={id}")).GetProperty("CanCancel").GetBoolean() && i < 100; i++)
+            await Task.Delay(200);
+        return status;
+    }
+
+    [Fact]
+    public async Task ARequirementReviewIsAnsweredWithFindingsThatTakeFeedback()
+    {
+        string id = await server.CreateExampleProjectAsync("AiRequirementReview");
+        int requirementId = server.AddRequirement(Path.Combine(server.Projects.FullName, "AiRequirementReview"), "Session timeout",
+            "<p>An idle session ends after a while.</p>");
+        // The review asks for a plain JSON object (no schema the stand-in could fill), so the model's answer is recorded here.
+        using var model = new RecordedModel($$"""
+            {"contractVersion":"requirement-review/v1","summary":"The idle time is not quantified.","findings":[{"findingId":"f-1",
+            "category":"acceptanceCriteria","severity":"high","location":"Description","fact":"The session ends after a while.",
+            "interpretation":"The idle time cannot be tested.","recommendation":"Name the idle time.","suggestedChange":"An idle session ends after 15 minutes.",
+            "confidence":0.9,"sourceIds":["requirement:{{requirementId}}"],"requiresHumanDecision":true}]}
+            """);
+        using HttpClient admin = await SetUpProviderAtAsync(model.BaseUrl, id, "review/requirements-v1");
+        using HttpClient user = await ProjectUserAsync(id);
+        Assert.Contains("requirement-ai-review", await user.GetStringAsync($"/project/requirements/chapter/{requirementId}"));
+
+        JsonElement review = await RunAsync(user, "/project/requirements/ai-review", "RequirementId", requirementId);
+        Assert.Equal("Succeeded", review.GetProperty("Status").GetString());
+        Assert.Equal("The session ends after a while.", review.GetProperty("Findings")[0].GetProperty("Fact").GetString());
+        Assert.Contains("Session timeout", model.Requests.Single());
+        var answered = await user.PostAsJsonAsync($"/project/requirements/ai-review/{review.GetProperty("ExecutionId")}/feedback",
+            new { RequirementId = requirementId, FeedbackId = Guid.NewGuid(), FindingId = "f-1", Decision = "Accepted" });
+        Assert.Equal("accepted", (await answered.Content.ReadFromJsonAsync<JsonElement>()).GetProperty("Feedback")[0].GetProperty("DecisionCode").GetString());
+    }
+
+    [Fact]
+    public async Task ATestCaseReviewIsAnsweredWithFindings()
+    {
+        string id = await server.CreateExampleProjectAsync("AiTestCaseReview");
+        int testCaseId = server.WithProject(id, project => project.TestCaseManager.GetAllTestCasesDeepFlat()[0].ID);
+        using HttpClient admin = await SetUpProviderAsync(id, "review/tests-v1");
+        using HttpClient user = await ProjectUserAsync(id);
+        Assert.Contains("test-case-ai-review", await user.GetStringAsync($"/project/test-library/case/{testCaseId}"));
+
+        JsonElement review = await RunAsync(user, "/project/test-library/case/ai-review", "TestCaseId", testCaseId);
+        Assert.Equal("Succeeded", review.GetProperty("Status").GetString());
+        Assert.NotEmpty(review.GetProperty("Findings").EnumerateArray());
+        Assert.Equal(review.GetProperty("ExecutionId").GetString(),
+            (await user.GetFromJsonAsync<JsonElement>($"/project/test-library/case/ai-review/latest?testCaseId={testCaseId}")).GetProperty("ExecutionId").GetString());
+    }
+
+    [Fact]
+    public async Task ATestDesignProducesDataSetsThatAreEditedAndExported()
+    {
+        string id = await server.CreateExampleProjectAsync("AiTestDesign");
+        int testCaseId = server.WithProject(id, project => project.TestCaseManager.GetAllTestCasesDeepFlat()[0].ID);
+        // The design's data must hold together (values in their classes, bounds), which only a model answer does: recorded here.
+        string source = $"\"sourceIds\":[\"test-case:{testCaseId}\"]";
+        using var model = new RecordedModel($$"""
+            {"contractVersion":"test-design-data/v1","summary":"Age limits.","techniques":["boundaryValue"],"requiresHumanDecision":true,
+            "variables":[{"variableId":"age","name":"Age","description":"The user's age","dataType":"integer","constraints":{"minimum":"18","maximum":"65",
+            "minimumInclusive":true,"maximumInclusive":true,"minimumLength":null,"maximumLength":null,"allowedValues":[]},{{source}}}],
+            "equivalenceClasses":[{"classId":"adult","variableId":"age","kind":"valid","label":"18 to 65","rationale":"Allowed","representativeValues":["18","65"],{{source}}},
+            {"classId":"minor","variableId":"age","kind":"invalid","label":"Below 18","rationale":"Too young","representativeValues":["17"],{{source}}}],
+            "dataSets":[{"dataSetId":"lowest","expectedValidity":"valid","techniques":["boundaryValue"],"rationale":"Lower bound","values":[{"variableId":"age","classId":"adult","value":"18"}],{{source}}},
+            {"dataSetId":"too-young","expectedValidity":"invalid","techniques":["boundaryValue"],"rationale":"Below the bound","values":[{"variableId":"age","classId":"minor","value":"17"}],{{source}}}]}
+            """);
+        using HttpClient admin = await SetUpProviderAtAsync(model.BaseUrl, id, "design/test-data-v1");
+        using HttpClient user = await ProjectUserAsync(id);
+        Assert.Contains("test-case-ai-design", await user.GetStringAsync($"/project/test-library/case/{testCaseId}"));
+
+        JsonElement design = await RunAsync(user, "/project/test-library/case/test-design", "TestCaseId", testCaseId);
+        Assert.Equal(["lowest", "too-young"], design.GetProperty("DataSets").EnumerateArray().Select(item => item.GetProperty("DataSetId").GetString()));
+        // The lower bound's data set, its value edited to the next one up, is checked again and exported.
+        var exported = await user.PostAsJsonAsync($"/project/test-library/case/test-design/{design.GetProperty("ExecutionId")}/export/Csv", new
+        {
+            TestCaseId = testCaseId,
+            DataSets = new[] { new { DataSetId = "lowest", ExpectedValidity = "valid", Values = new[] { new { VariableId = "age", ClassId = "adult", Value = "19" } } } }
+        });
+        string csv = await exported.Content.ReadAsStringAsync();
+        Assert.Contains("19", csv);
+        Assert.DoesNotContain("too-young", csv);
+    }
+
+    /// <summary>An OpenAI-compatible endpoint that answers every chat request with one recorded model answer.</summary>
+    sealed class RecordedModel : IDisposable
+    {
+        readonly HttpListener listener = new();
+        readonly string answer;
+
+        public RecordedModel(string answer)
+        {
+            this.answer = answer;
+            var probe = new System.Net.Sockets.TcpListener(IPAddress.Loopback, 0);
+            probe.Start();
+            BaseUrl = $"http://127.0.0.1:{((IPEndPoint)probe.LocalEndpoint).Port}/v1";
+            probe.Stop();
+            listener.Prefixes.Add(BaseUrl + "/");
+            listener.Start();
+            _ = Task.Run(ServeAsync);
+        }
+
+        public string BaseUrl { get; }
+        public List<string> Requests { get; } = [];
+
+        async Task ServeAsync()
+        {
+            while (listener.IsListening)
+            {
+                var context = await listener.GetContextAsync();
+                string request = await new StreamReader(context.Request.InputStream).ReadToEndAsync();
+                bool chat = context.Request.Url!.AbsolutePath.EndsWith("/chat/completions");
+                if (chat && !request.Contains("Reply with OK")) lock (Requests) Requests.Add(request);
+                string content = chat && !request.Contains("Reply with OK") ? answer : "OK";
+                byte[] body = JsonSerializer.SerializeToUtf8Bytes(chat
+                    ? new { id = "recorded", @object = "chat.completion", model = ProviderServer.ModelId, choices = new[] { new { index = 0, message = new { role = "assistant", content }, finish_reason = "stop" } } }
+                    : (object)new { @object = "list", data = new[] { new { id = ProviderServer.ModelId, @object = "model" } } });
+                context.Response.ContentType = "application/json";
+                await context.Response.OutputStream.WriteAsync(body);
+                context.Response.Close();
+            }
+        }
+
+        public void Dispose() => listener.Close();
     }
 }

@@ -298,7 +298,7 @@ public enum AiCallerKind
     OwnedUi = 12,
     PlugInLive = 13,
     Product = Web,
-    Rest = 15,
+    Rest = Web,
     RuntimeServer = Web,
     System = Web,
     TestGeneration = 18,

@@ -21,6 +21,7 @@ namespace SybeNix.WebMvcApplication.Areas.Project.Controllers
    using SybeNix.WebMvcApplication.Code.AI.Access;
    using SybeNix.WebMvcApplication.Code.AI.Execution;
    using SybeNix.WebMvcApplication.Code.AI.RequirementMaintenance;
+   using SybeNix.WebMvcApplication.Code.AI.RequirementReview;
    using SybeNix.WebMvcApplication.Code.AI.TestCaseGeneration;
    using SybeNix.WebMvcApplication.Code.AI.TestCaseGeneration.Commit;
    using Project = SybeNix.Runtime.Code.BusinessLogic.Projects.Project;
@@ -42,6 +43,7 @@ namespace SybeNix.WebMvcApplication.Areas.Project.Controllers
       private readonly AiFeatureAvailabilityService aiAvailabilityService;
       private readonly RequirementMaintenanceService xtp;
       private readonly AiAccessEvaluator xtm;
+      private readonly GarravioRequirementReviewOrchestrator requirementReviewOrchestrator;
 
       public RequirementsController(
          ILogger<RequirementsController> logger,
@@ -49,8 +51,10 @@ namespace SybeNix.WebMvcApplication.Areas.Project.Controllers
          GarravioRequirementTestGenerationCommitService requirementTestGenerationCommitService,
          AiFeatureAvailabilityService aiAvailabilityService,
          RequirementMaintenanceService requirementMaintenance,
-         AiAccessEvaluator aiAccess)
+         AiAccessEvaluator aiAccess,
+         GarravioRequirementReviewOrchestrator requirementReviewOrchestrator)
       {
+         this.requirementReviewOrchestrator = requirementReviewOrchestrator;
          this.logger = logger;
          this.requirementTestGenerationOrchestrator = requirementTestGenerationOrchestrator;
          this.requirementTestGenerationCommitService = requirementTestGenerationCommitService;
@@ -60,8 +64,11 @@ namespace SybeNix.WebMvcApplication.Areas.Project.Controllers
       }
 
       [HttpGet("chapter/{id:int}")]
-      public IActionResult Chapter(int id)
+      public async Task<IActionResult> Chapter(int id, CancellationToken cancellationToken)
       {
+         // The AI review is offered only where its scenario is available to this user.
+         var projectAndUser = GetAiTestGenerationProjectAndUser();
+         bool canUseAiReviewer = projectAndUser.FailureResult == null && await IsRequirementReviewAvailableAsync(projectAndUser, auditDenied: false, cancellationToken);
          return DoCallExceptionWrapped(() =>
          {
             var project = this.GetCurrentProject();
@@ -72,7 +79,9 @@ namespace SybeNix.WebMvcApplication.Areas.Project.Controllers
             if (chapter == null) return NotFound();
             if (!new ReqChapterTreeController(project, user).CanViewChapter(chapter)) return HttpForbiddenResult();
             ViewData["CoveringTestCases"] = CoveringTestCases(chapter);
-            return View(new RequirementDetailViewModelHelper(project, user).CreateChapterModel(chapter));
+            var model = new RequirementDetailViewModelHelper(project, user).CreateChapterModel(chapter);
+            model.CanUseAiReviewer = canUseAiReviewer;
+            return View(model);
          });
       }
 

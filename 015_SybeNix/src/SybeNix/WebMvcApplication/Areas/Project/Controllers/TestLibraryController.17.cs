@@ -530,8 +530,9 @@ public sealed partial class TestLibraryController : ProjectMvcBaseController
     /// The library page opened on a case (and one of its variants).
     /// </summary>
     [HttpGet("case/{id:int}")]
-    public IActionResult Case([FromRoute] int id, [FromQuery] int variantId = 0)
+    public async Task<IActionResult> Case([FromRoute] int id, CancellationToken cancellationToken, [FromQuery] int variantId = 0)
     {
+        var aiJobs = await AiJobsAvailableAsync(cancellationToken);
         return DoCallExceptionWrapped(() =>
         {
             Project project = GetCurrentProject();
@@ -541,7 +542,11 @@ public sealed partial class TestLibraryController : ProjectMvcBaseController
             TestCase testCase = project.TestCaseManager.GetTestCaseByID(id);
             if (testCase is null) return TestCaseNotFound(id);
             if (!new TestCaseTreeController(project, user).CanViewTestCase(testCase)) return HttpForbiddenResult();
-            return View("Detail", new TestLibraryDetailViewModelHelper(project, user).CreateCaseModel(testCase, variantId));
+            var model = new TestLibraryDetailViewModelHelper(project, user).CreateCaseModel(testCase, variantId);
+            model.CanUseAiReviewer = aiJobs.Review;
+            model.CanUseAiTestDesign = aiJobs.Design && !testCase.IsQuick;
+            model.CanCommitAiTestDesign = model.CanUseAiTestDesign && model.CanEditBasics && project.Settings.UseTestVariants;
+            return View("Detail", model);
         });
     }
 

@@ -42,7 +42,7 @@ public sealed class AiApiRequestContextResolver
         }
 
         return principal.Identity.AuthenticationType == "ApiKeyAuthentication"
-            ? new AiRequestContext { CallerKind = AiCallerKind.Rest, UserReference = principal.Identity.Name }
+            ? new AiRequestContext { CallerKind = AiCallerKind.WindowsClient, UserReference = principal.Identity.Name }
             : null;
     }
 }

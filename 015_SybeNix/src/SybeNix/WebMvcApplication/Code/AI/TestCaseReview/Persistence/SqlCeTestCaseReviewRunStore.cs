@@ -130,9 +130,9 @@ public sealed class SqlCeTestCaseReviewRunStore : ITestCaseReviewRunStore
             """,
             new
             {
-                executionId,
-                projectReference,
-                userReference
+                ExecutionId = executionId,
+                ProjectReference = projectReference,
+                UserReference = userReference
             });
         return Task.FromResult<TestCaseReviewRunBinding?>(
             row is null ? null : TryUnprotect(row));
@@ -166,9 +166,9 @@ public sealed class SqlCeTestCaseReviewRunStore : ITestCaseReviewRunStore
             """,
             new
             {
-                testCaseId,
-                projectReference,
-                userReference
+                TestCaseId = testCaseId,
+                ProjectReference = projectReference,
+                UserReference = userReference
             });
         return Task.FromResult<TestCaseReviewRunBinding?>(
             row is null ? null : TryUnprotect(row));
