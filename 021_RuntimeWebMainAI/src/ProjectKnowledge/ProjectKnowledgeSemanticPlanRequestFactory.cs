@@ -103,6 +103,23 @@ public sealed class ProjectKnowledgeSemanticPlanRequestFactory
             RequestedToolNames = []
         };
     }
+    /// <summary>
+    /// A request for one capability, under a fresh idempotency key, so a repeated question is
+    /// planned again rather than answered from an earlier execution; the caller kind is left to
+    /// the gateway, which takes it from the request context.
+    /// </summary>
+    public AiExecutionRequestModel Create(
+        string question,
+        IReadOnlyList<ProjectAiChatConversationContextTurn>? previousTurns,
+        string capability,
+        IReadOnlyCollection<string> admittedModifiers
+    ) {
+        var key = "project-knowledge-plan-" + Guid.NewGuid().ToString("N");
+        var request = Create(question, previousTurns, key, key, default,
+            admittedModifiers.Contains(ProjectKnowledgeExplicitModifierAllowlist.Clarification));
+        request.ScenarioId = capability;
+        return request;
+    }
     private string BuildSystemInstruction(bool includeClarification)
     {
         // The $$ raw string lets the JSON examples keep single braces; only {{...}} is
@@ -280,5 +297,23 @@ public sealed class ProjectKnowledgeSemanticPlanRequestFactory
         return value.Length <= maximumLength
             ? value
             : value[..maximumLength];
+    }
+}
+
+/// <summary>
+/// The modifiers a caller may ask for explicitly when a question is planned; only these reach the
+/// request.
+/// </summary>
+public static class ProjectKnowledgeExplicitModifierAllowlist
+{
+    /// <summary>
+    /// The model may answer a null plan with the one phrase of the question that it could not map.
+    /// </summary>
+    public const string Clarification = "clarification";
+
+    public static IReadOnlyCollection<string> Admit(string question, bool includeClarification)
+    {
+        ArgumentException.ThrowIfNullOrWhiteSpace(question);
+        return includeClarification ? [Clarification] : [];
     }
 }

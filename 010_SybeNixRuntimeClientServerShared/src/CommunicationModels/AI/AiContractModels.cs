@@ -719,6 +719,15 @@ public sealed class AiExecutionSnapshotModel
 {
     public Guid ExecutionId { get; set; }
 
+    /// <summary>The execution's id under its short name.</summary>
+    [JsonIgnore, Newtonsoft.Json.JsonIgnore]
+    public Guid Id => ExecutionId;
+
+    /// <summary>
+    /// The attempt the execution is at; its result carries the number of the attempt that made it.
+    /// </summary>
+    public int SequenceNumber { get; set; }
+
     public AiExecutionStatus Status { get; set; }
 
     public DateTime CreatedUtc { get; set; }
@@ -741,6 +750,16 @@ public sealed class AiExecutionSnapshotModel
 [JsonUnmappedMemberHandling(JsonUnmappedMemberHandling.Disallow)]
 public sealed class AiExecutionResultModel
 {
+    /// <summary>
+    /// The execution and the attempt (its sequence number) that produced this result, and the
+    /// result's own id, which is logged in place of its content.
+    /// </summary>
+    public Guid ExecutionId { get; set; }
+
+    public int SequenceNumber { get; set; }
+
+    public string? LogicalResultId { get; set; }
+
     /// <summary>
     /// First-class execution profile identity. A generated workflow must not
     /// treat this as a business-process identity.

@@ -119,6 +119,10 @@ public sealed partial class AiExecutionProcessor
                 claim.Execution.ExecutionId.ToString("N"),
                 BudgetScope: budgetScope);
             var result = await adapter.ExecuteAsync(request, providerCancellation.Token);
+            // The result names the execution and the attempt that produced it.
+            result.ExecutionId = claim.Execution.ExecutionId;
+            result.SequenceNumber = claim.Execution.AttemptCount;
+            result.LogicalResultId = $"{claim.Execution.ExecutionId:N}-{claim.Execution.AttemptCount}";
 
             var completedUtc = timeProvider.GetUtcNow().UtcDateTime;
             // Completion is stored with stoppingToken, not the provider token, so a lease loss or

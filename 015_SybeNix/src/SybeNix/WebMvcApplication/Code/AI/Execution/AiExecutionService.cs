@@ -203,6 +203,7 @@ public sealed class AiExecutionService(
         return new AiExecutionSnapshotModel
         {
             ExecutionId = execution.ExecutionId,
+            SequenceNumber = execution.AttemptCount,
             Status = execution.Status,
             CreatedUtc = execution.CreatedUtc,
             StartedUtc = execution.StartedUtc,

@@ -1,68 +1,44 @@
 using Microsoft.Extensions.Caching.Memory;
-#if SYBENIX_LEFT_OUT
 using RuntimeWebMain.AI.Traceability;
-#endif
-#if SYBENIX_LEFT_OUT
 using SybeNix.Runtime.Code.BusinessLogic.Traceability;
-#endif
 using RuntimeWebMain.AI.FailureAnalysis;
 using RuntimeWebMain.AI.ProjectKnowledge;
 using RuntimeWebMain.AI.ReleaseRisk;
-#if SYBENIX_LEFT_OUT
 using SybeNix.Runtime.Code.BusinessLogic.AIIntelligence.TestCases.Sequences;
-#endif
 using SybeNix.Runtime.Code.BusinessLogic.Base;
-#if SYBENIX_LEFT_OUT
 using SybeNix.Runtime.Code.BusinessLogic.AIIntelligence.Projects.CreatedKnowledge;
-#endif
 using SybeNix.Runtime.Code.BusinessLogic.Projects;
 using SybeNix.Runtime.Code.BusinessLogic.Projects.ReleaseContexts;
-#if SYBENIX_LEFT_OUT
 using SybeNix.Runtime.Code.BusinessLogic.Templates.TestSpecification;
-#endif
 using SybeNix.Runtime.Code.BusinessLogic.TestPlansAndRuns.PlannedTestCases;
-#if SYBENIX_LEFT_OUT
 using SybeNix.Runtime.Code.BusinessLogic.TestPlansAndRuns.RoleAssignments;
-#endif
-#if SYBENIX_LEFT_OUT
 using SybeNix.Runtime.Code.BusinessLogic.TestPlansAndRuns.TestCases;
-#endif
 using SybeNix.Runtime.Code.BusinessLogic.TestPlansAndRuns.TestEnvironments;
-#if SYBENIX_LEFT_OUT
 using SybeNix.Runtime.Code.BusinessLogic.TestPlansAndRuns.TestPasses;
-#endif
 using SybeNix.Runtime.Code.BusinessLogic.TestPlansAndRuns.TestPlans;
 using SybeNix.Runtime.Code.BusinessLogic.TestPlansAndRuns.TestRuns;
-#if SYBENIX_LEFT_OUT
 using SybeNix.WebMvcApplication.Areas.Project.Code.BusinessLogic.General;
-#endif
 using SybeNix.WebMvcApplication.Areas.Project.Code.BusinessLogic.Modules;
-#if SYBENIX_LEFT_OUT
 using SybeNix.WebMvcApplication.Code.AI.FailureAnalysis;
-#endif
-#if SYBENIX_LEFT_OUT
 using SybeNix.WebMvcApplication.Code.AI.ReleaseRisk;
-#endif
-#if SYBENIX_LEFT_OUT
 using SybeNix.WebMvcApplication.Code.AI.Traceability;
-#endif
-#if SYBENIX_LEFT_OUT
 using SybeNix.WebMvcApplication.Code.MvcRelated.Base;
-#endif
 using SybeNix.Runtime.Code.BusinessLogic.UserManagement;
 using RuntimeWebMain.AI.BlindSpots;
 using System.Linq;
-#if SYBENIX_LEFT_OUT
 using RuntimeWebMain.AI.Resilience;
-#endif
 
 namespace SybeNix.WebMvcApplication.Code.AI.ProjectKnowledge;
 
 public sealed partial class GarravioProjectKnowledgeDataSource
 {
-    // BuildProjectBlindSpotSignalItems builds; the other methods of this piece are written for
-    // data sources and a counterfactual model that this server does not have (README, "Left out of
-    // the build").
+    // BuildProjectBlindSpotSignalItems builds. The candidate builders are second versions, which
+    // nothing calls, of readings that build in other pieces: the failure clusters and recurrences
+    // (.7.cs, on 021's analyzers) are read here through paged cluster and recurrence-registry data
+    // sources, the blind spots (.2.cs, one analysis per release-context projection) through one
+    // projection carrying its analysis, and the counterfactuals (.11.cs, one comparison per signal)
+    // as one comparison per evidence item; those data sources and models exist nowhere (README,
+    // "Left out of the build").
 #if SYBENIX_LEFT_OUT
     /// <summary>
     /// Builds one knowledge item per member of each retained failure cluster. Results are gathered

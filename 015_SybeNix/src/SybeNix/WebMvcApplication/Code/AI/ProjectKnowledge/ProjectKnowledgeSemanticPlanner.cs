@@ -79,11 +79,6 @@ public sealed class ProjectKnowledgeSemanticPlanner : IProjectKnowledgeSemanticP
         // Options are checked on every call, so a bad configuration fails here instead of looping
         // or never waiting.
         ValidateOptions();
-        // Two versions of the gateway call and of the result reading: the first is written for a gateway
-        // that creates invocations with sequence-numbered, logically identified results and a wire-level
-        // plan parser, which this server does not have; the second, on IAiGateway.SubmitAsync and the
-        // query-plan parser, builds (README, "Left out of the build").
-#if SYBENIX_LEFT_OUT
         var admittedModifiers = ProjectKnowledgeExplicitModifierAllowlist
             .Admit(question, includeClarification);
         var request = _requestFactory.Create(
@@ -97,20 +92,6 @@ public sealed class ProjectKnowledgeSemanticPlanner : IProjectKnowledgeSemanticP
         var snapshot = receipt.Invocation is null
             ? receipt.Execution
             : await WaitForCompletionAsync(receipt.Execution.Id, context, cancellationToken);
-#else
-        // A fresh key per question: a repeated question is planned again, not answered from an
-        // earlier execution.
-        string key = "project-knowledge-plan-" + Guid.NewGuid().ToString("N");
-        var request = _requestFactory.Create(
-            question,
-            previousTurns,
-            key,
-            key,
-            context.CallerKind,
-            includeClarification);
-        var receipt = await _gateway.SubmitAsync(request, context, cancellationToken);
-        var snapshot = await WaitForCompletionAsync(receipt.ExecutionId, context, cancellationToken);
-#endif
 
         if (snapshot.Status != AiExecutionStatus.Succeeded)
         {
@@ -118,7 +99,6 @@ public sealed class ProjectKnowledgeSemanticPlanner : IProjectKnowledgeSemanticP
                 CreateExecutionError(snapshot.Status));
         }
 
-#if SYBENIX_LEFT_OUT
         // The result must belong to this execution and sequence number and have a logical ID;
         // otherwise it is treated as incomplete and retryable, not parsed.
         if (snapshot.Result is null
@@ -129,14 +109,6 @@ public sealed class ProjectKnowledgeSemanticPlanner : IProjectKnowledgeSemanticP
             _logger.LogWarning(
                 "Die semantische KI-Ausführung {ExecutionId} hatte kein passendes Ergebnis.",
                 snapshot.Id);
-#else
-        // A succeeded execution without a result is treated as incomplete and retryable.
-        if (snapshot.Result is null)
-        {
-            _logger.LogWarning(
-                "Die semantische KI-Ausführung {ExecutionId} hatte kein passendes Ergebnis.",
-                snapshot.ExecutionId);
-#endif
             return ProjectKnowledgeSemanticPlanningResult.Unavailable(
                 new AiErrorModel
                 {
@@ -153,6 +125,11 @@ public sealed class ProjectKnowledgeSemanticPlanner : IProjectKnowledgeSemanticP
             return ProjectKnowledgeSemanticPlanningResult.NotMapped();
         }
 
+        // Two versions of reading the payload: the first is written for a parser whose one-argument
+        // Parse returns the wire envelope with the model's unmapped phrase; 021's one-argument Parse
+        // returns the plan and refuses any phrase (it has no question to check it against), so a
+        // clarification answer would end as "unavailable". The second, on the parser's form with the
+        // question, builds (README, "Left out of the build").
 #if SYBENIX_LEFT_OUT
         SemanticPlanWire? wire;
         try
@@ -176,13 +153,8 @@ public sealed class ProjectKnowledgeSemanticPlanner : IProjectKnowledgeSemanticP
         {
             _logger.LogInformation(
                 exception,
-#if SYBENIX_LEFT_OUT
                 "Das semantische Abfrageplan-Ergebnis {LogicalResultId} enthielt kein gültiges Schema.",
                 snapshot.Result.LogicalResultId);
-#else
-                "Das semantische Abfrageplan-Ergebnis der Ausführung {ExecutionId} enthielt kein gültiges Schema.",
-                snapshot.ExecutionId);
-#endif
             return ProjectKnowledgeSemanticPlanningResult.Unavailable(
                 new AiErrorModel
                 {
@@ -227,7 +199,7 @@ public sealed class ProjectKnowledgeSemanticPlanner : IProjectKnowledgeSemanticP
             // Accepted and Running are the only states that keep the loop going; any other status,
             // including failure, is returned to the caller to classify.
             if (snapshot.Status is not (
-                AiExecutionStatus.Queued or AiExecutionStatus.Accepted or AiExecutionStatus.Running))
+                AiExecutionStatus.Accepted or AiExecutionStatus.Running))
             {
                 return snapshot;
             }
