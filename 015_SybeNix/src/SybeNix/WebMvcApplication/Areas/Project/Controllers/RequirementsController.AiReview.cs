@@ -110,7 +110,7 @@ namespace SybeNix.WebMvcApplication.Areas.Project.Controllers
          catch (AiGatewayException exception)
          {
             AiControllerExceptionDiagnostics.LogHandledAiException(logger, exception, nameof(RequirementsController), action);
-            return MapRequirementTestGenerationGatewayError(exception.Error);
+            return MapRequirementTestGenerationGatewayError(exception.Error, RequirementReviewLocalization.GenericError);
          }
       }
 

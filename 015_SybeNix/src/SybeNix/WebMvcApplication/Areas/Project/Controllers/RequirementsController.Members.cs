@@ -135,7 +135,7 @@ namespace SybeNix.WebMvcApplication.Areas.Project.Controllers
          return string.IsNullOrWhiteSpace(normalized) ? Runtime.Code.BusinessLogic.Attributes.Attribute.DefaultUICategoryName : normalized;
       }
 
-      private IActionResult MapRequirementTestGenerationGatewayError(AiErrorModel? error)
+      private IActionResult MapRequirementTestGenerationGatewayError(AiErrorModel? error, string? text = null)
       {
          // A wait hint is passed on only when it is positive.
          if (error?.RetryAfterSeconds > 0)
@@ -152,7 +152,7 @@ namespace SybeNix.WebMvcApplication.Areas.Project.Controllers
             AiErrorCode.BusinessRule => StatusCodes.Status422UnprocessableEntity,
             _ => StatusCodes.Status409Conflict,
          };
-         return StatusCode(statusCode, new { Text = RequirementTestGenerationLocalization.GenericError });
+         return StatusCode(statusCode, new { Text = text ?? RequirementTestGenerationLocalization.GenericError });
       }
 
       private static RequirementAiTestGenerationStatusResponse? ToTestGenerationStatusResponse(RequirementTestGenerationExecutionSnapshot? status, Project project, User user)

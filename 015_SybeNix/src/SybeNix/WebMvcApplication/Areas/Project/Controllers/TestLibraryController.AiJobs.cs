@@ -165,7 +165,8 @@ public sealed partial class TestLibraryController(
     /// </summary>
     private async Task<IActionResult> AiCallAsync(string scenario, bool isBadRequest, string action, Func<Project, User, Task<IActionResult>> call, CancellationToken cancellationToken)
     {
-        if (isBadRequest) return BadRequest(new { Text = TestDesignLocalization.GenericError });
+        string error = scenario == ReviewScenario ? TestCaseReviewLocalization.GenericError : TestDesignLocalization.GenericError;
+        if (isBadRequest) return BadRequest(new { Text = error });
         Project? project = GetCurrentProject();
         if (project is null) return ProjectNotFound();
         User? user = project.UserManager.GetUserByID(GetCurrentUserId());
@@ -180,8 +181,8 @@ public sealed partial class TestLibraryController(
             AiControllerExceptionDiagnostics.LogHandledAiException(logger, exception, nameof(TestLibraryController), action);
             // A model answer outside its contract is the provider's fault; edits that fail the same checks are the caller's.
             if (exception is TestCaseReviewResponseException || exception is TestDesignResponseException && action is not (nameof(TestDesignExport) or nameof(TestDesignCommit)))
-                return StatusCode(StatusCodes.Status502BadGateway, new { Text = TestDesignLocalization.GenericError });
-            if (exception is not AiGatewayException gateway) return BadRequest(new { Text = TestDesignLocalization.CommitInvalid });
+                return StatusCode(StatusCodes.Status502BadGateway, new { Text = error });
+            if (exception is not AiGatewayException gateway) return BadRequest(new { Text = scenario == ReviewScenario ? error : TestDesignLocalization.CommitInvalid });
             if (gateway.Error?.RetryAfterSeconds > 0) Response.Headers["Retry-After"] = gateway.Error.RetryAfterSeconds.Value.ToString(CultureInfo.InvariantCulture);
             return StatusCode(gateway.Error?.Code switch
             {
@@ -192,7 +193,7 @@ public sealed partial class TestLibraryController(
                 AiErrorCode.ProviderConnection or AiErrorCode.Unavailable => StatusCodes.Status503ServiceUnavailable,
                 AiErrorCode.BusinessRule => StatusCodes.Status422UnprocessableEntity,
                 _ => StatusCodes.Status409Conflict,
-            }, new { Text = TestDesignLocalization.GenericError });
+            }, new { Text = error });
         }
     }
 
