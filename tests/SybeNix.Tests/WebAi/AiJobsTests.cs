@@ -246,6 +246,13 @@ public sealed class AiJobsTests(WebServerFixture server) : IDisposable
         string csv = await exported.Content.ReadAsStringAsync();
         Assert.Contains("19", csv);
         Assert.DoesNotContain("too-young", csv);
+        // A value outside its class fails the same checks as the model's answer and is refused.
+        var outside = await user.PostAsJsonAsync($"/project/test-library/case/test-design/{design.GetProperty("ExecutionId")}/export/Csv", new
+        {
+            TestCaseId = testCaseId,
+            DataSets = new[] { new { DataSetId = "lowest", ExpectedValidity = "valid", Values = new[] { new { VariableId = "age", ClassId = "adult", Value = "3" } } } }
+        });
+        Assert.Equal(HttpStatusCode.BadRequest, outside.StatusCode);
     }
 
     /// <summary>An OpenAI-compatible endpoint that answers every chat request with one recorded model answer.</summary>
