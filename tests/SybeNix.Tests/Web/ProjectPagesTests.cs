@@ -78,6 +78,31 @@ public sealed class ProjectPagesTests(WebServerFixture server)
     }
 
     [Fact]
+    public async Task ADirectoryImportSavedOnTheUsersPageIsReadBackFromAFreshLoad()
+    {
+        var (id, _) = await server.CreateUpgradedProjectAsync("Iota");
+        using HttpClient user = server.CreateClient();
+        await server.SignInProjectAdminAsync(user, id);
+        // The popup's fields as its edit action fills them for a new import, the schema of the directory type the user
+        // picks (the page's defaults, as its script applies them), then what the user types in.
+        var form = (await user.GetFromJsonAsync<JsonElement>("/project/users/ldap-import-configurations/edit?uniqueId="))
+            .GetProperty("configuration").Deserialize<Dictionary<string, JsonElement>>()!;
+        string page = await user.GetStringAsync("/project/users");
+        var defaults = JsonDocument.Parse(Regex.Match(page, "projectUserLdapDirectoryDefaults = (\\[.*?\\]);").Groups[1].Value).RootElement
+            .EnumerateArray().Single(type => type.GetProperty("DirectoryType").GetString() == "ApacheDirectoryServer10X");
+        foreach (var field in defaults.EnumerateObject())
+            form[field.Name] = field.Value;
+        form["Name"] = JsonSerializer.SerializeToElement("Head office");
+        form["LdapServer"] = JsonSerializer.SerializeToElement("ldap.example.test");
+        form["LdapBaseDN"] = JsonSerializer.SerializeToElement("dc=example,dc=test");
+        var saved = await user.PostAsJsonAsync("/project/users/ldap-import-configurations/save", form);
+        Assert.True((await saved.Content.ReadFromJsonAsync<JsonElement>()).GetProperty("success").GetBoolean());
+
+        Assert.Equal(["Head office ldap.example.test"],
+            server.WithProject(id, project => project.Settings.LdapImportConfigurations.Select(c => c.Name + " " + c.LdapServer).ToArray()));
+    }
+
+    [Fact]
     public async Task AProjectIsBackedUpAsAPortableArchiveAndRestoredIntoAnEmptyProject()
     {
         string source = await server.CreateExampleProjectAsync("Zeta");

@@ -31,6 +31,7 @@ namespace SybeNix.Runtime.Code.BusinessLogic.Projects.Settings
         private PersistentDynamicSettings _dynamicSettingsUser;
         private PersistentDynamicSettings _dynamicSettingsUserMachine;
         private ConfigurationFileSettings _configurationSettings;
+        private UserLdapImportConfigurationCollection _ldapImportConfigurations;
 
         public ProjectSettings(Project project)
         {
@@ -99,6 +100,13 @@ namespace SybeNix.Runtime.Code.BusinessLogic.Projects.Settings
 
         public void Store()
         {
+            // Written only when changed, as the other settings are: an instance that only read the collection leaves the
+            // row as it is (a project not loaded yet would write it unscoped, and a stale copy would undo another's save).
+            var ldapImportConfigurations = _ldapImportConfigurations?.Store();
+            if (_ldapImportConfigurations != null && ldapImportConfigurations != ConvertHelper.ToString(DynamicSettings[UserLdapRoleRuleService.ConfigurationKey], null))
+            {
+                DynamicSettings[UserLdapRoleRuleService.ConfigurationKey] = ldapImportConfigurations;
+            }
             _dynamicSettings?.Flush();
             _dynamicSettingsUser?.Flush();
             _dynamicSettingsUserMachine?.Flush();
@@ -793,7 +801,7 @@ namespace SybeNix.Runtime.Code.BusinessLogic.Projects.Settings
         }
 
         public UserLdapImportConfigurationCollection LdapImportConfigurations =>
-            new UserLdapImportConfigurationCollection(ConvertHelper.ToString(DynamicSettings[UserLdapRoleRuleService.ConfigurationKey], null));
+            _ldapImportConfigurations ??= new UserLdapImportConfigurationCollection(ConvertHelper.ToString(DynamicSettings[UserLdapRoleRuleService.ConfigurationKey], null));
 
         /// <summary>
         /// Takes over a configuration that another settings instance has just written to the database.
@@ -801,6 +809,7 @@ namespace SybeNix.Runtime.Code.BusinessLogic.Projects.Settings
         public void RefreshLdapRoleConfigurations(string saved)
         {
             DynamicSettings.RefreshPersistedValue(UserLdapRoleRuleService.ConfigurationKey, saved);
+            _ldapImportConfigurations = null;
         }
 
         /// <summary>
@@ -888,6 +897,7 @@ namespace SybeNix.Runtime.Code.BusinessLogic.Projects.Settings
             _dynamicSettingsUser = null;
             _dynamicSettingsUserMachine = null;
             _configurationSettings = null;
+            _ldapImportConfigurations = null;
         }
 
         private T getEnum<T>(string name, T fallBack) where T : struct
