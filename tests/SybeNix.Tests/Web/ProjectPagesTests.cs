@@ -80,7 +80,7 @@ public sealed class ProjectPagesTests(WebServerFixture server)
     [Fact]
     public async Task ADirectoryImportSavedOnTheUsersPageIsReadBackFromAFreshLoad()
     {
-        var (id, _) = await server.CreateUpgradedProjectAsync("Iota");
+        var (id, _) = await server.CreateUpgradedProjectAsync("Directory import");
         using HttpClient user = server.CreateClient();
         await server.SignInProjectAdminAsync(user, id);
         // The popup's fields as its edit action fills them for a new import, the schema of the directory type the user

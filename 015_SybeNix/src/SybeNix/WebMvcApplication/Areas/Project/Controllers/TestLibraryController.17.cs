@@ -520,6 +520,7 @@ public sealed partial class TestLibraryController : ProjectMvcBaseController
             {
                 ProjectUniqueId = project.UniqueID.ToString(),
                 ProjectName = project.Name,
+                ReferenceBaselinesEnabled = project.Settings.ReferenceBaselinesEnabled,
                 CanAddRootTestUnit = new TestLibraryCreateService().CanCreateTestUnit(project, user),
                 CanExportRootTestLibrary = new TestUnitRootUserActionsController(project, user).CanImportExport(),
             });
