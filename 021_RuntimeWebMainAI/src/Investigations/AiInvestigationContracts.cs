@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using RuntimeWebMain.AI.ProjectChat;
 using RuntimeWebMain.AI.ProjectKnowledge;
+using RuntimeWebMain.AI.QuestionPacks;
 
 namespace RuntimeWebMain.AI.Investigations
 {
@@ -35,7 +36,14 @@ namespace RuntimeWebMain.AI.Investigations
         AiInvestigationReport Report,
         Guid VersionId,
         DateTime CreatedUtc,
-        DateTime ModifiedUtc);
+        DateTime ModifiedUtc)
+    {
+        /// <summary>The job as a history row names it: its id, its question as title and intent, its start.</summary>
+        public Guid Id => JobId;
+        public string Title => Plan.Question;
+        public AiQuestionPackText Intent => new(Plan.Question, Plan.Question);
+        public DateTime RequestedAt => CreatedUtc;
+    }
 
     /// <summary>
     /// Evidence is the gathered input; the lists hold conclusions drawn from it.
@@ -46,5 +54,8 @@ namespace RuntimeWebMain.AI.Investigations
         IReadOnlyList<AiInvestigationDerivedMetric> DerivedMetrics,
         IReadOnlyList<string> Interpretations,
         IReadOnlyList<string> Hypotheses,
-        IReadOnlyList<string> NextChecks);
+        IReadOnlyList<string> NextChecks)
+    {
+        public AiQuestionPackText Title { get; } = new("Untersuchungsbericht", "Investigation report");
+    }
 }

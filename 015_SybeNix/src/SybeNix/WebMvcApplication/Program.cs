@@ -323,6 +323,7 @@ services.AddSingleton<IAiAnswerPassportBuilder, AiAnswerPassportBuilder>();
 services.AddSingleton<RuntimeWebMain.AI.AnswerChallenge.IAiAnswerChallengeAnalyzer, RuntimeWebMain.AI.AnswerChallenge.AiAnswerChallengeAnalyzer>();
 services.AddSingleton<AiAnswerChallengeExecutionService>();
 services.AddSingleton<AiAnswerChallengeEvidenceBuilder>();
+services.AddSingleton<ProjectAiRoutingService>();
 services.AddSingleton<AiInvestigationPlanFactory>();
 services.AddSingleton<AiInvestigationPlanValidator>();
 services.AddSingleton<AiInvestigationReportBuilder>();

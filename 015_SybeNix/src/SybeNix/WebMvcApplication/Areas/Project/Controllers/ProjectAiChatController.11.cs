@@ -26,6 +26,7 @@ using SybeNix.WebMvcApplication.Areas.Project.Code.BusinessLogic;
 using SybeNix.WebMvcApplication.Areas.Project.Code.BusinessLogic.PerformedTests;
 using SybeNix.WebMvcApplication.Areas.Project.Code.BusinessLogic.ProjectSettings;
 using SybeNix.WebMvcApplication.Code.AI.ProjectChat.Persistence;
+using SybeNix.WebMvcApplication.Code.AI.ProjectChat;
 using SybeNix.WebMvcApplication.Areas.Project.ViewModels.ProjectSettings;
 using SybeNix.WebMvcApplication.Localization;
 namespace SybeNix.WebMvcApplication.Areas.Project.Controllers;
@@ -156,14 +157,11 @@ public sealed partial class ProjectAiChatController : ProjectMvcBaseController
         };
     }
 
-    // A second version of the answer challenge, written for a chat service that this server does not
-    // have; ChallengeAnswer in ProjectAiChatController.Answers.cs builds (README, "Left out of the build").
-#if SYBENIX_LEFT_OUT
     // Challenges one displayed answer of a chat turn.
     [HttpPost("chats/{chatId:guid}/turns/{turnId:guid}/challenge")]
     [ValidateAntiForgeryToken]
     [Produces("application/json")]
-    public async Task<IActionResult> ChallengeAnswer(Guid chatId, Guid turnId, CancellationToken cancellationToken)
+    public async Task<IActionResult> ChallengeTurnAnswer(Guid chatId, Guid turnId, CancellationToken cancellationToken)
     {
         // An unreadable or empty body is rejected before any project or user lookup happens.
         var request = await ReadJsonAsync<AnswerChallengeRequest>(cancellationToken);
@@ -194,7 +192,6 @@ public sealed partial class ProjectAiChatController : ProjectMvcBaseController
             _ => StatusCode(StatusCodes.Status500InternalServerError)
         };
     }
-#endif
 
     // Returns whether a succeeded turn holds no protocol-check rich result
     // and can therefore be challenged.

@@ -180,10 +180,6 @@ public sealed partial class ProjectAiChatController : ProjectMvcBaseController
                 user.ID.ToString(CultureInfo.InvariantCulture),
                 cancellationToken),
             RecentInvestigations = ownedInvestigations
-                // Two versions of the history row: the first fills a row of another shape (titles,
-                // intents and URL templates of another investigation model); the second, which
-                // builds, fills ProjectAiInvestigationHistoryItem (README, "Left out of the build").
-#if SYBENIX_LEFT_OUT
                 .Select(job => new ProjectAiInvestigationHistoryItem
                 {
                     ExecutionId = job.Id,
@@ -201,10 +197,6 @@ public sealed partial class ProjectAiChatController : ProjectMvcBaseController
                     ResultUrlTemplate = this.CreateExecutionUrlTemplate("Result"),
                     CancelUrlTemplate = this.CreateExecutionUrlTemplate("Cancel")
                 })
-#else
-                .Select(job => new ProjectAiInvestigationHistoryItem(job.JobId, job.Plan.Question, job.Status, job.ModifiedUtc,
-                    Url.Action(nameof(Investigation), new { id = job.JobId }) ?? string.Empty))
-#endif
                 .ToArray(),
             QuestionPacks = questionPacks
                 .Select(pack => new ProjectAiQuestionPackCardViewModel(

@@ -2,6 +2,8 @@ using Microsoft.AspNetCore.Authorization;
 using RuntimeWebMain.AI.AnswerChallenge;
 using RuntimeWebMain.AI.AnswerPassport;
 using RuntimeWebMain.AI.ProjectChat;
+using RuntimeWebMain.Services;
+using SybeNix.WebMvcApplication.Areas.Project.Code.Services;
 using SybeNix.WebMvcApplication.Areas.Project.Code.BusinessLogic.ProjectSettings;
 using SybeNix.WebMvcApplication.Areas.Project.Code.BusinessLogic.Requirements;
 using SybeNix.WebMvcApplication.Code.AI.Actions;
@@ -108,5 +110,7 @@ namespace SybeNix.WebMvcApplication.Areas.Project.Controllers
         private AiApiRequestContextResolver _aiApiRequestContextResolver => _apiContextResolver;
         private AiApiRequestContextResolver _aiCaller => _apiContextResolver;
         private ProjectAiKnowledgeGuidelineEditorService _knowledgeGuidelineEditorService => _guidelineEditorService;
+        private ProjectAppManager SharedObjects => Am;
+        private IAppSettings SettingsSet => AppSettings;
     }
 }
