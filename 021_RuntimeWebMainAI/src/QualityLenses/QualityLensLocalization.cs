@@ -73,6 +73,9 @@ public static class QualityLensLocalization
     public static string StructuredQueryRequired =>
         Get("StructuredQueryRequired");
     public static string LensUnavailable => Get("LensUnavailable");
+    public static string InvalidRequest => Get("InvalidRequest");
+    public static string RequestConflict => Get("RequestConflict");
+    public static string PrepareFailed => Get("PrepareFailed");
     public static string VersionConflict => Get("VersionConflict");
     public static string ProjectVisibilityRequiresManager =>
         Get("ProjectVisibilityRequiresManager");

@@ -336,6 +336,7 @@ services.AddSingleton<ProjectGlossaryResolutionService>();
 services.AddSingleton<ProjectGlossaryEditorService>();
 services.AddSingleton<QualityLensSnapshotFactory>();
 services.AddSingleton<QualityLensExecutionService>();
+services.AddSingleton<AiQualityLensPreparationService>();
 services.AddSingleton<QualityFlightRecorderService>();
 services.AddSingleton<ProjectAiTestPlanningMaterializer>();
 services.AddSingleton<ProjectAiTestPlanningEditorService>();

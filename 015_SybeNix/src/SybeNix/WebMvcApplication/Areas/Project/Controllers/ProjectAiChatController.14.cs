@@ -2,6 +2,7 @@ using Microsoft.AspNetCore.Mvc;
 using RuntimeWebMain.AI;
 using RuntimeWebMain.AI.Capabilities;
 using RuntimeWebMain.AI.Investigations;
+using SybeNix.Runtime.Code.BusinessLogic.QualityLenses;
 using SybeNix.RuntimeClientServerShared.CommunicationModels.AI;
 using SybeNix.WebMvcApplication.Areas.Project.Code.Http;
 using SybeNix.WebMvcApplication.Areas.Project.ViewModels.ProjectAiChat;
@@ -10,6 +11,7 @@ using SybeNix.WebMvcApplication.Code.AI.Api;
 using SybeNix.WebMvcApplication.Code.AI.Access;
 using SybeNix.WebMvcApplication.Code.AI.Investigations;
 using SybeNix.WebMvcApplication.Code.AI.ProjectChat;
+using SybeNix.WebMvcApplication.Code.AI.QualityLenses;
 using SybeNix.WebMvcApplication.Areas.Project.Code.BusinessLogic.ProjectSettings;
 using SybeNix.WebMvcApplication.Areas.Project.Code.BusinessLogic.Permissions;
 using SybeNix.WebMvcApplication.Localization;
@@ -472,9 +474,6 @@ public sealed partial class ProjectAiChatController : ProjectMvcBaseController
         return context is null ? NotFound() : Ok(context);
     }
 
-    // Two versions of this body: the first prepares the lens through a preparation service keyed by a
-    // numeric source turn, which this server does not have; the second, which builds, hands on to
-    // CreateQualityLens in ProjectAiChatController.20.cs (README, "Left out of the build").
     [HttpPost("quality-lenses/prepare-from-turn")]
     [ValidateAntiForgeryToken]
     [Produces("application/json")]
@@ -482,7 +481,6 @@ public sealed partial class ProjectAiChatController : ProjectMvcBaseController
         [FromBody] ProjectQualityLensFromTurnRequest request,
         CancellationToken cancellationToken)
     {
-#if SYBENIX_LEFT_OUT
         // The pattern "is not > 0" rejects a null request, a null SourceTurnId, and zero or
         // negative ids in one test.
         if (request?.SourceTurnId is not > 0)
@@ -492,16 +490,6 @@ public sealed partial class ProjectAiChatController : ProjectMvcBaseController
                 error = ProjectQualityLensLocalization.InvalidRequest
             });
         }
-#else
-        // A null request, or one without its chat and turn ids, is rejected before any lookup.
-        if (request is null || request.ChatId == Guid.Empty || request.TurnId == Guid.Empty)
-        {
-            return BadRequest(new
-            {
-                error = RuntimeWebMain.AI.QualityLenses.QualityLensLocalization.SourceAnswerUnavailable
-            });
-        }
-#endif
 
         var (project, user, errorResult) = GetProjectAndUser();
         if (errorResult is not null)
@@ -523,7 +511,6 @@ public sealed partial class ProjectAiChatController : ProjectMvcBaseController
             return NotFound();
         }
 
-#if SYBENIX_LEFT_OUT
         var result = await _aiQualityLensPreparationService.PrepareFromTurnAsync(
             request.SourceTurnId,
             request.IdempotencyKey,
@@ -560,10 +547,5 @@ public sealed partial class ProjectAiChatController : ProjectMvcBaseController
                 StatusCodes.Status500InternalServerError,
                 new{ error = result.ErrorMessage ?? ProjectQualityLensLocalization.PrepareFailed })
         };
-#else
-        // The lens is prepared from the chat turn through the action service, as CreateQualityLens
-        // does (idempotency key, replay flag).
-        return await CreateQualityLens(request, cancellationToken);
-#endif
     }
 }

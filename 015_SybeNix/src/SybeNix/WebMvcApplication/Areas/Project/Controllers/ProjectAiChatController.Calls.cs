@@ -1,5 +1,7 @@
 using System.Text.Json;
+using Microsoft.AspNetCore.Mvc;
 using RuntimeWebMain.AI.Investigations;
+using SybeNix.RuntimeClientServerShared.CommunicationModels.AI;
 using SybeNix.WebMvcApplication.Code.AI.ProjectChat;
 using SybeNix.WebMvcApplication.Localization;
 
@@ -35,5 +37,21 @@ namespace SybeNix.WebMvcApplication.Areas.Project.Controllers
             AiInvestigationStatus.Failed => ProjectAiInvestigationLocalization.Failed,
             _ => status.ToString()
         };
+
+        /// <summary>The gateway's error answer, with the wait before a retry read through the given member.</summary>
+        private IActionResult MapGatewayError(AiErrorModel error, Func<AiErrorModel, int?> getRetryAfter)
+        {
+            error.RetryAfterSeconds = getRetryAfter(error);
+            return MapGatewayError(error);
+        }
+
+        /// <summary>
+        /// After a provider call for a project, the AI references held live for it are dropped. This server
+        /// holds none between requests (each request resolves its context references anew), so there is
+        /// nothing to drop.
+        /// </summary>
+        private static void InvalidateLiveProjectAiReferences(Guid projectId)
+        {
+        }
     }
 }

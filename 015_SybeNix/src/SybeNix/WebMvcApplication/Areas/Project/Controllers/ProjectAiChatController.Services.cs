@@ -14,6 +14,7 @@ using SybeNix.WebMvcApplication.Code.AI.Feedback;
 using SybeNix.WebMvcApplication.Code.AI.Investigations;
 using SybeNix.WebMvcApplication.Code.AI.ProjectChat;
 using SybeNix.WebMvcApplication.Code.AI.ProjectChat.Persistence;
+using SybeNix.WebMvcApplication.Code.AI.QualityLenses;
 using SybeNix.WebMvcApplication.Code.AI.QuestionPacks;
 using SybeNix.WebMvcApplication.Code.AI.Workbenches;
 
@@ -50,7 +51,8 @@ namespace SybeNix.WebMvcApplication.Areas.Project.Controllers
             ProjectAiKnowledgeGuidelineEditorService guidelineEditorService,
             RequirementWordExportService requirementWordExportService,
             RequirementWordExportTicketStore requirementWordExportTicketStore,
-            ProjectAiChatMemorySettingsService memorySettings)
+            ProjectAiChatMemorySettingsService memorySettings,
+            AiQualityLensPreparationService aiQualityLensPreparationService)
         {
             _authorizationService = authorizationService;
             _logger = logger;
@@ -77,7 +79,10 @@ namespace SybeNix.WebMvcApplication.Areas.Project.Controllers
             _requirementWordExportService = requirementWordExportService;
             _requirementWordExportTicketStore = requirementWordExportTicketStore;
             _memorySettings = memorySettings;
+            _aiQualityLensPreparationService = aiQualityLensPreparationService;
         }
+
+        private readonly AiQualityLensPreparationService _aiQualityLensPreparationService;
 
         private IAuthorizationService authorizationService => _authorizationService;
         private ILogger xog => _logger;

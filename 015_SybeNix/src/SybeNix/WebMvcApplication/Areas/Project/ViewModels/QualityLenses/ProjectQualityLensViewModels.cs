@@ -38,6 +38,8 @@ public sealed class ProjectQualityFlightCaptureRequest {
 public sealed class ProjectQualityLensFromTurnRequest {
     public Guid ChatId { get; init; }
     public Guid TurnId { get; init; }
+    /// <summary>The source turn by its number in the chat store (prepare-from-turn).</summary>
+    public int SourceTurnId { get; init; }
     public string Title { get; init; } = string.Empty;
     /// <summary>
     /// Visibility defaults to project-wide, so a request that omits it publishes the lens to the

@@ -26,6 +26,16 @@ public interface IProjectAiChatHistoryStore
         System.Threading.CancellationToken cancellationToken);
 
     /// <summary>
+    /// The turn stored under a number (its row in the store) in one of the user's chats of the
+    /// project; null when there is none there.
+    /// </summary>
+    System.Threading.Tasks.Task<ProjectAiChatTurn> FindTurnAsync(
+        long turnNumber,
+        string projectReference,
+        string userReference,
+        System.Threading.CancellationToken cancellationToken);
+
+    /// <summary>
     /// A null chatId starts a new conversation; the turn is keyed by executionId so the later
     /// complete or fail call can find it without the chat id.
     /// </summary>

@@ -94,6 +94,21 @@ WHERE t.[ExecutionId] = @ExecutionId
     return Task.FromResult(count > 0);
 }
 
+public Task<ProjectAiChatTurn?> FindTurnAsync(long turnNumber, string projectReference, string userReference, CancellationToken cancellationToken)
+{
+    cancellationToken.ThrowIfCancellationRequested(); ValidateScope(projectReference, userReference);
+    using var connection = _connectionFactory.CreateConnection();
+    // The number is the turn's row id; the chat must belong to the given project and user.
+    var row = connection.QuerySingleOrDefault<ProjectAiChatTurnRow>(@"SELECT t.*
+FROM [AiProjectChatTurns] t
+INNER JOIN [AiProjectChats] c ON c.[ChatId] = t.[ChatId]
+WHERE t.[rowid] = @TurnNumber
+  AND c.[ProjectReference] = @ProjectReference
+  AND c.[UserReference] = @UserReference", new { TurnNumber = turnNumber, ProjectReference = projectReference, UserReference = userReference });
+    try { return Task.FromResult(row is null ? null : ToTurn(row)); }
+    catch (CryptographicException exception) { AiHandledExceptionLogger.Log(_logger, exception, "The requested AI project-chat turn could not be decrypted."); return Task.FromResult<ProjectAiChatTurn?>(null); }
+}
+
 private ProjectAiChatHistoryItem ToHistoryItem(ProjectAiChatRow row) =>
     new(row.ChatId, Unprotect(row.ProtectedTitle), row.IsPinned, row.CreatedUtc, row.ModifiedUtc, row.TurnCount);
 
