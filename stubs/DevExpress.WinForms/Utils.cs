@@ -193,6 +193,12 @@ namespace DevExpress.Utils
 		internal ImageList List { get; } = new ImageList { ColorDepth = ColorDepth.Depth32Bit };
 	}
 
+	public static class ImageCollectionImagesExtensions
+	{
+		/// <summary>Adds a picture under a key, in the image-first order of the vendor's collection.</summary>
+		public static void Add(this ImageList.ImageCollection images, Image image, string key) => images.Add(key, image);
+	}
+
 	public class SvgImageCollection : Component, IEnumerable<Svg.SvgImage>
 	{
 		readonly Dictionary<string, Svg.SvgImage> images = new Dictionary<string, Svg.SvgImage>();

@@ -36,6 +36,9 @@ public class ZspFileOrDirectoryInfo
 
     public bool IsFile => !string.IsNullOrEmpty(FullName) && !IsDirectory;
 
+    /// <summary>Whether a file or a folder stands at the path.</summary>
+    public bool Exists => !string.IsNullOrEmpty(FullName) && (System.IO.File.Exists(FullName) || System.IO.Directory.Exists(FullName));
+
     public FileInfo File => IsFile ? new FileInfo(FullName) : null;
 
     public DirectoryInfo Directory => IsDirectory ? new DirectoryInfo(FullName) : null;

@@ -49,6 +49,18 @@ namespace SybeNix.Runtime.Code.ThreadPooling
 		{
 			if (Check(cancel)) ThrowCancel();
 		}
+
+		/// <summary>
+		/// Asks the work to stop: a cancel object of this library reports WantCancel from now on; others stay as they are.
+		/// </summary>
+		public static void Cancel(this IAsynchronousCancel cancel)
+		{
+			switch (cancel)
+			{
+				case AsynchronousCancelTimeOutWrapper timeOut: timeOut.Cancel(); break;
+				case AsynchronousCancelWrapper wrapper: wrapper.Cancel(); break;
+			}
+		}
 	}
 
 	public sealed class AsynchronousCancelTimeOutWrapper : IAsynchronousCancel
@@ -61,7 +73,11 @@ namespace SybeNix.Runtime.Code.ThreadPooling
 			_cd = DateTime.Now.Add(cd);
 		}
 
-		bool IAsynchronousCancel.WantCancel => DateTime.Now > _cd;
+		private volatile bool _cancelled;
+
+		bool IAsynchronousCancel.WantCancel => _cancelled || DateTime.Now > _cd;
+
+		public void Cancel() => _cancelled = true;
 
 		public static readonly TimeSpan Short = TimeSpan.FromSeconds(5);
 		public static readonly TimeSpan Normal = TimeSpan.FromSeconds(10);
@@ -78,7 +94,11 @@ namespace SybeNix.Runtime.Code.ThreadPooling
 		/// <summary>
 		/// A null delegate never requests a cancel.
 		/// </summary>
-		bool IAsynchronousCancel.WantCancel => _wantCancel != null && _wantCancel();
+		bool IAsynchronousCancel.WantCancel => _cancelled || _wantCancel != null && _wantCancel();
+
+		private volatile bool _cancelled;
+
+		public void Cancel() => _cancelled = true;
 
 		private WantCancelDelegate _wantCancel;
 	}

@@ -283,4 +283,14 @@ namespace SybeNix.Main.Clipboard
 		}
 		#endregion
 	}
+
+	/// <summary>Puts elements on the clipboard from the element itself, as the tree's menus do.</summary>
+	public static class SybeNixClipboardExtensions
+	{
+		/// <inheritdoc cref="SybeNixClipboard.PutOnClipboard(TestUnit,bool)"/>
+		public static void PutOnClipboard(this SybeNix.Runtime.Code.BusinessLogic.TestPlansAndRuns.TestPlans.TestPlan item, bool isCopy = true)
+		{
+			SybeNixClipboardBase.PutOnClipboard(item, isCopy);
+		}
+	}
 }

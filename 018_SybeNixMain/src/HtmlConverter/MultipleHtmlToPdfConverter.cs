@@ -1,5 +1,4 @@
 using System.Windows.Forms;
-using SybeNix.Dialogs;
 using SybeNix.RuntimeBase.Code.HtmlToPdf;
 using DevExpress.XtraReports.UI;
 using ZetaShortPaths;

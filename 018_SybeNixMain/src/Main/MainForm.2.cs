@@ -345,6 +345,7 @@ namespace SybeNix.Main.Main
                         // cancelled even if the worker finishes afterwards.
                         cancelled.SetValue(true);
                         cancel.Cancel();
+                        return finished;
                     },
                     Text = SybeNix.Main.Properties.Resources.SR_MainForm_closeProject_PleaseWaitWhileClosingProject
                 };

@@ -35,8 +35,6 @@ using SybeNix.Main.TestUnitsAndCases.TestVariants;
 using SybeNix.Main.UserManagement;
 using SybeNix.Main.WebAccess;
 using SybeNix.Main.WebAccess.BackendContracts;
-using SybeNix.RuntimeWindowsMain.Code.BusinessLogic.Base;
-using SybeNix.RuntimeWindowsMain.Code.BusinessLogic.Locking;
 using SybeNix.Runtime.Code;
 using SybeNix.Runtime.Code.App;
 using SybeNix.Runtime.Code.BusinessLogic.Base;

@@ -13,6 +13,8 @@ namespace SybeNix.Main.Properties
             resourceMan ??= new ResourceManager("SybeNix.Main.Properties.Resources", typeof(Resources).Assembly);
 
         internal static CultureInfo Culture { get; set; }
+        internal static string AboutCaption => ResourceManager.GetString("AboutCaption", Culture);
+        internal static string AboutVersion => ResourceManager.GetString("AboutVersion", Culture);
         internal static string ActivateUserManagement => ResourceManager.GetString("ActivateUserManagement", Culture);
         internal static string AddingIssue => ResourceManager.GetString("AddingIssue", Culture);
         internal static string AdvancedSettingsConverter_ConvertTo_Advanced_settings => ResourceManager.GetString("AdvancedSettingsConverter_ConvertTo_Advanced_settings", Culture);
@@ -59,6 +61,7 @@ namespace SybeNix.Main.Properties
         internal static string ButtonCreate => ResourceManager.GetString("ButtonCreate", Culture);
         internal static string ButtonStart => ResourceManager.GetString("ButtonStart", Culture);
         internal static string CallingExternalProgram => ResourceManager.GetString("CallingExternalProgram", Culture);
+        internal static string CannedExternalTools => ResourceManager.GetString("CannedExternalTools", Culture);
         internal static string CannotAddPresetBecauseInUse => ResourceManager.GetString("CannotAddPresetBecauseInUse", Culture);
         internal static string CannotRemoveVariant => ResourceManager.GetString("CannotRemoveVariant", Culture);
         internal static string CombinationNotAdded => ResourceManager.GetString("CombinationNotAdded", Culture);
@@ -385,10 +388,14 @@ namespace SybeNix.Main.Properties
         internal static string SuccessfullySentLogFiles => ResourceManager.GetString("SuccessfullySentLogFiles", Culture);
         internal static string SyncCommentsFromBugTrackerToTestRun => ResourceManager.GetString("SyncCommentsFromBugTrackerToTestRun", Culture);
         internal static string SynchronizationErrors => ResourceManager.GetString("SynchronizationErrors", Culture);
+        internal static string SyncStatusFromBugTracker => ResourceManager.GetString("SyncStatusFromBugTracker", Culture);
         internal static string TestCaseCreated => ResourceManager.GetString("TestCaseCreated", Culture);
         internal static string TestCaseExcelImporter_DefaultTestCaseTitle => ResourceManager.GetString("TestCaseExcelImporter_DefaultTestCaseTitle", Culture);
         internal static string TestCaseFound => ResourceManager.GetString("TestCaseFound", Culture);
         internal static string TestCaseImage => ResourceManager.GetString("TestCaseImage", Culture);
+        internal static string TestCaseSelectionCaption => ResourceManager.GetString("TestCaseSelectionCaption", Culture);
+        internal static string TestCaseSelectionList => ResourceManager.GetString("TestCaseSelectionList", Culture);
+        internal static string TestCaseSelectionTree => ResourceManager.GetString("TestCaseSelectionTree", Culture);
         internal static string TestCaseSkipped => ResourceManager.GetString("TestCaseSkipped", Culture);
         internal static string TestCasesCreated => ResourceManager.GetString("TestCasesCreated", Culture);
         internal static string TestCasesFound => ResourceManager.GetString("TestCasesFound", Culture);
@@ -414,6 +421,17 @@ namespace SybeNix.Main.Properties
         internal static string UserNameAlreadyTaken => ResourceManager.GetString("UserNameAlreadyTaken", Culture);
         internal static string UserSelectedMultiple => ResourceManager.GetString("UserSelectedMultiple", Culture);
         internal static string UserSelectedOne => ResourceManager.GetString("UserSelectedOne", Culture);
+        internal static string WebAccessInvitationAccess => ResourceManager.GetString("WebAccessInvitationAccess", Culture);
+        internal static string WebAccessInvitationBody => ResourceManager.GetString("WebAccessInvitationBody", Culture);
+        internal static string WebAccessInvitationBodyLabel => ResourceManager.GetString("WebAccessInvitationBodyLabel", Culture);
+        internal static string WebAccessInvitationCaption => ResourceManager.GetString("WebAccessInvitationCaption", Culture);
+        internal static string WebAccessInvitationNoAccess => ResourceManager.GetString("WebAccessInvitationNoAccess", Culture);
+        internal static string WebAccessInvitationNoReceivers => ResourceManager.GetString("WebAccessInvitationNoReceivers", Culture);
+        internal static string WebAccessInvitationNoText => ResourceManager.GetString("WebAccessInvitationNoText", Culture);
+        internal static string WebAccessInvitationReceivers => ResourceManager.GetString("WebAccessInvitationReceivers", Culture);
+        internal static string WebAccessInvitationSend => ResourceManager.GetString("WebAccessInvitationSend", Culture);
+        internal static string WebAccessInvitationSubject => ResourceManager.GetString("WebAccessInvitationSubject", Culture);
+        internal static string WebAccessInvitationSubjectLabel => ResourceManager.GetString("WebAccessInvitationSubjectLabel", Culture);
         internal static string WPF_Ctrl_Search_FindNullPromp => ResourceManager.GetString("WPF_Ctrl_Search_FindNullPromp", Culture);
         internal static string Warning => ResourceManager.GetString("Warning", Culture);
         internal static string Warnings => ResourceManager.GetString("Warnings", Culture);

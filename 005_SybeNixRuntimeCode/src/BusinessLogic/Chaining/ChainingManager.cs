@@ -81,6 +81,55 @@ public sealed class ChainingManager
 		return list.ToArray();
 	}
 
+	/// <summary>
+	/// Walks the element's chains in one direction: forward gives what was joined to a chain after the element (later
+	/// rows), backward what was joined before it; the element itself only with <paramref name="includeSourceElementItself"/>.
+	/// Each item comes once.
+	/// </summary>
+	public static IChainElement[] GetChainedItems(IChainElement chainElement, bool forward, bool includeSourceElementItself, bool onlyWithPath = true)
+	{
+		List<IChainElement> list = new List<IChainElement>();
+		string[] chainUniqueIDs = chainElement.ChainUniqueIDs;
+		if (chainUniqueIDs == null || chainUniqueIDs.Length == 0)
+		{
+			return list.ToArray();
+		}
+		var creator = (Ralvenor.VoyagerLibrary.Core.Data.Abstract.IAdoNetParameterCreator)chainElement.Project.DataQuerier;
+		var parameters = chainUniqueIDs.Select((id, index) => creator.CreateParameter("@Chain" + index, (object)id)).ToArray();
+		System.Data.DataTable dataTable = chainElement.Project.DataQuerier.ExecuteTable(
+			$"SELECT [ID], [ChainUniqueID], [ObjectID], [ObjectType] FROM [ChainElements] WHERE [ChainUniqueID] IN ({string.Join(",", parameters.Select(p => p.ParameterName))}) ORDER BY [ID]",
+			chainElement.Project.DataQuerier.CreateParameterCollection(parameters), new DataCacheInformation(new string[1] { "ChainElements" }));
+		if (dataTable == null)
+		{
+			return list.ToArray();
+		}
+		var rows = dataTable.Rows.Cast<System.Data.DataRow>().Select(row => (
+			ID: Ralvenor.VoyagerLibrary.Core.Data.DBHelper.ReadFieldInteger(row["ID"]),
+			Chain: Ralvenor.VoyagerLibrary.Core.Data.DBHelper.ReadFieldString(row["ChainUniqueID"]),
+			ObjectID: Ralvenor.VoyagerLibrary.Core.Data.DBHelper.ReadFieldInteger(row["ObjectID"]),
+			ObjectType: Ralvenor.VoyagerLibrary.Core.Data.DBHelper.ReadFieldString(row["ObjectType"]))).ToList();
+		bool isSource((int ID, string Chain, int ObjectID, string ObjectType) r) =>
+			r.ObjectID == chainElement.ChainItemID && string.Equals(r.ObjectType, chainElement.ChainItemTableName, StringComparison.OrdinalIgnoreCase);
+		var ownRowIDs = rows.Where(isSource).GroupBy(r => r.Chain, StringComparer.OrdinalIgnoreCase).ToDictionary(g => g.Key, g => g.Min(r => r.ID), StringComparer.OrdinalIgnoreCase);
+		var seen = new HashSet<(int, string)>();
+		foreach (var row in rows)
+		{
+			bool take = isSource(row)
+				? includeSourceElementItself
+				: ownRowIDs.TryGetValue(row.Chain, out int own) && (forward ? row.ID > own : row.ID < own);
+			if (!take || !seen.Add((row.ObjectID, row.ObjectType.ToLowerInvariant())))
+			{
+				continue;
+			}
+			IChainElement item = (IChainElement)(object)chainElement.Project.LoadDynamicDBObject(row.ObjectID, row.ObjectType, false);
+			if (item != null && (!onlyWithPath || !string.IsNullOrWhiteSpace(item.ChainItemVisualParentPath)))
+			{
+				list.Add(item);
+			}
+		}
+		return list.ToArray();
+	}
+
 	public static IChainElement[] GetChainedItems(IChainElement chainElement, string ofTableName, bool distinct = true, bool onlyWithPath = true)
 	{
 		List<IChainElement> list = new List<IChainElement>();

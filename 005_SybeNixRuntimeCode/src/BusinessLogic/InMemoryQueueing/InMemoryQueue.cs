@@ -23,10 +23,10 @@ public class InMemoryQueueItem
     /// <summary>
     /// Items built from a model leave Item null.
     /// </summary>
-    public InMemoryQueueItem(object model, string what)
+    public InMemoryQueueItem(object model, string purpose)
     {
         Model = model;
-        What = what;
+        What = purpose;
     }
     public InMemoryQueueItem(DBObjectBase item, string what)
     {

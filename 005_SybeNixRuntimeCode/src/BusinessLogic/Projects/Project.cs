@@ -1240,7 +1240,8 @@ namespace SybeNix.Runtime.Code.BusinessLogic.Projects
         /// </summary>
         /// <param name="cancel">An object allowing cancellation (optional).</param>
         /// <param name="thisIsThePrimaryProject">flag whether this project is the primary one of the current application. If so, shared resources are freed too.</param>
-        public void Close([CanBeNull] IAsynchronousCancel cancel, bool thisIsThePrimaryProject)
+        /// <returns>True when the cancel object asked to stop, so the waiting for pending work was cut short.</returns>
+        public bool Close([CanBeNull] IAsynchronousCancel cancel, bool thisIsThePrimaryProject)
         {
             // Captured before the flags are reset below. Closing, the settings store and Closed
             // happen only when the project was loaded on entry. Settings are stored while the
@@ -1317,6 +1318,7 @@ namespace SybeNix.Runtime.Code.BusinessLogic.Projects
             // VistaDB is closed for the whole process only when the primary project is closed.
             if (thisIsThePrimaryProject)
                 VistaDBHelper.CloseVistaDB(null);
+            return cancel != null && cancel.WantCancel;
         }
 
         /// <summary>

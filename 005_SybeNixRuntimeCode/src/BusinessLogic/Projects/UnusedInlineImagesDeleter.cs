@@ -34,7 +34,7 @@ namespace SybeNix.Runtime.Code.BusinessLogic.Projects
         /// Test-case images are processed before requirement-chapter images. Cancellation throws,
         /// so files already deleted stay deleted and the counts are lost.
         /// </summary>
-        public ResultInfo DeleteAllUnused(Cancelable cancelable)
+        public ResultInfo DeleteAllUnused(Cancelable cancelable = null)
         {
             ResultInfo result = new ResultInfo();
             deleteUnusedImagesTestCase(result, cancelable);

@@ -1,5 +1,4 @@
 using DevExpress.XtraEditors;
-using Ralvenor.Bugtracking.BugTrackerApi;
 using Ralvenor.VoyagerLibrary.Core.Common.IO;
 using SybeNix.Main.AppHost;
 using SybeNix.Main.Helper.Progress;

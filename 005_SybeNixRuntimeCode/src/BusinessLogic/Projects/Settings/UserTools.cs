@@ -1,3 +1,5 @@
+using SybeNix.RuntimeClientServerShared.ExternalTools;
+
 namespace SybeNix.Runtime.Code.BusinessLogic.Projects.Settings
 {
     /// <summary>
@@ -9,6 +11,15 @@ namespace SybeNix.Runtime.Code.BusinessLogic.Projects.Settings
         public string Title { get; set; }
 
         public string CommandLine { get; set; }
+
+        /// <summary>
+        /// Whether the local bridge runs the tool: its command line is a bridge configuration naming the action, as an
+        /// external tool's startup code is.
+        /// </summary>
+        public bool IsLocalBridgeTool =>
+            LocalBridgeExternalToolConfiguration.Parse(CommandLine).Status == LocalBridgeExternalToolParseStatus.Structured;
+
+        public string LocalBridgeActionId => LocalBridgeExternalToolConfiguration.Parse(CommandLine).Configuration?.ActionId;
     }
 
     /// <summary>

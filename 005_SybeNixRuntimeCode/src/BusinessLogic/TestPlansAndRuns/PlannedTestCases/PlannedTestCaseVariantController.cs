@@ -25,7 +25,7 @@ public static class PlannedTestCaseVariantController
    /// Falls back to the run's first planned variant after the last one, so stepping cycles through
    /// the run.
    /// </summary>
-   public static PlannedTestCaseVariant GetNextWithWrap(PlannedTestCaseVariant plannedTestCaseVariant, AdHocBusinessLogicCache adHocCache, TestRunContentFilter contentFilter)
+   public static PlannedTestCaseVariant GetNextWithWrap(PlannedTestCaseVariant plannedTestCaseVariant, AdHocBusinessLogicCache adHocCache = null, TestRunContentFilter contentFilter = default)
    {
       PlannedTestCaseVariant nextPlannedTestCaseVariant = GetNext(plannedTestCaseVariant, adHocCache, contentFilter);
       if (DBObjectBase.IsNullOrEmpty(nextPlannedTestCaseVariant))

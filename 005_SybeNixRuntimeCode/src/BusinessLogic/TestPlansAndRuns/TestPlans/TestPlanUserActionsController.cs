@@ -75,5 +75,13 @@ namespace SybeNix.Runtime.Code.BusinessLogic.TestPlansAndRuns.TestPlans
 		{
 			return UserManager.UserHasRole(User, UserRole.Administrator);
 		}
+
+		/// <summary>
+		/// Copying a plan as a new one is for administrators only, as for test containers.
+		/// </summary>
+		public bool CanCopyAsNewTestPlan(TestPlan testPlan)
+		{
+			return UserManager.UserHasRole(User, UserRole.Administrator);
+		}
 	}
 }

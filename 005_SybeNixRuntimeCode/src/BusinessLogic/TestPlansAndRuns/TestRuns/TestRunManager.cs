@@ -1832,7 +1832,7 @@ namespace SybeNix.Runtime.Code.BusinessLogic.TestPlansAndRuns.TestRuns
             return Math.Max(0, id);
         }
 
-        public static PlannedTestCaseVariant? GetFirstPlannedTestCaseVariant(TestRun? testRun, AdHocBusinessLogicCache? adHocCache, Common.TestRunContentFilter? contentFilter)
+        public static PlannedTestCaseVariant? GetFirstPlannedTestCaseVariant(TestRun? testRun, AdHocBusinessLogicCache? adHocCache = null, Common.TestRunContentFilter? contentFilter = null)
         {
             // Takes the first variant in the order returned by the deep-flat loader, with the
             // cumulation settings applied and the given content filter. Returns null when the run

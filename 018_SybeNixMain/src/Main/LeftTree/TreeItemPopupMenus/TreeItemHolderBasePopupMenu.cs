@@ -10,7 +10,6 @@ using ExtendedControlsLibrary.Specialized.MessageBox;
 using Ralvenor.VoyagerLibrary.Core.WinForms.Common;
 using SybeNix.AppVersion;
 using SybeNix.Main.AppHost;
-using SybeNix.Main.Controls.Helper;
 using SybeNix.Main.Helper.Progress;
 using SybeNix.Main.Main.LeftTree.TreeItemHoldersNew;
 using SybeNix.Main.Properties;

@@ -10,8 +10,6 @@ using SybeNix.Runtime.Code.BusinessLogic.Requirements.Models;
 using SybeNix.Runtime.Code.BusinessLogic.Requirements.TreeControllers;
 using SybeNix.Runtime.Code.BusinessLogic.UserManagement;
 using SybeNix.RuntimeWindowsMain.Code.UI;
-using SybeNix.RuntimeWindowsMain.Code.UI.Images;
-using SybeNix.RuntimeWindowsMain.Views.Models;
 
 namespace SybeNix.Main.Main.LeftTree.TreeItemHoldersNew.Requirements;
 using Project = SybeNix.Runtime.Code.BusinessLogic.Projects.Project;

@@ -2,7 +2,6 @@
 
 using DevExpress.XtraBars;
 
-using Ralvenor.VoyagerLibrary.Core.Common.Lib.AdditionalTypes;
 using VelbeLio;
 using SybeNix.Main.AppHost;
 using SybeNix.Main.Clipboard;
@@ -13,7 +12,6 @@ using SybeNix.Main.Main.LeftTree.TreeItemPopupMenus.TestPlansAndRuns;
 using SybeNix.Main.Main.LeftTree.TreeItemPopupMenus.TestUnitsAndCases;
 using SybeNix.Main.Reporting.TreeItemPopupMenusInformation;
 using SybeNix.Main.Reporting.TreeItemPopupMenusInformation.Requirements;
-using SybeNix.Runtime.Code.Base;
 using SybeNix.Runtime.Code.BusinessLogic.Requirements.ActionControllers;
 using SybeNix.Runtime.Code.BusinessLogic.Requirements.Models;
 using SybeNix.Runtime.Code.BusinessLogic.UserManagement;

@@ -35,14 +35,15 @@ namespace SybeNix.Main.Main.LeftTree.TreeItemPopupMenus.TestPlansAndRuns
 
         /// <summary>
         /// Pastes whatever test cases or test units are on the clipboard below the node the popup
-        /// menu belongs to.
+        /// menu belongs to. With <paramref name="cleanPropertiesOfTestUnits"/> the planned test units keep the library
+        /// units' titles clean, without the copy mark.
         /// </summary>
-        internal static void PasteTestCaseOrTestUnitToPlannedTestUnitOrTestRunOrTestPlan(TreeItemHolderBasePopupMenu cms, bool addCopyName)
+        internal static void PasteTestCaseOrTestUnitToPlannedTestUnitOrTestRunOrTestPlan(TreeItemHolderBasePopupMenu cms, bool addCopyName = false, bool cleanPropertiesOfTestUnits = false)
         {
             // Both pastes are attempted. Each one acts only if the clipboard holds its own
             // collection type, so at most the matching one has any effect.
             pasteTestCaseToPlannedTestUnit(cms);
-            PasteTestUnitToPlannedTestUnitOrTestRunOrTestPlan(cms, addCopyName);
+            PasteTestUnitToPlannedTestUnitOrTestRunOrTestPlan(cms, addCopyName && !cleanPropertiesOfTestUnits);
         }
 
         /// <summary>

@@ -1,6 +1,5 @@
 using System.Windows.Forms;
 using DevExpress.XtraBars;
-using SybeNix.Main.Code.Reporting.Configuration.ReportExecution;
 using SybeNix.Main.Reporting;
 using SybeNix.Main.Reporting.TreeItemPopupMenusInformation;
 using SybeNix.Main.Reporting.TreeItemPopupMenusInformation.TestPlansAndRuns;

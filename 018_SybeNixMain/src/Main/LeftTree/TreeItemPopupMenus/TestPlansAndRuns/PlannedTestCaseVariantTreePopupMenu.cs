@@ -1,5 +1,4 @@
 using DevExpress.XtraBars;
-using SybeNix.Main.Code.Reporting.Configuration.ReportExecution;
 using SybeNix.Main.Reporting;
 using SybeNix.Main.Reporting.TreeItemPopupMenusInformation;
 using SybeNix.Main.Reporting.TreeItemPopupMenusInformation.TestPlansAndRuns.PlannedTestCase;

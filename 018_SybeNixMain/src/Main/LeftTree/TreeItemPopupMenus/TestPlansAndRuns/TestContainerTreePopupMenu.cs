@@ -16,8 +16,6 @@ using SybeNix.Main.Clipboard;
 using SybeNix.Main.Helper.Base;
 using SybeNix.Main.Helper.ExtendedControl;
 using SybeNix.Main.Helper.ExtendedTree;
-using SybeNix.Main.Helper.ImagesAndIcons.ModernIcons;
-using SybeNix.Main.Helper.PopupMenu;
 using SybeNix.Main.Main.LeftTree.TreeItemHoldersNew;
 using SybeNix.Main.Main.LeftTree.TreeItemHoldersNew.TestPlansAndRuns;
 using SybeNix.Main.Properties;

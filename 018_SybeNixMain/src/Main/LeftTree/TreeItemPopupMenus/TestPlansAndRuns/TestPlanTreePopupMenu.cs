@@ -18,6 +18,7 @@ using SybeNix.Main.Reporting.TreeItemPopupMenusInformation.TestPlansAndRuns.Test
 using SybeNix.Main.TestPlansAndRuns.TestPlans;
 using SybeNix.Runtime.Code.BusinessLogic.TestPlansAndRuns.TestPlans;
 using TestRun = SybeNix.Runtime.Code.BusinessLogic.TestPlansAndRuns.TestRuns.TestRun;
+using ExtendedControl = SybeNix.Main.Helper.ExtendedControl;
 
 namespace SybeNix.Main.Main.LeftTree.TreeItemPopupMenus.TestPlansAndRuns
 {

@@ -33,6 +33,8 @@ using SybeNix.Runtime.Code.ThreadPooling;
 #nullable enable
 
 namespace SybeNix.Main.Main.LeftTree.TreeItemPopupMenus.TestUnitsAndCases;
+// The program's Clipboard namespace would hide the system clipboard here.
+using Clipboard = System.Windows.Forms.Clipboard;
 
 internal static class EditHelper
 {

@@ -6,7 +6,6 @@ using VelbeLio;
 using SybeNix.AppVersion;
 using SybeNix.Main.AppHost;
 using SybeNix.Main.Clipboard;
-using SybeNix.Main.GeneralHelpers.Users;
 using SybeNix.Main.Helper;
 using ExtendedControl = SybeNix.Main.Helper.ExtendedControl;
 using SybeNix.Main.Main.LeftTree.TreeItemHoldersNew;
