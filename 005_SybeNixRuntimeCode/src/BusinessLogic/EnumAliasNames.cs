@@ -46,6 +46,7 @@ public static class AttributeMaterializationNames
         public static AttributeMaterialization Materialize => AttributeMaterialization.Expand;
         public static AttributeMaterialization Basic => AttributeMaterialization.Leave;
         public static AttributeMaterialization ReferencesAndChilds => AttributeMaterialization.Expand;
+        public static AttributeMaterialization Model => AttributeMaterialization.Leave;
     }
 }
 
@@ -57,7 +58,6 @@ public static class AttributeStyleFieldTypeNames
         public static AttributeStyleFieldType List => AttributeStyleFieldType.DropDownList;
         public static AttributeStyleFieldType Double => AttributeStyleFieldType.Number;
         public static AttributeStyleFieldType Double3Digits => AttributeStyleFieldType.Number;
-        public static AttributeStyleFieldType Check => AttributeStyleFieldType.CheckBox;
     }
 }
 

@@ -86,7 +86,7 @@ namespace SybeNix.Main.CommandRouting
             var processed = false;
             // A command whose State is set is only offered to targets while the current project is
             // loaded; otherwise it reports disabled.
-            if (!command.State || MainHost.Current.CurrentProject.IsLoaded)
+            if (!(command.State is true) || MainHost.Current.CurrentProject.IsLoaded)
             {
                 CommandRoutingContext context = new ();
                 // The targets set processed through the ref parameter; the result is whatever

@@ -76,7 +76,9 @@ namespace BugTrackerApi.Common
         [System.ComponentModel.Browsable(false)]
         Linear = 19,
         [System.ComponentModel.Browsable(false)]
-        TestCollab = 20
+        TestCollab = 20,
+        [System.ComponentModel.Browsable(false)]
+        OpenProject = 21
     }
 
     /// <summary>

@@ -129,6 +129,7 @@ public class DataCacheManager : IDisposable
         IDataCacheManagerNotification[]? notificationsToCheck;
         using (var scope = _thisLock.EnterScope())
         {
+            _objects.Clear();
             var removedItems = _storage?.TotalItemsInCacheCount ?? 0;
             // An empty cache yields no listeners, so nothing is notified when nothing was removed.
             if (removedItems > 0)
@@ -287,6 +288,21 @@ public class DataCacheManager : IDisposable
             _notifications = null;
             _configuration = null;
         }
+    }
+
+    /// <summary>
+    /// Objects kept under a key of the caller's (such as a tracker's capabilities), whether or not the table cache is
+    /// configured; <see cref="InvalidateData()"/> drops them too.
+    /// </summary>
+    private readonly System.Collections.Concurrent.ConcurrentDictionary<string, object?> _objects = new();
+
+    /// <summary>The object kept under the key, or <paramref name="defaultValue"/>.</summary>
+    public object? GetData(string key, object? defaultValue) =>
+        _isActive && _objects.TryGetValue(key, out var value) ? value : defaultValue;
+
+    public void SetData(string key, object? data)
+    {
+        if (_isActive) _objects[key] = data;
     }
 
     /// <summary>

@@ -32,6 +32,7 @@ namespace SybeNix.Runtime.Code.BusinessLogic.Attributes
         [LocalizableDescription("SR_AttributeStyleFieldType_CheckBox", typeof(Resources))]
         CheckBox,
         [Browsable(false)] Bool = CheckBox,
+        [Browsable(false)] Check = CheckBox,
 
         [LocalizableDescription("SR_AttributeStyleFieldType_DropDownList", typeof(Resources))]
         DropDownList,
@@ -94,6 +95,23 @@ namespace SybeNix.Runtime.Code.BusinessLogic.Attributes
         /// A traffic-light value that the test library's promoted fields edit.
         /// </summary>
         [Browsable(false)]
-        Traffic
+        Traffic,
+        /// <summary>
+        /// Text fields of special content that the test case search lists as text.
+        /// </summary>
+        [Browsable(false)]
+        Email,
+        [Browsable(false)]
+        PasswordText,
+        [Browsable(false)]
+        PasswordHex,
+        [Browsable(false)]
+        PasswordBin,
+        [Browsable(false)]
+        NetworkPath,
+        [Browsable(false)]
+        SystemInfoString,
+        [Browsable(false)]
+        DataSize
     }
 }

@@ -100,6 +100,20 @@ public class InMemoryQueueManager(Project project) : DBObjectsManagerBase(projec
                 .Enqueue(item, allowDuplicates);
     }
 
+    /// <summary>
+    /// With <paramref name="waitingForGuiStillReactsBeforeEnqueing"/> a worker first waits while the GUI has not yet taken
+    /// up what it was given (more than <see cref="GuiBacklogLimit"/> items waiting), so that the GUI keeps reacting.
+    /// </summary>
+    public bool Enqueue(InMemoryQueueType type, InMemoryQueueItem item, bool waitingForGuiStillReactsBeforeEnqueing, bool allowDuplicates = false)
+    {
+        if (waitingForGuiStillReactsBeforeEnqueing)
+            while (GetQueue(type).Count > GuiBacklogLimit)
+                Thread.Sleep(20);
+        return Enqueue(type, item, allowDuplicates);
+    }
+
+    public const int GuiBacklogLimit = 50;
+
     public InMemoryQueueItem Dequeue(InMemoryQueueType inMemoryQueueType)
     {
         using (_thisLock.EnterScope())

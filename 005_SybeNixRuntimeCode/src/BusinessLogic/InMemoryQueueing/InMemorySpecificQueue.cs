@@ -10,6 +10,8 @@ public class InMemorySpecificQueue
 
     public void Clear() => _items.Clear();
 
+    public int Count => _items.Count;
+
     public bool Enqueue(InMemoryQueueItem item, bool allowDuplicates)
     {
         if (!allowDuplicates && _items.Any(i => ReferenceEquals(i.Item, item.Item) && Equals(i.Model, item.Model) && i.What == item.What && Equals(i.Tag, item.Tag)))

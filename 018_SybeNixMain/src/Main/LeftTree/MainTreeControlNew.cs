@@ -236,6 +236,11 @@ namespace SybeNix.Main.Main.LeftTree
 					var obj = (SybeNix.Runtime.Code.App.UriSchemaActionObjectInfo)item2.Tag;
 					this.HandleIpcObjectCall (obj);
 					}
+
+				// Apply the additional column data that pool threads aggregated for the tree's nodes.
+				var item3 = cp.InMemoryQueueManager.Dequeue (SybeNix.Runtime.Code.BusinessLogic.InMemoryQueueing.InMemoryQueueType.NodeLeftTree);
+				if (item3?.Model is TreeItemHoldersNew.AggregateAdditionalColumnDataModel columnData)
+					columnData.TestCaseTreeItemHolder?.UpdateNodeWithAdditionalColumnInfo (columnData);
 				}
 			}
 

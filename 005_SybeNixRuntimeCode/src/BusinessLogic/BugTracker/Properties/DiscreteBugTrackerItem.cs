@@ -32,6 +32,9 @@ namespace SybeNix.Runtime.Code.BusinessLogic.BugTracker.Properties
         #region BugTrackerItems
 
         BugTrackerItems,
+        // The names the desktop's bug-tracker lists ask under.
+        [System.ComponentModel.Browsable(false)] ListOfBugTrackerIssues = BugTrackerItems,
+        [System.ComponentModel.Browsable(false)] UndeleteAllBugTrackerItems = BugTrackerItems,
 
         #endregion
     }

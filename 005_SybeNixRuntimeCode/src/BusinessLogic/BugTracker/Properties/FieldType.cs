@@ -54,6 +54,7 @@ namespace SybeNix.Runtime.Code.BusinessLogic.BugTracker.Properties
         [System.ComponentModel.Browsable(false)] List = DropDownList,
         [System.ComponentModel.Browsable(false)] ChoiceUserDefinedString = DropDownList,
         [System.ComponentModel.Browsable(false)] ComboBox = DropDownList,
+        [System.ComponentModel.Browsable(false)] Type = DropDownList,
 
         #endregion
 
