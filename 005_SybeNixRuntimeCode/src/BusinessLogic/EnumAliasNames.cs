@@ -141,6 +141,7 @@ public static class ProjectLoadModeNames
         public static ProjectLoadMode CheckOnly => ProjectLoadMode.Quick;
         public static ProjectLoadMode EmptyIfNonExisting => ProjectLoadMode.Normal;
         public static ProjectLoadMode DoNotModifyBlankStationaryData => ProjectLoadMode.Quick;
+        public static ProjectLoadMode Headers => ProjectLoadMode.Quick;
     }
 }
 

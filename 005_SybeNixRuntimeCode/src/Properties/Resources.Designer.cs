@@ -36,6 +36,14 @@ namespace SybeNix.Runtime.Properties
         public static string ConfigureBugEnteringFieldInfoCollection_ToString_Configure_bug_entering_form => ResourceManager.GetString("ConfigureBugEnteringFieldInfoCollection_ToString_Configure_bug_entering_form", Culture);
         public static string ConversionErrors => ResourceManager.GetString("ConversionErrors", Culture);
         public static string ExcelExporterBase_export_Unexpected_data_source_type_ => ResourceManager.GetString("ExcelExporterBase_export_Unexpected_data_source_type_", Culture);
+        public static string ProgressExport_TestPlan => ResourceManager.GetString("ProgressExport_TestPlan", Culture);
+        public static string ProgressExport_TestRun => ResourceManager.GetString("ProgressExport_TestRun", Culture);
+        public static string ProgressExport_Total => ResourceManager.GetString("ProgressExport_Total", Culture);
+        public static string ProgressExport_Tested => ResourceManager.GetString("ProgressExport_Tested", Culture);
+        public static string ProgressExport_Open => ResourceManager.GetString("ProgressExport_Open", Culture);
+        public static string ProgressExport_Progress => ResourceManager.GetString("ProgressExport_Progress", Culture);
+        public static string ProgressExport_Success => ResourceManager.GetString("ProgressExport_Success", Culture);
+        public static string ProgressExport_Failure => ResourceManager.GetString("ProgressExport_Failure", Culture);
         public static string ExitCodeUnexpected => ResourceManager.GetString("ExitCodeUnexpected", Culture);
         public static string FileNotFound => ResourceManager.GetString("FileNotFound", Culture);
         public static string ForeignLibraryCopyNote => ResourceManager.GetString("ForeignLibraryCopyNote", Culture);

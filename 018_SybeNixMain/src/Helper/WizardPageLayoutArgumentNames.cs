@@ -30,4 +30,14 @@ namespace SybeNix.Main.Helper
                 WizardPageLayout.AddRow(table, control, fill: width);
         }
     }
+
+    /// <summary><c>fillRow</c>: the row takes the height left.</summary>
+    internal static class WizardPageLayoutFillRow
+    {
+        extension(WizardPageLayout)
+        {
+            public static void AddRow(TablePanel table, Control control, bool fillRow) =>
+                WizardPageLayout.AddRow(table, control, fill: fillRow);
+        }
+    }
 }

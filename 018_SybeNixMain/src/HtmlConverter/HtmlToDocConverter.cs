@@ -4,6 +4,9 @@ using ZetaShortPaths;
 
 namespace SybeNix.Main.HtmlConverter
 {
+    // The OpenXml package's DocumentFormat namespace would hide the rich-edit formats here.
+    using DocumentFormat = DevExpress.XtraRichEdit.DocumentFormat;
+
     /// <summary>
     /// Loads HTML from either a local file or a downloaded URL and saves it as an OpenXml Word
     /// document.

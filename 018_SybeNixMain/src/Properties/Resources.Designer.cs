@@ -27,6 +27,10 @@ namespace SybeNix.Main.Properties
         internal static string AppliedNPresetsSkippedN => ResourceManager.GetString("AppliedNPresetsSkippedN", Culture);
         internal static string ApplyPreset => ResourceManager.GetString("ApplyPreset", Culture);
         internal static string ApplyingPreset => ResourceManager.GetString("ApplyingPreset", Culture);
+        internal static string ArchiveCaption => ResourceManager.GetString("ArchiveCaption", Culture);
+        internal static string ArchiveDefaultName => ResourceManager.GetString("ArchiveDefaultName", Culture);
+        internal static string ArchiveIntoExisting => ResourceManager.GetString("ArchiveIntoExisting", Culture);
+        internal static string ArchiveIntoNew => ResourceManager.GetString("ArchiveIntoNew", Culture);
         internal static string AskActivateUserManagement => ResourceManager.GetString("AskActivateUserManagement", Culture);
         internal static string AttachmentCount => ResourceManager.GetString("AttachmentCount", Culture);
         internal static string AttributeIdentityField => ResourceManager.GetString("AttributeIdentityField", Culture);
@@ -92,6 +96,11 @@ namespace SybeNix.Main.Properties
         internal static string ExcelDocumentNotFound => ResourceManager.GetString("ExcelDocumentNotFound", Culture);
         internal static string ExcelImportConfigFiles => ResourceManager.GetString("ExcelImportConfigFiles", Culture);
         internal static string ExitNow => ResourceManager.GetString("ExitNow", Culture);
+        internal static string ExportProjectAttachments => ResourceManager.GetString("ExportProjectAttachments", Culture);
+        internal static string ExportProjectCompressing => ResourceManager.GetString("ExportProjectCompressing", Culture);
+        internal static string ExportProjectCopying => ResourceManager.GetString("ExportProjectCopying", Culture);
+        internal static string ExportProjectSubject => ResourceManager.GetString("ExportProjectSubject", Culture);
+        internal static string ExportProjectUploading => ResourceManager.GetString("ExportProjectUploading", Culture);
         internal static string FilesMovedToRecycleBin => ResourceManager.GetString("FilesMovedToRecycleBin", Culture);
         internal static string FillingPleaseWait => ResourceManager.GetString("FillingPleaseWait", Culture);
         internal static string FilterHasNoMatches => ResourceManager.GetString("FilterHasNoMatches", Culture);
@@ -187,6 +196,8 @@ namespace SybeNix.Main.Properties
         internal static string ProfilingHdd => ResourceManager.GetString("ProfilingHdd", Culture);
         internal static string ReadStructure => ResourceManager.GetString("ReadStructure", Culture);
         internal static string Refresh => ResourceManager.GetString("Refresh", Culture);
+        internal static string ReportItemsEMailAddress => ResourceManager.GetString("ReportItemsEMailAddress", Culture);
+        internal static string ReportItemsSending => ResourceManager.GetString("ReportItemsSending", Culture);
         internal static string RequirementsExportFileName => ResourceManager.GetString("RequirementsExportFileName", Culture);
         internal static string RestartNow => ResourceManager.GetString("RestartNow", Culture);
         internal static string RetrievingData => ResourceManager.GetString("RetrievingData", Culture);

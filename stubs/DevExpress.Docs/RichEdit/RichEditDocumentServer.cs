@@ -36,6 +36,7 @@ namespace DevExpress.XtraRichEdit
 
 		public void LoadDocument(string fileName) => LoadDocument(fileName, FormatOf(fileName));
 		public void LoadDocument(string fileName, DocumentFormat format) => Load(File.ReadAllBytes(fileName), format);
+		public void LoadDocument(Stream stream, DocumentFormat format) => Load(ReadAll(stream), format);
 
 		public Task<bool> LoadDocumentAsync(Stream stream, DocumentFormat format, CancellationToken cancellationToken)
 		{

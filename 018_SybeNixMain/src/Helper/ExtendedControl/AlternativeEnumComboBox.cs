@@ -81,7 +81,7 @@ public class AlternativeEnumComboBox : MyComboBoxEdit
 
     #region Initialization
 
-    public void Initialize(Type enumType, string? emptyItemText)
+    public void Initialize(Type enumType, string? emptyItemText = null)
     {
         if (!enumType.IsEnum)
             throw new ArgumentException(Resources.SR_EnumComboBox_Initialize_TMustBeAnEnum);

@@ -116,7 +116,7 @@ namespace SybeNix.Main.Helper.MultiLineEditors
 			getEditor().SetRawText(text, externalImagesFolderPath, externalImagesFolderUrl, useImagesFolderPathPlaceHolder, canDeleteOldImages);
 		}
 
-		public void Initialize(Runtime.Code.BusinessLogic.Projects.HtmlEditorTextModules.TextModuleCategory? category)
+		public void Initialize(Runtime.Code.BusinessLogic.Projects.HtmlEditorTextModules.TextModuleCategory? category = null)
 		{
 			getEditor().Initialize(category);
 		}

@@ -46,6 +46,14 @@ namespace SybeNix.Main.Helper.Progress
 			OwningForm?.DisableCancelButton();
 		}
 
+		/// <summary>A cancel token that reports a cancel once the user pressed the progress window's cancel button.</summary>
+		public Ralvenor.VoyagerLibrary.Core.Common.IO.Cancelable GetCancelable()
+		{
+			return new Ralvenor.VoyagerLibrary.Core.Common.IO.Cancelable(_ => CancellationPending
+				? Ralvenor.VoyagerLibrary.Core.Common.IO.CancelMode.UserAborts
+				: Ralvenor.VoyagerLibrary.Core.Common.IO.CancelMode.None);
+		}
+
 		protected override void OnRunWorkerCompleted(RunWorkerCompletedEventArgs e)
 		{
 			// Read into a local once, so the null and disposed check and the UI call use the same

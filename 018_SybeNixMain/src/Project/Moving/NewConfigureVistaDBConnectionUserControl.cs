@@ -20,6 +20,8 @@ using SybeNix.Main.AppHost;
 using SybeNix.Main.Helper.Base;
 
 namespace SybeNix.Main.Project.Moving;
+// The program's Project namespace would hide the project class here.
+using Project = SybeNix.Runtime.Code.BusinessLogic.Projects.Project;
 
 public class NewConfigureVistaDBConnectionUserControl : ExtendedUserControlBase, IMoveConfigurationControl
 {

@@ -37,6 +37,9 @@ using ZetaShortPaths;
 
 namespace SybeNix.Main.Project.Moving
 {
+    // The program's Main namespace would hide the program's root namespace here.
+    using Main = global::SybeNix.Main;
+
     public class NewMoveProjectFromToSqlServerWizardForm : ExtendedFormBase
     {
         /// <summary>
