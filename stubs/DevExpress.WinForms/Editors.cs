@@ -1218,6 +1218,8 @@ namespace DevExpress.XtraEditors.Controls
 		public bool Contains(object item) => items.Contains(item);
 		public int IndexOf(object item) => items.IndexOf(item);
 		public object GetItem(int index) => items[index];
+		/// <summary>The item whose value equals <paramref name="value"/> (as an image combo box finds its item), or null.</summary>
+		public object GetItem(object value) => items.OfType<ComboBoxItem>().FirstOrDefault(item => Equals(item.Value, value));
 		public bool IsReadOnly => false;
 		public bool IsFixedSize => false;
 		public bool IsSynchronized => false;

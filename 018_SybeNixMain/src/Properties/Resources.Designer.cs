@@ -198,6 +198,11 @@ namespace SybeNix.Main.Properties
         internal static string Refresh => ResourceManager.GetString("Refresh", Culture);
         internal static string ReportItemsEMailAddress => ResourceManager.GetString("ReportItemsEMailAddress", Culture);
         internal static string ReportItemsSending => ResourceManager.GetString("ReportItemsSending", Culture);
+        internal static string ReportSettingsChooseLogo => ResourceManager.GetString("ReportSettingsChooseLogo", Culture);
+        internal static string ReportSettingsFooterName => ResourceManager.GetString("ReportSettingsFooterName", Culture);
+        internal static string ReportSettingsLogo => ResourceManager.GetString("ReportSettingsLogo", Culture);
+        internal static string ReportSettingsLogoFilter => ResourceManager.GetString("ReportSettingsLogoFilter", Culture);
+        internal static string ReportSettingsRemoveLogo => ResourceManager.GetString("ReportSettingsRemoveLogo", Culture);
         internal static string RequirementsExportFileName => ResourceManager.GetString("RequirementsExportFileName", Culture);
         internal static string RestartNow => ResourceManager.GetString("RestartNow", Culture);
         internal static string RetrievingData => ResourceManager.GetString("RetrievingData", Culture);
@@ -244,6 +249,7 @@ namespace SybeNix.Main.Properties
         internal static string SR_Finish => ResourceManager.GetString("SR_Finish", Culture);
         internal static string SR_FirstStartPerformer_Perform_InitializingPleaseWait => ResourceManager.GetString("SR_FirstStartPerformer_Perform_InitializingPleaseWait", Culture);
         internal static string SR_GlobalProjectSettingsForm_buttonClearChangeLog_Click_Confirm => ResourceManager.GetString("SR_GlobalProjectSettingsForm_buttonClearChangeLog_Click_Confirm", Culture);
+        internal static string SR_GlobalProjectSettingsForm_buttonShowChangeLog_Click_Collecting => ResourceManager.GetString("SR_GlobalProjectSettingsForm_buttonShowChangeLog_Click_Collecting", Culture);
         internal static string SR_GlobalProjectSettingsForm_reallyChangeVariantsValue => ResourceManager.GetString("SR_GlobalProjectSettingsForm_reallyChangeVariantsValue", Culture);
         internal static string SR_GlobalProjectSettingsForm_updateChangeLogCount => ResourceManager.GetString("SR_GlobalProjectSettingsForm_updateChangeLogCount", Culture);
         internal static string SR_ImagePreviewUserControl_DisplayFile_ImageFileNotFound => ResourceManager.GetString("SR_ImagePreviewUserControl_DisplayFile_ImageFileNotFound", Culture);
@@ -417,6 +423,13 @@ namespace SybeNix.Main.Properties
         internal static string TestRunNotEmpty => ResourceManager.GetString("TestRunNotEmpty", Culture);
         internal static string TestRunTreeContextMenuStrip_continueToolStripMenuItem_Click_No_test_case_to_test_can_be_determined_ => ResourceManager.GetString("TestRunTreeContextMenuStrip_continueToolStripMenuItem_Click_No_test_case_to_test_can_be_determined_", Culture);
         internal static string TextModules => ResourceManager.GetString("TextModules", Culture);
+        internal static string TextModulesCategory => ResourceManager.GetString("TextModulesCategory", Culture);
+        internal static string TextModulesConfirmDelete => ResourceManager.GetString("TextModulesConfirmDelete", Culture);
+        internal static string TextModulesDelete => ResourceManager.GetString("TextModulesDelete", Culture);
+        internal static string TextModulesEdit => ResourceManager.GetString("TextModulesEdit", Culture);
+        internal static string TextModulesName => ResourceManager.GetString("TextModulesName", Culture);
+        internal static string TextModulesNew => ResourceManager.GetString("TextModulesNew", Culture);
+        internal static string TextModulesText => ResourceManager.GetString("TextModulesText", Culture);
         internal static string TooManyUsers => ResourceManager.GetString("TooManyUsers", Culture);
         internal static string TreeElementNotLocateable => ResourceManager.GetString("TreeElementNotLocateable", Culture);
         internal static string TreeElementNotLocateableHidden => ResourceManager.GetString("TreeElementNotLocateableHidden", Culture);

@@ -16,7 +16,7 @@ namespace SybeNix.Main.Helper.Layout;
 internal static class DialogTableLayout
 {
     // Keeps the designer size as an unscaled floor and applies DPI after handle creation.
-    internal static void KeepLogicalButtonMinimum(SimpleButton button, Size logicalMinimum)
+    internal static void KeepLogicalButtonMinimum(this SimpleButton button, Size logicalMinimum)
     {
         void Update()
         {

@@ -27,6 +27,10 @@ using SybeNix.Runtime.Code.BusinessLogic.Projects;
 using SybeNix.Runtime.Code.BusinessLogic.Projects.Settings;
 
 namespace SybeNix.Main.Project.Settings;
+// The program's own Main and Project namespaces would hide the root namespace and the project class here.
+using Main = global::SybeNix.Main;
+using Project = SybeNix.Runtime.Code.BusinessLogic.Projects.Project;
+using Timer = System.Windows.Forms.Timer;
 
 /// <summary>
 /// Base class for the dialog with the global settings
