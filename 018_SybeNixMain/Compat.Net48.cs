@@ -88,6 +88,25 @@ namespace SybeNix.Main
 
         public static string[] Split(this string s, char separator, int count) => s.Split(new[] { separator }, count);
 
+        extension(StringSplitOptions)
+        {
+            // net48's own Split rejects the flag: a value of another type, so that the Split below takes it.
+            public static TrimmingSplitOptions TrimEntries => new(StringSplitOptions.None);
+        }
+
+        /// <summary>Split with TrimEntries: each entry trimmed, then, with RemoveEmptyEntries, the empty ones dropped.</summary>
+        public static string[] Split(this string s, char[] separator, TrimmingSplitOptions options) =>
+            Trimmed(s.Split(separator, StringSplitOptions.None), options);
+
+        public static string[] Split(this string s, string[] separator, TrimmingSplitOptions options) =>
+            Trimmed(s.Split(separator, StringSplitOptions.None), options);
+
+        private static string[] Trimmed(string[] parts, TrimmingSplitOptions options)
+        {
+            var trimmed = parts.Select(part => part.Trim());
+            return (options.Options & StringSplitOptions.RemoveEmptyEntries) != 0 ? trimmed.Where(part => part.Length > 0).ToArray() : trimmed.ToArray();
+        }
+
         public static void AddOrUpdate<TKey, TValue>(this ConditionalWeakTable<TKey, TValue> table, TKey key, TValue value)
             where TKey : class where TValue : class
         {
@@ -195,6 +214,16 @@ namespace SybeNix.Main
         {
             public DpiChangeEvent<DpiChangedEventHandler> DpiChanged { get => DpiChangeEvent<DpiChangedEventHandler>.Instance; set { } }
         }
+    }
+
+    /// <summary>StringSplitOptions.TrimEntries of newer .NET, with the other options it is combined with.</summary>
+    internal readonly struct TrimmingSplitOptions(StringSplitOptions options)
+    {
+        public StringSplitOptions Options => options;
+
+        public static TrimmingSplitOptions operator |(TrimmingSplitOptions left, StringSplitOptions right) => new(left.Options | right);
+
+        public static TrimmingSplitOptions operator |(StringSplitOptions left, TrimmingSplitOptions right) => new(left | right.Options);
     }
 
     /// <summary>ProcessStartInfo.ArgumentList of newer .NET: quotes an argument the way the command line is split again.</summary>

@@ -54,14 +54,8 @@ namespace SybeNix.Main.TestUnitsAndCases.TestVariants
         {
             get
             {
-#if NETFRAMEWORK
-                // .NET Framework has no TrimEntries: the entries are trimmed here, then the empty ones dropped.
-                return valuesTextBox.Text.Split(new [] { '\r', '\n' }, StringSplitOptions.RemoveEmptyEntries)
-                    .Select(value => value.Trim()).Where(value => value.Length > 0).ToArray();
-#else
                 return valuesTextBox.Text.Split(new [] { '\r', '\n' }, 
                     StringSplitOptions.TrimEntries | StringSplitOptions.RemoveEmptyEntries);
-#endif
             }
         }
 

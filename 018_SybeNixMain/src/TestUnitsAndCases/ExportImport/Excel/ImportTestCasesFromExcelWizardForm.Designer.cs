@@ -582,6 +582,115 @@ namespace SybeNix.Main.TestUnitsAndCases.ExportImport.Excel
             InitializeComponentPart3();
             InitializeComponentPart4();
         }
+
+        private System.ComponentModel.IContainer components = null;
+
+        protected override void Dispose(bool disposing)
+        {
+            if (disposing) components?.Dispose();
+            base.Dispose(disposing);
+        }
+
+        private ExtendedControlsLibrary.Skinning.CustomPanel.MyPanelControl panelControl1;
+        private ExtendedControlsLibrary.Skinning.CustomWizard.NoHeaderWizardControl wizardControl;
+        private DevExpress.XtraWizard.WelcomeWizardPage sourceSelectWizardPage;
+        private ExtendedControlsLibrary.Skinning.CustomButton.MySimpleButton buttonExpandCollapseImportSettings;
+        private ExtendedControlsLibrary.Skinning.CustomButton.MySimpleButton buttonNoImportSettings;
+        private ExtendedControlsLibrary.Skinning.CustomButton.MySimpleButton buttonBrowseImportSettings;
+        private ExtendedControlsLibrary.Skinning.CustomMemoEdit.MyMemoEdit importSettingsFileTextEdit;
+        private ExtendedControlsLibrary.Skinning.CustomButton.MySimpleButton buttonBrowseForFile;
+        private ExtendedControlsLibrary.Skinning.CustomMemoEdit.MyMemoEdit sourceFilePathTextBox;
+        private ExtendedControlsLibrary.Skinning.CustomLabelEdit.MyLabelControl myLabelControl9;
+        private ExtendedControlsLibrary.Skinning.CustomLabelEdit.MyLabelControl labelControl14;
+        private DevExpress.XtraWizard.CompletionWizardPage successWizardPage;
+        private System.Windows.Forms.PictureBox pictureBox2;
+        private ExtendedControlsLibrary.Skinning.CustomLabelEdit.MyLabelControl labelSuccessCount;
+        private DevExpress.XtraWizard.WizardPage processingWizardPage;
+        private DevExpress.XtraEditors.MarqueeProgressBarControl progressBarMarquee;
+        private ExtendedControlsLibrary.Skinning.CustomLabelEdit.MyLabelControl statusLabel;
+        private DevExpress.XtraWizard.WizardPage errorOccurredWizardPage;
+        private ExtendedControlsLibrary.Skinning.CustomDropDownButton.MyDropDownButton optionsButton;
+        private DevExpress.XtraBars.PopupMenu optionsPopupMenu;
+        private DevExpress.XtraBars.BarButtonItem detailedErrorsButton;
+        private DevExpress.XtraBars.BarButtonItem underylingExceptionButton;
+        private DevExpress.XtraBars.BarManager barManager;
+        private DevExpress.XtraBars.BarDockControl barDockControl1;
+        private DevExpress.XtraBars.BarDockControl barDockControl2;
+        private DevExpress.XtraBars.BarDockControl barDockControl3;
+        private DevExpress.XtraBars.BarDockControl barDockControl4;
+        private ExtendedControlsLibrary.Skinning.CustomMemoEdit.MyMemoEdit errorTextMemoEdit;
+        private DevExpress.XtraBars.BarDockControl barDockControlLeft;
+        private DevExpress.XtraBars.BarDockControl barDockControlRight;
+        private DevExpress.XtraBars.BarDockControl barDockControlBottom;
+        private DevExpress.XtraBars.BarDockControl barDockControlTop;
+        private DevExpress.XtraWizard.WizardPage fieldAssociationsWizardPage;
+        private System.Windows.Forms.TableLayoutPanel tableLayoutPanel1;
+        private System.Windows.Forms.TableLayoutPanel tableLayoutPanel2;
+        private ExtendedControlsLibrary.Skinning.CustomGroup.MyGroupControl groupControl1;
+        private SybeNix.Main.Helper.ExtendedTree.ExtendedTreeListControl associationsTreeView;
+        private DevExpress.XtraTreeList.Columns.TreeListColumn treeListColumnSource;
+        private DevExpress.XtraTreeList.Columns.TreeListColumn treeListColumnDestination;
+        private ExtendedControlsLibrary.Skinning.CustomGroup.MyGroupControl groupControl2;
+        private ExtendedControlsLibrary.Skinning.CustomPanel.MyPanelControl associationOptionsPanel;
+        private ExtendedControlsLibrary.Skinning.CustomCheckEdit.MyCheckEdit htmlEncodeTextCheckBox;
+        private ExtendedControlsLibrary.Skinning.CustomCheckEdit.MyCheckEdit associationsFormatHtmlMultiLineCheckBox;
+        private ExtendedControlsLibrary.Skinning.CustomCheckEdit.MyCheckEdit detectUrlsCheckBox;
+        private ExtendedControlsLibrary.Skinning.CustomCheckEdit.MyCheckEdit associationsTrimWhiteSpacesCheckBox;
+        private System.Windows.Forms.TableLayoutPanel tableLayoutPanel3;
+        private ExtendedControlsLibrary.Skinning.CustomTabControl.MyXtraTabControl sourceTabControl;
+        private ExtendedControlsLibrary.Skinning.CustomTabControl.MyXtraTabPage sourceFieldsTabPage;
+        private SybeNix.Main.Helper.ExtendedTree.ExtendedTreeListControl sourceFieldsTreeView;
+        private DevExpress.XtraTreeList.Columns.TreeListColumn treeListColumn5;
+        private ExtendedControlsLibrary.Skinning.CustomTabControl.MyXtraTabPage sourceMacrosTabPage;
+        private SybeNix.Main.Helper.ExtendedTree.ExtendedTreeListControl sourceMacrosTreeView;
+        private DevExpress.XtraTreeList.Columns.TreeListColumn treeListColumn6;
+        private ExtendedControlsLibrary.Skinning.CustomTabControl.MyXtraTabPage sourceTextTabPage;
+        private ExtendedControlsLibrary.Skinning.CustomMemoEdit.MyMemoEdit sourceTextTextEdit;
+        private ExtendedControlsLibrary.Skinning.CustomTabControl.MyXtraTabControl destinationTabControl;
+        private ExtendedControlsLibrary.Skinning.CustomTabControl.MyXtraTabPage destinationFieldsTabPage;
+        private SybeNix.Main.Helper.ExtendedTree.ExtendedTreeListControl destinationFieldsTreeView;
+        private DevExpress.XtraTreeList.Columns.TreeListColumn treeListColumn4;
+        private ExtendedControlsLibrary.Skinning.CustomTabControl.MyXtraTabPage destinationQuickRowsTabPage;
+        private ExtendedControlsLibrary.Skinning.CustomComboBoxEdit.MyComboBoxEdit quickGroupFieldComboBox;
+        private ExtendedControlsLibrary.Skinning.CustomLabelEdit.MyLabelControl myLabelControl8;
+        private SybeNix.Main.Helper.ExtendedTree.ExtendedTreeListControl quickStyleFieldTreeListControl;
+        private DevExpress.XtraTreeList.Columns.TreeListColumn treeListColumn1;
+        private ExtendedControlsLibrary.Skinning.CustomTabControl.MyXtraTabPage destinationAttributesTabPage;
+        private ExtendedControlsLibrary.Skinning.CustomComboBoxEdit.MyComboBoxEdit attributeTypeComboBox;
+        private ExtendedControlsLibrary.Skinning.CustomComboBoxEdit.MyComboBoxEdit attributeNameComboBox;
+        private ExtendedControlsLibrary.Skinning.CustomLabelEdit.MyLabelControl labelControl12;
+        private ExtendedControlsLibrary.Skinning.CustomLabelEdit.MyLabelControl labelControl11;
+        private ExtendedControlsLibrary.Skinning.CustomPanel.MyPanelControl myPanelControl1;
+        private ExtendedControlsLibrary.Skinning.CustomButton.MySimpleButton buttonRemove;
+        private ExtendedControlsLibrary.Skinning.CustomButton.MySimpleButton buttonConnect;
+        private DevExpress.XtraWizard.WizardPage destinationWizardPage;
+        private ExtendedControlsLibrary.Skinning.CustomTextEdit.MyTextEdit testCasesNameSuffixTextBox;
+        private ExtendedControlsLibrary.Skinning.CustomTextEdit.MyTextEdit testCasesNamePrefixTextBox;
+        private ExtendedControlsLibrary.Skinning.CustomTextEdit.MyTextEdit parentTestSuitTextBox;
+        private ExtendedControlsLibrary.Skinning.CustomLabelEdit.MyLabelControl labelControl9;
+        private ExtendedControlsLibrary.Skinning.CustomLabelEdit.MyLabelControl labelControl8;
+        private ExtendedControlsLibrary.Skinning.CustomLabelEdit.MyLabelControl labelControl7;
+        private ExtendedControlsLibrary.Skinning.CustomLabelEdit.MyLabelControl labelControl5;
+        private DevExpress.XtraWizard.WizardPage tableSelectionWizardPage;
+        private ExtendedControlsLibrary.Skinning.CustomGroup.MyGroupControl groupControl3;
+        private ExtendedControlsLibrary.Skinning.CustomSpinEdit.MySpinEdit rowCountControl;
+        private ExtendedControlsLibrary.Skinning.CustomSpinEdit.MySpinEdit columnCountControl;
+        private ExtendedControlsLibrary.Skinning.CustomSpinEdit.MySpinEdit startColumnIndexControl;
+        private ExtendedControlsLibrary.Skinning.CustomSpinEdit.MySpinEdit startRowIndexControl;
+        private ExtendedControlsLibrary.Skinning.CustomCheckEdit.MyCheckEdit firstRowContainsHeadlineCheckBox;
+        private ExtendedControlsLibrary.Skinning.CustomLabelEdit.MyLabelControl myLabelControl7;
+        private ExtendedControlsLibrary.Skinning.CustomLabelEdit.MyLabelControl myLabelControl6;
+        private ExtendedControlsLibrary.Skinning.CustomLabelEdit.MyLabelControl myLabelControl5;
+        private ExtendedControlsLibrary.Skinning.CustomLabelEdit.MyLabelControl myLabelControl4;
+        private ExtendedControlsLibrary.Skinning.CustomLabelEdit.MyLabelControl myLabelControl3;
+        private ExtendedControlsLibrary.Skinning.CustomLabelEdit.MyLabelControl myLabelControl2;
+        private ExtendedControlsLibrary.Skinning.CustomListBox.MyListBoxControl tableListView;
+        private ExtendedControlsLibrary.Skinning.CustomCheckEdit.MyCheckEdit rangeRadioButton;
+        private ExtendedControlsLibrary.Skinning.CustomCheckEdit.MyCheckEdit tableRadioButton;
+        private ExtendedControlsLibrary.Skinning.CustomLabelEdit.MyLabelControl myLabelControl1;
+        private System.Windows.Forms.DataGridView previewGrid;
+        private System.Windows.Forms.Timer updatePreviewTimer;
+        private System.ComponentModel.BackgroundWorker importBackgroundWorker;
     }
 }
 
