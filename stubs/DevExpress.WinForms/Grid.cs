@@ -29,6 +29,18 @@ namespace DevExpress.Data
 		public int ControllerRow { get; }
 	}
 	public delegate void SelectionChangedEventHandler(object sender, SelectionChangedEventArgs e);
+
+	public enum CustomSummaryProcess { Start, Calculate, Finalize }
+
+	/// <summary>One step of a custom summary: Start, then Calculate for each row (its value in FieldValue), then Finalize.</summary>
+	public class CustomSummaryEventArgs : EventArgs
+	{
+		public bool IsTotalSummary { get; internal set; } = true;
+		public CustomSummaryProcess SummaryProcess { get; internal set; }
+		public object FieldValue { get; internal set; }
+		public object TotalValue { get; set; }
+	}
+	public delegate void CustomSummaryEventHandler(object sender, CustomSummaryEventArgs e);
 }
 
 namespace DevExpress.XtraGrid
@@ -64,7 +76,7 @@ namespace DevExpress.XtraGrid
 
 	public class GridSummaryItem
 	{
-		public GridSummaryItem() { }
+		public GridSummaryItem() { SummaryType = SummaryItemType.None; }
 		public GridSummaryItem(SummaryItemType type) { SummaryType = type; }
 		public SummaryItemType SummaryType { get; set; }
 		public string FieldName { get; set; }
@@ -73,7 +85,7 @@ namespace DevExpress.XtraGrid
 	}
 	public class GridColumnSummaryItem : GridSummaryItem
 	{
-		public GridColumnSummaryItem() { }
+		public GridColumnSummaryItem() : base() { }
 		public GridColumnSummaryItem(SummaryItemType type) : base(type) { }
 		public GridColumnSummaryItem(SummaryItemType type, string fieldName, string displayFormat) : base(type) { FieldName = fieldName; DisplayFormat = displayFormat; }
 	}
@@ -109,9 +121,15 @@ namespace DevExpress.XtraGrid
 			RowHeadersVisible = false, SelectionMode = DataGridViewSelectionMode.FullRowSelect, AutoGenerateColumns = false,
 			BackgroundColor = SystemColors.Window, BorderStyle = System.Windows.Forms.BorderStyle.None, EditMode = DataGridViewEditMode.EditOnEnter,
 		};
+		/// <summary>The footer below the rows: each column's total summary (GridView.OptionsView.ShowFooter).</summary>
+		internal readonly Panel Footer = new Panel { Dock = DockStyle.Bottom, Visible = false };
 		public GridControl()
 		{
 			Controls.Add(Table);
+			Controls.Add(Footer);
+			Footer.Paint += (_, e) => (mainView as GridView)?.PaintFooter(e.Graphics);
+			Table.ColumnWidthChanged += (_, _) => Footer.Invalidate();
+			Table.Scroll += (_, _) => Footer.Invalidate();
 			Table.DoubleClick += (_, e) => { OnDoubleClick(e); (mainView as GridView)?.RaiseDoubleClick(e); };
 			Table.Click += (_, e) => { OnClick(e); (mainView as GridView)?.RaiseClick(e); };
 			Table.MouseDown += (_, e) => OnMouseDown(e);
@@ -373,6 +391,18 @@ namespace DevExpress.XtraGrid.Views.Grid
 	public enum DrawFocusRectStyle { None, CellFocus, RowFocus, RowFullFocus }
 	public enum GroupFooterShowMode { Hidden, VisibleIfExpanded, VisibleAlways }
 	public enum NewItemRowPosition { None, Top, Bottom }
+
+	public class FooterCellInfoArgs
+	{
+		public object Value { get; internal set; }
+		public string DisplayText { get; set; }
+	}
+	public class FooterCellCustomDrawEventArgs : EventArgs
+	{
+		public FooterCellCustomDrawEventArgs(FooterCellInfoArgs info) { Info = info; }
+		public FooterCellInfoArgs Info { get; }
+	}
+	public delegate void FooterCellCustomDrawEventHandler(object sender, FooterCellCustomDrawEventArgs e);
 	public enum GridMultiSelectMode { RowSelect, CellSelect, CheckBoxRowSelect }
 
 	public class RowStyleEventArgs : EventArgs
@@ -636,8 +666,8 @@ namespace DevExpress.XtraGrid.Views.Grid
 		public event EventHandler Layout;
 		public event EventHandler ColumnChanged;
 		public event ColumnHeaderCustomDrawEventHandler CustomDrawColumnHeader;
-		public event EventHandler CustomDrawFooterCell;
-		public event EventHandler CustomSummaryCalculate;
+		public event FooterCellCustomDrawEventHandler CustomDrawFooterCell;
+		public event CustomSummaryEventHandler CustomSummaryCalculate;
 		public event FilterPopupListBoxEventHandler ShowFilterPopupListBox;
 
 		internal void RaiseDoubleClick(EventArgs e) => DoubleClick?.Invoke(this, e);
@@ -773,6 +803,65 @@ namespace DevExpress.XtraGrid.Views.Grid
 			focusedRowHandle = InvalidRowHandle - 1;
 			FocusedRowHandle = handle;
 			table.Invalidate();
+			UpdateFooter();
+		}
+
+		/// <summary>The total summary of each shown column that has one, over the filtered rows.</summary>
+		readonly Dictionary<GridColumn, object> footerValues = new Dictionary<GridColumn, object>();
+
+		void UpdateFooter()
+		{
+			Panel footer = GridControl?.Footer;
+			if (footer == null) return;
+			footerValues.Clear();
+			foreach (GridColumn column in ShownColumns)
+				if (column.Summary.FirstOrDefault(item => item.SummaryType != SummaryItemType.None) is { } item)
+					footerValues[column] = Summarize(item.FieldName is { Length: > 0 } field ? Columns.ColumnByFieldName(field) ?? column : column, item.SummaryType);
+			footer.Height = Table.RowTemplate.Height + 4;
+			footer.Visible = OptionsView.ShowFooter;
+			footer.Invalidate();
+		}
+
+		object Summarize(GridColumn column, SummaryItemType type)
+		{
+			List<object> values = rows.Select(row => Plain(GetListSourceRowCellValue(row, column))).ToList();
+			if (type == SummaryItemType.Count) return values.Count;
+			if (type == SummaryItemType.Custom)
+			{
+				var e = new CustomSummaryEventArgs { SummaryProcess = CustomSummaryProcess.Start };
+				CustomSummaryCalculate?.Invoke(this, e);
+				e.SummaryProcess = CustomSummaryProcess.Calculate;
+				foreach (object value in values) { e.FieldValue = value; CustomSummaryCalculate?.Invoke(this, e); }
+				e.SummaryProcess = CustomSummaryProcess.Finalize;
+				e.FieldValue = null;
+				CustomSummaryCalculate?.Invoke(this, e);
+				return e.TotalValue;
+			}
+			List<object> present = values.Where(value => value != null).ToList();
+			if (type == SummaryItemType.Min || type == SummaryItemType.Max)
+			{
+				present.Sort(Comparer.Default.Compare);
+				return present.Count == 0 ? null : type == SummaryItemType.Min ? present[0] : present[present.Count - 1];
+			}
+			decimal sum = present.Sum(value => Convert.ToDecimal(value));
+			return type == SummaryItemType.Sum ? sum : present.Count == 0 ? null : sum / present.Count;
+		}
+
+		internal void PaintFooter(Graphics graphics)
+		{
+			DataGridView table = Table;
+			for (int i = 0; i < table.Columns.Count; i++)
+			{
+				if (VisibleColumnAt(i) is not { } column || !footerValues.TryGetValue(column, out object value)) continue;
+				Rectangle bounds = table.GetColumnDisplayRectangle(i, false);
+				if (bounds.Width <= 0) continue;
+				var item = column.Summary.First(summary => summary.SummaryType != SummaryItemType.None);
+				var info = new FooterCellInfoArgs { Value = value, DisplayText = item.DisplayFormat is { Length: > 0 } format ? string.Format(format, value) : value?.ToString() ?? "" };
+				CustomDrawFooterCell?.Invoke(this, new FooterCellCustomDrawEventArgs(info));
+				bounds = new Rectangle(bounds.X, 0, bounds.Width, GridControl.Footer.Height);
+				TextRenderer.DrawText(graphics, info.DisplayText, table.Font, Rectangle.Inflate(bounds, -3, 0), SystemColors.ControlText,
+					TextFormatFlags.VerticalCenter | TextFormatFlags.Right | TextFormatFlags.EndEllipsis);
+			}
 		}
 
 		/// <summary>Makes a group row for each run of equal values of the level's column among the sorted rows.</summary>

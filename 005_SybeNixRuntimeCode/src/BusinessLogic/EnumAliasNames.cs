@@ -21,6 +21,9 @@ using TestResultMode = SybeNix.Runtime.Code.BusinessLogic.TestPlansAndRuns.TestR
 using TestRunCloneMode = SybeNix.Runtime.Code.BusinessLogic.TestPlansAndRuns.TestRuns.TestRunCloneMode;
 using TestRunHandoverMailStatus = SybeNix.Runtime.Code.BusinessLogic.TestPlansAndRuns.TestRuns.TestRunHandoverMailStatus;
 using TestRunState = SybeNix.Runtime.Code.BusinessLogic.TestPlansAndRuns.TestRuns.TestRunState;
+using InMemoryQueueType = SybeNix.Runtime.Code.BusinessLogic.InMemoryQueueing.InMemoryQueueType;
+using RetestReason = SybeNix.Runtime.Code.BusinessLogic.TestPlansAndRuns.Retesting.RetestReason;
+using TextModuleCategory = SybeNix.Runtime.Code.BusinessLogic.Projects.HtmlEditorTextModules.TextModuleCategory;
 using TestContainerTypes = SybeNix.Runtime.Code.BusinessLogic.TestPlansAndRuns.TestContainers.TestContainerTypes;
 using TestRunContentFilter = SybeNix.Runtime.Code.BusinessLogic.TestPlansAndRuns.Common.TestRunContentFilter;
 using SearchIn = SybeNix.Runtime.Code.BusinessLogic.Search.SearchIn;
@@ -46,6 +49,7 @@ public static class AttributeMaterializationNames
         public static AttributeMaterialization Materialize => AttributeMaterialization.Expand;
         public static AttributeMaterialization Basic => AttributeMaterialization.Leave;
         public static AttributeMaterialization ReferencesAndChilds => AttributeMaterialization.Expand;
+        public static AttributeMaterialization None => AttributeMaterialization.Leave;
     }
 }
 
@@ -57,7 +61,6 @@ public static class AttributeStyleFieldTypeNames
         public static AttributeStyleFieldType List => AttributeStyleFieldType.DropDownList;
         public static AttributeStyleFieldType Double => AttributeStyleFieldType.Number;
         public static AttributeStyleFieldType Double3Digits => AttributeStyleFieldType.Number;
-        public static AttributeStyleFieldType Check => AttributeStyleFieldType.CheckBox;
     }
 }
 
@@ -70,6 +73,8 @@ public static class AttributeStyleForNames
         public static AttributeStyleFor TestResult => AttributeStyleFor.PlannedTestCaseResultItems;
         public static AttributeStyleFor Case => AttributeStyleFor.TestCases;
         public static AttributeStyleFor TestCase => AttributeStyleFor.TestCases;
+        public static AttributeStyleFor TestRun => AttributeStyleFor.TestRuns;
+        public static AttributeStyleFor ReqChapter => AttributeStyleFor.ReqChapters;
     }
 }
 
@@ -141,6 +146,7 @@ public static class ProjectLoadModeNames
         public static ProjectLoadMode CheckOnly => ProjectLoadMode.Quick;
         public static ProjectLoadMode EmptyIfNonExisting => ProjectLoadMode.Normal;
         public static ProjectLoadMode DoNotModifyBlankStationaryData => ProjectLoadMode.Quick;
+        public static ProjectLoadMode ValidateOnly => ProjectLoadMode.Quick;
     }
 }
 
@@ -152,6 +158,10 @@ public static class QuickStyleFieldMainTypeNames
         public static QuickStyleFieldMainType ResultOnly => QuickStyleFieldMainType.ResultGeneric;
         public static QuickStyleFieldMainType EditorGrid => QuickStyleFieldMainType.ResultGeneric;
         public static QuickStyleFieldMainType Label => QuickStyleFieldMainType.InputGeneric;
+        // The test case quick grid's columns are its input fields; the result add-on holds a test result.
+        public static QuickStyleFieldMainType Column => QuickStyleFieldMainType.InputGeneric;
+        public static QuickStyleFieldMainType StyleColumn => QuickStyleFieldMainType.InputGeneric;
+        public static QuickStyleFieldMainType ModuleResultAddOn => QuickStyleFieldMainType.ResultAsDropDownList;
     }
 }
 
@@ -192,6 +202,7 @@ public static class ItemGetMethodNames
         public static ItemGetMethod DbCache => ItemGetMethod.Precalculated;
         public static ItemGetMethod OnlyGetTestCaseFolderContent => ItemGetMethod.Native;
         public static ItemGetMethod LazyReload => ItemGetMethod.Native;
+        public static ItemGetMethod AdHocFilter => ItemGetMethod.Native;
     }
 }
 
@@ -201,6 +212,7 @@ public static class TestCaseSynchronizeKindNames
     {
         public static TestCaseSynchronizeKind PerformedTests => TestCaseSynchronizeKind.All;
         public static TestCaseSynchronizeKind OnlyManualTestCaseChanges => TestCaseSynchronizeKind.OnlyTemplate;
+        public static TestCaseSynchronizeKind UpdateTestCases => TestCaseSynchronizeKind.OnlyTemplate;
     }
 }
 
@@ -234,6 +246,13 @@ public static class TestRunCloneModeNames
         public static TestRunCloneMode CreateWithPartialHistory => TestRunCloneMode.CloneOnlyFailedTestCases;
         public static TestRunCloneMode CreateWithHistoryOnTestStepsAndComments => TestRunCloneMode.CloneOnlyTestCasesWithBugTrackerFeedback;
         public static TestRunCloneMode CopyOnlyTestCasesWithBugTrackerFeedback => TestRunCloneMode.CloneOnlyTestCasesWithBugTrackerFeedback;
+        public static TestRunCloneMode DoNotCopy => TestRunCloneMode.CloneNoTestCases;
+        public static TestRunCloneMode CopyAllTestCases => TestRunCloneMode.CloneAllTestCases;
+        public static TestRunCloneMode AllTestCases => TestRunCloneMode.CloneAllTestCases;
+        public static TestRunCloneMode CopyAllTestCasesAndSteps => TestRunCloneMode.CloneAllTestCases;
+        public static TestRunCloneMode CopyOnlyFailedTestCases => TestRunCloneMode.CloneOnlyFailedTestCases;
+        public static TestRunCloneMode OnlyFailedTestCases => TestRunCloneMode.CloneOnlyFailedTestCases;
+        public static TestRunCloneMode CopyOnlyFailedSteps => TestRunCloneMode.CloneOnlyFailedTestCases;
     }
 }
 
@@ -288,6 +307,36 @@ public static class TestContainerTypesNames
         // Custom folders and the project's own folders are both normal containers.
         public static TestContainerTypes Custom => TestContainerTypes.Normal;
         public static TestContainerTypes Project => TestContainerTypes.Normal;
+        public static TestContainerTypes TestContainer => TestContainerTypes.Normal;
+        public static TestContainerTypes TestProject => TestContainerTypes.Normal;
+        public static TestContainerTypes UseCase => TestContainerTypes.Normal;
+        public static TestContainerTypes AllowAll => TestContainerTypes.All;
+    }
+}
+
+public static class InMemoryQueueTypeNames
+{
+    extension(InMemoryQueueType)
+    {
+        // The test unit chooser takes the left tree's additional-column updates, which are queued as NodeLeftTree.
+        public static InMemoryQueueType Server => InMemoryQueueType.NodeLeftTree;
+    }
+}
+
+public static class TextModuleCategoryAliasNames
+{
+    extension(TextModuleCategory)
+    {
+        public static TextModuleCategory TestCase => TextModuleCategory.TestCases;
+        public static TextModuleCategory ResultDescriptions => TextModuleCategory.PlannedTestCaseResultItems;
+    }
+}
+
+public static class RetestReasonNames
+{
+    extension(RetestReason)
+    {
+        public static RetestReason Prerequisite => RetestReason.RequiredPrerequisite;
     }
 }
 
@@ -327,6 +376,7 @@ public static class HtmlExcerptOptionsNames
     extension(HtmlExcerptOptions)
     {
         public static HtmlExcerptOptions ConvertNewLinesToWhitespaceFirst => HtmlExcerptOptions.ReplaceLineBreaks;
+        public static HtmlExcerptOptions CombineParagraphsWithWhiteSpace => HtmlExcerptOptions.ReplaceLineBreaks;
     }
 }
 
@@ -374,6 +424,10 @@ public static class TestVariantNameGetModeNames
     extension(SybeNix.Runtime.Code.BusinessLogic.Projects.Settings.ProjectSettings.TestVariantNameGetMode)
     {
         public static SybeNix.Runtime.Code.BusinessLogic.Projects.Settings.ProjectSettings.TestVariantNameGetMode FromAttiributeOrDefaultName =>
+            SybeNix.Runtime.Code.BusinessLogic.Projects.Settings.ProjectSettings.TestVariantNameGetMode.Default;
+        public static SybeNix.Runtime.Code.BusinessLogic.Projects.Settings.ProjectSettings.TestVariantNameGetMode WithParameters =>
+            SybeNix.Runtime.Code.BusinessLogic.Projects.Settings.ProjectSettings.TestVariantNameGetMode.Default;
+        public static SybeNix.Runtime.Code.BusinessLogic.Projects.Settings.ProjectSettings.TestVariantNameGetMode WithLetters =>
             SybeNix.Runtime.Code.BusinessLogic.Projects.Settings.ProjectSettings.TestVariantNameGetMode.Default;
     }
 }

@@ -94,6 +94,52 @@ namespace SybeNix.Runtime.Code.BusinessLogic.Attributes
         /// A traffic-light value that the test library's promoted fields edit.
         /// </summary>
         [Browsable(false)]
-        Traffic
+        Traffic,
+
+        // Names the desktop client's attribute columns switch on (so they are members, not static names): the existing
+        // field type each stands for; on Mono, ToString() may return one of these for its member.
+        [Browsable(false)] Check = CheckBox,
+        [Browsable(false)] Checkbox = CheckBox,
+        [Browsable(false)] ReadOnlyTrueFalse = CheckBox,
+        [Browsable(false)] ReadOnlyPcDateTime = DatePicker,
+        [Browsable(false)] TextOneLine = String,
+        [Browsable(false)] ReadOnlyPlainText = TextBoxSingleLine,
+        [Browsable(false)] SavedPlainText = TextBoxMultiLine,
+        [Browsable(false)] ReadOnlyString = ReadOnlyTextBoxSingleLineSqlSource,
+        [Browsable(false)] EnumAsText = DropDownList,
+        [Browsable(false)] SavedChoiceText = DropDownList,
+        [Browsable(false)] Dictionary = UserDefinedList,
+        [Browsable(false)] PredefinedLink = HyperLink,
+        [Browsable(false)] SavedHyperLink = EditableHyperLink,
+        [Browsable(false)] TextEditableHyperlink = EditableHyperLink,
+        [Browsable(false)] HTML = SimpleHtmlWysiwygEditor,
+        [Browsable(false)] SavedRichTextAsPlainText = SimpleHtmlWysiwygEditor,
+        [Browsable(false)] RichText = Markup,
+        [Browsable(false)] HtmlTextAsString = Markup,
+        [Browsable(false)] SavedWholeNumberAsListing = NumericIntegerUpDown,
+        [Browsable(false)] NumericDouble = Number,
+        [Browsable(false)] DecimalNumber = Number,
+        [Browsable(false)] SavedTrueFalse = Boolean,
+        [Browsable(false)] TimeSpanAsText = Time,
+        [Browsable(false)] StartingDateTimeOfExecution = DateOrDateTime,
+        [Browsable(false)] SavedPcDateTime = DateOrDateTime,
+        [Browsable(false)] User = UserList,
+        [Browsable(false)] Login = UserList,
+        [Browsable(false)] Version = VersionNumber,
+
+        // Field types of other versions that the client's attribute columns name and that no field type here stands
+        // for; nothing creates them.
+        [Browsable(false)] Separator = Traffic + 1,
+        [Browsable(false)] Label,
+        [Browsable(false)] Autoincrement,
+        [Browsable(false)] EnduringTimeOfExecution,
+        [Browsable(false)] Email,
+        [Browsable(false)] Priority,
+        [Browsable(false)] Status,
+        [Browsable(false)] Reference,
+        [Browsable(false)] SavedRichText,
+        [Browsable(false)] DependsUponTestCaseId,
+        [Browsable(false)] IdSelectedDataObject,
+        [Browsable(false)] ShellCommand
     }
 }

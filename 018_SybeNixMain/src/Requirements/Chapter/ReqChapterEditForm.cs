@@ -18,7 +18,6 @@ using SybeNix.Main.Helper.MultiLineEditors;
 using SybeNix.Main.Permissions;
 using SybeNix.Main.Properties;
 using SybeNix.Main.Reviews;
-using SybeNix.Main.Requirements.Common;
 using SybeNix.Main.Requirements.Folder;
 
 namespace SybeNix.Main.Requirements.Chapter

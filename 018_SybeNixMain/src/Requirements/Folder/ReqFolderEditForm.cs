@@ -21,6 +21,8 @@ using SybeNix.Runtime.Code.BusinessLogic.Requirements.Models;
 
 namespace SybeNix.Main.Requirements.Folder;
 
+using MultiLineEditors = SybeNix.Main.Helper.MultiLineEditors;
+
 /// <summary>
 /// Edit dialog for a ReqFolder. The caller sets ReqFolder and reads the DialogResult.
 /// </summary>

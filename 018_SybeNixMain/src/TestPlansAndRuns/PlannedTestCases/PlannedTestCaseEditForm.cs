@@ -16,7 +16,6 @@ using SybeNix.Main.TestUnitsAndCases.TestCases;
 using SybeNix.Main.TestPlansAndRuns.PlannedTestUnits;
 using SybeNix.Main.Tools;
 using SybeNix.Runtime.Code.BusinessLogic.Attributes;
-using SybeNix.Runtime.Code.BusinessLogic.Attributes.AttributeValues;
 using SybeNix.Runtime.Code.BusinessLogic.TestPlansAndRuns.PlannedTestCases;
 using SybeNix.Runtime.Code.BusinessLogic.TestUnitsAndCases.TestCases;
 using SybeNix.Runtime.Code.BusinessLogic.TestUnitsAndCases.TestUnits;
@@ -26,6 +25,8 @@ using SybeNix.Main.AppHost;
 
 namespace SybeNix.Main.TestPlansAndRuns.PlannedTestCases
 {
+	using Main = global::SybeNix.Main;
+
 	public class PlannedTestCaseEditForm : SybeNix.Main.TestPlansAndRuns.PlannedTestCases.Base.BasePlannedTestCaseEditForm
 	{
 		private readonly bool _hasBugTracker;

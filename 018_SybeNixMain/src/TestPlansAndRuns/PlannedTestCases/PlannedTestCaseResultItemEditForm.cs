@@ -23,6 +23,8 @@ using SybeNix.DynamicScripting.Code.TemplateScripting;
 
 namespace SybeNix.Main.TestPlansAndRuns.PlannedTestCases;
 
+using Main = global::SybeNix.Main;
+
 /// <summary>
 /// Editor for planned test case results
 /// </summary>

@@ -7,7 +7,6 @@ using System.Text;
 using System.Windows.Forms;
 using Ralvenor.VoyagerLibrary.Core.Logging;
 using Ralvenor.VoyagerLibrary.Core.Tools.Text;
-using Ralvenor.VoyagerLibrary.Core.WinForms.Extensions;
 using ExtendedControlsLibrary;
 using ExtendedControlsLibrary.Skinning.CustomButton;
 using ExtendedControlsLibrary.Skinning.CustomComboBoxEdit;

@@ -36,13 +36,11 @@ using SybeNix.Main.Helper.Progress;
 using SybeNix.Main.Modules;
 using SybeNix.Main.Permissions;
 using SybeNix.Main.TestPlansAndRuns.TestEnvironments;
-using SybeNix.Runtime.Code.BugTracker;
 using SybeNix.Runtime.Code.BusinessLogic.BugTracker;
 using SybeNix.Runtime.Code.BusinessLogic.Permissions.ActionControllers;
 using SybeNix.Runtime.Code.BusinessLogic.Projects;
 using SybeNix.Runtime.Code.BusinessLogic.Projects.Settings;
 using SybeNix.Runtime.Code.BusinessLogic.TestPlansAndRuns.TestPlans;
-using SybeNix.Runtime.Code.CommonTypes;
 using SybeNix.Runtime.Code.ThreadPooling;
 
 namespace SybeNix.Main.TestPlansAndRuns.TestPlans

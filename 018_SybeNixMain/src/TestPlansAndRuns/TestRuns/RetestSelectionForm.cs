@@ -12,7 +12,6 @@ using Ralvenor.VoyagerLibrary.Core.Logging;
 using SybeNix.Main.AppHost;
 using SybeNix.Main.Helper.Base;
 using SybeNix.Main.TestPlansAndRuns.PlannedTestCases.Base;
-using SybeNix.Main.TestPlansAndRuns.PlannedTestCases.Synchronizing;
 using SybeNix.Main.TestPlansAndRuns.PlannedTestCasesQuick;
 using SybeNix.Runtime.Code.BusinessLogic.TestPlansAndRuns.PlannedTestCases;
 using SybeNix.Runtime.Code.BusinessLogic.TestPlansAndRuns.PlannedTestCases.Synchronizing;

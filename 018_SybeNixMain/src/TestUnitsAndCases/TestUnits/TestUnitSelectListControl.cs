@@ -38,6 +38,7 @@ using SybeNix.Runtime.Code.BusinessLogic.TestUnitsAndCases.TestCases;
 using SybeNix.Runtime.Code.BusinessLogic.TestUnitsAndCases.TestUnits;
 using SybeNix.Runtime.Code.BusinessLogic.TestUnitsAndCases.TreeControllers;
 using SybeNix.Runtime.Code.ThreadPooling;
+using SybeNix.Runtime.Code.BusinessLogic.Projects.Settings.Review;
 using Ralvenor.VoyagerLibrary.Core.Common;
 using Ralvenor.VoyagerLibrary.Core.Tools.Storage;
 using DevExpress.XtraGrid.Views.Grid;

@@ -24,12 +24,14 @@ namespace SybeNix.Runtime.Code.BusinessLogic.Quicks.Styles
         [Browsable(false)] Generic_TextBox = TextBoxSingleLine,
         [Browsable(false)] Text = TextBoxSingleLine,
         [Browsable(false)] TEXT = TextBoxSingleLine,
+        [Browsable(false)] NormalText = TextBoxSingleLine,
 
         [LocalizableDescription("SR_AttributeStyleFieldType_NumericIntegerUpDown", typeof(Resources))]
         NumericIntegerUpDown = 2,
         [Browsable(false)] Integer = NumericIntegerUpDown,
         [Browsable(false)] Generic_NumericUpDown = NumericIntegerUpDown,
         [Browsable(false)] Number = NumericIntegerUpDown,
+        [Browsable(false)] IntegerNumber = NumericIntegerUpDown,
 
         [LocalizableDescription("SR_AttributeStyleFieldType_TextBoxMultiLine", typeof(Resources))]
         TextBoxMultiLine = 3,
@@ -48,16 +50,20 @@ namespace SybeNix.Runtime.Code.BusinessLogic.Quicks.Styles
         [Browsable(false)] Bool = CheckBox,
         [Browsable(false)] Generic_CheckBox = CheckBox,
         [Browsable(false)] Radio = CheckBox,
+        [Browsable(false)] OptCheckBox = CheckBox,
+        [Browsable(false)] CheckControl = CheckBox,
 
         [LocalizableDescription("SR_AttributeStyleFieldType_DropDownList", typeof(Resources))]
         DropDownList = 6,
         [Browsable(false)] Generic_DropDown = DropDownList,
         [Browsable(false)] Dropdown = DropDownList,
         [Browsable(false)] DropDown = DropDownList,
+        [Browsable(false)] DropDownListControl = DropDownList,
 
         [LocalizableDescription("SR_AttributeStyleFieldType_EditableHyperLink", typeof(Resources))]
         EditableHyperLink = 7,
         [Browsable(false)] Generic_Hyperlink = EditableHyperLink,
-        [Browsable(false)] HyperLink = EditableHyperLink
+        [Browsable(false)] HyperLink = EditableHyperLink,
+        [Browsable(false)] Hyperlink = EditableHyperLink
     }
 }

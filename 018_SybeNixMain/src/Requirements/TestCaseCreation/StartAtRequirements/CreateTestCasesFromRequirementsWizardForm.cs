@@ -19,7 +19,6 @@ using System.Windows.Forms;
 using Ralvenor.VoyagerLibrary.Core.Common;
 using Ralvenor.VoyagerLibrary.Core.Logging;
 using Ralvenor.VoyagerLibrary.Core.Tools.Storage;
-using Ralvenor.VoyagerLibrary.Core.WinForms.Util;
 using SybeNix.AppVersion;
 using SybeNix.Main.AppHost;
 using SybeNix.Main.Helper;
@@ -27,7 +26,6 @@ using SybeNix.Main.Helper.Base;
 using SybeNix.Main.Properties;
 using SybeNix.Main.TestUnitsAndCases.TestUnits;
 using SybeNix.Runtime.Code.BusinessLogic.Requirements.Models;
-using SybeNix.Runtime.Code.BusinessLogic.TestUnitsAndCases.Base;
 using SybeNix.Runtime.Code.BusinessLogic.TestUnitsAndCases.TestCases;
 using SybeNix.Runtime.Code.ThreadPooling;
 

@@ -2,7 +2,6 @@ using System;
 using System.IO;
 using ZetaShortPaths;
 using SybeNix.Main.ServerBackend;
-using SybeNix.Main.ServerBackend.Info.TestRunTestResultAttachments;
 using SybeNix.Runtime.Code.BusinessLogic.TestPlansAndRuns.TestRuns;
 using SybeNix.Runtime.Code.ThreadPooling;
 using SybeNix.RuntimeClientServerShared.CommunicationModels.TestRunTestResultAttachmentsExport;

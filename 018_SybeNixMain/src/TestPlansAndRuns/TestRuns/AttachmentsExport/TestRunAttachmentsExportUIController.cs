@@ -2,7 +2,6 @@ using System.Windows.Forms;
 
 using DevExpress.XtraEditors;
 
-using Gui.Bases;
 using SybeNix.Runtime.Code.BusinessLogic.TestPlansAndRuns.TestRuns;
 using SybeNix.Runtime.Code.ThreadPooling;
 

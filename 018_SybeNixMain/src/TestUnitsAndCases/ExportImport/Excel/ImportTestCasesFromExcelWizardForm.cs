@@ -3,7 +3,9 @@ using System.Data;
 using System.IO;
 using System.Linq;
 using System.Text.RegularExpressions;
+using DevExpress.Utils.Layout;
 using DevExpress.XtraBars;
+using DevExpress.XtraEditors;
 using DevExpress.XtraTab;
 using DevExpress.XtraTreeList;
 using DevExpress.XtraTreeList.Nodes;
@@ -22,10 +24,34 @@ using SybeNix.RuntimeBase.Code.Collections;
 
 namespace SybeNix.Main.TestUnitsAndCases.ExportImport.Excel
 {
+  using Main = global::SybeNix.Main;
+
   public partial class ImportTestCasesFromExcelWizardForm : ExtendedFormBase
   {
     bool _mustRefillBindingsLists = true;
     bool _mustRefillTablesList = true;
+    bool _isInsideRefillBindingListSources;
+    bool _everRefilledBindingsLists;
+    bool _everRefilledTableList;
+    bool _initialImportSettingsExpanded;
+    TestUnit _parentTestUnit;
+    ExcelImportInformationLight _info;
+    ExcelImportResult _importerResult;
+    Exception _exception;
+
+    // The layout the wizard's pages are arranged in at run time (InitializeExcelLayout).
+    TablePanel excelSourceTablePanel;
+    TablePanel _excelPreviewTable;
+    TablePanel _excelPreviewOptions;
+    TablePanel _excelMappingsTable;
+    TablePanel _excelMappingChoices;
+    TablePanel _excelAttributeTargets;
+    FlowLayoutPanel _importSettingsActions;
+    LabelControl _excelMappingOptionsCaption;
+    bool _excelMetricsQueued;
+    bool _excelViewportLayoutQueued;
+    bool _updatingExcelPreviewLayout;
+    bool _updatingExcelMappingsLayout;
 
     public ImportTestCasesFromExcelWizardForm()
     {

@@ -2,7 +2,7 @@ using System.ComponentModel;
 using SybeNix.Runtime.Code.Localization;
 using SybeNix.Runtime.Properties;
 
-namespace SybeNix.Runtime.Code.BusinessObjects.Projects.SettingProperties
+namespace SybeNix.Runtime.Code.BusinessLogic.Projects.SettingProperties
 {
     /// <summary>
     /// Wraps the project settings so a property grid can edit them; reads and writes go straight to
