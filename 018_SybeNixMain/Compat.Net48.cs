@@ -68,6 +68,15 @@ namespace SybeNix.Main
                 if (seen.Add(keySelector(item))) yield return item;
         }
 
+        extension(Enumerable)
+        {
+            public static IEnumerable<T> DistinctBy<T, TKey>(IEnumerable<T> source, Func<T, TKey> keySelector) =>
+                MainNet48Compat.DistinctBy(source, keySelector);
+        }
+
+        /// <summary>Enumerable.ToHashSet, found here before MoreLinq's member of the same name.</summary>
+        public static HashSet<T> ToHashSet<T>(this IEnumerable<T> source) => new(source);
+
         extension(ArgumentOutOfRangeException)
         {
             public static void ThrowIfNegativeOrZero(int value, string? paramName = null)

@@ -157,7 +157,9 @@ namespace DevExpress.XtraEditors
 		public bool WantDrawFocusRectangle { get; set; }
 		public BorderStyles ButtonStyle { get; set; }
 		public void NotifyDefault(bool value) { isDefault = value; Invalidate(); }
-		public void PerformClick() { if (Enabled) OnClick(EventArgs.Empty); }
+		/// <summary>Clicks the button if it is enabled; true when it did.</summary>
+		public bool PerformClick() { if (!Enabled) return false; OnClick(EventArgs.Empty); return true; }
+		void IButtonControl.PerformClick() => PerformClick();
 		protected override void OnClick(EventArgs e)
 		{
 			Form form = FindForm();
@@ -1198,6 +1200,12 @@ namespace DevExpress.XtraEditors.Controls
 	}
 
 	/// <summary>The items of a combo box; raises CollectionChanged so the editor refills its list.</summary>
+	/// <summary>The items of a checked combo box: each a value with its check state.</summary>
+	public class CheckedComboBoxItemCollection : ComboBoxItemCollection
+	{
+		public int Add(object value, CheckState checkState) => Add(new CheckedListBoxItem(value) { CheckState = checkState });
+	}
+
 	public class ComboBoxItemCollection : IList
 	{
 		readonly List<object> items = new List<object>();

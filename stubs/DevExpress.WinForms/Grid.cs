@@ -90,8 +90,25 @@ namespace DevExpress.XtraGrid
 		public GridColumnSummaryItem(SummaryItemType type, string fieldName, string displayFormat) : base(type) { FieldName = fieldName; DisplayFormat = displayFormat; }
 	}
 
+	public class NavigatorButton { public bool Visible { get; set; } = true; }
+	/// <summary>The navigator's buttons; the stand-in grid shows no navigator, so only their settings are kept.</summary>
+	public class NavigatorButtons
+	{
+		public NavigatorButton Append { get; } = new NavigatorButton();
+		public NavigatorButton CancelEdit { get; } = new NavigatorButton();
+		public NavigatorButton Edit { get; } = new NavigatorButton();
+		public NavigatorButton EndEdit { get; } = new NavigatorButton();
+		public NavigatorButton First { get; } = new NavigatorButton();
+		public NavigatorButton Last { get; } = new NavigatorButton();
+		public NavigatorButton Next { get; } = new NavigatorButton();
+		public NavigatorButton NextPage { get; } = new NavigatorButton();
+		public NavigatorButton Prev { get; } = new NavigatorButton();
+		public NavigatorButton PrevPage { get; } = new NavigatorButton();
+	}
+
 	public class EmbeddedNavigator
 	{
+		public NavigatorButtons Buttons { get; } = new NavigatorButtons();
 		public NavigatorButtonsTextLocation TextLocation { get; set; }
 		public string ToolTip { get; set; }
 		public string ToolTipTitle { get; set; }
@@ -104,7 +121,6 @@ namespace DevExpress.XtraGrid
 		public DefaultBoolean AllowHtmlTextInToolTip { get; set; }
 		public string AccessibleName { get; set; }
 		public string AccessibleDescription { get; set; }
-		public object Buttons { get; } = new object();
 	}
 
 	public class ViewCollection : List<BaseView> { }
@@ -275,6 +291,15 @@ namespace DevExpress.XtraGrid.Columns
 
 namespace DevExpress.XtraGrid.Views.Base
 {
+	public class CustomDrawEventArgs : EventArgs
+	{
+		public CustomDrawEventArgs(Graphics graphics, Rectangle bounds) { Graphics = graphics; Bounds = bounds; }
+		public Graphics Graphics { get; }
+		public Rectangle Bounds { get; }
+		public bool Handled { get; set; }
+	}
+	public delegate void CustomDrawEventHandler(object sender, CustomDrawEventArgs e);
+
 	public enum ShowFilterPanelMode { Default, ShowAlways, Never }
 
 	public abstract class BaseView : Component, ISupportInitialize
@@ -667,6 +692,8 @@ namespace DevExpress.XtraGrid.Views.Grid
 		public event EventHandler ColumnChanged;
 		public event ColumnHeaderCustomDrawEventHandler CustomDrawColumnHeader;
 		public event FooterCellCustomDrawEventHandler CustomDrawFooterCell;
+		/// <summary>Raised while the view has no rows, to draw over its empty area below the headers.</summary>
+		public event CustomDrawEventHandler CustomDrawEmptyForeground;
 		public event CustomSummaryEventHandler CustomSummaryCalculate;
 		public event FilterPopupListBoxEventHandler ShowFilterPopupListBox;
 
@@ -691,6 +718,12 @@ namespace DevExpress.XtraGrid.Views.Grid
 				finally { pushing = false; }
 			};
 			table.CellPainting += (_, e) => PaintGroupCell(e);
+			table.Paint += (_, e) =>
+			{
+				if (table.RowCount > 0) return;
+				int top = table.ColumnHeadersVisible ? table.ColumnHeadersHeight : 0;
+				CustomDrawEmptyForeground?.Invoke(this, new CustomDrawEventArgs(e.Graphics, new Rectangle(0, top, table.ClientSize.Width, Math.Max(0, table.ClientSize.Height - top))));
+			};
 			table.CellFormatting += (_, e) => FormatCell(e);
 			table.CurrentCellChanged += (_, _) => { if (!filling) MoveFocus(HandleAt(table.CurrentCell?.RowIndex ?? -1)); };
 			table.SelectionChanged += (_, _) => { if (!filling) SelectionChanged?.Invoke(this, new SelectionChangedEventArgs(CollectionChangeAction.Refresh, InvalidRowHandle)); };

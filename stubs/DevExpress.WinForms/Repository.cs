@@ -142,7 +142,7 @@ namespace DevExpress.XtraEditors.Repository
 	public class RepositoryItemCheckedComboBoxEdit : RepositoryItemPopupBase
 	{
 		public RepositoryItemCheckedComboBoxEdit() { Buttons.Clear(); }
-		public ComboBoxItemCollection Items { get; } = new ComboBoxItemCollection();
+		public CheckedComboBoxItemCollection Items { get; } = new CheckedComboBoxItemCollection();
 		public char SeparatorChar { get; set; } = ',';
 		public int DropDownRows { get; set; } = 7;
 		public bool SelectAllItemVisible { get; set; } = true;

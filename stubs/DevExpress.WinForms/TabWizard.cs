@@ -84,6 +84,8 @@ namespace DevExpress.XtraTab
 		public new XtraTabPageCollection TabPages { get; }
 		public PageAppearance AppearancePage { get; } = new PageAppearance();
 		public AppearanceObject Appearance { get; } = new AppearanceObject();
+		/// <summary>The control's padding (WinForms' TabControl hides it behind the tab headers' Point).</summary>
+		public new Padding Padding { get => ((Control)this).Padding; set => ((Control)this).Padding = value; }
 		public XtraEditors.Controls.BorderStyles BorderStyle { get; set; }
 		public XtraEditors.Controls.BorderStyles BorderStylePage { get; set; }
 		public DefaultBoolean HeaderAutoFill { get; set; }

@@ -181,6 +181,8 @@ namespace DevExpress.XtraTreeList
 
 	public class TreeListOptionsMenu { public bool EnableFooterMenu { get; set; } = true; public bool EnableColumnMenu { get; set; } = true; public bool ShowExpandCollapseItems { get; set; } = true; }
 	public class TreeListOptionsNavigation { public bool UseTabKey { get; set; } = true; }
+	/// <summary>With incremental search, typed characters focus the next shown node whose text starts with them.</summary>
+	public class TreeListOptionsFind { public bool AllowIncrementalSearch { get; set; } }
 	public class TreeListOptionsLayout { public bool AddNewColumns { get; set; } = true; }
 	public class TreeListOptionsDragAndDrop { public DragNodesMode DragNodesMode { get; set; } }
 
@@ -242,7 +244,7 @@ namespace DevExpress.XtraTreeList
 			View.Click += (_, e) => OnClick(e);
 			View.KeyDown += (_, e) => OnKeyDown(e);
 			View.KeyUp += (_, e) => OnKeyUp(e);
-			View.KeyPress += (_, e) => OnKeyPress(e);
+			View.KeyPress += (_, e) => { OnKeyPress(e); if (!e.Handled && OptionsFind.AllowIncrementalSearch) e.Handled = SearchIncrementally(e.KeyChar); };
 			View.GotFocus += (_, e) => OnGotFocus(e);
 			View.LostFocus += (_, e) => OnLostFocus(e);
 			View.ItemDrag += (_, e) => OnItemDrag(e);
@@ -262,6 +264,7 @@ namespace DevExpress.XtraTreeList
 		public TreeListOptionsView OptionsView { get; } = new TreeListOptionsView();
 		public TreeListOptionsBehavior OptionsBehavior { get; } = new TreeListOptionsBehavior();
 		public TreeListOptionsSelection OptionsSelection { get; } = new TreeListOptionsSelection();
+		public TreeListOptionsFind OptionsFind { get; } = new TreeListOptionsFind();
 		public TreeListOptionsMenu OptionsMenu { get; } = new TreeListOptionsMenu();
 		public TreeListOptionsNavigation OptionsNavigation { get; } = new TreeListOptionsNavigation();
 		public TreeListOptionsLayout OptionsLayout { get; } = new TreeListOptionsLayout();
@@ -362,6 +365,27 @@ namespace DevExpress.XtraTreeList
 		{
 			IEnumerable<TreeListNode> Walk(TreeListNodes nodes) => nodes.Where(n => n.Visible).SelectMany(n => new[] { n }.Concat(n.Expanded ? Walk(n.Nodes) : Enumerable.Empty<TreeListNode>()));
 			return Walk(Nodes);
+		}
+
+		string searchText = "";
+		DateTime lastSearchKey;
+
+		/// <summary>Adds the character to the search text (started anew after a pause) and focuses the next match from the focused node on.</summary>
+		bool SearchIncrementally(char c)
+		{
+			if (char.IsControl(c)) return false;
+			searchText = (DateTime.Now - lastSearchKey).TotalSeconds > 1 ? c.ToString() : searchText + c;
+			lastSearchKey = DateTime.Now;
+			var shown = new List<TreeNode>();
+			void Collect(TreeNodeCollection nodes) { foreach (TreeNode node in nodes) { shown.Add(node); if (node.IsExpanded) Collect(node.Nodes); } }
+			Collect(View.Nodes);
+			int start = Math.Max(0, shown.IndexOf(View.SelectedNode));
+			for (int i = 0; i < shown.Count; i++)
+			{
+				TreeNode node = shown[(start + i) % shown.Count];
+				if (node.Text.StartsWith(searchText, StringComparison.CurrentCultureIgnoreCase) && node.Tag is TreeListNode match) { FocusedNode = match; return true; }
+			}
+			return false;
 		}
 
 		public TreeListNode FocusedNode

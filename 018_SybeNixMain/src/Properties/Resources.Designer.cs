@@ -93,6 +93,7 @@ namespace SybeNix.Main.Properties
         internal static string FillingPleaseWait => ResourceManager.GetString("FillingPleaseWait", Culture);
         internal static string FilterHasNoMatches => ResourceManager.GetString("FilterHasNoMatches", Culture);
         internal static string Finished => ResourceManager.GetString("Finished", Culture);
+        internal static string EmptyGridText => ResourceManager.GetString("EmptyGridText", Culture);
         internal static string FurtherRemarks => ResourceManager.GetString("FurtherRemarks", Culture);
         internal static string GridLayoutFiles => ResourceManager.GetString("GridLayoutFiles", Culture);
         internal static string GroupCountMultiple => ResourceManager.GetString("GroupCountMultiple", Culture);

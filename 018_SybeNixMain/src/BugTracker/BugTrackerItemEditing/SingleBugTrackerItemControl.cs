@@ -125,6 +125,16 @@ namespace SybeNix.Main.BugTracker.BugTrackerItemEditing
       set;
     }
 
+    /// <summary>
+    /// Whether a host shows refresh and search buttons beside the item; this control has neither of its own (its
+    /// menu opens the bug, project or tracker), so the result editor's settings are kept only.
+    /// </summary>
+    [DefaultValue(true)]
+    public bool ButtonRefreshVisible { get; set; } = true;
+
+    [DefaultValue(true)]
+    public bool ButtonSearchVisible { get; set; } = true;
+
     [DesignerSerializationVisibility(DesignerSerializationVisibility.Hidden)]
     [EditorBrowsable(EditorBrowsableState.Never)]
     [Browsable(false)]

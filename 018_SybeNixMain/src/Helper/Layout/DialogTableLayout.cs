@@ -321,6 +321,10 @@ internal static class DialogTableLayout
         form.SizeGripStyle = sizeGrip ? SizeGripStyle.Show : SizeGripStyle.Hide;
     }
 
+    /// <summary>As below; the name the clone dialog gives the padding flag (nullable only to tell the overloads apart).</summary>
+    internal static void AddFooter(Form form, FormBottomPanel panel, SimpleButton primary, SimpleButton cancel, bool? useContentSizeInterpolation, Type? resourceType) =>
+        AddFooter(form, panel, primary, cancel, useContentSizeInterpolation ?? false, resourceType);
+
     internal static void AddFooter(
         Form form,
         FormBottomPanel panel,
@@ -537,7 +541,7 @@ internal static class DialogTableLayout
         }
     }
 
-    internal static void ConfigureSelectionAction(SimpleButton button, Size? logicalMinimum = null)
+    internal static void ConfigureSelectionAction(this SimpleButton button, Size? logicalMinimum = null)
     {
         // The logicalMinimum argument takes effect only on the first call for a button. Later
         // calls only refit.

@@ -498,7 +498,7 @@ namespace SybeNix.Main.Requirements.TestCaseCreation
         /// folder, checked document, checked chapter gives the document at the root with the
         /// chapter as its child.
         /// </summary>
-        private static void fetchSelectedItems(
+        private void fetchSelectedItems(
              ITree<ReqDocumentOrReqChapterHolder> destination,
              INode<ReqDocumentOrReqChapterHolder> parentDestinationNode,
              ExtendedTreeListControl source,

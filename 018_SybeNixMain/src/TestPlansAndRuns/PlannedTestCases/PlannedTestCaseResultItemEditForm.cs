@@ -4,6 +4,7 @@ using System.Globalization;
 using System.Linq;
 using System.Resources;
 using System.Windows.Forms;
+using DevExpress.Utils;
 using DevExpress.Utils.Layout;
 using DevExpress.XtraBars;
 using DevExpress.XtraEditors;

@@ -1315,7 +1315,7 @@ namespace SybeNix.Main.TestPlansAndRuns.TestContainers
             DialogTableLayout.AddCell(table, control, row, 0, margin);
         }
 
-        private DevExpress.XtraEditors.SimpleButton[] ContainerEditorButtons() => new[]
+        private DevExpress.XtraEditors.SimpleButton[] ContainerEditorButtons() => new DevExpress.XtraEditors.SimpleButton[]
         {
             buttonOK, buttonCancel, buttonConfigureBugTracker, buttonSelectAllWebColumns,
             buttonSelectNoWebColumns, buttonInvertWebColumns, buttonImageSelect

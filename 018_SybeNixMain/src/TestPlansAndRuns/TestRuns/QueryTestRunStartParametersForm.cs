@@ -869,7 +869,7 @@ namespace SybeNix.Main.TestPlansAndRuns.TestRuns
          int labelWidth = Math.Min(Math.Max(minimumLabelWidth, desiredLabelWidth), Math.Max(minimumLabelWidth, (int)(width * 0.4))) + LogicalToDeviceUnits(6);
          int editWidth = Math.Max(1, width - labelWidth);
          int height = 0;
-         foreach (var pair in new[] { (label1, testPlanTextBox), (label2, titleTextBox), (environmentLabel, environmentComboBox) })
+         foreach (var pair in new (Control label1, Control)[] { (label1, testPlanTextBox), (label2, titleTextBox), (environmentLabel, environmentComboBox) })
          {
             // Finds the row by the label's position, so rows 0–2 must stay in the same order as
             // this array.

@@ -11,6 +11,7 @@ using ExtendedControlsLibrary.Specialized.MessageBox;
 using Ralvenor.VoyagerLibrary.Core.Logging;
 using SybeNix.Main.AppHost;
 using SybeNix.Main.Helper.Base;
+using SybeNix.Main.TestPlansAndRuns.PlannedTestCases;
 using SybeNix.Main.TestPlansAndRuns.PlannedTestCases.Base;
 using SybeNix.Main.TestPlansAndRuns.PlannedTestCasesQuick;
 using SybeNix.Runtime.Code.BusinessLogic.TestPlansAndRuns.PlannedTestCases;

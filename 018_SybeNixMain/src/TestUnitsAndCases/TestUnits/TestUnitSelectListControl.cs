@@ -1240,7 +1240,7 @@ public class TestUnitSelectListControl : ExtendedUserControlBase, ITestSuitSelec
             Attribute attribute = ReadCaseAttribute(testCase, field);
             // Empty attributes and null values are stored as `DBNull`, because the column is typed
             // by the field's .NET type.
-            row[field.Name] = attribute.IsNullOrEmpty() ? DBNull.Value : attribute.Value ?? DBNull.Value;
+            row[field.Name] = attribute.IsNullOrEmpty() ? DBNull.Value : (object)attribute.Value ?? DBNull.Value;
         }
 
         table.Rows.Add(row);

@@ -774,6 +774,14 @@ namespace SybeNix.Runtime.Code.BusinessLogic.Projects.Settings
             return runningIndex > 0 ? $"{GetPrimaryTestCaseVariantName()} {runningIndex + 1}" : GetPrimaryTestCaseVariantName();
         }
 
+        /// <summary>A planned variant is named as the variant it was planned from: its title, else the numbered primary name.</summary>
+        public string GetTestCaseVariantName(TestPlansAndRuns.PlannedTestCases.PlannedTestCaseVariant variant, TestVariantNameGetMode mode, int runningIndex)
+        {
+            var title = variant.Title;
+            if (!string.IsNullOrEmpty(title)) return title;
+            return runningIndex > 0 ? $"{GetPrimaryTestCaseVariantName()} {runningIndex + 1}" : GetPrimaryTestCaseVariantName();
+        }
+
         public bool IsSqlServerDatabase => !IsVistaDBDatabase;
 
         /// <summary>

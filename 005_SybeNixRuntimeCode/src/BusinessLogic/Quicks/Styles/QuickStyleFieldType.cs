@@ -18,6 +18,8 @@ namespace SybeNix.Runtime.Code.BusinessLogic.Quicks.Styles
         // are static members in EnumAliasNames.cs. On Mono, ToString() may still return one of these for its member.
         [Browsable(false)] Result_OK = None,
         [Browsable(false)] Status = None,
+        // The result fields: their main type decides between a check box and a list of results.
+        [Browsable(false)] CheckControl = None,
 
         [LocalizableDescription("SR_AttributeStyleFieldType_TextBoxSingleLine", typeof(Resources))]
         TextBoxSingleLine = 1,
@@ -51,7 +53,6 @@ namespace SybeNix.Runtime.Code.BusinessLogic.Quicks.Styles
         [Browsable(false)] Generic_CheckBox = CheckBox,
         [Browsable(false)] Radio = CheckBox,
         [Browsable(false)] OptCheckBox = CheckBox,
-        [Browsable(false)] CheckControl = CheckBox,
 
         [LocalizableDescription("SR_AttributeStyleFieldType_DropDownList", typeof(Resources))]
         DropDownList = 6,

@@ -594,6 +594,11 @@ public class ReqChapter : DBObjectBase,
 
     public string FullVisualPath => ((IVisualPathProvider)this).FullVisualPath;
 
+    // Public aliases of the interface members that the desktop client's chapter list and test case creation call.
+    public Attribute GetAttribute(AttributeStyleField field) => ((IAttributeAware)this).GetAttribute(field);
+
+    public ReviewItemState ReviewState => ((IReviewable)this).ReviewState;
+
      string IVisualPathProvider.FullVisualPath
     {
         get

@@ -608,6 +608,12 @@ namespace SybeNix.Runtime.Code.BusinessLogic.TestPlansAndRuns.TestPlans
         /// </summary>
         public void RecalculateParentHierarchyIDs() => ((IHierarchy)this).RecalculateParentHierarchyIDs();
 
+        public AttributeStyle DefaultAttributeStyleForChildElements
+        {
+            get => ((IAttributeAware)this).DefaultAttributeStyleForChildElements;
+            set => ((IAttributeAware)this).DefaultAttributeStyleForChildElements = value;
+        }
+
         void IHierarchy.RecalculateParentHierarchyIDs()
         {
             string parentHierarchyIDs = HierarchyHelper.RecalculateParentHierarchyIDs(this);

@@ -1100,7 +1100,7 @@ public class TestCaseSelectListControl : ExtendedUserControlBase, ITestCaseSelec
             TestCaseAttribute fieldAttrib = ReadCaseAttribute(testCase, field);
             // Empty attributes and null values are stored as DBNull, which typed DataTable columns
             // accept.
-            row[field.Name] = TestCaseAttribute.IsNullOrEmpty(fieldAttrib) ? DBNull.Value : fieldAttrib.Value ?? DBNull.Value;
+            row[field.Name] = TestCaseAttribute.IsNullOrEmpty(fieldAttrib) ? DBNull.Value : (object)fieldAttrib.Value ?? DBNull.Value;
         }
 
         table.Rows.Add(row);
