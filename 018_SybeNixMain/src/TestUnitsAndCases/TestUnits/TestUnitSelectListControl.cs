@@ -39,6 +39,7 @@ using SybeNix.Runtime.Code.BusinessLogic.TestUnitsAndCases.TestUnits;
 using SybeNix.Runtime.Code.BusinessLogic.TestUnitsAndCases.TreeControllers;
 using SybeNix.Runtime.Code.ThreadPooling;
 using SybeNix.Runtime.Code.BusinessLogic.Projects.Settings.Review;
+using SybeNix.Runtime.Code.BusinessLogic.Base;
 using Ralvenor.VoyagerLibrary.Core.Common;
 using Ralvenor.VoyagerLibrary.Core.Tools.Storage;
 using DevExpress.XtraGrid.Views.Grid;
