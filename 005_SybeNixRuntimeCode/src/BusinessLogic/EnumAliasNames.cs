@@ -61,6 +61,10 @@ public static class AttributeStyleFieldTypeNames
         public static AttributeStyleFieldType List => AttributeStyleFieldType.DropDownList;
         public static AttributeStyleFieldType Double => AttributeStyleFieldType.Number;
         public static AttributeStyleFieldType Double3Digits => AttributeStyleFieldType.Number;
+        // The import's default type for new attributes, a free text, and the XML of an import's information.
+        public static AttributeStyleFieldType RegEx => AttributeStyleFieldType.TextBoxSingleLine;
+        public static AttributeStyleFieldType FreeText => AttributeStyleFieldType.TextBoxMultiLine;
+        public static AttributeStyleFieldType Xml => AttributeStyleFieldType.Markup;
     }
 }
 
@@ -162,6 +166,9 @@ public static class QuickStyleFieldMainTypeNames
         public static QuickStyleFieldMainType Column => QuickStyleFieldMainType.InputGeneric;
         public static QuickStyleFieldMainType StyleColumn => QuickStyleFieldMainType.InputGeneric;
         public static QuickStyleFieldMainType ModuleResultAddOn => QuickStyleFieldMainType.ResultAsDropDownList;
+        // The quick fields an import fills, and the columns it creates, are input fields.
+        public static QuickStyleFieldMainType Search => QuickStyleFieldMainType.InputGeneric;
+        public static QuickStyleFieldMainType Custom => QuickStyleFieldMainType.InputGeneric;
     }
 }
 

@@ -30,4 +30,30 @@ namespace SybeNix.Main.Helper
                 WizardPageLayout.AddRow(table, control, fill: width);
         }
     }
+    /// <summary><c>choiceTable</c>: a table of choices keeps its content's height at the top of the page; <c>spacingBelow</c>: a row
+    /// followed by a wider gap.</summary>
+    internal static class WizardPageLayoutChoices
+    {
+        extension(WizardPageLayout)
+        {
+            public static TablePanel CreateTable(Control page, bool choiceTable) =>
+                WizardPageLayout.CreateTable(page, growHeight: !choiceTable);
+
+            public static void AddRow(TablePanel table, Control control, bool spacingBelow)
+            {
+                WizardPageLayout.AddRow(table, control);
+                if (spacingBelow) control.Margin = new Padding(control.Margin.Left, control.Margin.Top, control.Margin.Right, control.Margin.Bottom * 2);
+            }
+        }
+    }
+
+    /// <summary><c>top</c> and <c>left</c>: the cell's row and column, the first ones where left out.</summary>
+    internal static class WizardPageLayoutCell
+    {
+        extension(WizardPageLayout)
+        {
+            public static void PlaceControl(TablePanel table, Control control, int top = 0, int left = 0) =>
+                WizardPageLayout.PlaceControl(table, control, top, left);
+        }
+    }
 }

@@ -10,7 +10,7 @@ using DevExpress.XtraSpreadsheet.Layout;
 
 namespace DevExpress.Spreadsheet
 {
-	public enum DocumentFormat { Undefined, Xlsx, Xls }
+	public enum DocumentFormat { Undefined, Xlsx, Xls, Csv }
 	public enum WorkbookCalculationMode { Automatic, AutomaticExceptTables, Manual }
 	public enum WorksheetVisibilityType { Visible, Hidden, VeryHidden }
 	public enum SpreadsheetHorizontalAlignment { General, Left, Center, Right, Fill, Justify, CenterContinuous, Distributed }
@@ -70,6 +70,11 @@ namespace DevExpress.Spreadsheet
 		{
 			using var stream = new FileStream(fileName, FileMode.Create, FileAccess.Write);
 			SaveDocument(stream, FormatOf(fileName));
+		}
+		public void SaveDocument(string fileName, DocumentFormat format)
+		{
+			using var stream = new FileStream(fileName, FileMode.Create, FileAccess.Write);
+			SaveDocument(stream, format);
 		}
 		public void SaveDocument(Stream stream, DocumentFormat format) => XtraSpreadsheet.Export.OpenXml.WorkbookWriter.Save(this, stream, format);
 
@@ -149,8 +154,21 @@ namespace DevExpress.Spreadsheet
 	{
 		public WorkbookCalculationMode CalculationMode { get; set; }
 		public WorkbookImportOptions Import { get; } = new();
+		public WorkbookExportOptions Export { get; } = new();
 		public WorkbookSecurityLoadingOptions SecurityLoadingOptions { get; } = new();
 		public WorkbookSecurityLoadingLimits SecurityLoadingLimits { get; } = new();
+	}
+
+	public sealed class WorkbookExportOptions
+	{
+		public CsvExportOptions Csv { get; } = new();
+	}
+
+	/// <summary>How the first sheet is written as CSV: the separator between values, the text's encoding.</summary>
+	public sealed class CsvExportOptions
+	{
+		public char ValueSeparator { get; set; } = ',';
+		public Encoding Encoding { get; set; } = Encoding.UTF8;
 	}
 
 	public sealed class WorkbookImportOptions
@@ -215,7 +233,26 @@ namespace DevExpress.XtraSpreadsheet.Export.OpenXml
 		public static void Save(Workbook workbook, Stream stream, DocumentFormat format)
 		{
 			if (format == DocumentFormat.Xls) Import.Xls.XlsFormat.Write(workbook.Book, stream);
+			else if (format == DocumentFormat.Csv) WriteCsv(workbook, stream);
 			else workbook.Book.SaveAs(stream);
+		}
+
+		/// <summary>The first sheet's used cells from A1 on, as shown, one line a row; values holding the separator, a quote or a
+		/// line break are quoted.</summary>
+		static void WriteCsv(Workbook workbook, Stream stream)
+		{
+			var options = workbook.Options.Export.Csv;
+			var sheet = workbook.Book.Worksheet(1);
+			int rows = sheet.LastRowUsed()?.RowNumber() ?? 0, columns = sheet.LastColumnUsed()?.ColumnNumber() ?? 0;
+			var writer = new StreamWriter(stream, options.Encoding);
+			for (int row = 1; row <= rows; row++)
+			{
+				var values = Enumerable.Range(1, columns).Select(column => sheet.Cell(row, column).GetFormattedString())
+					.Select(value => value.IndexOfAny(new[] { options.ValueSeparator, '"', '\r', '\n' }) >= 0 ? "\"" + value.Replace("\"", "\"\"") + "\"" : value);
+				writer.Write(string.Join(options.ValueSeparator.ToString(), values));
+				writer.Write("\r\n");
+			}
+			writer.Flush();
 		}
 	}
 }

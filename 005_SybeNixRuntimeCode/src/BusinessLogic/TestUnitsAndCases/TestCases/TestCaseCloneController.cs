@@ -20,6 +20,10 @@ namespace SybeNix.Runtime.Code.BusinessLogic.TestUnitsAndCases.TestCases;
 /// </summary>
 public static class TestCaseCloneController
 {
+	/// <summary>As below, the attributes left as they are (as the import from another project asks for too).</summary>
+	public static TestCase DeepClone(TestCase testCase, Project destinationProject, TestUnit? newParent) =>
+		DeepClone(testCase, destinationProject, newParent, AttributeMaterialization.Leave);
+
 	public static TestCase DeepClone(TestCase testCase, Project destinationProject, TestUnit? newParent, AttributeMaterialization attributeMaterialization, User? actor = null)
 	{
 		TestCase? destTC = destinationProject.TestCaseManager.CreateNewTestCase();

@@ -1,3 +1,4 @@
+using System.ComponentModel;
 using SybeNix.Runtime.Code.Localization;
 using SybeNix.Main.Properties;
 
@@ -37,6 +38,25 @@ namespace SybeNix.Main.TestUnitsAndCases.ExportImport.BugTracker
         /// Places the test case in the test suite hierarchy.
         /// </summary>
         [LocalizableDescription("SR_ImportDestinationFieldType_Hierarchy", typeof(Resources))]
-        Hierarchy
+        Hierarchy,
+
+        // The names the wizard's check of known destinations switches on (so they are members): the destination each
+        // stands for. Remarks has no test case field of its own and stands with Hierarchy, which the import places
+        // itself.
+        [Browsable(false)] Name = TestCaseName,
+        [Browsable(false)] Description = TestCaseDescription,
+        [Browsable(false)] ExpectedResult = TestCaseExpectedResults,
+        [Browsable(false)] Preconditions = TestCasePrerequisites,
+        [Browsable(false)] ExecutionSteps = TestCaseTestSteps,
+        [Browsable(false)] Remarks = Hierarchy
+    }
+
+    public static class BugTrackerImportIntoTestCasesDestinationFieldTypeNames
+    {
+        extension(BugTrackerImportIntoTestCasesDestinationFieldType)
+        {
+            // A mapping that creates a new attribute has the Attribute destination.
+            public static BugTrackerImportIntoTestCasesDestinationFieldType CreateNewAttribute => BugTrackerImportIntoTestCasesDestinationFieldType.Attribute;
+        }
     }
 }

@@ -29,6 +29,10 @@ public partial class ImportIssuesAsTestCasesFromBugTrackerWizardForm : ExtendedF
     /// checked issues change, because the available source fields depend on them.
     /// </summary>
     private bool _mustRefillBindingsLists = true;
+    private bool _mustRefillProjectList = true;
+    private bool _mustRefillQueryList = true;
+    private bool _mustRestorePrefixSuffix = true;
+    private bool _mustRefillWorkItemList = true;
     /// <summary>
     /// Wizard pages whose after-display initialization has already run. A page in this set is not
     /// initialized again until it is removed.

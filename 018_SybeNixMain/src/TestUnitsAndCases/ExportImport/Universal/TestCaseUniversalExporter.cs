@@ -20,6 +20,8 @@ using VelbeLio;
 using SybeNix.Runtime.Code.Sys;
 
 namespace SybeNix.Main.TestUnitsAndCases.ExportImport.Universal {
+    using DocumentFormat = DevExpress.Spreadsheet.DocumentFormat;
+
     /// <summary>
     /// Exports test cases to Excel, CSV or XML. Values are recalculated first, then the table is
     /// built, cut down to the chosen columns and captioned before it is written.
