@@ -32,7 +32,6 @@ namespace SybeNix.Runtime.Code.BusinessLogic.Attributes
         [LocalizableDescription("SR_AttributeStyleFieldType_CheckBox", typeof(Resources))]
         CheckBox,
         [Browsable(false)] Bool = CheckBox,
-        [Browsable(false)] Check = CheckBox,
 
         [LocalizableDescription("SR_AttributeStyleFieldType_DropDownList", typeof(Resources))]
         DropDownList,
@@ -96,22 +95,58 @@ namespace SybeNix.Runtime.Code.BusinessLogic.Attributes
         /// </summary>
         [Browsable(false)]
         Traffic,
-        /// <summary>
-        /// Text fields of special content that the test case search lists as text.
-        /// </summary>
-        [Browsable(false)]
-        Email,
-        [Browsable(false)]
-        PasswordText,
-        [Browsable(false)]
-        PasswordHex,
-        [Browsable(false)]
-        PasswordBin,
-        [Browsable(false)]
-        NetworkPath,
-        [Browsable(false)]
-        SystemInfoString,
-        [Browsable(false)]
-        DataSize
+
+        // Names the desktop client's attribute columns switch on (so they are members, not static names): the existing
+        // field type each stands for; on Mono, ToString() may return one of these for its member.
+        [Browsable(false)] Check = CheckBox,
+        [Browsable(false)] Checkbox = CheckBox,
+        [Browsable(false)] ReadOnlyTrueFalse = CheckBox,
+        [Browsable(false)] ReadOnlyPcDateTime = DatePicker,
+        [Browsable(false)] TextOneLine = String,
+        [Browsable(false)] ReadOnlyPlainText = TextBoxSingleLine,
+        [Browsable(false)] SavedPlainText = TextBoxMultiLine,
+        [Browsable(false)] ReadOnlyString = ReadOnlyTextBoxSingleLineSqlSource,
+        [Browsable(false)] EnumAsText = DropDownList,
+        [Browsable(false)] SavedChoiceText = DropDownList,
+        [Browsable(false)] Dictionary = UserDefinedList,
+        [Browsable(false)] PredefinedLink = HyperLink,
+        [Browsable(false)] SavedHyperLink = EditableHyperLink,
+        [Browsable(false)] TextEditableHyperlink = EditableHyperLink,
+        [Browsable(false)] HTML = SimpleHtmlWysiwygEditor,
+        [Browsable(false)] SavedRichTextAsPlainText = SimpleHtmlWysiwygEditor,
+        [Browsable(false)] RichText = Markup,
+        [Browsable(false)] HtmlTextAsString = Markup,
+        [Browsable(false)] SavedWholeNumberAsListing = NumericIntegerUpDown,
+        [Browsable(false)] NumericDouble = Number,
+        [Browsable(false)] DecimalNumber = Number,
+        [Browsable(false)] SavedTrueFalse = Boolean,
+        [Browsable(false)] TimeSpanAsText = Time,
+        [Browsable(false)] StartingDateTimeOfExecution = DateOrDateTime,
+        [Browsable(false)] SavedPcDateTime = DateOrDateTime,
+        [Browsable(false)] User = UserList,
+        [Browsable(false)] Login = UserList,
+        [Browsable(false)] Version = VersionNumber,
+
+        // Field types of other versions that the client's attribute columns name and that no field type here stands
+        // for; nothing creates them.
+        [Browsable(false)] Separator = Traffic + 1,
+        [Browsable(false)] Label,
+        [Browsable(false)] Autoincrement,
+        [Browsable(false)] EnduringTimeOfExecution,
+        [Browsable(false)] Email,
+        [Browsable(false)] Priority,
+        [Browsable(false)] Status,
+        [Browsable(false)] Reference,
+        [Browsable(false)] SavedRichText,
+        [Browsable(false)] DependsUponTestCaseId,
+        [Browsable(false)] IdSelectedDataObject,
+        [Browsable(false)] ShellCommand,
+        // Text fields of special content that the test case search lists as text.
+        [Browsable(false)] PasswordText,
+        [Browsable(false)] PasswordHex,
+        [Browsable(false)] PasswordBin,
+        [Browsable(false)] NetworkPath,
+        [Browsable(false)] SystemInfoString,
+        [Browsable(false)] DataSize
     }
 }

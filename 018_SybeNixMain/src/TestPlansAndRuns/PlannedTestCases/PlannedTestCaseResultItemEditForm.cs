@@ -4,6 +4,7 @@ using System.Globalization;
 using System.Linq;
 using System.Resources;
 using System.Windows.Forms;
+using DevExpress.Utils;
 using DevExpress.Utils.Layout;
 using DevExpress.XtraBars;
 using DevExpress.XtraEditors;
@@ -22,6 +23,8 @@ using SybeNix.Runtime.Code.BusinessLogic.TestPlansAndRuns.TestRuns;
 using SybeNix.DynamicScripting.Code.TemplateScripting;
 
 namespace SybeNix.Main.TestPlansAndRuns.PlannedTestCases;
+
+using Main = global::SybeNix.Main;
 
 /// <summary>
 /// Editor for planned test case results
