@@ -416,9 +416,11 @@ namespace DevExpress.XtraBars
 	public class DockingProperties { public Docking2010.Views.DockingViewStyle ViewStyle { get; set; } }
 
 	/// <summary>Appearance and paint style settings shared by bars and ribbons.</summary>
-	public class BarAndDockingController : Component
+	public class BarAndDockingController : Component, ISupportInitialize
 	{
 		public BarAndDockingController() { PaintStyles = new Styles.BarManagerPaintStyleCollection(); }
+		public void BeginInit() { }
+		public void EndInit() { }
 		public BarAndDockingController(IContainer container) : this() { container.Add(this); }
 		public Styles.BarManagerPaintStyleCollection PaintStyles { get; }
 		public DockingProperties PropertiesDocking { get; } = new DockingProperties();

@@ -98,7 +98,13 @@ namespace DevExpress.Utils
 		{
 			if (Options.UseFont && font != null) control.Font = font;
 			if (Options.UseForeColor) control.ForeColor = foreColor;
-			if (Options.UseBackColor && !backColor.IsEmpty) control.BackColor = backColor;
+			// A see-through appearance shows what lies behind: the control takes its parent's background (WinForms
+			// refuses transparent colors on most controls).
+			if (Options.UseBackColor && !backColor.IsEmpty)
+			{
+				if (backColor.A < 255) control.ResetBackColor();
+				else control.BackColor = backColor;
+			}
 		}
 	}
 

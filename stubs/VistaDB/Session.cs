@@ -71,6 +71,14 @@ namespace VistaDB
 			if (hasMeta) RegisterProcedures();
 		}
 
+		static Assembly loadByName(string fullName)
+		{
+			if (string.IsNullOrEmpty(fullName)) return null;
+			try { return Assembly.Load(fullName); }
+			catch (IOException) { return null; }
+			catch (BadImageFormatException) { return null; }
+		}
+
 		/// <summary>CLR procedures registered in the database become SQLite functions on every connection.</summary>
 		internal void RegisterProcedures()
 		{
@@ -78,7 +86,10 @@ namespace VistaDB
 			{
 				string hosted = (string)row[1], fullName = row[2] as string, path = row[3] as string;
 				int dot = hosted.LastIndexOf('.');
+				// The process's own copy of the assembly (loaded, or found by name beside the program) comes before the
+				// file the database names, which another program (of another runtime) may have registered.
 				var assembly = AppDomain.CurrentDomain.GetAssemblies().FirstOrDefault(a => a.FullName == fullName)
+					?? loadByName(fullName)
 					?? (path != null && File.Exists(path) ? Assembly.LoadFrom(path) : null);
 				var method = assembly?.GetType(hosted.Substring(0, dot))?.GetMethod(hosted.Substring(dot + 1), BindingFlags.Public | BindingFlags.Static);
 				if (method == null) continue;

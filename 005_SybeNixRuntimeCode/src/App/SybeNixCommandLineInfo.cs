@@ -9,7 +9,7 @@ namespace SybeNix.Runtime.Code.App
 {
     /// <summary>
     /// The program's command line, e.g. "sybenix-scheduler -recalculate &lt;path to project&gt;":
-    /// flags ("-recalculate"), name/value pairs ("-language=de") and the first plain argument as
+    /// flags ("-recalculate"), name/value pairs ("-language=de", or "language=de") and the first plain argument as
     /// the project path. Empty for a host that does not want its command line parsed. A
     /// "garravio://" link that the shell hands on (see UrlSchemeParserRaw) is no project path.
     /// </summary>
@@ -35,6 +35,13 @@ namespace SybeNix.Runtime.Code.App
                         _nameValuePairs.Add(new KeyValuePair<string, string>(text.Substring(0, separator), text.Substring(separator + 1)));
                     else
                         _flags.Add(text);
+                }
+                else if (System.Text.RegularExpressions.Regex.IsMatch(arg, "^[A-Za-z][A-Za-z0-9_.]*="))
+                {
+                    // A setting given as name=value, as the desktop client's start is written
+                    // (backendServerUrl=…, backendServerApiKey=…).
+                    var separator = arg.IndexOf('=');
+                    _nameValuePairs.Add(new KeyValuePair<string, string>(arg.Substring(0, separator), arg.Substring(separator + 1)));
                 }
                 else if (arg.StartsWith(UrlScheme.Scheme, StringComparison.OrdinalIgnoreCase))
                 {

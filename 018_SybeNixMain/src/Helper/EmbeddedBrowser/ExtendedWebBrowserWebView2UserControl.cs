@@ -260,19 +260,25 @@ public class ExtendedWebBrowserWebView2UserControl : ExtendedUserControlBase, IE
 		}
 		_browserErrorLabel.Visible = true;
 		_browserErrorLabel.BringToFront();
+		// The browser under the message is not shown: without its runtime it cannot draw itself.
+		if (_browser != null)
+			_browser.Visible = false;
 	}
 
 	private void HideBrowserError()
 	{
 		if (_browserErrorLabel != null)
 			_browserErrorLabel.Visible = false;
+		if (_browser != null)
+			_browser.Visible = true;
 	}
 
 	private static bool IsMissingWebView2Runtime(Exception exception)
 	{
 		for (var ex = exception; ex != null; ex = ex.InnerException)
 		{
-			if (ex is WebView2RuntimeNotFoundException)
+			// Without the runtime's loader library (WebView2Loader.dll) the runtime cannot be reached either.
+			if (ex is WebView2RuntimeNotFoundException || ex is DllNotFoundException)
 			{
 				return true;
 			}
