@@ -345,6 +345,19 @@ namespace DevExpress.XtraEditors
 	public class XtraForm : Form
 	{
 		public XtraForm() { Appearance.Changed += (_, _) => Appearance.ApplyTo(this); }
+		/// <summary>
+		/// Mono sizes an auto-sized form from its children without the width of docked ones and without its minimum size
+		/// (a dialog shrinks to a line): the minimum size holds, as in WinForms.
+		/// </summary>
+		protected override void SetBoundsCore(int x, int y, int width, int height, BoundsSpecified specified)
+		{
+			if (AutoSize)
+			{
+				width = Math.Max(width, MinimumSize.Width);
+				height = Math.Max(height, MinimumSize.Height);
+			}
+			base.SetBoundsCore(x, y, width, height, specified);
+		}
 		public AppearanceObject Appearance { get; } = new AppearanceObject();
 		public LookAndFeel.UserLookAndFeel LookAndFeel { get; } = new LookAndFeel.UserLookAndFeel();
 		public FormIconOptions IconOptions { get; } = new FormIconOptions();
