@@ -39,6 +39,8 @@ namespace SybeNix.Main
         extension(Enum)
         {
             public static TEnum[] GetValues<TEnum>() where TEnum : struct, Enum => (TEnum[])Enum.GetValues(typeof(TEnum));
+
+            public static bool IsDefined<TEnum>(TEnum value) where TEnum : struct, Enum => Enum.IsDefined(typeof(TEnum), value);
         }
 
         extension(Environment)

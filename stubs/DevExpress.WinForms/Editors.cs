@@ -720,8 +720,9 @@ namespace DevExpress.XtraEditors
 			Controls.Add(spin);
 			spin.BringToFront();
 			base.EditValue = 0m;
-			spin.ValueChanged += (_, _) => TakeValue(spin.Value);
+			spin.ValueChanged += (_, _) => { TakeValue(spin.Value); ValueChanged?.Invoke(this, EventArgs.Empty); };
 		}
+		public event EventHandler ValueChanged;
 		public new RepositoryItemSpinEdit Properties => (RepositoryItemSpinEdit)base.Properties;
 		protected override RepositoryItem CreateRepositoryItem() => new RepositoryItemSpinEdit();
 		public decimal Value { get => Convert.ToDecimal(EditValue ?? 0m); set => EditValue = value; }

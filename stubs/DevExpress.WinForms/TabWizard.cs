@@ -238,6 +238,8 @@ namespace DevExpress.XtraWizard
 		readonly FlowLayoutPanel buttonRow = new FlowLayoutPanel { Dock = DockStyle.Bottom, FlowDirection = FlowDirection.RightToLeft, AutoSize = true, Padding = new Padding(6) };
 		readonly SimpleButton prevButton = new SimpleButton(), nextButton = new SimpleButton(), finishButton = new SimpleButton(), cancelButton = new SimpleButton(), helpButton = new SimpleButton { Visible = false };
 		BaseWizardPage selectedPage;
+		/// <summary>Lays the pages and buttons out again, e.g. after fonts or sizes changed.</summary>
+		public void LayoutChanged() { PerformLayout(); Invalidate(true); }
 		public WizardControl()
 		{
 			Pages = new WizardPageCollection(this);

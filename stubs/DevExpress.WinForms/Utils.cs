@@ -113,6 +113,8 @@ namespace DevExpress.Utils
 		public Size SvgImageSize { get => svgImageSize; set { svgImageSize = value; Changed?.Invoke(this, EventArgs.Empty); } }
 		public SvgImageColorizationMode SvgImageColorizationMode { get; set; }
 		public int ImageIndex { get; set; } = -1;
+		/// <summary>Where the image stands beside the caption.</summary>
+		public StringAlignment Alignment { get; set; }
 		public object ImageList { get; set; }
 
 		/// <summary>The picture to show: the bitmap, else the vector image drawn at its size.</summary>

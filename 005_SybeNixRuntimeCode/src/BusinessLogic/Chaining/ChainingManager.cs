@@ -246,10 +246,11 @@ public sealed class ChainingManager
 
 	/// <summary>
 	/// Moves the source element into the chains of the target. Chains where the source is the only
-	/// member are dropped first, so that no empty chains are left behind.
+	/// member are dropped first, so that no empty chains are left behind. True when the source joined the target's chains.
 	/// </summary>
-	public void LinkChainElementToOtherChainElement(IChainElement elementToLinkFrom, IChainElement elementToLinkTo, DBObjectStoreOptions storeOptions = null, User actor = null)
+	public bool LinkChainElementToOtherChainElement(IChainElement elementToLinkFrom, IChainElement elementToLinkTo, DBObjectStoreOptions storeOptions = null, User actor = null)
 	{
+		var linked = false;
 		TrackLinkChange(elementToLinkFrom, () => elementToLinkTo?.ChainUniqueIDs, delegate
 		{
 			if (elementToLinkFrom != null && elementToLinkTo != null)
@@ -272,9 +273,11 @@ public sealed class ChainingManager
 					}
 					((DBObjectBase)elementToLinkFrom).StoreIfEmpty(storeOptions);
 					addChainUniqueIDs(elementToLinkFrom, chainUniqueIDs2);
+					linked = true;
 				}
 			}
 		}, actor);
+		return linked;
 	}
 
 	private static void ensureChainUniqueID(IChainElement chainElement, DBObjectStoreOptions storeOptions = null)

@@ -1021,6 +1021,8 @@ namespace SybeNix.Runtime.Code.BusinessLogic.Projects
             get { return this.Settings.SettingsQuickStyles.QuickStyleForNewTestCases; }
         }
 
+        public QuickStyle EffectiveDefaultQuickStyleForNewTestCases => ((IQuickStyleDefaultAware)this).EffectiveDefaultQuickStyleForNewTestCases;
+
         /// <summary>
         /// Stores the value in the container where it is meant to be.
         /// </summary>

@@ -9,6 +9,11 @@ namespace SybeNix.Main.TestUnitsAndCases.ExportImport.Excel
 
         Macro,
 
-        Text
+        Text,
+
+        // The names the import controller uses: a field is a column of the table; a text is used as written, its
+        // placeholders expanded, as a formula.
+        [System.ComponentModel.Browsable(false)] ColumnName = Field,
+        [System.ComponentModel.Browsable(false)] ExcelFormula = Text
     }
 }

@@ -21,7 +21,6 @@ using SybeNix.Main.Helper.Base;
 using SybeNix.Main.TestUnitsAndCases.TestCases;
 using SybeNix.Main.TestUnitsAndCases.TestUnits;
 using SybeNix.Main.AppHost;
-using SybeNix.Runtime.Code.BusinessLogic.Project;
 using DevExpress.Utils.Layout;
 using DevExpress.XtraWizard;
 
