@@ -49,6 +49,7 @@ public static class AttributeMaterializationNames
         public static AttributeMaterialization Materialize => AttributeMaterialization.Expand;
         public static AttributeMaterialization Basic => AttributeMaterialization.Leave;
         public static AttributeMaterialization ReferencesAndChilds => AttributeMaterialization.Expand;
+        public static AttributeMaterialization Model => AttributeMaterialization.Leave;
         public static AttributeMaterialization None => AttributeMaterialization.Leave;
     }
 }
@@ -150,6 +151,7 @@ public static class ProjectLoadModeNames
         public static ProjectLoadMode CheckOnly => ProjectLoadMode.Quick;
         public static ProjectLoadMode EmptyIfNonExisting => ProjectLoadMode.Normal;
         public static ProjectLoadMode DoNotModifyBlankStationaryData => ProjectLoadMode.Quick;
+        public static ProjectLoadMode Headers => ProjectLoadMode.Quick;
         public static ProjectLoadMode ValidateOnly => ProjectLoadMode.Quick;
     }
 }

@@ -30,6 +30,17 @@ namespace SybeNix.Main.Helper
                 WizardPageLayout.AddRow(table, control, fill: width);
         }
     }
+
+    /// <summary><c>fillRow</c>: the row takes the height left.</summary>
+    internal static class WizardPageLayoutFillRow
+    {
+        extension(WizardPageLayout)
+        {
+            public static void AddRow(TablePanel table, Control control, bool fillRow) =>
+                WizardPageLayout.AddRow(table, control, fill: fillRow);
+        }
+    }
+
     /// <summary><c>choiceTable</c>: a table of choices keeps its content's height at the top of the page; <c>spacingBelow</c>: a row
     /// followed by a wider gap.</summary>
     internal static class WizardPageLayoutChoices

@@ -140,6 +140,13 @@ namespace SybeNix.Runtime.Code.BusinessLogic.Attributes
         [Browsable(false)] SavedRichText,
         [Browsable(false)] DependsUponTestCaseId,
         [Browsable(false)] IdSelectedDataObject,
-        [Browsable(false)] ShellCommand
+        [Browsable(false)] ShellCommand,
+        // Text fields of special content that the test case search lists as text.
+        [Browsable(false)] PasswordText,
+        [Browsable(false)] PasswordHex,
+        [Browsable(false)] PasswordBin,
+        [Browsable(false)] NetworkPath,
+        [Browsable(false)] SystemInfoString,
+        [Browsable(false)] DataSize
     }
 }
