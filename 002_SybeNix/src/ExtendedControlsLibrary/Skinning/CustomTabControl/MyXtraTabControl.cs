@@ -23,7 +23,7 @@ public class MyXtraTabControl : XtraTabControl
     public static void RemovePageFrame(MyXtraTabControl tabControl)
     {
         tabControl.BorderStylePage = BorderStyles.NoBorder;
-        tabControl.Padding = new System.Drawing.Point(0, 0);
+        ((TabControl)tabControl).Padding = new System.Drawing.Point(0, 0); // the tab headers' padding
     }
 }
 
