@@ -157,7 +157,9 @@ namespace DevExpress.XtraEditors
 		public bool WantDrawFocusRectangle { get; set; }
 		public BorderStyles ButtonStyle { get; set; }
 		public void NotifyDefault(bool value) { isDefault = value; Invalidate(); }
-		public void PerformClick() { if (Enabled) OnClick(EventArgs.Empty); }
+		/// <summary>Clicks the button if it is enabled; true when it did.</summary>
+		public bool PerformClick() { if (!Enabled) return false; OnClick(EventArgs.Empty); return true; }
+		void IButtonControl.PerformClick() => PerformClick();
 		protected override void OnClick(EventArgs e)
 		{
 			Form form = FindForm();
@@ -343,6 +345,19 @@ namespace DevExpress.XtraEditors
 	public class XtraForm : Form
 	{
 		public XtraForm() { Appearance.Changed += (_, _) => Appearance.ApplyTo(this); }
+		/// <summary>
+		/// Mono sizes an auto-sized form from its children without the width of docked ones and without its minimum size
+		/// (a dialog shrinks to a line): the minimum size holds, as in WinForms.
+		/// </summary>
+		protected override void SetBoundsCore(int x, int y, int width, int height, BoundsSpecified specified)
+		{
+			if (AutoSize)
+			{
+				width = Math.Max(width, MinimumSize.Width);
+				height = Math.Max(height, MinimumSize.Height);
+			}
+			base.SetBoundsCore(x, y, width, height, specified);
+		}
 		public AppearanceObject Appearance { get; } = new AppearanceObject();
 		public LookAndFeel.UserLookAndFeel LookAndFeel { get; } = new LookAndFeel.UserLookAndFeel();
 		public FormIconOptions IconOptions { get; } = new FormIconOptions();
@@ -718,8 +733,9 @@ namespace DevExpress.XtraEditors
 			Controls.Add(spin);
 			spin.BringToFront();
 			base.EditValue = 0m;
-			spin.ValueChanged += (_, _) => TakeValue(spin.Value);
+			spin.ValueChanged += (_, _) => { TakeValue(spin.Value); ValueChanged?.Invoke(this, EventArgs.Empty); };
 		}
+		public event EventHandler ValueChanged;
 		public new RepositoryItemSpinEdit Properties => (RepositoryItemSpinEdit)base.Properties;
 		protected override RepositoryItem CreateRepositoryItem() => new RepositoryItemSpinEdit();
 		public decimal Value { get => Convert.ToDecimal(EditValue ?? 0m); set => EditValue = value; }
@@ -1198,6 +1214,12 @@ namespace DevExpress.XtraEditors.Controls
 	}
 
 	/// <summary>The items of a combo box; raises CollectionChanged so the editor refills its list.</summary>
+	/// <summary>The items of a checked combo box: each a value with its check state.</summary>
+	public class CheckedComboBoxItemCollection : ComboBoxItemCollection
+	{
+		public int Add(object value, CheckState checkState) => Add(new CheckedListBoxItem(value) { CheckState = checkState });
+	}
+
 	public class ComboBoxItemCollection : IList
 	{
 		readonly List<object> items = new List<object>();
@@ -1218,6 +1240,8 @@ namespace DevExpress.XtraEditors.Controls
 		public bool Contains(object item) => items.Contains(item);
 		public int IndexOf(object item) => items.IndexOf(item);
 		public object GetItem(int index) => items[index];
+		/// <summary>The item whose value equals <paramref name="value"/> (as an image combo box finds its item), or null.</summary>
+		public object GetItem(object value) => items.OfType<ComboBoxItem>().FirstOrDefault(item => Equals(item.Value, value));
 		public bool IsReadOnly => false;
 		public bool IsFixedSize => false;
 		public bool IsSynchronized => false;
