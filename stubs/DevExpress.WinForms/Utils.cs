@@ -98,7 +98,13 @@ namespace DevExpress.Utils
 		{
 			if (Options.UseFont && font != null) control.Font = font;
 			if (Options.UseForeColor) control.ForeColor = foreColor;
-			if (Options.UseBackColor && !backColor.IsEmpty) control.BackColor = backColor;
+			// A see-through appearance shows what lies behind: the control takes its parent's background (WinForms
+			// refuses transparent colors on most controls).
+			if (Options.UseBackColor && !backColor.IsEmpty)
+			{
+				if (backColor.A < 255) control.ResetBackColor();
+				else control.BackColor = backColor;
+			}
 		}
 	}
 
@@ -113,6 +119,8 @@ namespace DevExpress.Utils
 		public Size SvgImageSize { get => svgImageSize; set { svgImageSize = value; Changed?.Invoke(this, EventArgs.Empty); } }
 		public SvgImageColorizationMode SvgImageColorizationMode { get; set; }
 		public int ImageIndex { get; set; } = -1;
+		/// <summary>Where the image stands beside the caption.</summary>
+		public StringAlignment Alignment { get; set; }
 		public object ImageList { get; set; }
 
 		/// <summary>The picture to show: the bitmap, else the vector image drawn at its size.</summary>
@@ -191,6 +199,12 @@ namespace DevExpress.Utils
 		public Size ImageSize { get; set; } = new Size(16, 16);
 		public ImageList.ImageCollection Images => List.Images;
 		internal ImageList List { get; } = new ImageList { ColorDepth = ColorDepth.Depth32Bit };
+	}
+
+	public static class ImageCollectionImagesExtensions
+	{
+		/// <summary>Adds a picture under a key, in the image-first order of the vendor's collection.</summary>
+		public static void Add(this ImageList.ImageCollection images, Image image, string key) => images.Add(key, image);
 	}
 
 	public class SvgImageCollection : Component, IEnumerable<Svg.SvgImage>

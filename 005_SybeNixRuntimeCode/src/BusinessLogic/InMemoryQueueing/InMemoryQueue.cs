@@ -23,10 +23,10 @@ public class InMemoryQueueItem
     /// <summary>
     /// Items built from a model leave Item null.
     /// </summary>
-    public InMemoryQueueItem(object model, string what)
+    public InMemoryQueueItem(object model, string purpose)
     {
         Model = model;
-        What = what;
+        What = purpose;
     }
     public InMemoryQueueItem(DBObjectBase item, string what)
     {
@@ -99,6 +99,20 @@ public class InMemoryQueueManager(Project project) : DBObjectsManagerBase(projec
             return GetQueue(inMemoryQueueType)
                 .Enqueue(item, allowDuplicates);
     }
+
+    /// <summary>
+    /// With <paramref name="waitingForGuiStillReactsBeforeEnqueing"/> a worker first waits while the GUI has not yet taken
+    /// up what it was given (more than <see cref="GuiBacklogLimit"/> items waiting), so that the GUI keeps reacting.
+    /// </summary>
+    public bool Enqueue(InMemoryQueueType type, InMemoryQueueItem item, bool waitingForGuiStillReactsBeforeEnqueing, bool allowDuplicates = false)
+    {
+        if (waitingForGuiStillReactsBeforeEnqueing)
+            while (GetQueue(type).Count > GuiBacklogLimit)
+                Thread.Sleep(20);
+        return Enqueue(type, item, allowDuplicates);
+    }
+
+    public const int GuiBacklogLimit = 50;
 
     public InMemoryQueueItem Dequeue(InMemoryQueueType inMemoryQueueType)
     {

@@ -31,6 +31,7 @@ namespace SybeNix.Runtime.Code.BusinessLogic.Projects.Settings
         private PersistentDynamicSettings _dynamicSettingsUser;
         private PersistentDynamicSettings _dynamicSettingsUserMachine;
         private ConfigurationFileSettings _configurationSettings;
+        private UserLdapImportConfigurationCollection _ldapImportConfigurations;
 
         public ProjectSettings(Project project)
         {
@@ -99,6 +100,13 @@ namespace SybeNix.Runtime.Code.BusinessLogic.Projects.Settings
 
         public void Store()
         {
+            // Written only when changed, as the other settings are: an instance that only read the collection leaves the
+            // row as it is (a project not loaded yet would write it unscoped, and a stale copy would undo another's save).
+            var ldapImportConfigurations = _ldapImportConfigurations?.Store();
+            if (_ldapImportConfigurations != null && ldapImportConfigurations != ConvertHelper.ToString(DynamicSettings[UserLdapRoleRuleService.ConfigurationKey], null))
+            {
+                DynamicSettings[UserLdapRoleRuleService.ConfigurationKey] = ldapImportConfigurations;
+            }
             _dynamicSettings?.Flush();
             _dynamicSettingsUser?.Flush();
             _dynamicSettingsUserMachine?.Flush();
@@ -774,6 +782,14 @@ namespace SybeNix.Runtime.Code.BusinessLogic.Projects.Settings
             return runningIndex > 0 ? $"{GetPrimaryTestCaseVariantName()} {runningIndex + 1}" : GetPrimaryTestCaseVariantName();
         }
 
+        /// <summary>A planned variant is named as the variant it was planned from: its title, else the numbered primary name.</summary>
+        public string GetTestCaseVariantName(TestPlansAndRuns.PlannedTestCases.PlannedTestCaseVariant variant, TestVariantNameGetMode mode, int runningIndex)
+        {
+            var title = variant.Title;
+            if (!string.IsNullOrEmpty(title)) return title;
+            return runningIndex > 0 ? $"{GetPrimaryTestCaseVariantName()} {runningIndex + 1}" : GetPrimaryTestCaseVariantName();
+        }
+
         public bool IsSqlServerDatabase => !IsVistaDBDatabase;
 
         /// <summary>
@@ -793,7 +809,7 @@ namespace SybeNix.Runtime.Code.BusinessLogic.Projects.Settings
         }
 
         public UserLdapImportConfigurationCollection LdapImportConfigurations =>
-            new UserLdapImportConfigurationCollection(ConvertHelper.ToString(DynamicSettings[UserLdapRoleRuleService.ConfigurationKey], null));
+            _ldapImportConfigurations ??= new UserLdapImportConfigurationCollection(ConvertHelper.ToString(DynamicSettings[UserLdapRoleRuleService.ConfigurationKey], null));
 
         /// <summary>
         /// Takes over a configuration that another settings instance has just written to the database.
@@ -801,6 +817,7 @@ namespace SybeNix.Runtime.Code.BusinessLogic.Projects.Settings
         public void RefreshLdapRoleConfigurations(string saved)
         {
             DynamicSettings.RefreshPersistedValue(UserLdapRoleRuleService.ConfigurationKey, saved);
+            _ldapImportConfigurations = null;
         }
 
         /// <summary>
@@ -888,6 +905,7 @@ namespace SybeNix.Runtime.Code.BusinessLogic.Projects.Settings
             _dynamicSettingsUser = null;
             _dynamicSettingsUserMachine = null;
             _configurationSettings = null;
+            _ldapImportConfigurations = null;
         }
 
         private T getEnum<T>(string name, T fallBack) where T : struct
