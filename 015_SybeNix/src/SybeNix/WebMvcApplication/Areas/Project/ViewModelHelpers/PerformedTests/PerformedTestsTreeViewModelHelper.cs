@@ -7,6 +7,7 @@ using SybeNix.Runtime.Code.BusinessLogic.TestPlansAndRuns.TestPlans;
 using SybeNix.Runtime.Code.BusinessLogic.TestPlansAndRuns.TestRuns;
 using SybeNix.Runtime.Code.BusinessLogic.TestPlansAndRuns.TreeControllers;
 using SybeNix.Runtime.Code.BusinessLogic.UserManagement;
+using SybeNix.WebMvcApplication.Areas.Project.Code.BusinessLogic.PerformedTests;
 using SybeNix.WebMvcApplication.Areas.Project.Code.BusinessLogic.Terminology;
 using SybeNix.WebMvcApplication.Areas.Project.ViewModels.PerformedTests;
 using SybeNix.WebMvcApplication.Localization;
@@ -71,9 +72,9 @@ public sealed class PerformedTestsTreeViewModelHelper
 		var result = new List<PerformedTestsTreeItemViewModel>();
 		if (_project.Settings.TestContainersEnabled)
 		{
-			foreach (TestContainer container in _project.TestContainerManager.GetRootTestContainers())
+			foreach (TestContainer container in _project.TestContainerManager.GetRootTestContainers().OrderBy(x => x))
 				AddContainer(result, container, null);
-			foreach (TestPlan plan in _project.TestPlanManager.GetAllRootTestPlans())
+			foreach (TestPlan plan in _project.TestPlanManager.GetAllRootTestPlans().OrderBy(x => x))
 				AddPlan(result, plan, null);
 		}
 		else
@@ -81,8 +82,17 @@ public sealed class PerformedTestsTreeViewModelHelper
 			foreach (TestPlan plan in _project.TestPlanManager.GetAllTestPlansDeepFlat())
 				AddPlan(result, plan, null);
 		}
+		// Planned units and cases that may be dragged move up and down among their siblings of the same kind.
+		foreach (var siblings in result.Where(x => x.CanDrag && x.ItemKind is PerformedTestsTreeItemViewModel.PlannedUnitKind or PerformedTestsTreeItemViewModel.PlannedCaseKind).GroupBy(x => (x.ParentId, x.ItemKind)).Select(g => result.Where(x => x.ParentId == g.Key.ParentId && x.ItemKind == g.Key.ItemKind).ToList()))
+			for (int i = 0; i < siblings.Count; i++)
+			{
+				siblings[i].CanMoveUp = siblings[i].CanDrag && i > 0;
+				siblings[i].CanMoveDown = siblings[i].CanDrag && i < siblings.Count - 1;
+			}
 		return result;
 	}
+
+	private static readonly TestPlanningStructureService Structure = new();
 
 	private static string Id(string kind, int id) => $"{kind}:{id}";
 
@@ -106,14 +116,22 @@ public sealed class PerformedTestsTreeViewModelHelper
 		if (!new TestContainerTreeController(_project, _user).CanViewTestContainer(container))
 			return;
 		var model = Add(result, PerformedTestsTreeItemViewModel.ContainerKind, container, parentId, container.TitleIntelligent);
-		model.CanOpenDashboard = model.CanOpenAttachments = true;
 		var containerActions = new TestContainerUserActionsController(_project, _user);
+		model.CanOpenDashboard = model.CanOpenAttachments = true;
 		model.CanEdit = containerActions.CanEditTestContainer(container);
 		model.CanCopyPackage = container.IsPackage && containerActions.CanCopyPackage(container);
+		model.CanCopy = containerActions.CanCopyTestContainer(container);
+		model.CanCut = containerActions.CanCutTestContainer(container);
+		model.CanPaste = containerActions.CanPasteToTestContainer(container);
+		model.CanArchive = Structure.CanArchive(_project, _user, container);
+		model.CanDrag = Structure.CanReorder(_project, _user, container);
+		int position = TestPlanningStructureService.GetPosition(_project, container);
+		model.CanMoveUp = model.CanDrag && position > 0;
+		model.CanMoveDown = model.CanDrag && position >= 0 && position < TestPlanningStructureService.ContainerSiblings(_project, container.Parent).Count - 1;
 		var id = model.Id;
-		foreach (TestContainer child in container.ChildTestContainers)
+		foreach (TestContainer child in container.ChildTestContainers.OrderBy(x => x))
 			AddContainer(result, child, id);
-		foreach (TestPlan plan in container.ChildTestPlans)
+		foreach (TestPlan plan in container.ChildTestPlans.OrderBy(x => x))
 			AddPlan(result, plan, id);
 	}
 
@@ -128,14 +146,21 @@ public sealed class PerformedTestsTreeViewModelHelper
 		planModel.CanEdit = planActions.CanEditTestPlan(plan);
 		planModel.CanStartNewTestRun = planActions.CanStartNewTestRunOnTestPlan(plan);
 		planModel.CanSynchronizeTestCases = planActions.CanAddTestUnitsAndTestCasesToTestPlan(plan);
+		planModel.CanCopy = planActions.CanCopyTestPlan(plan);
+		planModel.CanCut = planActions.CanCutTestPlan(plan);
+		planModel.CanArchive = Structure.CanArchive(_project, _user, plan);
+		planModel.CanDrag = Structure.CanReorder(_project, _user, plan);
+		int position = TestPlanningStructureService.GetPosition(_project, plan);
+		planModel.CanMoveUp = planModel.CanDrag && position > 0;
+		planModel.CanMoveDown = planModel.CanDrag && position >= 0 && position < TestPlanningStructureService.PlanSiblings(_project, plan.TestContainer).Count - 1;
 		var id = planModel.Id;
 		if (_lazy)
 			return;
 
 		var template = Add(result, PerformedTestsTreeItemViewModel.TemplateKind, plan, id, WebUiRes.UiTemplate_76D71DFF);
 		template.CanOpenDashboard = true;
-		template.CanAddLibraryItems = planModel.CanSynchronizeTestCases;
-		foreach (PlannedTestUnit unit in plan.TemplateRootPlannedTestUnits)
+		template.CanAddLibraryItems = template.CanPaste = planModel.CanSynchronizeTestCases;
+		foreach (PlannedTestUnit unit in plan.TemplateRootPlannedTestUnits.OrderBy(x => x))
 			AddUnit(result, unit, template.Id, null);
 
 		var runs = _treeFilter.GetFilteredTestRuns(plan).Where(CanShow).ToList();
@@ -164,7 +189,11 @@ public sealed class PerformedTestsTreeViewModelHelper
 		var runActions = new TestRunUserActionsController(_project, _user);
 		model.CanOpenDashboard = model.CanOpenTestRunDetails = model.CanExportTestUnitProgress = model.CanOpenAttachments = true;
 		model.CanContinueTestRun = runActions.CanContinueTestRun(run);
-		foreach (PlannedTestUnit unit in run.GetRootPlannedTestUnits())
+		model.CanFinishTestRun = runActions.CanFinishTestRun(run) && run.AreAllPlannedTestCaseResultItemsFilledForClosing();
+		model.CanReopenTestRun = runActions.CanReopenTestRun(run);
+		model.CanCloneTestRun = runActions.CanCloneTestRun(run);
+		model.CanDeleteTestRun = runActions.CanDeleteTestRun(run);
+		foreach (PlannedTestUnit unit in run.GetRootPlannedTestUnits().OrderBy(x => x))
 			AddUnit(result, unit, model.Id, run);
 	}
 
@@ -182,9 +211,14 @@ public sealed class PerformedTestsTreeViewModelHelper
 		model.CanEdit = unitActions.CanEditPlannedTestUnit(unit);
 		model.CanAddLibraryItems = run == null && unitActions.CanAddTestUnitsAndTestCasesToTestPlan(unit);
 		model.CanDelete = run == null && unitActions.CanDeletePlannedTestUnit(unit);
-		foreach (PlannedTestUnit child in unit.GetChildPlannedTestUnits(false))
+		model.CanCopy = unitActions.CanCopyPlannedTestUnit(unit);
+		model.CanDuplicate = run == null && model.CanCopy;
+		model.CanCut = unitActions.CanCutPlannedTestUnit(unit);
+		model.CanPaste = unitActions.CanPastePlannedTestUnit(unit);
+		model.CanDrag = unitActions.CanDragPlannedTestUnit(unit);
+		foreach (PlannedTestUnit child in unit.GetChildPlannedTestUnits(false).OrderBy(x => x))
 			AddUnit(result, child, model.Id, run);
-		foreach (PlannedTestCase plannedCase in unit.GetChildPlannedTestCases(false))
+		foreach (PlannedTestCase plannedCase in unit.GetChildPlannedTestCases(false).OrderBy(x => x))
 			AddCase(result, plannedCase, model.Id, run);
 	}
 
@@ -196,10 +230,15 @@ public sealed class PerformedTestsTreeViewModelHelper
 		var model = Add(result, PerformedTestsTreeItemViewModel.PlannedCaseKind, plannedCase, parentId, plannedCase.TitleIntelligent);
 		model.TestRunId = run?.ID;
 		model.PlannedTestCaseId = plannedCase.ID;
-		model.CanDelete = run == null && new PlannedTestCaseUserActionsController(_project, _user).CanDeletePlannedTestCase(plannedCase);
-		model.CanContinueTestRun = run != null && new PlannedTestCaseUserActionsController(_project, _user).CanContinueTestRun(plannedCase);
-		model.CanEdit = new PlannedTestCaseUserActionsController(_project, _user).CanEditPlannedTestCase(plannedCase);
-		model.CanShowLinkedItems = new PlannedTestCaseUserActionsController(_project, _user).CanShowLinkedItems(plannedCase);
+		var caseActions = new PlannedTestCaseUserActionsController(_project, _user);
+		model.CanDelete = run == null && caseActions.CanDeletePlannedTestCase(plannedCase);
+		model.CanContinueTestRun = run != null && caseActions.CanContinueTestRun(plannedCase);
+		model.CanCopy = caseActions.CanCopyPlannedTestCase(plannedCase);
+		model.CanDuplicate = run == null && model.CanCopy;
+		model.CanCut = caseActions.CanCutPlannedTestCase(plannedCase);
+		model.CanDrag = caseActions.CanDragPlannedTestCase(plannedCase);
+		model.CanEdit = caseActions.CanEditPlannedTestCase(plannedCase);
+		model.CanShowLinkedItems = caseActions.CanShowLinkedItems(plannedCase);
 		model.CanOpenAttachments = true;
 		var variants = plannedCase.Variants;
 		if (variants.Count < 2)
