@@ -1,6 +1,7 @@
 using System.IO.Compression;
 using System.Net;
 using System.Net.Http.Json;
+using System.Text.Json;
 using System.Text.RegularExpressions;
 using Xunit;
 
@@ -181,5 +182,42 @@ public sealed class WorkPagesTests(WebServerFixture server)
         var saved = await user.PostAsJsonAsync("/project/results/save", new { Id = 0, Name = "Blocked", Mode = 3, OrderPosition = 3, IsSelectableByEndUser = true });
         Assert.Contains("\"IsSuccess\":true", await saved.Content.ReadAsStringAsync());
         Assert.Contains("\"Name\":\"Blocked\"", await user.GetStringAsync("/project/results/load"));
+    }
+
+    [Fact]
+    public async Task APlansBasicsAndAttachmentAndAPlannedCasesStepsAreSavedThroughTheItemDialogs()
+    {
+        string id = await server.CreateExampleProjectAsync("Rho");
+        using HttpClient user = server.CreateClient();
+        await server.SignInProjectAdminAsync(user, id);
+        // The basics dialog of the plan "Regression" (ID 2): read, saved, read again.
+        Assert.Contains("\"Title\":\"Regression\"", await user.GetStringAsync("/project/performed-tests/item/plan/2/detail-info"));
+        var saved = await user.PostAsJsonAsync("/project/performed-tests/update-basics",
+            new { Id = 2, ItemKind = "plan", Title = "Regression suite", DescriptionHtml = "<p>Every release</p>" });
+        Assert.Contains("\"IsSuccess\":true", await saved.Content.ReadAsStringAsync());
+        var basics = await user.GetFromJsonAsync<JsonElement>("/project/performed-tests/item/plan/2/detail-info");
+        Assert.Equal("Regression suite", basics.GetProperty("Title").GetString());
+        Assert.Equal("<p>Every release</p>", basics.GetProperty("DescriptionHtml").GetString());
+
+        using var upload = new MultipartFormDataContent { { new ByteArrayContent("release notes"u8.ToArray()), "files", "notes.txt" } };
+        await user.PostAsync("/project/performed-tests/attachments/plan/2/upload", upload);
+        Assert.Contains("\"FileName\":\"notes.txt\"", await user.GetStringAsync("/project/performed-tests/attachments/plan/2"));
+
+        // A planned case of the template is edited by a user whose personal setting opens dialogs for planned items.
+        await user.PostAsJsonAsync("/project/performed-tests/library-add", new
+        {
+            TargetKind = "test-plan-template", TargetId = 2, SelectionMode = "tree", KeepTreeStructure = true,
+            TestUnitIds = new[] { 1 }, TestCaseIds = Array.Empty<int>(), TestCaseVariantIds = Array.Empty<int>(),
+        });
+        string caseId = Regex.Match(await user.GetStringAsync("/project/performed-tests"), "data-performed-tests-delete=\"planned-case\" data-id=\"(\\d+)\"").Groups[1].Value;
+        string caseUrl = $"/project/performed-tests/planned-case/{caseId}/detail";
+        Assert.False((await user.GetFromJsonAsync<JsonElement>(caseUrl + "-info")).GetProperty("CanEdit").GetBoolean());
+        await user.PostAsJsonAsync("/project/personal-settings/save", new { Settings = new[] { new { Key = "CanOpenDialogsForPlannedItems", Value = true } } });
+        var detail = await user.GetFromJsonAsync<JsonElement>(caseUrl + "-info");
+        Assert.True(detail.GetProperty("CanEdit").GetBoolean());
+        int variantId = detail.GetProperty("SelectedVariantId").GetInt32();
+        var stored = await user.PostAsJsonAsync(caseUrl, new { Title = "Valid password", SelectedVariantId = variantId, TestStepsHtml = "<p>Enter the password</p>" });
+        Assert.Contains("\"IsSuccess\":true", await stored.Content.ReadAsStringAsync());
+        Assert.Equal("<p>Enter the password</p>", (await user.GetFromJsonAsync<JsonElement>(caseUrl + "-info")).GetProperty("TestStepsHtml").GetString());
     }
 }

@@ -89,6 +89,11 @@ public sealed class PerformedTestsTreeViewModelHelper
 				siblings[i].CanMoveUp = siblings[i].CanDrag && i > 0;
 				siblings[i].CanMoveDown = siblings[i].CanDrag && i < siblings.Count - 1;
 			}
+		// Folders, plans, environments and runs import the tracker's comments where the user may (the item's own right is the action's).
+		bool canImportComments = Controllers.TestRunsController.CanImportBugTrackerComments(_user, _project.Context.Host.BugTrackerModule);
+		foreach (var row in result.Where(x => x.ItemKind is PerformedTestsTreeItemViewModel.ContainerKind or PerformedTestsTreeItemViewModel.PlanKind
+			or PerformedTestsTreeItemViewModel.EnvironmentKind or PerformedTestsTreeItemViewModel.RunKind))
+			row.CanImportBugTrackerComments = row.CanShowLastBugTrackerCommentImportResult = canImportComments;
 		return result;
 	}
 
