@@ -84,6 +84,8 @@ namespace DevExpress.XtraTab
 		public new XtraTabPageCollection TabPages { get; }
 		public PageAppearance AppearancePage { get; } = new PageAppearance();
 		public AppearanceObject Appearance { get; } = new AppearanceObject();
+		/// <summary>The control's padding (WinForms' TabControl hides it behind the tab headers' Point).</summary>
+		public new Padding Padding { get => ((Control)this).Padding; set => ((Control)this).Padding = value; }
 		public XtraEditors.Controls.BorderStyles BorderStyle { get; set; }
 		public XtraEditors.Controls.BorderStyles BorderStylePage { get; set; }
 		public DefaultBoolean HeaderAutoFill { get; set; }
@@ -236,6 +238,8 @@ namespace DevExpress.XtraWizard
 		readonly FlowLayoutPanel buttonRow = new FlowLayoutPanel { Dock = DockStyle.Bottom, FlowDirection = FlowDirection.RightToLeft, AutoSize = true, Padding = new Padding(6) };
 		readonly SimpleButton prevButton = new SimpleButton(), nextButton = new SimpleButton(), finishButton = new SimpleButton(), cancelButton = new SimpleButton(), helpButton = new SimpleButton { Visible = false };
 		BaseWizardPage selectedPage;
+		/// <summary>Lays the pages and buttons out again, e.g. after fonts or sizes changed.</summary>
+		public void LayoutChanged() { PerformLayout(); Invalidate(true); }
 		public WizardControl()
 		{
 			Pages = new WizardPageCollection(this);

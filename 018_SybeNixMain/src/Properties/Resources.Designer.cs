@@ -13,6 +13,8 @@ namespace SybeNix.Main.Properties
             resourceMan ??= new ResourceManager("SybeNix.Main.Properties.Resources", typeof(Resources).Assembly);
 
         internal static CultureInfo Culture { get; set; }
+        internal static string AboutCaption => ResourceManager.GetString("AboutCaption", Culture);
+        internal static string AboutVersion => ResourceManager.GetString("AboutVersion", Culture);
         internal static string ActivateUserManagement => ResourceManager.GetString("ActivateUserManagement", Culture);
         internal static string AddingIssue => ResourceManager.GetString("AddingIssue", Culture);
         internal static string AdvancedSettingsConverter_ConvertTo_Advanced_settings => ResourceManager.GetString("AdvancedSettingsConverter_ConvertTo_Advanced_settings", Culture);
@@ -25,6 +27,10 @@ namespace SybeNix.Main.Properties
         internal static string AppliedNPresetsSkippedN => ResourceManager.GetString("AppliedNPresetsSkippedN", Culture);
         internal static string ApplyPreset => ResourceManager.GetString("ApplyPreset", Culture);
         internal static string ApplyingPreset => ResourceManager.GetString("ApplyingPreset", Culture);
+        internal static string ArchiveCaption => ResourceManager.GetString("ArchiveCaption", Culture);
+        internal static string ArchiveDefaultName => ResourceManager.GetString("ArchiveDefaultName", Culture);
+        internal static string ArchiveIntoExisting => ResourceManager.GetString("ArchiveIntoExisting", Culture);
+        internal static string ArchiveIntoNew => ResourceManager.GetString("ArchiveIntoNew", Culture);
         internal static string AskActivateUserManagement => ResourceManager.GetString("AskActivateUserManagement", Culture);
         internal static string AttachmentCount => ResourceManager.GetString("AttachmentCount", Culture);
         internal static string AttributeIdentityField => ResourceManager.GetString("AttributeIdentityField", Culture);
@@ -59,6 +65,7 @@ namespace SybeNix.Main.Properties
         internal static string ButtonCreate => ResourceManager.GetString("ButtonCreate", Culture);
         internal static string ButtonStart => ResourceManager.GetString("ButtonStart", Culture);
         internal static string CallingExternalProgram => ResourceManager.GetString("CallingExternalProgram", Culture);
+        internal static string CannedExternalTools => ResourceManager.GetString("CannedExternalTools", Culture);
         internal static string CannotAddPresetBecauseInUse => ResourceManager.GetString("CannotAddPresetBecauseInUse", Culture);
         internal static string CannotRemoveVariant => ResourceManager.GetString("CannotRemoveVariant", Culture);
         internal static string CombinationNotAdded => ResourceManager.GetString("CombinationNotAdded", Culture);
@@ -89,10 +96,16 @@ namespace SybeNix.Main.Properties
         internal static string ExcelDocumentNotFound => ResourceManager.GetString("ExcelDocumentNotFound", Culture);
         internal static string ExcelImportConfigFiles => ResourceManager.GetString("ExcelImportConfigFiles", Culture);
         internal static string ExitNow => ResourceManager.GetString("ExitNow", Culture);
+        internal static string ExportProjectAttachments => ResourceManager.GetString("ExportProjectAttachments", Culture);
+        internal static string ExportProjectCompressing => ResourceManager.GetString("ExportProjectCompressing", Culture);
+        internal static string ExportProjectCopying => ResourceManager.GetString("ExportProjectCopying", Culture);
+        internal static string ExportProjectSubject => ResourceManager.GetString("ExportProjectSubject", Culture);
+        internal static string ExportProjectUploading => ResourceManager.GetString("ExportProjectUploading", Culture);
         internal static string FilesMovedToRecycleBin => ResourceManager.GetString("FilesMovedToRecycleBin", Culture);
         internal static string FillingPleaseWait => ResourceManager.GetString("FillingPleaseWait", Culture);
         internal static string FilterHasNoMatches => ResourceManager.GetString("FilterHasNoMatches", Culture);
         internal static string Finished => ResourceManager.GetString("Finished", Culture);
+        internal static string EmptyGridText => ResourceManager.GetString("EmptyGridText", Culture);
         internal static string FurtherRemarks => ResourceManager.GetString("FurtherRemarks", Culture);
         internal static string GridLayoutFiles => ResourceManager.GetString("GridLayoutFiles", Culture);
         internal static string GroupCountMultiple => ResourceManager.GetString("GroupCountMultiple", Culture);
@@ -184,6 +197,13 @@ namespace SybeNix.Main.Properties
         internal static string ProfilingHdd => ResourceManager.GetString("ProfilingHdd", Culture);
         internal static string ReadStructure => ResourceManager.GetString("ReadStructure", Culture);
         internal static string Refresh => ResourceManager.GetString("Refresh", Culture);
+        internal static string ReportItemsEMailAddress => ResourceManager.GetString("ReportItemsEMailAddress", Culture);
+        internal static string ReportItemsSending => ResourceManager.GetString("ReportItemsSending", Culture);
+        internal static string ReportSettingsChooseLogo => ResourceManager.GetString("ReportSettingsChooseLogo", Culture);
+        internal static string ReportSettingsFooterName => ResourceManager.GetString("ReportSettingsFooterName", Culture);
+        internal static string ReportSettingsLogo => ResourceManager.GetString("ReportSettingsLogo", Culture);
+        internal static string ReportSettingsLogoFilter => ResourceManager.GetString("ReportSettingsLogoFilter", Culture);
+        internal static string ReportSettingsRemoveLogo => ResourceManager.GetString("ReportSettingsRemoveLogo", Culture);
         internal static string RequirementsExportFileName => ResourceManager.GetString("RequirementsExportFileName", Culture);
         internal static string RestartNow => ResourceManager.GetString("RestartNow", Culture);
         internal static string RetrievingData => ResourceManager.GetString("RetrievingData", Culture);
@@ -230,6 +250,7 @@ namespace SybeNix.Main.Properties
         internal static string SR_Finish => ResourceManager.GetString("SR_Finish", Culture);
         internal static string SR_FirstStartPerformer_Perform_InitializingPleaseWait => ResourceManager.GetString("SR_FirstStartPerformer_Perform_InitializingPleaseWait", Culture);
         internal static string SR_GlobalProjectSettingsForm_buttonClearChangeLog_Click_Confirm => ResourceManager.GetString("SR_GlobalProjectSettingsForm_buttonClearChangeLog_Click_Confirm", Culture);
+        internal static string SR_GlobalProjectSettingsForm_buttonShowChangeLog_Click_Collecting => ResourceManager.GetString("SR_GlobalProjectSettingsForm_buttonShowChangeLog_Click_Collecting", Culture);
         internal static string SR_GlobalProjectSettingsForm_reallyChangeVariantsValue => ResourceManager.GetString("SR_GlobalProjectSettingsForm_reallyChangeVariantsValue", Culture);
         internal static string SR_GlobalProjectSettingsForm_updateChangeLogCount => ResourceManager.GetString("SR_GlobalProjectSettingsForm_updateChangeLogCount", Culture);
         internal static string SR_ImagePreviewUserControl_DisplayFile_ImageFileNotFound => ResourceManager.GetString("SR_ImagePreviewUserControl_DisplayFile_ImageFileNotFound", Culture);
@@ -385,10 +406,14 @@ namespace SybeNix.Main.Properties
         internal static string SuccessfullySentLogFiles => ResourceManager.GetString("SuccessfullySentLogFiles", Culture);
         internal static string SyncCommentsFromBugTrackerToTestRun => ResourceManager.GetString("SyncCommentsFromBugTrackerToTestRun", Culture);
         internal static string SynchronizationErrors => ResourceManager.GetString("SynchronizationErrors", Culture);
+        internal static string SyncStatusFromBugTracker => ResourceManager.GetString("SyncStatusFromBugTracker", Culture);
         internal static string TestCaseCreated => ResourceManager.GetString("TestCaseCreated", Culture);
         internal static string TestCaseExcelImporter_DefaultTestCaseTitle => ResourceManager.GetString("TestCaseExcelImporter_DefaultTestCaseTitle", Culture);
         internal static string TestCaseFound => ResourceManager.GetString("TestCaseFound", Culture);
         internal static string TestCaseImage => ResourceManager.GetString("TestCaseImage", Culture);
+        internal static string TestCaseSelectionCaption => ResourceManager.GetString("TestCaseSelectionCaption", Culture);
+        internal static string TestCaseSelectionList => ResourceManager.GetString("TestCaseSelectionList", Culture);
+        internal static string TestCaseSelectionTree => ResourceManager.GetString("TestCaseSelectionTree", Culture);
         internal static string TestCaseSkipped => ResourceManager.GetString("TestCaseSkipped", Culture);
         internal static string TestCasesCreated => ResourceManager.GetString("TestCasesCreated", Culture);
         internal static string TestCasesFound => ResourceManager.GetString("TestCasesFound", Culture);
@@ -399,6 +424,13 @@ namespace SybeNix.Main.Properties
         internal static string TestRunNotEmpty => ResourceManager.GetString("TestRunNotEmpty", Culture);
         internal static string TestRunTreeContextMenuStrip_continueToolStripMenuItem_Click_No_test_case_to_test_can_be_determined_ => ResourceManager.GetString("TestRunTreeContextMenuStrip_continueToolStripMenuItem_Click_No_test_case_to_test_can_be_determined_", Culture);
         internal static string TextModules => ResourceManager.GetString("TextModules", Culture);
+        internal static string TextModulesCategory => ResourceManager.GetString("TextModulesCategory", Culture);
+        internal static string TextModulesConfirmDelete => ResourceManager.GetString("TextModulesConfirmDelete", Culture);
+        internal static string TextModulesDelete => ResourceManager.GetString("TextModulesDelete", Culture);
+        internal static string TextModulesEdit => ResourceManager.GetString("TextModulesEdit", Culture);
+        internal static string TextModulesName => ResourceManager.GetString("TextModulesName", Culture);
+        internal static string TextModulesNew => ResourceManager.GetString("TextModulesNew", Culture);
+        internal static string TextModulesText => ResourceManager.GetString("TextModulesText", Culture);
         internal static string TooManyUsers => ResourceManager.GetString("TooManyUsers", Culture);
         internal static string TreeElementNotLocateable => ResourceManager.GetString("TreeElementNotLocateable", Culture);
         internal static string TreeElementNotLocateableHidden => ResourceManager.GetString("TreeElementNotLocateableHidden", Culture);
@@ -414,6 +446,17 @@ namespace SybeNix.Main.Properties
         internal static string UserNameAlreadyTaken => ResourceManager.GetString("UserNameAlreadyTaken", Culture);
         internal static string UserSelectedMultiple => ResourceManager.GetString("UserSelectedMultiple", Culture);
         internal static string UserSelectedOne => ResourceManager.GetString("UserSelectedOne", Culture);
+        internal static string WebAccessInvitationAccess => ResourceManager.GetString("WebAccessInvitationAccess", Culture);
+        internal static string WebAccessInvitationBody => ResourceManager.GetString("WebAccessInvitationBody", Culture);
+        internal static string WebAccessInvitationBodyLabel => ResourceManager.GetString("WebAccessInvitationBodyLabel", Culture);
+        internal static string WebAccessInvitationCaption => ResourceManager.GetString("WebAccessInvitationCaption", Culture);
+        internal static string WebAccessInvitationNoAccess => ResourceManager.GetString("WebAccessInvitationNoAccess", Culture);
+        internal static string WebAccessInvitationNoReceivers => ResourceManager.GetString("WebAccessInvitationNoReceivers", Culture);
+        internal static string WebAccessInvitationNoText => ResourceManager.GetString("WebAccessInvitationNoText", Culture);
+        internal static string WebAccessInvitationReceivers => ResourceManager.GetString("WebAccessInvitationReceivers", Culture);
+        internal static string WebAccessInvitationSend => ResourceManager.GetString("WebAccessInvitationSend", Culture);
+        internal static string WebAccessInvitationSubject => ResourceManager.GetString("WebAccessInvitationSubject", Culture);
+        internal static string WebAccessInvitationSubjectLabel => ResourceManager.GetString("WebAccessInvitationSubjectLabel", Culture);
         internal static string WPF_Ctrl_Search_FindNullPromp => ResourceManager.GetString("WPF_Ctrl_Search_FindNullPromp", Culture);
         internal static string Warning => ResourceManager.GetString("Warning", Culture);
         internal static string Warnings => ResourceManager.GetString("Warnings", Culture);
