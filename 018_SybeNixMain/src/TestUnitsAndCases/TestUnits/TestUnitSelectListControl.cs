@@ -38,6 +38,8 @@ using SybeNix.Runtime.Code.BusinessLogic.TestUnitsAndCases.TestCases;
 using SybeNix.Runtime.Code.BusinessLogic.TestUnitsAndCases.TestUnits;
 using SybeNix.Runtime.Code.BusinessLogic.TestUnitsAndCases.TreeControllers;
 using SybeNix.Runtime.Code.ThreadPooling;
+using SybeNix.Runtime.Code.BusinessLogic.Projects.Settings.Review;
+using SybeNix.Runtime.Code.BusinessLogic.Base;
 using Ralvenor.VoyagerLibrary.Core.Common;
 using Ralvenor.VoyagerLibrary.Core.Tools.Storage;
 using DevExpress.XtraGrid.Views.Grid;
@@ -1239,7 +1241,7 @@ public class TestUnitSelectListControl : ExtendedUserControlBase, ITestSuitSelec
             Attribute attribute = ReadCaseAttribute(testCase, field);
             // Empty attributes and null values are stored as `DBNull`, because the column is typed
             // by the field's .NET type.
-            row[field.Name] = attribute.IsNullOrEmpty() ? DBNull.Value : attribute.Value ?? DBNull.Value;
+            row[field.Name] = attribute.IsNullOrEmpty() ? DBNull.Value : (object)attribute.Value ?? DBNull.Value;
         }
 
         table.Rows.Add(row);

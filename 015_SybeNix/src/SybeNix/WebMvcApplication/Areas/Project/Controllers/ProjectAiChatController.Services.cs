@@ -2,6 +2,8 @@ using Microsoft.AspNetCore.Authorization;
 using RuntimeWebMain.AI.AnswerChallenge;
 using RuntimeWebMain.AI.AnswerPassport;
 using RuntimeWebMain.AI.ProjectChat;
+using RuntimeWebMain.Services;
+using SybeNix.WebMvcApplication.Areas.Project.Code.Services;
 using SybeNix.WebMvcApplication.Areas.Project.Code.BusinessLogic.ProjectSettings;
 using SybeNix.WebMvcApplication.Areas.Project.Code.BusinessLogic.Requirements;
 using SybeNix.WebMvcApplication.Code.AI.Actions;
@@ -12,6 +14,7 @@ using SybeNix.WebMvcApplication.Code.AI.Feedback;
 using SybeNix.WebMvcApplication.Code.AI.Investigations;
 using SybeNix.WebMvcApplication.Code.AI.ProjectChat;
 using SybeNix.WebMvcApplication.Code.AI.ProjectChat.Persistence;
+using SybeNix.WebMvcApplication.Code.AI.QualityLenses;
 using SybeNix.WebMvcApplication.Code.AI.QuestionPacks;
 using SybeNix.WebMvcApplication.Code.AI.Workbenches;
 
@@ -48,7 +51,8 @@ namespace SybeNix.WebMvcApplication.Areas.Project.Controllers
             ProjectAiKnowledgeGuidelineEditorService guidelineEditorService,
             RequirementWordExportService requirementWordExportService,
             RequirementWordExportTicketStore requirementWordExportTicketStore,
-            ProjectAiChatMemorySettingsService memorySettings)
+            ProjectAiChatMemorySettingsService memorySettings,
+            AiQualityLensPreparationService aiQualityLensPreparationService)
         {
             _authorizationService = authorizationService;
             _logger = logger;
@@ -75,7 +79,10 @@ namespace SybeNix.WebMvcApplication.Areas.Project.Controllers
             _requirementWordExportService = requirementWordExportService;
             _requirementWordExportTicketStore = requirementWordExportTicketStore;
             _memorySettings = memorySettings;
+            _aiQualityLensPreparationService = aiQualityLensPreparationService;
         }
+
+        private readonly AiQualityLensPreparationService _aiQualityLensPreparationService;
 
         private IAuthorizationService authorizationService => _authorizationService;
         private ILogger xog => _logger;
@@ -108,5 +115,7 @@ namespace SybeNix.WebMvcApplication.Areas.Project.Controllers
         private AiApiRequestContextResolver _aiApiRequestContextResolver => _apiContextResolver;
         private AiApiRequestContextResolver _aiCaller => _apiContextResolver;
         private ProjectAiKnowledgeGuidelineEditorService _knowledgeGuidelineEditorService => _guidelineEditorService;
+        private ProjectAppManager SharedObjects => Am;
+        private IAppSettings SettingsSet => AppSettings;
     }
 }
