@@ -175,7 +175,7 @@ public sealed class WorkPagesTests(WebServerFixture server)
     [Fact]
     public async Task ARunIsClonedEditedAndDeletedFromThePerformedTestsPage()
     {
-        string id = await server.CreateExampleProjectAsync("Rho");
+        string id = await server.CreateExampleProjectAsync("Sigma");
         using HttpClient user = server.CreateClient();
         await server.SignInProjectAdminAsync(user, id);
         Assert.Contains("\"Environments\":[\"Standard\"]", await user.GetStringAsync("/project/TestRun/CloneTestRunInfo/1"));
