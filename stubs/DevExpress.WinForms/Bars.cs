@@ -356,10 +356,13 @@ namespace DevExpress.XtraBars
 	}
 
 	/// <summary>A context menu of bar items, shown as a ContextMenuStrip.</summary>
-	public class PopupMenu : PopupMenuBase, IDXDropDownControl
+	public class PopupMenu : PopupMenuBase, IDXDropDownControl, ISupportInitialize
 	{
 		ContextMenuStrip shown;
 		public PopupMenu() { ItemLinks = new BarItemLinkCollection(); }
+		// The menu is built when it is shown, so a designer's initialization brackets have nothing to hold back.
+		void ISupportInitialize.BeginInit() { }
+		void ISupportInitialize.EndInit() { }
 		public PopupMenu(IContainer container) : this() { container.Add(this); }
 		public PopupMenu(BarManager manager) : this() { Manager = manager; }
 		public string Name { get; set; }

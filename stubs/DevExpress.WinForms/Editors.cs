@@ -23,6 +23,8 @@ namespace DevExpress.XtraEditors
 	public class BaseControl : Control, ISupportInitialize
 	{
 		string toolTip;
+		// The vendor's controls take a transparent background (they draw their parent's); WinForms' Control does once asked.
+		public BaseControl() { SetStyle(ControlStyles.SupportsTransparentBackColor, true); }
 		static readonly ToolTip Tips = new ToolTip();
 		public string ToolTip { get => toolTip; set { toolTip = value; Tips.SetToolTip(this, value); } }
 		public SuperToolTip SuperTip { get; set; }
@@ -476,6 +478,13 @@ namespace DevExpress.XtraEditors
 		public void Undo() => Box.Undo();
 		public new bool Focus() => Box.Focus();
 		public override bool Focused => Box.Focused;
+		/// <summary>A text box draws no transparency: a see-through colour becomes that of the first opaque control behind it.</summary>
+		Color OpaqueBehind(Color color)
+		{
+			for (Control control = this; color.A < 255; control = control.Parent)
+				color = control?.Parent?.BackColor ?? SystemColors.Window;
+			return color;
+		}
 		protected override void OnPropertiesChanged()
 		{
 			base.OnPropertiesChanged();
@@ -488,7 +497,7 @@ namespace DevExpress.XtraEditors
 			if (p.Appearance.Options.UseTextOptions)
 				Box.TextAlign = p.Appearance.TextOptions.HAlignment == HorzAlignment.Center ? HorizontalAlignment.Center : p.Appearance.TextOptions.HAlignment == HorzAlignment.Far ? HorizontalAlignment.Right : HorizontalAlignment.Left;
 			if (p.Appearance.Options.UseFont) Box.Font = p.Appearance.GetFont();
-			if (p.Appearance.Options.UseBackColor) Box.BackColor = p.Appearance.BackColor;
+			if (p.Appearance.Options.UseBackColor) Box.BackColor = OpaqueBehind(p.Appearance.BackColor);
 			if (p.Appearance.Options.UseForeColor) Box.ForeColor = p.Appearance.ForeColor;
 			p.ApplyMask(Box);
 			ShowPrompt();

@@ -175,7 +175,11 @@ namespace DevExpress.XtraGrid
 		public void ForceInitialize() => (mainView as GridView)?.RefreshData();
 		public void BeginUpdate() => Table.SuspendLayout();
 		public void EndUpdate() { Table.ResumeLayout(); (mainView as GridView)?.RefreshData(); }
-		public override void EndInit() => (mainView as GridView)?.DataSourceChangedInternal();
+		/// <summary>Between a designer's BeginInit and EndInit the view raises no focus events: its handlers may need controls
+		/// that are made later in the same initialization.</summary>
+		internal bool Initializing;
+		public override void BeginInit() => Initializing = true;
+		public override void EndInit() { Initializing = false; (mainView as GridView)?.DataSourceChangedInternal(); }
 		public void ExportToXlsx(string path, XtraPrinting.XlsxExportOptions options) => (mainView as GridView)?.ExportToXlsx(path);
 		protected override void OnFontChanged(EventArgs e) { base.OnFontChanged(e); Table.Font = Font; }
 	}
@@ -232,7 +236,7 @@ namespace DevExpress.XtraGrid.Columns
 		public AppearanceObject AppearanceCell { get; } = new AppearanceObject();
 		public AppearanceObject AppearanceHeader { get; } = new AppearanceObject();
 		public FormatInfo DisplayFormat { get; } = new FormatInfo();
-		public ImageOptions ImageOptions { get; } = new ImageOptions();
+		public ImageOptions ImageOptions { get; } = new ImageCollectionImageOptions();
 		public List<GridSummaryItem> Summary { get; } = new List<GridSummaryItem>();
 		public string ToolTip { get; set; }
 		public object Tag { get; set; }
@@ -833,11 +837,17 @@ namespace DevExpress.XtraGrid.Views.Grid
 				if (shown.Tag is GridColumn column) shown.HeaderCell.SortGlyphDirection = column.SortOrder == ColumnSortOrder.Ascending ? SortOrder.Ascending : column.SortOrder == ColumnSortOrder.Descending ? SortOrder.Descending : SortOrder.None;
 			int handle = focused == null ? InvalidRowHandle : GetRowHandleOf(focused);
 			if (handle == InvalidRowHandle && shownRows.Count > 0) handle = shownRows[0];
-			focusedRowHandle = InvalidRowHandle - 1;
-			FocusedRowHandle = handle;
+			// The focused row is announced again after a refresh, but not from a refresh that its own handler started.
+			if (!refocusing) focusedRowHandle = InvalidRowHandle - 1;
+			bool outer = !refocusing;
+			refocusing = true;
+			try { FocusedRowHandle = handle; }
+			finally { if (outer) refocusing = false; }
 			table.Invalidate();
 			UpdateFooter();
 		}
+
+		bool refocusing;
 
 		/// <summary>The total summary of each shown column that has one, over the filtered rows.</summary>
 		readonly Dictionary<GridColumn, object> footerValues = new Dictionary<GridColumn, object>();
@@ -1137,6 +1147,7 @@ namespace DevExpress.XtraGrid.Views.Grid
 			if (handle == focusedRowHandle) return;
 			int previous = focusedRowHandle;
 			focusedRowHandle = handle;
+			if (GridControl?.Initializing == true) return;
 			FocusedRowChanged?.Invoke(this, new FocusedRowChangedEventArgs(previous, handle));
 			SelectionChanged?.Invoke(this, new SelectionChangedEventArgs(CollectionChangeAction.Refresh, handle));
 		}

@@ -320,9 +320,13 @@ namespace DevExpress.XtraWizard
 			if (selectedPage == page) { selectedPage = null; if (Pages.Count > 0) ChangeTo(Pages[0], Direction.Forward); }
 		}
 
+		bool customizing;
+
+		/// <summary>Sets the buttons from the page, then lets CustomizeCommandButtons change them; page settings its handler
+		/// makes on the way take no second round.</summary>
 		internal void UpdateButtons()
 		{
-			if (selectedPage == null) return;
+			if (selectedPage == null || customizing) return;
 			int index = Pages.IndexOf(selectedPage);
 			bool last = selectedPage is CompletionWizardPage || index == Pages.Count - 1;
 			prevButton.Visible = ShowBackButton && index > 0;
@@ -332,7 +336,9 @@ namespace DevExpress.XtraWizard
 			finishButton.Visible = last;
 			finishButton.Enabled = selectedPage.AllowFinish && selectedPage.AllowNext;
 			cancelButton.Enabled = selectedPage.AllowCancel;
-			CustomizeCommandButtons?.Invoke(this, new CustomizeCommandButtonsEventArgs(selectedPage, new WizardButton(prevButton), new WizardButton(nextButton), new WizardButton(cancelButton), new WizardButton(finishButton), new WizardButton(helpButton)));
+			customizing = true;
+			try { CustomizeCommandButtons?.Invoke(this, new CustomizeCommandButtonsEventArgs(selectedPage, new WizardButton(prevButton), new WizardButton(nextButton), new WizardButton(cancelButton), new WizardButton(finishButton), new WizardButton(helpButton))); }
+			finally { customizing = false; }
 		}
 
 		public override void EndInit() => UpdateButtons();

@@ -557,7 +557,7 @@ namespace DevExpress.XtraTreeList.Columns
 		public TreeListOptionsColumn OptionsColumn { get; } = new TreeListOptionsColumn();
 		public AppearanceObject AppearanceCell { get; } = new AppearanceObject();
 		public AppearanceObject AppearanceHeader { get; } = new AppearanceObject();
-		public ImageOptions ImageOptions { get; } = new ImageOptions();
+		public ImageOptions ImageOptions { get; } = new ImageCollectionImageOptions();
 		public FormatInfo Format { get; } = new FormatInfo();
 		public SortOrder SortOrder { get; set; }
 		public int SortIndex { get; set; } = -1;

@@ -26,11 +26,12 @@ namespace DevExpress.Utils
 	{
 		internal AppearanceObject Owner;
 		bool useFont, useForeColor, useBackColor, useTextOptions, useBorderColor, useImage;
-		public bool UseFont { get => useFont; set { useFont = value; Owner?.OnChanged(); } }
-		public bool UseForeColor { get => useForeColor; set { useForeColor = value; Owner?.OnChanged(); } }
-		public bool UseBackColor { get => useBackColor; set { useBackColor = value; Owner?.OnChanged(); } }
-		public bool UseTextOptions { get => useTextOptions; set { useTextOptions = value; Owner?.OnChanged(); } }
-		public bool UseBorderColor { get => useBorderColor; set { useBorderColor = value; Owner?.OnChanged(); } }
+		// Changed is raised only for a change, so a Changed handler that sets the same values again ends.
+		public bool UseFont { get => useFont; set { if (useFont != value) { useFont = value; Owner?.OnChanged(); } } }
+		public bool UseForeColor { get => useForeColor; set { if (useForeColor != value) { useForeColor = value; Owner?.OnChanged(); } } }
+		public bool UseBackColor { get => useBackColor; set { if (useBackColor != value) { useBackColor = value; Owner?.OnChanged(); } } }
+		public bool UseTextOptions { get => useTextOptions; set { if (useTextOptions != value) { useTextOptions = value; Owner?.OnChanged(); } } }
+		public bool UseBorderColor { get => useBorderColor; set { if (useBorderColor != value) { useBorderColor = value; Owner?.OnChanged(); } } }
 	}
 
 	public class TextOptions
@@ -38,10 +39,10 @@ namespace DevExpress.Utils
 		internal AppearanceObject Owner;
 		WordWrap wordWrap; HorzAlignment hAlignment; VertAlignment vAlignment; Trimming trimming;
 		public static TextOptions DefaultOptionsMultiLine => new TextOptions { WordWrap = WordWrap.Wrap };
-		public WordWrap WordWrap { get => wordWrap; set { wordWrap = value; Owner?.OnChanged(); } }
-		public HorzAlignment HAlignment { get => hAlignment; set { hAlignment = value; Owner?.OnChanged(); } }
-		public VertAlignment VAlignment { get => vAlignment; set { vAlignment = value; Owner?.OnChanged(); } }
-		public Trimming Trimming { get => trimming; set { trimming = value; Owner?.OnChanged(); } }
+		public WordWrap WordWrap { get => wordWrap; set { if (wordWrap != value) { wordWrap = value; Owner?.OnChanged(); } } }
+		public HorzAlignment HAlignment { get => hAlignment; set { if (hAlignment != value) { hAlignment = value; Owner?.OnChanged(); } } }
+		public VertAlignment VAlignment { get => vAlignment; set { if (vAlignment != value) { vAlignment = value; Owner?.OnChanged(); } } }
+		public Trimming Trimming { get => trimming; set { if (trimming != value) { trimming = value; Owner?.OnChanged(); } } }
 
 		/// <summary>The TextRenderer flags these options stand for.</summary>
 		public TextFormatFlags ToFlags()
@@ -68,12 +69,19 @@ namespace DevExpress.Utils
 		internal void OnChanged() => Changed?.Invoke(this, EventArgs.Empty);
 		public AppearanceOptions Options { get; }
 		public TextOptions TextOptions { get; }
-		public Font Font { get => font; set { font = value; Options.UseFont = value != null; } }
-		public Color ForeColor { get => foreColor; set { foreColor = value; Options.UseForeColor = !value.IsEmpty; } }
-		public Color BackColor { get => backColor; set { backColor = value; Options.UseBackColor = !value.IsEmpty; } }
-		public Color BackColor2 { get => backColor2; set { backColor2 = value; OnChanged(); } }
-		public Color BorderColor { get => borderColor; set { borderColor = value; Options.UseBorderColor = !value.IsEmpty; } }
-		public Image Image { get => image; set { image = value; OnChanged(); } }
+		// Setting a value uses it (as the vendor's appearances do); Changed follows a change of either.
+		public Font Font { get => font; set { bool changed = !Equals(font, value); font = value; Use(Options.UseFont, value != null, use => Options.UseFont = use, changed); } }
+		public Color ForeColor { get => foreColor; set { bool changed = foreColor != value; foreColor = value; Use(Options.UseForeColor, !value.IsEmpty, use => Options.UseForeColor = use, changed); } }
+		public Color BackColor { get => backColor; set { bool changed = backColor != value; backColor = value; Use(Options.UseBackColor, !value.IsEmpty, use => Options.UseBackColor = use, changed); } }
+		public Color BackColor2 { get => backColor2; set { if (backColor2 != value) { backColor2 = value; OnChanged(); } } }
+		public Color BorderColor { get => borderColor; set { bool changed = borderColor != value; borderColor = value; Use(Options.UseBorderColor, !value.IsEmpty, use => Options.UseBorderColor = use, changed); } }
+		public Image Image { get => image; set { if (image != value) { image = value; OnChanged(); } } }
+		/// <summary>Sets the option (which raises Changed when it changes); else a changed value raises it.</summary>
+		void Use(bool used, bool use, Action<bool> setOption, bool valueChanged)
+		{
+			if (used != use) setOption(use);
+			else if (valueChanged) OnChanged();
+		}
 		public LinearGradientMode GradientMode { get; set; }
 		public int FontSizeDelta { get; set; }
 		public FontStyle FontStyleDelta { get; set; }
@@ -98,7 +106,12 @@ namespace DevExpress.Utils
 		{
 			if (Options.UseFont && font != null) control.Font = font;
 			if (Options.UseForeColor) control.ForeColor = foreColor;
-			if (Options.UseBackColor && !backColor.IsEmpty) control.BackColor = backColor;
+			if (Options.UseBackColor && !backColor.IsEmpty)
+			{
+				// A WinForms control that takes no transparent background keeps its own colour.
+				try { control.BackColor = backColor; }
+				catch (ArgumentException) when (backColor.A < 255) { }
+			}
 		}
 	}
 
@@ -186,9 +199,12 @@ namespace DevExpress.Utils
 	}
 
 	/// <summary>A list of pictures by index and key.</summary>
-	public class ImageCollection : Component
+	public class ImageCollection : Component, ISupportInitialize
 	{
 		public ImageCollection() { }
+		// The images are kept as they are added, so a designer's initialization brackets hold nothing back.
+		void ISupportInitialize.BeginInit() { }
+		void ISupportInitialize.EndInit() { }
 		public ImageCollection(IContainer container) { container.Add(this); }
 		public Size ImageSize { get; set; } = new Size(16, 16);
 		public ImageList.ImageCollection Images => List.Images;
@@ -201,9 +217,11 @@ namespace DevExpress.Utils
 		public static void Add(this ImageList.ImageCollection images, Image image, string key) => images.Add(key, image);
 	}
 
-	public class SvgImageCollection : Component, IEnumerable<Svg.SvgImage>
+	public class SvgImageCollection : Component, IEnumerable<Svg.SvgImage>, ISupportInitialize
 	{
 		readonly Dictionary<string, Svg.SvgImage> images = new Dictionary<string, Svg.SvgImage>();
+		void ISupportInitialize.BeginInit() { }
+		void ISupportInitialize.EndInit() { }
 		public SvgImageCollection() { }
 		public SvgImageCollection(IContainer container) { container.Add(this); }
 		public Size ImageSize { get; set; } = new Size(16, 16);
