@@ -327,7 +327,7 @@ namespace SybeNix.Main.TestUnitsAndCases.ExportImport.Excel
 
         private void InitializeExcelMappingsLayout()
         {
-            TablePanel mappings = _excelMappingsTable = WizardPageLayout.CreateTable(fieldAssociationsWizardPage);
+            TablePanel mappings = _excelMappingsTable = WizardPageLayout.CreateTable(fieldAssociationsWizardPage, scroll: true);
             // The mappings table is sized manually, not docked. Its size is computed by
             // UpdateExcelMappingsLayoutSize.
             mappings.AutoSize = false;
