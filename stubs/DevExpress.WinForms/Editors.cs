@@ -622,8 +622,15 @@ namespace DevExpress.XtraEditors
 		public object SelectedItem
 		{
 			get => Combo.SelectedItem;
-			set => Combo.SelectedIndex = value == null ? -1 : Properties.Items.IndexOf(value);
+			set
+			{
+				// Between the items' BeginUpdate and EndUpdate the list still shows the old items: the choice is kept as
+				// the value and shown once the list follows.
+				if (ItemsPending) EditValue = value is ComboBoxItem item ? item.Value : value;
+				else Combo.SelectedIndex = value == null ? -1 : Properties.Items.IndexOf(value);
+			}
 		}
+		bool ItemsPending => Combo.Items.Count != Properties.Items.Count;
 		public override string Text { get => Combo.Text; set => EditValue = value; }
 		public void ShowPopup() { Combo.DroppedDown = true; }
 		public ViewInfo.ComboBoxViewInfo GetViewInfo() => new ViewInfo.ComboBoxViewInfo(Properties.Appearance);
@@ -638,6 +645,7 @@ namespace DevExpress.XtraEditors
 		}
 		protected override void ShowValue(object value)
 		{
+			if (ItemsPending) return;
 			int index = Properties.Items.IndexOf(value);
 			if (index < 0) for (int i = 0; i < Properties.Items.Count; i++) if (Properties.Items[i] is ComboBoxItem item && Equals(item.Value, value)) index = i;
 			if (index >= 0 || Combo.DropDownStyle == ComboBoxStyle.DropDownList) { if (Combo.SelectedIndex != index) Combo.SelectedIndex = index; }

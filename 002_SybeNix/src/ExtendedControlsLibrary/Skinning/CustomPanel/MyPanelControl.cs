@@ -21,6 +21,9 @@ public class MyPureBorderlessPanelControl : PanelControl
 /// <summary>
 /// A plain panel; its back colour, showing through its padding, forms a thin frame around the content.
 /// </summary>
-public class MyThinBorderPanel : Panel
+public class MyThinBorderPanel : Panel, System.ComponentModel.ISupportInitialize
 {
+    // Designers bracket its initialization like the other panels'; it has nothing to hold back.
+    void System.ComponentModel.ISupportInitialize.BeginInit() { }
+    void System.ComponentModel.ISupportInitialize.EndInit() { }
 }
