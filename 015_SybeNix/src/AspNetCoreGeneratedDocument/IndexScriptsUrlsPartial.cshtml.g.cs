@@ -161,7 +161,7 @@ namespace AspNetCoreGeneratedDocument
             WriteLiteral("\';\r\n\t\tconst performedTestsRefreshBugTrackerStatusUrl = \'");
             Write(Url.Action("RefreshBugTrackerStatus", Cnh.Cn("TestRunsController"), new { area = "Project" }));
             WriteLiteral("\';\r\n\t\tconst performedTestsRefreshItemBugTrackerStatusUrlTemplate = \'");
-            Write(Html.Raw(Url.Action("RefreshBugTrackerStatus", "TestRun", new { area = "Project", ItemId = "__testRunId__", TestCaseId = "__testCaseId__" })));
+            Write(Html.Raw(Url.Action("RefreshBugTrackerStatus", "TestRun", new { area = "Project", testRunId = "__testRunId__", TestCaseId = "__testCaseId__" })));
             WriteLiteral("\';\r\n\t\tconst performedTestsImportBugTrackerCommentsUrl = \'");
             Write(Url.Action("ImportBugTrackerComments", Cnh.Cn("TestRunsController"), new { area = "Project" }));
             WriteLiteral("\';\r\n\t\tconst performedTestsLastBugTrackerCommentImportResultUrl = \'");

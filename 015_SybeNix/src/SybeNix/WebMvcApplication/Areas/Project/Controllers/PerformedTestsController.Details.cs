@@ -13,6 +13,8 @@ using SybeNix.Runtime.Code.BusinessLogic.UserManagement;
 using SybeNix.WebMvcApplication.Areas.Project.Code.BusinessLogic.PerformedTests;
 using SybeNix.WebMvcApplication.Areas.Project.ViewModelHelpers.Attribute;
 using SybeNix.WebMvcApplication.Areas.Project.ViewModelHelpers.PerformedTests;
+using SybeNix.WebMvcApplication.Areas.Project.ViewModelHelpers.TestLibrary;
+using SybeNix.WebMvcApplication.Areas.Project.Code.BusinessLogic.TestLibrary;
 using SybeNix.WebMvcApplication.Areas.Project.ViewModels.PerformedTests;
 using SybeNix.WebMvcApplication.Localization;
 
@@ -25,6 +27,7 @@ namespace SybeNix.WebMvcApplication.Areas.Project.Controllers
     public sealed partial class PerformedTestsController
     {
         private static readonly AllowedTestEnvironmentSettingsService EnvironmentSettings = new();
+        private static readonly PlannedTestVariantContentService PlannedVariantContent = new();
 
         [HttpGet("item/{itemKind}/{id:int}/detail-info")]
         [Produces("application/json")]
@@ -323,7 +326,8 @@ namespace SybeNix.WebMvcApplication.Areas.Project.Controllers
                     PrerequisitesHtml = variant.TestCasePrerequisitesDescriptionRaw ?? string.Empty,
                     TestStepsHtml = variant.TestCaseTestStepsDescriptionRaw ?? string.Empty,
                     ExpectedResultsHtml = variant.TestCaseExpectedResultsDescriptionRaw ?? string.Empty,
-                    VariantDynamicAttributes = AttributeViewModelHelper.CreatePromotedAttributes(project, variant)
+                    VariantDynamicAttributes = AttributeViewModelHelper.CreatePromotedAttributes(project, variant),
+                    QuickRowsDataAsDictionary = TestLibraryQuickRowsViewModelHelper.CreateRows(plannedCase, variant)
                 });
             }
             var selected = model.Variants.FirstOrDefault(x => x.Id == model.SelectedVariantId) ?? model.Variants.FirstOrDefault();
@@ -334,6 +338,12 @@ namespace SybeNix.WebMvcApplication.Areas.Project.Controllers
                 model.TestStepsHtml = selected.TestStepsHtml;
                 model.ExpectedResultsHtml = selected.ExpectedResultsHtml;
                 model.VariantDynamicAttributes = selected.VariantDynamicAttributes;
+                model.QuickRowsDataAsDictionary = selected.QuickRowsDataAsDictionary;
+            }
+            if (plannedCase.IsQuick && plannedCase.QuickStyle != null)
+            {
+                model.QuickStyle = QuickStyleViewModelHelper.ToViewModel(plannedCase.QuickStyle);
+                model.CanEditQuickRows = PlannedVariantContent.CanReplaceQuickRows(project, user, plannedCase);
             }
             model.DynamicAttributes = AttributeViewModelHelper.CreatePromotedAttributes(project, plannedCase);
             return Json(model);
@@ -365,6 +375,13 @@ namespace SybeNix.WebMvcApplication.Areas.Project.Controllers
                 if (request.TestStepsHtml != null) variant.TestCaseTestStepsDescriptionRaw = request.TestStepsHtml;
                 if (request.ExpectedResultsHtml != null) variant.TestCaseExpectedResultsDescriptionRaw = request.ExpectedResultsHtml;
                 variant.Store();
+            }
+            if (variant != null && request.QuickRows != null)
+            {
+                var quickRows = PlannedVariantContent.ReplaceQuickRows(project, user, plannedCase.ID, variant.ID, request.QuickRows
+                    .Select(row => new TestLibraryQuickRowInput(row.Id, (row.Cells ?? []).Select(cell => new TestLibraryQuickCellInput(cell.QuickStyleFieldId, cell.Value)).ToList()))
+                    .ToList());
+                if (!quickRows.IsSuccess) return JsonError(quickRows.Code.ToString());
             }
             if (request.DynamicAttributes != null) SavePromotedDynamicAttributes(plannedCase, request.DynamicAttributes);
             if (variant != null && request.VariantDynamicAttributes != null) SavePromotedDynamicAttributes(variant, request.VariantDynamicAttributes);

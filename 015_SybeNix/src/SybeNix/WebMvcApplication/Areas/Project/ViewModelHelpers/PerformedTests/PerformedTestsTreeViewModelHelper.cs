@@ -94,6 +94,10 @@ public sealed class PerformedTestsTreeViewModelHelper
 		foreach (var row in result.Where(x => x.ItemKind is PerformedTestsTreeItemViewModel.ContainerKind or PerformedTestsTreeItemViewModel.PlanKind
 			or PerformedTestsTreeItemViewModel.EnvironmentKind or PerformedTestsTreeItemViewModel.RunKind))
 			row.CanImportBugTrackerComments = row.CanShowLastBugTrackerCommentImportResult = canImportComments;
+		// Information opens in the item dialogs, which show it with the personal setting "Show information tab pages".
+		foreach (var row in result.Where(x => x.ItemKind is PerformedTestsTreeItemViewModel.ContainerKind or PerformedTestsTreeItemViewModel.PlanKind
+			or PerformedTestsTreeItemViewModel.PlannedUnitKind or PerformedTestsTreeItemViewModel.PlannedCaseKind or PerformedTestsTreeItemViewModel.PlannedVariantKind))
+			row.CanOpenInformation = _user.ProjectSettings.ShowInformationTabPages;
 		return result;
 	}
 
@@ -248,7 +252,10 @@ public sealed class PerformedTestsTreeViewModelHelper
 		model.CanOpenAttachments = true;
 		var variants = plannedCase.Variants;
 		if (variants.Count < 2)
+		{
+			SetRefreshBugTrackerStatus(model, run, plannedCase.PrimaryVariant);
 			return;
+		}
 		foreach (PlannedTestCaseVariant variant in variants)
 		{
 			if (filtered && !_matcher.Matches(variant))
@@ -257,6 +264,21 @@ public sealed class PerformedTestsTreeViewModelHelper
 			variantModel.TestRunId = run?.ID;
 			variantModel.PlannedTestCaseId = plannedCase.ID;
 			variantModel.PlannedTestCaseVariantId = variant.ID;
+			SetRefreshBugTrackerStatus(variantModel, run, variant);
 		}
+	}
+
+	/// <summary>
+	/// A result in a run refreshes its issues' bug-tracker status where TestRun's RefreshBugTrackerStatus lets the user:
+	/// the tracker's right and the variant's continue right.
+	/// </summary>
+	private void SetRefreshBugTrackerStatus(PerformedTestsTreeItemViewModel model, TestRun? run, PlannedTestCaseVariant? variant)
+	{
+		if (run == null || variant == null || variant.ResultItem == null
+			|| !Controllers.TestRunsController.CanRefreshBugTrackerStatus(_user, _project.Context.Host.BugTrackerModule)
+			|| !new PlannedTestCaseVariantUserActionsController(_project, _user, variant).CanContinueTestRun())
+			return;
+		model.PlannedTestCaseVariantId = variant.ID;
+		model.CanRefreshBugTrackerStatus = true;
 	}
 }

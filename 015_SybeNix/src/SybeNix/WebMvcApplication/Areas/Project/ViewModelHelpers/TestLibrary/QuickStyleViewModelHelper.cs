@@ -1,6 +1,7 @@
 using System.Linq;
 
 using SybeNix.Runtime.Code.BusinessLogic.Quicks.Styles;
+using SybeNix.Runtime.Code.BusinessLogic.Quicks.Styles.StyleFieldPropertyGridProviders;
 using SybeNix.WebMvcApplication.Areas.Project.ViewModels.TestCase;
 
 namespace SybeNix.WebMvcApplication.Areas.Project.ViewModelHelpers.TestLibrary
@@ -11,7 +12,18 @@ namespace SybeNix.WebMvcApplication.Areas.Project.ViewModelHelpers.TestLibrary
         {
             return new QuickStyleViewModel
             {
-                Fields = quickStyle.Fields.Select(x => new QuickStyleFieldViewModel { FieldMainType = x.FieldMainType }).ToList()
+                Fields = quickStyle.Fields.OrderBy(x => x.OrderPosition).ThenBy(x => x.ID).Select(x => new QuickStyleFieldViewModel
+                {
+                    Id = x.ID,
+                    FieldMainType = x.FieldMainType,
+                    FieldType = x.FieldType,
+                    Name = x.Name,
+                    StableNameForGrid = MakeStableNameForGrid(x),
+                    TextEnterable = (x.FieldInfo as QuickStyleFieldPropertyGridProviderGenericDropDownList)?.TextEnterable == true,
+                    DropDownItems = (x.FieldInfo as QuickStyleFieldPropertyGridProviderGenericDropDownList)?.DropDownItems,
+                    DefaultValue = x.FieldInfo.DefaultValue,
+                    DefaultValueExpanded = x.FieldInfo.DefaultValueExpanded
+                }).ToList()
             };
         }
 
