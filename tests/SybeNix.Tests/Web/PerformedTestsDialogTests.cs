@@ -12,7 +12,7 @@ public sealed class PerformedTestsDialogTests(WebServerFixture server)
     [Fact]
     public async Task AFoldersChildPermissionsArePreviewedAndRemoved()
     {
-        string id = await server.CreateExampleProjectAsync("Sigma");
+        string id = await server.CreateExampleProjectAsync("ChildPermissions");
         using HttpClient user = server.CreateClient();
         await server.SignInProjectAdminAsync(user, id);
         var ui = JsonNode.Parse(await user.GetStringAsync("/project/ui-settings/refresh"))!["model"]!;
@@ -36,7 +36,7 @@ public sealed class PerformedTestsDialogTests(WebServerFixture server)
     [Fact]
     public async Task AQuickPlannedCasesRowsAreSavedInTheirOrderThroughItsDialog()
     {
-        string id = await server.CreateExampleProjectAsync("Tau");
+        string id = await server.CreateExampleProjectAsync("QuickRows");
         using HttpClient user = server.CreateClient();
         await server.SignInProjectAdminAsync(user, id);
         await user.PostAsJsonAsync("/project/quick-tests/save", new { AllowQuickTestCases = true, DefaultQuickStyleId = 0 });
