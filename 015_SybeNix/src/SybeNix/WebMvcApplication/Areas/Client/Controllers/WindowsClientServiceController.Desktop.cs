@@ -67,6 +67,11 @@ public partial class WindowsClientServiceController
     public ProjectLoadedResultModel ProjectLoaded(ProjectLoadedInfoModel information) =>
         call(information, () => new WindowsClientLicensingProcessor(AdminDatabaseStorageHelper.GetConnection).ProjectLoaded(information.SessionID));
 
+    /// <summary>The desktop client reports its project's users (after opening it, or after a change to them).</summary>
+    [HttpPost]
+    public SybeNix.RuntimeClientServerShared.CommunicationModels.Users.UserListResultModel UserList(SybeNix.RuntimeClientServerShared.CommunicationModels.Users.UserListInfoModel information) =>
+        call(information, () => new WindowsClientLicensingProcessor(AdminDatabaseStorageHelper.GetConnection).UserList(information.SessionID));
+
     [HttpPost]
     public ProjectClosedResultModel ProjectClosed(ProjectClosedInfoModel information) =>
         call(information, () => new ProjectClosedResultModel { IsSuccess = true, SessionID = information.SessionID });

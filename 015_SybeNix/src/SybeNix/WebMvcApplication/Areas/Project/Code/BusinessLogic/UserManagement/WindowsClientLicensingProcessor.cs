@@ -83,6 +83,19 @@ public sealed class WindowsClientLicensingProcessor(Func<SqliteConnection> datab
         };
     }
 
+    /// <summary>
+    /// The user counts a client gets when it reports its project's users. The server keeps no user lists of its own, so
+    /// it never asks the client to read its users again.
+    /// </summary>
+    public SybeNix.RuntimeClientServerShared.CommunicationModels.Users.UserListResultModel UserList(string sessionId) => new()
+    {
+        IsSuccess = true,
+        SessionID = sessionId,
+        MaxUserCount = GetMaxUsableLicenseCount(),
+        InUseUserCount = GetCurrentlyInUseLicenseCount(),
+        MustReloadUsers = false
+    };
+
     public static int ReadCurrentlyInUseLicenseCount() =>
         new WindowsClientLicensingProcessor(AdminDatabaseStorageHelper.GetConnection).GetCurrentlyInUseLicenseCount();
 }
