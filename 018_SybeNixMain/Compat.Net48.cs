@@ -287,4 +287,20 @@ namespace SybeNix.Main.HttpWebServer
         }
     }
 }
+namespace SybeNix.Main.Main
+{
+    public partial class MainForm
+    {
+        /// <summary>
+        /// .NET raises Shown through the message queue, so what its handlers throw (the start's project opening,
+        /// a cancelled sign-in) reaches Application.ThreadException; Mono raises it inside Application.Run before
+        /// the loop runs, where an exception ends the program. Posting it restores .NET's order on Mono.
+        /// </summary>
+        protected override void OnShown(EventArgs e)
+        {
+            if (Type.GetType("Mono.Runtime") == null) base.OnShown(e);
+            else BeginInvoke(new Action(() => base.OnShown(e)));
+        }
+    }
+}
 #endif

@@ -160,9 +160,25 @@ namespace DevExpress.XtraEditors
 		/// <summary>Clicks the button if it is enabled; true when it did.</summary>
 		public bool PerformClick() { if (!Enabled) return false; OnClick(EventArgs.Empty); return true; }
 		void IButtonControl.PerformClick() => PerformClick();
+		// Mono's Form closes a modal form as soon as its DialogResult is set; .NET only stores it and closes
+		// after the click, so a Click handler can still keep the form open by resetting it to None (the
+		// sign-in form does, while it asks the server). On Mono the result is stored in the form's field
+		// before the handlers and set, closing the form, after them.
+		static readonly System.Reflection.FieldInfo monoFormDialogResult = Type.GetType("Mono.Runtime") == null ? null
+			: typeof(Form).GetField("dialog_result", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance);
+		static readonly System.Reflection.FieldInfo monoFormClosing = monoFormDialogResult == null ? null
+			: typeof(Form).GetField("closing", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance);
 		protected override void OnClick(EventArgs e)
 		{
 			Form form = FindForm();
+			if (form != null && DialogResult != DialogResult.None && form.Modal && monoFormDialogResult != null)
+			{
+				monoFormDialogResult.SetValue(form, DialogResult);
+				base.OnClick(e);
+				bool closing = monoFormClosing != null && (bool)monoFormClosing.GetValue(form);
+				if (!form.IsDisposed && !closing && form.DialogResult == DialogResult) form.DialogResult = DialogResult;
+				return;
+			}
 			if (form != null && DialogResult != DialogResult.None) form.DialogResult = DialogResult;
 			base.OnClick(e);
 		}
