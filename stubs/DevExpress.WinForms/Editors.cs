@@ -23,6 +23,8 @@ namespace DevExpress.XtraEditors
 	public class BaseControl : Control, ISupportInitialize
 	{
 		string toolTip;
+		// The vendor's controls take a transparent background (they draw their parent's); WinForms' Control does once asked.
+		public BaseControl() { SetStyle(ControlStyles.SupportsTransparentBackColor, true); }
 		static readonly ToolTip Tips = new ToolTip();
 		public string ToolTip { get => toolTip; set { toolTip = value; Tips.SetToolTip(this, value); } }
 		public SuperToolTip SuperTip { get; set; }
@@ -505,6 +507,13 @@ namespace DevExpress.XtraEditors
 		public void Undo() => Box.Undo();
 		public new bool Focus() => Box.Focus();
 		public override bool Focused => Box.Focused;
+		/// <summary>A text box draws no transparency: a see-through colour becomes that of the first opaque control behind it.</summary>
+		Color OpaqueBehind(Color color)
+		{
+			for (Control control = this; color.A < 255; control = control.Parent)
+				color = control?.Parent?.BackColor ?? SystemColors.Window;
+			return color;
+		}
 		protected override void OnPropertiesChanged()
 		{
 			base.OnPropertiesChanged();
@@ -517,7 +526,7 @@ namespace DevExpress.XtraEditors
 			if (p.Appearance.Options.UseTextOptions)
 				Box.TextAlign = p.Appearance.TextOptions.HAlignment == HorzAlignment.Center ? HorizontalAlignment.Center : p.Appearance.TextOptions.HAlignment == HorzAlignment.Far ? HorizontalAlignment.Right : HorizontalAlignment.Left;
 			if (p.Appearance.Options.UseFont) Box.Font = p.Appearance.GetFont();
-			if (p.Appearance.Options.UseBackColor) Box.BackColor = p.Appearance.BackColor;
+			if (p.Appearance.Options.UseBackColor) Box.BackColor = OpaqueBehind(p.Appearance.BackColor);
 			if (p.Appearance.Options.UseForeColor) Box.ForeColor = p.Appearance.ForeColor;
 			p.ApplyMask(Box);
 			ShowPrompt();
@@ -642,8 +651,15 @@ namespace DevExpress.XtraEditors
 		public object SelectedItem
 		{
 			get => Combo.SelectedItem;
-			set => Combo.SelectedIndex = value == null ? -1 : Properties.Items.IndexOf(value);
+			set
+			{
+				// Between the items' BeginUpdate and EndUpdate the list still shows the old items: the choice is kept as
+				// the value and shown once the list follows.
+				if (ItemsPending) EditValue = value is ComboBoxItem item ? item.Value : value;
+				else Combo.SelectedIndex = value == null ? -1 : Properties.Items.IndexOf(value);
+			}
 		}
+		bool ItemsPending => Combo.Items.Count != Properties.Items.Count;
 		public override string Text { get => Combo.Text; set => EditValue = value; }
 		public void ShowPopup() { Combo.DroppedDown = true; }
 		public ViewInfo.ComboBoxViewInfo GetViewInfo() => new ViewInfo.ComboBoxViewInfo(Properties.Appearance);
@@ -658,6 +674,7 @@ namespace DevExpress.XtraEditors
 		}
 		protected override void ShowValue(object value)
 		{
+			if (ItemsPending) return;
 			int index = Properties.Items.IndexOf(value);
 			if (index < 0) for (int i = 0; i < Properties.Items.Count; i++) if (Properties.Items[i] is ComboBoxItem item && Equals(item.Value, value)) index = i;
 			if (index >= 0 || Combo.DropDownStyle == ComboBoxStyle.DropDownList) { if (Combo.SelectedIndex != index) Combo.SelectedIndex = index; }
