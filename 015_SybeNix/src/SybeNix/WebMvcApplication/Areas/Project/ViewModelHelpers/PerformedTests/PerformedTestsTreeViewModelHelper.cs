@@ -7,6 +7,7 @@ using SybeNix.Runtime.Code.BusinessLogic.TestPlansAndRuns.TestPlans;
 using SybeNix.Runtime.Code.BusinessLogic.TestPlansAndRuns.TestRuns;
 using SybeNix.Runtime.Code.BusinessLogic.TestPlansAndRuns.TreeControllers;
 using SybeNix.Runtime.Code.BusinessLogic.UserManagement;
+using SybeNix.WebMvcApplication.Areas.Project.Code.BusinessLogic.PerformedTests;
 using SybeNix.WebMvcApplication.Areas.Project.Code.BusinessLogic.Terminology;
 using SybeNix.WebMvcApplication.Areas.Project.ViewModels.PerformedTests;
 using SybeNix.WebMvcApplication.Localization;
@@ -71,9 +72,9 @@ public sealed class PerformedTestsTreeViewModelHelper
 		var result = new List<PerformedTestsTreeItemViewModel>();
 		if (_project.Settings.TestContainersEnabled)
 		{
-			foreach (TestContainer container in _project.TestContainerManager.GetRootTestContainers())
+			foreach (TestContainer container in _project.TestContainerManager.GetRootTestContainers().OrderBy(x => x))
 				AddContainer(result, container, null);
-			foreach (TestPlan plan in _project.TestPlanManager.GetAllRootTestPlans())
+			foreach (TestPlan plan in _project.TestPlanManager.GetAllRootTestPlans().OrderBy(x => x))
 				AddPlan(result, plan, null);
 		}
 		else
@@ -81,8 +82,22 @@ public sealed class PerformedTestsTreeViewModelHelper
 			foreach (TestPlan plan in _project.TestPlanManager.GetAllTestPlansDeepFlat())
 				AddPlan(result, plan, null);
 		}
+		// Planned units and cases that may be dragged move up and down among their siblings of the same kind.
+		foreach (var siblings in result.Where(x => x.CanDrag && x.ItemKind is PerformedTestsTreeItemViewModel.PlannedUnitKind or PerformedTestsTreeItemViewModel.PlannedCaseKind).GroupBy(x => (x.ParentId, x.ItemKind)).Select(g => result.Where(x => x.ParentId == g.Key.ParentId && x.ItemKind == g.Key.ItemKind).ToList()))
+			for (int i = 0; i < siblings.Count; i++)
+			{
+				siblings[i].CanMoveUp = siblings[i].CanDrag && i > 0;
+				siblings[i].CanMoveDown = siblings[i].CanDrag && i < siblings.Count - 1;
+			}
+		// Folders, plans, environments and runs import the tracker's comments where the user may (the item's own right is the action's).
+		bool canImportComments = Controllers.TestRunsController.CanImportBugTrackerComments(_user, _project.Context.Host.BugTrackerModule);
+		foreach (var row in result.Where(x => x.ItemKind is PerformedTestsTreeItemViewModel.ContainerKind or PerformedTestsTreeItemViewModel.PlanKind
+			or PerformedTestsTreeItemViewModel.EnvironmentKind or PerformedTestsTreeItemViewModel.RunKind))
+			row.CanImportBugTrackerComments = row.CanShowLastBugTrackerCommentImportResult = canImportComments;
 		return result;
 	}
+
+	private static readonly TestPlanningStructureService Structure = new();
 
 	private static string Id(string kind, int id) => $"{kind}:{id}";
 
@@ -105,10 +120,23 @@ public sealed class PerformedTestsTreeViewModelHelper
 	{
 		if (!new TestContainerTreeController(_project, _user).CanViewTestContainer(container))
 			return;
-		var id = Add(result, PerformedTestsTreeItemViewModel.ContainerKind, container, parentId, container.TitleIntelligent).Id;
-		foreach (TestContainer child in container.ChildTestContainers)
+		var model = Add(result, PerformedTestsTreeItemViewModel.ContainerKind, container, parentId, container.TitleIntelligent);
+		var containerActions = new TestContainerUserActionsController(_project, _user);
+		model.CanOpenDashboard = model.CanOpenAttachments = true;
+		model.CanEdit = containerActions.CanEditTestContainer(container);
+		model.CanCopyPackage = container.IsPackage && containerActions.CanCopyPackage(container);
+		model.CanCopy = containerActions.CanCopyTestContainer(container);
+		model.CanCut = containerActions.CanCutTestContainer(container);
+		model.CanPaste = containerActions.CanPasteToTestContainer(container);
+		model.CanArchive = Structure.CanArchive(_project, _user, container);
+		model.CanDrag = Structure.CanReorder(_project, _user, container);
+		int position = TestPlanningStructureService.GetPosition(_project, container);
+		model.CanMoveUp = model.CanDrag && position > 0;
+		model.CanMoveDown = model.CanDrag && position >= 0 && position < TestPlanningStructureService.ContainerSiblings(_project, container.Parent).Count - 1;
+		var id = model.Id;
+		foreach (TestContainer child in container.ChildTestContainers.OrderBy(x => x))
 			AddContainer(result, child, id);
-		foreach (TestPlan plan in container.ChildTestPlans)
+		foreach (TestPlan plan in container.ChildTestPlans.OrderBy(x => x))
 			AddPlan(result, plan, id);
 	}
 
@@ -118,18 +146,34 @@ public sealed class PerformedTestsTreeViewModelHelper
 			return;
 		var planModel = Add(result, PerformedTestsTreeItemViewModel.PlanKind, plan, parentId, plan.TitleIntelligent);
 		planModel.TestPlanHash = plan.Hash;
+		var planActions = new TestPlanUserActionsController(_project, _user);
+		planModel.CanOpenDashboard = planModel.CanOpenAttachments = true;
+		planModel.CanEdit = planActions.CanEditTestPlan(plan);
+		planModel.CanStartNewTestRun = planActions.CanStartNewTestRunOnTestPlan(plan);
+		planModel.CanSynchronizeTestCases = planActions.CanAddTestUnitsAndTestCasesToTestPlan(plan);
+		planModel.CanCopy = planActions.CanCopyTestPlan(plan);
+		planModel.CanCut = planActions.CanCutTestPlan(plan);
+		planModel.CanArchive = Structure.CanArchive(_project, _user, plan);
+		planModel.CanDrag = Structure.CanReorder(_project, _user, plan);
+		int position = TestPlanningStructureService.GetPosition(_project, plan);
+		planModel.CanMoveUp = planModel.CanDrag && position > 0;
+		planModel.CanMoveDown = planModel.CanDrag && position >= 0 && position < TestPlanningStructureService.PlanSiblings(_project, plan.TestContainer).Count - 1;
 		var id = planModel.Id;
 		if (_lazy)
 			return;
 
 		var template = Add(result, PerformedTestsTreeItemViewModel.TemplateKind, plan, id, WebUiRes.UiTemplate_76D71DFF);
-		foreach (PlannedTestUnit unit in plan.TemplateRootPlannedTestUnits)
+		template.CanOpenDashboard = true;
+		template.CanAddLibraryItems = template.CanPaste = planModel.CanSynchronizeTestCases;
+		foreach (PlannedTestUnit unit in plan.TemplateRootPlannedTestUnits.OrderBy(x => x))
 			AddUnit(result, unit, template.Id, null);
 
 		var runs = _treeFilter.GetFilteredTestRuns(plan).Where(CanShow).ToList();
 		foreach (var environment in plan.TestEnvironments)
 		{
-			var environmentId = Add(result, PerformedTestsTreeItemViewModel.EnvironmentKind, environment, id, environment.TitleIntelligent).Id;
+			var environmentModel = Add(result, PerformedTestsTreeItemViewModel.EnvironmentKind, environment, id, environment.TitleIntelligent);
+			environmentModel.CanOpenDashboard = true;
+			var environmentId = environmentModel.Id;
 			foreach (TestRun run in runs.Where(run => run.TestEnvironment?.ID == environment.ID))
 				AddRun(result, run, environmentId);
 		}
@@ -147,7 +191,15 @@ public sealed class PerformedTestsTreeViewModelHelper
 	{
 		var model = Add(result, PerformedTestsTreeItemViewModel.RunKind, run, parentId, run.TitleIntelligent);
 		model.TestRunId = run.ID;
-		foreach (PlannedTestUnit unit in run.GetRootPlannedTestUnits())
+		var runActions = new TestRunUserActionsController(_project, _user);
+		model.CanOpenDashboard = model.CanOpenTestRunDetails = model.CanExportTestUnitProgress = model.CanOpenAttachments = true;
+		model.CanContinueTestRun = runActions.CanContinueTestRun(run);
+		model.CanFinishTestRun = runActions.CanFinishTestRun(run) && run.AreAllPlannedTestCaseResultItemsFilledForClosing();
+		model.CanReopenTestRun = runActions.CanReopenTestRun(run);
+		model.CanCloneTestRun = runActions.CanCloneTestRun(run);
+		model.CanEditTestRun = runActions.CanEditTestRun(run);
+		model.CanDeleteTestRun = runActions.CanDeleteTestRun(run);
+		foreach (PlannedTestUnit unit in run.GetRootPlannedTestUnits().OrderBy(x => x))
 			AddUnit(result, unit, model.Id, run);
 	}
 
@@ -160,9 +212,19 @@ public sealed class PerformedTestsTreeViewModelHelper
 			return;
 		var model = Add(result, PerformedTestsTreeItemViewModel.PlannedUnitKind, unit, parentId, unit.TitleIntelligent);
 		model.TestRunId = run?.ID;
-		foreach (PlannedTestUnit child in unit.GetChildPlannedTestUnits(false))
+		var unitActions = new PlannedTestUnitUserActionsController(_project, _user);
+		model.CanOpenDashboard = model.CanOpenAttachments = true;
+		model.CanEdit = unitActions.CanEditPlannedTestUnit(unit);
+		model.CanAddLibraryItems = run == null && unitActions.CanAddTestUnitsAndTestCasesToTestPlan(unit);
+		model.CanDelete = run == null && unitActions.CanDeletePlannedTestUnit(unit);
+		model.CanCopy = unitActions.CanCopyPlannedTestUnit(unit);
+		model.CanDuplicate = run == null && model.CanCopy;
+		model.CanCut = unitActions.CanCutPlannedTestUnit(unit);
+		model.CanPaste = unitActions.CanPastePlannedTestUnit(unit);
+		model.CanDrag = unitActions.CanDragPlannedTestUnit(unit);
+		foreach (PlannedTestUnit child in unit.GetChildPlannedTestUnits(false).OrderBy(x => x))
 			AddUnit(result, child, model.Id, run);
-		foreach (PlannedTestCase plannedCase in unit.GetChildPlannedTestCases(false))
+		foreach (PlannedTestCase plannedCase in unit.GetChildPlannedTestCases(false).OrderBy(x => x))
 			AddCase(result, plannedCase, model.Id, run);
 	}
 
@@ -174,6 +236,16 @@ public sealed class PerformedTestsTreeViewModelHelper
 		var model = Add(result, PerformedTestsTreeItemViewModel.PlannedCaseKind, plannedCase, parentId, plannedCase.TitleIntelligent);
 		model.TestRunId = run?.ID;
 		model.PlannedTestCaseId = plannedCase.ID;
+		var caseActions = new PlannedTestCaseUserActionsController(_project, _user);
+		model.CanDelete = run == null && caseActions.CanDeletePlannedTestCase(plannedCase);
+		model.CanContinueTestRun = run != null && caseActions.CanContinueTestRun(plannedCase);
+		model.CanCopy = caseActions.CanCopyPlannedTestCase(plannedCase);
+		model.CanDuplicate = run == null && model.CanCopy;
+		model.CanCut = caseActions.CanCutPlannedTestCase(plannedCase);
+		model.CanDrag = caseActions.CanDragPlannedTestCase(plannedCase);
+		model.CanEdit = caseActions.CanEditPlannedTestCase(plannedCase);
+		model.CanShowLinkedItems = caseActions.CanShowLinkedItems(plannedCase);
+		model.CanOpenAttachments = true;
 		var variants = plannedCase.Variants;
 		if (variants.Count < 2)
 			return;
