@@ -106,12 +106,12 @@ namespace DevExpress.Utils
 		{
 			if (Options.UseFont && font != null) control.Font = font;
 			if (Options.UseForeColor) control.ForeColor = foreColor;
-			// A see-through appearance shows what lies behind: the control takes its parent's background (WinForms
-			// refuses transparent colors on most controls).
 			if (Options.UseBackColor && !backColor.IsEmpty)
 			{
-				if (backColor.A < 255) control.ResetBackColor();
-				else control.BackColor = backColor;
+				// A see-through appearance shows what lies behind: a control that takes no transparent background
+				// (most WinForms controls) takes its parent's.
+				try { control.BackColor = backColor; }
+				catch (ArgumentException) when (backColor.A < 255) { control.ResetBackColor(); }
 			}
 		}
 	}
