@@ -356,9 +356,11 @@ namespace DevExpress.XtraBars
 	}
 
 	/// <summary>A context menu of bar items, shown as a ContextMenuStrip.</summary>
-	public class PopupMenu : PopupMenuBase, IDXDropDownControl
+	public class PopupMenu : PopupMenuBase, IDXDropDownControl, ISupportInitialize
 	{
 		ContextMenuStrip shown;
+		public void BeginInit() { }
+		public void EndInit() { }
 		public PopupMenu() { ItemLinks = new BarItemLinkCollection(); }
 		public PopupMenu(IContainer container) : this() { container.Add(this); }
 		public PopupMenu(BarManager manager) : this() { Manager = manager; }

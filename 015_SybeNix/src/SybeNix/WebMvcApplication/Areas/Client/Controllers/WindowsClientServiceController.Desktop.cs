@@ -67,6 +67,15 @@ public partial class WindowsClientServiceController
     public ProjectLoadedResultModel ProjectLoaded(ProjectLoadedInfoModel information) =>
         call(information, () => new WindowsClientLicensingProcessor(AdminDatabaseStorageHelper.GetConnection).ProjectLoaded(information.SessionID));
 
+    /// <summary>The user counts a client asks for when it opened a project or changed its users.</summary>
+    [HttpPost]
+    public SybeNix.RuntimeClientServerShared.CommunicationModels.Users.UserListResultModel UserList(SybeNix.RuntimeClientServerShared.CommunicationModels.Users.UserListInfoModel information) =>
+        call(information, () =>
+        {
+            var licensing = new WindowsClientLicensingProcessor(AdminDatabaseStorageHelper.GetConnection);
+            return new SybeNix.RuntimeClientServerShared.CommunicationModels.Users.UserListResultModel { IsSuccess = true, SessionID = information.SessionID, MaxUserCount = licensing.GetMaxUsableLicenseCount(), InUseUserCount = licensing.GetCurrentlyInUseLicenseCount() };
+        });
+
     [HttpPost]
     public ProjectClosedResultModel ProjectClosed(ProjectClosedInfoModel information) =>
         call(information, () => new ProjectClosedResultModel { IsSuccess = true, SessionID = information.SessionID });
