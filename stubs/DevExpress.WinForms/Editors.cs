@@ -860,6 +860,7 @@ namespace DevExpress.XtraEditors
 		readonly PictureBox picture = new PictureBox { Dock = DockStyle.Fill, SizeMode = PictureBoxSizeMode.Zoom };
 		public PictureEdit()
 		{
+			SetStyle(ControlStyles.SupportsTransparentBackColor, true);
 			Controls.Add(picture);
 			picture.Click += (_, e) => OnClick(e);
 			picture.DoubleClick += (_, e) => OnDoubleClick(e);

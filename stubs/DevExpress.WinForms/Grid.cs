@@ -1176,6 +1176,9 @@ namespace DevExpress.XtraGrid.Views.Grid
 		public void EndUpdate() { if (--dataUpdates <= 0) { dataUpdates = 0; RefreshData(); } }
 		public void BeginDataUpdate() => BeginUpdate();
 		public void EndDataUpdate() => EndUpdate();
+		// While the designer code initialises the view, its rows are not refreshed (no focus events before the form is built).
+		public override void BeginInit() => BeginUpdate();
+		public override void EndInit() => EndUpdate();
 		public void BeginSort() => BeginUpdate();
 		public void EndSort() => EndUpdate();
 		public override void LayoutChanged() { ColumnsChanged(); Layout?.Invoke(this, EventArgs.Empty); }
