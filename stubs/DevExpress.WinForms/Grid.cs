@@ -1176,9 +1176,10 @@ namespace DevExpress.XtraGrid.Views.Grid
 		public void EndUpdate() { if (--dataUpdates <= 0) { dataUpdates = 0; RefreshData(); } }
 		public void BeginDataUpdate() => BeginUpdate();
 		public void EndDataUpdate() => EndUpdate();
-		// While the designer code initialises the view, its rows are not refreshed (no focus events before the form is built).
-		public override void BeginInit() => BeginUpdate();
-		public override void EndInit() => EndUpdate();
+		// While the designer code initialises the view, its rows are not refreshed and no focus events are raised: the
+		// form's own code binds the data after it is built.
+		public override void BeginInit() => dataUpdates++;
+		public override void EndInit() => dataUpdates = Math.Max(0, dataUpdates - 1);
 		public void BeginSort() => BeginUpdate();
 		public void EndSort() => EndUpdate();
 		public override void LayoutChanged() { ColumnsChanged(); Layout?.Invoke(this, EventArgs.Empty); }
