@@ -501,7 +501,7 @@ namespace DevExpress.XtraEditors
 			if (p.Appearance.Options.UseTextOptions)
 				Box.TextAlign = p.Appearance.TextOptions.HAlignment == HorzAlignment.Center ? HorizontalAlignment.Center : p.Appearance.TextOptions.HAlignment == HorzAlignment.Far ? HorizontalAlignment.Right : HorizontalAlignment.Left;
 			if (p.Appearance.Options.UseFont) Box.Font = p.Appearance.GetFont();
-			if (p.Appearance.Options.UseBackColor) Box.BackColor = p.Appearance.BackColor;
+			if (p.Appearance.Options.UseBackColor) Box.BackColor = p.Appearance.BackColor.A < 255 ? SystemColors.Window : p.Appearance.BackColor; // a text box has no transparent back colour
 			if (p.Appearance.Options.UseForeColor) Box.ForeColor = p.Appearance.ForeColor;
 			p.ApplyMask(Box);
 			ShowPrompt();
