@@ -232,7 +232,7 @@ namespace DevExpress.XtraGrid.Columns
 		public AppearanceObject AppearanceCell { get; } = new AppearanceObject();
 		public AppearanceObject AppearanceHeader { get; } = new AppearanceObject();
 		public FormatInfo DisplayFormat { get; } = new FormatInfo();
-		public ImageOptions ImageOptions { get; } = new ImageOptions();
+		public ImageOptions ImageOptions { get; } = new ImageCollectionImageOptions(); // the designer code casts it to set an image index
 		public List<GridSummaryItem> Summary { get; } = new List<GridSummaryItem>();
 		public string ToolTip { get; set; }
 		public object Tag { get; set; }
