@@ -359,6 +359,8 @@ namespace DevExpress.XtraBars
 	public class PopupMenu : PopupMenuBase, IDXDropDownControl, ISupportInitialize
 	{
 		ContextMenuStrip shown;
+		public void BeginInit() { }
+		public void EndInit() { }
 		public PopupMenu() { ItemLinks = new BarItemLinkCollection(); }
 		// The menu is built when it is shown, so a designer's initialization brackets have nothing to hold back.
 		void ISupportInitialize.BeginInit() { }
