@@ -150,8 +150,9 @@ public sealed partial class ProjectUpgradeConverter
         if (!_project.DataQuerier.ContainsTableColumn(tableName, "[UniqueID]"))
         {
             _project.DataQuerier.ExecuteNonQuery("ALTER TABLE " + tableName + " ADD [UniqueID] UNIQUEIDENTIFIER");
-            _project.DataQuerier.ExecuteNonQuery("UPDATE " + tableName + " SET [UniqueID]=NEWID() WHERE [UniqueID] IS NULL");
         }
+        // Also fills a column that an earlier version added without IDs (Users, version 086).
+        _project.DataQuerier.ExecuteNonQuery("UPDATE " + tableName + " SET [UniqueID]=NEWID() WHERE [UniqueID] IS NULL");
     }
 
     /// <summary>

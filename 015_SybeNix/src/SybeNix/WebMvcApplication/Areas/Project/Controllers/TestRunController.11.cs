@@ -344,7 +344,7 @@ public sealed partial class TestRunController : ProjectMvcBaseController {
 
         // If we got this far, something failed, redisplay form
         var helper = new TestRunStartViewModelHelper(project, user);
-        helper.FillTestPlansAndEnvironments(new StartTestRunViewModel(), out TestPlanCollection testPlans);
+        helper.FillTestPlansAndEnvironments(model, out TestPlanCollection testPlans);
         ViewData["TestPlans"] = testPlans;
         return View("Start", HydrateInvalidStartModel(project, user, helper, model, service.ResolvePlan(project, user, model.TestPlanId)));
     });
