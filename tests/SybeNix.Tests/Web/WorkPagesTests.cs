@@ -76,6 +76,24 @@ public sealed class WorkPagesTests(WebServerFixture server)
     }
 
     [Fact]
+    public async Task TheRetestOfAFinishedRunListsItsCasesWithTheirReasons()
+    {
+        string id = await server.CreateExampleProjectAsync("Retest");
+        using HttpClient user = server.CreateClient();
+        await server.SignInProjectAdminAsync(user, id);
+        // The plan's template takes the library; its cases are compared with the finished run (ID 1), each with its reasons' text.
+        await user.PostAsJsonAsync("/project/performed-tests/library-add", new
+        {
+            TargetKind = "test-plan-template", TargetId = 2, SelectionMode = "tree", KeepTreeStructure = true,
+            TestUnitIds = new[] { 1, 2 }, TestCaseIds = Array.Empty<int>(), TestCaseVariantIds = Array.Empty<int>(),
+        });
+        var analysed = await WebServerFixture.PostFormAsync(user, "/project/TestRun/retest?referenceRunId=1", "/project/TestRun/retest/analyze",
+            new() { ["PlanId"] = "2", ["ReferenceRunId"] = "1", ["Environment"] = "Standard" });
+        Assert.Equal(HttpStatusCode.OK, analysed.StatusCode);
+        Assert.Contains("<td>Add an article</td>", await analysed.Content.ReadAsStringAsync());
+    }
+
+    [Fact]
     public async Task ARequirementChapterIsAddedAndATestCaseCoversIt()
     {
         string id = await server.CreateExampleProjectAsync("Lambda");

@@ -123,7 +123,7 @@ public sealed partial class TestRunController : ProjectMvcBaseController
             // A second submit after a successful creation lands here and is sent to the existing
             // run instead of creating another, which makes the post repeatable.
             if (state.CreatedRunId.HasValue) return RedirectToAction("Details",
-                new { testRunId = state.CreatedRunId.Value });
+                new { id = state.CreatedRunId.Value });
             // When the state no longer matches the fresh analysis, the preview is treated as
             // expired and the user must start over rather than create from stale data.
             if (!state.Refresh(analysis)) return RetestExpired(project, user);
@@ -244,7 +244,7 @@ public sealed partial class TestRunController : ProjectMvcBaseController
             state.CreatedRunId = testRun.ID;
 
             return model.OnlyCreateTestRun
-                ? RedirectToAction("Details", new { testRunId = testRun.ID })
+                ? RedirectToAction("Details", new { id = testRun.ID })
                 : RedirectToAction("Run", new { testRunId = testRun.ID });
         }
     }
