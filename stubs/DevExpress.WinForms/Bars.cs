@@ -356,10 +356,13 @@ namespace DevExpress.XtraBars
 	}
 
 	/// <summary>A context menu of bar items, shown as a ContextMenuStrip.</summary>
-	public class PopupMenu : PopupMenuBase, IDXDropDownControl
+	public class PopupMenu : PopupMenuBase, IDXDropDownControl, ISupportInitialize
 	{
 		ContextMenuStrip shown;
 		public PopupMenu() { ItemLinks = new BarItemLinkCollection(); }
+		// The menu is built when it is shown, so a designer's initialization brackets have nothing to hold back.
+		void ISupportInitialize.BeginInit() { }
+		void ISupportInitialize.EndInit() { }
 		public PopupMenu(IContainer container) : this() { container.Add(this); }
 		public PopupMenu(BarManager manager) : this() { Manager = manager; }
 		public string Name { get; set; }
@@ -416,9 +419,11 @@ namespace DevExpress.XtraBars
 	public class DockingProperties { public Docking2010.Views.DockingViewStyle ViewStyle { get; set; } }
 
 	/// <summary>Appearance and paint style settings shared by bars and ribbons.</summary>
-	public class BarAndDockingController : Component
+	public class BarAndDockingController : Component, ISupportInitialize
 	{
 		public BarAndDockingController() { PaintStyles = new Styles.BarManagerPaintStyleCollection(); }
+		public void BeginInit() { }
+		public void EndInit() { }
 		public BarAndDockingController(IContainer container) : this() { container.Add(this); }
 		public Styles.BarManagerPaintStyleCollection PaintStyles { get; }
 		public DockingProperties PropertiesDocking { get; } = new DockingProperties();

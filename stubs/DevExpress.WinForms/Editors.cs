@@ -23,6 +23,8 @@ namespace DevExpress.XtraEditors
 	public class BaseControl : Control, ISupportInitialize
 	{
 		string toolTip;
+		// The vendor's controls take a transparent background (they draw their parent's); WinForms' Control does once asked.
+		public BaseControl() { SetStyle(ControlStyles.SupportsTransparentBackColor, true); }
 		static readonly ToolTip Tips = new ToolTip();
 		public string ToolTip { get => toolTip; set { toolTip = value; Tips.SetToolTip(this, value); } }
 		public SuperToolTip SuperTip { get; set; }
@@ -157,10 +159,28 @@ namespace DevExpress.XtraEditors
 		public bool WantDrawFocusRectangle { get; set; }
 		public BorderStyles ButtonStyle { get; set; }
 		public void NotifyDefault(bool value) { isDefault = value; Invalidate(); }
-		public void PerformClick() { if (Enabled) OnClick(EventArgs.Empty); }
+		/// <summary>Clicks the button if it is enabled; true when it did.</summary>
+		public bool PerformClick() { if (!Enabled) return false; OnClick(EventArgs.Empty); return true; }
+		void IButtonControl.PerformClick() => PerformClick();
+		// Mono's Form closes a modal form as soon as its DialogResult is set; .NET only stores it and closes
+		// after the click, so a Click handler can still keep the form open by resetting it to None (the
+		// sign-in form does, while it asks the server). On Mono the result is stored in the form's field
+		// before the handlers and set, closing the form, after them.
+		static readonly System.Reflection.FieldInfo monoFormDialogResult = Type.GetType("Mono.Runtime") == null ? null
+			: typeof(Form).GetField("dialog_result", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance);
+		static readonly System.Reflection.FieldInfo monoFormClosing = monoFormDialogResult == null ? null
+			: typeof(Form).GetField("closing", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance);
 		protected override void OnClick(EventArgs e)
 		{
 			Form form = FindForm();
+			if (form != null && DialogResult != DialogResult.None && form.Modal && monoFormDialogResult != null)
+			{
+				monoFormDialogResult.SetValue(form, DialogResult);
+				base.OnClick(e);
+				bool closing = monoFormClosing != null && (bool)monoFormClosing.GetValue(form);
+				if (!form.IsDisposed && !closing && form.DialogResult == DialogResult) form.DialogResult = DialogResult;
+				return;
+			}
 			if (form != null && DialogResult != DialogResult.None) form.DialogResult = DialogResult;
 			base.OnClick(e);
 		}
@@ -343,6 +363,19 @@ namespace DevExpress.XtraEditors
 	public class XtraForm : Form
 	{
 		public XtraForm() { Appearance.Changed += (_, _) => Appearance.ApplyTo(this); }
+		/// <summary>
+		/// Mono sizes an auto-sized form from its children without the width of docked ones and without its minimum size
+		/// (a dialog shrinks to a line): the minimum size holds, as in WinForms.
+		/// </summary>
+		protected override void SetBoundsCore(int x, int y, int width, int height, BoundsSpecified specified)
+		{
+			if (AutoSize)
+			{
+				width = Math.Max(width, MinimumSize.Width);
+				height = Math.Max(height, MinimumSize.Height);
+			}
+			base.SetBoundsCore(x, y, width, height, specified);
+		}
 		public AppearanceObject Appearance { get; } = new AppearanceObject();
 		public LookAndFeel.UserLookAndFeel LookAndFeel { get; } = new LookAndFeel.UserLookAndFeel();
 		public FormIconOptions IconOptions { get; } = new FormIconOptions();
@@ -474,6 +507,13 @@ namespace DevExpress.XtraEditors
 		public void Undo() => Box.Undo();
 		public new bool Focus() => Box.Focus();
 		public override bool Focused => Box.Focused;
+		/// <summary>A text box draws no transparency: a see-through colour becomes that of the first opaque control behind it.</summary>
+		Color OpaqueBehind(Color color)
+		{
+			for (Control control = this; color.A < 255; control = control.Parent)
+				color = control?.Parent?.BackColor ?? SystemColors.Window;
+			return color;
+		}
 		protected override void OnPropertiesChanged()
 		{
 			base.OnPropertiesChanged();
@@ -486,7 +526,7 @@ namespace DevExpress.XtraEditors
 			if (p.Appearance.Options.UseTextOptions)
 				Box.TextAlign = p.Appearance.TextOptions.HAlignment == HorzAlignment.Center ? HorizontalAlignment.Center : p.Appearance.TextOptions.HAlignment == HorzAlignment.Far ? HorizontalAlignment.Right : HorizontalAlignment.Left;
 			if (p.Appearance.Options.UseFont) Box.Font = p.Appearance.GetFont();
-			if (p.Appearance.Options.UseBackColor) Box.BackColor = p.Appearance.BackColor;
+			if (p.Appearance.Options.UseBackColor) Box.BackColor = OpaqueBehind(p.Appearance.BackColor);
 			if (p.Appearance.Options.UseForeColor) Box.ForeColor = p.Appearance.ForeColor;
 			p.ApplyMask(Box);
 			ShowPrompt();
@@ -611,8 +651,15 @@ namespace DevExpress.XtraEditors
 		public object SelectedItem
 		{
 			get => Combo.SelectedItem;
-			set => Combo.SelectedIndex = value == null ? -1 : Properties.Items.IndexOf(value);
+			set
+			{
+				// Between the items' BeginUpdate and EndUpdate the list still shows the old items: the choice is kept as
+				// the value and shown once the list follows.
+				if (ItemsPending) EditValue = value is ComboBoxItem item ? item.Value : value;
+				else Combo.SelectedIndex = value == null ? -1 : Properties.Items.IndexOf(value);
+			}
 		}
+		bool ItemsPending => Combo.Items.Count != Properties.Items.Count;
 		public override string Text { get => Combo.Text; set => EditValue = value; }
 		public void ShowPopup() { Combo.DroppedDown = true; }
 		public ViewInfo.ComboBoxViewInfo GetViewInfo() => new ViewInfo.ComboBoxViewInfo(Properties.Appearance);
@@ -627,6 +674,7 @@ namespace DevExpress.XtraEditors
 		}
 		protected override void ShowValue(object value)
 		{
+			if (ItemsPending) return;
 			int index = Properties.Items.IndexOf(value);
 			if (index < 0) for (int i = 0; i < Properties.Items.Count; i++) if (Properties.Items[i] is ComboBoxItem item && Equals(item.Value, value)) index = i;
 			if (index >= 0 || Combo.DropDownStyle == ComboBoxStyle.DropDownList) { if (Combo.SelectedIndex != index) Combo.SelectedIndex = index; }
@@ -718,8 +766,9 @@ namespace DevExpress.XtraEditors
 			Controls.Add(spin);
 			spin.BringToFront();
 			base.EditValue = 0m;
-			spin.ValueChanged += (_, _) => TakeValue(spin.Value);
+			spin.ValueChanged += (_, _) => { TakeValue(spin.Value); ValueChanged?.Invoke(this, EventArgs.Empty); };
 		}
+		public event EventHandler ValueChanged;
 		public new RepositoryItemSpinEdit Properties => (RepositoryItemSpinEdit)base.Properties;
 		protected override RepositoryItem CreateRepositoryItem() => new RepositoryItemSpinEdit();
 		public decimal Value { get => Convert.ToDecimal(EditValue ?? 0m); set => EditValue = value; }
@@ -1198,6 +1247,12 @@ namespace DevExpress.XtraEditors.Controls
 	}
 
 	/// <summary>The items of a combo box; raises CollectionChanged so the editor refills its list.</summary>
+	/// <summary>The items of a checked combo box: each a value with its check state.</summary>
+	public class CheckedComboBoxItemCollection : ComboBoxItemCollection
+	{
+		public int Add(object value, CheckState checkState) => Add(new CheckedListBoxItem(value) { CheckState = checkState });
+	}
+
 	public class ComboBoxItemCollection : IList
 	{
 		readonly List<object> items = new List<object>();
@@ -1218,6 +1273,8 @@ namespace DevExpress.XtraEditors.Controls
 		public bool Contains(object item) => items.Contains(item);
 		public int IndexOf(object item) => items.IndexOf(item);
 		public object GetItem(int index) => items[index];
+		/// <summary>The item whose value equals <paramref name="value"/> (as an image combo box finds its item), or null.</summary>
+		public object GetItem(object value) => items.OfType<ComboBoxItem>().FirstOrDefault(item => Equals(item.Value, value));
 		public bool IsReadOnly => false;
 		public bool IsFixedSize => false;
 		public bool IsSynchronized => false;

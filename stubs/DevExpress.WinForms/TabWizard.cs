@@ -84,6 +84,8 @@ namespace DevExpress.XtraTab
 		public new XtraTabPageCollection TabPages { get; }
 		public PageAppearance AppearancePage { get; } = new PageAppearance();
 		public AppearanceObject Appearance { get; } = new AppearanceObject();
+		/// <summary>The control's padding (WinForms' TabControl hides it behind the tab headers' Point).</summary>
+		public new Padding Padding { get => ((Control)this).Padding; set => ((Control)this).Padding = value; }
 		public XtraEditors.Controls.BorderStyles BorderStyle { get; set; }
 		public XtraEditors.Controls.BorderStyles BorderStylePage { get; set; }
 		public DefaultBoolean HeaderAutoFill { get; set; }
@@ -236,6 +238,8 @@ namespace DevExpress.XtraWizard
 		readonly FlowLayoutPanel buttonRow = new FlowLayoutPanel { Dock = DockStyle.Bottom, FlowDirection = FlowDirection.RightToLeft, AutoSize = true, Padding = new Padding(6) };
 		readonly SimpleButton prevButton = new SimpleButton(), nextButton = new SimpleButton(), finishButton = new SimpleButton(), cancelButton = new SimpleButton(), helpButton = new SimpleButton { Visible = false };
 		BaseWizardPage selectedPage;
+		/// <summary>Lays the pages and buttons out again, e.g. after fonts or sizes changed.</summary>
+		public void LayoutChanged() { PerformLayout(); Invalidate(true); }
 		public WizardControl()
 		{
 			Pages = new WizardPageCollection(this);
@@ -316,9 +320,13 @@ namespace DevExpress.XtraWizard
 			if (selectedPage == page) { selectedPage = null; if (Pages.Count > 0) ChangeTo(Pages[0], Direction.Forward); }
 		}
 
+		bool customizing;
+
+		/// <summary>Sets the buttons from the page, then lets CustomizeCommandButtons change them; page settings its handler
+		/// makes on the way take no second round.</summary>
 		internal void UpdateButtons()
 		{
-			if (selectedPage == null) return;
+			if (selectedPage == null || customizing) return;
 			int index = Pages.IndexOf(selectedPage);
 			bool last = selectedPage is CompletionWizardPage || index == Pages.Count - 1;
 			prevButton.Visible = ShowBackButton && index > 0;
@@ -328,7 +336,9 @@ namespace DevExpress.XtraWizard
 			finishButton.Visible = last;
 			finishButton.Enabled = selectedPage.AllowFinish && selectedPage.AllowNext;
 			cancelButton.Enabled = selectedPage.AllowCancel;
-			CustomizeCommandButtons?.Invoke(this, new CustomizeCommandButtonsEventArgs(selectedPage, new WizardButton(prevButton), new WizardButton(nextButton), new WizardButton(cancelButton), new WizardButton(finishButton), new WizardButton(helpButton)));
+			customizing = true;
+			try { CustomizeCommandButtons?.Invoke(this, new CustomizeCommandButtonsEventArgs(selectedPage, new WizardButton(prevButton), new WizardButton(nextButton), new WizardButton(cancelButton), new WizardButton(finishButton), new WizardButton(helpButton))); }
+			finally { customizing = false; }
 		}
 
 		public override void EndInit() => UpdateButtons();

@@ -1,6 +1,7 @@
 using System.IO.Compression;
 using System.Net;
 using System.Net.Http.Json;
+using System.Text.Json;
 using System.Text.RegularExpressions;
 using Xunit;
 
@@ -160,6 +161,65 @@ public sealed class WorkPagesTests(WebServerFixture server)
     }
 
     [Fact]
+    public async Task ThePerformedTestsTreePastesAndMovesAPlannedCaseAndIsExported()
+    {
+        string id = await server.CreateExampleProjectAsync("Pi");
+        using HttpClient user = server.CreateClient();
+        await server.SignInProjectAdminAsync(user, id);
+        await user.PostAsJsonAsync("/project/performed-tests/library-add", new
+        {
+            TargetKind = "test-plan-template", TargetId = 1, SelectionMode = "tree", KeepTreeStructure = true,
+            TestUnitIds = new[] { 1 }, TestCaseIds = Array.Empty<int>(), TestCaseVariantIds = Array.Empty<int>(),
+        });
+        string page = await user.GetStringAsync("/project/performed-tests");
+        string unitId = Regex.Match(page, "data-item-kind=\"planned-unit\" data-item-id=\"(\\d+)\"").Groups[1].Value;
+        string caseId = Regex.Matches(page, "data-item-kind=\"planned-case\" data-item-id=\"(\\d+)\"")[1].Groups[1].Value;
+
+        var pasted = await user.PostAsJsonAsync("/project/performed-tests/paste", new
+        {
+            SourceId = int.Parse(caseId), SourceItemKind = "planned-case", TargetParentId = int.Parse(unitId), TargetParentItemKind = "planned-unit", Operation = "copy",
+        });
+        Assert.Contains("\"success\":true", await pasted.Content.ReadAsStringAsync());
+        string copyId = Regex.Matches(await user.GetStringAsync("/project/performed-tests"), "data-item-kind=\"planned-case\" data-item-id=\"(\\d+)\"")[2].Groups[1].Value;
+        var moved = await user.PostAsJsonAsync("/project/performed-tests/move", new { Id = int.Parse(copyId), ItemKind = "planned-case", Direction = "up" });
+        Assert.Contains("\"success\":true", await moved.Content.ReadAsStringAsync());
+        Assert.Matches("Copy of Wrong password</span>[\\s\\S]*&#x2013; Wrong password</span>", await user.GetStringAsync("/project/performed-tests"));
+
+        using var workbook = new ZipArchive(await (await user.GetAsync("/project/performed-tests/export/tree")).Content.ReadAsStreamAsync());
+        using var strings = new StreamReader(workbook.GetEntry("xl/sharedStrings.xml")!.Open());
+        Assert.Contains("Copy of Wrong password", await strings.ReadToEndAsync());
+    }
+
+    [Fact]
+    public async Task ARunIsClonedEditedAndDeletedFromThePerformedTestsPage()
+    {
+        string id = await server.CreateExampleProjectAsync("Sigma");
+        using HttpClient user = server.CreateClient();
+        await server.SignInProjectAdminAsync(user, id);
+        Assert.Contains("\"Environments\":[\"Standard\"]", await user.GetStringAsync("/project/TestRun/CloneTestRunInfo/1"));
+        var cloned = await user.PostAsJsonAsync("/project/TestRun/CloneTestRun/1", new { Title = "Retest", Environment = "Standard", CloneMode = 1 });
+        string cloneId = Regex.Match(await cloned.Content.ReadAsStringAsync(), "\"Id\":(\\d+)").Groups[1].Value;
+
+        string info = await user.GetStringAsync($"/project/performed-tests/test-run/{cloneId}/edit-info");
+        string fingerprint = Regex.Match(info, "\"ExpectedEditFingerprint\":\"([^\"]*)\"").Groups[1].Value;
+        var edited = await user.PostAsJsonAsync($"/project/performed-tests/test-run/{cloneId}/edit", new
+        {
+            Title = "Retest on Monday", Environment = "Standard", State = 0, ExpectedEditFingerprint = fingerprint,
+        });
+        Assert.Contains("\"IsSuccess\":true", await edited.Content.ReadAsStringAsync());
+        var stale = await user.PostAsJsonAsync($"/project/performed-tests/test-run/{cloneId}/edit", new
+        {
+            Title = "Retest on Tuesday", Environment = "Standard", State = 0, ExpectedEditFingerprint = fingerprint,
+        });
+        Assert.Equal(HttpStatusCode.Conflict, stale.StatusCode);
+        Assert.Contains($"/project/TestRun/details/{cloneId}\">Retest on Monday</a>", await user.GetStringAsync("/project/performed-tests"));
+
+        var deleted = await user.PostAsync($"/project/TestRun/Delete/{cloneId}", null);
+        Assert.Contains("\"Result\":true", await deleted.Content.ReadAsStringAsync());
+        Assert.DoesNotContain("Retest on Monday", await user.GetStringAsync("/project/performed-tests"));
+    }
+
+    [Fact]
     public async Task AnOutcomeAddedOnTheResultsPageIsListed()
     {
         string id = await server.CreateExampleProjectAsync("Omicron");
@@ -169,5 +229,42 @@ public sealed class WorkPagesTests(WebServerFixture server)
         var saved = await user.PostAsJsonAsync("/project/results/save", new { Id = 0, Name = "Blocked", Mode = 3, OrderPosition = 3, IsSelectableByEndUser = true });
         Assert.Contains("\"IsSuccess\":true", await saved.Content.ReadAsStringAsync());
         Assert.Contains("\"Name\":\"Blocked\"", await user.GetStringAsync("/project/results/load"));
+    }
+
+    [Fact]
+    public async Task APlansBasicsAndAttachmentAndAPlannedCasesStepsAreSavedThroughTheItemDialogs()
+    {
+        string id = await server.CreateExampleProjectAsync("Rho");
+        using HttpClient user = server.CreateClient();
+        await server.SignInProjectAdminAsync(user, id);
+        // The basics dialog of the plan "Regression" (ID 2): read, saved, read again.
+        Assert.Contains("\"Title\":\"Regression\"", await user.GetStringAsync("/project/performed-tests/item/plan/2/detail-info"));
+        var saved = await user.PostAsJsonAsync("/project/performed-tests/update-basics",
+            new { Id = 2, ItemKind = "plan", Title = "Regression suite", DescriptionHtml = "<p>Every release</p>" });
+        Assert.Contains("\"IsSuccess\":true", await saved.Content.ReadAsStringAsync());
+        var basics = await user.GetFromJsonAsync<JsonElement>("/project/performed-tests/item/plan/2/detail-info");
+        Assert.Equal("Regression suite", basics.GetProperty("Title").GetString());
+        Assert.Equal("<p>Every release</p>", basics.GetProperty("DescriptionHtml").GetString());
+
+        using var upload = new MultipartFormDataContent { { new ByteArrayContent("release notes"u8.ToArray()), "files", "notes.txt" } };
+        await user.PostAsync("/project/performed-tests/attachments/plan/2/upload", upload);
+        Assert.Contains("\"FileName\":\"notes.txt\"", await user.GetStringAsync("/project/performed-tests/attachments/plan/2"));
+
+        // A planned case of the template is edited by a user whose personal setting opens dialogs for planned items.
+        await user.PostAsJsonAsync("/project/performed-tests/library-add", new
+        {
+            TargetKind = "test-plan-template", TargetId = 2, SelectionMode = "tree", KeepTreeStructure = true,
+            TestUnitIds = new[] { 1 }, TestCaseIds = Array.Empty<int>(), TestCaseVariantIds = Array.Empty<int>(),
+        });
+        string caseId = Regex.Match(await user.GetStringAsync("/project/performed-tests"), "data-performed-tests-delete=\"planned-case\" data-id=\"(\\d+)\"").Groups[1].Value;
+        string caseUrl = $"/project/performed-tests/planned-case/{caseId}/detail";
+        Assert.False((await user.GetFromJsonAsync<JsonElement>(caseUrl + "-info")).GetProperty("CanEdit").GetBoolean());
+        await user.PostAsJsonAsync("/project/personal-settings/save", new { Settings = new[] { new { Key = "CanOpenDialogsForPlannedItems", Value = true } } });
+        var detail = await user.GetFromJsonAsync<JsonElement>(caseUrl + "-info");
+        Assert.True(detail.GetProperty("CanEdit").GetBoolean());
+        int variantId = detail.GetProperty("SelectedVariantId").GetInt32();
+        var stored = await user.PostAsJsonAsync(caseUrl, new { Title = "Valid password", SelectedVariantId = variantId, TestStepsHtml = "<p>Enter the password</p>" });
+        Assert.Contains("\"IsSuccess\":true", await stored.Content.ReadAsStringAsync());
+        Assert.Equal("<p>Enter the password</p>", (await user.GetFromJsonAsync<JsonElement>(caseUrl + "-info")).GetProperty("TestStepsHtml").GetString());
     }
 }
