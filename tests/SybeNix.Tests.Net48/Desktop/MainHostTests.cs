@@ -14,6 +14,7 @@ namespace SybeNix.Tests.Net48.Desktop;
 /// The desktop client's host, started as Program.Main starts it, opens a project: a copy of the example project
 /// (test units with their test cases), as the client opens a project folder.
 /// </summary>
+[Collection("Desktop host")]
 public class MainHostTests
 {
     [Fact]

@@ -1,0 +1,171 @@
+extern alias desktop;
+
+using System.Collections.Generic;
+using System.Diagnostics;
+using System.IO;
+using System.Net;
+using System.Net.Http;
+using System.Net.Sockets;
+using System.Runtime.CompilerServices;
+using System.Text.RegularExpressions;
+using System.Threading;
+using System.Windows.Forms;
+using desktop::SybeNix.Main.AppHost;
+using desktop::SybeNix.Main.LogIn;
+using ExtendedControlsLibrary.Skinning.CustomButton;
+using SybeNix.RuntimeBase.Code.Config;
+using Xunit;
+
+namespace SybeNix.Tests.Net48.Desktop;
+
+/// <summary>
+/// The web server started as a process (its built dll, data in a temporary folder), a project with example values
+/// created through its admin jobs, and the desktop host pointed at it as its backend with that project loaded.
+/// </summary>
+public sealed class DesktopBackend : IDisposable
+{
+    public const string ApiKey = "desktop-client-key";
+
+    readonly Process server;
+    readonly DirectoryInfo root = new(Path.Combine(Path.GetTempPath(), "desktop-backend-" + Guid.NewGuid().ToString("N")));
+
+    public DesktopBackend()
+    {
+        var data = root.CreateSubdirectory("Web");
+        int port;
+        var listener = new TcpListener(IPAddress.Loopback, 0);
+        listener.Start();
+        port = ((IPEndPoint)listener.LocalEndpoint).Port;
+        listener.Stop();
+        var url = "http://127.0.0.1:" + port;
+        // Run from its project folder (its content root), as `dotnet run --project` runs it.
+        var web = Path.Combine(repositoryFolder(), "015_SybeNix/src/SybeNix/WebMvcApplication");
+        var start = new ProcessStartInfo("dotnet", "bin/Debug/net10.0/SybeNix.WebMvcApplication.dll --urls " + url)
+        {
+            WorkingDirectory = web, UseShellExecute = false, RedirectStandardOutput = true, RedirectStandardError = true
+        };
+        start.EnvironmentVariables["Settings__serviceApiKey"] = ApiKey;
+        start.EnvironmentVariables["Settings__projectSearchFolderPaths"] = data.CreateSubdirectory("Projects").FullName;
+        start.EnvironmentVariables["Settings__alternativeProjectsFolderPath"] = Path.Combine(data.FullName, "Projects");
+        start.EnvironmentVariables["Settings__adminDatabaseFolderPath"] = data.CreateSubdirectory("Admin").FullName;
+        start.EnvironmentVariables["Settings__alternativeSettingsFolderPath"] = data.CreateSubdirectory("Settings").FullName;
+        start.EnvironmentVariables["Settings__alternativeCurrentUserStorageBaseFolderPath"] = data.CreateSubdirectory("User").FullName;
+        server = Process.Start(start)!;
+        server.OutputDataReceived += (_, _) => { };
+        server.ErrorDataReceived += (_, _) => { };
+        server.BeginOutputReadLine();
+        server.BeginErrorReadLine();
+
+        using (var admin = new HttpClient(new HttpClientHandler { AllowAutoRedirect = false, CookieContainer = new CookieContainer() }) { BaseAddress = new Uri(url) })
+        {
+            for (int i = 0; ; i++)
+            {
+                try { admin.GetAsync("/status").Result.Dispose(); break; }
+                catch (AggregateException) when (i < 120 && !server.HasExited) { Thread.Sleep(500); }
+            }
+            const string password = "correct horse battery";
+            post(admin, "/admin/initial-settings", "/admin/initial-settings", new() { ["password"] = password, ["repeatPassword"] = password });
+            post(admin, "/admin/account/login", "/admin/account/login", new() { ["password"] = password });
+            var created = post(admin, "/admin/opened-projects", "/admin/opened-projects/create",
+                new() { ["ProjectName"] = "Desktop", ["DatabaseKind"] = "vistadb", ["FillWithExampleValues"] = "true" });
+            ProjectId = Uri.UnescapeDataString(Regex.Match(created, "Project=([^&\"]+)").Groups[1].Value);
+            ProjectFolder = new DirectoryInfo(Regex.Unescape(Regex.Match(created, "\"folderPath\":\"((?:[^\"\\\\]|\\\\.)*)\"").Groups[1].Value));
+            var upgraded = post(admin, "/admin/opened-projects", "/admin/projects/upgrade", new()
+            {
+                ["ProjectUnique"] = ProjectId, ["BackupConfirmed"] = "true", ["ClientsStopped"] = "true", ["OperationId"] = Guid.NewGuid().ToString()
+            });
+            Assert.Contains("\"Succeeded\":true", upgraded);
+        }
+
+        var settings = FlexibleConfigurationManager.AppSettings.All;
+        settings["alternativePackagingFolderPath"] = Path.Combine(repositoryFolder(), "005_SybeNixRuntimeCode", "Packaging");
+        settings["alternativeCurrentUserStorageBaseFolderPath"] = Path.Combine(root.FullName, "Settings");
+        // The client's settings as appSettings (its command line is the test runner's): the backend, and the projects
+        // folder, where the client finds a project at its first start.
+        settings["backendServerUrl"] = url;
+        settings["backendServerApiKey"] = ApiKey;
+        settings["alternativeProjectsFolderPath"] = ProjectFolder.Parent!.FullName;
+        Host = new MainHost(new string[0]);
+        Host.InitializeInstance();
+    }
+
+    /// <summary>
+    /// The project loaded by the host alone, without the main form's sign-in.
+    /// </summary>
+    public void EnsureLoaded()
+    {
+        if (!Host.CurrentProject.IsLoaded)
+            Host.CurrentProject.Load(ProjectFolder);
+    }
+
+    public MainHost Host { get; }
+    public string ProjectId { get; }
+    public DirectoryInfo ProjectFolder { get; }
+
+    /// <summary>
+    /// Posts a form as the browser does, with the antiforgery token of the page; the answer's body.
+    /// </summary>
+    static string post(HttpClient client, string page, string path, Dictionary<string, string> fields)
+    {
+        var html = client.GetStringAsync(page).Result;
+        fields["__RequestVerificationToken"] = Regex.Match(html, "name=\"__RequestVerificationToken\" type=\"hidden\" value=\"([^\"]+)\"").Groups[1].Value;
+        var request = new HttpRequestMessage(HttpMethod.Post, path) { Content = new FormUrlEncodedContent(fields) };
+        request.Headers.Accept.ParseAdd("application/json");
+        using var response = client.SendAsync(request).Result;
+        return response.Content.ReadAsStringAsync().Result;
+    }
+
+    static string repositoryFolder([CallerFilePath] string path = "") => Path.GetFullPath(Path.Combine(Path.GetDirectoryName(path)!, "../../.."));
+
+    public void Dispose()
+    {
+        Host.CurrentProject?.Close(null, true);
+        Host.ExitInstance();
+        foreach (var key in new[] { "alternativePackagingFolderPath", "alternativeCurrentUserStorageBaseFolderPath", "backendServerUrl", "backendServerApiKey", "alternativeProjectsFolderPath" })
+            FlexibleConfigurationManager.AppSettings.All.Remove(key);
+        try { server.Kill(); server.WaitForExit(); } catch (InvalidOperationException) { }
+        try { root.Delete(true); } catch (IOException) { }
+    }
+}
+
+[CollectionDefinition("Desktop host")]
+public sealed class DesktopHostCollection;
+
+/// <summary>
+/// The desktop client against the web server's /Client/WindowsClientService: signing in, the main form, the trial.
+/// </summary>
+[Collection("Desktop host")]
+public sealed class DesktopBackendTests(DesktopBackend backend) : IClassFixture<DesktopBackend>
+{
+    [Fact]
+    public void LogInFormRefusesAWrongPasswordAndAcceptsTheRightOne()
+    {
+        backend.EnsureLoaded();
+        using var form = new ProjectLoginForm(backend.Host.CurrentProject);
+        var passwords = new Queue<string>(new[] { "not the password", "" });
+        int warnings = 0;
+        using var timer = new System.Windows.Forms.Timer { Interval = 200 };
+        timer.Tick += (_, _) =>
+        {
+            var top = Application.OpenForms.Cast<Form>().LastOrDefault();
+            if (top == null) return;
+            var ok = top.Controls.Find(top == form ? "buttonOK" : "OK", true).OfType<Control>().FirstOrDefault();
+            if (top != form && ok != null)
+            {
+                warnings++;
+                ((MySimpleButton)ok).PerformClick();
+            }
+            else if (top == form && passwords.Count > 0 && form.Controls.Find("passwordTextBox", true).FirstOrDefault()?.Enabled == true)
+            {
+                form.Controls.Find("userNameTextBox", true)[0].Text = "admin";
+                form.Controls.Find("passwordTextBox", true)[0].Text = passwords.Dequeue();
+                ((MySimpleButton)ok!).PerformClick();
+            }
+        };
+        timer.Start();
+
+        Assert.Equal(DialogResult.OK, form.ShowDialog());
+        Assert.Equal(1, warnings);
+        Assert.Equal("admin", form.UserSamName);
+    }
+}
