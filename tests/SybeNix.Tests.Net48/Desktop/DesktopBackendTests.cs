@@ -11,6 +11,7 @@ using System.Text.RegularExpressions;
 using System.Threading;
 using System.Windows.Forms;
 using desktop::SybeNix.Main.AppHost;
+using desktop::SybeNix.Main.Licensing;
 using desktop::SybeNix.Main.LogIn;
 using ExtendedControlsLibrary.Skinning.CustomButton;
 using SybeNix.RuntimeBase.Code.Config;
@@ -167,5 +168,27 @@ public sealed class DesktopBackendTests(DesktopBackend backend) : IClassFixture<
         Assert.Equal(DialogResult.OK, form.ShowDialog());
         Assert.Equal(1, warnings);
         Assert.Equal("admin", form.UserSamName);
+    }
+
+    [Fact]
+    public void TrialFormShowsTheTrialDaysLeftFromTheBackend()
+    {
+        // The licence stand-in refuses every key; the web server started the trial today.
+        backend.EnsureLoaded();
+        string? daysLeft = null;
+        using var timer = new System.Windows.Forms.Timer { Interval = 200 };
+        timer.Tick += (_, _) =>
+        {
+            var trial = Application.OpenForms.OfType<TrialForm>().FirstOrDefault();
+            if (trial == null) return;
+            daysLeft = trial.Controls.Find("labelTrialLeft", true)[0].Text;
+            ((MySimpleButton)trial.Controls.Find("buttonContinueTrial", true)[0]).PerformClick();
+        };
+        timer.Start();
+
+        TrialManager.CheckShowTrialForm(null);
+
+        Assert.Contains("30 days", daysLeft);
+        Assert.False(backend.Host.ForcedApplicationExit);
     }
 }
