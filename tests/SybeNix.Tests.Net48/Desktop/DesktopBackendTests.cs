@@ -13,6 +13,8 @@ using System.Windows.Forms;
 using desktop::SybeNix.Main.AppHost;
 using desktop::SybeNix.Main.Licensing;
 using desktop::SybeNix.Main.LogIn;
+using desktop::SybeNix.Main.Main;
+using desktop::SybeNix.Main.Main.LeftTree.TreeItemHoldersNew.TestUnitsAndCases;
 using ExtendedControlsLibrary.Skinning.CustomButton;
 using SybeNix.RuntimeBase.Code.Config;
 using Xunit;
@@ -171,6 +173,41 @@ public sealed class DesktopBackendTests(DesktopBackend backend) : IClassFixture<
     }
 
     [Fact]
+    public void MainFormShownSignsInAndShowsTheProjectsTestUnitsInTheLeftTree()
+    {
+        // Shown opens the first project of the projects folder, whose sign-in asks through the log-in form.
+        if (backend.Host.CurrentProject.IsLoaded)
+            backend.Host.CurrentProject.Close(null, true);
+        backend.Host.SetCurrentUser(null);
+        backend.Host.Options.StartupBehaviour = SybeNix.Runtime.Code.AppHost.StartupBehaviour.OpenLastProject;
+        using var timer = answerDialogs();
+        // Left open (hidden) with the project: closing it closes the project that the other tests use.
+        var form = new MainForm();
+        typeof(MainHost).GetProperty(nameof(MainHost.MainForm))!.SetValue(backend.Host, form);
+        try
+        {
+            form.Show();
+            IEnumerable<int> shown() => form.MainTree.TreeView.GetTestUnitsRootNode()?.Nodes.Cast<DevExpress.XtraTreeList.Nodes.TreeListNode>()
+                .Select(node => node.Tag).OfType<TestUnitTreeItemHolder>().Select(holder => holder.Item.ID).OrderBy(id => id).ToArray() ?? new int[0];
+            // The user expands the tree's test units node, which loads its units.
+            for (var until = DateTime.Now.AddSeconds(30); DateTime.Now < until && !shown().Any();)
+            {
+                Application.DoEvents();
+                if (form.MainTree.TreeView.GetTestUnitsRootNode() is { } root)
+                    root.Expanded = true;
+            }
+
+            Assert.Equal("admin", backend.Host.CurrentUser.SamName);
+            Assert.Equal(backend.Host.CurrentProject.TestUnitManager.GetRootTestUnits().Select(unit => unit.ID).OrderBy(id => id), shown());
+        }
+        finally
+        {
+            form.Hide();
+            typeof(MainHost).GetProperty(nameof(MainHost.MainForm))!.SetValue(backend.Host, null);
+        }
+    }
+
+    [Fact]
     public void TrialFormShowsTheTrialDaysLeftFromTheBackend()
     {
         // The licence stand-in refuses every key; the web server started the trial today.
@@ -190,5 +227,29 @@ public sealed class DesktopBackendTests(DesktopBackend backend) : IClassFixture<
 
         Assert.Contains("30 days", daysLeft);
         Assert.False(backend.Host.ForcedApplicationExit);
+    }
+
+    /// <summary>
+    /// Signs in as the project's admin (no password) where the log-in form asks, continues the trial and closes the
+    /// trial version's farewell.
+    /// </summary>
+    static System.Windows.Forms.Timer answerDialogs()
+    {
+        var timer = new System.Windows.Forms.Timer { Interval = 200 };
+        timer.Tick += (_, _) =>
+        {
+            if (Application.OpenForms.OfType<ProjectLoginForm>().FirstOrDefault() is { } logIn && logIn.Controls.Find("passwordTextBox", true)[0].Enabled)
+            {
+                logIn.Controls.Find("userNameTextBox", true)[0].Text = "admin";
+                logIn.Controls.Find("passwordTextBox", true)[0].Text = "";
+                ((MySimpleButton)logIn.Controls.Find("buttonOK", true)[0]).PerformClick();
+            }
+            else if (Application.OpenForms.OfType<TrialForm>().FirstOrDefault() is { } trial)
+                ((MySimpleButton)trial.Controls.Find("buttonContinueTrial", true)[0]).PerformClick();
+            else
+                Application.OpenForms.OfType<FreewareExitForm>().FirstOrDefault()?.Close();
+        };
+        timer.Start();
+        return timer;
     }
 }
