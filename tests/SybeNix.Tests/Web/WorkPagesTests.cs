@@ -267,4 +267,53 @@ public sealed class WorkPagesTests(WebServerFixture server)
         Assert.Contains("\"IsSuccess\":true", await stored.Content.ReadAsStringAsync());
         Assert.Equal("<p>Enter the password</p>", (await user.GetFromJsonAsync<JsonElement>(caseUrl + "-info")).GetProperty("TestStepsHtml").GetString());
     }
+
+    [Fact]
+    public async Task AResultsLinkedIssueHasItsStatusRefreshedFromTheTracker()
+    {
+        using var tracker = new BugTrackerServer.TrackerServer();
+        string url = tracker.BaseUrl + "gitlab/";
+        using (var issue = new StringContent("""{"title":"Checkout fails"}""", System.Text.Encoding.UTF8, "application/json"))
+            (await new HttpClient().PostAsync(url + "api/v4/projects/42/issues", issue)).EnsureSuccessStatusCode();
+        string id = await server.CreateExampleProjectAsync("Upsilon");
+        using HttpClient user = server.CreateClient();
+        await server.SignInProjectAdminAsync(user, id);
+        // The tracker's settings need a group role (README): the admin joins a new group of testers (ID 2).
+        await user.PostAsJsonAsync("/project/users/groups/save", new { Id = 0, Name = "Testers", Role = "Tester", IsActive = true });
+        await user.PostAsJsonAsync("/project/users/groups/members/add", new { GroupId = 2, UserIds = new[] { 1 } });
+        var settings = await WebServerFixture.SendFormAsync(user, "/project/bugtracker-settings", new(HttpMethod.Post, "/project/bugtracker-settings/save")
+        {
+            Content = JsonContent.Create(new
+            {
+                BugTrackerIsActive = true, BugtrackerType = 14, BugTrackerRootUrl = url, BugTrackerWebServiceUrl = url, BugTrackerProjectId = 42,
+                BugTrackerSecurityToken = "token", ChangeBugTrackerSecurityToken = true,
+            }),
+        });
+        Assert.Contains("\"IsSuccess\":true", await settings.Content.ReadAsStringAsync());
+        await user.PostAsJsonAsync("/project/performed-tests/library-add", new
+        {
+            TargetKind = "test-plan-template", TargetId = 2, SelectionMode = "tree", KeepTreeStructure = true,
+            TestUnitIds = new[] { 1 }, TestCaseIds = Array.Empty<int>(), TestCaseVariantIds = Array.Empty<int>(),
+        });
+        var created = await WebServerFixture.PostFormAsync(user, "/project/TestRun/new", "/project/TestRun/new", new()
+        {
+            ["TestPlanId"] = "2", ["Title"] = "Nightly", ["Environment"] = "Standard", ["AllTestCases"] = "true", ["AllVariants"] = "true",
+        });
+        string runPath = created.Headers.Location!.OriginalString, runId = runPath.Split('/').Last();
+        string runPage = await user.GetStringAsync(runPath);
+        string caseId = Regex.Match(runPage, "TestCaseId: (\\d+)").Groups[1].Value;
+        string failed = Regex.Match(runPage, "<option value=\"(\\d+)\">Failed</option>").Groups[1].Value;
+        await WebServerFixture.PostFormAsync(user, runPath, "/project/TestRun/save", new()
+        {
+            ["jsonModel"] = $$"""{"TestRunId":{{runId}},"TestCaseId":{{caseId}},"CanEdit":true,"AttributeList":{},"ResultId":{{failed}},"ResultDescription":"Crashes","Duration":"00:01:00"}""",
+        });
+
+        string query = $"?testRunId={runId}&testCaseId={caseId}";
+        var linked = await user.PostAsJsonAsync("/project/TestRun/LinkBugTrackerIssues" + query, new { Issues = new[] { new { Key = "1", IssueId = "1" } } });
+        Assert.Contains("\"Success\":true", await linked.Content.ReadAsStringAsync());
+        string refreshed = await (await user.PostAsJsonAsync("/project/TestRun/bugtracker/status/refresh" + query, new { })).Content.ReadAsStringAsync();
+        Assert.Contains("\"IsSuccess\":true", refreshed);
+        Assert.Contains("\"Count\":1", refreshed);
+        Assert.Contains("\"State\":\"opened\"", refreshed);
+    }
 }

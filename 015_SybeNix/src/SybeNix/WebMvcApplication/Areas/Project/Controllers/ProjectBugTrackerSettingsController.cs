@@ -707,12 +707,14 @@ namespace SybeNix.WebMvcApplication.Areas.Project.Controllers
 
         private static List<ProjectBugTrackerTypeOptionViewModel> CreateBugTrackerTypeOptions()
         {
-            return Enum.GetValues<BugTrackerType>()
+            // Each tracker once (the enum's aliases share its values); the trackers without a connector have no description.
+            return Enum.GetValues<BugTrackerType>().Distinct()
                 .Select(type => new ProjectBugTrackerTypeOptionViewModel
                 {
                     Id = (int)type,
                     Text = type.GetEnumDescription(useCache: true)
                 })
+                .Where(option => !string.IsNullOrEmpty(option.Text))
                 .OrderBy(option => option.Text, StringComparer.CurrentCultureIgnoreCase)
                 .ToList();
         }

@@ -33,7 +33,7 @@ namespace SybeNix.WebMvcApplication.Areas.Project.Controllers
     public sealed partial class TestRunController : ProjectMvcBaseController
     {
         [HttpPost(nameof(LinkBugTrackerIssues))]
-        public async Task<IActionResult> LinkBugTrackerIssues(int testRunId, int testCaseId, BugTrackerIssueLinkRequest request)
+        public async Task<IActionResult> LinkBugTrackerIssues(int testRunId, int testCaseId, [FromBody] BugTrackerIssueLinkRequest request)
         {
             var project = this.GetCurrentProject();
             if (project == null)
