@@ -273,8 +273,8 @@ public sealed class WorkPagesTests(WebServerFixture server)
     {
         using var tracker = new BugTrackerServer.TrackerServer();
         string url = tracker.BaseUrl + "gitlab/";
-        using (var issue = new StringContent("""{"title":"Checkout fails"}""", System.Text.Encoding.UTF8, "application/json"))
-            (await new HttpClient().PostAsync(url + "api/v4/projects/42/issues", issue)).EnsureSuccessStatusCode();
+        using (var http = new HttpClient())
+            (await http.PostAsJsonAsync(url + "api/v4/projects/42/issues", new { title = "Checkout fails" })).EnsureSuccessStatusCode();
         string id = await server.CreateExampleProjectAsync("Upsilon");
         using HttpClient user = server.CreateClient();
         await server.SignInProjectAdminAsync(user, id);
