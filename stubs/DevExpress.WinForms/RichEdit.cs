@@ -58,11 +58,17 @@ namespace DevExpress.XtraRichEdit
 		readonly RichEditDocumentServer server = new RichEditDocumentServer();
 		readonly RichTextBox box = new RichTextBox { Dock = DockStyle.Fill, BorderStyle = BorderStyle.None };
 		RichEditViewType activeViewType = RichEditViewType.PrintLayout;
+		bool showing;
 		public RichEditControl()
 		{
 			Views = new RichEditViews(this);
 			Controls.Add(box);
-			box.TextChanged += (_, _) => OnTextChanged(EventArgs.Empty);
+			// What the user types becomes the document's text (the box shows plain text).
+			box.TextChanged += (_, _) =>
+			{
+				if (!showing) { Document.Delete(Document.Range); Document.InsertText(Document.Range.Start, box.Text); }
+				OnTextChanged(EventArgs.Empty);
+			};
 			box.KeyDown += (_, e) => OnKeyDown(e);
 			box.MouseUp += (_, e) => OnMouseUp(e);
 			HandleCreated += (_, _) => ShowDocument();
@@ -77,10 +83,14 @@ namespace DevExpress.XtraRichEdit
 		protected virtual RichEditViewBackgroundPainterFactory CreateViewBackgroundPainterFactory() => new RichEditViewBackgroundPainterSkinFactory();
 		protected virtual RichEditViewPainterFactory CreateViewPainterFactory() => new RichEditViewPainterSkinFactory();
 
+		// A document filled after the handle was made (e.g. in a form's Load) is shown when the control becomes visible.
+		protected override void OnVisibleChanged(EventArgs e) { base.OnVisibleChanged(e); if (Visible && IsHandleCreated) ShowDocument(); }
+
 		/// <summary>Shows the document text and the page colour the active view's background painter gives.</summary>
 		void ShowDocument()
 		{
-			box.Text = Document.GetText(Document.Range);
+			showing = true;
+			try { box.Text = Document.GetText(Document.Range); } finally { showing = false; }
 			RichEditViewBackgroundPainterFactory factory = CreateViewBackgroundPainterFactory();
 			ActiveView.Accept(factory);
 			if (factory.Painter != null) box.BackColor = factory.Painter.PageBackColor;

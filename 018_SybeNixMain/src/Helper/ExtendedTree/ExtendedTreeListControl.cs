@@ -279,14 +279,16 @@ public class ExtendedTreeListControl : TreeList
     /// <summary>Loads the node's children now if it still holds the placeholder.</summary>
     public void CheckRefreshDynamicChildren(TreeListNode node)
     {
-        if (node == null || node.Nodes.Count <= 0 || !IsDynamicChildPlaceholderNode(node.Nodes[0]))
+        // The placeholder is appended, so it need not be the first child.
+        var placeholder = node?.Nodes.Cast<TreeListNode>().FirstOrDefault(IsDynamicChildPlaceholderNode);
+        if (placeholder == null)
         {
             return;
         }
         BeginUpdate();
         try
         {
-            node.Nodes.Remove(node.Nodes[0]);
+            node.Nodes.Remove(placeholder);
             OnRefreshDynamicChildren(new RefreshExtendedTreeDynamicChildrenEventArgs(node));
         }
         finally
