@@ -7,7 +7,7 @@ using desktop::SybeNix.Main.Requirements.WordExporting;
 using DevExpress.XtraEditors;
 using FenviTec.Runtime.Editor;
 using DocumentFormat.OpenXml.Packaging;
-using DocumentFormat.OpenXml.Wordprocessing;
+using W = DocumentFormat.OpenXml.Wordprocessing;
 using ExtendedControlsLibrary.Skinning.CustomButton;
 using Xunit;
 
@@ -54,7 +54,7 @@ public sealed class RequirementWordExportTests(DesktopBackend backend) : IClassF
                 wizard.Initialize(null, chapter);
                 wizard.Shown += (_, _) => wizard.Controls.Find("destinationFileTextEdit", true)[0].Text = file;
                 // Start (the Next button on the destination page) exports; Close (the Cancel button) ends the success page.
-                using var timer = new Timer { Interval = 300 };
+                using var timer = new System.Windows.Forms.Timer { Interval = 300 };
                 timer.Tick += (_, _) => wizard.Controls.Find("wizardControl", true)[0].Controls.OfType<Control>()
                     .SelectMany(panel => panel.Controls.OfType<SimpleButton>())
                     .FirstOrDefault(button => button.Visible && button.Enabled && button.Text is "Start" or "Close")?.PerformClick();
@@ -63,10 +63,12 @@ public sealed class RequirementWordExportTests(DesktopBackend backend) : IClassF
             }
 
             using var word = WordprocessingDocument.Open(file, false);
-            var paragraphs = word.MainDocumentPart!.Document.Body!.Elements<Paragraph>().ToList();
-            var heading = paragraphs.Single(p => p.InnerText == "Log-in");
+            var paragraphs = word.MainDocumentPart!.Document.Body!.Elements<W.Paragraph>().ToList();
+            // A paragraph's shown text: its text runs, without field codes such as the heading's index marker.
+            static string text(W.Paragraph p) => string.Concat(p.Descendants<W.Text>().Select(t => t.Text));
+            var heading = paragraphs.Single(p => text(p) == "Log-in");
             Assert.StartsWith("Heading", heading.ParagraphProperties?.ParagraphStyleId?.Val?.Value);
-            Assert.Contains(paragraphs, p => p.InnerText == "The user signs in with a password.");
+            Assert.Contains(paragraphs, p => text(p) == "The user signs in with a password.");
         }
         finally
         {

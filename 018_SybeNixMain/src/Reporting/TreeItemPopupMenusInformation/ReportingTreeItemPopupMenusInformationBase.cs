@@ -105,7 +105,8 @@ namespace SybeNix.Main.Reporting.TreeItemPopupMenusInformation
         /// come first and win on a case-insensitive name clash, so a project can override an
         /// application template by reusing its file name. Files starting with "&lt;prefix&gt;-web-"
         /// are dropped from both folders. For example, "report-web-x.doc" is skipped, while
-        /// "report-win-x.doc" is kept.
+        /// "report-win-x.doc" is kept. The extension also matches its longer forms ("doc" finds .docx, "xls" .xlsx), as
+        /// Windows matches a three-letter extension, on every platform.
         /// </summary>
         private static FileInfo[] doFetchAllTemplateFolderReportFiles(string prefix, string relativeFolderPath, string extension)
         {
@@ -117,13 +118,13 @@ namespace SybeNix.Main.Reporting.TreeItemPopupMenusInformation
             // application folder further down is used without a null check.
             if (templateFolder != null)
             {
-                FileInfo[] filesInProjectFolder = templateFolder.GetFiles(prefix + "-*." + extension);
+                FileInfo[] filesInProjectFolder = templateFolder.GetFiles(prefix + "-*." + extension + "*");
                 resultData.AddRange(filesInProjectFolder.Where(file => !file.Name.StartsWith(filterWithoutWebFilesPattern)));
             }
 
             templateFolder = AppHost.MainHost.Current.MakeTemplateFolderPath(relativeFolderPath);
 
-            foreach (FileInfo file in templateFolder.GetFiles(prefix + "-*." + extension))
+            foreach (FileInfo file in templateFolder.GetFiles(prefix + "-*." + extension + "*"))
             {
                 // The loop variable is copied before the lambda uses it. This keeps each FindIndex
                 // predicate bound to the current file.
