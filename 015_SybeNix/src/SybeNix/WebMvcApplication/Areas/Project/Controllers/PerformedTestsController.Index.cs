@@ -1,6 +1,7 @@
 #nullable enable
 using Microsoft.AspNetCore.Mvc;
 using SybeNix.Runtime.Code.BusinessLogic.Base;
+using SybeNix.Runtime.Code.BusinessLogic.Filtering;
 using SybeNix.Runtime.Code.BusinessLogic.TestPlansAndRuns.PlannedTestCases;
 using SybeNix.Runtime.Code.BusinessLogic.TestPlansAndRuns.PlannedTestUnits;
 using SybeNix.WebMvcApplication.Areas.Project.Code.BusinessLogic.PerformedTests;
@@ -16,14 +17,20 @@ namespace SybeNix.WebMvcApplication.Areas.Project.Controllers
     public sealed partial class PerformedTestsController
     {
         [HttpGet("")]
-        public IActionResult Index() => DoCallExceptionWrapped(() =>
+        public IActionResult Index([FromQuery] int[]? resultStatusIds = null) => DoCallExceptionWrapped(() =>
         {
             var project = GetCurrentProject();
             if (project == null) return ProjectNotFound();
             var user = project.UserManager.GetUserByID(GetCurrentUserId());
             if (user == null) return UserNotFound();
 
-            var tree = new PerformedTestsTreeViewModelHelper(project, user, false, null, null);
+            // The result filter (the page's resultStatusIds query) offers the project's results to users who may filter;
+            // an id that is no result of the project is an invalid selection, which shows no run content.
+            bool canFilter = PerformedTestsTreeViewModelHelper.CanUseTreeFilters(project, user);
+            var results = canFilter ? project.TestResultManager.GetAllTestResults().ToList() : [];
+            int[] selected = canFilter ? resultStatusIds ?? [] : [];
+            var resultFilter = new ResultStatusFilter { ResultDefinitionIds = selected, HasInvalidSelection = selected.Except(results.Select(x => x.ID)).Any() };
+            var tree = new PerformedTestsTreeViewModelHelper(project, user, false, resultFilter, null);
             var model = new PerformedTestsIndexViewModel
             {
                 ProjectUniqueId = project.UniqueID.ToString(),
@@ -33,6 +40,9 @@ namespace SybeNix.WebMvcApplication.Areas.Project.Controllers
                 CanUseTreeFilters = PerformedTestsTreeViewModelHelper.CanUseTreeFilters(project, user),
                 CanPasteToRoot = project.Settings.TestContainersEnabled && new RootNodeTreeController(project, user).CanViewTestPlanRoot(),
                 CanDragDropInMainTree = user.ProjectSettings.CanDragDropInMainTree,
+                ResultStatusOptions = results.Select(x => new PerformedTestsResultStatusOption { Id = x.ID, Text = x.TitleIntelligent }).ToList(),
+                SelectedResultStatusIds = resultFilter.ResultDefinitionIds,
+                HasInvalidResultStatusSelection = resultFilter.HasInvalidSelection,
             };
             model.CurrentTreeFilterObjectId = model.TreeFilters.FirstOrDefault(x => x.IsCurrent)?.ObjectId ?? string.Empty;
             PerformedTestsEditorHeightPreferences.Apply(project, user, model);

@@ -3,13 +3,14 @@ using System.Globalization;
 using Microsoft.AspNetCore.Mvc;
 using SybeNix.Runtime.Code.BusinessLogic.TestPlansAndRuns.TestRuns;
 using SybeNix.WebMvcApplication.Areas.Project.Code.BusinessLogic.PerformedTests;
+using SybeNix.WebMvcApplication.Areas.Project.ViewModelHelpers.Attribute;
 using SybeNix.WebMvcApplication.Areas.Project.ViewModels.PerformedTests;
 using SybeNix.WebMvcApplication.Localization;
 
 namespace SybeNix.WebMvcApplication.Areas.Project.Controllers
 {
     /// <summary>
-    /// The performed-tests page's edit dialog of a test run: its title, environment, state and dates read with the run's
+    /// The performed-tests page's edit dialog of a test run: its title, environment, state, dates and promoted attributes read with the run's
     /// edit fingerprint, and saved through the run lifecycle, refused with 409 when the run changed meanwhile.
     /// </summary>
     public sealed partial class PerformedTestsController
@@ -45,7 +46,8 @@ namespace SybeNix.WebMvcApplication.Areas.Project.Controllers
                     ValidTo = FormatRunDate(context.ValidTo),
                     Environment = context.Environment,
                     Environments = context.Environments.ToArray(),
-                    States = Enum.GetValues<TestRunState>().Select(state => new PerformedTestsSelectItemViewModel { Id = (int)state, Text = state.ToString() }).ToList()
+                    States = Enum.GetValues<TestRunState>().Select(state => new PerformedTestsSelectItemViewModel { Id = (int)state, Text = state.ToString() }).ToList(),
+                    DynamicAttributes = AttributeViewModelHelper.CreatePromotedAttributes(project, run)
                 }
             });
         });
@@ -64,7 +66,8 @@ namespace SybeNix.WebMvcApplication.Areas.Project.Controllers
             var preparation = RunLifecycle.PrepareUpdate(project, user, new TestRunMetadataRequest(id, request.Title, request.Environment,
                 ParseRunDate(request.DateStarted), ParseRunDate(request.DateFinished), ParseRunDate(request.ValidFrom), ParseRunDate(request.ValidTo),
                 (TestRunState)request.State));
-            var result = RunLifecycle.ExecuteEditedHeader(project, user, preparation, request.ExpectedEditFingerprint ?? string.Empty, null, out var conflict);
+            var result = RunLifecycle.ExecuteEditedHeader(project, user, preparation, request.ExpectedEditFingerprint ?? string.Empty,
+                run => { if (request.DynamicAttributes != null) SavePromotedDynamicAttributes(run, request.DynamicAttributes); }, out var conflict);
             if (conflict != null) return Conflict(conflict.AsConflictResponse());
             return result.Code == TestRunLifecycleCode.Succeeded
                 ? Json(new { IsSuccess = true, Message = WebUiRes.UiTheTestRunWasSaved_3B8C748D })
