@@ -2,6 +2,7 @@ using System.IO.Compression;
 using System.Net;
 using System.Net.Http.Json;
 using System.Text.Json;
+using System.Text.Json.Nodes;
 using System.Text.RegularExpressions;
 using Xunit;
 
@@ -266,5 +267,56 @@ public sealed class WorkPagesTests(WebServerFixture server)
         var stored = await user.PostAsJsonAsync(caseUrl, new { Title = "Valid password", SelectedVariantId = variantId, TestStepsHtml = "<p>Enter the password</p>" });
         Assert.Contains("\"IsSuccess\":true", await stored.Content.ReadAsStringAsync());
         Assert.Equal("<p>Enter the password</p>", (await user.GetFromJsonAsync<JsonElement>(caseUrl + "-info")).GetProperty("TestStepsHtml").GetString());
+    }
+
+    [Fact]
+    public async Task CoverageOpensOnceRequirementFoldersAreSwitchedOnInTheUiSettings()
+    {
+        string id = await server.CreateExampleProjectAsync("Coverage");
+        using HttpClient user = server.CreateClient();
+        await server.SignInProjectAdminAsync(user, id);
+        Assert.Equal(HttpStatusCode.Forbidden, (await user.GetAsync("/project/coverage")).StatusCode);
+        var ui = JsonNode.Parse(await user.GetStringAsync("/project/ui-settings/refresh"))!["model"]!;
+        ui["ReqFoldersEnabled"] = true;
+        await user.PostAsJsonAsync("/project/ui-settings/save", ui);
+        Assert.Equal(HttpStatusCode.OK, (await user.GetAsync("/project/coverage")).StatusCode);
+    }
+
+    [Fact]
+    public async Task ThePerformedTestsResultFilterKeepsTheRunsCasesWithTheChosenResult()
+    {
+        string id = await server.CreateExampleProjectAsync("ResultFilter");
+        using HttpClient user = server.CreateClient();
+        await server.SignInProjectAdminAsync(user, id);
+        Assert.Contains("{\"Id\":3,\"Text\":\"Failed\"}", await user.GetStringAsync("/project/performed-tests"));
+        string failed = await user.GetStringAsync("/project/performed-tests?resultStatusIds=3");
+        Assert.Contains("Wrong password</span>", failed);
+        Assert.DoesNotContain("Valid password</span>", failed);
+    }
+
+    [Fact]
+    public async Task ARunsEditDialogShowsAndSavesItsPromotedAttribute()
+    {
+        string id = await server.CreateExampleProjectAsync("RunAttributes");
+        using HttpClient user = server.CreateClient();
+        await server.SignInProjectAdminAsync(user, id);
+        // Attributes switched on, a style with a promoted text field, made the test runs' default style.
+        await user.PostAsJsonAsync("/project/attribute-default-styles/save", new { AttributesEnabled = true });
+        int styleId = (await (await user.PostAsJsonAsync("/project/attribute-styles/save-style", new { Id = 0, Name = "Run facts" }))
+            .Content.ReadFromJsonAsync<JsonElement>()).GetProperty("detail").GetProperty("Id").GetInt32();
+        await user.PostAsJsonAsync("/project/attribute-styles/save-field", new { Id = 0, StyleId = styleId, Name = "Build", FieldType = "TextBoxSingleLine", IsPromoted = true });
+        await user.PostAsJsonAsync("/project/attribute-default-styles/save", new { AttributesEnabled = true, Items = new[] { new { StyleFor = "TestRuns", StyleId = styleId } } });
+
+        const string url = "/project/performed-tests/test-run/1/edit";
+        var info = (await user.GetFromJsonAsync<JsonElement>(url + "-info")).GetProperty("Model");
+        var attribute = info.GetProperty("DynamicAttributes")[0];
+        Assert.Equal("TextBoxSingleLine", attribute.GetProperty("TypeString").GetString());
+        var edited = await user.PostAsJsonAsync(url, new
+        {
+            Title = "Regression run 1", Environment = "Standard", State = 2, ExpectedEditFingerprint = info.GetProperty("ExpectedEditFingerprint").GetString(),
+            DynamicAttributes = new[] { new { Id = attribute.GetProperty("ID").GetInt32(), Value = "1.2.3" } },
+        });
+        Assert.Contains("\"IsSuccess\":true", await edited.Content.ReadAsStringAsync());
+        Assert.Equal("1.2.3", (await user.GetFromJsonAsync<JsonElement>(url + "-info")).GetProperty("Model").GetProperty("DynamicAttributes")[0].GetProperty("Value").GetString());
     }
 }
