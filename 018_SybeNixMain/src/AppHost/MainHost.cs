@@ -151,12 +151,14 @@ public sealed partial class MainHost : RuntimeAppBaseHost, IPlugInHost, IFronten
         _bugTrackerModule = new BugTrackerModule(_currentProject, () => CurrentUser);
     }
 
-    /// <summary>Forgets the current project and user.</summary>
+    /// <summary>
+    /// Forgets the signed-in user; the project object stays, with the main form's handlers, to be loaded again (a new
+    /// project is opened through it).
+    /// </summary>
     public void ClearProject()
     {
         _currentUser = null;
-        _currentProject = null;
-        _bugTrackerModule = new BugTrackerModule(null, () => CurrentUser);
+        _bugTrackerModule = new BugTrackerModule(_currentProject, () => CurrentUser);
     }
 
     /// <summary>Opens a file, folder or URL with the program the system gives it.</summary>
