@@ -239,7 +239,8 @@ namespace DevExpress.XtraEditors
 		{
 			Size text = TextRenderer.MeasureText(Text ?? "", Font);
 			Image image = ButtonImage;
-			return new Size(text.Width + (image?.Width + 4 ?? 0) + 16, Math.Max(text.Height, image?.Height ?? 0) + 10);
+			// At least the minimum size, as WinForms' own controls answer, so that an auto-size table column fits it.
+			return new Size(Math.Max(MinimumSize.Width, text.Width + (image?.Width + 4 ?? 0) + 16), Math.Max(MinimumSize.Height, Math.Max(text.Height, image?.Height ?? 0) + 10));
 		}
 	}
 
