@@ -2,8 +2,12 @@ extern alias desktop;
 
 using System.IO;
 using System.Runtime.CompilerServices;
+using System.Windows.Forms;
 using desktop::SybeNix.Main.AppHost;
+using desktop::SybeNix.Main.TestUnitsAndCases.TestCases;
+using ExtendedControlsLibrary.Skinning.CustomButton;
 using SybeNix.Runtime.Code.BusinessLogic.Projects;
+using SybeNix.Runtime.Code.BusinessLogic.TestUnitsAndCases.TestCases;
 using SybeNix.Runtime.Code.Helper;
 using SybeNix.RuntimeBase.Code.Config;
 using Xunit;
@@ -18,7 +22,38 @@ namespace SybeNix.Tests.Net48.Desktop;
 public class MainHostTests
 {
     [Fact]
-    public void HostStartsAndOpensTheProject()
+    public void HostStartsAndOpensTheProject() => withProject(host =>
+    {
+        Assert.Same(host, MainHost.Current);
+        Assert.True(host.CurrentProject.IsLoaded);
+        var testUnits = host.CurrentProject.TestUnitManager.GetRootTestUnits();
+        Assert.NotEmpty(testUnits);
+        Assert.All(testUnits, unit => Assert.NotEmpty(unit.ChildTestCases));
+    });
+
+    [Fact]
+    public void TestCaseCreatedInItsEditorIsStored() => withProject(host =>
+    {
+        // As the left tree's "new test case" makes it: a new case in a unit with its default variants, then its editor.
+        var project = host.CurrentProject;
+        host.SetCurrentUser(project.UserManager.GetUserBySamName("admin"));
+        var unit = project.TestUnitManager.GetRootTestUnits()[0];
+        var testCase = project.TestCaseManager.CreateNewTestCase();
+        testCase.TestUnit = unit;
+        TestCaseController.CreateDefaultVariants(testCase, unit.EffectiveDefaultTestVariantPreset);
+        using var form = (TestCaseEditForm)Activator.CreateInstance(typeof(TestCaseEditForm), true)!;
+        typeof(TestCaseEditForm).GetProperty(nameof(TestCaseEditForm.TestCase))!.SetValue(form, testCase);
+        form.Show();
+        Application.DoEvents();
+        form.Controls.Find("titleTextBox", true)[0].Text = "Created in the editor";
+        ((MySimpleButton)form.Controls.Find("buttonOK", true)[0]).PerformClick();
+
+        var stored = project.TestCaseManager.GetTestCaseByID(testCase.ID);
+        Assert.Equal("Created in the editor", stored.Title);
+        Assert.Equal(unit.ID, stored.TestUnit.ID);
+    });
+
+    static void withProject(Action<MainHost> test)
     {
         var root = new DirectoryInfo(Path.Combine(Path.GetTempPath(), "desktop-" + Guid.NewGuid().ToString("N")));
         var settings = FlexibleConfigurationManager.AppSettings.All;
@@ -28,23 +63,18 @@ public class MainHostTests
         try
         {
             host.InitializeInstance();
-            Assert.Same(host, MainHost.Current);
-
             var projectFolder = new DirectoryInfo(Path.Combine(root.FullName, "Project"));
             SybeNixFileHelper.CopyFolderTree(host.StationaryNewFolder.FullName, projectFolder.FullName);
             projectFolder.Refresh();
             new ProjectHelper().AdjustConfigurationFileName(projectFolder);
 
             host.CurrentProject.Load(projectFolder);
-
-            Assert.True(host.CurrentProject.IsLoaded);
-            var testUnits = host.CurrentProject.TestUnitManager.GetRootTestUnits();
-            Assert.NotEmpty(testUnits);
-            Assert.All(testUnits, unit => Assert.NotEmpty(unit.ChildTestCases));
+            test(host);
         }
         finally
         {
             host.CurrentProject?.Close(null, true);
+            host.SetCurrentUser(null);
             host.ExitInstance();
             settings.Remove("alternativePackagingFolderPath");
             settings.Remove("alternativeCurrentUserStorageBaseFolderPath");
