@@ -17,9 +17,6 @@ namespace SybeNix.Main.Helper.ExtendedTree;
 /// </summary>
 public class ExtendedTreeListControl : TreeList
 {
-    /// <summary>Marks the placeholder child that makes a not yet loaded node expandable.</summary>
-    private static readonly object DynamicChildPlaceholderTag = new object();
-
     private readonly List<TreeListNode> _navigationList = new List<TreeListNode>();
     private readonly HashSet<TreeListNode> _boldNodes = new HashSet<TreeListNode>();
     private int _navigationIndex = -1;
@@ -255,17 +252,20 @@ public class ExtendedTreeListControl : TreeList
 
     #region Dynamic children
 
-    /// <summary>Adds the placeholder child that shows the node as expandable before its children are loaded.</summary>
+    /// <summary>
+    /// Adds the placeholder child that shows the node as expandable before its children are loaded: the one node
+    /// without a tag (item holder), which the tree's callers skip and sort first.
+    /// </summary>
     public static void AddDynamicChildDummyNode(TreeListNode node)
     {
-        if (node == null || node.Nodes.Cast<TreeListNode>().Any(child => child.Tag == DynamicChildPlaceholderTag))
+        if (node == null || node.Nodes.Cast<TreeListNode>().Any(child => child.Tag == null))
         {
             return;
         }
-        node.TreeList.AppendNode(new object[] { string.Empty }, node, DynamicChildPlaceholderTag);
+        node.TreeList.AppendNode(new object[] { string.Empty }, node, null);
     }
 
-    public bool IsDynamicChildPlaceholderNode(TreeListNode node) => node?.Tag == DynamicChildPlaceholderTag;
+    public bool IsDynamicChildPlaceholderNode(TreeListNode node) => node != null && node.Tag == null;
 
     /// <summary>Gives a node without children the placeholder, so that it can be expanded.</summary>
     public void CheckAddDummyNode(TreeListNode node)
