@@ -648,7 +648,7 @@ namespace DevExpress.XtraEditors
 		public event EventHandler Popup;
 		public event ClosedEventHandler Closed;
 		public event CloseUpEventHandler CloseUp;
-		public int SelectedIndex { get => Combo.SelectedIndex; set => Combo.SelectedIndex = value; }
+		public int SelectedIndex { get => Combo.SelectedIndex; set { if (ItemsPending) SelectedItem = value >= 0 ? Properties.Items[value] : null; else Combo.SelectedIndex = value; } }
 		public object SelectedItem
 		{
 			get => Combo.SelectedItem;
@@ -661,7 +661,7 @@ namespace DevExpress.XtraEditors
 			}
 		}
 		bool ItemsPending => Combo.Items.Count != Properties.Items.Count;
-		public override string Text { get => Combo.Text; set => EditValue = value; }
+		public override string Text { get => Combo.Text ?? ""; set => EditValue = value; }
 		public void ShowPopup() { Combo.DroppedDown = true; }
 		public ViewInfo.ComboBoxViewInfo GetViewInfo() => new ViewInfo.ComboBoxViewInfo(Properties.Appearance);
 		void SyncItems()
@@ -846,7 +846,7 @@ namespace DevExpress.XtraEditors
 			if (box is CheckBox check) check.CheckState = CheckState;
 			else if (box is RadioButton radio) radio.Checked = Checked;
 		}
-		public override string Text { get => Properties.Caption; set { Properties.Caption = value; box.Text = value; } }
+		public override string Text { get => Properties.Caption ?? ""; set { Properties.Caption = value; box.Text = value; } }
 		protected override void OnPropertiesChanged()
 		{
 			base.OnPropertiesChanged();
