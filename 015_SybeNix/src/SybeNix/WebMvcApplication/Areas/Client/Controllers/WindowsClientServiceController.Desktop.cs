@@ -172,6 +172,25 @@ public partial class WindowsClientServiceController
         });
 
     /// <summary>
+    /// A file the desktop client imports as a new attachment of an item of its project (the item by its ID and table
+    /// name): its content stored in the project's attachments, or, linked dynamically, the file's path; by its user.
+    /// </summary>
+    [HttpPost]
+    public SybeNix.RuntimeClientServerShared.CommunicationModels.Attachments.UploadFullAttachmentResultModel UploadFullAttachment(
+        SybeNix.RuntimeClientServerShared.CommunicationModels.Attachments.UploadFullAttachmentInfoModel information) =>
+        call(information, () =>
+        {
+            using FullLoadedProjectInfo loaded = FullProjectLoader.GetInfoByUnique(information.ProjectUnique, Am);
+            var project = loaded.Project;
+            var owner = (SybeNix.Runtime.Code.BusinessLogic.Attachments.IAttachmentAware)project.LoadDynamicDBObject(information.OwnerID, information.OwnerType, true);
+            var user = project.UserManager.GetUserByID(information.ProjectUserID);
+            var attachment = information.LinkDynamically
+                ? project.AttachmentManager.ImportFile(new FileInfo(information.DynamicallyLinkedFilePath!), true, owner, user)
+                : project.AttachmentManager.ImportFile(information.Content, information.FileName, owner, user);
+            return new SybeNix.RuntimeClientServerShared.CommunicationModels.Attachments.UploadFullAttachmentResultModel { IsSuccess = true, SessionID = information.SessionID, ID = attachment.ID };
+        });
+
+    /// <summary>
     /// The file of an attachment, by project and attachment unique ID; the API key comes as the
     /// "api-key" header.
     /// </summary>
