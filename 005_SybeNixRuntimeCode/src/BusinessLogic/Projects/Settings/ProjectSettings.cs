@@ -569,11 +569,12 @@ namespace SybeNix.Runtime.Code.BusinessLogic.Projects.Settings
         }
 
         /// <summary>
-        /// Most variants a test case may have after adding combinations; zero or less means no limit.
+        /// Most variants a test case may have after adding combinations (unset: 1000, the settings page's default); the web
+        /// pages take zero or less as no limit.
         /// </summary>
         public int TestVariantCombinationsAddMaximumAmount
         {
-            get => ConvertHelper.ToInt32(DynamicSettings[nameof(TestVariantCombinationsAddMaximumAmount)], 0);
+            get => ConvertHelper.ToInt32(DynamicSettings[nameof(TestVariantCombinationsAddMaximumAmount)], 1000);
             set => DynamicSettings[nameof(TestVariantCombinationsAddMaximumAmount)] = value;
         }
 
