@@ -17,6 +17,8 @@ namespace SybeNix.Main.Helper.ExtendedTree;
 /// </summary>
 public class ExtendedTreeListControl : TreeList
 {
+    /// <summary>Marks the placeholder child that makes a not yet loaded node expandable.</summary>
+
     private readonly List<TreeListNode> _navigationList = new List<TreeListNode>();
     private readonly HashSet<TreeListNode> _boldNodes = new HashSet<TreeListNode>();
     private int _navigationIndex = -1;
@@ -252,10 +254,8 @@ public class ExtendedTreeListControl : TreeList
 
     #region Dynamic children
 
-    /// <summary>
-    /// Adds the placeholder child that shows the node as expandable before its children are loaded: the one node
-    /// without a tag (item holder), which the tree's callers skip and sort first.
-    /// </summary>
+    /// <summary>Adds the placeholder child that shows the node as expandable before its children are loaded: the one
+    /// child without a tag (the tree's walkers skip a child whose tag is null).</summary>
     public static void AddDynamicChildDummyNode(TreeListNode node)
     {
         if (node == null || node.Nodes.Cast<TreeListNode>().Any(child => child.Tag == null))
@@ -279,14 +279,16 @@ public class ExtendedTreeListControl : TreeList
     /// <summary>Loads the node's children now if it still holds the placeholder.</summary>
     public void CheckRefreshDynamicChildren(TreeListNode node)
     {
-        if (node == null || node.Nodes.Count <= 0 || !IsDynamicChildPlaceholderNode(node.Nodes[0]))
+        // The placeholder is appended, so it need not be the first child.
+        var placeholder = node?.Nodes.Cast<TreeListNode>().FirstOrDefault(IsDynamicChildPlaceholderNode);
+        if (placeholder == null)
         {
             return;
         }
         BeginUpdate();
         try
         {
-            node.Nodes.Remove(node.Nodes[0]);
+            node.Nodes.Remove(placeholder);
             OnRefreshDynamicChildren(new RefreshExtendedTreeDynamicChildrenEventArgs(node));
         }
         finally
