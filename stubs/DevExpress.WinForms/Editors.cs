@@ -651,13 +651,13 @@ namespace DevExpress.XtraEditors
 		public int SelectedIndex { get => Combo.SelectedIndex; set { if (ItemsPending) SelectedItem = value >= 0 ? Properties.Items[value] : null; else Combo.SelectedIndex = value; } }
 		public object SelectedItem
 		{
-			get => Combo.SelectedItem;
+			get => Combo.SelectedItem?.GetType() == typeof(ComboBoxItem) ? ((ComboBoxItem)Combo.SelectedItem).Value : Combo.SelectedItem;
 			set
 			{
 				// Between the items' BeginUpdate and EndUpdate the list still shows the old items: the choice is kept as
 				// the value and shown once the list follows.
 				if (ItemsPending) EditValue = value is ComboBoxItem item ? item.Value : value;
-				else Combo.SelectedIndex = value == null ? -1 : Properties.Items.IndexOf(value);
+				else Combo.SelectedIndex = value == null ? -1 : Properties.Items.IndexOf(Properties.Items.Contains(value) ? value : Properties.Items.GetItem(value));
 			}
 		}
 		bool ItemsPending => Combo.Items.Count != Properties.Items.Count;
@@ -669,7 +669,7 @@ namespace DevExpress.XtraEditors
 			object value = EditValue;
 			Combo.BeginUpdate();
 			Combo.Items.Clear();
-			foreach (object item in Properties.Items) Combo.Items.Add(item);
+			for (int i = 0; i < Properties.Items.Count; i++) Combo.Items.Add(Properties.Items[i]);
 			Combo.EndUpdate();
 			ShowValue(value);
 		}
@@ -1282,7 +1282,8 @@ namespace DevExpress.XtraEditors.Controls
 		public bool IsSynchronized => false;
 		public object SyncRoot => items;
 		public void CopyTo(Array array, int index) => ((ICollection)items).CopyTo(array, index);
-		public IEnumerator GetEnumerator() => items.GetEnumerator();
+		// A plain ComboBoxItem is enumerated as its value, as the callers that add them read them back.
+		public IEnumerator GetEnumerator() => items.Select(item => item?.GetType() == typeof(ComboBoxItem) ? ((ComboBoxItem)item).Value : item).GetEnumerator();
 	}
 }
 

@@ -20,7 +20,8 @@ namespace DevExpress.Utils.Layout
 
 		internal SizeType SizeType => !visible ? SizeType.Absolute : style switch
 		{
-			TablePanelEntityStyle.Absolute => SizeType.Absolute,
+			// The callers size the rows and columns that fit their controls as Absolute 1: one pixel holds no control.
+			TablePanelEntityStyle.Absolute => size <= 1 ? SizeType.AutoSize : SizeType.Absolute,
 			TablePanelEntityStyle.Relative => SizeType.Percent,
 			_ => SizeType.AutoSize,
 		};
