@@ -647,7 +647,7 @@ namespace DevExpress.XtraEditors
 		public event EventHandler Popup;
 		public event ClosedEventHandler Closed;
 		public event CloseUpEventHandler CloseUp;
-		public int SelectedIndex { get => Combo.SelectedIndex; set => Combo.SelectedIndex = value; }
+		public int SelectedIndex { get => Combo.SelectedIndex; set { if (ItemsPending) SelectedItem = value >= 0 ? Properties.Items[value] : null; else Combo.SelectedIndex = value; } }
 		public object SelectedItem
 		{
 			get => Combo.SelectedItem;

@@ -8,14 +8,15 @@ namespace DevExpress.Utils.Layout
 {
 	public enum TablePanelEntityStyle { AutoSize, Relative, Absolute, Auto = AutoSize }
 
+	// Setting a row's or column's style, size or visibility to the value it has changes nothing and lays nothing out.
 	public abstract class TablePanelEntity
 	{
 		internal TablePanel Owner;
 		TablePanelEntityStyle style; float size; bool visible = true;
 		protected TablePanelEntity(TablePanelEntityStyle style, float size) { this.style = style; this.size = size; }
-		public TablePanelEntityStyle Style { get => style; set { style = value; Owner?.SyncStyles(); } }
-		public bool Visible { get => visible; set { visible = value; Owner?.SyncStyles(); } }
-		protected float Size { get => size; set { size = value; Owner?.SyncStyles(); } }
+		public TablePanelEntityStyle Style { get => style; set { if (style == value) return; style = value; Owner?.SyncStyles(); } }
+		public bool Visible { get => visible; set { if (visible == value) return; visible = value; Owner?.SyncStyles(); } }
+		protected float Size { get => size; set { if (size == value) return; size = value; Owner?.SyncStyles(); } }
 		internal float SizeValue => size;
 
 		internal SizeType SizeType => !visible ? SizeType.Absolute : style switch

@@ -13,8 +13,11 @@ namespace DevExpress.XtraLayout
 {
 	public enum SizeConstraintsType { Default, SupportHorzAlignment, Custom }
 
-	public abstract class BaseLayoutItem : Component
+	public abstract class BaseLayoutItem : Component, ISupportInitialize
 	{
+		// The designer brackets each item's initialization; the items are placed when the layout control's EndInit lays out.
+		public void BeginInit() { }
+		public void EndInit() { }
 		public string Name { get; set; }
 		public string Text { get; set; }
 		public bool TextVisible { get; set; } = true;
@@ -118,7 +121,11 @@ namespace DevExpress.XtraCharts
 
 	// SeriesPoint: the reports stand-in's (DevExpress.XtraReports), one type for charts and reports.
 
-	public class SeriesViewBase { }
+	public class SeriesViewBase : ISupportInitialize
+	{
+		public void BeginInit() { }
+		public void EndInit() { }
+	}
 	public class PieSeriesView : SeriesViewBase
 	{
 		public FillStyle FillStyle { get; } = new FillStyle();
