@@ -62,12 +62,27 @@ namespace DevExpress.XtraRichEdit
 		{
 			Views = new RichEditViews(this);
 			Controls.Add(box);
-			box.TextChanged += (_, _) => OnTextChanged(EventArgs.Empty);
+			// What is typed into the box is the document's text (the box holds plain text only).
+			box.TextChanged += (_, _) =>
+			{
+				var document = server.Document;
+				if (!showing && box.Text != document.GetText(document.Range)) { document.Delete(document.Range); document.InsertText(document.Range.Start, box.Text); }
+				OnTextChanged(EventArgs.Empty);
+			};
 			box.KeyDown += (_, e) => OnKeyDown(e);
 			box.MouseUp += (_, e) => OnMouseUp(e);
 			HandleCreated += (_, _) => ShowDocument();
 		}
-		public Document Document => server.Document;
+		bool showing, showPosted;
+		/// <summary>The document; what the code changes in it is shown once the code's current work is done.</summary>
+		public Document Document
+		{
+			get
+			{
+				if (IsHandleCreated && !showPosted) { showPosted = true; BeginInvoke(new Action(() => { showPosted = false; if (!IsDisposed) ShowDocument(); })); }
+				return server.Document;
+			}
+		}
 		public RichEditViews Views { get; }
 		public RichEditView ActiveView => activeViewType switch { RichEditViewType.Simple => Views.SimpleView, RichEditViewType.Draft => Views.DraftView, _ => Views.PrintLayoutView };
 		public bool ReadOnly { get => box.ReadOnly; set => box.ReadOnly = value; }
@@ -80,7 +95,10 @@ namespace DevExpress.XtraRichEdit
 		/// <summary>Shows the document text and the page colour the active view's background painter gives.</summary>
 		void ShowDocument()
 		{
-			box.Text = Document.GetText(Document.Range);
+			string text = server.Document.GetText(server.Document.Range);
+			showing = true;
+			try { if (box.Text != text) box.Text = text; }
+			finally { showing = false; }
 			RichEditViewBackgroundPainterFactory factory = CreateViewBackgroundPainterFactory();
 			ActiveView.Accept(factory);
 			if (factory.Painter != null) box.BackColor = factory.Painter.PageBackColor;

@@ -6,6 +6,7 @@ using Microsoft.Extensions.Logging;
 using NToastNotify;
 using Ralvenor.VoyagerLibrary.Core.Logging;
 using RuntimeWebMain.Services;
+using SybeNix.RuntimeClientServerShared.CommunicationModels.Attachments;
 using SybeNix.RuntimeClientServerShared.CommunicationModels.Base;
 using SybeNix.RuntimeClientServerShared.CommunicationModels.Client;
 using SybeNix.RuntimeClientServerShared.CommunicationModels.Dashboard;
@@ -15,6 +16,7 @@ using SybeNix.RuntimeClientServerShared.CommunicationModels.MainDashboardCalcula
 using SybeNix.RuntimeClientServerShared.CommunicationModels.MainHtmlRendering;
 using SybeNix.RuntimeClientServerShared.CommunicationModels.MainTreeStateCalculation;
 using SybeNix.RuntimeClientServerShared.CommunicationModels.Ping;
+using SybeNix.RuntimeClientServerShared.CommunicationModels.TestRunTestResultAttachmentsExport;
 using SybeNix.RuntimeClientServerShared.CommunicationModels.Project;
 using SybeNix.RuntimeClientServerShared.Helpers;
 using SybeNix.WebMvcApplication.Areas.Admin.Code.BusinessLogic.DatabaseStorage;
@@ -28,6 +30,7 @@ using SybeNix.WebMvcApplication.Areas.Client.Code.BusinessLogic.MainTreeStateCal
 using SybeNix.WebMvcApplication.Areas.Client.Code.BusinessLogic.Projects;
 using SybeNix.WebMvcApplication.Areas.Client.Code.BusinessLogic.Projects.Full;
 using SybeNix.WebMvcApplication.Areas.Client.Code.Services;
+using SybeNix.WebMvcApplication.Areas.Project.Code.BusinessLogic.TestRuns;
 using SybeNix.WebMvcApplication.Areas.Project.Code.BusinessLogic.UserManagement;
 using SybeNix.WebMvcApplication.Code.Http;
 using SybeNix.WebMvcApplication.Code.Http.AnonymousId;
@@ -193,6 +196,51 @@ public partial class WindowsClientServiceController
             return NotFound(x.Message);
         }
     }
+
+    /// <summary>
+    /// A file the client adds to an item (owner table and ID) as an attachment, its content sent whole, or linked to a
+    /// file path that stays where it is; the answer is the new attachment's ID.
+    /// </summary>
+    [HttpPost]
+    public UploadFullAttachmentResultModel UploadFullAttachment(UploadFullAttachmentInfoModel information) =>
+        call(information, () =>
+        {
+            using FullLoadedProjectInfo loaded = FullProjectLoader.GetInfoByUnique(information.ProjectUnique, Am);
+            var manager = loaded.Project.AttachmentManager;
+            var user = loaded.Project.UserManager.GetUserByID(information.ProjectUserID);
+            var owner = manager.CreateNewAttachment();
+            owner.ObjectID = information.OwnerID;
+            owner.ObjectType = information.OwnerType;
+            var attachment = information.LinkDynamically
+                ? manager.ImportFile(new FileInfo(information.DynamicallyLinkedFilePath), true, owner.Parent, user)
+                : manager.ImportFile(information.Content, information.FileName, owner.Parent, user);
+            return new UploadFullAttachmentResultModel { IsSuccess = true, SessionID = information.SessionID, ID = attachment.ID };
+        });
+
+    /// <summary>
+    /// The result attachments of a test run as the client's export lays them out (root folder, a folder per test unit
+    /// chain where asked); the client then downloads each file.
+    /// </summary>
+    [HttpPost]
+    public TestRunTestResultAttachmentsExportResultModel ExportTestRunTestResultAttachments(TestRunTestResultAttachmentsExportInfoModel information) =>
+        call(information, () =>
+        {
+            using FullLoadedProjectInfo loaded = FullProjectLoader.GetInfoByUnique(information.ProjectUnique, Am);
+            var testRun = loaded.Project.TestRunManager.GetTestRunByID(information.TestRunID);
+            return new TestRunTestResultAttachmentsExportResultModel
+            {
+                IsSuccess = true,
+                SessionID = information.SessionID,
+                RootFolderName = TestRunAttachmentExportHelper.GetRootFolderName(testRun),
+                Attachments = TestRunAttachmentExportHelper.CollectResultAttachments(testRun, information.CreateChildFoldersForTestUnits)
+                    .Select(item => new TestRunTestResultAttachmentsExportOneAttachmentResultModel
+                    {
+                        AttachmentUniqueID = item.Attachment.UniqueID,
+                        RelativeFolderName = item.RelativeFolderName,
+                        FileName = item.FileName
+                    }).ToArray()
+            };
+        });
 
     private WindowsClientLogInProcessor logInProcessor => new(Am, Am.MemoryCaching);
 
