@@ -58,6 +58,7 @@ namespace DevExpress.XtraRichEdit
 		readonly RichEditDocumentServer server = new RichEditDocumentServer();
 		readonly RichTextBox box = new RichTextBox { Dock = DockStyle.Fill, BorderStyle = BorderStyle.None };
 		RichEditViewType activeViewType = RichEditViewType.PrintLayout;
+		bool showing;
 		public RichEditControl()
 		{
 			Views = new RichEditViews(this);
@@ -73,7 +74,7 @@ namespace DevExpress.XtraRichEdit
 			box.MouseUp += (_, e) => OnMouseUp(e);
 			HandleCreated += (_, _) => ShowDocument();
 		}
-		bool showing, showPosted;
+		bool showPosted;
 		/// <summary>The document; what the code changes in it is shown once the code's current work is done.</summary>
 		public Document Document
 		{
@@ -91,6 +92,9 @@ namespace DevExpress.XtraRichEdit
 		public void SaveDocument(string fileName, DocumentFormat format) => server.SaveDocument(fileName, format);
 		protected virtual RichEditViewBackgroundPainterFactory CreateViewBackgroundPainterFactory() => new RichEditViewBackgroundPainterSkinFactory();
 		protected virtual RichEditViewPainterFactory CreateViewPainterFactory() => new RichEditViewPainterSkinFactory();
+
+		// A document filled after the handle was made (e.g. in a form's Load) is shown when the control becomes visible.
+		protected override void OnVisibleChanged(EventArgs e) { base.OnVisibleChanged(e); if (Visible && IsHandleCreated) ShowDocument(); }
 
 		/// <summary>Shows the document text and the page colour the active view's background painter gives.</summary>
 		void ShowDocument()
