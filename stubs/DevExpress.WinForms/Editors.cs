@@ -267,7 +267,8 @@ namespace DevExpress.XtraEditors
 		protected override Rectangle ContentBounds => ShowsArrow ? new Rectangle(0, 0, Width - ArrowWidth, Height) : ClientRectangle;
 		protected override void OnButtonClick(Point location)
 		{
-			if (ShowsArrow && (ActAsDropDown || location.X >= Width - ArrowWidth)) { ArrowButtonClick?.Invoke(this, EventArgs.Empty); ShowDropDown(); }
+			// With the arrow hidden, the whole button opens the drop-down.
+			if (ShowsArrow && (ActAsDropDown || location.X >= Width - ArrowWidth) || DropDownArrowStyle == DropDownArrowStyle.Hide && DropDownControl != null) { ArrowButtonClick?.Invoke(this, EventArgs.Empty); ShowDropDown(); }
 			else base.OnButtonClick(location);
 		}
 		public void ShowDropDown() => DropDownControl?.Show(this, new Point(0, Height));
@@ -1039,6 +1040,10 @@ namespace DevExpress.XtraEditors
 	{
 		readonly CheckedListBox owner;
 		public CheckedListBoxItemCollection(CheckedListBox owner) : base(owner) { this.owner = owner; }
+		// Values are held as CheckedListBoxItem, which callers read back from Items and CheckedItems.
+		public new int Add(object item) => Add(item, (item as CheckedListBoxItem)?.CheckState ?? CheckState.Unchecked);
+		public new int Add(object item, bool isChecked) => Add(item, isChecked ? CheckState.Checked : CheckState.Unchecked);
+		public new int Add(object item, CheckState check) => base.Add(item as CheckedListBoxItem ?? new CheckedListBoxItem(item), check);
 		public void BeginUpdate() => owner.BeginUpdate();
 		public void EndUpdate() => owner.EndUpdate();
 	}
