@@ -474,7 +474,8 @@ namespace DevExpress.XtraEditors
 		{
 			Box = new TextBoxMaskBox { Dock = DockStyle.Fill, BorderStyle = System.Windows.Forms.BorderStyle.Fixed3D };
 			Controls.Add(Box);
-			Box.TextChanged += (_, _) => { TakeValue(Box.Text); OnTextChanged(EventArgs.Empty); };
+			// The text shown for a set value is no value the user typed: the value keeps its type.
+			Box.TextChanged += (_, _) => { if (!showing) TakeValue(Box.Text); OnTextChanged(EventArgs.Empty); };
 			Box.KeyDown += (_, e) => OnKeyDown(e);
 			Box.KeyUp += (_, e) => OnKeyUp(e);
 			Box.KeyPress += (_, e) => OnKeyPress(e);
@@ -492,7 +493,8 @@ namespace DevExpress.XtraEditors
 		protected override RepositoryItem CreateRepositoryItem() => new RepositoryItemTextEdit();
 		public TextBoxMaskBox MaskBox => Box;
 		public override object EditValue { get => base.EditValue; set => base.EditValue = value; }
-		protected override void ShowValue(object value) { string text = value?.ToString() ?? ""; if (Box.Text != text) Box.Text = text; }
+		bool showing;
+		protected override void ShowValue(object value) { string text = value?.ToString() ?? ""; if (Box.Text == text) return; showing = true; try { Box.Text = text; } finally { showing = false; } }
 		public override string Text { get => Box.Text; set => EditValue = value; }
 		public int SelectionStart { get => Box.SelectionStart; set => Box.SelectionStart = value; }
 		public int SelectionLength { get => Box.SelectionLength; set => Box.SelectionLength = value; }
@@ -723,9 +725,21 @@ namespace DevExpress.XtraEditors
 		public void RefreshEditValue()
 		{
 			string separator = Properties.SeparatorChar + " ";
-			EditValue = string.Join(separator, Properties.Items.Cast<CheckedListBoxItem>().Where(i => i.CheckState == CheckState.Checked).Select(i => i.Value?.ToString()));
+			var checkedValues = Properties.Items.Cast<CheckedListBoxItem>().Where(i => i.CheckState == CheckState.Checked).Select(i => i.Value);
+			EditValue = Properties.FlagsType != null
+				? Enum.ToObject(Properties.FlagsType, checkedValues.Aggregate(0L, (bits, value) => bits | Convert.ToInt64(value)))
+				: string.Join(separator, checkedValues.Select(value => value?.ToString()));
 		}
-		public void SetEditValue(object value) { EditValue = value; }
+		public void SetEditValue(object value)
+		{
+			if (Properties.FlagsType != null && value != null)
+				foreach (CheckedListBoxItem item in Properties.Items)
+				{
+					long bits = Convert.ToInt64(item.Value), set = Convert.ToInt64(value);
+					item.CheckState = bits != 0 && (set & bits) == bits || bits == 0 && set == 0 ? CheckState.Checked : CheckState.Unchecked;
+				}
+			EditValue = value;
+		}
 		public void CheckAll() { foreach (CheckedListBoxItem item in Properties.Items) item.CheckState = CheckState.Checked; RefreshEditValue(); }
 	}
 

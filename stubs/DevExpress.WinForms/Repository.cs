@@ -142,6 +142,14 @@ namespace DevExpress.XtraEditors.Repository
 	public class RepositoryItemCheckedComboBoxEdit : RepositoryItemPopupBase
 	{
 		public RepositoryItemCheckedComboBoxEdit() { Buttons.Clear(); }
+		/// <summary>The flags enum whose members are the items; the edit value is then that enum's value.</summary>
+		public Type FlagsType { get; private set; }
+		public void SetFlags(Type enumType)
+		{
+			FlagsType = enumType;
+			Items.Clear();
+			foreach (object value in Enum.GetValues(enumType)) Items.Add(value, CheckState.Unchecked);
+		}
 		public CheckedComboBoxItemCollection Items { get; } = new CheckedComboBoxItemCollection();
 		public char SeparatorChar { get; set; } = ',';
 		public int DropDownRows { get; set; } = 7;
