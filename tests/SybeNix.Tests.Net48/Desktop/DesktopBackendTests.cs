@@ -181,7 +181,7 @@ public sealed class DesktopBackendTests(DesktopBackend backend) : IClassFixture<
         backend.Host.SetCurrentUser(null);
         backend.Host.Options.StartupBehaviour = SybeNix.Runtime.Code.AppHost.StartupBehaviour.OpenLastProject;
         using var timer = answerDialogs();
-        // Left open (hidden) with the project: closing it closes the project that the other tests use.
+        // Disposed, not closed, at the end: closing it closes the project that the other tests use.
         var form = new MainForm();
         typeof(MainHost).GetProperty(nameof(MainHost.MainForm))!.SetValue(backend.Host, form);
         try
@@ -202,8 +202,8 @@ public sealed class DesktopBackendTests(DesktopBackend backend) : IClassFixture<
         }
         finally
         {
-            form.Hide();
             typeof(MainHost).GetProperty(nameof(MainHost.MainForm))!.SetValue(backend.Host, null);
+            form.Dispose();
         }
     }
 

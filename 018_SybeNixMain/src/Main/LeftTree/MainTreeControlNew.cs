@@ -441,6 +441,8 @@ namespace SybeNix.Main.Main.LeftTree
 				{
 				this.components.Dispose ();
 				}
+			// Application.Idle is static: the handler goes with the control.
+			Application.Idle -= this.application_Idle;
 			base.Dispose (disposing);
 			}
 
