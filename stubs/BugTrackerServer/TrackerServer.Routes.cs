@@ -18,6 +18,8 @@ namespace BugTrackerServer
 			new Route("mantis", "GET", @"issues/(\d+)", c => Json(Mantis(c.Issue()))),
 			new Route("mantis", "GET", @"issues", c => Json(new JObject { ["issues"] = new JArray(c.Page(c.Of(c.Query["project_id"]), out _).Select(Mantis)) })),
 			new Route("mantis", "POST", @"issues/(\d+)/notes", c => Json(new JObject { ["note"] = MantisNote(c.Note(c.Issue(), (string)c.Json["note"]?["text"])) }, 201)),
+			new Route("mantis", "GET", @"projects", c => Json(new JObject { ["projects"] = new JArray(c.All.Select(i => i.Project).Distinct().Select(MantisProject)) })),
+			new Route("mantis", "GET", @"projects/(\d+)", c => Json(MantisProject(c[1]))),
 			new Route("mantis", "GET", @"issues/(\d+)/notes", c => Json(new JObject { ["notes"] = new JArray(c.Issue().Notes.Select(MantisNote)) })),
 
 			// Redmine (XML); a note is an issue update
@@ -80,6 +82,9 @@ namespace BugTrackerServer
 		};
 
 		private static JObject Mantis(StoredIssue i) => new JObject { ["id"] = i.Id, ["summary"] = i.Summary, ["description"] = i.Description, ["project"] = new JObject { ["id"] = int.Parse(i.Project) } };
+
+		// A project is named by the issues filed in it; any id answers.
+		private static JObject MantisProject(string id) => new JObject { ["id"] = int.Parse(id), ["name"] = "Project " + id };
 
 		private static JObject MantisNote(StoredNote n) => new JObject { ["id"] = n.Id, ["text"] = n.Text, ["reporter"] = new JObject { ["id"] = 1, ["name"] = User }, ["date_submitted"] = Iso(n.Created), ["last_modified"] = Iso(n.Created) };
 

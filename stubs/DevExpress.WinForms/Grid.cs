@@ -837,8 +837,8 @@ namespace DevExpress.XtraGrid.Views.Grid
 				if (shown.Tag is GridColumn column) shown.HeaderCell.SortGlyphDirection = column.SortOrder == ColumnSortOrder.Ascending ? SortOrder.Ascending : column.SortOrder == ColumnSortOrder.Descending ? SortOrder.Descending : SortOrder.None;
 			int handle = focused == null ? InvalidRowHandle : GetRowHandleOf(focused);
 			if (handle == InvalidRowHandle && shownRows.Count > 0) handle = shownRows[0];
-			// The focused row is announced again after a refresh, but not from a refresh that its own handler started.
-			if (!refocusing) focusedRowHandle = InvalidRowHandle - 1;
+			// A focused row is announced again after a refresh (no row stays unannounced), but not from a refresh that its own handler started.
+			if (!refocusing && handle != InvalidRowHandle) focusedRowHandle = InvalidRowHandle - 1;
 			bool outer = !refocusing;
 			refocusing = true;
 			try { FocusedRowHandle = handle; }

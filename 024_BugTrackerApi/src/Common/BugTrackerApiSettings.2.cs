@@ -57,14 +57,17 @@ namespace BugTrackerApi.Common
         /// <summary>Azure DevOps.</summary>
         [System.ComponentModel.Description("Azure DevOps")]
         AzureDevOps = 13,
+        [System.ComponentModel.Browsable(false)]
         TfsConnector = AzureDevOps,
         /// <summary>GitLab.</summary>
         [System.ComponentModel.Description("GitLab")]
         GitLab = 14,
+        [System.ComponentModel.Browsable(false)]
         GitLabIssueConnector = GitLab,
         /// <summary>GitHub.</summary>
         [System.ComponentModel.Description("GitHub")]
         GitHub = 15,
+        [System.ComponentModel.Browsable(false)]
         GitHubIssueConnector = GitHub,
         // Trackers that take retest notes but have no connector in this build.
         [System.ComponentModel.Browsable(false)]

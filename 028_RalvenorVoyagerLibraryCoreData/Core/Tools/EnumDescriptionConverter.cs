@@ -23,7 +23,9 @@ namespace Ralvenor.VoyagerLibrary.Core.Tools
         {
             if (destinationType == typeof(string) && value != null && _enumType.IsInstanceOfType(value))
             {
-                var field = _enumType.GetField(Enum.GetName(_enumType, value) ?? string.Empty);
+                // Of a value's names (Mono's GetName may give an alias), the one with a description.
+                var field = _enumType.GetFields(BindingFlags.Public | BindingFlags.Static).Where(f => Equals(f.GetValue(null), value))
+                    .OrderBy(f => f.GetCustomAttribute<DescriptionAttribute>() == null).FirstOrDefault();
                 if (field != null)
                 {
                     return field.GetCustomAttribute<DescriptionAttribute>()?.Description ?? field.Name;

@@ -52,7 +52,7 @@ namespace SybeNix.Main.BugTracker.Settings
         internal static void Row(TablePanel table, Control control, bool fill = false, int bottom = 6)
         {
             int row = table.Rows.Count;
-            table.Rows.Add(new TablePanelRow(fill ? TablePanelEntityStyle.Relative : TablePanelEntityStyle.Absolute, fill ? 100 : 1));
+            table.Rows.Add(new TablePanelRow(fill ? TablePanelEntityStyle.Relative : TablePanelEntityStyle.AutoSize, fill ? 100 : 1));
             DialogTableLayout.AddCell(table, control, row, 0, new Padding(0, 0, 0, bottom));
         }
 
@@ -60,7 +60,7 @@ namespace SybeNix.Main.BugTracker.Settings
         internal static void Row(TablePanel table, Control control, int topSpace)
         {
             int row = table.Rows.Count;
-            table.Rows.Add(new TablePanelRow(TablePanelEntityStyle.Absolute, 1));
+            table.Rows.Add(new TablePanelRow(TablePanelEntityStyle.AutoSize, 1));
             DialogTableLayout.AddCell(table, control, row, 0, new Padding(0, topSpace, 0, 0));
         }
 
@@ -71,14 +71,14 @@ namespace SybeNix.Main.BugTracker.Settings
         internal static void Row<TControl>(TablePanel table, TControl control, bool withTopMargin, int topMargin) where TControl : Control
         {
             int row = table.Rows.Count;
-            table.Rows.Add(new TablePanelRow(TablePanelEntityStyle.Absolute, 1));
+            table.Rows.Add(new TablePanelRow(TablePanelEntityStyle.AutoSize, 1));
             DialogTableLayout.AddCell(table, control, row, 0, new Padding(0, withTopMargin ? topMargin : 0, 0, 0));
         }
 
         internal static void Field(TablePanel table, Control label, Control editor, int bottom = 6, int labelTop = 3)
         {
             int row = table.Rows.Count;
-            table.Rows.Add(new TablePanelRow(TablePanelEntityStyle.Absolute, 1));
+            table.Rows.Add(new TablePanelRow(TablePanelEntityStyle.AutoSize, 1));
             DialogTableLayout.AddCell(table, label, row, 0, new Padding(0, labelTop, 6, bottom));
             DialogTableLayout.AddCell(table, editor, row, 1, new Padding(0, 0, 0, bottom));
             LabelControl text = label as LabelControl;
@@ -92,7 +92,7 @@ namespace SybeNix.Main.BugTracker.Settings
 
         internal static void InsertLabelColumn(TablePanel table)
         {
-            table.Columns.Insert(0, new TablePanelColumn(TablePanelEntityStyle.Absolute, 1));
+            table.Columns.Insert(0, new TablePanelColumn(TablePanelEntityStyle.AutoSize, 1));
         }
 
         internal static TablePanel ActionColumn(string name, SimpleButton[] topButtons, SimpleButton[] bottomButtons)
@@ -106,7 +106,7 @@ namespace SybeNix.Main.BugTracker.Settings
                 Padding = Padding.Empty,
                 Margin = Padding.Empty
             };
-            column.Columns.Add(new TablePanelColumn(TablePanelEntityStyle.Absolute, 1));
+            column.Columns.Add(new TablePanelColumn(TablePanelEntityStyle.AutoSize, 1));
             foreach (var current in topButtons)
             {
                 AddActionRow(column, current);
@@ -130,7 +130,7 @@ namespace SybeNix.Main.BugTracker.Settings
         private static void AddActionRow(TablePanel column, SimpleButton button)
         {
             int row = column.Rows.Count;
-            column.Rows.Add(new TablePanelRow(TablePanelEntityStyle.Absolute, 1));
+            column.Rows.Add(new TablePanelRow(TablePanelEntityStyle.AutoSize, 1));
             DialogTableLayout.AddCell(column, button, row, 0, new Padding(0, 0, 0, 4));
             ConfigureActionButton(button);
         }
@@ -196,8 +196,8 @@ namespace SybeNix.Main.BugTracker.Settings
                 }
                 TablePanelRow row = table.Rows[table.GetRow(control)];
                 // A hidden control's row collapses to zero height, and a visible control's row
-                // returns to absolute height.
-                row.Style = control.Visible ? TablePanelEntityStyle.Absolute : TablePanelEntityStyle.AutoSize;
+                // takes the control's height.
+                row.Style = control.Visible ? TablePanelEntityStyle.AutoSize : TablePanelEntityStyle.Absolute;
                 row.Height = control.Visible ? 1 : 0;
                 table.PerformLayout();
             };
