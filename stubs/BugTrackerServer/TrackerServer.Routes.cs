@@ -18,6 +18,8 @@ namespace BugTrackerServer
 			new Route("mantis", "GET", @"issues/(\d+)", c => Json(Mantis(c.Issue()))),
 			new Route("mantis", "GET", @"issues", c => Json(new JObject { ["issues"] = new JArray(c.Page(c.Of(c.Query["project_id"]), out _).Select(Mantis)) })),
 			new Route("mantis", "POST", @"issues/(\d+)/notes", c => Json(new JObject { ["note"] = MantisNote(c.Note(c.Issue(), (string)c.Json["note"]?["text"])) }, 201)),
+			// The stand-in configures no enumerations (severities, priorities …): each option's value is empty.
+			new Route("mantis", "GET", @"config", c => Json(new JObject { ["config"] = c.Query["option"], ["value"] = "" })),
 			new Route("mantis", "GET", @"projects", c => Json(new JObject { ["projects"] = new JArray(c.All.Select(i => i.Project).Distinct().Select(MantisProject)) })),
 			new Route("mantis", "GET", @"projects/(\d+)", c => Json(MantisProject(c[1]))),
 			new Route("mantis", "GET", @"issues/(\d+)/notes", c => Json(new JObject { ["notes"] = new JArray(c.Issue().Notes.Select(MantisNote)) })),

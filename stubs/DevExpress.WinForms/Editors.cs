@@ -631,7 +631,7 @@ namespace DevExpress.XtraEditors
 			Controls.Add(Combo);
 			Combo.BringToFront();
 			Combo.SelectedIndexChanged += (_, _) => { TakeValue(Combo.SelectedItem is ComboBoxItem item ? item.Value : Combo.SelectedItem); SelectedIndexChanged?.Invoke(this, EventArgs.Empty); SelectedValueChanged?.Invoke(this, EventArgs.Empty); };
-			Combo.TextChanged += (_, _) => { if (Combo.DropDownStyle == ComboBoxStyle.DropDown && Combo.SelectedIndex < 0) TakeValue(Combo.Text); };
+			Combo.TextChanged += (_, _) => { if (Combo.DropDownStyle == ComboBoxStyle.DropDown && Combo.SelectedIndex < 0) TakeValue(Combo.Text); OnTextChanged(EventArgs.Empty); };
 			Combo.DropDown += (_, _) => { QueryPopUp?.Invoke(this, new CancelEventArgs()); Popup?.Invoke(this, EventArgs.Empty); };
 			Combo.DropDownClosed += (_, _) => { Closed?.Invoke(this, new ClosedEventArgs()); CloseUp?.Invoke(this, new CloseUpEventArgs(EditValue)); };
 			Combo.KeyDown += (_, e) => OnKeyDown(e);
