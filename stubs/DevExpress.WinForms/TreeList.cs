@@ -343,7 +343,10 @@ namespace DevExpress.XtraTreeList
 			object[] values = nodeData as object[] ?? (nodeData == null ? new object[0] : new[] { nodeData });
 			TreeListNodes target = parentNode?.Nodes ?? Nodes;
 			var node = new TreeListNode(this, values) { Tag = tag };
+			// The first node of an empty list takes the focus.
+			bool first = target == Nodes && Nodes.Count == 0;
 			target.AddNode(node);
+			if (first) FocusedNode = node;
 			return node;
 		}
 		public TreeListNode AppendNode(object nodeData, int parentNodeId) => AppendNode(nodeData, FindNodeByID(parentNodeId));

@@ -363,6 +363,7 @@ public abstract class AttributeStyleFieldTypeInfoBase
     switch (attributeStyleField.FieldType)
     {
       case AttributeStyleFieldType.TextBoxSingleLine:
+      case AttributeStyleFieldType.String:
         ret = new AttributeStyleFieldTypeInfoTextBoxSingleLine(attributeStyleField);
         break;
 
@@ -371,6 +372,7 @@ public abstract class AttributeStyleFieldTypeInfoBase
         break;
 
       case AttributeStyleFieldType.TextBoxMultiLine:
+      case AttributeStyleFieldType.Markup:
         ret = new AttributeStyleFieldTypeInfoTextBoxMultiLine(attributeStyleField);
         break;
 

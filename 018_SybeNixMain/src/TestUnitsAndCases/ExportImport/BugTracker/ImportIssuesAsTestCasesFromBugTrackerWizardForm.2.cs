@@ -89,7 +89,7 @@ public partial class ImportIssuesAsTestCasesFromBugTrackerWizardForm : ExtendedF
                 }
             }
 
-            foreach (BugTrackerImportIntoTestCasesDestinationFieldType destinationFieldType in Enum.GetValues(typeof(BugTrackerImportIntoTestCasesDestinationFieldType)))
+            foreach (BugTrackerImportIntoTestCasesDestinationFieldType destinationFieldType in Enum.GetValues(typeof(BugTrackerImportIntoTestCasesDestinationFieldType)).Cast<BugTrackerImportIntoTestCasesDestinationFieldType>().Distinct())
             {
                 // These two kinds are not offered as plain destination fields, because attributes
                 // and grouped rows have their own destination tabs.
