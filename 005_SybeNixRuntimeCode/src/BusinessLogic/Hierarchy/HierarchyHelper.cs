@@ -28,11 +28,12 @@ namespace SybeNix.Runtime.Code.BusinessLogic.Hierarchy
         }
 
         /// <summary>
-        /// The path of the item itself: its ancestors' path followed by its own segment.
+        /// The path of the item itself: its ancestors' path followed by its own segment. No item (a tree's root) has the
+        /// empty path, which begins every path.
         /// </summary>
         public static string RecalculateMyHierarchyIDs(IHierarchy item)
         {
-            return RecalculateParentHierarchyIDs(item) + makeSegment(item);
+            return item == null ? string.Empty : RecalculateParentHierarchyIDs(item) + makeSegment(item);
         }
 
         public static string[] SplitHierarchyIDs(string hierarchyIDs)
