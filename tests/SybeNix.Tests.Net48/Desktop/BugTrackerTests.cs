@@ -18,10 +18,9 @@ using Xunit;
 namespace SybeNix.Tests.Net48.Desktop;
 
 /// <summary>
-/// The desktop client's bug-tracker screens against the bug-tracker stand-in, started as a process.
+/// The desktop client's bug-tracker screens against the bug-tracker stand-in, started as a process; on the backend's project.
 /// </summary>
-[Collection("Desktop host")]
-public sealed class BugTrackerTests(DesktopBackend backend) : IClassFixture<DesktopBackend>
+public sealed partial class DesktopBackendTests
 {
     [Fact]
     public void NewBugOfAFailedResultIsAddedToTheTrackerAndLinkedToTheResult()
@@ -39,6 +38,7 @@ public sealed class BugTrackerTests(DesktopBackend backend) : IClassFixture<Desk
             WorkingDirectory = Path.Combine(repositoryFolder(), "stubs/BugTrackerServer"), UseShellExecute = false, RedirectStandardOutput = true
         })!;
         using var web = new WebClient();
+        ProjectPropertyGridProvider? settings = null;
         try
         {
             string issues() => web.DownloadString(url + "mantis/api/rest/issues?project_id=42");
@@ -48,7 +48,7 @@ public sealed class BugTrackerTests(DesktopBackend backend) : IClassFixture<Desk
                 catch (WebException) when (i < 60 && !tracker.HasExited) { Thread.Sleep(500); }
             }
             // The project's settings as the connect configuration form's grid sets them.
-            var settings = (ProjectPropertyGridProvider)backend.Host.BugTrackerModule.GetPropertyGridProvider(project);
+            settings = (ProjectPropertyGridProvider)backend.Host.BugTrackerModule.GetPropertyGridProvider(project);
             settings.BugTrackerIsActive = true;
             settings.BugtrackerType = BugTrackerType.MantisBugTracker;
             settings.BugTrackerWebServiceUrl = url + "mantis/api/rest/";
@@ -78,6 +78,12 @@ public sealed class BugTrackerTests(DesktopBackend backend) : IClassFixture<Desk
         }
         finally
         {
+            // The other tests on this project run without the tracker.
+            if (settings != null)
+            {
+                settings.BugTrackerIsActive = false;
+                project.Settings.Store();
+            }
             try { tracker.Kill(); tracker.WaitForExit(); } catch (InvalidOperationException) { }
         }
     }

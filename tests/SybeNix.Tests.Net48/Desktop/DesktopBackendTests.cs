@@ -138,7 +138,7 @@ public sealed class DesktopHostCollection;
 /// The desktop client against the web server's /Client/WindowsClientService: signing in, the main form, the trial.
 /// </summary>
 [Collection("Desktop host")]
-public sealed class DesktopBackendTests(DesktopBackend backend) : IClassFixture<DesktopBackend>
+public sealed partial class DesktopBackendTests(DesktopBackend backend) : IClassFixture<DesktopBackend>
 {
     [Fact]
     public void LogInFormRefusesAWrongPasswordAndAcceptsTheRightOne()
