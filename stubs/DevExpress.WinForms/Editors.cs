@@ -239,7 +239,8 @@ namespace DevExpress.XtraEditors
 		{
 			Size text = TextRenderer.MeasureText(Text ?? "", Font);
 			Image image = ButtonImage;
-			return new Size(text.Width + (image?.Width + 4 ?? 0) + 16, Math.Max(text.Height, image?.Height ?? 0) + 10);
+			// At least the minimum size, as WinForms' own controls answer, so that an auto-size table column fits it.
+			return new Size(Math.Max(MinimumSize.Width, text.Width + (image?.Width + 4 ?? 0) + 16), Math.Max(MinimumSize.Height, Math.Max(text.Height, image?.Height ?? 0) + 10));
 		}
 	}
 
@@ -647,20 +648,20 @@ namespace DevExpress.XtraEditors
 		public event EventHandler Popup;
 		public event ClosedEventHandler Closed;
 		public event CloseUpEventHandler CloseUp;
-		public int SelectedIndex { get => Combo.SelectedIndex; set => Combo.SelectedIndex = value; }
+		public int SelectedIndex { get => Combo.SelectedIndex; set { if (ItemsPending) SelectedItem = value >= 0 ? Properties.Items[value] : null; else Combo.SelectedIndex = value; } }
 		public object SelectedItem
 		{
-			get => Combo.SelectedItem;
+			get => Combo.SelectedItem?.GetType() == typeof(ComboBoxItem) ? ((ComboBoxItem)Combo.SelectedItem).Value : Combo.SelectedItem;
 			set
 			{
 				// Between the items' BeginUpdate and EndUpdate the list still shows the old items: the choice is kept as
 				// the value and shown once the list follows.
 				if (ItemsPending) EditValue = value is ComboBoxItem item ? item.Value : value;
-				else Combo.SelectedIndex = value == null ? -1 : Properties.Items.IndexOf(value);
+				else Combo.SelectedIndex = value == null ? -1 : Properties.Items.IndexOf(Properties.Items.Contains(value) ? value : Properties.Items.GetItem(value));
 			}
 		}
 		bool ItemsPending => Combo.Items.Count != Properties.Items.Count;
-		public override string Text { get => Combo.Text; set => EditValue = value; }
+		public override string Text { get => Combo.Text ?? ""; set => EditValue = value; }
 		public void ShowPopup() { Combo.DroppedDown = true; }
 		public ViewInfo.ComboBoxViewInfo GetViewInfo() => new ViewInfo.ComboBoxViewInfo(Properties.Appearance);
 		void SyncItems()
@@ -668,7 +669,7 @@ namespace DevExpress.XtraEditors
 			object value = EditValue;
 			Combo.BeginUpdate();
 			Combo.Items.Clear();
-			foreach (object item in Properties.Items) Combo.Items.Add(item);
+			for (int i = 0; i < Properties.Items.Count; i++) Combo.Items.Add(Properties.Items[i]);
 			Combo.EndUpdate();
 			ShowValue(value);
 		}
@@ -845,7 +846,7 @@ namespace DevExpress.XtraEditors
 			if (box is CheckBox check) check.CheckState = CheckState;
 			else if (box is RadioButton radio) radio.Checked = Checked;
 		}
-		public override string Text { get => Properties.Caption; set { Properties.Caption = value; box.Text = value; } }
+		public override string Text { get => Properties.Caption ?? ""; set { Properties.Caption = value; box.Text = value; } }
 		protected override void OnPropertiesChanged()
 		{
 			base.OnPropertiesChanged();
@@ -1281,7 +1282,8 @@ namespace DevExpress.XtraEditors.Controls
 		public bool IsSynchronized => false;
 		public object SyncRoot => items;
 		public void CopyTo(Array array, int index) => ((ICollection)items).CopyTo(array, index);
-		public IEnumerator GetEnumerator() => items.GetEnumerator();
+		// A plain ComboBoxItem is enumerated as its value, as the callers that add them read them back.
+		public IEnumerator GetEnumerator() => items.Select(item => item?.GetType() == typeof(ComboBoxItem) ? ((ComboBoxItem)item).Value : item).GetEnumerator();
 	}
 }
 

@@ -2,6 +2,7 @@ using System.IO.Compression;
 using System.Net;
 using System.Net.Http.Json;
 using System.Text.Json;
+using System.Text.Json.Nodes;
 using System.Text.RegularExpressions;
 using Xunit;
 
@@ -266,5 +267,105 @@ public sealed class WorkPagesTests(WebServerFixture server)
         var stored = await user.PostAsJsonAsync(caseUrl, new { Title = "Valid password", SelectedVariantId = variantId, TestStepsHtml = "<p>Enter the password</p>" });
         Assert.Contains("\"IsSuccess\":true", await stored.Content.ReadAsStringAsync());
         Assert.Equal("<p>Enter the password</p>", (await user.GetFromJsonAsync<JsonElement>(caseUrl + "-info")).GetProperty("TestStepsHtml").GetString());
+    }
+
+    [Fact]
+    public async Task AResultsLinkedIssueHasItsStatusRefreshedFromTheTracker()
+    {
+        using var tracker = new BugTrackerServer.TrackerServer();
+        string url = tracker.BaseUrl + "gitlab/";
+        using (var http = new HttpClient())
+            (await http.PostAsJsonAsync(url + "api/v4/projects/42/issues", new { title = "Checkout fails" })).EnsureSuccessStatusCode();
+        string id = await server.CreateExampleProjectAsync("Upsilon");
+        using HttpClient user = server.CreateClient();
+        await server.SignInProjectAdminAsync(user, id);
+        // The tracker's settings need a group role (README): the admin joins a new group of testers (ID 2).
+        await user.PostAsJsonAsync("/project/users/groups/save", new { Id = 0, Name = "Testers", Role = "Tester", IsActive = true });
+        await user.PostAsJsonAsync("/project/users/groups/members/add", new { GroupId = 2, UserIds = new[] { 1 } });
+        var settings = await WebServerFixture.SendFormAsync(user, "/project/bugtracker-settings", new(HttpMethod.Post, "/project/bugtracker-settings/save")
+        {
+            Content = JsonContent.Create(new
+            {
+                BugTrackerIsActive = true, BugtrackerType = 14, BugTrackerRootUrl = url, BugTrackerWebServiceUrl = url, BugTrackerProjectId = 42,
+                BugTrackerSecurityToken = "token", ChangeBugTrackerSecurityToken = true,
+            }),
+        });
+        Assert.Contains("\"IsSuccess\":true", await settings.Content.ReadAsStringAsync());
+        await user.PostAsJsonAsync("/project/performed-tests/library-add", new
+        {
+            TargetKind = "test-plan-template", TargetId = 2, SelectionMode = "tree", KeepTreeStructure = true,
+            TestUnitIds = new[] { 1 }, TestCaseIds = Array.Empty<int>(), TestCaseVariantIds = Array.Empty<int>(),
+        });
+        var created = await WebServerFixture.PostFormAsync(user, "/project/TestRun/new", "/project/TestRun/new", new()
+        {
+            ["TestPlanId"] = "2", ["Title"] = "Nightly", ["Environment"] = "Standard", ["AllTestCases"] = "true", ["AllVariants"] = "true",
+        });
+        string runPath = created.Headers.Location!.OriginalString, runId = runPath.Split('/').Last();
+        string runPage = await user.GetStringAsync(runPath);
+        string caseId = Regex.Match(runPage, "TestCaseId: (\\d+)").Groups[1].Value;
+        string failed = Regex.Match(runPage, "<option value=\"(\\d+)\">Failed</option>").Groups[1].Value;
+        await WebServerFixture.PostFormAsync(user, runPath, "/project/TestRun/save", new()
+        {
+            ["jsonModel"] = $$"""{"TestRunId":{{runId}},"TestCaseId":{{caseId}},"CanEdit":true,"AttributeList":{},"ResultId":{{failed}},"ResultDescription":"Crashes","Duration":"00:01:00"}""",
+        });
+
+        string query = $"?testRunId={runId}&testCaseId={caseId}";
+        var linked = await user.PostAsJsonAsync("/project/TestRun/LinkBugTrackerIssues" + query, new { Issues = new[] { new { Key = "1", IssueId = "1" } } });
+        Assert.Contains("\"Success\":true", await linked.Content.ReadAsStringAsync());
+        string refreshed = await (await user.PostAsJsonAsync("/project/TestRun/bugtracker/status/refresh" + query, new { })).Content.ReadAsStringAsync();
+        Assert.Contains("\"IsSuccess\":true", refreshed);
+        Assert.Contains("\"Count\":1", refreshed);
+        Assert.Contains("\"State\":\"opened\"", refreshed);
+    }
+
+    [Fact]
+    public async Task CoverageOpensOnceRequirementFoldersAreSwitchedOnInTheUiSettings()
+    {
+        string id = await server.CreateExampleProjectAsync("Coverage");
+        using HttpClient user = server.CreateClient();
+        await server.SignInProjectAdminAsync(user, id);
+        Assert.Equal(HttpStatusCode.Forbidden, (await user.GetAsync("/project/coverage")).StatusCode);
+        var ui = JsonNode.Parse(await user.GetStringAsync("/project/ui-settings/refresh"))!["model"]!;
+        ui["ReqFoldersEnabled"] = true;
+        await user.PostAsJsonAsync("/project/ui-settings/save", ui);
+        Assert.Equal(HttpStatusCode.OK, (await user.GetAsync("/project/coverage")).StatusCode);
+    }
+
+    [Fact]
+    public async Task ThePerformedTestsResultFilterKeepsTheRunsCasesWithTheChosenResult()
+    {
+        string id = await server.CreateExampleProjectAsync("ResultFilter");
+        using HttpClient user = server.CreateClient();
+        await server.SignInProjectAdminAsync(user, id);
+        Assert.Contains("{\"Id\":3,\"Text\":\"Failed\"}", await user.GetStringAsync("/project/performed-tests"));
+        string failed = await user.GetStringAsync("/project/performed-tests?resultStatusIds=3");
+        Assert.Contains("Wrong password</span>", failed);
+        Assert.DoesNotContain("Valid password</span>", failed);
+    }
+
+    [Fact]
+    public async Task ARunsEditDialogShowsAndSavesItsPromotedAttribute()
+    {
+        string id = await server.CreateExampleProjectAsync("RunAttributes");
+        using HttpClient user = server.CreateClient();
+        await server.SignInProjectAdminAsync(user, id);
+        // Attributes switched on, a style with a promoted text field, made the test runs' default style.
+        await user.PostAsJsonAsync("/project/attribute-default-styles/save", new { AttributesEnabled = true });
+        int styleId = (await (await user.PostAsJsonAsync("/project/attribute-styles/save-style", new { Id = 0, Name = "Run facts" }))
+            .Content.ReadFromJsonAsync<JsonElement>()).GetProperty("detail").GetProperty("Id").GetInt32();
+        await user.PostAsJsonAsync("/project/attribute-styles/save-field", new { Id = 0, StyleId = styleId, Name = "Build", FieldType = "TextBoxSingleLine", IsPromoted = true });
+        await user.PostAsJsonAsync("/project/attribute-default-styles/save", new { AttributesEnabled = true, Items = new[] { new { StyleFor = "TestRuns", StyleId = styleId } } });
+
+        const string url = "/project/performed-tests/test-run/1/edit";
+        var info = (await user.GetFromJsonAsync<JsonElement>(url + "-info")).GetProperty("Model");
+        var attribute = info.GetProperty("DynamicAttributes")[0];
+        Assert.Equal("TextBoxSingleLine", attribute.GetProperty("TypeString").GetString());
+        var edited = await user.PostAsJsonAsync(url, new
+        {
+            Title = "Regression run 1", Environment = "Standard", State = 2, ExpectedEditFingerprint = info.GetProperty("ExpectedEditFingerprint").GetString(),
+            DynamicAttributes = new[] { new { Id = attribute.GetProperty("ID").GetInt32(), Value = "1.2.3" } },
+        });
+        Assert.Contains("\"IsSuccess\":true", await edited.Content.ReadAsStringAsync());
+        Assert.Equal("1.2.3", (await user.GetFromJsonAsync<JsonElement>(url + "-info")).GetProperty("Model").GetProperty("DynamicAttributes")[0].GetProperty("Value").GetString());
     }
 }
