@@ -122,6 +122,9 @@ public sealed class DesktopBackend : IDisposable
 
     public void Dispose()
     {
+        // The main form left open keeps pinging the backend on idle: no ping is due any more once the backend stops.
+        typeof(desktop::SybeNix.Main.ServerBackend.ServerBackendKeepAliveManager).GetField("_lastKeepAlive", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance)!
+            .SetValue(Host.ServerBackendKeepAliveManager, DateTime.MaxValue);
         Host.CurrentProject?.Close(null, true);
         Host.ExitInstance();
         foreach (var key in new[] { "alternativePackagingFolderPath", "alternativeCurrentUserStorageBaseFolderPath", "backendServerUrl", "backendServerApiKey", "alternativeProjectsFolderPath" })
@@ -138,7 +141,7 @@ public sealed class DesktopHostCollection;
 /// The desktop client against the web server's /Client/WindowsClientService: signing in, the main form, the trial.
 /// </summary>
 [Collection("Desktop host")]
-public sealed class DesktopBackendTests(DesktopBackend backend) : IClassFixture<DesktopBackend>
+public sealed partial class DesktopBackendTests(DesktopBackend backend) : IClassFixture<DesktopBackend>
 {
     [Fact]
     public void LogInFormRefusesAWrongPasswordAndAcceptsTheRightOne()
