@@ -531,14 +531,23 @@ namespace DevExpress.XtraEditors
 			p.ApplyMask(Box);
 			ShowPrompt();
 		}
-		/// <summary>The null value prompt as the box's tool tip hint; WinForms has no cue text under Mono.</summary>
-		void ShowPrompt() { if (!string.IsNullOrEmpty(Properties.NullValuePrompt) && string.IsNullOrEmpty(ToolTip)) ToolTip = Properties.NullValuePrompt; }
+		/// <summary>The null value prompt, drawn in the empty box and as its tool tip hint; WinForms has no cue text under Mono.</summary>
+		void ShowPrompt() { if (Box.Prompt != Properties.NullValuePrompt) { Box.Prompt = Properties.NullValuePrompt; Box.Invalidate(); } if (!string.IsNullOrEmpty(Properties.NullValuePrompt) && string.IsNullOrEmpty(ToolTip)) ToolTip = Properties.NullValuePrompt; }
 		public override Size GetPreferredSize(Size proposedSize) => new Size(Width, Box.PreferredHeight);
 		protected override void OnEnabledChanged(EventArgs e) { base.OnEnabledChanged(e); Box.Enabled = Enabled; }
 	}
 
-	/// <summary>The text box inside a text editor.</summary>
-	public class TextBoxMaskBox : TextBox { }
+	/// <summary>The text box inside a text editor; while empty it shows its prompt in grey.</summary>
+	public class TextBoxMaskBox : TextBox
+	{
+		internal string Prompt;
+		protected override void WndProc(ref Message m)
+		{
+			base.WndProc(ref m);
+			if (m.Msg == 0xF && TextLength == 0 && !string.IsNullOrEmpty(Prompt))
+				using (Graphics g = CreateGraphics()) TextRenderer.DrawText(g, Prompt, Font, ClientRectangle, SystemColors.GrayText, TextFormatFlags.Left | TextFormatFlags.WordBreak);
+		}
+	}
 
 	/// <summary>A text editor with buttons beside it.</summary>
 	public class ButtonEdit : TextEdit

@@ -20,7 +20,8 @@ namespace DevExpress.Utils.Layout
 
 		internal SizeType SizeType => !visible ? SizeType.Absolute : style switch
 		{
-			TablePanelEntityStyle.Absolute => SizeType.Absolute,
+			// An auto-sized panel fits its absolute rows to their controls.
+			TablePanelEntityStyle.Absolute => this is TablePanelRow && Owner?.AutoSize == true ? SizeType.AutoSize : SizeType.Absolute,
 			TablePanelEntityStyle.Relative => SizeType.Percent,
 			_ => SizeType.AutoSize,
 		};
@@ -110,6 +111,7 @@ namespace DevExpress.Utils.Layout
 		public void SetCell(Control control, int row, int column) { SetRow(control, row); SetColumn(control, column); }
 		public bool AutoTabOrder { get; set; }
 		public int AutoSizeDefaultTableElementLength { get; set; }
+		protected override void OnAutoSizeChanged(EventArgs e) { base.OnAutoSizeChanged(e); SyncStyles(); }
 		public void BeginUpdate() => SuspendLayout();
 		public void EndUpdate() => ResumeLayout(true);
 	}
