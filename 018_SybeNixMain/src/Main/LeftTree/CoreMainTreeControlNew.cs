@@ -642,7 +642,9 @@ public class CoreMainTreeControlNew : ExtendedTreeListControl
             }
         }
         // After the ancestor walk, the object itself is searched for among the children of the
-        // deepest node, by runtime type and HierarchyItemID.
+        // deepest node, by runtime type and HierarchyItemID. An object without ancestors is
+        // looked for among the root's children, which are loaded first as well.
+        CheckRefreshDynamicChildren(parentNode);
         foreach (TreeListNode node in parentNode.Nodes)
         {
             TreeItemHolderBase tag = (TreeItemHolderBase)node.Tag;
