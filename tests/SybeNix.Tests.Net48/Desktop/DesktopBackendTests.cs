@@ -189,6 +189,12 @@ public sealed class DesktopBackendTests(DesktopBackend backend) : IClassFixture<
             form.Show();
             IEnumerable<int> shown() => form.MainTree.TreeView.GetTestUnitsRootNode()?.Nodes.Cast<DevExpress.XtraTreeList.Nodes.TreeListNode>()
                 .Select(node => node.Tag).OfType<TestUnitTreeItemHolder>().Select(holder => holder.Item.ID).OrderBy(id => id).ToArray() ?? new int[0];
+            // Selecting a test unit by its object (as after creating test cases from requirements) loads the
+            // collapsed test units node's units on the way.
+            for (var until = DateTime.Now.AddSeconds(30); DateTime.Now < until && form.MainTree.TreeView.GetTestUnitsRootNode() == null;)
+                Application.DoEvents();
+            var first = backend.Host.CurrentProject.TestUnitManager.GetRootTestUnits().First();
+            Assert.Equal(first.ID, ((TestUnitTreeItemHolder)form.MainTree.TreeView.SelectOneObjectIntelligent(first).FirstNode.Tag).Item.ID);
             // The user expands the tree's test units node, which loads its units.
             for (var until = DateTime.Now.AddSeconds(30); DateTime.Now < until && !shown().Any();)
             {
