@@ -21,8 +21,9 @@ namespace DevExpress.Utils.Layout
 
 		internal SizeType SizeType => !visible ? SizeType.Absolute : style switch
 		{
-			// The callers size the rows and columns that fit their controls as Absolute 1: one pixel holds no control.
-			TablePanelEntityStyle.Absolute => size <= 1 ? SizeType.AutoSize : SizeType.Absolute,
+			// The callers size the rows and columns that fit their controls as Absolute 1 (one pixel holds no control), and an
+			// auto-sized panel fits its absolute rows to their controls.
+			TablePanelEntityStyle.Absolute => size <= 1 || this is TablePanelRow && Owner?.AutoSize == true ? SizeType.AutoSize : SizeType.Absolute,
 			TablePanelEntityStyle.Relative => SizeType.Percent,
 			_ => SizeType.AutoSize,
 		};
@@ -112,6 +113,7 @@ namespace DevExpress.Utils.Layout
 		public void SetCell(Control control, int row, int column) { SetRow(control, row); SetColumn(control, column); }
 		public bool AutoTabOrder { get; set; }
 		public int AutoSizeDefaultTableElementLength { get; set; }
+		protected override void OnAutoSizeChanged(EventArgs e) { base.OnAutoSizeChanged(e); SyncStyles(); }
 		public void BeginUpdate() => SuspendLayout();
 		public void EndUpdate() => ResumeLayout(true);
 	}
