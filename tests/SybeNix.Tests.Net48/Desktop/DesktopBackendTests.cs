@@ -122,9 +122,6 @@ public sealed class DesktopBackend : IDisposable
 
     public void Dispose()
     {
-        // The main form left open keeps pinging the backend on idle: no ping is due any more once the backend stops.
-        typeof(desktop::SybeNix.Main.ServerBackend.ServerBackendKeepAliveManager).GetField("_lastKeepAlive", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance)!
-            .SetValue(Host.ServerBackendKeepAliveManager, DateTime.MaxValue);
         Host.CurrentProject?.Close(null, true);
         Host.ExitInstance();
         foreach (var key in new[] { "alternativePackagingFolderPath", "alternativeCurrentUserStorageBaseFolderPath", "backendServerUrl", "backendServerApiKey", "alternativeProjectsFolderPath" })
