@@ -136,6 +136,10 @@ public sealed class WorkPagesTests(WebServerFixture server)
         string found = await user.GetStringAsync("/project/Search/load-general-list?query=Valid");
         Assert.Contains("\"Name\":\"Valid password\"", found);
         Assert.Contains("\"Url\":\"/project/test-library/case/1\"", found);
+        // "Matches in test runs" lists the example run with its planned case, whose link opens it.
+        string inRuns = await user.GetStringAsync("/project/Search/loadlist?query=Valid&searchIn=TestRuns");
+        Assert.Contains("\"Name\":\"Regression run 1\",\"TestCases\":[{\"ElementId\":1,", inRuns);
+        Assert.Contains("Valid password", await user.GetStringAsync("/project/TestCase/details/1"));
     }
 
     [Fact]

@@ -144,7 +144,8 @@ $")";
             bool useRequirementFolders = currentProject.Settings.ReqFoldersEnabled;
             // The runnable filters are computed once and inserted into every planned-case,
             // variant, result-item and suite query.
-            RunnableTreeVisibility runnableTreeVisibility = GetRunnableTreeVisibility(user);
+            // The test runs scope searches the runs' content, whatever the user's tree shows.
+            RunnableTreeVisibility runnableTreeVisibility = searchForAllInfo.SearchIn == SearchForAllInWhat.TestRuns ? new(false, true) : GetRunnableTreeVisibility(user);
             string runnableCaseVisibilitySql = GetRunnableTreeVisibilitySql(runnableTreeVisibility, "[RunnableTestCases]");
             string runnableSuitVisibilitySql = GetRunnableTreeVisibilitySql(runnableTreeVisibility, "[RunnableTestSuits]");
 
@@ -572,7 +573,7 @@ $"\t\t                            ", "TestRuns"));
             bool useTestVariants = context.UseTestVariants;
             string runnableCaseVisibilitySql = context.RunnableCaseVisibilitySql;
             string runnableSuitVisibilitySql = context.RunnableSuitVisibilitySql;
-            if (searchForAllInfo.SearchIn == SearchForAllInWhat.Globally)
+            if (searchForAllInfo.SearchIn is SearchForAllInWhat.Globally or SearchForAllInWhat.TestRuns)
             {
                 sqls.Add(new(
 $"\r\n" +
@@ -591,7 +592,7 @@ $"\t\t\t\t\t\t\t\t\t\t{runnableCaseVisibilitySql})\r\n" +
 $"\t\t                            ", "RunnableTestCaseResultItems"));
             }
 
-            if (searchForAllInfo.SearchIn == SearchForAllInWhat.Globally)
+            if (searchForAllInfo.SearchIn is SearchForAllInWhat.Globally or SearchForAllInWhat.TestRuns)
             {
                 sqls.Add(new(
 $"\r\n" +
@@ -626,7 +627,7 @@ $"\t\t                            )\r\n" +
 $"\t\t\t\t\t\t\t\t\t\t{runnableCaseVisibilitySql})\r\n" +
 $"\t\t                            ", "RunnableTestCases"));
             }
-            if (searchForAllInfo.SearchIn == SearchForAllInWhat.Globally)
+            if (searchForAllInfo.SearchIn is SearchForAllInWhat.Globally or SearchForAllInWhat.TestRuns)
             {
                 sqls.Add(new(
 $"\r\n" +
@@ -651,7 +652,7 @@ $"\t\t\t\t\t\t\t\t\t\t{runnableCaseVisibilitySql})\r\n" +
 $"\t\t                            ", "RunnableTestCaseVariants"));
             }
 
-            if (searchForAllInfo.SearchIn == SearchForAllInWhat.Globally)
+            if (searchForAllInfo.SearchIn is SearchForAllInWhat.Globally or SearchForAllInWhat.TestRuns)
             {
                 sqls.Add(new(
 $"\r\n" +
@@ -1176,6 +1177,10 @@ $"\t\t                            ))", "ReqFolders"));
             else if (searchForAllInfo.SearchIn == SearchForAllInWhat.CurrentTreeNodeAndChildNodes)
             {
                 AddCurrentTreeSearchSqls(context);
+            }
+            else if (searchForAllInfo.SearchIn == SearchForAllInWhat.TestRuns)
+            {
+                AddGlobalRunnableSearchSqls(context);
             }
 
             if (context.UseRequirements && searchForAllInfo.SearchIn is SearchForAllInWhat.Globally or SearchForAllInWhat.Requirements)
