@@ -1082,7 +1082,7 @@ namespace SybeNix.WebMvcApplication.Areas.Project.Controllers
                             {
                                 area = "Project",
                                 id = testCaseVariant.TestCase.ID,
-                                variantIndex = testCaseVariant.ID
+                                variantId = testCaseVariant.ID
                             }
                         )
                         : Url.Action(
