@@ -239,7 +239,8 @@ namespace DevExpress.XtraEditors
 		{
 			Size text = TextRenderer.MeasureText(Text ?? "", Font);
 			Image image = ButtonImage;
-			return new Size(text.Width + (image?.Width + 4 ?? 0) + 16, Math.Max(text.Height, image?.Height ?? 0) + 10);
+			// At least the minimum size, as WinForms' own controls answer, so that an auto-size table column fits it.
+			return new Size(Math.Max(MinimumSize.Width, text.Width + (image?.Width + 4 ?? 0) + 16), Math.Max(MinimumSize.Height, Math.Max(text.Height, image?.Height ?? 0) + 10));
 		}
 	}
 
@@ -267,7 +268,8 @@ namespace DevExpress.XtraEditors
 		protected override Rectangle ContentBounds => ShowsArrow ? new Rectangle(0, 0, Width - ArrowWidth, Height) : ClientRectangle;
 		protected override void OnButtonClick(Point location)
 		{
-			if (ShowsArrow && (ActAsDropDown || location.X >= Width - ArrowWidth)) { ArrowButtonClick?.Invoke(this, EventArgs.Empty); ShowDropDown(); }
+			// With the arrow hidden, the whole button opens the drop-down.
+			if (ShowsArrow && (ActAsDropDown || location.X >= Width - ArrowWidth) || DropDownArrowStyle == DropDownArrowStyle.Hide && DropDownControl != null) { ArrowButtonClick?.Invoke(this, EventArgs.Empty); ShowDropDown(); }
 			else base.OnButtonClick(location);
 		}
 		public void ShowDropDown() => DropDownControl?.Show(this, new Point(0, Height));
@@ -473,7 +475,8 @@ namespace DevExpress.XtraEditors
 		{
 			Box = new TextBoxMaskBox { Dock = DockStyle.Fill, BorderStyle = System.Windows.Forms.BorderStyle.Fixed3D };
 			Controls.Add(Box);
-			Box.TextChanged += (_, _) => { TakeValue(Box.Text); OnTextChanged(EventArgs.Empty); };
+			// The text shown for a set value is no value the user typed: the value keeps its type.
+			Box.TextChanged += (_, _) => { if (!showing) TakeValue(Box.Text); OnTextChanged(EventArgs.Empty); };
 			Box.KeyDown += (_, e) => OnKeyDown(e);
 			Box.KeyUp += (_, e) => OnKeyUp(e);
 			Box.KeyPress += (_, e) => OnKeyPress(e);
@@ -491,7 +494,8 @@ namespace DevExpress.XtraEditors
 		protected override RepositoryItem CreateRepositoryItem() => new RepositoryItemTextEdit();
 		public TextBoxMaskBox MaskBox => Box;
 		public override object EditValue { get => base.EditValue; set => base.EditValue = value; }
-		protected override void ShowValue(object value) { string text = value?.ToString() ?? ""; if (Box.Text != text) Box.Text = text; }
+		bool showing;
+		protected override void ShowValue(object value) { string text = value?.ToString() ?? ""; if (Box.Text == text) return; showing = true; try { Box.Text = text; } finally { showing = false; } }
 		public override string Text { get => Box.Text; set => EditValue = value; }
 		public int SelectionStart { get => Box.SelectionStart; set => Box.SelectionStart = value; }
 		public int SelectionLength { get => Box.SelectionLength; set => Box.SelectionLength = value; }
@@ -531,14 +535,23 @@ namespace DevExpress.XtraEditors
 			p.ApplyMask(Box);
 			ShowPrompt();
 		}
-		/// <summary>The null value prompt as the box's tool tip hint; WinForms has no cue text under Mono.</summary>
-		void ShowPrompt() { if (!string.IsNullOrEmpty(Properties.NullValuePrompt) && string.IsNullOrEmpty(ToolTip)) ToolTip = Properties.NullValuePrompt; }
+		/// <summary>The null value prompt, drawn in the empty box and as its tool tip hint; WinForms has no cue text under Mono.</summary>
+		void ShowPrompt() { if (Box.Prompt != Properties.NullValuePrompt) { Box.Prompt = Properties.NullValuePrompt; Box.Invalidate(); } if (!string.IsNullOrEmpty(Properties.NullValuePrompt) && string.IsNullOrEmpty(ToolTip)) ToolTip = Properties.NullValuePrompt; }
 		public override Size GetPreferredSize(Size proposedSize) => new Size(Width, Box.PreferredHeight);
 		protected override void OnEnabledChanged(EventArgs e) { base.OnEnabledChanged(e); Box.Enabled = Enabled; }
 	}
 
-	/// <summary>The text box inside a text editor.</summary>
-	public class TextBoxMaskBox : TextBox { }
+	/// <summary>The text box inside a text editor; while empty it shows its prompt in grey.</summary>
+	public class TextBoxMaskBox : TextBox
+	{
+		internal string Prompt;
+		protected override void WndProc(ref Message m)
+		{
+			base.WndProc(ref m);
+			if (m.Msg == 0xF && TextLength == 0 && !string.IsNullOrEmpty(Prompt))
+				using (Graphics g = CreateGraphics()) TextRenderer.DrawText(g, Prompt, Font, ClientRectangle, SystemColors.GrayText, TextFormatFlags.Left | TextFormatFlags.WordBreak);
+		}
+	}
 
 	/// <summary>A text editor with buttons beside it.</summary>
 	public class ButtonEdit : TextEdit
@@ -631,7 +644,7 @@ namespace DevExpress.XtraEditors
 			Controls.Add(Combo);
 			Combo.BringToFront();
 			Combo.SelectedIndexChanged += (_, _) => { TakeValue(Combo.SelectedItem is ComboBoxItem item ? item.Value : Combo.SelectedItem); SelectedIndexChanged?.Invoke(this, EventArgs.Empty); SelectedValueChanged?.Invoke(this, EventArgs.Empty); };
-			Combo.TextChanged += (_, _) => { if (Combo.DropDownStyle == ComboBoxStyle.DropDown && Combo.SelectedIndex < 0) TakeValue(Combo.Text); };
+			Combo.TextChanged += (_, _) => { if (Combo.DropDownStyle == ComboBoxStyle.DropDown && Combo.SelectedIndex < 0) TakeValue(Combo.Text); OnTextChanged(EventArgs.Empty); };
 			Combo.DropDown += (_, _) => { QueryPopUp?.Invoke(this, new CancelEventArgs()); Popup?.Invoke(this, EventArgs.Empty); };
 			Combo.DropDownClosed += (_, _) => { Closed?.Invoke(this, new ClosedEventArgs()); CloseUp?.Invoke(this, new CloseUpEventArgs(EditValue)); };
 			Combo.KeyDown += (_, e) => OnKeyDown(e);
@@ -647,20 +660,20 @@ namespace DevExpress.XtraEditors
 		public event EventHandler Popup;
 		public event ClosedEventHandler Closed;
 		public event CloseUpEventHandler CloseUp;
-		public int SelectedIndex { get => Combo.SelectedIndex; set => Combo.SelectedIndex = value; }
+		public int SelectedIndex { get => Combo.SelectedIndex; set { if (ItemsPending) SelectedItem = value >= 0 ? Properties.Items[value] : null; else Combo.SelectedIndex = value; } }
 		public object SelectedItem
 		{
-			get => Combo.SelectedItem;
+			get => Combo.SelectedItem?.GetType() == typeof(ComboBoxItem) ? ((ComboBoxItem)Combo.SelectedItem).Value : Combo.SelectedItem;
 			set
 			{
 				// Between the items' BeginUpdate and EndUpdate the list still shows the old items: the choice is kept as
 				// the value and shown once the list follows.
 				if (ItemsPending) EditValue = value is ComboBoxItem item ? item.Value : value;
-				else Combo.SelectedIndex = value == null ? -1 : Properties.Items.IndexOf(value);
+				else Combo.SelectedIndex = value == null ? -1 : Properties.Items.IndexOf(Properties.Items.Contains(value) ? value : Properties.Items.GetItem(value));
 			}
 		}
 		bool ItemsPending => Combo.Items.Count != Properties.Items.Count;
-		public override string Text { get => Combo.Text; set => EditValue = value; }
+		public override string Text { get => Combo.Text ?? ""; set => EditValue = value; }
 		public void ShowPopup() { Combo.DroppedDown = true; }
 		public ViewInfo.ComboBoxViewInfo GetViewInfo() => new ViewInfo.ComboBoxViewInfo(Properties.Appearance);
 		void SyncItems()
@@ -668,7 +681,7 @@ namespace DevExpress.XtraEditors
 			object value = EditValue;
 			Combo.BeginUpdate();
 			Combo.Items.Clear();
-			foreach (object item in Properties.Items) Combo.Items.Add(item);
+			for (int i = 0; i < Properties.Items.Count; i++) Combo.Items.Add(Properties.Items[i]);
 			Combo.EndUpdate();
 			ShowValue(value);
 		}
@@ -722,9 +735,21 @@ namespace DevExpress.XtraEditors
 		public void RefreshEditValue()
 		{
 			string separator = Properties.SeparatorChar + " ";
-			EditValue = string.Join(separator, Properties.Items.Cast<CheckedListBoxItem>().Where(i => i.CheckState == CheckState.Checked).Select(i => i.Value?.ToString()));
+			var checkedValues = Properties.Items.Cast<CheckedListBoxItem>().Where(i => i.CheckState == CheckState.Checked).Select(i => i.Value);
+			EditValue = Properties.FlagsType != null
+				? Enum.ToObject(Properties.FlagsType, checkedValues.Aggregate(0L, (bits, value) => bits | Convert.ToInt64(value)))
+				: string.Join(separator, checkedValues.Select(value => value?.ToString()));
 		}
-		public void SetEditValue(object value) { EditValue = value; }
+		public void SetEditValue(object value)
+		{
+			if (Properties.FlagsType != null && value != null)
+				foreach (CheckedListBoxItem item in Properties.Items)
+				{
+					long bits = Convert.ToInt64(item.Value), set = Convert.ToInt64(value);
+					item.CheckState = bits != 0 && (set & bits) == bits || bits == 0 && set == 0 ? CheckState.Checked : CheckState.Unchecked;
+				}
+			EditValue = value;
+		}
 		public void CheckAll() { foreach (CheckedListBoxItem item in Properties.Items) item.CheckState = CheckState.Checked; RefreshEditValue(); }
 	}
 
@@ -845,7 +870,7 @@ namespace DevExpress.XtraEditors
 			if (box is CheckBox check) check.CheckState = CheckState;
 			else if (box is RadioButton radio) radio.Checked = Checked;
 		}
-		public override string Text { get => Properties.Caption; set { Properties.Caption = value; box.Text = value; } }
+		public override string Text { get => Properties.Caption ?? ""; set { Properties.Caption = value; box.Text = value; } }
 		protected override void OnPropertiesChanged()
 		{
 			base.OnPropertiesChanged();
@@ -1039,6 +1064,10 @@ namespace DevExpress.XtraEditors
 	{
 		readonly CheckedListBox owner;
 		public CheckedListBoxItemCollection(CheckedListBox owner) : base(owner) { this.owner = owner; }
+		// Values are held as CheckedListBoxItem, which callers read back from Items and CheckedItems.
+		public new int Add(object item) => Add(item, (item as CheckedListBoxItem)?.CheckState ?? CheckState.Unchecked);
+		public new int Add(object item, bool isChecked) => Add(item, isChecked ? CheckState.Checked : CheckState.Unchecked);
+		public new int Add(object item, CheckState check) => base.Add(item as CheckedListBoxItem ?? new CheckedListBoxItem(item), check);
 		public void BeginUpdate() => owner.BeginUpdate();
 		public void EndUpdate() => owner.EndUpdate();
 	}
@@ -1281,7 +1310,8 @@ namespace DevExpress.XtraEditors.Controls
 		public bool IsSynchronized => false;
 		public object SyncRoot => items;
 		public void CopyTo(Array array, int index) => ((ICollection)items).CopyTo(array, index);
-		public IEnumerator GetEnumerator() => items.GetEnumerator();
+		// A plain ComboBoxItem is enumerated as its value, as the callers that add them read them back.
+		public IEnumerator GetEnumerator() => items.Select(item => item?.GetType() == typeof(ComboBoxItem) ? ((ComboBoxItem)item).Value : item).GetEnumerator();
 	}
 }
 

@@ -8,19 +8,22 @@ namespace DevExpress.Utils.Layout
 {
 	public enum TablePanelEntityStyle { AutoSize, Relative, Absolute, Auto = AutoSize }
 
+	// Setting a row's or column's style, size or visibility to the value it has changes nothing and lays nothing out.
 	public abstract class TablePanelEntity
 	{
 		internal TablePanel Owner;
 		TablePanelEntityStyle style; float size; bool visible = true;
 		protected TablePanelEntity(TablePanelEntityStyle style, float size) { this.style = style; this.size = size; }
-		public TablePanelEntityStyle Style { get => style; set { style = value; Owner?.SyncStyles(); } }
-		public bool Visible { get => visible; set { visible = value; Owner?.SyncStyles(); } }
-		protected float Size { get => size; set { size = value; Owner?.SyncStyles(); } }
+		public TablePanelEntityStyle Style { get => style; set { if (style == value) return; style = value; Owner?.SyncStyles(); } }
+		public bool Visible { get => visible; set { if (visible == value) return; visible = value; Owner?.SyncStyles(); } }
+		protected float Size { get => size; set { if (size == value) return; size = value; Owner?.SyncStyles(); } }
 		internal float SizeValue => size;
 
 		internal SizeType SizeType => !visible ? SizeType.Absolute : style switch
 		{
-			TablePanelEntityStyle.Absolute => SizeType.Absolute,
+			// The callers size the rows and columns that fit their controls as Absolute 1 (one pixel holds no control), and an
+			// auto-sized panel fits its absolute rows to their controls.
+			TablePanelEntityStyle.Absolute => size <= 1 || this is TablePanelRow && Owner?.AutoSize == true ? SizeType.AutoSize : SizeType.Absolute,
 			TablePanelEntityStyle.Relative => SizeType.Percent,
 			_ => SizeType.AutoSize,
 		};
@@ -110,6 +113,7 @@ namespace DevExpress.Utils.Layout
 		public void SetCell(Control control, int row, int column) { SetRow(control, row); SetColumn(control, column); }
 		public bool AutoTabOrder { get; set; }
 		public int AutoSizeDefaultTableElementLength { get; set; }
+		protected override void OnAutoSizeChanged(EventArgs e) { base.OnAutoSizeChanged(e); SyncStyles(); }
 		public void BeginUpdate() => SuspendLayout();
 		public void EndUpdate() => ResumeLayout(true);
 	}

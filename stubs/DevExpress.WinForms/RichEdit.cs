@@ -63,17 +63,27 @@ namespace DevExpress.XtraRichEdit
 		{
 			Views = new RichEditViews(this);
 			Controls.Add(box);
-			// What the user types becomes the document's text (the box shows plain text).
+			// What is typed into the box is the document's text (the box holds plain text only).
 			box.TextChanged += (_, _) =>
 			{
-				if (!showing) { Document.Delete(Document.Range); Document.InsertText(Document.Range.Start, box.Text); }
+				var document = server.Document;
+				if (!showing && box.Text != document.GetText(document.Range)) { document.Delete(document.Range); document.InsertText(document.Range.Start, box.Text); }
 				OnTextChanged(EventArgs.Empty);
 			};
 			box.KeyDown += (_, e) => OnKeyDown(e);
 			box.MouseUp += (_, e) => OnMouseUp(e);
 			HandleCreated += (_, _) => ShowDocument();
 		}
-		public Document Document => server.Document;
+		bool showPosted;
+		/// <summary>The document; what the code changes in it is shown once the code's current work is done.</summary>
+		public Document Document
+		{
+			get
+			{
+				if (IsHandleCreated && !showPosted) { showPosted = true; BeginInvoke(new Action(() => { showPosted = false; if (!IsDisposed) ShowDocument(); })); }
+				return server.Document;
+			}
+		}
 		public RichEditViews Views { get; }
 		public RichEditView ActiveView => activeViewType switch { RichEditViewType.Simple => Views.SimpleView, RichEditViewType.Draft => Views.DraftView, _ => Views.PrintLayoutView };
 		public bool ReadOnly { get => box.ReadOnly; set => box.ReadOnly = value; }
@@ -89,8 +99,10 @@ namespace DevExpress.XtraRichEdit
 		/// <summary>Shows the document text and the page colour the active view's background painter gives.</summary>
 		void ShowDocument()
 		{
+			string text = server.Document.GetText(server.Document.Range);
 			showing = true;
-			try { box.Text = Document.GetText(Document.Range); } finally { showing = false; }
+			try { if (box.Text != text) box.Text = text; }
+			finally { showing = false; }
 			RichEditViewBackgroundPainterFactory factory = CreateViewBackgroundPainterFactory();
 			ActiveView.Accept(factory);
 			if (factory.Painter != null) box.BackColor = factory.Painter.PageBackColor;

@@ -122,6 +122,9 @@ public sealed class DesktopBackend : IDisposable
 
     public void Dispose()
     {
+        // The main form left open keeps pinging the backend on idle: no ping is due any more once the backend stops.
+        typeof(desktop::SybeNix.Main.ServerBackend.ServerBackendKeepAliveManager).GetField("_lastKeepAlive", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance)!
+            .SetValue(Host.ServerBackendKeepAliveManager, DateTime.MaxValue);
         Host.CurrentProject?.Close(null, true);
         Host.ExitInstance();
         foreach (var key in new[] { "alternativePackagingFolderPath", "alternativeCurrentUserStorageBaseFolderPath", "backendServerUrl", "backendServerApiKey", "alternativeProjectsFolderPath" })
@@ -138,7 +141,7 @@ public sealed class DesktopHostCollection;
 /// The desktop client against the web server's /Client/WindowsClientService: signing in, the main form, the trial.
 /// </summary>
 [Collection("Desktop host")]
-public sealed class DesktopBackendTests(DesktopBackend backend) : IClassFixture<DesktopBackend>
+public sealed partial class DesktopBackendTests(DesktopBackend backend) : IClassFixture<DesktopBackend>
 {
     [Fact]
     public void LogInFormRefusesAWrongPasswordAndAcceptsTheRightOne()
@@ -189,6 +192,12 @@ public sealed class DesktopBackendTests(DesktopBackend backend) : IClassFixture<
             form.Show();
             IEnumerable<int> shown() => form.MainTree.TreeView.GetTestUnitsRootNode()?.Nodes.Cast<DevExpress.XtraTreeList.Nodes.TreeListNode>()
                 .Select(node => node.Tag).OfType<TestUnitTreeItemHolder>().Select(holder => holder.Item.ID).OrderBy(id => id).ToArray() ?? new int[0];
+            // Selecting a test unit by its object (as after creating test cases from requirements) loads the
+            // collapsed test units node's units on the way.
+            for (var until = DateTime.Now.AddSeconds(30); DateTime.Now < until && form.MainTree.TreeView.GetTestUnitsRootNode() == null;)
+                Application.DoEvents();
+            var first = backend.Host.CurrentProject.TestUnitManager.GetRootTestUnits().First();
+            Assert.Equal(first.ID, ((TestUnitTreeItemHolder)form.MainTree.TreeView.SelectOneObjectIntelligent(first).FirstNode.Tag).Item.ID);
             // The user expands the tree's test units node, which loads its units.
             for (var until = DateTime.Now.AddSeconds(30); DateTime.Now < until && !shown().Any();)
             {

@@ -6,6 +6,7 @@ using Microsoft.Extensions.Logging;
 using NToastNotify;
 using Ralvenor.VoyagerLibrary.Core.Logging;
 using RuntimeWebMain.Services;
+using SybeNix.RuntimeClientServerShared.CommunicationModels.Attachments;
 using SybeNix.RuntimeClientServerShared.CommunicationModels.Base;
 using SybeNix.RuntimeClientServerShared.CommunicationModels.Client;
 using SybeNix.RuntimeClientServerShared.CommunicationModels.Dashboard;
@@ -15,6 +16,7 @@ using SybeNix.RuntimeClientServerShared.CommunicationModels.MainDashboardCalcula
 using SybeNix.RuntimeClientServerShared.CommunicationModels.MainHtmlRendering;
 using SybeNix.RuntimeClientServerShared.CommunicationModels.MainTreeStateCalculation;
 using SybeNix.RuntimeClientServerShared.CommunicationModels.Ping;
+using SybeNix.RuntimeClientServerShared.CommunicationModels.TestRunTestResultAttachmentsExport;
 using SybeNix.RuntimeClientServerShared.CommunicationModels.Project;
 using SybeNix.RuntimeClientServerShared.Helpers;
 using SybeNix.WebMvcApplication.Areas.Admin.Code.BusinessLogic.DatabaseStorage;
@@ -28,6 +30,7 @@ using SybeNix.WebMvcApplication.Areas.Client.Code.BusinessLogic.MainTreeStateCal
 using SybeNix.WebMvcApplication.Areas.Client.Code.BusinessLogic.Projects;
 using SybeNix.WebMvcApplication.Areas.Client.Code.BusinessLogic.Projects.Full;
 using SybeNix.WebMvcApplication.Areas.Client.Code.Services;
+using SybeNix.WebMvcApplication.Areas.Project.Code.BusinessLogic.TestRuns;
 using SybeNix.WebMvcApplication.Areas.Project.Code.BusinessLogic.UserManagement;
 using SybeNix.WebMvcApplication.Code.Http;
 using SybeNix.WebMvcApplication.Code.Http.AnonymousId;
@@ -172,6 +175,25 @@ public partial class WindowsClientServiceController
         });
 
     /// <summary>
+    /// A file the desktop client imports as a new attachment of an item of its project (the item by its ID and table
+    /// name): its content stored in the project's attachments, or, linked dynamically, the file's path; by its user.
+    /// </summary>
+    [HttpPost]
+    public SybeNix.RuntimeClientServerShared.CommunicationModels.Attachments.UploadFullAttachmentResultModel UploadFullAttachment(
+        SybeNix.RuntimeClientServerShared.CommunicationModels.Attachments.UploadFullAttachmentInfoModel information) =>
+        call(information, () =>
+        {
+            using FullLoadedProjectInfo loaded = FullProjectLoader.GetInfoByUnique(information.ProjectUnique, Am);
+            var project = loaded.Project;
+            var owner = (SybeNix.Runtime.Code.BusinessLogic.Attachments.IAttachmentAware)project.LoadDynamicDBObject(information.OwnerID, information.OwnerType, true);
+            var user = project.UserManager.GetUserByID(information.ProjectUserID);
+            var attachment = information.LinkDynamically
+                ? project.AttachmentManager.ImportFile(new FileInfo(information.DynamicallyLinkedFilePath!), true, owner, user)
+                : project.AttachmentManager.ImportFile(information.Content, information.FileName, owner, user);
+            return new SybeNix.RuntimeClientServerShared.CommunicationModels.Attachments.UploadFullAttachmentResultModel { IsSuccess = true, SessionID = information.SessionID, ID = attachment.ID };
+        });
+
+    /// <summary>
     /// The file of an attachment, by project and attachment unique ID; the API key comes as the
     /// "api-key" header.
     /// </summary>
@@ -193,6 +215,31 @@ public partial class WindowsClientServiceController
             return NotFound(x.Message);
         }
     }
+
+    /// <summary>
+    /// The result attachments of a test run as the client's export lays them out (root folder, a folder per test unit
+    /// chain where asked); the client then downloads each file.
+    /// </summary>
+    [HttpPost]
+    public TestRunTestResultAttachmentsExportResultModel ExportTestRunTestResultAttachments(TestRunTestResultAttachmentsExportInfoModel information) =>
+        call(information, () =>
+        {
+            using FullLoadedProjectInfo loaded = FullProjectLoader.GetInfoByUnique(information.ProjectUnique, Am);
+            var testRun = loaded.Project.TestRunManager.GetTestRunByID(information.TestRunID);
+            return new TestRunTestResultAttachmentsExportResultModel
+            {
+                IsSuccess = true,
+                SessionID = information.SessionID,
+                RootFolderName = TestRunAttachmentExportHelper.GetRootFolderName(testRun),
+                Attachments = TestRunAttachmentExportHelper.CollectResultAttachments(testRun, information.CreateChildFoldersForTestUnits)
+                    .Select(item => new TestRunTestResultAttachmentsExportOneAttachmentResultModel
+                    {
+                        AttachmentUniqueID = item.Attachment.UniqueID,
+                        RelativeFolderName = item.RelativeFolderName,
+                        FileName = item.FileName
+                    }).ToArray()
+            };
+        });
 
     private WindowsClientLogInProcessor logInProcessor => new(Am, Am.MemoryCaching);
 
