@@ -145,3 +145,18 @@ public static class LogTypeNames
         public static LogType HyperLink => LogType.Info;
     }
 }
+
+/// <summary>
+/// An enum value's own name: the first member declared with it. Where an enum also names a value by other versions'
+/// names (aliases), ToString()/Enum.GetName may return any of them; what is stored, compared, switched on or sent to a
+/// page uses this one. In the global namespace, so every caller finds it.
+/// </summary>
+public static class EnumDeclaredNames
+{
+    static readonly System.Collections.Concurrent.ConcurrentDictionary<System.Enum, string> Names = new();
+
+    public static string DeclaredName(this System.Enum value) => Names.GetOrAdd(value, key =>
+        // GetFields keeps the declaration order, so the first field of the value holds its own name.
+        System.Linq.Enumerable.FirstOrDefault(key.GetType().GetFields(System.Reflection.BindingFlags.Public | System.Reflection.BindingFlags.Static),
+            field => Equals(field.GetValue(null), key))?.Name ?? key.ToString());
+}

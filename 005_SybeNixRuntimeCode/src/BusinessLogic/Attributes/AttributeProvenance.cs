@@ -42,7 +42,7 @@ namespace SybeNix.Runtime.Code.BusinessLogic.Attributes
                 field?.Name,
                 style?.ID,
                 style?.Name,
-                field?.FieldType.ToString(),
+                field?.FieldType.DeclaredName(),
                 hasActual ? actual.ObjectType : null,
                 hasActual ? actual.ObjectID : null,
                 !hasActual ? "default" : isDirect ? "direct" : "inherited",

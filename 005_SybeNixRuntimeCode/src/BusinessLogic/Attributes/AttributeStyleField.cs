@@ -143,7 +143,7 @@ namespace SybeNix.Runtime.Code.BusinessLogic.Attributes
 			row["OrderPosition"] = DBHelper.WriteField(_orderPosition);
 			// Stored by enum name, not by number, so renaming an enum member makes older rows fall
 			// back to TextBoxMultiLine on load.
-			row["FieldType"] = DBHelper.WriteField(FieldType.ToString());
+			row["FieldType"] = DBHelper.WriteField(FieldType.DeclaredName());
 		}
 
 		public override void Delete()

@@ -209,7 +209,7 @@ public static partial class ProjectStandardImportService
 			// title also clash with each other.
 			if(!skip) names.Add(title.Trim());
 			if(title.Length is < 1 or > 500) blockers.Add("TitleInvalid");
-			if(portable.Content.TextFormat != target.Settings.TextEditorMode.ToString())
+			if(portable.Content.TextFormat != target.Settings.TextEditorMode.DeclaredName())
 				blockers.Add("TextFormatMismatch");
 			if(portable.Content.TestCase?.Variants.Length > 1 && !target.Settings.RawUseTestVariants)
 				blockers.Add("VariantsDisabled");

@@ -223,7 +223,7 @@ namespace SybeNix.Runtime.Code.BusinessLogic.Projects.LibraryBaselines
             context.Require(item);
             var project = context.Project; var row = Rows(project, "SELECT * FROM [" + item.TableName + "] WHERE [ID]=@ID", ("@ID", item.ID)).Single();
             var parent = Parent(item.TableName, row);
-            var content = new LibraryBaselineItemContent { TextFormat = project.Settings.TextEditorMode.ToString(), DescriptionRaw = Text(row, "DescriptionRaw") };
+            var content = new LibraryBaselineItemContent { TextFormat = project.Settings.TextEditorMode.DeclaredName(), DescriptionRaw = Text(row, "DescriptionRaw") };
             var assets = new List<LibraryBaselineAsset>(); var display = Text(row, "Description");
             CaptureDescriptions(context, item, content, assets);
             CaptureAttachments(context, item, content, assets);

@@ -595,7 +595,7 @@ public static class PortableArchiveService
                 Plain(variant.GetEffectiveTestCasePrerequisitesDescription(default)),
                 Plain(variant.GetEffectiveTestCaseTestStepsDescription(default)),
                 Plain(variant.GetEffectiveTestCaseExpectedResultsDescription(default)),
-                outcome is TestResultMode.Passed or TestResultMode.Failed or TestResultMode.Blocked ? outcome.ToString() : null,
+                outcome is TestResultMode.Passed or TestResultMode.Failed or TestResultMode.Blocked ? outcome.DeclaredName() : null,
                 Notes(result), ResultDate(result?.DateStarted), ResultDate(result?.DateFinished));
         }
 

@@ -553,13 +553,13 @@ namespace SybeNix.Runtime.Code.BusinessLogic.Projects.Settings
         public TestRunCumulationMode TestRunCumulationMode
         {
             get => getEnum(nameof(TestRunCumulationMode), TestRunCumulationMode.LatestFinished);
-            set => DynamicSettings[nameof(TestRunCumulationMode)] = value.ToString();
+            set => DynamicSettings[nameof(TestRunCumulationMode)] = value.DeclaredName();
         }
 
         public TextEditorMode TextEditorMode
         {
             get => getEnum(nameof(TextEditorMode), TextEditorMode.Rich);
-            set => DynamicSettings[nameof(TextEditorMode)] = value.ToString();
+            set => DynamicSettings[nameof(TextEditorMode)] = value.DeclaredName();
         }
 
         public int TrashRetentionDays
@@ -659,31 +659,31 @@ namespace SybeNix.Runtime.Code.BusinessLogic.Projects.Settings
         public DashboardUsage DefaultDashboardUsageForProject
         {
             get => getEnum(nameof(DefaultDashboardUsageForProject), DashboardUsage.Default);
-            set => DynamicSettings[nameof(DefaultDashboardUsageForProject)] = value.ToString();
+            set => DynamicSettings[nameof(DefaultDashboardUsageForProject)] = value.DeclaredName();
         }
 
         public DashboardUsage DefaultDashboardUsageForTestContainers
         {
             get => getEnum(nameof(DefaultDashboardUsageForTestContainers), DashboardUsage.Default);
-            set => DynamicSettings[nameof(DefaultDashboardUsageForTestContainers)] = value.ToString();
+            set => DynamicSettings[nameof(DefaultDashboardUsageForTestContainers)] = value.DeclaredName();
         }
 
         public DashboardUsage DefaultDashboardUsageForTestEnvironments
         {
             get => getEnum(nameof(DefaultDashboardUsageForTestEnvironments), DashboardUsage.Default);
-            set => DynamicSettings[nameof(DefaultDashboardUsageForTestEnvironments)] = value.ToString();
+            set => DynamicSettings[nameof(DefaultDashboardUsageForTestEnvironments)] = value.DeclaredName();
         }
 
         public DashboardUsage DefaultDashboardUsageForTestPlans
         {
             get => getEnum(nameof(DefaultDashboardUsageForTestPlans), DashboardUsage.Default);
-            set => DynamicSettings[nameof(DefaultDashboardUsageForTestPlans)] = value.ToString();
+            set => DynamicSettings[nameof(DefaultDashboardUsageForTestPlans)] = value.DeclaredName();
         }
 
         public DashboardUsage DefaultDashboardUsageForTestRuns
         {
             get => getEnum(nameof(DefaultDashboardUsageForTestRuns), DashboardUsage.Default);
-            set => DynamicSettings[nameof(DefaultDashboardUsageForTestRuns)] = value.ToString();
+            set => DynamicSettings[nameof(DefaultDashboardUsageForTestRuns)] = value.DeclaredName();
         }
 
         /// <summary>

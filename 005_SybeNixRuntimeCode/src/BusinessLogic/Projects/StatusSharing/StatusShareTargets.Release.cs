@@ -42,7 +42,7 @@ public static partial class StatusShareTargets
             : [];
         var findings = includeFindings
             ? expected.Where(finding => finding.Mode is TestResultMode.Failure or TestResultMode.Partially)
-                .Select(finding => new StatusShareItem(finding.Title, finding.Mode.ToString())).ToArray()
+                .Select(finding => new StatusShareItem(finding.Title, finding.Mode.DeclaredName())).ToArray()
             : [];
         return new(context.Title, counts.Expected, counts.Executed, counts.Failure,
             risk.Level.ToString(), issues, findings)

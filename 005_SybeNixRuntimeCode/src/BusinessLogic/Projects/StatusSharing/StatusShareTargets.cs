@@ -185,7 +185,7 @@ public static partial class StatusShareTargets
                 if (includeFindings && mode
                     is TestResultMode.Failure or TestResultMode.Partially)
                     findings.Add(new(RetestSnapshot.Str(variant, "TestCaseTitle"),
-                        mode.ToString()));
+                        mode.DeclaredName()));
             }
             if (includeIssues)
             {

@@ -207,8 +207,8 @@ namespace SybeNix.Runtime.Code.BusinessLogic.Quicks.Styles
 				row["OrderPosition"] = DBHelper.WriteField(_orderPosition);
 				row["IsForInput"] = DBHelper.WriteField(_isForInput);
 				// Enum values are saved by name, not by number, so they are read back by name.
-				row["FieldType"] = DBHelper.WriteField(_fieldType.ToString());
-				row["FieldMainType"] = DBHelper.WriteField(_fieldMainType.ToString());
+				row["FieldType"] = DBHelper.WriteField(_fieldType.DeclaredName());
+				row["FieldMainType"] = DBHelper.WriteField(_fieldMainType.DeclaredName());
 			}
 		}
 

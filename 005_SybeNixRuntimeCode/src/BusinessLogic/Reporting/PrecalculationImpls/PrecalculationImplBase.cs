@@ -166,7 +166,7 @@ namespace SybeNix.Runtime.Code.BusinessLogic.Reporting.PrecalculationImpls
 				HierarchyIDs = hierarchyIDs,
 				Name = "TestRunCumulationMode",
 				UserReadableName = "TestRunCumulationMode",
-				Value = Project.Settings.TestRunCumulationMode.ToString(),
+				Value = Project.Settings.TestRunCumulationMode.DeclaredName(),
 				ValueInteger = (int)Project.Settings.TestRunCumulationMode,
 				RefersToObjectID = Hierarchy.HierarchyItemID,
 				RefersToObjectType = Hierarchy.HierarchyItemTypeName

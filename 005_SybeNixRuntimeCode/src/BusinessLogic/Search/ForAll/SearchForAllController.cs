@@ -88,7 +88,7 @@ namespace SybeNix.Runtime.Code.BusinessLogic.Search.ForAll
         /// </summary>
         private static string CreateAttributeSearchSql(string objectTableExpression, string objectType, string searchFor)
         {
-            string passwordFieldType = AttributeStyleFieldType.TextBoxSingleLinePassword.ToString();
+            string passwordFieldType = AttributeStyleFieldType.TextBoxSingleLinePassword.DeclaredName();
             return $"OR {objectTableExpression}.[ID] IN\r\n" +
 $"(\r\n" +
 $"    SELECT [Attributes].[ObjectID]\r\n" +

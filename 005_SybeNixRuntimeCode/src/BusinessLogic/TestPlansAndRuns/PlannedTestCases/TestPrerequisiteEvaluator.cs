@@ -15,7 +15,7 @@ namespace SybeNix.Runtime.Code.BusinessLogic.TestPlansAndRuns.PlannedTestCases;
 public static class TestPrerequisiteEvaluator
 	{
 		internal static string Text(string key)=>Messages.GetString(key,CultureInfo.CurrentUICulture)??key;
-		public static string GetRuleDisplayName(TestCaseDependencyRule rule)=>Text(Enum.IsDefined(rule)?rule.ToString():"InvalidRule");
+		public static string GetRuleDisplayName(TestCaseDependencyRule rule)=>Text(Enum.IsDefined(rule)?rule.DeclaredName():"InvalidRule");
 		public static bool Satisfies(TestCaseDependencyRule rule,TestResultMode mode,bool hasActualResult=true){
 			// Hint is satisfied regardless of mode or whether a result exists; the other rules
 			// fail without an actual result.

@@ -34,7 +34,7 @@ namespace SybeNix.Runtime.Code.BusinessLogic.TestPlansAndRuns.TestResults
         private static IEnumerable<TestResultMode> GetBrowsableTestResultModes()
         {
             return
-                from TestResultMode mode in Enum.GetValues(typeof(TestResultMode))
+                from TestResultMode mode in Enum.GetValues(typeof(TestResultMode)).Cast<TestResultMode>().Distinct()
                 where IsTestResultModeBrowsable(mode)
                 select mode;
         }
@@ -96,7 +96,7 @@ namespace SybeNix.Runtime.Code.BusinessLogic.TestPlansAndRuns.TestResults
             // Reads the attribute from the enum field by name, so a value that has no named member
             // (for example a cast integer) makes GetField return null and this line throws.
             var attributes = (BrowsableAttribute[]) mode.GetType().GetField(
-                mode.ToString()).GetCustomAttributes(typeof(BrowsableAttribute), false);
+                mode.DeclaredName()).GetCustomAttributes(typeof(BrowsableAttribute), false);
 
             // Only the first Browsable attribute is consulted; missing means visible.
             return attributes.Length == 0 || attributes[0].Browsable;

@@ -1118,7 +1118,7 @@ namespace SybeNix.Runtime.Code.BusinessLogic.TestPlansAndRuns.TestRuns
             row["Name"] = DBHelper.WriteField(_name);
             row["DateStarted"] = DBHelper.WriteField(_dateStarted);
             row["DateFinished"] = DBHelper.WriteField(_dateFinished);
-            row["State"] = DBHelper.WriteField(_state.ToString());
+            row["State"] = DBHelper.WriteField(_state.DeclaredName());
             row["Description"] = DBHelper.WriteField(_description);
             row["DescriptionRaw"] = DBHelper.WriteField(_descriptionRaw);
             row["UserFinishedSamName"] = DBHelper.WriteField(_userFinishedSamName);

@@ -1463,7 +1463,7 @@ namespace SybeNix.Runtime.Code.BusinessLogic.TestPlansAndRuns.TestRuns
             "AND [State]=@State",
             Project.DataQuerier.CreateParameterCollection(
                 Project.DataQuerier.CreateParameter("@ID", parent.ID),
-                Project.DataQuerier.CreateParameter("@State", state.ToString())), new DataCacheInformation("TestRuns")))));
+                Project.DataQuerier.CreateParameter("@State", state.DeclaredName())), new DataCacheInformation("TestRuns")))));
         }
 
         /// <summary>
@@ -1562,7 +1562,7 @@ namespace SybeNix.Runtime.Code.BusinessLogic.TestPlansAndRuns.TestRuns
             "ORDER BY [ID] DESC",
             Project.DataQuerier.CreateParameterCollection(
                 Project.DataQuerier.CreateParameter("@ID", environment.ID),
-                Project.DataQuerier.CreateParameter("@State", state.ToString())), new DataCacheInformation("TestRuns"))));
+                Project.DataQuerier.CreateParameter("@State", state.DeclaredName())), new DataCacheInformation("TestRuns"))));
         }
 
         /// <summary>

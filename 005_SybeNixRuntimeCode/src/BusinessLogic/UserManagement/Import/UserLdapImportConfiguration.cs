@@ -507,8 +507,8 @@ namespace SybeNix.Runtime.Code.BusinessLogic.UserManagement.Import
          rootElement.SetAttribute("importToGroupUICategoryName", _importToGroupUICategoryName);
          rootElement.SetAttribute("importToGroupRole", this.ImportToGroupRole.ToString());
 
-         rootElement.SetAttribute("importGroupMode", this.ImportGroupMode.ToString());
-         rootElement.SetAttribute("importUserMode", this.ImportUserMode.ToString());
+         rootElement.SetAttribute("importGroupMode", this.ImportGroupMode.DeclaredName());
+         rootElement.SetAttribute("importUserMode", this.ImportUserMode.DeclaredName());
 
          rootElement.SetAttribute("directoryType", this.DirectoryType.ToString());
          rootElement.SetAttribute("authenticationType", this.AuthenticationType.ToString());
@@ -527,7 +527,7 @@ namespace SybeNix.Runtime.Code.BusinessLogic.UserManagement.Import
          rootElement.SetAttribute("groupDescriptionAttribute", this.GroupDescriptionAttribute);
          rootElement.SetAttribute("groupMembersAttribute", this.GroupMembersAttribute);
          rootElement.SetAttribute("userMembershipAttribute", this.UserMembershipAttribute);
-         rootElement.SetAttribute("userMembershipLookupKind", this.UserMembershipLookupKind.ToString());
+         rootElement.SetAttribute("userMembershipLookupKind", this.UserMembershipLookupKind.DeclaredName());
          // This must run after this class's own attributes. It re-adds only those original
          // attributes that are not already set, so current values win over stale ones.
          this.StoreRoleRules(rootElement);

@@ -163,7 +163,7 @@ public static class ProjectReleaseComparisonService
                 }
             }
             else gaps.Add(new("CurrentTemplateScope", selection.TestPlanId, selection.TestRunId, 0));
-            bool runCompleted = RetestSnapshot.Str(run, "State") == TestRunState.Finished.ToString();
+            bool runCompleted = RetestSnapshot.Str(run, "State") == TestRunState.Finished.DeclaredName();
             if (!runCompleted) gaps.Add(new("RunNotCompleted", selection.TestPlanId, selection.TestRunId, 0));
             if (!environmentRows.TryGetValue(selection.EnvironmentId, out var environment)) throw new ProjectReleaseComparisonException("InvalidSelection");
             RequireRead(snapshot, "TestEnvironments", selection.EnvironmentId);

@@ -150,7 +150,7 @@ namespace SybeNix.Runtime.Code.BusinessLogic.TestPlansAndRuns.TestResults.Cumula
 			if (StringExtensions.GetLineCount(s) != 1)
 				return s.Replace(Environment.NewLine, ", ");
 			else
-				return this.TestResult?.Mode.ToString();
+				return this.TestResult?.Mode.DeclaredName();
 		}
 	}
 }

@@ -24,7 +24,7 @@ namespace SybeNix.WebMvcApplication.Code.WebApiBusinessLogic
                 var testResultItem = res.FirstOrDefault(i => i.Name == testResult.Name);
                 if (testResultItem == null)
                 {
-                    res.Add(new WebApiOneItemStatusResultModel { Name = testResult.Name, Count = 1, Mode = testResult.Mode.ToString() });
+                    res.Add(new WebApiOneItemStatusResultModel { Name = testResult.Name, Count = 1, Mode = testResult.Mode.DeclaredName() });
                 }
                 else
                 {
@@ -32,7 +32,7 @@ namespace SybeNix.WebMvcApplication.Code.WebApiBusinessLogic
                 }
             }
 
-            ret.State = testRun.State.ToString();
+            ret.State = testRun.State.DeclaredName();
             ret.Name = testRun.Name;
             ret.Environment = testRun.TestEnvironment?.Name;
             ret.StartedAt = testRun.DateStarted;

@@ -287,7 +287,7 @@ public sealed partial class PerformedTestsController : ProjectMvcBaseController
                             .PlannedTestCases.Synchronizing
                             .TestCaseSynchronizeKind
                                 .OnlyManualTestCaseChanges
-                            .ToString()
+                            .DeclaredName()
                 });
             });
 
@@ -435,14 +435,14 @@ public sealed partial class PerformedTestsController : ProjectMvcBaseController
         =>
         Enum.GetValues<
             SybeNix.Runtime.Code.BusinessLogic.TestPlansAndRuns
-                .PlannedTestCases.Synchronizing.TestCaseSynchronizeKind>()
+                .PlannedTestCases.Synchronizing.TestCaseSynchronizeKind>().Distinct()
             .Select(
                 kind =>
                     new PerformedTestsSynchronizeKindViewModel
                     {
-                        Value = kind.ToString(),
+                        Value = kind.DeclaredName(),
                         Text = StringHelper.GetEnumDescription(kind, true)
-                            ?? kind.ToString()
+                            ?? kind.DeclaredName()
                     })
             .ToList();
 

@@ -22,7 +22,7 @@ namespace SybeNix.WebMvcApplication.Areas.Project.Controllers
             return Json(new
             {
                 IsSuccess = result.Code == PlannedTestLibraryAddCode.Succeeded,
-                Code = result.Code.ToString(),
+                Code = result.Code.DeclaredName(),
                 result.AddedUnitCount,
                 result.AddedCaseCount,
                 result.AddedVariantCount,

@@ -46,7 +46,7 @@ namespace SybeNix.WebMvcApplication.Areas.Project.Controllers
                     ValidTo = FormatRunDate(context.ValidTo),
                     Environment = context.Environment,
                     Environments = context.Environments.ToArray(),
-                    States = Enum.GetValues<TestRunState>().Distinct().Select(state => new PerformedTestsSelectItemViewModel { Id = (int)state, Text = state.ToString() }).ToList(),
+                    States = Enum.GetValues<TestRunState>().Distinct().Select(state => new PerformedTestsSelectItemViewModel { Id = (int)state, Text = state.DeclaredName() }).ToList(),
                     DynamicAttributes = AttributeViewModelHelper.CreatePromotedAttributes(project, run)
                 }
             });

@@ -387,11 +387,11 @@ public sealed partial class ProjectAiChatController : ProjectMvcBaseController
 			// leaves the answer saved to chat history. The model id falls back from effective to
 			// requested to empty, and the completion time falls back to now.
 			await this.xoj.CompleteTurnAsync(id, project.UniqueIDAsString,
-				user.ID.ToString(CultureInfo.InvariantCulture), answer, snapshot.Result.ProviderKind.ToString(),
+				user.ID.ToString(CultureInfo.InvariantCulture), answer, snapshot.Result.ProviderKind.DeclaredName(),
 				snapshot.Result.EffectiveModelId ?? snapshot.Result.RequestedModelId ?? string.Empty,
 				snapshot.CompletedUtc ?? DateTime.UtcNow, cancellationToken);
 			return this.Ok(new ProjectAiChatResultResponse(snapshot.ExecutionId, snapshot.Status, answer,
-				snapshot.Result.ProviderKind.ToString(), snapshot.Result.EffectiveModelId ?? snapshot.Result.RequestedModelId ?? string.Empty)
+				snapshot.Result.ProviderKind.DeclaredName(), snapshot.Result.EffectiveModelId ?? snapshot.Result.RequestedModelId ?? string.Empty)
 				);
 		}
 		catch (AiGatewayException exception)

@@ -299,7 +299,7 @@ namespace SybeNix.WebMvcApplication.Areas.Project.Controllers
                         capabilityId,
                         status = prepared.Status.ToString(),
                         scopeCaption = prepared.ScopeCaption,
-                        dataZone = prepared.DataZone.ToString(),
+                        dataZone = prepared.DataZone.DeclaredName(),
                         inputContractVersion = prepared.Capability.InputContractVersion
                     }
                 });

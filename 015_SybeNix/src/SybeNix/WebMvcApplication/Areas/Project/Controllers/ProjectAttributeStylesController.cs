@@ -532,10 +532,10 @@ namespace SybeNix.WebMvcApplication.Areas.Project.Controllers
         {
             // Offers every defined enum value. The value's ToString name is what SaveField parses
             // back, without regard to case.
-            return Enum.GetValues<AttributeStyleFieldType>()
+            return Enum.GetValues<AttributeStyleFieldType>().Distinct()
                 .Select(x => new ProjectAttributeStyleFieldTypeOptionViewModel
                 {
-                    FieldType = x.ToString(),
+                    FieldType = x.DeclaredName(),
                     Text = x.GetEnumDescription(true)
                 })
                 .ToList();
@@ -655,7 +655,7 @@ namespace SybeNix.WebMvcApplication.Areas.Project.Controllers
                 StyleId = field.AttributeStyle?.ID ?? 0,
                 Name = field.Name ?? string.Empty,
                 OrderPosition = field.OrderPosition,
-                FieldType = field.FieldType.ToString(),
+                FieldType = field.FieldType.DeclaredName(),
                 TypeText = field.UserReadableFieldType,
                 InformationItems = CreateInformationItems(field, showInformation),
                 CanMoveFirst = canMoveUp,

@@ -707,7 +707,7 @@ namespace SybeNix.WebMvcApplication.Areas.Project.Controllers
 
         private static List<ProjectBugTrackerTypeOptionViewModel> CreateBugTrackerTypeOptions()
         {
-            return Enum.GetValues<BugTrackerType>()
+            return Enum.GetValues<BugTrackerType>().Distinct()
                 .Select(type => new ProjectBugTrackerTypeOptionViewModel
                 {
                     Id = (int)type,
@@ -719,7 +719,7 @@ namespace SybeNix.WebMvcApplication.Areas.Project.Controllers
 
         private static List<ProjectBugTrackerFieldTypeOptionViewModel> CreateFieldTypeOptions()
         {
-            return Enum.GetValues<FieldType>()
+            return Enum.GetValues<FieldType>().Distinct()
                 .Select(type => new ProjectBugTrackerFieldTypeOptionViewModel
                 {
                     Id = (int)type,

@@ -262,7 +262,7 @@ namespace SybeNix.WebMvcApplication.Areas.Project.Controllers
                             .Select(x => new
                             {
                                 Key = $"{ExportPrefix}.{x.Element}",
-                                Value = x.Role.ToString(),
+                                Value = x.Role.DeclaredName(),
                                 Comment = x.Role == Runtime.Code.BusinessLogic.Projects.Settings.Gui.GuiUserRole.All ? "All" : "None"
                             })
                             .ToList()
@@ -348,9 +348,9 @@ namespace SybeNix.WebMvcApplication.Areas.Project.Controllers
                         {
                             Element = x.Element.ToString(),
                             ElementDisplayName = x.Element.GetEnumDescription(true),
-                            Role = x.Role.ToString(),
+                            Role = x.Role.DeclaredName(),
                             RoleDisplayName = x.Role.GetEnumDescription(true),
-                            DefaultRole = defaultRole.ToString(),
+                            DefaultRole = defaultRole.DeclaredName(),
                             DefaultRoleDisplayName = defaultRole.GetEnumDescription(true),
                             IsDefault = x.Role == defaultRole
                         };
@@ -360,10 +360,10 @@ namespace SybeNix.WebMvcApplication.Areas.Project.Controllers
             // Every value of the role enum is offered as an option, so adding an enum member makes
             // it selectable without further changes.
             List<ProjectGuiSettingRoleOptionViewModel> roleOptions =
-                Enum.GetValues<Runtime.Code.BusinessLogic.Projects.Settings.Gui.GuiUserRole>()
+                Enum.GetValues<Runtime.Code.BusinessLogic.Projects.Settings.Gui.GuiUserRole>().Distinct()
                     .Select(x => new ProjectGuiSettingRoleOptionViewModel
                     {
-                        Value = x.ToString(),
+                        Value = x.DeclaredName(),
                         Text = x.GetEnumDescription(true)
                     })
                     .ToList();

@@ -658,8 +658,8 @@ namespace SybeNix.WebMvcApplication.Areas.Project.Controllers
             return StyleFieldPropertyGridProviderFactory.GetSelectableCombinations(forInput)
                                                         .Select(x => new ProjectQuickStyleFieldTypeOptionViewModel
                                                                      {
-                                                                         FieldMainType = x.FieldMainType.ToString(),
-                                                                         FieldType = x.FieldType.ToString(),
+                                                                         FieldMainType = x.FieldMainType.DeclaredName(),
+                                                                         FieldType = x.FieldType.DeclaredName(),
                                                                          Text = x.ToString() ?? string.Empty
                                                                      })
                                                         .ToList();
@@ -822,8 +822,8 @@ namespace SybeNix.WebMvcApplication.Areas.Project.Controllers
                                                          StyleId = field.QuickStyle?.ID ?? 0,
                                                          Name = field.Name ?? string.Empty,
                                                          OrderPosition = field.OrderPosition,
-                                                         FieldMainType = field.FieldMainType.ToString(),
-                                                         FieldType = field.FieldType.ToString(),
+                                                         FieldMainType = field.FieldMainType.DeclaredName(),
+                                                         FieldType = field.FieldType.DeclaredName(),
                                                          TypeText = field.UserReadableFieldType,
                                                          InformationItems = CreateInformationItems(field, showInformation),
                                                          IsForInput = field.FieldMainType == QuickStyleFieldMainType.CreateInputField,

@@ -217,10 +217,10 @@ public sealed class ProjectReviewSettingsController : ProjectMvcBaseController
 
     private static List<ProjectReviewStateOptionViewModel> CreateReviewStateOptions()
     {
-        return Enum.GetValues<ReviewItemState>()
+        return Enum.GetValues<ReviewItemState>().Distinct()
             .Select(state => new ProjectReviewStateOptionViewModel
             {
-                Id = state.ToString(),
+                Id = state.DeclaredName(),
                 Text = StringHelper.GetEnumDescription(state, true)
             })
             .ToList();
@@ -233,9 +233,9 @@ public sealed class ProjectReviewSettingsController : ProjectMvcBaseController
         return emailTexts.Select((emailText, index) => new ProjectReviewEmailTextViewModel
             {
                 Id = index + 1,
-                FromState = emailText.FromState.ToString(),
+                FromState = emailText.FromState.DeclaredName(),
                 FromStateText = StringHelper.GetEnumDescription(emailText.FromState, true),
-                ToState = emailText.ToState.ToString(),
+                ToState = emailText.ToState.DeclaredName(),
                 ToStateText = StringHelper.GetEnumDescription(emailText.ToState, true),
                 Subject = emailText.Subject ?? string.Empty,
                 Content = emailText.Content ?? string.Empty

@@ -256,7 +256,7 @@ namespace SybeNix.WebMvcApplication.Areas.Project.Controllers
                 AllowLateAddRemoveTestSuitsAndTestCasesToTestPlans = project.Settings.AllowLateAddRemoveTestSuitsAndTestCasesToTestPlans,
                 CanDeletePoolElementsThatHaveTestPlanReferences = project.Settings.CanDeletePoolElementsThatHaveTestPlanReferences,
 
-                TestRunCumulationModeOptions = Enum.GetValues<TestRunCumulationMode>()
+                TestRunCumulationModeOptions = Enum.GetValues<TestRunCumulationMode>().Distinct()
                     .Select(x => new ProjectTestRunCumulationModeOptionViewModel
                     {
                         Id = (int)x,

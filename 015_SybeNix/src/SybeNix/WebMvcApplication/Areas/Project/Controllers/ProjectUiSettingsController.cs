@@ -284,7 +284,7 @@ namespace SybeNix.WebMvcApplication.Areas.Project.Controllers
                 UseSpellcheckingInRichEditor = project.Settings.UseSpellcheckingInRichEditor,
                 IsHtmlEditorToolbarVisible = project.Settings.IsHtmlEditorToolbarVisibleInWeb,
                 AllowHtmlEditorToolbarFontChange = project.Settings.AllowHtmlEditorToolbarFontChange,
-                TextEditorModeOptions = Enum.GetValues<TextEditorMode>()
+                TextEditorModeOptions = Enum.GetValues<TextEditorMode>().Distinct()
                     .Select(x => new ProjectTextEditorModeOptionViewModel
                     {
                         Id = (int)x,

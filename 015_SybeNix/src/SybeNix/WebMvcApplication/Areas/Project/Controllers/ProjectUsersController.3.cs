@@ -259,18 +259,18 @@ public sealed partial class ProjectUsersController : ProjectMvcBaseController {
             .ToList();
 
     private static List<ProjectUserOptionViewModel> CreateLdapImportModeOptions() =>
-        Enum.GetValues<UserLdapImportMode>()
+        Enum.GetValues<UserLdapImportMode>().Distinct()
             .Select(mode => new ProjectUserOptionViewModel {
-                Value = mode.ToString(),
+                Value = mode.DeclaredName(),
                 Text = FormatLdapImportMode(mode)
             })
             .ToList();
 
     private static List<ProjectUserOptionViewModel> CreateLdapMembershipLookupKindOptions() =>
-        Enum.GetValues<UserMembershipLookupKind>()
+        Enum.GetValues<UserMembershipLookupKind>().Distinct()
             .Select(kind => new ProjectUserOptionViewModel {
-                Value = kind.ToString(),
-                Text = kind.GetEnumDescription(true) ?? kind.ToString()
+                Value = kind.DeclaredName(),
+                Text = kind.GetEnumDescription(true) ?? kind.DeclaredName()
             })
             .ToList();
 
@@ -312,7 +312,7 @@ public sealed partial class ProjectUsersController : ProjectMvcBaseController {
             DirectoryType = ((BaseLdapConfiguration)information).DirectoryType.ToString(),
             AuthenticationType = FormatAuthenticationType(((BaseLdapConfiguration)information).AuthenticationType),
             UseADImpersonation = ((BaseLdapConfiguration)information).UseADImpersonation,
-            UserMembershipLookupKind = ((BaseLdapConfiguration)information).UserMembershipLookupKind.ToString(),
+            UserMembershipLookupKind = ((BaseLdapConfiguration)information).UserMembershipLookupKind.DeclaredName(),
             UserObjectClass = ((BaseLdapConfiguration)information).UserObjectClass ?? string.Empty,
             UserObjectFilter = ((BaseLdapConfiguration)information).UserObjectFilter ?? string.Empty,
             UserNameAttribute = ((BaseLdapConfiguration)information).UserNameAttribute ?? string.Empty,

@@ -80,11 +80,11 @@ public sealed partial class ProjectUsersController : ProjectMvcBaseController
 			ImportToUserUICategoryName = (configuration.ImportToUserUICategoryName ?? string.Empty),
 			ImportToGroupUICategoryName = (configuration.ImportToGroupUICategoryName ?? string.Empty),
 			ImportToGroupRole = configuration.ImportToGroupRole.ToString(),
-			ImportGroupMode = configuration.ImportGroupMode.ToString(),
-			ImportUserMode = configuration.ImportUserMode.ToString(),
+			ImportGroupMode = configuration.ImportGroupMode.DeclaredName(),
+			ImportUserMode = configuration.ImportUserMode.DeclaredName(),
 			SelectedGroupIds = configuration.SelectedGroupIDs.ToList(),
 			SelectedUserIds = configuration.SelectedUserIDs.ToList(),
-			UserMembershipLookupKind = configuration.UserMembershipLookupKind.ToString(),
+			UserMembershipLookupKind = configuration.UserMembershipLookupKind.DeclaredName(),
 			UserObjectClass = (configuration.UserObjectClass ?? string.Empty),
 			UserObjectFilter = (configuration.UserObjectFilter ?? string.Empty),
 			UserNameAttribute = (configuration.UserNameAttribute ?? string.Empty),
@@ -126,7 +126,7 @@ public sealed partial class ProjectUsersController : ProjectMvcBaseController
 			UserLdapImportMode.IncludeSelected => WebUiRes.UiImportSelectedOnly_Manual,
 			UserLdapImportMode.ExcludeSelected => WebUiRes.UiImportExceptSelected_Manual,
 			UserLdapImportMode.None => WebUiRes.UiImportNone_Manual,
-			_ => mode.ToString(),
+			_ => mode.DeclaredName(),
 		};
 	}
 

@@ -137,7 +137,7 @@ namespace SybeNix.WebMvcApplication.Areas.Project.Controllers
             status.Error?.Code.ToString(),
             status.Error?.IsRetryable ?? false,
             status.Error?.RetryAfterSeconds,
-            status.Provider?.ProviderKind.ToString(),
+            status.Provider?.ProviderKind.DeclaredName(),
             status.Provider?.EffectiveModelId);
       }
    }

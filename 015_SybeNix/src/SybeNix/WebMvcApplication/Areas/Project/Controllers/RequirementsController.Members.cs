@@ -187,7 +187,7 @@ namespace SybeNix.WebMvcApplication.Areas.Project.Controllers
             status.Error?.Code.ToString(),
             status.Error?.IsRetryable ?? false,
             status.Error?.RetryAfterSeconds,
-            status.Provider?.ProviderKind.ToString() ?? string.Empty,
+            status.Provider?.ProviderKind.DeclaredName() ?? string.Empty,
             status.Provider?.EffectiveModelId ?? string.Empty);
       }
 

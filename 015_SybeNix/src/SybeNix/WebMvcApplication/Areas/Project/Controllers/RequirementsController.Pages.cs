@@ -45,7 +45,7 @@ namespace SybeNix.WebMvcApplication.Areas.Project.Controllers
             _ => Code.BusinessLogic.Requirements.RequirementStructureCode.TargetNotFound,
          };
          if (code != Code.BusinessLogic.Requirements.RequirementStructureCode.Succeeded)
-            ToastNotification.Warn(code.ToString());
+            ToastNotification.Warn(code.DeclaredName());
          return RedirectToAction(nameof(Index));
       });
 
@@ -57,7 +57,7 @@ namespace SybeNix.WebMvcApplication.Areas.Project.Controllers
          var user = project.UserManager.GetUserByID(this.GetCurrentUserId());
          if (user == null) return UserNotFound();
          var result = new TestLibraryRequirementLinkService().Apply(project, user, request.TestCaseId, request.ChapterId, TestLibraryRequirementLinkOperation.Link);
-         return Json(new { IsSuccess = result.Code == TestLibraryRequirementLinkCode.Succeeded, Message = result.Code.ToString() });
+         return Json(new { IsSuccess = result.Code == TestLibraryRequirementLinkCode.Succeeded, Message = result.Code.DeclaredName() });
       });
 
       /// <summary>The test cases that cover a chapter, for its page.</summary>

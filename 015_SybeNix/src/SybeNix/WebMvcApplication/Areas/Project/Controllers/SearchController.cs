@@ -429,11 +429,11 @@ namespace SybeNix.WebMvcApplication.Areas.Project.Controllers
                     RequirementsAreaTitle = terminology.Requirements,
                     TestCaseLibraryMode = testCaseLibraryMode,
                     ShowTestRunResults = !testCaseLibraryMode && searchInValue == SearchForAllInWhat.All,
-                    SearchIn = searchInValue.ToString(),
+                    SearchIn = searchInValue.DeclaredName(),
                     SearchCaseSensitive = searchCaseSensitive,
                     SearchWholeWords = searchWholeWords,
                     ReviewEnabled = project.Settings.ReviewSettings.EnableReview,
-                    ReviewState = reviewStateValue?.ToString() ?? string.Empty,
+                    ReviewState = reviewStateValue?.DeclaredName() ?? string.Empty,
                     CurrentNodeTableName = currentNodeContext?.TableName,
                     CurrentNodeId = currentNodeContext?.Id
                 };
@@ -489,11 +489,11 @@ namespace SybeNix.WebMvcApplication.Areas.Project.Controllers
                     RequirementsAreaTitle = terminology.Requirements,
                     TestCaseLibraryMode = testCaseLibraryMode,
                     ShowTestRunResults = !testCaseLibraryMode && searchInValue == SearchForAllInWhat.All,
-                    SearchIn = searchInValue.ToString(),
+                    SearchIn = searchInValue.DeclaredName(),
                     SearchCaseSensitive = searchCaseSensitive,
                     SearchWholeWords = searchWholeWords,
                     ReviewEnabled = project.Settings.ReviewSettings.EnableReview,
-                    ReviewState = reviewStateValue?.ToString() ?? string.Empty,
+                    ReviewState = reviewStateValue?.DeclaredName() ?? string.Empty,
                     CurrentNodeTableName = currentNodeContext?.TableName,
                     CurrentNodeId = currentNodeContext?.Id
                 };
@@ -519,7 +519,7 @@ namespace SybeNix.WebMvcApplication.Areas.Project.Controllers
                 return;
             }
 
-            searchIn = SearchForAllInWhat.TestCases.ToString();
+            searchIn = SearchForAllInWhat.TestCases.DeclaredName();
             searchCaseSensitive = false;
             searchWholeWords = false;
             currentNodeTable = null;

@@ -175,7 +175,7 @@ public sealed partial class TestLibraryController : ProjectMvcBaseController
         {
             var testCase = (TestCase)item;
             var preset = project.TestVariantManager.GetTestVariantPresetByID(request!.PresetId);
-            if (preset is null) return JsonError(TestLibraryVariantCode.ValueNotFound.ToString());
+            if (preset is null) return JsonError(TestLibraryVariantCode.ValueNotFound.DeclaredName());
             var variants = testCase.Variants.OrderBy(x => x.OrderPosition).ThenBy(x => x.ID).ToList();
             var inputs = variants.Select(x => new TestLibraryVariantInput(x.ID, x.IsPrimary, x.TestVariantValueIDs)).ToList();
             var known = variants.Select(x => string.Join(",", x.TestVariantValueIDs.Order())).ToHashSet(StringComparer.Ordinal);
@@ -311,7 +311,7 @@ public sealed partial class TestLibraryController : ProjectMvcBaseController
     private IActionResult AttachmentResult(TestLibraryAttachmentValidation result)
     {
         if (result.IsSuccess) return Json(new { IsSuccess = true, AttachmentId = result.Attachment?.ID ?? 0 });
-        return result.Code == TestLibraryAttachmentCode.Denied ? JsonForbidden() : JsonError(string.IsNullOrEmpty(result.Message) ? result.Code.ToString() : result.Message);
+        return result.Code == TestLibraryAttachmentCode.Denied ? JsonForbidden() : JsonError(string.IsNullOrEmpty(result.Message) ? result.Code.DeclaredName() : result.Message);
     }
 
     /// <summary>
@@ -345,7 +345,7 @@ public sealed partial class TestLibraryController : ProjectMvcBaseController
 
     private IActionResult VariantError(TestLibraryVariantCode code)
     {
-        return code == TestLibraryVariantCode.Denied ? JsonForbidden() : JsonError(code.ToString());
+        return code == TestLibraryVariantCode.Denied ? JsonForbidden() : JsonError(code.DeclaredName());
     }
 
     #endregion

@@ -308,7 +308,7 @@ namespace SybeNix.WebMvcApplication.Areas.Project.Controllers
                 Destination = destination,
                 SourceField = mapping.SourceField?.Trim() ?? string.Empty,
                 NewAttributeFieldType = TryGetExcelImportNewAttributeName(destination, out _)
-                    ? NormalizeExcelImportNewAttributeFieldType(mapping.NewAttributeFieldType).ToString()
+                    ? NormalizeExcelImportNewAttributeFieldType(mapping.NewAttributeFieldType).DeclaredName()
                     : string.Empty,
                 WantTrim = mapping.WantTrim,
                 WantHtmlEncode = isHierarchy ? false : mapping.WantHtmlEncode,

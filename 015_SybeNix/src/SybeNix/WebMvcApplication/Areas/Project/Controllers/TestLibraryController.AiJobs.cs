@@ -226,7 +226,7 @@ public sealed partial class TestLibraryController(
             status.Error?.Code.ToString()!,
             status.Error?.IsRetryable ?? false,
             status.Error?.RetryAfterSeconds,
-            status.Provider?.ProviderKind.ToString()!,
+            status.Provider?.ProviderKind.DeclaredName()!,
             status.Provider?.EffectiveModelId!));
     }
 
@@ -250,7 +250,7 @@ public sealed partial class TestLibraryController(
             status.Error?.Code.ToString(),
             status.Error?.IsRetryable ?? false,
             status.Error?.RetryAfterSeconds,
-            status.Provider?.ProviderKind.ToString(),
+            status.Provider?.ProviderKind.DeclaredName(),
             status.Provider?.EffectiveModelId));
     }
 }

@@ -294,8 +294,8 @@ public sealed partial class AiProjectActionService
             ["minimumTrashRetentionDays"] = 7,
             ["maximumTrashRetentionDays"] = 365,
             ["webClientExperienceProfiles"] = new JArray(Enum.GetNames<ProjectWebExperienceProfile>()),
-            ["textEditorModes"] = new JArray(Enum.GetNames<TextEditorMode>()),
-            ["dashboardUsages"] = new JArray(Enum.GetNames<DashboardUsage>()),
+            ["textEditorModes"] = new JArray(Enum.GetValues<TextEditorMode>().Distinct().Select(mode => mode.DeclaredName())),
+            ["dashboardUsages"] = new JArray(Enum.GetValues<DashboardUsage>().Distinct().Select(usage => usage.DeclaredName())),
             ["maximumLabelLength"] = 500,
         };
         return context;

@@ -122,16 +122,16 @@ public sealed partial class AiProjectActionService
             ["showTestCasePrerequisites"] = ui.ShowTestCasePrerequisites,
             ["showTestCaseSteps"] = ui.ShowTestCaseSteps,
             ["showTestCaseExpectedResults"] = ui.ShowTestCaseExpectedResults,
-            ["textEditorMode"] = ui.TextEditorMode.ToString(),
+            ["textEditorMode"] = ui.TextEditorMode.DeclaredName(),
             ["useSpellchecking"] = ui.UseSpellchecking,
             ["isHtmlEditorToolbarVisible"] = ui.IsHtmlEditorToolbarVisible,
             ["allowHtmlEditorToolbarFontChange"] = ui.AllowHtmlEditorToolbarFontChange,
             ["showDashboard"] = dashboard.ShowDashboard,
-            ["defaultDashboardForProject"] = dashboard.DefaultForProject.ToString(),
-            ["defaultDashboardForTestContainers"] = dashboard.DefaultForTestContainers.ToString(),
-            ["defaultDashboardForTestEnvironments"] = dashboard.DefaultForTestEnvironments.ToString(),
-            ["defaultDashboardForTestPlans"] = dashboard.DefaultForTestPlans.ToString(),
-            ["defaultDashboardForTestRuns"] = dashboard.DefaultForTestRuns.ToString()
+            ["defaultDashboardForProject"] = dashboard.DefaultForProject.DeclaredName(),
+            ["defaultDashboardForTestContainers"] = dashboard.DefaultForTestContainers.DeclaredName(),
+            ["defaultDashboardForTestEnvironments"] = dashboard.DefaultForTestEnvironments.DeclaredName(),
+            ["defaultDashboardForTestPlans"] = dashboard.DefaultForTestPlans.DeclaredName(),
+            ["defaultDashboardForTestRuns"] = dashboard.DefaultForTestRuns.DeclaredName()
         };
         if (ui.ExploratoryTestingEnabled.HasValue)
         {

@@ -222,7 +222,7 @@ public sealed partial class AiProjectActionService
         ? result.ResultItem.TestResultID : JValue.CreateNull(),
       ["resultDefinitionName"] = result.ResultItem.TestResult?.TitleIntelligent
         ?? AiActionLocalization.NoTestResult,
-      ["state"] = result.TestRun.State.ToString(),
+      ["state"] = result.TestRun.State.DeclaredName(),
       ["url"] = $"/project/TestRun/run/{result.TestRun.ID}?testCaseId={result.Variant.ID}",
       ["objectVersion"] = QuickTestResultFingerprint(verified)
     };

@@ -194,7 +194,7 @@ public sealed partial class AiProjectActionService
                 ["entityType"] = "test-run",
                 ["itemId"] = result.TestRun.ID,
                 ["title"] = result.TestRun.TitleIntelligent,
-                ["state"] = result.TestRun.State.ToString(),
+                ["state"] = result.TestRun.State.DeclaredName(),
                 ["revision"] = normalized.Value<long>("revision"),
                 ["createdCaseCount"] = result.CreatedCaseCount,
                 ["createdVariantCount"] = result.CreatedVariantCount,

@@ -474,10 +474,10 @@ public sealed partial class AiProjectActionService
                 "SkipExisting",
                 "OverwriteExisting"),
             ["reviewStateOptions"] = project.Settings.ReviewSettings.EnableReview
-                ? new JArray(Enum.GetValues<ReviewItemState>()
+                ? new JArray(Enum.GetValues<ReviewItemState>().Distinct()
                     .Select(state => new JObject
                     {
-                        ["value"] = state.ToString(),
+                        ["value"] = state.DeclaredName(),
                         ["text"] = StringHelper.GetEnumDescription(state, true)
                     }))
                 : new JArray(),

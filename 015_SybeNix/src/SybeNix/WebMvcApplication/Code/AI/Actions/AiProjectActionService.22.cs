@@ -282,7 +282,7 @@ public sealed partial class AiProjectActionService
         return StoreReviewPreview(actor, key, "project.review.perform", project, user, preparation,
             RuntimeWebMain.AI.Actions.AiActionLocalization.PreviewPerformReview(
                 preparation.Target.Reviewable.ReviewItemName,
-                RuntimeWebMain.AI.Actions.AiActionLocalization.ReviewState(preparation.TargetState.ToString()),
+                RuntimeWebMain.AI.Actions.AiActionLocalization.ReviewState(preparation.TargetState.DeclaredName()),
                 preparation.Comment.Length), "perform", null);
     }
 
@@ -304,13 +304,13 @@ public sealed partial class AiProjectActionService
             ["itemId"] = preparation.Target.Reviewable.ReviewItemID,
             ["itemKind"] = preparation.Target.Kind,
             ["title"] = preparation.Target.Reviewable.ReviewItemName,
-            ["currentState"] = current.ToString(),
-            ["targetState"] = preparation.TargetState.ToString(),
+            ["currentState"] = current.DeclaredName(),
+            ["targetState"] = preparation.TargetState.DeclaredName(),
             ["changes"] = new JArray(new JObject
             {
                 ["field"] = "review-state",
-                ["before"] = RuntimeWebMain.AI.Actions.AiActionLocalization.ReviewState(current.ToString()),
-                ["after"] = RuntimeWebMain.AI.Actions.AiActionLocalization.ReviewState(preparation.TargetState.ToString())
+                ["before"] = RuntimeWebMain.AI.Actions.AiActionLocalization.ReviewState(current.DeclaredName()),
+                ["after"] = RuntimeWebMain.AI.Actions.AiActionLocalization.ReviewState(preparation.TargetState.DeclaredName())
             }),
             ["affectedObjectCount"] = 2,
             ["executionSemantics"] = "revalidate-before-commit; append-immutable-review-history; update-review-state",
@@ -368,7 +368,7 @@ public sealed partial class AiProjectActionService
         EnsureStructureUnchanged(ReviewFingerprint(project, user, preparation.Target), draft.TargetFingerprint);
         var result = perform
             ? ReviewWorkflowActionService.Perform(project, user, preparation.Target.Kind, preparation.Target.Reviewable.ReviewItemID,
-                preparation.TargetState.ToString(), preparation.Comment, draft.Arguments.Value<string>("expectedRevisionFingerprint"))
+                preparation.TargetState.DeclaredName(), preparation.Comment, draft.Arguments.Value<string>("expectedRevisionFingerprint"))
             : ReviewWorkflowActionService.Start(project, user, preparation.Target.Kind,
                 preparation.Target.Reviewable.ReviewItemID, preparation.ReviewUserGroupId);
         // Success alone is not enough: the item, the reviewable and the history entry are all
@@ -393,7 +393,7 @@ public sealed partial class AiProjectActionService
             ["itemKind"] = preparation.Target.Kind,
             ["historyId"] = result.HistoryItem.ID,
             ["title"] = result.Reviewable.ReviewItemName,
-            ["reviewState"] = result.Reviewable.ReviewState.ToString(),
+            ["reviewState"] = result.Reviewable.ReviewState.DeclaredName(),
             ["reviewUserGroupId"] = result.Reviewable.ReviewUserGroupID,
             ["url"] = ReviewWorkflowService.TargetUrl(result.Reviewable),
             ["objectVersion"] = ReviewFingerprint(project, user, new ReviewWorkflowResolvedTarget(result.Item, result.Reviewable, preparation.Target.Kind))

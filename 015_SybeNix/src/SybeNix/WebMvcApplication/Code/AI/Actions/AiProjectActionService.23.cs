@@ -73,7 +73,7 @@ public sealed partial class AiProjectActionService {
 				["expectedRevisionFingerprint"] = ReviewRevisionGuard.Fingerprint(preparation.Target.Reviewable),
 				["itemKind"] = preparation.Target.Kind,
 				["itemId"] = preparation.Target.Reviewable.ReviewItemID,
-				["targetState"] = preparation.TargetState.ToString(),
+				["targetState"] = preparation.TargetState.DeclaredName(),
 				["comment"] = preparation.Comment
 			}
 			: new JObject {

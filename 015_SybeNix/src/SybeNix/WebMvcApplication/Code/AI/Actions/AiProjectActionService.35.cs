@@ -134,8 +134,8 @@ public sealed partial class AiProjectActionService
             ["itemId"] = run.ID,
             ["itemKind"] = "test-run",
             ["title"] = run.TitleIntelligent,
-            ["state"] = run.State.ToString(),
-            ["executionMode"] = mode.ToString(),
+            ["state"] = run.State.DeclaredName(),
+            ["executionMode"] = mode.DeclaredName(),
             ["impact"] = TestRunCreationImpactJson(created.Impact),
             ["createdUnitCount"] = created.CreatedUnitCount,
             ["createdCaseCount"] = created.CreatedCaseCount,
@@ -196,7 +196,7 @@ public sealed partial class AiProjectActionService
             ["itemKind"] = TestPlanEntityType,
             ["title"] = request.Title,
             ["environment"] = request.Environment,
-            ["executionMode"] = request.ExecutionMode.ToString(),
+            ["executionMode"] = request.ExecutionMode.DeclaredName(),
             ["impact"] = TestRunCreationImpactJson(impact),
             ["affectedObjectCount"] = 1 + impact.UnitCount + impact.EffectiveCaseCount + impact.EffectiveVariantCount,
             ["executionSemantics"] = "revalidate-before-commit; lock-test-plan; create-unstarted-run; copy-selection; rollback-on-failure",
@@ -401,7 +401,7 @@ public sealed partial class AiProjectActionService
             ["plannedTestCaseIds"] = new JArray(request.PlannedTestCaseIds),
             ["variantSelectionMode"] = request.VariantSelectionMode.ToString(),
             ["testCaseVariantIds"] = new JArray(request.TestCaseVariantIds),
-            ["executionMode"] = request.ExecutionMode.ToString()
+            ["executionMode"] = request.ExecutionMode.DeclaredName()
         };
         // Data rows appear only when selected. This matches the optional "dataRows" key accepted
         // on read. GUIDs use the "D" format so re-reading parses them back unchanged.

@@ -110,7 +110,7 @@ namespace SybeNix.WebMvcApplication.Code.AI.Actions
                 ["itemId"] = preparation.Operation == TestRunLifecycleOperation.Delete ? preparation.TestRun.ID : run.ID,
                 ["itemKind"] = "test-run",
                 ["title"] = run?.TitleIntelligent ?? title,
-                ["state"] = preparation.Operation == TestRunLifecycleOperation.Delete ? null : run.State.ToString(),
+                ["state"] = preparation.Operation == TestRunLifecycleOperation.Delete ? null : run.State.DeclaredName(),
                 ["impact"] = TestRunImpactJson(result.Impact),
                 ["url"] = preparation.Operation == TestRunLifecycleOperation.Delete
                     ? "/project/performed-tests"
@@ -211,7 +211,7 @@ namespace SybeNix.WebMvcApplication.Code.AI.Actions
                 ["itemId"] = run.ID,
                 ["itemKind"] = "test-run",
                 ["title"] = run.TitleIntelligent,
-                ["state"] = run.State.ToString(),
+                ["state"] = run.State.DeclaredName(),
                 ["changes"] = TestRunChanges(preparation),
                 ["impact"] = TestRunImpactJson(preparation.Impact),
                 ["affectedObjectCount"] = TestRunAffectedCount(preparation),

@@ -155,7 +155,7 @@ public sealed partial class AiProjectActionService
 			["isActive"] = request.IsActive,
 			["validFromUtc"] = PreparedKnowledgeUtc(request.ValidFromUtc),
 			["validUntilUtc"] = PreparedKnowledgeUtc(request.ValidUntilUtc),
-			["providerScope"] = request.ProviderScope.ToString(),
+			["providerScope"] = request.ProviderScope.DeclaredName(),
 			["scenarioIds"] = new JArray(request.ScenarioIds),
 		};
 

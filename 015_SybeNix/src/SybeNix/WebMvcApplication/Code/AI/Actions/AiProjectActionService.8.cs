@@ -44,7 +44,7 @@ namespace SybeNix.WebMvcApplication.Code.AI.Actions {
                 ["itemId"] = result.Plan.ID,
                 ["itemKind"] = "test-plan-template",
                 ["title"] = result.Plan.TitleIntelligent,
-                ["syncKind"] = request.Kind.ToString(),
+                ["syncKind"] = request.Kind.DeclaredName(),
                 ["impact"] = ImpactJson(result.Impact),
                 ["url"] = "/project/performed-tests?focusKind=plan&focusId=" + result.Plan.ID,
                 ["objectVersion"] = PlannedSynchronizationFingerprint(preparation)
@@ -70,7 +70,7 @@ namespace SybeNix.WebMvcApplication.Code.AI.Actions {
         private static JObject PlannedSynchronizationArguments(PlannedTestCaseSynchronizationRequest request) {
             // Ids are sorted again when written back, which keeps the stored arguments stable even
             // if a request is built elsewhere with unsorted ids.
-            return new JObject { ["testPlanId"] = request.TestPlanId, ["plannedTestCaseIds"] = new JArray(request.PlannedTestCaseIds.Order()), ["syncKind"] = request.Kind.ToString() };
+            return new JObject { ["testPlanId"] = request.TestPlanId, ["plannedTestCaseIds"] = new JArray(request.PlannedTestCaseIds.Order()), ["syncKind"] = request.Kind.DeclaredName() };
         }
         private static JObject ImpactJson(PlannedTestCaseSynchronizationImpact impact) {
             return new JObject {

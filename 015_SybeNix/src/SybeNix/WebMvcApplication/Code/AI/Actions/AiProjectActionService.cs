@@ -169,7 +169,7 @@ public sealed partial class AiProjectActionService
                     ["capabilityId"] = capability.Id,
                     ["capabilityVersion"] = capability.Version.ToString(CultureInfo.InvariantCulture),
                     ["riskClass"] = capability.RiskClass.ToString(),
-                    ["surface"] = actor.Surface.ToString(),
+                    ["surface"] = actor.Surface.DeclaredName(),
                     ["confirmation"] = "explicit-preview-commit",
                     ["policy"] = "installation+project+credential-scope+domain-permission",
                     ["outcome"] = "committed",

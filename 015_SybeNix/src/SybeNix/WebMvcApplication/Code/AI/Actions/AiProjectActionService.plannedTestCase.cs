@@ -38,7 +38,7 @@ public sealed partial class AiProjectActionService {
       ["itemId"]=plan.ID,
       ["itemKind"]="test-plan-template",
       ["title"]=plan.TitleIntelligent,
-      ["syncKind"]=request.Kind.ToString(),
+      ["syncKind"]=request.Kind.DeclaredName(),
       ["selectedSourceCount"]=preparation.SelectedCandidates.Count,
       ["impact"]=ImpactJson(impact),
       ["affectedObjectCount"]=impact.TemplateCaseCount+impact.TestRunCaseCount,

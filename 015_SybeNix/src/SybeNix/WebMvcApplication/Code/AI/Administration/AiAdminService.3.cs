@@ -389,7 +389,7 @@ namespace SybeNix.WebMvcApplication.Code.AI.Administration
                 actor,
                 new Dictionary<string, string>
                 {
-                    ["providerKind"] = model.ProviderKind.ToString(),
+                    ["providerKind"] = model.ProviderKind.DeclaredName(),
                     ["connectionId"] = connection.ConnectionId,
                     ["templateKey"] = template.TemplateKey,
                     ["modelId"] = finalProfile.ModelId ?? string.Empty,

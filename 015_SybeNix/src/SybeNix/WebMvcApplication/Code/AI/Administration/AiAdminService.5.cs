@@ -71,7 +71,7 @@ public sealed partial class AiAdminService
         }
         // The audit is written with the requested profileId, after the upsert, so a failing upsert
         // leaves no "profile-probed" entry.
-        await this.WriteAuditAsync("profile-probed", profileId, actor, new Dictionary<string, string> { ["success"] = outcome.IsSuccess.ToString(), ["providerKind"] = profile.ProviderKind.ToString() }, cancellationToken);
+        await this.WriteAuditAsync("profile-probed", profileId, actor, new Dictionary<string, string> { ["success"] = outcome.IsSuccess.ToString(), ["providerKind"] = profile.ProviderKind.DeclaredName() }, cancellationToken);
         return outcome;
     }
 
@@ -179,7 +179,7 @@ public sealed partial class AiAdminService
         };
         await this.wco.UpsertCustomTemplateAsync(template, cancellationToken);
         // No profile id applies to templates, so the template id is recorded in the audit details.
-        await this.WriteAuditAsync("setup-template-saved", null, actor, new Dictionary<string, string> { ["templateId"] = templateId.ToString("D"), ["providerKind"] = template.ProviderKind.ToString() }, cancellationToken);
+        await this.WriteAuditAsync("setup-template-saved", null, actor, new Dictionary<string, string> { ["templateId"] = templateId.ToString("D"), ["providerKind"] = template.ProviderKind.DeclaredName() }, cancellationToken);
     }
 
     public async Task DeleteSetupTemplateAsync(Guid templateId, string actor, CancellationToken cancellationToken)

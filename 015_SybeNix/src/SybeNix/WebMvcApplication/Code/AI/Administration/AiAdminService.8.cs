@@ -95,8 +95,8 @@ public sealed partial class AiAdminService
         await profileStore.UpsertAsync(profile, cancellationToken);
         await WriteAuditAsync("profile-saved", profileId, actor, new Dictionary<string, string>
         {
-            ["providerKind"] = profile.ProviderKind.ToString(),
-            ["dataZone"] = profile.DataZone.ToString(),
+            ["providerKind"] = profile.ProviderKind.DeclaredName(),
+            ["dataZone"] = profile.DataZone.DeclaredName(),
             ["enabled"] = profile.IsEnabled.ToString(),
             ["dataGovernanceComplete"] = profile.DataZone == AiDataZone.Local ||
                                          profile.DataGovernance.IsComplete

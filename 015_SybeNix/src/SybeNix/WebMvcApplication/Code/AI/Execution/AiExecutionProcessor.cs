@@ -348,7 +348,7 @@ public sealed partial class AiExecutionProcessor
         await auditStore.WriteAsync(CreateAuditEvent("ExecutionSucceeded", claim, new Dictionary<string, string>
         {
             ["effectiveModelId"] = result.EffectiveModelId ?? string.Empty,
-            ["finishReason"] = result.FinishReason.ToString(),
+            ["finishReason"] = result.FinishReason.DeclaredName(),
             ["inputTokens"] = result.Usage.InputTokens?.ToString() ?? string.Empty,
             ["outputTokens"] = result.Usage.OutputTokens?.ToString() ?? string.Empty
         }), cancellationToken);

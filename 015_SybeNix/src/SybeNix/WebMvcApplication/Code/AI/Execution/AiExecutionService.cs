@@ -333,9 +333,9 @@ public sealed class AiExecutionService(
             CorrelationId = execution.CorrelationId,
             Metadata = new Dictionary<string, string>
             {
-                ["status"] = execution.Status.ToString(),
-                ["providerKind"] = execution.ProviderKind.ToString(),
-                ["dataZone"] = execution.DataZone.ToString(),
+                ["status"] = execution.Status.DeclaredName(),
+                ["providerKind"] = execution.ProviderKind.DeclaredName(),
+                ["dataZone"] = execution.DataZone.DeclaredName(),
             },
         }, cancellationToken);
     }

@@ -206,7 +206,7 @@ public sealed partial class GarravioProjectKnowledgeDataSource : IProjectKnowled
                 ["detailId"] = item.detail.ID,
                 ["testRunId"] = item.result.TestRun.ID,
                 ["testCaseId"] = item.result.TestCase?.ID,
-                ["outcome"] = item.detail.Result.ToString(),
+                ["outcome"] = item.detail.Result.DeclaredName(),
                 ["message"] = item.detail.ErrorMessage ?? string.Empty,
                 ["protocol"] = item.detail.ExecutionLog ?? string.Empty,
                 ["createdUtc"] = item.detail.CreatedDate.ToUniversalTime(),
@@ -238,12 +238,12 @@ public sealed partial class GarravioProjectKnowledgeDataSource : IProjectKnowled
                 // The reviewer may no longer resolve to a user; the name then falls back to an
                 // empty string.
                 var reviewUser = project.UserManager.GetUserByID(review.ReviewUserID);
-                return Item("review", review.ID, $"{item.Owner.Title}: {review.ReviewState}",
+                return Item("review", review.ID, $"{item.Owner.Title}: {review.ReviewState.DeclaredName()}",
                     item.Owner.Url, new Dictionary<string, object?>
                     {
                         ["id"] = review.ID,
-                        ["state"] = review.ReviewState.ToString(),
-                        ["previousState"] = review.PreviousReviewState.ToString(),
+                        ["state"] = review.ReviewState.DeclaredName(),
+                        ["previousState"] = review.PreviousReviewState.DeclaredName(),
                         ["comment"] = review.ReviewComment ?? string.Empty,
                         ["reviewedUtc"] = review.ReviewDate == DateTime.MinValue
                             ? null : review.ReviewDate.ToUniversalTime(),

@@ -198,7 +198,7 @@ namespace SybeNix.WebMvcApplication.Code.AI.ProjectKnowledge
                     testResult
                     == null
                     ? (string? )null
-                    : testResult.Mode.ToString());
+                    : testResult.Mode.DeclaredName());
                 var testRun = item.Result.PlannedTestCase
                     ?.TestRun;
 

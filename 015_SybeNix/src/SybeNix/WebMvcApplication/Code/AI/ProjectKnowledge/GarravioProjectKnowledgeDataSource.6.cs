@@ -39,7 +39,7 @@ public sealed partial class GarravioProjectKnowledgeDataSource : RuntimeWebMain.
             var testResult = result.TestResult;
             // A result without a definition reports the Unkown mode. The raw enum name is kept as
             // the code beside the localized value so it can be matched independently of language.
-            var outcomeModeCode = ( testResult?.Mode ?? TestResultMode.Unkown ).ToString();
+            var outcomeModeCode = ( testResult?.Mode ?? TestResultMode.Unkown ).DeclaredName();
             var outcome = RuntimeWebMain.AI.ProjectKnowledge.ProjectKnowledgeLocalization.OutcomeModeValue( outcomeModeCode );
             // A blank or missing definition name falls back to the localized "none" outcome. That
             // text is used for both the title and the outcome field.
@@ -148,7 +148,7 @@ public sealed partial class GarravioProjectKnowledgeDataSource : RuntimeWebMain.
                 ["id"] = result.ID,
                 ["name"] = result.Name ?? string.Empty,
                 ["shortName"] = result.ShortName ?? string.Empty,
-                ["mode"] = RuntimeWebMain.AI.ProjectKnowledge.ProjectKnowledgeLocalization.OutcomeModeValue( result.Mode.ToString() ),
+                ["mode"] = RuntimeWebMain.AI.ProjectKnowledge.ProjectKnowledgeLocalization.OutcomeModeValue( result.Mode.DeclaredName() ),
                 ["numericValue"] = result.NumericValue,
                 ["cumulationMinValue"] = result.CumulationMinValue,
                 ["cumulationMaxValue"] = result.CumulationMaxValue,

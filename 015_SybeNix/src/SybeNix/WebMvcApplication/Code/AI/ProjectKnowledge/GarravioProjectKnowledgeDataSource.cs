@@ -230,7 +230,7 @@ public sealed partial class GarravioProjectKnowledgeDataSource : IProjectKnowled
                     ["id"] = attribute.ID,
                     ["name"] = attribute.Name ?? string.Empty,
                     ["value"] = attribute.Value ?? string.Empty,
-                    ["fieldType"] = attribute.AttributeStyleField.FieldType.ToString(),
+                    ["fieldType"] = attribute.AttributeStyleField.FieldType.DeclaredName(),
                     ["category"] = attribute.UICategoryName ?? string.Empty,
                     ["isInherited"] = attribute.Entail,
                     ["parentType"] = owner.Entity,

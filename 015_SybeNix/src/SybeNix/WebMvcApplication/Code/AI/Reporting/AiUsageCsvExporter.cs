@@ -71,8 +71,8 @@ public static class AiUsageCsvExporter
 
 	private static object?[] Values(AiExecutionReportItem item) => [
 		item.ExecutionId.ToString("D"), item.CreatedUtc, item.StartedUtc, item.CompletedUtc,
-		item.DurationMilliseconds, item.Status.ToString(), item.ScenarioId, item.ProfileId,
-		item.ProviderKind.ToString(), item.DataZone.ToString(), item.CallerKind.ToString(),
+		item.DurationMilliseconds, item.Status.DeclaredName(), item.ScenarioId, item.ProfileId,
+		item.ProviderKind.DeclaredName(), item.DataZone.DeclaredName(), item.CallerKind.DeclaredName(),
 		item.UserReference, item.ProjectReference, item.CorrelationId, item.InputTokens,
 		item.OutputTokens, item.TotalTokens, item.ReasoningTokens, item.CacheReadTokens,
 		item.CacheWriteTokens, item.CostAmount, item.CostCurrency, item.CostSource?.ToString(), item.ErrorCode

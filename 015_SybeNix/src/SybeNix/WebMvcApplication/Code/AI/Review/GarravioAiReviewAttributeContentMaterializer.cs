@@ -118,7 +118,7 @@ public static class GarravioAiReviewAttributeContentMaterializer
             {
                 category = category.Value,
                 name = name.Value,
-                fieldType = value.FieldType.ToString(),
+                fieldType = value.FieldType.DeclaredName(),
                 source = value.IsInherited ? "inherited" : "direct",
                 value = materialized.Value
             }, SerializerOptions));

@@ -291,7 +291,7 @@ namespace SybeNix.WebMvcApplication.Areas.Mcp.Code.Services
 				["estimatedDurationSeconds"] = (int)testCase.EstimatedDuration.TotalSeconds,
 				["review"] = new JObject
 				{
-					["state"] = reviewable.ReviewState.ToString(),
+					["state"] = reviewable.ReviewState.DeclaredName(),
 					["userReadableState"] = reviewable.UserReadableReviewItemEditState,
 					["mostRecentComment"] = reviewable.ReviewMostRecentComment
 				}

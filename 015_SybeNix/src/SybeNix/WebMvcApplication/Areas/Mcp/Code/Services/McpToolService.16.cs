@@ -136,7 +136,7 @@ namespace SybeNix.WebMvcApplication.Areas.Mcp.Code.Services
                 // partial attachment success, is returned as a receipt with AttachmentsIncomplete.
                 if (receipt.Outcome == SybeNix.WebMvcApplication.Areas.Project.Code.BusinessLogic.BugTracker.ResultIssueOutcome.Invalid)
                     throw ResultIssueFailure(receipt.Code);
-                return JObject.FromObject(new ResultIssueApiReceipt(receipt.Outcome.ToString(), receipt.IssueDisplayId,
+                return JObject.FromObject(new ResultIssueApiReceipt(receipt.Outcome.DeclaredName(), receipt.IssueDisplayId,
                     receipt.IssueUrl, receipt.ResultId, receipt.AttachmentsIncomplete));
             }
             catch (ArgumentException exception) { throw new AiActionException(AiActionErrorCode.ValidationFailed, exception); }
@@ -226,7 +226,7 @@ namespace SybeNix.WebMvcApplication.Areas.Mcp.Code.Services
             return result.Outcome switch
             {
                 PlannedCaseAssignmentOutcome.Assigned or PlannedCaseAssignmentOutcome.AlreadyAssigned => new JObject
-                { ["outcome"] = result.Outcome.ToString(), ["changed"] = result.Changed },
+                { ["outcome"] = result.Outcome.DeclaredName(), ["changed"] = result.Changed },
                 PlannedCaseAssignmentOutcome.Forbidden => throw new AiActionException(AiActionErrorCode.NotFound),
                 PlannedCaseAssignmentOutcome.Unavailable => throw new AiActionException(AiActionErrorCode.ProtocolLimit, SybeNix.WebMvcApplication.Localization.RunAssignmentRes.Get("UpgradeRequired")),
                 PlannedCaseAssignmentOutcome.StaleTarget or PlannedCaseAssignmentOutcome.ExpectationChanged => throw new AiActionException(AiActionErrorCode.ConcurrencyConflict),

@@ -44,7 +44,7 @@ public sealed partial class McpToolService
         // as a conflict.
         switch(result.Outcome)
         {case RunHandoverOutcome.Appointed:case RunHandoverOutcome.Unchanged:
-            return new JObject{["outcome"]=result.Outcome.ToString(),["mailStatus"]=result.MailStatus?.ToString()};
+            return new JObject{["outcome"]=result.Outcome.DeclaredName(),["mailStatus"]=result.MailStatus?.ToString()};
         case RunHandoverOutcome.Forbidden:throw new AiActionException(AiActionErrorCode.Forbidden);
         case RunHandoverOutcome.InvalidRecipient:throw new AiActionException(AiActionErrorCode.InvalidInput);
         default:throw new AiActionException(AiActionErrorCode.Conflict);}

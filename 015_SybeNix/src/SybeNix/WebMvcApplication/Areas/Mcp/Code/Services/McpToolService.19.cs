@@ -315,7 +315,7 @@ public sealed partial class McpToolService
         ["status"] = result.Status.ToString(),
         ["message"] = result.Message,
         ["scope"] = result.ScopeCaption,
-        ["dataZone"] = result.DataZone.ToString(),
+        ["dataZone"] = result.DataZone.DeclaredName(),
         ["missingInputs"] = new JArray(result.MissingInputs),
         ["context"] = new JArray((result.ContextSnapshot?.References ?? [])
             .Select(reference => new JObject

@@ -72,7 +72,7 @@ public sealed partial class McpToolService
                 ["testRunId"] = run.ID,
                 ["testerId"] = dashboard.Value<int>("TesterId"),
                 ["environment"] = dashboard.Value<string>("Environment"),
-                ["state"] = TestRunState.Planned.ToString()
+                ["state"] = TestRunState.Planned.DeclaredName()
             };
         }
         catch (RetestValidationException ex)

@@ -108,7 +108,7 @@ namespace SybeNix.WebMvcApplication.Areas.Mcp.Code.Services
                     // until a later read fills them from the snapshot.
                     return JObject.FromObject(new AutomationDraftOperationResult(
                         receipt.ExecutionId,
-                        receipt.Status.ToString(),
+                        receipt.Status.DeclaredName(),
                         null,
                         [],
                         null));
@@ -135,7 +135,7 @@ namespace SybeNix.WebMvcApplication.Areas.Mcp.Code.Services
                     httpContext.RequestAborted).GetAwaiter().GetResult();
                 return JObject.FromObject(new AutomationDraftOperationResult(
                     snapshot.ExecutionId,
-                    snapshot.Status.ToString(),
+                    snapshot.Status.DeclaredName(),
                     snapshot.File,
                     snapshot.Gaps.Select(gap => gap.ToString()).ToArray(),
                     snapshot.ErrorCode?.ToString()));

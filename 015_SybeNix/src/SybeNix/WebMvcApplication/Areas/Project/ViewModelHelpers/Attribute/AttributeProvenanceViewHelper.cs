@@ -53,7 +53,7 @@ public static class AttributeProvenanceViewHelper
     /// <summary>
     /// Uses the enum name when no localized caption exists.
     /// </summary>
-    public static string FieldTypeCaption(AttributeStyleFieldType type) => SybeNix.Runtime.Properties.Resources.ResourceManager.GetString($"SR_AttributeStyleFieldType_{type}", CultureInfo.CurrentUICulture) ?? type.ToString();
+    public static string FieldTypeCaption(AttributeStyleFieldType type) => SybeNix.Runtime.Properties.Resources.ResourceManager.GetString($"SR_AttributeStyleFieldType_{type.DeclaredName()}", CultureInfo.CurrentUICulture) ?? type.DeclaredName();
 
     private static string Format(string template, params object[] values) => string.Format(CultureInfo.CurrentCulture, template, values);
 }

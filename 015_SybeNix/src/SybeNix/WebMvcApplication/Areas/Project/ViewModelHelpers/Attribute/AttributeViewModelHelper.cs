@@ -13,14 +13,6 @@ namespace SybeNix.WebMvcApplication.Areas.Project.ViewModelHelpers.Attribute;
 public static class AttributeViewModelHelper
 {
     /// <summary>
-    /// The field type's own name, which the editors switch on: the enum also names the same values as other versions
-    /// did, and ToString may return one of those.
-    /// </summary>
-    private static string TypeName(AttributeStyleFieldType type) =>
-        typeof(AttributeStyleFieldType).GetFields(System.Reflection.BindingFlags.Public | System.Reflection.BindingFlags.Static)
-            .First(field => (AttributeStyleFieldType)field.GetValue(null)! == type).Name;
-
-    /// <summary>
     /// One model per promoted field of the element's effective style, in the style's order. A field without an
     /// attribute on the element shows its expanded default value.
     /// </summary>
@@ -39,7 +31,7 @@ public static class AttributeViewModelHelper
                 ID = field.ID,
                 Key = field.Name,
                 Value = attribute?.Value ?? field.FieldInfo.DefaultValueExpanded ?? string.Empty,
-                TypeString = TypeName(field.FieldType),
+                TypeString = field.FieldType.DeclaredName(),
                 IsRequired = field.FieldInfo.IsRequired
             };
             switch (field.FieldInfo)

@@ -37,8 +37,8 @@ public abstract class DesktopRazorPage : RazorPage<DesktopRenderModel>
     /// Looks up a resource key built from the enum name; an unknown name falls back to the enum's
     /// own text.
     /// </summary>
-    public static string StateText(TestRunState state) => Resources.ResourceManager.GetString("SR_TestRunState_" + state, CultureInfo.CurrentUICulture) ?? state.ToString();
-    public static string StateText(ReviewItemState state) => Resources.ResourceManager.GetString("SR_ReviewEditState_" + state, CultureInfo.CurrentUICulture) ?? state.ToString();
+    public static string StateText(TestRunState state) => Resources.ResourceManager.GetString("SR_TestRunState_" + state.DeclaredName(), CultureInfo.CurrentUICulture) ?? state.DeclaredName();
+    public static string StateText(ReviewItemState state) => Resources.ResourceManager.GetString("SR_ReviewEditState_" + state.DeclaredName(), CultureInfo.CurrentUICulture) ?? state.DeclaredName();
     public static string he(string? value) => WebUtility.HtmlEncode(value);
     public static string xss(string? value) => DesktopHtmlSanitizer.Sanitize(value);
     /// <summary>

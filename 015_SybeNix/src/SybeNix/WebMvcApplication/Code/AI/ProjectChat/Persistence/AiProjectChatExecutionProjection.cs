@@ -76,7 +76,7 @@ internal sealed class AiProjectChatExecutionProjection
 					: null),
 				Error = SqlCeNTextParameter.Create(deliverable ? null
 					: chatProtector.Protect(ProjectAiChatExecutionText.Error(error))),
-				Provider = deliverable ? result!.ProviderKind.ToString() : null,
+				Provider = deliverable ? result!.ProviderKind.DeclaredName() : null,
 				Model = deliverable ? result!.EffectiveModelId ?? result.RequestedModelId ?? string.Empty : null,
 				row.CompletedUtc
 			},

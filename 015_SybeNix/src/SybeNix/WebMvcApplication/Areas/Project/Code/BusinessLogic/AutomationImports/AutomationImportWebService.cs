@@ -45,7 +45,7 @@ public sealed class AutomationImportWebService
             Variants(run).Select(variant => new TestResultItemTarget(variant.ID, variant.TitleIntelligent,
                 $"{run.FullVisualPath} / {variant.FullVisualPath}", run.ID, variant.ResultItem?.ID ?? 0)).ToArray(),
             TestResultItemService.GetSelectableResults(project)
-                .Select(result => new TestResultDefinitionContext(result.ID, result.TitleIntelligent, result.Mode.ToString(), result.OrderPosition)).ToArray(),
+                .Select(result => new TestResultDefinitionContext(result.ID, result.TitleIntelligent, result.Mode.DeclaredName(), result.OrderPosition)).ToArray(),
             AutomationImportStore.GetByRun(project, run.ID),
             CanImport(project, user, run))
         {
@@ -165,7 +165,7 @@ public sealed class AutomationImportWebService
             var result = ResultItems.Execute(project, user, preparation, automationEvidence: evidence);
             return result.Code == TestResultItemCode.Succeeded
                 ? new AutomationImportRowOutcome("Imported", item.ExternalCaseId, row.PlannedVariantId, result.ResultItem?.ID, row.Name) { Attempts = item.Attempts }
-                : new AutomationImportRowOutcome(result.Code.ToString(), item.ExternalCaseId, row.PlannedVariantId, null, row.Name);
+                : new AutomationImportRowOutcome(result.Code.DeclaredName(), item.ExternalCaseId, row.PlannedVariantId, null, row.Name);
         }
         catch (AutomationImportException exception)
         {

@@ -60,12 +60,12 @@ public sealed class PlannedTestCaseSynchronizationService
             plan.FullVisualPath ?? plan.Title ?? string.Empty,
             candidates,
             MaximumExplicitCaseCount,
-            Enum.GetValues<TestCaseSynchronizeKind>()
+            Enum.GetValues<TestCaseSynchronizeKind>().Distinct()
                 .Select(kind => new PlannedTestCaseSynchronizationKindItem(
-                    kind.ToString(),
-                    StringHelper.GetEnumDescription(kind, true) ?? kind.ToString()))
+                    kind.DeclaredName(),
+                    StringHelper.GetEnumDescription(kind, true) ?? kind.DeclaredName()))
                 .ToArray(),
-            TestCaseSynchronizeKind.OnlyMissingResultsStatementsAndAttachments.ToString());
+            TestCaseSynchronizeKind.OnlyMissingResultsStatementsAndAttachments.DeclaredName());
     }
 
     /// <summary>

@@ -145,7 +145,7 @@ public sealed class PlannedTestVariantContentService
             .Select(field => new TestLibraryActionQuickField(
                 field.ID,
                 field.Name ?? string.Empty,
-                field.FieldType.ToString(),
+                field.FieldType.DeclaredName(),
                 field.FieldInfo.AllowMarkdown,
                 field.FieldInfo.DefaultValueExpanded,
                 field.FieldInfo is QuickStyleFieldPropertyGridProviderGenericDropDownList listProvider

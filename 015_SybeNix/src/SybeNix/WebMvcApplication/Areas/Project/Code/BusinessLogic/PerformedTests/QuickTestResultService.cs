@@ -86,7 +86,7 @@ public sealed class QuickTestResultService
             return new QuickTestRowContext(rowId, order, inputCells, outputCells, row.DetailResultItem?.ID ?? 0, row.DetailResultItem?.TestResultID > 0 ? row.DetailResultItem.TestResultID : null);
         }).ToArray();
         AttributeStyle? attributeStyle = TestResultItemService.GetResultStyle(project, item);
-        return new QuickTestResultContext(((DBObjectBase)resolved.Run).ID, resolved.Run.TitleIntelligent, resolved.Run.State.ToString(), ((DBObjectBase)resolved.Variant).ID, resolved.Variant.TitleIntelligent, resolved.Run.FullVisualPath + " / " + resolved.Variant.FullVisualPath, item?.ID ?? 0, ((DBObjectBase)style).ID, style.Name ?? string.Empty, (int)Math.Clamp(item?.Duration.TotalSeconds ?? 0, 0, 31_536_000), fields, rows, SybeNix.WebMvcApplication.Areas.Project.Code.BusinessLogic.TestLibrary.TestLibraryAttributeService.CreatePromotedFieldContexts(project, item, attributeStyle),
+        return new QuickTestResultContext(((DBObjectBase)resolved.Run).ID, resolved.Run.TitleIntelligent, resolved.Run.State.DeclaredName(), ((DBObjectBase)resolved.Variant).ID, resolved.Variant.TitleIntelligent, resolved.Run.FullVisualPath + " / " + resolved.Variant.FullVisualPath, item?.ID ?? 0, ((DBObjectBase)style).ID, style.Name ?? string.Empty, (int)Math.Clamp(item?.Duration.TotalSeconds ?? 0, 0, 31_536_000), fields, rows, SybeNix.WebMvcApplication.Areas.Project.Code.BusinessLogic.TestLibrary.TestLibraryAttributeService.CreatePromotedFieldContexts(project, item, attributeStyle),
             31_536_000, MaximumCellTextLength, MaximumTotalCellTextLength);
     }
 
@@ -95,7 +95,7 @@ public sealed class QuickTestResultService
         IReadOnlyList<QuickTestOptionContext> options = CreateOptions(field);
         int? min = null, max = null;
         if (field.FieldInfo is QuickStyleFieldPropertyGridProviderGenericNumericIntegerUpDown numberField) { min = numberField.MinValue; max = numberField.MaxValue; }
-        return new QuickTestFieldContext(((DBObjectBase)field).ID, field.Name ?? string.Empty, field.FieldMainType.ToString(), field.FieldType.ToString(), ValueKind(field), field.FieldInfo.IsRequired, field.FieldInfo.AllowMarkdown,
+        return new QuickTestFieldContext(((DBObjectBase)field).ID, field.Name ?? string.Empty, field.FieldMainType.DeclaredName(), field.FieldType.DeclaredName(), ValueKind(field), field.FieldInfo.IsRequired, field.FieldInfo.AllowMarkdown,
             field.FieldInfo is QuickStyleFieldPropertyGridProviderGenericDropDownList genericChoice && genericChoice.TextEnterable, min, max, options);
     }
 

@@ -79,7 +79,7 @@ public sealed class TestResultAttachmentService {
         return new TestResultAttachmentContext(
             resolved.Run.ID,
             resolved.Run.TitleIntelligent,
-            resolved.Run.State.ToString(),
+            resolved.Run.State.DeclaredName(),
             resolved.Variant.ID,
             resolved.Variant.TitleIntelligent,
             CreatePath(resolved.Run, resolved.Variant),

@@ -118,13 +118,13 @@ public sealed class TestResultItemService
             .Select(result => new TestResultDefinitionContext(
                 result.ID,
                 result.TitleIntelligent,
-                result.Mode.ToString(),
+                result.Mode.DeclaredName(),
                 result.OrderPosition))
             .ToArray();
         return new TestResultItemContext(
             resolved.Run.ID,
             resolved.Run.TitleIntelligent,
-            resolved.Run.State.ToString(),
+            resolved.Run.State.DeclaredName(),
             resolved.Variant.ID,
             resolved.Variant.PlannedTestCase.ID,
             resolved.Variant.PlannedTestCase.TitleIntelligent,
@@ -134,7 +134,7 @@ public sealed class TestResultItemService
             item?.TestResultID > 0 ? item.TestResultID : null,
             item?.DescriptionRaw ?? string.Empty,
             (int)Math.Clamp(item?.Duration.TotalSeconds ?? 0, 0, MaximumDurationSeconds),
-            project.Settings.TextEditorMode.ToString(),
+            project.Settings.TextEditorMode.DeclaredName(),
             project.Settings.TestRunAllowEmptyResults,
             results,
             TestLibraryAttributeService.CreatePromotedFieldContexts(project, item, style),

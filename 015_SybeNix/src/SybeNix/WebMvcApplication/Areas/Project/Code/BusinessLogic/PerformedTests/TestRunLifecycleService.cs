@@ -59,7 +59,7 @@ namespace SybeNix.WebMvcApplication.Areas.Project.Code.BusinessLogic.PerformedTe
                 run.TestPlan.TitleIntelligent,
                 run.TestEnvironment?.Name ?? string.Empty,
                 environments,
-                run.State.ToString(),
+                run.State.DeclaredName(),
                 NormalizeDate(run.DateStarted), NormalizeDate(run.DateFinished), run.ValidFrom, run.ValidTo,
                 controller.CanEditTestRun(run), controller.CanCloneTestRun(run),
                 controller.CanFinishTestRun(run) && run.AreAllPlannedTestCaseResultItemsFilledForClosing(),

@@ -139,7 +139,7 @@ public static class ProjectTestResultBasicsHelper
 
     public static IReadOnlyList<TestResultMode> GetEditableModes()
     {
-        return Enum.GetValues<TestResultMode>()
+        return Enum.GetValues<TestResultMode>().Distinct()
             .Where(TestResultController.IsTestResultModeBrowsable)
             .ToList();
     }
@@ -241,7 +241,7 @@ public static class ProjectTestResultBasicsHelper
     public static string GetModeImageKey(TestResultMode mode)
     {
         // Falls back to the lowercase enum name when the mode has no image key.
-        return ImageKeyAttribute.GetImageKey(mode) ?? mode.ToString().ToLowerInvariant();
+        return ImageKeyAttribute.GetImageKey(mode) ?? mode.DeclaredName().ToLowerInvariant();
     }
 
     public static string GetModeText(TestResultMode mode, CultureInfo? culture = null)

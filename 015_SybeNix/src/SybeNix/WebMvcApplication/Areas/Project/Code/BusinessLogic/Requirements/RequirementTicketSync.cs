@@ -52,7 +52,7 @@ namespace SybeNix.WebMvcApplication.Areas.Project.Code.BusinessLogic.Requirement
 
 		public string Name =>
 			TryConfiguration(out var provider, out _, out _)
-				? provider.BugtrackerType.ToString()
+				? provider.BugtrackerType.DeclaredName()
 				: null;
 
 		public string Identity

@@ -33,9 +33,9 @@ public sealed class ReviewWorkflowService
     public const string TestCaseKind = "test-case";
     private static readonly string[] PerformTargetStates =
     [
-        ReviewItemState.Reviewed.ToString(),
-        ReviewItemState.Improved.ToString(),
-        ReviewItemState.InReview.ToString()
+        ReviewItemState.Reviewed.DeclaredName(),
+        ReviewItemState.Improved.DeclaredName(),
+        ReviewItemState.InReview.DeclaredName()
     ];
 
     public IReadOnlyList<ReviewWorkflowTarget> FindTargets(Runtime.Code.BusinessLogic.Projects.Project project, User user, ReviewWorkflowOperation operation, string? query, int maximumCount = 51)
@@ -80,7 +80,7 @@ public sealed class ReviewWorkflowService
             target.Value.Reviewable.ReviewItemTableName,
             target.Value.Reviewable.ReviewItemName ?? string.Empty,
             TargetPath(target.Value.Reviewable),
-            target.Value.Reviewable.ReviewState.ToString(),
+            target.Value.Reviewable.ReviewState.DeclaredName(),
             groupId,
             GetReviewUserGroupName(project, groupId),
             operation == ReviewWorkflowOperation.Start ? GetReviewGroups(project) : [],
@@ -306,7 +306,7 @@ public sealed class ReviewWorkflowService
     }
 
     private static ReviewWorkflowTarget ToTarget(IReviewable reviewable)
-        => new(reviewable.ReviewItemID, KindFromTableName(reviewable.ReviewItemTableName), reviewable.ReviewItemTableName, reviewable.ReviewItemName ?? string.Empty, TargetPath(reviewable), reviewable.ReviewState.ToString());
+        => new(reviewable.ReviewItemID, KindFromTableName(reviewable.ReviewItemTableName), reviewable.ReviewItemTableName, reviewable.ReviewItemName ?? string.Empty, TargetPath(reviewable), reviewable.ReviewState.DeclaredName());
 
     /// <summary>
     /// A parent path "Spec / Intro" and name "Scope" give "Spec / Intro / Scope". With no parent

@@ -57,7 +57,7 @@ internal static class LibraryBulkCaseMutation
                     : item.Variants.Any(x => VariantKey(x) == string.Join(",", request.VariantValueIds.Order())) ? "unchanged" : "ready";
                 break;
             default:
-                state = item.ReviewState.ToString();
+                state = item.ReviewState.DeclaredName();
                 status = !project.Settings.ReviewSettings.EnableReview ? "invalid"
                     : item.ReviewState == ReviewItemState.ForReview ? "unchanged" : "ready";
                 break;

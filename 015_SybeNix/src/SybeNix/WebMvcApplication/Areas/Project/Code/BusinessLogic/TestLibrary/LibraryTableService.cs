@@ -53,7 +53,7 @@ internal sealed class LibraryTableService(
         var options = field.FieldInfo as AttributeStyleFieldTypeInfoDropDownList is { } choice
             ? choice.DropDownItems.Select(option => project.Settings.ExpandTinyPlaceholders(option) ?? "").ToArray()
             : [];
-        return new(key, field.Name, AttributeKind(field.FieldType.ToString()), options);
+        return new(key, field.Name, AttributeKind(field.FieldType.DeclaredName()), options);
     }
 
     private static string AttributeKind(string fieldType) => fieldType switch
@@ -191,7 +191,7 @@ internal sealed class LibraryTableService(
             Field(key);
             var attribute = ((IAttributeAware)item).GetAttribute(field);
             if (attribute is not null && attribute.DateModified > modified.DateModified) modified = attribute;
-            values.Add(key, AttributeValue(AttributeKind(field.FieldType.ToString()), attribute?.Value ?? ""));
+            values.Add(key, AttributeValue(AttributeKind(field.FieldType.DeclaredName()), attribute?.Value ?? ""));
         }
         // The anonymous object's shape and its "LibraryTable" version tag define the fingerprint;
         // changing either makes every fingerprint a client holds a conflict.
@@ -529,7 +529,7 @@ internal sealed class LibraryTableService(
                 "ModifiedAt" => lastChange is { DateModified.Year: >= 1900 } ? lastChange.DateModified : null,
                 "ModifiedBy" => lastChange?.UserModified?.NameIntelli ?? "",
                 _ => attributes?.GetValueOrDefault(key) is { } field
-                    ? AttributeValue(AttributeKind(field.FieldType.ToString()), ((IAttributeAware)item).GetAttribute(field)?.Value ?? "") : null,
+                    ? AttributeValue(AttributeKind(field.FieldType.DeclaredName()), ((IAttributeAware)item).GetAttribute(field)?.Value ?? "") : null,
             };
             return row;
         }
@@ -642,7 +642,7 @@ internal sealed class LibraryTableService(
             var saved = snapshot.Attributes.FirstOrDefault(candidate => candidate.ID == field.ID);
             // An attribute absent from the snapshot falls back to the field's default value.
             var attributeValue = saved?.Value ?? field.FieldInfo.DefaultValueExpanded;
-            value = JToken.FromObject(AttributeValue(AttributeKind(field.FieldType.ToString()), attributeValue ?? "") ?? JValue.CreateNull());
+            value = JToken.FromObject(AttributeValue(AttributeKind(field.FieldType.DeclaredName()), attributeValue ?? "") ?? JValue.CreateNull());
             return true;
         }
         if (key == "Title") { value = new JValue(snapshot.Title); return true; }

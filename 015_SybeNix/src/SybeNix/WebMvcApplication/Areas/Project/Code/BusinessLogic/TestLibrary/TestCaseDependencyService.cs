@@ -43,7 +43,7 @@ namespace SybeNix.WebMvcApplication.Areas.Project.Code.BusinessLogic.TestLibrary
                            new TestCaseTreeController(project, user).CanViewTestCase(target);
                 })
                 .Select(item => new TestCaseDependencyContextItem(item.ID,item.DependsOnTestCaseID,item.DependsOnTestCase?.TitleIntelligent ?? string.Empty,
-                        item.DependsOnTestCase?.VisualParentPath ?? string.Empty, item.OrderPosition,item.Rule.ToString()))
+                        item.DependsOnTestCase?.VisualParentPath ?? string.Empty, item.OrderPosition,item.Rule.DeclaredName()))
                 .ToArray();
 
             return new TestCaseDependencyContext( access.Source.ID,access.Source.TitleIntelligent ?? string.Empty,access.Source.VisualParentPath ?? string.Empty,

@@ -85,7 +85,7 @@ public static class TestLibraryActionContextService
             .Select(field => new TestLibraryActionQuickField(
                 field.ID,
                 field.Name ?? string.Empty,
-                field.FieldType.ToString(),
+                field.FieldType.DeclaredName(),
                 field.FieldInfo.AllowMarkdown,
                 field.FieldInfo.DefaultValueExpanded,
                 field.FieldInfo is Runtime.Code.BusinessLogic.Quicks.Styles.StyleFieldPropertyGridProviders.QuickStyleFieldPropertyGridProviderGenericDropDownList dropDownField

@@ -198,7 +198,7 @@ public sealed class TestLibraryAttributeService
         return new TestLibraryPromotedFieldContext(
             Id: field.ID,
             Label: AttributeStyleFieldTypeInfoBase.CheckRemoveColon(field.FieldInfo.PromotionTextLabelIntelli),
-            FieldType: field.FieldType.ToString(),
+            FieldType: field.FieldType.DeclaredName(),
             Value: attribute?.Value ?? string.Empty,
             IsRequired: field.FieldInfo.IsRequired,
             NumericMinValue: numeric?.MinValue,

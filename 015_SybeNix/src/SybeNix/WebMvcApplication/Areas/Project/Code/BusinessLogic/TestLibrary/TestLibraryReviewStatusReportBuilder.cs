@@ -211,7 +211,7 @@ public sealed class TestLibraryReviewStatusReportBuilder
 			)
 			.Select(counter => new 
 				TestLibraryReviewStatusReportStateSummary(
-					counter.State.ToString(),
+					counter.State.DeclaredName(),
 					counter.Caption,
 					counter.Count
 				)
@@ -367,7 +367,7 @@ public sealed class TestLibraryReviewStatusReportBuilder
 		row[columns.ReviewStatus] = 
             reviewable.UserReadableReviewItemEditState;
 		row[columns.ReviewStatusKey] = 
-            reviewable.ReviewState.ToString();
+            reviewable.ReviewState.DeclaredName();
 		// An unknown or missing reviewer ID gives an empty cell rather than failing.
 		row[columns.ReviewUser] = _project.UserManager
 			.GetUserByID(
