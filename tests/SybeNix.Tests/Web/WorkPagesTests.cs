@@ -319,4 +319,21 @@ public sealed class WorkPagesTests(WebServerFixture server)
         Assert.Contains("\"IsSuccess\":true", await edited.Content.ReadAsStringAsync());
         Assert.Equal("1.2.3", (await user.GetFromJsonAsync<JsonElement>(url + "-info")).GetProperty("Model").GetProperty("DynamicAttributes")[0].GetProperty("Value").GetString());
     }
+
+    [Fact]
+    public async Task TheLibraryTableShowsADateAttributeAsADateColumn()
+    {
+        string id = await server.CreateExampleProjectAsync("TableAttributes");
+        using HttpClient user = server.CreateClient();
+        await server.SignInProjectAdminAsync(user, id);
+        await user.PostAsJsonAsync("/project/attribute-default-styles/save", new { AttributesEnabled = true });
+        int styleId = (await (await user.PostAsJsonAsync("/project/attribute-styles/save-style", new { Id = 0, Name = "Case facts" }))
+            .Content.ReadFromJsonAsync<JsonElement>()).GetProperty("detail").GetProperty("Id").GetInt32();
+        // DatePicker's ToString gives another version's name of the value ("Date"); the table's column kinds follow the declared name.
+        await user.PostAsJsonAsync("/project/attribute-styles/save-field", new { Id = 0, StyleId = styleId, Name = "Due", FieldType = "DatePicker" });
+        await user.PostAsJsonAsync("/project/attribute-default-styles/save", new { AttributesEnabled = true, Items = new[] { new { StyleFor = "TestCases", StyleId = styleId } } });
+
+        var page = await user.GetFromJsonAsync<JsonElement>("/project/test-library/table/rows?unitId=0&includeDescendants=true");
+        Assert.Contains(page.GetProperty("Columns").EnumerateArray(), column => column.GetProperty("Caption").GetString() == "Due" && column.GetProperty("Kind").GetString() == "Date");
+    }
 }

@@ -530,7 +530,7 @@ namespace SybeNix.WebMvcApplication.Areas.Project.Controllers
 
         private static System.Collections.Generic.List<ProjectAttributeStyleFieldTypeOptionViewModel> CreateFieldTypeOptions()
         {
-            // Offers every defined enum value. The value's ToString name is what SaveField parses
+            // Offers every defined enum value once. The value's own name is what SaveField parses
             // back, without regard to case.
             return Enum.GetValues<AttributeStyleFieldType>().Distinct()
                 .Select(x => new ProjectAttributeStyleFieldTypeOptionViewModel
