@@ -54,7 +54,7 @@ namespace SybeNix.Main.Attributes
             base.InitiallyFillLists();
 
             typeComboBox.Properties.Items.Clear();
-            foreach (AttributeStyleFieldType attributeStyleFieldType in Enum.GetValues(typeof (AttributeStyleFieldType)))
+            foreach (AttributeStyleFieldType attributeStyleFieldType in Enum.GetValues(typeof (AttributeStyleFieldType)).Cast<AttributeStyleFieldType>().Distinct())
             {
                 var cbi = new ComboBoxItem
                 {

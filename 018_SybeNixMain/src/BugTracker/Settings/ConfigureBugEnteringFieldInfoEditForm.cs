@@ -302,7 +302,7 @@ public partial class ConfigureBugEnteringFieldInfoEditForm : ExtendedFormBase
     {
         // Sorted by the description shown in the list, so the entries appear in display-text
         // order.
-        var allFieldTypes = new List<FieldType>((FieldType[])Enum.GetValues(typeof(FieldType)));
+        var allFieldTypes = new List<FieldType>(((FieldType[])Enum.GetValues(typeof(FieldType))).Distinct());
         allFieldTypes.Sort((x, y) => string.CompareOrdinal(StringHelper.GetEnumDescription(x, true), StringHelper.GetEnumDescription(y, true)));
 
         this.typeComboBox.Properties.Items.Clear();

@@ -119,7 +119,7 @@ public class AlternativeEnumComboBox : MyComboBoxEdit
         _isFilled = true;
 
         List<MyTuple<string, Enum>> items = new List<MyTuple<string, Enum>>();
-        foreach (Enum value in Enum.GetValues(_enumType))
+        foreach (Enum value in Enum.GetValues(_enumType).Cast<Enum>().Distinct())
         {
             // Values marked with IgnoreInListAttribute are left out.
             var ignoreInListAttribute = IgnoreInListAttribute.GetAttribute(value);

@@ -38,7 +38,7 @@ public class ProjectGuiSettingsEditUserControl : ExtendedUserControlBase
     public override void InitiallyFillLists()
     {
         base.InitiallyFillLists();
-        var roles = Enum.GetValues(typeof(GuiUserRole)).Cast<GuiUserRole>()
+        var roles = Enum.GetValues(typeof(GuiUserRole)).Cast<GuiUserRole>().Distinct()
             .Select(role => role.GetEnumDescription(true)).ToList();
         // Items are cleared first so repeated calls don't add each role twice. The Role column
         // offers the enum descriptions, not the raw values.

@@ -141,10 +141,10 @@ namespace SybeNix.Main.TestPlansAndRuns.TestPlans
             base.InitiallyFillLists();
             TestCaseSynchronizeKind? selectedKind = (syncKindComboBoxEdit.SelectedItem as ComboWrapper)?.Kind;
             syncKindComboBoxEdit.Properties.Items.Clear();
-            foreach (TestCaseSynchronizeKind kind in Enum.GetValues<TestCaseSynchronizeKind>()) syncKindComboBoxEdit.Properties.Items.Add(new ComboWrapper(kind));
+            foreach (TestCaseSynchronizeKind kind in Enum.GetValues<TestCaseSynchronizeKind>().Distinct()) syncKindComboBoxEdit.Properties.Items.Add(new ComboWrapper(kind));
             // Keeps the previous choice across a refill, otherwise the first kind. Items are added
             // in enum order, so the enum index equals the item index.
-            syncKindComboBoxEdit.SelectedIndex = selectedKind is null ? 0 : Array.IndexOf(Enum.GetValues<TestCaseSynchronizeKind>(), selectedKind.Value);
+            syncKindComboBoxEdit.SelectedIndex = selectedKind is null ? 0 : Array.IndexOf(Enum.GetValues<TestCaseSynchronizeKind>().Distinct().ToArray(), selectedKind.Value);
         }
 
         protected override void OnLoad(EventArgs e)

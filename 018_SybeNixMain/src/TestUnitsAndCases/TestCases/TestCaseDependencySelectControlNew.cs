@@ -543,7 +543,7 @@ namespace SybeNix.Main.TestUnitsAndCases.TestCases
                 AccessibleName = label.Text
             };
             _dependencyRule.Properties.TextEditStyle = DevExpress.XtraEditors.Controls.TextEditStyles.HideTextEditor;
-            foreach (TestCaseDependencyRule rule in Enum.GetValues<TestCaseDependencyRule>())
+            foreach (TestCaseDependencyRule rule in Enum.GetValues<TestCaseDependencyRule>().Distinct())
             {
                 _dependencyRule.Properties.Items.Add(TestPrerequisiteEvaluator.GetRuleDisplayName(rule));
             }

@@ -89,7 +89,7 @@ public partial class ImportIssuesAsTestCasesFromBugTrackerWizardForm : ExtendedF
                 }
             }
 
-            foreach (BugTrackerImportIntoTestCasesDestinationFieldType destinationFieldType in Enum.GetValues(typeof(BugTrackerImportIntoTestCasesDestinationFieldType)))
+            foreach (BugTrackerImportIntoTestCasesDestinationFieldType destinationFieldType in Enum.GetValues(typeof(BugTrackerImportIntoTestCasesDestinationFieldType)).Cast<BugTrackerImportIntoTestCasesDestinationFieldType>().Distinct())
             {
                 // These two kinds are not offered as plain destination fields, because attributes
                 // and grouped rows have their own destination tabs.
@@ -108,7 +108,7 @@ public partial class ImportIssuesAsTestCasesFromBugTrackerWizardForm : ExtendedF
                 quickStyleFieldTreeListControl.AppendNode(new object[] { quickRow.Name }, null, quickRow);
             }
 
-            foreach (AttributeStyleFieldType field in Enum.GetValues(typeof(AttributeStyleFieldType)))
+            foreach (AttributeStyleFieldType field in Enum.GetValues(typeof(AttributeStyleFieldType)).Cast<AttributeStyleFieldType>().Distinct())
             {
                 var index = attributeTypeComboBox.Properties.Items.Add(new MyTuple<string, AttributeStyleFieldType>(StringHelper.GetEnumDescription(field, true), field));
                 // RegEx is preselected as the attribute type; if several enum values matched, the

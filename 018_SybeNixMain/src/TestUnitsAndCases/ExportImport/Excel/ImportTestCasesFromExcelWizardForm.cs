@@ -134,7 +134,7 @@ namespace SybeNix.Main.TestUnitsAndCases.ExportImport.Excel
           }
 
           attributeTypeComboBox.Properties.Items.Add(new MyTuple<string, AttributeStyleFieldType?>(Main.Properties.Resources.ImportTestCasesFromExcelWizardForm_refillBindingListSources__Automatic_, null));
-          foreach(AttributeStyleFieldType attributeStyleFieldType in Enum.GetValues(typeof(AttributeStyleFieldType)))
+          foreach(AttributeStyleFieldType attributeStyleFieldType in Enum.GetValues(typeof(AttributeStyleFieldType)).Cast<AttributeStyleFieldType>().Distinct())
           {
             var index = attributeTypeComboBox.Properties.Items.Add(new MyTuple<string, AttributeStyleFieldType?>(StringHelper.GetEnumDescription(attributeStyleFieldType, true), attributeStyleFieldType));
             if (attributeStyleFieldType == AttributeStyleFieldType.FreeText) attributeTypeComboBox.SelectedIndex = index;
