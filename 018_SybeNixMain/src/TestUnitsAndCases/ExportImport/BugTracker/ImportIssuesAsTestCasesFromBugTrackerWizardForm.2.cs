@@ -108,7 +108,7 @@ public partial class ImportIssuesAsTestCasesFromBugTrackerWizardForm : ExtendedF
                 quickStyleFieldTreeListControl.AppendNode(new object[] { quickRow.Name }, null, quickRow);
             }
 
-            foreach (AttributeStyleFieldType field in Enum.GetValues(typeof(AttributeStyleFieldType)))
+            foreach (AttributeStyleFieldType field in Enum.GetValues(typeof(AttributeStyleFieldType)).Cast<AttributeStyleFieldType>().Distinct())
             {
                 var index = attributeTypeComboBox.Properties.Items.Add(new MyTuple<string, AttributeStyleFieldType>(StringHelper.GetEnumDescription(field, true), field));
                 // RegEx is preselected as the attribute type; if several enum values matched, the
