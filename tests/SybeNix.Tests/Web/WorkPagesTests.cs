@@ -136,6 +136,10 @@ public sealed class WorkPagesTests(WebServerFixture server)
         string found = await user.GetStringAsync("/project/Search/load-general-list?query=Valid");
         Assert.Contains("\"Name\":\"Valid password\"", found);
         Assert.Contains("\"Url\":\"/project/test-library/case/1\"", found);
+        // "Matches in test runs" lists the example run with its planned case, whose link opens it.
+        string inRuns = await user.GetStringAsync("/project/Search/loadlist?query=Valid&searchIn=TestRuns");
+        Assert.Contains("\"Name\":\"Regression run 1\",\"TestCases\":[{\"ElementId\":1,", inRuns);
+        Assert.Contains("Valid password", await user.GetStringAsync("/project/TestCase/details/1"));
     }
 
     [Fact]
@@ -367,5 +371,22 @@ public sealed class WorkPagesTests(WebServerFixture server)
         });
         Assert.Contains("\"IsSuccess\":true", await edited.Content.ReadAsStringAsync());
         Assert.Equal("1.2.3", (await user.GetFromJsonAsync<JsonElement>(url + "-info")).GetProperty("Model").GetProperty("DynamicAttributes")[0].GetProperty("Value").GetString());
+    }
+
+    [Fact]
+    public async Task TheLibraryTableShowsADateAttributeAsADateColumn()
+    {
+        string id = await server.CreateExampleProjectAsync("TableAttributes");
+        using HttpClient user = server.CreateClient();
+        await server.SignInProjectAdminAsync(user, id);
+        await user.PostAsJsonAsync("/project/attribute-default-styles/save", new { AttributesEnabled = true });
+        int styleId = (await (await user.PostAsJsonAsync("/project/attribute-styles/save-style", new { Id = 0, Name = "Case facts" }))
+            .Content.ReadFromJsonAsync<JsonElement>()).GetProperty("detail").GetProperty("Id").GetInt32();
+        // DatePicker's ToString gives another version's name of the value ("Date"); the table's column kinds follow the declared name.
+        await user.PostAsJsonAsync("/project/attribute-styles/save-field", new { Id = 0, StyleId = styleId, Name = "Due", FieldType = "DatePicker" });
+        await user.PostAsJsonAsync("/project/attribute-default-styles/save", new { AttributesEnabled = true, Items = new[] { new { StyleFor = "TestCases", StyleId = styleId } } });
+
+        var page = await user.GetFromJsonAsync<JsonElement>("/project/test-library/table/rows?unitId=0&includeDescendants=true");
+        Assert.Contains(page.GetProperty("Columns").EnumerateArray(), column => column.GetProperty("Caption").GetString() == "Due" && column.GetProperty("Kind").GetString() == "Date");
     }
 }

@@ -721,7 +721,7 @@ namespace SybeNix.WebMvcApplication.Areas.Project.Controllers
 
         private static List<ProjectBugTrackerFieldTypeOptionViewModel> CreateFieldTypeOptions()
         {
-            return Enum.GetValues<FieldType>()
+            return Enum.GetValues<FieldType>().Distinct()
                 .Select(type => new ProjectBugTrackerFieldTypeOptionViewModel
                 {
                     Id = (int)type,
