@@ -820,15 +820,15 @@ namespace DevExpress.XtraEditors
 		void Toggle()
 		{
 			if (Properties.ReadOnly || !Enabled) return;
-			if (Properties.CheckStyle == CheckStyles.Radio)
+			if (Properties.CheckStyle == CheckStyles.Radio || Properties.RadioGroupIndex >= 0)
 			{
 				if (Checked) return;
-				// A radio button clears the others of its group in the same parent.
+				// A radio button, or any check edit of a radio group, is checked first and then clears the others of its group in the same parent.
+				TakeValue(true);
 				if (Parent != null && Properties.RadioGroupIndex >= 0)
 					foreach (Control sibling in Parent.Controls)
-						if (sibling is CheckEdit other && other != this && other.Properties.CheckStyle == CheckStyles.Radio && other.Properties.RadioGroupIndex == Properties.RadioGroupIndex)
+						if (sibling is CheckEdit other && other != this && other.Properties.RadioGroupIndex == Properties.RadioGroupIndex)
 							other.Checked = false;
-				TakeValue(true);
 			}
 			else if (Properties.AllowGrayed) TakeValue(CheckState == CheckState.Unchecked ? true : CheckState == CheckState.Checked ? (object)null : false);
 			else TakeValue(!Checked);
@@ -1040,6 +1040,8 @@ namespace DevExpress.XtraEditors
 	{
 		readonly CheckedListBox owner;
 		public CheckedListBoxItemCollection(CheckedListBox owner) : base(owner) { this.owner = owner; }
+		/// <summary>A plain value is added wrapped in a CheckedListBoxItem, as the callers read the items and checked items back.</summary>
+		public new int Add(object item) => base.Add(item as CheckedListBoxItem ?? new CheckedListBoxItem(item));
 		public void BeginUpdate() => owner.BeginUpdate();
 		public void EndUpdate() => owner.EndUpdate();
 	}

@@ -761,7 +761,18 @@ namespace DevExpress.XtraGrid.Views.Grid
 			ColumnsChanged();
 			DataSourceChanged?.Invoke(this, EventArgs.Empty);
 		}
-		void ListChanged(object sender, ListChangedEventArgs e) { if (dataUpdates == 0) RefreshData(); }
+		void ListChanged(object sender, ListChangedEventArgs e)
+		{
+			if (dataUpdates > 0) return;
+			// A row is added to the list before its caller fills it: the rows follow at once, the focused row is announced after the caller's code has run.
+			if (e.ListChangedType == ListChangedType.ItemAdded && !announcePending && GridControl is { IsHandleCreated: true } grid)
+			{
+				announcePending = true;
+				grid.BeginInvoke(new Action(() => { announcePending = false; RefreshData(); }));
+			}
+			RefreshData();
+		}
+		bool announcePending;
 
 		Type ColumnTypeOf(GridColumn column) => column.UnboundType switch
 		{
@@ -838,11 +849,15 @@ namespace DevExpress.XtraGrid.Views.Grid
 			int handle = focused == null ? InvalidRowHandle : GetRowHandleOf(focused);
 			if (handle == InvalidRowHandle && shownRows.Count > 0) handle = shownRows[0];
 			// The focused row is announced again after a refresh, but not from a refresh that its own handler started.
-			if (!refocusing) focusedRowHandle = InvalidRowHandle - 1;
-			bool outer = !refocusing;
-			refocusing = true;
-			try { FocusedRowHandle = handle; }
-			finally { if (outer) refocusing = false; }
+			if (announcePending) focusedRowHandle = handle;
+			else
+			{
+				if (!refocusing) focusedRowHandle = InvalidRowHandle - 1;
+				bool outer = !refocusing;
+				refocusing = true;
+				try { FocusedRowHandle = handle; }
+				finally { if (outer) refocusing = false; }
+			}
 			table.Invalidate();
 			UpdateFooter();
 		}
