@@ -757,6 +757,8 @@ namespace DevExpress.XtraGrid.Views.Grid
 			list = source == null ? null : ListBindingHelper.GetList(source, GridControl.DataMember) as IList;
 			if (list is IBindingList binding) { binding.ListChanged -= ListChanged; binding.ListChanged += ListChanged; }
 			properties = list == null ? null : ListBindingHelper.GetListItemProperties(list);
+			// A view without columns gets one per field of its source, as callers that bind a table and then adjust its columns expect.
+			if (Columns.Count == 0 && list != null) { dataUpdates++; PopulateColumns(); dataUpdates--; }
 			foreach (GridColumn column in Columns) column.ColumnType = ColumnTypeOf(column);
 			ColumnsChanged();
 			DataSourceChanged?.Invoke(this, EventArgs.Empty);
