@@ -660,7 +660,7 @@ namespace DevExpress.XtraEditors
 				else Combo.SelectedIndex = value == null ? -1 : Properties.Items.IndexOf(Properties.Items.Contains(value) ? value : Properties.Items.GetItem(value));
 			}
 		}
-		bool ItemsPending => Combo.Items.Count != Properties.Items.Count;
+		bool ItemsPending => Combo.Items.Count != Properties.Items.Count || Properties.Items.Updating;
 		public override string Text { get => Combo.Text ?? ""; set => EditValue = value; }
 		public void ShowPopup() { Combo.DroppedDown = true; }
 		public ViewInfo.ComboBoxViewInfo GetViewInfo() => new ViewInfo.ComboBoxViewInfo(Properties.Appearance);
@@ -1265,6 +1265,7 @@ namespace DevExpress.XtraEditors.Controls
 		void Changed() { if (updates == 0) CollectionChanged?.Invoke(this, EventArgs.Empty); }
 		public void BeginUpdate() => updates++;
 		public void EndUpdate() { if (--updates <= 0) { updates = 0; Changed(); } }
+		internal bool Updating => updates > 0;
 		public int Count => items.Count;
 		public object this[int index] { get => items[index]; set { items[index] = value; Changed(); } }
 		public int Add(object item) { items.Add(item); Changed(); return items.Count - 1; }
