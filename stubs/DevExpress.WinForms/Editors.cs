@@ -672,7 +672,7 @@ namespace DevExpress.XtraEditors
 				else Combo.SelectedIndex = value == null ? -1 : Properties.Items.IndexOf(Properties.Items.Contains(value) ? value : Properties.Items.GetItem(value));
 			}
 		}
-		bool ItemsPending => Combo.Items.Count != Properties.Items.Count;
+		bool ItemsPending => Combo.Items.Count != Properties.Items.Count || Properties.Items.Updating;
 		public override string Text { get => Combo.Text ?? ""; set => EditValue = value; }
 		public void ShowPopup() { Combo.DroppedDown = true; }
 		public ViewInfo.ComboBoxViewInfo GetViewInfo() => new ViewInfo.ComboBoxViewInfo(Properties.Appearance);
@@ -844,15 +844,15 @@ namespace DevExpress.XtraEditors
 		void Toggle()
 		{
 			if (Properties.ReadOnly || !Enabled) return;
-			if (Properties.CheckStyle == CheckStyles.Radio)
+			if (Properties.CheckStyle == CheckStyles.Radio || Properties.RadioGroupIndex >= 0)
 			{
 				if (Checked) return;
-				// A radio button clears the others of its group in the same parent.
+				// A radio button, or any check edit of a radio group, is checked first and then clears the others of its group in the same parent.
+				TakeValue(true);
 				if (Parent != null && Properties.RadioGroupIndex >= 0)
 					foreach (Control sibling in Parent.Controls)
-						if (sibling is CheckEdit other && other != this && other.Properties.CheckStyle == CheckStyles.Radio && other.Properties.RadioGroupIndex == Properties.RadioGroupIndex)
+						if (sibling is CheckEdit other && other != this && other.Properties.RadioGroupIndex == Properties.RadioGroupIndex)
 							other.Checked = false;
-				TakeValue(true);
 			}
 			else if (Properties.AllowGrayed) TakeValue(CheckState == CheckState.Unchecked ? true : CheckState == CheckState.Checked ? (object)null : false);
 			else TakeValue(!Checked);
@@ -1291,6 +1291,7 @@ namespace DevExpress.XtraEditors.Controls
 		void Changed() { if (updates == 0) CollectionChanged?.Invoke(this, EventArgs.Empty); }
 		public void BeginUpdate() => updates++;
 		public void EndUpdate() { if (--updates <= 0) { updates = 0; Changed(); } }
+		internal bool Updating => updates > 0;
 		public int Count => items.Count;
 		public object this[int index] { get => items[index]; set { items[index] = value; Changed(); } }
 		public int Add(object item) { items.Add(item); Changed(); return items.Count - 1; }

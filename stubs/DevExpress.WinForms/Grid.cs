@@ -757,11 +757,24 @@ namespace DevExpress.XtraGrid.Views.Grid
 			list = source == null ? null : ListBindingHelper.GetList(source, GridControl.DataMember) as IList;
 			if (list is IBindingList binding) { binding.ListChanged -= ListChanged; binding.ListChanged += ListChanged; }
 			properties = list == null ? null : ListBindingHelper.GetListItemProperties(list);
+			// A view without columns gets one per field of its source, as callers that bind a table and then adjust its columns expect.
+			if (Columns.Count == 0 && list != null) { dataUpdates++; PopulateColumns(); dataUpdates--; }
 			foreach (GridColumn column in Columns) column.ColumnType = ColumnTypeOf(column);
 			ColumnsChanged();
 			DataSourceChanged?.Invoke(this, EventArgs.Empty);
 		}
-		void ListChanged(object sender, ListChangedEventArgs e) { if (dataUpdates == 0) RefreshData(); }
+		void ListChanged(object sender, ListChangedEventArgs e)
+		{
+			if (dataUpdates > 0) return;
+			// A row is added to the list before its caller fills it: the rows follow at once, the focused row is announced after the caller's code has run.
+			if (e.ListChangedType == ListChangedType.ItemAdded && !announcePending && GridControl is { IsHandleCreated: true } grid)
+			{
+				announcePending = true;
+				grid.BeginInvoke(new Action(() => { announcePending = false; RefreshData(); }));
+			}
+			RefreshData();
+		}
+		bool announcePending;
 
 		Type ColumnTypeOf(GridColumn column) => column.UnboundType switch
 		{
@@ -837,12 +850,16 @@ namespace DevExpress.XtraGrid.Views.Grid
 				if (shown.Tag is GridColumn column) shown.HeaderCell.SortGlyphDirection = column.SortOrder == ColumnSortOrder.Ascending ? SortOrder.Ascending : column.SortOrder == ColumnSortOrder.Descending ? SortOrder.Descending : SortOrder.None;
 			int handle = focused == null ? InvalidRowHandle : GetRowHandleOf(focused);
 			if (handle == InvalidRowHandle && shownRows.Count > 0) handle = shownRows[0];
-			// A focused row is announced again after a refresh (no row stays unannounced), but not from a refresh that its own handler started.
-			if (!refocusing && handle != InvalidRowHandle) focusedRowHandle = InvalidRowHandle - 1;
-			bool outer = !refocusing;
-			refocusing = true;
-			try { FocusedRowHandle = handle; }
-			finally { if (outer) refocusing = false; }
+			// The focused row is announced again after a refresh (no row stays unannounced), but not from a refresh that its own handler started.
+			if (announcePending) focusedRowHandle = handle;
+			else
+			{
+				if (!refocusing && handle != InvalidRowHandle) focusedRowHandle = InvalidRowHandle - 1;
+				bool outer = !refocusing;
+				refocusing = true;
+				try { FocusedRowHandle = handle; }
+				finally { if (outer) refocusing = false; }
+			}
 			table.Invalidate();
 			UpdateFooter();
 		}
