@@ -736,7 +736,8 @@ namespace DevExpress.XtraGrid.Views.Grid
 			{
 				int handle = HandleAt(e.RowIndex);
 				if (IsGroupRow(handle) && e.Button == MouseButtons.Left) SetExpanded(handle, !IsExpanded(GroupOf(handle)));
-				else if (e.RowIndex >= 0) RowClick?.Invoke(this, new RowClickEventArgs(new MouseEventArgs(e.Button, e.Clicks, e.X, e.Y, e.Delta), handle));
+				// A click focuses its row, also the grid's current one after FocusedRowHandle was set to no row.
+				else if (e.RowIndex >= 0) { MoveFocus(handle); RowClick?.Invoke(this, new RowClickEventArgs(new MouseEventArgs(e.Button, e.Clicks, e.X, e.Y, e.Delta), handle)); }
 			};
 			table.CellBeginEdit += (_, e) => { var args = new CancelEventArgs { Cancel = !IsDataRow(HandleAt(e.RowIndex)) }; if (!args.Cancel) ShowingEditor?.Invoke(this, args); e.Cancel = args.Cancel; };
 			table.CurrentCellDirtyStateChanged += (_, _) => { if (table.CurrentCell is DataGridViewCheckBoxCell && table.IsCurrentCellDirty) table.CommitEdit(DataGridViewDataErrorContexts.Commit); };

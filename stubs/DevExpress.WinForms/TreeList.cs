@@ -518,7 +518,7 @@ namespace DevExpress.XtraTreeList
 		internal void RaiseCellValueChanged(TreeListNode node, TreeListColumn column, object value) => CellValueChanged?.Invoke(this, new CellValueChangedEventArgs(node, column, value));
 		internal bool Syncing { get => syncing; set => syncing = value; }
 		protected override void OnFontChanged(EventArgs e) { base.OnFontChanged(e); View.Font = Font; }
-		public override void EndInit() { View.CheckBoxes = OptionsView.ShowCheckBoxes; View.ShowRootLines = OptionsView.ShowRoot; View.ShowPlusMinus = OptionsView.ShowButtons; if (Appearance.Row.Options.UseFont) View.Font = Appearance.Row.Font; Refresh(); }
+		public override void EndInit() { View.CheckBoxes = OptionsView.ShowCheckBoxes || OptionsView.CheckBoxStyle != DefaultNodeCheckBoxStyle.Default; View.ShowRootLines = OptionsView.ShowRoot; View.ShowPlusMinus = OptionsView.ShowButtons; if (Appearance.Row.Options.UseFont) View.Font = Appearance.Row.Font; Refresh(); }
 	}
 }
 
