@@ -573,6 +573,8 @@ namespace SybeNix.Main.Main {
             if (disposing && components != null) {
                 components.Dispose();
             }
+            // Application.Idle is static: the handler attached on load goes with the form.
+            Application.Idle -= this.application_Idle;
             base.Dispose(disposing);
         }
     }

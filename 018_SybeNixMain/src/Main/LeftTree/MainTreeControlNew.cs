@@ -137,6 +137,8 @@ namespace SybeNix.Main.Main.LeftTree
 				this.HandleIpcObjectCall (command);
 				}
 
+			// Filled again on each project open: the handler is attached once.
+			Application.Idle -= this.application_Idle;
 			Application.Idle += this.application_Idle;
 			}
 
