@@ -654,7 +654,7 @@ namespace DevExpress.XtraTreeList.Nodes
 		public int StateImageIndex { get => stateImageIndex; set { stateImageIndex = value; ViewNode.StateImageIndex = value; } }
 		public object this[object columnOrFieldName]
 		{
-			get => columnOrFieldName is TreeListColumn column ? GetValue(column) : GetValue(columnOrFieldName?.ToString());
+			get => columnOrFieldName is TreeListColumn column ? GetValue(column) : columnOrFieldName is int index ? GetValue(index) : GetValue(columnOrFieldName?.ToString());
 			set => SetValue(columnOrFieldName, value);
 		}
 		public object GetValue(TreeListColumn column) => GetValue(TreeList.Columns.IndexOf(column));
