@@ -61,7 +61,8 @@ internal static class IpcMessageHelper
         }
 
         logger.Info("Enqueueing URI scheme handling for next idle cycle.");
-        MainHost.Current.MainForm.MainTree.HandleIpcObjectCall(objectInfo);
+        // The tree's idle handler takes it up on the UI thread (this runs on the IPC server's).
+        current.InMemoryQueueManager.Enqueue(SybeNix.Runtime.Code.BusinessLogic.InMemoryQueueing.InMemoryQueueType.IpcCommands, new() { Tag = objectInfo }, true);
 
         //// construct response  
         sendValues["Message"] = "Result";
