@@ -2,7 +2,11 @@ extern alias desktop;
 
 using System.IO;
 using System.Runtime.CompilerServices;
+using System.Threading;
 using System.Windows.Forms;
+using DevExpress.XtraEditors;
+using DevExpress.XtraGrid;
+using DevExpress.XtraGrid.Views.Grid;
 using desktop::SybeNix.Main.AppHost;
 using desktop::SybeNix.Main.TestUnitsAndCases.TestCases;
 using ExtendedControlsLibrary.Skinning.CustomButton;
@@ -51,6 +55,27 @@ public class MainHostTests
         var stored = project.TestCaseManager.GetTestCaseByID(testCase.ID);
         Assert.Equal("Created in the editor", stored.Title);
         Assert.Equal(unit.ID, stored.TestUnit.ID);
+    });
+
+    [Fact]
+    public void TestCaseDependencyRuleChangedInItsEditorIsSavedWithOk() => withProject(host =>
+    {
+        // The dependencies page stores a rule at once, while the editor is open; OK then saves the case.
+        var project = host.CurrentProject;
+        host.SetCurrentUser(project.UserManager.GetUserBySamName("admin"));
+        project.Settings.EnableTestCaseDependencies = true;
+        var cases = project.TestUnitManager.GetRootTestUnits()[0].ChildTestCases;
+        project.TestCaseManager.CreateNewTestCaseDependency(cases[0], cases[1]);
+        using var form = (TestCaseEditForm)Activator.CreateInstance(typeof(TestCaseEditForm), true)!;
+        typeof(TestCaseEditForm).GetProperty(nameof(TestCaseEditForm.TestCase))!.SetValue(form, cases[0]);
+        form.Show();
+        var grid = (GridView)((GridControl)form.Controls.Find("testCasesGridControl", true)[0]).MainView;
+        for (int i = 0; i < 200 && grid.DataRowCount == 0; i++) { Application.DoEvents(); Thread.Sleep(20); }
+        grid.FocusedRowHandle = 0;
+        ((ComboBoxEdit)form.Controls.Find("dependencyRule", true)[0]).SelectedIndex = (int)TestCaseDependencyRule.RequireSuccess;
+        ((MySimpleButton)form.Controls.Find("buttonOK", true)[0]).PerformClick();
+
+        Assert.Equal(TestCaseDependencyRule.RequireSuccess, Assert.Single(project.TestCaseManager.GetTestCaseByID(cases[0].ID).DependentTestCases).Rule);
     });
 
     static void withProject(Action<MainHost> test)

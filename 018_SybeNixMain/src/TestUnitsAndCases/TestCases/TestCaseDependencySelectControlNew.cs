@@ -87,6 +87,16 @@ namespace SybeNix.Main.TestUnitsAndCases.TestCases
             UpdateUI();
         }
 
+        /// <summary>
+        /// Every store, delete and move goes through MutationHandler when one is set, so the host
+        /// decides the version-change scope it runs in; without one it runs directly.
+        /// </summary>
+        [Browsable(false)]
+        [DesignerSerializationVisibility(DesignerSerializationVisibility.Hidden)]
+        public Action<Action> MutationHandler { get; set; }
+
+        private void PerformMutation(Action action) => (MutationHandler ?? (a => a()))(action);
+
         public TestCaseHolder SelectedItem
         {
             get
@@ -618,7 +628,7 @@ namespace SybeNix.Main.TestUnitsAndCases.TestCases
             }
             try
             {
-                StoreDependencyRule(dependency, requested);
+                PerformMutation(() => StoreDependencyRule(dependency, requested));
                 if (testCasesGridView.GetRow(testCasesGridView.FocusedRowHandle) is DataRowView view)
                 {
                     view["Rule"] = TestPrerequisiteEvaluator.GetRuleDisplayName(requested);
@@ -779,7 +789,7 @@ namespace SybeNix.Main.TestUnitsAndCases.TestCases
                         var item = testUnit.Data.TestCase;
                         if (item != null && existing.Add(item.ID))
                         {
-                            CreateDependency(owner, item);
+                            PerformMutation(() => CreateDependency(owner, item));
                             created = true;
                         }
                     }
@@ -800,7 +810,7 @@ namespace SybeNix.Main.TestUnitsAndCases.TestCases
             {
                 var selectedDependency = ReadDependencies(_testCase).FirstOrDefault(
                     x => x.DependsOnTestCaseID == SelectedItem.TestCase.ID);
-                selectedDependency?.Delete();
+                PerformMutation(() => selectedDependency?.Delete());
                 RefreshGrid();
             }
         }
@@ -813,7 +823,7 @@ namespace SybeNix.Main.TestUnitsAndCases.TestCases
             }
             try
             {
-                XtraGridHelper.MoveItemUpByOne( this.testCasesGridView, this.testCasesGridView.FocusedRowHandle, ThreadPoolManager.Instance, transaction: null, AsynchronousMode.Synchronous, new Func<object, IOrderPosition>(MakeOrderPositionFromRow));
+                PerformMutation(() => XtraGridHelper.MoveItemUpByOne( this.testCasesGridView, this.testCasesGridView.FocusedRowHandle, ThreadPoolManager.Instance, transaction: null, AsynchronousMode.Synchronous, new Func<object, IOrderPosition>(MakeOrderPositionFromRow)));
             }
             finally
             {
@@ -835,7 +845,7 @@ namespace SybeNix.Main.TestUnitsAndCases.TestCases
             }
             try
             {
-                XtraGridHelper.MoveItemDownByOne( this.testCasesGridView, this.testCasesGridView.FocusedRowHandle, ThreadPoolManager.Instance, transaction: null, AsynchronousMode.Synchronous, new Func<object, IOrderPosition>(MakeOrderPositionFromRow));
+                PerformMutation(() => XtraGridHelper.MoveItemDownByOne( this.testCasesGridView, this.testCasesGridView.FocusedRowHandle, ThreadPoolManager.Instance, transaction: null, AsynchronousMode.Synchronous, new Func<object, IOrderPosition>(MakeOrderPositionFromRow)));
             }
             finally
             {

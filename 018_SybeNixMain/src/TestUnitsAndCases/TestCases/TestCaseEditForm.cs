@@ -116,11 +116,12 @@ namespace SybeNix.Main.TestUnitsAndCases.TestCases
 			// when the baseline is taken.
 			ensurePrimaryVariant();
 			ReadCaseRevision();
-			// These three controls store some changes immediately; each such change is recorded
+			// These four controls store some changes immediately; each such change is recorded
 			// through PerformCaseImmediateMutation.
 			attachmentsControl.MutationHandler = PerformCaseImmediateMutation;
 			attributesControl.MutationHandler = PerformCaseImmediateMutation;
 			variantsSelectControl.MutationHandler = PerformCaseImmediateMutation;
+			testCaseDependencySelectControlNew.MutationHandler = PerformCaseImmediateMutation;
 			// Enabled follows write access alone here; UpdateUI later also requires a non-blank
 			// title for OK.
 			testSuitTextBox.Enabled = titleTextBox.Enabled = descriptionControl.Enabled = prerequisitesDescriptionTextBox.Enabled = expectedResultsDescriptionTextBox.Enabled = testStepsDescriptionTextBox.Enabled = estimatedDurationControl.Enabled = attachmentsControl.Enabled = bugTrackerItemsControl.Enabled = attributesControl.Enabled = buttonOK.Enabled = tagsTextEdit.Enabled = ControlsAreWritable(TestCase);
@@ -1691,7 +1692,7 @@ namespace SybeNix.Main.TestUnitsAndCases.TestCases
 			: TestCaseVersionService.BeginChange(TestCase, MainHost.Current.CurrentUser, _caseRevisionID);
 
 		/// <summary>
-		/// The attachments, attributes and variants controls store some changes at once, without
+		/// The attachments, attributes, variants and dependencies controls store some changes at once, without
 		/// the OK button. Routing those changes through here gives each its own version-change
 		/// scope, with the same revision bookkeeping as FillControlsToItem.
 		/// </summary>
