@@ -882,7 +882,15 @@ namespace DevExpress.XtraEditors
 			if (box is CheckBox check) check.CheckAlign = Properties.GlyphAlignment == HorzAlignment.Far ? ContentAlignment.MiddleRight : ContentAlignment.MiddleLeft;
 			ShowValue(EditValue);
 		}
-		public override Size GetPreferredSize(Size proposedSize) => box.GetPreferredSize(proposedSize);
+		// AutoWidth fits the editor to its one-line caption: the glyph, a gap and the text (an auto-sized
+		// check edit in the options form's logging page); else the box's own size.
+		public override Size GetPreferredSize(Size proposedSize)
+		{
+			var size = box.GetPreferredSize(proposedSize);
+			if (Properties.AutoWidth)
+				size.Width = TextRenderer.MeasureText(box.Text ?? "", box.Font).Width + box.Font.Height + 12;
+			return size;
+		}
 		protected override void OnEnabledChanged(EventArgs e) { base.OnEnabledChanged(e); box.Enabled = Enabled; }
 	}
 
