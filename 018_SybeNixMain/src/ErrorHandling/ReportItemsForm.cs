@@ -106,6 +106,7 @@ public class ReportItemsForm : ExtendedFormBase
     protected override void OnLoad(EventArgs e)
     {
         ClientSize = new Size(LogicalToDeviceUnits(460), LogicalToDeviceUnits(300) + _bottom.Height);
+        FillItemToControls();
         base.OnLoad(e);
     }
 }

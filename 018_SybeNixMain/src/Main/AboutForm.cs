@@ -43,6 +43,7 @@ public class AboutForm : ExtendedFormBase
     protected override void OnLoad(EventArgs e)
     {
         ClientSize = new Size(LogicalToDeviceUnits(420), LogicalToDeviceUnits(150) + _bottom.Height);
+        FillItemToControls();
         base.OnLoad(e);
     }
 }

@@ -112,6 +112,7 @@ public class GenerateWebAccessNotificationWizardForm : ExtendedFormBase
     protected override void OnLoad(EventArgs e)
     {
         ClientSize = new Size(LogicalToDeviceUnits(620), LogicalToDeviceUnits(520) + _bottom.Height);
+        InitiallyFillLists();
         base.OnLoad(e);
     }
 }

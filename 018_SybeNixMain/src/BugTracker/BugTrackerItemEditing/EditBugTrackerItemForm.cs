@@ -68,6 +68,7 @@ public class EditBugTrackerItemForm : ExtendedFormBase
     protected override void OnLoad(EventArgs e)
     {
         ClientSize = new Size(LogicalToDeviceUnits(560), LogicalToDeviceUnits(480) + _bottom.Height);
+        FillItemToControls();
         base.OnLoad(e);
     }
 }

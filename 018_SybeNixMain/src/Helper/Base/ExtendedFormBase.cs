@@ -13,8 +13,8 @@ using SybeNix.Main.AppHost;
 namespace SybeNix.Main.Helper.Base;
 
 /// <summary>
-/// The base of the desktop client's dialogs. On load it fills the lists, shows the item, restores the
-/// saved window state and updates the controls; on closing it saves the window state. A derived form
+/// The base of the desktop client's dialogs. On load it restores the saved window state and updates the
+/// controls; on closing it saves the window state. A derived form
 /// overrides the steps it needs and calls <see cref="PerformUpdateUI"/> when its input changes.
 /// </summary>
 public class ExtendedFormBase : DevExpressXtraFormBase
@@ -40,10 +40,9 @@ public class ExtendedFormBase : DevExpressXtraFormBase
 
     protected override void OnLoad(EventArgs e)
     {
+        // The forms fill their lists and show their item themselves (their Load handlers call both).
         if (!DesignMode)
         {
-            InitiallyFillLists();
-            FillItemToControls();
             RestoreState();
             if (!AllowModalMaximize && Modal) MaximizeBox = false;
         }

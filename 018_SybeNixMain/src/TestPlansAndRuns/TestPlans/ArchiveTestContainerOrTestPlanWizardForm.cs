@@ -107,6 +107,7 @@ public class ArchiveTestContainerOrTestPlanWizardForm : ExtendedFormBase
     protected override void OnLoad(EventArgs e)
     {
         ClientSize = new Size(LogicalToDeviceUnits(400), LogicalToDeviceUnits(130) + _bottom.Height);
+        InitiallyFillLists();
         base.OnLoad(e);
     }
 }
