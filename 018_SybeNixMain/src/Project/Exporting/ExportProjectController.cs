@@ -83,7 +83,7 @@ public sealed class ExportProjectController(Cancelable cancelable, Action<Export
                 var sourceConfigFileName = project.ConfigFilePath.Name;
                 var destinationConfigFilePath = exportProject.ConfigFilePath;
                 exportProject.Close(null, false);
-                closeConnections();
+                closeConnections(project);
                 var targetConfigFilePath = Path.Combine(destinationConfigFilePath.DirectoryName ?? string.Empty, sourceConfigFileName);
                 if (!string.Equals(destinationConfigFilePath.FullName, targetConfigFilePath, StringComparison.OrdinalIgnoreCase))
                     File.Move(destinationConfigFilePath.FullName, targetConfigFilePath, overwrite: true);
@@ -94,7 +94,7 @@ public sealed class ExportProjectController(Cancelable cancelable, Action<Export
             finally
             {
                 exportProject.Close(null, false);
-                closeConnections();
+                closeConnections(project);
             }
         }
         finally
@@ -112,15 +112,17 @@ public sealed class ExportProjectController(Cancelable cancelable, Action<Export
 
     private void report(string text, bool disableCancel) => progress?.Invoke(new ExportProjectProgressInfo { Text = text, DisableCancel = disableCancel });
 
-    private static void closeConnections()
+    private static void closeConnections(Project project)
     {
         VistaDBConnection.ClearAllPools();
-        Microsoft.Data.SqlClient.SqlConnection.ClearAllPools();
+        // Only a project on SQL Server has SqlClient pools (SqlClient's start calls Windows' kernel32, which Mono lacks).
+        if (project.Settings.IsSqlServerDatabase)
+            Microsoft.Data.SqlClient.SqlConnection.ClearAllPools();
     }
 
     private static Project createExportDatabase(Project sourceProject, DirectoryInfo exportFolder)
     {
-        closeConnections();
+        closeConnections(sourceProject);
         IMoveConfiguration sourceConfiguration = null;
         IMoveConfiguration destinationConfiguration = null;
         Project destinationProject = null;
@@ -154,7 +156,7 @@ public sealed class ExportProjectController(Cancelable cancelable, Action<Export
             sourceConfiguration?.Dispose();
             destinationConfiguration?.Dispose();
             destinationProject?.Close(null, false);
-            closeConnections();
+            closeConnections(sourceProject);
         }
     }
 
