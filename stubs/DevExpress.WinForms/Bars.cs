@@ -50,7 +50,7 @@ namespace DevExpress.XtraBars
 		public int Id { get; set; }
 		public string Caption { get => caption; set { caption = value; OnChanged(); } }
 		public bool Enabled { get => enabled; set { if (enabled == value) return; enabled = value; OnChanged(); } }
-		public BarItemVisibility Visibility { get => visibility; set { visibility = value; OnChanged(); } }
+		public BarItemVisibility Visibility { get => visibility; set { if (visibility == value) return; visibility = value; OnChanged(); } }
 		public BarItemImageOptions ImageOptions { get; } = new BarItemImageOptions();
 		public Image Glyph { get => ImageOptions.Image; set => ImageOptions.Image = value; }
 		public int ImageIndex { get => ImageOptions.ImageIndex; set => ImageOptions.ImageIndex = value; }
