@@ -980,8 +980,15 @@ namespace DevExpress.XtraEditors
 			List.KeyDown += (_, e) => OnKeyDown(e);
 			List.Format += (_, e) => { if (e.ListItem is ListBoxItem item && item.Description != null) e.Value = item.Description; };
 			List.FormattingEnabled = true;
+			KeepOneItemHigh();
 		}
-		protected override void OnAppearanceChanged() { base.OnAppearanceChanged(); List.Font = Font; List.ForeColor = ForeColor; if (Appearance.Options.UseBackColor) List.BackColor = Appearance.BackColor; }
+		/// <summary>
+		/// Mono's list box throws (GetItemRectangle index out of range) when an item is selected or the list is focused
+		/// while it is lower than one item, as a list laid out later is at its form's load: it keeps one item's height,
+		/// clipped by this control as a partly shown row is.
+		/// </summary>
+		void KeepOneItemHigh() => List.MinimumSize = new Size(0, List.ItemHeight + List.Height - List.ClientSize.Height);
+		protected override void OnAppearanceChanged() { base.OnAppearanceChanged(); List.Font = Font; List.ForeColor = ForeColor; if (Appearance.Options.UseBackColor) List.BackColor = Appearance.BackColor; KeepOneItemHigh(); }
 		public event EventHandler SelectedIndexChanged;
 		public event EventHandler SelectedValueChanged;
 		public ListBox.ObjectCollection Items => List.Items;
@@ -994,7 +1001,7 @@ namespace DevExpress.XtraEditors
 		public ListBox.SelectedObjectCollection SelectedItems => List.SelectedItems;
 		public ListBox.SelectedIndexCollection SelectedIndices => List.SelectedIndices;
 		public SelectionMode SelectionMode { get => List.SelectionMode; set => List.SelectionMode = value; }
-		public int ItemHeight { get => List.ItemHeight; set => List.ItemHeight = value; }
+		public int ItemHeight { get => List.ItemHeight; set { List.ItemHeight = value; KeepOneItemHigh(); } }
 		public bool ItemAutoHeight { get; set; }
 		public int ItemCount => List.Items.Count;
 		public bool HorizontalScrollbar { get => List.HorizontalScrollbar; set => List.HorizontalScrollbar = value; }
