@@ -81,7 +81,8 @@ namespace DevExpress.XtraEditors
 		{
 			get
 			{
-				TextFormatFlags flags = Appearance.TextOptions.ToFlags();
+				// The vendor's label draws its text without GDI's side padding (callers size label columns so, with NoPadding).
+				TextFormatFlags flags = Appearance.TextOptions.ToFlags() | TextFormatFlags.NoPadding;
 				if (autoSizeMode == LabelAutoSizeMode.Vertical) flags |= TextFormatFlags.WordBreak;
 				if (Appearance.TextOptions.VAlignment == VertAlignment.Default) flags = (flags & ~TextFormatFlags.VerticalCenter) | TextFormatFlags.Top;
 				return flags;
