@@ -602,6 +602,8 @@ namespace DevExpress.XtraGrid.Views.Grid
 	public class GridView : ColumnView
 	{
 		public const int InvalidRowHandle = int.MinValue + 1;
+		/// <summary>The new item row: an empty last row (NewItemRowPosition.Bottom) whose first edited value adds an item to the bound list.</summary>
+		const int NewItemRowHandle = int.MinValue + 2;
 		IList list;
 		PropertyDescriptorCollection properties;
 		List<int> rows = new List<int>();
@@ -717,6 +719,16 @@ namespace DevExpress.XtraGrid.Views.Grid
 			table.CellValuePushed += (_, e) =>
 			{
 				if (replacing) return; // a pending edit of rows that are being replaced
+				// A value entered in the new item row adds a row once the DataGridView has finished pushing it (Mono: rows refilled
+				// during a push break its cells); cells are edited on entering them, and Mono pushes them unedited too.
+				if (HandleAt(e.RowIndex) == NewItemRowHandle)
+				{
+					if (e.Value is null or DBNull or "") return;
+					GridColumn column = VisibleColumnAt(e.ColumnIndex);
+					object value = e.Value;
+					table.BeginInvoke(new Action(() => AddNewItem(column, value)));
+					return;
+				}
 				pushing = true;
 				try { SetRowCellValue(HandleAt(e.RowIndex), VisibleColumnAt(e.ColumnIndex), e.Value); }
 				finally { pushing = false; }
@@ -724,8 +736,8 @@ namespace DevExpress.XtraGrid.Views.Grid
 			table.CellPainting += (_, e) => PaintGroupCell(e);
 			table.Paint += (_, e) =>
 			{
-				if (table.RowCount > 0) return;
-				int top = table.ColumnHeadersVisible ? table.ColumnHeadersHeight : 0;
+				if (shownRows.Count > 0) return;
+				int top = (table.ColumnHeadersVisible ? table.ColumnHeadersHeight : 0) + (table.RowCount > 0 ? table.Rows[0].Height : 0);
 				CustomDrawEmptyForeground?.Invoke(this, new CustomDrawEventArgs(e.Graphics, new Rectangle(0, top, table.ClientSize.Width, Math.Max(0, table.ClientSize.Height - top))));
 			};
 			table.CellFormatting += (_, e) => FormatCell(e);
@@ -739,7 +751,7 @@ namespace DevExpress.XtraGrid.Views.Grid
 				// A click focuses its row, also the grid's current one after FocusedRowHandle was set to no row.
 				else if (e.RowIndex >= 0) { MoveFocus(handle); RowClick?.Invoke(this, new RowClickEventArgs(new MouseEventArgs(e.Button, e.Clicks, e.X, e.Y, e.Delta), handle)); }
 			};
-			table.CellBeginEdit += (_, e) => { var args = new CancelEventArgs { Cancel = !IsDataRow(HandleAt(e.RowIndex)) }; if (!args.Cancel) ShowingEditor?.Invoke(this, args); e.Cancel = args.Cancel; };
+			table.CellBeginEdit += (_, e) => { var args = new CancelEventArgs { Cancel = !IsDataRow(HandleAt(e.RowIndex)) && HandleAt(e.RowIndex) != NewItemRowHandle }; if (!args.Cancel) ShowingEditor?.Invoke(this, args); e.Cancel = args.Cancel; };
 			table.CurrentCellDirtyStateChanged += (_, _) => { if (table.CurrentCell is DataGridViewCheckBoxCell && table.IsCurrentCellDirty) table.CommitEdit(DataGridViewDataErrorContexts.Commit); };
 			table.MouseUp += (_, e) =>
 			{
@@ -766,7 +778,8 @@ namespace DevExpress.XtraGrid.Views.Grid
 		}
 		void ListChanged(object sender, ListChangedEventArgs e)
 		{
-			if (dataUpdates > 0) return;
+			// A pushed cell value changes its row alone: refilling the rows during the push would lose the current cell.
+			if (dataUpdates > 0 || pushing && e.ListChangedType == ListChangedType.ItemChanged) return;
 			// A row is added to the list before its caller fills it: the rows follow at once, the focused row is announced after the caller's code has run.
 			if (e.ListChangedType == ListChangedType.ItemAdded && !announcePending && GridControl is { IsHandleCreated: true } grid)
 			{
@@ -954,7 +967,7 @@ namespace DevExpress.XtraGrid.Views.Grid
 			filling = replacing = true;
 			table.RowCount = 0;
 			replacing = false;
-			table.RowCount = shownRows.Count;
+			table.RowCount = shownRows.Count + (ShowsNewItemRow ? 1 : 0);
 			for (int i = 0; i < shownRows.Count; i++)
 				if (IsGroupRow(shownRows[i]))
 				{
@@ -971,7 +984,9 @@ namespace DevExpress.XtraGrid.Views.Grid
 		}
 		bool IsExpanded(GroupRow group) => expanded.TryGetValue(group.Key, out bool value) ? value : OptionsBehavior.AutoExpandAllGroups;
 		GroupRow GroupOf(int rowHandle) => rowHandle < 0 && rowHandle >= -groups.Count ? groups[-rowHandle - 1] : null;
-		int HandleAt(int index) => index >= 0 && index < shownRows.Count ? shownRows[index] : InvalidRowHandle;
+		int HandleAt(int index) => index >= 0 && index < shownRows.Count ? shownRows[index] : ShowsNewItemRow && index == shownRows.Count ? NewItemRowHandle : InvalidRowHandle;
+		bool ShowsNewItemRow => OptionsView.NewItemRowPosition == NewItemRowPosition.Bottom && OptionsBehavior.Editable && groups.Count == 0 && list is IBindingList { AllowNew: true };
+
 		int IndexOfRow(int rowHandle) => groups.Count == 0 ? (IsDataRow(rowHandle) && rowHandle < shownRows.Count ? rowHandle : -1) : shownRows.IndexOf(rowHandle);
 
 		/// <summary>Expands or (unless GroupRowCollapsing forbids it) collapses a group row; focus moves to it when its focused row hides.</summary>
@@ -1055,11 +1070,13 @@ namespace DevExpress.XtraGrid.Views.Grid
 			EndSorting?.Invoke(this, EventArgs.Empty);
 		}
 
+		/// <summary>An unbound column whose field name is a field of the list shows and sets that field.</summary>
+		bool IsUnbound(GridColumn column) => column.UnboundType != UnboundColumnType.Bound && properties?.Find(column.FieldName ?? "", true) == null;
 		public object GetListSourceRowCellValue(int listSourceRow, GridColumn column)
 		{
 			if (list == null || column == null || listSourceRow < 0 || listSourceRow >= list.Count) return null;
 			object row = list[listSourceRow];
-			if (column.UnboundType != UnboundColumnType.Bound)
+			if (IsUnbound(column))
 			{
 				var e = new CustomColumnDataEventArgs { Column = column, ListSourceRowIndex = listSourceRow, Row = row, IsGetData = true };
 				CustomUnboundColumnData?.Invoke(this, e);
@@ -1122,7 +1139,7 @@ namespace DevExpress.XtraGrid.Views.Grid
 			if (index < 0 || column == null) return;
 			object row = list[index];
 			CellValueChanging?.Invoke(this, new CellValueChangedEventArgs(rowHandle, column, value));
-			if (column.UnboundType != UnboundColumnType.Bound)
+			if (IsUnbound(column))
 				CustomUnboundColumnData?.Invoke(this, new CustomColumnDataEventArgs { Column = column, ListSourceRowIndex = index, Row = row, IsGetData = false, Value = value });
 			else
 			{
@@ -1136,6 +1153,28 @@ namespace DevExpress.XtraGrid.Views.Grid
 			CellValueChanged?.Invoke(this, new CellValueChangedEventArgs(rowHandle, column, value));
 			RowUpdated?.Invoke(this, new RowObjectEventArgs(rowHandle, row));
 			if (IndexOfRow(rowHandle) >= 0) Table?.InvalidateRow(IndexOfRow(rowHandle));
+		}
+		/// <summary>Adds an item to the list for a value entered in the new item row; it becomes the focused row.</summary>
+		void AddNewItem(GridColumn column, object value)
+		{
+			DataGridView table = Table;
+			// The cell that the user went on to in the new item row is the same one of the added row.
+			int next = HandleAt(table.CurrentCell?.RowIndex ?? -1) == NewItemRowHandle ? table.CurrentCell.ColumnIndex : -1;
+			object added;
+			// The rows are refilled once, after the item is filled and committed (a cell in edit mode would push its old value).
+			dataUpdates++;
+			try
+			{
+				added = ((IBindingList)list).AddNew();
+				rows.Add(list.Count - 1);
+				InitNewRow?.Invoke(this, new InitNewRowEventArgs(rows.Count - 1));
+				SetRowCellValue(rows.Count - 1, column, value);
+				(added as IEditableObject)?.EndEdit();
+			}
+			finally { dataUpdates--; }
+			RefreshData();
+			FocusedRowHandle = GetRowHandleOf(added);
+			if (next >= 0 && IndexOfRow(focusedRowHandle) >= 0) table.CurrentCell = table.Rows[IndexOfRow(focusedRowHandle)].Cells[next];
 		}
 		public void SetRowCellValue(int rowHandle, string fieldName, object value) => SetRowCellValue(rowHandle, Columns.ColumnByFieldName(fieldName), value);
 		public void SetFocusedRowCellValue(GridColumn column, object value) => SetRowCellValue(focusedRowHandle, column, value);

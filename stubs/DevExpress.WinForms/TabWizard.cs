@@ -110,8 +110,8 @@ namespace DevExpress.XtraTab
 			syncing = false;
 			FireChanged();
 		}
-		// Mono: focus entering the control while its pages are cleared reads a selected page that is gone.
-		protected override void OnEnter(EventArgs e) { if (!syncing) base.OnEnter(e); }
+		// Mono: focus entering the control while its pages are cleared or disposed reads a selected page that is gone.
+		protected override void OnEnter(EventArgs e) { if (!syncing && SelectedIndex < TabCount) base.OnEnter(e); }
 		protected override void OnSelecting(TabControlCancelEventArgs e)
 		{
 			base.OnSelecting(e);
