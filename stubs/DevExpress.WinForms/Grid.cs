@@ -964,6 +964,7 @@ namespace DevExpress.XtraGrid.Views.Grid
 			shownRows.Clear();
 			if (groups.Count == 0) shownRows.AddRange(Enumerable.Range(0, rows.Count));
 			for (int i = 0; i < groups.Count; i++) if (groups[i].Parent == null) Show(-i - 1);
+			if (table.ColumnCount == 0) shownRows.Clear(); // no row is shown without columns (Mono fails to add rows then)
 			filling = replacing = true;
 			table.RowCount = 0;
 			replacing = false;
@@ -985,7 +986,7 @@ namespace DevExpress.XtraGrid.Views.Grid
 		bool IsExpanded(GroupRow group) => expanded.TryGetValue(group.Key, out bool value) ? value : OptionsBehavior.AutoExpandAllGroups;
 		GroupRow GroupOf(int rowHandle) => rowHandle < 0 && rowHandle >= -groups.Count ? groups[-rowHandle - 1] : null;
 		int HandleAt(int index) => index >= 0 && index < shownRows.Count ? shownRows[index] : ShowsNewItemRow && index == shownRows.Count ? NewItemRowHandle : InvalidRowHandle;
-		bool ShowsNewItemRow => OptionsView.NewItemRowPosition == NewItemRowPosition.Bottom && OptionsBehavior.Editable && groups.Count == 0 && list is IBindingList { AllowNew: true };
+		bool ShowsNewItemRow => Table?.ColumnCount > 0 && OptionsView.NewItemRowPosition == NewItemRowPosition.Bottom && OptionsBehavior.Editable && groups.Count == 0 && list is IBindingList { AllowNew: true };
 
 		int IndexOfRow(int rowHandle) => groups.Count == 0 ? (IsDataRow(rowHandle) && rowHandle < shownRows.Count ? rowHandle : -1) : shownRows.IndexOf(rowHandle);
 

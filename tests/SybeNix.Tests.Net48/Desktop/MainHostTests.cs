@@ -5,8 +5,11 @@ using System.Runtime.CompilerServices;
 using System.Windows.Forms;
 using desktop::SybeNix.Main.AppHost;
 using desktop::SybeNix.Main.TestUnitsAndCases.TestCases;
+using desktop::SybeNix.Main.TestUnitsAndCases.TestCases.Base;
+using desktop::SybeNix.Main.TestUnitsAndCases.TestCasesQuick;
 using ExtendedControlsLibrary.Skinning.CustomButton;
 using SybeNix.Runtime.Code.BusinessLogic.Projects;
+using SybeNix.Runtime.Code.BusinessLogic.Quicks.Styles;
 using SybeNix.Runtime.Code.BusinessLogic.TestUnitsAndCases.TestCases;
 using SybeNix.Runtime.Code.Helper;
 using SybeNix.RuntimeBase.Code.Config;
@@ -51,6 +54,47 @@ public class MainHostTests
         var stored = project.TestCaseManager.GetTestCaseByID(testCase.ID);
         Assert.Equal("Created in the editor", stored.Title);
         Assert.Equal(unit.ID, stored.TestUnit.ID);
+    });
+
+    [Fact]
+    public void QuickTestCaseRowEnteredInItsEditorIsStored() => withProject(host =>
+    {
+        // A quick style with one input column, and a new quick case as the left tree's "New test case (quick)" makes it.
+        var project = host.CurrentProject;
+        host.SetCurrentUser(project.UserManager.GetUserBySamName("admin"));
+        var style = project.QuickManager.CreateNewQuickStyle();
+        style.Name = "Steps";
+        style.Store();
+        var field = project.QuickManager.CreateNewQuickStyleField();
+        field.QuickStyle = style;
+        field.Name = "Step";
+        field.FieldType = QuickStyleFieldType.TextBoxSingleLine;
+        field.FieldMainType = QuickStyleFieldMainType.InputGeneric;
+        field.IsForInput = true;
+        field.Store();
+        var unit = project.TestUnitManager.GetRootTestUnits()[0];
+        var testCase = project.TestCaseManager.CreateNewTestCase();
+        testCase.TestUnit = unit;
+        testCase.IsQuick = true;
+        testCase.QuickStyle = style;
+        TestCaseController.CreateDefaultVariants(testCase, unit.EffectiveDefaultTestVariantPreset);
+        Ralvenor.VoyagerLibrary.Core.Tools.Storage.PersistanceHelper.SaveValue("FirstShowItems-Quicks", 1); // its one-time hint was seen
+        using var form = new TestCaseQuickEditForm();
+        typeof(BaseTestCaseEditForm).GetProperty(nameof(BaseTestCaseEditForm.TestCase))!.SetValue(form, testCase);
+        form.Show();
+        Application.DoEvents();
+
+        // A value typed into the grid's empty last row (its new item row) adds the row.
+        var table = form.Controls.Find("gridControl", true)[0].Controls.OfType<DataGridView>().Single();
+        table.CurrentCell = table.Rows[table.RowCount - 1].Cells[0];
+        table.BeginEdit(false);
+        table.EditingControl.Text = "Open the page";
+        table.EndEdit();
+        Application.DoEvents();
+        ((MySimpleButton)form.Controls.Find("buttonOK", true)[0]).PerformClick();
+
+        var rows = project.TestCaseManager.GetTestCaseByID(testCase.ID).PrimaryVariant.QuickRows;
+        Assert.Equal("Open the page", Assert.Single(rows).Cells.GetCellForStyleField(field).ValueRaw);
     });
 
     static void withProject(Action<MainHost> test)

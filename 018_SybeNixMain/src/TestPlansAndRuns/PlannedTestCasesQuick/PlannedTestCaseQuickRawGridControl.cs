@@ -14,7 +14,8 @@ namespace SybeNix.Main.TestPlansAndRuns.PlannedTestCasesQuick;
 
 /// <summary>
 /// The quick rows of a planned test case's variant: one grid row per planned quick row, one column per input field of
-/// the quick style, as the test case's quick grid shows them; edited values go back into the planned cells.
+/// the quick style, as the test case's quick grid shows them, then its result fields; edited input values go back into
+/// the planned cells.
 /// </summary>
 public class PlannedTestCaseQuickRawGridControl : ExtendedUserControlBase
 {
@@ -50,6 +51,12 @@ public class PlannedTestCaseQuickRawGridControl : ExtendedUserControlBase
         var fields = style?.Fields.ToArray() ?? [];
         var table = new PlannedTestCaseResultItemsQuickDataSourceGenerator(style, _variant?.PlannedQuickRows).Generate(null);
         new TestCaseQuickGridColumnCreator(fields, Enabled).CreateColumns(table, _view);
+        // The result fields beside them, read-only: a result is set in the result dialog ("Edit") or a run.
+        foreach (var field in fields.Where(field => field.FieldMainType != QuickStyleFieldMainType.InputGeneric))
+        {
+            if (field.FieldMainType == QuickStyleFieldMainType.ResultAsCheckBox) QuickGridColumnRepositoryAdder.AddColumnCheckBox(field, _view, false);
+            else QuickGridColumnRepositoryAdder.AddColumnTextBoxSingleLine(field, _view, false);
+        }
         var previous = _grid.DataSource as DataTable;
         _grid.DataSource = table;
         previous?.Dispose();

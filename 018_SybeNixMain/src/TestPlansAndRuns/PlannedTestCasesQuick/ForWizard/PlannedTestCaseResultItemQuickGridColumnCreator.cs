@@ -124,8 +124,9 @@ internal sealed class PlannedTestCaseResultItemQuickGridColumnCreator
 
     private void createLeftColumns(ColumnView gridView)
     {
-        // Despite the name, these are the non-result fields, and they are created editable.
-        foreach (var field in this._fields.Where(field => field.FieldMainType != QuickStyleFieldMainType.Result))
+        // The result fields, created editable. (This code's "Result" main type is the planned input field: the
+        // project's enum names a result drop-down so.)
+        foreach (var field in this._fields.Where(field => field.FieldMainType != QuickStyleFieldMainType.Input))
         {
             this.createColumn(field, gridView, true);
         }
@@ -133,9 +134,8 @@ internal sealed class PlannedTestCaseResultItemQuickGridColumnCreator
 
     private void createRightColumns(ColumnView gridView)
     {
-        // Result fields are created read-only, except for the CheckControl case in createColumn,
-        // which always passes true.
-        foreach (var field in this._fields.Where(field => field.FieldMainType == QuickStyleFieldMainType.Result))
+        // The input fields, created read-only.
+        foreach (var field in this._fields.Where(field => field.FieldMainType == QuickStyleFieldMainType.Input))
         {
             this.createColumn(field, gridView, false);
         }

@@ -57,10 +57,10 @@ public class PlannedTestCaseResultItemQuickRowStorer
             // This column is skipped entirely and never stored.
             if (column.ColumnName != "_ZT_HIDDEN_COLUMN")
             {
-                // A column without an "F" property yields a null field; it is not a Result, so it
-                // reaches the switch and throws there.
+                // Input columns are not stored (this code's "Result" main type is the planned input field); a column
+                // without an "F" property yields a null field, which reaches the switch and throws there.
                 var field = (QuickStyleField)column.ExtendedProperties["F"];
-                if (field?.FieldMainType != QuickStyleFieldMainType.Result)
+                if (field?.FieldMainType != QuickStyleFieldMainType.Input)
                 {
                     var rawValue = DBHelper.ReadFieldString(sourceRow[column]);
                     switch (field?.FieldMainType)
