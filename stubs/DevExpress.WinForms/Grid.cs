@@ -960,7 +960,8 @@ namespace DevExpress.XtraGrid.Views.Grid
 		{
 			DataGridView table = Table;
 			if (table == null) return;
-			if (!filling && !pushing && table.IsCurrentCellInEditMode) table.EndEdit();
+			// A value typed into the edited cell is kept; an unchanged one is not pushed back (its row may have moved).
+			if (!filling && !pushing && table.IsCurrentCellInEditMode && table.IsCurrentCellDirty) table.EndEdit();
 			shownRows.Clear();
 			if (groups.Count == 0) shownRows.AddRange(Enumerable.Range(0, rows.Count));
 			for (int i = 0; i < groups.Count; i++) if (groups[i].Parent == null) Show(-i - 1);
