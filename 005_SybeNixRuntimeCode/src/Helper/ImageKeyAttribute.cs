@@ -19,7 +19,7 @@ public sealed class ImageKeyAttribute : Attribute
 
     public static ImageKeyAttribute GetAttribute(object value)
     {
-        ImageKeyAttribute[] attributes = (ImageKeyAttribute[])value.GetType().GetField(value.ToString()).GetCustomAttributes(typeof(ImageKeyAttribute), false);
+        ImageKeyAttribute[] attributes = (ImageKeyAttribute[])value.GetType().GetField(value is Enum member ? member.DeclaredName() : value.ToString()).GetCustomAttributes(typeof(ImageKeyAttribute), false);
 
         if (attributes.Length == 0)
         {

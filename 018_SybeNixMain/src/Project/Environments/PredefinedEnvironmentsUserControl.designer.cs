@@ -163,6 +163,8 @@ public partial class PredefinedEnvironmentsUserControl
             new DevExpress.Utils.Layout.TablePanelColumn(DevExpress.Utils.Layout.TablePanelEntityStyle.AutoSize, 1F)});
       this.contentTablePanel.Controls.Add(this.gridControl1);
       this.contentTablePanel.Controls.Add(this.actionsTablePanel);
+      this.contentTablePanel.Controls.Add(this.allowOnlyOneActiveCheckEdit);
+      this.contentTablePanel.Controls.Add(this.canDeactivateCheckEdit);
       this.contentTablePanel.Dock = System.Windows.Forms.DockStyle.Fill;
       this.contentTablePanel.Location = new System.Drawing.Point(0, 0);
       this.contentTablePanel.MaximumSize = new System.Drawing.Size(0, 0);
