@@ -4,9 +4,14 @@ using System.IO;
 using System.Runtime.CompilerServices;
 using System.Windows.Forms;
 using desktop::SybeNix.Main.AppHost;
+using desktop::SybeNix.Main.Project.TestResults;
 using desktop::SybeNix.Main.TestUnitsAndCases.TestCases;
+using DevExpress.XtraEditors;
+using DevExpress.XtraEditors.Controls;
+using DevExpress.XtraGrid;
 using ExtendedControlsLibrary.Skinning.CustomButton;
 using SybeNix.Runtime.Code.BusinessLogic.Projects;
+using SybeNix.Runtime.Code.BusinessLogic.TestPlansAndRuns.TestResults;
 using SybeNix.Runtime.Code.BusinessLogic.TestUnitsAndCases.TestCases;
 using SybeNix.Runtime.Code.Helper;
 using SybeNix.RuntimeBase.Code.Config;
@@ -51,6 +56,35 @@ public class MainHostTests
         var stored = project.TestCaseManager.GetTestCaseByID(testCase.ID);
         Assert.Equal("Created in the editor", stored.Title);
         Assert.Equal(unit.ID, stored.TestUnit.ID);
+    });
+
+    [Fact]
+    public void ResultTypeCreatedOnTheSettingsPageIsStoredAndListed() => withProject(host =>
+    {
+        // The project settings' "Test results" page: New opens the result editor, where a name and a tree icon
+        // (one of the browsable modes) are chosen; the page then lists the stored result.
+        var project = host.CurrentProject;
+        host.SetCurrentUser(project.UserManager.GetUserBySamName("admin"));
+        using var form = new Form();
+        var control = new TestResultsControl { Dock = DockStyle.Fill };
+        form.Controls.Add(control);
+        form.Show();
+        control.InitiallyFillLists();
+        using var timer = new System.Windows.Forms.Timer { Interval = 200 };
+        timer.Tick += (_, _) =>
+        {
+            if (Application.OpenForms.OfType<TestResultEditForm>().FirstOrDefault() is not { } editor) return;
+            timer.Stop();
+            editor.Controls.Find("textBoxName", true)[0].Text = "Blocked";
+            var icons = (ImageComboBoxEdit)editor.Controls.Find("treeImageKeyComboBoxEdit", true)[0];
+            icons.SelectedItem = icons.Properties.Items.OfType<ImageComboBoxItem>().FirstOrDefault(item => Equals(item.Value, TestResultMode.Partially));
+            ((MySimpleButton)editor.Controls.Find(icons.SelectedItem == null ? "buttonCancel" : "buttonOK", true)[0]).PerformClick();
+        };
+        timer.Start();
+        ((MySimpleButton)control.Controls.Find("buttonNew", true)[0]).PerformClick();
+
+        Assert.Equal(TestResultMode.Partially, project.TestResultManager.GetAllTestResults().Single(result => result.Name == "Blocked").Mode);
+        Assert.Contains("Blocked", ((IEnumerable<TestResult>)((GridControl)control.Controls.Find("testResultsGridControl", true)[0]).DataSource).Select(result => result.Name));
     });
 
     static void withProject(Action<MainHost> test)
