@@ -527,6 +527,8 @@ internal static class EditHelper
 		{
 			TreeListNode envNode = checkAddEnvironmentNode(testPlanExtendedTreeItemHolder.ConnectedNode, tih.Item.TestEnvironment);
 			var teth = (TestEnvironmentTreeItemHolder)envNode.Tag;
+			// A new environment node holds only its dynamic placeholder: its runs, the new one among them, are loaded first.
+			teth.CheckRefreshDynamicChildren();
 			ownerNode = ((CoreMainTreeControlNew)teth.TreeView).LocateNodeIntelligent(tih.Item, envNode)
 			            ?? tih.AddToParentNode(envNode);
 			testPlanExtendedTreeItemHolder.SortChildren();
