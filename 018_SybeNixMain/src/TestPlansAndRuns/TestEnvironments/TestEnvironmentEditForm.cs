@@ -248,7 +248,6 @@ namespace SybeNix.Main.TestPlansAndRuns.TestEnvironments
 			try
 			{
 				FillControlsToItem();
-				DialogResult = DialogResult.OK;
 			}
 			catch
 			{
@@ -261,6 +260,9 @@ namespace SybeNix.Main.TestPlansAndRuns.TestEnvironments
 				_savingEnvironment = false;
 				UpdateUI();
 			}
+			// Set once saving has ended: Mono closes a modal form as soon as its DialogResult is set, and
+			// FormClosing refuses while a save runs.
+			DialogResult = DialogResult.OK;
 		}
 		protected override void Dispose(bool disposing)
 		{
