@@ -2,16 +2,21 @@ extern alias desktop;
 
 using System.IO;
 using System.Runtime.CompilerServices;
+using System.Threading;
 using System.Windows.Forms;
+using DevExpress.XtraEditors;
+using DevExpress.XtraGrid;
+using DevExpress.XtraGrid.Views.Grid;
 using desktop::SybeNix.Main.AppHost;
 using desktop::SybeNix.Main.Project.TestResults;
 using desktop::SybeNix.Main.TestUnitsAndCases.TestCases;
-using DevExpress.XtraEditors;
 using DevExpress.XtraEditors.Controls;
-using DevExpress.XtraGrid;
 using ExtendedControlsLibrary.Skinning.CustomButton;
 using SybeNix.Runtime.Code.BusinessLogic.Projects;
 using SybeNix.Runtime.Code.BusinessLogic.TestPlansAndRuns.TestResults;
+using desktop::SybeNix.Main.TestUnitsAndCases.TestCases.Base;
+using desktop::SybeNix.Main.TestUnitsAndCases.TestCasesQuick;
+using SybeNix.Runtime.Code.BusinessLogic.Quicks.Styles;
 using SybeNix.Runtime.Code.BusinessLogic.TestUnitsAndCases.TestCases;
 using SybeNix.Runtime.Code.Helper;
 using SybeNix.RuntimeBase.Code.Config;
@@ -85,6 +90,68 @@ public class MainHostTests
 
         Assert.Equal(TestResultMode.Partially, project.TestResultManager.GetAllTestResults().Single(result => result.Name == "Blocked").Mode);
         Assert.Contains("Blocked", ((IEnumerable<TestResult>)((GridControl)control.Controls.Find("testResultsGridControl", true)[0]).DataSource).Select(result => result.Name));
+    });
+
+    [Fact]
+    public void QuickTestCaseRowEnteredInItsEditorIsStored() => withProject(host =>
+    {
+        // A quick style with one input column, and a new quick case as the left tree's "New test case (quick)" makes it.
+        var project = host.CurrentProject;
+        host.SetCurrentUser(project.UserManager.GetUserBySamName("admin"));
+        var style = project.QuickManager.CreateNewQuickStyle();
+        style.Name = "Steps";
+        style.Store();
+        var field = project.QuickManager.CreateNewQuickStyleField();
+        field.QuickStyle = style;
+        field.Name = "Step";
+        field.FieldType = QuickStyleFieldType.TextBoxSingleLine;
+        field.FieldMainType = QuickStyleFieldMainType.InputGeneric;
+        field.IsForInput = true;
+        field.Store();
+        var unit = project.TestUnitManager.GetRootTestUnits()[0];
+        var testCase = project.TestCaseManager.CreateNewTestCase();
+        testCase.TestUnit = unit;
+        testCase.IsQuick = true;
+        testCase.QuickStyle = style;
+        TestCaseController.CreateDefaultVariants(testCase, unit.EffectiveDefaultTestVariantPreset);
+        Ralvenor.VoyagerLibrary.Core.Tools.Storage.PersistanceHelper.SaveValue("FirstShowItems-Quicks", 1); // its one-time hint was seen
+        using var form = new TestCaseQuickEditForm();
+        typeof(BaseTestCaseEditForm).GetProperty(nameof(BaseTestCaseEditForm.TestCase))!.SetValue(form, testCase);
+        form.Show();
+        Application.DoEvents();
+
+        // A value typed into the grid's empty last row (its new item row) adds the row.
+        var table = form.Controls.Find("gridControl", true)[0].Controls.OfType<DataGridView>().Single();
+        table.CurrentCell = table.Rows[table.RowCount - 1].Cells[0];
+        table.BeginEdit(false);
+        table.EditingControl.Text = "Open the page";
+        table.EndEdit();
+        Application.DoEvents();
+        ((MySimpleButton)form.Controls.Find("buttonOK", true)[0]).PerformClick();
+
+        var rows = project.TestCaseManager.GetTestCaseByID(testCase.ID).PrimaryVariant.QuickRows;
+        Assert.Equal("Open the page", Assert.Single(rows).Cells.GetCellForStyleField(field).ValueRaw);
+    });
+
+    [Fact]
+    public void TestCaseDependencyRuleChangedInItsEditorIsSavedWithOk() => withProject(host =>
+    {
+        // The dependencies page stores a rule at once, while the editor is open; OK then saves the case.
+        var project = host.CurrentProject;
+        host.SetCurrentUser(project.UserManager.GetUserBySamName("admin"));
+        project.Settings.EnableTestCaseDependencies = true;
+        var cases = project.TestUnitManager.GetRootTestUnits()[0].ChildTestCases;
+        project.TestCaseManager.CreateNewTestCaseDependency(cases[0], cases[1]);
+        using var form = (TestCaseEditForm)Activator.CreateInstance(typeof(TestCaseEditForm), true)!;
+        typeof(TestCaseEditForm).GetProperty(nameof(TestCaseEditForm.TestCase))!.SetValue(form, cases[0]);
+        form.Show();
+        var grid = (GridView)((GridControl)form.Controls.Find("testCasesGridControl", true)[0]).MainView;
+        for (int i = 0; i < 200 && grid.DataRowCount == 0; i++) { Application.DoEvents(); Thread.Sleep(20); }
+        grid.FocusedRowHandle = 0;
+        ((ComboBoxEdit)form.Controls.Find("dependencyRule", true)[0]).SelectedIndex = (int)TestCaseDependencyRule.RequireSuccess;
+        ((MySimpleButton)form.Controls.Find("buttonOK", true)[0]).PerformClick();
+
+        Assert.Equal(TestCaseDependencyRule.RequireSuccess, Assert.Single(project.TestCaseManager.GetTestCaseByID(cases[0].ID).DependentTestCases).Rule);
     });
 
     static void withProject(Action<MainHost> test)
