@@ -2,11 +2,21 @@ extern alias desktop;
 
 using System.IO;
 using System.Runtime.CompilerServices;
+using System.Threading;
 using System.Windows.Forms;
+using DevExpress.XtraEditors;
+using DevExpress.XtraGrid;
+using DevExpress.XtraGrid.Views.Grid;
 using desktop::SybeNix.Main.AppHost;
+using desktop::SybeNix.Main.Project.TestResults;
 using desktop::SybeNix.Main.TestUnitsAndCases.TestCases;
+using DevExpress.XtraEditors.Controls;
 using ExtendedControlsLibrary.Skinning.CustomButton;
 using SybeNix.Runtime.Code.BusinessLogic.Projects;
+using SybeNix.Runtime.Code.BusinessLogic.TestPlansAndRuns.TestResults;
+using desktop::SybeNix.Main.TestUnitsAndCases.TestCases.Base;
+using desktop::SybeNix.Main.TestUnitsAndCases.TestCasesQuick;
+using SybeNix.Runtime.Code.BusinessLogic.Quicks.Styles;
 using SybeNix.Runtime.Code.BusinessLogic.TestUnitsAndCases.TestCases;
 using SybeNix.Runtime.Code.Helper;
 using SybeNix.RuntimeBase.Code.Config;
@@ -51,6 +61,97 @@ public class MainHostTests
         var stored = project.TestCaseManager.GetTestCaseByID(testCase.ID);
         Assert.Equal("Created in the editor", stored.Title);
         Assert.Equal(unit.ID, stored.TestUnit.ID);
+    });
+
+    [Fact]
+    public void ResultTypeCreatedOnTheSettingsPageIsStoredAndListed() => withProject(host =>
+    {
+        // The project settings' "Test results" page: New opens the result editor, where a name and a tree icon
+        // (one of the browsable modes) are chosen; the page then lists the stored result.
+        var project = host.CurrentProject;
+        host.SetCurrentUser(project.UserManager.GetUserBySamName("admin"));
+        using var form = new Form();
+        var control = new TestResultsControl { Dock = DockStyle.Fill };
+        form.Controls.Add(control);
+        form.Show();
+        control.InitiallyFillLists();
+        using var timer = new System.Windows.Forms.Timer { Interval = 200 };
+        timer.Tick += (_, _) =>
+        {
+            if (Application.OpenForms.OfType<TestResultEditForm>().FirstOrDefault() is not { } editor) return;
+            timer.Stop();
+            editor.Controls.Find("textBoxName", true)[0].Text = "Blocked";
+            var icons = (ImageComboBoxEdit)editor.Controls.Find("treeImageKeyComboBoxEdit", true)[0];
+            icons.SelectedItem = icons.Properties.Items.OfType<ImageComboBoxItem>().FirstOrDefault(item => Equals(item.Value, TestResultMode.Partially));
+            ((MySimpleButton)editor.Controls.Find(icons.SelectedItem == null ? "buttonCancel" : "buttonOK", true)[0]).PerformClick();
+        };
+        timer.Start();
+        ((MySimpleButton)control.Controls.Find("buttonNew", true)[0]).PerformClick();
+
+        Assert.Equal(TestResultMode.Partially, project.TestResultManager.GetAllTestResults().Single(result => result.Name == "Blocked").Mode);
+        Assert.Contains("Blocked", ((IEnumerable<TestResult>)((GridControl)control.Controls.Find("testResultsGridControl", true)[0]).DataSource).Select(result => result.Name));
+    });
+
+    [Fact]
+    public void QuickTestCaseRowEnteredInItsEditorIsStored() => withProject(host =>
+    {
+        // A quick style with one input column, and a new quick case as the left tree's "New test case (quick)" makes it.
+        var project = host.CurrentProject;
+        host.SetCurrentUser(project.UserManager.GetUserBySamName("admin"));
+        var style = project.QuickManager.CreateNewQuickStyle();
+        style.Name = "Steps";
+        style.Store();
+        var field = project.QuickManager.CreateNewQuickStyleField();
+        field.QuickStyle = style;
+        field.Name = "Step";
+        field.FieldType = QuickStyleFieldType.TextBoxSingleLine;
+        field.FieldMainType = QuickStyleFieldMainType.InputGeneric;
+        field.IsForInput = true;
+        field.Store();
+        var unit = project.TestUnitManager.GetRootTestUnits()[0];
+        var testCase = project.TestCaseManager.CreateNewTestCase();
+        testCase.TestUnit = unit;
+        testCase.IsQuick = true;
+        testCase.QuickStyle = style;
+        TestCaseController.CreateDefaultVariants(testCase, unit.EffectiveDefaultTestVariantPreset);
+        Ralvenor.VoyagerLibrary.Core.Tools.Storage.PersistanceHelper.SaveValue("FirstShowItems-Quicks", 1); // its one-time hint was seen
+        using var form = new TestCaseQuickEditForm();
+        typeof(BaseTestCaseEditForm).GetProperty(nameof(BaseTestCaseEditForm.TestCase))!.SetValue(form, testCase);
+        form.Show();
+        Application.DoEvents();
+
+        // A value typed into the grid's empty last row (its new item row) adds the row.
+        var table = form.Controls.Find("gridControl", true)[0].Controls.OfType<DataGridView>().Single();
+        table.CurrentCell = table.Rows[table.RowCount - 1].Cells[0];
+        table.BeginEdit(false);
+        table.EditingControl.Text = "Open the page";
+        table.EndEdit();
+        Application.DoEvents();
+        ((MySimpleButton)form.Controls.Find("buttonOK", true)[0]).PerformClick();
+
+        var rows = project.TestCaseManager.GetTestCaseByID(testCase.ID).PrimaryVariant.QuickRows;
+        Assert.Equal("Open the page", Assert.Single(rows).Cells.GetCellForStyleField(field).ValueRaw);
+    });
+
+    [Fact]
+    public void TestCaseDependencyRuleChangedInItsEditorIsSavedWithOk() => withProject(host =>
+    {
+        // The dependencies page stores a rule at once, while the editor is open; OK then saves the case.
+        var project = host.CurrentProject;
+        host.SetCurrentUser(project.UserManager.GetUserBySamName("admin"));
+        project.Settings.EnableTestCaseDependencies = true;
+        var cases = project.TestUnitManager.GetRootTestUnits()[0].ChildTestCases;
+        project.TestCaseManager.CreateNewTestCaseDependency(cases[0], cases[1]);
+        using var form = (TestCaseEditForm)Activator.CreateInstance(typeof(TestCaseEditForm), true)!;
+        typeof(TestCaseEditForm).GetProperty(nameof(TestCaseEditForm.TestCase))!.SetValue(form, cases[0]);
+        form.Show();
+        var grid = (GridView)((GridControl)form.Controls.Find("testCasesGridControl", true)[0]).MainView;
+        for (int i = 0; i < 200 && grid.DataRowCount == 0; i++) { Application.DoEvents(); Thread.Sleep(20); }
+        grid.FocusedRowHandle = 0;
+        ((ComboBoxEdit)form.Controls.Find("dependencyRule", true)[0]).SelectedIndex = (int)TestCaseDependencyRule.RequireSuccess;
+        ((MySimpleButton)form.Controls.Find("buttonOK", true)[0]).PerformClick();
+
+        Assert.Equal(TestCaseDependencyRule.RequireSuccess, Assert.Single(project.TestCaseManager.GetTestCaseByID(cases[0].ID).DependentTestCases).Rule);
     });
 
     static void withProject(Action<MainHost> test)
