@@ -1,3 +1,4 @@
+using SybeNix.RuntimeClientServerShared.CommunicationModels.Url;
 using SybeNix.RuntimeClientServerShared.CommunicationModels.LogIn;
 using SybeNix.RuntimeClientServerShared.CommunicationModels.MainTreeStateCalculation;
 using SybeNix.RuntimeClientServerShared.CommunicationModels.Ping;
@@ -43,6 +44,18 @@ public sealed class WindowsClientServiceTests(WebServerFixture server)
             ApiKey = WebServerFixture.ServiceApiKey, ClientProjectLocalFolderPath = Path.Combine(folderPath, "missing"), NodeItemID = 1, NodeItemTableName = "TestRuns"
         }, "CalculateMainTreeState"));
         Assert.Contains("missing", unknownFolder.Message);
+    }
+
+    [Fact]
+    public async Task AGeneratedRedirectLinkOpensAPageThatHandsTheLinkToTheDesktopClient()
+    {
+        const string link = "garravio://p/8d3c/testcase/12";
+        GarravioRedirectResultModel result = Caller.PostJson<GarravioRedirectInfoModel, GarravioRedirectResultModel>(
+            new() { ApiKey = WebServerFixture.ServiceApiKey, GarravioLink = link }, "GenerateGarravioRedirectLink");
+
+        using HttpClient client = server.CreateClient();
+        string page = await client.GetStringAsync(result.RedirectLink);
+        Assert.Contains($"href=\"{link}\"", page);
     }
 
     [Fact]

@@ -182,24 +182,4 @@ namespace SybeNix.WebMvcApplication.Controllers
             return PartialView("../Testrun/Partials/TestRunControls", m);
         }
     }
-
-    [AllowAnonymous]
-    public class GarravioLinkRedirectController : Controller
-    {
-        [AllowAnonymous]
-        [HttpGet]
-        // GET: GarravioLinkRedirect
-        public ActionResult Index(string to)
-        {
-            // Rebuilds the custom-scheme link from the path, trimming slashes at both ends so the
-            // scheme is not followed by extra slashes. A null path throws.
-            string redirToUrl = UrlScheme.Scheme + to.Trim('/');
-            LogCentral.Current.Info("GARRAVIO://-redirecting to '" + redirToUrl + "'.");
-            var m = new SybeNix.WebMvcApplication.ViewModels.GarravioLinkRedirect.GarravioLinkRedirectModel()
-            {
-                RedirectToUrl = redirToUrl
-            };
-            return View("Redirect", m);
-        }
-    }
 }
