@@ -30,6 +30,8 @@ public sealed partial class WebServerFixture : IDisposable
         Environment.SetEnvironmentVariable("Settings__adminDatabaseFolderPath", Data.CreateSubdirectory("Admin").FullName);
         Environment.SetEnvironmentVariable("Settings__alternativeSettingsFolderPath", Data.CreateSubdirectory("Settings").FullName);
         Environment.SetEnvironmentVariable("Settings__alternativeCurrentUserStorageBaseFolderPath", Data.CreateSubdirectory("User").FullName);
+        // Every test signs in from this one address; the sign-in rate limit (30 a minute) would refuse a fast run.
+        Environment.SetEnvironmentVariable("AppSettings__LoginProtection__IpPermitLimit", "10000");
         // Production, as the README's start command runs it.
         factory = new WebApplicationFactory<SybeNix.WebMvcApplication.Areas.Admin.Controllers.AccountController>()
             .WithWebHostBuilder(builder => builder.UseEnvironment("Production"));
