@@ -257,9 +257,12 @@ namespace DevExpress.XtraBars
 
 		internal void Fill(ToolStripItemCollection target, bool inMenu = true, bool large = false)
 		{
+			bool group = false;
 			foreach (BarItemLink link in links)
 			{
-				if (link.BeginGroup && target.Count > 0) target.Add(new ToolStripSeparator());
+				// A group's separator goes before its first shown item: hidden items draw no empty line.
+				group |= link.BeginGroup;
+				if (group && target.Count > 0 && link.Item.IsShown && link.Visible) { target.Add(new ToolStripSeparator()); group = false; }
 				target.Add(link.Item.CreateToolStripItem(link, inMenu, large));
 			}
 		}

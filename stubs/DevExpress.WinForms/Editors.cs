@@ -777,7 +777,9 @@ namespace DevExpress.XtraEditors
 			if (!string.IsNullOrEmpty(Properties.Mask.EditMask) || !string.IsNullOrEmpty(Properties.DisplayFormat.FormatString))
 			{
 				picker.Format = DateTimePickerFormat.Custom;
-				picker.CustomFormat = Properties.DisplayFormat.FormatString is { Length: > 0 } format ? format : Properties.Mask.EditMask;
+				string format = Properties.DisplayFormat.FormatString is { Length: > 0 } display ? display : Properties.Mask.EditMask;
+				// A one-letter format is a standard one ("d", "g"): the picker takes only custom patterns.
+				picker.CustomFormat = format.Length == 1 ? System.Globalization.CultureInfo.CurrentCulture.DateTimeFormat.GetAllDateTimePatterns(format[0])[0] : format;
 			}
 		}
 	}

@@ -52,7 +52,11 @@ public class ExtendedFormBase : DevExpressXtraFormBase
 
     protected override void OnFormClosing(FormClosingEventArgs e)
     {
-        base.OnFormClosing(e);
+        // A closing handler's failure (a result folder that no file browser opens) is reported and the form
+        // closes, as a failure leaving .NET's ShowDialog does; Mono raises these events inside the DialogResult
+        // setter, where the failure would leave the dialog half closed and its owner disabled.
+        try { base.OnFormClosing(e); }
+        catch (Exception x) when (Modal) { Application.OnThreadException(x); }
         if (!e.Cancel && !DesignMode) PersistState();
     }
 
