@@ -366,6 +366,14 @@ namespace DevExpress.XtraEditors
 	public class XtraForm : Form
 	{
 		public XtraForm() { Appearance.Changed += (_, _) => Appearance.ApplyTo(this); }
+		/// <summary>Centred on the owner and kept inside the screen's working area, as WinForms does it (Mono's lets a
+		/// dialog wider than its owner start off the screen).</summary>
+		protected new void CenterToParent()
+		{
+			base.CenterToParent();
+			Rectangle area = Screen.FromControl(Owner ?? (Control)this).WorkingArea;
+			Location = new Point(Math.Max(area.X, Math.Min(Left, area.Right - Width)), Math.Max(area.Y, Math.Min(Top, area.Bottom - Height)));
+		}
 		/// <summary>
 		/// Mono sizes an auto-sized form from its children without the width of docked ones and without its minimum size
 		/// (a dialog shrinks to a line): the minimum size holds, as in WinForms.
