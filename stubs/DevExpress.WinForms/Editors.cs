@@ -366,6 +366,14 @@ namespace DevExpress.XtraEditors
 	public class XtraForm : Form
 	{
 		public XtraForm() { Appearance.Changed += (_, _) => Appearance.ApplyTo(this); }
+		/// <summary>Centred on the owner and kept inside the screen's working area, as WinForms does it (Mono's lets a
+		/// dialog wider than its owner start off the screen).</summary>
+		protected new void CenterToParent()
+		{
+			base.CenterToParent();
+			Rectangle area = Screen.FromControl(Owner ?? (Control)this).WorkingArea;
+			Location = new Point(Math.Max(area.X, Math.Min(Left, area.Right - Width)), Math.Max(area.Y, Math.Min(Top, area.Bottom - Height)));
+		}
 		/// <summary>
 		/// Mono sizes an auto-sized form from its children without the width of docked ones and without its minimum size
 		/// (a dialog shrinks to a line): the minimum size holds, as in WinForms.
@@ -777,7 +785,9 @@ namespace DevExpress.XtraEditors
 			if (!string.IsNullOrEmpty(Properties.Mask.EditMask) || !string.IsNullOrEmpty(Properties.DisplayFormat.FormatString))
 			{
 				picker.Format = DateTimePickerFormat.Custom;
-				picker.CustomFormat = Properties.DisplayFormat.FormatString is { Length: > 0 } format ? format : Properties.Mask.EditMask;
+				string format = Properties.DisplayFormat.FormatString is { Length: > 0 } display ? display : Properties.Mask.EditMask;
+				// A one-letter format is a standard one ("d", "g"): the picker takes only custom patterns.
+				picker.CustomFormat = format.Length == 1 ? System.Globalization.CultureInfo.CurrentCulture.DateTimeFormat.GetAllDateTimePatterns(format[0])[0] : format;
 			}
 		}
 	}
