@@ -9,6 +9,7 @@ using DevExpress.XtraGrid;
 using DevExpress.XtraGrid.Views.Grid;
 using desktop::SybeNix.Main.AppHost;
 using desktop::SybeNix.Main.Project.TestResults;
+using desktop::SybeNix.Main.Search.ForAll;
 using desktop::SybeNix.Main.TestUnitsAndCases.TestCases;
 using DevExpress.XtraEditors.Controls;
 using ExtendedControlsLibrary.Skinning.CustomButton;
@@ -152,6 +153,32 @@ public class MainHostTests
         ((MySimpleButton)form.Controls.Find("buttonOK", true)[0]).PerformClick();
 
         Assert.Equal(TestCaseDependencyRule.RequireSuccess, Assert.Single(project.TestCaseManager.GetTestCaseByID(cases[0].ID).DependentTestCases).Rule);
+    });
+
+    [Fact]
+    public void FindSearchesOnlyTheScopeChosenInItsList() => withProject(host =>
+    {
+        // The "Find" dialog's "Search in" list: a test case's title is found in the test case library, not in the requirements.
+        var project = host.CurrentProject;
+        host.SetCurrentUser(project.UserManager.GetUserBySamName("admin"));
+        var title = project.TestUnitManager.GetRootTestUnits()[0].ChildTestCases[0].Title;
+        using var form = new SearchForAllForm();
+        form.Initialize(null);
+        form.Show();
+        Application.DoEvents();
+        var scope = (ComboBoxEdit)form.Controls.Find("searchInComboBox", true)[0];
+        Assert.True(scope.Visible && scope.Width > 20);
+        form.Controls.Find("searchForComboBox", true)[0].Text = title;
+        int found(int scopeIndex)
+        {
+            scope.SelectedIndex = scopeIndex;
+            var search = (MySimpleButton)form.Controls.Find("buttonSearch", true)[0];
+            search.PerformClick();
+            while (search.Tag != null) { Application.DoEvents(); Thread.Sleep(20); }
+            return ((GridView)((GridControl)form.Controls.Find("resultGridControl", true)[0]).MainView).RowCount;
+        }
+        Assert.True(found(1) > 0);
+        Assert.Equal(0, found(2));
     });
 
     static void withProject(Action<MainHost> test)
