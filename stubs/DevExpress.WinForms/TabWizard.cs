@@ -248,6 +248,8 @@ namespace DevExpress.XtraWizard
 			Dock = DockStyle.Fill;
 			Controls.Add(pageHost);
 			Controls.Add(buttonRow);
+			// Every page fills the page area, hidden ones too, so a page's controls are built at its real size before it shows.
+			pageHost.Layout += (_, _) => { foreach (Control page in pageHost.Controls) page.Bounds = pageHost.DisplayRectangle; };
 			prevButton.Text = "< Back"; nextButton.Text = "Next >"; finishButton.Text = "Finish"; cancelButton.Text = "Cancel"; helpButton.Text = "Help";
 			foreach (SimpleButton button in new[] { cancelButton, finishButton, nextButton, prevButton, helpButton }) { button.Size = new Size(80, 25); buttonRow.Controls.Add(button); }
 			prevButton.Click += (_, _) => Step(Direction.Backward, PrevClick);
