@@ -15,6 +15,7 @@ using desktop::SybeNix.Main.Licensing;
 using desktop::SybeNix.Main.LogIn;
 using desktop::SybeNix.Main.Main;
 using desktop::SybeNix.Main.Main.LeftTree.TreeItemHoldersNew.TestUnitsAndCases;
+using desktop::SybeNix.Main.TestUnitsAndCases.TestCases;
 using ExtendedControlsLibrary.Skinning.CustomButton;
 using SybeNix.RuntimeBase.Code.Config;
 using Xunit;
@@ -205,6 +206,15 @@ public sealed partial class DesktopBackendTests(DesktopBackend backend) : IClass
 
             Assert.Equal("admin", backend.Host.CurrentUser.SamName);
             Assert.Equal(backend.Host.CurrentProject.TestUnitManager.GetRootTestUnits().Select(unit => unit.ID).OrderBy(id => id), shown());
+
+            // "New test case" on the unit, whose node was never expanded: the editor stores the case, the unit's
+            // re-expand then loads it, and the tree shows it once.
+            var unitNode = form.MainTree.TreeView.SelectOneObjectIntelligent(first).FirstNode;
+            ((TestUnitTreeItemHolder)unitNode.Tag).PopupMenu.ItemLinks.Select(link => link.Item).First(item => item.Caption == "New test case").PerformClick();
+            var editor = Application.OpenForms.OfType<TestCaseEditForm>().Single();
+            editor.Controls.Find("titleTextBox", true)[0].Text = "Made from the tree";
+            ((MySimpleButton)editor.Controls.Find("buttonOK", true)[0]).PerformClick();
+            Assert.Single(unitNode.Nodes.Cast<DevExpress.XtraTreeList.Nodes.TreeListNode>(), node => node.Tag is TestCaseTreeItemHolder { Item.Title: "Made from the tree" });
         }
         finally
         {

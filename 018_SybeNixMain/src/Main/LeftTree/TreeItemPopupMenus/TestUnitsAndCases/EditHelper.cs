@@ -340,9 +340,10 @@ internal static class EditHelper
                     testCase.Store();
 
                     var newTch = new TestCaseTreeItemHolder(testUnitTreeItemHolder.Context) { Item = testCase };
-                    // The editor has already stored the case, so the re-expand may have loaded its node: that node is reused.
-                    var node = ((CoreMainTreeControlNew)testUnitTreeItemHolder.TreeView).LocateNodeIntelligent(testCase, testUnitTreeItemHolder.ConnectedNode)
-                               ?? newTch.AddToParentNode(testUnitTreeItemHolder.ConnectedNode);
+                    // The editor has already stored the case, so the re-expand may have loaded a node for it, which holds
+                    // the case as it was then (before its order position): that node gives way to the new one.
+                    ((CoreMainTreeControlNew)testUnitTreeItemHolder.TreeView).LocateNodeIntelligent(testCase, testUnitTreeItemHolder.ConnectedNode)?.RemoveNode(testUnitTreeItemHolder.TreeView);
+                    var node = newTch.AddToParentNode(testUnitTreeItemHolder.ConnectedNode);
                     tihParent.SortChildren();
 
                     // The selection is captured before the new node is selected, and the selection
