@@ -969,8 +969,6 @@ namespace DevExpress.XtraGrid.Views.Grid
 			filling = replacing = true;
 			table.RowCount = 0;
 			replacing = false;
-			// Mono's grid holds no rows without a shown column (setting RowCount throws): they come with the first column shown.
-			if (table.ColumnCount == 0) { filling = false; return; }
 			table.RowCount = shownRows.Count + (ShowsNewItemRow ? 1 : 0);
 			for (int i = 0; i < shownRows.Count; i++)
 				if (IsGroupRow(shownRows[i]))
