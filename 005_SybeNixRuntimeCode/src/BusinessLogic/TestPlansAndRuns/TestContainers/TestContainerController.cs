@@ -63,7 +63,7 @@ namespace SybeNix.Runtime.Code.BusinessLogic.TestPlansAndRuns.TestContainers
 
         /// <summary>
         /// Gives the user tester access by creating a new group for that user and adding an
-        /// entailing permission on each container found. When no IDs match, nothing is created.
+        /// entailing full-access permission on each container found. When no IDs match, nothing is created.
         /// </summary>
         public void EnsureTesterUserPermissionsSet(User user, int[] testContainerIDs)
         {
@@ -91,6 +91,7 @@ namespace SybeNix.Runtime.Code.BusinessLogic.TestPlansAndRuns.TestContainers
                     ObjectPermission objectPermission = this.Project.ObjectPermissionManager.CreateNewObjectPermission();
                     objectPermission.UserGroup = userGroup;
                     objectPermission.Object = testContainer;
+                    objectPermission.AllowedPermissions = AllowedObjectPermissions.FullAccess;
                     objectPermission.Entail = true;
                     objectPermission.Store();
                 }

@@ -163,7 +163,7 @@ namespace SybeNix.WebMvcApplication.Areas.Client.Controllers
 			}
 		}
 
-		private static System.Net.Mail.SmtpClient getSmtpClient(EMailSmtpServerModel information)
+		internal static System.Net.Mail.SmtpClient getSmtpClient(EMailSmtpServerModel information)
 		{
 			var client = new System.Net.Mail.SmtpClient()
 			{
