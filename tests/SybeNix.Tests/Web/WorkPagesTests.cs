@@ -96,6 +96,39 @@ public sealed class WorkPagesTests(WebServerFixture server)
     }
 
     [Fact]
+    public async Task ARunHandedOverToAnotherUserIsListedAmongThatUsersTests()
+    {
+        string id = await server.CreateExampleProjectAsync("Handover");
+        // A second user (past the licence check: the stand-in grants no seat), put into the Administrators group.
+        server.AddProjectUser(Path.Combine(server.Projects.FullName, "Handover"), "rita", "Rita-password-1");
+        using HttpClient admin = server.CreateClient();
+        await server.SignInProjectAdminAsync(admin, id);
+        var users = await admin.GetFromJsonAsync<JsonElement>("/project/users/load");
+        int ritaId = users.GetProperty("data").EnumerateArray().Single(row => row.GetProperty("SamName").GetString() == "rita").GetProperty("Id").GetInt32();
+        await admin.PostAsJsonAsync("/project/users/groups/members/add", new { GroupId = 1, UserIds = new[] { ritaId } });
+        await admin.PostAsJsonAsync("/project/performed-tests/library-add", new
+        {
+            TargetKind = "test-plan-template", TargetId = 2, SelectionMode = "tree", KeepTreeStructure = true,
+            TestUnitIds = new[] { 1, 2 }, TestCaseIds = Array.Empty<int>(), TestCaseVariantIds = Array.Empty<int>(),
+        });
+        var created = await WebServerFixture.PostFormAsync(admin, "/project/TestRun/new", "/project/TestRun/new", new()
+        {
+            ["TestPlanId"] = "2", ["Title"] = "Evening", ["Environment"] = "Standard", ["AllTestCases"] = "true", ["AllVariants"] = "true",
+        });
+        string runId = created.Headers.Location!.OriginalString.Split('/').Last();
+        string dialog = "/project/TestRun/handover/dialog?id=" + runId;
+        Assert.Contains($"<option value=\"{ritaId}\">rita</option>", await admin.GetStringAsync(dialog));
+
+        var handedOver = await WebServerFixture.PostFormAsync(admin, dialog, "/project/TestRun/handover",
+            new() { ["id"] = runId, ["revision"] = "0", ["recipientUserId"] = ritaId.ToString() });
+        Assert.Equal(HttpStatusCode.Redirect, handedOver.StatusCode);
+        using HttpClient rita = server.CreateClient();
+        await WebServerFixture.SignInProjectAsync(rita, id, "rita", "Rita-password-1");
+        Assert.Contains(">Evening</a>", await rita.GetStringAsync("/project/my-tests"));
+        Assert.DoesNotContain(">Evening</a>", await admin.GetStringAsync("/project/my-tests"));
+    }
+
+    [Fact]
     public async Task ARequirementChapterIsAddedAndATestCaseCoversIt()
     {
         string id = await server.CreateExampleProjectAsync("Lambda");
