@@ -32,7 +32,7 @@ public static class PlannedTestCaseVariantViewModelHelper
             HierarchyString = variant.FullVisualParentPath,
             CumulatedResultName = variant.CumulatedResultName,
             DateModified = variant.DateModified.ToString("g", CultureInfo.CurrentCulture),
-            DateFinished = hasResult ? resultItem!.DateFinished.ToString("g", CultureInfo.CurrentCulture) : string.Empty,
+            DateFinished = hasResult && resultItem!.DateFinished != DateTime.MinValue ? resultItem.DateFinished.ToString("g", CultureInfo.CurrentCulture) : string.Empty,
             ResultDescription = hasResult ? resultItem!.Description : string.Empty,
             TestResultID = hasResult ? resultItem!.TestResult?.ID ?? 0 : 0,
             IsQuick = plannedTestCase?.IsQuick ?? false,
