@@ -124,6 +124,7 @@ namespace HiQPdf
 			var wrapped = lines.SelectMany(line => Wrap(line, perLine)).ToList();
 			var builder = new PdfDocumentBuilder();
 			var font = builder.AddStandard14Font(Standard14Font.Helvetica);
+			int pages = Math.Max(1, (wrapped.Count + perPage - 1) / perPage);
 			for (int start = 0; start == 0 || start < wrapped.Count; start += perPage)
 			{
 				var page = builder.AddPage(width, height);
@@ -133,15 +134,16 @@ namespace HiQPdf
 					page.AddText(Latin1(line), FontSize, new PdfPoint(d.Margins.Left, y), font);
 					y -= LineHeight;
 				}
-				if (d.Header.Enabled && d.Header.Text != null) Band(page, font, d.Header.Text, d.Margins.Left, height - d.Margins.Top - d.Header.Height);
-				if (d.Footer.Enabled && d.Footer.Text != null) Band(page, font, d.Footer.Text, d.Margins.Left, d.Footer.Height - d.Footer.Text.Y);
+				if (d.Header.Enabled && d.Header.Text != null) Band(page, font, d.Header.Text, d.Margins.Left, height - d.Margins.Top - d.Header.Height, start / perPage + 1, pages);
+				if (d.Footer.Enabled && d.Footer.Text != null) Band(page, font, d.Footer.Text, d.Margins.Left, d.Footer.Height - d.Footer.Text.Y, start / perPage + 1, pages);
 			}
 			return builder.Build();
 		}
 
-		static void Band(PdfPageBuilder page, PdfDocumentBuilder.AddedFont font, PdfText text, double left, double baseline)
+		// A band's text may hold the placeholders {page_number} and {total_pages}.
+		static void Band(PdfPageBuilder page, PdfDocumentBuilder.AddedFont font, PdfText text, double left, double baseline, int number, int pages)
 		{
-			string s = Latin1(text.Text ?? "");
+			string s = Latin1((text.Text ?? "").Replace("{page_number}", number.ToString()).Replace("{total_pages}", pages.ToString()));
 			double size = text.Font?.SizeInPoints ?? FontSize, used = s.Length * size * 0.5;
 			double x = left + text.X + text.HorizontalAlign switch
 			{

@@ -389,4 +389,22 @@ public sealed class WorkPagesTests(WebServerFixture server)
         var page = await user.GetFromJsonAsync<JsonElement>("/project/test-library/table/rows?unitId=0&includeDescendants=true");
         Assert.Contains(page.GetProperty("Columns").EnumerateArray(), column => column.GetProperty("Caption").GetString() == "Due" && column.GetProperty("Kind").GetString() == "Date");
     }
+
+    [Fact]
+    public async Task ACaseReportTemplateDownloadsAsAPdfHoldingTheCaseTitle()
+    {
+        string id = await server.CreateExampleProjectAsync("CaseReport");
+        // A report template of the test cases: report-*.html in the project's Resources/testcase.
+        var templates = Directory.CreateDirectory(Path.Combine(server.Projects.FullName, "CaseReport", "Resources", "testcase"));
+        File.WriteAllText(Path.Combine(templates.FullName, "report-Summary.html"), "<html><body><h1>[$= he(Context.Scope.CurrentTestCase.Title) $]</h1></body></html>");
+        using HttpClient user = server.CreateClient();
+        await server.SignInProjectAdminAsync(user, id);
+
+        const string pdfPath = "/project/test-library/case/1/report/html-template/pdf?templateFileName=report-Summary.html";
+        Assert.Contains(pdfPath, await user.GetStringAsync("/project/test-library/case/1"));
+        byte[] pdf = await user.GetByteArrayAsync(pdfPath);
+        Assert.Equal("%PDF", System.Text.Encoding.ASCII.GetString(pdf, 0, 4));
+        using var document = UglyToad.PdfPig.PdfDocument.Open(pdf);
+        Assert.Contains("Valid password", string.Join(" ", document.GetPage(1).GetWords().Select(word => word.Text)));
+    }
 }

@@ -134,7 +134,7 @@ namespace SybeNix.WebMvcApplication.Areas.Project.Controllers
 				ProjectReleaseContextWebLocalization.Get(
 					"UiReleaseContextSaved_Manual"));
 			return RedirectToAction(
-				"Detail", "ReleaseReview", new { id = result.ContextId });
+				"Detail", "ReleaseReview", new { releaseId = result.ContextId });
 		}
 
 		[HttpPost("~/project/releases/context/delete")]
@@ -364,7 +364,7 @@ namespace SybeNix.WebMvcApplication.Areas.Project.Controllers
 					return RedirectToAction(
 						"Detail",
 						"ReleaseReview",
-						new { id = result.ContextId, reviewId = saved.Id });
+						new { releaseId = result.ContextId, reviewId = saved.Id });
 				}
 				catch (Exception ex) when (ex is
 					ProjectReleaseComparisonException
@@ -383,7 +383,7 @@ namespace SybeNix.WebMvcApplication.Areas.Project.Controllers
 			return RedirectToAction(
 				"Detail",
 				"ReleaseReview",
-				new { id = result.ContextId, runId });
+				new { releaseId = result.ContextId, runId });
 		}
 	}
 }

@@ -8,6 +8,7 @@ using SybeNix.Runtime.Code.BusinessLogic.TestPlansAndRuns.TestRuns;
 using SybeNix.Runtime.Code.BusinessLogic.TestPlansAndRuns.TreeControllers;
 using SybeNix.Runtime.Code.BusinessLogic.UserManagement;
 using SybeNix.WebMvcApplication.Areas.Project.Code.BusinessLogic.PerformedTests;
+using SybeNix.WebMvcApplication.Areas.Project.Code.BusinessLogic.Reports;
 using SybeNix.WebMvcApplication.Areas.Project.Code.BusinessLogic.Terminology;
 using SybeNix.WebMvcApplication.Areas.Project.ViewModels.PerformedTests;
 using SybeNix.WebMvcApplication.Localization;
@@ -98,8 +99,25 @@ public sealed class PerformedTestsTreeViewModelHelper
 		foreach (var row in result.Where(x => x.ItemKind is PerformedTestsTreeItemViewModel.ContainerKind or PerformedTestsTreeItemViewModel.PlanKind
 			or PerformedTestsTreeItemViewModel.PlannedUnitKind or PerformedTestsTreeItemViewModel.PlannedCaseKind or PerformedTestsTreeItemViewModel.PlannedVariantKind))
 			row.CanOpenInformation = _user.ProjectSettings.ShowInformationTabPages;
+		// Each row offers the HTML template reports of its kind (report-*.html in the project's Resources/<report kind>).
+		var reports = ReportKinds.ToDictionary(x => x.Key, x => HtmlTemplateReportFileProvider.GetFiles(_project, x.Value, x.Value)
+			.Select(r => new PerformedTestsHtmlTemplateReportViewModel { TemplateFileName = r.TemplateFileName, Title = r.Title }).ToArray());
+		foreach (var row in result.Where(x => reports.ContainsKey(x.ItemKind)))
+			row.HtmlTemplateReports = reports[row.ItemKind];
 		return result;
 	}
+
+	private static readonly Dictionary<string, string> ReportKinds = new()
+	{
+		[PerformedTestsTreeItemViewModel.ContainerKind] = PerformedTestsHtmlTemplateReportKinds.TestContainer,
+		[PerformedTestsTreeItemViewModel.PlanKind] = PerformedTestsHtmlTemplateReportKinds.TestPlan,
+		[PerformedTestsTreeItemViewModel.TemplateKind] = PerformedTestsHtmlTemplateReportKinds.TestTemplate,
+		[PerformedTestsTreeItemViewModel.EnvironmentKind] = PerformedTestsHtmlTemplateReportKinds.TestEnvironment,
+		[PerformedTestsTreeItemViewModel.RunKind] = PerformedTestsHtmlTemplateReportKinds.TestRun,
+		[PerformedTestsTreeItemViewModel.PlannedUnitKind] = PerformedTestsHtmlTemplateReportKinds.PlannedTestUnit,
+		[PerformedTestsTreeItemViewModel.PlannedCaseKind] = PerformedTestsHtmlTemplateReportKinds.PlannedTestCase,
+		[PerformedTestsTreeItemViewModel.PlannedVariantKind] = PerformedTestsHtmlTemplateReportKinds.PlannedTestCaseVariant,
+	};
 
 	private static readonly TestPlanningStructureService Structure = new();
 
