@@ -418,7 +418,8 @@ public sealed partial class TestRunController : ProjectMvcBaseController {
                 // Targeted retest is offered only when the run's test plan still resolves for this
                 // user.
                 ViewData["CanTargetedRetest"] = new TestRunCreationService().ResolvePlan(project, user, run.TestPlanID) != null;
-                ViewData["CanHandover"] = SybeNix.Runtime.Code.BusinessLogic.TestPlansAndRuns.TestRuns.RunHandoverService.CanHandover(project, user, run);
+                ViewData["CanHandover"] = RunHandoverService.CanHandover(project, user, run);
+                ViewData["CanPerform"] = new TestRunUserActionsController(project, user).CanContinueTestRun(run);
 
                 ViewData["DashboardRetestChildren"] = DashboardRetestService.GetChildren(project, user, run);
                 FillRetestProvenance(project, user, run);
