@@ -48,7 +48,8 @@ public static class AdminDatabaseStorageHelper
                 DatabaseFolderPath.Create();
                 using var connection = new SqliteConnection(connectionString);
                 ConfigureConnection(connection);
-                connection.Execute(Schema);
+                // With the tables of the stores that declare their own (notification channels, retest tracker notes).
+                connection.Execute(Schema + global::SybeNix.WebMvcApplication.Code.NotificationChannels.NotificationChannelStore.Schema + global::SybeNix.WebMvcApplication.Code.Scheduling.RetestTrackerNoteStore.Schema);
                 _schemaCreatedFor = connectionString;
             }
         }
