@@ -166,7 +166,7 @@ namespace HiQPdf
 			yield return line;
 		}
 
-		// The standard font writes Latin-1 only; other characters become '?'.
-		static string Latin1(string s) => new(s.Select(c => (c >= ' ' && c < '\u007f') || (c >= '\u00a0' && c <= '\u00ff') ? c : '?').ToArray());
+		// The standard font writes Latin-1 only; white space becomes a space, other characters '?'.
+		static string Latin1(string s) => new(s.Select(c => char.IsWhiteSpace(c) ? ' ' : (c >= ' ' && c < '\u007f') || (c >= '\u00a0' && c <= '\u00ff') ? c : '?').ToArray());
 	}
 }
