@@ -112,6 +112,51 @@ public sealed class WorkPagesTests(WebServerFixture server)
         var linked = await user.PostAsJsonAsync("/project/requirements/link-test-case", new { ChapterId = int.Parse(chapterId), TestCaseId = 1 });
         Assert.Contains("\"IsSuccess\":true", await linked.Content.ReadAsStringAsync());
         Assert.Contains("href=\"/project/test-library/case/1\">Valid password</a>", await user.GetStringAsync("/project/requirements/chapter/" + chapterId));
+        // The change impact of the chapter (library maintenance) lists the library case that covers it.
+        Assert.Matches("<td>library</td>\\s*<td><a href=\"/project/test-library/case/1\">[^<]*Valid password</a>",
+            await user.GetStringAsync("/project/library-maintenance?tab=impact&SourceType=requirement&SourceID=" + chapterId));
+    }
+
+    [Fact]
+    public async Task TheTestStabilityTabOpensOnceAnAutomatedRunIsImportedAndListsTheFailedCase()
+    {
+        string id = await server.CreateExampleProjectAsync("Stability");
+        using HttpClient user = server.CreateClient();
+        await server.SignInProjectAdminAsync(user, id);
+        Assert.DoesNotContain("tab=results", await user.GetStringAsync("/project/library-maintenance"));
+        await user.PostAsJsonAsync("/project/performed-tests/library-add", new
+        {
+            TargetKind = "test-plan-template", TargetId = 2, SelectionMode = "tree", KeepTreeStructure = true,
+            TestUnitIds = new[] { 1 }, TestCaseIds = Array.Empty<int>(), TestCaseVariantIds = Array.Empty<int>(),
+        });
+        var created = await WebServerFixture.PostFormAsync(user, "/project/TestRun/new", "/project/TestRun/new", new()
+        {
+            ["TestPlanId"] = "2", ["Title"] = "Nightly", ["Environment"] = "Standard", ["AllTestCases"] = "true", ["AllVariants"] = "true",
+        });
+        string runId = created.Headers.Location!.OriginalString.Split('/').Last();
+        string page = await user.GetStringAsync("/project/automation-imports?testRunId=" + runId);
+        using var upload = new MultipartFormDataContent
+        {
+            { new StringContent(Regex.Match(page, "name=\"__RequestVerificationToken\" type=\"hidden\" value=\"([^\"]+)\"").Groups[1].Value), "__RequestVerificationToken" },
+            { new StringContent(runId), "TestRunId" }, { new StringContent(Guid.NewGuid().ToString()), "ImportId" }, { new StringContent("ci"), "Source" },
+            { new ByteArrayContent("<testsuite><testcase classname=\"login\" name=\"Valid password\" time=\"1\"/></testsuite>"u8.ToArray()), "File", "junit.xml" },
+        };
+        string preview = await (await user.PostAsync("/project/automation-imports/preview", upload)).Content.ReadAsStringAsync();
+        string token = Regex.Match(preview, "name=\"Token\" value=\"([^\"]+)\"").Groups[1].Value;
+        string mapped = await (await WebServerFixture.PostFormAsync(user, "/project/automation-imports", "/project/automation-imports/mapping", new()
+        {
+            ["Token"] = token, ["Rows[0].ExternalCaseId"] = Regex.Match(preview, "name=\"Rows\\[0\\].ExternalCaseId\" value=\"([^\"]+)\"").Groups[1].Value,
+            ["Rows[0].PlannedVariantId"] = Regex.Match(preview, "<option value=\"(\\d+)\"[^>]*>[^<]*Valid password").Groups[1].Value,
+            ["Rows[0].ResultDefinitionId"] = Regex.Match(preview, "<option value=\"(\\d+)\"[^>]*>Passed<").Groups[1].Value,
+        })).Content.ReadAsStringAsync();
+        var committed = await WebServerFixture.PostFormAsync(user, "/project/automation-imports", "/project/automation-imports/commit",
+            new() { ["token"] = Regex.Match(mapped, "name=\"token\" value=\"([^\"]+)\"").Groups[1].Value });
+        Assert.Contains("Imported", await committed.Content.ReadAsStringAsync());
+
+        // The example's finished run failed "Wrong password": the results tab lists it among the unstable tests.
+        string results = await user.GetStringAsync("/project/library-maintenance?tab=results");
+        Assert.Contains("Unstable tests", results);
+        Assert.Contains(">Wrong password</a>", results);
     }
 
     [Fact]

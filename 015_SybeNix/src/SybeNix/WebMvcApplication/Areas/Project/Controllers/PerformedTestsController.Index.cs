@@ -43,6 +43,7 @@ namespace SybeNix.WebMvcApplication.Areas.Project.Controllers
                 ResultStatusOptions = results.Select(x => new PerformedTestsResultStatusOption { Id = x.ID, Text = x.TitleIntelligent }).ToList(),
                 SelectedResultStatusIds = resultFilter.ResultDefinitionIds,
                 HasInvalidResultStatusSelection = resultFilter.HasInvalidSelection,
+                CanOpenLibraryMaintenanceResults = Code.BusinessLogic.LibraryMaintenance.LibraryMaintenanceAccess.For(project, user).Results,
             };
             model.CurrentTreeFilterObjectId = model.TreeFilters.FirstOrDefault(x => x.IsCurrent)?.ObjectId ?? string.Empty;
             PerformedTestsEditorHeightPreferences.Apply(project, user, model);

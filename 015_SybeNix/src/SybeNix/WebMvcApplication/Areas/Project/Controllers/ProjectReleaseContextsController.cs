@@ -134,7 +134,7 @@ namespace SybeNix.WebMvcApplication.Areas.Project.Controllers
 				ProjectReleaseContextWebLocalization.Get(
 					"UiReleaseContextSaved_Manual"));
 			return RedirectToAction(
-				"Detail", "ReleaseReview", new { id = result.ContextId });
+				"Detail", "ReleaseReview", new { releaseId = result.ContextId });
 		}
 
 		[HttpPost("~/project/releases/context/delete")]
