@@ -378,6 +378,27 @@ public sealed class WorkPagesTests(WebServerFixture server)
         ui["ReqFoldersEnabled"] = true;
         await user.PostAsJsonAsync("/project/ui-settings/save", ui);
         Assert.Equal(HttpStatusCode.OK, (await user.GetAsync("/project/coverage")).StatusCode);
+
+        // A release made on the releases pages takes a chapter that case 1 covers and the example's finished run.
+        await WebServerFixture.PostFormAsync(user, "/project/requirements", "/project/requirements/create",
+            new() { ["ItemKind"] = "document", ["ParentItemKind"] = "root", ["ParentId"] = "0", ["Title"] = "Specification" });
+        string documentId = Regex.Match(await user.GetStringAsync("/project/requirements"), "value=\"document\" />\\s*<input type=\"hidden\" name=\"ParentId\" value=\"(\\d+)\"").Groups[1].Value;
+        await WebServerFixture.PostFormAsync(user, "/project/requirements", "/project/requirements/create",
+            new() { ["ItemKind"] = "chapter", ["ParentItemKind"] = "document", ["ParentId"] = documentId, ["Title"] = "Sign-in" });
+        string chapterId = Regex.Match(await user.GetStringAsync("/project/requirements"), "/project/requirements/chapter/(\\d+)\">").Groups[1].Value;
+        await user.PostAsJsonAsync("/project/requirements/link-test-case", new { ChapterId = int.Parse(chapterId), TestCaseId = 1 });
+        var created = await WebServerFixture.PostFormAsync(user, "/project/releases/new", "/project/releases/new", new() { ["title"] = "R1", ["runId"] = "1", ["revision"] = "0" });
+        string release = Regex.Match(created.Headers.Location!.OriginalString, "^/project/releases/([0-9a-f-]{36})\\?runId=1$").Groups[1].Value;
+        string edit = await user.GetStringAsync($"/project/releases/{release}/edit");
+        Assert.Contains($"name=\"RequirementIds\" value=\"{chapterId}\"", edit);
+        await WebServerFixture.PostFormAsync(user, $"/project/releases/{release}/edit", "/project/releases/context/save", new()
+        {
+            ["Id"] = release, ["Revision"] = Regex.Match(edit, "name=\"Revision\" value=\"(\\d+)\"").Groups[1].Value, ["Title"] = "R1", ["Kind"] = "1", ["Status"] = "1",
+            ["TestRunIds"] = "1", ["RequirementIds"] = chapterId,
+        });
+        string coverage = await user.GetStringAsync("/project/coverage?releaseId=" + release);
+        Assert.Contains("class=\"total-requirements\">1<", coverage);
+        Assert.Contains("class=\"coverage-passed\"", coverage);
     }
 
     [Fact]

@@ -364,7 +364,7 @@ namespace SybeNix.WebMvcApplication.Areas.Project.Controllers
 					return RedirectToAction(
 						"Detail",
 						"ReleaseReview",
-						new { id = result.ContextId, reviewId = saved.Id });
+						new { releaseId = result.ContextId, reviewId = saved.Id });
 				}
 				catch (Exception ex) when (ex is
 					ProjectReleaseComparisonException
@@ -383,7 +383,7 @@ namespace SybeNix.WebMvcApplication.Areas.Project.Controllers
 			return RedirectToAction(
 				"Detail",
 				"ReleaseReview",
-				new { id = result.ContextId, runId });
+				new { releaseId = result.ContextId, runId });
 		}
 	}
 }
