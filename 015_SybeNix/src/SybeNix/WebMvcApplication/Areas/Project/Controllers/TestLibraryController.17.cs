@@ -521,6 +521,7 @@ public sealed partial class TestLibraryController : ProjectMvcBaseController
                 ProjectUniqueId = project.UniqueID.ToString(),
                 ProjectName = project.Name,
                 ReferenceBaselinesEnabled = project.Settings.ReferenceBaselinesEnabled,
+                ReusableTestStepsEnabled = project.Settings.ReusableTestStepsEnabled,
                 CanAddRootTestUnit = new TestLibraryCreateService().CanCreateTestUnit(project, user),
                 CanExportRootTestLibrary = new TestUnitRootUserActionsController(project, user).CanImportExport(),
             });
