@@ -389,4 +389,26 @@ public sealed class WorkPagesTests(WebServerFixture server)
         var page = await user.GetFromJsonAsync<JsonElement>("/project/test-library/table/rows?unitId=0&includeDescendants=true");
         Assert.Contains(page.GetProperty("Columns").EnumerateArray(), column => column.GetProperty("Caption").GetString() == "Due" && column.GetProperty("Kind").GetString() == "Date");
     }
+
+    [Fact]
+    public async Task APackageIsCopiedAndArchivedFromThePackagesPage()
+    {
+        string id = await server.CreateExampleProjectAsync("Packages");
+        using HttpClient user = server.CreateClient();
+        await server.SignInProjectAdminAsync(user, id);
+        var ui = JsonNode.Parse(await user.GetStringAsync("/project/ui-settings/refresh"))!["model"]!;
+        ui["TestContainersEnabled"] = true;
+        await user.PostAsJsonAsync("/project/ui-settings/save", ui);
+        await user.PostAsJsonAsync("/project/performed-tests/update-basics", new { Id = 1, ItemKind = "container", Title = "Release 1.0", IsPackage = true });
+        Assert.Contains("Carry over</option>", await user.GetStringAsync("/project/packages"));
+
+        var copied = await user.PostAsJsonAsync("/project/packages/copy", new { PackageId = 1, NameSuffix = " copy", CloneMode = 1 });
+        int copyId = (await copied.Content.ReadFromJsonAsync<JsonElement>()).GetProperty("CopiedPackageId").GetInt32();
+        Assert.Contains("\"Title\":\"Release 1.0 copy\"", await user.GetStringAsync("/project/packages/load"));
+        await user.PostAsJsonAsync("/project/performed-tests/update-basics", new { Id = copyId, ItemKind = "container", Title = "Archive", IsPackage = false, IsArchive = true });
+        Assert.Contains($"\"Id\":{copyId}", await user.GetStringAsync("/project/packages/archive-targets/1"));
+        var archived = await user.PostAsJsonAsync("/project/packages/archive", new { PackageId = 1, ArchiveId = copyId });
+        Assert.Contains("\"IsSuccess\":true", await archived.Content.ReadAsStringAsync());
+        Assert.Contains("\"ParentPath\":\"Archive\"", await user.GetStringAsync("/project/packages/load"));
+    }
 }
