@@ -127,7 +127,8 @@ public class MainHostTests
         table.BeginEdit(false);
         table.EditingControl.Text = "Open the page";
         table.EndEdit();
-        Application.DoEvents();
+        // The grid adds the row once the value is pushed (posted to the form's queue): OK waits for it, as a user does.
+        for (var until = DateTime.Now.AddSeconds(10); table.RowCount < 2 && DateTime.Now < until;) Application.DoEvents();
         ((MySimpleButton)form.Controls.Find("buttonOK", true)[0]).PerformClick();
 
         var rows = project.TestCaseManager.GetTestCaseByID(testCase.ID).PrimaryVariant.QuickRows;
