@@ -402,7 +402,8 @@ public enum AiCapabilitySurface {
     Chat = 1 << 5,
     CommandCenter = 1 << 6,
     ProjectAssistant = 1 << 7,
-    ProjectChat = 1 << 8,
+    // The project chat page is the catalog's web chat surface.
+    ProjectChat = WebChat,
     ProjectDescription = 1 << 9,
     // The web pages' own actions (chat, glossary, reusable steps, versions) name the web surface Web; the catalog
     // offers it as WebChat.

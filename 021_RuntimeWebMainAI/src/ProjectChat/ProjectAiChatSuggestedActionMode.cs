@@ -9,6 +9,7 @@ public enum ProjectAiChatSuggestedActionMode
     Navigation = 2,
     /// <summary>Full semantic interpretation through the existing project chat service. The result remains a review artifact.</summary>
     ProviderQuestion = 3,
-    ProviderRequest = 4,
+    /// <summary>The follow-up question sent as a provider request: the same mode as ProviderQuestion.</summary>
+    ProviderRequest = ProviderQuestion,
     WorkbenchAction = 5
 }

@@ -32,7 +32,8 @@ public enum ProjectKnowledgeOperation
     /// <summary>Group by one approved field.</summary>
     Group = 4,
     ContentSearch = 5,
-    Query = 6
+    /// <summary>The rows an explicit filter selects (the chat context's items by id): the same operation as List.</summary>
+    Query = List
 }
 
 /// <summary>Parsed filter operator.</summary>
@@ -56,7 +57,8 @@ public enum ProjectKnowledgeFilterOperator
     LessThanOrEqual = 8,
     Before = 9,
     Between = 10,
-    Equal = 11,
+    /// <summary>Exact value: the same operator as Equals.</summary>
+    Equal = Equals,
     In = 12,
     OnOrAfter = 13,
     OnOrBefore = 14

@@ -89,16 +89,9 @@ public sealed class AiJobsTests(WebServerFixture server) : IDisposable
         await server.SignInProjectAdminAsync(user, id);
 
         string token = Regex.Match(await user.GetStringAsync("/project/ai-chat"), "name=\"__RequestVerificationToken\" type=\"hidden\" value=\"([^\"]+)\"").Groups[1].Value;
-        var submit = new HttpRequestMessage(HttpMethod.Post, "/project/ai-chat/submit") { Content = JsonContent.Create(new { Message = "How often did the test results pass or fail?" }) };
-        submit.Headers.Add("RequestVerificationToken", token);
-        var submitted = await user.SendAsync(submit);
-        Assert.Equal(HttpStatusCode.Accepted, submitted.StatusCode);
-        string executionId = (await submitted.Content.ReadFromJsonAsync<JsonElement>()).GetProperty("ExecutionId").GetString()!;
-
-        HttpResponseMessage result;
-        for (int i = 0; (result = await user.GetAsync($"/project/ai-chat/executions/{executionId}/result")).StatusCode == HttpStatusCode.Accepted && i < 100; i++)
-            await Task.Delay(200);
-        string answer = (await result.Content.ReadFromJsonAsync<JsonElement>()).GetProperty("Answer").GetString()!;
+        var submitted = await SubmitChatAsync(user, token, new { Message = "How often did the test results pass or fail?" });
+        Assert.Equal(HttpStatusCode.Accepted, submitted.Status);
+        string answer = (await ChatAnswerAsync(user, submitted)).GetProperty("Answer").GetString()!;
         Assert.Contains("How often did the test results pass or fail?", answer);
         // First the question is planned against the project's knowledge catalog, then answered.
         Assert.Contains(provider.ChatRequests, request => request.ToJsonString().Contains("allowed-catalog"));
@@ -106,6 +99,47 @@ public sealed class AiJobsTests(WebServerFixture server) : IDisposable
         // one partially passed) with their source; the stand-in's answer repeats them.
         Assert.Equal(1, Regex.Matches(answer, @": 2\. Quellen: \[test_result:collection\]").Count);
         Assert.Equal(2, Regex.Matches(answer, @": 1\. Quellen: \[test_result:collection\]").Count);
+    }
+
+    static async Task<(HttpStatusCode Status, JsonElement Body)> SubmitChatAsync(HttpClient user, string token, object body)
+    {
+        var submit = new HttpRequestMessage(HttpMethod.Post, "/project/ai-chat/submit") { Content = JsonContent.Create(body) };
+        submit.Headers.Add("RequestVerificationToken", token);
+        var submitted = await user.SendAsync(submit);
+        return (submitted.StatusCode, await submitted.Content.ReadFromJsonAsync<JsonElement>());
+    }
+
+    static async Task<JsonElement> ChatAnswerAsync(HttpClient user, (HttpStatusCode, JsonElement Body) submitted)
+    {
+        string executionId = submitted.Body.GetProperty("ExecutionId").GetString()!;
+        HttpResponseMessage result;
+        for (int i = 0; (result = await user.GetAsync($"/project/ai-chat/executions/{executionId}/result")).StatusCode == HttpStatusCode.Accepted && i < 100; i++)
+            await Task.Delay(200);
+        return await result.Content.ReadFromJsonAsync<JsonElement>();
+    }
+
+    [Fact]
+    public async Task AnAnswersSuggestedFollowUpQuestionIsAskedInTheSameChat()
+    {
+        string id = await server.CreateExampleProjectAsync("AiChatFollowUp");
+        using HttpClient admin = await SetUpProviderAsync(id, "project-ai-chat-v1");
+        using HttpClient user = server.CreateClient();
+        await server.SignInProjectAdminAsync(user, id);
+        string token = Regex.Match(await user.GetStringAsync("/project/ai-chat"), "name=\"__RequestVerificationToken\" type=\"hidden\" value=\"([^\"]+)\"").Groups[1].Value;
+        var submitted = await SubmitChatAsync(user, token, new { Message = "How often did the test results pass or fail?" });
+        string chatId = submitted.Body.GetProperty("Chat").GetProperty("ChatId").GetString()!;
+        await ChatAnswerAsync(user, submitted);
+
+        // The answered turn offers its follow-ups; the one that asks the provider (mode 3) is sent as a turn it originates.
+        JsonElement turn = (await user.GetFromJsonAsync<JsonElement>("/project/ai-chat/chats/" + chatId)).GetProperty("Turns")[0];
+        JsonElement followUp = turn.GetProperty("Evidence").GetProperty("SuggestedActions").EnumerateArray().Single(action => action.GetProperty("Mode").GetInt32() == 3);
+        var asked = await SubmitChatAsync(user, token, new
+        {
+            ChatId = chatId, Message = followUp.GetProperty("Arguments").GetProperty("question").GetString(),
+            ParentTurnId = turn.GetProperty("TurnId").GetString(), OriginKind = 3, SuggestedActionId = followUp.GetProperty("ActionId").GetString()
+        });
+        Assert.Equal(HttpStatusCode.Accepted, asked.Status);
+        Assert.Contains("Explain this distribution", (await ChatAnswerAsync(user, asked)).GetProperty("Answer").GetString());
     }
 
     [Fact]
