@@ -138,6 +138,25 @@ public sealed class ProjectPagesTests(WebServerFixture server)
     }
 
     [Fact]
+    public async Task ABackupIsDownloadedFromItsLinkUploadedAndRestoredAsANewProject()
+    {
+        string id = await server.CreateExampleProjectAsync("Backed up");
+        using HttpClient user = server.CreateClient();
+        await server.SignInProjectAdminAsync(user, id);
+        var created = await (await user.PostAsJsonAsync("/project/backup/create", new { IncludeAttachments = true, IncludeProjectResources = true }))
+            .Content.ReadFromJsonAsync<JsonElement>();
+        byte[] archive = await user.GetByteArrayAsync(created.GetProperty("DownloadUrl").GetString());
+
+        // Uploaded under the name the browser saved it as ("Backup - … .zip").
+        using var form = new MultipartFormDataContent { { new ByteArrayContent(archive), "backupArchive", created.GetProperty("FileName").GetString()! } };
+        var uploaded = await (await user.PostAsync("/project/backup/archive/upload", form)).Content.ReadFromJsonAsync<JsonElement>();
+        string relativePath = uploaded.GetProperty("RestoreArchive").GetProperty("RelativePath").GetString()!;
+        Assert.Contains(relativePath, await user.GetStringAsync("/project/backup"));
+        var restored = await user.PostAsJsonAsync("/project/backup/restore", new { BackupArchiveRelativePath = relativePath, NewProjectFolderName = "Restored upload" });
+        Assert.True((await restored.Content.ReadFromJsonAsync<JsonElement>()).GetProperty("IsSuccess").GetBoolean());
+    }
+
+    [Fact]
     public async Task TheAdminsProjectListShowsACreatedProjectAndItsPageUpgradesIt()
     {
         using HttpClient admin = server.CreateClient();

@@ -319,7 +319,7 @@ public sealed class BackupController : ProjectMvcBaseController
         // GetFileName drops any client-side folder part of the uploaded name, and null becomes an
         // empty name.
         string rawFileName = Path.GetFileName(uploadedFileName ?? string.Empty);
-        string safeFileName = SybeNixStringHelper.MakeValidFileName(rawFileName);
+        string safeFileName = SybeNixStringHelper.MakeValidFileName(rawFileName, UploadedRestoreArchiveFileNameParameters);
         string baseFileName = Path.GetFileNameWithoutExtension(safeFileName);
         if (string.IsNullOrWhiteSpace(baseFileName))
         {
@@ -334,11 +334,15 @@ public sealed class BackupController : ProjectMvcBaseController
         }
 
         // Any other name is wrapped, so it matches IsBackupArchiveFileName. For example,
-        // "data.zip" uploaded at 14:05:09 becomes "Backup - data - 2024-03-01 14_05_09.zip".
+        // "data.zip" uploaded at 14:05:09 becomes "Backup---data---2024-03-01-14_05_09.zip".
         // Underscores replace colons, which are invalid in file names.
         string timestamp = DateTime.Now.ToString("yyyy-MM-dd HH_mm_ss", CultureInfo.InvariantCulture);
-        return SybeNixStringHelper.MakeValidFileName($"Backup - {baseFileName} - {timestamp}.zip");
+        return SybeNixStringHelper.MakeValidFileName($"Backup - {baseFileName} - {timestamp}.zip", UploadedRestoreArchiveFileNameParameters);
     }
+
+    // Each invalid character becomes one '-' and the case stays, so "Backup - " becomes the web-like
+    // "Backup---" prefix that IsBackupArchiveFileName and the project name extraction read.
+    private static readonly ValidFileOrFolderNameParameters UploadedRestoreArchiveFileNameParameters = new() { AllowRewrite = false, ForceLowerCase = false };
 
     private static bool IsBackupArchiveFileName(string fileName)
     {
@@ -1685,12 +1689,13 @@ public sealed class BackupController : ProjectMvcBaseController
 
     private static bool IsBackupFileNameSafe(string fileName)
     {
-        // Download only serves a bare file name ending in ".garravio.zip", which is the export naming.
+        // Download only serves a bare file name ending in ".garravio.zip", which is the export naming,
+        // or named as a backup archive ("Backup - … .zip"), which is what the create action writes.
         // Names with folder parts or invalid characters are rejected, and so are other zip names.
         return !string.IsNullOrWhiteSpace(fileName) &&
                string.Equals(Path.GetFileName(fileName), fileName, StringComparison.Ordinal) &&
                fileName.IndexOfAny(Path.GetInvalidFileNameChars()) < 0 &&
-               fileName.EndsWith(".garravio.zip", StringComparison.OrdinalIgnoreCase);
+               (fileName.EndsWith(".garravio.zip", StringComparison.OrdinalIgnoreCase) || IsBackupArchiveFileName(fileName));
     }
 
     private static bool IsFolderInsideOrEqual(string rootFolderPath, string candidateFolderPath)
