@@ -473,6 +473,22 @@ public sealed class WorkPagesTests(WebServerFixture server)
     }
 
     [Fact]
+    public async Task ARunsReportDataExportHoldsTheProjectAttributeInEachResultRow()
+    {
+        string id = await server.CreateExampleProjectAsync("ReportData");
+        using HttpClient user = server.CreateClient();
+        await server.SignInProjectAdminAsync(user, id);
+        await user.PostAsJsonAsync("/project/attribute-default-styles/save", new { AttributesEnabled = true });
+        await user.PostAsJsonAsync("/project/attributes/save", new { Id = 0, CategoryName = "General", Name = "Customer", Value = "ACME" });
+
+        Assert.Contains("/project/TestRun/details/1/report-data/export", await user.GetStringAsync("/project/TestRun/details/1"));
+        using var zip = new ZipArchive(new MemoryStream(await user.GetByteArrayAsync("/project/TestRun/details/1/report-data/export")));
+        string[] rows = new StreamReader(zip.GetEntry("details.csv")!.Open()).ReadToEnd().Trim().Split('\n');
+        Assert.Equal(5, rows.Length);
+        Assert.All(rows.Skip(1), row => Assert.EndsWith("\"ACME\"", row.TrimEnd()));
+    }
+
+    [Fact]
     public async Task TheLibraryTableShowsADateAttributeAsADateColumn()
     {
         string id = await server.CreateExampleProjectAsync("TableAttributes");

@@ -51,8 +51,8 @@ namespace SybeNix.Runtime.Code.BusinessLogic.Reporting
         }
 
         /// <summary>
-        /// Attribute values always go into row 0. Adding the same attribute name twice throws
-        /// DuplicateNameException, so a second call on the same table fails.
+        /// Attribute values go into the table's last row, the one just added; a column that an
+        /// earlier row already added is reused.
         /// </summary>
         private static void addAttributesToTable(DataTable table, BusinessLogic.Attributes.IAttributeAware attributeAware)
         {
@@ -61,8 +61,8 @@ namespace SybeNix.Runtime.Code.BusinessLogic.Reporting
                 foreach (var attribute in attributeAware.CumulatedEffectiveAttributes)
                 {
                     var columnName = "Attribute." + attribute.Name;
-                    table.Columns.Add(columnName);
-                    table.Rows[0][columnName] = attribute.Value;
+                    if (!table.Columns.Contains(columnName)) table.Columns.Add(columnName);
+                    table.Rows[table.Rows.Count - 1][columnName] = attribute.Value;
                 }
             }
         }
@@ -106,8 +106,6 @@ namespace SybeNix.Runtime.Code.BusinessLogic.Reporting
                         drDetails["Duration"] = resultItem.Duration;
                         drDetails["Tester"] = resultItem.TestingUserDisplayName ?? string.Empty;
 
-                        // Attributes are written into row 0, not the current row, and a second
-                        // result with the same attribute name throws.
                         addAttributesToTable(dtDetails, resultItem);
                     }
                 }
