@@ -489,6 +489,31 @@ public sealed class WorkPagesTests(WebServerFixture server)
     }
 
     [Fact]
+    public async Task ACasePageShowsItsStylesFieldAndTheProjectsAttributeAndSavesTheField()
+    {
+        string id = await server.CreateExampleProjectAsync("CaseAttributes");
+        using HttpClient user = server.CreateClient();
+        await server.SignInProjectAdminAsync(user, id);
+        await user.PostAsJsonAsync("/project/attribute-default-styles/save", new { AttributesEnabled = true });
+        int styleId = (await (await user.PostAsJsonAsync("/project/attribute-styles/save-style", new { Id = 0, Name = "Case facts" }))
+            .Content.ReadFromJsonAsync<JsonElement>()).GetProperty("detail").GetProperty("Id").GetInt32();
+        await user.PostAsJsonAsync("/project/attribute-styles/save-field", new { Id = 0, StyleId = styleId, Name = "Owner", FieldType = "TextBoxSingleLine", IsPromoted = true });
+        await user.PostAsJsonAsync("/project/attribute-default-styles/save", new
+        {
+            AttributesEnabled = true, AttributeTabsEnabled = true, Items = new[] { new { StyleFor = "TestCases", StyleId = styleId } },
+        });
+        await user.PostAsJsonAsync("/project/attributes/save", new { Id = 0, CategoryName = "General", Name = "Customer", Value = "ACME" });
+
+        string page = await user.GetStringAsync("/project/test-library/case/1");
+        Assert.Contains("id=\"TestLibraryDynamicAttributesSection\"", page);
+        Assert.Contains("<p>Customer: ACME <small>Inherited</small></p>", page);
+        string fieldId = Regex.Match(page, "\"ID\":(\\d+),\"Key\":\"Owner\"").Groups[1].Value;
+        var saved = await user.PostAsJsonAsync("/project/test-library/item/attributes", new { ItemKind = "case", Id = 1, Attributes = new[] { new { Id = int.Parse(fieldId), Value = "Rita" } } });
+        Assert.Contains("\"IsSuccess\":true", await saved.Content.ReadAsStringAsync());
+        Assert.Contains("\"Key\":\"Owner\",\"Value\":\"Rita\"", await user.GetStringAsync("/project/test-library/case/1"));
+    }
+
+    [Fact]
     public async Task TheLibraryTableShowsADateAttributeAsADateColumn()
     {
         string id = await server.CreateExampleProjectAsync("TableAttributes");

@@ -458,7 +458,8 @@ namespace SybeNix.Runtime.Code.BusinessLogic.TestUnitsAndCases.TestUnits
 
 		IAttributeAware IAttributeAware.ParentAttributeAware
 		{
-			get { return Parent; }
+			// Top-level units take inherited attributes from the project.
+			get { return (IAttributeAware)Parent ?? Project; }
 		}
 
 		IAttributeAware [] IAttributeAware.ChildAttributeAwares
