@@ -157,6 +157,32 @@ public sealed class ProjectPagesTests(WebServerFixture server)
     }
 
     [Fact]
+    public async Task AUserChosenOnTheUsersPageIsSavedAgainWithHisEMailAndGroupsKept()
+    {
+        var (id, folder) = await server.CreateUpgradedProjectAsync("Users kept");
+        server.AddProjectUser(folder, "tess", "Tess-password-1");
+        using HttpClient admin = server.CreateClient();
+        await server.SignInProjectAdminAsync(admin, id);
+        Assert.Contains("data-detail=\"/project/users/user/__id__\"", await admin.GetStringAsync("/project/users"));
+        var group = await (await admin.PostAsJsonAsync("/project/users/groups/save", new { Id = 0, Name = "Testers", Role = "Tester", IsActive = true }))
+            .Content.ReadFromJsonAsync<JsonElement>();
+        int groupId = group.GetProperty("group").GetProperty("Id").GetInt32();
+        var users = await admin.GetFromJsonAsync<JsonElement>("/project/users/load");
+        int tessId = users.GetProperty("data").EnumerateArray().Single(row => row.GetProperty("SamName").GetString() == "tess").GetProperty("Id").GetInt32();
+        await admin.PostAsJsonAsync("/project/users/update-basics", new { Id = tessId, SamName = "tess", Name = "Tess", EMail = "tess@example.test", IsActive = true, UserGroupIds = new[] { groupId } });
+
+        // The user form as choosing the user fills it, saved with another name.
+        var chosen = (await admin.GetFromJsonAsync<JsonElement>($"/project/users/user/{tessId}")).GetProperty("user").Deserialize<Dictionary<string, JsonElement>>()!;
+        chosen["Name"] = JsonSerializer.SerializeToElement("Tess Tester");
+        Assert.True((await (await admin.PostAsJsonAsync("/project/users/update-basics", chosen)).Content.ReadFromJsonAsync<JsonElement>()).GetProperty("IsSuccess").GetBoolean());
+
+        var saved = (await admin.GetFromJsonAsync<JsonElement>($"/project/users/user/{tessId}")).GetProperty("user");
+        Assert.Equal("Tess Tester", saved.GetProperty("Name").GetString());
+        Assert.Equal("tess@example.test", saved.GetProperty("EMail").GetString());
+        Assert.Equal([groupId], saved.GetProperty("UserGroupIds").EnumerateArray().Select(value => value.GetInt32()));
+    }
+
+    [Fact]
     public async Task TheAdminsProjectListShowsACreatedProjectAndItsPageUpgradesIt()
     {
         using HttpClient admin = server.CreateClient();

@@ -55,6 +55,8 @@ public static partial class ProjectUserViewModelHelper
             UICategoryName = user.UICategoryName ?? string.Empty,
             Roles = FormatRoles(user.Groups),
             IsActive = user.IsActive,
+            AllowImplicitWindowsUserLogin = user.AllowImplicitWindowsUserLogin,
+            UserGroupIds = user.Groups.Select(group => group.ID).ToArray(),
             IsLdapUser = user.IsLdapUser,
             Source = Source(user.IsLdapUser, user.ImportConfigurationID),
             LastLogin = user.LastLogin > DateTime.MinValue ? user.LastLogin : null,

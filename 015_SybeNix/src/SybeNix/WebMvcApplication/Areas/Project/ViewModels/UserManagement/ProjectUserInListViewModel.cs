@@ -12,6 +12,8 @@ public sealed class ProjectUserInListViewModel
     public string UICategoryName { get; set; }
     public string Roles { get; set; }
     public bool IsActive { get; set; }
+    public bool AllowImplicitWindowsUserLogin { get; set; }
+    public int[] UserGroupIds { get; set; } = [];
     public bool IsLdapUser { get; set; }
     public string Source { get; set; }
     public DateTime? LastLogin { get; set; }
