@@ -3,3 +3,23 @@ namespace SybeNix.WebMvcApplication.Services.API { internal static class Namespa
 namespace SybeNix.WebMvcApplication.Services.API.Entities { internal static class NamespaceMarker { } }
 namespace SybeNix.WebMvcApplication.Models { internal static class NamespaceMarker { } }
 namespace SybeNix.Runtime.Code.BusinessLogic.Settings { internal static class NamespaceMarker { } }
+
+// Namespaces that first-commit files import and that hold nothing here: ViewModels/TestRun/TestScriptViewElement.cs,
+// Code/AppHost/WebHostOptions.cs, Code/Helper/WebHostExecuteMethodHelper.cs and ../../ProjectAiTestDesignMaterialization.cs.
+namespace Ralvenor.VoyagerLibrary.Common.ExceptionHandling { }
+namespace Ralvenor.VoyagerLibrary.Common.IO { }
+namespace Ralvenor.VoyagerLibrary.Common.Settings { }
+namespace Ralvenor.VoyagerLibrary.Data.WinForms { }
+namespace Ralvenor.VoyagerLibrary.Graphics { }
+namespace Ralvenor.VoyagerLibrary.Logging { }
+namespace SybeNix.Runtime.Code.BusinessLogic.AI.Resolution { }
+namespace SybeNix.Runtime.Code.BusinessLogic.DataProviders.WebBrowser.BrowserSelection { }
+namespace SybeNix.Runtime.Code.BusinessLogic.FileSystem { }
+namespace SybeNix.Runtime.Code.BusinessLogic.ITestCase { }
+namespace SybeNix.Runtime.Code.BusinessLogic.Software { }
+namespace SybeNix.Runtime.Code.BusinessLogic.TestRun { }
+namespace SybeNix.RuntimeBase.UI.Abstraction { }
+namespace SybeNix.RuntimeClientServerShared.CommunicationModels.SiddiProject.AI { }
+namespace SybeNix.WebMvcApplication.Code.ExceptionHandling { }
+namespace SybeNix.WebMvcApplication.Code.Security { }
+namespace SybeNix.WebMvcApplication.ViewModels.Project { }

@@ -38,6 +38,10 @@ namespace SybeNix.WebMvcApplication.ViewModels.TestRun
         /// No further navigation inside the test run.
         /// </summary>
         None,
+        /// <summary>
+        /// The newer callers' name for None: stay on the current test script.
+        /// </summary>
+        Current = None,
     }
 
     /// <summary>
