@@ -7,9 +7,12 @@ using SybeNix.WebLoginProtection;
 using SybeNix.WebMvcApplication.Areas.Client.Code.BusinessLogic.AppHostNew;
 using SybeNix.WebMvcApplication.Areas.Client.Code.BusinessLogic.Projects.Full;
 using SybeNix.WebMvcApplication.Areas.Project.Code.Authorization;
+using SybeNix.WebMvcApplication.Areas.Project.Code.BusinessLogic.UserManagement;
 using SybeNix.WebMvcApplication.Areas.Project.Code.Services;
 using SybeNix.WebMvcApplication.Areas.Project.ViewModels.Account;
+using SybeNix.WebMvcApplication.Code.AI.Demo;
 using SybeNix.WebMvcApplication.Code.Services;
+using SybeNix.WebMvcApplication.Localization;
 
 namespace SybeNix.WebMvcApplication.Areas.Project.Controllers;
 
@@ -82,6 +85,49 @@ public sealed class AccountController(
     {
         await ProjectSignInHelper.SignOutProjectAsync(HttpContext);
         return RedirectToAction(nameof(Login), new { returnUrl = Url.IsLocalUrl(returnUrl) ? returnUrl : null });
+    }
+
+    /// <summary>
+    /// The personal settings' "Change password": the signed-in user's own password.
+    /// </summary>
+    [Authorize(Policy = "project")]
+    [HttpGet("change-password")]
+    public IActionResult ChangePassword(string? returnUrl) =>
+        View(new ProjectChangePasswordViewModel { ReturnUrl = Url.IsLocalUrl(returnUrl) ? returnUrl : null });
+
+    /// <summary>
+    /// Checked and stored as the users page sets a user's password.
+    /// </summary>
+    [Authorize(Policy = "project")]
+    [HttpPost("change-password")]
+    [ValidateAntiForgeryToken]
+    public async Task<IActionResult> ChangePassword([FromForm] ProjectChangePasswordViewModel model)
+    {
+        if (await PublicDemoAccessMiddleware.IsSharedVisitorAsync(HttpContext)) return StatusCode(StatusCodes.Status403Forbidden);
+        model.ReturnUrl = Url.IsLocalUrl(model.ReturnUrl) ? model.ReturnUrl : null;
+        ProjectAndUserSignedInInfo info = ProjectSignInHelper.GetProjectAndUserInfo(HttpContext)!;
+        using FullLoadedProjectInfo loaded = FullProjectLoader.GetInfoByUnique(info.ProjectUnique, Am, new GetInfoOfProjectParameters { ThrowOnException = false });
+        var project = loaded.Project;
+        User? user = project?.UserManager.GetUserByID(info.UserId);
+        if (project == null || user == null || !user.CanChangePassword())
+        {
+            model.Error = GlobalRes.CannotChangePassword;
+            return View(model);
+        }
+
+        string password = ProjectUserPasswordHelper.NormalizePassword(model.NewPassword);
+        model.Error = ProjectUserPasswordHelper.CheckLength(project, password);
+        if (model.Error == null && !new UserManagementPasswordComplexityController(project).DoesFulfillPasswordComplexity(password, out string? complexityMessage))
+            model.Error = complexityMessage ?? Resources.AccountRes.PasswordTooShort;
+        if (model.Error == null)
+        {
+            user.Password = password;
+            user.Store();
+            new WindowsClientUserManagementProcessor(Am).SyncChangedLocalPassword(project, user);
+            model.Message = Resources.AccountRes.PasswordChanged;
+        }
+        model.NewPassword = null;
+        return View(model);
     }
 
     /// <summary>
