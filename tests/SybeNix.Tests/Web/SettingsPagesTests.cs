@@ -1,0 +1,152 @@
+using System.Net;
+using System.Net.Http.Json;
+using System.Text.Json;
+using System.Text.RegularExpressions;
+using SybeNix.WebMvcApplication.Areas.Project.Code.BusinessLogic.TestLibrary;
+using Xunit;
+
+namespace SybeNix.Tests.Web;
+
+/// <summary>
+/// The project's library import, own password, settings pages and trash, used as their forms post.
+/// </summary>
+[Collection("WebServer")]
+public sealed class SettingsPagesTests(WebServerFixture server)
+{
+    async Task<HttpClient> SignInAsync(string name)
+    {
+        string id = await server.CreateExampleProjectAsync(name);
+        var user = server.CreateClient();
+        await server.SignInProjectAdminAsync(user, id);
+        return user;
+    }
+
+    static string Field(string page, string name) => Regex.Match(page, $"name=\"{name}\"(?: type=\"hidden\")? value=\"([^\"]*)\"").Groups[1].Value;
+
+    [Fact]
+    public async Task ACsvOfTestCasesIsImportedIntoTheLibraryFromItsPreview()
+    {
+        using HttpClient user = await SignInAsync("Vendor import");
+        string token = Field(await user.GetStringAsync("/project/vendor-imports"), "__RequestVerificationToken");
+        using var upload = new MultipartFormDataContent
+        {
+            { new StringContent("2"), "TargetUnitId" },
+            { new StringContent(token), "__RequestVerificationToken" },
+            { new ByteArrayContent("ExternalId,Name,Steps\nT-1,Pay by card,Pay with a card\n"u8.ToArray()), "Workbook", "cases.csv" },
+        };
+        string source = await (await user.PostAsync("/project/vendor-imports/upload", upload)).Content.ReadAsStringAsync();
+        Assert.Contains("Table of test cases (CSV or workbook)", source);
+
+        var preview = await WebServerFixture.PostFormAsync(user, "/project/vendor-imports", "/project/vendor-imports/source",
+            new() { ["UploadToken"] = Field(source, "UploadToken"), ["Provider"] = "neutral", ["SourceKey"] = "Shop tool" });
+        string previewPage = await preview.Content.ReadAsStringAsync();
+        Assert.Contains("<td>Pay by card</td><td>New</td>", previewPage);
+        // The preview's form posts its token with the mapping it was made with.
+        var committed = await WebServerFixture.PostFormAsync(user, "/project/vendor-imports", "/project/vendor-imports/commit",
+            Regex.Matches(previewPage, "name=\"(token|mapping\\[\\w+\\])\" value=\"([^\"]*)\"").ToDictionary(m => m.Groups[1].Value, m => m.Groups[2].Value));
+        string job = committed.Headers.Location!.OriginalString;
+        for (int i = 0; i < 100 && !(await user.GetStringAsync(job)).Contains("Completed"); i++) await Task.Delay(100);
+
+        Assert.Contains("Pay by card", await user.GetStringAsync("/project/test-library"));
+    }
+
+    [Fact]
+    public async Task TheSignedInUserChangesTheirOwnPasswordAndSignsInWithIt()
+    {
+        string id = await server.CreateExampleProjectAsync("Own password");
+        using HttpClient user = server.CreateClient();
+        await server.SignInProjectAdminAsync(user, id);
+        Assert.Contains("href=\"/project/account/change-password?returnUrl=%2Fproject%2Fpersonal-settings\"", await user.GetStringAsync("/project/personal-settings"));
+
+        var changed = await WebServerFixture.PostFormAsync(user, "/project/account/change-password", "/project/account/change-password",
+            new() { ["NewPassword"] = "Project-password-1" });
+        Assert.Contains("Your password was changed.", await changed.Content.ReadAsStringAsync());
+
+        using HttpClient again = server.CreateClient();
+        Assert.Equal(HttpStatusCode.Redirect, (await WebServerFixture.SignInProjectAsync(again, id, "admin", "Project-password-1")).StatusCode);
+    }
+
+    [Fact]
+    public async Task ANotificationChannelIsCreatedOnItsFormAndListed()
+    {
+        using HttpClient user = await SignInAsync("Channels");
+        string form = await user.GetStringAsync("/project/notification-channels/new");
+        var saved = await user.PostAsync("/project/notification-channels/new", new FormUrlEncodedContent(new Dictionary<string, string>
+        {
+            ["__RequestVerificationToken"] = Field(form, "__RequestVerificationToken"), ["RequestId"] = Field(form, "RequestId"), ["Revision"] = "0",
+            ["Name"] = "Team chat", ["Kind"] = "slack", ["Events"] = "run_completed", ["Address"] = "https://127.0.0.1/hook",
+        }));
+        Assert.Equal(HttpStatusCode.Redirect, saved.StatusCode);
+
+        string list = await user.GetStringAsync("/project/notification-channels");
+        Assert.Contains("Team chat</a>", list);
+        Assert.Contains("<td>A test run was completed</td>", list);
+    }
+
+    [Fact]
+    public async Task QuickTestsAreSwitchedOnOnTheirPage()
+    {
+        using HttpClient user = await SignInAsync("Quick tests");
+        Assert.Contains("Quick test cases are switched off for this project.", await user.GetStringAsync("/project/quick-tests"));
+
+        await user.PostAsJsonAsync("/project/quick-tests/save", new { AllowQuickTestCases = true, DefaultQuickStyleId = 0 });
+
+        Assert.Contains("name=\"AllowQuickTestCases\" checked=\"checked\"", await user.GetStringAsync("/project/quick-tests"));
+    }
+
+    [Fact]
+    public async Task AStartedReviewIsListedAndApprovedOnTheReviewsPage()
+    {
+        using HttpClient user = await SignInAsync("Reviews");
+        await user.PostAsJsonAsync("/project/review-settings/save", new { EnableReview = true, DefaultReviewUserGroupId = 1, ReviewCommentMinCharacters = 0 });
+        Assert.Contains("action=\"/project/reviews/perform\"", await user.GetStringAsync("/project/reviews"));
+
+        await user.PostAsJsonAsync("/project/reviews/start", new { ObjectTableName = "TestCases", ObjectId = 1 });
+        var item = (await user.GetFromJsonAsync<JsonElement>("/project/reviews/load-list")).GetProperty("data")[0];
+        Assert.Contains("Valid password", item.GetProperty("Name").GetString());
+        var performed = await user.PostAsJsonAsync("/project/reviews/perform", new
+        {
+            ObjectTableName = "TestCases", ObjectId = 1, TargetState = "ReadyToTest", Comment = "Right",
+            ExpectedRevisionFingerprint = item.GetProperty("ExpectedRevisionFingerprint").GetString(),
+        });
+
+        Assert.Equal(0, (await performed.Content.ReadFromJsonAsync<JsonElement>()).GetProperty("countItemsToReview").GetInt32());
+    }
+
+    [Fact]
+    public async Task AnImpactRuleIsSavedFromItsEditorAndListed()
+    {
+        using HttpClient user = await SignInAsync("Change intelligence");
+        const string page = "/project/settings/change-intelligence";
+        string editor = await user.GetStringAsync(page + "?editManifest=" + Guid.Empty);
+        var saved = await WebServerFixture.PostFormAsync(user, page, page + "/manifest/save", new()
+        {
+            ["Id"] = Guid.Empty.ToString(), ["Revision"] = Field(editor, "Revision"), ["Title"] = "Checkout service", ["SourceSystem"] = "Git", ["ExternalId"] = "CHK-1",
+            ["ChangedUtc"] = "2026-01-02T10:00", ["Status"] = "3", ["ChangedPathsText"] = "src/checkout/Pay.cs",
+        });
+        Assert.Equal(HttpStatusCode.Redirect, saved.StatusCode);
+
+        Assert.Contains("<td>Checkout service</td>", await user.GetStringAsync(page));
+    }
+
+    [Fact]
+    public async Task ADeletedTestCaseIsRestoredFromTheTrashUnderItsOwnTitle()
+    {
+        string id = await server.CreateExampleProjectAsync("Trash");
+        using HttpClient user = server.CreateClient();
+        await server.SignInProjectAdminAsync(user, id);
+        var created = await WebServerFixture.PostFormAsync(user, "/project/test-library", "/project/test-library/create",
+            new() { ["ItemKind"] = "case", ["ParentUnitId"] = "1", ["Title"] = "Locked account" });
+        int caseId = int.Parse(created.Headers.Location!.OriginalString.Split('/').Last());
+        // No project page deletes a test case yet: the library's own structure service moves it into the trash.
+        server.WithProject(id, project => new TestLibraryStructureService().DeleteTestCase(project,
+            project.UserManager.GetAllUsers().First(admin => admin.SamName == "admin"), project.TestCaseManager.GetTestCaseByID(caseId)));
+
+        var restored = await WebServerFixture.PostFormAsync(user, "/project/trash", "/project/trash/restore",
+            new() { ["id"] = Field(await user.GetStringAsync("/project/trash"), "id") });
+        Assert.Equal(HttpStatusCode.Redirect, restored.StatusCode);
+
+        Assert.Contains("&quot;Locked account&quot; was restored.", await user.GetStringAsync("/project/trash"));
+        Assert.Contains("Locked account</a>", await user.GetStringAsync("/project/test-library"));
+    }
+}
