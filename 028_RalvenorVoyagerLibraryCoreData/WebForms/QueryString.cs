@@ -95,6 +95,14 @@ namespace Ralvenor.VoyagerLibrary.WebForms
             return this;
         }
 
+        /// <summary>
+        /// The URL with an application-relative base ("~/…") made absolute, as a browser follows it from a link or a
+        /// script: "~/testrun/new?plan=3" gives "/testrun/new?plan=3" for a site at the root.
+        /// </summary>
+        public new string AllUrl => base.AllUrl is string url && url.StartsWith("~/", StringComparison.Ordinal)
+            ? VirtualPathUtility.ToAbsolute("~/") + url.Substring(2)
+            : base.AllUrl;
+
         public override string ToString() => AllUrl;
     }
 }
