@@ -34,7 +34,8 @@ namespace Ralvenor.VoyagerLibrary.WebForms.Base
         public virtual HtmlGenericControl ErrorTextControl => FindControlExtended("ErrorTextControl") as HtmlGenericControl;
 
         /// <summary>
-        /// The error text shown in <see cref="ErrorTextControl"/>, which is visible only while there is one.
+        /// The error text shown in <see cref="ErrorTextControl"/>, which is visible only while there is one. It belongs to
+        /// the response it is set for: the control keeps no view state, so a page posted back starts without errors.
         /// </summary>
         public virtual string ErrorText
         {
@@ -45,6 +46,7 @@ namespace Ralvenor.VoyagerLibrary.WebForms.Base
                 if (control == null)
                     return;
 
+                control.EnableViewState = false;
                 control.InnerHtml = value;
                 control.Visible = !string.IsNullOrEmpty(value);
             }
