@@ -1,6 +1,7 @@
 <%@ Control Language="C#" AutoEventWireup="true" Inherits="SybeNix.WebMain.UI.MainWindow.Start.DashboardFilter.DashboardFilterEditControl" %>
+<%@ Register Src="~/UI/MainWindow/Start/DashboardFilter/FilterItemsControl.ascx" TagPrefix="uc" TagName="FilterItemsControl" %>
 <dx:ASPxSplitter ID="sFilterEdit" runat="server">
-  <dx:ASPxListBox ID="lbFilters" runat="server" />
+  <dx:ASPxListBox ID="lbFilters" runat="server" TextField="DisplayName" ValueField="ID" />
 </dx:ASPxSplitter>
 <dx:ASPxPageControl ID="FilterEditTab" runat="server">
   <dx:TabPage runat="server" Name="Tab1" Text="Tab 1">
@@ -10,6 +11,7 @@
       <asp:Localize ID="Localize2" runat="server" Text="" />
       <dx:ASPxTextBox ID="tbFilterName" runat="server" />
       <asp:Localize ID="Localize3" runat="server" Text="" />
+      <uc:FilterItemsControl ID="fiTestResults" runat="server" />
       <asp:Repeater ID="AttributesDataList" runat="server"><ItemTemplate><div><%# Container.DataItem %></div></ItemTemplate></asp:Repeater>
     </dx:ContentControl>
   </dx:TabPage>
@@ -19,7 +21,7 @@
       <dx:ASPxListBox ID="lbFilterPermissions" runat="server" />
       <dx:ASPxButton ID="cmdDeletePermissions" runat="server" />
       <asp:Localize ID="Localize5" runat="server" Text="" />
-      <dx:ASPxComboBox ID="cbUserGroups" runat="server" />
+      <dx:ASPxComboBox ID="cbUserGroups" runat="server" TextField="Name" ValueField="ID" />
       <dx:ASPxCheckBox ID="cbReadPermission" runat="server" />
       <dx:ASPxCheckBox ID="cbFullPermission" runat="server" />
       <dx:ASPxButton ID="cmdAddPermission" runat="server" />
