@@ -13,7 +13,7 @@
 <asp:Panel ID="ChildTestCasesPanel" runat="server" />
 <asp:Literal ID="TestCasesHeadlineLiteral" runat="server" />
 <asp:Localize ID="Localize6" runat="server" Text="" />
-<asp:Repeater ID="ChildTestCasesRepeater" runat="server"><ItemTemplate><div><%# Container.DataItem %></div></ItemTemplate></asp:Repeater>
+<asp:Repeater ID="ChildTestCasesRepeater" runat="server"><ItemTemplate><div><%# HttpUtility.HtmlEncode(Eval("TitleIntelligent")) %></div></ItemTemplate></asp:Repeater>
 <asp:Localize ID="Localize7" runat="server" Text="" />
 <asp:Literal ID="TotalDurationLiteral" runat="server" />
 <asp:Panel ID="AttachmentsPanel" runat="server" />
