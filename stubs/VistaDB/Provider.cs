@@ -387,7 +387,9 @@ namespace VistaDB.Provider
 				if (next.FieldCount > 0)
 				{
 					reader = next;
-					types = Enumerable.Range(0, next.FieldCount).Select(i => Sql.Map(next.GetDataTypeName(i)) ?? next.GetFieldType(i)).ToArray();
+					// SQLite names no type for an expression of an empty result ("BLOB"); VistaDB types a literal such as
+					// 'Test unit' AS [Type] as text, so an empty result merges with a filled one.
+					types = Enumerable.Range(0, next.FieldCount).Select(i => !next.HasRows && next.GetDataTypeName(i) == "BLOB" ? typeof(string) : Sql.Map(next.GetDataTypeName(i)) ?? next.GetFieldType(i)).ToArray();
 					return true;
 				}
 				next.Dispose();
