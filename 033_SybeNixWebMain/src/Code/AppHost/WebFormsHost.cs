@@ -89,7 +89,9 @@ namespace SybeNix.WebMain.Code.AppHost
 
         /// <summary>
         /// The projects below the folders of the "projectSearchFolderPaths" setting (';'-separated), else below
-        /// the projects folder; searched once for the session.
+        /// the projects folder; searched once for the session. Each is read as the web server lists it, by a quick load:
+        /// a project not yet upgraded is listed too, and the clean-up of a normal load (which needs the current schema) waits
+        /// for the sign-in.
         /// </summary>
         public Project[] AllAvailableProjects
         {
@@ -120,7 +122,7 @@ namespace SybeNix.WebMain.Code.AppHost
             {
                 var project = new Project(ProjectContext.Create(this));
                 project.CheckOpen.Add(projectCheckOpen);
-                project.Load(folder);
+                project.Load(folder, ProjectLoadMode.Quick);
                 projects.Add(project);
             }
 
