@@ -1,17 +1,27 @@
 using System.Data;
+using System.IO;
 using System.Linq;
 using System.Threading;
 using System.Web;
+using System.Web.UI.HtmlControls;
 using DevExpress.Web;
 using SybeNix.Runtime.Code.BusinessLogic.Hierarchy;
+using SybeNix.Runtime.Code.BusinessLogic.Projects;
+using SybeNix.Runtime.Code.BusinessLogic.Search;
+using SybeNix.Runtime.Code.BusinessLogic.TestPlansAndRuns.TestPlans;
 using SybeNix.Runtime.Code.BusinessLogic.TestPlansAndRuns.TestResults;
+using SybeNix.Runtime.Code.Helper;
+using SybeNix.RuntimeBase.Code.Config;
 using SybeNix.WebMain.Code.AppHost;
 using SybeNix.WebMain.Code.BusinessLogic;
 using SybeNix.WebMain.Code.RepeaterItems.Base;
 using SybeNix.WebMain.Code.RepeaterItems.TestPlansAndRuns;
+using SybeNix.WebMain.Code.UI.MainTreeUserActions.Factory;
 using SybeNix.WebMain.Code.WebServices.Information;
 using SybeNix.WebMain.UI.Entrance;
 using SybeNix.WebMain.UI.MainWindow.TestPlansAndRuns;
+using SybeNix.WebMain.UI.TestPlansAndRuns.PlannedTestCases;
+using SybeNix.WebMain.UI.TestPlansAndRuns.TestRuns;
 using SybeNix.WebMain.WebServices;
 using Xunit;
 
@@ -76,6 +86,116 @@ public class WebFormsTests
         Assert.False(right.ShowsError);
         Assert.Equal("admin", WebFormsHost.Current.CurrentUser.SamName);
         Assert.EndsWith("/start", HttpContext.Current.Response.RedirectLocation);
+    }
+
+    private const System.Reflection.BindingFlags Internal = System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance;
+
+    /// <summary>
+    /// The start-a-run page with the controls its markup declares, no variants to choose, and the master page's error
+    /// text with the view state the previous response left it.
+    /// </summary>
+    private sealed class StartRunPage : QueryTestRunStartParameters
+    {
+        private sealed class NoVariants : PlannedTestCaseVariantsSequenceControl
+        {
+            public NoVariants()
+            {
+                VariantsGridView = new SybeNix.WebMain.Code.UI.PersistentStateGridView();
+                Visible = false;
+            }
+        }
+
+        private readonly HtmlGenericControl _errorText = new("div");
+
+        public StartRunPage(TestPlan plan, string title, object errorTextViewState)
+        {
+            testPlanComboBox = new ASPxComboBox();
+            testPlanComboBox.Items.Add(plan.Name, plan.ID);
+            testPlanComboBox.SelectedIndex = 0;
+            titleTextBox = new ASPxTextBox { Text = title };
+            environmentComboBox = new ASPxComboBox { Visible = false };
+            variantSequenceControl = new NoVariants();
+            Controls.Add(_errorText);
+            typeof(System.Web.UI.Control).GetMethod("TrackViewState", Internal)!.Invoke(_errorText, null);
+            typeof(System.Web.UI.Control).GetMethod("LoadViewStateRecursive", Internal)!.Invoke(_errorText, new[] { errorTextViewState });
+            HttpContext.Current.Handler = this;
+        }
+
+        public override HtmlGenericControl ErrorTextControl => _errorText;
+
+        public object ErrorTextViewState => typeof(System.Web.UI.Control).GetMethod("SaveViewStateRecursive", Internal)!.Invoke(_errorText, null);
+
+        public void ClickStart()
+        {
+            try
+            {
+                startButton_Click(this, EventArgs.Empty);
+            }
+            catch (ThreadAbortException)
+            {
+                // Ends the response after the redirect to the new run.
+                Thread.ResetAbort();
+            }
+        }
+    }
+
+    [Fact]
+    public void The_start_run_page_starts_the_run_when_the_form_is_posted_again_corrected()
+    {
+        using var session = new WebFormsSession();
+        var project = session.SignIn("admin");
+        var plan = new TestRunWithResult(project).Run.TestPlan;
+
+        var withoutTitle = new StartRunPage(plan, "", null);
+        withoutTitle.ClickStart();
+        Assert.False(string.IsNullOrEmpty(withoutTitle.ErrorText));
+
+        session.Request("/testrun/new");
+        new StartRunPage(plan, "Corrected", withoutTitle.ErrorTextViewState).ClickStart();
+        Assert.Contains(project.TestRunManager.GetAllTestRuns(plan).Cast<Runtime.Code.BusinessLogic.TestPlansAndRuns.TestRuns.TestRun>(), run => run.Name == "Corrected");
+        Assert.EndsWith("/testrun/run", HttpContext.Current.Response.RedirectLocation.Split('?')[0]);
+    }
+
+    [Fact]
+    public void The_tree_menu_of_a_test_plan_opens_the_new_run_page_from_the_site_root()
+    {
+        using var session = new WebFormsSession();
+        var project = session.SignIn("admin");
+        var plan = new TestRunWithResult(project).Run.TestPlan;
+
+        var actions = TreeMenuUserActionsFactory.ParseFromItem(plan);
+
+        Assert.Equal("/testrun/new?plan=" + plan.ID, actions.UrlStartNewTestRunOnTestPlan);
+    }
+
+    [Fact]
+    public void The_search_finds_a_test_unit_whose_title_alone_matches()
+    {
+        using var session = new WebFormsSession();
+        var project = session.SignIn("admin");
+        new TestRunWithResult(project);
+
+        var found = new SearchManager().SearchSubStringInTestLibrary(new SearchInfo { SearchFor = "Sign", SearchIn = SearchIn.All, User = project.Settings.CurrentUser });
+
+        Assert.Equal("TestSuits", Assert.Single(found).TableName);
+    }
+
+    [Fact]
+    public void The_project_list_holds_a_project_not_yet_upgraded_beside_the_others()
+    {
+        using var session = new WebFormsSession();
+        var pending = new DirectoryInfo(Path.Combine(session.Root.FullName, "Pending"));
+        SybeNixFileHelper.CopyFolderTree(WebFormsHost.Current.StationaryNewBlankFolder.FullName, pending.FullName);
+        new ProjectHelper().AdjustConfigurationFileName(pending);
+        FlexibleConfigurationManager.AppSettings.All["projectSearchFolderPaths"] = session.Root.FullName;
+        try
+        {
+            Assert.Equal(2, WebFormsHost.Current.AllAvailableProjects.Length);
+        }
+        finally
+        {
+            FlexibleConfigurationManager.AppSettings.All.Remove("projectSearchFolderPaths");
+        }
     }
 
     [Fact]
