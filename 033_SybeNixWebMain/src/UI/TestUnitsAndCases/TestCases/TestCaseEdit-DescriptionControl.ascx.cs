@@ -15,6 +15,8 @@ namespace SybeNix.WebMain.UI.TestUnitsAndCases.TestCases
 {
     public partial class TestCaseEditDescriptionControl : TestCaseEditBaseControl
     {
+        protected DevExpress.Web.ASPxHtmlEditor.ASPxHtmlEditor DescriptionControl;
+
         protected void Page_Load(object sender, EventArgs e)
         {
         }
@@ -24,9 +26,11 @@ namespace SybeNix.WebMain.UI.TestUnitsAndCases.TestCases
         }
         public override void FillItemToControls()
         {
+            DescriptionControl.Html = AssociatedTestCase.DescriptionRaw;
         }
         public override void FillControlsToItem()
         {
+            AssociatedTestCase.DescriptionRaw = DescriptionControl.Html;
         }
     }
 }

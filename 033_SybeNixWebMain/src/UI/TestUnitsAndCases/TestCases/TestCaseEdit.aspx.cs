@@ -92,6 +92,7 @@ namespace SybeNix.WebMain.UI.TestUnitsAndCases.TestCases
       TestCaseEditAttributesControl.FillItemToControls();
       TestCaseEditDescriptionControl.FillItemToControls();
       TestCaseEditInformationControl.FillItemToControls();
+      TestCaseEditReviewControl.FillItemToControls();
       TestCaseEditTestCaseControl.FillItemToControls();
     }
 
@@ -101,6 +102,7 @@ namespace SybeNix.WebMain.UI.TestUnitsAndCases.TestCases
       TestCaseEditAttributesControl.AssociatedTestCase = testCase;
       TestCaseEditDescriptionControl.AssociatedTestCase = testCase;
       TestCaseEditInformationControl.AssociatedTestCase = testCase;
+      TestCaseEditReviewControl.AssociatedTestCase = testCase;
       TestCaseEditTestCaseControl.AssociatedTestCase = testCase;
       TestCaseEditAttachmentsControl.AssociatedTestCaseVariant = variant;
       TestCaseEditAttributesControl.AssociatedTestCaseVariant = variant;
@@ -135,6 +137,7 @@ namespace SybeNix.WebMain.UI.TestUnitsAndCases.TestCases
         TestCaseEditAttributesControl.FillControlsToItem();
         TestCaseEditDescriptionControl.FillControlsToItem();
         TestCaseEditInformationControl.FillControlsToItem();
+        TestCaseEditReviewControl.FillControlsToItem();
         TestCaseEditTestCaseControl.FillControlsToItem();
         testCase.Store();
         variant.TestCase = testCase;
