@@ -22,6 +22,7 @@ using SybeNix.WebMain.UI.Entrance;
 using SybeNix.WebMain.UI.MainWindow.TestPlansAndRuns;
 using SybeNix.WebMain.UI.TestPlansAndRuns.PlannedTestCases;
 using SybeNix.WebMain.UI.TestPlansAndRuns.TestRuns;
+using SybeNix.WebMain.UI.TestUnitsAndCases.TestCases;
 using SybeNix.WebMain.WebServices;
 using Xunit;
 
@@ -154,6 +155,50 @@ public class WebFormsTests
         new StartRunPage(plan, "Corrected", withoutTitle.ErrorTextViewState).ClickStart();
         Assert.Contains(project.TestRunManager.GetAllTestRuns(plan).Cast<Runtime.Code.BusinessLogic.TestPlansAndRuns.TestRuns.TestRun>(), run => run.Name == "Corrected");
         Assert.EndsWith("/testrun/run", HttpContext.Current.Response.RedirectLocation.Split('?')[0]);
+    }
+
+    /// <summary>The test case editor's Description and Review tabs with the controls their markup declares.</summary>
+    private sealed class DescriptionTab : TestCaseEditDescriptionControl
+    {
+        public DescriptionTab() => DescriptionControl = new DevExpress.Web.ASPxHtmlEditor.ASPxHtmlEditor();
+
+        public DevExpress.Web.ASPxHtmlEditor.ASPxHtmlEditor Editor => DescriptionControl;
+    }
+
+    private sealed class ReviewTab : TestCaseEditReviewControl
+    {
+        public ReviewTab()
+        {
+            ReviewStateControl = new ASPxComboBox();
+            ReviewCommentLiteral = new System.Web.UI.WebControls.Literal();
+        }
+
+        public ASPxComboBox State => ReviewStateControl;
+    }
+
+    [Fact]
+    public void The_test_case_editor_shows_and_saves_the_description_and_the_review_state()
+    {
+        using var session = new WebFormsSession();
+        var project = session.SignIn("admin");
+        var testCase = new TestRunWithResult(project).Variant.TestCaseVariant.TestCase;
+        testCase.DescriptionRaw = "<p>Enter the password.</p>";
+        testCase.Store();
+        var description = new DescriptionTab { AssociatedTestCase = testCase };
+        var review = new ReviewTab { AssociatedTestCase = testCase };
+
+        description.FillItemToControls();
+        review.FillItemToControls();
+        Assert.Equal("<p>Enter the password.</p>", description.Editor.Html);
+        description.Editor.Html = "<p>Enter the new password.</p>";
+        review.State.Value = (int)Runtime.Code.BusinessLogic.Reviews.ReviewItemState.ForReview;
+        description.FillControlsToItem();
+        review.FillControlsToItem();
+        testCase.Store();
+
+        var stored = project.TestCaseManager.GetTestCaseByID(testCase.ID);
+        Assert.Equal("<p>Enter the new password.</p>", stored.DescriptionRaw);
+        Assert.Equal(Runtime.Code.BusinessLogic.Reviews.ReviewItemState.ForReview, stored.ReviewState);
     }
 
     [Fact]
