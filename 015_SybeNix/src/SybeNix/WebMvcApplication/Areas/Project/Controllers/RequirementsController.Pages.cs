@@ -45,7 +45,7 @@ namespace SybeNix.WebMvcApplication.Areas.Project.Controllers
             _ => Code.BusinessLogic.Requirements.RequirementStructureCode.TargetNotFound,
          };
          if (code != Code.BusinessLogic.Requirements.RequirementStructureCode.Succeeded)
-            ToastNotification.Warn(code.DeclaredName());
+            ToastNotification.Warn(CodeText(code));
          return RedirectToAction(nameof(Index));
       });
 
@@ -57,8 +57,11 @@ namespace SybeNix.WebMvcApplication.Areas.Project.Controllers
          var user = project.UserManager.GetUserByID(this.GetCurrentUserId());
          if (user == null) return UserNotFound();
          var result = new TestLibraryRequirementLinkService().Apply(project, user, request.TestCaseId, request.ChapterId, TestLibraryRequirementLinkOperation.Link);
-         return Json(new { IsSuccess = result.Code == TestLibraryRequirementLinkCode.Succeeded, Message = result.Code.DeclaredName() });
+         return Json(new { IsSuccess = result.Code == TestLibraryRequirementLinkCode.Succeeded, Message = CodeText(result.Code) });
       });
+
+      /// <summary>The text of a structure or link code (WebUiRes "Requirement_" and the code's name).</summary>
+      private static string CodeText(System.Enum code) => SybeNix.WebMvcApplication.Localization.RequirementMaintenanceWebLocalization.Get("Requirement_" + code.DeclaredName());
 
       /// <summary>The test cases that cover a chapter, for its page.</summary>
       private static TestCase[] CoveringTestCases(Runtime.Code.BusinessLogic.Requirements.Models.ReqChapter chapter) =>
