@@ -142,6 +142,8 @@ public sealed class WorkPagesTests(WebServerFixture server)
             new() { ["ItemKind"] = "chapter", ["ParentItemKind"] = "document", ["ParentId"] = documentId, ["Title"] = "Sign-in" });
         string chapterId = Regex.Match(await user.GetStringAsync("/project/requirements"), "/project/requirements/chapter/(\\d+)\">[^<]*Sign-in<").Groups[1].Value;
 
+        var unknown = await user.PostAsJsonAsync("/project/requirements/link-test-case", new { ChapterId = int.Parse(chapterId), TestCaseId = 999 });
+        Assert.Contains("No test case has this ID", await unknown.Content.ReadAsStringAsync());
         var linked = await user.PostAsJsonAsync("/project/requirements/link-test-case", new { ChapterId = int.Parse(chapterId), TestCaseId = 1 });
         Assert.Contains("\"IsSuccess\":true", await linked.Content.ReadAsStringAsync());
         Assert.Contains("href=\"/project/test-library/case/1\">Valid password</a>", await user.GetStringAsync("/project/requirements/chapter/" + chapterId));
@@ -270,7 +272,12 @@ public sealed class WorkPagesTests(WebServerFixture server)
 
         using var workbook = new ZipArchive(await (await user.GetAsync("/project/performed-tests/export/tree")).Content.ReadAsStreamAsync());
         using var strings = new StreamReader(workbook.GetEntry("xl/sharedStrings.xml")!.Open());
-        Assert.Contains("Copy of Wrong password", await strings.ReadToEndAsync());
+        string cells = await strings.ReadToEndAsync();
+        Assert.Contains("Copy of Wrong password", cells);
+        // Type, state and progress of the run's row.
+        Assert.Contains(">Test run<", cells);
+        Assert.Contains(">Finished<", cells);
+        Assert.Contains(">4/4<", cells);
     }
 
     [Fact]

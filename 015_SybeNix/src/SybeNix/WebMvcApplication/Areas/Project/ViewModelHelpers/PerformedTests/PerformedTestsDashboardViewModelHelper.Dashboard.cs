@@ -301,12 +301,12 @@ namespace SybeNix.WebMvcApplication.Areas.Project.ViewModelHelpers.PerformedTest
 		/// DateTime.MinValue stands for an unset date and shows the localized "not set" text. Other
 		/// dates use the short "g" format of the UI culture.
 		/// </summary>
-		private static string FormatDateOrEmpty(DateTime date)
+		internal static string FormatDateOrEmpty(DateTime date)
 		{
 			return date == DateTime.MinValue ? WebUiRes.UiNotSet_7500ABC4 : date.ToString("g", CultureInfo.CurrentUICulture);
 		}
 
-		private static string GetStateCaption(TestRunState state)
+		internal static string GetStateCaption(TestRunState state)
 		{
 			if (state == TestRunState.Running)
 			{

@@ -132,7 +132,8 @@ public sealed class PerformedTestsTreeViewModelHelper
 			ItemTableName = item.TableName,
 			ItemId = item.ID,
 			ParentId = parentId,
-			Title = title ?? string.Empty
+			Title = title ?? string.Empty,
+			TypeCaption = kind == PerformedTestsTreeItemViewModel.TemplateKind ? WebUiRes.UiTemplate_76D71DFF : item.UserReadableObjectType
 		};
 		result.Add(model);
 		return model;
@@ -221,6 +222,9 @@ public sealed class PerformedTestsTreeViewModelHelper
 		model.CanCloneTestRun = runActions.CanCloneTestRun(run);
 		model.CanEditTestRun = runActions.CanEditTestRun(run);
 		model.CanDeleteTestRun = runActions.CanDeleteTestRun(run);
+		model.StatusCaption = PerformedTestsDashboardViewModelHelper.GetStateCaption(run.State);
+		model.ProgressCaption = ProgressCaption(run.GetAllPlannedTestCases().SelectMany(plannedCase => plannedCase.Variants));
+		model.DetailCaption = PerformedTestsDashboardViewModelHelper.FormatDateOrEmpty(run.DateStarted) + " – " + PerformedTestsDashboardViewModelHelper.FormatDateOrEmpty(run.DateFinished);
 		foreach (PlannedTestUnit unit in run.GetRootPlannedTestUnits().OrderBy(x => x))
 			AddUnit(result, unit, model.Id, run);
 	}
@@ -269,8 +273,11 @@ public sealed class PerformedTestsTreeViewModelHelper
 		model.CanShowLinkedItems = caseActions.CanShowLinkedItems(plannedCase);
 		model.CanOpenAttachments = true;
 		var variants = plannedCase.Variants;
+		if (run != null)
+			model.ProgressCaption = ProgressCaption(variants);
 		if (variants.Count < 2)
 		{
+			SetResultCaptions(model, run, plannedCase.PrimaryVariant);
 			SetRefreshBugTrackerStatus(model, run, plannedCase.PrimaryVariant);
 			return;
 		}
@@ -282,8 +289,32 @@ public sealed class PerformedTestsTreeViewModelHelper
 			variantModel.TestRunId = run?.ID;
 			variantModel.PlannedTestCaseId = plannedCase.ID;
 			variantModel.PlannedTestCaseVariantId = variant.ID;
+			SetResultCaptions(variantModel, run, variant);
 			SetRefreshBugTrackerStatus(variantModel, run, variant);
 		}
+	}
+
+	/// <summary>
+	/// The tested variants of all, e.g. "3/4".
+	/// </summary>
+	private static string ProgressCaption(IEnumerable<PlannedTestCaseVariant> variants)
+	{
+		var all = variants.ToList();
+		return $"{all.Count(variant => variant.ResultItem?.TestResult != null)}/{all.Count}";
+	}
+
+	/// <summary>
+	/// A planned case or variant in a run shows its result, and when and by whom it was tested.
+	/// </summary>
+	private static void SetResultCaptions(PerformedTestsTreeItemViewModel model, TestRun? run, PlannedTestCaseVariant? variant)
+	{
+		if (run == null || variant == null)
+			return;
+		var result = variant.ResultItem;
+		model.StatusCaption = result?.TestResult?.TitleIntelligent ?? WebUiRes.UiNotTested_E1C88E8E;
+		if (result is { IsEmptyResult: false })
+			model.DetailCaption = PerformedTestsDashboardViewModelHelper.FormatDateOrEmpty(result.DateFinished == DateTime.MinValue ? result.DateStarted : result.DateFinished)
+				+ (result.TestingUser is { } tester ? ", " + tester.NameIntelli : "");
 	}
 
 	/// <summary>
