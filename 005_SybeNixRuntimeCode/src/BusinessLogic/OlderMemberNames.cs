@@ -1,6 +1,6 @@
-// Members that callers written against an older version of the runtime use (the WebForms front end, 033), each
-// handing on to the current member that does the same. Like EnumAliasNames.cs they are in the global namespace,
-// so every caller finds them.
+// Members that callers written against an older version of the runtime use (the WebForms front end, 033, and
+// first-commit callers that name other parameters), each handing on to the current member that does the same. Like
+// EnumAliasNames.cs they are in the global namespace, so every caller finds them.
 using System.Collections.Generic;
 using System.Linq;
 using SybeNix.Runtime.Code.BusinessLogic.Attachments;
@@ -16,6 +16,7 @@ using SybeNix.Runtime.Code.BusinessLogic.TestPlansAndRuns.TestPlans;
 using SybeNix.Runtime.Code.BusinessLogic.TestPlansAndRuns.TestResults;
 using SybeNix.Runtime.Code.BusinessLogic.TestPlansAndRuns.TestRuns;
 using SybeNix.Runtime.Code.BusinessLogic.TestUnitsAndCases.TestCases;
+using SybeNix.Runtime.Code.BusinessLogic.TestUnitsAndCases.Versioning;
 using SybeNix.Runtime.Code.BusinessLogic.UserManagement;
 using SybeNix.Runtime.Code.Helper;
 using SybeNix.Runtime.Code.Sys;
@@ -174,5 +175,55 @@ public static class TestResultsGridFillInformationOlderNames
                 project?.Context.Host.CurrentUser,
                 wantAdd: results == null ? null : item => results.Contains(item.TestResultID.ToString(System.Globalization.CultureInfo.InvariantCulture)));
         }
+
+        /// <summary>
+        /// The report precalculation's rows, the variants not tested yet included. The grid always holds its times
+        /// natively (Date a DateTime, Duration a TimeSpan), the form the reports display them in.
+        /// </summary>
+        public void AddCumulatedRows(System.Action<SybeNix.Runtime.Code.BusinessLogic.TestPlansAndRuns.CumulatedGrids.RowInformation> addCumulatedRowInfoDoubleClickHandler,
+            PlannedTestCaseVariantCollection plannedTestCaseVariants, SybeNix.Runtime.Code.BusinessLogic.Path.IVisualPathProvider relativeTo,
+            bool isTimeNativeDisplaytimeFormat, out System.TimeSpan totalDuration, User user, bool generateEmptyResults) =>
+            grid.AddCumulatedRows(addCumulatedRowInfoDoubleClickHandler, plannedTestCaseVariants, relativeTo, true, out totalDuration, user, generateEmptyResults);
+    }
+}
+
+public static class TestCaseManagerOlderNames
+{
+    extension(TestCaseManager manager)
+    {
+        /// <summary>
+        /// The test cases a test case may come to depend on: every stored test case (a deleted one leaves the table, so
+        /// all are active) except those that already depend on it, directly or further down (its parents).
+        /// </summary>
+        public TestCaseCollection GetAllTestCasesDeepFlat(bool onlyConsideringActiveTestCases, int? testCaseIDToFindParentsFor) =>
+            manager.GetAllTestCasesDeepFlat(testCaseIDToFindParentsFor.HasValue, testCaseIDToFindParentsFor);
+    }
+}
+
+public static class AttachmentManagerFileNames
+{
+    extension(AttachmentManager manager)
+    {
+        /// <summary>
+        /// Imports a file as an attachment; without copyFile the file is moved in (the source is removed once the
+        /// attachment holds it), as for a staged file that is thrown away anyway.
+        /// </summary>
+        public Attachment ImportFile(System.IO.FileInfo sourceFilePath, bool copyFile, IAttachmentAware attachmentAware, User user)
+        {
+            Attachment attachment = manager.ImportFile(sourceFilePath, false, attachmentAware, user);
+            if (!copyFile)
+                sourceFilePath.Delete();
+            return attachment;
+        }
+    }
+}
+
+public static class TestCaseVersionServiceOlderNames
+{
+    extension(TestCaseVersionService)
+    {
+        /// <summary>A change recorded as the given revision (the operation that makes it), noting its source.</summary>
+        public static TestCaseVersionChangeScope BeginChange(TestCase item, User user, string? revision, string? source) =>
+            TestCaseVersionService.BeginChange(item, user, operationID: revision, note: source);
     }
 }

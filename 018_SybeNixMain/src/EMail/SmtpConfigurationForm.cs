@@ -794,7 +794,7 @@ namespace SybeNix.Main.EMail
             MainHost.Current.CurrentProject.Settings;
 
         protected virtual void StoreSmtpProject() =>
-            MainHost.Current.CurrentProject.Settings.Store();
+            MainHost.Current.CurrentProject.Store();
 
         /// <summary>
         /// The layout step moves the designer-created controls into tables, so it must run after

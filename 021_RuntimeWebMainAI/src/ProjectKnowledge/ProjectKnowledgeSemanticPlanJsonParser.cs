@@ -2,6 +2,9 @@ using System.Text.Json;
 
 namespace RuntimeWebMain.AI.ProjectKnowledge;
 
+/// <summary>The model's envelope: a plan, or none and the phrase it could not map.</summary>
+public sealed record SemanticPlanWire(ProjectKnowledgeQueryPlan? Plan, string? UnmappedPhrase);
+
 /// <summary>
 /// Reads the model's JSON envelope, which holds either a single "plan" or a null plan plus an
 /// "unmappedPhrase".
@@ -20,9 +23,26 @@ public sealed class ProjectKnowledgeSemanticPlanJsonParser
     }
 
     /// <summary>
-    /// With no question, any unmappedPhrase makes the envelope invalid.
+    /// The envelope as the model wrote it: its plan, or no plan and the phrase of the question it could not map. With
+    /// no question at hand, the phrase is checked against itself: its length and characters.
     /// </summary>
-    public ProjectKnowledgeQueryPlan Parse(string json) => Parse(json, null, out _);
+    public SemanticPlanWire Parse(string json)
+    {
+        string? phrase = null;
+        try
+        {
+            using var document = JsonDocument.Parse(json.Length <= MaxSemanticPlanCharacters ? json : "{}");
+            if (document.RootElement.ValueKind == JsonValueKind.Object &&
+                document.RootElement.TryGetProperty("unmappedPhrase", out var value) && value.ValueKind == JsonValueKind.String)
+                phrase = value.GetString();
+        }
+        catch (JsonException)
+        {
+            // The parse below reports it.
+        }
+
+        return new(Parse(json, phrase ?? "", out var unmappedPhrase), unmappedPhrase);
+    }
 
     public ProjectKnowledgeQueryPlan? Parse(
         string json,

@@ -15,6 +15,9 @@ public sealed class ProjectKnowledgeSemanticPlanNormalizer
         "testerIdentity"
     ];
 
+    /// <summary>The envelope's plan, normalized; none when the model mapped none.</summary>
+    public ProjectKnowledgeQueryPlan? Normalize(SemanticPlanWire wire) => wire.Plan is null ? null : Normalize(wire.Plan);
+
     /// <summary>
     /// For each tester-filtered count, inserts an unfiltered "overall" count just before it, so
     /// results can be compared with the total.

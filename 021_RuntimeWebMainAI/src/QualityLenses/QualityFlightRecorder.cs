@@ -23,17 +23,16 @@ public enum QualityFlightTriggerKind {
   DefinitionChange,
   LightOn,
   /// <summary>The user directly enabled recording and received its initial diff baseline.</summary>
-  Manual,
+  Manual = 1,
   /// <summary>A release context status change triggered the recording.</summary>
-  ReleaseContextStatus,
-  ReleaseContext,
-  MilestoneCompleted,
-  Endpoint
+  ReleaseContextStatus = 2,
+  ReleaseContext = 7,
+  MilestoneCompleted = 8,
+  Endpoint = 9
 }
 
 /// <summary>Semantic labels for compatible project automation. The recorder never stores transactional synchronization state.</summary>
-public enum QualityFlightMilestone
-{
+public enum QualityFlightMilestone { Created, LightOn,
   /// <summary>Recording start.</summary>
   Baseline = 1,
   /// <summary>Test start.</summary>
@@ -43,22 +42,20 @@ public enum QualityFlightMilestone
   /// <summary>Completion.</summary>
   Completion = 4,
   /// <summary>Individual user-provided milestone name.</summary>
-  Custom = 5,
-  Created = 6,
-  LightOn = 7
+  Custom = 5
 }
 /// <summary>
 /// Stable and Changed are the only kinds that carry counts; the rest leave the delta fields null.
 /// </summary>
 public enum QualityFlightDiffKind { NoPrevious = 1, Stable = 2, Changed = 3, DifferentLensVersion = 4, Redacted = 5, AccessContextChanged = 6, PermissionRedacted = 7,
   /// <summary>Only one authorized execution and semantic snapshot exists.</summary>
-  FirstSnapshot = 8,
+  FirstSnapshot = 1,
   /// <summary>Execution state, authoritative subscription scope, and bounded effective answer are identical.</summary>
-  Unchanged = 9,
+  Unchanged = 2,
   /// <summary>The qualified question, bounded execution limit, or technical lens definition changed.</summary>
-  DefinitionChanged = 10,
+  DefinitionChanged = 4,
   /// <summary>The authoritative project/admin subscription projection changed while the qualified answer and evidence remained identical.</summary>
-  PermissionChanged = 11
+  PermissionChanged = 5
 }
 
 public sealed record QualityFlightTrigger(

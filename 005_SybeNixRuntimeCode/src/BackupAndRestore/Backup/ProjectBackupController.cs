@@ -82,7 +82,7 @@ namespace SybeNix.Runtime.Code.BackupAndRestore.Backup
             }
         }
 
-        public static string ExtractWebProjectNameFromZipFileName(string zipFileName, bool removeDatePartToo)
+        public static string ExtractWebProjectNameFromZipFileName(string zipFileName, bool removeDatePartToo = false, bool usePatternWebLike = true)
         {
             if (string.IsNullOrEmpty(zipFileName))
             {
@@ -90,7 +90,7 @@ namespace SybeNix.Runtime.Code.BackupAndRestore.Backup
             }
             string result = doExtractWebProjectNameFromZipFileName(zipFileName, removeDatePartToo, "Backup - ", " - ",
                 " \\- \\d{4}\\-\\d{2}\\-\\d{2} \\d{2}_\\d{2}_\\d{2}");
-            if (result == zipFileName)
+            if (result == zipFileName && usePatternWebLike)
             {
                 return doExtractWebProjectNameFromZipFileName(zipFileName, removeDatePartToo, "Backup---", "---",
                     "\\-\\-\\-\\d{4}\\-\\d{2}\\-\\d{2}\\-\\d{2}_\\d{2}_\\d{2}");

@@ -1324,6 +1324,23 @@ namespace SybeNix.Runtime.Code.BusinessLogic.Projects
         }
 
         /// <summary>
+        /// Closes a project that is not the primary one of the application.
+        /// </summary>
+        /// <param name="refreshUICache">flag whether the cached data that the UI shows of this project (cumulated results and the like) is dropped too, so it is calculated anew.</param>
+        public bool Close(bool refreshUICache)
+        {
+            if (refreshUICache)
+                this.ClearAllCaches(false);
+            return this.Close(null, false);
+        }
+
+        /// <summary>
+        /// A project's own values (its unique ID, mail server and the other options its forms change) live in its
+        /// settings, so storing the project stores them.
+        /// </summary>
+        public override void Store(DBObjectStoreOptions storeOptions = null) => this.Settings.Store();
+
+        /// <summary>
         /// Expands the macros of the project.
         /// </summary>
         /// <param name="text"></param>

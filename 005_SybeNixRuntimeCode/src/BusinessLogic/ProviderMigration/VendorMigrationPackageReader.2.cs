@@ -125,7 +125,7 @@ public static partial class VendorMigrationPackageReader
 			: Array.Empty<VendorMigrationRequirementLink>();
 		// JiraRequirements is treated as a known sheet only when Jira companions are accepted;
 		// otherwise it is reported as omitted together with its row count.
-		foreach (var sheet in sheets.Where(sheet => !KnownSheets.Contains(sheet.Name) && (!acceptsJiraCompanions || !sheet.Name.Equals("JiraRequirements", StringComparison.OrdinalIgnoreCase)))) diagnostics.Add(new VendorMigrationDiagnostic("UnsupportedSheetOmitted", sheet.Name, 0, sheet.Rows.Count.ToString(CultureInfo.InvariantCulture), false));
+		foreach (var sheet in sheets.Where(sheet => !NeutralSheets.Contains(sheet.Name) && (!acceptsJiraCompanions || !sheet.Name.Equals("JiraRequirements", StringComparison.OrdinalIgnoreCase)))) diagnostics.Add(new VendorMigrationDiagnostic("UnsupportedSheetOmitted", sheet.Name, 0, sheet.Rows.Count.ToString(CultureInfo.InvariantCulture), false));
 		var referenced = attached.Values.SelectMany(items => items).Select(item => item.Path).ToHashSet(StringComparer.OrdinalIgnoreCase);
 		foreach (var path in files.Keys.Where(path => !referenced.Contains(path))) diagnostics.Add(new VendorMigrationDiagnostic("UnreferencedAttachmentOmitted", "Attachments", 0, path, false));
 		// Without mapped names, the visible fields are the unknown Cases headings plus every
@@ -175,8 +175,8 @@ public static partial class VendorMigrationPackageReader
 
 	private static VendorMigrationCase[] ReadCases(List<Sheet> sheets, List<VendorMigrationDiagnostic> diagnostics, int caseLimit)
 	{
-		var rows = Table(sheets, "Cases", RequiredCaseFields, OptionalCaseFields, diagnostics);
-		var knownFields = RequiredCaseFields.Concat(OptionalCaseFields).ToHashSet(StringComparer.OrdinalIgnoreCase);
+		var rows = Table(sheets, "Cases", NeutralRequiredCaseFields, NeutralOptionalCaseFields, diagnostics);
+		var knownFields = NeutralRequiredCaseFields.Concat(NeutralOptionalCaseFields).ToHashSet(StringComparer.OrdinalIgnoreCase);
 		// An empty Cases table is reported under the same code as too many cases, with zero as the
 		// count.
 		if (rows.Length == 0 || rows.Length > caseLimit)

@@ -122,7 +122,7 @@ public static partial class VendorMigrationPackageReader
                 return;
             }
             // Issue keys are stored upper-cased. A missing tag gives null, not an empty string.
-            cases.Add(new(id, scenario.Name.Trim(), "", rendered, "", new(), [],
+            cases.Add(new(id, scenario.Name.Trim(), rendered, "", "",
                 ZephyrIssueKey: zephyr.Length == 0 ? null : zephyr[0].ToUpperInvariant(),
                 XrayIssueKey: xray.Length == 0 ? null : xray[0].ToUpperInvariant()));
             // The ready diagnostic carries an empty file name, unlike limit diagnostics, which

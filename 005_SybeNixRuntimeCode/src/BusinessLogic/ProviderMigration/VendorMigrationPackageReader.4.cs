@@ -108,7 +108,7 @@ public static partial class VendorMigrationPackageReader
 			string.Equals(Path.GetExtension(fileName), ".xlsx", StringComparison.OrdinalIgnoreCase);
 		foreach (var sheet in sheets.Where(sheet => sheet != table.Sheet))
 		{
-			var neutralImportOnly = adapter.IsNeutral && KnownSheets.Contains(sheet.Name) &&
+			var neutralImportOnly = adapter.IsNeutral && NeutralSheets.Contains(sheet.Name) &&
 				!sheet.Name.Equals("Cases", StringComparison.OrdinalIgnoreCase);
 			var sourceExtension = includeKnownImportOnlySheets &&
 				(sheet.Name.Equals("Attachments", StringComparison.OrdinalIgnoreCase) ||

@@ -243,7 +243,7 @@ public static partial class VendorMigrationPackageReader
         // Known auxiliary sheets are skipped, except "Cases". A sheet whose header row has no text
         // gives no columns and is dropped.
         var candidates = sheets.Where(sheet => sheet.Rows.Count > 0 &&
-            (!KnownSheets.Contains(sheet.Name) || sheet.Name.Equals("Cases", StringComparison.OrdinalIgnoreCase)))
+            (!NeutralSheets.Contains(sheet.Name) || sheet.Name.Equals("Cases", StringComparison.OrdinalIgnoreCase)))
             .Select(sheet =>
             {
                 var columns = SourceColumns(sheet.Rows[0]);

@@ -22,10 +22,6 @@ public static partial class VendorMigrationPackageReader
     private const int StandardRowLimit = 10_000;
     private const int BackgroundRowLimit = 100_000;
 
-    // Two versions of the sheet and Cases column lists: the first names another export's sheets and
-    // columns, which no reader of this class reads; the second, which builds, is the neutral package
-    // as the readers read it (README, "Left out of the build").
-#if SYBENIX_LEFT_OUT
     private static readonly HashSet<string> KnownSheets = new(StringComparer.Ordinal)
     {
         "Issues", "Attachments", "Comments", "Substeps", "Testplans", "TestCases",
@@ -38,17 +34,6 @@ public static partial class VendorMigrationPackageReader
         ["priority", "title", "folderPath", "status", "releaseVersion", "sprintVersion", "createdOn"];
     private static readonly string[] OptionalCaseFields =
         ["achievedMilestones", "attributes", "links", "variableSetName", "steps", "attachments"];
-#else
-    private static readonly HashSet<string> KnownSheets = new(StringComparer.Ordinal)
-    {
-        "Cases", "Attachments", "Attributes", "Relationships"
-    };
-
-    private static readonly string[] RequiredCaseFields =
-        ["ExternalId", "Name"];
-    private static readonly string[] OptionalCaseFields =
-        ["FolderPath", "Description", "Prerequisites", "Steps", "ExpectedResult"];
-#endif
     public const int MaxGherkinBytes = 1_048_576;
     private const int MaxGherkinFieldChars = 100_000;
     private const int MaxGherkinProjectedChars = 2_000_000;

@@ -189,8 +189,8 @@ public static partial class VendorMigrationService
             {
                 test.TestUnit = ResolveFolder(project, user, tx, prepared.Unit, entry.Source.FolderPath, true);
             }
-            scopes.Push(TestCaseVersionService.BeginChange(test, user, operationID: operationId.ToString("D"),
-                note: source));
+            scopes.Push(TestCaseVersionService.BeginChange(test, user, revision: operationId.ToString("D"),
+                source: source));
             test.Title = entry.Source.Name;
             test.DescriptionRaw = ImportText(project, entry.Source.Description);
             if (entry.Target == null)

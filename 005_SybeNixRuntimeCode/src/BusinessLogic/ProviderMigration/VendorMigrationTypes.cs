@@ -19,6 +19,17 @@ namespace SybeNix.Runtime.Code.BusinessLogic.ProviderMigration
 	)
 	{
 		/// <summary>
+		/// A case of a Gherkin scenario, whose text is its description; it brings no attributes or
+		/// attachments.
+		/// </summary>
+		public VendorMigrationCase( string ExternalId, string Name, string Description, string FolderPath, string ExpectedResult,
+			string ZephyrIssueKey = null, string XrayIssueKey = null )
+			: this( ExternalId, Name, FolderPath, Description, ExpectedResult, new Dictionary<string, string>(),
+				Array.Empty<VendorMigrationAttachment>(), ZephyrIssueKey, XrayIssueKey )
+		{
+		}
+
+		/// <summary>
 		/// Defaults to an empty string, so a case built without it never carries null here.
 		/// </summary>
 		public string Prerequisites { get; init; } = "";

@@ -42,25 +42,24 @@ public enum AiSafetyStatus
 [Newtonsoft.Json.JsonConverter(typeof(AiNewtonsoftStringEnumConverter))]
 public enum AiSensitivity
 {
+    Public = 1,
+    Internal = 2,
+    Confidential = 3,
+    Restricted = 4,
     /// <summary>
-    /// Policies compare levels by value, so the values rise with the level; the names callers give
-    /// within a level sit just above that level.
+    /// Further names callers give to these levels; policies compare levels by value.
     /// </summary>
-    Public = 10,
-    Internal = 20,
-    Normal = 21,
-    Moderate = 22,
-    Operational = 23,
-    InternalProject = 24,
-    InternalSource = 25,
-    ProjectData = 26,
-    ProjectKnowledge = 27,
-    WorkspaceDerived = 28,
-    SourceSharedWithConfiguredProvider = 29,
-    Confidential = 30,
-    Sensitive = 31,
-    Protected = 32,
-    Restricted = 40,
-    Secret = 41,
-    Customer = 42
+    Normal = Internal,
+    Moderate = Internal,
+    Operational = Internal,
+    InternalProject = Internal,
+    InternalSource = Internal,
+    ProjectData = Internal,
+    ProjectKnowledge = Internal,
+    WorkspaceDerived = Internal,
+    SourceSharedWithConfiguredProvider = Internal,
+    Sensitive = Confidential,
+    Protected = Confidential,
+    Secret = Restricted,
+    Customer = Restricted
 }

@@ -198,7 +198,7 @@ namespace SybeNix.Runtime.Code.BusinessLogic.Reporting.PrecalculationImpls
 			information.AddCumulatedTableColumns(false);
 			// The last argument differs from the items path (false here, true there); both fill
 			// the grids through the same helper.
-			information.AddCumulatedRows(null, variants, visualPathProvider, addNotTestedOnesToo: true, out _, user, false);
+			information.AddCumulatedRows(null, variants, visualPathProvider, isTimeNativeDisplaytimeFormat: true, out _, user, false);
 
 			int cancelCheckCount = 0;
 			foreach (DataRow row in information.DistinctTestResultsTable.AsEnumerable())
@@ -256,7 +256,7 @@ namespace SybeNix.Runtime.Code.BusinessLogic.Reporting.PrecalculationImpls
 
 			// cumulated
 			information.AddCumulatedTableColumns(false);
-			information.AddCumulatedRows(null, variants, visualPathProvider, addNotTestedOnesToo: true, out _, User, true);
+			information.AddCumulatedRows(null, variants, visualPathProvider, isTimeNativeDisplaytimeFormat: true, out _, User, true);
 
 			int cancelCheckCount = 0;
 			// Each grid row adds two rows, one for the result item ID and one for the planned

@@ -208,7 +208,7 @@ namespace SybeNix.Runtime.Code.BusinessLogic.Requirements.WordImporting
                 cleanHtml = this._wordDocument.ExportRangeToHtml(range, this._temporaryImagesFolder);
 
                 // Clean the HTML 
-                cleanHtml = WordHtmlHelper.CleanMsWordHtml(cleanHtml, allowStyles: true); // Aggressive cleanup!
+                cleanHtml = WordHtmlHelper.CleanMsWordHtml(cleanHtml, removeXmlContent: true); // Aggressive cleanup!
                 cleanHtml = WordHtmlHelper.ProcessStyles(cleanHtml);
                 cleanHtml = WordHtmlHelper.ProcessHyperlinks(cleanHtml);
 

@@ -13,6 +13,7 @@ using DevExpress.XtraGrid.Views.Grid;
 
 using SybeNix.Main.TestUnitsAndCases.TestCasesQuick;
 using SybeNix.Runtime.Code.BusinessLogic.Quicks.Styles;
+using QuickStyleFieldMainType = SybeNix.Main.TestPlansAndRuns.PlannedTestCasesQuick.ForWizard.WizardQuickStyleFieldMainType;
 
 /// <exclude />
 internal sealed class PlannedTestCaseResultItemQuickGridColumnCreator
@@ -124,9 +125,8 @@ internal sealed class PlannedTestCaseResultItemQuickGridColumnCreator
 
     private void createLeftColumns(ColumnView gridView)
     {
-        // The result fields, created editable. (This code's "Result" main type is the planned input field: the
-        // project's enum names a result drop-down so.)
-        foreach (var field in this._fields.Where(field => field.FieldMainType != QuickStyleFieldMainType.Input))
+        // Despite the name, these are the non-result fields, and they are created editable.
+        foreach (var field in this._fields.Where(field => field.FieldMainType != QuickStyleFieldMainType.Result))
         {
             this.createColumn(field, gridView, true);
         }
@@ -134,8 +134,9 @@ internal sealed class PlannedTestCaseResultItemQuickGridColumnCreator
 
     private void createRightColumns(ColumnView gridView)
     {
-        // The input fields, created read-only.
-        foreach (var field in this._fields.Where(field => field.FieldMainType == QuickStyleFieldMainType.Input))
+        // Result fields are created read-only, except for the CheckControl case in createColumn,
+        // which always passes true.
+        foreach (var field in this._fields.Where(field => field.FieldMainType == QuickStyleFieldMainType.Result))
         {
             this.createColumn(field, gridView, false);
         }

@@ -10,6 +10,7 @@ using VelbeLio;
 
 using SybeNix.Main.AppHost;
 using SybeNix.Runtime.Code.BusinessLogic.Quicks.Styles;
+using QuickStyleFieldMainType = SybeNix.Main.TestPlansAndRuns.PlannedTestCasesQuick.ForWizard.WizardQuickStyleFieldMainType;
 using SybeNix.Runtime.Code.BusinessLogic.Quicks.Styles.StyleFieldPropertyGridProviders;
 using SybeNix.Runtime.Code.BusinessLogic.TestPlansAndRuns.PlannedTestCases;
 using SybeNix.Runtime.Code.BusinessLogic.TestPlansAndRuns.Retesting;
@@ -57,10 +58,10 @@ public class PlannedTestCaseResultItemQuickRowStorer
             // This column is skipped entirely and never stored.
             if (column.ColumnName != "_ZT_HIDDEN_COLUMN")
             {
-                // Input columns are not stored (this code's "Result" main type is the planned input field); a column
-                // without an "F" property yields a null field, which reaches the switch and throws there.
+                // A column without an "F" property yields a null field; it is not a Result, so it
+                // reaches the switch and throws there.
                 var field = (QuickStyleField)column.ExtendedProperties["F"];
-                if (field?.FieldMainType != QuickStyleFieldMainType.Input)
+                if (field?.FieldMainType != QuickStyleFieldMainType.Result)
                 {
                     var rawValue = DBHelper.ReadFieldString(sourceRow[column]);
                     switch (field?.FieldMainType)

@@ -502,7 +502,7 @@ public static class ProjectReleaseComparisonService
         // at all, the result row's own outcome is used.
         var outcome = outcomes.OrderBy(s => s.Mode == TestResultMode.None ? -1 : Rank(s.Mode)).FirstOrDefault() ?? Outcome(snapshot, result);
         bool completed = result.Table.Columns.Contains("DateStarted") && result["DateStarted"] is DateTime completedAt && completedAt > DateTime.MinValue;
-        bool requiresPrerequisiteEvidence = snapshot.GetRules(pair.Planned).Any(r => r.Rule != TestUnitsAndCases.TestCases.TestCaseDependencyRule.Hint);
+        bool requiresPrerequisiteEvidence = snapshot.GetRules(pair.Planned).Any(r => r.Rule != TestPrerequisiteRule.None);
         string prerequisite = RetestSnapshot.Str(result, "PrerequisiteEvidence");
         // An empty value, "copied" or "restored" means prerequisites were not freshly evidenced,
         // which matters only when the case has a prerequisite rule.

@@ -8,7 +8,7 @@ namespace SybeNix.Runtime.Code.BusinessLogic.Requirements.WordImporting.Helper
 {
    internal static class WordHtmlHelper
    {
-      public static string CleanMsWordHtml(this string html, bool allowStyles)
+      public static string CleanMsWordHtml(this string html, bool allowStyles = true, bool removeXmlContent = false)
       {
          if (string.IsNullOrWhiteSpace(html))
             return html;
@@ -26,7 +26,9 @@ namespace SybeNix.Runtime.Code.BusinessLogic.Requirements.WordImporting.Helper
                "<(meta|link|/?o:|/?style|/?div|/?st\\d|/?head|/?html|body|/?body|/?span|!\\[)[^>]*?>",
                "(<[^>]+>)+&nbsp;(</\\w+>)+",
                "\\s+v:\\w+=\"[^\"]+\"",
-               "(\\n\\r){2,}"
+               "(\\n\\r){2,}",
+               // Word's XML islands and <?xml ...?> namespace declarations.
+               removeXmlContent ? "<xml>(\\w|\\W)+?</xml>|<\\?xml[^>]*>" : string.Empty
             };
 
          return

@@ -63,7 +63,7 @@ public sealed class AutomationImportsController(
                     Error = AutomationImportLocalization.Get("DemoRestricted")
                 };
             }
-            ViewData["RunOperationSelection"] = RunOperationSelection.Options(project, user, automation: true);
+            ViewData["RunOperationSelection"] = RunOperationSelection.Options(project, user, focusedSelect: true);
             return new AutomationImportViewModel();
         });
     }

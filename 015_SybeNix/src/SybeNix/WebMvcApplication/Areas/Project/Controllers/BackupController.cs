@@ -145,7 +145,7 @@ public sealed class BackupController : ProjectMvcBaseController
         DirectoryInfo projectsFolder = backupEnvironment.FolderStorageManager.ProjectsFolder;
         // The display name comes from the web-style pattern in the file name. If that fails, the
         // whole file name is used.
-        string webProjectName = ProjectBackupController.ExtractWebProjectNameFromZipFileName(file.Name, removeDatePartToo: true);
+        string webProjectName = ProjectBackupController.ExtractWebProjectNameFromZipFileName(file.Name, usePatternWebLike: true);
         if (string.IsNullOrWhiteSpace(webProjectName))
         {
             webProjectName = file.Name;
@@ -705,7 +705,7 @@ public sealed class BackupController : ProjectMvcBaseController
             // This method always disposes the destination configuration it was given, whether it
             // succeeds or fails.
             destinationConfiguration.Dispose();
-            moveSourceProject?.Close(null, false);
+            moveSourceProject?.Close(refreshUICache: false);
 
             ServerProjectHelper.FullyCloseConnections();
         }
@@ -1019,7 +1019,7 @@ public sealed class BackupController : ProjectMvcBaseController
                 FileInfo destinationConfigFilePath = exportProject.ConfigFilePath;
                 // The project must be closed and its connections released before its files can be
                 // renamed and zipped. The finally block below closes it again on failure paths.
-                exportProject.Close(null, false);
+                exportProject.Close(refreshUICache: false);
                 ServerProjectHelper.FullyCloseConnections();
 
                 // The export's config file takes the source project's config file name.
@@ -1031,7 +1031,7 @@ public sealed class BackupController : ProjectMvcBaseController
             }
             finally
             {
-                exportProject.Close(null, false);
+                exportProject.Close(refreshUICache: false);
                 ServerProjectHelper.FullyCloseConnections();
             }
         }
@@ -1115,7 +1115,7 @@ public sealed class BackupController : ProjectMvcBaseController
         {
             sourceConfiguration?.Dispose();
             destinationConfiguration?.Dispose();
-            destinationProject?.Close(null, false);
+            destinationProject?.Close(refreshUICache: false);
             ServerProjectHelper.FullyCloseConnections();
         }
     }
@@ -2061,9 +2061,9 @@ public sealed class BackupController : ProjectMvcBaseController
             }
             finally
             {
-                // The project is closed here as the primary one, so shared resources are freed. This
-                // happens whether the ID reset succeeds or fails.
-                restoredProject.Close(null, true);
+                // The project is closed here with a UI cache refresh. This happens whether the ID
+                // reset succeeds or fails.
+                restoredProject.Close(refreshUICache: true);
             }
         }
         catch

@@ -98,7 +98,7 @@ public sealed partial class ProjectUsersController : ProjectMvcBaseController {
                 success = true,
                 message = WebUiRes.UiActiveDirectoryImportConfigurationSaved_Manual,
                 configuration = CreateLdapImportConfigurationViewModel(configuration),
-                editorConfiguration = CreateLdapImportConfigurationEditViewModel(configuration, isNewConfiguration: false)
+                editorConfiguration = CreateLdapImportConfigurationEditViewModel(configuration, passwordPresent: false)
             });
         });
 

@@ -51,7 +51,7 @@ public sealed partial class ProjectUsersController : ProjectMvcBaseController
 	/// port or page size of zero or less is shown as the default, 389 or 1000. The password itself
 	/// is never put into the view model; only whether one exists is.
 	/// </summary>
-	private static ProjectUserLdapImportConfigurationEditViewModel CreateLdapImportConfigurationEditViewModel(UserLdapImportConfiguration configuration, bool isNewConfiguration)
+	private static ProjectUserLdapImportConfigurationEditViewModel CreateLdapImportConfigurationEditViewModel(UserLdapImportConfiguration configuration, bool isNewConfiguration = false, bool passwordPresent = false)
 	{
 		return new ProjectUserLdapImportConfigurationEditViewModel
 		{
@@ -65,7 +65,7 @@ public sealed partial class ProjectUsersController : ProjectMvcBaseController
 			LdapAdditionalGroupDN = (configuration.LdapAdditionalGroupDN ?? string.Empty),
 			LdapAdditionalUserDN = (configuration.LdapAdditionalUserDN ?? string.Empty),
 			LdapUserName = (configuration.LdapUserName ?? string.Empty),
-			HasLdapPassword = !string.IsNullOrEmpty(configuration.LdapPassword),
+			HasLdapPassword = passwordPresent || !string.IsNullOrEmpty(configuration.LdapPassword),
 			UsePagedResults = configuration.UsePagedResults,
 			PagedResultsSize = ((configuration.PagedResultsSize <= 0) ? 1000 : configuration.PagedResultsSize),
 			UseADImpersonation = configuration.UseADImpersonation,

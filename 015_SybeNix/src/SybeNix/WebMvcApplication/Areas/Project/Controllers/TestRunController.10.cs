@@ -228,7 +228,7 @@ public sealed partial class TestRunController : ProjectMvcBaseController
                 {
                     var result = service.Execute(project, user, preparation,
                         RetestAnalysisService.RegisterCreatedRun,
-                        startImmediately: !model.OnlyCreateTestRun);
+                        runData: !model.OnlyCreateTestRun);
 
                     // Any non-default result code or a missing run aborts creation with an
                     // exception, so CreatedRunId is never set for a failed attempt.

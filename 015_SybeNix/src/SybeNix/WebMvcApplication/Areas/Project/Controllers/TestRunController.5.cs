@@ -429,12 +429,12 @@ namespace SybeNix.WebMvcApplication.Areas.Project.Controllers
 
                     foreach (var stagedFile in stagedFiles)
                     {
-                        // The file is copied in, not linked, because the staged file is temporary and
-                        // the directory is deleted in the finally block.
+                        // copyFile is false because the staged file is temporary and the directory
+                        // is deleted in the finally block.
                         Attachment attachment = ticket.Project.AttachmentManager.ImportFile(
                             stagedFile,
-                            linkDynamically: false,
-                            obj: resultItem,
+                            copyFile: false,
+                            attachmentAware: resultItem,
                             user: uploadUser);
                         attachment.Store();
                     }

@@ -247,8 +247,8 @@ public sealed partial class AiProjectActionService
         // input fails without touching staging.
         var testCaseId = ReadPositiveId(arguments, "testCaseId");
         var attachmentReferenceId = ReadAttachmentReference(arguments);
-        var displayName = ReadAttachmentText(arguments, "displayName", 500, optional: true);
-        var remarks = ReadAttachmentText(arguments, "remarks", 10_000, optional: true) ?? string.Empty;
+        var displayName = ReadAttachmentText(arguments, "displayName", 500, nullable: true);
+        var remarks = ReadAttachmentText(arguments, "remarks", 10_000, nullable: true) ?? string.Empty;
         // The consumption id is derived from actor, action name, idempotency key and attachment
         // reference. Retrying with the same key yields the same id for the same staged file.
         var consumptionId = AiActionAttachmentStagingService.CreateConsumptionId(

@@ -292,8 +292,11 @@ namespace SybeNix.WebMvcApplication.Code.AI.Actions
             return guid.ToString("D");
         }
 
-        private static string? ReadAttachmentText(JObject arguments, string name, int maximumLength, bool optional)
+        private static string? ReadAttachmentText(JObject arguments, string name, int maximumLength, bool optional = false,
+            bool? required = null, bool nullable = false, bool allowNull = false)
         {
+            // A text that is not required, may be null or may be left out is an optional one.
+            optional |= required == false || nullable || allowNull;
             var token = arguments[name];
             if (token == null || token.Type == JTokenType.Null)
             {

@@ -289,7 +289,7 @@ public sealed partial class AiProjectActionService
         var token = item[propertyName];
         if (token == null || token.Type == JTokenType.Null)
             return 0;
-        return ReadPositiveId(item, propertyName, allowZero: true);
+        return ReadPositiveId(item, propertyName, allowNull: true);
     }
 
     /// <summary>
@@ -382,7 +382,7 @@ public sealed partial class AiProjectActionService
         AiActionActorBinding actor,
         string? idempotencyKey,
         JObject arguments) =>
-        PrepareTestUnitParentChange(project, user, actor, idempotencyKey, arguments, isCopy: true);
+        PrepareTestUnitParentChange(project, user, actor, idempotencyKey, arguments, allowDuplicate: true);
 
     private AiActionPreviewHandle PrepareTestUnitMove(
         SybeNix.Runtime.Code.BusinessLogic.Projects.Project project,
@@ -390,5 +390,5 @@ public sealed partial class AiProjectActionService
         AiActionActorBinding actor,
         string? idempotencyKey,
         JObject arguments) =>
-        PrepareTestUnitParentChange(project, user, actor, idempotencyKey, arguments, isCopy: false);
+        PrepareTestUnitParentChange(project, user, actor, idempotencyKey, arguments, allowDuplicate: false);
 }

@@ -27,8 +27,11 @@ public sealed partial class AiProjectActionService
 		AiActionActorBinding actor,
 		string idempotencyKey,
 		JObject arguments,
-		bool isCopy)
+		bool isCopy = false,
+		bool allowDuplicate = false)
 	{
+		// Only a copy may leave a duplicate under the parent, so allowing one asks for a copy.
+		isCopy |= allowDuplicate;
 		EnsureProperties(arguments, "itemId", "parentTestUnitId");
 		var source = ResolveTestUnit(project, ReadItemId(arguments));
 		int? parentId = ReadParentTestUnitId(arguments, required: false);
@@ -126,8 +129,11 @@ public sealed partial class AiProjectActionService
 		AiActionActorBinding actor,
 		string idempotencyKey,
 		JObject arguments,
-		bool isCopy)
+		bool isCopy = false,
+		bool allowDuplicate = false)
 	{
+		// Only a copy may leave a duplicate under the parent, so allowing one asks for a copy.
+		isCopy |= allowDuplicate;
 		EnsureProperties(arguments, "itemId", "parentTestUnitId");
 		var source = ResolveTestCase(project, ReadItemId(arguments));
 		// A test case cannot sit at the root, so the parent is required; ReadParentTestUnitId
@@ -378,7 +384,7 @@ public sealed partial class AiProjectActionService
 			project,
 			user,
 			parent,
-			isQuick: false);
+			regression: false);
 		if (!canDesign)
 		{
 			throw new AiActionException(AiActionErrorCode.Forbidden);
@@ -457,7 +463,7 @@ public sealed partial class AiProjectActionService
 			user,
 			parent,
 			title,
-			isQuick: false);
+			regression: false);
 		if (result.Code != TestLibraryCreateCode.Success || result.Item == null)
 		{
 			throw new AiActionException(AiActionErrorCode.Forbidden);

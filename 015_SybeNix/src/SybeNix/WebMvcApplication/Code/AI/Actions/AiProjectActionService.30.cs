@@ -23,7 +23,7 @@ public sealed partial class AiProjectActionService
         // true so a missing or non-positive value is rejected before validation.
         EnsureProperties(arguments, "testCaseId", "variantId", "rows");
         var testCase = ResolveTestCase(project, ReadPositiveId(arguments, "testCaseId"));
-        var variantId = ReadPositiveId(arguments, "variantId");
+        var variantId = ReadPositiveId(arguments, "variantId", required: true);
         var rows = ReadQuickRows(arguments);
         // Validation does not change anything; the added, updated and removed counts it returns
         // drive the preview summary and affectedObjectCount.

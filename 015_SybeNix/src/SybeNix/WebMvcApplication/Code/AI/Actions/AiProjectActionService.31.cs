@@ -325,9 +325,17 @@ public sealed partial class AiProjectActionService
     /// out-of-range values are rejected with InvalidArguments. With allowZero the lower bound drops
     /// from 1 to 0.
     /// </summary>
-    private static int ReadPositiveId(JObject arguments, string propertyName, bool allowZero = false)
+    private static int ReadPositiveId(JObject arguments, string propertyName, bool allowZero = false, bool allowNull = false,
+        bool required = true, bool allowText = false)
     {
         var token = arguments[propertyName];
+        // allowNull reads a missing or null ID as 0 (none); an ID is required otherwise. allowText also takes the
+        // ID written as a string of digits.
+        if (allowNull && (token == null || token.Type == JTokenType.Null))
+            return 0;
+        if (allowText && token?.Type == JTokenType.String && long.TryParse(token.Value<string>(), System.Globalization.NumberStyles.None,
+                System.Globalization.CultureInfo.InvariantCulture, out long number))
+            token = number;
         var minimum = allowZero ? 0L : 1L;
         if (token?.Type != JTokenType.Integer || token.Value<long>() < minimum || token.Value<long>() > int.MaxValue)
             throw new AiActionException(AiActionErrorCode.InvalidArguments);

@@ -31,10 +31,10 @@ namespace SybeNix.WebMvcApplication.Code.AI.Actions
 			EnsureProperties(arguments, "parentKind", "parentId", "attachmentReferenceId", "displayName", "remarks");
 			var owner = ReadRequirementAttachmentOwner(arguments);
 			var reference = ReadAttachmentReference(arguments);
-			var displayName = ReadAttachmentText(arguments, "displayName", 500, optional: true);
+			var displayName = ReadAttachmentText(arguments, "displayName", 500, required: true);
 			// required: true with '?? string.Empty' stores an absent remark as an empty string,
 			// never null.
-			var remarks = ReadAttachmentText(arguments, "remarks", 10000, optional: true) ?? string.Empty;
+			var remarks = ReadAttachmentText(arguments, "remarks", 10000, required: true) ?? string.Empty;
 			// The consumption id is derived from actor, capability, key and reference, so the same
 			// staged file cannot be consumed again under another preview.
 			var consumptionId = AiActionAttachmentStagingService.CreateConsumptionId(actor, "project.requirement.attachment.upload", key, reference);
@@ -86,8 +86,8 @@ namespace SybeNix.WebMvcApplication.Code.AI.Actions
 			EnsureProperties(arguments, "parentKind", "parentId", "attachmentId", "displayName", "remarks");
 			var owner = ReadRequirementAttachmentOwner(arguments);
 			var attachmentId = ReadPositiveId(arguments, "attachmentId");
-			var displayName = ReadAttachmentText(arguments, "displayName", 500, optional: false);
-			var remarks = ReadAttachmentText(arguments, "remarks", 10000, optional: true) ?? string.Empty;
+			var displayName = ReadAttachmentText(arguments, "displayName", 500, required: false);
+			var remarks = ReadAttachmentText(arguments, "remarks", 10000, required: true) ?? string.Empty;
 			var validation = RequirementAttachmentService.ValidateAttachment(project, user, owner.Kind, owner.ParentId, attachmentId);
 			ThrowForRequirementAttachmentCode(validation.Code);
 			var changes = new JArray();

@@ -43,8 +43,8 @@ public sealed partial class AiProjectActionService
         String attachmentReferenceId = ReadAttachmentReference(arguments);
         // The display name may be null, meaning the file name is used. Remarks that are null
         // become empty.
-        String? displayName = ReadAttachmentText(arguments, "displayName", 500, optional: true);
-        String remarks = ReadAttachmentText(arguments, "remarks", 10000, optional: true) ?? String.Empty;
+        String? displayName = ReadAttachmentText(arguments, "displayName", 500, allowNull: true);
+        String remarks = ReadAttachmentText(arguments, "remarks", 10000, allowNull: true) ?? String.Empty;
         Guid consumptionId = AiActionAttachmentStagingService.CreateConsumptionId(actor,
                                                                                   "project.test-result.attachment.upload",
                                                                                   key,
@@ -107,8 +107,8 @@ public sealed partial class AiProjectActionService
 
         Int32 variantId = ReadPositiveId(arguments, "plannedTestCaseVariantId");
         Int32 attachmentId = ReadPositiveId(arguments, "attachmentId");
-        String? displayName = ReadAttachmentText(arguments, "displayName", 500, optional: false);
-        String remarks = ReadAttachmentText(arguments, "remarks", 10000, optional: true) ?? String.Empty;
+        String? displayName = ReadAttachmentText(arguments, "displayName", 500, allowNull: false);
+        String remarks = ReadAttachmentText(arguments, "remarks", 10000, allowNull: true) ?? String.Empty;
         TestResultAttachmentValidation validation = ResultAttachmentService.ValidateAttachment(project,
                                                                                                user,
                                                                                                variantId,

@@ -101,7 +101,7 @@ public sealed partial class AiProjectActionService {
     return new(
       ReadObjectPermissionKind(arguments),
       ReadPositiveId(arguments, "itemId"),
-      ReadPositiveId(arguments, "permissionId"),
+      ReadPositiveId(arguments, "permissionId", allowText: true),
       ReadPositiveId(arguments, "userGroupId"),
       ReadObjectPermissionMask(arguments),
       ReadObjectPermissionBoolean(arguments, "entail"));

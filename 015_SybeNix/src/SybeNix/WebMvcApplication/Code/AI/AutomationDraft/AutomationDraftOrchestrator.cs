@@ -135,7 +135,7 @@ public sealed class AutomationDraftOrchestrator
         // Server administrators, other caller kinds, and contexts whose project or user reference
         // differ from the given project and user are rejected before the availability service is
         // asked.
-        if (context is not { IsServerAdministrator: false } || context.CallerKind is not (AiCallerKind.Web or AiCallerKind.Mcp) ||
+        if (context is not { IsServerAdministrator: false } || context.CallerKind is not (AiCallerKind.OwnedUi or AiCallerKind.PlugInLive) ||
             !string.Equals(context.ProjectReference, project.UniqueIDAsString, StringComparison.OrdinalIgnoreCase) ||
             !string.Equals(context.UserReference, user.ID.ToString(System.Globalization.CultureInfo.InvariantCulture), StringComparison.Ordinal)) return false;
         AiFoundationCapabilitiesModel? capabilities = await _availability.GetAvailableCapabilitiesForContextAsync("automation-draft", context, project, user, AiAccessAction.Execution, auditDenied, cancellationToken);

@@ -252,7 +252,7 @@ public sealed class ProjectAiChatOrchestrator(
         AiRequestContext context = contextResolver.Resolve(httpContext)
             ?? throw Unauthorized(AiWebLocalization.ProjectContextUnavailable);
         string userReference = user.ID.ToString(CultureInfo.InvariantCulture);
-        if (context.CallerKind != AiCallerKind.Web
+        if (context.CallerKind != AiCallerKind.ApplicationUser
             || !string.Equals(context.ProjectReference, project.UniqueIDAsString, StringComparison.OrdinalIgnoreCase)
             || !string.Equals(context.UserReference, userReference, StringComparison.Ordinal))
         {

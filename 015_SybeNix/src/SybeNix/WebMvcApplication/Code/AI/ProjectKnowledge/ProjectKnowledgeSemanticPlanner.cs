@@ -9,6 +9,7 @@ using RuntimeClientServerShared.CommunicationModels.AI;
 using RuntimeWebMain.AI;
 using RuntimeWebMain.AI.ProjectChat;
 using RuntimeWebMain.AI.ProjectKnowledge;
+using ProjectKnowledgeParseException = RuntimeWebMain.AI.ProjectKnowledge.ProjectKnowledgeQueryException;
 
 /// <summary>
 /// Options for semantic project-knowledge planning completion.
@@ -125,12 +126,6 @@ public sealed class ProjectKnowledgeSemanticPlanner : IProjectKnowledgeSemanticP
             return ProjectKnowledgeSemanticPlanningResult.NotMapped();
         }
 
-        // Two versions of reading the payload: the first is written for a parser whose one-argument
-        // Parse returns the wire envelope with the model's unmapped phrase; 021's one-argument Parse
-        // returns the plan and refuses any phrase (it has no question to check it against), so a
-        // clarification answer would end as "unavailable". The second, on the parser's form with the
-        // question, builds (README, "Left out of the build").
-#if SYBENIX_LEFT_OUT
         SemanticPlanWire? wire;
         try
         {
@@ -139,17 +134,6 @@ public sealed class ProjectKnowledgeSemanticPlanner : IProjectKnowledgeSemanticP
             wire = _parser.Parse(rawPayload);
         }
         catch (ProjectKnowledgeParseException exception)
-#else
-        ProjectKnowledgeQueryPlan? parsed;
-        string? unmappedPhrase;
-        try
-        {
-            // A schema failure is logged with the execution ID only, never the payload, and
-            // reported as retryable.
-            parsed = _parser.Parse(rawPayload, question, out unmappedPhrase);
-        }
-        catch (ProjectKnowledgeQueryException exception)
-#endif
         {
             _logger.LogInformation(
                 exception,
@@ -164,7 +148,6 @@ public sealed class ProjectKnowledgeSemanticPlanner : IProjectKnowledgeSemanticP
                 });
         }
 
-#if SYBENIX_LEFT_OUT
         if (wire is null)
         {
             return ProjectKnowledgeSemanticPlanningResult.NotMapped();
@@ -176,13 +159,6 @@ public sealed class ProjectKnowledgeSemanticPlanner : IProjectKnowledgeSemanticP
         return plan is null
             ? ProjectKnowledgeSemanticPlanningResult.NotMapped(wire.UnmappedPhrase)
             : ProjectKnowledgeSemanticPlanningResult.Planned(plan);
-#else
-        // No plan means the question was understood but could not be mapped; the model's
-        // unmapped phrase is passed along.
-        return parsed is null
-            ? ProjectKnowledgeSemanticPlanningResult.NotMapped(unmappedPhrase)
-            : ProjectKnowledgeSemanticPlanningResult.Planned(_normalizer.Normalize(parsed));
-#endif
     }
 
     private async Task<AiExecutionSnapshotModel> WaitForCompletionAsync(

@@ -206,7 +206,7 @@ public sealed class GarravioRequirementReviewOrchestrator
         string userReference = user.ID.ToString(CultureInfo.InvariantCulture);
         // Only user callers are accepted. The project comparison ignores case while the user ID is
         // compared exactly in invariant form, so for example user 42 must match "42".
-        if (context.CallerKind != AiCallerKind.Web
+        if (context.CallerKind != AiCallerKind.User
             || !string.Equals(context.ProjectReference, project.UniqueIDAsString, StringComparison.OrdinalIgnoreCase)
             || !string.Equals(context.UserReference, userReference, StringComparison.Ordinal))
         {

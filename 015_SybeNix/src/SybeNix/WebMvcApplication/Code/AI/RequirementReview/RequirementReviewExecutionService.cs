@@ -351,7 +351,7 @@ public sealed class RequirementReviewExecutionService
         System.ArgumentNullException.ThrowIfNull(context);
         // Only user callers are accepted. Project references are matched ignoring case here, while
         // requirement and source references elsewhere are compared ordinally.
-        if (context.CallerKind != AiCallerKind.Web || string.IsNullOrWhiteSpace(context.ProjectReference) ||
+        if (context.CallerKind != AiCallerKind.User || string.IsNullOrWhiteSpace(context.ProjectReference) ||
             string.IsNullOrWhiteSpace(context.UserReference) || !string.Equals(
                 context.ProjectReference,
                 input.ProjectReference,

@@ -131,7 +131,7 @@ public sealed class GarravioRequirementTestGenerationOrchestrator
         // Invariant culture keeps the ID as plain digits, so the ordinal comparison does not
         // depend on the server culture.
         var expectedUser = user.ID.ToString(CultureInfo.InvariantCulture);
-        if (context.CallerKind != AiCallerKind.Web
+        if (context.CallerKind != AiCallerKind.TestGeneration
             || !string.Equals(context.ProjectReference, project.UniqueIDAsString, StringComparison.OrdinalIgnoreCase)
             || !string.Equals(context.UserReference, expectedUser, StringComparison.Ordinal))
         {

@@ -146,7 +146,7 @@ namespace SybeNix.WebMvcApplication.Code.AI.TestCaseGeneration
             ArgumentNullException.ThrowIfNull(context);
             // Project references are compared ignoring case here, while the other references in
             // this class compare ordinally.
-            if (context.CallerKind != AiCallerKind.Web || string.IsNullOrWhiteSpace(context.ProjectReference) || string.IsNullOrWhiteSpace(context.UserReference) || !string.Equals(context.ProjectReference, input.ProjectReference, StringComparison.OrdinalIgnoreCase))
+            if (context.CallerKind != AiCallerKind.WebApp || string.IsNullOrWhiteSpace(context.ProjectReference) || string.IsNullOrWhiteSpace(context.UserReference) || !string.Equals(context.ProjectReference, input.ProjectReference, StringComparison.OrdinalIgnoreCase))
                 throw Unauthorized();
         }
 

@@ -142,7 +142,7 @@ public sealed class GarravioTestCaseReviewOrchestrator(
 	{
 		var context = contextResolver.Resolve(httpContext) ?? throw Unauthorized();
 		var expectedUserReference = user.ID.ToString(CultureInfo.InvariantCulture);
-		if (context.CallerKind != AiCallerKind.Web ||
+		if (context.CallerKind != AiCallerKind.WebApplicationUserInterface ||
 			!string.Equals(context.ProjectReference, project.UniqueIDAsString, StringComparison.OrdinalIgnoreCase) ||
 			!string.Equals(context.UserReference, expectedUserReference, StringComparison.Ordinal))
 		{

@@ -319,7 +319,7 @@ public sealed class TestCaseReviewExecutionService
 
         // Project references are compared case-insensitively here, while test-case and source
         // references elsewhere are compared ordinally.
-        if (context.CallerKind != AiCallerKind.Web
+        if (context.CallerKind != AiCallerKind.AuthenticatedUser
             || string.IsNullOrWhiteSpace(context.ProjectReference)
             || string.IsNullOrWhiteSpace(context.UserReference)
             || !string.Equals(

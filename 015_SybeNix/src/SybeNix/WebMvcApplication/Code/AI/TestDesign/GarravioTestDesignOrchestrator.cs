@@ -157,7 +157,7 @@ public sealed class GarravioTestDesignOrchestrator
     {
         var context = contextResolver.Resolve(httpContext) ?? throw Unauthorized();
         string expectedUserReference = user!.ID.ToString(CultureInfo.InvariantCulture);
-        if (context.CallerKind != AiCallerKind.Web
+        if (context.CallerKind != AiCallerKind.HumanUser
             || !string.Equals(context.ProjectReference, project!.UniqueIDAsString, StringComparison.OrdinalIgnoreCase)
             || !string.Equals(context.UserReference, expectedUserReference, StringComparison.Ordinal))
         {

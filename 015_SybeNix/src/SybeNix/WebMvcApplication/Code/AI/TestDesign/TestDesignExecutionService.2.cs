@@ -245,7 +245,7 @@ public sealed class TestDesignExecutionService(
     {
         ArgumentNullException.ThrowIfNull(input);
         ArgumentNullException.ThrowIfNull(context);
-        if (context.CallerKind != AiCallerKind.Web
+        if (context.CallerKind != AiCallerKind.TrustedHuman
             || string.IsNullOrWhiteSpace(context.ProjectReference)
             || string.IsNullOrWhiteSpace(context.UserReference)
             || !string.Equals(context.ProjectReference, input.ProjectReference, StringComparison.OrdinalIgnoreCase))

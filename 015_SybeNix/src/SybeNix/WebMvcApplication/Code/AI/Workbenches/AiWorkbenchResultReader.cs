@@ -56,7 +56,7 @@ public sealed class AiWorkbenchResultReader(
         // check used.
         return await gateway.GetAsync(executionId, new AiRequestContext
         {
-            CallerKind = AiCallerKind.Web,
+            CallerKind = AiCallerKind.BackendPreAi,
             ProjectReference = projectReference,
             UserReference = userReference
         }, cancellationToken);

@@ -52,9 +52,9 @@ public sealed class McpProjectApiKeyStore
             label,
             expiresAtUtc,
             out var secret,
-            allowProjectAccess: false,
+            isGlobalAdminKey: false,
             allowedWriteCapabilities,
-            allowAdministrativeCapabilities: false);
+            isGlobalContextAutoAttachEnabled: false);
         records.Add(record);
         SaveRecords(user, records);
 

@@ -667,7 +667,7 @@ public sealed class RequirementWordImportService
 		// rollback items.
 		return new Runtime.Code.BusinessLogic.Chaining.ChainingManager(project)
 				.GetChainedItems(chapter.ChainUniqueIDs, ((Runtime.Code.BusinessLogic.Chaining.IChainElement)new Runtime.Code.BusinessLogic.TestUnitsAndCases.TestCases.TestCase())
-					.ChainItemTableName, distinct: true, onlyWithPath: false).Length != 0;
+					.ChainItemTableName, includeRollbackItems: true, isFirstCall: true).Length != 0;
 	}
 
 	private static string CreateFingerprint(Project project, RequirementWordImportSource source,

@@ -75,7 +75,7 @@ namespace SybeNix.WebMvcApplication.Areas.Project.Code.BusinessLogic.TestLibrary
             var candidates =
                 operation == TestCaseDependencyOperation.Removal
                     ? project.TestCaseManager.GetTestCaseDependenciesTheTestCaseDependsUpon(source).Select(item => item.DependsOnTestCase).OfType<TestCase>()
-                    : project.TestCaseManager.GetAllTestCasesDeepFlat(checkDependencies: true,checkDependenciesTestCaseId: source.ID)
+                    : project.TestCaseManager.GetAllTestCasesDeepFlat(onlyConsideringActiveTestCases: true,testCaseIDToFindParentsFor: source.ID)
                         .Where(item => project.TestCaseManager.CanUseAsDependency(item.ID, source.ID));
 
             // Visibility is filtered before sorting and Take, so hidden items never use up the
