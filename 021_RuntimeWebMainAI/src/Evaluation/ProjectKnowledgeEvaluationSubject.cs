@@ -47,7 +47,7 @@ public sealed class ProjectKnowledgeEvaluationSubject : IAiEvaluationSubject
 		ProjectKnowledgeResult result = executor.Execute(
 			plan,
 			cancellationToken);
-		var evidenceBuilder = new ProjectKnowledgeEvidenceBuilder(answerPassportBuilder: null);
+		var evidenceBuilder = new ProjectKnowledgeEvidenceBuilder(serviceProvider: null);
 		ProjectAiChatEvidenceSet evidence = evidenceBuilder.Build(
 			question,
 			"synthetic-project-knowledge-evaluation",

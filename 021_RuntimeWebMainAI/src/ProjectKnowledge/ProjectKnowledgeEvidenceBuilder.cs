@@ -114,6 +114,13 @@ public sealed class ProjectKnowledgeEvidenceBuilder
 
     private readonly IAiAnswerPassportBuilder answerPassportBuilder;
 
+    /// <summary>Takes the answer passport builder the services hold, else the default one (the services build the
+    /// builder by the public constructor).</summary>
+    internal ProjectKnowledgeEvidenceBuilder(IServiceProvider? serviceProvider)
+        : this(serviceProvider?.GetService(typeof(IAiAnswerPassportBuilder)) as IAiAnswerPassportBuilder)
+    {
+    }
+
     /// <summary>
     /// Creates the evidence builder.
     /// </summary>

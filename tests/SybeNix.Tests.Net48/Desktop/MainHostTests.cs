@@ -8,12 +8,14 @@ using DevExpress.XtraEditors;
 using DevExpress.XtraGrid;
 using DevExpress.XtraGrid.Views.Grid;
 using desktop::SybeNix.Main.AppHost;
+using desktop::SybeNix.Main.EMail;
 using desktop::SybeNix.Main.Project.TestResults;
 using desktop::SybeNix.Main.Search.ForAll;
 using desktop::SybeNix.Main.TestUnitsAndCases.TestCases;
 using DevExpress.XtraEditors.Controls;
 using ExtendedControlsLibrary.Skinning.CustomButton;
 using SybeNix.Runtime.Code.BusinessLogic.Projects;
+using SybeNix.Runtime.Code.BusinessLogic.Projects.Settings;
 using SybeNix.Runtime.Code.BusinessLogic.TestPlansAndRuns.TestResults;
 using desktop::SybeNix.Main.TestUnitsAndCases.TestCases.Base;
 using desktop::SybeNix.Main.TestUnitsAndCases.TestCasesQuick;
@@ -133,6 +135,24 @@ public class MainHostTests
 
         var rows = project.TestCaseManager.GetTestCaseByID(testCase.ID).PrimaryVariant.QuickRows;
         Assert.Equal("Open the page", Assert.Single(rows).Cells.GetCellForStyleField(field).ValueRaw);
+    });
+
+    [Fact]
+    public void SmtpServerEnteredInItsDialogIsStoredWithOk() => withProject(host =>
+    {
+        var project = host.CurrentProject;
+        using var form = new SmtpConfigurationForm();
+        form.Show();
+        Application.DoEvents();
+        // OK is offered once a sender address and a server are entered.
+        form.Controls.Find("defaultEMailTextEdit", true)[0].Text = "tests@example.test";
+        form.Controls.Find("smtpServerTextEdit", true)[0].Text = "mail.example.test";
+        ((MySimpleButton)form.Controls.Find("buttonOK", true)[0]).PerformClick();
+
+        // Read back from the project's database, as the next start reads it (the settings are written by the thread pool).
+        string? stored() => new PersistentDynamicSettings(project, project)["SmtpServer"]?.ToString();
+        for (var until = DateTime.Now.AddSeconds(10); stored() != "mail.example.test" && DateTime.Now < until;) Thread.Sleep(50);
+        Assert.Equal("mail.example.test", stored());
     });
 
     [Fact]

@@ -44,7 +44,7 @@ public sealed class AiJobsTests(WebServerFixture server) : IDisposable
             await WebServerFixture.PostFormAsync(admin, "/admin/ai/assignment", "/admin/ai/assignment/save", new()
             {
                 ["AssignmentId"] = Guid.Empty.ToString(), ["ScenarioId"] = scenario, ["ProfileId"] = profileId, ["ScopeKind"] = "1",
-                ["ProjectReference"] = projectId, ["IsEnabled"] = "true", ["MaximumSensitivity"] = "30"
+                ["ProjectReference"] = projectId, ["IsEnabled"] = "true", ["MaximumSensitivity"] = "3"
             });
         return admin;
     }

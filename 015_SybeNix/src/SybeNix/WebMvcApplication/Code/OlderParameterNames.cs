@@ -1,6 +1,8 @@
 // Members by the names that first-commit callers give their arguments, each handing on to the member that does the
 // same (like 005's OlderMemberNames.cs). In the global namespace, so every caller finds them.
 using Microsoft.AspNetCore.Mvc.Rendering;
+using SybeNix.RuntimeClientServerShared.CommunicationModels.AI;
+using RuntimeWebMain.AI.TestCaseReview;
 using SybeNix.Runtime.Code.BusinessLogic.Chaining;
 using SybeNix.Runtime.Code.BusinessLogic.TestPlansAndRuns.TestRuns;
 using SybeNix.Runtime.Code.BusinessLogic.TestUnitsAndCases.TestCases;
@@ -11,6 +13,7 @@ using SybeNix.WebMvcApplication.Areas.Mcp.Code.Services;
 using SybeNix.WebMvcApplication.Areas.Project.Code.BusinessLogic.PerformedTests;
 using SybeNix.WebMvcApplication.Areas.Project.Code.BusinessLogic.TestLibrary;
 using SybeNix.WebMvcApplication.Areas.Project.Code.BusinessLogic.TestRuns;
+using SybeNix.WebMvcApplication.Code.AI.Access;
 using Project = SybeNix.Runtime.Code.BusinessLogic.Projects.Project;
 
 internal static class McpApiKeyRecordMapperKinds
@@ -80,5 +83,29 @@ internal static class ChainingManagerRollbackItems
         /// </summary>
         public IChainElement[] GetChainedItems(string[] chainUniqueIDs, string ofTableName, bool includeRollbackItems, bool isFirstCall) =>
             manager.GetChainedItems(chainUniqueIDs, ofTableName, distinct: true, onlyWithPath: !includeRollbackItems);
+    }
+}
+
+internal static class AiAccessEvaluatorContinuation
+{
+    extension(AiAccessEvaluator evaluator)
+    {
+        /// <summary>
+        /// Continuing an execution that exists already is left to a user made inactive since; anything new needs an
+        /// active user.
+        /// </summary>
+        public Task<AiAccessDecision> EvaluateAsync(Project project, User user, AiAccessAction action, bool continuationExists,
+            CancellationToken cancellationToken) =>
+            evaluator.EvaluateAsync(project, user, action, requireActiveUser: !continuationExists, cancellationToken);
+    }
+}
+
+internal static class TestCaseReviewRequestFactoryNames
+{
+    extension(TestCaseReviewRequestFactory factory)
+    {
+        /// <summary>The request for one reviewed object; its reference correlates the execution with the object.</summary>
+        public AiExecutionRequestModel Create(TestCaseReviewInput input, string objectReference, string idempotencyKey) =>
+            factory.Create(input, idempotencyKey, correlationId: objectReference);
     }
 }

@@ -65,7 +65,7 @@ public sealed class TestCaseReviewExecutionService
         var key = clientRequestId.ToString("N", CultureInfo.InvariantCulture);
         var request = _requestFactory.Create(
             input,
-            correlationId: "test-case-review-" + key,
+            objectReference: "test-case-review-" + key,
             idempotencyKey: "test-case-review-" + key);
         var receipt = await _gateway
             .SubmitAsync(request, context, cancellationToken)

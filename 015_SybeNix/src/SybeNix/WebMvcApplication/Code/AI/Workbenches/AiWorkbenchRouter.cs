@@ -53,7 +53,7 @@ public sealed class AiWorkbenchRouter : IAiWorkbenchRouter
             project,
             user,
             AiAccessAction.Execution,
-            requireActiveUser: true,
+            continuationExists: false,
             cancellationToken);
         // Access denial and a missing management role give the same permission message, so the
         // caller cannot tell which check failed.

@@ -11,7 +11,9 @@ namespace SybeNix.WebMvcApplication.Areas.Mcp.Code.Services {
         /// Builds a change-impact tool named garravio_change_impact_ followed by the operation; with
         /// analyze false it only takes source-listing input.
         /// </summary>
-        private static McpToolDefinition ChangeImpactTool(string operation, string title, string description, bool analyze) {
+        private static McpToolDefinition ChangeImpactTool(string operation, string title, string description, bool analyze = false, bool read = false) {
+            // The tool that reads one source's impact takes the source to analyze.
+            analyze |= read;
             var properties = new JObject {
                 ["sourceType"] = new JObject { ["type"] = "string", ["enum"] = new JArray("requirement", "reusable-step") },
                 ["query"] = new JObject { ["type"] = "string", ["maxLength"] = 200 },

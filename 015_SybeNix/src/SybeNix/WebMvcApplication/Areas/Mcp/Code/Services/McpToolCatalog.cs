@@ -491,8 +491,8 @@ public sealed partial class McpToolCatalog
 	[
 		ChangeImpactTool("source_options", "Find change impact sources",
 			"Find readable requirement chapters or reusable step blocks, including archived blocks. Pagination is applied after permissions.",
-			analyze: false), ChangeImpactTool("read", "Read change impact",
+			read: false), ChangeImpactTool("read", "Read change impact",
 			"Read visible library variants, templates and open runs associated with a requirement chapter or reusable step block. Pinned copies remain unchanged. Associations alone do not prove changed content or a retest decision.",
-			analyze: true)
+			read: true)
 	];
 }
