@@ -49,7 +49,7 @@ public sealed class AdminRecoveryMail:BackgroundService {
   /// <summary>Sends one test message through the current delivery settings.</summary>
   public async Task<AdminSmtpTestResult> TestDeliveryAsync(string recipient,CancellationToken ct) {
     var settings=_settings();
-    using var message=Prepare(settings,recipient,"SmtpTestMail");
+    using var message=Prepare(settings,recipient,"SmtpTestMail",DateTime.Now);
     return message==null ? AdminSmtpTestResult.InvalidSettings : await SendAsync(settings,message,ct);
   }
 
