@@ -225,7 +225,8 @@ services.AddScheduledJobs();
 
 services.AddScoped<ServerAdministrationStatusService>();
 services.AddSingleton<ProjectServerAdministrationAccessResolver>();
-services.AddSingleton(provider => new WebLoggingConfigurationManager(configuration, contentRoot));
+// Logs go to the folder beside the binaries, where the admin log-files page lists them.
+services.AddSingleton(provider => new WebLoggingConfigurationManager(configuration, SettingsHelper.GetBaseFolderPath()));
 services.AddSingleton<AdminSmtpStore>();
 services.AddSingleton<AdminRecoveryStore>();
 services.AddSingleton<AdminRecoveryMail>();
@@ -406,6 +407,8 @@ var app = builder.Build();
 new FastWebApiHost(app.Services.GetRequiredService<IHttpContextAccessor>()).Initialize();
 // The admin database (folder and tables) exists before the hosted services open it directly.
 AdminDatabaseStorageHelper.GetConnection().Dispose();
+// The file logging chosen on the admin page counts from the start.
+app.Services.GetRequiredService<WebLoggingConfigurationManager>().ApplyStartupConfiguration();
 // The AI switches saved on the admin page count from the start, as they do from the moment they are saved.
 app.Services.GetRequiredService<IAiFeatureSettingsStore>().ApplyTo(app.Services.GetRequiredService<IAiSettings>());
 
