@@ -19,7 +19,7 @@ public sealed class ProjectKnowledgeEvaluationSubject : IAiEvaluationSubject
 		// SubjectCaseId, when set, picks the authored question; otherwise the case's own id must
 		// match a suite definition exactly.
 		if (!ProjectKnowledgeEvaluationSuite.TryGetQuestion(
-			evaluationCase.SubjectCaseId ?? evaluationCase.CaseId,
+			string.IsNullOrEmpty(evaluationCase.SubjectCaseId) ? evaluationCase.CaseId : evaluationCase.SubjectCaseId,
 			out string question))
 		{
 			// An unknown case is reported as a subject failure rather than thrown, so the run
