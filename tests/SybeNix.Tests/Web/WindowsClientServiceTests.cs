@@ -63,6 +63,8 @@ public sealed class WindowsClientServiceTests(WebServerFixture server)
     {
         var refused = Assert.Throws<Exception>(() => Caller.PostJson<PingInfoModel, PingResultModel>(new() { ApiKey = "another key", Action = "KeepAlive" }, "Ping"));
         Assert.Equal(SybeNix.WebMvcApplication.Localization.GlobalRes.ApiKeyWrong, refused.Message);
+        // The refusal tells nothing of the server's code.
+        Assert.Null(refused.Data["Stack trace"]);
     }
 
     static UserLogInInfoModel LogIn(string projectId, string password) => new()

@@ -250,6 +250,14 @@ public partial class WindowsClientServiceController
         try
         {
             checkApiKey(information.ApiKey);
+        }
+        catch (Exception x)
+        {
+            // A wrong key is refused with its message alone, as the other calls refuse it.
+            return new U { IsSuccess = false, SessionID = information?.SessionID, ErrorMessage = x.Message };
+        }
+        try
+        {
             return process();
         }
         catch (Exception x)
