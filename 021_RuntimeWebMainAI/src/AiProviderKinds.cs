@@ -28,21 +28,23 @@ public enum AiSecretSourceKind {
     ProtectedLocal = 2,
     AzureEntraIdentity = 3,
     ApplicationConfiguration = 4,
-    DatabaseProtected = 5,
     EntraWorkloadIdentity = 6,
     External = 7,
     Interactive = 8,
-    LocalProtectedStore = 9,
     NotConfigured = 10,
     NotRequired = 11,
     ProcessEnvironment = 12,
-    Protected = 13,
-    ProtectedDatabase = 14,
-    ProtectedProfileSecret = 15,
-    ProtectedSecretStore = 16,
-    SelfEncryptedDatabaseString = 17,
     ServerConfiguration = 18,
-    Vault = 19
+    Vault = 19,
+    // Other versions' names of the protected local store (ProtectedLocalAiSecretStore), which
+    // keeps the secret in the admin database.
+    DatabaseProtected = ProtectedLocal,
+    LocalProtectedStore = ProtectedLocal,
+    Protected = ProtectedLocal,
+    ProtectedDatabase = ProtectedLocal,
+    ProtectedProfileSecret = ProtectedLocal,
+    ProtectedSecretStore = ProtectedLocal,
+    SelfEncryptedDatabaseString = ProtectedLocal
 }
 
 /// <summary>
