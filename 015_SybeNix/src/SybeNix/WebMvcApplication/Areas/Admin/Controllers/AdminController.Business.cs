@@ -191,6 +191,10 @@ namespace SybeNix.WebMvcApplication.Areas.Admin.Controllers
             {
                 var runtimeHost = CreateProjectRuntimeHost();
                 var projectFolder = GetStandardExampleProjectFolder(runtimeHost);
+                // As the desktop's first start copies the example project there, the first opening
+                // makes it in the projects folder from the example values.
+                if (!projectFolder.Exists && runtimeHost.StationaryNewFolder.Exists)
+                    CopyAndInitializeNewProject(runtimeHost, runtimeHost.StationaryNewFolder, projectFolder);
                 if (!projectFolder.Exists || !ServerProjectInfoCentral.IsAllowedProjectFolderPath(projectFolder))
                 {
                     ToastNotification.Warn(WorkflowAdministrationResource.ResourceManager.GetString("AdminWeb_ExampleProjectNotFound"));
