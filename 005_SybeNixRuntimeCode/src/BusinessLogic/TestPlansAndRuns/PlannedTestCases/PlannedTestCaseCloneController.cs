@@ -130,6 +130,14 @@ namespace SybeNix.Runtime.Code.BusinessLogic.TestPlansAndRuns.PlannedTestCases
                             {
                                 destinationResult.CopyFrom(sourceResult, AttributeMaterialization.Expand);
                             }
+                            else
+                            {
+                                // Only the bug-tracker items are carried over: the result stays
+                                // empty, as TestResultGenerateEmptyHelper makes one.
+                                destinationResult.DateModified = DateTime.MinValue;
+                                destinationResult.DateStarted = DateTime.MinValue;
+                                destinationResult.AutoCalculateModifiedDate = false;
+                            }
 
                             destinationResult.PlannedTestCaseVariant = destinationVariant;
                             destinationResult.PlannedTestCase = destinationVariant.PlannedTestCase;
