@@ -30,10 +30,11 @@ public enum ProjectReleaseExecutionState
     Executed = 2,
     MissingEvidence = 3,
     PrerequisiteEvidenceMissing = 4,
-    Incomplete = 5,
-    Mismatch = 6,
-    Effective = 7,
-    NotTested = 8,
+    // Other versions' names of the same states.
+    Incomplete = MissingEvidence,
+    Mismatch = PrerequisiteEvidenceMissing,
+    Effective = Executed,
+    NotTested = Missing,
 }
 
 /// <summary>
