@@ -65,13 +65,17 @@ public sealed class WorkPagesTests(WebServerFixture server)
         string runPage = await user.GetStringAsync(runPath);
         string caseId = Regex.Match(runPage, "TestCaseId: (\\d+)").Groups[1].Value;
         string failed = Regex.Match(runPage, "<option value=\"(\\d+)\">Failed</option>").Groups[1].Value;
+        string execution = Regex.Match(runPage, "RetestExecutionToken: '(\\w+)'").Groups[1].Value;
         Assert.Contains("class=\"tested-count\">0<", await user.GetStringAsync("/project/TestRun/details/" + runId));
 
         var saved = await WebServerFixture.PostFormAsync(user, runPath, "/project/TestRun/save", new()
         {
-            ["jsonModel"] = $$"""{"TestRunId":{{runId}},"TestCaseId":{{caseId}},"CanEdit":true,"AttributeList":{},"ResultId":{{failed}},"ResultDescription":"Crashes","Duration":"00:01:00"}""",
+            ["jsonModel"] = $$"""{"TestRunId":{{runId}},"TestCaseId":{{caseId}},"CanEdit":true,"AttributeList":{},"ResultId":{{failed}},"ResultDescription":"Crashes","Duration":"00:01:00","RetestExecutionToken":"{{execution}}"}""",
         });
         Assert.Equal("\"OK\"", await saved.Content.ReadAsStringAsync());
+        // The execution the page began is the result's evidence, which a release's overview reads.
+        Assert.Contains("\"TestRunID\":" + runId, server.WithProject(id, project =>
+            project.DataQuerier.ExecuteRow("SELECT TOP 1 [RetestEvidence] FROM [RunnableTestCaseResultItems] ORDER BY [ID] DESC")["RetestEvidence"] as string));
         string details = await user.GetStringAsync("/project/TestRun/details/" + runId);
         Assert.Contains("class=\"tested-count\">1<", details);
         Assert.Contains("class=\"problem-count\">1<", details);

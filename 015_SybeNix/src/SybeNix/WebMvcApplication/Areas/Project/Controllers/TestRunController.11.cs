@@ -423,6 +423,11 @@ public sealed partial class TestRunController : ProjectMvcBaseController {
           resultItem.Duration = ConvertHelper.ToTimeSpan(model.Duration);
           resultItem.TestResult =
             testResultCollection.FirstOrDefault(x => x.ID == ConvertHelper.ToInt32(model.ResultId));
+          // The execution the page began when it showed the case is the result's retest evidence.
+          var evidence = ResolveRetestExecution(CurrentProject, CurrentProject.UserManager.GetUserByID(this.GetCurrentUserId()),
+            JsonConvert.DeserializeObject<RunJsonPostViewModel>(jsonModel));
+          if (evidence != null)
+            SybeNix.Runtime.Code.BusinessLogic.TestPlansAndRuns.Retesting.RetestAnalysisService.BindExecution(resultItem, evidence);
 
           resultItem.Store();
         }
