@@ -1,7 +1,10 @@
 using System.Diagnostics;
 using System.Net;
+using System.Net.Http.Headers;
+using System.Net.Http.Json;
 using System.Text;
 using System.Text.Json;
+using System.Text.RegularExpressions;
 using SybeNix.Runtime.Code.BusinessLogic.TestPlansAndRuns.TestRuns;
 using SybeNix.Tests.Web;
 using Xunit;
@@ -124,5 +127,88 @@ public sealed class CiToolTests(WebServerFixture server) : IDisposable
 
         Assert.True(result.ExitCode == 2, result.Error);
         Assert.Contains("OpenFailures  3", result.Output);
+    }
+
+    static HttpRequestMessage Operation(string name, string key, string projectId, object body)
+    {
+        var message = new HttpRequestMessage(HttpMethod.Post, "/api/v1/operations/" + name) { Content = JsonContent.Create(body) };
+        message.Headers.Authorization = new AuthenticationHeaderValue("Bearer", key);
+        message.Headers.Add("X-GARRAVIO-Project-UniqueId", projectId);
+        return message;
+    }
+
+    [Fact]
+    public async Task An_upload_into_a_run_cloned_on_the_web_writes_its_results()
+    {
+        string projectId = await server.CreateExampleProjectAsync("CiClone");
+        using HttpClient admin = server.CreateClient();
+        await server.SignInAdminAsync(admin);
+        using HttpClient user = await server.SignInProjectAsync(projectId);
+        string key = await server.CreateProjectApiKeyAsync(admin, user, "project.automation-import.commit");
+        // The clone carries the example run's bug-tracker items over on empty results, which an import may fill.
+        var cloned = await user.PostAsJsonAsync("/project/TestRun/CloneTestRun/1", new { Title = "Nightly", Environment = "Standard", CloneMode = 1 });
+        string runId = Regex.Match(await cloned.Content.ReadAsStringAsync(), "\"Id\":(\\d+)").Groups[1].Value;
+        using HttpClient client = server.CreateClient();
+        var targets = (await (await client.SendAsync(Operation("garravio_automation_import_read", key, projectId, new { testRunId = int.Parse(runId) })))
+            .Content.ReadFromJsonAsync<JsonElement>()).GetProperty("Targets").EnumerateArray().Select(target => target.GetProperty("Id").GetInt32()).ToArray();
+        File.WriteAllText(Path.Combine(_folder.FullName, "junit.xml"), "<testsuite name=\"login\"><testcase classname=\"Login\" name=\"accepts a valid password\"/>" +
+            "<testcase classname=\"Login\" name=\"refuses a wrong password\"><failure message=\"no error shown\"/></testcase></testsuite>");
+        string[] upload = ["results", "upload", "--url", server.BaseAddress.AbsoluteUri, "--project", projectId, "--run", runId, "--file", "junit.xml", "--build-id", "b-8"];
+        var rows = JsonDocument.Parse(Run(key, [.. upload, "--dry-run", "--json"]).Output).RootElement.GetProperty("receipts")[0].GetProperty("Rows").EnumerateArray();
+        File.WriteAllText(Path.Combine(_folder.FullName, "garravio-mappings.json"), JsonSerializer.Serialize(
+            rows.Select((row, index) => new { externalCaseId = row.GetProperty("ExternalCaseId").GetString(), plannedVariantId = targets[index] })));
+
+        var result = Run(key, upload);
+
+        Assert.True(result.ExitCode == 0, result.Error + result.Output);
+        Assert.Contains("Imported: 2", result.Output);
+    }
+
+    [Fact]
+    public async Task Release_status_answers_blocked_for_a_rejected_snapshot_whose_run_lies_in_its_scope()
+    {
+        string projectId = await server.CreateExampleProjectAsync("CiGate");
+        using HttpClient admin = server.CreateClient();
+        await server.SignInAdminAsync(admin);
+        using HttpClient user = await server.SignInProjectAsync(projectId);
+        string key = await server.CreateProjectApiKeyAsync(admin, user, "project.release-review.snapshot-create");
+        async Task<string> CreateReleaseAsync(string title)
+        {
+            string revision = Regex.Match(await user.GetStringAsync("/project/releases/new"), "name=\"revision\" value=\"(\\d+)\"").Groups[1].Value;
+            var created = await WebServerFixture.PostFormAsync(user, "/project/releases/new", "/project/releases/new",
+                new() { ["title"] = title, ["runId"] = "1", ["revision"] = revision });
+            return Regex.Match(created.Headers.Location!.OriginalString, "^/project/releases/([0-9a-f-]{36})").Groups[1].Value;
+        }
+        string baseline = await CreateReleaseAsync("R0"), release = await CreateReleaseAsync("R1");
+        string edit = await user.GetStringAsync($"/project/releases/{release}/edit");
+        await WebServerFixture.PostFormAsync(user, $"/project/releases/{release}/edit", "/project/releases/context/save", new()
+        {
+            ["Id"] = release, ["Revision"] = Regex.Match(edit, "name=\"Revision\" value=\"(\\d+)\"").Groups[1].Value, ["Title"] = "R1", ["Kind"] = "1", ["Status"] = "2",
+            ["ExternalReference"] = "b-9", ["TestRunIds"] = "1",
+        });
+        // The run is its own scope, so its executed results are the release's expected tests.
+        var query = new { baseId = baseline, targetId = release, baseRunIds = new[] { 1 }, targetRunIds = new[] { 1 },
+            baseScopeRunIds = new[] { new { runId = 1, scopeRunId = 1 } }, targetScopeRunIds = new[] { new { runId = 1, scopeRunId = 1 } } };
+        using HttpClient client = server.CreateClient();
+        string fingerprint = (await (await client.SendAsync(Operation("garravio_release_compare", key, projectId, query))).Content.ReadFromJsonAsync<JsonElement>())
+            .GetProperty("Fingerprint").GetString()!;
+        string token = (await (await client.SendAsync(Operation("garravio_project_action_prepare", key, projectId, new
+        {
+            capabilityId = "project.release-review.snapshot-create", idempotencyKey = "gate-" + Guid.NewGuid().ToString("N"),
+            arguments = new { query, name = "R1 gate", fingerprint },
+        }))).Content.ReadFromJsonAsync<JsonElement>()).GetProperty("data").GetProperty("previewToken").GetString()!;
+        string snapshot = (await (await client.SendAsync(Operation("garravio_project_action_commit", key, projectId,
+            new { capabilityId = "project.release-review.snapshot-create", previewToken = token }))).Content.ReadFromJsonAsync<JsonElement>())
+            .GetProperty("data").GetProperty("result").GetProperty("snapshotId").GetString()!;
+        await WebServerFixture.PostFormAsync(user, $"/project/releases/reviews/{snapshot}", "/project/releases/reviews/decide", new()
+        {
+            ["SnapshotId"] = snapshot, ["TargetId"] = release, ["Revision"] = "0", ["RequestId"] = Guid.NewGuid().ToString(), ["Outcome"] = "3",
+            ["ResponsibleUserId"] = "1", ["Comment"] = "A case fails.", ["OpenPoints"] = "",
+        });
+
+        var result = Run(key, "release", "status", "--url", server.BaseAddress.AbsoluteUri, "--project", projectId, "--snapshot", snapshot, "--build-id", "b-9");
+
+        Assert.True(result.ExitCode == 2, result.Error + result.Output);
+        Assert.Contains("CiDecisionBlocked", result.Output);
     }
 }
