@@ -51,4 +51,24 @@ public sealed class WebScheduleTests(WebServerFixture server)
         Assert.Contains("<td>Succeeded</td>", history);
         Assert.Equal("1.1", server.WithProject(projectId, project => project.DataQuerier.ExecuteRow("SELECT [HeadingNumbers] FROM [TestCases]")["HeadingNumbers"]));
     }
+
+    [Fact]
+    public async Task AScheduleWithItsOwnCronIsSavedWithTheModeTheEditorOffers()
+    {
+        using HttpClient admin = server.CreateClient();
+        await server.SignInAdminAsync(admin);
+        string projectId = await server.CreateUpgradedProjectAsync(admin, "Cron");
+        // The editor's last mode is the one for a cron of one's own.
+        string modes = Regex.Match(await admin.GetStringAsync("/admin/schedules/new"), "name=\"Mode\">[\\s\\S]*?</select>").Value;
+        string mode = Regex.Matches(modes, "<option value=\"(\\w+)\"").Last().Groups[1].Value;
+
+        var saved = await WebServerFixture.PostFormAsync(admin, "/admin/schedules/new", "/admin/schedules/save", new()
+        {
+            ["Name"] = "Weekday recalculation", ["Kind"] = "recalculate", ["ProjectUniqueId"] = projectId,
+            ["Mode"] = mode, ["Cron"] = "15 3 * * 1-5", ["TimeZoneId"] = "UTC", ["Enabled"] = "true"
+        });
+
+        Assert.Equal(HttpStatusCode.Redirect, saved.StatusCode);
+        Assert.Contains("15 3 * * 1-5", await admin.GetStringAsync("/admin/schedules"));
+    }
 }

@@ -63,6 +63,42 @@ public sealed class AiJobsTests(WebServerFixture server) : IDisposable
     }
 
     [Fact]
+    public async Task AProfileTheSetUpWizardMakesWithAProtectedKeyAnswersTheProjectChat()
+    {
+        using var keyed = new ProviderServer(apiKey: "wizard-key");
+        string id = await server.CreateExampleProjectAsync("AiWizard");
+        using HttpClient admin = server.CreateClient();
+        await server.SignInAdminAsync(admin);
+        string profileId = "wizard-" + id[..8];
+        var saved = await WebServerFixture.PostFormAsync(admin, "/admin/ai/setup?providerKind=OpenAiCompatible", "/admin/ai/setup", new()
+        {
+            ["TemplateKey"] = "builtin:openai-compatible", ["ProviderKind"] = "OpenAiCompatible", ["ProfileId"] = profileId,
+            ["ConnectionId"] = profileId, ["DisplayName"] = "Wizard", ["BaseUrl"] = keyed.BaseUrl, ["ModelId"] = ProviderServer.ModelId,
+            ["DataZone"] = "OnPremises", ["OpenAiApiMode"] = "ChatCompletions", ["SecretSourceKind"] = "ProtectedLocal",
+            ["SecretValue"] = "wizard-key", ["EnableAiFeatures"] = "true", ["ActivateProfile"] = "true"
+        });
+        Assert.Equal(HttpStatusCode.Redirect, saved.StatusCode);
+        await WebServerFixture.PostFormAsync(admin, "/admin/ai/assignment", "/admin/ai/assignment/save", new()
+        {
+            ["AssignmentId"] = Guid.Empty.ToString(), ["ScenarioId"] = "project-ai-chat-v1", ["ProfileId"] = profileId, ["ScopeKind"] = "1",
+            ["ProjectReference"] = id, ["IsEnabled"] = "true", ["MaximumSensitivity"] = "30"
+        });
+        using HttpClient user = server.CreateClient();
+        await server.SignInProjectAdminAsync(user, id);
+
+        string token = Regex.Match(await user.GetStringAsync("/project/ai-chat"), "name=\"__RequestVerificationToken\" type=\"hidden\" value=\"([^\"]+)\"").Groups[1].Value;
+        var submit = new HttpRequestMessage(HttpMethod.Post, "/project/ai-chat/submit") { Content = JsonContent.Create(new { Message = "How many results failed?" }) };
+        submit.Headers.Add("RequestVerificationToken", token);
+        string executionId = (await (await user.SendAsync(submit)).Content.ReadFromJsonAsync<JsonElement>()).GetProperty("ExecutionId").GetString()!;
+        HttpResponseMessage result;
+        for (int i = 0; (result = await user.GetAsync($"/project/ai-chat/executions/{executionId}/result")).StatusCode == HttpStatusCode.Accepted && i < 100; i++)
+            await Task.Delay(200);
+
+        // The stand-in answers only requests that carry its key, which the protected store kept for the profile.
+        Assert.Contains("How many results failed?", (await result.Content.ReadFromJsonAsync<JsonElement>()).GetProperty("Answer").GetString());
+    }
+
+    [Fact]
     public void ThePolicyRefusesAnExternalProviderWhileExternalEgressIsOff()
     {
         var profile = new AiProviderProfile
