@@ -393,7 +393,7 @@ namespace SybeNix.WebMvcApplication.Code.AI.Administration
                     ["connectionId"] = connection.ConnectionId,
                     ["templateKey"] = template.TemplateKey,
                     ["modelId"] = finalProfile.ModelId ?? string.Empty,
-                    ["secretSourceKind"] = connection.SecretSourceKind.ToString(),
+                    ["secretSourceKind"] = connection.SecretSourceKind.DeclaredName(),
                     ["probeSucceeded"] = probeSucceeded.ToString(),
                     ["enabled"] = finalProfile.IsEnabled.ToString()
                 },

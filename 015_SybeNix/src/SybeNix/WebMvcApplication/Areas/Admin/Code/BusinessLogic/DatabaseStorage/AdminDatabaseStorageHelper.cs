@@ -492,7 +492,7 @@ public static class AdminDatabaseStorageHelper
             [DataGovernanceJson],
             [FallbackModelIdsJson],
             [CapabilitiesJson],
-            [SecretSourceKind],
+            [SecretSourceKind] INTEGER,
             [SecretReference],
             [ConfigurationVersion],
             [ModifiedUtc],
