@@ -86,4 +86,24 @@ public sealed class WebApiTests(WebServerFixture server)
 
         Assert.Equal("Sign-in", server.WithProject(projectId, project => project.DataQuerier.ExecuteRow("SELECT [Title] FROM [TestSuits]")["Title"]));
     }
+
+    [Fact]
+    public async Task McpCreatesAReleaseThatTheReleasesPageLists()
+    {
+        string projectId = await server.CreateExampleProjectAsync("McpRelease");
+        using HttpClient admin = server.CreateClient();
+        await server.SignInAdminAsync(admin);
+        using HttpClient user = await server.SignInProjectAsync(projectId);
+        string key = await server.CreateProjectApiKeyAsync(admin, user, "project.release-context.create");
+        using HttpClient client = server.CreateClient();
+
+        JsonElement prepared = await RpcAsync(client, key, projectId, new { jsonrpc = "2.0", id = 1, method = "tools/call", @params = new { name = "garravio_project_action_prepare",
+            arguments = new { capabilityId = "project.release-context.create", idempotencyKey = "release-" + Guid.NewGuid().ToString("N"), arguments = new { title = "Release 2.0", testRunIds = new[] { 1 } } } } });
+        string token = prepared.GetProperty("result").GetProperty("structuredContent").GetProperty("data").GetProperty("previewToken").GetString()!;
+        JsonElement committed = await RpcAsync(client, key, projectId, new { jsonrpc = "2.0", id = 2, method = "tools/call", @params = new { name = "garravio_project_action_commit",
+            arguments = new { capabilityId = "project.release-context.create", previewToken = token } } });
+        Assert.False(committed.GetProperty("result").GetProperty("isError").GetBoolean());
+
+        Assert.Contains("Release 2.0", await user.GetStringAsync("/project/releases"));
+    }
 }

@@ -305,7 +305,7 @@ public sealed partial class AiProjectActionService
 
    private static DateOnly? ParsePreparedDate(JToken? token)
    {
-      if (token is null || token.Type != JTokenType.String)
+      if (token is null || token.Type != JTokenType.String || token.Value<string>() is null)
          return null;
       return DateOnly.ParseExact(
          token.Value<string>()!,
