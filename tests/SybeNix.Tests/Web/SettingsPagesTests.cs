@@ -149,4 +149,19 @@ public sealed class SettingsPagesTests(WebServerFixture server)
         Assert.Contains("&quot;Locked account&quot; was restored.", await user.GetStringAsync("/project/trash"));
         Assert.Contains("Locked account</a>", await user.GetStringAsync("/project/test-library"));
     }
+
+    [Fact]
+    public async Task ADeletedTestRunIsRestoredFromTheTrashWithItsResults()
+    {
+        using HttpClient user = await SignInAsync("Run trash");
+        var deleted = await WebServerFixture.PostFormAsync(user, "/project/performed-tests", "/project/TestRun/Delete/1", new() { ["id"] = "1" });
+        Assert.Contains("\"Result\":true", await deleted.Content.ReadAsStringAsync(), StringComparison.OrdinalIgnoreCase);
+
+        var restored = await WebServerFixture.PostFormAsync(user, "/project/trash", "/project/trash/restore",
+            new() { ["id"] = Field(await user.GetStringAsync("/project/trash"), "id") });
+        Assert.Equal(HttpStatusCode.Redirect, restored.StatusCode);
+
+        Assert.Contains("&quot;Regression run 1&quot; was restored.", await user.GetStringAsync("/project/trash"));
+        Assert.Contains("class=\"tested-count\">2<", await user.GetStringAsync("/project/TestRun/details/1"));
+    }
 }

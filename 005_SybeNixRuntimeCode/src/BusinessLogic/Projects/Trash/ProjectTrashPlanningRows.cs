@@ -78,6 +78,7 @@ internal static class ProjectTrashPlanningRows
         // their parents.
         DeleteCapturedRows<int>(project, payload, "RunnableTestCaseResultItemDetailCells", "ID");
         DeleteCapturedRows<int>(project, payload, "RunnableTestCaseResultItemDetails", "ID");
+        DeleteCapturedRows<int>(project, payload, "RunnableTestCaseResultItems", "ID");
         DeleteCapturedRows<int>(project, payload, "RunnableTestCaseQuickCells", "ID");
         DeleteCapturedRows<int>(project, payload, "RunnableTestCaseQuickRows", "ID");
         // ExploratoryEvidence is keyed by EntryID, so a single delete removes all the evidence of
