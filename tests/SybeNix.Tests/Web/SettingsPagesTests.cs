@@ -32,7 +32,7 @@ public sealed class SettingsPagesTests(WebServerFixture server)
         {
             { new StringContent("2"), "TargetUnitId" },
             { new StringContent(token), "__RequestVerificationToken" },
-            { new ByteArrayContent("ExternalId,Name,Steps\nT-1,Pay by card,Pay with a card\n"u8.ToArray()), "Workbook", "cases.csv" },
+            { new ByteArrayContent("ExternalId,Name,FolderPath,Steps\nT-1,Pay by card,Payment,Pay with a card\n"u8.ToArray()), "Workbook", "cases.csv" },
         };
         string source = await (await user.PostAsync("/project/vendor-imports/upload", upload)).Content.ReadAsStringAsync();
         Assert.Contains("Table of test cases (CSV or workbook)", source);
@@ -47,7 +47,11 @@ public sealed class SettingsPagesTests(WebServerFixture server)
         string job = committed.Headers.Location!.OriginalString;
         for (int i = 0; i < 100 && !(await user.GetStringAsync(job)).Contains("Completed"); i++) await Task.Delay(100);
 
-        Assert.Contains("Pay by card", await user.GetStringAsync("/project/test-library"));
+        // The imported sub-unit stands before the unit's cases, which are numbered after it.
+        string library = WebUtility.HtmlDecode(await user.GetStringAsync("/project/test-library"));
+        Assert.Contains("2.1 – Payment", library);
+        Assert.Contains("2.1.1 – Pay by card", library);
+        Assert.Contains("2.3 – Remove an article", library);
     }
 
     [Fact]

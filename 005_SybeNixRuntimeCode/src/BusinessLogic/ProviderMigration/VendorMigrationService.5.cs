@@ -258,6 +258,7 @@ public static partial class VendorMigrationService
                 TestUnit folder = project.TestUnitManager.CreateNewTestUnit();
                 folder.Parent = current;
                 folder.Title = title;
+                folder.OrderPosition = Base.DBObjectBase.GetOrderPositionForNewItem(typeof(TestUnit));
                 folder.Store();
                 ((IHierarchy)folder).RecalculateParentHierarchyIDs();
                 current = folder;

@@ -188,6 +188,7 @@ public static partial class VendorMigrationService
             if (entry.Target == null)
             {
                 test.TestUnit = ResolveFolder(project, user, tx, prepared.Unit, entry.Source.FolderPath, true);
+                test.OrderPosition = Base.DBObjectBase.GetOrderPositionForNewItem(typeof(TestCase));
             }
             scopes.Push(TestCaseVersionService.BeginChange(test, user, operationID: operationId.ToString("D"),
                 note: source));
