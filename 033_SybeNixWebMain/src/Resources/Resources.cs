@@ -415,6 +415,15 @@ namespace Resources {
         }
         
         /// <summary>
+        ///   Looks up a localized string similar to The test run contains no test cases..
+        /// </summary>
+        internal static string UI_TestPlansAndRuns_TestRuns_PerformTests_The_test_run_contains_no_test_cases_ {
+            get {
+                return ResourceManager.GetString("UI_TestPlansAndRuns_TestRuns_PerformTests_The_test_run_contains_no_test_cases_", resourceCulture);
+            }
+        }
+        
+        /// <summary>
         ///   Looks up a localized string similar to Probably you have been logged off. Please log in again..
         /// </summary>
         internal static string UI_TestPlansAndRuns_TestRuns_StateLessPerformTests_CheckPageState_Probably_you_have_been_logged_off_ {

@@ -262,6 +262,48 @@ public class WebFormsTests
         Assert.Equal(data.Variant.ID, project.TestRunManager.GetTestRunByID(data.Run.ID).LastPerformedPlannedTestCaseVariant.ID);
     }
 
+    /// <summary>The perform-tests page, as the request for it starts the page.</summary>
+    private sealed class PerformPage : PerformTests
+    {
+        public PerformPage()
+        {
+            typeof(System.Web.UI.Page).GetMethod("SetContext", Internal)!.Invoke(this, new object[] { HttpContext.Current });
+            HttpContext.Current.Handler = this;
+            // As while the server processes the request: a redirect ends the response there.
+            typeof(HttpContext).GetMethod("BeginTimeoutPossible", Internal)!.Invoke(HttpContext.Current, null);
+        }
+
+        public void Open()
+        {
+            try
+            {
+                CheckPageState();
+            }
+            catch (ThreadAbortException)
+            {
+                // Ends the response after the redirect.
+                Thread.ResetAbort();
+            }
+        }
+    }
+
+    [Fact]
+    public void The_perform_tests_page_of_a_run_without_test_cases_shows_the_runs_details()
+    {
+        using var session = new WebFormsSession();
+        var project = session.SignIn("admin");
+        var planned = new TestRunWithResult(project).Run;
+        var run = project.TestRunManager.CreateNewTestRun();
+        run.Name = "Empty";
+        run.TestPlan = planned.TestPlan;
+        run.TestEnvironment = planned.TestEnvironment;
+        run.Store();
+
+        session.Request("/testrun/run", "run=" + run.ID);
+        new PerformPage().Open();
+        Assert.EndsWith("/testrun/" + run.ID, HttpContext.Current.Response.RedirectLocation);
+    }
+
     [Fact]
     public void The_dashboard_query_counts_the_results_of_a_package()
     {

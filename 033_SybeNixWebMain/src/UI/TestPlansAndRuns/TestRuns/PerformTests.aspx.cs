@@ -74,6 +74,14 @@ namespace SybeNix.WebMain.UI.TestPlansAndRuns.TestRuns
         protected override void CheckPageState()
         {
             base.CheckPageState();
+            // A run without test cases has nothing to perform (the desktop's Continue refuses it with this
+            // message): its details page is shown instead.
+            TestRun run = WebFormsHost.Current.CurrentProject?.TestRunManager.GetTestRunByID(ConvertHelper.ToInt32(Request["run"]));
+            if (!DBObjectBase.IsNullOrEmpty(run) && run.GetAllPlannedTestCases().Count <= 0)
+            {
+                SetLoadInfoMessage(Resources.Resources.UI_TestPlansAndRuns_TestRuns_PerformTests_The_test_run_contains_no_test_cases_);
+                new QueryString { BeforeUrl = "~/testrun/{id}" }.RemoveAllParameters().SetFriendlyParameter("id", run.ID.ToString(System.Globalization.CultureInfo.InvariantCulture)).RedirectIntelligent();
+            }
             // The getter above creates a controller whenever none is cached, so this branch is
             // reached only if that construction yields null.
             if (Controller == null)
