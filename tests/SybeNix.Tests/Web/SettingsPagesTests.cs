@@ -108,6 +108,9 @@ public sealed class SettingsPagesTests(WebServerFixture server)
         await user.PostAsJsonAsync("/project/reviews/start", new { ObjectTableName = "TestCases", ObjectId = 1 });
         var item = (await user.GetFromJsonAsync<JsonElement>("/project/reviews/load-list")).GetProperty("data")[0];
         Assert.Contains("Valid password", item.GetProperty("Name").GetString());
+        // The preview renders the case's main-summary template.
+        var preview = await user.GetFromJsonAsync<JsonElement>("/project/reviews/preview?objectId=1&objectTableName=TestCases");
+        Assert.Contains("Valid password</h1>", preview.GetProperty("html").GetString());
         var performed = await user.PostAsJsonAsync("/project/reviews/perform", new
         {
             ObjectTableName = "TestCases", ObjectId = 1, TargetState = "ReadyToTest", Comment = "Right",
