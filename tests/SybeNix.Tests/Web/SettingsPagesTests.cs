@@ -32,7 +32,7 @@ public sealed class SettingsPagesTests(WebServerFixture server)
         {
             { new StringContent("2"), "TargetUnitId" },
             { new StringContent(token), "__RequestVerificationToken" },
-            { new ByteArrayContent("ExternalId,Name,Steps\nT-1,Pay by card,Pay with a card\n"u8.ToArray()), "Workbook", "cases.csv" },
+            { new ByteArrayContent("ExternalId,Name,FolderPath,Steps\nT-1,Pay by card,Payment,Pay with a card\n"u8.ToArray()), "Workbook", "cases.csv" },
         };
         string source = await (await user.PostAsync("/project/vendor-imports/upload", upload)).Content.ReadAsStringAsync();
         Assert.Contains("Table of test cases (CSV or workbook)", source);
@@ -47,7 +47,11 @@ public sealed class SettingsPagesTests(WebServerFixture server)
         string job = committed.Headers.Location!.OriginalString;
         for (int i = 0; i < 100 && !(await user.GetStringAsync(job)).Contains("Completed"); i++) await Task.Delay(100);
 
-        Assert.Contains("Pay by card", await user.GetStringAsync("/project/test-library"));
+        // The imported sub-unit stands before the unit's cases, which are numbered after it.
+        string library = WebUtility.HtmlDecode(await user.GetStringAsync("/project/test-library"));
+        Assert.Contains("2.1 – Payment", library);
+        Assert.Contains("2.1.1 – Pay by card", library);
+        Assert.Contains("2.3 – Remove an article", library);
     }
 
     [Fact]
@@ -104,6 +108,9 @@ public sealed class SettingsPagesTests(WebServerFixture server)
         await user.PostAsJsonAsync("/project/reviews/start", new { ObjectTableName = "TestCases", ObjectId = 1 });
         var item = (await user.GetFromJsonAsync<JsonElement>("/project/reviews/load-list")).GetProperty("data")[0];
         Assert.Contains("Valid password", item.GetProperty("Name").GetString());
+        // The preview renders the case's main-summary template.
+        var preview = await user.GetFromJsonAsync<JsonElement>("/project/reviews/preview?objectId=1&objectTableName=TestCases");
+        Assert.Contains("Valid password</h1>", preview.GetProperty("html").GetString());
         var performed = await user.PostAsJsonAsync("/project/reviews/perform", new
         {
             ObjectTableName = "TestCases", ObjectId = 1, TargetState = "ReadyToTest", Comment = "Right",
@@ -148,5 +155,20 @@ public sealed class SettingsPagesTests(WebServerFixture server)
 
         Assert.Contains("&quot;Locked account&quot; was restored.", await user.GetStringAsync("/project/trash"));
         Assert.Contains("Locked account</a>", await user.GetStringAsync("/project/test-library"));
+    }
+
+    [Fact]
+    public async Task ADeletedTestRunIsRestoredFromTheTrashWithItsResults()
+    {
+        using HttpClient user = await SignInAsync("Run trash");
+        var deleted = await WebServerFixture.PostFormAsync(user, "/project/performed-tests", "/project/TestRun/Delete/1", new() { ["id"] = "1" });
+        Assert.Contains("\"Result\":true", await deleted.Content.ReadAsStringAsync(), StringComparison.OrdinalIgnoreCase);
+
+        var restored = await WebServerFixture.PostFormAsync(user, "/project/trash", "/project/trash/restore",
+            new() { ["id"] = Field(await user.GetStringAsync("/project/trash"), "id") });
+        Assert.Equal(HttpStatusCode.Redirect, restored.StatusCode);
+
+        Assert.Contains("&quot;Regression run 1&quot; was restored.", await user.GetStringAsync("/project/trash"));
+        Assert.Contains("class=\"tested-count\">2<", await user.GetStringAsync("/project/TestRun/details/1"));
     }
 }
