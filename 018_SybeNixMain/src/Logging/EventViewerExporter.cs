@@ -18,6 +18,9 @@ public static class EventViewerExporter
     public static System.Collections.Generic.IEnumerable<string> ExportToFolder(DirectoryInfo tempFolderPath)
     {
         tempFolderPath.CheckCreate();
+        // The event logs are Windows' own (wevtapi); other systems have none to export.
+        if(System.Environment.OSVersion.Platform != System.PlatformID.Win32NT)
+            yield break;
 
         FileInfo applicationLogFile = tempFolderPath.CombineFile("eventlog-application.evtx");
         // Null session handle means the local machine; "*" selects every event in the channel.
