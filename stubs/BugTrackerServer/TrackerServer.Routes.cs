@@ -48,7 +48,8 @@ namespace BugTrackerServer
 			new Route("pivotal", "POST", @"projects/(\d+)/stories/(\d+)/notes", c => Xml(PivotalNote(c.Note(c.Issue(2), (string)c.Xml.Element("text"))))),
 
 			// Jira REST v2 (JSON); issues answer to their id and to their key SN-id
-			new Route("jira", "GET", @"project/([^/]+)", c => Json(new JObject { ["id"] = c[1], ["key"] = "SN", ["name"] = "Project " + c[1] })),
+			new Route("jira", "GET", @"project", c => Json(new JArray(c.All.Select(i => i.Project).Distinct().Select(JiraProject)))),
+			new Route("jira", "GET", @"project/([^/]+)", c => Json(JiraProject(c[1]))),
 			new Route("jira", "GET", @"project/([^/]+)/(components|versions)", c => Json(new JArray())),
 			new Route("jira", "GET", @"issuetype", c => Json(new JArray(new JObject { ["id"] = "1", ["name"] = "Bug" }))),
 			new Route("jira", "POST", @"issue", c => Json(JiraRef(c.Add((string)c.Json["fields"]["project"]["id"], (string)c.Json["fields"]["summary"], (string)c.Json["fields"]["description"])), 201)),
@@ -153,6 +154,9 @@ namespace BugTrackerServer
 			int start = int.TryParse(c.Query["startAt"], out var s) ? s : 0, max = int.TryParse(c.Query["maxResults"], out var m) ? m : 50;
 			return Json(new JObject { ["startAt"] = start, ["maxResults"] = max, ["total"] = found.Count, ["issues"] = new JArray(found.Skip(start).Take(max).Select(Jira)) });
 		}
+
+		// A project is named by the issues filed in it; any id answers.
+		private static JObject JiraProject(string id) => new JObject { ["id"] = id, ["key"] = "SN", ["name"] = "Project " + id };
 
 		private static JObject JiraRef(StoredIssue i) => new JObject { ["id"] = i.Id.ToString(), ["key"] = "SN-" + i.Id };
 

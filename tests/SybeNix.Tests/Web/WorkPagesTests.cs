@@ -401,6 +401,29 @@ public sealed class WorkPagesTests(WebServerFixture server)
     }
 
     [Fact]
+    public async Task TheConnectionTestReachesAJiraTrackerAndListsItsProjects()
+    {
+        using var tracker = new BugTrackerServer.TrackerServer();
+        string url = tracker.BaseUrl + "jira/";
+        using (var http = new HttpClient())
+            (await http.PostAsJsonAsync(url + "rest/api/2/issue", new { fields = new { project = new { id = "10000" }, summary = "Checkout fails" } })).EnsureSuccessStatusCode();
+        string id = await server.CreateExampleProjectAsync("Jira");
+        using HttpClient user = server.CreateClient();
+        await server.SignInProjectAdminAsync(user, id);
+        await user.PostAsJsonAsync("/project/users/groups/save", new { Id = 0, Name = "Testers", Role = "Tester", IsActive = true });
+        await user.PostAsJsonAsync("/project/users/groups/members/add", new { GroupId = 2, UserIds = new[] { 1 } });
+        var tested = await WebServerFixture.SendFormAsync(user, "/project/bugtracker-settings", new(HttpMethod.Post, "/project/bugtracker-settings/test-connection")
+        {
+            Content = JsonContent.Create(new
+            {
+                BugtrackerType = BugTrackerApi.Common.BugTrackerType.JiraRest, BugTrackerWebServiceUrl = url,
+                BugTrackerUserName = "tester", BugTrackerPassword = "secret", ChangeBugTrackerPassword = true,
+            }),
+        });
+        Assert.StartsWith("{\"IsSuccess\":true,\"Message\":\"Connection established.\"", await tested.Content.ReadAsStringAsync());
+    }
+
+    [Fact]
     public async Task CoverageOpensOnceRequirementFoldersAreSwitchedOnInTheUiSettings()
     {
         string id = await server.CreateExampleProjectAsync("Coverage");
