@@ -7,6 +7,7 @@ using System.Net;
 using System.Net.Http;
 using System.Net.Sockets;
 using System.Runtime.CompilerServices;
+using System.Text;
 using System.Text.RegularExpressions;
 using System.Threading;
 using System.Windows.Forms;
@@ -23,30 +24,29 @@ using Xunit;
 namespace SybeNix.Tests.Net48.Desktop;
 
 /// <summary>
-/// The web server started as a process (its built dll, data in a temporary folder), a project with example values
-/// created through its admin jobs, and the desktop host pointed at it as its backend with that project loaded.
+/// The web server started once for all the desktop classes, as a process (its built dll, data in a temporary folder), its
+/// admin password set and the admin signed in. A start that fails shows the server's own output.
 /// </summary>
-public sealed class DesktopBackend : IDisposable
+public sealed class DesktopServer : IDisposable
 {
     public const string ApiKey = "desktop-client-key";
 
     readonly Process server;
+    readonly StringBuilder output = new();
     readonly DirectoryInfo root = new(Path.Combine(Path.GetTempPath(), "desktop-backend-" + Guid.NewGuid().ToString("N")));
 
-    public DesktopBackend()
+    public DesktopServer()
     {
         var data = root.CreateSubdirectory("Web");
-        int port;
         var listener = new TcpListener(IPAddress.Loopback, 0);
         listener.Start();
-        port = ((IPEndPoint)listener.LocalEndpoint).Port;
+        Url = "http://127.0.0.1:" + ((IPEndPoint)listener.LocalEndpoint).Port;
         listener.Stop();
-        var url = "http://127.0.0.1:" + port;
         // Run from its project folder (its content root), as `dotnet run --project` runs it.
-        var web = Path.Combine(repositoryFolder(), "015_SybeNix/src/SybeNix/WebMvcApplication");
-        var start = new ProcessStartInfo("dotnet", "bin/Debug/net10.0/SybeNix.WebMvcApplication.dll --urls " + url)
+        var start = new ProcessStartInfo("dotnet", "bin/Debug/net10.0/SybeNix.WebMvcApplication.dll --urls " + Url)
         {
-            WorkingDirectory = web, UseShellExecute = false, RedirectStandardOutput = true, RedirectStandardError = true
+            WorkingDirectory = Path.Combine(RepositoryFolder(), "015_SybeNix/src/SybeNix/WebMvcApplication"),
+            UseShellExecute = false, RedirectStandardOutput = true, RedirectStandardError = true
         };
         start.EnvironmentVariables["Settings__serviceApiKey"] = ApiKey;
         start.EnvironmentVariables["Settings__projectSearchFolderPaths"] = data.CreateSubdirectory("Projects").FullName;
@@ -55,40 +55,94 @@ public sealed class DesktopBackend : IDisposable
         start.EnvironmentVariables["Settings__alternativeSettingsFolderPath"] = data.CreateSubdirectory("Settings").FullName;
         start.EnvironmentVariables["Settings__alternativeCurrentUserStorageBaseFolderPath"] = data.CreateSubdirectory("User").FullName;
         server = Process.Start(start)!;
-        server.OutputDataReceived += (_, _) => { };
-        server.ErrorDataReceived += (_, _) => { };
+        server.OutputDataReceived += (_, e) => { lock (output) output.AppendLine(e.Data); };
+        server.ErrorDataReceived += (_, e) => { lock (output) output.AppendLine(e.Data); };
         server.BeginOutputReadLine();
         server.BeginErrorReadLine();
-
-        using (var admin = new HttpClient(new HttpClientHandler { AllowAutoRedirect = false, CookieContainer = new CookieContainer() }) { BaseAddress = new Uri(url) })
+        Admin = new HttpClient(new HttpClientHandler { AllowAutoRedirect = false, CookieContainer = new CookieContainer() }) { BaseAddress = new Uri(Url) };
+        Run(() =>
         {
-            for (int i = 0; ; i++)
+            // A loaded machine may take minutes to start it.
+            for (var until = DateTime.Now.AddMinutes(5); ; Thread.Sleep(500))
             {
-                try { admin.GetAsync("/status").Result.Dispose(); break; }
-                catch (AggregateException) when (i < 120 && !server.HasExited) { Thread.Sleep(500); }
+                try { Admin.GetAsync("/status").Result.Dispose(); break; }
+                catch (AggregateException) when (DateTime.Now < until && !server.HasExited) { }
             }
             const string password = "correct horse battery";
-            post(admin, "/admin/initial-settings", "/admin/initial-settings", new() { ["password"] = password, ["repeatPassword"] = password });
-            post(admin, "/admin/account/login", "/admin/account/login", new() { ["password"] = password });
-            var created = post(admin, "/admin/opened-projects", "/admin/opened-projects/create",
-                new() { ["ProjectName"] = "Desktop", ["DatabaseKind"] = "vistadb", ["FillWithExampleValues"] = "true" });
+            Post("/admin/initial-settings", "/admin/initial-settings", new() { ["password"] = password, ["repeatPassword"] = password });
+            Post("/admin/account/login", "/admin/account/login", new() { ["password"] = password });
+        });
+    }
+
+    public string Url { get; }
+    public HttpClient Admin { get; }
+
+    /// <summary>
+    /// Runs a step against the server; a failing one fails with the server's output.
+    /// </summary>
+    public void Run(Action step)
+    {
+        try { step(); }
+        catch (Exception e)
+        {
+            lock (output) throw new InvalidOperationException($"The web server at {Url} failed ({(server.HasExited ? "exited with " + server.ExitCode : "running")}): {e.Message}\nIts output:\n{output}", e);
+        }
+    }
+
+    /// <summary>
+    /// Posts a form as the browser does, with the antiforgery token of the page; the answer's body.
+    /// </summary>
+    public string Post(string page, string path, Dictionary<string, string> fields)
+    {
+        var html = Admin.GetStringAsync(page).Result;
+        fields["__RequestVerificationToken"] = Regex.Match(html, "name=\"__RequestVerificationToken\" type=\"hidden\" value=\"([^\"]+)\"").Groups[1].Value;
+        var request = new HttpRequestMessage(HttpMethod.Post, path) { Content = new FormUrlEncodedContent(fields) };
+        request.Headers.Accept.ParseAdd("application/json");
+        using var response = Admin.SendAsync(request).Result;
+        return response.Content.ReadAsStringAsync().Result;
+    }
+
+    public static string RepositoryFolder([CallerFilePath] string path = "") => Path.GetFullPath(Path.Combine(Path.GetDirectoryName(path)!, "../../.."));
+
+    public void Dispose()
+    {
+        Admin.Dispose();
+        try { server.Kill(); server.WaitForExit(); } catch (InvalidOperationException) { }
+        try { root.Delete(true); } catch (IOException) { }
+    }
+}
+
+/// <summary>
+/// A project with example values created through the web server's admin jobs, and the desktop host pointed at the server
+/// as its backend with that project loaded.
+/// </summary>
+public sealed class DesktopBackend : IDisposable
+{
+    readonly DirectoryInfo root = new(Path.Combine(Path.GetTempPath(), "desktop-client-" + Guid.NewGuid().ToString("N")));
+
+    public DesktopBackend(DesktopServer server)
+    {
+        server.Run(() =>
+        {
+            var created = server.Post("/admin/opened-projects", "/admin/opened-projects/create",
+                new() { ["ProjectName"] = "Desktop " + Guid.NewGuid().ToString("N"), ["DatabaseKind"] = "vistadb", ["FillWithExampleValues"] = "true" });
             ProjectId = Uri.UnescapeDataString(Regex.Match(created, "Project=([^&\"]+)").Groups[1].Value);
             ProjectFolder = new DirectoryInfo(Regex.Unescape(Regex.Match(created, "\"folderPath\":\"((?:[^\"\\\\]|\\\\.)*)\"").Groups[1].Value));
-            var upgraded = post(admin, "/admin/opened-projects", "/admin/projects/upgrade", new()
+            var upgraded = server.Post("/admin/opened-projects", "/admin/projects/upgrade", new()
             {
                 ["ProjectUnique"] = ProjectId, ["BackupConfirmed"] = "true", ["ClientsStopped"] = "true", ["OperationId"] = Guid.NewGuid().ToString()
             });
             Assert.Contains("\"Succeeded\":true", upgraded);
-        }
+        });
 
         var settings = FlexibleConfigurationManager.AppSettings.All;
-        settings["alternativePackagingFolderPath"] = Path.Combine(repositoryFolder(), "005_SybeNixRuntimeCode", "Packaging");
+        settings["alternativePackagingFolderPath"] = Path.Combine(DesktopServer.RepositoryFolder(), "005_SybeNixRuntimeCode", "Packaging");
         settings["alternativeCurrentUserStorageBaseFolderPath"] = Path.Combine(root.FullName, "Settings");
         // The client's settings as appSettings (its command line is the test runner's): the backend, and the projects
         // folder, where the client finds a project at its first start.
-        settings["backendServerUrl"] = url;
-        settings["backendServerApiKey"] = ApiKey;
-        settings["alternativeProjectsFolderPath"] = ProjectFolder.Parent!.FullName;
+        settings["backendServerUrl"] = server.Url;
+        settings["backendServerApiKey"] = DesktopServer.ApiKey;
+        settings["alternativeProjectsFolderPath"] = ProjectFolder!.Parent!.FullName;
         Host = new MainHost(new string[0]);
         Host.InitializeInstance();
     }
@@ -103,23 +157,8 @@ public sealed class DesktopBackend : IDisposable
     }
 
     public MainHost Host { get; }
-    public string ProjectId { get; }
-    public DirectoryInfo ProjectFolder { get; }
-
-    /// <summary>
-    /// Posts a form as the browser does, with the antiforgery token of the page; the answer's body.
-    /// </summary>
-    static string post(HttpClient client, string page, string path, Dictionary<string, string> fields)
-    {
-        var html = client.GetStringAsync(page).Result;
-        fields["__RequestVerificationToken"] = Regex.Match(html, "name=\"__RequestVerificationToken\" type=\"hidden\" value=\"([^\"]+)\"").Groups[1].Value;
-        var request = new HttpRequestMessage(HttpMethod.Post, path) { Content = new FormUrlEncodedContent(fields) };
-        request.Headers.Accept.ParseAdd("application/json");
-        using var response = client.SendAsync(request).Result;
-        return response.Content.ReadAsStringAsync().Result;
-    }
-
-    static string repositoryFolder([CallerFilePath] string path = "") => Path.GetFullPath(Path.Combine(Path.GetDirectoryName(path)!, "../../.."));
+    public string? ProjectId { get; private set; }
+    public DirectoryInfo? ProjectFolder { get; private set; }
 
     public void Dispose()
     {
@@ -127,13 +166,12 @@ public sealed class DesktopBackend : IDisposable
         Host.ExitInstance();
         foreach (var key in new[] { "alternativePackagingFolderPath", "alternativeCurrentUserStorageBaseFolderPath", "backendServerUrl", "backendServerApiKey", "alternativeProjectsFolderPath" })
             FlexibleConfigurationManager.AppSettings.All.Remove(key);
-        try { server.Kill(); server.WaitForExit(); } catch (InvalidOperationException) { }
         try { root.Delete(true); } catch (IOException) { }
     }
 }
 
 [CollectionDefinition("Desktop host")]
-public sealed class DesktopHostCollection;
+public sealed class DesktopHostCollection : ICollectionFixture<DesktopServer>;
 
 /// <summary>
 /// The desktop client against the web server's /Client/WindowsClientService: signing in, the main form, the trial.
