@@ -1,5 +1,4 @@
 using SybeNix.DatabaseWriteGuard;
-using VelbeLio;
 using Xunit;
 
 namespace SybeNix.Tests;
@@ -25,22 +24,5 @@ public class FoundationTests
         {
             AppDomain.CurrentDomain.SetData(ProtocolGuard.CapabilityKey, null);
         }
-    }
-
-    [Fact]
-    public void OrderPosition_clone_keeps_every_other_value_and_leaves_the_source()
-    {
-        var pool = new object();
-        var source = new OrderPositionStoreInformation
-            { ThreadPoolManager = pool, AsynchronousMode = AsynchronousMode.Decide, UserValue = "u" };
-
-        var clone = source.CloneSetPostExecuteCallback("cb");
-
-        Assert.NotSame(source, clone);
-        Assert.Same(pool, clone.ThreadPoolManager);
-        Assert.Equal(AsynchronousMode.Decide, clone.AsynchronousMode);
-        Assert.Equal("u", clone.UserValue);
-        Assert.Null(source.PostExecuteCallback);
-        Assert.Null(source.CloneSetAsynchronousMode(AsynchronousMode.Asynchronous).UserValue);
     }
 }

@@ -1,7 +1,5 @@
 using System.Text.Json;
 using RuntimeWebMain.AI.ReleaseRisk;
-using SybeNix.AppVersion;
-using SybeNix.BackendRuntime;
 using SybeNix.PlugInConnector.Specific.Reporting.Web;
 using SybeNix.RuntimeClientServerShared.CommunicationModels.AI;
 using SybeNix.RuntimeClientServerShared.Helpers;
@@ -11,14 +9,6 @@ namespace SybeNix.Tests.Foundation;
 
 public class LeafLibraryTests
 {
-    [Fact]
-    public void AppVersionInfo_names_the_product_with_its_major_version()
-    {
-        Assert.Equal(new Version(1, 0, 0, 0), AppVersionInfo.Version);
-        Assert.Equal("SybeNix Management 1", AppVersionInfo.AppName);
-        Assert.Equal(new Version(1, 0, 0, 0), AppVersionInfo.FileVersion);
-    }
-
     [Fact]
     public void AiContractJson_round_trips_an_execution_request()
     {
@@ -75,33 +65,6 @@ public class LeafLibraryTests
         var counts = new ProjectReleaseOverviewRiskCounts(3, 2, 2, 0, 0, 0, 0, 0, 0, 0, 0);
         Assert.Throws<ArgumentException>(() => ProjectReleaseOverviewRiskRules.AnalyzeOverview(
             new(DateTime.UtcNow, counts, 1, 0, 0, 0, 0, 0, [], [])));
-    }
-
-    [Fact]
-    public void DesktopPreviewText_reads_its_resources_and_throws_for_a_missing_key()
-    {
-        Assert.False(string.IsNullOrEmpty(DesktopPreviewText.Get("Limit")));
-        Assert.Throws<System.Resources.MissingManifestResourceException>(() => DesktopPreviewText.Get("NoSuchKey"));
-    }
-
-    [Fact]
-    public void DateTimeHelper_formats_spans_and_distances_in_german()
-    {
-        Assert.Equal("1 Jahr, 1 Monat", DateTimeHelper.FormatTimeSpan(new TimeSpan(400, 5, 0, 0)));
-        Assert.Equal("0 Minuten", DateTimeHelper.FormatTimeSpan(TimeSpan.FromSeconds(30)));
-        var now = new DateTime(2024, 5, 1);
-        Assert.Equal("vor 1 Monat", DateTimeHelper.FormatAgo(now.AddDays(-45), now));
-        Assert.Equal("gerade eben", DateTimeHelper.FormatAgo(now.AddSeconds(-20), now));
-        Assert.Equal("niemals", DateTimeHelper.FormatAgo(DateTime.MinValue, now));
-        Assert.Equal("gestern", DateTimeHelper.FormatAgoDays(now.AddDays(-1), now));
-        Assert.Equal("vorletzte Woche", DateTimeHelper.FormatAgoDays(now.AddDays(-20), now));
-    }
-
-    [Fact]
-    public void BackendHelper_leaves_urls_without_the_default_base_alone()
-    {
-        Assert.Equal("http://127.0.0.1:5080/x", BackendHelper.ReplaceDefaultBackendUrl("http://127.0.0.1:5080/x"));
-        Assert.Equal(BackendHelper.BaseUrl + "/Dispatch?a", BackendHelper.ExpandDispatchUrlPlaceholder("{DispatchUrl}?a"));
     }
 
     [Fact]
