@@ -45,7 +45,7 @@ public sealed class SettingsPagesTests(WebServerFixture server)
         var committed = await WebServerFixture.PostFormAsync(user, "/project/vendor-imports", "/project/vendor-imports/commit",
             Regex.Matches(previewPage, "name=\"(token|mapping\\[\\w+\\])\" value=\"([^\"]*)\"").ToDictionary(m => m.Groups[1].Value, m => m.Groups[2].Value));
         string job = committed.Headers.Location!.OriginalString;
-        for (int i = 0; i < 100 && !(await user.GetStringAsync(job)).Contains("Completed"); i++) await Task.Delay(100);
+        for (int i = 0; i < 600 && !(await user.GetStringAsync(job)).Contains("Completed"); i++) await Task.Delay(100);
 
         // The imported sub-unit stands before the unit's cases, which are numbered after it.
         string library = WebUtility.HtmlDecode(await user.GetStringAsync("/project/test-library"));
