@@ -42,6 +42,8 @@ public static class AttributeAwareOlderNames
 {
     extension(IAttributeAware item)
     {
+        public SybeNix.Runtime.Code.BusinessLogic.Attributes.Attribute GetAttribute(string attributeName, bool resolveInherited) => item.GetAttribute(attributeName, inheritedToo: resolveInherited);
+
         public AttributeStyle EffectiveDefaulAttributeStyleForThisElement => item.EffectiveDefaultAttributeStyleForThisElement;
     }
 }
@@ -225,5 +227,46 @@ public static class TestCaseVersionServiceOlderNames
         /// <summary>A change recorded as the given revision (the operation that makes it), noting its source.</summary>
         public static TestCaseVersionChangeScope BeginChange(TestCase item, User user, string? revision, string? source) =>
             TestCaseVersionService.BeginChange(item, user, operationID: revision, note: source);
+
+        /// <summary>
+        /// A revision of the test case itself: it holds no child test cases (its unit does), so suppressing them leaves
+        /// nothing out; with traceCoverage the change is written as a revision of its own even where the content stays
+        /// the same, so a change of the requirements it covers shows in its history.
+        /// </summary>
+        internal static TestCaseRevision? CaptureCore(TestCase item, int userID, string operationID, string? note, bool suppressChildTestCases, string? restoredFrom, bool traceCoverage) =>
+            TestCaseVersionService.CaptureCore(item, userID, operationID, note, false, restoredFrom, recordOperation: traceCoverage);
+    }
+}
+
+public static class DBObjectBaseStoreModes
+{
+    extension(DBObjectBase item)
+    {
+        /// <summary>Stores the object if it has no ID yet: through the thread pool in the given mode, with none at once.</summary>
+        public void StoreIfEmpty(VelbeLio.AsynchronousMode? asynchronousMode)
+        {
+            if (asynchronousMode == null)
+                item.StoreIfEmpty();
+            else
+                SybeNix.Runtime.Code.ThreadPooling.ThreadPoolManager.Instance.QueueWorkItem($"Storing {item.GetType().Name} if empty.", asynchronousMode.Value, _ => item.StoreIfEmpty());
+        }
+    }
+}
+
+public static class ProjectOlderNames
+{
+    extension(SybeNix.Runtime.Code.BusinessLogic.Projects.Project project)
+    {
+        public DBObjectBase LoadDynamicDBObject(int id, string tableName, bool throwException) => project.LoadDynamicDBObject(id, tableName, throwOnNotFound: throwException);
+    }
+}
+
+internal static class ProjectTrashAccessOlderNames
+{
+    extension(SybeNix.Runtime.Code.BusinessLogic.Projects.Trash.ProjectTrashAccess access)
+    {
+        /// <summary>The entry's summary, with whether it may be restored when asked.</summary>
+        internal SybeNix.Runtime.Code.BusinessLogic.Projects.Trash.ProjectTrashEntrySummary? VisibleSummary(SybeNix.Runtime.Code.BusinessLogic.Projects.Trash.ProjectTrashMetadata entry, bool restore) =>
+            access.VisibleSummary(entry, includeRestoreAvailability: restore);
     }
 }

@@ -280,7 +280,7 @@ public sealed class ChainingManager
 			TestCase[] array3 = array;
 			foreach (TestCase testCase2 in array3)
 			{
-				TestCaseVersionService.CaptureCore(testCase2, actor.ID, Guid.NewGuid().ToString("D"), "", false, null, false);
+				TestCaseVersionService.CaptureCore(testCase2, actor.ID, Guid.NewGuid().ToString("D"), "", suppressChildTestCases: false, null, traceCoverage: false);
 			}
 			// If anything above throws, the transaction is disposed without Commit.
 			releaseTransaction.Commit();

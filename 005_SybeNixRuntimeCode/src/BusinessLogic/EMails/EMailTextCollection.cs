@@ -13,7 +13,7 @@ namespace SybeNix.Runtime.Code.BusinessLogic.EMails
 		}
 
 		public EMailTextCollection(IEnumerable<EMailText> collection)
-			: base(collection, true)
+			: base(collection, setProjectManager: true)
 		{
 			// Ordering by ID here is replaced by name order when GetEMailTexts calls Sort.
 			Sort((EMailText a, EMailText b) => a.ID.CompareTo(b.ID));

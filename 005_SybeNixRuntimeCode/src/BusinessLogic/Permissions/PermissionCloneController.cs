@@ -15,7 +15,7 @@ public class PermissionCloneController
     public static void CopyPermissionsFrom(DBObjectBase dbObjectBase, Project destinationProject, IPermittableObject source)
     {
         // Save first if no ID!
-        dbObjectBase.StoreIfEmpty();
+        dbObjectBase.StoreIfEmpty(asynchronousMode: null);
 
         source.Project.ObjectPermissionManager.CopyPermissionsFromTo(destinationProject, source, dbObjectBase);
     }

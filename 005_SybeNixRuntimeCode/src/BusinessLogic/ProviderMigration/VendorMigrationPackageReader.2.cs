@@ -112,8 +112,11 @@ public static partial class VendorMigrationPackageReader
 	/// </summary>
 	private static Dictionary<string, byte[]> ReadAttachmentArchive(byte[]? attachmentsZip) => attachmentsZip is null ? new(StringComparer.OrdinalIgnoreCase) : ReadArchive(attachmentsZip, false);
 
-	private static VendorMigrationPackage ReadPackage(string sourceKey, List<Sheet> sheets, Dictionary<string, byte[]> files, List<VendorMigrationDiagnostic> diagnostics, Dictionary<string, Dictionary<string, string>>? mappedAttributes = null, string[]? mappedFieldNames = null, int caseLimit = StandardCaseLimit, bool acceptsJiraCompanions = false)
+	private static VendorMigrationPackage ReadPackage(string sourceKey, List<Sheet> sheets, Dictionary<string, byte[]> files, List<VendorMigrationDiagnostic> diagnostics, Dictionary<string, Dictionary<string, string>>? mappedAttributes = null, string[]? mappedFieldNames = null, int caseLimit = StandardCaseLimit, bool acceptsJiraCompanions = false, bool mapLatestResults = false)
 	{
+		// A source whose latest results are mapped (an Xray or Zephyr workbook) brings its Jira companions: the
+		// JiraRequirements sheet links its cases to the requirements that its executions are reported against.
+		acceptsJiraCompanions |= mapLatestResults;
 		// Cases are read first because attachments, attributes and relationships are all checked
 		// against the case ids.
 		var cases = ReadCases(sheets, diagnostics, caseLimit);

@@ -405,9 +405,9 @@ public static partial class VendorMigrationPackageReader
             {
                 "testrail" => ReadTestRailLatestResults(workbook, caseIds, rowLimit),
                 "azure-test-plans" => ReadNativeJsonLatestResults(
-                    workbook, caseIds, rowLimit, qase: false),
+                    workbook, caseIds, rowLimit, includeExecutedAt: false),
                 "qase" => ReadNativeJsonLatestResults(
-                    workbook, caseIds, rowLimit, qase: true),
+                    workbook, caseIds, rowLimit, includeExecutedAt: true),
                 "zephyr" => ReadZephyrLatestResults(workbook, caseIds, rowLimit),
                 "qtest" => ReadQTestLatestResults(workbook, caseIds, rowLimit),
                 _ => throw new VendorMigrationPackageException("InvalidWorkbook")
@@ -418,7 +418,7 @@ public static partial class VendorMigrationPackageReader
             throw new VendorMigrationPackageException("InvalidWorkbook");
         var diagnostics = new List<VendorMigrationDiagnostic>();
         var sheets = ReadSource(workbook, fileName, GetSourceAdapter("neutral"), diagnostics,
-            normalize: true, background ? BackgroundCaseLimit : StandardCaseLimit);
+            optional: true, background ? BackgroundCaseLimit : StandardCaseLimit);
         // A CSV has one unnamed sheet, so it is renamed to make the sheet lookup below succeed.
         if (csv) sheets[0] = sheets[0] with { Name = LatestResultsSheet };
         if (sheets.Count(sheet => sheet.Name.Equals(LatestResultsSheet,
@@ -507,6 +507,18 @@ public static partial class VendorMigrationPackageReader
         // diagnostics follow the row diagnostics.
         return new(SelectLatestResults(latest, diagnostics, imported), diagnostics.ToArray())
             { ExecutionHistory = imported?.Complete(diagnostics) };
+
+        // A native result list: with includeExecutedAt, one whose results include their execution time
+        // (end_time) even when they were not executed, a skipped result's left empty yet still counted
+        // (Qase); without, one that gives it (completedDate) only to completed results (Azure Test Plans).
+        static VendorMigrationLatestResults ReadNativeJsonLatestResults(byte[] content,
+            IReadOnlySet<string> caseIds, int rowLimit, bool includeExecutedAt) =>
+            VendorMigrationPackageReader.ReadNativeJsonLatestResults(content, caseIds, rowLimit, qase: includeExecutedAt);
+
+        // The results file, normalized where its adapter has a normalizer, which is optional.
+        static List<Sheet> ReadSource(byte[] workbook, string fileName, SourceAdapter adapter,
+            List<VendorMigrationDiagnostic> diagnostics, bool optional, int caseLimit) =>
+            VendorMigrationPackageReader.ReadSource(workbook, fileName, adapter, diagnostics, normalize: optional, caseLimit);
     }
 
 }

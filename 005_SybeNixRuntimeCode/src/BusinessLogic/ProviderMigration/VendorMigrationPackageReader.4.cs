@@ -84,7 +84,7 @@ public static partial class VendorMigrationPackageReader
 		var adapter = GetSourceAdapter(provider);
 		var diagnostics = new List<VendorMigrationDiagnostic>();
 		var sheets = ReadSource(workbook, fileName, adapter, diagnostics,
-			normalize: true, caseLimit);
+			includeNativeAttachments: true, caseLimit);
 		var table = FindSourceTable(sheets, adapter);
 
 		var columns = ResolveMapping(table, mapping);
@@ -140,7 +140,18 @@ public static partial class VendorMigrationPackageReader
 		var mappedColumns = omitted.Select(column => column.Key).ToArray();
 		return ReadPackage(sourceLabel, outputSheets, files, diagnostics, attributes,
 			mappedColumns, caseLimit,
-			acceptsJiraCompanions: includeKnownImportOnlySheets);
+			mapLatestResults: includeKnownImportOnlySheets);
+
+		// The source through its adapter's normalizer; without its native attachments, the Attachments sheet it
+		// brings is left out.
+		static List<Sheet> ReadSource(byte[] workbook, string fileName, SourceAdapter adapter,
+			List<VendorMigrationDiagnostic> diagnostics, bool includeNativeAttachments, int caseLimit)
+		{
+			var sheets = VendorMigrationPackageReader.ReadSource(workbook, fileName, adapter, diagnostics, normalize: true, caseLimit);
+			if (!includeNativeAttachments)
+				sheets.RemoveAll(sheet => sheet.Name.Equals("Attachments", StringComparison.OrdinalIgnoreCase));
+			return sheets;
+		}
 	}
 
 	private static Dictionary<string, int> ResolveMapping(

@@ -136,7 +136,7 @@ public static partial class VendorMigrationService
             // 10-character suffix, at most 240 title characters are kept.
             var title = import.Title[..Math.Min(import.Title.Length, 250 - suffix.Length)] + suffix;
             var runId = StoreImportedResultRun(project, user, transaction, import.PlanId, import.EnvironmentId,
-                source, title, run.Results, targets, token, exclusiveSource: false);
+                source, title, run.Results, targets, token, allowRepeated: true);
             imported.Add(new VendorMigrationImportedRun(run.ExecutionKey, runId));
         }
         // Validation rejects an empty history, so the list holds at least one run and the last run

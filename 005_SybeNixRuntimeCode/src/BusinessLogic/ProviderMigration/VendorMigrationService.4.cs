@@ -207,8 +207,10 @@ public static partial class VendorMigrationService
     internal static int StoreImportedResultRun(Projects.Project project, User user,
         ReleaseReviewTransaction transaction, int planId, int environmentId, string source, string title,
         VendorMigrationLatestResult[] results, IReadOnlyDictionary<string, TestCase> targets,
-        CancellationToken cancellationToken, bool exclusiveSource = false)
+        CancellationToken cancellationToken, bool exclusiveSource = false, bool allowRepeated = true)
     {
+        // A source that may not be imported repeatedly is an exclusive one.
+        exclusiveSource |= !allowRepeated;
         // The caller's transaction must be the current one for the project, so every write below
         // lands in it.
         if (transaction != ReleaseReviewTransaction.Current(project) || results.Length == 0) throw Error("InvalidVendorResultRun");

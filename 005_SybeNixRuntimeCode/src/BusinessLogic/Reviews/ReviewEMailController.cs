@@ -30,7 +30,7 @@ internal sealed class ReviewEMailController
 		{
 			return;
 		}
-		DBObjectBase dBObjectBase = _currentProject.LoadDynamicDBObject(reviewItem.ObjectID, reviewItem.ObjectType, throwOnNotFound: false);
+		DBObjectBase dBObjectBase = _currentProject.LoadDynamicDBObject(reviewItem.ObjectID, reviewItem.ObjectType, throwException: false);
 		// Objects that cannot be loaded or are not reviewable stop the method without any notice
 		// or e-mail.
 		if (!(dBObjectBase is IReviewable item))

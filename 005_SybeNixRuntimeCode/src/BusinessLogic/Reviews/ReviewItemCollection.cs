@@ -13,7 +13,7 @@ public class ReviewItemCollection : DBObjectCollectionBase<ReviewItem>
 	/// The collection is read-only and sorted once here, by object and then newest entry first.
 	/// </summary>
 	public ReviewItemCollection(IEnumerable<ReviewItem> collection)
-		: base(collection, false)
+		: base(collection, readOnly: true)
 	{
 		Sort();
 	}

@@ -25,7 +25,7 @@ namespace SybeNix.Runtime.Code.BusinessLogic.BugTracker.Properties
         {
             return AttributeReplacementHelper.ReplaceAttributePlaceholders(text, attributeName =>
             {
-                var attribute = bugTrackerAware?.AssociatedAttributeAware.GetAttribute(attributeName, inheritedToo: true);
+                var attribute = bugTrackerAware?.AssociatedAttributeAware.GetAttribute(attributeName, resolveInherited: true);
                 return attribute?.Value;
             });
         }

@@ -46,7 +46,7 @@ public static class ProjectTrashSubtree
             _ => throw new ArgumentException("Unsupported project trash object.", nameof(root)),
         };
 
-        using var context = new ReleaseReviewTransaction(project);
+        using var context = new ReleaseReviewTransaction(project, writable: true);
         if (ProjectTrashAudit.ReadActiveActor(context, project, actor) == null) return null;
         var table = TableFor(kind);
 
@@ -161,7 +161,7 @@ public static class ProjectTrashSubtree
         if (metadata.ObjectId != root.ID || !string.Equals(table, root.TableName, StringComparison.Ordinal))
             throw new InvalidOperationException("Project trash metadata does not match its root object.");
 
-        using var context = new ReleaseReviewTransaction(project);
+        using var context = new ReleaseReviewTransaction(project, writable: true);
         var payload = ProjectTrashSubtree.Capture(project, root);
         // Pool elements still referenced by test plans block deletion unless the project setting
         // allows it.
@@ -252,7 +252,7 @@ public static class ProjectTrashSubtree
         if (metadata == null)
             return new ProjectTrashRestoreReceipt(false, new ProjectTrashReferenceReceipt(0, 0), false);
         var access = new ProjectTrashAccess(context, project, actor);
-        if (access.VisibleSummary(metadata, includeRestoreAvailability: false) == null)
+        if (access.VisibleSummary(metadata, restore: false) == null)
             throw new UnauthorizedAccessException("Reading the project trash origin is forbidden.");
         // A selected destination needs its own permission and is validated for this kind before
         // any rows are written.
@@ -308,7 +308,7 @@ public static class ProjectTrashSubtree
     {
         try
         {
-            return new ReleaseReviewTransaction(project);
+            return new ReleaseReviewTransaction(project, writable: true);
         }
         catch (System.IO.IOException exception)
             when ((exception.HResult & 0xffff) is 32 or 33)

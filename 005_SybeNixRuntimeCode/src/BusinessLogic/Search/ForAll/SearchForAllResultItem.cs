@@ -131,7 +131,7 @@ public class SearchForAllResultItem
 			_hasFactoredObject = true;
 			// The flag is set before the load, so a failed load (null, no exception) is not
 			// retried and the item keeps a null object.
-			_factoredObject = _currentProject.LoadDynamicDBObject(ID, TableName, throwOnNotFound: false);
+			_factoredObject = _currentProject.LoadDynamicDBObject(ID, TableName, throwException: false);
 		}
 		return _factoredObject;
 	}

@@ -13,7 +13,7 @@ public class PlannedTestCaseVariantCollection : DBObjectCollectionBase<PlannedTe
    /// setProjectTo is always true here; sorting can be skipped when the input order should be kept.
    /// </summary>
    public PlannedTestCaseVariantCollection(IEnumerable<PlannedTestCaseVariant> collection, bool sortIt = true)
-      : base(collection, false)
+      : base(collection, setProjectTo: true)
    {
       if (sortIt)
       {

@@ -48,7 +48,7 @@ public static partial class RetestAnalysisService
         // Quick rows and cells are invalidated first so the snapshot reads current values instead
         // of cached ones.
         cache.InvalidateData(["RunnableTestCaseQuickRows", "RunnableTestCaseQuickCells"]);
-        var snapshot = new RetestSnapshot(variant.Project, default, executionVariantID: variant.ID, user: user);
+        var snapshot = new RetestSnapshot(variant.Project, default, variantID: variant.ID, user: user);
         var live = snapshot.Find("RunnableTestCaseVariants", variant.ID)
             ?? throw new InvalidOperationException(Text("InvalidContext"));
         var planned = snapshot.Find("RunnableTestCases", RetestSnapshot.Int(live, "RunnableTestCaseID"))

@@ -76,6 +76,12 @@ internal sealed class RetestSnapshot
     /// source case. With planID set, they are narrowed to the plan. Otherwise whole tables are
     /// loaded.
     /// </summary>
+    /// <summary>The tables narrowed to one run variant's runnable case and source case.</summary>
+    internal RetestSnapshot(Project project, System.Threading.CancellationToken cancellation, int variantID, User? user = null)
+        : this(project, cancellation, executionVariantID: variantID, user: user)
+    {
+    }
+
     internal RetestSnapshot(Project project, System.Threading.CancellationToken cancellation = default,
         int planID = 0, int referenceRunID = 0, int executionVariantID = 0,
         User? user = null)

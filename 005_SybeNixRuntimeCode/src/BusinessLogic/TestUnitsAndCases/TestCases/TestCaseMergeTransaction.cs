@@ -17,7 +17,7 @@ public static class TestCaseMergeTransaction
         Func<TResult> merge,
         Func<TResult, bool> succeeded)
     {
-        using ReleaseReviewTransaction transaction = new(project, atomicVistaFile: true);
+        using ReleaseReviewTransaction transaction = new(project, quad: true);
 
         // Tables locked before the merge runs, so no other writer can change these rows while the
         // merge reads and writes them.

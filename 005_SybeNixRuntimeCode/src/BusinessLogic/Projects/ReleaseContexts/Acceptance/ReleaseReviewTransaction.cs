@@ -113,6 +113,18 @@ internal sealed class ReleaseReviewTransaction : IDisposable
   {
   }
 
+  /// <summary>
+  /// A transaction in other callers' words: writable, that it may write (one that may not refuses to commit);
+  /// quad, that it opens on the staged copy of a VistaDB file, as atomicVistaFile does.
+  /// </summary>
+  public ReleaseReviewTransaction(Project project, bool writable = true, bool quad = false)
+    : this(project, quad)
+  {
+    this.writable = writable;
+  }
+
+  private readonly bool writable = true;
+
   public ReleaseReviewTransaction(Project project, bool atomicVistaFile)
   {
     this.project = project;
@@ -380,6 +392,8 @@ internal sealed class ReleaseReviewTransaction : IDisposable
 
   public void Commit()
   {
+    if (!writable)
+      throw new InvalidOperationException("A read-only transaction does not commit.");
     if (joined != null || committed)
       return;
     // Commit runs before the database is closed and published; if Publish throws, the rows stay
