@@ -12,6 +12,7 @@ using SybeNix.Runtime.Code.BusinessLogic.Permissions;
 using SybeNix.Runtime.Code.BusinessLogic.Projects.Settings;
 using SybeNix.Runtime.Code.BusinessLogic.Reviews;
 using SybeNix.Runtime.Code.BusinessLogic.TestPlansAndRuns.PlannedTestCases;
+using SybeNix.Runtime.Code.BusinessLogic.TestPlansAndRuns.Retesting;
 using SybeNix.Runtime.Code.BusinessLogic.TestPlansAndRuns.TestPlans;
 using SybeNix.Runtime.Code.BusinessLogic.TestPlansAndRuns.TestResults;
 using SybeNix.Runtime.Code.BusinessLogic.TestPlansAndRuns.TestRuns;
@@ -268,5 +269,110 @@ internal static class ProjectTrashAccessOlderNames
         /// <summary>The entry's summary, with whether it may be restored when asked.</summary>
         internal SybeNix.Runtime.Code.BusinessLogic.Projects.Trash.ProjectTrashEntrySummary? VisibleSummary(SybeNix.Runtime.Code.BusinessLogic.Projects.Trash.ProjectTrashMetadata entry, bool restore) =>
             access.VisibleSummary(entry, includeRestoreAvailability: restore);
+    }
+}
+
+public static class RetestAnalysisServiceOlderNames
+{
+    extension(RetestAnalysisService)
+    {
+        /// <summary>The analysis for a target environment, for the user who asks for it.</summary>
+        public static RetestAnalysis Analyze(TestPlan plan, TestRun? referenceRun, int environmentID, User analyzer) =>
+            RetestAnalysisService.Analyze(plan, referenceRun, targetEnvironmentID: environmentID, user: analyzer);
+
+        /// <summary>The analysis for the user who accesses it; without includeUnchangedReady, the candidates with no reason to retest are left out.</summary>
+        public static RetestAnalysis Analyze(TestPlan plan, TestRun? referenceRun, int[]? targetTemplateVariantIDs, int? targetEnvironmentID,
+            System.Threading.CancellationToken ct, User? accessUser, bool includeUnchangedReady) =>
+            RetestAnalysisService.Analyze(plan, referenceRun, targetTemplateVariantIDs, targetEnvironmentID, ct, accessUser,
+                includeUnchangedReady: includeUnchangedReady);
+    }
+}
+
+public static class RetestAnalysisServiceViewerNames
+{
+    extension(RetestAnalysisService)
+    {
+        public static RetestAnalysis Analyze(TestPlan plan, TestRun? referenceRun, int environmentID, User viewer) =>
+            RetestAnalysisService.Analyze(plan, referenceRun, targetEnvironmentID: environmentID, user: viewer);
+    }
+}
+
+public static class RetestAnalysisServiceAccessingUserNames
+{
+    extension(RetestAnalysisService)
+    {
+        public static RetestAnalysis Analyze(TestPlan plan, TestRun? referenceRun, int targetEnvironmentId, User accessingUser) =>
+            RetestAnalysisService.Analyze(plan, referenceRun, targetEnvironmentID: targetEnvironmentId, user: accessingUser);
+    }
+}
+
+public static class ReleaseAcceptanceStoreOlderNames
+{
+    extension(SybeNix.Runtime.Code.BusinessLogic.Projects.ReleaseContexts.Acceptance.ReleaseAcceptanceStore store)
+    {
+        /// <summary>The page of snapshot headers after the cursor (the snapshot the last page ended with).</summary>
+        public SybeNix.Runtime.Code.BusinessLogic.Projects.ReleaseContexts.Acceptance.ReleaseReviewSnapshotPage GetSnapshotHeaders(
+            SybeNix.Runtime.Code.BusinessLogic.Projects.Project project, User user, System.Guid? cursor) =>
+            store.GetSnapshotHeaders(project, user, beforeId: cursor);
+
+        /// <summary>The newest snapshot headers of one release context.</summary>
+        public SybeNix.Runtime.Code.BusinessLogic.Projects.ReleaseContexts.Acceptance.ReleaseReviewSnapshotPage GetSnapshotHeaders(
+            SybeNix.Runtime.Code.BusinessLogic.Projects.Project project, User user, System.Guid? contextId, int pageSize) =>
+            store.GetSnapshotHeaders(project, user, targetContextId: contextId, pageSize: pageSize);
+    }
+}
+
+public static class RequirementCloneControllerOlderNames
+{
+    extension(SybeNix.Runtime.Code.BusinessLogic.Requirements.CloneControllers.ReqFolderCloneController)
+    {
+        /// <summary>A deep clone of the folder into the target folder; itemsToLoadDeeper: how far the copied attributes are materialized.</summary>
+        public static SybeNix.Runtime.Code.BusinessLogic.Requirements.Models.ReqFolder DeepClone(SybeNix.Runtime.Code.ThreadPooling.IAsynchronousCancel cancel,
+            SybeNix.Runtime.Code.BusinessLogic.Requirements.Models.ReqFolder original, SybeNix.Runtime.Code.BusinessLogic.Projects.Project project,
+            SybeNix.Runtime.Code.BusinessLogic.Requirements.Models.ReqFolder target, AttributeMaterialization itemsToLoadDeeper) =>
+            SybeNix.Runtime.Code.BusinessLogic.Requirements.CloneControllers.ReqFolderCloneController.DeepClone(cancel, original, project, target, itemsToLoadDeeper);
+    }
+
+    extension(SybeNix.Runtime.Code.BusinessLogic.Requirements.CloneControllers.ReqDocumentCloneController)
+    {
+        public static SybeNix.Runtime.Code.BusinessLogic.Requirements.Models.ReqDocument DeepClone(SybeNix.Runtime.Code.ThreadPooling.IAsynchronousCancel cancel,
+            SybeNix.Runtime.Code.BusinessLogic.Requirements.Models.ReqDocument original, SybeNix.Runtime.Code.BusinessLogic.Projects.Project project,
+            SybeNix.Runtime.Code.BusinessLogic.Requirements.Models.ReqFolder target, AttributeMaterialization itemsToLoadDeeper) =>
+            SybeNix.Runtime.Code.BusinessLogic.Requirements.CloneControllers.ReqDocumentCloneController.DeepClone(cancel, original, project, target, itemsToLoadDeeper);
+    }
+
+    extension(SybeNix.Runtime.Code.BusinessLogic.Requirements.CloneControllers.ReqChapterCloneController)
+    {
+        /// <summary>A deep clone of the chapter; parameters: the document and the chapter it goes under.</summary>
+        public static SybeNix.Runtime.Code.BusinessLogic.Requirements.Models.ReqChapter DeepClone(SybeNix.Runtime.Code.ThreadPooling.IAsynchronousCancel cancel,
+            SybeNix.Runtime.Code.BusinessLogic.Requirements.Models.ReqChapter original, SybeNix.Runtime.Code.BusinessLogic.Projects.Project project,
+            SybeNix.RuntimeBase.Code.Collections.MyTuple<SybeNix.Runtime.Code.BusinessLogic.Requirements.Models.ReqDocument, SybeNix.Runtime.Code.BusinessLogic.Requirements.Models.ReqChapter> parameters,
+            AttributeMaterialization itemsToLoadDeeper) =>
+            SybeNix.Runtime.Code.BusinessLogic.Requirements.CloneControllers.ReqChapterCloneController.DeepClone(cancel, original, project, parameters, itemsToLoadDeeper);
+    }
+}
+
+public static class ReviewRevisionGuardOlderNames
+{
+    extension(ReviewRevisionGuard)
+    {
+        public static void Execute(IReviewable target, string expectedFingerprint, System.Action action) =>
+            ReviewRevisionGuard.Execute(target, expectedFingerprint, action);
+    }
+}
+
+public static class ProjectBackupSettingsOlderNames
+{
+    extension(SybeNix.Runtime.Code.BackupAndRestore.Backup.ProjectBackupSettings settings)
+    {
+        public System.IO.DirectoryInfo GetDestinationFolderPath(bool createIfNotExist) => settings.GetDestinationFolderPath(checkCreate: createIfNotExist);
+    }
+}
+
+public static class SybeNixStringHelperOlderNames
+{
+    extension(SybeNixStringHelper)
+    {
+        public static string MakeValidFileName(string value) => SybeNixStringHelper.MakeValidFileName(value);
     }
 }

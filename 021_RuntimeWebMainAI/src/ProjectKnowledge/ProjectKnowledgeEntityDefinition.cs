@@ -19,6 +19,13 @@ public sealed record ProjectKnowledgeEntityDefinition(
     /// </summary>
     public IReadOnlyList<string> Relationships { get; init; } = Relationships ?? [];
 
+    /// <summary>An entity without relationships, by its callers' name for Sensitivity.</summary>
+    public ProjectKnowledgeEntityDefinition(string name, string displayName, IReadOnlyList<ProjectKnowledgeFieldDefinition> fields,
+        IReadOnlyList<ProjectKnowledgeOperation> operations, AiSensitivity sensitivity)
+        : this(name, displayName, fields, operations, Sensitivity: sensitivity)
+    {
+    }
+
     /// <summary>
     /// Ordinal ignore-case match, so "Status" and "status" both find the same field.
     /// </summary>

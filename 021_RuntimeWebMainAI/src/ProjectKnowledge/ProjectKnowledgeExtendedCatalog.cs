@@ -276,9 +276,9 @@ internal static class ProjectKnowledgeExtendedCatalog
             name,
             displayName,
             type,
-            Filterable: true,
-            Groupable: true,
-            Selectable: true,
-            Searchable: searchable);
+            filterable: true,
+            groupable: true,
+            selectable: true,
+            searchable: searchable);
     }
 }

@@ -64,9 +64,9 @@ internal static class ProjectKnowledgeFailureClusterCatalog
             name,
             displayName,
             type,
-            Filterable: true,
-            Groupable: true,
-            Selectable: false,
-            Searchable: false);
+            filterable: true,
+            groupable: true,
+            selectable: false,
+            searchable: false);
     }
 }

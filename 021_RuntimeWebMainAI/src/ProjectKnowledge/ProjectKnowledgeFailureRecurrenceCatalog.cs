@@ -81,9 +81,9 @@ internal static class ProjectKnowledgeFailureRecurrenceCatalog
             name,
             displayName,
             type,
-            Filterable: true,
-            Groupable: true,
-            Selectable: false,
-            Searchable: false);
+            filterable: true,
+            groupable: true,
+            selectable: false,
+            searchable: false);
     }
 }

@@ -12,4 +12,13 @@ public sealed record ProjectKnowledgeFieldDefinition(
     bool Sortable = true,
     bool Groupable = true,
     bool Searchable = false,
-    bool Selectable = true);
+    bool Selectable = true)
+{
+    /// <summary>A field by its callers' names; what is not given keeps its default.</summary>
+    public ProjectKnowledgeFieldDefinition(string name, string displayName, ProjectKnowledgeFieldType type,
+        bool? filterable, bool? groupable, bool? selectable, bool? searchable)
+        : this(name, displayName, type, Filterable: filterable ?? true, Groupable: groupable ?? true,
+            Searchable: searchable ?? false, Selectable: selectable ?? true)
+    {
+    }
+}

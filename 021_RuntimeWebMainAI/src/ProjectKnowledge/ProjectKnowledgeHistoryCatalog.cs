@@ -43,7 +43,7 @@ internal static class ProjectKnowledgeHistoryCatalog
             [
                ProjectKnowledgeOperation.List
             ],
-            Sensitivity: AiSensitivity.Internal
+            sensitivity: AiSensitivity.Internal
          ),
          new ProjectKnowledgeEntityDefinition(
             "test_case_history",
@@ -74,7 +74,7 @@ internal static class ProjectKnowledgeHistoryCatalog
             [
                ProjectKnowledgeOperation.List
             ],
-            Sensitivity: AiSensitivity.Internal
+            sensitivity: AiSensitivity.Internal
          )
       ];
    }

@@ -25,6 +25,13 @@ public sealed record AiWorkbenchPrepareResult(
     IReadOnlyList<string> MissingInputs,
     string Message)
 {
+    /// <summary>A result by its callers' names for the context and its snapshot.</summary>
+    public AiWorkbenchPrepareResult(AiWorkbenchPrepareStatus status, AiWorkbenchCapability? capability, ProjectAiContextEnvelope? context,
+        ProjectAiContextSnapshot? snapshot, string scopeCaption, AiDataZone dataZone, IEnumerable<string> missingInputs, string message)
+        : this(status, capability, context, snapshot, scopeCaption, dataZone, missingInputs.ToArray(), message)
+    {
+    }
+
     /// <summary>
     /// ReviewRequired still allows launching; only Unavailable blocks it.
     /// </summary>

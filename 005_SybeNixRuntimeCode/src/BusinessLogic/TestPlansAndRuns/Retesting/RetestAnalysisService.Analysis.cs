@@ -14,7 +14,8 @@ public static partial class RetestAnalysisService
 {
     public static RetestAnalysis Analyze(TestPlan plan, TestRun? referenceRun,
         int[]? targetTemplateVariantIDs = null, int? targetEnvironmentID = null,
-        CancellationToken cancellationToken = default, User? user = null, bool dashboard = false)
+        CancellationToken cancellationToken = default, User? user = null, bool dashboard = false,
+        bool includeUnchangedReady = true)
     {
         // A reference run must belong to the same project object and plan.
         if (plan.ID <= 0 || referenceRun is not null && (!ReferenceEquals(referenceRun.Project, plan.Project) || referenceRun.TestPlanID != plan.ID))
@@ -67,6 +68,9 @@ public static partial class RetestAnalysisService
         // Dependents are expanded after all candidates exist because prerequisite links can point
         // to later cases.
         ExpandDependents(candidates, cancellationToken);
+        // Unchanged ready candidates (no reason to retest them: nothing changed and their result stands) are left
+        // out on request; the comparison token still covers them.
+        if (!includeUnchangedReady) candidates.RemoveAll(c => c.Reasons.Count == 0);
         return new RetestAnalysis { Plan = plan, ReferenceRun = referenceRun, Candidates = candidates,
             TargetEnvironmentID = environment, TargetTemplateVariantIDs = targetTemplateVariantIDs, User = user, Dashboard = dashboard,
             ComparisonToken = RetestSnapshot.Hash(parts),

@@ -109,3 +109,128 @@ internal static class TestCaseReviewRequestFactoryNames
             factory.Create(input, idempotencyKey, correlationId: objectReference);
     }
 }
+
+internal static class AiConfigurationHealthServiceConnections
+{
+    extension(SybeNix.WebMvcApplication.Code.AI.Administration.AiConfigurationHealthService service)
+    {
+        /// <summary>
+        /// The configuration's health for no project; with a connection, only the profiles bound to it and the
+        /// scenarios, issues and repairs of those profiles.
+        /// </summary>
+        public async Task<SybeNix.WebMvcApplication.Code.AI.Administration.AiConfigurationHealthReport> InspectAsync(
+            string? onlyConnectionId, CancellationToken cancellationToken)
+        {
+            var report = await service.InspectAsync(projectReference: null!, cancellationToken);
+            if (onlyConnectionId is null)
+                return report;
+            var profiles = report.Profiles.Where(profile => profile.ConnectionId == onlyConnectionId).ToArray();
+            bool Served(string? profileId) => profiles.Any(profile => profile.ProfileId == profileId);
+            return report with
+            {
+                Profiles = profiles,
+                Scenarios = report.Scenarios.Where(scenario => Served(scenario.ProfileId)).ToArray(),
+                Issues = report.Issues.Where(issue => Served(issue.ProfileId)).ToArray(),
+                Repairs = report.Repairs.Where(repair => Served(repair.TargetProfileId)).ToArray()
+            };
+        }
+    }
+}
+
+internal static class TestRunCreationServiceAssistance
+{
+    extension(TestRunCreationService service)
+    {
+        /// <summary>
+        /// A run that an AI assistant helps to make is made as any other (the action's preview and commit record the
+        /// assistant); assertPrepared checks the preparation taken again under the plan's lock before anything is written.
+        /// </summary>
+        public TestRunCreationResult Execute(Project project, User user, TestRunCreationPreparation preparation, bool isAiAssisted,
+            Action<TestRunCreationPreparation>? assertPrepared) =>
+            service.Execute(project, user, preparation, validateLockedPreparation: assertPrepared);
+    }
+}
+
+internal static class ChainingManagerDirections
+{
+    extension(ChainingManager)
+    {
+        /// <summary>The items joined to the element's chains after it (forward) and before it (backward), once each.</summary>
+        public static IChainElement[] GetChainedItems(IChainElement chainElement, bool forward, bool backward) =>
+            (forward ? ChainingManager.GetChainedItems(chainElement, forward: true, includeSourceElementItself: false) : [])
+                .Concat(backward ? ChainingManager.GetChainedItems(chainElement, forward: false, includeSourceElementItself: false) : [])
+                .DistinctBy(item => (item.ChainItemID, item.ChainItemTableName.ToLowerInvariant())).ToArray();
+    }
+}
+
+internal static class TestLibraryTreeViewModelHelperKinds
+{
+    extension(SybeNix.WebMvcApplication.Areas.Project.ViewModelHelpers.TestLibrary.TestLibraryTreeViewModelHelper helper)
+    {
+        /// <summary>
+        /// The library tree; without showTestCases its units alone. The library holds no templates (a plan's template lies
+        /// among the performed tests), so there are none to show.
+        /// </summary>
+        public List<SybeNix.WebMvcApplication.Areas.Project.ViewModels.TestLibrary.TestLibraryTreeItemViewModel> CreateTreeItems(bool showTestCases, bool showTemplates) =>
+            helper.CreateTreeItems().Where(item => showTestCases || item.ItemKind == "unit").ToList();
+    }
+}
+
+internal static class TestRunAttachmentExportHelperResults
+{
+    extension(TestRunAttachmentExportHelper)
+    {
+        /// <summary>
+        /// The attachments of the run's results; without includeEmptyResults only those of results given. They lie in the
+        /// folder of the named result configuration, or with none in their test units' folders.
+        /// </summary>
+        public static IReadOnlyList<TestRunAttachmentExportItem> CollectResultAttachments(TestRun testRun, bool includeEmptyResults, string? resultConfigurationFolderName)
+        {
+            IEnumerable<TestRunAttachmentExportItem> items = TestRunAttachmentExportHelper.CollectResultAttachments(testRun, createChildFoldersForTestUnits: resultConfigurationFolderName is null);
+            if (!includeEmptyResults)
+            {
+                var given = testRun.GetAllPlannedTestCaseResultItemsDeepFlat(new SybeNix.Runtime.Code.BusinessLogic.TestPlansAndRuns.Common.ItemGetInformation { AdHocCache = new(), IgnoreTestRunCumulationSettings = true },
+                        SybeNix.Runtime.Code.BusinessLogic.TestPlansAndRuns.PlannedTestCases.AddNotTestedOnesToo.No)
+                    .SelectMany(result => result.Attachments).Select(attachment => attachment.ID).ToHashSet();
+                items = items.Where(item => given.Contains(item.Attachment.ID));
+            }
+            return resultConfigurationFolderName is null ? items.ToList()
+                : items.Select(item => new TestRunAttachmentExportItem { Attachment = item.Attachment, RelativeFolderName = resultConfigurationFolderName, FileName = item.FileName }).ToList();
+        }
+    }
+}
+
+internal static class ProjectObjectPermissionServiceNames
+{
+    extension(SybeNix.WebMvcApplication.Areas.Project.Code.BusinessLogic.Permissions.ProjectObjectPermissionService service)
+    {
+        public SybeNix.WebMvcApplication.Areas.Project.Code.BusinessLogic.Permissions.ProjectObjectPermissionMutationResult Save(Project project, User user,
+            string itemKind, int itemId, int permissionId, int userGroupId, int allowedPermissions, bool entail) =>
+            service.Save(project, user, itemKind, itemId, permissionId, userGroupId, allowedPermissions, entail);
+
+        public SybeNix.WebMvcApplication.Areas.Project.Code.BusinessLogic.Permissions.ProjectObjectPermissionMutationResult Delete(Project project, User user,
+            string itemKind, int itemId, int permissionId) =>
+            service.Delete(project, user, itemKind, itemId, permissionId);
+    }
+}
+
+internal static class UrlHelperActionNames
+{
+    extension(Microsoft.AspNetCore.Mvc.IUrlHelper url)
+    {
+        /// <summary>The URL of a controller's action, by the parameter names of the MVC5 helper.</summary>
+        public string? Action(string? actionName, string? controllerName, object? routeValues) =>
+            Microsoft.AspNetCore.Mvc.UrlHelperExtensions.Action(url, actionName, controllerName, routeValues);
+    }
+}
+
+internal static class GarravioRequirementTestGenerationInputResolverNames
+{
+    extension(SybeNix.WebMvcApplication.Code.AI.TestCaseGeneration.GarravioRequirementTestGenerationInputResolver resolver)
+    {
+        /// <summary>The input without a focus: the candidates cover the whole requirement.</summary>
+        public RuntimeWebMain.AI.TestCaseGeneration.RequirementTestGenerationInput? Resolve(int requirementId, int requestedCandidateCount,
+            string outputLanguage, CancellationToken cancellationToken) =>
+            resolver.Resolve(requirementId, requestedCandidateCount, outputLanguage, focus: null, cancellationToken);
+    }
+}

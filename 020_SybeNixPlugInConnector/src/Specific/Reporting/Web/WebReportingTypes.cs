@@ -68,7 +68,14 @@ public sealed record WebReportResult(
     byte[] Content,
     string ContentType,
     string FileName,
-    bool DisplayInline = false);
+    bool DisplayInline = false)
+{
+    /// <summary>The result by its callers' name for DisplayInline; no choice offers a download.</summary>
+    public WebReportResult(byte[] content, string contentType, string fileName, bool? displayInline)
+        : this(content, contentType, fileName, displayInline == true)
+    {
+    }
+}
 
 public interface IWebReportContext
 {

@@ -97,7 +97,7 @@ namespace SybeNix.WebMvcApplication.Areas.Admin.Controllers
       return await DoCallExceptionWrapped(async () =>
       {
         var report = await _aiConfigurationHealthService.InspectAsync(
-          projectReference: null,
+          onlyConnectionId: null,
           cancellationToken);
         return View(
           "~/Areas/Admin/Views/Home/AiHealth.cshtml",

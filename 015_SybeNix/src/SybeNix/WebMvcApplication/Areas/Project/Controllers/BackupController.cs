@@ -870,7 +870,7 @@ public sealed class BackupController : ProjectMvcBaseController
             }
 
             ProjectBackupSettings settings = new ProjectBackupSettings(project, backupEnvironment);
-            DirectoryInfo backupFolder = settings.GetDestinationFolderPath(checkCreate: false);
+            DirectoryInfo backupFolder = settings.GetDestinationFolderPath(createIfNotExist: false);
             FileInfo backupFile = GetBackupFileInFolder(backupFolder, fileName);
             if (backupFile == null || !backupFile.Exists)
             {
@@ -956,7 +956,7 @@ public sealed class BackupController : ProjectMvcBaseController
             FileInfo exportFile = CreateProjectExportArchive(
                 project,
                 appHost,
-                settings.GetDestinationFolderPath(checkCreate: true),
+                settings.GetDestinationFolderPath(createIfNotExist: true),
                 requestOrDefault.IncludeAttachments,
                 requestOrDefault.CreateZetaAdminUser);
             if (exportFile == null)
@@ -1353,7 +1353,7 @@ public sealed class BackupController : ProjectMvcBaseController
                 BackupIncludeProjectResourcesPersistenceKey,
                 settings.ScheduledBackupIncludeProjectResources),
 
-            BackupDestinationFolderPath = settings.GetDestinationFolderPath(checkCreate: false).FullName,
+            BackupDestinationFolderPath = settings.GetDestinationFolderPath(createIfNotExist: false).FullName,
             BackupDefaultDestinationFolderPath = backupEnvironment.FolderStorageManager.BackupFolder.FullName,
             ScheduledBackupFrequencyDays = settings.ScheduledBackupFrequencyDays,
             ScheduledBackupDeleteOldBackups = settings.ScheduledBackupDeleteOldBackups,
@@ -1425,7 +1425,7 @@ public sealed class BackupController : ProjectMvcBaseController
         CoreBackupController backupController = new CoreBackupController(project, backupEnvironment, targetWriter);
         string archivePath = backupController.CreateBackup(new CoreBackupInformation
         {
-            BackupDestinationFolderPath = settings.GetDestinationFolderPath(checkCreate: true),
+            BackupDestinationFolderPath = settings.GetDestinationFolderPath(createIfNotExist: true),
             IncludeAttachment = includeAttachments,
             IncludeProjectResources = includeProjectResources,
             Progress = new Cancelable(_ => CancelMode.DoNotCancel),
@@ -2149,7 +2149,7 @@ public sealed class BackupController : ProjectMvcBaseController
             {
                 IsSuccess = true,
                 Message = WebUiRes.UiBackupSettingsSaved_Manual,
-                BackupDestinationFolderPath = settings.GetDestinationFolderPath(checkCreate: false).FullName
+                BackupDestinationFolderPath = settings.GetDestinationFolderPath(createIfNotExist: false).FullName
             });
         });
     }

@@ -326,12 +326,13 @@ namespace SybeNix.WebMvcApplication.Areas.Project.Controllers
         return;
       }
 
-      // The returned unit folder path is used as the source label, with a generic label when it
-      // is blank.
+      // includeEmptyResults passes true; the returned folder name is used as the source label,
+      // with a generic label when it is blank.
       foreach (TestRunAttachmentExportItem item in TestRunAttachmentExportHelper
         .CollectResultAttachments(
           testRun,
-          createChildFoldersForTestUnits: true))
+          includeEmptyResults: true,
+          resultConfigurationFolderName: null))
       {
         target.Add(new AttachmentSource(
           item.Attachment,

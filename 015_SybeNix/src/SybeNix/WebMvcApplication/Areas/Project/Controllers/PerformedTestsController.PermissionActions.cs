@@ -59,9 +59,9 @@ namespace SybeNix.WebMvcApplication.Areas.Project.Controllers
 
                 var result = new ProjectObjectPermissionService().Save(
                     project: project,
-                    actor: user,
-                    kind: request.ItemKind,
-                    targetId: request.Id,
+                    user: user,
+                    itemKind: request.ItemKind,
+                    itemId: request.Id,
                     permissionId: request.PermissionId,
                     userGroupId: request.UserGroupId,
                     allowedPermissions: request.AllowedPermissions,
@@ -116,9 +116,9 @@ namespace SybeNix.WebMvcApplication.Areas.Project.Controllers
 
                 var result = new ProjectObjectPermissionService().Delete(
                     project: project,
-                    actor: user,
-                    kind: request.ItemKind,
-                    targetId: request.Id,
+                    user: user,
+                    itemKind: request.ItemKind,
+                    itemId: request.Id,
                     permissionId: request.PermissionId);
 
                 if (!result.IsSuccess)

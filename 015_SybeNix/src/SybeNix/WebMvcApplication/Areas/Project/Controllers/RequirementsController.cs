@@ -52,7 +52,7 @@ namespace SybeNix.WebMvcApplication.Areas.Project.Controllers
          // Only tree items of kind "unit" where the user can add a test case are offered as
          // targets. IDs that no longer resolve to a test unit are dropped. The list is sorted by
          // visual path ignoring case, and a null title becomes an empty string.
-         var units = new TestLibraryTreeViewModelHelper(project, user).CreateTreeItems(false, false).Where(item => string.Equals(item.ItemKind,"unit",StringComparison.Ordinal) && item.CanAddTestCase)
+         var units = new TestLibraryTreeViewModelHelper(project, user).CreateTreeItems(showTestCases: false, showTemplates: false).Where(item => string.Equals(item.ItemKind,"unit",StringComparison.Ordinal) && item.CanAddTestCase)
             .Select(item => project.TestUnitManager.GetTestUnitByID(item.ItemId)).Where(unit => unit != null).Cast<TestUnit>().OrderBy(unit => unit.VisualPath, StringComparer.CurrentCultureIgnoreCase)
             .Select(unit => new RequirementAiTestGenerationTargetResponse(unit.ID, unit.Title ?? string.Empty, unit.VisualPath)).ToArray();
          return Ok(units);

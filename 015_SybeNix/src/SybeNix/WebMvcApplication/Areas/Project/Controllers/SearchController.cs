@@ -169,8 +169,8 @@ namespace SybeNix.WebMvcApplication.Areas.Project.Controllers
                     WebUiRes.UiLink_AA9460F2
                 ),
                     item => Url.Action(
-                        action: "Details",
-                        controller: "TestCase",
+                        actionName: "Details",
+                        controllerName: "TestCase",
                         new { area = "Project", id = item.ElementId }
                     ),
                     Resources.TestCaseRes.NotTested
@@ -1031,8 +1031,8 @@ namespace SybeNix.WebMvcApplication.Areas.Project.Controllers
             return factoredObject switch
             {
                 PlannedTestCaseVariant plannedCaseVariant => Url.Action(
-                    action: "Details",
-                    controller: "TestCase",
+                    actionName: "Details",
+                    controllerName: "TestCase",
                     new
                     {
                         area = "Project",
@@ -1042,8 +1042,8 @@ namespace SybeNix.WebMvcApplication.Areas.Project.Controllers
                 PlannedTestCase plannedCase => plannedCase.PrimaryVariant == null
                     ? null
                     : Url.Action(
-                        action: "Details",
-                        controller: "TestCase",
+                        actionName: "Details",
+                        controllerName: "TestCase",
                         new
                         {
                             area = "Project",
@@ -1053,8 +1053,8 @@ namespace SybeNix.WebMvcApplication.Areas.Project.Controllers
                 PlannedTestCaseResultItem plannedResult => plannedResult.PlannedTestCase.PrimaryVariant == null
                     ? null
                     : Url.Action(
-                        action: "Details",
-                        controller: "TestCase",
+                        actionName: "Details",
+                        controllerName: "TestCase",
                         new
                         {
                             area = "Project",
@@ -1063,8 +1063,8 @@ namespace SybeNix.WebMvcApplication.Areas.Project.Controllers
                     ),
 
                 TestRun testRun => Url.Action(
-                    action: "Details",
-                    controller: "TestRun",
+                    actionName: "Details",
+                    controllerName: "TestRun",
                     new
                     {
                         area = "Project",
@@ -1076,8 +1076,8 @@ namespace SybeNix.WebMvcApplication.Areas.Project.Controllers
                     ? null
                     : testCaseVariant.Project.Settings.UseTestVariants
                         ? Url.Action(
-                            action: "Case",
-                            controller: "TestLibrary",
+                            actionName: "Case",
+                            controllerName: "TestLibrary",
                             new
                             {
                                 area = "Project",
@@ -1086,8 +1086,8 @@ namespace SybeNix.WebMvcApplication.Areas.Project.Controllers
                             }
                         )
                         : Url.Action(
-                            action: "Case",
-                            controller: "TestLibrary",
+                            actionName: "Case",
+                            controllerName: "TestLibrary",
                             new
                             {
                                 area = "Project",
@@ -1096,8 +1096,8 @@ namespace SybeNix.WebMvcApplication.Areas.Project.Controllers
                         ),
 
                 TestCase testCase => Url.Action(
-                    action: "Case",
-                    controller: "TestLibrary",
+                    actionName: "Case",
+                    controllerName: "TestLibrary",
                     new
                     {
                         area = "Project",
@@ -1106,8 +1106,8 @@ namespace SybeNix.WebMvcApplication.Areas.Project.Controllers
                 ),
 
                 Unit unit => Url.Action(
-                    action: "Unit",
-                    controller: "TestLibrary",
+                    actionName: "Unit",
+                    controllerName: "TestLibrary",
                     new
                     {
                         area = "Project",
@@ -1116,8 +1116,8 @@ namespace SybeNix.WebMvcApplication.Areas.Project.Controllers
                 ),
 
                 ReqFolder folder => Url.Action(
-                    action: "Folder",
-                    controller: "Requirements",
+                    actionName: "Folder",
+                    controllerName: "Requirements",
                     new
                     {
                         area = "Project",
@@ -1126,8 +1126,8 @@ namespace SybeNix.WebMvcApplication.Areas.Project.Controllers
                 ),
 
                 ReqDocument document => Url.Action(
-                    action: "Document",
-                    controller: "Requirements",
+                    actionName: "Document",
+                    controllerName: "Requirements",
                     new
                     {
                         area = "Project",
@@ -1136,8 +1136,8 @@ namespace SybeNix.WebMvcApplication.Areas.Project.Controllers
                 ),
 
                 ReqChapter chapter => Url.Action(
-                    action: "Chapter",
-                    controller: "Requirements",
+                    actionName: "Chapter",
+                    controllerName: "Requirements",
                     new
                     {
                         area = "Project",

@@ -73,9 +73,9 @@ namespace SybeNix.WebMvcApplication.Areas.Project.Controllers
 				// array is passed through unchanged.
 				var rows = GenerateTestLibraryExportDataTable(
 					project,
-					testUnit: null,
+					selectedTestUnitId: null,
 					testCase,
-					columns: columns,
+					selectedColumns: columns,
 					TestLibraryUniversalExportMode.Csv);
 
 				// The fallback file-name part is the localized "test case" label, lower-cased with
@@ -88,6 +88,12 @@ namespace SybeNix.WebMvcApplication.Areas.Project.Controllers
 				var csvBytes = CreateTestLibraryExportCsv(rows);
 				return File(csvBytes, "text/csv; charset=utf-8", fileName);
 			});
+
+			// The export rows of the unit with the selected ID (none: of the test case alone), in the selected columns.
+			static DataTable GenerateTestLibraryExportDataTable(Runtime.Code.BusinessLogic.Projects.Project project, int? selectedTestUnitId,
+				TestCase testCase, string[] selectedColumns, TestLibraryUniversalExportMode mode) =>
+				TestLibraryController.GenerateTestLibraryExportDataTable(project,
+					selectedTestUnitId is int unitId ? project.TestUnitManager.GetTestUnitByID(unitId) : null, testCase, selectedColumns, mode);
 		}
 
 		[HttpGet("case/{id:int}/export/xlsx")]
@@ -117,9 +123,9 @@ namespace SybeNix.WebMvcApplication.Areas.Project.Controllers
 
 				var rows = GenerateTestLibraryExportDataTable(
 					project,
-					testUnit: null,
+					selectedTestUnitId: null,
 					testCase,
-					columns: columns,
+					selectedColumns: columns,
 					TestLibraryUniversalExportMode.Xlsx);
 
 				var fileName = MakeLocalizedDownloadFileName(
@@ -130,6 +136,12 @@ namespace SybeNix.WebMvcApplication.Areas.Project.Controllers
 				var xlsxBytes = CreateTestLibraryExportExcel(rows);
 				return File(xlsxBytes, TestLibraryExcelExportContentType, fileName);
 			});
+
+			// The export rows of the unit with the selected ID (none: of the test case alone), in the selected columns.
+			static DataTable GenerateTestLibraryExportDataTable(Runtime.Code.BusinessLogic.Projects.Project project, int? selectedTestUnitId,
+				TestCase testCase, string[] selectedColumns, TestLibraryUniversalExportMode mode) =>
+				TestLibraryController.GenerateTestLibraryExportDataTable(project,
+					selectedTestUnitId is int unitId ? project.TestUnitManager.GetTestUnitByID(unitId) : null, testCase, selectedColumns, mode);
 
 		}
 

@@ -59,7 +59,8 @@ public sealed partial class TestRunController : ProjectMvcBaseController
         // Unchanged ready results are excluded, so the fresh analysis matches the kind of
         // candidate set the preview showed.
         var analysis = RetestAnalysisService.Analyze(plan, referenceRun, state.Analysis.TargetTemplateVariantIDs,
-            state.Analysis.TargetEnvironmentID, cancellationToken: default, user: user);
+            state.Analysis.TargetEnvironmentID, ct: default, accessUser: user,
+            includeUnchangedReady: false);
         // The selection is validated only when readiness data was captured. Otherwise eligible
         // stays null and CanAccessRetestCandidates decides from the analysis alone.
         var eligible = state.ReadyResultsByTemplate == null ? null

@@ -273,7 +273,7 @@ public sealed partial class TestRunController : ProjectMvcBaseController
                     // The run name is user text, so the whole name goes through MakeValidFileName
                     // before it is used as the download name.
                     var downloadName = SybeNixStringHelper.MakeValidFileName(
-                        fileName: $"{testRun.Name} {testRun.ID} - testcases{filterSuffix}.{(excel ? "xlsx" : "csv")}");
+                        value: $"{testRun.Name} {testRun.ID} - testcases{filterSuffix}.{(excel ? "xlsx" : "csv")}");
                     // The content type follows the excel flag so it matches the extension built
                     // above.
                     return File(exportBytes, excel

@@ -180,7 +180,7 @@ namespace SybeNix.WebMvcApplication.Areas.Project.Controllers
                 var environment = service.GetAllowedEnvironmentNames(plan).FirstOrDefault(name => string.Equals(name, source.TestEnvironment?.Name, StringComparison.OrdinalIgnoreCase));
                 if (environment == null)
                     continue;
-                var analysis = RetestAnalysisService.Analyze(plan, source, targetEnvironmentID: source.TestEnvironmentID, user: user);
+                var analysis = RetestAnalysisService.Analyze(plan, source, targetEnvironmentId: source.TestEnvironmentID, accessingUser: user);
                 if (!CanAccessRetestCandidates(project, user, analysis))
                     continue;
                 // The variants behind the gaps in this environment and plan are gathered; ids that

@@ -96,8 +96,8 @@ public sealed partial class TestRunController : ProjectMvcBaseController
 			var analysis = RetestAnalysisService.Analyze(
 				plan,
 				reference,
-				targetEnvironmentID: environment?.ID ?? 0,
-				user: user);
+				environmentID: environment?.ID ?? 0,
+				analyzer: user);
 			// Access is checked after analysis, so candidates the user cannot view never reach the
 			// cached state.
 			if (!CanAccessRetestCandidates(project, user, analysis))

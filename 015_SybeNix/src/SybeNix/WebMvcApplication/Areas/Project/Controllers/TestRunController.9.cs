@@ -145,7 +145,7 @@ namespace SybeNix.WebMvcApplication.Areas.Project.Controllers
 				var environmentId = string.IsNullOrWhiteSpace(environment)
 					? 0 : project.TestEnvironmentManager.GetTestEnvironmentByName(templatePlan, environment)?.ID ?? 0;
 				var analysis = RetestAnalysisService.Analyze(templatePlan, sourceRun,
-					targetEnvironmentID: environmentId, user: user);
+					environmentID: environmentId, viewer: user);
 				var candidates = analysis.Candidates.Where(candidate => requested.Contains(candidate.ReferenceResultID)).ToArray();
 				// Each requested result must map to exactly one candidate in the new analysis.
 				// Fewer or extra matches mean the analysis moved on since the page was rendered.

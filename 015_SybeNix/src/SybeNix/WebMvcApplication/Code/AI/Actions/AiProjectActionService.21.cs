@@ -387,7 +387,7 @@ public sealed partial class AiProjectActionService
             draft.Actor,
             parsed.ReferenceId,
             consumptionId,
-            errorCode: AiActionErrorCode.TargetConflict);
+            failure: AiActionErrorCode.TargetConflict);
         RequirementWordImportPreparation preparation = WithRequirementWordImportSource(
             content,
             source => RequirementWordImportService.Prepare(project, user, source, parsed.Request));
@@ -427,6 +427,11 @@ public sealed partial class AiProjectActionService
             ["url"] = $"/project/requirements/document/{result.RequirementDocumentId}",
             ["objectVersion"] = result.Fingerprint
         };
+
+        // The staged file, with the error a failure to read it is reported as.
+        AiActionAttachmentContent InspectStagedAttachment(AiActionActorBinding actor, string referenceId, Guid consumptionId,
+            AiActionErrorCode failure) =>
+            this.InspectStagedAttachment(actor, referenceId, consumptionId, errorCode: failure);
     }
 
     internal JObject CreateRequirementWordImportActionContext(

@@ -103,7 +103,8 @@ public sealed partial class AiProjectActionService
             project,
             user,
             prepared,
-            validateLockedPreparation: prepared.DataRows is null
+            isAiAssisted: false,
+            assertPrepared: prepared.DataRows is null
                 ? null
                 : current => EnsureStructureUnchanged(TestRunCreationFingerprint(project, current), draft.TargetFingerprint));
         if (created.Code != TestRunCreationCode.Prepared

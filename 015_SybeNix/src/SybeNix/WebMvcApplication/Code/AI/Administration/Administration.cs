@@ -7,6 +7,9 @@ public sealed record AiConfigurationProfileHealth
 {
     public required string ProfileId { get; init; }
 
+    /// <summary>The connection the profile is bound to, if any.</summary>
+    public string? ConnectionId { get; init; }
+
     public required string DisplayName { get; init; }
 
     public AiProviderKind ProviderKind { get; init; }

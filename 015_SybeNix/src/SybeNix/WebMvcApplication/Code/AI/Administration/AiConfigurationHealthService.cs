@@ -104,6 +104,7 @@ public sealed class AiConfigurationHealthService
             result.Add(new AiConfigurationProfileHealth
             {
                 ProfileId = profile.ProfileId,
+                ConnectionId = binding?.ConnectionId,
                 DisplayName = profile.DisplayName,
                 ProviderKind = profile.ProviderKind,
                 DataZone = profile.DataZone,

@@ -263,8 +263,8 @@ public sealed class AiWorkbenchRouter : IAiWorkbenchRouter
         string missingInput) => new(
             AiWorkbenchPrepareStatus.NeedsContext,
             capability,
-            Context: null,
-            ContextSnapshot: null,
+            context: null,
+            snapshot: null,
             AiWorkbenchLocalization.ProjectScope,
             dataZone,
             new[] { missingInput },
@@ -280,8 +280,8 @@ public sealed class AiWorkbenchRouter : IAiWorkbenchRouter
             SybeNix.RuntimeClientServerShared.CommunicationModels.AI.AiDataZone.Internal) => new(
             AiWorkbenchPrepareStatus.Unavailable,
             capability,
-            Context: null,
-            ContextSnapshot: null,
+            context: null,
+            snapshot: null,
             string.Empty,
             dataZone,
             Array.Empty<string>(),

@@ -51,7 +51,7 @@ public sealed class TestLibraryTreeViewModelHelper
 		}
 		// Chained items are collected in both directions, so results and planned cases linked
 		// either way are counted.
-		IChainElement[] chainedItems = ChainingManager.GetChainedItems(testCase);
+		IChainElement[] chainedItems = ChainingManager.GetChainedItems(testCase, forward: true, backward: true);
 		List<PlannedTestCaseResultItem> results = chainedItems.OfType<PlannedTestCaseResultItem>().ToList();
 		List<PlannedTestCase> list = chainedItems.OfType<PlannedTestCase>().ToList();
 		// The newest result by DateStarted feeds LastTest, LastTester and LastTestRun. With no

@@ -104,7 +104,7 @@ public sealed class GarravioRequirementTestGenerationCommitService
             // The requirement is resolved again and its object version compared with the one the
             // suggestions were generated from, catching edits made after the snapshot was
             // produced.
-            var currentInput = new GarravioRequirementTestGenerationInputResolver(project, user).Resolve(requirement.ID, 5, outputLanguage, null, cancellationToken);
+            var currentInput = new GarravioRequirementTestGenerationInputResolver(project, user).Resolve(requirement.ID, 5, outputLanguage, cancellationToken: cancellationToken);
             if (!string.Equals(currentInput?.ObjectVersion, snapshot.Binding.ObjectVersion, StringComparison.Ordinal))
             {
                 throw new RequirementTestGenerationCommitException(RequirementTestGenerationCommitErrorCode.Outdated);

@@ -320,7 +320,7 @@ public sealed class ReleaseReviewWebService
         var snapshots = store.GetSnapshotHeaders(
             project,
             user,
-            beforeId: query.SnapshotCursor);
+            cursor: query.SnapshotCursor);
 
         model.Snapshots = snapshots.Items;
         model.NextSnapshotCursor = snapshots.NextCursor;
@@ -1276,7 +1276,7 @@ public sealed class ReleaseReviewWebService
             var snapshot = store.GetSnapshotHeaders(
                 project,
                 user,
-                targetContextId: context.Id,
+                contextId: context.Id,
                 pageSize: 1).Items.FirstOrDefault();
 
             if (snapshot is null)

@@ -10,6 +10,12 @@ namespace SybeNix.WebMvcApplication.Areas.Project.Code.BusinessLogic.Requirement
     public sealed record RequirementStructureResult<T>(RequirementStructureCode Code, T Item, bool WasChanged)
         where T : DBObjectBase
     {
+        /// <summary>The outcome by its callers' name for WasChanged; no value counts as unchanged.</summary>
+        public RequirementStructureResult(RequirementStructureCode code, T item, bool? Changed)
+            : this(code, item, Changed == true)
+        {
+        }
+
         public static RequirementStructureResult<T> Success(T item, bool wasChanged = true) =>
             new(RequirementStructureCode.Succeeded, item, wasChanged);
 

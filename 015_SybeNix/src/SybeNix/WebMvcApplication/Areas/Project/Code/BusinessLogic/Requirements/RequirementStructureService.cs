@@ -48,11 +48,11 @@ public sealed class RequirementStructureService
         }
 
         var clone = ReqFolderCloneController.DeepClone(
-            Cancel(),
-            source,
-            project,
-            target,
-            AttributeMaterialization.Definitions);
+            cancel: Cancel(),
+            original: source,
+            project: project,
+            target: target,
+            itemsToLoadDeeper: AttributeMaterialization.Definitions);
 
         if (clone is null)
         {
@@ -79,11 +79,11 @@ public sealed class RequirementStructureService
         }
 
         var clone = ReqDocumentCloneController.DeepClone(
-            Cancel(),
-            source,
-            project,
-            target,
-            AttributeMaterialization.Definitions);
+            cancel: Cancel(),
+            original: source,
+            project: project,
+            target: target,
+            itemsToLoadDeeper: AttributeMaterialization.Definitions);
 
         if (clone is null)
         {
@@ -130,11 +130,11 @@ public sealed class RequirementStructureService
         }
 
         var clone = ReqChapterCloneController.DeepClone(
-            Cancel(),
-            source,
-            project,
-            new SybeNix.RuntimeBase.Code.Collections.MyTuple<ReqDocument, ReqChapter>(document, targetChapter),
-            AttributeMaterialization.Definitions);
+            cancel: Cancel(),
+            original: source,
+            project: project,
+            parameters: new SybeNix.RuntimeBase.Code.Collections.MyTuple<ReqDocument, ReqChapter>(document, targetChapter),
+            itemsToLoadDeeper: AttributeMaterialization.Definitions);
 
         if (clone is null)
         {
@@ -174,7 +174,7 @@ public sealed class RequirementStructureService
             return new RequirementStructureResult<ReqFolder>(
                 RequirementStructureCode.Unchanged,
                 source,
-                WasChanged: false);
+                Changed: false);
         }
 
         source.ParentFolder = target;
@@ -207,7 +207,7 @@ public sealed class RequirementStructureService
             return new RequirementStructureResult<ReqDocument>(
                 RequirementStructureCode.Unchanged,
                 source,
-                WasChanged: false);
+                Changed: false);
         }
 
         source.Folder = target;
@@ -256,7 +256,7 @@ public sealed class RequirementStructureService
             return new RequirementStructureResult<ReqChapter>(
                 RequirementStructureCode.Unchanged,
                 source,
-                WasChanged: false);
+                Changed: false);
         }
 
         source.ParentChapter = targetChapter;
@@ -550,7 +550,7 @@ public sealed class RequirementStructureService
         // never reports Denied.
         if (source.ID == target.ID)
         {
-            return new RequirementStructureResult<ReqFolder>(RequirementStructureCode.Unchanged, source, WasChanged: false);
+            return new RequirementStructureResult<ReqFolder>(RequirementStructureCode.Unchanged, source, Changed: false);
         }
 
         var parent = target.ParentFolder;
@@ -587,7 +587,7 @@ public sealed class RequirementStructureService
         // index 1 both times.
         if (parentChanged is false && oldPosition == newPosition)
         {
-            return new RequirementStructureResult<ReqFolder>(RequirementStructureCode.Unchanged, source, WasChanged: false);
+            return new RequirementStructureResult<ReqFolder>(RequirementStructureCode.Unchanged, source, Changed: false);
         }
 
         // After a cross-parent drop, the new siblings are stored in drop order and the old
@@ -610,7 +610,7 @@ public sealed class RequirementStructureService
     {
         if (source.ID == target.ID)
         {
-            return new RequirementStructureResult<ReqDocument>(RequirementStructureCode.Unchanged, source, WasChanged: false);
+            return new RequirementStructureResult<ReqDocument>(RequirementStructureCode.Unchanged, source, Changed: false);
         }
 
         var parent = target.Folder;
@@ -635,7 +635,7 @@ public sealed class RequirementStructureService
         var newPosition = ordered.FindIndex(item => item.ID == source.ID);
         if (parentChanged is false && oldPosition == newPosition)
         {
-            return new RequirementStructureResult<ReqDocument>(RequirementStructureCode.Unchanged, source, WasChanged: false);
+            return new RequirementStructureResult<ReqDocument>(RequirementStructureCode.Unchanged, source, Changed: false);
         }
 
         StoreReorderedExtended(ordered.Cast<SybeNix.Runtime.Code.BusinessLogic.OrderPositions.IOrderPositionExtended>());
@@ -656,7 +656,7 @@ public sealed class RequirementStructureService
     {
         if (source.ID == target.ID)
         {
-            return new RequirementStructureResult<ReqChapter>(RequirementStructureCode.Unchanged, source, WasChanged: false);
+            return new RequirementStructureResult<ReqChapter>(RequirementStructureCode.Unchanged, source, Changed: false);
         }
 
         var document = target.Document;
@@ -698,7 +698,7 @@ public sealed class RequirementStructureService
         var newPosition = ordered.FindIndex(item => item.ID == source.ID);
         if (parentChanged is false && oldPosition == newPosition)
         {
-            return new RequirementStructureResult<ReqChapter>(RequirementStructureCode.Unchanged, source, WasChanged: false);
+            return new RequirementStructureResult<ReqChapter>(RequirementStructureCode.Unchanged, source, Changed: false);
         }
 
         StoreReorderedExtended(ordered.Cast<SybeNix.Runtime.Code.BusinessLogic.OrderPositions.IOrderPositionExtended>());

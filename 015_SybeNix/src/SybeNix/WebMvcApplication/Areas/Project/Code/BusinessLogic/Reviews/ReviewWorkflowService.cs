@@ -97,7 +97,7 @@ public sealed class ReviewWorkflowService
         var previous = target.Value.Reviewable.ReviewState;
         var history = CreateHistory(target.Value, user, previous, ReviewItemState.InReview, null);
         // The expected fingerprint is taken from the current item just before the guarded write.
-        ReviewRevisionGuard.Execute(target.Value.Reviewable, ReviewRevisionGuard.Fingerprint(target.Value.Reviewable), () =>
+        ReviewRevisionGuard.Execute(target: target.Value.Reviewable, expectedFingerprint: ReviewRevisionGuard.Fingerprint(target.Value.Reviewable), action: () =>
         {
             target.Value.Reviewable.ReviewStarterUserID = user.ID;
             target.Value.Reviewable.ReviewUserGroupID = reviewGroupId;
@@ -121,7 +121,7 @@ public sealed class ReviewWorkflowService
         history.BindExpectedRevision(expectedRevisionFingerprint);
         // The caller's fingerprint is the concurrency check. The item and history are stored only
         // inside the guarded action.
-        ReviewRevisionGuard.Execute(target.Value.Reviewable, expectedRevisionFingerprint, () =>
+        ReviewRevisionGuard.Execute(target: target.Value.Reviewable, expectedFingerprint: expectedRevisionFingerprint, action: () =>
         {
             target.Value.Reviewable.ReviewState = parsedState;
             target.Value.Reviewable.ReviewMostRecentComment = Runtime.Code.BusinessLogic.Reviews.ReviewController.formatOneItem(history);

@@ -28,15 +28,15 @@ internal static class BuiltInWebReportExportHelper
 		string fileNameWithoutExtension = fileNameStem.MakeValidFileName();
 		if (string.Equals(format, "html", StringComparison.OrdinalIgnoreCase))
 		{
-			return new WebReportResult(Encoding.UTF8.GetBytes(BuiltInWebReportHtmlRenderer.Render(document)), "text/html; charset=utf-8", fileNameWithoutExtension + ".html", DisplayInline: true);
+			return new WebReportResult(Encoding.UTF8.GetBytes(BuiltInWebReportHtmlRenderer.Render(document)), "text/html; charset=utf-8", fileNameWithoutExtension + ".html", displayInline: true);
 		}
 		if (string.Equals(format, "pdf", StringComparison.OrdinalIgnoreCase))
 		{
-			return new WebReportResult(CreatePdf(document, baseUrl), "application/pdf", fileNameWithoutExtension + ".pdf", DisplayInline: true);
+			return new WebReportResult(CreatePdf(document, baseUrl), "application/pdf", fileNameWithoutExtension + ".pdf", displayInline: true);
 		}
 		if (string.Equals(format, "xlsx", StringComparison.OrdinalIgnoreCase))
 		{
-			return new WebReportResult(CreateXlsx(document), XlsxContentType, fileNameWithoutExtension + ".xlsx", DisplayInline: false);
+			return new WebReportResult(CreateXlsx(document), XlsxContentType, fileNameWithoutExtension + ".xlsx", displayInline: false);
 		}
 		throw new ArgumentException("Unsupported report format '" + format + "'.", "format");
 	}
