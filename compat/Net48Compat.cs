@@ -27,6 +27,20 @@ namespace System.Threading
 
 namespace System
 {
+    /// <summary>
+    /// TrimEntries with the options it is combined with: net48's Split rejects the flag, so it has a type of its own.
+    /// </summary>
+    internal readonly struct TrimmedStringSplitOptions
+    {
+        public TrimmedStringSplitOptions(StringSplitOptions other) => Other = other;
+
+        public StringSplitOptions Other { get; }
+
+        public static TrimmedStringSplitOptions operator |(StringSplitOptions left, TrimmedStringSplitOptions right) => new(left | right.Other);
+
+        public static TrimmedStringSplitOptions operator |(TrimmedStringSplitOptions left, StringSplitOptions right) => new(left.Other | right);
+    }
+
     internal static class Net48CompatExtensions
     {
         extension(ArgumentNullException)
@@ -64,6 +78,22 @@ namespace System
         {
             public static string Join(char separator, IEnumerable<string?> values) => string.Join(separator.ToString(), values);
         }
+
+        extension(StringSplitOptions)
+        {
+            /// <summary>Trims each part; the flag of its own type picks the Splits below.</summary>
+            public static TrimmedStringSplitOptions TrimEntries => default;
+        }
+
+        public static string[] Split(this string s, char[] separator, TrimmedStringSplitOptions options) =>
+            Trimmed(s.Split(separator, StringSplitOptions.None), options.Other);
+
+        public static string[] Split(this string s, string[] separator, TrimmedStringSplitOptions options) =>
+            Trimmed(s.Split(separator, StringSplitOptions.None), options.Other);
+
+        private static string[] Trimmed(string[] parts, StringSplitOptions other) =>
+            System.Linq.Enumerable.ToArray(System.Linq.Enumerable.Where(System.Linq.Enumerable.Select(parts, part => part.Trim()),
+                part => (other & StringSplitOptions.RemoveEmptyEntries) == 0 || part.Length > 0));
 
         public static bool StartsWith(this string s, char value) => s.Length > 0 && s[0] == value;
 

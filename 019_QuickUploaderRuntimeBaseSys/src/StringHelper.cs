@@ -104,11 +104,7 @@ internal static partial class StringHelper
     public static string[] SplitLazy(this string s)
         => (s ?? string.Empty)
            .Trim()
-#if NETFRAMEWORK
-           .Split(['\r', '\n', ' ', '\t', ',', ';'], StringSplitOptions.RemoveEmptyEntries).Select(p => p.Trim()).Where(p => p.Length > 0).ToArray();
-#else
            .Split(['\r', '\n', ' ', '\t', ',', ';'], StringSplitOptions.RemoveEmptyEntries | StringSplitOptions.TrimEntries);
-#endif
 
     /// <summary>
     /// Puts one item on each line by default; a null or empty array gives an empty string rather

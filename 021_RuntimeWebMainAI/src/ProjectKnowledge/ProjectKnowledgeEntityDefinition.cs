@@ -20,7 +20,7 @@ public sealed record ProjectKnowledgeEntityDefinition(
     public IReadOnlyList<string> Relationships { get; init; } = Relationships ?? [];
 
     /// <summary>An entity without relationships, by its callers' name for Sensitivity.</summary>
-    public ProjectKnowledgeEntityDefinition(string name, string displayName, IReadOnlyList<ProjectKnowledgeFieldDefinition> fields,
+    internal ProjectKnowledgeEntityDefinition(string name, string displayName, IReadOnlyList<ProjectKnowledgeFieldDefinition> fields,
         IReadOnlyList<ProjectKnowledgeOperation> operations, AiSensitivity sensitivity)
         : this(name, displayName, fields, operations, Sensitivity: sensitivity)
     {

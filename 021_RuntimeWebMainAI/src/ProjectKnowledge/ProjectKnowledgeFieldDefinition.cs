@@ -15,7 +15,7 @@ public sealed record ProjectKnowledgeFieldDefinition(
     bool Selectable = true)
 {
     /// <summary>A field by its callers' names; what is not given keeps its default.</summary>
-    public ProjectKnowledgeFieldDefinition(string name, string displayName, ProjectKnowledgeFieldType type,
+    internal ProjectKnowledgeFieldDefinition(string name, string displayName, ProjectKnowledgeFieldType type,
         bool? filterable, bool? groupable, bool? selectable, bool? searchable)
         : this(name, displayName, type, Filterable: filterable ?? true, Groupable: groupable ?? true,
             Searchable: searchable ?? false, Selectable: selectable ?? true)

@@ -35,12 +35,20 @@ namespace BugTrackerApi.Common
         {
             string reason = status switch
             {
+#if NETFRAMEWORK
                 HttpStatusCode.BadRequest or (HttpStatusCode)422 /* UnprocessableEntity, not in net48 */ => "InvalidRequest",
+#else
+                HttpStatusCode.BadRequest or HttpStatusCode.UnprocessableEntity => "InvalidRequest",
+#endif
                 HttpStatusCode.Unauthorized => "Unauthorized",
                 HttpStatusCode.Forbidden => "Forbidden",
                 HttpStatusCode.NotFound => "NotFound",
                 HttpStatusCode.RequestEntityTooLarge => "TooLarge",
+#if NETFRAMEWORK
                 (HttpStatusCode)429 /* TooManyRequests, not in net48 */ => "Throttled",
+#else
+                HttpStatusCode.TooManyRequests => "Throttled",
+#endif
                 _ => "RemoteFailure"
             };
 

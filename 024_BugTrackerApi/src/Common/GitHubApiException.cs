@@ -51,13 +51,21 @@ public sealed class GitHubApiException : HttpRequestException
         // 5xx, becomes "RemoteFailure".
         string reason = status switch
         {
+#if NETFRAMEWORK
             HttpStatusCode.BadRequest or (HttpStatusCode)422 /* UnprocessableEntity, not in net48 */ => "InvalidRequest",
+#else
+            HttpStatusCode.BadRequest or HttpStatusCode.UnprocessableEntity => "InvalidRequest",
+#endif
             HttpStatusCode.Unauthorized => "Unauthorized",
             HttpStatusCode.Forbidden => rateLimited ? "Throttled" : "Forbidden",
             HttpStatusCode.NotFound => "NotFound",
             HttpStatusCode.Gone => "IssuesDisabled",
             HttpStatusCode.RequestEntityTooLarge => "TooLarge",
+#if NETFRAMEWORK
             (HttpStatusCode)429 /* TooManyRequests, not in net48 */ => "Throttled",
+#else
+            HttpStatusCode.TooManyRequests => "Throttled",
+#endif
             >= (HttpStatusCode)300 and < (HttpStatusCode)400 => "RedirectRejected",
             _ => "RemoteFailure"
         };

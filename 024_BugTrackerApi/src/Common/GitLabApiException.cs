@@ -43,12 +43,20 @@ public sealed class GitLabApiException : HttpRequestException
     /// </summary>
     internal static GitLabApiException Rejected(HttpStatusCode status) => new(status switch
     {
+#if NETFRAMEWORK
         HttpStatusCode.BadRequest or (HttpStatusCode)422 /* UnprocessableEntity, not in net48 */ => "InvalidRequest",
+#else
+        HttpStatusCode.BadRequest or HttpStatusCode.UnprocessableEntity => "InvalidRequest",
+#endif
         HttpStatusCode.Unauthorized => "Unauthorized",
         HttpStatusCode.Forbidden => "Forbidden",
         HttpStatusCode.NotFound => "NotFound",
         HttpStatusCode.RequestEntityTooLarge => "TooLarge",
+#if NETFRAMEWORK
         (HttpStatusCode)429 /* TooManyRequests, not in net48 */ => "Throttled",
+#else
+        HttpStatusCode.TooManyRequests => "Throttled",
+#endif
         _ => "RemoteFailure"
     }, status);
 }

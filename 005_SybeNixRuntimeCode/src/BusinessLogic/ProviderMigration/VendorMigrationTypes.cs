@@ -20,9 +20,9 @@ namespace SybeNix.Runtime.Code.BusinessLogic.ProviderMigration
 	{
 		/// <summary>
 		/// A case of a Gherkin scenario, whose text is its description; it brings no attributes or
-		/// attachments.
+		/// attachments. Internal, so that JSON reads a package through the record's own constructor.
 		/// </summary>
-		public VendorMigrationCase( string ExternalId, string Name, string Description, string FolderPath, string ExpectedResult,
+		internal VendorMigrationCase( string ExternalId, string Name, string Description, string FolderPath, string ExpectedResult,
 			string ZephyrIssueKey = null, string XrayIssueKey = null )
 			: this( ExternalId, Name, FolderPath, Description, ExpectedResult, new Dictionary<string, string>(),
 				Array.Empty<VendorMigrationAttachment>(), ZephyrIssueKey, XrayIssueKey )

@@ -396,13 +396,7 @@ namespace SybeNix.Main.BugTracker.BugTrackerItemEditing
                             // Defaults may be separated by line breaks or semicolons. For example,
                             // "High; Low\nMid" yields "High", "Low" and "Mid". Blank entries are
                             // dropped and each entry is trimmed.
-#if NETFRAMEWORK
-                            // .NET Framework has no TrimEntries: the entries are trimmed here, then the empty ones dropped.
-                            string[] items = defaultValue.Split(new[] { Environment.NewLine, "\n", ";" }, StringSplitOptions.RemoveEmptyEntries)
-                                .Select(item => item.Trim()).Where(item => item.Length > 0).ToArray();
-#else
                             string[] items = defaultValue.Split(new[] { Environment.NewLine, "\n", ";" }, StringSplitOptions.RemoveEmptyEntries | StringSplitOptions.TrimEntries);
-#endif
                             foreach (string item in items)
                             {
                                 bool any = false;

@@ -394,17 +394,10 @@ public sealed class ProjectGlossaryDocumentCodec
     {
         // Splits on space, tab and line breaks only, so other whitespace characters survive inside
         // words.
-#if NETFRAMEWORK
-        return string.Join(
-            " ",
-            value.Normalize().Split([' ', '\t', '\r', '\n'], StringSplitOptions.RemoveEmptyEntries)
-                .Select(entry => entry.Trim()).Where(entry => entry.Length > 0));
-#else
         return string.Join(
             ' ',
             value.Normalize().Split([' ', '\t', '\r', '\n'], StringSplitOptions.RemoveEmptyEntries |
                                                              StringSplitOptions.TrimEntries));
-#endif
     }
 
     private static ProjectGlossaryDecodeResult Invalid(string code, string path)

@@ -24,11 +24,12 @@ namespace SybeNix.WebMvcApplication.Areas.Client.Code.BusinessLogic.AppHostNew
     using Project = SybeNix.Runtime.Code.BusinessLogic.Projects.Project;
 
     /// <summary>
-    /// A light runtime host made for one request or job: it carries one project and one user,
+    /// A light runtime host made for one request or job (the first one made, at the program's start, is the WebHost's
+    /// Current): it carries one project and one user,
     /// shares the settings storages of the process and hands links to inline images out signed. Backups and copies of the
     /// project go to its folder storage's backup and projects folders.
     /// </summary>
-    public sealed class FastWebApiHost : RuntimeAppBaseHost, IBackupEnvironment, IEMailSendingProvider
+    public sealed class FastWebApiHost : SybeNix.WebMvcApplication.Code.AppHost.WebHost, IBackupEnvironment, IEMailSendingProvider
     {
         private static readonly object StorageLock = new();
         private static IPersistentPairStorage _globalStorage;
@@ -60,6 +61,7 @@ namespace SybeNix.WebMvcApplication.Areas.Client.Code.BusinessLogic.AppHostNew
                     _globalStorage = new PersistentXmlFilePairStorage { FilePath = Path.Combine(MiscSettingsFolderPath.FullName, "settings.xml") };
                     _userStorage = new PersistentXmlFilePairStorage { FilePath = Path.Combine(MiscSettingsFolderPath.FullName, "settings-web.xml") };
                     PersistanceHelper.Storage = _userStorage;
+                    Current = this;
                 }
             }
             InitializeInstance();

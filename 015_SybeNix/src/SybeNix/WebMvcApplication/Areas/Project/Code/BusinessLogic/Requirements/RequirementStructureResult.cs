@@ -11,7 +11,7 @@ namespace SybeNix.WebMvcApplication.Areas.Project.Code.BusinessLogic.Requirement
         where T : DBObjectBase
     {
         /// <summary>The outcome by its callers' name for WasChanged; no value counts as unchanged.</summary>
-        public RequirementStructureResult(RequirementStructureCode code, T item, bool? Changed)
+        internal RequirementStructureResult(RequirementStructureCode code, T item, bool? Changed)
             : this(code, item, Changed == true)
         {
         }
