@@ -431,7 +431,7 @@ public sealed class WorkPagesTests(WebServerFixture server)
                 BugTrackerUserName = "tester", BugTrackerPassword = "secret", ChangeBugTrackerPassword = true,
             }),
         });
-        Assert.StartsWith("{\"IsSuccess\":true,\"Message\":\"Connection established.\"", await tested.Content.ReadAsStringAsync());
+        Assert.StartsWith("{\"IsSuccess\":true,\"Message\":\"Connected. The bug tracker's projects are listed.\"", await tested.Content.ReadAsStringAsync());
     }
 
     [Fact]
