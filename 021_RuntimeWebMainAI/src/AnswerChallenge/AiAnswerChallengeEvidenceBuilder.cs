@@ -33,7 +33,7 @@ public sealed class AiAnswerChallengeEvidenceBuilder(IAiAnswerPassportBuilder? a
                 source.DisplayName,
                 source.SourceKind,
                 projectReference,
-                ObjectReference: source.SourceId,
+                SourceId: source.SourceId,
                 Url: source.Url,
                 Sensitivity: AiSensitivity.ProjectKnowledge))
             .ToArray();
@@ -51,10 +51,10 @@ public sealed class AiAnswerChallengeEvidenceBuilder(IAiAnswerPassportBuilder? a
                 "answer-challenge",
                 ProjectAiChatRichResultKind.AnswerChallenge,
                 AiAnswerChallengeLocalization.ResultTitle,
-                TotalCount: result.Claims.Count,
+                SourceTotalCount: result.Claims.Count,
                 Columns: columns,
                 Rows: rows,
-                IsTruncated: false)
+                Truncated: false)
         ];
 
         // Fact ids are prefixed so they cannot collide with facts produced by other intents. Each

@@ -32,7 +32,7 @@ public sealed class AiKnowledgeGuidelineResolver
             .Where(item => item.ScenarioIds.Contains(scenarioId, StringComparer.OrdinalIgnoreCase))
             .ToArray();
         // Guidelines flagged on-premises only are dropped unless the zone is NativeSou; the count
-        // of dropped ones becomes ExcludedByDataZoneCount.
+        // of dropped ones becomes GuidelineExclusionCount.
         var zoneSafe = eligible
             .Where(item => !item.OnPremisesOnly || dataZone == AiDataZone.NativeSou)
             .ToArray();
@@ -99,8 +99,8 @@ public sealed class AiKnowledgeGuidelineResolver
         return new AiKnowledgeGuidelineResolution(
             resolved,
             [.. conflicts.OrderBy(item => item.NormalizedTitle, StringComparer.Ordinal)],
-            ExcludedByDataZoneCount: eligible.Length - zoneSafe.Length,
-            IsTruncated: resolved.Count < selected.Count);
+            GuidelineExclusionCount: eligible.Length - zoneSafe.Length,
+            IsBudgetLimited: resolved.Count < selected.Count);
     }
 
     private static string NormalizeTitle(string value)

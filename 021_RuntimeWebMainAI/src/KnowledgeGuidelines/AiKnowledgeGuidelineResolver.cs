@@ -50,4 +50,15 @@ public sealed record AiKnowledgeGuidelineResolution(
     IReadOnlyList<AiResolvedKnowledgeGuideline> Guidelines,
     IReadOnlyList<AiKnowledgeGuidelineConflict> Conflicts,
     int ExcludedByDataZoneCount,
-    bool IsTruncated);
+    bool IsTruncated)
+{
+    /// <summary>
+    /// A resolution by its callers' names: the guidelines left out for the data zone, and whether the count or
+    /// character budget cut the list.
+    /// </summary>
+    internal AiKnowledgeGuidelineResolution(IEnumerable<AiResolvedKnowledgeGuideline> Guidelines,
+        IReadOnlyList<AiKnowledgeGuidelineConflict> Conflicts, int GuidelineExclusionCount, bool IsBudgetLimited)
+        : this(Guidelines.ToList(), Conflicts, GuidelineExclusionCount, IsBudgetLimited)
+    {
+    }
+}

@@ -54,4 +54,16 @@ public sealed record ProjectAiChatEvidenceSource(
 	string ProjectReference,
 	string ObjectReference,
 	string Url,
-	AiSensitivity Sensitivity = AiSensitivity.InternalProject);
+	AiSensitivity Sensitivity = AiSensitivity.InternalProject)
+{
+	/// <summary>
+	/// A source that names the object it stands for by that object's own source id (an answer challenge cites the
+	/// sources of the answer it challenges); no sensitivity keeps the default. Internal, so that JSON reads
+	/// a source through the record's own constructor.
+	/// </summary>
+	internal ProjectAiChatEvidenceSource(string Id, string DisplayName, string SourceKind, string ProjectReference,
+		string SourceId, string Url, AiSensitivity? Sensitivity)
+		: this(Id, DisplayName, SourceKind, ProjectReference, SourceId, Url, Sensitivity ?? AiSensitivity.InternalProject)
+	{
+	}
+}

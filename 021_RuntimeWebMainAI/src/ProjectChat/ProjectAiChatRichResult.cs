@@ -12,6 +12,17 @@ public sealed record ProjectAiChatRichResult(
     IReadOnlyList<ProjectKnowledge.ProjectKnowledgeRow> Rows,
     bool IsTruncated = false)
 {
+    /// <summary>
+    /// A result by its callers' names for the total count of its source rows and whether the rows shown were cut.
+    /// Internal, so that JSON reads a result through the record's own constructor.
+    /// </summary>
+    internal ProjectAiChatRichResult(string ResultId, ProjectAiChatRichResultKind Kind, string Title, int SourceTotalCount,
+        IReadOnlyList<ProjectKnowledge.ProjectKnowledgeColumn> Columns, IReadOnlyList<ProjectKnowledge.ProjectKnowledgeRow> Rows,
+        bool Truncated)
+        : this(ResultId, Kind, Title, (long?)SourceTotalCount, Columns, Rows, Truncated)
+    {
+    }
+
     public ProjectKnowledge.ProjectKnowledgeQueryStep? ExportQuery { get; init; }
 
     public IReadOnlyList<string> AppliedConstraints { get; init; } = Array.Empty<string>();

@@ -235,8 +235,8 @@ public sealed class ProjectAiChatSuggestedActionResolver {
 			label,
 			description,
 			arguments,
-			RequiresProviderRequest: false,
-			RequiresConfirmation: false);
+			RequestsLiveData: false,
+			RequiresWriteApproval: false);
 
 	private static ProjectAiChatSuggestedAction Navigation(
 		string id,
@@ -263,8 +263,8 @@ public sealed class ProjectAiChatSuggestedActionResolver {
 			label,
 			description,
 			new Dictionary<string, string> { ["question"] = question },
-			RequiresProviderRequest: true,
-			RequiresConfirmation: false);
+			RequestsLiveData: true,
+			RequiresWriteApproval: false);
 
 	/// <summary>
 	/// Arguments are replaced, not merged, so the stored question is discarded and the question in

@@ -234,3 +234,12 @@ internal static class GarravioRequirementTestGenerationInputResolverNames
             resolver.Resolve(requirementId, requestedCandidateCount, outputLanguage, focus: null, cancellationToken);
     }
 }
+
+internal static class SimilarTestCaseRankNames
+{
+    extension((int CaseId, double Score) candidate)
+    {
+        /// <summary>The ranked test case's id, by its callers' name.</summary>
+        public int Case => candidate.CaseId;
+    }
+}

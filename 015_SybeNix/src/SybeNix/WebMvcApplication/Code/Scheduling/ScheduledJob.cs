@@ -25,6 +25,17 @@ namespace SybeNix.WebMvcApplication.Code.Scheduling
         /// built this way matches neither kind, so IsProjectManaged is false.
         /// </summary>
         private ScheduledJob() : this(0, "", "", "", null, "", "", false, 0) { }
+
+        /// <summary>
+        /// A schedule of a project's own (no LDAP configuration) by its creator's unique id, which
+        /// <see cref="CreatedBy"/> records; null leaves it to the store, which records the saving actor.
+        /// </summary>
+        internal ScheduledJob(long Id, string Name, string Kind, string ProjectUniqueId, Guid? CreatorUniqueId,
+            string Cron, string TimeZoneId, bool Enabled, long Revision, DateTimeOffset? CursorUtc)
+            : this(Id, Name, Kind, ProjectUniqueId, null, Cron, TimeZoneId, Enabled, Revision, CursorUtc ?? default)
+        {
+            CreatedBy = CreatorUniqueId?.ToString("D") ?? "";
+        }
         
         public const string StatusReportKind  = "status-report";
         public const string RequirementSyncKind = "requirement-sync";

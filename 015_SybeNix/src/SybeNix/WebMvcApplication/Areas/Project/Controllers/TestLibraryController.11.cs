@@ -74,10 +74,17 @@ namespace SybeNix.WebMvcApplication.Areas.Project.Controllers
       string ResourceName,
       string CsvColumnName,
       string DocumentColumnName,
-      bool IsAttributes = false,
-      bool IsQuickRows = false,
-      bool IsHtmlColumn = false)
+      bool IsAttributes,
+      bool IsQuickRows,
+      bool IsHtmlColumn)
     {
+      /// <summary>A column by its callers' names: Html for an HTML column, Attribute for the attributes, QuickRow for the quick rows.</summary>
+      public TestLibraryUniversalExportColumnDefinition(string Id, string ResourceName, string? CsvColumnName, string? DocumentColumnName,
+        bool? Html = null, bool? Attribute = null, bool? QuickRow = null)
+        : this(Id, ResourceName, CsvColumnName!, DocumentColumnName!, Attribute == true, QuickRow == true, Html == true)
+      {
+      }
+
       public string GetColumnName(TestLibraryUniversalExportMode mode)
       {
         // Every mode other than Csv takes the document column name, so any new non-CSV mode gets

@@ -126,7 +126,7 @@ internal sealed class StatusReportSubscriptions(
             "status-report",
             "status-report",
             project.UniqueID.ToString("D"),
-            LdapConfigurationId: null,
+            CreatorUniqueId: null,
             prepared.Cron,
             prepared.Input.TimeZoneId,
             true,

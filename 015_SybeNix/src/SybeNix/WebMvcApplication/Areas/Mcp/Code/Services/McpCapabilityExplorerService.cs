@@ -70,9 +70,9 @@ public sealed class McpCapabilityExplorerService(McpToolCatalog catalog)
         // Writes need the global switch and, inside a project, the project switch too; at the
         // global level only the global switch counts.
         var profile = new McpToolAccessProfile(
-            IsAdmin: !context.IsProject,
-            IsProject: context.IsProject || (tool.RequiresProject && key.AllowProjectAccess),
-            AreProjectWritesEnabled: context.GlobalWritesEnabled && (!context.IsProject || context.ProjectWritesEnabled),
+            IsAdministrator: !context.IsProject,
+            AllowProjectAccess: context.IsProject || (tool.RequiresProject && key.AllowProjectAccess),
+            AllowWrites: context.GlobalWritesEnabled && (!context.IsProject || context.ProjectWritesEnabled),
             AllowedWriteCapabilities: key.AllowedWriteCapabilities.ToHashSet(StringComparer.OrdinalIgnoreCase))
         {
             ProjectAccess = context.ProjectAccess

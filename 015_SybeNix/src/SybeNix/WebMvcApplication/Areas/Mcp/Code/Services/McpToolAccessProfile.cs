@@ -11,6 +11,15 @@ public sealed record McpToolAccessProfile(
 {
     public McpProjectAccessContext? ProjectAccess { get; init; }
 
+    /// <summary>
+    /// A profile by its callers' names: an administrator's (global) profile, whether it may reach project tools, and
+    /// whether it may write.
+    /// </summary>
+    public McpToolAccessProfile(bool IsAdministrator, bool AllowProjectAccess, bool AllowWrites, HashSet<string> AllowedWriteCapabilities)
+        : this(IsAdministrator, AllowProjectAccess, AllowWrites, (IReadOnlySet<string>)AllowedWriteCapabilities)
+    {
+    }
+
     public static McpToolAccessProfile FromContext(McpAccessContext context)
     {
         ArgumentNullException.ThrowIfNull(context);

@@ -47,22 +47,22 @@ namespace SybeNix.WebMvcApplication.Areas.Project.Code.BusinessLogic.TestLibrary
         internal bool HasSameTitles(DataTable snapshot) => snapshot.Rows.Count == titlesById.Count &&
             snapshot.AsEnumerable().All(row => titlesById.TryGetValue(row.Field<int>("ID"), out string title) && string.Equals(title, row.Field<string>("Title"), StringComparison.Ordinal));
 
-        internal IEnumerable<(int Case, double Score)> Rank(string title,
+        internal IEnumerable<(int CaseId, double Score)> Rank(string title,
             CancellationToken cancellationToken) => Rank(TestCaseWordSimilarity.Tokenize(title, true), cancellationToken);
 
-        internal IEnumerable<(int Case, double Score)> Rank(int caseId,
+        internal IEnumerable<(int CaseId, double Score)> Rank(int caseId,
             CancellationToken cancellationToken = default) => tokensById.TryGetValue(caseId, out HashSet<string> query) ?
                 Rank(query, cancellationToken) : [];
 
-        private IEnumerable<(int Case, double Score)> Rank(HashSet<string> query,
+        private IEnumerable<(int CaseId, double Score)> Rank(HashSet<string> query,
             CancellationToken cancellationToken) => query
             .Where(idsByToken.ContainsKey)
             .SelectMany(token => idsByToken[token])
             .Distinct()
-            .Select(id => { cancellationToken.ThrowIfCancellationRequested(); return (Case: id, Score: Score(query, tokensById[id])); })
+            .Select(id => { cancellationToken.ThrowIfCancellationRequested(); return (CaseId: id, Score: Score(query, tokensById[id])); })
             .Where(candidate => candidate.Score >= 0.5)
             .OrderByDescending(candidate => candidate.Score)
-            .ThenBy(candidate => candidate.Case);
+            .ThenBy(candidate => candidate.CaseId);
 
         private static double Score(HashSet<string> query, HashSet<string> candidate)
         {
