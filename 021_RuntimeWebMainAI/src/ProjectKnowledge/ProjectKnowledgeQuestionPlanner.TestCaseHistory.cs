@@ -54,8 +54,8 @@ public sealed partial class ProjectKnowledgeQuestionPlanner
                     filters,
                     SearchText: null,
                     GroupBy: null,
-                    SortBy: orderBy,
-                    SortDescending: descending,
+                    OrderBy: orderBy,
+                    Descending: descending,
                     Limit: 40)
             ]);
     }

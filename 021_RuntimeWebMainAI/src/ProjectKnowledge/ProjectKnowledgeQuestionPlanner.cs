@@ -390,7 +390,7 @@ public sealed partial class ProjectKnowledgeQuestionPlanner
             [
                 new ProjectKnowledgeQueryStep("blind-spot-radar", ProjectKnowledgeOperation.List,
                     "blind_spot_signal", BlindSpotFields, filters, SearchText: null, GroupBy: null,
-                    SortBy: "signalOrder", SortDescending: false, Limit: 200)
+                    OrderBy: "signalOrder", Descending: false, Limit: 200)
             ]);
     }
 
@@ -490,8 +490,8 @@ public sealed partial class ProjectKnowledgeQuestionPlanner
                     filters,
                     SearchText: null,
                     GroupBy: null,
-                    SortBy: "signalOrder",
-                    SortDescending: false,
+                    OrderBy: "signalOrder",
+                    Descending: false,
                     Limit: 200)
             ]);
     }
@@ -627,15 +627,15 @@ public sealed partial class ProjectKnowledgeQuestionPlanner
 
         // Count steps ask for one row; list, search and group steps ask for at most 50.
         var step = new ProjectKnowledgeQueryStep(
-            StepId: "primary",
+            Alias: "primary",
             Operation: operation.Value,
             Entity: entity,
             Fields: DefaultFields(entity),
             Filters: CreateFilters(entity, normalized),
             SearchText: searchText,
             GroupBy: groupedField,
-            SortBy: null,
-            SortDescending: false,
+            OrderBy: null,
+            Descending: false,
             Limit: operation == ProjectKnowledgeOperation.Count ? 1 : 50);
 
         return new ProjectKnowledgeQueryPlan("project-knowledge-query/v1", [step]);
@@ -1168,8 +1168,8 @@ public sealed partial class ProjectKnowledgeQuestionPlanner
                     filters,
                     SearchText: null,
                     GroupBy: null,
-                    SortBy: "clusterSize",
-                    SortDescending: true,
+                    OrderBy: "clusterSize",
+                    Descending: true,
                     Limit: 40)
             ]);
     }
@@ -1216,7 +1216,7 @@ public sealed partial class ProjectKnowledgeQuestionPlanner
         return new ProjectKnowledgeQueryPlan("project-knowledge-query/v1", [
             new ProjectKnowledgeQueryStep("test-failure-recurrences", ProjectKnowledgeOperation.List,
                 "test_failure_recurrence", FailureRecurrenceFields, filters,
-                SearchText: null, GroupBy: null, SortBy: "lastOccurrenceUtc", SortDescending: true, Limit: 40)
+                SearchText: null, GroupBy: null, OrderBy: "lastOccurrenceUtc", Descending: true, Limit: 40)
         ]);
     }
 
@@ -1243,8 +1243,8 @@ public sealed partial class ProjectKnowledgeQuestionPlanner
                     Array.Empty<ProjectKnowledgeFilter>(),
                     SearchText: null,
                     GroupBy: null,
-                    SortBy: "historyUtc",
-                    SortDescending: false,
+                    OrderBy: "historyUtc",
+                    Descending: false,
                     Limit: 40)
             ]);
     }
@@ -1274,7 +1274,7 @@ public sealed partial class ProjectKnowledgeQuestionPlanner
 
     private static ProjectKnowledgeQueryStep CountStep(string id, string entity) =>
         new(id, ProjectKnowledgeOperation.Count, entity, ["id"],
-            [], SearchText: null, GroupBy: null, SortBy: null, SortDescending: false, Limit: 1);
+            [], SearchText: null, GroupBy: null, OrderBy: null, Descending: false, Limit: 1);
 
     /// <summary>
     /// Handles "requirements without test cases" questions. A requirement word, a test case word
@@ -1312,8 +1312,8 @@ public sealed partial class ProjectKnowledgeQuestionPlanner
                     [],
                     SearchText: null,
                     GroupBy: null,
-                    SortBy: null,
-                    SortDescending: false,
+                    OrderBy: null,
+                    Descending: false,
                     Limit: operation == ProjectKnowledgeOperation.Count ? 1 : 50,
                     [
                         new ProjectKnowledgeRelationConstraint(
@@ -1410,8 +1410,8 @@ public sealed partial class ProjectKnowledgeQuestionPlanner
                     filters,
                     SearchText: null,
                     GroupBy: null,
-                    SortBy: "signalOrder",
-                    SortDescending: false,
+                    OrderBy: "signalOrder",
+                    Descending: false,
                     Limit: 200)
             ]);
     }

@@ -89,6 +89,9 @@ public sealed class McpProjectKnowledgeService(
                     ],
                     [],
                     query,
+                    LookupNameField: null,
+                    RelationName: null,
+                    RelationFetchMode: false,
                     Limit: limit)
             ]);
 
