@@ -190,8 +190,7 @@ public sealed class ProjectKnowledgeExecutor
 				step,
 				relationAdjustedDataSet,
 				definition,
-				filteredItems,
-				FetchRelatedNames(step, dataSet, notes, cancellationToken))
+				filteredItems)
 		};
 		// Constraint descriptions are attached after the operation, so every operation reports the
 		// same filter, search and relation texts.
@@ -223,53 +222,11 @@ public sealed class ProjectKnowledgeExecutor
 			false);
 	}
 
-	/// <summary>
-	/// With <see cref="ProjectKnowledgeQueryStep.RelationFetchMode"/>, the names of the related rows of the step's
-	/// relation by source id, and the related entity's name as the column's caption; otherwise null.
-	/// </summary>
-	(string Caption, Dictionary<string, string> Names)? FetchRelatedNames(
-		ProjectKnowledgeQueryStep step,
-		ProjectKnowledgeDataSet sourceDataSet,
-		List<string> notes,
-		CancellationToken cancellationToken)
-	{
-		if (!step.RelationFetchMode || string.IsNullOrWhiteSpace(step.RelationName))
-			return null;
-		if (_dataSource is not IProjectKnowledgeRelationDataSource relationDataSource)
-			throw new InvalidOperationException(
-				"Der Knowledge-Provider unterstützt die angeforderte Relationsabfrage nicht.");
-
-		ProjectKnowledgeDataSet targetDataSet = _dataSource.Read(step.RelationName, cancellationToken);
-		ProjectKnowledgeRelationDataSet relationDataSet = relationDataSource.ReadRelation(
-			sourceDataSet,
-			targetDataSet,
-			cancellationToken);
-		ValidateRelationDataSets(step.Entity, step.RelationName, targetDataSet, relationDataSet);
-		notes.AddRange(targetDataSet.Notes ?? []);
-		notes.AddRange(relationDataSet.Notes ?? []);
-
-		Dictionary<string, string> targetNames = targetDataSet.Items
-			.Where(item => TryGetId(item) is not null)
-			.DistinctBy(item => TryGetId(item), StringComparer.OrdinalIgnoreCase)
-			.ToDictionary(
-				item => TryGetId(item)!,
-				item => Format(step.LookupNameField is null ? TryGetId(item) : item.Values.GetValueOrDefault(step.LookupNameField)) ?? "",
-				StringComparer.OrdinalIgnoreCase);
-		return (targetDataSet.DisplayName, relationDataSet.Links
-			.Where(link => targetNames.ContainsKey(link.TargetId))
-			.GroupBy(link => link.SourceId, StringComparer.OrdinalIgnoreCase)
-			.ToDictionary(
-				group => group.Key,
-				group => string.Join(", ", group.Select(link => targetNames[link.TargetId]).Distinct(StringComparer.Ordinal)),
-				StringComparer.OrdinalIgnoreCase));
-	}
-
 	static ProjectKnowledgeStepResult List(
 		ProjectKnowledgeQueryStep step,
 		ProjectKnowledgeDataSet dataSet,
 		ProjectKnowledgeEntityDefinition definition,
-		IReadOnlyList<ProjectKnowledgeItem> items,
-		(string Caption, Dictionary<string, string> Names)? relatedNames = null)
+		IReadOnlyList<ProjectKnowledgeItem> items)
 	{
 		// TotalCount below is the count before Limit, and Truncated is true only when Limit cut
 		// rows.
@@ -282,12 +239,12 @@ public sealed class ProjectKnowledgeExecutor
 
 		var columns = CreateColumns(definition, fields);
 		var rows = ordered.Select(item => new ProjectKnowledgeRow(
-			RowValues(item, fields, step.RelationName, relatedNames?.Names),
+			fields.ToDictionary(
+				field => field,
+				field => Format(item.Values.GetValueOrDefault(field)),
+				StringComparer.OrdinalIgnoreCase),
 			ItemSources(item).Select(source => source.SourceId).ToArray()))
 			.ToList();
-		// A fetched relation adds one column: the names of the rows each row relates to.
-		if (relatedNames is { } related)
-			columns = [.. columns, new ProjectKnowledgeColumn(step.RelationName!, related.Caption, ProjectKnowledgeFieldType.String)];
 		var sources = ordered
 			.SelectMany(ItemSources)
 			.DistinctBy(source => source.SourceId, StringComparer.Ordinal)
@@ -303,21 +260,6 @@ public sealed class ProjectKnowledgeExecutor
 			rows,
 			sources,
 			items.Count > ordered.Count);
-	}
-
-	static Dictionary<string, string?> RowValues(
-		ProjectKnowledgeItem item,
-		IReadOnlyList<string> fields,
-		string? relationName,
-		Dictionary<string, string>? relatedNames)
-	{
-		var values = fields.ToDictionary(
-			field => field,
-			field => Format(item.Values.GetValueOrDefault(field)),
-			StringComparer.OrdinalIgnoreCase);
-		if (relatedNames is not null)
-			values[relationName!] = TryGetId(item) is { } id ? relatedNames.GetValueOrDefault(id) : null;
-		return values;
 	}
 
 	static IReadOnlyList<ProjectKnowledgeSource> ItemSources(ProjectKnowledgeItem item)

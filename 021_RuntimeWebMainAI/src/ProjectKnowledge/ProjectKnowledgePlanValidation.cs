@@ -157,14 +157,6 @@ public sealed class ProjectKnowledgePlanValidator
 
         ValidateFilters(step.Filters, entity, errors);
         ValidateRelations(planVersion, step, entity, errors);
-        // A fetched relation names one of the entity's relationships, and its name field a field of that entity.
-        if (step.RelationName is not null)
-        {
-            if (!_catalog.Schema.TryGetEntity(step.RelationName, out var relatedEntity) || !entity.HasRelationship(relatedEntity.Name))
-                errors.Add($"Die Relation „{entity.Name}“ nach „{step.RelationName}“ ist nicht freigegeben.");
-            else if (step.LookupNameField is not null && !relatedEntity.HasField(step.LookupNameField))
-                errors.Add($"Das Feld „{step.LookupNameField}“ ist für „{relatedEntity.DisplayName}“ nicht freigegeben.");
-        }
         ValidateOptionalField(step.GroupBy, entity, static field => field.Groupable, "Gruppierungsfeld", errors);
         ValidateOptionalField(step.SortBy, entity, static field => field.Sortable, "Sortierfeld", errors);
         // Search text is required for Search, capped at 500 chars, and needs at least one

@@ -25,7 +25,7 @@ public sealed record ProjectKnowledgeQueryStep(
 {
     /// <summary>
     /// A step by its callers' names: Alias for the step id, OrderBy and Descending for the sort, and the related
-    /// names that the step fetches (see <see cref="RelationFetchMode"/>).
+    /// rows that the step would fetch (see <see cref="RelationFetchMode"/>).
     /// </summary>
     public ProjectKnowledgeQueryStep(string Alias, ProjectKnowledgeOperation Operation, string Entity, IEnumerable<string> Fields,
         IReadOnlyList<ProjectKnowledgeFilter> Filters, string? SearchText = null, string? GroupBy = null, string? OrderBy = null,
@@ -38,16 +38,13 @@ public sealed record ProjectKnowledgeQueryStep(
         this.RelationFetchMode = RelationFetchMode;
     }
 
-    /// <summary>The field of the <see cref="RelationName"/> entity that names a related row; none names it by its id.</summary>
+    /// <summary>The field that names a row of the <see cref="RelationName"/> entity.</summary>
     public string? LookupNameField { get; init; }
 
-    /// <summary>The related entity (one of the step entity's relationships) whose rows the step fetches.</summary>
+    /// <summary>A related entity whose rows the step would fetch; the executor fetches none, and no caller asks it to.</summary>
     public string? RelationName { get; init; }
 
-    /// <summary>
-    /// With a <see cref="RelationName"/>, a listing step also fetches the names of the rows each row relates to there,
-    /// shown as one more column.
-    /// </summary>
+    /// <summary>Whether the step fetches the <see cref="RelationName"/> rows; every caller passes false.</summary>
     public bool RelationFetchMode { get; init; }
 }
 
