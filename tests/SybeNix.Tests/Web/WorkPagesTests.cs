@@ -431,7 +431,9 @@ public sealed class WorkPagesTests(WebServerFixture server)
                 BugTrackerUserName = "tester", BugTrackerPassword = "secret", ChangeBugTrackerPassword = true,
             }),
         });
-        Assert.StartsWith("{\"IsSuccess\":true,\"Message\":\"Connected. The bug tracker's projects are listed.\"", await tested.Content.ReadAsStringAsync());
+        var answer = await tested.Content.ReadFromJsonAsync<JsonElement>();
+        Assert.True(answer.GetProperty("IsSuccess").GetBoolean());
+        Assert.Equal("Connected. The bug tracker's projects are listed.", answer.GetProperty("Message").GetString());
     }
 
     [Fact]
