@@ -1,5 +1,8 @@
 using System.Net;
 using System.Net.Sockets;
+using System.Text.RegularExpressions;
+using MimeKit;
+using Resources;
 using SybeNix.WebMvcApplication.Localization;
 using Xunit;
 
@@ -39,6 +42,66 @@ public sealed class AdminPagesTests(WebServerFixture server)
         finally
         {
             await WebServerFixture.PostFormAsync(admin, "/admin/smtp", "/admin/smtp/restore", new());
+        }
+    }
+
+    /// <summary>
+    /// Takes the next message of a loopback SMTP conversation, answering every command with success.
+    /// </summary>
+    static async Task<MimeMessage> ReceiveMailAsync(TcpListener sink)
+    {
+        using TcpClient client = await sink.AcceptTcpClientAsync();
+        using var reader = new StreamReader(client.GetStream());
+        using var writer = new StreamWriter(client.GetStream()) { AutoFlush = true, NewLine = "\r\n" };
+        await writer.WriteLineAsync("220 sink");
+        var data = new MemoryStream();
+        for (string? line; (line = await reader.ReadLineAsync()) != null && !line.StartsWith("QUIT");)
+            if (line.StartsWith("DATA"))
+            {
+                await writer.WriteLineAsync("354 go on");
+                for (string? text; (text = await reader.ReadLineAsync()) != ".";)
+                    data.Write(System.Text.Encoding.UTF8.GetBytes(text + "\r\n"));
+                await writer.WriteLineAsync("250 kept");
+            }
+            else
+                await writer.WriteLineAsync("250 ok");
+        data.Position = 0;
+        return await MimeMessage.LoadAsync(data);
+    }
+
+    static string CodeOf(MimeMessage mail) => Regex.Match(mail.TextBody, "[0-9A-F]{32}").Value;
+
+    [Fact]
+    public async Task ARecoveryResetEndsOnTheSignInAndMailsThatThePasswordChanged()
+    {
+        var sink = new TcpListener(IPAddress.Loopback, 0);
+        sink.Start();
+        using HttpClient admin = await AdminAsync();
+        await WebServerFixture.PostFormAsync(admin, "/admin/smtp", "/admin/smtp/save", new()
+        {
+            ["Host"] = "127.0.0.1", ["Port"] = ((IPEndPoint)sink.LocalEndpoint).Port.ToString(), ["Security"] = "2", ["Authentication"] = "0", ["FromAddress"] = "sybenix@example.test"
+        });
+        try
+        {
+            await WebServerFixture.PostFormAsync(admin, "/admin/recovery", "/admin/recovery/address", new() { ["recoveryEmail"] = "admin@example.test", ["currentPassword"] = WebServerFixture.AdminPassword });
+            await WebServerFixture.PostFormAsync(admin, "/admin/recovery", "/admin/recovery/confirm", new() { ["code"] = CodeOf(await ReceiveMailAsync(sink)) });
+            using HttpClient visitor = server.CreateClient();
+            await WebServerFixture.PostFormAsync(visitor, "/admin/recovery/forgot", "/admin/recovery/forgot", new() { ["recoveryEmail"] = "admin@example.test" });
+
+            var reset = await WebServerFixture.PostFormAsync(visitor, "/admin/recovery/reset", "/admin/recovery/reset", new()
+            {
+                ["code"] = CodeOf(await ReceiveMailAsync(sink)), ["newPassword"] = WebServerFixture.AdminPassword, ["repeatPassword"] = WebServerFixture.AdminPassword
+            });
+
+            Assert.Equal("/admin/account/login", reset.Headers.Location?.OriginalString);
+            Assert.Equal(AccountRes.RecoveryPasswordChangedMailSubject, (await ReceiveMailAsync(sink)).Subject);
+        }
+        finally
+        {
+            sink.Stop();
+            using HttpClient again = await AdminAsync();
+            await WebServerFixture.PostFormAsync(again, "/admin/recovery", "/admin/recovery/remove", new() { ["currentPassword"] = WebServerFixture.AdminPassword });
+            await WebServerFixture.PostFormAsync(again, "/admin/smtp", "/admin/smtp/restore", new());
         }
     }
 
@@ -93,4 +156,5 @@ public sealed class AdminPagesTests(WebServerFixture server)
         Assert.Equal(HttpStatusCode.Redirect, run.StatusCode);
         Assert.Contains("<strong>16 / 16</strong>", await admin.GetStringAsync(run.Headers.Location!.OriginalString));
     }
+
 }
