@@ -63,7 +63,7 @@ public sealed class AiJobsTests(WebServerFixture server) : IDisposable
     }
 
     [Fact]
-    public async Task AProfileTheSetUpWizardMakesWithAProtectedKeyAnswersTheProjectChat()
+    public async Task AProfileTheSetUpWizardMakesWithAProtectedKeyAnswersTheProjectChatOnceSavedOnItsPage()
     {
         using var keyed = new ProviderServer(apiKey: "wizard-key");
         string id = await server.CreateExampleProjectAsync("AiWizard");
@@ -78,6 +78,15 @@ public sealed class AiJobsTests(WebServerFixture server) : IDisposable
             ["SecretValue"] = "wizard-key", ["EnableAiFeatures"] = "true", ["ActivateProfile"] = "true"
         });
         Assert.Equal(HttpStatusCode.Redirect, saved.StatusCode);
+        // Saved on its own page with the output tokens and structured output, the profile keeps its connection's key.
+        var edited = await WebServerFixture.PostFormAsync(admin, "/admin/ai/profile?profileId=" + profileId, "/admin/ai/profile/save", new()
+        {
+            ["IsNew"] = "False", ["ProfileId"] = profileId, ["DisplayName"] = "Wizard", ["ProviderKind"] = "OpenAiCompatible", ["DataZone"] = "OnPremises",
+            ["OpenAiApiMode"] = "ChatCompletions", ["IsEnabled"] = "true", ["BaseUrl"] = keyed.BaseUrl, ["ModelId"] = ProviderServer.ModelId,
+            ["MaximumOutputTokens"] = "16000", ["SupportsStructuredOutput"] = "true", ["SupportsJsonSchema"] = "true",
+            ["SecretSourceKind"] = "ProtectedLocal", ["SecretReference"] = "connection:" + profileId
+        });
+        Assert.Equal(HttpStatusCode.Redirect, edited.StatusCode);
         await WebServerFixture.PostFormAsync(admin, "/admin/ai/assignment", "/admin/ai/assignment/save", new()
         {
             ["AssignmentId"] = Guid.Empty.ToString(), ["ScenarioId"] = "project-ai-chat-v1", ["ProfileId"] = profileId, ["ScopeKind"] = "1",

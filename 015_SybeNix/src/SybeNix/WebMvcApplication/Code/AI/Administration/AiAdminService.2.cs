@@ -437,7 +437,7 @@ public sealed partial class AiAdminService
     }
 
     /// <summary>
-    /// A protected secret is always keyed by the profile id, ignoring the passed reference. An
+    /// A protected secret is keyed by the given store key, ignoring the passed reference. An
     /// environment variable reference is trimmed, and a blank one is stored as an empty string
     /// instead of null. Unknown source kinds throw.
     /// </summary>

@@ -86,9 +86,14 @@ public sealed partial class AiAdminService
             },
             FallbackModelIds = SplitLines(model.FallbackModelIdsText),
             ConfiguredCapabilities = configuredCapabilities,
+            // A protected secret keeps the key it is stored under (a wizard-made profile's is its
+            // connection's); a profile that had none is keyed by its id.
             SecretReference = CreateSecretReference(model.SecretSourceKind,
                                                     model.SecretReference,
-                                                    profileId)
+                                                    existing?.SecretReference is
+                                                        { SourceKind: AiSecretSourceKind.ProtectedProfileSecret } stored
+                                                        ? stored.Reference
+                                                        : profileId)
         };
         // The audit entry is written only after a successful upsert; if auditing fails, the
         // profile remains saved.
