@@ -108,6 +108,29 @@ public sealed class AiJobsTests(WebServerFixture server) : IDisposable
     }
 
     [Fact]
+    public async Task TheSetUpWizardGivesItsScriptTheTemplatesValuesAndTheProvidersModels()
+    {
+        using HttpClient admin = server.CreateClient();
+        await server.SignInAdminAsync(admin);
+        const string page = "/admin/ai/setup?providerKind=OpenAiCompatible";
+
+        string wizard = await admin.GetStringAsync(page);
+        Assert.Contains("data-display-name=\"Ollama\" data-base-url=\"http://localhost:11434/v1\"", wizard);
+        string script = Regex.Match(wizard, "<script src=\"(/js/ai-provider-setup.js)\"").Groups[1].Value;
+        Assert.Equal(HttpStatusCode.OK, (await admin.GetAsync(script)).StatusCode);
+
+        // The script posts the form's fields with the egress consent, as here, and reads the models from the answer.
+        var found = await WebServerFixture.PostFormAsync(admin, page, "/admin/ai/setup/discover", new()
+        {
+            ["TemplateKey"] = "builtin:openai-compatible", ["ProviderKind"] = "OpenAiCompatible", ["BaseUrl"] = provider.BaseUrl, ["DataZone"] = "OnPremises",
+            ["OpenAiApiMode"] = "ChatCompletions", ["SecretSourceKind"] = "ProtectedLocal", ["SecretValue"] = "any-key", ["ExternalEgressConsent"] = "false"
+        });
+        JsonElement models = await found.Content.ReadFromJsonAsync<JsonElement>();
+        Assert.Equal(ProviderServer.ModelId, models.GetProperty("RecommendedModelId").GetString());
+        Assert.Equal(ProviderServer.ModelId, models.GetProperty("models")[0].GetProperty("ModelId").GetString());
+    }
+
+    [Fact]
     public void ThePolicyRefusesAnExternalProviderWhileExternalEgressIsOff()
     {
         var profile = new AiProviderProfile
