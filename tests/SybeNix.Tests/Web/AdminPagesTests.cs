@@ -157,4 +157,16 @@ public sealed class AdminPagesTests(WebServerFixture server)
         Assert.Contains("<strong>16 / 16</strong>", await admin.GetStringAsync(run.Headers.Location!.OriginalString));
     }
 
+    [Fact]
+    public async Task TheAiEvaluationPageLoadsItsStyleSheets()
+    {
+        using HttpClient admin = await AdminAsync();
+
+        string page = await admin.GetStringAsync("/admin/ai/evaluation");
+
+        foreach (Match sheet in Regex.Matches(page, "<link rel=\"stylesheet\" href=\"([^\"]+)\""))
+            Assert.Equal(HttpStatusCode.OK, (await admin.GetAsync(sheet.Groups[1].Value)).StatusCode);
+        Assert.Contains("/css/ai-feedback.css", page);
+    }
+
 }
