@@ -169,4 +169,11 @@ public sealed class AdminPagesTests(WebServerFixture server)
         Assert.Contains("/css/ai-feedback.css", page);
     }
 
+    [Fact]
+    public async Task TheCapabilityExplorerShowsTheCapabilityListsText()
+    {
+        using HttpClient admin = await AdminAsync();
+
+        Assert.Contains("<code>garravio_capabilities_list</code><br />List GARRAVIO AI capabilities", await admin.GetStringAsync("/admin/mcp/capabilities"));
+    }
 }
