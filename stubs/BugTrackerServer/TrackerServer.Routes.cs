@@ -52,6 +52,7 @@ namespace BugTrackerServer
 			new Route("jira", "GET", @"project/([^/]+)", c => Json(JiraProject(c[1]))),
 			new Route("jira", "GET", @"project/([^/]+)/(components|versions)", c => Json(new JArray())),
 			new Route("jira", "GET", @"issuetype", c => Json(new JArray(new JObject { ["id"] = "1", ["name"] = "Bug" }))),
+			new Route("jira", "GET", @"field", c => Json(new JArray(((JObject)Jira(new StoredIssue())["fields"]).Properties().Select(JiraField)))),
 			new Route("jira", "POST", @"issue", c => Json(JiraRef(c.Add((string)c.Json["fields"]["project"]["id"], (string)c.Json["fields"]["summary"], (string)c.Json["fields"]["description"])), 201)),
 			new Route("jira", "GET", @"issue/(?:SN-)?(\d+)", c => Json(Jira(c.Issue()))),
 			new Route("jira", "POST", @"issue/(?:SN-)?(\d+)/comment", c => Json(JiraComment(c.Note(c.Issue(), (string)c.Json["body"])), 201)),
@@ -69,6 +70,8 @@ namespace BugTrackerServer
 			new Route("azure", "GET", @"([0-9a-f-]{36})/_apis/wit/workitems/(\d+)/comments", c => Json(new JObject { ["comments"] = new JArray(c.Issue(2).Notes.Select(AzureComment)) })),
 
 			// GitLab v4 (JSON)
+			new Route("gitlab", "GET", @"projects", c => Listed(c, c.All.Select(i => i.Project).Distinct(), GitLabProject)),
+			new Route("gitlab", "GET", @"projects/(\d+)", c => Json(GitLabProject(c[1]))),
 			new Route("gitlab", "POST", @"projects/(\d+)/issues", c => Json(GitLab(c.Add(c[1], (string)c.Json["title"], (string)c.Json["description"])), 201)),
 			new Route("gitlab", "GET", @"projects/(\d+)/issues/(\d+)", c => Json(GitLab(c.Issue(2)))),
 			new Route("gitlab", "GET", @"projects/(\d+)/issues", c => Listed(c, c.Of(c[1]).Where(i => GitLabFilter(c.Query, i)), GitLab)),
@@ -171,6 +174,15 @@ namespace BugTrackerServer
 			return issue;
 		}
 
+		/// <summary>
+		/// A field an issue is answered with, none of them custom; its schema type is the value's kind (an object's is its name).
+		/// </summary>
+		private static JObject JiraField(JProperty field) => new JObject
+		{
+			["id"] = field.Name, ["name"] = field.Name, ["custom"] = false,
+			["schema"] = new JObject { ["type"] = field.Value.Type == JTokenType.Array ? "array" : field.Value.Type == JTokenType.Object ? field.Name : "string" },
+		};
+
 		private static JObject JiraComment(StoredNote n) => new JObject { ["id"] = n.Id.ToString(), ["body"] = n.Text, ["created"] = Iso(n.Created), ["author"] = new JObject { ["name"] = User, ["displayName"] = User } };
 
 		/// <summary>
@@ -200,7 +212,7 @@ namespace BugTrackerServer
 		/// <summary>
 		/// A page of a JSON list; GitLab reads whether another follows from X-Next-Page, GitHub from the Link header.
 		/// </summary>
-		private static Reply Listed(Call c, IEnumerable<StoredIssue> issues, Func<StoredIssue, JObject> shape)
+		private static Reply Listed<T>(Call c, IEnumerable<T> issues, Func<T, JObject> shape)
 		{
 			var reply = Json(new JArray(c.Page(issues, out bool more).Select(shape)));
 			string next = ((int.TryParse(c.Query["page"], out var page) && page > 0 ? page : 1) + 1).ToString();
@@ -228,6 +240,9 @@ namespace BugTrackerServer
 			["id"] = 1000 + i.Id, ["iid"] = i.Id, ["project_id"] = int.Parse(i.Project), ["title"] = i.Summary, ["description"] = i.Description,
 			["state"] = "opened", ["issue_type"] = "issue", ["updated_at"] = Iso(DateTime.UtcNow), ["labels"] = new JArray(), ["assignees"] = new JArray(),
 		};
+
+		// A project is named by the issues filed in it; any id answers.
+		private static JObject GitLabProject(string id) => new JObject { ["id"] = int.Parse(id), ["name"] = "Project " + id, ["path_with_namespace"] = "sybenix/project" + id };
 
 		private static JObject GitLabNote(StoredNote n) => new JObject { ["id"] = n.Id, ["body"] = n.Text, ["system"] = false, ["created_at"] = Iso(n.Created), ["author"] = new JObject { ["username"] = User, ["name"] = User } };
 

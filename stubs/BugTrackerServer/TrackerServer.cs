@@ -197,7 +197,7 @@ namespace BugTrackerServer
 			/// <summary>
 			/// One page of a list, as the query's "page" (from 1) and "per_page" ask; also tells whether another page follows.
 			/// </summary>
-			public List<StoredIssue> Page(IEnumerable<StoredIssue> issues, out bool more)
+			public List<T> Page<T>(IEnumerable<T> issues, out bool more)
 			{
 				int page = int.TryParse(Query["page"], out var p) && p > 0 ? p : 1, size = int.TryParse(Query["per_page"], out var s) && s > 0 ? s : 20;
 				var all = issues.ToList();

@@ -412,13 +412,41 @@ public sealed class WorkPagesTests(WebServerFixture server)
     }
 
     [Fact]
-    public async Task TheConnectionTestReachesAJiraTrackerAndListsItsProjects()
+    public async Task AJiraIssueIsMadeForALibraryTestCase()
     {
         using var tracker = new BugTrackerServer.TrackerServer();
         string url = tracker.BaseUrl + "jira/";
+        string id = await server.CreateExampleProjectAsync("JiraIssue");
+        using HttpClient user = server.CreateClient();
+        await server.SignInProjectAdminAsync(user, id);
+        await user.PostAsJsonAsync("/project/users/groups/save", new { Id = 0, Name = "Testers", Role = "Tester", IsActive = true });
+        await user.PostAsJsonAsync("/project/users/groups/members/add", new { GroupId = 2, UserIds = new[] { 1 } });
+        var settings = await WebServerFixture.SendFormAsync(user, "/project/bugtracker-settings", new(HttpMethod.Post, "/project/bugtracker-settings/save")
+        {
+            Content = JsonContent.Create(new
+            {
+                BugTrackerIsActive = true, BugtrackerType = 12, BugTrackerRootUrl = url, BugTrackerWebServiceUrl = url, BugTrackerProjectId = 10000,
+                BugTrackerUserName = "tester", BugTrackerPassword = "secret", ChangeBugTrackerPassword = true,
+            }),
+        });
+        Assert.Contains("\"IsSuccess\":true", await settings.Content.ReadAsStringAsync());
+
+        var created = await user.PostAsJsonAsync("/project/test-library/case/1/bugtracker/items", new { FieldValues = new Dictionary<string, string> { ["BugTitle"] = "Checkout fails" } });
+
+        Assert.Contains("\"IsSuccess\":true", await created.Content.ReadAsStringAsync());
+        Assert.Equal(("10000", "Checkout fails"), (Assert.Single(tracker.Issues("jira")).Project, tracker.Issues("jira")[0].Summary));
+    }
+
+    [Theory]
+    [InlineData(BugTrackerApi.Common.BugTrackerType.JiraRest, "jira/", "rest/api/2/issue")]
+    [InlineData(BugTrackerApi.Common.BugTrackerType.GitLab, "gitlab/", "api/v4/projects/42/issues")]
+    public async Task TheConnectionTestReachesATrackerAndListsItsProjects(BugTrackerApi.Common.BugTrackerType type, string path, string issuePath)
+    {
+        using var tracker = new BugTrackerServer.TrackerServer();
+        string url = tracker.BaseUrl + path;
         using (var http = new HttpClient())
-            (await http.PostAsJsonAsync(url + "rest/api/2/issue", new { fields = new { project = new { id = "10000" }, summary = "Checkout fails" } })).EnsureSuccessStatusCode();
-        string id = await server.CreateExampleProjectAsync("Jira");
+            (await http.PostAsJsonAsync(url + issuePath, new { fields = new { project = new { id = "10000" }, summary = "Checkout fails" }, title = "Checkout fails" })).EnsureSuccessStatusCode();
+        string id = await server.CreateExampleProjectAsync("Tracker" + path.TrimEnd('/'));
         using HttpClient user = server.CreateClient();
         await server.SignInProjectAdminAsync(user, id);
         await user.PostAsJsonAsync("/project/users/groups/save", new { Id = 0, Name = "Testers", Role = "Tester", IsActive = true });
@@ -427,8 +455,8 @@ public sealed class WorkPagesTests(WebServerFixture server)
         {
             Content = JsonContent.Create(new
             {
-                BugtrackerType = BugTrackerApi.Common.BugTrackerType.JiraRest, BugTrackerWebServiceUrl = url,
-                BugTrackerUserName = "tester", BugTrackerPassword = "secret", ChangeBugTrackerPassword = true,
+                BugtrackerType = type, BugTrackerWebServiceUrl = url, BugTrackerUserName = "tester", BugTrackerPassword = "secret",
+                ChangeBugTrackerPassword = true, BugTrackerSecurityToken = "token", ChangeBugTrackerSecurityToken = true,
             }),
         });
         var answer = await tested.Content.ReadFromJsonAsync<JsonElement>();
@@ -558,7 +586,7 @@ public sealed class WorkPagesTests(WebServerFixture server)
         await user.PostAsJsonAsync("/project/attribute-default-styles/save", new { AttributesEnabled = true });
         int styleId = (await (await user.PostAsJsonAsync("/project/attribute-styles/save-style", new { Id = 0, Name = "Case facts" }))
             .Content.ReadFromJsonAsync<JsonElement>()).GetProperty("detail").GetProperty("Id").GetInt32();
-        // DatePicker's ToString gives another version's name of the value ("Date"); the table's column kinds follow the declared name.
+        // DatePicker's ToString gives an alias of the value ("Date"); the table's column kinds follow the declared name.
         await user.PostAsJsonAsync("/project/attribute-styles/save-field", new { Id = 0, StyleId = styleId, Name = "Due", FieldType = "DatePicker" });
         await user.PostAsJsonAsync("/project/attribute-default-styles/save", new { AttributesEnabled = true, Items = new[] { new { StyleFor = "TestCases", StyleId = styleId } } });
 

@@ -733,5 +733,147 @@ namespace SybeNix.Runtime.Code.BusinessLogic.Project
             return false;
         }
         #endregion
+        #region performUpdateToVersion122
+
+        [Obfuscation(Exclude = true)]
+        private object performUpdateToVersion122()
+        {
+            if (!_project.DataQuerier.ContainsTable("[ConfiguredFilters]"))
+            {
+                // The table is created without a primary key. Version 124 adds that key
+                // afterwards.
+                _project.DataQuerier.ExecuteNonQuery(
+                    @"CREATE TABLE dbo.[ConfiguredFilters]
+					(
+						[ID] INTEGER IDENTITY(1,1) NOT NULL,
+						[UniqueID] UNIQUEIDENTIFIER NOT NULL DEFAULT 'newid()',
+						[Name] NVARCHAR(500) NOT NULL,
+                        [TreeNodeKeyValue] NVARCHAR (500) NOT NULL,
+                        [TreePath] NVARCHAR (500) NOT NULL,
+                        [Type] NVARCHAR (50) NOT NULL,
+                        [Parameters] NVARCHAR(MAX) NULL,
+                        [UserSamNameCreated] NVARCHAR (350) NOT NULL,
+                        [DateCreated] DATETIME NULL
+					)");
+
+            }
+
+            // This ALTER is outside the table check and runs on every pass of this step. It widens
+            // Attributes.Value to NVARCHAR(MAX) whether or not ConfiguredFilters was just created.
+            _project.DataQuerier.ExecuteNonQuery(
+                @"ALTER TABLE [dbo].[Attributes] ALTER COLUMN [Value] NVARCHAR(MAX)");
+            return false;
+        }
+        #endregion
+        #region performUpdateToVersion123
+
+        [Obfuscation(Exclude = true)]
+        private object performUpdateToVersion123()
+        {
+            // The column is widened only if the table exists. Version 119 creates the table with
+            // this column already defined as NVARCHAR(MAX).
+            if (_project.DataQuerier.ContainsTable("[PrecalculatedValues]"))
+            {
+                _project.DataQuerier.ExecuteNonQuery(
+                    @"ALTER TABLE [dbo].[PrecalculatedValues] ALTER COLUMN [Value] NVARCHAR(MAX)");
+            }
+
+
+            return false;
+        }
+
+        #endregion
+        #region performUpdateToVersion124
+
+        [Obfuscation(Exclude = true)]
+        private object performUpdateToVersion124()
+        {
+            // The key is added only when the table exists and does not yet have
+            // PK_ConfiguredFilters, so running this step again does nothing.
+            if (_project.DataQuerier.ContainsTable("[ConfiguredFilters]") && !_project.DataQuerier.ContainsConstraint("[ConfiguredFilters]", "[PK_ConfiguredFilters]"))
+            {
+                _project.DataQuerier.ExecuteNonQuery(
+                    @"ALTER TABLE [dbo].[ConfiguredFilters] ADD CONSTRAINT PK_ConfiguredFilters PRIMARY KEY ( ID )");
+            }
+
+            return false;
+        }
+        #endregion
+        #region performUpdateToVersion125
+
+        [Obfuscation(Exclude = true)]
+        private object performUpdateToVersion125()
+        {
+            if (!_project.DataQuerier.ContainsTable("[QuickStyles]"))
+            {
+                _project.DataQuerier.ExecuteNonQuery(
+                    @"CREATE TABLE dbo.[QuickStyles]
+                    (
+	                    [ID] [int] IDENTITY(1,1) NOT NULL,
+	                    [UniqueID] UNIQUEIDENTIFIER NOT NULL DEFAULT 'newid()',
+	                    [Name] [nvarchar](300) NOT NULL,
+	                    [UICategoryName] [nvarchar](300) NULL,
+	                    [Description] [ntext] NULL
+					)");
+
+                _project.DataQuerier.ExecuteNonQuery(
+                    @"ALTER TABLE [dbo].[QuickStyles] ADD CONSTRAINT PK_QuickStyles PRIMARY KEY ( ID )");
+            }
+
+            // QuickStyleFields has its own check, independent of QuickStyles. Because of its
+            // foreign key, it has to be created after QuickStyles.
+            if (!_project.DataQuerier.ContainsTable("[QuickStyleFields]"))
+            {
+                _project.DataQuerier.ExecuteNonQuery(
+                    @"CREATE TABLE dbo.[QuickStyleFields]
+                    (
+	                    [ID] [int] IDENTITY(1,1) NOT NULL,
+	                    [UniqueID] UNIQUEIDENTIFIER NOT NULL DEFAULT 'newid()',
+	                    [QuickStyleID] [int] NOT NULL,
+	                    [Name] [nvarchar](300) NOT NULL,
+	                    [OrderPosition] [int] NOT NULL,
+                        [IsForInput] BIT NULL,
+	                    [FieldType] [nvarchar](50) NOT NULL,
+                    	[FieldMainType] [nvarchar](50) NOT NULL
+					)");
+
+                _project.DataQuerier.ExecuteNonQuery(
+                    @"ALTER TABLE [dbo].[QuickStyleFields] ADD CONSTRAINT PK_QuickStyleFields PRIMARY KEY ( ID )");
+
+                // Deleting or changing the key of a QuickStyles row cascades to its fields.
+                _project.DataQuerier.ExecuteNonQuery(
+                    @"ALTER TABLE [dbo].[QuickStyleFields] ADD CONSTRAINT [ForeignKey0572439857439] FOREIGN KEY([QuickStyleID])
+                    REFERENCES [QuickStyles] ([ID])
+                    ON UPDATE CASCADE
+                    ON DELETE CASCADE");
+            }
+
+            return false;
+        }
+        #endregion
+        #region performUpdateToVersion126
+
+        [Obfuscation(Exclude = true)]
+        private object performUpdateToVersion126()
+        {
+            // TestCases and RunnableTestCases are each checked on their own, so a project that
+            // already has only one of the two columns still gets the other.
+            if (!_project.DataQuerier.ContainsTableColumn("[TestCases]", "[IsQuick]"))
+            {
+                _project.DataQuerier.ExecuteNonQuery(
+                    @"ALTER TABLE [dbo].[TestCases]
+					ADD [IsQuick] BIT NULL");
+            }
+
+            if (!_project.DataQuerier.ContainsTableColumn("[RunnableTestCases]", "[IsQuick]"))
+            {
+                _project.DataQuerier.ExecuteNonQuery(
+                    @"ALTER TABLE [dbo].[RunnableTestCases]
+					ADD [IsQuick] BIT NULL");
+            }
+
+            return false;
+        }
+        #endregion
     }
 }
