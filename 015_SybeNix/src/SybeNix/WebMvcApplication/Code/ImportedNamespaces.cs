@@ -1,11 +1,17 @@
+// LogCentral and ConvertHelper under the names Code/Helper/FileAccessProtector.cs and ProjectFeatureChecker.cs give them,
+// which import Ralvenor.VoyagerLibrary.Logging and .Common (declared below) for 028's Core.Logging and Core.Common.
+global using LogCentral = Ralvenor.VoyagerLibrary.Core.Logging.LogCentral;
+global using ConvertHelper = Ralvenor.VoyagerLibrary.Core.Common.ConvertHelper;
+
 // Namespaces that the views import but take no type from; each holds one marker so the import resolves.
 namespace SybeNix.WebMvcApplication.Services.API { internal static class NamespaceMarker { } }
 namespace SybeNix.WebMvcApplication.Services.API.Entities { internal static class NamespaceMarker { } }
 namespace SybeNix.WebMvcApplication.Models { internal static class NamespaceMarker { } }
 namespace SybeNix.Runtime.Code.BusinessLogic.Settings { internal static class NamespaceMarker { } }
 
-// Namespaces that first-commit files import and that hold nothing here: ViewModels/TestRun/TestScriptViewElement.cs,
-// Code/AppHost/WebHostOptions.cs, Code/Helper/WebHostExecuteMethodHelper.cs and ../../ProjectAiTestDesignMaterialization.cs.
+// Namespaces that files import and that hold nothing here: ViewModels/TestRun/TestScriptViewElement.cs,
+// Code/AppHost/WebHostOptions.cs, Code/Helper/WebHostExecuteMethodHelper.cs, ../../ProjectAiTestDesignMaterialization.cs
+// and the two helpers above.
 namespace Ralvenor.VoyagerLibrary.Common.ExceptionHandling { }
 namespace Ralvenor.VoyagerLibrary.Common.IO { }
 namespace Ralvenor.VoyagerLibrary.Common.Settings { }
