@@ -1,6 +1,6 @@
-// Members that callers written against an older version of the runtime use (the WebForms front end, 033, and
-// first-commit callers that name other parameters), each handing on to the current member that does the same. Like
-// EnumAliasNames.cs they are in the global namespace, so every caller finds them.
+// Members under the names and parameters that callers use (the WebForms front end, 033, and callers whose arguments
+// carry other names), each handing on to the member that does the same work. Like EnumAliasNames.cs they are in the
+// global namespace, so every caller finds them.
 using System.Collections.Generic;
 using System.Linq;
 using SybeNix.Runtime.Code.BusinessLogic.Attachments;
@@ -180,13 +180,19 @@ public static class TestResultsGridFillInformationOlderNames
         }
 
         /// <summary>
-        /// The report precalculation's rows, the variants not tested yet included. The grid always holds its times
-        /// natively (Date a DateTime, Duration a TimeSpan), the form the reports display them in.
+        /// The report precalculation's rows, the variants not tested yet included. With isTimeNativeDisplaytimeFormat the
+        /// times stay native (Date a DateTime, Duration a TimeSpan); without it an empty grid takes them as display text.
         /// </summary>
         public void AddCumulatedRows(System.Action<SybeNix.Runtime.Code.BusinessLogic.TestPlansAndRuns.CumulatedGrids.RowInformation> addCumulatedRowInfoDoubleClickHandler,
             PlannedTestCaseVariantCollection plannedTestCaseVariants, SybeNix.Runtime.Code.BusinessLogic.Path.IVisualPathProvider relativeTo,
-            bool isTimeNativeDisplaytimeFormat, out System.TimeSpan totalDuration, User user, bool generateEmptyResults) =>
+            bool isTimeNativeDisplaytimeFormat, out System.TimeSpan totalDuration, User user, bool generateEmptyResults)
+        {
+            if (!isTimeNativeDisplaytimeFormat && grid.CumulatedTable.Rows.Count == 0)
+                foreach (var name in new[] { "Date", "Duration" })
+                    if (grid.CumulatedTable.Columns[name] is { } column)
+                        column.DataType = typeof(string);
             grid.AddCumulatedRows(addCumulatedRowInfoDoubleClickHandler, plannedTestCaseVariants, relativeTo, true, out totalDuration, user, generateEmptyResults);
+        }
     }
 }
 
@@ -195,11 +201,11 @@ public static class TestCaseManagerOlderNames
     extension(TestCaseManager manager)
     {
         /// <summary>
-        /// The test cases a test case may come to depend on: every stored test case (a deleted one leaves the table, so
-        /// all are active) except those that already depend on it, directly or further down (its parents).
+        /// Every stored test case; with onlyConsideringActiveTestCases and a test case given, only those that may take part
+        /// in its dependencies without closing a cycle (CanUseAsDependency): not itself nor its parents.
         /// </summary>
         public TestCaseCollection GetAllTestCasesDeepFlat(bool onlyConsideringActiveTestCases, int? testCaseIDToFindParentsFor) =>
-            manager.GetAllTestCasesDeepFlat(testCaseIDToFindParentsFor.HasValue, testCaseIDToFindParentsFor);
+            manager.GetAllTestCasesDeepFlat(onlyConsideringActiveTestCases, testCaseIDToFindParentsFor);
     }
 }
 

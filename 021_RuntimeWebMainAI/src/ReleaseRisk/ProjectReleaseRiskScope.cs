@@ -14,12 +14,16 @@ public sealed record ProjectReleaseRiskScope(
 public sealed record ProjectReleaseRiskPlannedTestCase(long TestPlanId, long TestCaseId)
 {
     /// <summary>
-    /// A test case planned in a run of a plan; the run pulls nothing into scope (its results do).
+    /// A test case planned in a run of a plan; a chosen run pulls it into scope as a chosen plan does.
     /// </summary>
     public ProjectReleaseRiskPlannedTestCase(long testCaseId, long testRunId, long testPlanId)
         : this(testPlanId, testCaseId)
     {
+        TestRunId = testRunId;
     }
+
+    /// <summary>The run the test case is planned in; 0 for none.</summary>
+    public long TestRunId { get; init; }
 }
 
 public sealed record ProjectReleaseRiskScopedData(

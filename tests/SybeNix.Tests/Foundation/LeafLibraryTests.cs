@@ -68,6 +68,16 @@ public class LeafLibraryTests
     }
 
     [Fact]
+    public void Release_risk_scope_takes_the_test_cases_planned_in_a_chosen_run()
+    {
+        ProjectReleaseRiskObject Case(long id) => new("testCase", id, "Case " + id);
+        var scoped = new ProjectReleaseRiskScopeProjector().Project(new ProjectReleaseRiskScope([], [5], []), [], [Case(1), Case(2)], [],
+            [new ProjectReleaseRiskPlannedTestCase(testCaseId: 1, testRunId: 5, testPlanId: 9), new ProjectReleaseRiskPlannedTestCase(2, 6, 9)], [], []);
+
+        Assert.Equal([1L], scoped.TestCases.Select(item => item.Id));
+    }
+
+    [Fact]
     public void WebReportRequest_reads_first_values_and_strict_booleans()
     {
         var request = new WebReportRequest("pdf", new Dictionary<string, IReadOnlyList<string>>

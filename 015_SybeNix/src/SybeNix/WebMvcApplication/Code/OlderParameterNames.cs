@@ -1,5 +1,5 @@
-// Members by the names that first-commit callers give their arguments, each handing on to the member that does the
-// same (like 005's OlderMemberNames.cs). In the global namespace, so every caller finds them.
+// Members by the names that callers give their arguments, each handing on to the member that does the same (like
+// 005's OlderMemberNames.cs). In the global namespace, so every caller finds them.
 using Microsoft.AspNetCore.Mvc.Rendering;
 using SybeNix.RuntimeClientServerShared.CommunicationModels.AI;
 using RuntimeWebMain.AI.TestCaseReview;
@@ -77,12 +77,12 @@ internal static class ChainingManagerRollbackItems
     extension(ChainingManager manager)
     {
         /// <summary>
-        /// The chained items of the table, once each; rollback items (chained items that stand in no tree, so have no
-        /// path) count too when asked for. A first call is one not made from within a walk over chained items, which
-        /// this reading never is.
+        /// The chained items of the table; rollback items (chained items that stand in no tree, so have no path) count too
+        /// when asked for. A first call gives each item once; a call within a walk over chained items keeps an item once
+        /// per chain it shares.
         /// </summary>
         public IChainElement[] GetChainedItems(string[] chainUniqueIDs, string ofTableName, bool includeRollbackItems, bool isFirstCall) =>
-            manager.GetChainedItems(chainUniqueIDs, ofTableName, distinct: true, onlyWithPath: !includeRollbackItems);
+            manager.GetChainedItems(chainUniqueIDs, ofTableName, distinct: isFirstCall, onlyWithPath: !includeRollbackItems);
     }
 }
 
