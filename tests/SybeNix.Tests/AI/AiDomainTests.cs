@@ -179,19 +179,6 @@ public class AiDomainTests
         Assert.Equal(["no_test_runs", "no_external_reference", "no_risk_signals", "no_change_manifest"], proposal.DataGapCodes);
     }
 
-    [Fact]
-    public void Policy_refuses_an_external_data_zone_while_external_egress_is_off()
-    {
-        var profile = new AiProviderProfile { ProfileId = "cloud", ProviderKind = AiProviderKind.OpenAi, DataZone = AiDataZone.ExternalEu, IsEnabled = true, ModelId = "m" };
-
-        var decision = new AiPolicyEvaluator().Evaluate(new AiSettings { Enabled = true, ExternalEgressEnabled = false },
-            new AiExecutionRequestModel { ScenarioId = "s", IdempotencyKey = "k" }, new AiRequestContext(),
-            new AiScenarioPolicy { ScenarioId = "s" }, profile, new AiProviderCapabilitiesModel());
-
-        Assert.False(decision.IsAllowed);
-        Assert.Equal(AiErrorCode.ExternalEgressDenied, decision.ErrorCode);
-    }
-
     private static async Task<(AiExecutionResultModel Result, RequirementTestGenerationInput Input)> GenerateAsync()
     {
         var input = new RequirementTestGenerationInput

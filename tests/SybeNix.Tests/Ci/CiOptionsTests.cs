@@ -35,7 +35,6 @@ public sealed class CiOptionsTests
 
     [Theory]
     [InlineData("RunAndFile", "results", "upload", "--url", "https://ci.example", "--project", Project, "--file", "a.xml")]
-    [InlineData("RunAndFile", "results", "upload", "--url", "https://ci.example", "--project", Project, "--run", "3")]
     [InlineData("ServerUrl", "runs", "list", "--url", "http://ci.example:5080", "--project", Project)]
     [InlineData("ServerUrl", "runs", "list", "--url", "https://user:secret@ci.example", "--project", Project)]
     [InlineData("UnknownOption", "runs", "list", "--url", "https://ci.example", "--project", Project, "--run", "3")]

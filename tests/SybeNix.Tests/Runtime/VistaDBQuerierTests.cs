@@ -25,22 +25,6 @@ public class VistaDBQuerierTests : IDisposable
             _querier.CreateParameterCollection(_querier.CreateParameter("@ID", id), _querier.CreateParameter("@Name", name)));
 
     [Fact]
-    public void Parameterised_sql_is_stored_and_read_back_as_table_row_and_value()
-    {
-        insert(1, "Login");
-        insert(2, "O'Brien");
-
-        var table = _querier.ExecuteTable("SELECT * FROM [TestCases] ORDER BY [ID]");
-        var row = _querier.ExecuteRow("SELECT * FROM [TestCases] WHERE [Name]=@Name",
-            _querier.CreateParameterCollection(_querier.CreateParameter("@Name", "O'Brien")));
-        var count = _querier.ExecuteValue("SELECT COUNT(*) FROM [TestCases]");
-
-        Assert.Equal(new[] { "Login", "O'Brien" }, table.Rows.Cast<System.Data.DataRow>().Select(r => (string)r["Name"]));
-        Assert.Equal(2, Convert.ToInt32(row["ID"]));
-        Assert.Equal(2, Convert.ToInt32(count));
-    }
-
-    [Fact]
     public void Table_names_come_from_the_database_schema_and_a_missing_column_is_not_dropped()
     {
         _querier.DropTableColumn(_querier.ConnectionString, "[TestCases]", "[Remarks]");

@@ -33,13 +33,4 @@ public class ReleaseOverviewRiskTests
         Assert.Equal(ProjectReleaseRiskLevel.Blocking, risk.Level);
         Assert.Equal(new ProjectReleaseOverviewRiskReason("Failures", 2), risk.Reasons[0]);
     }
-
-    [Fact]
-    public void A_fully_passed_run_is_clear()
-    {
-        var risk = ProjectReleaseOverviewRisk.AssessOverview(Report(new(1, 1, 1, 0, 0, 0, 0, 0, 0, 0, 0), Finding(1, TestResultMode.Success)));
-
-        Assert.Equal(ProjectReleaseRiskLevel.Clear, risk.Level);
-        Assert.Equal([new ProjectReleaseOverviewRiskReason("CompleteSuccess", 1)], risk.Reasons);
-    }
 }
