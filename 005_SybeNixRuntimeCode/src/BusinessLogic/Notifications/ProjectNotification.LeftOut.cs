@@ -1,4 +1,4 @@
-// Left out of the build (README): second copies of types that build elsewhere with all these members; moved here from ProjectNotification.cs.
+// Left out of the build (README): second copies of types that build elsewhere with all these members, kept beside ProjectNotification.cs.
 /// <summary>
 /// The nature of an event a notification reports.
 /// </summary>

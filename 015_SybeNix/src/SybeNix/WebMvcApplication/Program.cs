@@ -141,7 +141,7 @@ services.AddSingleton<IProjectAppRepositories, ProjectAppRepositories>();
 services.AddSingleton<IClientAppRepositories, ClientAppRepositories>();
 
 // The code is built with nullable annotations, but a plain `string` parameter or property is
-// optional there, as it was written.
+// optional there, as the code treats it.
 services.AddControllersWithViews(options =>
 {
     options.AddBsonInputOutputFormatter();

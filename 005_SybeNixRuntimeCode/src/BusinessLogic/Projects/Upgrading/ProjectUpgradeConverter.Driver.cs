@@ -151,7 +151,7 @@ public sealed partial class ProjectUpgradeConverter
         {
             _project.DataQuerier.ExecuteNonQuery("ALTER TABLE " + tableName + " ADD [UniqueID] UNIQUEIDENTIFIER");
         }
-        // Also fills a column that an earlier version added without IDs (Users, version 086).
+        // Also fills a column that version 086 adds without IDs (Users).
         _project.DataQuerier.ExecuteNonQuery("UPDATE " + tableName + " SET [UniqueID]=NEWID() WHERE [UniqueID] IS NULL");
     }
 

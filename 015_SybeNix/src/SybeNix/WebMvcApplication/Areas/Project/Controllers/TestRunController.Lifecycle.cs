@@ -6,7 +6,7 @@ namespace SybeNix.WebMvcApplication.Areas.Project.Controllers;
 
 /// <summary>
 /// A test run's state commands from the performed-tests page: finish, reopen and delete, through the run lifecycle's
-/// rights and checks (the older MVC version's FinishTestRun and Delete).
+/// rights and checks (FinishTestRun, Delete).
 /// </summary>
 public sealed partial class TestRunController
 {

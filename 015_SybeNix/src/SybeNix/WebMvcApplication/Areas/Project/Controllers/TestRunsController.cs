@@ -8,7 +8,7 @@ namespace SybeNix.WebMvcApplication.Areas.Project.Controllers;
 
 /// <summary>
 /// Who may use the run-level bug tracker commands, answered from the role and the project's bug tracker module.
-/// The runs list (the older version's Index) is this controller's page.
+/// The runs list (Index) is this controller's page.
 /// </summary>
 [Area("Project")]
 [Authorize(Policy = "project")]
