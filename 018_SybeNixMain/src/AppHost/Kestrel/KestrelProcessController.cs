@@ -15,7 +15,7 @@ namespace SybeNix.Main.AppHost.Kestrel;
 /// <summary>
 /// The web server on this machine (the web server's own program, on Kestrel), which the desktop starts on a loopback
 /// port as its backend when no server URL is set. Its folder is the setting <c>localWebServerFolderPath</c>
-/// (default: the folder "Web" beside this program).
+/// (macros such as <c>${ApplicationFolder}</c> expanded; default: the folder "Web" beside this program).
 /// </summary>
 public sealed class KestrelProcessController
 {
@@ -32,7 +32,7 @@ public sealed class KestrelProcessController
     {
         get
         {
-            var configured = FlexibleConfigurationManager.AppSettings["localWebServerFolderPath"];
+            var configured = LogCentral.ExpandFilePathMacros(FlexibleConfigurationManager.AppSettings["localWebServerFolderPath"]);
             return string.IsNullOrEmpty(configured)
                 ? Path.Combine(Path.GetDirectoryName(RuntimeAppBaseHost.EntryAssemblyLocation) ?? ".", "Web")
                 : configured;
