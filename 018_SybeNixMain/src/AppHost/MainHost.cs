@@ -288,6 +288,9 @@ public sealed partial class MainHost : RuntimeAppBaseHost, IPlugInHost, IFronten
         StateChanged?.Invoke(this, args);
     }
 
+    /// <summary>Writes the log where the logging configuration of the options' logging switch says, when it is on.</summary>
+    protected override void InitializeLogging() => Logging.LogFileManager.Configure();
+
     /// <summary>Sets up the settings storages, logging and language, then the first project object.</summary>
     public new void InitializeInstance()
     {

@@ -96,7 +96,8 @@ namespace Ralvenor.VoyagerLibrary.Core.Logging
 
         /// <summary>
         /// Replaces ${Name} and $(Name) macros (the host's MacroResolver first, then the built-in
-        /// ones) and %VARIABLE% environment variables; unknown macros stay as they are.
+        /// ones, ${Environment.&lt;property&gt;} among them) and %VARIABLE% environment variables; unknown
+        /// macros stay as they are.
         /// </summary>
         public static string ExpandFilePathMacros(string filePath)
         {
@@ -120,6 +121,10 @@ namespace Ralvenor.VoyagerLibrary.Core.Logging
                 return AppContext.BaseDirectory.TrimEnd(Path.DirectorySeparatorChar);
             if (string.Equals(name, "TempFolder", StringComparison.OrdinalIgnoreCase))
                 return Path.GetTempPath().TrimEnd(Path.DirectorySeparatorChar);
+            // ${Environment.UserName}, ${Environment.MachineName} …: a static property of System.Environment.
+            if (name.StartsWith("Environment.", StringComparison.OrdinalIgnoreCase))
+                return typeof(Environment).GetProperty(name.Substring("Environment.".Length),
+                    BindingFlags.Public | BindingFlags.Static | BindingFlags.IgnoreCase)?.GetValue(null)?.ToString();
             return null;
         }
 
