@@ -239,8 +239,20 @@ public sealed partial class MainHost : RuntimeAppBaseHost, IPlugInHost, IFronten
     /// <summary>Starts the IPC server through which link openers reach this instance.</summary>
     public void StartIpcCommunicationController() => IpcCommunicationController ??= new IpcCommunicationController();
 
-    /// <summary>Logs an exception that the user was told about elsewhere.</summary>
-    public void NotifyAboutException(Exception error) => LogCentral.Current.Error("Exception occurred.", error);
+    /// <summary>Logs an exception and shows it to the user in the error window, on the UI thread.</summary>
+    public void NotifyAboutException(Exception error)
+    {
+        LogCentral.Current.Error("Exception occurred.", error);
+        if (IsExiting) return;
+        var owner = GetIntelligentActiveForm();
+        void show()
+        {
+            using var form = new Helper.ErrorForm(error);
+            form.ShowDialog(owner);
+        }
+        if (owner is { InvokeRequired: true }) owner.Invoke((Action)show);
+        else show();
+    }
 
     #region IFrontendEnvironment
     /// <summary>

@@ -13,18 +13,24 @@ public sealed class HttpResponseException(HttpResponseMessage response) : Except
 }
 
 /// <summary>
-/// Turns a <see cref="HttpResponseException"/> thrown by an action into its response.
+/// Turns a <see cref="HttpResponseException"/> thrown by an action into its response: its status code, with its text
+/// as the problem details' detail, which the desktop client shows as the error's message.
 /// </summary>
 public sealed class HttpResponseExceptionFilterAttribute : ExceptionFilterAttribute
 {
     public override void OnException(ExceptionContext context)
     {
         if (context.Exception is not HttpResponseException exception) return;
-        context.Result = new ContentResult
+        int status = (int)exception.Response.StatusCode;
+        context.Result = new ObjectResult(new ProblemDetails
         {
-            StatusCode = (int)exception.Response.StatusCode,
-            Content = exception.Response.Content?.ReadAsStringAsync().GetAwaiter().GetResult(),
-            ContentType = "text/plain; charset=utf-8"
+            Status = status,
+            Title = exception.Response.ReasonPhrase,
+            Detail = exception.Response.Content?.ReadAsStringAsync().GetAwaiter().GetResult()
+        })
+        {
+            StatusCode = status,
+            ContentTypes = { "application/problem+json" }
         };
         context.ExceptionHandled = true;
     }
