@@ -512,7 +512,10 @@ namespace DevExpress.XtraBars.Ribbon
 		public void AddRange(RibbonPage[] pages) { foreach (RibbonPage page in pages) { page.Ribbon = ribbon; base.Add(page); } ribbon.Rebuild(); }
 	}
 
-	/// <summary>The ribbon: a tab per page, each a tool strip with the page's groups.</summary>
+	/// <summary>
+	/// The ribbon: a tab per page, each a tool strip with the page's groups. The items wrap onto as many rows as the
+	/// width needs, and the ribbon's height follows the selected page, so that every shown item is reachable.
+	/// </summary>
 	public class RibbonControl : BaseControl
 	{
 		readonly TabControl tabs = new TabControl { Dock = DockStyle.Fill };
@@ -525,7 +528,7 @@ namespace DevExpress.XtraBars.Ribbon
 			Dock = DockStyle.Top;
 			Height = 120;
 			Items.Add(ExpandCollapseItem);
-			tabs.SelectedIndexChanged += (_, _) => SelectedPageChanged?.Invoke(this, EventArgs.Empty);
+			tabs.SelectedIndexChanged += (_, _) => { fitHeight(); SelectedPageChanged?.Invoke(this, EventArgs.Empty); };
 			tabs.MouseDoubleClick += (_, _) => ApplicationButtonDoubleClick?.Invoke(this, EventArgs.Empty);
 		}
 		public RibbonPageCollection Pages { get; }
@@ -560,7 +563,8 @@ namespace DevExpress.XtraBars.Ribbon
 			foreach (RibbonPage page in Pages.Where(p => p.Visible))
 			{
 				var tab = new TabPage(page.Text) { Tag = page };
-				var strip = new ToolStrip { Dock = DockStyle.Fill, GripStyle = ToolStripGripStyle.Hidden, ImageScalingSize = new Size(32, 32) };
+				var strip = new ToolStrip { Dock = DockStyle.Fill, GripStyle = ToolStripGripStyle.Hidden, ImageScalingSize = new Size(32, 32), LayoutStyle = ToolStripLayoutStyle.Flow };
+				strip.LayoutCompleted += (_, _) => fitHeight();
 				foreach (RibbonPageGroup group in page.Groups.Where(g => g.Visible))
 				{
 					if (strip.Items.Count > 0) strip.Items.Add(new ToolStripSeparator());
@@ -573,6 +577,16 @@ namespace DevExpress.XtraBars.Ribbon
 				tab.Controls.Add(strip);
 				tabs.TabPages.Add(tab);
 			}
+			fitHeight();
+		}
+
+		/// <summary>Sets the height to that of the tab headers and of the rows that the selected page's items were laid out in.</summary>
+		void fitHeight()
+		{
+			if (tabs.SelectedTab is not { } tab || tab.Controls.OfType<ToolStrip>().FirstOrDefault() is not { } strip) return;
+			int bottom = strip.Items.Cast<ToolStripItem>().Where(item => item.Available).Select(item => item.Bounds.Bottom + item.Margin.Bottom).DefaultIfEmpty(0).Max();
+			int height = tabs.Height - tabs.DisplayRectangle.Height + tab.Padding.Vertical + bottom + strip.Padding.Bottom;
+			if (bottom > 0 && height != Height) Height = height;
 		}
 	}
 
