@@ -244,6 +244,10 @@ public sealed partial class DesktopBackendTests(DesktopBackend backend) : IClass
 
             Assert.Equal("admin", backend.Host.CurrentUser.SamName);
             Assert.Equal(backend.Host.CurrentProject.TestUnitManager.GetRootTestUnits().Select(unit => unit.ID).OrderBy(id => id), shown());
+            // The ribbon's items wrap at the window's width: the Start page's last item, "Send e-mail", is within its page.
+            var startPage = form.Controls.Find("ribbon", true)[0].Controls.OfType<TabControl>().Single().TabPages[0].Controls.OfType<ToolStrip>().Single();
+            var sendEMail = startPage.Items.Cast<ToolStripItem>().Single(item => item.Text == "Send e-mail");
+            Assert.True(sendEMail.Placement == ToolStripItemPlacement.Main && startPage.ClientRectangle.Contains(sendEMail.Bounds));
 
             // "New test case" on the unit, whose node was never expanded: the editor stores the case, the unit's
             // re-expand then loads it, and the tree shows it once.

@@ -9,6 +9,12 @@ using DevExpress.XtraGrid;
 using DevExpress.XtraGrid.Views.Grid;
 using desktop::SybeNix.Main.AppHost;
 using desktop::SybeNix.Main.EMail;
+using desktop::SybeNix.Main.Helper;
+using desktop::SybeNix.Main.Logging;
+using desktop::SybeNix.Main.Reporting.TreeItemPopupMenusInformation;
+using System.Reflection;
+using Ralvenor.VoyagerLibrary.Core.Common.IO.Compression;
+using Ralvenor.VoyagerLibrary.Core.Logging;
 using desktop::SybeNix.Main.Project.TestResults;
 using desktop::SybeNix.Main.Search.ForAll;
 using desktop::SybeNix.Main.TestUnitsAndCases.TestCases;
@@ -200,6 +206,94 @@ public class MainHostTests
         }
         Assert.True(found(1) > 0);
         Assert.Equal(0, found(2));
+    });
+
+    [Fact]
+    public void EveryTreeItemsReportMenuFindsItsTemplateFolders() => withProject(host =>
+    {
+        // The tree's right-click menus list the report templates of their item kind's folder in the project and in the
+        // application's Resources/<language> of the packaging folder, and refuse a missing folder.
+        var fetch = typeof(ReportingTreeItemPopupMenusInformationBase).GetMethod("FetchAllTemplateFolderXlsReportFiles", BindingFlags.NonPublic | BindingFlags.Static)!;
+        foreach (var kind in "project workbook testunitroot testunit testcase testcasevariant testtemplate testenvironment testplanroot testplan testcontainer plannedtestunit plannedtestcase plannedtestcasevariant testrun reqroot reqdocument reqchapter reqfolder".Split(' '))
+            Assert.NotNull(fetch.Invoke(null, new object[] { kind }));
+    });
+
+    [Fact]
+    public void LoggingSwitchedOnReachesTheLocalWebServerAndTheNextStartsLogIsAmongTheFilesSent() => withProject(host =>
+    {
+        // The options' logging switch also sets the logging of the local web server, in the folder that
+        // localWebServerFolderPath names with its macros; the client's own logging starts with the next start, whose
+        // log "Send files" collects.
+        var web = Directory.CreateDirectory(Path.Combine(Path.GetTempPath(), "web-" + Guid.NewGuid().ToString("N")));
+        var sent = new DirectoryInfo(web.FullName + "-sent");
+        FlexibleConfigurationManager.AppSettings.All["localWebServerFolderPath"] = "${TempFolder}/" + web.Name;
+        try
+        {
+            Assert.True(LogFileManager.SetLoggingActive().IsSuccess);
+            Assert.Equal("enabled", File.ReadAllText(Path.Combine(web.FullName, "WebLogging.config")));
+
+            typeof(SybeNix.Runtime.Code.AppHost.RuntimeAppBaseHost).GetMethod("InitializeLogging", BindingFlags.NonPublic | BindingFlags.Instance)!.Invoke(host, null);
+            var marker = Guid.NewGuid().ToString();
+            LogCentral.Current.Info(marker);
+            LogCentral.Current.Flush();
+            using (var collector = new TempLogFileCollector())
+                CompressionHelper.CompressHeterogeneousToFile(collector.Collect(null), null, sent.FullName + ".zip");
+            DecompressionHelper.DecompressFolder(sent.FullName + ".zip", sent.FullName, null);
+            Assert.Contains(sent.GetFiles("*.log"), log => File.ReadAllText(log.FullName).Contains(marker));
+        }
+        finally
+        {
+            LogFileManager.SetLoggingInactive();
+            LogCentral.Current.ConfigureLogging(null);
+            FlexibleConfigurationManager.AppSettings.All.Remove("localWebServerFolderPath");
+            web.Delete(true);
+            File.Delete(sent.FullName + ".zip");
+            if (sent.Exists) sent.Delete(true);
+        }
+    });
+
+    [Fact]
+    public void FailedMailSendShowsWhyInTheErrorWindow() => withProject(host =>
+    {
+        // The project has no SMTP server: the send fails, and the form tells the user why before it closes.
+        string? shown = null;
+        using var timer = new System.Windows.Forms.Timer { Interval = 200 };
+        timer.Tick += (_, _) =>
+        {
+            if (Application.OpenForms.OfType<ErrorForm>().FirstOrDefault() is not { } error) return;
+            timer.Stop();
+            shown = error.Controls.Find("textControl", true)[0].Text;
+            error.Close();
+        };
+        timer.Start();
+        using var form = new SendEMailForm();
+        form.Show();
+        form.Controls.Find("ReceiverControl", true)[0].Text = "someone@example.test";
+        form.Controls.Find("SubjectControl", true)[0].Text = "Hello";
+        ((MySimpleButton)form.Controls.Find("SendButton", true)[0]).PerformClick();
+
+        Assert.Equal("No SMTP server is configured.", shown);
+    });
+
+    [Fact]
+    public void MailWithoutSmtpServerAsksTheAdministratorToConfigureIt() => withProject(host =>
+    {
+        // "Send e-mail" and "Invite web access users" first check the SMTP configuration, which an administrator is offered.
+        host.SetCurrentUser(host.CurrentProject.UserManager.GetUserBySamName("admin"));
+        string? question = null;
+        using var timer = new System.Windows.Forms.Timer { Interval = 200 };
+        timer.Tick += (_, _) =>
+        {
+            if (Application.OpenForms.Cast<Form>().LastOrDefault()?.Controls.Find("No", true).OfType<MySimpleButton>().FirstOrDefault() is not { } cancel) return;
+            timer.Stop();
+            question = cancel.FindForm()!.Controls[0].Controls.OfType<ExtendedControlsLibrary.Skinning.CustomLabelEdit.MyLabelControl>().Single().Text;
+            cancel.PerformClick();
+        };
+        timer.Start();
+
+        var check = typeof(SendEMailForm).Assembly.GetType("SybeNix.Main.EMail.EMailConfigurationController")!.GetMethod("CheckCanUseEMail")!;
+        Assert.False((bool)check.Invoke(null, new object?[] { null })!);
+        Assert.Equal("E-mail is not configured for this project yet. Do you want to configure the SMTP server now?", question);
     });
 
     static void withProject(Action<MainHost> test)

@@ -1,3 +1,4 @@
+using SybeNix.RuntimeClientServerShared.CommunicationModels.EMail;
 using SybeNix.RuntimeClientServerShared.CommunicationModels.Url;
 using SybeNix.RuntimeClientServerShared.CommunicationModels.LogIn;
 using SybeNix.RuntimeClientServerShared.CommunicationModels.MainTreeStateCalculation;
@@ -65,6 +66,15 @@ public sealed class WindowsClientServiceTests(WebServerFixture server)
         Assert.Equal(SybeNix.WebMvcApplication.Localization.GlobalRes.ApiKeyWrong, refused.Message);
         // The refusal tells nothing of the server's code.
         Assert.Null(refused.Data["Stack trace"]);
+    }
+
+    [Fact]
+    public void AFailedMailSendTellsTheCallerWhy()
+    {
+        // The service answers a failed send with its reason as the problem's detail, which the desktop's error window shows.
+        var failed = Assert.ThrowsAny<Exception>(() => Caller.PostJson<EMailSendInfoModel, EMailSendResultModel>(
+            new() { ApiKey = "another key", ReceiverEMailAddresses = ["someone@example.test"] }, "SendEMail"));
+        Assert.Equal(SybeNix.WebMvcApplication.Localization.GlobalRes.ApiKeyWrong, SybeNix.Runtime.Code.Helper.ExceptionHelper.GetTextWithReplacedDataValues(failed));
     }
 
     static UserLogInInfoModel LogIn(string projectId, string password) => new()
