@@ -258,8 +258,11 @@
                 var name = this.parentNode.getAttribute('data-name');
                 var e = self.raise('ItemClick', { item: self.GetItemByName(name), processOnServer: false });
                 if (self.Hide) self.Hide();
-                if (e.processOnServer && self.p.postBack) eval(self.p.postBack.replace('__ITEM__', name));
-                if (!this.getAttribute('href')) event.preventDefault();
+                // An item with a link follows it; only one without posts back.
+                if (!this.getAttribute('href')) {
+                    event.preventDefault();
+                    if (e.processOnServer && self.p.postBack) eval(self.p.postBack.replace('__ITEM__', name));
+                }
             });
         },
         GetItemByName: function (name) {

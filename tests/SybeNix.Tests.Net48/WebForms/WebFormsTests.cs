@@ -10,6 +10,7 @@ using SybeNix.Runtime.Code.BusinessLogic.Projects;
 using SybeNix.Runtime.Code.BusinessLogic.Search;
 using SybeNix.Runtime.Code.BusinessLogic.TestPlansAndRuns.TestPlans;
 using SybeNix.Runtime.Code.BusinessLogic.TestPlansAndRuns.TestResults;
+using SybeNix.Runtime.Code.BusinessLogic.TestUnitsAndCases.TestCases;
 using SybeNix.Runtime.Code.Helper;
 using SybeNix.RuntimeBase.Code.Config;
 using SybeNix.WebMain.Code.AppHost;
@@ -199,6 +200,77 @@ public class WebFormsTests
         var stored = project.TestCaseManager.GetTestCaseByID(testCase.ID);
         Assert.Equal("<p>Enter the new password.</p>", stored.DescriptionRaw);
         Assert.Equal(Runtime.Code.BusinessLogic.Reviews.ReviewItemState.ForReview, stored.ReviewState);
+    }
+
+    /// <summary>The test case editor with the controls its markup declares for each tab.</summary>
+    private sealed class TestCaseEditorPage : TestCaseEdit
+    {
+        private sealed class TestCaseTab : TestCaseEditTestCaseControl
+        {
+            public TestCaseTab(string title) => TitleControl = new ASPxTextBox { Text = title };
+        }
+
+        private sealed class AttachmentsTab : TestCaseEditAttachmentsControl
+        {
+            public AttachmentsTab() => UploadAttachment = new ASPxUploadControl();
+        }
+
+        private sealed class AttributesTab : TestCaseEditAttributesControl
+        {
+            public AttributesTab() => AttributesRepeater = new System.Web.UI.WebControls.Repeater();
+        }
+
+        public TestCaseEditorPage(string title)
+        {
+            TestCaseEditTestCaseControl = new TestCaseTab(title);
+            TestCaseEditDescriptionControl = new DescriptionTab();
+            TestCaseEditAttachmentsControl = new AttachmentsTab();
+            TestCaseEditAttributesControl = new AttributesTab();
+            TestCaseEditReviewControl = new ReviewTab();
+            TestCaseEditInformationControl = new TestCaseEditInformationControl();
+            typeof(System.Web.UI.Page).GetMethod("SetContext", Internal)!.Invoke(this, new object[] { HttpContext.Current });
+            HttpContext.Current.Handler = this;
+        }
+
+        public void ClickOK() => OKButton_Click(this, EventArgs.Empty);
+    }
+
+    [Fact]
+    public void A_test_case_added_in_the_editor_gets_its_variant_and_the_next_number_of_its_unit()
+    {
+        using var session = new WebFormsSession();
+        var project = session.SignIn("admin");
+        var unit = new TestRunWithResult(project).Variant.TestCaseVariant.TestCase.TestUnit;
+
+        session.Request("/testcase/edit", "unit=" + unit.ID);
+        new TestCaseEditorPage("Expired password").ClickOK();
+
+        var added = project.TestUnitManager.GetTestUnitByID(unit.ID).ChildTestCases.Cast<TestCase>().Single(testCase => testCase.Title == "Expired password");
+        Assert.NotNull(added.PrimaryVariant);
+        Assert.StartsWith("1.2", added.TitleIntelligent);
+    }
+
+    /// <summary>The start page's tree, whose callback the menus' delete entries send their message to.</summary>
+    private sealed class StartTree : SybeNix.WebMain.UI.MainWindow.Start.LeftTree.TreeControl
+    {
+        public void Send(string message) => TreeCallback_Callback(this, new CallbackEventArgs(message));
+    }
+
+    [Fact]
+    public void The_tree_deletes_a_test_case_and_a_test_unit_on_the_menus_messages()
+    {
+        using var session = new WebFormsSession();
+        var project = session.SignIn("admin");
+        var testCase = new TestRunWithResult(project).Variant.TestCaseVariant.TestCase;
+        var unit = project.TestUnitManager.CreateNewTestUnit();
+        unit.Title = "Checkout";
+        unit.Store();
+
+        new StartTree().Send("{\"message\":\"deleteTestCase\",\"testCaseID\":" + testCase.ID + "}");
+        new StartTree().Send("{\"message\":\"deleteTestUnit\",\"testUnitID\":" + unit.ID + "}");
+
+        Assert.Null(project.TestCaseManager.GetTestCaseByID(testCase.ID));
+        Assert.Null(project.TestUnitManager.GetTestUnitByID(unit.ID));
     }
 
     [Fact]

@@ -2,6 +2,7 @@ using System;
 using System.Web.UI;
 using DevExpress.Web;
 using Microsoft.AspNet.SignalR;
+using SybeNix.Runtime.Code.BusinessLogic.Base;
 using SybeNix.Runtime.Code.BusinessLogic.TestUnitsAndCases.TestCases;
 using SybeNix.Runtime.Code.Helper;
 using SybeNix.WebMain.Code.AppHost;
@@ -139,6 +140,12 @@ namespace SybeNix.WebMain.UI.TestUnitsAndCases.TestCases
         TestCaseEditInformationControl.FillControlsToItem();
         TestCaseEditReviewControl.FillControlsToItem();
         TestCaseEditTestCaseControl.FillControlsToItem();
+        // A new case gets its variants and a new item's order position, as the runtime makes a case elsewhere.
+        if (testCase.IsEmpty)
+        {
+          testCase.OrderPosition = DBObjectBase.GetOrderPositionForNewItem(typeof(TestCase));
+          TestCaseController.CreateDefaultVariants(testCase, testCase.TestUnit.EffectiveDefaultTestVariantPreset);
+        }
         testCase.Store();
         variant.TestCase = testCase;
         notifyTreeToUpdateTestCase(testCase.ID, testCase.ID + "_" + testCase.UniqueID);

@@ -1,6 +1,7 @@
 using System;
 using DevExpress.Web;
 using Microsoft.AspNet.SignalR;
+using SybeNix.Runtime.Code.BusinessLogic.Base;
 using SybeNix.Runtime.Code.BusinessLogic.TestUnitsAndCases.TestUnits;
 using SybeNix.Runtime.Code.Helper;
 using SybeNix.WebMain.Code.AppHost;
@@ -93,6 +94,9 @@ namespace SybeNix.WebMain.UI.TestUnitsAndCases.TestUnits
       {
         TestUnit testUnit = getTestUnit();
         testUnit.Title = TitleControl.Text.Trim();
+        // A new unit takes a new item's order position, as the runtime makes a unit elsewhere.
+        if (testUnit.IsEmpty)
+          testUnit.OrderPosition = DBObjectBase.GetOrderPositionForNewItem(typeof(TestUnit));
         testUnit.Store();
         notifyTreeToUpdateTestUnit(testUnit.ID, testUnit.ID + "_" + testUnit.UniqueID);
         ClientScript.RegisterStartupScript(GetType(), "CloseOnLoad", "window.parent.hideTestUnitEditPopup();", true);
