@@ -13,7 +13,7 @@
     <table><tr id="DependsPanel" runat="server"><td></td></tr></table>
     <asp:Localize ID="Localize3" runat="server" Text="" />
     <dx:ASPxHyperLink ID="DependsControl" runat="server" />
-    <asp:Repeater ID="AttributesRepeater" runat="server"><ItemTemplate><div><%# Container.DataItem %></div></ItemTemplate></asp:Repeater>
+    <asp:Repeater ID="AttributesRepeater" runat="server"><ItemTemplate><div class="attribute"><span class="attribute-label"><%# HttpUtility.HtmlEncode(Eval("LabelIntelligent")) %>:</span> <%# HttpUtility.HtmlEncode(Eval("ValueIntelligent")) %></div></ItemTemplate></asp:Repeater>
     <table><tr id="TagPanel" runat="server"><td></td></tr></table>
     <asp:Localize ID="Localize15" runat="server" Text="" />
     <asp:Label ID="TagControl" runat="server" />
@@ -38,7 +38,7 @@
     <asp:Localize ID="Localize11" runat="server" Text="" />
     <asp:Localize ID="Localize12" runat="server" Text="" />
     <asp:Localize ID="Localize13" runat="server" Text="" />
-    <asp:Repeater ID="AttachmentsRepeater" runat="server"><ItemTemplate><div><%# Container.DataItem %></div></ItemTemplate></asp:Repeater>
+    <asp:Repeater ID="AttachmentsRepeater" runat="server"><ItemTemplate><div class='<%# Eval("RowCssClass") %>'><a class='<%# Eval("HyperLinkCssClass") %>' href='<%# Eval("DownloadUrl") %>'><%# HttpUtility.HtmlEncode(Eval("UserReadableName")) %></a> <%# Eval("PrintableFileSize") %> <%# Eval("FileChangeDate") %></div></ItemTemplate></asp:Repeater>
     <asp:Label ID="AttachmentCountLabel" runat="server" />
     <asp:Localize ID="Localize14" runat="server" Text="" />
     <uc:NoDataToDisplay ID="NoTestCaseToDisplayPanel" runat="server" />

@@ -8,7 +8,7 @@
   <asp:Label ID="EstimatedDurationControl" runat="server" />
   <table><tr id="DependsPanel" runat="server"><td></td></tr></table>
   <dx:ASPxHyperLink ID="DependsControl" runat="server" />
-  <asp:Repeater ID="AttributesRepeater" runat="server"><ItemTemplate><div><%# Container.DataItem %></div></ItemTemplate></asp:Repeater>
+  <asp:Repeater ID="AttributesRepeater" runat="server"><ItemTemplate><div class="attribute"><span class="attribute-label"><%# HttpUtility.HtmlEncode(Eval("LabelIntelligent")) %>:</span> <%# HttpUtility.HtmlEncode(Eval("ValueIntelligent")) %></div></ItemTemplate></asp:Repeater>
   <table><tr id="TagPanel" runat="server"><td></td></tr></table>
   <asp:Label ID="TagControl" runat="server" />
   <div id="ReviewPanel" runat="server"></div>
@@ -22,7 +22,7 @@
   <div id="TestStepsControl" runat="server"></div>
   <div id="ExpectedResultsControl" runat="server"></div>
   <asp:Panel ID="AttachmentsPanel" runat="server" />
-  <asp:Repeater ID="AttachmentsRepeater" runat="server"><ItemTemplate><div><%# Container.DataItem %></div></ItemTemplate></asp:Repeater>
+  <asp:Repeater ID="AttachmentsRepeater" runat="server"><ItemTemplate><div class='<%# Eval("RowCssClass") %>'><a class='<%# Eval("HyperLinkCssClass") %>' href='<%# Eval("DownloadUrl") %>'><%# HttpUtility.HtmlEncode(Eval("UserReadableName")) %></a> <%# Eval("PrintableFileSize") %> <%# Eval("FileChangeDate") %></div></ItemTemplate></asp:Repeater>
   <asp:Label ID="AttachmentCountLabel" runat="server" />
   <uc:NoDataToDisplay ID="NoTestCaseToDisplayPanel" runat="server" />
 </dx:ASPxPanel>

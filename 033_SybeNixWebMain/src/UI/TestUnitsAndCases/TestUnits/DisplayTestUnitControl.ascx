@@ -18,6 +18,6 @@
 <asp:Literal ID="TotalDurationLiteral" runat="server" />
 <asp:Panel ID="AttachmentsPanel" runat="server" />
 <asp:Localize ID="Localize8" runat="server" Text="" />
-<asp:Repeater ID="AttachmentRepeater" runat="server"><ItemTemplate><div><%# Container.DataItem %></div></ItemTemplate></asp:Repeater>
+<asp:Repeater ID="AttachmentRepeater" runat="server"><ItemTemplate><div class='<%# Eval("RowCssClass") %>'><a class='<%# Eval("HyperLinkCssClass") %>' href='<%# Eval("DownloadUrl") %>'><%# HttpUtility.HtmlEncode(Eval("UserReadableName")) %></a> <%# Eval("PrintableFileSize") %> <%# Eval("FileChangeDate") %></div></ItemTemplate></asp:Repeater>
 <asp:Literal ID="AttachmentCount" runat="server" />
 <asp:Localize ID="Localize11" runat="server" Text="" />
