@@ -3,6 +3,7 @@ using System.IO;
 using System.Linq;
 using System.Threading;
 using System.Web;
+using System.Web.Script.Serialization;
 using System.Web.UI.HtmlControls;
 using DevExpress.Web;
 using SybeNix.Runtime.Code.BusinessLogic.Hierarchy;
@@ -332,6 +333,47 @@ public class WebFormsTests
         Assert.Equal(passed.ID, resultItem.TestResultID);
         Assert.Equal("<p>Works.</p>", resultItem.DescriptionRaw);
         Assert.Equal(data.Variant.ID, project.TestRunManager.GetTestRunByID(data.Run.ID).LastPerformedPlannedTestCaseVariant.ID);
+    }
+
+    [Fact]
+    public void The_perform_tests_controller_names_the_unit_of_the_test_case_it_moves_to()
+    {
+        using var session = new WebFormsSession();
+        var project = session.SignIn("admin");
+        var data = new TestRunWithResult(project);
+        var unit = project.TestUnitManager.CreateNewTestUnit();
+        unit.Title = "Checkout";
+        unit.Store();
+        var testCase = project.TestCaseManager.CreateNewTestCase();
+        testCase.Title = "Pay by card";
+        testCase.TestUnit = unit;
+        TestCaseController.CreateDefaultVariants(testCase, null);
+        var plannedUnit = project.TestRunManager.CreateNewPlannedTestUnit();
+        plannedUnit.TestPlan = data.Run.TestPlan;
+        plannedUnit.TestRun = data.Run;
+        plannedUnit.TestUnit = unit;
+        plannedUnit.Title = unit.Title;
+        plannedUnit.Store();
+        var plannedCase = project.TestRunManager.CreateNewPlannedTestCase();
+        plannedCase.TestPlan = data.Run.TestPlan;
+        plannedCase.TestRun = data.Run;
+        plannedCase.PlannedTestUnit = plannedUnit;
+        plannedCase.TestCase = testCase;
+        plannedCase.Store();
+        var variant = project.TestRunManager.CreateNewPlannedTestCaseVariant();
+        variant.PlannedTestCase = plannedCase;
+        variant.TestCaseVariant = testCase.PrimaryVariant;
+        variant.Store();
+
+        var controller = new PerformTestController(project, data.Run.ID, "page.PerformTests.Controller");
+        controller.Initialize();
+        var before = controller.CurrentVariant.PlannedTestCase.PlannedTestUnit.VisualPathIntelli;
+        var args = new CallbackEventArgs("{\"command\":0,\"data\":{\"ResultID\":0,\"Description\":\"\",\"PromotedAttributeCollection\":[]}}");
+        controller.HandleCallback(args);
+
+        var answer = (Dictionary<string, object>)new JavaScriptSerializer().Deserialize<Dictionary<string, object>>(args.Result)["data"];
+        Assert.Equal(controller.CurrentVariant.PlannedTestCase.PlannedTestUnit.VisualPathIntelli, answer["TestUnitPath"]);
+        Assert.NotEqual(before, answer["TestUnitPath"]);
     }
 
     /// <summary>The perform-tests page, as the request for it starts the page.</summary>

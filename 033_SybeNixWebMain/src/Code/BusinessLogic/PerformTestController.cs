@@ -222,6 +222,7 @@ namespace SybeNix.WebMain.Code.BusinessLogic
 							HasNext = getHasNextItem(),
 							HasPrevious = getHasPreviousItem(),
 							TestCaseTitle = getTestCaseTitle(),
+							TestUnitPath = getTestUnitPath(),
 							BugTrackerIssueID = getBugTrackerIssueID(),
 							BugTrackerIssueUrl = getBugTrackerIssueUrl(),
 
@@ -524,6 +525,14 @@ namespace SybeNix.WebMain.Code.BusinessLogic
 		private string getTestCaseTitle()
 		{
 			return _currentTestCaseResultItem.PlannedTestCase.TitleIntelligent;
+		}
+
+		/// <summary>
+		/// The unit of the current test case, as the page's header shows it.
+		/// </summary>
+		private string getTestUnitPath()
+		{
+			return _currentTestCaseResultItem.PlannedTestCase.PlannedTestUnit.VisualPathIntelli;
 		}
 
 		private object getPromotedAttributeCollection(dynamic input)

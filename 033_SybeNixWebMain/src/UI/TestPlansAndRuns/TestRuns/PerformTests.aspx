@@ -20,7 +20,7 @@
     <dx:ASPxSplitter ID="ContentSplitter" runat="server" Orientation="Horizontal">
         <dx:SplitterPane runat="server" Name="ResultSplitterPane" Size="50%">
             <dx:SplitterContentControl runat="server">
-                <div class="perform-header"><asp:Label ID="TestUnitLabel" runat="server" /> &rsaquo; <dx:ASPxLabel ID="TestCasePathLabel" runat="server" EncodeHtml="false" ClientInstanceName="TestCasePathLabel" /></div>
+                <div class="perform-header"><asp:Label ID="TestUnitLabel" runat="server" CssClass="perform-unit" /> &rsaquo; <dx:ASPxLabel ID="TestCasePathLabel" runat="server" EncodeHtml="false" ClientInstanceName="TestCasePathLabel" /></div>
                 <dx:ASPxPanel ID="MainLeftContent" runat="server">
                     <p><asp:Localize ID="Localize1" runat="server" Text="Result:" /> <dx:ASPxComboBox ID="TestResultComboBox" runat="server" ClientInstanceName="TestResultComboBox" Width="250px" /></p>
                     <uc:PromotedAttributesControl ID="AttributesControl" runat="server" />

@@ -38,6 +38,7 @@ var performTests = {
                 var notes = performTests.notes();
                 if (notes) { if (notes.SetHtml) notes.SetHtml(data.Description); else notes.SetText(data.Description); }
                 TestCasePathLabel.SetText(data.TestCaseTitle);
+                document.querySelector('.perform-unit').textContent = data.TestUnitPath;
                 performTests.update(data);
                 DisplayTestCaseCallbackPanel.PerformCallback('');
                 if (window.AttachmentsGridView) AttachmentsGridView.Refresh();

@@ -14,5 +14,5 @@
 <uc:PlannedTestCaseVariantsSequenceControl ID="variantSequenceControl" runat="server" />
 </asp:Panel>
 <p><dx:ASPxButton ID="startButton" runat="server" Text="Start" OnClick="startButton_Click" />
-<dx:ASPxButton ID="cancelButton" runat="server" Text="Cancel" AutoPostBack="false" ClientSideEvents-Click="function (s, e) { window.location.href = 'testruns'; }" /></p>
+<dx:ASPxButton ID="cancelButton" runat="server" Text="Cancel" AutoPostBack="false" ClientSideEvents-Click="function (s, e) { window.location.href = '../testruns'; }" /></p>
 </asp:Content>
