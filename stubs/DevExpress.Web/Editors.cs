@@ -465,8 +465,31 @@ namespace DevExpress.Web
 
     public enum DropDownStyle { DropDown, DropDownList }
 
-    public class ASPxListBox : ASPxListEdit
+    /// <summary>
+    /// A list of items; its callback (the client object's PerformCallback) lets the server fill the items again and
+    /// answers with them.
+    /// </summary>
+    public class ASPxListBox : ASPxListEdit, ICallbackEventHandler
     {
+        private string _callbackResult;
+
+        public event CallbackEventHandlerBase Callback;
+
+        void ICallbackEventHandler.RaiseCallbackEvent(string eventArgument)
+        {
+            try
+            {
+                Callback?.Invoke(this, new CallbackEventArgsBase(eventArgument));
+                _callbackResult = WrapCallbackResult(new Dictionary<string, object> { ["texts"] = Items.Select(i => i.Text).ToArray(), ["values"] = Items.Select(i => i.ValueText).ToArray() });
+            }
+            catch (Exception exception)
+            {
+                _callbackResult = HandleCallbackError(exception);
+            }
+        }
+
+        string ICallbackEventHandler.GetCallbackResult() => _callbackResult;
+
         public ListEditSelectionMode SelectionMode { get; set; }
 
         public int Rows { get; set; } = 6;

@@ -118,7 +118,24 @@
         GetValue: function () { var index = this.GetSelectedIndex(); return index >= 0 ? this.p.values[index] : null; },
         SetValue: function (v) { this.SetSelectedIndex(this.p.values.indexOf(v == null ? '' : String(v))); },
         GetText: function () { var i = this.input(); return i && i.selectedIndex >= 0 ? i.options[i.selectedIndex].text : ''; },
-        GetItemCount: function () { return this.p.values.length; }
+        GetItemCount: function () { return this.p.values.length; },
+        GetSelectedValues: function () {
+            var i = this.input(), values = [];
+            if (i) for (var k = 0; k < i.options.length; k++) if (i.options[k].selected && i.options[k].value !== '-1') values.push(this.p.values[parseInt(i.options[k].value, 10)]);
+            return values;
+        },
+        SelectValues: function (values) {
+            var i = this.input();
+            if (i) for (var k = 0; k < i.options.length; k++) i.options[k].selected = values.indexOf(this.p.values[parseInt(i.options[k].value, 10)]) >= 0;
+        },
+        // A list box's callback answers with its items.
+        onCallback: function (result) {
+            var i = this.input();
+            if (!i || !result) return;
+            i.innerHTML = i.multiple ? '' : '<option value="-1"></option>';
+            for (var k = 0; k < result.texts.length; k++) i.appendChild(new Option(result.texts[k], String(k)));
+            this.p.values = result.values;
+        }
     }, Edit);
     type('Button', {
         init: function () {

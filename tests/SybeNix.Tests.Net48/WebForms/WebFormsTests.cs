@@ -439,6 +439,66 @@ public class WebFormsTests
         Assert.Equal(100.0, Convert.ToDouble(row["Percent"]));
     }
 
+    /// <summary>The dashboard filter editor of a tree node, as its popup's address names the node.</summary>
+    private sealed class FilterEditor : SybeNix.WebMain.UI.MainWindow.Start.DashboardFilter.DashboardFilterEditControl
+    {
+        public FilterEditor()
+        {
+            var popup = new SybeNix.WebMain.UI.MainWindow.Start.DashboardFilter.DashboardFilterEditPopup();
+            typeof(System.Web.UI.Page).GetMethod("SetContext", Internal)!.Invoke(popup, new object[] { HttpContext.Current });
+            ((System.Web.UI.Control)this).Page = popup;
+        }
+
+        public string Send(string command, string viewstate)
+        {
+            var args = new CallbackEventArgs("{\"command\":\"" + command + "\",\"viewstate\":" + viewstate + "}");
+            DashboardFilterCallback_Callback(this, args);
+            return args.Result;
+        }
+    }
+
+    [Fact]
+    public void A_dashboard_filter_made_and_stored_in_the_editor_keeps_the_plans_dashboard_to_its_results()
+    {
+        using var session = new WebFormsSession();
+        var project = session.SignIn("admin");
+        var data = new TestRunWithResult(project);
+        var failed = project.TestResultManager.CreateNewTestResult();
+        failed.Name = "Failed";
+        failed.Store();
+        var resultItem = project.TestRunManager.CreateNewPlannedTestCaseResultItem();
+        resultItem.PlannedTestCaseVariant = data.Variant;
+        resultItem.TestResultID = data.Passed.ID;
+        resultItem.Store();
+        var plan = data.Run.TestPlan;
+
+        session.Request("/UI/MainWindow/Start/DashboardFilter/DashboardFilterEditPopup", "VisualParentPath=Regression&NodeKeyValue=" + plan.ID + "_" + plan.UniqueID);
+        var added = new FilterEditor().Send("add", "{}");
+        var id = ((Dictionary<string, object>)new JavaScriptSerializer().Deserialize<Dictionary<string, object>>(added)["result"])["FilterID"];
+        new FilterEditor().Send("store", "{\"LoadedFilterID\":" + id + ",\"FilterName\":\"Only failed\",\"FilterParameters\":{\"TestResult\":[\"" + failed.ID + "\"]}}");
+
+        var filter = Assert.Single(project.FilterManager.GetUserRelatedDashboardFiltersByTreeNode(plan.ID + "_" + plan.UniqueID).Cast<Runtime.Code.BusinessLogic.Filtering.DashboardFilter>());
+        Assert.Equal("Only failed", filter.Name);
+        var info = new Runtime.Code.BusinessLogic.TestPlansAndRuns.CumulatedGrids.DashboardFillInformation(project);
+        info.Grid.AddCumulatedTableColumns();
+        info.Grid.AddCumulatedRows(null, plan.GetAllPlannedTestCaseVariantsDeepFlat(new Runtime.Code.BusinessLogic.TestPlansAndRuns.Common.ItemGetInformation { AdHocCache = info.Grid.AdHocCache }), plan, true, out _, filter);
+        Assert.Empty(info.Grid.CumulatedTable.Rows);
+    }
+
+    [Fact]
+    public void The_dashboards_report_menu_lists_the_report_templates_of_the_plans_template_folder()
+    {
+        using var session = new WebFormsSession();
+        var project = session.SignIn("admin");
+        var plan = new TestRunWithResult(project).Run.TestPlan;
+        var folder = Directory.CreateDirectory(Path.Combine(session.Root.FullName, "Resources", "testplan"));
+        File.WriteAllText(Path.Combine(folder.FullName, "report-Results.repx"), "<XtraReportsLayoutSerializer />");
+        project.Settings.RawAlternativeResourcesFolderPath = folder.Parent!.FullName;
+
+        var report = Assert.Single(ReportItemController.SelectReportItems("TestPlan", plan.ID));
+        Assert.Equal("Results", report.MenuText);
+    }
+
     [Fact]
     public void The_test_runs_list_shows_a_run_whose_cached_result_a_stored_result_cleared()
     {

@@ -84,6 +84,8 @@ namespace SybeNix.WebMain.Code.BusinessLogic
 		public static ZlpFileInfo[] doFetchAllTemplateFolderReportFiles(string relativeFolderPath, string extension)
 		{
 			List<ZlpFileInfo> result = new List<ZlpFileInfo>();
+			// The template folders are named in lower case (Resources/en/testplan), the tree's types are not.
+			relativeFolderPath = relativeFolderPath.ToLowerInvariant();
 
 			var templateFolderPath = WebFormsHost.Current.CurrentProject.MakeTemplateFolderPath(relativeFolderPath);
 			if (templateFolderPath != null)
