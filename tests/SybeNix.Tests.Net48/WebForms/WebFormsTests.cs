@@ -3,6 +3,7 @@ using System.IO;
 using System.Linq;
 using System.Threading;
 using System.Web;
+using System.Web.Script.Serialization;
 using System.Web.UI.HtmlControls;
 using DevExpress.Web;
 using SybeNix.Runtime.Code.BusinessLogic.Hierarchy;
@@ -10,6 +11,7 @@ using SybeNix.Runtime.Code.BusinessLogic.Projects;
 using SybeNix.Runtime.Code.BusinessLogic.Search;
 using SybeNix.Runtime.Code.BusinessLogic.TestPlansAndRuns.TestPlans;
 using SybeNix.Runtime.Code.BusinessLogic.TestPlansAndRuns.TestResults;
+using SybeNix.Runtime.Code.BusinessLogic.TestUnitsAndCases.TestCases;
 using SybeNix.Runtime.Code.Helper;
 using SybeNix.RuntimeBase.Code.Config;
 using SybeNix.WebMain.Code.AppHost;
@@ -201,6 +203,77 @@ public class WebFormsTests
         Assert.Equal(Runtime.Code.BusinessLogic.Reviews.ReviewItemState.ForReview, stored.ReviewState);
     }
 
+    /// <summary>The test case editor with the controls its markup declares for each tab.</summary>
+    private sealed class TestCaseEditorPage : TestCaseEdit
+    {
+        private sealed class TestCaseTab : TestCaseEditTestCaseControl
+        {
+            public TestCaseTab(string title) => TitleControl = new ASPxTextBox { Text = title };
+        }
+
+        private sealed class AttachmentsTab : TestCaseEditAttachmentsControl
+        {
+            public AttachmentsTab() => UploadAttachment = new ASPxUploadControl();
+        }
+
+        private sealed class AttributesTab : TestCaseEditAttributesControl
+        {
+            public AttributesTab() => AttributesRepeater = new System.Web.UI.WebControls.Repeater();
+        }
+
+        public TestCaseEditorPage(string title)
+        {
+            TestCaseEditTestCaseControl = new TestCaseTab(title);
+            TestCaseEditDescriptionControl = new DescriptionTab();
+            TestCaseEditAttachmentsControl = new AttachmentsTab();
+            TestCaseEditAttributesControl = new AttributesTab();
+            TestCaseEditReviewControl = new ReviewTab();
+            TestCaseEditInformationControl = new TestCaseEditInformationControl();
+            typeof(System.Web.UI.Page).GetMethod("SetContext", Internal)!.Invoke(this, new object[] { HttpContext.Current });
+            HttpContext.Current.Handler = this;
+        }
+
+        public void ClickOK() => OKButton_Click(this, EventArgs.Empty);
+    }
+
+    [Fact]
+    public void A_test_case_added_in_the_editor_gets_its_variant_and_the_next_number_of_its_unit()
+    {
+        using var session = new WebFormsSession();
+        var project = session.SignIn("admin");
+        var unit = new TestRunWithResult(project).Variant.TestCaseVariant.TestCase.TestUnit;
+
+        session.Request("/testcase/edit", "unit=" + unit.ID);
+        new TestCaseEditorPage("Expired password").ClickOK();
+
+        var added = project.TestUnitManager.GetTestUnitByID(unit.ID).ChildTestCases.Cast<TestCase>().Single(testCase => testCase.Title == "Expired password");
+        Assert.NotNull(added.PrimaryVariant);
+        Assert.StartsWith("1.2", added.TitleIntelligent);
+    }
+
+    /// <summary>The start page's tree, whose callback the menus' delete entries send their message to.</summary>
+    private sealed class StartTree : SybeNix.WebMain.UI.MainWindow.Start.LeftTree.TreeControl
+    {
+        public void Send(string message) => TreeCallback_Callback(this, new CallbackEventArgs(message));
+    }
+
+    [Fact]
+    public void The_tree_deletes_a_test_case_and_a_test_unit_on_the_menus_messages()
+    {
+        using var session = new WebFormsSession();
+        var project = session.SignIn("admin");
+        var testCase = new TestRunWithResult(project).Variant.TestCaseVariant.TestCase;
+        var unit = project.TestUnitManager.CreateNewTestUnit();
+        unit.Title = "Checkout";
+        unit.Store();
+
+        new StartTree().Send("{\"message\":\"deleteTestCase\",\"testCaseID\":" + testCase.ID + "}");
+        new StartTree().Send("{\"message\":\"deleteTestUnit\",\"testUnitID\":" + unit.ID + "}");
+
+        Assert.Null(project.TestCaseManager.GetTestCaseByID(testCase.ID));
+        Assert.Null(project.TestUnitManager.GetTestUnitByID(unit.ID));
+    }
+
     [Fact]
     public void The_tree_menu_of_a_test_plan_opens_the_new_run_page_from_the_site_root()
     {
@@ -260,6 +333,47 @@ public class WebFormsTests
         Assert.Equal(passed.ID, resultItem.TestResultID);
         Assert.Equal("<p>Works.</p>", resultItem.DescriptionRaw);
         Assert.Equal(data.Variant.ID, project.TestRunManager.GetTestRunByID(data.Run.ID).LastPerformedPlannedTestCaseVariant.ID);
+    }
+
+    [Fact]
+    public void The_perform_tests_controller_names_the_unit_of_the_test_case_it_moves_to()
+    {
+        using var session = new WebFormsSession();
+        var project = session.SignIn("admin");
+        var data = new TestRunWithResult(project);
+        var unit = project.TestUnitManager.CreateNewTestUnit();
+        unit.Title = "Checkout";
+        unit.Store();
+        var testCase = project.TestCaseManager.CreateNewTestCase();
+        testCase.Title = "Pay by card";
+        testCase.TestUnit = unit;
+        TestCaseController.CreateDefaultVariants(testCase, null);
+        var plannedUnit = project.TestRunManager.CreateNewPlannedTestUnit();
+        plannedUnit.TestPlan = data.Run.TestPlan;
+        plannedUnit.TestRun = data.Run;
+        plannedUnit.TestUnit = unit;
+        plannedUnit.Title = unit.Title;
+        plannedUnit.Store();
+        var plannedCase = project.TestRunManager.CreateNewPlannedTestCase();
+        plannedCase.TestPlan = data.Run.TestPlan;
+        plannedCase.TestRun = data.Run;
+        plannedCase.PlannedTestUnit = plannedUnit;
+        plannedCase.TestCase = testCase;
+        plannedCase.Store();
+        var variant = project.TestRunManager.CreateNewPlannedTestCaseVariant();
+        variant.PlannedTestCase = plannedCase;
+        variant.TestCaseVariant = testCase.PrimaryVariant;
+        variant.Store();
+
+        var controller = new PerformTestController(project, data.Run.ID, "page.PerformTests.Controller");
+        controller.Initialize();
+        var before = controller.CurrentVariant.PlannedTestCase.PlannedTestUnit.VisualPathIntelli;
+        var args = new CallbackEventArgs("{\"command\":0,\"data\":{\"ResultID\":0,\"Description\":\"\",\"PromotedAttributeCollection\":[]}}");
+        controller.HandleCallback(args);
+
+        var answer = (Dictionary<string, object>)new JavaScriptSerializer().Deserialize<Dictionary<string, object>>(args.Result)["data"];
+        Assert.Equal(controller.CurrentVariant.PlannedTestCase.PlannedTestUnit.VisualPathIntelli, answer["TestUnitPath"]);
+        Assert.NotEqual(before, answer["TestUnitPath"]);
     }
 
     /// <summary>The perform-tests page, as the request for it starts the page.</summary>
@@ -323,6 +437,66 @@ public class WebFormsTests
         Assert.Equal(passed.Name, row["Result"]);
         Assert.Equal(1, Convert.ToInt32(row["Count"]));
         Assert.Equal(100.0, Convert.ToDouble(row["Percent"]));
+    }
+
+    /// <summary>The dashboard filter editor of a tree node, as its popup's address names the node.</summary>
+    private sealed class FilterEditor : SybeNix.WebMain.UI.MainWindow.Start.DashboardFilter.DashboardFilterEditControl
+    {
+        public FilterEditor()
+        {
+            var popup = new SybeNix.WebMain.UI.MainWindow.Start.DashboardFilter.DashboardFilterEditPopup();
+            typeof(System.Web.UI.Page).GetMethod("SetContext", Internal)!.Invoke(popup, new object[] { HttpContext.Current });
+            ((System.Web.UI.Control)this).Page = popup;
+        }
+
+        public string Send(string command, string viewstate)
+        {
+            var args = new CallbackEventArgs("{\"command\":\"" + command + "\",\"viewstate\":" + viewstate + "}");
+            DashboardFilterCallback_Callback(this, args);
+            return args.Result;
+        }
+    }
+
+    [Fact]
+    public void A_dashboard_filter_made_and_stored_in_the_editor_keeps_the_plans_dashboard_to_its_results()
+    {
+        using var session = new WebFormsSession();
+        var project = session.SignIn("admin");
+        var data = new TestRunWithResult(project);
+        var failed = project.TestResultManager.CreateNewTestResult();
+        failed.Name = "Failed";
+        failed.Store();
+        var resultItem = project.TestRunManager.CreateNewPlannedTestCaseResultItem();
+        resultItem.PlannedTestCaseVariant = data.Variant;
+        resultItem.TestResultID = data.Passed.ID;
+        resultItem.Store();
+        var plan = data.Run.TestPlan;
+
+        session.Request("/UI/MainWindow/Start/DashboardFilter/DashboardFilterEditPopup", "VisualParentPath=Regression&NodeKeyValue=" + plan.ID + "_" + plan.UniqueID);
+        var added = new FilterEditor().Send("add", "{}");
+        var id = ((Dictionary<string, object>)new JavaScriptSerializer().Deserialize<Dictionary<string, object>>(added)["result"])["FilterID"];
+        new FilterEditor().Send("store", "{\"LoadedFilterID\":" + id + ",\"FilterName\":\"Only failed\",\"FilterParameters\":{\"TestResult\":[\"" + failed.ID + "\"]}}");
+
+        var filter = Assert.Single(project.FilterManager.GetUserRelatedDashboardFiltersByTreeNode(plan.ID + "_" + plan.UniqueID).Cast<Runtime.Code.BusinessLogic.Filtering.DashboardFilter>());
+        Assert.Equal("Only failed", filter.Name);
+        var info = new Runtime.Code.BusinessLogic.TestPlansAndRuns.CumulatedGrids.DashboardFillInformation(project);
+        info.Grid.AddCumulatedTableColumns();
+        info.Grid.AddCumulatedRows(null, plan.GetAllPlannedTestCaseVariantsDeepFlat(new Runtime.Code.BusinessLogic.TestPlansAndRuns.Common.ItemGetInformation { AdHocCache = info.Grid.AdHocCache }), plan, true, out _, filter);
+        Assert.Empty(info.Grid.CumulatedTable.Rows);
+    }
+
+    [Fact]
+    public void The_dashboards_report_menu_lists_the_report_templates_of_the_plans_template_folder()
+    {
+        using var session = new WebFormsSession();
+        var project = session.SignIn("admin");
+        var plan = new TestRunWithResult(project).Run.TestPlan;
+        var folder = Directory.CreateDirectory(Path.Combine(session.Root.FullName, "Resources", "testplan"));
+        File.WriteAllText(Path.Combine(folder.FullName, "report-Results.repx"), "<XtraReportsLayoutSerializer />");
+        project.Settings.RawAlternativeResourcesFolderPath = folder.Parent!.FullName;
+
+        var report = Assert.Single(ReportItemController.SelectReportItems("TestPlan", plan.ID));
+        Assert.Equal("Results", report.MenuText);
     }
 
     [Fact]
