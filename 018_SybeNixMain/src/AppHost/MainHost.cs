@@ -115,7 +115,7 @@ public sealed partial class MainHost : RuntimeAppBaseHost, IPlugInHost, IFronten
 
     #region RuntimeAppBaseHost
     public override bool WantParseCommandLine => true;
-    public override LinkToDBObjectGenerator LinkToDBObjectGenerator => null;
+    public override LinkToDBObjectGenerator LinkToDBObjectGenerator => SybeNix.Runtime.Code.BusinessLogic.Linking.LinkingHelper.GetGarravioLinkToElement;
     public override IPersistentPairStorage GlobalPersistentStorage => _globalPersistentStorage;
     public override IPersistentPairStorage UserPersistentStorage => _userPersistentStorage;
     public override BugTrackerModuleBase BugTrackerModule => _bugTrackerModule;

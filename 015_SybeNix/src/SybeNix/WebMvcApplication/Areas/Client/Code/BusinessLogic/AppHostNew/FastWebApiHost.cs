@@ -77,7 +77,7 @@ namespace SybeNix.WebMvcApplication.Areas.Client.Code.BusinessLogic.AppHostNew
 
         public override bool WantParseCommandLine => false;
 
-        public override LinkToDBObjectGenerator LinkToDBObjectGenerator => null;
+        public override LinkToDBObjectGenerator LinkToDBObjectGenerator => SybeNix.Runtime.Code.BusinessLogic.Linking.LinkingHelper.GetGarravioLinkToElement;
 
         public override IPersistentPairStorage GlobalPersistentStorage => _globalStorage;
 
