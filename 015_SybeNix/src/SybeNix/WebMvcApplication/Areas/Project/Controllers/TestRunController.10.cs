@@ -324,6 +324,14 @@ public sealed partial class TestRunController : ProjectMvcBaseController
 
                 BeginRetestExecution(project, user, model);
                 FillRetestProvenance(project, user, testRun);
+                // The shown result's linked issues, for the page's bug-tracker section.
+                var shown = testRun.GetAllPlannedTestCaseVariantsDeepFlat(new ItemGetInformation())
+                    .FirstOrDefault(x => x.ID == model.PlannedTestCaseVariant?.ElementId);
+                if (shown?.ResultItem != null && project.Context.Host.BugTrackerModule is { IsEnabled: true })
+                {
+                    ViewData["BugTrackerItems"] = CreateTestRunResultBugTrackerItemModels(project, user, shown.ResultItem);
+                    ViewData["CanUpdateBugTrackerItems"] = CanEditTestRunBugTrackerItems(project, user, shown);
+                }
                 await Task.CompletedTask;
                 return View("Run", model);
             });
