@@ -151,7 +151,10 @@ public sealed class ProjectPagesTests(WebServerFixture server)
         using var form = new MultipartFormDataContent { { new ByteArrayContent(archive), "backupArchive", created.GetProperty("FileName").GetString()! } };
         var uploaded = await (await user.PostAsync("/project/backup/archive/upload", form)).Content.ReadFromJsonAsync<JsonElement>();
         string relativePath = uploaded.GetProperty("RestoreArchive").GetProperty("RelativePath").GetString()!;
-        Assert.Contains(relativePath, await user.GetStringAsync("/project/backup"));
+        string page = await user.GetStringAsync("/project/backup");
+        Assert.Contains(relativePath, page);
+        // The copy's confirmation names the folder the page's script puts in place of {0}.
+        Assert.Contains("const confirmTextTemplate = \"Copy this project into the new project folder \\u0022{0}\\u0022?\";", page);
         var restored = await user.PostAsJsonAsync("/project/backup/restore", new { BackupArchiveRelativePath = relativePath, NewProjectFolderName = "Restored upload" });
         Assert.True((await restored.Content.ReadFromJsonAsync<JsonElement>()).GetProperty("IsSuccess").GetBoolean());
     }

@@ -46,6 +46,14 @@ public sealed class SettingsPagesTests(WebServerFixture server)
             Regex.Matches(previewPage, "name=\"(token|mapping\\[\\w+\\])\" value=\"([^\"]*)\"").ToDictionary(m => m.Groups[1].Value, m => m.Groups[2].Value));
         string job = committed.Headers.Location!.OriginalString;
         for (int i = 0; i < 600 && !(await user.GetStringAsync(job)).Contains("Completed"); i++) await Task.Delay(100);
+        // The job's receipt names its sheet, columns and states in words.
+        var receipt = await WebServerFixture.PostFormAsync(user, job, job + "/receipt", new());
+        using (var workbook = new ClosedXML.Excel.XLWorkbook(await receipt.Content.ReadAsStreamAsync()))
+        {
+            var cases = workbook.Worksheet("Imported cases");
+            Assert.Equal("Test case ID", cases.Cell(1, 4).GetString());
+            Assert.Equal("Created", cases.Cell(2, 3).GetString());
+        }
 
         // The imported sub-unit stands before the unit's cases, which are numbered after it.
         string library = WebUtility.HtmlDecode(await user.GetStringAsync("/project/test-library"));

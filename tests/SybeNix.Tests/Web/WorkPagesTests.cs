@@ -412,6 +412,38 @@ public sealed class WorkPagesTests(WebServerFixture server)
     }
 
     [Fact]
+    public async Task AMantisIssueMadeFromACasesPageGetsANoteAndLinksBackToTheCase()
+    {
+        using var tracker = new BugTrackerServer.TrackerServer();
+        string url = tracker.BaseUrl + "mantis/api/rest/";
+        string id = await server.CreateExampleProjectAsync("Mantis");
+        using HttpClient user = server.CreateClient();
+        await server.SignInProjectAdminAsync(user, id);
+        await user.PostAsJsonAsync("/project/users/groups/save", new { Id = 0, Name = "Testers", Role = "Tester", IsActive = true });
+        await user.PostAsJsonAsync("/project/users/groups/members/add", new { GroupId = 2, UserIds = new[] { 1 } });
+        await WebServerFixture.SendFormAsync(user, "/project/bugtracker-settings", new(HttpMethod.Post, "/project/bugtracker-settings/save")
+        {
+            Content = JsonContent.Create(new
+            {
+                BugTrackerIsActive = true, BugtrackerType = 0, BugTrackerRootUrl = url, BugTrackerWebServiceUrl = url, BugTrackerProjectId = 1,
+                BugTrackerUserName = "tester", BugTrackerPassword = "secret", ChangeBugTrackerPassword = true,
+                BugTrackerSecurityToken = "token", ChangeBugTrackerSecurityToken = true,
+            }),
+        });
+        Assert.Contains("action=\"/project/test-library/case/1/bugtracker/items\"", await user.GetStringAsync("/project/test-library/case/1"));
+
+        var created = await user.PostAsJsonAsync("/project/test-library/case/1/bugtracker/items", new { FieldValues = new { BugTitle = "Sign-in fails" } });
+        Assert.Contains("\"IsSuccess\":true", await created.Content.ReadAsStringAsync());
+        string note = Regex.Match(await user.GetStringAsync("/project/test-library/case/1"), "action=\"(/project/test-library/case/1/bugtracker/items/\\d+/note)\"").Groups[1].Value;
+        Assert.Contains("\"IsSuccess\":true", await (await user.PostAsJsonAsync(note, new { Comment = "Still fails" })).Content.ReadAsStringAsync());
+
+        using var http = new HttpClient();
+        string notes = await http.GetStringAsync(url + "issues/1/notes");
+        Assert.Matches("from Test case: garravio://TestCases/\\d+/1\"", notes);
+        Assert.Contains("\"text\":\"Still fails\"", notes);
+    }
+
+    [Fact]
     public async Task TheConnectionTestReachesAJiraTrackerAndListsItsProjects()
     {
         using var tracker = new BugTrackerServer.TrackerServer();
@@ -547,6 +579,26 @@ public sealed class WorkPagesTests(WebServerFixture server)
         var saved = await user.PostAsJsonAsync("/project/test-library/item/attributes", new { ItemKind = "case", Id = 1, Attributes = new[] { new { Id = int.Parse(fieldId), Value = "Rita" } } });
         Assert.Contains("\"IsSuccess\":true", await saved.Content.ReadAsStringAsync());
         Assert.Contains("\"Key\":\"Owner\",\"Value\":\"Rita\"", await user.GetStringAsync("/project/test-library/case/1"));
+    }
+
+    [Fact]
+    public async Task TwoFieldsAreAddedInARowToTheStyleThePageKeepsChosenAfterASave()
+    {
+        string id = await server.CreateExampleProjectAsync("StyleFields");
+        using HttpClient user = server.CreateClient();
+        await server.SignInProjectAdminAsync(user, id);
+        await user.PostAsJsonAsync("/project/attribute-default-styles/save", new { AttributesEnabled = true });
+        int styleId = (await (await user.PostAsJsonAsync("/project/attribute-styles/save-style", new { Id = 0, Name = "Review" }))
+            .Content.ReadFromJsonAsync<JsonElement>()).GetProperty("detail").GetProperty("Id").GetInt32();
+        foreach (string name in new[] { "Reviewer", "Reviewed on" })
+        {
+            // The page that the field form's save reloads (its address holds the chosen style) posts that style.
+            string page = await user.GetStringAsync("/project/attribute-styles?style=" + styleId);
+            int chosen = int.Parse(Regex.Match(page, "name=\"StyleId\" data-number data-detail-id value=\"(\\d+)\"").Groups[1].Value);
+            var saved = await user.PostAsJsonAsync("/project/attribute-styles/save-field", new { Id = 0, StyleId = chosen, Name = name, FieldType = "TextBoxSingleLine" });
+            Assert.Contains("\"success\":true", await saved.Content.ReadAsStringAsync());
+        }
+        Assert.Equal(2, (await user.GetFromJsonAsync<JsonElement>("/project/attribute-styles/detail?id=" + styleId)).GetProperty("data").GetProperty("Fields").GetArrayLength());
     }
 
     [Fact]
