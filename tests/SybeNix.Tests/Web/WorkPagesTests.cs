@@ -82,6 +82,32 @@ public sealed class WorkPagesTests(WebServerFixture server)
     }
 
     [Fact]
+    public async Task APerformedCaseShowsTheTextsOfItsLibraryCase()
+    {
+        string id = await server.CreateExampleProjectAsync("Perform texts");
+        using HttpClient user = await server.SignInProjectAsync(id);
+        int variantId = int.Parse(Regex.Match(await user.GetStringAsync("/project/test-library/case/3"), "name=\"VariantId\" value=\"(\\d+)\"").Groups[1].Value);
+        await user.PostAsJsonAsync("/project/test-library/case/variant-texts", new
+        {
+            TestCaseId = 3, VariantId = variantId, PrerequisitesHtml = "<p>A signed-in customer</p>", TestStepsHtml = "<p>Add the article</p>", ExpectedResultsHtml = "<p>The cart holds it</p>",
+        });
+        await user.PostAsJsonAsync("/project/performed-tests/library-add", new
+        {
+            TargetKind = "test-plan-template", TargetId = 2, SelectionMode = "tree", KeepTreeStructure = true,
+            TestUnitIds = Array.Empty<int>(), TestCaseIds = new[] { 3 }, TestCaseVariantIds = Array.Empty<int>(),
+        });
+        var created = await WebServerFixture.PostFormAsync(user, "/project/TestRun/new", "/project/TestRun/new", new()
+        {
+            ["TestPlanId"] = "2", ["Title"] = "Cart", ["Environment"] = "Standard", ["AllTestCases"] = "true", ["AllVariants"] = "true",
+        });
+
+        string runPage = await user.GetStringAsync(created.Headers.Location!.OriginalString);
+        Assert.Contains("<div><p>A signed-in customer</p></div>", runPage);
+        Assert.Contains("<div><p>Add the article</p></div>", runPage);
+        Assert.Contains("<div><p>The cart holds it</p></div>", runPage);
+    }
+
+    [Fact]
     public async Task TheRetestOfAFinishedRunListsItsCasesWithTheirReasons()
     {
         string id = await server.CreateExampleProjectAsync("Retest");

@@ -35,6 +35,11 @@ public static class PlannedTestCaseVariantViewModelHelper
             DateFinished = hasResult && resultItem!.DateFinished != DateTime.MinValue ? resultItem.DateFinished.ToString("g", CultureInfo.CurrentCulture) : string.Empty,
             ResultDescription = hasResult ? resultItem!.Description : string.Empty,
             TestResultID = hasResult ? resultItem!.TestResult?.ID ?? 0 : 0,
+            // The planned case's texts as the variant holds them, else as its primary variant holds them.
+            EffectiveInheritedDescription = variant.EffectiveTestCaseDescription,
+            EffectiveTestCasePrerequisitesDescription = variant.EffectiveTestCasePrerequisitesDescription,
+            EffectiveTestCaseTestStepsDescription = variant.EffectiveTestCaseTestStepsDescription,
+            EffectiveTestCaseExpectedResultsDescription = variant.EffectiveTestCaseExpectedResultsDescription,
             IsQuick = plannedTestCase?.IsQuick ?? false,
             QuickStyle = plannedTestCase?.QuickStyle is { } style
                 ? new QuickStyleViewModel
