@@ -33,6 +33,25 @@ public sealed class PerformedTestsDialogTests(WebServerFixture server)
         Assert.DoesNotContain(plan.GetProperty("Permissions").EnumerateArray(), permission => !permission.GetProperty("IsInherited").GetBoolean());
     }
 
+    /// <summary>
+    /// The toolbar's "New test folder" and "New test plan" at the root and in a folder are offered to a user with the rights.
+    /// </summary>
+    [Fact]
+    public async Task TheToolbarOffersANewFolderAndPlanAtTheRootAndInAFolder()
+    {
+        string id = await server.CreateExampleProjectAsync("RootCreate");
+        using HttpClient user = await server.SignInProjectAsync(id);
+        var ui = JsonNode.Parse(await user.GetStringAsync("/project/ui-settings/refresh"))!["model"]!;
+        ui["TestContainersEnabled"] = true;
+        await user.PostAsJsonAsync("/project/ui-settings/save", ui);
+
+        string page = await user.GetStringAsync("/project/performed-tests");
+        Assert.Contains("CanCreateRootTestContainer: true", page);
+        Assert.Contains("CanCreateRootTestPlan: true", page);
+        // The folder "Release 1.0" offers a new folder and plan in it (the structure menu).
+        Assert.Contains("\"CanCreateChildTestContainer\":true,\"CanCreateChildTestPlan\":true", page);
+    }
+
     [Fact]
     public async Task AQuickPlannedCasesRowsAreSavedInTheirOrderThroughItsDialog()
     {

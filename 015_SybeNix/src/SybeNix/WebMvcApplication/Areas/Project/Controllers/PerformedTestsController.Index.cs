@@ -39,6 +39,8 @@ namespace SybeNix.WebMvcApplication.Areas.Project.Controllers
                 TreeFilters = tree.CreateTreeFilterItems(),
                 CanUseTreeFilters = PerformedTestsTreeViewModelHelper.CanUseTreeFilters(project, user),
                 CanPasteToRoot = project.Settings.TestContainersEnabled && new RootNodeTreeController(project, user).CanViewTestPlanRoot(),
+                CanCreateRootTestContainer = PlanningStructureService.CanCreateContainer(project, user, null!),
+                CanCreateRootTestPlan = PlanningStructureService.CanCreatePlan(project, user, null!),
                 CanDragDropInMainTree = user.ProjectSettings.CanDragDropInMainTree,
                 ResultStatusOptions = results.Select(x => new PerformedTestsResultStatusOption { Id = x.ID, Text = x.TitleIntelligent }).ToList(),
                 SelectedResultStatusIds = resultFilter.ResultDefinitionIds,

@@ -152,6 +152,8 @@ public sealed class PerformedTestsTreeViewModelHelper
 		model.CanCut = containerActions.CanCutTestContainer(container);
 		model.CanPaste = containerActions.CanPasteToTestContainer(container);
 		model.CanArchive = Structure.CanArchive(_project, _user, container);
+		model.CanCreateChildTestContainer = Structure.CanCreateContainer(_project, _user, container);
+		model.CanCreateChildTestPlan = Structure.CanCreatePlan(_project, _user, container);
 		model.CanDrag = Structure.CanReorder(_project, _user, container);
 		int position = TestPlanningStructureService.GetPosition(_project, container);
 		model.CanMoveUp = model.CanDrag && position > 0;
