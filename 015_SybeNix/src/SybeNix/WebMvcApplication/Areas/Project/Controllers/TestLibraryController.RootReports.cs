@@ -11,8 +11,8 @@ namespace SybeNix.WebMvcApplication.Areas.Project.Controllers;
 
 /// <summary>
 /// The reports page's downloads of the whole library (Views/Reports/Partials/IndexTestLibraryReportsPartial): the visible
-/// test cases' attachments as a ZIP, and the coverage, requirement links and attachments reports as .xlsx, for users who
-/// may export the library.
+/// test cases' attachments as a ZIP, and the coverage, requirement links, attachments, review status, dependencies and
+/// bug-tracker links reports as .xlsx, for users who may export the library.
 /// </summary>
 public sealed partial class TestLibraryController : ProjectMvcBaseController
 {
@@ -37,6 +37,24 @@ public sealed partial class TestLibraryController : ProjectMvcBaseController
     [HttpGet("report/attachments/export")]
     public Task<IActionResult> ExportRootAttachmentReport(bool includeChildUnits = true) => RootReport((project, user) =>
         Task.FromResult(ReportWorkbook(project.Name, new TestLibraryAttachmentReportBuilder(project, user).CreateForRoot(includeChildUnits).Table)));
+
+    [HttpGet("report/review-status/export")]
+    public Task<IActionResult> ExportRootReviewStatusReport(bool includeChildUnits = true) => RootReport((project, user) =>
+        Task.FromResult(project.Settings.ReviewSettings.EnableReview
+            ? ReportWorkbook(project.Name, new TestLibraryReviewStatusReportBuilder(project, user).CreateForRoot(includeChildUnits).Table)
+            : NotFound(WebUiRes.UiReviewIsNotEnabled_5C9D448D)));
+
+    [HttpGet("report/dependencies/export")]
+    public Task<IActionResult> ExportRootDependencyReport(bool includeChildUnits = true) => RootReport((project, user) =>
+        Task.FromResult(project.Settings.EnableTestCaseDependencies
+            ? ReportWorkbook(project.Name, new TestLibraryDependencyReportBuilder(project, user).CreateForRoot(includeChildUnits).Table)
+            : NotFound()));
+
+    [HttpGet("report/bugtracker-links/export")]
+    public Task<IActionResult> ExportRootBugTrackerReport(bool includeChildUnits = true) => RootReport((project, user) =>
+        Task.FromResult(project.Context.Host.BugTrackerModule is { IsEnabled: true }
+            ? ReportWorkbook(project.Name, new TestLibraryBugTrackerReportBuilder(project, user).CreateForRoot(includeChildUnits).Table)
+            : NotFound(WebUiRes.UiTheBugTrackerIsNotEnabled_157BEF5F)));
 
     private Task<IActionResult> RootReport(Func<SybeNix.Runtime.Code.BusinessLogic.Projects.Project, User, Task<IActionResult>> report) =>
         DoCallExceptionWrapped(async () =>
