@@ -1,5 +1,7 @@
 using System.Net;
 using System.Net.Http.Json;
+using System.Net.Sockets;
+using System.Text;
 using System.Text.Json;
 using System.Text.RegularExpressions;
 using SybeNix.WebMvcApplication.Areas.Project.Code.BusinessLogic.TestLibrary;
@@ -118,6 +120,63 @@ public sealed class SettingsPagesTests(WebServerFixture server)
         });
 
         Assert.Equal(0, (await performed.Content.ReadFromJsonAsync<JsonElement>()).GetProperty("countItemsToReview").GetInt32());
+    }
+
+    /// <summary>
+    /// A started review's mail (the review settings' text for Editing to For review) reaches the review group's other
+    /// member through the project's SMTP server, here a loopback listener.
+    /// </summary>
+    [Fact]
+    public async Task AStartedReviewMailsTheReviewGroup()
+    {
+        string id = await server.CreateExampleProjectAsync("Review mail");
+        server.AddProjectUser(Path.Combine(server.Projects.FullName, "Review mail"), "rita", "Rita-password-1");
+        using HttpClient user = await server.SignInProjectAsync(id);
+        var users = await user.GetFromJsonAsync<JsonElement>("/project/users/load");
+        int ritaId = users.GetProperty("data").EnumerateArray().Single(row => row.GetProperty("SamName").GetString() == "rita").GetProperty("Id").GetInt32();
+        await user.PostAsJsonAsync("/project/users/update-basics", new { Id = ritaId, SamName = "rita", Name = "rita", EMail = "rita@example.test", IsActive = true, UserGroupIds = new[] { 1 } });
+        var smtp = new TcpListener(IPAddress.Loopback, 0);
+        smtp.Start();
+        var mail = ReceiveMailAsync(smtp);
+        await user.PostAsJsonAsync("/project/mail-settings/save", new
+        {
+            EMailDefaultSenderAddress = "sybenix@example.test", SmtpServer = "127.0.0.1", SmtpPort = ((IPEndPoint)smtp.LocalEndpoint).Port, SmtpPasswordMode = "keep",
+        });
+        await user.PostAsJsonAsync("/project/review-settings/save", new
+        {
+            EnableReview = true, DefaultReviewUserGroupId = 1, ReviewCommentMinCharacters = 0,
+            EmailTexts = new[] { new { FromState = "Editing", ToState = "ForReview", Subject = "Please review", Content = "A case waits for you." } },
+        });
+        await user.PostAsJsonAsync("/project/reviews/start", new { ObjectTableName = "TestCases", ObjectId = 1 });
+
+        string message = await mail.WaitAsync(TimeSpan.FromSeconds(30));
+        Assert.Contains("RCPT TO:<rita@example.test>", message);
+        Assert.Contains("Subject: Please review", message);
+    }
+
+    /// <summary>
+    /// The lines a client sends a loopback SMTP listener for one mail, its message included.
+    /// </summary>
+    static async Task<string> ReceiveMailAsync(TcpListener listener)
+    {
+        using TcpClient client = await listener.AcceptTcpClientAsync();
+        listener.Stop();
+        using var stream = client.GetStream();
+        var reader = new StreamReader(stream);
+        var writer = new StreamWriter(stream) { AutoFlush = true, NewLine = "\r\n" };
+        var text = new StringBuilder();
+        await writer.WriteLineAsync("220 sink");
+        bool data = false;
+        for (string? line; (line = await reader.ReadLineAsync()) != null;)
+        {
+            text.AppendLine(line);
+            if (data && line != ".") continue;
+            string command = data ? "." : line.Split(' ')[0].ToUpperInvariant();
+            data = command == "DATA";
+            await writer.WriteLineAsync(command switch { "DATA" => "354 Go on", "QUIT" => "221 Bye", _ => "250 OK" });
+            if (command == "QUIT") break;
+        }
+        return text.ToString();
     }
 
     [Fact]

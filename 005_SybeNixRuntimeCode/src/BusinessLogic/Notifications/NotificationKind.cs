@@ -36,8 +36,12 @@ namespace SybeNix.Runtime.Code.BusinessLogic.Notifications
         RequirementChapter = 4,
         TestResult       = 5,
         Release          = 6,
-        ObjectOwnedByUser = 7,
-        RelatedObject    = 8,
+        /// <summary>
+        /// The review mails' names of the reviewed object: a requirement chapter, whose owner is notified, and the
+        /// other reviewable, a test case.
+        /// </summary>
+        ObjectOwnedByUser = RequirementChapter,
+        RelatedObject    = TestCase,
         Requirement      = 9,
         Requirements     = 10,
         Task             = 11,

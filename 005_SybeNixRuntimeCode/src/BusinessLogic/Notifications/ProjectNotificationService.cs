@@ -200,7 +200,8 @@ public static class ProjectNotificationService
   private static NotificationChannels Defaults(NotificationKind kind) => kind switch
   {
     NotificationKind.RunHandedOver or NotificationKind.CommentMentioned
-      or NotificationKind.ReviewAssigned or NotificationKind.ReviewStatusChanged =>
+      or NotificationKind.ReviewAssigned or NotificationKind.ReviewStatusChanged
+      or NotificationKind.ReviewRequested or NotificationKind.ReviewResultChanged =>
       NotificationChannels.Web | NotificationChannels.Email,
     _ => NotificationChannels.Web
   };

@@ -1,6 +1,7 @@
 using System;
 using SybeNix.Runtime.Code.BusinessLogic.Projects;
 using SybeNix.Runtime.Code.BusinessLogic.UserManagement;
+using SybeNix.Runtime.Code.ThreadPooling;
 using SybeNix.WebMvcApplication.Areas.Client.Code.BusinessLogic.AppHostNew;
 
 namespace SybeNix.WebMvcApplication.Areas.Client.Code.BusinessLogic.Projects.Full
@@ -30,8 +31,14 @@ namespace SybeNix.WebMvcApplication.Areas.Client.Code.BusinessLogic.Projects.Ful
             return true;
         }
 
+        /// <summary>
+        /// The work the project queued on the runtime's thread pool (its after-commit checks, such as a review's mails)
+        /// runs before the project closes, as closing the primary project waits for it.
+        /// </summary>
         public void Dispose()
         {
+            if (Project != null && !ThreadPoolManager.Instance.IsIdle)
+                ThreadPoolManager.Instance.WaitForFinished(null);
             Project?.Close(null, false);
             Project = null;
         }
