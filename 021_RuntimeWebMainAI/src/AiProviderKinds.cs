@@ -36,7 +36,7 @@ public enum AiSecretSourceKind {
     ProcessEnvironment = 12,
     ServerConfiguration = 18,
     Vault = 19,
-    // Other versions' names of the protected local store (ProtectedLocalAiSecretStore), which
+    // Further names of the protected local store (ProtectedLocalAiSecretStore), which
     // keeps the secret in the admin database.
     DatabaseProtected = ProtectedLocal,
     LocalProtectedStore = ProtectedLocal,

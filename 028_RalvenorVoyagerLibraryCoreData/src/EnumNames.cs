@@ -147,7 +147,7 @@ public static class LogTypeNames
 }
 
 /// <summary>
-/// An enum value's own name: the first member declared with it. Where an enum also names a value by other versions'
+/// An enum value's own name: the first member declared with it. Where an enum also names a value by further
 /// names (aliases), ToString()/Enum.GetName may return any of them; what is stored, compared, switched on or sent to a
 /// page uses this one. In the global namespace, so every caller finds it.
 /// </summary>

@@ -30,7 +30,7 @@ public enum ProjectReleaseExecutionState
     Executed = 2,
     MissingEvidence = 3,
     PrerequisiteEvidenceMissing = 4,
-    // Other versions' names of the same states.
+    // Further names of the same states, which callers use.
     Incomplete = MissingEvidence,
     Mismatch = PrerequisiteEvidenceMissing,
     Effective = Executed,

@@ -367,7 +367,7 @@ public sealed partial class TestRunController : ProjectMvcBaseController {
       public Dictionary<string, string> QuickCaptionOrigins { get; set; }
     }
 
-    // Joined from the older version: the run page posts its result as one JSON form field.
+    // The run page posts its result as one JSON form field.
     private SybeNix.Runtime.Code.BusinessLogic.Projects.Project CurrentProject => this.GetCurrentProject();
 
     [HttpPost("save")]
