@@ -25,6 +25,7 @@ namespace SybeNix.WebMain.App_Start
             routes.MapPageRoute("testrun", "testrun/{id}", "~/UI/TestPlansAndRuns/TestRuns/TestRunDetails.aspx");
             routes.MapPageRoute("testcase.edit", "testcase/edit/{id}", "~/UI/TestUnitsAndCases/TestCases/TestCaseEdit.aspx", false, new RouteValueDictionary { { "id", string.Empty } });
             routes.MapPageRoute("testcase", "testcase/{id}", "~/UI/TestUnitsAndCases/TestCases/TestCaseDetails.aspx");
+            routes.MapPageRoute("report", "report/{id}", "~/UI/Reporting/ShowReport.aspx");
             routes.MapPageRoute("home", string.Empty, "~/UI/MainWindow/Start/Index.aspx");
             routes.EnableFriendlyUrls();
         }

@@ -6,6 +6,9 @@ using System.Web;
 using System.Web.Script.Serialization;
 using System.Web.UI.HtmlControls;
 using DevExpress.Web;
+using DevExpress.XtraReports.Parameters;
+using DevExpress.XtraReports.UI;
+using SybeNix.ReportRuntime.Code;
 using SybeNix.Runtime.Code.BusinessLogic.Hierarchy;
 using SybeNix.Runtime.Code.BusinessLogic.Projects;
 using SybeNix.Runtime.Code.BusinessLogic.Search;
@@ -497,6 +500,69 @@ public class WebFormsTests
 
         var report = Assert.Single(ReportItemController.SelectReportItems("TestPlan", plan.ID));
         Assert.Equal("Results", report.MenuText);
+    }
+
+    /// <summary>The report page, as the request of a report link starts it.</summary>
+    private sealed class ReportPage : SybeNix.WebMain.UI.Reporting.ShowReport
+    {
+        public ReportPage() => typeof(System.Web.UI.Page).GetMethod("SetContext", Internal)!.Invoke(this, new object[] { HttpContext.Current });
+
+        public void Open() => Page_Load(this, EventArgs.Empty);
+    }
+
+    /// <summary>The request's path as routing reads it.</summary>
+    private sealed class LinkContext(string path) : HttpContextBase
+    {
+        public override HttpRequestBase Request => new LinkRequest(path);
+
+        private sealed class LinkRequest(string path) : HttpRequestBase
+        {
+            public override string AppRelativeCurrentExecutionFilePath => "~" + path;
+
+            public override string PathInfo => string.Empty;
+        }
+    }
+
+    [Fact]
+    public void The_dashboards_report_link_answers_the_plans_report_as_pdf_and_an_unknown_one_404()
+    {
+        using var session = new WebFormsSession();
+        var project = session.SignIn("admin");
+        var plan = new TestRunWithResult(project).Run.TestPlan;
+        // A layout as the report designer exports it: the report bound to its query, then the query without the connection.
+        var folder = Directory.CreateDirectory(Path.Combine(session.Root.FullName, "Resources", "testplan"));
+        var path = Path.Combine(folder.FullName, "report-Plan.repx");
+        var layout = new XtraReport();
+        layout.Parameters.Add(new Parameter { Name = "ElementID", Type = typeof(int), Value = 0 });
+        layout.Bands.Add(new DetailBand { Controls = { new XRLabel { ExpressionBindings = { new ExpressionBinding("BeforePrint", "Text", "[Name]") } } } });
+        var processor = new ReportFileProcessor(layout);
+        processor.Definition.ConnectionString = project.ConnectionString.ConnectionString;
+        processor.Definition.Queries.Add(new EvtaLioDesignerQueryDefinition { Name = "Plans", Query = "SELECT [Name] FROM [TestPlans] WHERE [ID] = {{ElementID}}" });
+        processor.Definition.ApplyToReport(layout);
+        layout.SaveLayoutToXml(path);
+        processor.AppendDataSourceToReportXmlFile(path, true);
+        project.Settings.RawAlternativeResourcesFolderPath = folder.Parent!.FullName;
+        var url = Assert.Single(ReportItemController.SelectReportItems("TestPlan", plan.ID)).Url;
+
+        MemoryStream open(string link)
+        {
+            session.Request(link.Split('?')[0], link.Split('?')[1]);
+            var routes = new System.Web.Routing.RouteCollection();
+            SybeNix.WebMain.App_Start.RouteConfig.RegisterRoutes(routes);
+            var context = new LinkContext(HttpContext.Current.Request.Path);
+            typeof(HttpRequest).GetProperty("RequestContext")!.SetValue(HttpContext.Current.Request, new System.Web.Routing.RequestContext(context, routes.GetRouteData(context)));
+            var body = new MemoryStream();
+            HttpContext.Current.Response.Filter = body;
+            new ReportPage().Open();
+            HttpContext.Current.Response.Flush();
+            return body;
+        }
+
+        using var pdf = UglyToad.PdfPig.PdfDocument.Open(open(url).ToArray());
+        Assert.Equal("application/pdf", HttpContext.Current.Response.ContentType);
+        Assert.Equal(plan.Name, pdf.GetPage(1).Text);
+        open(url.Replace("h=", "h=x"));
+        Assert.Equal(404, HttpContext.Current.Response.StatusCode);
     }
 
     [Fact]

@@ -38,7 +38,7 @@ namespace SybeNix.WebMain.Code.BusinessLogic
 				ZlpFileInfo[] reportFiles = FetchAllTemplateFolderRepxReportFiles(relativeFolderPath);
 				result.AddRange(reportFiles.Select(file => new ReportingTreeItemContextMenuStripInformation { FullName = file.FullName, ElementID = elementID, RelativeFolderPath = relativeFolderPath }));
 
-				result.AddRange(fetchBuiltInReports(relativeFolderPath));
+				result.AddRange(fetchBuiltInReports(relativeFolderPath, elementID));
 
 				result.Sort((x, y) => ZlpExtensions.CompareNoCase(x.MenuText, y.MenuText));
 			}
@@ -51,9 +51,9 @@ namespace SybeNix.WebMain.Code.BusinessLogic
 			return result;
 		}
 
-		private static IEnumerable<ReportingTreeItemContextMenuStripInformation> fetchBuiltInReports(string relativeFolderPath)
+		private static IEnumerable<ReportingTreeItemContextMenuStripInformation> fetchBuiltInReports(string relativeFolderPath, int elementID)
 		{
-			return WebFormsHost.Current.BuiltInReportCentral.GetAllReportsFor(relativeFolderPath).Select(i => new ReportingTreeItemContextMenuStripInformation { FullName = i.Name, BuiltInReportType = i.ReportType });
+			return WebFormsHost.Current.BuiltInReportCentral.GetAllReportsFor(relativeFolderPath).Select(i => new ReportingTreeItemContextMenuStripInformation { FullName = i.Name, BuiltInReportType = i.ReportType, ElementID = elementID, RelativeFolderPath = relativeFolderPath });
 		}
 
 		public static ZlpFileInfo[] FetchAllTemplateFolderDocReportFiles(string relativeFolderPath)

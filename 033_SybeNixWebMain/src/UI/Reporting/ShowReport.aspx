@@ -1,0 +1,1 @@
+<%@ Page Language="C#" AutoEventWireup="true" Inherits="SybeNix.WebMain.UI.Reporting.ShowReport" %>
