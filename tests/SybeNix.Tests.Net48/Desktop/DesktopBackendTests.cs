@@ -214,11 +214,13 @@ public sealed partial class DesktopBackendTests(DesktopBackend backend) : IClass
     [Fact]
     public void MainFormShownSignsInAndShowsTheProjectsTestUnitsInTheLeftTree()
     {
-        // Shown opens the first project of the projects folder, whose sign-in asks through the log-in form.
+        // Shown opens the last project (this class's, not another class's of the shared projects folder, whose admin
+        // may have a password), whose sign-in asks through the log-in form.
         if (backend.Host.CurrentProject.IsLoaded)
             backend.Host.CurrentProject.Close(null, true);
         backend.Host.SetCurrentUser(null);
         backend.Host.Options.StartupBehaviour = SybeNix.Runtime.Code.AppHost.StartupBehaviour.OpenLastProject;
+        Ralvenor.VoyagerLibrary.Core.Tools.Storage.PersistanceHelper.SaveValue("LastProjectFolderPath", backend.ProjectFolder!.FullName);
         using var timer = answerDialogs();
         // Disposed, not closed, at the end: closing it closes the project that the other tests use.
         var form = new MainForm();
