@@ -48,7 +48,7 @@ public sealed class AdminPagesTests(WebServerFixture server)
     /// <summary>
     /// Takes the next message of a loopback SMTP conversation, answering every command with success.
     /// </summary>
-    static async Task<MimeMessage> ReceiveMailAsync(TcpListener sink)
+    internal static async Task<MimeMessage> ReceiveMailAsync(TcpListener sink)
     {
         using TcpClient client = await sink.AcceptTcpClientAsync();
         using var reader = new StreamReader(client.GetStream());

@@ -1,7 +1,6 @@
 using System.Net;
 using System.Net.Http.Json;
 using System.Net.Sockets;
-using System.Text;
 using System.Text.Json;
 using System.Text.RegularExpressions;
 using SybeNix.WebMvcApplication.Areas.Project.Code.BusinessLogic.TestLibrary;
@@ -145,7 +144,7 @@ public sealed class SettingsPagesTests(WebServerFixture server)
         await user.PostAsJsonAsync("/project/users/update-basics", new { Id = ritaId, SamName = "rita", Name = "rita", EMail = "rita@example.test", IsActive = true, UserGroupIds = new[] { 1 } });
         var smtp = new TcpListener(IPAddress.Loopback, 0);
         smtp.Start();
-        var mail = ReceiveMailAsync(smtp);
+        var mail = AdminPagesTests.ReceiveMailAsync(smtp);
         await user.PostAsJsonAsync("/project/mail-settings/save", new
         {
             EMailDefaultSenderAddress = "sybenix@example.test", SmtpServer = "127.0.0.1", SmtpPort = ((IPEndPoint)smtp.LocalEndpoint).Port, SmtpPasswordMode = "keep",
@@ -157,34 +156,10 @@ public sealed class SettingsPagesTests(WebServerFixture server)
         });
         await user.PostAsJsonAsync("/project/reviews/start", new { ObjectTableName = "TestCases", ObjectId = 1 });
 
-        string message = await mail.WaitAsync(TimeSpan.FromSeconds(30));
-        Assert.Contains("RCPT TO:<rita@example.test>", message);
-        Assert.Contains("Subject: Please review", message);
-    }
-
-    /// <summary>
-    /// The lines a client sends a loopback SMTP listener for one mail, its message included.
-    /// </summary>
-    static async Task<string> ReceiveMailAsync(TcpListener listener)
-    {
-        using TcpClient client = await listener.AcceptTcpClientAsync();
-        listener.Stop();
-        using var stream = client.GetStream();
-        var reader = new StreamReader(stream);
-        var writer = new StreamWriter(stream) { AutoFlush = true, NewLine = "\r\n" };
-        var text = new StringBuilder();
-        await writer.WriteLineAsync("220 sink");
-        bool data = false;
-        for (string? line; (line = await reader.ReadLineAsync()) != null;)
-        {
-            text.AppendLine(line);
-            if (data && line != ".") continue;
-            string command = data ? "." : line.Split(' ')[0].ToUpperInvariant();
-            data = command == "DATA";
-            await writer.WriteLineAsync(command switch { "DATA" => "354 Go on", "QUIT" => "221 Bye", _ => "250 OK" });
-            if (command == "QUIT") break;
-        }
-        return text.ToString();
+        var message = await mail.WaitAsync(TimeSpan.FromSeconds(30));
+        smtp.Stop();
+        Assert.Contains("rita@example.test", message.To.Mailboxes.Select(mailbox => mailbox.Address));
+        Assert.Equal("Please review", message.Subject);
     }
 
     [Fact]
