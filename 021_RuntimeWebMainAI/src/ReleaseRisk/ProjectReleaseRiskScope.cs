@@ -14,7 +14,7 @@ public sealed record ProjectReleaseRiskScope(
 public sealed record ProjectReleaseRiskPlannedTestCase(long TestPlanId, long TestCaseId)
 {
     /// <summary>
-    /// A test case planned in a run of a plan; a chosen run pulls it into scope as a chosen plan does.
+    /// A test case planned in a run of a plan; the run pulls nothing into scope (its results do).
     /// </summary>
     public ProjectReleaseRiskPlannedTestCase(long testCaseId, long testRunId, long testPlanId)
         : this(testPlanId, testCaseId)

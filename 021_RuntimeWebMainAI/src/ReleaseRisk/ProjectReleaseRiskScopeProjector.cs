@@ -39,11 +39,11 @@ public sealed class ProjectReleaseRiskScopeProjector
             throw new ArgumentException("Der Scope enthält keine ausschließlich sichtbaren Anforderungen.", nameof(scope));
         }
 
-        // A test case is in scope if planned in a chosen plan or run, run in a chosen run, or linked to a
+        // A test case is in scope if planned in a chosen plan, run in a chosen run, or linked to a
         // chosen requirement, and is also visible. Example: case 7 linked to chosen requirement 3
         // but not in visibleTestCases is dropped.
         var testCaseIds = visiblePlannedTestCases
-            .Where(item => planIds.Contains(item.TestPlanId) || runIds.Contains(item.TestRunId))
+            .Where(item => planIds.Contains(item.TestPlanId))
             .Select(item => item.TestCaseId)
             .Concat(visibleResults.Where(result => runIds.Contains(result.TestRunId)).Select(result => result.TestCaseId))
             .Concat(visibleCoverageLinks.Where(link => requirementIds.Contains(link.RequirementId)).Select(link => link.TestCaseId))

@@ -68,13 +68,14 @@ public class LeafLibraryTests
     }
 
     [Fact]
-    public void Release_risk_scope_takes_the_test_cases_planned_in_a_chosen_run()
+    public void Release_risk_scope_takes_a_chosen_runs_test_cases_from_its_results_not_from_its_plan()
     {
         ProjectReleaseRiskObject Case(long id) => new("testCase", id, "Case " + id);
         var scoped = new ProjectReleaseRiskScopeProjector().Project(new ProjectReleaseRiskScope([], [5], []), [], [Case(1), Case(2)], [],
-            [new ProjectReleaseRiskPlannedTestCase(testCaseId: 1, testRunId: 5, testPlanId: 9), new ProjectReleaseRiskPlannedTestCase(2, 6, 9)], [], []);
+            [new ProjectReleaseRiskPlannedTestCase(testCaseId: 1, testRunId: 5, testPlanId: 9)], [],
+            [new ProjectReleaseRiskResult(100, 5, 2, "Case 2", RuntimeWebMain.AI.History.ProjectHistoryOutcome.Success)]);
 
-        Assert.Equal([1L], scoped.TestCases.Select(item => item.Id));
+        Assert.Equal([2L], scoped.TestCases.Select(item => item.Id));
     }
 
     [Fact]

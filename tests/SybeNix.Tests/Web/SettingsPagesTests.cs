@@ -130,25 +130,63 @@ public sealed class SettingsPagesTests(WebServerFixture server)
     }
 
     /// <summary>
+    /// The review settings page holds its state-change mail texts as rows of its form (from and to state, subject,
+    /// content), with an empty row to add one; the form posts the rows as they stand, a deleted row left out.
+    /// </summary>
+    [Fact]
+    public async Task AReviewMailTextIsAddedChangedAndDeletedOnTheReviewSettingsPage()
+    {
+        using HttpClient user = await SignInAsync("Review mail texts");
+        const string page = "/project/review-settings";
+        async Task<string> SaveAsync(params string[] subjects)
+        {
+            await user.PostAsJsonAsync(page + "/save", new
+            {
+                EnableReview = true, DefaultReviewUserGroupId = 1,
+                EmailTexts = subjects.Select(subject => new { FromState = "Editing", ToState = "ForReview", Subject = subject, Content = "A case waits for you." }),
+            });
+            return await user.GetStringAsync(page);
+        }
+        Assert.Contains("<tbody data-items=\"EmailTexts\">", await user.GetStringAsync(page));
+
+        string added = await SaveAsync("Please review");
+        Assert.Contains("data-field=\"Subject\" value=\"Please review\"", added);
+        Assert.Contains("<option value=\"ForReview\" selected=\"selected\">", added);
+        Assert.Contains("data-field=\"Subject\" value=\"Please review the case\"", await SaveAsync("Please review the case"));
+        Assert.DoesNotContain("Please review", await SaveAsync());
+    }
+
+    /// <summary>
+    /// A project whose review group holds rita (rita@example.test) beside its admin, and whose mail goes to a loopback
+    /// SMTP listener.
+    /// </summary>
+    async Task<(string Id, HttpClient User, TcpListener Smtp)> ReviewGroupWithRitaAsync(string name)
+    {
+        string id = await server.CreateExampleProjectAsync(name);
+        server.AddProjectUser(Path.Combine(server.Projects.FullName, name), "rita", "Rita-password-1");
+        HttpClient user = await server.SignInProjectAsync(id);
+        var users = await user.GetFromJsonAsync<JsonElement>("/project/users/load");
+        int ritaId = users.GetProperty("data").EnumerateArray().Single(row => row.GetProperty("SamName").GetString() == "rita").GetProperty("Id").GetInt32();
+        await user.PostAsJsonAsync("/project/users/update-basics", new { Id = ritaId, SamName = "rita", Name = "rita", EMail = "rita@example.test", IsActive = true, UserGroupIds = new[] { 1 } });
+        var smtp = new TcpListener(IPAddress.Loopback, 0);
+        smtp.Start();
+        await user.PostAsJsonAsync("/project/mail-settings/save", new
+        {
+            EMailDefaultSenderAddress = "sybenix@example.test", SmtpServer = "127.0.0.1", SmtpPort = ((IPEndPoint)smtp.LocalEndpoint).Port, SmtpPasswordMode = "keep",
+            WebAccessBaseUrl = "http://127.0.0.1/",
+        });
+        return (id, user, smtp);
+    }
+
+    /// <summary>
     /// A started review's mail (the review settings' text for Editing to For review) reaches the review group's other
     /// member through the project's SMTP server, here a loopback listener.
     /// </summary>
     [Fact]
     public async Task AStartedReviewMailsTheReviewGroup()
     {
-        string id = await server.CreateExampleProjectAsync("Review mail");
-        server.AddProjectUser(Path.Combine(server.Projects.FullName, "Review mail"), "rita", "Rita-password-1");
-        using HttpClient user = await server.SignInProjectAsync(id);
-        var users = await user.GetFromJsonAsync<JsonElement>("/project/users/load");
-        int ritaId = users.GetProperty("data").EnumerateArray().Single(row => row.GetProperty("SamName").GetString() == "rita").GetProperty("Id").GetInt32();
-        await user.PostAsJsonAsync("/project/users/update-basics", new { Id = ritaId, SamName = "rita", Name = "rita", EMail = "rita@example.test", IsActive = true, UserGroupIds = new[] { 1 } });
-        var smtp = new TcpListener(IPAddress.Loopback, 0);
-        smtp.Start();
+        var (_, user, smtp) = await ReviewGroupWithRitaAsync("Review mail");
         var mail = AdminPagesTests.ReceiveMailAsync(smtp);
-        await user.PostAsJsonAsync("/project/mail-settings/save", new
-        {
-            EMailDefaultSenderAddress = "sybenix@example.test", SmtpServer = "127.0.0.1", SmtpPort = ((IPEndPoint)smtp.LocalEndpoint).Port, SmtpPasswordMode = "keep",
-        });
         await user.PostAsJsonAsync("/project/review-settings/save", new
         {
             EnableReview = true, DefaultReviewUserGroupId = 1, ReviewCommentMinCharacters = 0,
@@ -160,6 +198,32 @@ public sealed class SettingsPagesTests(WebServerFixture server)
         smtp.Stop();
         Assert.Contains("rita@example.test", message.To.Mailboxes.Select(mailbox => mailbox.Address));
         Assert.Equal("Please review", message.Subject);
+    }
+
+    /// <summary>
+    /// A reviewer who chose e-mail on the notification preferences (whose rows read as the kinds' texts) gets the review
+    /// request's notification mail, with no review mail text set.
+    /// </summary>
+    [Fact]
+    public async Task AReviewerWhoChoseEMailGetsTheReviewRequestsNotificationMail()
+    {
+        var (id, user, smtp) = await ReviewGroupWithRitaAsync("Review notice");
+        using HttpClient rita = server.CreateClient();
+        await WebServerFixture.SignInProjectAsync(rita, id, "rita", "Rita-password-1");
+        const string page = "/project/notifications/preferences";
+        string preferences = await rita.GetStringAsync(page);
+        Assert.Contains("<td>A review was requested from you</td>", preferences);
+        // Each kind's last choice: in the project and by e-mail (for a reminder, in the project).
+        await WebServerFixture.PostFormAsync(rita, page, page, Regex.Matches(preferences, "name=\"(channels\\[\\w+\\])\">(?:\\s*<option value=\"(\\d+)\"[^>]*>[^<]*</option>)+")
+            .ToDictionary(match => match.Groups[1].Value, match => match.Groups[2].Value));
+        var mail = AdminPagesTests.ReceiveMailAsync(smtp);
+        await user.PostAsJsonAsync("/project/review-settings/save", new { EnableReview = true, DefaultReviewUserGroupId = 1 });
+        await user.PostAsJsonAsync("/project/reviews/start", new { ObjectTableName = "TestCases", ObjectId = 1 });
+
+        var message = await mail.WaitAsync(TimeSpan.FromSeconds(30));
+        smtp.Stop();
+        Assert.Equal("rita@example.test", message.To.Mailboxes.Single().Address);
+        Assert.Equal("A review was requested from you", message.Subject);
     }
 
     [Fact]

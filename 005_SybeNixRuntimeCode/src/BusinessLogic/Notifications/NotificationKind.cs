@@ -17,8 +17,9 @@ namespace SybeNix.Runtime.Code.BusinessLogic.Notifications
         CommentMention        = 10,
         CommentReply          = 11,
         ReminderDue           = 12,
-        ReviewRequested       = 13,
-        ReviewResultChanged   = 14,
+        // Further names of the review kinds, which the review mails use.
+        ReviewRequested       = ReviewAssigned,
+        ReviewResultChanged   = ReviewStatusChanged,
         ItemConflictHighRisk  = 15,
         ItemConflictLowRisk   = 16,
         ItemPendingTooLong    = 17,

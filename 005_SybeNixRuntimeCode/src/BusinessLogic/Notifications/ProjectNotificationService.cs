@@ -181,6 +181,10 @@ public static class ProjectNotificationService
     return new ProjectNotificationStore(project).GetChannels(user.ID, kind) ?? Defaults(kind);
   }
 
+  /// <summary>The kind's text, as its mail's subject reads; the generic subject when no resource exists for the kind.</summary>
+  public static string KindText(NotificationKind kind) =>
+    Text.GetString(kind.ToString(), CultureInfo.CurrentUICulture) ?? Text.GetString("Subject", CultureInfo.CurrentUICulture)!;
+
   public static void SetChannels(Project project, User user, NotificationKind kind, NotificationChannels channels) =>
     SetChannels(project, user,
       new Dictionary<NotificationKind, NotificationChannels> { [kind] = channels });
@@ -200,8 +204,7 @@ public static class ProjectNotificationService
   private static NotificationChannels Defaults(NotificationKind kind) => kind switch
   {
     NotificationKind.RunHandedOver or NotificationKind.CommentMentioned
-      or NotificationKind.ReviewAssigned or NotificationKind.ReviewStatusChanged
-      or NotificationKind.ReviewRequested or NotificationKind.ReviewResultChanged =>
+      or NotificationKind.ReviewAssigned or NotificationKind.ReviewStatusChanged =>
       NotificationChannels.Web | NotificationChannels.Email,
     _ => NotificationChannels.Web
   };

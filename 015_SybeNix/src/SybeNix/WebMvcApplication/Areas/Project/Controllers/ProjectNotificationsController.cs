@@ -127,7 +127,7 @@ namespace SybeNix.WebMvcApplication.Areas.Project.Controllers
                 ViewData["ProjectName"] = project.Name;
                 // Every defined kind gets an entry, so the form always posts a full dictionary,
                 // which SavePreferences requires.
-                var channels = Enum.GetValues<NotificationKind>().ToDictionary(
+                var channels = Enum.GetValues<NotificationKind>().Distinct().ToDictionary(
                     kind => kind,
                     kind => ProjectNotificationService.GetChannels(project, user, kind));
                 var digestEnabled = HttpContext.RequestServices.GetRequiredService<NotificationDigestStore>()
@@ -153,7 +153,7 @@ namespace SybeNix.WebMvcApplication.Areas.Project.Controllers
         {
             return InProject((project, user) =>
             {
-                var values = Enum.GetValues<NotificationKind>();
+                var values = Enum.GetValues<NotificationKind>().Distinct().ToArray();
                 // The map must hold exactly one entry per kind; ReminderDue may only use the
                 // project bell, every other kind the bell and mail, and any other flag bit rejects
                 // the whole request.
