@@ -79,4 +79,29 @@ public sealed class LibraryImportPagesTests(WebServerFixture server)
         Assert.Contains("Chrome · Linux", WebUtility.HtmlDecode(page));
         Assert.Contains("Firefox · Windows", WebUtility.HtmlDecode(page));
     }
+
+    [Fact]
+    public async Task ACsvWithARowWithoutANameListsItsCasesAndIsNotImported()
+    {
+        string id = await server.CreateExampleProjectAsync("Vendor import with a bad row");
+        using HttpClient user = server.CreateClient();
+        await server.SignInProjectAdminAsync(user, id);
+        using var upload = new MultipartFormDataContent
+        {
+            { new StringContent("2"), "TargetUnitId" },
+            { new StringContent(Regex.Match(await user.GetStringAsync("/project/vendor-imports"), "__RequestVerificationToken\" type=\"hidden\" value=\"([^\"]+)").Groups[1].Value), "__RequestVerificationToken" },
+            { new ByteArrayContent("ExternalId,Name,Owner\nT-1,Pay by card,Ann\nT-2,Pay by invoice,Bob\nT-3,,Ann\n"u8.ToArray()), "Workbook", "cases.csv" },
+        };
+        string source = await (await user.PostAsync("/project/vendor-imports/upload", upload)).Content.ReadAsStringAsync();
+        string preview = await (await PostAsync(user, "/project/vendor-imports", "/project/vendor-imports/source",
+            ("UploadToken", Field(source, "UploadToken")), ("Provider", "neutral"), ("SourceKey", "Shop tool"))).Content.ReadAsStringAsync();
+
+        // The row without a name blocks the whole file: its cases are listed, and no import is offered.
+        Assert.Contains("<td>T-1</td><td>Pay by card</td><td>Blocked</td>", preview);
+        Assert.Contains("<td>T-3</td><td></td><td>Blocked</td>", preview);
+        Assert.Contains("The case has no usable ID or name.</td>", preview);
+        Assert.Contains("What is listed as blocked keeps this file from being imported.", preview);
+        Assert.DoesNotContain("vendor-imports/commit", preview);
+        Assert.DoesNotContain("Pay by card", await user.GetStringAsync("/project/test-library"));
+    }
 }
