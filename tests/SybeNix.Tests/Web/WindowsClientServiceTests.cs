@@ -1,4 +1,8 @@
+using System.Net;
+using System.Net.Sockets;
+using System.Text.RegularExpressions;
 using SybeNix.RuntimeClientServerShared.CommunicationModels.EMail;
+using SybeNix.RuntimeClientServerShared.CommunicationModels.Generic;
 using SybeNix.RuntimeClientServerShared.CommunicationModels.Url;
 using SybeNix.RuntimeClientServerShared.CommunicationModels.LogIn;
 using SybeNix.RuntimeClientServerShared.CommunicationModels.MainTreeStateCalculation;
@@ -75,6 +79,78 @@ public sealed class WindowsClientServiceTests(WebServerFixture server)
         var failed = Assert.ThrowsAny<Exception>(() => Caller.PostJson<EMailSendInfoModel, EMailSendResultModel>(
             new() { ApiKey = "another key", ReceiverEMailAddresses = ["someone@example.test"] }, "SendEMail"));
         Assert.Equal(SybeNix.WebMvcApplication.Localization.GlobalRes.ApiKeyWrong, SybeNix.Runtime.Code.Helper.ExceptionHelper.GetTextWithReplacedDataValues(failed));
+    }
+
+    [Fact]
+    public async Task AWebOpenTokenSignsTheDesktopUserInAndGoesOnToTheGivenPage()
+    {
+        var (projectId, _) = await server.CreateUpgradedProjectAsync("Web open");
+        GenericActionResultModel opened = GenericAction(projectId, PredefinedGenericActions.GenerateWebOpenToken, new() { ["ReturnUrl"] = "project/trash" });
+
+        using HttpClient browser = server.CreateClient();
+        var signedIn = await browser.GetAsync(opened.Values["Url"]);
+        Assert.Equal(HttpStatusCode.Redirect, signedIn.StatusCode);
+        Assert.Equal("/project/trash", signedIn.Headers.Location!.OriginalString);
+        Assert.Equal(HttpStatusCode.OK, (await browser.GetAsync("/project/trash")).StatusCode);
+    }
+
+    [Fact]
+    public async Task ARunFinishedOnTheDesktopReachesTheProjectsNotificationChannel()
+    {
+        var (projectId, _) = await server.CreateUpgradedProjectAsync("Run completion");
+        int runId = server.WithProject(projectId, project =>
+        {
+            var plan = project.TestPlanManager.CreateNewTestPlan();
+            plan.Title = "Release 1";
+            plan.Store();
+            var environment = project.TestEnvironmentManager.CreateNewTestEnvironment();
+            environment.Name = "Linux";
+            environment.TestPlan = plan;
+            environment.Store();
+            var run = project.TestRunManager.CreateNewTestRun();
+            run.Title = "Nightly run";
+            run.TestPlan = plan;
+            run.TestEnvironment = environment;
+            run.State = SybeNix.Runtime.Code.BusinessLogic.TestPlansAndRuns.TestRuns.TestRunState.Finished;
+            run.DateFinished = DateTime.Now;
+            run.Store();
+            return run.ID;
+        });
+        var probe = new TcpListener(IPAddress.Loopback, 0);
+        probe.Start();
+        int port = ((IPEndPoint)probe.LocalEndpoint).Port;
+        probe.Stop();
+        using var hook = new HttpListener();
+        hook.Prefixes.Add($"http://127.0.0.1:{port}/hook/");
+        hook.Start();
+        using HttpClient user = await server.SignInProjectAsync(projectId);
+        string form = await user.GetStringAsync("/project/notification-channels/new");
+        Assert.Equal(HttpStatusCode.Redirect, (await WebServerFixture.PostFormAsync(user, "/project/notification-channels/new", "/project/notification-channels/new", new()
+        {
+            ["RequestId"] = Regex.Match(form, "name=\"RequestId\"(?: type=\"hidden\")? value=\"([^\"]*)\"").Groups[1].Value, ["Revision"] = "0",
+            ["Name"] = "Team hook", ["Kind"] = "webhook", ["Events"] = "run_completed", ["Address"] = $"http://127.0.0.1:{port}/hook/",
+        })).StatusCode);
+
+        Assert.True(GenericAction(projectId, PredefinedGenericActions.DeliverPendingRunCompletion,
+            new() { ["RunID"] = runId.ToString(), ["FinishedTicks"] = DateTime.UtcNow.Ticks.ToString() }).IsSuccess);
+
+        // The channels' job posts every minute.
+        HttpListenerContext posted = await hook.GetContextAsync().WaitAsync(TimeSpan.FromSeconds(90));
+        string body = await new StreamReader(posted.Request.InputStream).ReadToEndAsync();
+        posted.Response.Close();
+        Assert.Contains("\"kind\":\"run_completed\"", body);
+        Assert.Contains("Nightly run", body);
+    }
+
+    /// <summary>A generic action as the desktop sends it, after its user signed in to the project.</summary>
+    GenericActionResultModel GenericAction(string projectId, string action, Dictionary<string, string> values)
+    {
+        UserLogInResultModel loggedIn = Caller.PostJson<UserLogInInfoModel, UserLogInResultModel>(LogIn(projectId, ""), "LogIn");
+        return Caller.PostJson<GenericActionInfoModel, GenericActionResultModel>(new()
+        {
+            ApiKey = WebServerFixture.ServiceApiKey, SessionID = loggedIn.SessionID, ProjectUnique = projectId,
+            ProjectUserID = loggedIn.ProjectUserID, Action = action, Values = values
+        }, "GenericAction");
     }
 
     static UserLogInInfoModel LogIn(string projectId, string password) => new()

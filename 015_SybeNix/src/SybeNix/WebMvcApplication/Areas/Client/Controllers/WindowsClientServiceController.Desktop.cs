@@ -149,8 +149,10 @@ public partial class WindowsClientServiceController
         });
 
     /// <summary>
-    /// The licence key and trial date of this server's clients, and closing the pooled project
-    /// database connections before a client copies or backs up a project.
+    /// The licence key and trial date of this server's clients, closing the pooled project
+    /// database connections before a client copies or backs up a project, the one-time link that
+    /// signs the client's user in to its project in the browser and goes on to the client's page,
+    /// and a run the client finished handed on to the project's notification channels.
     /// </summary>
     [HttpPost]
     public GenericActionResultModel GenericAction(GenericActionInfoModel information) =>
@@ -168,6 +170,28 @@ public partial class WindowsClientServiceController
                 case PredefinedGenericActions.FullyCloseConnections:
                     ServerProjectHelper.FullyCloseConnections();
                     break;
+                case PredefinedGenericActions.GenerateWebOpenToken:
+                {
+                    // The page is a path under this server (e.g. "project/trash"); without one the sign-in goes on to the project's start page.
+                    WinWebInitiateLogInInformation identity = WindowsClientDesktopViewProcessor.ResolveIdentity(Am.MemoryCaching, Am, information);
+                    string initiation = identity == null ? WindowsClientWebSignIn.LoginPath(information)
+                        : "project/account/win-login/" + WinWebLogInHelper.InitiateLogIn(identity);
+                    if (information.Values?.TryGetValue("ReturnUrl", out string returnUrl) == true)
+                        initiation = Microsoft.AspNetCore.WebUtilities.QueryHelpers.AddQueryString(initiation, "returnUrl", Request.PathBase + "/" + returnUrl);
+                    result.Values = new Dictionary<string, string>
+                    {
+                        ["Url"] = ZspPathHelper.CombineVirtual(BaseWindowsClientServiceController.GetBaseUrl(HttpContext), initiation)
+                    };
+                    break;
+                }
+                case PredefinedGenericActions.DeliverPendingRunCompletion:
+                {
+                    // The store keys a run's completion on its finish time, so a repeated delivery reaches no channel twice.
+                    using FullLoadedProjectInfo loaded = FullProjectLoader.GetInfoByUnique(information.ProjectUnique, Am);
+                    var run = loaded.Project.TestRunManager.GetTestRunByID(int.Parse(information.Values["RunID"], System.Globalization.CultureInfo.InvariantCulture));
+                    result.IsSuccess = SybeNix.WebMvcApplication.Code.NotificationChannels.NotificationChannelPublisher.RunCompleted(run, HttpContext);
+                    break;
+                }
                 default:
                     throw new NotSupportedException($"Unknown action '{information.Action}'.");
             }

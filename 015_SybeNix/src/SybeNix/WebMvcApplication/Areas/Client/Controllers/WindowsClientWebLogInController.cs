@@ -16,7 +16,8 @@ public sealed class WindowsClientWebLogInController : Controller
     [HttpGet("project/account/win-login/{token}")]
     public async Task<IActionResult> WinLogIn(string token, string? returnUrl)
     {
-        string target = Url.IsLocalUrl(returnUrl) ? returnUrl! : "~/";
+        // Without a local page to go on to, the signed-in user lands on the project's start page, as after the sign-in form.
+        string target = Url.IsLocalUrl(returnUrl) ? returnUrl! : Url.Action("Index", "Home", new { area = "Project" })!;
         WinWebInitiateLogInInformation? identity = WinWebLogInHelper.CompleteLogIn(token);
         if (identity == null)
         {
