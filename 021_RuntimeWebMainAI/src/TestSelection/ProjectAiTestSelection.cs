@@ -38,7 +38,8 @@ public enum ProjectAiTestSelectionReason
     ReleaseContextRequirementLink = 8,
     ChangeManifestDirectMapping = 9,
     ChangeManifestRequirementMapping = 10,
-    SelectedWithinBudget = 11
+    // A further name of IncludedWithinBudget, which the analyzer gives a selected test.
+    SelectedWithinBudget = IncludedWithinBudget
 }
 
 /// <summary>

@@ -110,6 +110,9 @@ public class AiDomainTests
         Assert.Contains(ProjectAiTestSelectionReason.DirectRequirementLink, result.Items[0].Reasons);
         Assert.Contains(ProjectAiTestSelectionReason.LatestVisibleFailure, result.Items[1].Reasons);
         Assert.Contains(ProjectAiTestSelectionReason.BudgetLimitReached, result.Items[2].Reasons);
+        // A selected case reads as taken within the budget, not as left out.
+        Assert.Equal(ProjectAiTestSelectionLocalization.Reason(ProjectAiTestSelectionReason.IncludedWithinBudget),
+            ProjectAiTestSelectionLocalization.Reason(result.Items[1].Reasons[^1]));
     }
 
     [Fact]
