@@ -443,8 +443,10 @@ namespace DevExpress.Web
             if (size > 1)
                 writer.AddAttribute(HtmlTextWriterAttribute.Size, size.ToString(CultureInfo.InvariantCulture));
             writer.RenderBeginTag(HtmlTextWriterTag.Select);
-            if (!multiple)
-                writer.Write("<option value=\"-1\">" + System.Web.HttpUtility.HtmlEncode(NullText ?? string.Empty) + "</option>");
+            // The list holds only its items; while none is chosen, the box shows the null text (an option that the list
+            // does not offer), and posts no selection.
+            if (!multiple && !Items.Any(i => i.Selected))
+                writer.Write("<option value=\"-1\" selected=\"selected\" hidden=\"hidden\">" + System.Web.HttpUtility.HtmlEncode(NullText ?? string.Empty) + "</option>");
             foreach (var item in Items)
                 writer.Write("<option value=\"" + item.Index.ToString(CultureInfo.InvariantCulture) + "\"" + (item.Selected ? " selected=\"selected\"" : string.Empty) + ">" + System.Web.HttpUtility.HtmlEncode(item.Text ?? string.Empty) + "</option>");
 

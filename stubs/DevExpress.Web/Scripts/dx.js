@@ -132,7 +132,7 @@
         onCallback: function (result) {
             var i = this.input();
             if (!i || !result) return;
-            i.innerHTML = i.multiple ? '' : '<option value="-1"></option>';
+            i.innerHTML = i.multiple ? '' : '<option value="-1" selected hidden></option>';
             for (var k = 0; k < result.texts.length; k++) i.appendChild(new Option(result.texts[k], String(k)));
             this.p.values = result.values;
         }

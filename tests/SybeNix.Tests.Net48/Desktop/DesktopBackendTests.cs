@@ -16,6 +16,7 @@ using desktop::SybeNix.Main.Licensing;
 using desktop::SybeNix.Main.LogIn;
 using desktop::SybeNix.Main.Main;
 using desktop::SybeNix.Main.Main.LeftTree.TreeItemHoldersNew.TestUnitsAndCases;
+using desktop::SybeNix.Main.Reporting.TreeItemPopupMenusInformation.TestPlansAndRuns.TestPlan;
 using desktop::SybeNix.Main.TestUnitsAndCases.TestCases;
 using ExtendedControlsLibrary.Skinning.CustomButton;
 using SybeNix.RuntimeBase.Code.Config;
@@ -287,6 +288,17 @@ public sealed partial class DesktopBackendTests(DesktopBackend backend) : IClass
 
         Assert.Contains("30 days", daysLeft);
         Assert.False(backend.Host.ForcedApplicationExit);
+    }
+
+    [Fact]
+    public void PlansReportMenuListsAReportStoredWhereTheWebServersReportDesignerStoresIt()
+    {
+        backend.EnsureLoaded();
+        // The designer's path: the project's resources, the category's folder in lower case, "report-<name>.repx".
+        var folder = Directory.CreateDirectory(Path.Combine(backend.Host.CurrentProject.LocalResourcesFolderPath.FullName, "testplan"));
+        File.WriteAllText(Path.Combine(folder.FullName, "report-Plan overview.repx"), "<XtraReportsLayoutSerializer />");
+
+        Assert.Contains(new ReportingTestPlanTreeItemPopupMenusInformation(null).MenuEntries, entry => entry.MenuText == "Plan overview");
     }
 
     /// <summary>

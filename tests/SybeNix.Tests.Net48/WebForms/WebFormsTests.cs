@@ -1,6 +1,8 @@
 using System.Data;
 using System.IO;
 using System.Linq;
+using System.Runtime.CompilerServices;
+using System.Text.RegularExpressions;
 using System.Threading;
 using System.Web;
 using System.Web.Script.Serialization;
@@ -390,6 +392,12 @@ public class WebFormsTests
             typeof(HttpContext).GetMethod("BeginTimeoutPossible", Internal)!.Invoke(HttpContext.Current, null);
         }
 
+        public ASPxComboBox JumpList
+        {
+            get => DirectJumpComboBox;
+            set => DirectJumpComboBox = value;
+        }
+
         public void Open()
         {
             try
@@ -419,6 +427,29 @@ public class WebFormsTests
         session.Request("/testrun/run", "run=" + run.ID);
         new PerformPage().Open();
         Assert.EndsWith("/testrun/" + run.ID, HttpContext.Current.Response.RedirectLocation);
+    }
+
+    [Fact]
+    public void The_perform_pages_jump_list_holds_only_the_runs_test_cases_and_an_entry_opens_its_case()
+    {
+        using var session = new WebFormsSession();
+        var project = session.SignIn("admin");
+        var data = new TestRunWithResult(project);
+        session.Request("/testrun/run", "run=" + data.Run.ID);
+        var page = new PerformPage { JumpList = new ASPxComboBox() };
+        // The master page's state bag, whose ID names the page's controller.
+        var stateBag = new ASPxHiddenField { ID = "MainStateBag" };
+        stateBag.Set("UniqueId", "perform");
+        page.Controls.Add(stateBag);
+        typeof(PerformTests).GetMethod("fillDirectJumpComboBox", Internal)!.Invoke(page, null);
+        var html = new StringWriter();
+        page.JumpList.RenderControl(new System.Web.UI.HtmlTextWriter(html));
+
+        var option = Assert.Single(Regex.Matches(html.ToString(), "<option value=\"(-?\\d+)\"").Cast<Match>()).Groups[1].Value;
+        var entry = page.JumpList.Items[int.Parse(option)];
+        Assert.EndsWith(data.Variant.TitleIntelligent, entry.Text);
+        page.Controller.HandleCallback(new CallbackEventArgs("{\"command\":2,\"data\":{\"ResultID\":0,\"VariantID\":\"" + entry.Value + "\",\"Description\":\"\",\"PromotedAttributeCollection\":[]}}"));
+        Assert.Equal(data.Variant.ID, page.Controller.CurrentVariant.ID);
     }
 
     [Fact]
@@ -500,6 +531,36 @@ public class WebFormsTests
 
         var report = Assert.Single(ReportItemController.SelectReportItems("TestPlan", plan.ID));
         Assert.Equal("Results", report.MenuText);
+    }
+
+    [Fact]
+    public void The_plans_report_menu_lists_a_report_stored_where_the_web_servers_report_designer_stores_it()
+    {
+        using var session = new WebFormsSession();
+        var project = session.SignIn("admin");
+        var plan = new TestRunWithResult(project).Run.TestPlan;
+        // The designer's path: the project's resources, the category's folder in lower case, "report-<name>.repx".
+        var folder = Directory.CreateDirectory(Path.Combine(project.LocalResourcesFolderPath.FullName, "testplan"));
+        File.WriteAllText(Path.Combine(folder.FullName, "report-Plan overview.repx"), "<XtraReportsLayoutSerializer />");
+
+        Assert.Contains(ReportItemController.SelectReportItems("TestPlan", plan.ID), report => report.MenuText == "Plan overview");
+    }
+
+    [Fact]
+    public void The_test_unit_and_test_case_displays_caption_each_value()
+    {
+        // The caption in the cell before the value's cell.
+        static string caption(string control, string valueID, [CallerFilePath] string path = "") =>
+            Regex.Match(File.ReadAllText(Path.Combine(Path.GetDirectoryName(path)!, "../../../033_SybeNixWebMain/src", control)),
+                "Text=\"([^\"]*)\" /></td><td><[^>]+ID=\"" + valueID + "\"").Groups[1].Value;
+
+        foreach (var unit in new[] { "UI/MainWindow/Start/TestUnitControl.ascx", "UI/TestUnitsAndCases/TestUnits/DisplayTestUnitControl.ascx" })
+        {
+            Assert.Equal("Modified:", caption(unit, "ModifiedLiteral"));
+            Assert.Equal("Created:", caption(unit, "CreatedLiteral"));
+        }
+        Assert.Equal("Test unit:", caption("UI/MainWindow/Start/TestCaseControl.ascx", "VisualPathControl"));
+        Assert.Equal("Estimated duration:", caption("UI/MainWindow/Start/TestCaseControl.ascx", "EstimatedDurationControl"));
     }
 
     /// <summary>The report page, as the request of a report link starts it.</summary>

@@ -21,6 +21,8 @@ public sealed class ReportDesignerTests(WebServerFixture server)
             new() { ["category"] = "TestRun", ["name"] = "Weekly status" });
         Assert.Equal(HttpStatusCode.Redirect, created.StatusCode);
         Assert.Single(Directory.GetFiles(folderPath, "*.repx", SearchOption.AllDirectories));
+        // In the category's folder of the project's resources, named in lower case as the clients' report menus read it.
+        Assert.Single(Directory.GetFiles(Path.Combine(folderPath, "Resources", "testrun"), "*.repx"));
 
         string list = await user.GetStringAsync("/project/report-designer");
         Assert.Contains("Weekly status", list);

@@ -1,6 +1,6 @@
 <%@ Control Language="C#" AutoEventWireup="true" Inherits="SybeNix.WebMain.UI.Helper.MasterPages.TopBarAuthenticatedControl" %>
 <div class="top-bar">
-    <asp:Image ID="Image1" runat="server" AlternateText="" Visible="false" />
+    <asp:Image ID="Image1" runat="server" AlternateText="SybeNix" Visible="false" />
     <asp:HyperLink ID="HyperLink1" runat="server" NavigateUrl="~/start" CssClass="brand" Text="SybeNix" />
     <asp:Label ID="ProjectLabel" runat="server" CssClass="project" />
     <dx:ASPxHyperLink ID="ChangeProjectLink" runat="server" NavigateUrl="javascript:ChangeProjectPopupControl.Show();ChangeProjectPopUpCallbackPanel.PerformCallback('');" CssClass="project" />

@@ -261,7 +261,9 @@ namespace SybeNix.WebMvcApplication.Areas.ReportDesigner.Code.BusinessLogic.Repo
 
         private static string NormalizeCategory(string category)
         {
-            var normalized = (category ?? string.Empty).Trim().Replace('/', Path.DirectorySeparatorChar);
+            // The category's folder is named in lower case, as the clients' report menus read the template folders
+            // (testplan, testrun …); the lists here compare categories ignoring case.
+            var normalized = (category ?? string.Empty).Trim().ToLowerInvariant().Replace('/', Path.DirectorySeparatorChar);
             if (!IsSafeCategory(normalized))
                 throw new ArgumentException("Ungültiger Berichtsbereich.", nameof(category));
             return normalized;
