@@ -22,15 +22,26 @@ public sealed partial class MainHost
     /// <summary>The given owner when it is a form, else <see cref="GetIntelligentActiveForm()"/>.</summary>
     public static Form GetIntelligentActiveForm(IWin32Window owner) => owner as Form ?? GetIntelligentActiveForm();
 
-    /// <summary>Closes the main window and starts the program again with the same command line.</summary>
+    /// <summary>
+    /// Closes the main window and starts the program again with the same command line, once no dialog holds the main
+    /// window: the options dialog's OK calls this, and a main window closed within a dialog's message loop ends that
+    /// loop, not the program's.
+    /// </summary>
     public void Restart()
     {
         IsRestarting = true;
-        MainForm?.Close();
-        if (!ForcedApplicationExit)
+        EventHandler restart = null;
+        restart = (_, _) =>
         {
-            Process.Start(new ProcessStartInfo(EntryAssemblyLocation, string.Join(" ", CommandLine.Select(a => $"\"{a}\""))) { UseShellExecute = false });
-        }
+            if (MainForm is { Enabled: false }) return;
+            Application.Idle -= restart;
+            MainForm?.Close();
+            if (!ForcedApplicationExit)
+            {
+                Process.Start(new ProcessStartInfo(EntryAssemblyLocation, string.Join(" ", CommandLine.Select(a => $"\"{a}\""))) { UseShellExecute = false });
+            }
+        };
+        Application.Idle += restart;
     }
 
     /// <summary>Ends the program at once, without asking the open forms.</summary>

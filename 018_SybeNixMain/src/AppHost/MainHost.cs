@@ -320,11 +320,12 @@ public sealed partial class MainHost : RuntimeAppBaseHost, IPlugInHost, IFronten
         RecreateProject();
     }
 
-    /// <summary>Saves the settings and stops the IPC server.</summary>
+    /// <summary>Saves the settings and stops the IPC server and the local web server.</summary>
     public new void ExitInstance()
     {
         IsExiting = true;
         (IpcCommunicationController as IDisposable)?.Dispose();
+        _localIisServiceController?.Stop();
         base.ExitInstance();
     }
 }

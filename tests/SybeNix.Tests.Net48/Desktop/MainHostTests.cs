@@ -29,6 +29,14 @@ using SybeNix.Runtime.Code.BusinessLogic.Quicks.Styles;
 using SybeNix.Runtime.Code.BusinessLogic.TestUnitsAndCases.TestCases;
 using SybeNix.Runtime.Code.Helper;
 using SybeNix.RuntimeBase.Code.Config;
+using desktop::SybeNix.Main.Licensing;
+using desktop::SybeNix.Main.Main;
+using desktop::SybeNix.Main.Main.LeftTree.TreeItemHoldersNew;
+using desktop::SybeNix.Main.Main.LeftTree.TreeItemHoldersNew.Requirements;
+using desktop::SybeNix.Main.Main.LeftTree.TreeItemHoldersNew.TestPlansAndRuns;
+using desktop::SybeNix.Main.Main.LeftTree.TreeItemHoldersNew.TestUnitsAndCases;
+using desktop::SybeNix.Main.Project.Settings;
+using SybeNix.Runtime.Code.BusinessLogic.Projects.Settings.Gui;
 using Xunit;
 
 namespace SybeNix.Tests.Net48.Desktop;
@@ -294,6 +302,118 @@ public class MainHostTests
         var check = typeof(SendEMailForm).Assembly.GetType("SybeNix.Main.EMail.EMailConfigurationController")!.GetMethod("CheckCanUseEMail")!;
         Assert.False((bool)check.Invoke(null, new object?[] { null })!);
         Assert.Equal("E-mail is not configured for this project yet. Do you want to configure the SMTP server now?", question);
+    });
+
+    [Fact]
+    public void RestartNowInTheOptionsEndsTheClientAndItsLocalWebServer()
+    {
+        // The program as the README starts it, without a backend URL: Program.Main in a domain whose entry assembly it
+        // is, as in a process of its own, and the local web server that its first backend call starts, which takes its
+        // settings from the environment it inherits (as does the program started anew).
+        var root = Directory.CreateDirectory(Path.Combine(Path.GetTempPath(), "restart-" + Guid.NewGuid().ToString("N")));
+        var variables = new[] { "projectSearchFolderPaths", "adminDatabaseFolderPath", "alternativeSettingsFolderPath", "alternativeCurrentUserStorageBaseFolderPath" }
+            .ToDictionary(name => name, name => root.CreateSubdirectory(name).FullName);
+        variables["serviceApiKey"] = "restart-key";
+        foreach (var variable in variables) Environment.SetEnvironmentVariable("Settings__" + variable.Key, variable.Value);
+        // The options' logging switch writes the local web server's logging choice into its folder, restored at the end.
+        var webLogging = Path.Combine(repositoryFolder(), "015_SybeNix/src/SybeNix/WebMvcApplication/bin/Debug/net10.0/WebLogging.config");
+        var webLoggingBefore = File.Exists(webLogging) ? File.ReadAllText(webLogging) : null;
+        var exe = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "SybeNix.Main.exe");
+        var client = AppDomain.CreateDomain("Desktop client", null, new AppDomainSetup { ApplicationBase = AppDomain.CurrentDomain.BaseDirectory, ConfigurationFile = exe + ".config" });
+        // The processes started since: those that inherited these variables.
+        string read(string file) { try { return File.ReadAllText(file); } catch (Exception e) when (e is IOException or UnauthorizedAccessException) { return ""; } }
+        int[] started() => Directory.GetDirectories("/proc").Where(folder => read(folder + "/environ").Contains(root.FullName)).Select(folder => int.Parse(Path.GetFileName(folder))).ToArray();
+        try
+        {
+            client.SetData("root", root.FullName);
+            client.SetData("repository", repositoryFolder());
+            client.DoCallBack(answerRestartNow);
+            client.ExecuteAssembly(exe, new[] { "alternativeCurrentUserStorageBaseFolderPath=" + Path.Combine(root.FullName, "Client") });
+
+            Assert.Null(client.GetData("timedOut"));
+            Assert.Equal(4, client.GetData("step"));
+            // The local web server ended with the client, which started the program anew: one client, no server yet.
+            Assert.Contains("SybeNix.Main.exe", read($"/proc/{Assert.Single(started())}/cmdline"));
+        }
+        finally
+        {
+            foreach (var process in started()) System.Diagnostics.Process.GetProcessById(process).Kill();
+            AppDomain.Unload(client);
+            foreach (var variable in variables) Environment.SetEnvironmentVariable("Settings__" + variable.Key, null);
+            if (webLoggingBefore == null) File.Delete(webLogging);
+            else File.WriteAllText(webLogging, webLoggingBefore);
+            try { root.Delete(true); } catch (IOException) { }
+        }
+    }
+
+    /// <summary>
+    /// In the client's domain: the settings that its configuration file names (no project opened at the start), then,
+    /// once its start (the trial window last) is done, Options, logging switched on, OK and "Restart now"; a click is
+    /// posted, so that the tick that found its dialog ends first.
+    /// </summary>
+    static void answerRestartNow()
+    {
+        var domain = AppDomain.CurrentDomain;
+        var settings = FlexibleConfigurationManager.AppSettings.All;
+        settings["localWebServerFolderPath"] = Path.Combine((string)domain.GetData("repository"), "015_SybeNix/src/SybeNix/WebMvcApplication/bin/Debug/net10.0");
+        settings["alternativePackagingFolderPath"] = Path.Combine((string)domain.GetData("repository"), "005_SybeNixRuntimeCode/Packaging");
+        settings["alternativeCurrentUserStorageBaseFolderPath"] = Path.Combine((string)domain.GetData("root"), "Client");
+        settings["backendServerApiKey"] = "restart-key";
+        settings["HostOptions.StartupBehaviour"] = "0";
+        var step = 0;
+        void click(Control button) => button.BeginInvoke((Action)(() => ((MySimpleButton)button).PerformClick()));
+        var driver = new System.Windows.Forms.Timer { Interval = 200, Enabled = true };
+        driver.Tick += (_, _) =>
+        {
+            var top = Application.OpenForms.Cast<Form>().LastOrDefault();
+            var main = MainHost.Current?.MainForm;
+            if (top is TrialForm) { step = Math.Max(step, 1); click(top.Controls.Find("buttonContinueTrial", true)[0]); }
+            else if (step == 1 && top == main && main.Enabled && ++step > 0)
+            {
+                // The local web server runs.
+                var server = new Uri(MainHost.Current!.LocalIisServiceController.CoreBaseFullAbsoluteUrl);
+                new System.Net.Sockets.TcpClient(server.Host, server.Port).Dispose();
+                main.BeginInvoke((Action)((DevExpress.XtraBars.BarItem)typeof(MainForm).GetField("optionsToolStripMenuItem", BindingFlags.NonPublic | BindingFlags.Instance)!.GetValue(main)).PerformClick);
+            }
+            else if (step == 2 && top is OptionsForm && ++step > 0)
+            {
+                var logging = (CheckEdit)top.Controls.Find("useApplicationLoggingCheckBox", true)[0];
+                logging.Checked = !logging.Checked;
+                click(top.Controls.Find("buttonOK", true)[0]);
+            }
+            else if (step == 3 && top?.Controls.Find("Yes", true).FirstOrDefault() is { } restartNow && ++step > 0) click(restartNow);
+            domain.SetData("step", step);
+        };
+        // A client that does not end is closed here.
+        var guard = new System.Windows.Forms.Timer { Interval = 180000, Enabled = true };
+        guard.Tick += (_, _) => { domain.SetData("timedOut", true); MainHost.Current?.MainForm?.Close(); };
+    }
+
+    [Fact]
+    public void TreeMenusAndTheGuiSettingsListShowTheirTexts() => withProject(host =>
+    {
+        // The menus that the left tree's roots and a requirement chapter build, each entry and submenu entry with a text.
+        var project = host.CurrentProject;
+        host.SetCurrentUser(project.UserManager.GetUserBySamName("admin"));
+        using var bars = new DevExpress.XtraBars.BarManager();
+        var context = new TreeItemHolderContext(bars);
+        IEnumerable<string> captions(IEnumerable<DevExpress.XtraBars.BarItemLink> links) => links.SelectMany(link =>
+            new[] { link.Item.Caption }.Concat(link.Item is DevExpress.XtraBars.BarSubItem sub ? captions(sub.ItemLinks.Cast<DevExpress.XtraBars.BarItemLink>()) : new string[0]));
+        foreach (TreeItemHolderBase holder in new TreeItemHolderBase[]
+        {
+            new TestUnitRootTreeItemHolder(context), new TestPlanRootTreeItemHolder(context), new ReqRootTreeItemHolder(context),
+            new ReqChapterTreeItemHolder(context) { Item = project.RequirementsManager.CreateNewReqChapter() },
+        })
+            Assert.All(captions(holder.PopupMenu.ItemLinks.Cast<DevExpress.XtraBars.BarItemLink>()), caption => Assert.False(string.IsNullOrEmpty(caption)));
+
+        // The project settings' User interface list after Reset: every element by its description.
+        using var form = new Form();
+        var control = new ProjectGuiSettingsEditUserControl { Dock = DockStyle.Fill };
+        form.Controls.Add(control);
+        form.Show();
+        ((DevExpress.XtraBars.BarItem)typeof(ProjectGuiSettingsEditUserControl).GetField("buttonReset", BindingFlags.NonPublic | BindingFlags.Instance)!.GetValue(control)).PerformClick();
+        var shown = ((IEnumerable<object>)((GridControl)control.Controls.Find("settingsGridControl", true)[0]).DataSource).Select(row => (string)row.GetType().GetProperty("Element")!.GetValue(row)).ToArray();
+        Assert.DoesNotContain(nameof(GuiElement.HamburgerMenuSuperReports), shown);
     });
 
     static void withProject(Action<MainHost> test)

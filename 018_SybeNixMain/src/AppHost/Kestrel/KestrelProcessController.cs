@@ -76,6 +76,15 @@ public sealed class KestrelProcessController
         }
     }
 
+    /// <summary>Ends the local web server that this controller started, when it runs.</summary>
+    public void Stop()
+    {
+        lock (_lock)
+        {
+            if (_process is { HasExited: false }) _process.Kill();
+        }
+    }
+
     /// <summary>
     /// Ends local web servers that an earlier run of this program started and left behind (their parent is gone).
     /// </summary>

@@ -134,7 +134,8 @@ namespace SybeNix.Runtime.Code.BusinessLogic.Projects.Settings.Gui
             LocalizableDescription("ServerAdministration", typeof(GuiSettingsResources))]
         ServerAdministration,
 
-        [GuiElementDefaultRole(GuiUserRole.Administrator)]
+        [GuiElementDefaultRole(GuiUserRole.Administrator),
+            LocalizableDescription("HamburgerMenuSuperReports", typeof(GuiSettingsResources))]
         HamburgerMenuSuperReports
     }
 }
