@@ -97,25 +97,9 @@ public sealed class WindowsClientServiceTests(WebServerFixture server)
     [Fact]
     public async Task ARunFinishedOnTheDesktopReachesTheProjectsNotificationChannel()
     {
-        var (projectId, _) = await server.CreateUpgradedProjectAsync("Run completion");
-        int runId = server.WithProject(projectId, project =>
-        {
-            var plan = project.TestPlanManager.CreateNewTestPlan();
-            plan.Title = "Release 1";
-            plan.Store();
-            var environment = project.TestEnvironmentManager.CreateNewTestEnvironment();
-            environment.Name = "Linux";
-            environment.TestPlan = plan;
-            environment.Store();
-            var run = project.TestRunManager.CreateNewTestRun();
-            run.Title = "Nightly run";
-            run.TestPlan = plan;
-            run.TestEnvironment = environment;
-            run.State = SybeNix.Runtime.Code.BusinessLogic.TestPlansAndRuns.TestRuns.TestRunState.Finished;
-            run.DateFinished = DateTime.Now;
-            run.Store();
-            return run.ID;
-        });
+        // The example project's run (ID 1) is finished.
+        string projectId = await server.CreateExampleProjectAsync("Run completion");
+        string title = server.WithProject(projectId, project => project.TestRunManager.GetTestRunByID(1).Title);
         var probe = new TcpListener(IPAddress.Loopback, 0);
         probe.Start();
         int port = ((IPEndPoint)probe.LocalEndpoint).Port;
@@ -132,14 +116,14 @@ public sealed class WindowsClientServiceTests(WebServerFixture server)
         })).StatusCode);
 
         Assert.True(GenericAction(projectId, PredefinedGenericActions.DeliverPendingRunCompletion,
-            new() { ["RunID"] = runId.ToString(), ["FinishedTicks"] = DateTime.UtcNow.Ticks.ToString() }).IsSuccess);
+            new() { ["RunID"] = "1", ["FinishedTicks"] = DateTime.UtcNow.Ticks.ToString() }).IsSuccess);
 
         // The channels' job posts every minute.
         HttpListenerContext posted = await hook.GetContextAsync().WaitAsync(TimeSpan.FromSeconds(90));
         string body = await new StreamReader(posted.Request.InputStream).ReadToEndAsync();
         posted.Response.Close();
         Assert.Contains("\"kind\":\"run_completed\"", body);
-        Assert.Contains("Nightly run", body);
+        Assert.Contains(title, body);
     }
 
     /// <summary>A generic action as the desktop sends it, after its user signed in to the project.</summary>
