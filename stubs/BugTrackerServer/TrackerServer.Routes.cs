@@ -168,7 +168,7 @@ namespace BugTrackerServer
 			var issue = JiraRef(i);
 			issue["fields"] = new JObject
 			{
-				["summary"] = i.Summary, ["description"] = i.Description, ["project"] = new JObject { ["id"] = i.Project }, ["updated"] = Iso(DateTime.UtcNow),
+				["summary"] = i.Summary, ["description"] = i.Description, ["project"] = new JObject { ["id"] = i.Project }, ["updated"] = Iso(i.Updated),
 				["issuetype"] = new JObject { ["id"] = "1", ["name"] = "Bug" }, ["status"] = new JObject { ["id"] = "1", ["name"] = "Open" }, ["attachment"] = new JArray(),
 			};
 			return issue;
@@ -229,7 +229,7 @@ namespace BugTrackerServer
 			["fields"] = new JObject
 			{
 				["System.TeamProject"] = i.Project, ["System.Title"] = i.Summary, ["System.Description"] = i.Description,
-				["System.WorkItemType"] = "Bug", ["System.State"] = "New", ["System.ChangedDate"] = Iso(DateTime.UtcNow),
+				["System.WorkItemType"] = "Bug", ["System.State"] = "New", ["System.ChangedDate"] = Iso(i.Updated),
 			},
 		};
 
@@ -238,7 +238,7 @@ namespace BugTrackerServer
 		private static JObject GitLab(StoredIssue i) => new JObject
 		{
 			["id"] = 1000 + i.Id, ["iid"] = i.Id, ["project_id"] = int.Parse(i.Project), ["title"] = i.Summary, ["description"] = i.Description,
-			["state"] = "opened", ["issue_type"] = "issue", ["updated_at"] = Iso(DateTime.UtcNow), ["labels"] = new JArray(), ["assignees"] = new JArray(),
+			["state"] = "opened", ["issue_type"] = "issue", ["updated_at"] = Iso(i.Updated), ["labels"] = new JArray(), ["assignees"] = new JArray(),
 		};
 
 		// A project is named by the issues filed in it; any id answers.
@@ -248,7 +248,7 @@ namespace BugTrackerServer
 
 		private static JObject GitHub(StoredIssue i) => new JObject
 		{
-			["number"] = i.Id, ["title"] = i.Summary, ["body"] = i.Description, ["state"] = "open", ["updated_at"] = Iso(DateTime.UtcNow),
+			["number"] = i.Id, ["title"] = i.Summary, ["body"] = i.Description, ["state"] = "open", ["updated_at"] = Iso(i.Updated),
 			["labels"] = new JArray(), ["assignees"] = new JArray(), ["milestone"] = null,
 		};
 

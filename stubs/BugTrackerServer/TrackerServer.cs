@@ -30,6 +30,8 @@ namespace BugTrackerServer
 		public string Project { get; set; }
 		public string Summary { get; set; }
 		public string Description { get; set; }
+		/// <summary>When the issue was filed or last got a note; the trackers answer it as the issue's update time.</summary>
+		public DateTime Updated { get; set; }
 		public List<StoredNote> Notes { get; } = new List<StoredNote>();
 	}
 
@@ -214,7 +216,7 @@ namespace BugTrackerServer
 
 			public StoredIssue Add(string project, string summary, string description)
 			{
-				var issue = new StoredIssue { Id = (_numberedPerProject ? _issues.Count(i => i.Project == project) : _issues.Count) + 1, Project = project, Summary = summary, Description = description };
+				var issue = new StoredIssue { Id = (_numberedPerProject ? _issues.Count(i => i.Project == project) : _issues.Count) + 1, Project = project, Summary = summary, Description = description, Updated = DateTime.UtcNow };
 				_issues.Add(issue);
 				return issue;
 			}
@@ -223,6 +225,7 @@ namespace BugTrackerServer
 			{
 				var note = new StoredNote { Id = ++_server._lastNoteId, Text = text, Created = DateTime.UtcNow };
 				issue.Notes.Add(note);
+				issue.Updated = note.Created;
 				return note;
 			}
 		}

@@ -248,6 +248,9 @@ services.AddSingleton<LocalBridgeLinkedFileTicketStore>();
 services.AddSingleton<ProjectSavedViewsStore>();
 services.AddSingleton<RequirementWordExportService>();
 services.AddSingleton<RequirementWordExportTicketStore>();
+// The Word import of the requirement pages stages its uploads (protected, in the temporary folder) between preview and import.
+services.AddSingleton(TimeProvider.System);
+services.AddSingleton<RequirementWordImportStagingService>();
 services.AddSingleton<TestLibraryProjectImportSourceResolver>();
 services.AddScoped<AutomationImportWebService>();
 services.AddSingleton<ProjectChangeIntelligenceEditorService>();

@@ -43,6 +43,12 @@ window.App = (function () {
 				downloadBlob(await response.blob(), match ? decodeURIComponent(match[1] || match[2]) : '');
 			}).catch(error => toastr.error(error.message)).finally(() => this.hideLoadingPanel());
 		},
+		// The result of a bug-tracker state refresh that could not read every issue: each issue with its message.
+		showBugTrackerStatusSyncResult(data, texts) {
+			const list = $('<ul class="text-start">');
+			(data.Errors || []).forEach(error => list.append($('<li>').text(`${error.DisplayId}: ${error.Message}`)));
+			return Swal.fire({ icon: 'warning', title: texts.completedWithErrorsTitle, html: $('<div>').append($('<p>').text(texts.errorDetailsTitle), list)[0], confirmButtonText: texts.confirmButtonText });
+		},
 		// A dialog over an open modal is placed inside it, so that the modal's focus trap lets its buttons be used.
 		createModalAwareSwalOptions(options) {
 			const modal = document.querySelector('.modal.show, .dx-overlay-wrapper .dx-popup-content');

@@ -535,7 +535,8 @@ public sealed partial class RequirementsController : ProjectMvcBaseController
             // token, conflict, write error) leaves the transaction uncommitted, and disposing it
             // abandons any changes.
             transaction.Commit();
-            return Json(new { IsSuccess = true, ViewModel = viewModel, Token = token2 });
+            // The detail page's script reads the stored attributes and the next token as Attributes and AttributesEditFingerprint.
+            return Json(new { IsSuccess = true, ViewModel = viewModel, Token = token2, Attributes = viewModel, AttributesEditFingerprint = token2 });
         }
         catch (LockException exception)
         {

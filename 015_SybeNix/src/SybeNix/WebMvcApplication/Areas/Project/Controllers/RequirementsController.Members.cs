@@ -69,20 +69,7 @@ namespace SybeNix.WebMvcApplication.Areas.Project.Controllers
          // The AI review is offered only where its scenario is available to this user.
          var projectAndUser = GetAiTestGenerationProjectAndUser();
          bool canUseAiReviewer = projectAndUser.FailureResult == null && await IsRequirementReviewAvailableAsync(projectAndUser, auditDenied: false, cancellationToken);
-         return DoCallExceptionWrapped(() =>
-         {
-            var project = this.GetCurrentProject();
-            if (project == null) return ProjectNotFound();
-            var user = project.UserManager.GetUserByID(this.GetCurrentUserId());
-            if (user == null) return UserNotFound();
-            var chapter = project.Settings.RequirementsEnabled ? project.RequirementsManager.GetChapterByID(id) : null;
-            if (chapter == null) return NotFound();
-            if (!new ReqChapterTreeController(project, user).CanViewChapter(chapter)) return HttpForbiddenResult();
-            ViewData["CoveringTestCases"] = CoveringTestCases(chapter);
-            var model = new RequirementDetailViewModelHelper(project, user).CreateChapterModel(chapter);
-            model.CanUseAiReviewer = canUseAiReviewer;
-            return View(model);
-         });
+         return DetailPage(RequirementTreeItemViewModel.ChapterKind, id, canUseAiReviewer);
       }
 
       /// <summary>

@@ -1,0 +1,165 @@
+using System.IO.Compression;
+using System.Net;
+using System.Net.Http.Json;
+using System.Text.Json;
+using System.Text.Json.Nodes;
+using System.Text.RegularExpressions;
+using Microsoft.AspNetCore.Http;
+using Microsoft.AspNetCore.Routing;
+using Microsoft.Extensions.DependencyInjection;
+using SybeNix.WebMvcApplication.Code.AI.ProjectChat;
+using Xunit;
+
+namespace SybeNix.Tests.Web;
+
+/// <summary>The requirement detail pages (folder, document, chapter), their Word import and the import of tracker tickets.</summary>
+[Collection("WebServer")]
+public sealed class RequirementPagesTests(WebServerFixture server)
+{
+    [Fact]
+    public async Task AFolderDocumentAndChapterOpenOnTheirDetailPageWithItsActionsAndExports()
+    {
+        using HttpClient user = await SignInAsync("RequirementPages", foldersEnabled: true);
+        string folder = await AddAsync(user, "folder", "root", "0", "Shop");
+        string document = await AddAsync(user, "document", "folder", folder, "Specification");
+        string chapter = await AddAsync(user, "chapter", "document", document, "Sign-in");
+
+        foreach (var (kind, id) in new[] { ("folder", folder), ("document", document), ("chapter", chapter) })
+        {
+            string page = await user.GetStringAsync($"/project/requirements/{kind}/{id}");
+            Assert.Contains("id=\"RequirementDetailMoreActionsButton\"", page);
+            Assert.Contains("id=\"RequirementDetailReportExportButton\"", page);
+            Assert.Contains("id=\"RequirementDetailWordImportButton\"", page);
+        }
+        Assert.Contains("id=\"RequirementDetailWordExportButton\"", await user.GetStringAsync("/project/requirements/document/" + document));
+
+        // A search hit and the AI chat's link lead to the document's page; the search page keeps its grids' state.
+        Assert.Contains($"\"Url\":\"/project/requirements/document/{document}\"", await user.GetStringAsync("/project/Search/load-general-list?query=Specification&searchIn=All"));
+        var links = new ProjectAiChatLinkBuilder(server.Services.GetRequiredService<LinkGenerator>(),
+            new HttpContextAccessor { HttpContext = new DefaultHttpContext { RequestServices = server.Services } });
+        Assert.Equal("/project/requirements/folder/" + folder, links.RequirementFolder(int.Parse(folder)));
+        string search = await user.GetStringAsync("/project/Search/Result?q=Specification");
+        Assert.Contains("id=\"ProjectSearchGeneralResultsGrid\"", search);
+        Assert.Contains("customSave: save", search);
+
+        string documentPage = "/project/requirements/document/" + document;
+        string fingerprint = Regex.Match(await user.GetStringAsync(documentPage), "requirementDetailBasicsEditFingerprint = \"([^\"]*)\"").Groups[1].Value;
+        var saved = await SendJsonAsync(user, documentPage, "/project/requirements/save",
+            new { Id = int.Parse(document), ItemKind = "document", Title = "Shop specification", DescriptionHtml = "<p>All pages</p>", ExpectedEditFingerprint = fingerprint });
+        Assert.True(saved.GetProperty("IsSuccess").GetBoolean());
+        Assert.Contains("Shop specification", await user.GetStringAsync(documentPage));
+        var stale = await SendJsonAsync(user, documentPage, "/project/requirements/save",
+            new { Id = int.Parse(document), ItemKind = "document", Title = "Old", DescriptionHtml = "", ExpectedEditFingerprint = fingerprint });
+        Assert.False(stale.GetProperty("IsSuccess").GetBoolean());
+
+        using (var report = new ZipArchive(await user.GetStreamAsync(documentPage + "/report-export")))
+            Assert.Contains("Sign-in", new StreamReader(report.GetEntry("xl/sharedStrings.xml")!.Open()).ReadToEnd());
+        Assert.Equal("PK"u8.ToArray(), (await user.GetByteArrayAsync(documentPage + "/word-export?format=docx"))[..2]);
+
+        var deleted = await SendJsonAsync(user, documentPage, "/project/requirements/delete", new { Id = int.Parse(chapter), ItemKind = "chapter" });
+        Assert.NotEqual(JsonValueKind.Null, deleted.GetProperty("TrashEntryId").ValueKind);
+        Assert.Equal(HttpStatusCode.NotFound, (await user.GetAsync("/project/requirements/chapter/" + chapter)).StatusCode);
+    }
+
+    [Fact]
+    public async Task AWordDocumentIsPreviewedAndImportedIntoADocument()
+    {
+        using HttpClient user = await SignInAsync("RequirementWordImport");
+        string source = await AddAsync(user, "document", "root", "0", "Handbook");
+        await AddAsync(user, "chapter", "document", source, "Checkout");
+        byte[] docx = await user.GetByteArrayAsync($"/project/requirements/document/{source}/word-export?format=docx");
+        string target = await AddAsync(user, "document", "root", "0", "Imported");
+        string page = "/project/requirements/document/" + target;
+
+        var preview = await PreviewAsync(user, page, new() { ["ItemKind"] = "document", ["Id"] = target }, docx);
+        Assert.True(preview.GetProperty("IsSuccess").GetBoolean());
+        var checkout = preview.GetProperty("Items").EnumerateArray().Single(item => item.GetProperty("Title").GetString() == "Checkout");
+        var choice = new Dictionary<string, string> { ["ItemKind"] = "document", ["Id"] = target, ["Token"] = preview.GetProperty("Token").GetString()!, ["SelectedUniques"] = checkout.GetProperty("Id").GetString()! };
+        string fingerprint = (await PreviewAsync(user, page, choice)).GetProperty("Fingerprint").GetString()!;
+
+        // The import takes only the fingerprint of the preview of the same choices.
+        var request = new { Id = int.Parse(target), ItemKind = "document", Token = choice["Token"], SelectedUniques = new[] { choice["SelectedUniques"] }, ExistingChapterHandling = "IgnoreExisting" };
+        var refused = await SendJsonAsync(user, page, "/project/requirements/word-import", new { request.Id, request.ItemKind, request.Token, request.SelectedUniques, request.ExistingChapterHandling, ExpectedFingerprint = "stale" });
+        Assert.Equal("TargetChanged", refused.GetProperty("Code").GetString());
+        var imported = await SendJsonAsync(user, page, "/project/requirements/word-import",
+            new { request.Id, request.ItemKind, request.Token, request.SelectedUniques, request.ExistingChapterHandling, ExpectedFingerprint = fingerprint });
+        Assert.Equal(page, imported.GetProperty("Url").GetString());
+        Assert.Equal(2, Regex.Matches(await user.GetStringAsync("/project/requirements"), "/project/requirements/chapter/\\d+\">[^<]*Checkout<").Count);
+    }
+
+    [Fact]
+    public async Task TicketsOfTheTrackerBecomeChaptersOfADocumentAndAChapterLinksAnIssue()
+    {
+        using var tracker = new BugTrackerServer.TrackerServer();
+        string url = tracker.BaseUrl + "gitlab/";
+        using (var http = new HttpClient())
+            foreach (string title in new[] { "Checkout fails", "Login is slow" })
+                (await http.PostAsJsonAsync(url + "api/v4/projects/42/issues", new { title, description = "Seen in production" })).EnsureSuccessStatusCode();
+        using HttpClient user = await SignInAsync("RequirementTickets");
+        await user.PostAsJsonAsync("/project/users/groups/save", new { Id = 0, Name = "Testers", Role = "Tester", IsActive = true });
+        await user.PostAsJsonAsync("/project/users/groups/members/add", new { GroupId = 2, UserIds = new[] { 1 } });
+        await WebServerFixture.SendFormAsync(user, "/project/bugtracker-settings", new(HttpMethod.Post, "/project/bugtracker-settings/save")
+        {
+            Content = JsonContent.Create(new
+            {
+                BugTrackerIsActive = true, BugtrackerType = 14, BugTrackerRootUrl = url, BugTrackerWebServiceUrl = url, BugTrackerProjectId = 42,
+                BugTrackerSecurityToken = "token", ChangeBugTrackerSecurityToken = true,
+            }),
+        });
+        string document = await AddAsync(user, "document", "root", "0", "Tickets");
+        Assert.Contains($"ticket-import?documentId={document}", await user.GetStringAsync("/project/requirements/document/" + document));
+        string page = "/project/requirements/ticket-import?documentId=" + document;
+        Assert.Contains("GitLab", await user.GetStringAsync(page));
+
+        var preview = await SendJsonAsync(user, page, "/project/requirements/ticket-import/preview", new { DocumentId = int.Parse(document), SearchText = "Checkout" });
+        Assert.Equal("new", Assert.Single(preview.GetProperty("Rows").EnumerateArray()).GetProperty("Change").GetString());
+        var applied = await SendJsonAsync(user, page, "/project/requirements/ticket-import/apply",
+            new { DocumentId = int.Parse(document), SearchText = "Checkout", Fingerprint = preview.GetProperty("Fingerprint").GetString() });
+        Assert.Equal(1, applied.GetProperty("Created").GetInt32());
+        string chapter = Regex.Match(await user.GetStringAsync("/project/requirements"), "/project/requirements/chapter/(\\d+)\">[^<]*Checkout fails<").Groups[1].Value;
+
+        // The chapter's bug-tracker section finds the other issue by its ID and links it.
+        string chapterPage = "/project/requirements/chapter/" + chapter;
+        Assert.Contains("id=\"RequirementBugTrackerGrid\"", await user.GetStringAsync(chapterPage));
+        var found = await SendJsonAsync(user, chapterPage, $"/project/requirements/chapter/{chapter}/bugtracker/issues/search", new { Mode = "ids", Query = "2" });
+        var issue = Assert.Single(found.GetProperty("Issues").EnumerateArray());
+        Assert.Equal("Login is slow", issue.GetProperty("Summary").GetString());
+        var linked = await SendJsonAsync(user, chapterPage, $"/project/requirements/chapter/{chapter}/bugtracker/issues/link", new { Issues = new[] { issue } });
+        Assert.True(linked.GetProperty("IsSuccess").GetBoolean());
+        Assert.Single(linked.GetProperty("BugTrackerItems").EnumerateArray());
+    }
+
+    async Task<HttpClient> SignInAsync(string name, bool foldersEnabled = false)
+    {
+        string id = await server.CreateExampleProjectAsync(name);
+        HttpClient user = server.CreateClient();
+        await server.SignInProjectAdminAsync(user, id);
+        if (foldersEnabled)
+        {
+            var ui = JsonNode.Parse(await user.GetStringAsync("/project/ui-settings/refresh"))!["model"]!;
+            ui["ReqFoldersEnabled"] = true;
+            await user.PostAsJsonAsync("/project/ui-settings/save", ui);
+        }
+        return user;
+    }
+
+    /// <summary>Adds an item with the requirements page's form; the answer is its ID, read from the page's tree.</summary>
+    static async Task<string> AddAsync(HttpClient user, string kind, string parentKind, string parentId, string title)
+    {
+        await WebServerFixture.PostFormAsync(user, "/project/requirements", "/project/requirements/create",
+            new() { ["ItemKind"] = kind, ["ParentItemKind"] = parentKind, ["ParentId"] = parentId, ["Title"] = title });
+        return Regex.Matches(await user.GetStringAsync("/project/requirements"), $"/project/requirements/{kind}/(\\d+)\">[^<]*{title}<").Last().Groups[1].Value;
+    }
+
+    static async Task<JsonElement> SendJsonAsync(HttpClient user, string page, string path, object body) =>
+        await (await WebServerFixture.SendFormAsync(user, page, new(HttpMethod.Post, path) { Content = JsonContent.Create(body) })).Content.ReadFromJsonAsync<JsonElement>();
+
+    static async Task<JsonElement> PreviewAsync(HttpClient user, string page, Dictionary<string, string> fields, byte[]? file = null)
+    {
+        var content = new MultipartFormDataContent();
+        foreach (var (name, value) in fields) content.Add(new StringContent(value), name);
+        if (file != null) content.Add(new ByteArrayContent(file), "file", "Handbook.docx");
+        var answer = await WebServerFixture.SendFormAsync(user, page, new(HttpMethod.Post, "/project/requirements/word-import/preview") { Content = content });
+        return await answer.Content.ReadFromJsonAsync<JsonElement>();
+    }
+}
