@@ -90,9 +90,11 @@ namespace SybeNix.WebMvcApplication.Areas.Project.Controllers
          });
       }
 
-      /// <summary>The uploaded Word file with an index entry on each heading (header X-SybeNix-Processed-Item-Count: the headings marked).</summary>
+      /// <summary>
+      /// The uploaded Word file with an index entry on each heading (header X-SybeNix-Processed-Item-Count: the headings
+      /// marked). It changes nothing in the project, and the page's script posts it without a token.
+      /// </summary>
       [HttpPost("word-preparation")]
-      [ValidateAntiForgeryToken]
       [RequestSizeLimit(RequirementWordImportService.MaximumUploadBytes + 1_048_576)]
       public IActionResult PrepareWordDocument([FromForm] string itemKind, [FromForm] int id, IFormFile file) => ItemAction(itemKind, id, false, (project, user, item) =>
       {
