@@ -48,17 +48,7 @@ public sealed class ReportsPageTests(WebServerFixture server)
         using HttpClient user = await server.SignInProjectAsync(id);
         await user.PostAsJsonAsync("/project/review-settings/save", new { EnableReview = true, DefaultReviewUserGroupId = 1, ReviewCommentMinCharacters = 0 });
         await user.PostAsJsonAsync("/project/reviews/start", new { ObjectTableName = "TestCases", ObjectId = 3 });
-        // The tracker's settings need a group role (README): the admin joins a new group of testers (ID 2).
-        await user.PostAsJsonAsync("/project/users/groups/save", new { Id = 0, Name = "Testers", Role = "Tester", IsActive = true });
-        await user.PostAsJsonAsync("/project/users/groups/members/add", new { GroupId = 2, UserIds = new[] { 1 } });
-        await WebServerFixture.SendFormAsync(user, "/project/bugtracker-settings", new(HttpMethod.Post, "/project/bugtracker-settings/save")
-        {
-            Content = JsonContent.Create(new
-            {
-                BugTrackerIsActive = true, BugtrackerType = 14, BugTrackerRootUrl = url, BugTrackerWebServiceUrl = url, BugTrackerProjectId = 42,
-                BugTrackerSecurityToken = "token", ChangeBugTrackerSecurityToken = true,
-            }),
-        });
+        await WebServerFixture.ConnectGitLabAsync(user, url);
         await user.PostAsJsonAsync("/project/test-library/case/3/bugtracker/issues/link", new { Issues = new[] { new { Key = "1", IssueId = "1" } } });
 
         Assert.Contains("ForReview", await SheetText(user, "review-status"));

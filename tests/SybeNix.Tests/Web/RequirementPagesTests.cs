@@ -96,16 +96,7 @@ public sealed class RequirementPagesTests(WebServerFixture server)
             foreach (string title in new[] { "Checkout fails", "Login is slow" })
                 (await http.PostAsJsonAsync(url + "api/v4/projects/42/issues", new { title, description = "Seen in production" })).EnsureSuccessStatusCode();
         using HttpClient user = await SignInAsync("RequirementTickets");
-        await user.PostAsJsonAsync("/project/users/groups/save", new { Id = 0, Name = "Testers", Role = "Tester", IsActive = true });
-        await user.PostAsJsonAsync("/project/users/groups/members/add", new { GroupId = 2, UserIds = new[] { 1 } });
-        await WebServerFixture.SendFormAsync(user, "/project/bugtracker-settings", new(HttpMethod.Post, "/project/bugtracker-settings/save")
-        {
-            Content = JsonContent.Create(new
-            {
-                BugTrackerIsActive = true, BugtrackerType = 14, BugTrackerRootUrl = url, BugTrackerWebServiceUrl = url, BugTrackerProjectId = 42,
-                BugTrackerSecurityToken = "token", ChangeBugTrackerSecurityToken = true,
-            }),
-        });
+        await WebServerFixture.ConnectGitLabAsync(user, url);
         string document = await AddAsync(user, "document", "root", "0", "Tickets");
         Assert.Contains($"ticket-import?documentId={document}", await user.GetStringAsync("/project/requirements/document/" + document));
         string page = "/project/requirements/ticket-import?documentId=" + document;

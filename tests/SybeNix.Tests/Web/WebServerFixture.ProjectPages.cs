@@ -29,6 +29,24 @@ public sealed partial class WebServerFixture
         return WebServerTests.ProjectId(created.GetProperty("switchUrl").GetString()!);
     }
 
+    /// <summary>
+    /// Connects the signed-in project to the bug-tracker stand-in's GitLab (project 42) through the settings page; the
+    /// tracker's settings need a group role (README), so the admin first joins a new group of testers (ID 2).
+    /// </summary>
+    public static async Task<HttpResponseMessage> ConnectGitLabAsync(HttpClient user, string url)
+    {
+        await user.PostAsJsonAsync("/project/users/groups/save", new { Id = 0, Name = "Testers", Role = "Tester", IsActive = true });
+        await user.PostAsJsonAsync("/project/users/groups/members/add", new { GroupId = 2, UserIds = new[] { 1 } });
+        return await SendFormAsync(user, "/project/bugtracker-settings", new(HttpMethod.Post, "/project/bugtracker-settings/save")
+        {
+            Content = JsonContent.Create(new
+            {
+                BugTrackerIsActive = true, BugtrackerType = 14, BugTrackerRootUrl = url, BugTrackerWebServiceUrl = url, BugTrackerProjectId = 42,
+                BugTrackerSecurityToken = "token", ChangeBugTrackerSecurityToken = true,
+            }),
+        });
+    }
+
     public static Task<HttpResponseMessage> SignInProjectAsync(HttpClient client, string projectId, string userName, string password) =>
         PostFormAsync(client, "/project/account/login?Project=" + projectId, "/project/account/login",
             new() { ["ProjectId"] = projectId, ["UserName"] = userName, ["Password"] = password });

@@ -398,17 +398,7 @@ public sealed class WorkPagesTests(WebServerFixture server)
         string id = await server.CreateExampleProjectAsync("Upsilon");
         using HttpClient user = server.CreateClient();
         await server.SignInProjectAdminAsync(user, id);
-        // The tracker's settings need a group role (README): the admin joins a new group of testers (ID 2).
-        await user.PostAsJsonAsync("/project/users/groups/save", new { Id = 0, Name = "Testers", Role = "Tester", IsActive = true });
-        await user.PostAsJsonAsync("/project/users/groups/members/add", new { GroupId = 2, UserIds = new[] { 1 } });
-        var settings = await WebServerFixture.SendFormAsync(user, "/project/bugtracker-settings", new(HttpMethod.Post, "/project/bugtracker-settings/save")
-        {
-            Content = JsonContent.Create(new
-            {
-                BugTrackerIsActive = true, BugtrackerType = 14, BugTrackerRootUrl = url, BugTrackerWebServiceUrl = url, BugTrackerProjectId = 42,
-                BugTrackerSecurityToken = "token", ChangeBugTrackerSecurityToken = true,
-            }),
-        });
+        var settings = await WebServerFixture.ConnectGitLabAsync(user, url);
         Assert.Contains("\"IsSuccess\":true", await settings.Content.ReadAsStringAsync());
         await user.PostAsJsonAsync("/project/performed-tests/library-add", new
         {

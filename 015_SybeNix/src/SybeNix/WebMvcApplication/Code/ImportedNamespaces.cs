@@ -2,6 +2,8 @@
 // which import Ralvenor.VoyagerLibrary.Logging and .Common (declared below) for 028's Core.Logging and Core.Common.
 global using LogCentral = Ralvenor.VoyagerLibrary.Core.Logging.LogCentral;
 global using ConvertHelper = Ralvenor.VoyagerLibrary.Core.Common.ConvertHelper;
+// The requirement pages' issue search answers the issues as the other pages' searches do.
+global using RequirementBugTrackerIssueViewModel = SybeNix.WebMvcApplication.Areas.Project.ViewModels.BugTracker.BugTrackerIssueViewModel;
 
 // Namespaces that the views import but take no type from; each holds one marker so the import resolves.
 namespace SybeNix.WebMvcApplication.Services.API { internal static class NamespaceMarker { } }
