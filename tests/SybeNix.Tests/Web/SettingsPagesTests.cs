@@ -277,4 +277,19 @@ public sealed class SettingsPagesTests(WebServerFixture server)
         Assert.Contains("&quot;Regression run 1&quot; was restored.", await user.GetStringAsync("/project/trash"));
         Assert.Contains("class=\"tested-count\">2<", await user.GetStringAsync("/project/TestRun/details/1"));
     }
+
+    [Fact]
+    public async Task SettingsPagesNameTheirValuesInWords()
+    {
+        using HttpClient user = await SignInAsync("Values in words");
+        string dashboard = await user.GetStringAsync("/project/dashboard-settings");
+        Assert.Contains("Show simple dashboard", dashboard);
+        Assert.DoesNotContain("ExecutablesInPlan", dashboard);
+        Assert.Contains("Test manager", await user.GetStringAsync("/project/ai-access"));
+        using HttpClient admin = server.CreateClient();
+        await server.SignInAdminAsync(admin);
+        string smtp = await admin.GetStringAsync("/admin/smtp");
+        Assert.Contains(">STARTTLS</option>", smtp);
+        Assert.Contains(">User name and password</option>", smtp);
+    }
 }

@@ -274,7 +274,7 @@ public sealed class ProjectAiAccessController(
     {
         return [.. Enum.GetValues<UserRole>()
             .Where(x => x != UserRole.None)
-            .Select(role => CreateSubject(AiAccessSubjectKind.Role, role.ToString(), role.ToString(), WebUiRes.UiAiAccessRuleAppliesToAllActiveGroupsWithRole_Manual, true, rules))];
+            .Select(role => CreateSubject(AiAccessSubjectKind.Role, role.ToString(), Ralvenor.VoyagerLibrary.Core.Tools.Text.StringHelper.GetEnumDescription(role, true), WebUiRes.UiAiAccessRuleAppliesToAllActiveGroupsWithRole_Manual, true, rules))];
     }
 
     /// <summary>

@@ -256,7 +256,7 @@ public sealed class ProjectDashboardSettingsController : Code.Http.ProjectMvcBas
             DefaultDashboardUsageForTestEnvironments = (int)project.Settings.DefaultDashboardUsageForTestEnvironments,
             DefaultDashboardUsageForTestPlans = (int)project.Settings.DefaultDashboardUsageForTestPlans,
             DefaultDashboardUsageForTestRuns = (int)project.Settings.DefaultDashboardUsageForTestRuns,
-            DashboardUsageOptions = Enum.GetValues<DashboardUsage>().Distinct()
+            DashboardUsageOptions = Enum.GetValues<DashboardUsage>().Distinct().Where(x => x != DashboardUsage.ExecutablesInPlan)
                 .Select(x => new ProjectDashboardUsageOptionViewModel
                 {
                     Id = (int)x,
