@@ -308,6 +308,13 @@ namespace SybeNix.Main.Main
                 return UICommandResultInformation.WasProcessed;
             }
 
+            if (command == AppCommandTypes.RefreshReviewDisplay)
+            {
+                // The workbook node shows the count of the user's due reviews, whatever the tree's selection.
+                TreeReviewHelper.SetReviewCountToWorkbookTreeNode();
+                return UICommandResultInformation.ContinueRouting;
+            }
+
             return UICommandResultInformation.ContinueRouting;
         }
 

@@ -1454,6 +1454,7 @@ namespace SybeNix.Main.UserManagement
 			};
 			Controls.Add(buttonPanel);
 			DialogTableLayout.AddSingleFooter(this, buttonPanel, buttonClose, typeof(UserManagementForm));
+			ConfigureManagementButton(buttonClose);
 			// With no accept button, Enter does not close the dialog, which keeps Enter free for
 			// the filter boxes. The close button as cancel button lets Escape close the dialog.
 			AcceptButton = null;

@@ -1461,6 +1461,8 @@ namespace SybeNix.Main.TestUnitsAndCases.TestCases
 			}
 
 		private void testCaseEditForm_Shown(object sender, EventArgs e) {
+			// The input boxes take their heights once the window has its final size.
+			adjustInputBoxesHeight();
 			}
 
 		protected virtual bool ReadCaseManagedSteps(TestCaseVariant variant) => variant.HasManagedTestSteps;

@@ -1247,6 +1247,7 @@ namespace SybeNix.Main.TestPlansAndRuns.TestRuns.Wizard
             // Runs after the first load so the checkboxes, icon and "no match" label reflect the
             // initial filter.
             checkApplyFilter(_contentFilter);
+            ShowRetestProvenance();
         }
 
         private void performTestsWizardForm_Shown(object sender, EventArgs e)

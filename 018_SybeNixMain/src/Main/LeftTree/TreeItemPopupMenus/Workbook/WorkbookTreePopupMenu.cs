@@ -3,6 +3,7 @@ using SybeNix.Main.AppHost;
 using SybeNix.Main.Main.LeftTree.TreeItemHoldersNew;
 using SybeNix.Main.Main.LeftTree.TreeItemHoldersNew.Workbook;
 using SybeNix.Main.Reporting.TreeItemPopupMenusInformation;
+using SybeNix.Main.Reporting.TreeItemPopupMenusInformation.Projects;
 using SybeNix.Main.Reporting.TreeItemPopupMenusInformation.Requirements;
 
 namespace SybeNix.Main.Main.LeftTree.TreeItemPopupMenus.Workbook
@@ -21,10 +22,10 @@ namespace SybeNix.Main.Main.LeftTree.TreeItemPopupMenus.Workbook
 
         /// <summary>
         /// Built lazily through the base cache, so the workbook report info is created once per
-        /// menu.
+        /// menu. The workbook is the project's node: its menu also lists the project's reports.
         /// </summary>
         protected override ReportingTreeItemPopupMenusInformationBase ReportInfo
-            => CheckGetReportInfo(() => new ReportingWorkbookTreeItemPopupMenusInformation(this));
+            => CheckGetReportInfo(() => withProjectReports(new ReportingWorkbookTreeItemPopupMenusInformation(this)));
 
         #endregion
 
@@ -60,6 +61,14 @@ namespace SybeNix.Main.Main.LeftTree.TreeItemPopupMenus.Workbook
             AddItem(CreateVectorSubItem(PopupMenuResources.SR_Reporting, ModernActionIcons.Vector("chart_column"), null, out _reportingToolStripMenuItem)).BeginGroup = true;
 
             AddItem(CreateVectorButton(PopupMenuResources.SR_RefreshAll, ModernActionIcons.Vector("refresh"), refreshAllToolStripMenuItem_Click, out _refreshAllToolStripMenuItem)).BeginGroup = true;
+        }
+
+        /// <summary>The templates of kind "project" beside the workbook's, in one list ordered by menu text.</summary>
+        private ReportingTreeItemPopupMenusInformationBase withProjectReports(ReportingTreeItemPopupMenusInformationBase info)
+        {
+            info.MenuEntries.AddRange(new ReportingProjectTreeItemPopupMenusInformation(this).MenuEntries);
+            info.MenuEntries.Sort((x, y) => ZetaShortPaths.ZspExtensions.CompareNoCase(x.MenuText, y.MenuText));
+            return info;
         }
 
         private void refreshAllToolStripMenuItem_Click(object sender, ItemClickEventArgs e)
