@@ -293,13 +293,19 @@ namespace SybeNix.Main.Main
     {
         /// <summary>
         /// .NET raises Shown through the message queue, so what its handlers throw (the start's project opening,
-        /// a cancelled sign-in) reaches Application.ThreadException; Mono raises it inside Application.Run before
-        /// the loop runs, where an exception ends the program. Posting it restores .NET's order on Mono.
+        /// a cancelled sign-in, a wrong command-line password) reaches Application.ThreadException; Mono raises it
+        /// inside Application.Run before the loop runs, where an exception ends the program. Posting it restores
+        /// .NET's order on Mono; Mono keeps what a posted call throws for an EndInvoke that nobody calls, so the
+        /// call hands it to Application.ThreadException itself.
         /// </summary>
         protected override void OnShown(EventArgs e)
         {
             if (Type.GetType("Mono.Runtime") == null) base.OnShown(e);
-            else BeginInvoke(new Action(() => base.OnShown(e)));
+            else BeginInvoke(new Action(() =>
+            {
+                try { base.OnShown(e); }
+                catch (Exception x) { Application.OnThreadException(x); }
+            }));
         }
     }
 }

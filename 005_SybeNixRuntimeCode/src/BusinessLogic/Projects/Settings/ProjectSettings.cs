@@ -1062,7 +1062,7 @@ namespace SybeNix.Runtime.Code.BusinessLogic.Projects.Settings
         {
             public string CompanyLogoBase64
             {
-                get => ConvertHelper.ToString(this[nameof(CompanyLogoBase64)], null);
+                get => ConvertHelper.ToString(this[nameof(CompanyLogoBase64)], string.Empty);
                 set => this[nameof(CompanyLogoBase64)] = value;
             }
 

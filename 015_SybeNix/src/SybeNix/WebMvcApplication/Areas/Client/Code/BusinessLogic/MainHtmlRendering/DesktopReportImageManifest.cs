@@ -258,7 +258,9 @@ public sealed class DesktopReportImageManifest {
         new(StringComparer.OrdinalIgnoreCase);
     private static DBObjectBase ResolveScope(Project project, User user,
             ObjectReference scope) {
-        DBObjectBase item = scope?.Load(project);
+        // The selected item is loaded as the desktop views' own request loads it, whatever its table;
+        // CanViewObject below decides whether the user may see it.
+        DBObjectBase item = scope == null ? null : project.LoadDynamicDBObject(scope.ID, scope.TableName, false);
         // Only a user allowed to export test cases to Excel gets the whole-project scope.
         // Otherwise a null scope resolves to null and the caller denies access.
         if (scope == null && new TestUnitRootUserActionsController(
