@@ -227,6 +227,20 @@ public class MainHostTests
     });
 
     [Fact]
+    public void WorkbooksMenuListsTheProjectsReportTemplates() => withProject(host =>
+    {
+        // The workbook is the project's node: its Reporting menu lists the templates of kind "project" beside its own.
+        var folder = Directory.CreateDirectory(Path.Combine(host.CurrentProject.LocalResourcesFolderPath.FullName, "project"));
+        File.WriteAllText(Path.Combine(folder.FullName, "report-Project overview.repx"), "<XtraReportsLayoutSerializer />");
+        using var bars = new DevExpress.XtraBars.BarManager();
+        var menu = new desktop::SybeNix.Main.Main.LeftTree.TreeItemHoldersNew.Workbook.WorkbookTreeItemHolder(new TreeItemHolderContext(bars)).PopupMenu!;
+        menu.ShowPopup(System.Drawing.Point.Empty);
+        menu.HidePopup();
+        var reporting = menu.ItemLinks.Select(link => link.Item).OfType<DevExpress.XtraBars.BarSubItem>().Single(item => item.Caption == "Reporting");
+        Assert.Contains("Project overview", reporting.ItemLinks.Select(link => link.Item.Caption));
+    });
+
+    [Fact]
     public void LoggingSwitchedOnReachesTheLocalWebServerAndTheNextStartsLogIsAmongTheFilesSent() => withProject(host =>
     {
         // The options' logging switch also sets the logging of the local web server, in the folder that

@@ -1,0 +1,264 @@
+extern alias desktop;
+
+using System.Diagnostics;
+using System.IO;
+using System.Reflection;
+using System.Text;
+using System.Threading;
+using System.Windows.Forms;
+using desktop::SybeNix.Main.AppHost;
+using desktop::SybeNix.Main.Main;
+using desktop::SybeNix.Main.Main.LeftTree.TreeItemHoldersNew;
+using desktop::SybeNix.Main.Main.LeftTree.TreeItemHoldersNew.TestPlansAndRuns;
+using desktop::SybeNix.Main.Main.LeftTree.TreeItemHoldersNew.TestUnitsAndCases;
+using desktop::SybeNix.Main.Main.LeftTree.TreeItemHoldersNew.Workbook;
+using desktop::SybeNix.Main.Reporting.ReportViewerNew;
+using desktop::SybeNix.Main.Reviews;
+using desktop::SybeNix.Main.Helper.Base;
+using desktop::SybeNix.Main.TestPlansAndRuns.TestRuns;
+using desktop::SybeNix.Main.TestPlansAndRuns.TestRuns.Wizard;
+using DevExpress.XtraBars;
+using ExtendedControlsLibrary.General.HighDpiHelper;
+using SybeNix.Runtime.Code.BusinessLogic.Linking;
+using SybeNix.Runtime.Code.BusinessLogic.Reviews;
+using SybeNix.Runtime.Code.BusinessLogic.TestPlansAndRuns.Retesting;
+using SybeNix.Runtime.Code.BusinessLogic.TestPlansAndRuns.TestPlans;
+using SybeNix.Runtime.Code.BusinessLogic.TestPlansAndRuns.TestRuns;
+using SybeNix.RuntimeBase.Code.Config;
+using Xunit;
+
+namespace SybeNix.Tests.Net48.Desktop;
+
+/// <summary>
+/// The desktop client's start (its DPI step, a link handed to the running client, a command-line sign-in) and its report
+/// menus, on the backend's project.
+/// </summary>
+public sealed partial class DesktopBackendTests
+{
+    [Fact]
+    public void ASecondStartTakesTheScreenReadersAnswerAndHandsItsLinkToTheRunningClient()
+    {
+        var reader = Path.Combine(Path.GetTempPath(), "reader-" + Guid.NewGuid().ToString("N") + ".sh");
+        withMainForm(form =>
+        {
+            var testCase = backend.Host.CurrentProject.TestUnitManager.GetRootTestUnits()[0].ChildTestCases[0];
+            var link = LinkingHelper.GetGarravioLinkToElement(testCase);
+            // A reader in place of Windows' DPI query (Mono has none): one screen at 144 DPI.
+            File.WriteAllText(reader, "#!/bin/sh\necho '{\"Screens\":[{\"Index\":1,\"EffectiveDpiX\":144,\"EffectiveDpiY\":144}]}' > \"$1\"\n");
+            Process.Start("chmod", "+x " + reader)!.WaitForExit();
+
+            Assert.Equal((0, true), secondStart("-highdpi=v2", "-highdpi-reader=" + reader, link));
+            // The running client selects the linked case once its message loop is idle.
+            bool selected() => form.MainTree.TreeView.SelectedNodes.Cast<DevExpress.XtraTreeList.Nodes.TreeListNode>()
+                .Any(node => node.Tag is TestCaseTreeItemHolder holder && holder.Item.ID == testCase.ID);
+            for (var until = DateTime.Now.AddSeconds(30); !selected() && DateTime.Now < until; Application.RaiseIdle(EventArgs.Empty)) Application.DoEvents();
+            Assert.True(selected());
+
+            // The program's own reader, beside it, fails under Mono: the dialogs keep their default scaling.
+            Assert.Equal((0, false), secondStart("-highdpi=v2", link));
+        });
+        File.Delete(reader);
+    }
+
+    /// <summary>
+    /// Program.Main in a domain whose entry assembly it is, as in a process of its own, with its settings in a folder of
+    /// its own: its exit code and whether it turned on the dialogs' DPI scaling.
+    /// </summary>
+    (int, bool) secondStart(params string[] args)
+    {
+        var exe = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "SybeNix.Main.exe");
+        var client = AppDomain.CreateDomain("Second start", null, new AppDomainSetup { ApplicationBase = AppDomain.CurrentDomain.BaseDirectory, ConfigurationFile = exe + ".config" });
+        var settings = Path.Combine(Path.GetTempPath(), "second-start-" + Guid.NewGuid().ToString("N"));
+        try
+        {
+            client.SetData("settings", settings);
+            client.SetData("packaging", Path.Combine(DesktopServer.RepositoryFolder(), "005_SybeNixRuntimeCode/Packaging"));
+            client.DoCallBack(useSecondStartSettings);
+            // On a thread of its own, which the start names.
+            var code = -1;
+            var start = new Thread(() => code = client.ExecuteAssembly(exe, args));
+            start.SetApartmentState(ApartmentState.STA);
+            start.Start();
+            // A start that does not hand its link on goes on to its main window.
+            if (!start.Join(TimeSpan.FromMinutes(2))) return (-1, false);
+            client.DoCallBack(readHighDpi);
+            return (code, (bool)client.GetData("highDpi"));
+        }
+        finally
+        {
+            AppDomain.Unload(client);
+            if (Directory.Exists(settings)) Directory.Delete(settings, true);
+        }
+    }
+
+    static void useSecondStartSettings()
+    {
+        FlexibleConfigurationManager.AppSettings.All["alternativeCurrentUserStorageBaseFolderPath"] = (string)AppDomain.CurrentDomain.GetData("settings");
+        FlexibleConfigurationManager.AppSettings.All["alternativePackagingFolderPath"] = (string)AppDomain.CurrentDomain.GetData("packaging");
+    }
+
+    static void readHighDpi() => AppDomain.CurrentDomain.SetData("highDpi", GarravioHighDpiBootstrap.IsEnabled);
+
+    [Fact]
+    public void AWrongPasswordOnTheCommandLineShowsItsMessage()
+    {
+        // The client as the README starts it, in a process of its own (the sign-in reads the process's command line).
+        var settings = Directory.CreateDirectory(Path.Combine(Path.GetTempPath(), "wrong-password-" + Guid.NewGuid().ToString("N")));
+        var output = new StringBuilder();
+        using var client = Process.Start(new ProcessStartInfo("mono",
+            $"SybeNix.Main.exe -highdpi=off backendServerUrl={FlexibleConfigurationManager.AppSettings["backendServerUrl"]} backendServerApiKey={DesktopServer.ApiKey} " +
+            $"\"alternativeCurrentUserStorageBaseFolderPath={settings.FullName}\" userName=admin password=wrong \"{backend.ProjectFolder!.FullName}\"")
+        {
+            WorkingDirectory = AppDomain.CurrentDomain.BaseDirectory, UseShellExecute = false, RedirectStandardOutput = true
+        })!;
+        client.OutputDataReceived += (_, e) => { lock (output) output.AppendLine(e.Data); };
+        client.BeginOutputReadLine();
+        string log() { lock (output) return output.ToString(); }
+        try
+        {
+            // Its log (standard output) tells what the error window then shows.
+            for (var until = DateTime.Now.AddMinutes(2); !log().Contains("command line is wrong") && !client.HasExited && DateTime.Now < until;) Thread.Sleep(200);
+            Assert.Contains("ERROR - Unhandled exception." + Environment.NewLine + "System.ApplicationException: The password given on the command line is wrong.", log());
+        }
+        finally
+        {
+            if (!client.HasExited) client.Kill();
+            client.WaitForExit();
+            settings.Delete(true);
+        }
+    }
+
+    [Fact]
+    public void DesignedPlanReportOpensFromThePlansMenuWithAndWithoutACompanyLogo()
+    {
+        backend.EnsureLoaded();
+        var project = backend.Host.CurrentProject;
+        // Signed in through the backend, whose session the report's image address is bound to.
+        var logIn = typeof(MainHost).Assembly.GetType("SybeNix.Main.LogIn.ProjectLogInUiController")!.GetMethod("LogInFromCommandLine")!;
+        Assert.True((bool)logIn.Invoke(null, new object[] { project, "admin", "" })!);
+        var folder = Directory.CreateDirectory(Path.Combine(project.LocalResourcesFolderPath.FullName, "testplan"));
+        File.WriteAllText(Path.Combine(folder.FullName, "report-Designed plan.repx"), "<XtraReportsLayoutSerializer />");
+        using var bars = new BarManager();
+        var plan = new TestPlanTreeItemHolder(new TreeItemHolderContext(bars)) { Item = project.TestRunManager.GetTestRunByID(1).TestPlan };
+        plan.PopupMenu.ShowPopup(System.Drawing.Point.Empty);
+        plan.PopupMenu.HidePopup();
+        var reporting = plan.PopupMenu.ItemLinks.Select(link => link.Item).OfType<BarSubItem>().Single(item => item.Caption == "Reporting");
+        var entry = (BarButtonItem)reporting.ItemLinks.Select(link => link.Item).Single(item => item.Caption == "Designed plan");
+
+        // A 1×1 PNG as the company logo, then none.
+        foreach (var logo in new[] { "iVBORw0KGgoAAAANSUhEUgAAAAEAAAABCAYAAAAfFcSJAAAADUlEQVR42mNkYPhfDwAChwGA60e6kgAAAABJRU5ErkJggg==", "" })
+        {
+            project.Settings.ReportSettings.CompanyLogoBase64 = logo;
+            entry.PerformClick();
+            using var viewer = Application.OpenForms.OfType<ReportViewerFormNew>().Single();
+            viewer.Close();
+        }
+    }
+
+    [Fact]
+    public void AReviewDecisionUpdatesTheWorkbooksCount()
+    {
+        // With reviews on, a case waits for the review of admin's group.
+        backend.EnsureLoaded();
+        var before = backend.Host.CurrentProject;
+        before.Settings.ReviewSettings.EnableReview = true;
+        before.Settings.Store();
+        var caseId = before.TestUnitManager.GetRootTestUnits()[0].ChildTestCases[0].ID;
+        var waiting = (IReviewable)before.TestCaseManager.GetTestCaseByID(caseId);
+        waiting.ReviewUserGroupID = before.UserManager.GetAllGroupsForUser(before.UserManager.GetUserBySamName("admin")).First().ID;
+        waiting.ReviewState = ReviewItemState.ForReview;
+        ((SybeNix.Runtime.Code.BusinessLogic.Base.DBObjectBase)waiting).Store();
+        withMainForm(form =>
+        {
+            var project = backend.Host.CurrentProject;
+            var workbook = form.MainTree.TreeView.Nodes.Cast<DevExpress.XtraTreeList.Nodes.TreeListNode>().Single(node => node.Tag is WorkbookTreeItemHolder);
+            Assert.EndsWith("(1)", (string)workbook[0]);
+
+            // With nothing selected in the tree, the review dialog accepts the case (its preview needs the WebView2 runtime,
+            // which Mono lacks).
+            form.MainTree.TreeView.ClearSelection();
+            using var review = new ReviewDialog();
+            typeof(PerformItemReviewForm).GetMethod("CoreLoad", BindingFlags.NonPublic | BindingFlags.Instance)!.Invoke(review, new object[] { project.TestCaseManager.GetTestCaseByID(caseId) });
+            review.Show();
+            ((DevExpress.XtraEditors.ComboBoxEdit)review.Controls.Find("testCaseEditReviewStatusControl", true)[0]).SelectedIndex = 1;
+            ((ExtendedControlsLibrary.Skinning.CustomButton.MySimpleButton)review.Controls.Find("buttonOK", true)[0]).PerformClick();
+
+            Assert.Equal(ReviewItemState.ReadyToTest, ((IReviewable)project.TestCaseManager.GetTestCaseByID(caseId)).ReviewState);
+            Assert.DoesNotContain("(", (string)workbook[0]);
+            project.Settings.ReviewSettings.EnableReview = false;
+            project.Settings.Store();
+        });
+    }
+
+    sealed class ReviewDialog : PerformItemReviewForm
+    {
+        protected override bool IsReviewPreviewReady => true;
+    }
+
+    [Fact]
+    public void RetestRunShowsHowItWasDerived()
+    {
+        backend.EnsureLoaded();
+        var project = backend.Host.CurrentProject;
+        var user = backend.Host.SetCurrentUser(project.UserManager.GetUserBySamName("admin"));
+        // The plan's template takes a library unit (as pasting it on the plan does), then a retest of the example's
+        // finished run is made as the plan's "Retest" makes it.
+        var reference = project.TestRunManager.GetTestRunByID(1);
+        TestPlanCloneController.FillTestPlanWithTestUnitsAndTestCases(reference.TestPlan, project.TestUnitManager.GetRootTestUnits()[0].AsTree(), null);
+        var analysis = RetestAnalysisService.Analyze(reference.TestPlan, reference, user: user);
+        var run = RetestAnalysisService.CreateRun(analysis, analysis.Candidates.Select(c => c.TemplateVariantID), Guid.NewGuid(), _ =>
+        {
+            var target = project.TestRunManager.CreateNewTestRun();
+            target.TestPlan = reference.TestPlan;
+            target.TestEnvironment = reference.TestEnvironment;
+            target.Store();
+            RetestAnalysisService.RegisterCreatedRun(target);
+            TestRunController.FillTestRunFromTemplate(target, null, user);
+            return target;
+        });
+
+        // The wizard that the run's "Continue test" opens, beside the main window.
+        using var mainForm = new MainForm();
+        typeof(MainHost).GetProperty(nameof(MainHost.MainForm))!.SetValue(backend.Host, mainForm);
+        try
+        {
+            using var wizard = (PerformTestsWizardForm)TestRunHelper.PerformTests(new DefaultNonModalShowInput(), run, null).Form;
+            Application.DoEvents();
+            Assert.Contains(reference.TitleIntelligent, wizard.Controls.Find("retestProvenance", true).Single().Text);
+        }
+        finally
+        {
+            typeof(MainHost).GetProperty(nameof(MainHost.MainForm))!.SetValue(backend.Host, null);
+        }
+    }
+
+    /// <summary>
+    /// The main window as the start shows it, signed in to the backend's project; a new project object for it, whose
+    /// handlers the window sets, and for the tests after it, which find it closed.
+    /// </summary>
+    void withMainForm(Action<MainForm> test)
+    {
+        if (backend.Host.CurrentProject.IsLoaded)
+            backend.Host.CurrentProject.Close(null, true);
+        backend.Host.RecreateProject();
+        backend.Host.Options.StartupBehaviour = SybeNix.Runtime.Code.AppHost.StartupBehaviour.OpenLastProject;
+        Ralvenor.VoyagerLibrary.Core.Tools.Storage.PersistanceHelper.SaveValue("LastProjectFolderPath", backend.ProjectFolder!.FullName);
+        using var timer = answerDialogs();
+        var form = new MainForm();
+        typeof(MainHost).GetProperty(nameof(MainHost.MainForm))!.SetValue(backend.Host, form);
+        try
+        {
+            form.Show();
+            for (var until = DateTime.Now.AddSeconds(60); DateTime.Now < until && form.MainTree.TreeView.GetTestUnitsRootNode() == null;)
+                Application.DoEvents();
+            test(form);
+        }
+        finally
+        {
+            backend.Host.CurrentProject.Close(null, true);
+            typeof(MainHost).GetProperty(nameof(MainHost.MainForm))!.SetValue(backend.Host, null);
+            form.Dispose();
+            backend.Host.RecreateProject();
+        }
+    }
+}
