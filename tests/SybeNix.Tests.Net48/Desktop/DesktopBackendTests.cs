@@ -213,60 +213,38 @@ public sealed partial class DesktopBackendTests(DesktopBackend backend) : IClass
     }
 
     [Fact]
-    public void MainFormShownSignsInAndShowsTheProjectsTestUnitsInTheLeftTree()
+    public void MainFormShownSignsInAndShowsTheProjectsTestUnitsInTheLeftTree() => withMainForm(form =>
     {
-        // Shown opens the last project (this class's, not another class's of the shared projects folder, whose admin
-        // may have a password), whose sign-in asks through the log-in form.
-        if (backend.Host.CurrentProject.IsLoaded)
-            backend.Host.CurrentProject.Close(null, true);
-        backend.Host.SetCurrentUser(null);
-        backend.Host.Options.StartupBehaviour = SybeNix.Runtime.Code.AppHost.StartupBehaviour.OpenLastProject;
-        Ralvenor.VoyagerLibrary.Core.Tools.Storage.PersistanceHelper.SaveValue("LastProjectFolderPath", backend.ProjectFolder!.FullName);
-        using var timer = answerDialogs();
-        // Disposed, not closed, at the end: closing it closes the project that the other tests use.
-        var form = new MainForm();
-        typeof(MainHost).GetProperty(nameof(MainHost.MainForm))!.SetValue(backend.Host, form);
-        try
+        IEnumerable<int> shown() => form.MainTree.TreeView.GetTestUnitsRootNode()?.Nodes.Cast<DevExpress.XtraTreeList.Nodes.TreeListNode>()
+            .Select(node => node.Tag).OfType<TestUnitTreeItemHolder>().Select(holder => holder.Item.ID).OrderBy(id => id).ToArray() ?? new int[0];
+        // Selecting a test unit by its object (as after creating test cases from requirements) loads the
+        // collapsed test units node's units on the way.
+        var first = backend.Host.CurrentProject.TestUnitManager.GetRootTestUnits().First();
+        Assert.Equal(first.ID, ((TestUnitTreeItemHolder)form.MainTree.TreeView.SelectOneObjectIntelligent(first).FirstNode.Tag).Item.ID);
+        // The user expands the tree's test units node, which loads its units.
+        for (var until = DateTime.Now.AddSeconds(30); DateTime.Now < until && !shown().Any();)
         {
-            form.Show();
-            IEnumerable<int> shown() => form.MainTree.TreeView.GetTestUnitsRootNode()?.Nodes.Cast<DevExpress.XtraTreeList.Nodes.TreeListNode>()
-                .Select(node => node.Tag).OfType<TestUnitTreeItemHolder>().Select(holder => holder.Item.ID).OrderBy(id => id).ToArray() ?? new int[0];
-            // Selecting a test unit by its object (as after creating test cases from requirements) loads the
-            // collapsed test units node's units on the way.
-            for (var until = DateTime.Now.AddSeconds(30); DateTime.Now < until && form.MainTree.TreeView.GetTestUnitsRootNode() == null;)
-                Application.DoEvents();
-            var first = backend.Host.CurrentProject.TestUnitManager.GetRootTestUnits().First();
-            Assert.Equal(first.ID, ((TestUnitTreeItemHolder)form.MainTree.TreeView.SelectOneObjectIntelligent(first).FirstNode.Tag).Item.ID);
-            // The user expands the tree's test units node, which loads its units.
-            for (var until = DateTime.Now.AddSeconds(30); DateTime.Now < until && !shown().Any();)
-            {
-                Application.DoEvents();
-                if (form.MainTree.TreeView.GetTestUnitsRootNode() is { } root)
-                    root.Expanded = true;
-            }
-
-            Assert.Equal("admin", backend.Host.CurrentUser.SamName);
-            Assert.Equal(backend.Host.CurrentProject.TestUnitManager.GetRootTestUnits().Select(unit => unit.ID).OrderBy(id => id), shown());
-            // The ribbon's items wrap at the window's width: the Start page's last item, "Send e-mail", is within its page.
-            var startPage = form.Controls.Find("ribbon", true)[0].Controls.OfType<TabControl>().Single().TabPages[0].Controls.OfType<ToolStrip>().Single();
-            var sendEMail = startPage.Items.Cast<ToolStripItem>().Single(item => item.Text == "Send e-mail");
-            Assert.True(sendEMail.Placement == ToolStripItemPlacement.Main && startPage.ClientRectangle.Contains(sendEMail.Bounds));
-
-            // "New test case" on the unit, whose node was never expanded: the editor stores the case, the unit's
-            // re-expand then loads it, and the tree shows it once.
-            var unitNode = form.MainTree.TreeView.SelectOneObjectIntelligent(first).FirstNode;
-            ((TestUnitTreeItemHolder)unitNode.Tag).PopupMenu.ItemLinks.Select(link => link.Item).First(item => item.Caption == "New test case").PerformClick();
-            var editor = Application.OpenForms.OfType<TestCaseEditForm>().Single();
-            editor.Controls.Find("titleTextBox", true)[0].Text = "Made from the tree";
-            ((MySimpleButton)editor.Controls.Find("buttonOK", true)[0]).PerformClick();
-            Assert.Single(unitNode.Nodes.Cast<DevExpress.XtraTreeList.Nodes.TreeListNode>(), node => node.Tag is TestCaseTreeItemHolder { Item.Title: "Made from the tree" });
+            Application.DoEvents();
+            if (form.MainTree.TreeView.GetTestUnitsRootNode() is { } root)
+                root.Expanded = true;
         }
-        finally
-        {
-            typeof(MainHost).GetProperty(nameof(MainHost.MainForm))!.SetValue(backend.Host, null);
-            form.Dispose();
-        }
-    }
+
+        Assert.Equal("admin", backend.Host.CurrentUser.SamName);
+        Assert.Equal(backend.Host.CurrentProject.TestUnitManager.GetRootTestUnits().Select(unit => unit.ID).OrderBy(id => id), shown());
+        // The ribbon's items wrap at the window's width: the Start page's last item, "Send e-mail", is within its page.
+        var startPage = form.Controls.Find("ribbon", true)[0].Controls.OfType<TabControl>().Single().TabPages[0].Controls.OfType<ToolStrip>().Single();
+        var sendEMail = startPage.Items.Cast<ToolStripItem>().Single(item => item.Text == "Send e-mail");
+        Assert.True(sendEMail.Placement == ToolStripItemPlacement.Main && startPage.ClientRectangle.Contains(sendEMail.Bounds));
+
+        // "New test case" on the unit, whose node was never expanded: the editor stores the case, the unit's
+        // re-expand then loads it, and the tree shows it once.
+        var unitNode = form.MainTree.TreeView.SelectOneObjectIntelligent(first).FirstNode;
+        ((TestUnitTreeItemHolder)unitNode.Tag).PopupMenu.ItemLinks.Select(link => link.Item).First(item => item.Caption == "New test case").PerformClick();
+        var editor = Application.OpenForms.OfType<TestCaseEditForm>().Single();
+        editor.Controls.Find("titleTextBox", true)[0].Text = "Made from the tree";
+        ((MySimpleButton)editor.Controls.Find("buttonOK", true)[0]).PerformClick();
+        Assert.Single(unitNode.Nodes.Cast<DevExpress.XtraTreeList.Nodes.TreeListNode>(), node => node.Tag is TestCaseTreeItemHolder { Item.Title: "Made from the tree" });
+    });
 
     [Fact]
     public void TrialFormShowsTheTrialDaysLeftFromTheBackend()

@@ -233,8 +233,9 @@ public sealed partial class DesktopBackendTests
     }
 
     /// <summary>
-    /// The main window as the start shows it, signed in to the backend's project; a new project object for it, whose
-    /// handlers the window sets, and for the tests after it, which find it closed.
+    /// The main window as the start shows it: Shown opens the last project (this class's, not another class's of the shared
+    /// projects folder, whose admin may have a password), whose sign-in asks through the log-in form. A new project object
+    /// for it, whose handlers the window sets, and for the tests after it, which find it closed.
     /// </summary>
     void withMainForm(Action<MainForm> test)
     {
