@@ -1,1 +1,0 @@
-<%@ WebHandler Language="C#" Class="SybeNix.WebMain.UI.Attachments.GetInlineImage" %>
