@@ -429,11 +429,24 @@ namespace DevExpress.Web
             set => Set(key, value);
         }
 
+        /// <summary>
+        /// The values; on a postback read before the posted data is loaded (in Init), the posted values.
+        /// </summary>
+        private Dictionary<string, object> values
+        {
+            get
+            {
+                if (_values.Count == 0 && Page != null && Page.IsPostBack)
+                    deserialize(Page.Request.Form[UniqueID]);
+                return _values;
+            }
+        }
+
         public void Add(string key, object value) => _values[key] = value;
         public void Set(string key, object value) => _values[key] = value;
-        public object Get(string key) => _values.TryGetValue(key, out var value) ? value : null;
-        public bool Contains(string key) => _values.ContainsKey(key);
-        public bool TryGet(string key, out object value) => _values.TryGetValue(key, out value);
+        public object Get(string key) => values.TryGetValue(key, out var value) ? value : null;
+        public bool Contains(string key) => values.ContainsKey(key);
+        public bool TryGet(string key, out object value) => values.TryGetValue(key, out value);
         public void Remove(string key) => _values.Remove(key);
         public void Clear() => _values.Clear();
         public int Count => _values.Count;

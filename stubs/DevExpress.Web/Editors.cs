@@ -395,6 +395,8 @@ namespace DevExpress.Web
         {
             base.DataBind();
             var source = DataSource as IEnumerable;
+            if (source == null && !string.IsNullOrEmpty(DataSourceID) && NamingContainer?.FindControl(DataSourceID) is IDataSource dataSource)
+                dataSource.GetView(string.Empty).Select(DataSourceSelectArguments.Empty, data => source = data);
             if (source == null)
                 return;
             Items.Clear();
@@ -404,6 +406,14 @@ namespace DevExpress.Web
                 var value = string.IsNullOrEmpty(ValueField) ? item : DataBinder.Eval(item, ValueField);
                 Items.Add(new ListEditItem(text, value));
             }
+        }
+
+        /// <summary>A list bound to a data source control takes its items from it once.</summary>
+        protected override void OnPreRender(EventArgs e)
+        {
+            if (Items.Count == 0 && !string.IsNullOrEmpty(DataSourceID))
+                DataBind();
+            base.OnPreRender(e);
         }
 
         protected override object SaveViewState()

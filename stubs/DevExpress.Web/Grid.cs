@@ -331,6 +331,12 @@ namespace DevExpress.Web
                         column.SortOrder = column.SortOrder == ColumnSortOrder.Ascending ? ColumnSortOrder.Descending : ColumnSortOrder.Ascending;
                     _rowsBuilt = false;
                     break;
+                case "COLUMNMOVE":
+                    // A column moved between the grid and its customization window: shown or hidden.
+                    var moved = Columns[value];
+                    if (moved != null)
+                        moved.Visible = !moved.Visible;
+                    break;
                 case "FOCUS":
                     FocusedRowIndex = int.Parse(value, CultureInfo.InvariantCulture);
                     FocusedRowChanged?.Invoke(this, EventArgs.Empty);
@@ -405,6 +411,8 @@ namespace DevExpress.Web
             {
                 var row = new HtmlTableRow();
                 row.Attributes["data-index"] = i.ToString(CultureInfo.InvariantCulture);
+                if (!string.IsNullOrEmpty(KeyFieldName))
+                    row.Attributes["data-key"] = Convert.ToString(GetRowKey(i), CultureInfo.InvariantCulture);
                 if (i == FocusedRowIndex)
                     row.Attributes["class"] = "dx-focused";
                 foreach (var column in columns)
@@ -424,6 +432,25 @@ namespace DevExpress.Web
             }
 
             table.RenderControl(writer);
+
+            // The customization window: each column with a check box that shows or hides it.
+            writer.AddAttribute(HtmlTextWriterAttribute.Class, "dx-grid-customization");
+            writer.AddStyleAttribute(HtmlTextWriterStyle.Display, "none");
+            writer.RenderBeginTag(HtmlTextWriterTag.Div);
+            foreach (var column in Columns.Where(c => !string.IsNullOrEmpty(c.Key)))
+            {
+                writer.RenderBeginTag(HtmlTextWriterTag.Label);
+                writer.AddAttribute(HtmlTextWriterAttribute.Type, "checkbox");
+                writer.AddAttribute("data-column", column.Key);
+                if (column.Visible)
+                    writer.AddAttribute(HtmlTextWriterAttribute.Checked, "checked");
+                writer.RenderBeginTag(HtmlTextWriterTag.Input);
+                writer.RenderEndTag();
+                writer.WriteEncodedText(string.IsNullOrEmpty(column.Caption) ? column.Key : column.Caption);
+                writer.RenderEndTag();
+            }
+
+            writer.RenderEndTag();
         }
     }
 

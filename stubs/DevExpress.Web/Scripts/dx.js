@@ -220,6 +220,20 @@
             for (var j = 0; j < rows.length; j++) rows[j].addEventListener('click', function () { self.SetFocusedRowIndex(parseInt(this.getAttribute('data-index'), 10)); });
             var dbl = this.events.RowDblClick;
             if (dbl) for (var k = 0; k < rows.length; k++) rows[k].addEventListener('dblclick', function () { self.raise('RowDblClick', { visibleIndex: parseInt(this.getAttribute('data-index'), 10) }); });
+            var columns = this.el.querySelectorAll('.dx-grid-customization input');
+            for (var c = 0; c < columns.length; c++) columns[c].addEventListener('change', function () { self.PerformCallbackCore('COLUMNMOVE|' + this.getAttribute('data-column')); });
+            if (this.customizing) this.ShowCustomizationWindow();
+        },
+        customization: function () { return this.el.querySelector('.dx-grid-customization'); },
+        ShowCustomizationWindow: function () { this.customizing = true; this.customization().style.display = ''; },
+        HideCustomizationWindow: function () { this.customizing = false; this.customization().style.display = 'none'; this.raise('CustomizationWindowCloseUp'); },
+        IsCustomizationWindowVisible: function () { return !!this.customizing; },
+        GetVisibleRowsOnPage: function () { return this.el.querySelectorAll('tr[data-index]').length; },
+        GetRowKey: function (index) { var row = this.el.querySelector('tr[data-index="' + index + '"]'); return row ? row.getAttribute('data-key') : null; },
+        GetSelectedKeysOnPage: function () {
+            var boxes = this.el.querySelectorAll('tr[data-key] input[type=checkbox]:checked'), keys = [];
+            for (var i = 0; i < boxes.length; i++) keys.push(boxes[i].parentNode.parentNode.getAttribute('data-key'));
+            return keys;
         },
         SetFocusedRowIndex: function (index) {
             var rows = this.el.querySelectorAll('tr[data-index]');
@@ -318,8 +332,14 @@
         SetValue: function (v) { this.SetHtml(v); },
         SetEnabled: function (v) { var a = this.area(); if (a) a.contentEditable = v ? 'true' : 'false'; }
     });
+    // A timer rendered again (in a callback panel's new content) replaces the one of the same control.
+    var timers = {};
     type('Timer', {
-        init: function () { var self = this; setInterval(function () { self.raise('Tick'); }, this.p.interval); }
+        init: function () {
+            var self = this;
+            clearInterval(timers[this.p.id]);
+            timers[this.p.id] = setInterval(function () { self.raise('Tick'); }, this.p.interval);
+        }
     });
     type('Splitter', {});
     // The upload button posts the form with the file in the background, as the vendor's control does, so the page

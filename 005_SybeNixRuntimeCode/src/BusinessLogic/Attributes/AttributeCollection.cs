@@ -70,6 +70,17 @@ namespace SybeNix.Runtime.Code.BusinessLogic.Attributes
                 case Code.BusinessLogic.Attributes.AttributeStyleFieldType.Time:
                 case Code.BusinessLogic.Attributes.AttributeStyleFieldType.Markup:
                 case Code.BusinessLogic.Attributes.AttributeStyleFieldType.VersionNumber:
+                // The field types the web front end's attribute editor creates an input for.
+                case Code.BusinessLogic.Attributes.AttributeStyleFieldType.TextBoxSingleLine:
+                case Code.BusinessLogic.Attributes.AttributeStyleFieldType.NumericIntegerUpDown:
+                case Code.BusinessLogic.Attributes.AttributeStyleFieldType.TextBoxMultiLine:
+                case Code.BusinessLogic.Attributes.AttributeStyleFieldType.DatePicker:
+                case Code.BusinessLogic.Attributes.AttributeStyleFieldType.CheckBox:
+                case Code.BusinessLogic.Attributes.AttributeStyleFieldType.DropDownList:
+                case Code.BusinessLogic.Attributes.AttributeStyleFieldType.HyperLink:
+                case Code.BusinessLogic.Attributes.AttributeStyleFieldType.Menu:
+                case Code.BusinessLogic.Attributes.AttributeStyleFieldType.Button:
+                case Code.BusinessLogic.Attributes.AttributeStyleFieldType.TextBoxSingleLinePassword:
                     this.Add(attribute);
                     break;
             }

@@ -1,5 +1,5 @@
 <%@ Control Language="C#" AutoEventWireup="true" Inherits="SybeNix.WebMain.UI.Attributes.AttributeValueDynamicControl" %>
-<table><tr><td id="AttributeNameColumn" runat="server"></td></tr></table>
-<asp:Literal ID="AttributeNameLiteral" runat="server" />
-<table><tr><td id="AttributeValueColumn" runat="server"></td></tr></table>
-<asp:PlaceHolder ID="AttributeValuePlaceHolderControl" runat="server" />
+<table><tr>
+  <td id="AttributeNameColumn" runat="server"><asp:Literal ID="AttributeNameLiteral" runat="server" /></td>
+  <td id="AttributeValueColumn" runat="server"><asp:PlaceHolder ID="AttributeValuePlaceHolderControl" runat="server" /></td>
+</tr></table>

@@ -125,6 +125,9 @@ public class BugTrackerDynamicItemControl : SybeNixUserControlBase
                 case FieldType.Boolean:
                     doCreateInitializeTextControl();
                     break;
+                // The summary and description are entered as text, which the dialog's store reads.
+                case FieldType.Summary:
+                case FieldType.Description:
                 case FieldType.Text:
                     doCreateInitializeTextControl();
                     break;

@@ -16,13 +16,15 @@
     <dx:ASPxCallback ID="AsyncServerCallback" runat="server" ClientInstanceName="AsyncServerCallback" OnCallback="OnAsyncServerCallback"
         ClientSideEvents-CallbackComplete="function (s, e) { performTests.received(e.result); }" />
     <uc:ConfirmFinishTestRun ID="ConfirmFinishTestRun" runat="server" />
-    <uc:EditBugTrackerItemControl ID="EditBugTrackerItem" runat="server" OnNeedPlannedTestCaseResultItem="OnEditBugTrackerItemNeedPlannedTestCaseResultItem" />
+    <uc:EditBugTrackerItemControl ID="EditBugTrackerItem" runat="server" OnNeedPlannedTestCaseResultItem="OnEditBugTrackerItemNeedPlannedTestCaseResultItem"
+        DialogClosed="function (s, e) { performTests.bugDialogClosed(); }" />
     <dx:ASPxSplitter ID="ContentSplitter" runat="server" Orientation="Horizontal">
         <dx:SplitterPane runat="server" Name="ResultSplitterPane" Size="50%">
             <dx:SplitterContentControl runat="server">
                 <div class="perform-header"><asp:Label ID="TestUnitLabel" runat="server" CssClass="perform-unit" /> &rsaquo; <dx:ASPxLabel ID="TestCasePathLabel" runat="server" EncodeHtml="false" ClientInstanceName="TestCasePathLabel" /></div>
                 <dx:ASPxPanel ID="MainLeftContent" runat="server">
-                    <p><asp:Localize ID="Localize1" runat="server" Text="Result:" /> <dx:ASPxComboBox ID="TestResultComboBox" runat="server" ClientInstanceName="TestResultComboBox" Width="250px" /></p>
+                    <p><asp:Localize ID="Localize1" runat="server" Text="Result:" /> <dx:ASPxComboBox ID="TestResultComboBox" runat="server" ClientInstanceName="TestResultComboBox" Width="250px"
+                        ClientSideEvents-ValueChanged="function (s, e) { performTests.send(performTests.commands.Update); }" /></p>
                     <uc:PromotedAttributesControl ID="AttributesControl" runat="server" />
                     <dx:ASPxPageControl ID="TabControl" runat="server">
                         <dx:TabPage runat="server" Name="Notes" Text="Notes">
