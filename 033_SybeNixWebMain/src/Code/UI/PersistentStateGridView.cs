@@ -78,6 +78,8 @@ namespace SybeNix.WebMain.Code.UI
             // An empty string counts as "no layout", so the next restore skips LoadClientLayout
             // and the grid shows its markup defaults.
             user.DynamicSettings[string.Format("{0}.ClientLayout", basePersistKey)] = string.Empty;
+            // Stored at once: each request reads the user anew.
+            user.DynamicSettings.Flush();
             // Reload the page so the reset takes effect, since restore only runs outside
             // postbacks.
             new QueryString().RedirectIntelligent();
@@ -163,6 +165,7 @@ namespace SybeNix.WebMain.Code.UI
             if (user == null) return;
 
             user.DynamicSettings[string.Format("{0}.ClientLayout", basePersistKey)] = SaveClientLayout();
+            user.DynamicSettings.Flush();
         }
     }
 }

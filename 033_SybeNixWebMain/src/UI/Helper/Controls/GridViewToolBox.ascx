@@ -1,3 +1,5 @@
 <%@ Control Language="C#" AutoEventWireup="true" Inherits="SybeNix.WebMain.UI.Helper.Controls.GridViewToolBox" %>
-<asp:HyperLink ID="ShowHideToolboxControl" runat="server" />
-<asp:LinkButton ID="ResetLayoutControl" runat="server" OnClick="ResetLayoutControl_Click" />
+<p class="grid-toolbox">
+  <asp:HyperLink ID="ShowHideToolboxControl" runat="server" NavigateUrl="javascript:void(0)" Text="Show columns" />
+  <asp:LinkButton ID="ResetLayoutControl" runat="server" OnClick="ResetLayoutControl_Click" Text="Reset layout" />
+</p>

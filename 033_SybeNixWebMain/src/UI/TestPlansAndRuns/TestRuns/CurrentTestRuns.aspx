@@ -1,7 +1,9 @@
 <%@ Page Language="C#" AutoEventWireup="true" Inherits="SybeNix.WebMain.UI.TestPlansAndRuns.TestRuns.CurrentTestRuns" MasterPageFile="~/UI/Helper/MasterPages/AuthenticatedSimpleSplittedMasterPage.master" Title="Test runs" %>
+<%@ Register Src="~/UI/Helper/Controls/GridViewToolBox.ascx" TagPrefix="uc" TagName="GridViewToolBox" %>
 <asp:Content ContentPlaceHolderID="MCPH" runat="server">
     <h2><asp:Localize ID="Localize1" runat="server" Text="Your test runs" /></h2>
     <p><asp:HyperLink ID="HyperLink1" runat="server" NavigateUrl="~/testrun/new" Text="Start a new test run" /></p>
+    <uc:GridViewToolBox ID="GridToolBox" runat="server" AttachToGridControlID="TestRunsGridView" />
     <sn:PersistentStateGridView ID="TestRunsGridView" runat="server" ClientInstanceName="TestRunsGridView" KeyFieldName="ID" OnHtmlRowPrepared="TestRunsGridView_HtmlRowPrepared">
         <Columns>
             <dx:GridViewDataTextColumn FieldName="Name" Caption="Test run" />

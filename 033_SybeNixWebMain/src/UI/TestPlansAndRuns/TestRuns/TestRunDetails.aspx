@@ -1,4 +1,5 @@
 <%@ Page Language="C#" AutoEventWireup="true" Inherits="SybeNix.WebMain.UI.TestPlansAndRuns.TestRuns.TestRunDetails" MasterPageFile="~/UI/Helper/MasterPages/AuthenticatedSimpleSplittedMasterPage.master" Title="Test run" %>
+<%@ Register Src="~/UI/Helper/Controls/GridViewToolBox.ascx" TagPrefix="uc" TagName="GridViewToolBox" %>
 <%@ Import Namespace="SybeNix.WebMain.Code.RepeaterItems.TestPlansAndRuns" %>
 <script runat="server">
     // The rows describe only their ID and variant columns to data binding; the other columns are read from the row.
@@ -7,7 +8,8 @@
 <asp:Content ContentPlaceHolderID="MCPH" runat="server">
 <h2><asp:Localize ID="Localize1" runat="server" Text="Test run" /> <asp:Label ID="TestPlanNameLabel" runat="server" /></h2>
 <p><asp:Label ID="TestPlanPathLabel" runat="server" /></p>
-<sn:PersistentStateGridView ID="PlannedTestCaseVariantsGridView" runat="server">
+<uc:GridViewToolBox ID="GridToolBox" runat="server" AttachToGridControlID="PlannedTestCaseVariantsGridView" />
+<sn:PersistentStateGridView ID="PlannedTestCaseVariantsGridView" runat="server" ClientInstanceName="PlannedTestCaseVariantsGridView">
     <Columns>
         <dx:GridViewDataTextColumn Caption="Test case"><DataItemTemplate><%# HttpUtility.HtmlEncode(Row(Container).TestCase) %></DataItemTemplate></dx:GridViewDataTextColumn>
         <dx:GridViewDataTextColumn Caption="Variant"><DataItemTemplate><%# HttpUtility.HtmlEncode(Row(Container).Variant) %></DataItemTemplate></dx:GridViewDataTextColumn>
