@@ -559,9 +559,16 @@ public class WebFormsTests
             Assert.Equal("Modified:", caption(unit, "ModifiedLiteral"));
             Assert.Equal("Created:", caption(unit, "CreatedLiteral"));
         }
-        Assert.Equal("Test unit:", caption("UI/MainWindow/Start/TestCaseControl.ascx", "VisualPathControl"));
-        Assert.Equal("Estimated duration:", caption("UI/MainWindow/Start/TestCaseControl.ascx", "EstimatedDurationControl"));
+        foreach (var testCase in new[] { "UI/MainWindow/Start/TestCaseControl.ascx", "UI/TestUnitsAndCases/TestCases/DisplayTestCaseControl.ascx" })
+        {
+            Assert.Equal("Test unit:", caption(testCase, "VisualPathControl"));
+            Assert.Equal("Estimated duration:", caption(testCase, "EstimatedDurationControl"));
+            // A missing case's "No data to display." stands outside the content panel that the display then hides.
+            Assert.Matches("</dx:ASPxPanel>\\s*<uc:NoDataToDisplay ID=\"NoTestCaseToDisplayPanel\"", File.ReadAllText(Path.Combine(siteFolder(), testCase)));
+        }
     }
+
+    private static string siteFolder([CallerFilePath] string path = "") => Path.Combine(Path.GetDirectoryName(path)!, "../../../033_SybeNixWebMain/src");
 
     /// <summary>The report page, as the request of a report link starts it.</summary>
     private sealed class ReportPage : SybeNix.WebMain.UI.Reporting.ShowReport
