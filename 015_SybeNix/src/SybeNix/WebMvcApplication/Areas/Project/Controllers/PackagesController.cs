@@ -592,7 +592,7 @@ namespace SybeNix.WebMvcApplication.Areas.Project.Controllers {
     //////////////////////////////////////////////////////
     /// <summary>Sorts test containers by name and stores the new order if it changed.</summary>
     //
-    private static bool SortTestContainersByName(List<TestContainer> containers) {
+    internal static bool SortTestContainersByName(List<TestContainer> containers) {
       // Null names sort as empty, and ties on name fall back to ID so that equal names always give
       // the same order.
       var sorted = containers
@@ -603,7 +603,7 @@ namespace SybeNix.WebMvcApplication.Areas.Project.Controllers {
       return StoreIfOrderChanged(containers, sorted);
     }
 
-    private static bool SortTestPlansByName(List<TestPlan> plans) {
+    internal static bool SortTestPlansByName(List<TestPlan> plans) {
       var sorted = plans
         .OrderBy(x => x.Name ?? string.Empty, StringComparer.InvariantCultureIgnoreCase)
         .ThenBy(x => x.ID)

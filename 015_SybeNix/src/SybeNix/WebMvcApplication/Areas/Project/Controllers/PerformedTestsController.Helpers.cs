@@ -26,6 +26,7 @@ using SybeNix.WebMvcApplication.Areas.Project.Code.BusinessLogic.PerformedTests;
 using SybeNix.WebMvcApplication.Areas.Project.Code.Http;
 using SybeNix.WebMvcApplication.Areas.Project.ViewModelHelpers.TestLibrary;
 using SybeNix.WebMvcApplication.Areas.Project.ViewModels.TestLibrary;
+using SybeNix.WebMvcApplication.Areas.Project.ViewModels.PerformedTests;
 using SybeNix.WebMvcApplication.Localization;
 
 namespace SybeNix.WebMvcApplication.Areas.Project.Controllers;
@@ -371,10 +372,11 @@ public sealed partial class PerformedTestsController : ProjectMvcBaseController
         string itemKind,
         int itemId)
     {
-        var context = CreateRuntimeReportContext(project, user, itemKind, itemId);
-        if (context?.ScopeObject is not IPlannedTestCaseVariantsDeepProvider variantsProvider
-            || context.ScopeObject is not IReportingResultContainerAware container
-            || context.ScopeObject is not IVisualPathProvider pathProvider)
+        // The root's data is the project's.
+        object? scope = itemKind == PerformedTestsTreeItemViewModel.RootKind ? project : CreateRuntimeReportContext(project, user, itemKind, itemId)?.ScopeObject;
+        if (scope is not IPlannedTestCaseVariantsDeepProvider variantsProvider
+            || scope is not IReportingResultContainerAware container
+            || scope is not IVisualPathProvider pathProvider)
             return null;
         var variants = variantsProvider
             .GetAllPlannedTestCaseVariantsDeepFlat(new ItemGetInformation { IgnoreTestRunCumulationSettings = false })
@@ -382,7 +384,7 @@ public sealed partial class PerformedTestsController : ProjectMvcBaseController
                 && CanViewPlannedTestCase(project, user, variant!.PlannedTestCase));
         var reporting = new ReportingResultController(project);
         return new ReportDataExport(
-            context.ContextTitle,
+            container.ElementName,
             reporting.CoreGetMailMergeExecuteTable(container),
             reporting.CoreGetMailMergeExecuteWithRegionsTable(variants, pathProvider));
     }

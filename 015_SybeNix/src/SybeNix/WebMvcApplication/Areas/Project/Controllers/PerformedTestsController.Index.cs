@@ -42,6 +42,8 @@ namespace SybeNix.WebMvcApplication.Areas.Project.Controllers
                 CanCreateRootTestContainer = PlanningStructureService.CanCreateContainer(project, user, null!),
                 CanCreateRootTestPlan = PlanningStructureService.CanCreatePlan(project, user, null!),
                 CanDragDropInMainTree = user.ProjectSettings.CanDragDropInMainTree,
+                CanMultiSelectInMainTree = user.ProjectSettings.CanMultiSelectInMainTree,
+                CanExportRootReportData = true,
                 ResultStatusOptions = results.Select(x => new PerformedTestsResultStatusOption { Id = x.ID, Text = x.TitleIntelligent }).ToList(),
                 SelectedResultStatusIds = resultFilter.ResultDefinitionIds,
                 HasInvalidResultStatusSelection = resultFilter.HasInvalidSelection,
@@ -76,7 +78,14 @@ namespace SybeNix.WebMvcApplication.Areas.Project.Controllers
             if (project == null) return ProjectNotFound();
             var user = project.UserManager.GetUserByID(GetCurrentUserId());
             if (user == null) return UserNotFound();
+            return DeletePerformedTestsItem(project, user, request) ?? Json(new { IsSuccess = true });
+        });
 
+        /// <summary>
+        /// Null once the planned unit or case is removed; otherwise the answer that refuses it.
+        /// </summary>
+        private IActionResult? DeletePerformedTestsItem(Runtime.Code.BusinessLogic.Projects.Project project, Runtime.Code.BusinessLogic.UserManagement.User user, PerformedTestsItemActionRequest request)
+        {
             if (request.ItemKind == PerformedTestsTreeItemViewModel.PlannedCaseKind)
             {
                 PlannedTestCase plannedCase = project.TestRunManager.GetPlannedTestCaseByID(request.Id);
@@ -93,7 +102,7 @@ namespace SybeNix.WebMvcApplication.Areas.Project.Controllers
             }
             else
                 return BadRequest();
-            return Json(new { IsSuccess = true });
-        });
+            return null;
+        }
     }
 }

@@ -238,7 +238,7 @@ public sealed class PackagesViewModelHelper
 	/// <summary>
 	/// Sorting needs at least two containers or two plans. One of each alone is not enough.
 	/// </summary>
-	private static bool HasSortableChildren(TestContainer container)
+	internal static bool HasSortableChildren(TestContainer container)
 	{
 		return container.ChildTestContainers.Count > 1
 			|| container.ChildTestPlans.Count > 1;

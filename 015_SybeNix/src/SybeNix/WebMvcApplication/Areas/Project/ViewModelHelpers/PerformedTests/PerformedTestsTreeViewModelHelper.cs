@@ -10,7 +10,10 @@ using SybeNix.Runtime.Code.BusinessLogic.UserManagement;
 using SybeNix.WebMvcApplication.Areas.Project.Code.BusinessLogic.PerformedTests;
 using SybeNix.WebMvcApplication.Areas.Project.Code.BusinessLogic.Reports;
 using SybeNix.WebMvcApplication.Areas.Project.Code.BusinessLogic.Terminology;
+using SybeNix.Runtime.Code.BusinessLogic.Permissions;
+using SybeNix.WebMvcApplication.Areas.Project.ViewModelHelpers.Packages;
 using SybeNix.WebMvcApplication.Areas.Project.ViewModels.PerformedTests;
+using SybeNix.WebMvcApplication.Areas.ReportDesigner.Code.BusinessLogic.Reports;
 using SybeNix.WebMvcApplication.Localization;
 
 namespace SybeNix.WebMvcApplication.Areas.Project.ViewModelHelpers.PerformedTests;
@@ -107,6 +110,29 @@ public sealed class PerformedTestsTreeViewModelHelper
 		return result;
 	}
 
+	/// <summary>
+	/// The report designer's reports of the row's category (ViewRuntimeReport opens them) that the user may run on the item.
+	/// </summary>
+	private void SetRuntimeReports(PerformedTestsTreeItemViewModel model, IPermittableObject item)
+	{
+		if (RuntimeReportCategories.TryGetValue(model.ItemKind, out var category))
+			model.RuntimeReports = ProjectReportDesignerStorage.GetRunnableObjectItems(_project, _user, category, item)
+				.Select(x => new PerformedTestsRuntimeReportViewModel { Token = x.Token, Title = x.DisplayName, IsProjectReport = x.IsProjectReport })
+				.ToArray();
+	}
+
+	public static readonly Dictionary<string, string> RuntimeReportCategories = new()
+	{
+		[PerformedTestsTreeItemViewModel.ContainerKind] = "TestContainer",
+		[PerformedTestsTreeItemViewModel.PlanKind] = "TestPlan",
+		[PerformedTestsTreeItemViewModel.TemplateKind] = "TestTemplate",
+		[PerformedTestsTreeItemViewModel.EnvironmentKind] = "TestEnvironment",
+		[PerformedTestsTreeItemViewModel.RunKind] = "TestRun",
+		[PerformedTestsTreeItemViewModel.PlannedUnitKind] = "PlannedTestUnit",
+		[PerformedTestsTreeItemViewModel.PlannedCaseKind] = "PlannedTestCase",
+		[PerformedTestsTreeItemViewModel.PlannedVariantKind] = "PlannedTestCaseVariant",
+	};
+
 	private static readonly Dictionary<string, string> ReportKinds = new()
 	{
 		[PerformedTestsTreeItemViewModel.ContainerKind] = PerformedTestsHtmlTemplateReportKinds.TestContainer,
@@ -123,7 +149,7 @@ public sealed class PerformedTestsTreeViewModelHelper
 
 	private static string Id(string kind, int id) => $"{kind}:{id}";
 
-	private static PerformedTestsTreeItemViewModel Add(List<PerformedTestsTreeItemViewModel> result, string kind, DBObjectBase item, string? parentId, string title)
+	private PerformedTestsTreeItemViewModel Add(List<PerformedTestsTreeItemViewModel> result, string kind, DBObjectBase item, string? parentId, string title)
 	{
 		var model = new PerformedTestsTreeItemViewModel
 		{
@@ -136,6 +162,8 @@ public sealed class PerformedTestsTreeViewModelHelper
 			TypeCaption = kind == PerformedTestsTreeItemViewModel.TemplateKind ? WebUiRes.UiTemplate_76D71DFF : item.UserReadableObjectType
 		};
 		result.Add(model);
+		if (item is IPermittableObject permittable)
+			SetRuntimeReports(model, permittable);
 		return model;
 	}
 
@@ -155,6 +183,9 @@ public sealed class PerformedTestsTreeViewModelHelper
 		model.CanCreateChildTestContainer = Structure.CanCreateContainer(_project, _user, container);
 		model.CanCreateChildTestPlan = Structure.CanCreatePlan(_project, _user, container);
 		model.CanDrag = Structure.CanReorder(_project, _user, container);
+		model.CanDuplicate = containerActions.CanCopyAsNewTestContainer(container);
+		model.CanSortChildren = containerActions.CanSortChildren(container) && PackagesViewModelHelper.HasSortableChildren(container);
+		model.CanExportProgress = model.CanExportReportData = true;
 		int position = TestPlanningStructureService.GetPosition(_project, container);
 		model.CanMoveUp = model.CanDrag && position > 0;
 		model.CanMoveDown = model.CanDrag && position >= 0 && position < TestPlanningStructureService.ContainerSiblings(_project, container.Parent).Count - 1;
@@ -180,6 +211,10 @@ public sealed class PerformedTestsTreeViewModelHelper
 		planModel.CanCut = planActions.CanCutTestPlan(plan);
 		planModel.CanArchive = Structure.CanArchive(_project, _user, plan);
 		planModel.CanDrag = Structure.CanReorder(_project, _user, plan);
+		planModel.CanDuplicate = planActions.CanCopyAsNewTestPlan(plan);
+		// Recalculating needs a writable plan, as the desktop's plan editor offers it.
+		planModel.CanRecalculateValues = planActions.CanEditTestPlan(plan);
+		planModel.CanExportProgress = planModel.CanExportReportData = true;
 		int position = TestPlanningStructureService.GetPosition(_project, plan);
 		planModel.CanMoveUp = planModel.CanDrag && position > 0;
 		planModel.CanMoveDown = planModel.CanDrag && position >= 0 && position < TestPlanningStructureService.PlanSiblings(_project, plan.TestContainer).Count - 1;
@@ -197,7 +232,7 @@ public sealed class PerformedTestsTreeViewModelHelper
 		foreach (var environment in plan.TestEnvironments)
 		{
 			var environmentModel = Add(result, PerformedTestsTreeItemViewModel.EnvironmentKind, environment, id, environment.TitleIntelligent);
-			environmentModel.CanOpenDashboard = true;
+			environmentModel.CanOpenDashboard = environmentModel.CanExportReportData = true;
 			var environmentId = environmentModel.Id;
 			foreach (TestRun run in runs.Where(run => run.TestEnvironment?.ID == environment.ID))
 				AddRun(result, run, environmentId);
@@ -217,7 +252,7 @@ public sealed class PerformedTestsTreeViewModelHelper
 		var model = Add(result, PerformedTestsTreeItemViewModel.RunKind, run, parentId, run.TitleIntelligent);
 		model.TestRunId = run.ID;
 		var runActions = new TestRunUserActionsController(_project, _user);
-		model.CanOpenDashboard = model.CanOpenTestRunDetails = model.CanExportTestUnitProgress = model.CanOpenAttachments = true;
+		model.CanOpenDashboard = model.CanOpenTestRunDetails = model.CanExportTestUnitProgress = model.CanOpenAttachments = model.CanExportReportData = true;
 		model.CanContinueTestRun = runActions.CanContinueTestRun(run);
 		model.CanFinishTestRun = runActions.CanFinishTestRun(run) && run.AreAllPlannedTestCaseResultItemsFilledForClosing();
 		model.CanReopenTestRun = runActions.CanReopenTestRun(run);
