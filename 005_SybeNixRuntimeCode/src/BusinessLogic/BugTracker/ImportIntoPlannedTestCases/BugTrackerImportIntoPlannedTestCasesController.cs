@@ -198,7 +198,7 @@ namespace SybeNix.Runtime.Code.BusinessLogic.BugTracker.ImportIntoPlannedTestCas
 		private void doCheckForModifiedBugTrackerIssues(DBObjectBase contextItem, BugTrackerModuleBase bugTrackerModule, Func<IWebProxy> proxy, Action<Action> doProxyProtect, IAsynchronousCancel cancel, BugTrackerModificationResult result, DateTime lastCheckDate)
 		{
 			// Get state objects
-			var bugTrackerItems = new BugTrackerItemCollection(DBObjectsManagerBase.LoadArrayFromTable<BugTrackerItem>(contextItem.OwningManager, project.DataQuerier.ExecuteTable(@"SELECT *
+			var bugTrackerItems = new BugTrackerItemCollection(DBObjectsManagerBase.LoadArrayFromTable<BugTrackerItem>(contextItem.OwningManager ?? new BugTrackerItemManager(project), project.DataQuerier.ExecuteTable(@"SELECT *
 FROM [BugTrackerItems]", new DataCacheInformation("BugTrackerItems"))));
 
 			if (bugTrackerItems.Count > 0)

@@ -2,7 +2,10 @@ using SybeNix.Runtime.Code.BusinessLogic.BugTracker;
 using SybeNix.Runtime.Code.BusinessLogic.UserManagement;
 using Microsoft.AspNetCore.Authorization;
 using Microsoft.AspNetCore.Mvc;
+using SybeNix.Runtime.Code.BusinessLogic.TestPlansAndRuns.TestRuns;
+using SybeNix.WebMvcApplication.Areas.Project.Code.BusinessLogic.TestRuns;
 using SybeNix.WebMvcApplication.Areas.Project.Code.Http;
+using SybeNix.WebMvcApplication.Areas.Project.ViewModels.TestRuns;
 
 namespace SybeNix.WebMvcApplication.Areas.Project.Controllers;
 
@@ -13,17 +16,31 @@ namespace SybeNix.WebMvcApplication.Areas.Project.Controllers;
 [Area("Project")]
 [Authorize(Policy = "project")]
 [Route("project/TestRuns")]
-public sealed class TestRunsController : ProjectMvcBaseController
+public sealed partial class TestRunsController : ProjectMvcBaseController
 {
+    /// <summary>
+    /// The runs the user may see, sorted and filtered by the search text's operators (e.g. "is:open sort:title").
+    /// </summary>
     [HttpGet("")]
-    public IActionResult Index() => DoCallExceptionWrapped(() =>
+    public IActionResult Index([FromQuery] string? filter) => DoCallExceptionWrapped(() =>
     {
         var project = GetCurrentProject();
         if (project is null) return ProjectNotFound();
         User user = project.UserManager.GetUserByID(GetCurrentUserId());
         if (user is null) return UserNotFound();
         var runs = new SybeNix.Runtime.Code.BusinessLogic.TestPlansAndRuns.TestRuns.TestRunController(project).GetAllTestRunsForUser(user);
-        return View(runs.OrderByDescending(x => x.DateCreated).ToList());
+        runs = TestRunFilterHelper.DoFilter(TestRunSortingHelper.DoSort(runs, filter), filter, user.SamName);
+        var module = project.Context.Host.BugTrackerModule;
+        var runActions = new TestRunUserActionsController(project, user);
+        return View(new TestRunsViewModel
+        {
+            Filter = filter,
+            Runs = runs.ToList(),
+            CloneableRunIds = runs.Where(runActions.CanCloneTestRun).Select(run => run.ID).ToHashSet(),
+            CanRefreshBugTrackerStatus = CanRefreshBugTrackerStatus(user, module),
+            CanImportBugTrackerComments = CanImportBugTrackerComments(user, module),
+            CanShowLastBugTrackerCommentImportResult = CanShowLastBugTrackerCommentImportResult(user, module)
+        });
     });
 
     /// <summary>Everyone who executes runs may refresh the issue states of results.</summary>
