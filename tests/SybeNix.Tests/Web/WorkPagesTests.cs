@@ -339,16 +339,26 @@ public sealed class WorkPagesTests(WebServerFixture server)
         Assert.DoesNotContain("Retest on Monday", await user.GetStringAsync("/project/performed-tests"));
     }
 
+    /// <summary>
+    /// The results page's grid lists the outcomes, its create popup saves a new one and its edit popup gives it one of the
+    /// predefined images.
+    /// </summary>
     [Fact]
-    public async Task AnOutcomeAddedOnTheResultsPageIsListed()
+    public async Task AnOutcomeAddedOnTheResultsPageIsListedAndItsImageEdited()
     {
         string id = await server.CreateExampleProjectAsync("Omicron");
         using HttpClient user = server.CreateClient();
         await server.SignInProjectAdminAsync(user, id);
-        Assert.Contains("id=\"projectTestResultsCreateForm\"", await user.GetStringAsync("/project/results"));
-        var saved = await user.PostAsJsonAsync("/project/results/save", new { Id = 0, Name = "Blocked", Mode = 3, OrderPosition = 3, IsSelectableByEndUser = true });
-        Assert.Contains("\"IsSuccess\":true", await saved.Content.ReadAsStringAsync());
+        string page = await user.GetStringAsync("/project/results");
+        Assert.Contains("loadUrl:\"/project/results/load\"", page);
+        Assert.Contains("id=\"ProjectTestResultCreatePopup\"", page);
+        var saved = await (await user.PostAsJsonAsync("/project/results/save", new { Id = 0, Name = "Blocked", Mode = 3, OrderPosition = 3, IsSelectableByEndUser = true }))
+            .Content.ReadFromJsonAsync<JsonElement>();
         Assert.Contains("\"Name\":\"Blocked\"", await user.GetStringAsync("/project/results/load"));
+
+        string image = WebUtility.HtmlDecode(Regex.Match(page, "data-project-test-result-predefined-image=\"edit\" data-image-url=\"([^\"]+)\"").Groups[1].Value);
+        var edited = await user.PostAsJsonAsync("/project/results/update-basics", new { Id = saved.GetProperty("Row").GetProperty("Id").GetInt32(), Name = "Blocked", ImageDataUrl = image });
+        Assert.StartsWith("data:image/", (await edited.Content.ReadFromJsonAsync<JsonElement>()).GetProperty("Row").GetProperty("ImageSrcAsDataUrl").GetString());
     }
 
     [Fact]
