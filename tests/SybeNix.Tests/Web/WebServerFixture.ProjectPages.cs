@@ -1,5 +1,6 @@
 using System.Net.Http.Json;
 using System.Text.Json;
+using System.Text.Json.Nodes;
 using Microsoft.AspNetCore.Http;
 using Microsoft.Extensions.DependencyInjection;
 using SybeNix.Runtime.Code.BusinessLogic.Projects;
@@ -27,6 +28,18 @@ public sealed partial class WebServerFixture
         JsonElement created = await (await SendAdminFormAsync(admin, create, new() { ["ProjectName"] = name, ["FillWithExampleValues"] = "true" }))
             .Content.ReadFromJsonAsync<JsonElement>();
         return WebServerTests.ProjectId(created.GetProperty("switchUrl").GetString()!);
+    }
+
+    /// <summary>
+    /// An "Example values" project with its test folders shown (the UI setting "Test containers enabled"), its admin signed in.
+    /// </summary>
+    public async Task<HttpClient> SignInExampleProjectWithFoldersAsync(string name)
+    {
+        HttpClient user = await SignInProjectAsync(await CreateExampleProjectAsync(name));
+        var ui = JsonNode.Parse(await user.GetStringAsync("/project/ui-settings/refresh"))!["model"]!;
+        ui["TestContainersEnabled"] = true;
+        await user.PostAsJsonAsync("/project/ui-settings/save", ui);
+        return user;
     }
 
     public static Task<HttpResponseMessage> SignInProjectAsync(HttpClient client, string projectId, string userName, string password) =>

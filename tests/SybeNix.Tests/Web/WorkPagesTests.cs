@@ -398,25 +398,26 @@ public sealed class WorkPagesTests(WebServerFixture server)
         Assert.Equal("<p>Enter the password</p>", (await user.GetFromJsonAsync<JsonElement>(caseUrl + "-info")).GetProperty("TestStepsHtml").GetString());
     }
 
-    [Fact]
-    public async Task AResultsLinkedIssueHasItsStatusRefreshedFromTheTracker()
+    /// <summary>
+    /// The GitLab stand-in's issue 1 in project 42, the project's tracker, and a new run "Nightly" of the plan "Regression" whose
+    /// first case failed, its issue linked. The tracker's settings need a group role (README): the admin joins a new group with
+    /// the role (ID 2).
+    /// </summary>
+    async Task<(HttpClient User, string RunId, string CaseId)> AFailedResultWithALinkedIssueAsync(string url, string name, string role, bool importComments)
     {
-        using var tracker = new BugTrackerServer.TrackerServer();
-        string url = tracker.BaseUrl + "gitlab/";
         using (var http = new HttpClient())
             (await http.PostAsJsonAsync(url + "api/v4/projects/42/issues", new { title = "Checkout fails" })).EnsureSuccessStatusCode();
-        string id = await server.CreateExampleProjectAsync("Upsilon");
-        using HttpClient user = server.CreateClient();
+        string id = await server.CreateExampleProjectAsync(name);
+        HttpClient user = server.CreateClient();
         await server.SignInProjectAdminAsync(user, id);
-        // The tracker's settings need a group role (README): the admin joins a new group of testers (ID 2).
-        await user.PostAsJsonAsync("/project/users/groups/save", new { Id = 0, Name = "Testers", Role = "Tester", IsActive = true });
+        await user.PostAsJsonAsync("/project/users/groups/save", new { Id = 0, Name = role, Role = role, IsActive = true });
         await user.PostAsJsonAsync("/project/users/groups/members/add", new { GroupId = 2, UserIds = new[] { 1 } });
         var settings = await WebServerFixture.SendFormAsync(user, "/project/bugtracker-settings", new(HttpMethod.Post, "/project/bugtracker-settings/save")
         {
             Content = JsonContent.Create(new
             {
                 BugTrackerIsActive = true, BugtrackerType = 14, BugTrackerRootUrl = url, BugTrackerWebServiceUrl = url, BugTrackerProjectId = 42,
-                BugTrackerSecurityToken = "token", ChangeBugTrackerSecurityToken = true,
+                BugTrackerSecurityToken = "token", ChangeBugTrackerSecurityToken = true, EnableImportTestRunCommentsFromBugTracker = importComments,
             }),
         });
         Assert.Contains("\"IsSuccess\":true", await settings.Content.ReadAsStringAsync());
@@ -437,14 +438,52 @@ public sealed class WorkPagesTests(WebServerFixture server)
         {
             ["jsonModel"] = $$"""{"TestRunId":{{runId}},"TestCaseId":{{caseId}},"CanEdit":true,"AttributeList":{},"ResultId":{{failed}},"ResultDescription":"Crashes","Duration":"00:01:00"}""",
         });
-
-        string query = $"?testRunId={runId}&testCaseId={caseId}";
-        var linked = await user.PostAsJsonAsync("/project/TestRun/LinkBugTrackerIssues" + query, new { Issues = new[] { new { Key = "1", IssueId = "1" } } });
+        var linked = await user.PostAsJsonAsync($"/project/TestRun/LinkBugTrackerIssues?testRunId={runId}&testCaseId={caseId}", new { Issues = new[] { new { Key = "1", IssueId = "1" } } });
         Assert.Contains("\"Success\":true", await linked.Content.ReadAsStringAsync());
-        string refreshed = await (await user.PostAsJsonAsync("/project/TestRun/bugtracker/status/refresh" + query, new { })).Content.ReadAsStringAsync();
+        return (user, runId, caseId);
+    }
+
+    [Fact]
+    public async Task AResultsLinkedIssueHasItsStatusRefreshedFromTheTracker()
+    {
+        using var tracker = new BugTrackerServer.TrackerServer();
+        var (user, runId, caseId) = await AFailedResultWithALinkedIssueAsync(tracker.BaseUrl + "gitlab/", "Upsilon", "Tester", false);
+        using var _ = user;
+        string refreshed = await (await user.PostAsJsonAsync($"/project/TestRun/bugtracker/status/refresh?testRunId={runId}&testCaseId={caseId}", new { })).Content.ReadAsStringAsync();
         Assert.Contains("\"IsSuccess\":true", refreshed);
         Assert.Contains("\"Count\":1", refreshed);
         Assert.Contains("\"State\":\"opened\"", refreshed);
+    }
+
+    /// <summary>
+    /// The runs list refreshes the linked issues' states of the whole project and imports the issues' comments into the
+    /// results they are linked to, each listed with its run; the last import is shown again.
+    /// </summary>
+    [Fact]
+    public async Task TheRunsListRefreshesItsIssuesStatesAndImportsTheirComments()
+    {
+        using var tracker = new BugTrackerServer.TrackerServer();
+        string url = tracker.BaseUrl + "gitlab/";
+        var (user, runId, _) = await AFailedResultWithALinkedIssueAsync(url, "RunsListTracker", "ProjectManager", true);
+        using var _ = user;
+        using (var http = new HttpClient())
+            (await http.PostAsJsonAsync(url + "api/v4/projects/42/issues/1/notes", new { body = "Fixed in build 7" })).EnsureSuccessStatusCode();
+
+        string list = await user.GetStringAsync("/project/TestRuns?filter=is:open");
+        Assert.Contains("id=\"TestRunsImportBugTrackerCommentsButton\"", list);
+        // "is:open" leaves out the example project's finished run.
+        Assert.Contains($"TestRun/details/{runId}\">Nightly", Assert.Single(Regex.Matches(list, "<tr>\\s*<td>.*?</tr>", RegexOptions.Singleline)).Value);
+
+        var refreshed = await (await user.PostAsJsonAsync("/project/TestRuns/bugtracker/status/refresh", new { })).Content.ReadFromJsonAsync<JsonElement>();
+        Assert.True(refreshed.GetProperty("IsSuccess").GetBoolean());
+        Assert.Equal(1, refreshed.GetProperty("Count").GetInt32());
+
+        var imported = await (await user.PostAsJsonAsync("/project/TestRuns/bugtracker/comments/import", new { })).Content.ReadFromJsonAsync<JsonElement>();
+        // The issue's comments: the one above and the backlink note that linking it added.
+        var comment = imported.GetProperty("Items").EnumerateArray().Single(item => item.GetProperty("BugTrackerText").GetString() == "Fixed in build 7");
+        Assert.Equal($"/project/TestRun/details/{runId}", comment.GetProperty("TestRunUrl").GetString());
+        var last = await (await user.PostAsJsonAsync("/project/TestRuns/bugtracker/comments/last-result", new { })).Content.ReadFromJsonAsync<JsonElement>();
+        Assert.Equal(imported.GetProperty("Items").ToString(), last.GetProperty("Items").ToString());
     }
 
     [Fact]
