@@ -18,6 +18,8 @@ public sealed class ZlpFileInfo(string fullName)
 
     public void Delete() => _info.Delete();
 
+    public byte[] ReadAllBytes() => File.ReadAllBytes(FullName);
+
     public override string ToString() => FullName;
 }
 
@@ -32,6 +34,8 @@ public sealed class ZlpDirectoryInfo(string fullName)
     public bool Exists => _info.Exists;
 
     public ZlpFileInfo[] GetFiles(string searchPattern) => ZlpIOHelper.GetFiles(FullName, searchPattern);
+
+    public ZlpFileInfo CombineFile(string fileName) => new(ZlpPathHelper.Combine(FullName, fileName));
 
     public static implicit operator DirectoryInfo(ZlpDirectoryInfo folder) => folder == null ? null : new DirectoryInfo(folder.FullName);
 
