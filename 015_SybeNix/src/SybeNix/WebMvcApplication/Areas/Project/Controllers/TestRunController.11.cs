@@ -301,8 +301,12 @@ public sealed partial class TestRunController : ProjectMvcBaseController {
 
     #region ActionResult New
 
+    /// <summary>
+    /// The form for the plan whose hash is given; caseIds (comma-separated planned test case IDs, as the library's
+    /// quick capture and the AI test selection hand them on) preselect those cases instead of all.
+    /// </summary>
     [HttpGet("new")]
-    public IActionResult New(int? h) => this.DoCallExceptionWrapped(() => {
+    public IActionResult New(int? h, string caseIds = null) => this.DoCallExceptionWrapped(() => {
         SybeNix.Runtime.Code.BusinessLogic.Projects.Project currentProject = this.GetCurrentProject();
         if (currentProject is null)
             return this.ProjectNotFound();
@@ -312,6 +316,8 @@ public sealed partial class TestRunController : ProjectMvcBaseController {
 
         var helper = new TestRunStartViewModelHelper(currentProject, currentUser);
         var model = helper.CreateStartTestRunViewModel(h);
+        model.TestCaseIds = (caseIds ?? string.Empty).Split(',', StringSplitOptions.RemoveEmptyEntries)
+            .Select(id => int.TryParse(id, out int value) ? value : 0).Where(id => id > 0).Distinct().ToArray();
         helper.FillTestPlansAndEnvironments(new StartTestRunViewModel(), out TestPlanCollection testPlans);
         ViewData["TestPlans"] = testPlans;
         return View("Start", HydrateInvalidStartModel(currentProject, currentUser, helper, model, new TestRunCreationService().ResolvePlan(currentProject, currentUser, model.TestPlanId)));

@@ -13,7 +13,7 @@ namespace SybeNix.WebMvcApplication.Areas.Project.Controllers;
 [Area("Project")]
 [Authorize(Policy = "project")]
 [Route("project/TestRuns")]
-public sealed class TestRunsController : ProjectMvcBaseController
+public sealed partial class TestRunsController : ProjectMvcBaseController
 {
     [HttpGet("")]
     public IActionResult Index() => DoCallExceptionWrapped(() =>
