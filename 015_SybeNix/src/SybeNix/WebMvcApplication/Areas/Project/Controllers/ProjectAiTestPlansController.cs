@@ -137,6 +137,50 @@ public sealed class ProjectAiTestPlansController : ProjectMvcBaseController
         return RedirectToAction(nameof(Index));
     }
 
+    /// <summary>
+    /// A plan the user may see, as Markdown (021's exporter): its sections, test plans, data gaps
+    /// and sources under the page's headings.
+    /// </summary>
+    [HttpGet("{id:guid}/export")]
+    public async Task<IActionResult> Export([FromRoute] Guid id, CancellationToken cancellationToken)
+    {
+        var (project, user, problem) = await GetContextAsync(false, cancellationToken);
+        if (problem != null)
+        {
+            return problem;
+        }
+
+        var plan = await this.service.GetVisiblePlanAsync(project!, user!, id, cancellationToken);
+        if (plan == null)
+        {
+            return NotFound();
+        }
+
+        var sections = new (string Code, string Content)[]
+        {
+            ("goals", plan.Goals), ("in_scope", plan.InScope), ("out_of_scope", plan.OutOfScope), ("test_types", plan.TestTypes),
+            ("environments", plan.Environments), ("risks", plan.Risks), ("assumptions", plan.Assumptions),
+            ("entry", plan.EntryCriteria), ("exit", plan.ExitCriteria),
+        };
+        var markdown = new RuntimeWebMain.AI.TestPlanning.ProjectAiTestPlanMarkdownExporter().Export(new(
+            plan.Title,
+            ProjectAiTestPlanningLocalization.Status(plan.Status),
+            ProjectAiTestPlanningLocalization.ReleaseContext + ": " + plan.ReleaseContextTitle,
+            ProjectAiTestPlanningLocalization.ExportGenerated,
+            DateTime.UtcNow,
+            sections.Select(section => ProjectAiTestPlanningLocalization.ExportSection(section.Code, section.Content)).ToArray(),
+            ProjectAiTestPlanningLocalization.Packages,
+            plan.Packages.Where(package => package.IsSelected).Select(package => package.Title).ToArray(),
+            ProjectAiTestPlanningLocalization.Sources,
+            plan.Sources.Select(source => new RuntimeWebMain.AI.TestPlanning.ProjectAiTestPlanExportSource(
+                ProjectAiTestPlanningLocalization.SourceKind(source.Kind), source.Title, source.ObservedUtc)).ToArray(),
+            ProjectAiTestPlanningLocalization.DataGaps,
+            plan.DataGapCodes.Select(ProjectAiTestPlanningLocalization.DataGap).ToArray(),
+            ProjectAiTestPlanningLocalization.Missing));
+        var fileName = string.Concat(plan.Title.Select(c => Path.GetInvalidFileNameChars().Contains(c) ? '_' : c)) + ".md";
+        return File(System.Text.Encoding.UTF8.GetBytes(markdown), "text/markdown; charset=utf-8", fileName);
+    }
+
     internal static bool CanViewProjectAiTestPlans(User? user)
     {
         return user != null && user.HasRole(UserRole.Planer, UserRole.Supervisor);
