@@ -515,15 +515,22 @@ public sealed partial class TestLibraryController : ProjectMvcBaseController
             if (project is null) return ProjectNotFound();
             User user = project.UserManager.GetUserByID(GetCurrentUserId());
             if (user is null) return UserNotFound();
-            ViewData["Tree"] = new TestLibraryTreeViewModelHelper(project, user).CreateTreeItems();
+            var root = new TestUnitRootUserActionsController(project, user);
             return View(new TestLibraryIndexViewModel
             {
                 ProjectUniqueId = project.UniqueID.ToString(),
                 ProjectName = project.Name,
                 ReferenceBaselinesEnabled = project.Settings.ReferenceBaselinesEnabled,
                 ReusableTestStepsEnabled = project.Settings.ReusableTestStepsEnabled,
+                LibraryHealthEnabled = project.Settings.LibraryHealthEnabled,
+                IsReviewEnabled = project.Settings.ReviewSettings.EnableReview,
+                UseTestVariants = project.Settings.UseTestVariants,
                 CanAddRootTestUnit = new TestLibraryCreateService().CanCreateTestUnit(project, user),
-                CanExportRootTestLibrary = new TestUnitRootUserActionsController(project, user).CanImportExport(),
+                CanPasteRootTestUnit = root.CanPaste(),
+                CanMultiSelectInMainTree = user.ProjectSettings.CanMultiSelectInMainTree,
+                CanDragDropInMainTree = user.ProjectSettings.CanDragDropInMainTree,
+                UseIntelligentDoubleClickOnNodes = user.ProjectSettings.UseIntelligentDoubleClickOnNodes,
+                CanExportRootTestLibrary = root.CanImportExport(),
             });
         });
     }
