@@ -51,7 +51,7 @@ public sealed class LibraryImportPagesTests(WebServerFixture server)
         var committed = await PostAsync(user, "/project/standards", "/project/standards/commit", ("previewToken", Field(await preview.Content.ReadAsStringAsync(), "previewToken")));
 
         Assert.Matches("STD Valid password\\s*: created", Regex.Replace(await user.GetStringAsync(committed.Headers.Location!.OriginalString), "<[^>]+>", ""));
-        Assert.Contains("STD Valid password", await user.GetStringAsync("/project/test-library"));
+        Assert.Contains("STD Valid password", await TestLibraryPageTests.LibraryTreeTitlesAsync(user));
     }
 
     [Fact]
@@ -102,6 +102,6 @@ public sealed class LibraryImportPagesTests(WebServerFixture server)
         Assert.Contains("The case has no usable ID or name.</td>", preview);
         Assert.Contains("What is listed as blocked keeps this file from being imported.", preview);
         Assert.DoesNotContain("vendor-imports/commit", preview);
-        Assert.DoesNotContain("Pay by card", await user.GetStringAsync("/project/test-library"));
+        Assert.DoesNotContain("Pay by card", await TestLibraryPageTests.LibraryTreeTitlesAsync(user));
     }
 }

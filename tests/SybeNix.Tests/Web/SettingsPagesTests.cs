@@ -57,7 +57,7 @@ public sealed class SettingsPagesTests(WebServerFixture server)
         }
 
         // The imported sub-unit stands before the unit's cases, which are numbered after it.
-        string library = WebUtility.HtmlDecode(await user.GetStringAsync("/project/test-library"));
+        string library = await TestLibraryPageTests.LibraryTreeTitlesAsync(user);
         Assert.Contains("2.1 – Payment", library);
         Assert.Contains("2.1.1 – Pay by card", library);
         Assert.Contains("2.3 – Remove an article", library);
@@ -260,7 +260,7 @@ public sealed class SettingsPagesTests(WebServerFixture server)
         Assert.Equal(HttpStatusCode.Redirect, restored.StatusCode);
 
         Assert.Contains("&quot;Locked account&quot; was restored.", await user.GetStringAsync("/project/trash"));
-        Assert.Contains("Locked account</a>", await user.GetStringAsync("/project/test-library"));
+        Assert.Contains("Locked account", await TestLibraryPageTests.LibraryTreeTitlesAsync(user));
     }
 
     [Fact]

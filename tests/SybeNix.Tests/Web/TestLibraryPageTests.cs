@@ -13,6 +13,10 @@ namespace SybeNix.Tests.Web;
 [Collection("WebServer")]
 public sealed class TestLibraryPageTests(WebServerFixture server)
 {
+    /// <summary>The titles of the library tree's rows, as the page's tree reads them (one a line).</summary>
+    public static async Task<string> LibraryTreeTitlesAsync(HttpClient user) => string.Join("\n",
+        (await user.GetFromJsonAsync<JsonElement>("/project/test-library/tree")).EnumerateArray().Select(item => item.GetProperty("Title").GetString()));
+
     /// <summary>A signed-in project admin whose requests carry the antiforgery token of the page.</summary>
     async Task<HttpClient> SignInAsync(string projectId, string page)
     {
@@ -53,5 +57,50 @@ public sealed class TestLibraryPageTests(WebServerFixture server)
         using HttpClient other = await SignInAsync(id, "/project/test-library");
         Assert.Equal(HttpStatusCode.NotFound, (await other.GetAsync(source)).StatusCode);
         Assert.Equal(HttpStatusCode.NotFound, (await user.GetAsync(source.Insert(source.LastIndexOf('/') + 1, "../"))).StatusCode);
+    }
+
+    [Fact]
+    public async Task TheTreesKeysMoveCopyPasteAndDeleteItsRows()
+    {
+        string id = await server.CreateExampleProjectAsync("Library tree");
+        using HttpClient user = await SignInAsync(id, "/project/test-library");
+        string page = await user.GetStringAsync("/project/test-library");
+        Assert.Contains("\"dxTreeList\"", page);
+        Assert.Contains("function testLibraryTreeKeyDown(e)", page);
+        Assert.Contains("function loadTestLibraryBugTrackerImportProjects()", page);
+        async Task<string> post(string action, object body) => await (await user.PostAsJsonAsync("/project/test-library/" + action, body)).Content.ReadAsStringAsync();
+
+        // Alt+Down moves "Valid password" below "Wrong password"; Ctrl+C and Ctrl+V copy it into "Shopping cart".
+        Assert.Contains("\"IsSuccess\":true", await post("item/move", new { Id = 1, ItemKind = "case", Direction = "down" }));
+        Assert.Matches("Wrong password\n.*Valid password", await LibraryTreeTitlesAsync(user));
+        await post("items/paste", new { Items = new[] { new { SourceId = 1, SourceItemKind = "case" } }, TargetUnitId = 2, Operation = "copy" });
+        JsonElement copy = (await user.GetFromJsonAsync<JsonElement>("/project/test-library/tree")).EnumerateArray()
+            .Single(item => item.GetProperty("Title").GetString()!.EndsWith("Copy of Valid password"));
+        Assert.Equal("unit-2", copy.GetProperty("ParentId").GetString());
+        // Delete takes the copy into the trash; the case a run uses stays.
+        Assert.Contains("\"IsSuccess\":true", await post("items/delete", new { Items = new[] { new { Id = copy.GetProperty("ItemId").GetInt32(), ItemKind = "case" } } }));
+        Assert.Contains("The test case is used in test plans", await post("items/delete", new { Items = new[] { new { Id = 1, ItemKind = "case" } } }));
+        Assert.DoesNotContain("Copy of Valid password", await LibraryTreeTitlesAsync(user));
+    }
+
+    [Fact]
+    public async Task QuickCapturePreviewsTheLinesAndAddsThemAsCasesAndUnits()
+    {
+        string id = await server.CreateExampleProjectAsync("Quick capture");
+        using HttpClient user = await SignInAsync(id, "/project/test-library");
+        const string lines = "Pay by card\nInvoice\n  Pay by invoice\n";
+        async Task<JsonElement> capture(object body) => await (await user.PostAsJsonAsync("/project/test-library/quick-capture", body)).Content.ReadFromJsonAsync<JsonElement>();
+
+        JsonElement preview = (await capture(new { ParentUnitId = 2, Mode = "cases", Text = lines, Preview = true })).GetProperty("Result");
+        Assert.Equal(2, preview.GetProperty("CaseCount").GetInt32());
+        Assert.Equal(1, preview.GetProperty("UnitCount").GetInt32());
+        Assert.DoesNotContain("Pay by card", await LibraryTreeTitlesAsync(user));
+        // A commit of other lines than the preview's is refused.
+        Assert.Equal("StalePreview", (await capture(new { ParentUnitId = 2, Mode = "cases", Text = "Other", Fingerprint = preview.GetProperty("Fingerprint").GetString() }))
+            .GetProperty("Result").GetProperty("Error").GetString());
+        JsonElement added = (await capture(new { ParentUnitId = 2, Mode = "cases", Text = lines, Fingerprint = preview.GetProperty("Fingerprint").GetString() })).GetProperty("Result");
+
+        Assert.Equal(2, added.GetProperty("CaseIds").GetArrayLength());
+        Assert.Matches("(?s)Invoice\n.*Pay by invoice\n.*Pay by card", await LibraryTreeTitlesAsync(user));
     }
 }

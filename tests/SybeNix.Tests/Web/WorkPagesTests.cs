@@ -36,9 +36,8 @@ public sealed class WorkPagesTests(WebServerFixture server)
         };
         Assert.Contains("\"IsSuccess\":true", await (await user.SendAsync(request)).Content.ReadAsStringAsync());
 
-        string library = await user.GetStringAsync("/project/test-library");
-        Assert.Contains("Login</a>", library);
-        Assert.Contains($"href=\"{casePath}\"", library);
+        Assert.Contains("Login\n", await TestLibraryPageTests.LibraryTreeTitlesAsync(user));
+        Assert.Contains($"\"Id\":\"case-{casePath.Split('/').Last()}\"", await user.GetStringAsync("/project/test-library/tree"));
         Assert.Contains("<li>Open the page</li><li>Enter the password</li>", await user.GetStringAsync(casePath));
     }
 
