@@ -14,7 +14,7 @@ using Project = SybeNix.Runtime.Code.BusinessLogic.Projects.Project;
 
 /// <summary>
 /// The library page's tree (IndexTreePartial) and what its keys, menus and dragging do: move up and down, delete,
-/// copy or cut and paste, drop, and the quick capture dialog's preview and commit.
+/// copy or cut and paste, drop, the quick capture dialog's preview and commit; and the case page's dependency picker.
 /// </summary>
 public sealed partial class TestLibraryController
 {
@@ -116,6 +116,15 @@ public sealed partial class TestLibraryController
         var result = request?.Preview == true ? service.Preview(project, user, input) : service.Commit(project, user, input, request?.Fingerprint ?? string.Empty);
         return Json(new { Result = result, Message = result.Error == null ? null : QuickCaptureErrorText(result.Error) });
     });
+
+    /// <summary>
+    /// The cases a case's dependency may name (its page's dependency picker), found by their title.
+    /// </summary>
+    [HttpGet("case/{id:int}/dependency/candidates")]
+    [Produces("application/json")]
+    public IActionResult DependencyCandidates([FromRoute] int id, [FromQuery] string? query = null) => WithLibraryUser((project, user) =>
+        Json(DependencyService.FindTargets(project, user, id, TestCaseDependencyOperation.Create, query ?? string.Empty, 50)
+            .Select(item => new TestLibraryDependencyCandidateViewModel { Value = item.ID, Text = item.TitleIntelligent ?? string.Empty, Path = item.VisualParentPath ?? string.Empty })));
 
     private static string QuickCaptureErrorText(string code)
     {
