@@ -103,4 +103,26 @@ public sealed class TestLibraryPageTests(WebServerFixture server)
         Assert.Equal(2, added.GetProperty("CaseIds").GetArrayLength());
         Assert.Matches("(?s)Invoice\n.*Pay by invoice\n.*Pay by card", await LibraryTreeTitlesAsync(user));
     }
+
+    [Fact]
+    public async Task ACasePageHasItsDependenciesGridAttributeEditorsAndExternalTool()
+    {
+        string id = await server.CreateExampleProjectAsync("Case sections");
+        using HttpClient user = await SignInAsync(id, "/project/test-library");
+        await user.PostAsJsonAsync("/project/ui-settings/save", new { WebClientExperienceProfile = "Full", TextEditorMode = 1, TrashRetentionDays = 30, EnableTestCaseDependencies = true });
+        await user.PostAsJsonAsync("/project/external-tools/settings", new { EnableExternalToolCallingDuringTestRuns = true });
+
+        // The dependency picker offers the other cases; the one added and the external tool's code saved show on the page.
+        JsonElement candidate = (await user.GetFromJsonAsync<JsonElement>("/project/test-library/case/1/dependency/candidates?query=Wrong")).EnumerateArray().Single();
+        Assert.Equal("Sign-in", candidate.GetProperty("Path").GetString());
+        await user.PostAsJsonAsync("/project/test-library/case/dependency/add", new { TestCaseId = 1, DependsOnTestCaseId = candidate.GetProperty("Value").GetInt32() });
+        await user.PostAsJsonAsync("/project/test-library/case/external-tool/save", new { TestCaseId = 1, StartupCode = "start notepad.exe" });
+        string page = await user.GetStringAsync("/project/test-library/case/1");
+
+        Assert.Contains("function initializeTestLibraryDetailDependencies()", page);
+        Assert.Contains("function initializeTestLibraryDetailDynamicAttributeEditors(", page);
+        Assert.Contains("function initializeTestLibraryDetailExternalTool()", page);
+        Assert.Matches("let testLibraryDetailDependencies = \\[\\{\"DependencyId\":\\d+,\"Rule\":\\d+,\"RuleText\":\"[^\"]*\",\"TestCaseId\":2,", page);
+        Assert.Contains("let testLibraryDetailExternalToolStartupCode = \"start notepad.exe\";", page);
+    }
 }
