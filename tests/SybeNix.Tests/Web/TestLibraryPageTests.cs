@@ -102,6 +102,11 @@ public sealed class TestLibraryPageTests(WebServerFixture server)
 
         Assert.Equal(2, added.GetProperty("CaseIds").GetArrayLength());
         Assert.Matches("(?s)Invoice\n.*Pay by invoice\n.*Pay by card", await LibraryTreeTitlesAsync(user));
+        // The receipt's "Start run" plans the new cases and opens the start of a run with exactly them.
+        JsonElement run = await (await user.PostAsJsonAsync("/project/test-library/quick-capture/run", new { CaseIds = added.GetProperty("CaseIds") })).Content.ReadFromJsonAsync<JsonElement>();
+        string start = await user.GetStringAsync(run.GetProperty("redirectUrl").GetString());
+        Assert.Equal(2, Regex.Matches(start, "name=\"TestCaseIds\" value=\"\\d+\" checked").Count);
+        Assert.Contains("Pay by invoice", start);
     }
 
     [Fact]

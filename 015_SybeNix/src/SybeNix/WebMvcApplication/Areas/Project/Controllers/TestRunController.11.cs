@@ -303,10 +303,12 @@ public sealed partial class TestRunController : ProjectMvcBaseController {
 
     /// <summary>
     /// The form for the plan whose hash is given; caseIds (comma-separated planned test case IDs, as the library's
-    /// quick capture and the AI test selection hand them on) preselect those cases instead of all.
+    /// quick capture and the AI test selection hand them on) preselect those cases instead of all. The library's quick
+    /// capture names the plan's hash "hash".
     /// </summary>
     [HttpGet("new")]
-    public IActionResult New(int? h, string caseIds = null) => this.DoCallExceptionWrapped(() => {
+    public IActionResult New(int? h, string caseIds = null, int? hash = null) => this.DoCallExceptionWrapped(() => {
+        h ??= hash;
         SybeNix.Runtime.Code.BusinessLogic.Projects.Project currentProject = this.GetCurrentProject();
         if (currentProject is null)
             return this.ProjectNotFound();
