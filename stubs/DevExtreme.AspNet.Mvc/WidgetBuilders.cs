@@ -282,11 +282,17 @@ namespace DevExtreme.AspNet.Mvc.Builders
 
 	internal sealed record TemplateOption(Func<object, object> Template);
 
+	/// <summary>
+	/// Set while a template's markup is written: widgets inside it are then created by the template engine. One for all
+	/// widget types (a static field of the generic builder would be one per widget type).
+	/// </summary>
+	internal static class TemplateScope
+	{
+		internal static readonly AsyncLocal<int> Depth = new();
+	}
+
 	public abstract class WidgetBuilder<TBuilder>(string widgetName) : OptionsBuilder<TBuilder>, IHtmlContent where TBuilder : WidgetBuilder<TBuilder>
 	{
-		/// <summary>Set while a template's markup is written: widgets inside it are then created by the template engine.</summary>
-		private static readonly AsyncLocal<int> templateDepth = new();
-
 		private string _id = "dx-" + Guid.NewGuid().ToString("N");
 
 		internal IHtmlHelper Html { get; init; }
@@ -303,7 +309,7 @@ namespace DevExtreme.AspNet.Mvc.Builders
 			var options = new StringBuilder();
 			writeValue(options, Options, templates, encoder);
 			var call = $"DevExpress.aspnet.createComponent({JsonSerializer.Serialize(widgetName)},{options},{JsonSerializer.Serialize(_id)});";
-			if (templateDepth.Value > 0)
+			if (TemplateScope.Depth.Value > 0)
 			{
 				// Inside a template the engine writes the element, and creates the widget once the template is rendered.
 				writer.Write($"<div id=\"{encoder.Encode(_id)}\"></div>[% {call} %]");
@@ -332,14 +338,14 @@ namespace DevExtreme.AspNet.Mvc.Builders
 				case TemplateOption template:
 					var id = "dx-template-" + Guid.NewGuid().ToString("N");
 					var content = new StringWriter();
-					templateDepth.Value++;
+					TemplateScope.Depth.Value++;
 					try
 					{
 						((IHtmlContent)template.Template(null)).WriteTo(content, encoder);
 					}
 					finally
 					{
-						templateDepth.Value--;
+						TemplateScope.Depth.Value--;
 					}
 					templates.Append($"<script type=\"text/html\" id=\"{id}\">{content}</script>");
 					json.Append($"jQuery(\"#{id}\")");

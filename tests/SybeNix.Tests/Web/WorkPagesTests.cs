@@ -63,7 +63,7 @@ public sealed class WorkPagesTests(WebServerFixture server)
         string runPath = created.Headers.Location!.OriginalString;
         string runId = runPath.Split('/').Last();
         string runPage = await user.GetStringAsync(runPath);
-        string caseId = Regex.Match(runPage, "TestCaseId: (\\d+)").Groups[1].Value;
+        string caseId = Regex.Match(runPage, "data-test-run-current-test-case-id=\"(\\d+)\"").Groups[1].Value;
         string failed = Regex.Match(runPage, "<option value=\"(\\d+)\">Failed</option>").Groups[1].Value;
         string execution = Regex.Match(runPage, "RetestExecutionToken: '(\\w+)'").Groups[1].Value;
         Assert.Contains("class=\"tested-count\">0<", await user.GetStringAsync("/project/TestRun/details/" + runId));
@@ -82,10 +82,15 @@ public sealed class WorkPagesTests(WebServerFixture server)
     }
 
     [Fact]
-    public async Task APerformedCaseShowsTheTextsOfItsLibraryCase()
+    public async Task APerformedCaseShowsTheTextsOfItsLibraryCaseAndItsDependencies()
     {
         string id = await server.CreateExampleProjectAsync("Perform texts");
         using HttpClient user = await server.SignInProjectAsync(id);
+        var ui = JsonNode.Parse(await user.GetStringAsync("/project/ui-settings/refresh"))!["model"]!;
+        ui["EnableTestCaseDependencies"] = true;
+        await user.PostAsJsonAsync("/project/ui-settings/save", ui);
+        // "Add an article" (3) depends on "Remove an article" (4), which the run holds too.
+        await user.PostAsJsonAsync("/project/test-library/case/dependency/add-bulk", new { TestCaseId = 3, TestCaseIds = new[] { 4 }, TestUnitIds = Array.Empty<int>() });
         int variantId = int.Parse(Regex.Match(await user.GetStringAsync("/project/test-library/case/3"), "name=\"VariantId\" value=\"(\\d+)\"").Groups[1].Value);
         await user.PostAsJsonAsync("/project/test-library/case/variant-texts", new
         {
@@ -94,7 +99,7 @@ public sealed class WorkPagesTests(WebServerFixture server)
         await user.PostAsJsonAsync("/project/performed-tests/library-add", new
         {
             TargetKind = "test-plan-template", TargetId = 2, SelectionMode = "tree", KeepTreeStructure = true,
-            TestUnitIds = Array.Empty<int>(), TestCaseIds = new[] { 3 }, TestCaseVariantIds = Array.Empty<int>(),
+            TestUnitIds = Array.Empty<int>(), TestCaseIds = new[] { 3, 4 }, TestCaseVariantIds = Array.Empty<int>(),
         });
         var created = await WebServerFixture.PostFormAsync(user, "/project/TestRun/new", "/project/TestRun/new", new()
         {
@@ -102,9 +107,65 @@ public sealed class WorkPagesTests(WebServerFixture server)
         });
 
         string runPage = await user.GetStringAsync(created.Headers.Location!.OriginalString);
-        Assert.Contains("<div><p>A signed-in customer</p></div>", runPage);
-        Assert.Contains("<div><p>Add the article</p></div>", runPage);
-        Assert.Contains("<div><p>The cart holds it</p></div>", runPage);
+        Assert.Contains("<span><p>A signed-in customer</p></span>", runPage);
+        Assert.Contains("<p>Add the article</p>", runPage);
+        Assert.Contains("<span><p>The cart holds it</p></span>", runPage);
+        // The dependency leads to the run's own case of "Remove an article", which lists "Add an article" as depending on it.
+        string other = Regex.Match(runPage, "onclick=\"GotoTestCase_Click\\((\\d+)\\)\"[^>]*>\\s*[\\d.]+ &#x2013; Remove an article").Groups[1].Value;
+        Assert.Contains("Depends on others", runPage);
+        string otherContent = await user.GetStringAsync($"/project/TestRun/load-content?testRunId={created.Headers.Location!.OriginalString.Split('/').Last()}&testCaseId={other}");
+        Assert.Contains("Depends on me", otherContent);
+        Assert.Matches("GotoTestCase_Click\\(\\d+\\)\"[^>]*>\\s*[\\d.]+ &#x2013; Add an article", otherContent);
+    }
+
+    [Fact]
+    public async Task AQuickCasesRowsAreFilledOnTheRunPageAndCumulateItsResult()
+    {
+        using HttpClient user = await server.SignInProjectAsync(await server.CreateExampleProjectAsync("Perform quick"));
+        await user.PostAsJsonAsync("/project/quick-tests/save", new { AllowQuickTestCases = true, DefaultQuickStyleId = 0 });
+        int styleId = (await (await user.PostAsJsonAsync("/project/quick-styles/save-style", new { Id = 0, Name = "Checklist" }))
+            .Content.ReadFromJsonAsync<JsonElement>()).GetProperty("model").GetProperty("Id").GetInt32();
+        await user.PostAsJsonAsync("/project/quick-styles/save-field", new { Id = 0, StyleId = styleId, IsForInput = true, Name = "Step", FieldMainType = "InputGeneric", FieldType = "NormalText", DefaultWidthInGrids = 100, HeightInLines = 1 });
+        var style = (await (await user.PostAsJsonAsync("/project/quick-styles/save-field", new { Id = 0, StyleId = styleId, IsForInput = false, Name = "Outcome", FieldMainType = "ResultAsDropDownList", FieldType = "Status", DefaultWidthInGrids = 100, HeightInLines = 1 }))
+            .Content.ReadFromJsonAsync<JsonElement>()).GetProperty("model");
+        await user.PostAsJsonAsync("/project/quick-tests/save", new { AllowQuickTestCases = true, DefaultQuickStyleId = styleId });
+        var created = await WebServerFixture.PostFormAsync(user, "/project/test-library/unit/1", "/project/test-library/create",
+            new() { ["ItemKind"] = "quick-case", ["ParentUnitId"] = "1", ["Title"] = "Quick checks" });
+        int caseId = int.Parse(created.Headers.Location!.OriginalString.Split('/').Last());
+        int stepId = style.GetProperty("InputFields")[0].GetProperty("Id").GetInt32(), outcomeId = style.GetProperty("ResultFields")[0].GetProperty("Id").GetInt32();
+        await user.PostAsJsonAsync("/project/test-library/case/quick-rows", new
+        {
+            TestCaseId = caseId, VariantId = 0, Rows = new[] { "Open the cart", "Pay" }.Select(step => new { Id = (int?)null, Cells = new[] { new { QuickStyleFieldId = stepId, Value = step } } }),
+        });
+        await user.PostAsJsonAsync("/project/performed-tests/library-add", new
+        {
+            TargetKind = "test-plan-template", TargetId = 2, SelectionMode = "tree", KeepTreeStructure = true,
+            TestUnitIds = Array.Empty<int>(), TestCaseIds = new[] { caseId }, TestCaseVariantIds = Array.Empty<int>(),
+        });
+        string runPath = (await WebServerFixture.PostFormAsync(user, "/project/TestRun/new", "/project/TestRun/new", new()
+        {
+            ["TestPlanId"] = "2", ["Title"] = "Quick", ["Environment"] = "Standard", ["AllTestCases"] = "true", ["AllVariants"] = "true",
+        })).Headers.Location!.OriginalString;
+
+        // The grid's rows: each planned row under its ID, the step under its field's grid name; the result column offers the outcomes.
+        string runPage = await user.GetStringAsync(runPath);
+        var rows = JsonNode.Parse(Regex.Match(runPage, "var quicks = (.*);").Groups[1].Value)!.AsArray();
+        Assert.Equal(new[] { "Open the cart", "Pay" }, rows.Select(row => (string)row![$"Field{stepId}"]!));
+        Assert.Contains("\"ID\":3,\"Name\":\"Failed\"", runPage);
+        rows[0]![$"Field{outcomeId}"] = 3;
+        string caseIdInRun = Regex.Match(runPage, "data-test-run-current-test-case-id=\"(\\d+)\"").Groups[1].Value;
+        var model = new JsonObject
+        {
+            ["TestRunId"] = int.Parse(runPath.Split('/').Last()), ["TestCaseId"] = int.Parse(caseIdInRun), ["CanEdit"] = true, ["AttributeList"] = new JsonObject(),
+            ["Duration"] = "00:02:00", ["QuickGridView"] = rows.DeepClone(),
+            ["QuickCaptionOrigins"] = JsonNode.Parse(Regex.Match(runPage, "var quickCaptionOrigins = (.*);").Groups[1].Value),
+        };
+        var saved = await WebServerFixture.PostFormAsync(user, runPath, "/project/TestRun/save", new() { ["jsonModel"] = model.ToJsonString() });
+        Assert.Equal("\"OK\"", await saved.Content.ReadAsStringAsync());
+
+        string again = await user.GetStringAsync(runPath + "?testCaseId=" + caseIdInRun);
+        Assert.Contains("Result: Failed", again);
+        Assert.Equal(3, (int)JsonNode.Parse(Regex.Match(again, "var quicks = (.*);").Groups[1].Value)![0]![$"Field{outcomeId}"]!);
     }
 
     [Fact]
@@ -389,7 +450,7 @@ public sealed class WorkPagesTests(WebServerFixture server)
     }
 
     [Fact]
-    public async Task AResultsLinkedIssueHasItsStatusRefreshedFromTheTracker()
+    public async Task AResultsLinkedIssueIsListedOnTheRunPageHasItsStatusRefreshedAndIsRemoved()
     {
         using var tracker = new BugTrackerServer.TrackerServer();
         string url = tracker.BaseUrl + "gitlab/";
@@ -421,7 +482,7 @@ public sealed class WorkPagesTests(WebServerFixture server)
         });
         string runPath = created.Headers.Location!.OriginalString, runId = runPath.Split('/').Last();
         string runPage = await user.GetStringAsync(runPath);
-        string caseId = Regex.Match(runPage, "TestCaseId: (\\d+)").Groups[1].Value;
+        string caseId = Regex.Match(runPage, "data-test-run-current-test-case-id=\"(\\d+)\"").Groups[1].Value;
         string failed = Regex.Match(runPage, "<option value=\"(\\d+)\">Failed</option>").Groups[1].Value;
         await WebServerFixture.PostFormAsync(user, runPath, "/project/TestRun/save", new()
         {
@@ -435,6 +496,15 @@ public sealed class WorkPagesTests(WebServerFixture server)
         Assert.Contains("\"IsSuccess\":true", refreshed);
         Assert.Contains("\"Count\":1", refreshed);
         Assert.Contains("\"State\":\"opened\"", refreshed);
+        // The case's content lists the link with its removal and offers the issue-link dialog; removing empties the list.
+        string content = await user.GetStringAsync("/project/TestRun/load-content" + query);
+        string link = Regex.Match(content, "removeTestRunBugTrackerItem\\((\\d+)\\)").Groups[1].Value;
+        Assert.Contains(">42#1<", content);
+        Assert.Contains("openTestRunBugTrackerIssueLinkModal()", content);
+        Assert.Contains("id=\"TestRunBugTrackerIssueLinkModal\"", runPage);
+        var removed = await user.PostAsync($"/project/TestRun/bugtracker/items/{link}/remove" + query, null);
+        Assert.Contains("\"IsSuccess\":true", await removed.Content.ReadAsStringAsync());
+        Assert.DoesNotContain(">42#1<", await user.GetStringAsync("/project/TestRun/load-content" + query));
     }
 
     [Fact]

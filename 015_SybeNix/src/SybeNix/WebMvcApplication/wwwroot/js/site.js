@@ -31,6 +31,8 @@ window.App = (function () {
 		hideLoadingPanel() { if (loadPanel) loadPanel.hide(); },
 		getXHRErrorMessage,
 		handleErrorXHR(xhr) { toastr.error(getXHRErrorMessage(xhr)); },
+		// Puts HTML a request answered into a container (jQuery runs the scripts it holds).
+		fillHtmlIntoContainer(html, container) { $(container).html(html); },
 		escapeHtml(value) { return $('<div>').text(value == null ? '' : String(value)).html().replace(/"/g, '&quot;').replace(/'/g, '&#39;'); },
 		downloadBlob,
 		// Fetches the file behind the loading panel, named as the server's Content-Disposition names it.

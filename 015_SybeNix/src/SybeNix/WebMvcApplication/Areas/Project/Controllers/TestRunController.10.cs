@@ -324,14 +324,7 @@ public sealed partial class TestRunController : ProjectMvcBaseController
 
                 BeginRetestExecution(project, user, model);
                 FillRetestProvenance(project, user, testRun);
-                // The shown result's linked issues, for the page's bug-tracker section.
-                var shown = testRun.GetAllPlannedTestCaseVariantsDeepFlat(new ItemGetInformation())
-                    .FirstOrDefault(x => x.ID == model.PlannedTestCaseVariant?.ElementId);
-                if (shown?.ResultItem != null && project.Context.Host.BugTrackerModule is { IsEnabled: true })
-                {
-                    ViewData["BugTrackerItems"] = CreateTestRunResultBugTrackerItemModels(project, user, shown.ResultItem);
-                    ViewData["CanUpdateBugTrackerItems"] = CanEditTestRunBugTrackerItems(project, user, shown);
-                }
+                FillRunContentViewData(project, user, testRun, model, contentFilter, resultStatusFilter);
                 await Task.CompletedTask;
                 return View("Run", model);
             });
@@ -400,12 +393,31 @@ public sealed partial class TestRunController : ProjectMvcBaseController
 
                 BeginRetestExecution(project, user, model);
                 FillRetestProvenance(project, user, testRun);
+                FillRunContentViewData(project, user, testRun, model, contentFilter, resultStatusFilter);
                 await Task.CompletedTask;
                 return PartialView("Partials/MainContentPartial", model);
             });
         });
     }
     #endregion
+
+    /// <summary>
+    /// What the case's content shows beside the model: the filters it was chosen under, and the shown result's linked
+    /// issues for the bug-tracker section.
+    /// </summary>
+    private void FillRunContentViewData(Project project, User user, TestRun testRun, TestRunViewRunModel model,
+        int? contentFilter, string? resultStatusFilter)
+    {
+        ViewData["TestRunContentFilter"] = (int)TestRunRunViewModelHelper.NormalizeContentFilter(contentFilter);
+        ViewData["TestRunResultStatusFilter"] = resultStatusFilter;
+        var shown = testRun.GetAllPlannedTestCaseVariantsDeepFlat(new ItemGetInformation())
+            .FirstOrDefault(x => x.ID == model.PlannedTestCaseVariant?.ElementId);
+        if (shown?.ResultItem != null && project.Context.Host.BugTrackerModule is { IsEnabled: true })
+        {
+            ViewData["BugTrackerItems"] = CreateTestRunResultBugTrackerItemModels(project, user, shown.ResultItem);
+            ViewData["CanUpdateBugTrackerItems"] = CanEditTestRunBugTrackerItems(project, user, shown);
+        }
+    }
 
     private void SetAssistantReturnOrigin(Project project, int testRunId, string? returnUrl)
     {

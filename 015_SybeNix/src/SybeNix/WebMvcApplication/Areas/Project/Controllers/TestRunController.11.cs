@@ -406,6 +406,20 @@ public sealed partial class TestRunController : ProjectMvcBaseController {
           return Json("OK");
         }
 
+        // A quick case's grid rows are stored as the details of its result, each under its planned row.
+        if (plannedTestCaseVariant.PlannedTestCase?.IsQuick == true)
+        {
+          var user = CurrentProject.UserManager.GetUserByID(this.GetCurrentUserId());
+          var quickResults = new QuickTestResultService();
+          var request = QuickTestResultService.CreateTrustedWebRequest(plannedTestCaseVariant,
+            PlannedTestCaseVariantViewModelHelper.ConvertToDictionaryList(model.QuickGridView) ?? [],
+            model.QuickCaptionOrigins ?? new Dictionary<string, string>(),
+            (int)ConvertHelper.ToTimeSpan(model.Duration).TotalSeconds, [], plannedTestCaseVariant.ID);
+          var stored = quickResults.Execute(CurrentProject, user, quickResults.Prepare(CurrentProject, user, request),
+            ResolveRetestExecution(CurrentProject, user, JsonConvert.DeserializeObject<RunJsonPostViewModel>(jsonModel)));
+          return Json(stored.Code == QuickTestResultCode.Succeeded ? "OK" : stored.Code.ToString());
+        }
+
         PlannedTestCaseResultItem resultItem = plannedTestCaseVariant.ResultItem;
 
         if (resultItem == null)

@@ -119,6 +119,7 @@ namespace SybeNix.WebMvcApplication.Areas.Project.Controllers
                         return Json(new
                         {
                             Success = true,
+                            IsSuccess = true,
                             Message = message,
                             BugTrackerItems = CreateTestRunResultBugTrackerItemModels(project, user, resultItem)
                         });
@@ -131,6 +132,33 @@ namespace SybeNix.WebMvcApplication.Areas.Project.Controllers
                         return Json(CreateTestRunBugTrackerItemActionError(ex.GetEffectiveException()?.Message ?? ex.Message));
                     }
                 });
+        }
+
+        /// <summary>Removes an issue's link from the result of a run's case, as linking it needs the right to continue the run.</summary>
+        [HttpPost("bugtracker/items/{bugTrackerItemId:int}/remove")]
+        public async Task<IActionResult> RemoveBugTrackerItem(int testRunId, int testCaseId, int bugTrackerItemId)
+        {
+            var project = this.GetCurrentProject();
+            var user = project?.UserManager.GetUserByID(this.GetCurrentUserId());
+            var testRun = project?.TestRunManager.GetTestRunByID(testRunId);
+            if (project == null || user == null || testRun == null)
+                return project == null ? ProjectNotFound() : user == null ? UserNotFound() : TestRunNotFound(testRunId);
+
+            return await AuthorizeContinuableTestRunUpdateAccess(project, user, testRun, async () =>
+            {
+                await Task.CompletedTask;
+                var variant = testRun.GetAllPlannedTestCaseVariantsDeepFlat(new ItemGetInformation()).FirstOrDefault(x => x.ID == testCaseId);
+                if (variant?.ResultItem == null)
+                    return Json(CreateTestRunBugTrackerItemActionError(WebResources.ResultItemNotFound));
+                if (!CanEditTestRunBugTrackerItems(project, user, variant))
+                    return HttpForbiddenResult();
+                var result = new DefectLinkService().Unlink(project, user, "test-result", variant.ResultItem.ID, bugTrackerItemId);
+                if (!result.IsSuccess)
+                    return Json(CreateTestRunBugTrackerItemActionError(DefectLinkWebSupport.FailureMessage(result.Code, null,
+                        WebResources.ResultItemNotFound, WebUiRes.UiTheBugTrackerItemWasNotFoundFor_09D28299)));
+                return Json(new { IsSuccess = true, Message = WebUiRes.UiBugTrackerLinkRemoved_AF0FC948,
+                    BugTrackerItems = CreateTestRunResultBugTrackerItemModels(project, user, variant.ResultItem) });
+            });
         }
 
         [HttpPost(nameof(PlanRetest))]

@@ -20,8 +20,8 @@ public sealed partial class TestRunController
     private static string GetAttachmentDisplayName(Attachment attachment) =>
         string.IsNullOrWhiteSpace(attachment.UserReadableName) ? attachment.FileName : attachment.UserReadableName;
 
-    /// <summary>Same answer shape as a successful bug tracker action, with Success false.</summary>
-    private static object CreateTestRunBugTrackerItemActionError(string message) => new { Success = false, Message = message };
+    /// <summary>Same answer shape as a successful bug tracker action, with Success and IsSuccess false (the run page's scripts read IsSuccess).</summary>
+    private static object CreateTestRunBugTrackerItemActionError(string message) => new { Success = false, IsSuccess = false, Message = message };
 
     /// <summary>Linking and refreshing issues of a result needs the right to continue its run.</summary>
     private static bool CanEditTestRunBugTrackerItems(Project project, User user, PlannedTestCaseVariant variant) =>

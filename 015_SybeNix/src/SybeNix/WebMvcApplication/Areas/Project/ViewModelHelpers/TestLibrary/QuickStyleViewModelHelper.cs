@@ -23,7 +23,8 @@ namespace SybeNix.WebMvcApplication.Areas.Project.ViewModelHelpers.TestLibrary
                     DropDownItems = (x.FieldInfo as QuickStyleFieldPropertyGridProviderGenericDropDownList)?.DropDownItems,
                     DefaultValue = x.FieldInfo.DefaultValue,
                     DefaultValueExpanded = x.FieldInfo.DefaultValueExpanded
-                }).ToList()
+                }).ToList(),
+                ResultColumnsComeFirst = quickStyle.AdvancedSettings.ResultColumnsComeFirst
             };
         }
 

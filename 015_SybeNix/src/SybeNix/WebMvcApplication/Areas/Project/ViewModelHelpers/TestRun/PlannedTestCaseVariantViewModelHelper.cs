@@ -6,6 +6,8 @@ using SybeNix.Runtime.Code.BusinessLogic.TestPlansAndRuns.TestRuns;
 using SybeNix.Runtime.Code.BusinessLogic.UserManagement;
 using SybeNix.WebMvcApplication.Areas.Project.ViewModels.PlannedTestCase;
 using SybeNix.WebMvcApplication.Areas.Project.ViewModels.TestCase;
+using SybeNix.WebMvcApplication.Areas.Project.ViewModelHelpers.TestLibrary;
+using SybeNix.Runtime.Code.BusinessLogic.TestPlansAndRuns.Common;
 
 namespace SybeNix.WebMvcApplication.Areas.Project.ViewModels.TestRun;
 
@@ -41,14 +43,9 @@ public static class PlannedTestCaseVariantViewModelHelper
             EffectiveTestCaseTestStepsDescription = variant.EffectiveTestCaseTestStepsDescription,
             EffectiveTestCaseExpectedResultsDescription = variant.EffectiveTestCaseExpectedResultsDescription,
             IsQuick = plannedTestCase?.IsQuick ?? false,
-            QuickStyle = plannedTestCase?.QuickStyle is { } style
-                ? new QuickStyleViewModel
-                {
-                    Fields = style.Fields.Cast<SybeNix.Runtime.Code.BusinessLogic.Quicks.Styles.QuickStyleField>()
-                        .Select(field => new QuickStyleFieldViewModel { FieldMainType = field.FieldMainType })
-                        .ToList()
-                }
-                : null,
+            QuickStyle = plannedTestCase?.QuickStyle is { } style ? QuickStyleViewModelHelper.ToViewModel(style) : null,
+            DependsOnMe = CreateDependencyModels(testRun, user, plannedTestCase?.TestCase, true),
+            DependsOnOthers = CreateDependencyModels(testRun, user, plannedTestCase?.TestCase, false),
             // Read-only views never allow editing; others only tell whether the lock is free (the run screen takes it).
             LockItem = new LockItemViewModel(
                 context != TestRunViewContext.ReadOnly && testRun.State != TestRunState.Finished
@@ -73,6 +70,34 @@ public static class PlannedTestCaseVariantViewModelHelper
         // A copy, so the record does not hold itself (its ToString and GetHashCode would recurse).
         model.Infos = model with { };
         return model;
+    }
+
+    /// <summary>
+    /// The library cases that depend on the variant's case (<paramref name="dependingOnIt"/>) or that it depends on, as
+    /// far as the user sees them; each names the run's planned variant of that case, or 0 where the run holds none.
+    /// </summary>
+    private static List<DependencyViewModel> CreateDependencyModels(SybeNix.Runtime.Code.BusinessLogic.TestPlansAndRuns.TestRuns.TestRun testRun,
+        User user, SybeNix.Runtime.Code.BusinessLogic.TestUnitsAndCases.TestCases.TestCase? testCase, bool dependingOnIt)
+    {
+        if (testCase == null) return [];
+        var manager = testRun.Project.TestCaseManager;
+        var cases = new SybeNix.Runtime.Code.BusinessLogic.TestUnitsAndCases.TreeControllers.TestCaseTreeController(testRun.Project, user);
+        var dependencies = dependingOnIt ? manager.GetTestCaseDependenciesThatDependOnTheTestCase(testCase) : manager.GetTestCaseDependenciesTheTestCaseDependsUpon(testCase);
+        if (dependencies.Count == 0) return [];
+        var variants = testRun.GetAllPlannedTestCaseVariantsDeepFlat(new ItemGetInformation());
+        return dependencies
+            .Select(dependency => (Dependency: dependency, Case: manager.GetTestCaseByID(dependingOnIt ? dependency.TestCaseID : dependency.DependsOnTestCaseID)))
+            .Where(item => item.Case != null && cases.CanViewTestCase(item.Case))
+            .Select((item, index) => (item.Dependency, item.Case, Index: index, Planned: variants.FirstOrDefault(variant => variant.PlannedTestCase?.TestCaseID == item.Case!.ID)))
+            .Select(item => new DependencyViewModel
+            {
+                ID = item.Planned?.ID ?? 0,
+                Index = item.Index,
+                Title = item.Planned?.TitleIntelligent ?? item.Case!.TitleIntelligent,
+                TitleIntelligent = item.Case!.TitleIntelligent,
+                RuleText = TestPrerequisiteEvaluator.GetRuleDisplayName(item.Dependency.Rule)
+            })
+            .ToList();
     }
 
     /// <summary>One dictionary per row, column name to value; DBNull becomes null. A null table gives null.</summary>

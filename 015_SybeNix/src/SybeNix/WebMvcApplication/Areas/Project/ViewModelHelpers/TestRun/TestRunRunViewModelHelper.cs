@@ -70,6 +70,10 @@ public sealed class TestRunRunViewModelHelper
 
         var model = new TestRunViewRunModel
         {
+            ID = testRunId,
+            BugTrackerEnabled = project.Context.Host.BugTrackerModule?.IsEnabled == true,
+            TestCaseVariants = ordered.Select(variant => new SybeNix.WebMvcApplication.Areas.Project.ViewModels.TestCase.TestCaseVariantViewModel
+                { ElementId = variant.ID, Title = variant.TitleIntelligent }).ToList(),
             IsReadOnly = context == TestRunViewContext.ReadOnly || testRun.State == TestRunState.Finished,
             TestResultCollection = project.TestRunManager.GetAllTestResults().Where(x => x.IsSelectableByEndUser)
                 .Select(x => new SybeNix.WebMvcApplication.Areas.Project.ViewModels.TestCase.TestResultViewModel { ID = x.ID, Name = x.Name }).ToList()
@@ -83,10 +87,25 @@ public sealed class TestRunRunViewModelHelper
                 var guard = project.LockManager.Lock(variant, false).SetDontAutoUnlockInDispose();
                 model.PlannedTestCaseVariant.LockItem = new(guard.CanEdit, guard.ErrorMessage);
             }
+            if (model.PlannedTestCaseVariant.QuickStyle is { } style
+                && new SybeNix.WebMvcApplication.Areas.Project.Code.BusinessLogic.PerformedTests.QuickTestResultService().CreateContext(project, user, variant.ID) is { } quick)
+                model.PlannedTestCaseVariant.QuickRows = quick.Rows.Select(row => CreateQuickRow(style, row)).ToList();
         }
         // A copy, so the record does not hold itself (its ToString and GetHashCode would recurse).
         model.Infos = model with { };
         return model;
+    }
+
+    /// <summary>A row of the quick grid: its planned inputs and its current results, under their fields' grid names.</summary>
+    private static Dictionary<string, object?> CreateQuickRow(SybeNix.WebMvcApplication.Areas.Project.ViewModels.TestCase.QuickStyleViewModel style,
+        SybeNix.WebMvcApplication.Areas.Project.Code.BusinessLogic.PerformedTests.QuickTestRowContext row)
+    {
+        var cells = new Dictionary<string, object?> { ["_ZT_HIDDEN_COLUMN"] = row.RowId };
+        foreach (var (fieldId, value) in row.InputCells.Select(cell => (cell.FieldId, (object?)cell.Value))
+                     .Concat(row.OutputCells.Select(cell => (cell.FieldId, cell.Value))))
+            if (style.Fields.FirstOrDefault(field => field.Id == fieldId)?.StableNameForGrid is { } name)
+                cells[name] = value;
+        return cells;
     }
 
     /// <summary>Releases the lock of the case the user left, if it is one of this run.</summary>

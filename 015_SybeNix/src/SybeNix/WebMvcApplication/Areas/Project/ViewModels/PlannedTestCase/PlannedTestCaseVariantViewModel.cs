@@ -16,6 +16,8 @@ public sealed class PlannedTestCaseVariantViewModel
     public int TestResultID { get; set; }
     public bool IsQuick { get; set; }
     public QuickStyleViewModel? QuickStyle { get; set; }
+    /// <summary>A quick case's rows for its grid: the row's ID under "_ZT_HIDDEN_COLUMN" and each field's value under its grid name.</summary>
+    public List<Dictionary<string, object?>> QuickRows { get; set; } = [];
     public TestRunDataRowValue[] ExecutionDataValues { get; set; } = [];
     public string? EffectiveInheritedDescription { get; set; }
     public string? EffectiveTestCasePrerequisitesDescription { get; set; }
