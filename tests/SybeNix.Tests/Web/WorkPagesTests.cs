@@ -116,6 +116,10 @@ public sealed class WorkPagesTests(WebServerFixture server)
         string otherContent = await user.GetStringAsync($"/project/TestRun/load-content?testRunId={created.Headers.Location!.OriginalString.Split('/').Last()}&testCaseId={other}");
         Assert.Contains("Depends on me", otherContent);
         Assert.Matches("GotoTestCase_Click\\(\\d+\\)\"[^>]*>\\s*[\\d.]+ &#x2013; Add an article", otherContent);
+        // The case's details page leads to its sections, counting its dependency.
+        string caseDetails = await user.GetStringAsync("/project/TestCase/details/" + other);
+        Assert.Contains("href=\"#TestCaseDetailsPrerequisitesSection\"", await user.GetStringAsync("/project/TestCase/details/" + Regex.Match(runPage, "data-test-run-current-test-case-id=\"(\\d+)\"").Groups[1].Value));
+        Assert.Matches("href=\"#TestCaseDetailsDependenciesSection\"[\\s\\S]*?testcase-details-nav-count\">1<", caseDetails);
     }
 
     [Fact]
@@ -166,6 +170,53 @@ public sealed class WorkPagesTests(WebServerFixture server)
         string again = await user.GetStringAsync(runPath + "?testCaseId=" + caseIdInRun);
         Assert.Contains("Result: Failed", again);
         Assert.Equal(3, (int)JsonNode.Parse(Regex.Match(again, "var quicks = (.*);").Groups[1].Value)![0]![$"Field{outcomeId}"]!);
+    }
+
+    [Fact]
+    public async Task ARunsDetailsPageSavesItsBasicsWithItsFirstCommitScripts()
+    {
+        using HttpClient user = await server.SignInProjectAsync(await server.CreateExampleProjectAsync("Run details"));
+        string page = await user.GetStringAsync("/project/TestRun/details/1");
+        // The basics editor, the clone dialog and the sections' styles; the editor posts the run's basics as the page holds them.
+        Assert.Contains("function saveTestRunDetailsBasics(", page);
+        Assert.Contains("function initializeTestRunDetailsCloneDialog(", page);
+        Assert.Contains(".test-run-details-section {", page);
+        var edit = JsonNode.Parse(Regex.Match(page, "const testRunDetailsEditModel = (.*);").Groups[1].Value)!.AsObject();
+        edit["Title"] = "Renamed run";
+        var saved = await user.PostAsJsonAsync("/project/TestRun/details/1/basics", edit);
+        Assert.Contains("\"isSuccess\":true", await saved.Content.ReadAsStringAsync());
+        Assert.Contains("\"Title\":\"Renamed run\"", await user.GetStringAsync("/project/TestRun/details/1"));
+    }
+
+    [Fact]
+    public async Task TheStartPageStartsARunOfTheCaseItsChooserTicks()
+    {
+        using HttpClient user = await server.SignInProjectAsync(await server.CreateExampleProjectAsync("Start page"));
+        await user.PostAsJsonAsync("/project/performed-tests/library-add", new
+        {
+            TargetKind = "test-plan-template", TargetId = 2, SelectionMode = "tree", KeepTreeStructure = true,
+            TestUnitIds = new[] { 1, 2 }, TestCaseIds = Array.Empty<int>(), TestCaseVariantIds = Array.Empty<int>(),
+        });
+        await user.PostAsJsonAsync("/project/test-variants/settings", new { UseTestVariants = true });
+        string hash = Regex.Match(await user.GetStringAsync("/project/TestRun/new"), "<option value=\"([^\"]+)\"[^>]*>Regression<").Groups[1].Value;
+        string page = await user.GetStringAsync("/project/TestRun/new?h=" + hash);
+        Assert.Contains("function StartButton_Click(", page);
+        Assert.Contains("function initializeTestRunStartKeyboardShortcuts(", page);
+        Assert.Contains("id=\"testRunDataRows\"", page);
+        var cases = JsonNode.Parse(Regex.Match(page, "const testRunStartTestCases = (.*);").Groups[1].Value)!.AsArray();
+        Assert.Equal(4, cases.Count);
+        // The data rows the page offers, under the names its script reads.
+        Assert.Contains("\"DataSets\":[]", await user.GetStringAsync("/project/TestRun/new/data-rows?testPlanId=2"));
+
+        // The chooser's ticked case is posted as a JSON array of its ID.
+        var created = await WebServerFixture.PostFormAsync(user, "/project/TestRun/new?h=" + hash, "/project/TestRun/new", new()
+        {
+            ["TestPlanId"] = "2", ["Title"] = "One case", ["Environment"] = "Standard", ["AllTestCases"] = "false",
+            ["TestCaseIds"] = $"[{cases[0]!["TestCaseId"]}]", ["AllVariants"] = "true", ["OnlyCreateTestRun"] = "true",
+        });
+        string details = await user.GetStringAsync(created.Headers.Location!.OriginalString);
+        Assert.Single(Regex.Matches(details, "class=\"test-case-count\">(\\d+)<"), count => count.Groups[1].Value == "1");
+        Assert.DoesNotContain("class=\"test-case-count\">2<", details);
     }
 
     [Fact]

@@ -104,9 +104,21 @@ namespace SybeNix.WebMvcApplication.Areas.Project.Controllers
                     // could otherwise edit. Without a selected result the result item stays null.
                     var model = ptc.ToTestCaseDetailsViewModel(testRun, user, TestRunViewContext.ReadOnly,
                         resultItem);
+                    // The result the page shows (the selected one, else the variant's) lends its attachments and
+                    // linked issues to the sections the page's navigation counts.
+                    var shownResult = resultItem ?? ptc.ResultItem;
+                    ViewData["Attachments"] = (shownResult as SybeNix.Runtime.Code.BusinessLogic.Attachments.IAttachmentAware)?.Attachments
+                        .Select(attachment => attachment.UserReadableName ?? attachment.FileName).ToList() ?? [];
+                    if (model.BugTrackerEnabled && shownResult != null)
+                        ViewData["BugTrackerItems"] = project.Context.Host.BugTrackerModule.BugTrackerItemManager.GetBugTrackerItemsForObject(shownResult)
+                            .Select(item => SybeNix.WebMvcApplication.Areas.Project.ViewModelHelpers.BugTracker.BugTrackerItemViewModelHelper.ToViewModel(item, project, user)).ToList();
                     // The authorisation callback must be async; there is no awaited work here.
                     await Task.CompletedTask;
-                    return View("TestCaseDetails", model);
+                    return View("TestCaseDetails", new SybeNix.WebMvcApplication.Areas.Project.ViewModels.TestCase.TestCaseDetailsViewModel
+                    {
+                        Infos = model,
+                        PlannedTestCaseId = ptc.PlannedTestCase?.ID ?? 0
+                    });
                 });
             });
         }

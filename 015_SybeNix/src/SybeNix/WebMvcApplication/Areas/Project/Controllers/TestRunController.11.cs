@@ -65,12 +65,12 @@ public sealed partial class TestRunController : ProjectMvcBaseController {
                 // over 120 characters is cut to 120 plus an ellipsis, so a 500-character cell
                 // arrives as 121 characters. Row positions are 1-based.
                 return this.Json(new {
-                    revision = dataSet.Revision,
-                    columns = dataSet.Columns.Take(3),
-                    rows = dataSet.Rows.Select((row, index) => new {
-                        id = row.Id,
-                        position = index + 1,
-                        values = row.Values.Take(3).Select(value => value.Length <= 120
+                    Revision = dataSet.Revision,
+                    Columns = dataSet.Columns.Take(3),
+                    Rows = dataSet.Rows.Select((row, index) => new {
+                        Id = row.Id,
+                        Number = index + 1,
+                        Preview = row.Values.Take(3).Select(value => value.Length <= 120
                             ? value
                             : value.Substring(0, 120) + "…")
                     })
@@ -89,22 +89,22 @@ public sealed partial class TestRunController : ProjectMvcBaseController {
             if (context is null)
                 return this.NotFound();
             var options = context.DataRowSources
-                .Select(variant => new { id = variant.PlannedVariantId, title = variant.Title })
+                .Select(variant => new { Id = variant.PlannedVariantId, Title = variant.Title })
                 .ToList();
             // A variant chosen earlier may fall outside the first 100 sources or the query filter;
             // it is put back at the top only when its planned case is still among the cases
             // available to this user for the plan, so a stale or foreign variant ID never
             // reappears in the list.
-            if (plannedVariantId is > 0 && options.All(item => item.id != plannedVariantId)) {
+            if (plannedVariantId is > 0 && options.All(item => item.Id != plannedVariantId)) {
                 PlannedTestCaseVariant selectedVariant = currentProject.TestRunManager.GetPlannedTestCaseVariantByID(plannedVariantId.Value);
                 PlannedTestCase selectedCase = selectedVariant?.PlannedTestCase;
                 if (selectedCase is not null && creationService.GetAvailableCases(currentProject, currentUser, plan).Any(item => item.ID == selectedCase.ID))
-                    options.Insert(0, new { id = selectedVariant.ID, title = selectedVariant.TitleIntelligent ?? selectedCase.TitleIntelligent });
+                    options.Insert(0, new { Id = selectedVariant.ID, Title = selectedVariant.TitleIntelligent ?? selectedCase.TitleIntelligent });
             }
             return this.Json(new {
-                variants = options,
-                dataSets = dataSetService.ListNames().Select(item => new { id = item.Item1, name = item.Item2 }),
-                truncated = context.HasMore
+                Variants = options,
+                DataSets = dataSetService.ListNames().Select(item => new { Id = item.Item1, Name = item.Item2 }),
+                HasMore = context.HasMore
             });
         } catch (TestDataException exception) {
             // A dataset that cannot be read is answered as 404 instead of an error page, with the
@@ -330,7 +330,11 @@ public sealed partial class TestRunController : ProjectMvcBaseController {
             return CreateRetestRun(project, user, model);
 
         var service = new TestRunCreationService();
-        var preparation = service.Prepare(project, user, CreateTestRunRequest(model, model.TestCaseIds, model.VariantIds));
+        if (!TryParseStartSelectionIds(model.TestCaseIds, out int[] testCaseIds))
+            AddTestRunCreationError(TestRunCreationCode.CaseNotFoundOrDenied);
+        if (!TryParseStartSelectionIds(model.VariantIds, out int[] variantIds))
+            AddTestRunCreationError(TestRunCreationCode.VariantNotFoundOrDenied);
+        var preparation = service.Prepare(project, user, CreateTestRunRequest(model, testCaseIds, variantIds));
         AddTestRunCreationError(preparation.Code);
 
         if (ModelState.IsValid)

@@ -439,6 +439,11 @@ public sealed partial class TestRunController : ProjectMvcBaseController {
                 if (result.Edit.CanEdit) {
                     result.Edit.ExpectedEditFingerprint = editState?.ExpectedEditFingerprint;
                 }
+                result.Edit.Environments = GetDetailsEditEnvironmentNames(project, run);
+                if (project.Context.Host.BugTrackerModule is SybeNix.WebMvcApplication.Areas.Project.Code.BusinessLogic.Modules.IBugTrackerModule { IsEnabled: true } trackers
+                    && trackers.IsConfigurable(run)) {
+                    result.BugTracker = TestRunsViewModelHelper.CreateDetailsBugTrackerViewModel(run, user);
+                }
 
                 return View("Details", result);
             });

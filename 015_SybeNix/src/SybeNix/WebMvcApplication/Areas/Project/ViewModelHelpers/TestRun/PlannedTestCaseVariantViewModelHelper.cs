@@ -57,10 +57,13 @@ public static class PlannedTestCaseVariantViewModelHelper
         SybeNix.Runtime.Code.BusinessLogic.TestPlansAndRuns.TestRuns.TestRun testRun, User user, TestRunViewContext context,
         PlannedTestCaseResultItem? resultItem)
     {
-        var model = new RunStartViewModel
+        // The run page's model, which the descriptions and dependencies partials declare.
+        RunStartViewModel model = new TestRunViewRunModel
         {
+            ID = testRun.ID,
             PlannedTestCaseVariant = variant.ToPlannedTextCaseVariantViewModel(testRun, user, context),
-            IsReadOnly = context == TestRunViewContext.ReadOnly
+            IsReadOnly = context == TestRunViewContext.ReadOnly,
+            BugTrackerEnabled = testRun.Project.Context.Host.BugTrackerModule?.IsEnabled == true
         };
         if (resultItem != null)
         {

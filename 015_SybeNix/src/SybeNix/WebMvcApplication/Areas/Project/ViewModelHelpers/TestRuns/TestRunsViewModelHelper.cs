@@ -87,7 +87,13 @@ public static class TestRunsViewModelHelper
             Edit = new TestRunDetailsEditViewModel
             {
                 CanEdit = new TestRunTreeController(project, user).CanViewTestRun(run)
-                    && new TestRunUserActionsController(project, user).CanEditTestRun()
+                    && new TestRunUserActionsController(project, user).CanEditTestRun(),
+                TestRunId = run.ID,
+                Title = run.Name,
+                Environment = run.TestEnvironment?.Name,
+                State = (int)run.State,
+                DateStarted = run.DateStarted == DateTime.MinValue ? null : run.DateStarted.ToString("s", CultureInfo.InvariantCulture),
+                DateFinished = run.DateFinished == DateTime.MinValue ? null : run.DateFinished.ToString("s", CultureInfo.InvariantCulture)
             }
         };
     }

@@ -16,9 +16,10 @@ public sealed class StartTestRunViewModel
     public string? Environment { get; set; }
     public string[] Environments { get; set; } = [];
     public bool AllTestCases { get; set; }
-    public int[] TestCaseIds { get; set; } = [];
+    /// <summary>The chosen test cases' and variants' IDs as a JSON array, as the start page's scripts post them.</summary>
+    public string? TestCaseIds { get; set; }
     public bool AllVariants { get; set; }
-    public int[] VariantIds { get; set; } = [];
+    public string? VariantIds { get; set; }
     public bool OnlyCreateTestRun { get; set; }
     public bool UseDataRows { get; set; }
     public int DataRowVariantId { get; set; }

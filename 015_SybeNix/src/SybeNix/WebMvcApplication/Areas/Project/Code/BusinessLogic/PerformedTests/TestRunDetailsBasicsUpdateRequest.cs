@@ -5,7 +5,7 @@ public sealed class TestRunDetailsBasicsUpdateRequest
     public int TestRunId { get; set; }
     public string Title { get; set; }
     public string Environment { get; set; }
-    public object State { get; set; }
+    public int State { get; set; }
     public string DateStarted { get; set; }
     public string DateFinished { get; set; }
     public string? ExpectedEditFingerprint { get; set; }
