@@ -44,8 +44,6 @@ public static class PlannedTestCaseVariantViewModelHelper
             EffectiveTestCaseExpectedResultsDescription = variant.EffectiveTestCaseExpectedResultsDescription,
             IsQuick = plannedTestCase?.IsQuick ?? false,
             QuickStyle = plannedTestCase?.QuickStyle is { } style ? QuickStyleViewModelHelper.ToViewModel(style) : null,
-            DependsOnMe = CreateDependencyModels(testRun, user, plannedTestCase?.TestCase, true),
-            DependsOnOthers = CreateDependencyModels(testRun, user, plannedTestCase?.TestCase, false),
             // Read-only views never allow editing; others only tell whether the lock is free (the run screen takes it).
             LockItem = new LockItemViewModel(
                 context != TestRunViewContext.ReadOnly && testRun.State != TestRunState.Finished
@@ -61,7 +59,7 @@ public static class PlannedTestCaseVariantViewModelHelper
         RunStartViewModel model = new TestRunViewRunModel
         {
             ID = testRun.ID,
-            PlannedTestCaseVariant = variant.ToPlannedTextCaseVariantViewModel(testRun, user, context),
+            PlannedTestCaseVariant = variant.ToPlannedTextCaseVariantViewModel(testRun, user, context).WithDependencies(variant, testRun, user),
             IsReadOnly = context == TestRunViewContext.ReadOnly,
             BugTrackerEnabled = testRun.Project.Context.Host.BugTrackerModule?.IsEnabled == true
         };
@@ -72,6 +70,15 @@ public static class PlannedTestCaseVariantViewModelHelper
         }
         // A copy, so the record does not hold itself (its ToString and GetHashCode would recurse).
         model.Infos = model with { };
+        return model;
+    }
+
+    /// <summary>The dependencies of the variant's case in both directions, for the pages that show one case.</summary>
+    public static PlannedTestCaseVariantViewModel WithDependencies(this PlannedTestCaseVariantViewModel model, PlannedTestCaseVariant variant,
+        SybeNix.Runtime.Code.BusinessLogic.TestPlansAndRuns.TestRuns.TestRun testRun, User user)
+    {
+        model.DependsOnMe = CreateDependencyModels(testRun, user, variant.PlannedTestCase?.TestCase, true);
+        model.DependsOnOthers = CreateDependencyModels(testRun, user, variant.PlannedTestCase?.TestCase, false);
         return model;
     }
 

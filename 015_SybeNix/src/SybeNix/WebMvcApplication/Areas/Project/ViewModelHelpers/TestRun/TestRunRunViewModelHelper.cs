@@ -81,7 +81,7 @@ public sealed class TestRunRunViewModelHelper
         if (index >= 0)
         {
             var variant = filtered[index];
-            model.PlannedTestCaseVariant = variant.ToPlannedTextCaseVariantViewModel(testRun, user, context);
+            model.PlannedTestCaseVariant = variant.ToPlannedTextCaseVariantViewModel(testRun, user, context).WithDependencies(variant, testRun, user);
             if (!model.IsReadOnly)
             {
                 var guard = project.LockManager.Lock(variant, false).SetDontAutoUnlockInDispose();
