@@ -105,7 +105,7 @@ public sealed class TestLibraryPageTests(WebServerFixture server)
         // The receipt's "Start run" plans the new cases and opens the start of a run with exactly them.
         JsonElement run = await (await user.PostAsJsonAsync("/project/test-library/quick-capture/run", new { CaseIds = added.GetProperty("CaseIds") })).Content.ReadFromJsonAsync<JsonElement>();
         string start = await user.GetStringAsync(run.GetProperty("redirectUrl").GetString());
-        Assert.Equal(2, Regex.Matches(start, "name=\"TestCaseIds\" value=\"\\d+\" checked").Count);
+        Assert.Matches("const initialSelectedTestCaseIds = \\[\\d+,\\d+\\];", start);
         Assert.Contains("Pay by invoice", start);
     }
 

@@ -52,9 +52,7 @@ public sealed class AiTestSelectionTests(WebServerFixture server)
         // The hand-off opens the start of a run of the plan with exactly the chosen case.
         Assert.Equal(HttpStatusCode.Redirect, start.StatusCode);
         string form = await user.GetStringAsync(start.Headers.Location!.OriginalString);
-        Assert.Matches($"name=\"TestCaseIds\" value=\"{candidates[0]}\" checked=\"checked\"", form);
-        Assert.Single(Regex.Matches(form, "name=\"TestCaseIds\" value=\"\\d+\" checked"));
-        Assert.DoesNotMatch("name=\"AllTestCases\" value=\"true\" checked", form);
+        Assert.Contains($"const initialSelectedTestCaseIds = [{candidates[0]}];", form);
         // A case that is no candidate of the plan is refused.
         string refused = await (await WebServerFixture.PostFormAsync(user, page, "/project/TestRuns/AiTestSelectionStart", new()
         {
