@@ -153,7 +153,52 @@ public sealed class SettingsPagesTests(WebServerFixture server)
         Assert.Contains("data-field=\"Subject\" value=\"Please review\"", added);
         Assert.Contains("<option value=\"ForReview\" selected=\"selected\">", added);
         Assert.Contains("data-field=\"Subject\" value=\"Please review the case\"", await SaveAsync("Please review the case"));
+        // A row with a content and no subject posts (its textarea counts as a value) and is refused with the server's message.
+        var refused = await user.PostAsJsonAsync(page + "/save", new
+        {
+            EnableReview = true, DefaultReviewUserGroupId = 1,
+            EmailTexts = new[] { new { FromState = "Editing", ToState = "ForReview", Subject = "", Content = "A case waits for you." } },
+        });
+        Assert.Contains("The review email text subject is required", await refused.Content.ReadAsStringAsync());
+        Assert.Contains("value=\"Please review the case\"", await user.GetStringAsync(page));
         Assert.DoesNotContain("Please review", await SaveAsync());
+    }
+
+    /// <summary>
+    /// A comment mention and a reply each show once on the notification pages, and a mention follows the mention's
+    /// preference.
+    /// </summary>
+    [Fact]
+    public async Task ACommentMentionFollowsTheMentionsPreference()
+    {
+        var (id, user, smtp) = await ReviewGroupWithRitaAsync("Mentions");
+        smtp.Stop();
+        using HttpClient rita = server.CreateClient();
+        await WebServerFixture.SignInProjectAsync(rita, id, "rita", "Rita-password-1");
+        var users = await user.GetFromJsonAsync<JsonElement>("/project/users/load");
+        int ritaId = users.GetProperty("data").EnumerateArray().Single(row => row.GetProperty("SamName").GetString() == "rita").GetProperty("Id").GetInt32();
+        const string page = "/project/notifications/preferences";
+        string preferences = await rita.GetStringAsync(page);
+        Assert.Single(Regex.Matches(preferences, "Your comment was answered"));
+        int Mentions(string text) => Regex.Matches(text, "You were mentioned in a comment").Count;
+        Assert.Equal(1, Mentions(preferences));
+        Assert.Equal(1, Mentions(await rita.GetStringAsync("/project/notifications")));
+        async Task MentionWithPreferenceAsync(string channels)
+        {
+            var fields = Regex.Matches(preferences, "<td>([^<]*)</td>\\s*<td>\\s*<select name=\"(channels\\[\\w+\\])\">")
+                .ToDictionary(match => match.Groups[2].Value, match => match.Groups[1].Value == "You were mentioned in a comment" ? channels : "1");
+            Assert.Equal(HttpStatusCode.Redirect, (await WebServerFixture.PostFormAsync(rita, page, page, fields)).StatusCode);
+            var comment = new HttpRequestMessage(HttpMethod.Post, "/project/comments/add")
+            {
+                Content = JsonContent.Create(new { Kind = "test-case", Id = 1, CommentId = Guid.NewGuid(), Markdown = "@rita please look", MentionUserIds = new[] { ritaId } })
+            };
+            Assert.Equal(HttpStatusCode.OK, (await WebServerFixture.SendFormAsync(user, "/project/notifications", comment)).StatusCode);
+        }
+
+        await MentionWithPreferenceAsync("0");
+        Assert.Equal(1, Mentions(await rita.GetStringAsync("/project/notifications")));
+        await MentionWithPreferenceAsync("1");
+        Assert.Equal(2, Mentions(await rita.GetStringAsync("/project/notifications")));
     }
 
     /// <summary>

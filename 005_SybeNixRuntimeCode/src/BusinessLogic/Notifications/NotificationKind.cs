@@ -14,9 +14,10 @@ namespace SybeNix.Runtime.Code.BusinessLogic.Notifications
         AcceptanceResponded   = 7,
         RequirementTicketConflict = 8,
         CommentAdded          = 9,
-        CommentMention        = 10,
-        CommentReply          = 11,
         ReminderDue           = 12,
+        // Further names of the comment kinds, which the comment mentions and replies use.
+        CommentMention        = CommentMentioned,
+        CommentReply          = CommentReplied,
         // Further names of the review kinds, which the review mails use.
         ReviewRequested       = ReviewAssigned,
         ReviewResultChanged   = ReviewStatusChanged,

@@ -154,6 +154,7 @@ services.AddControllersWithViews(options =>
         options.JsonSerializerOptions.Converters.Add(new SybeNix.WebMvcApplication.Code.Http.NewtonsoftTokenJsonConverter());
     })
     .AddNToastNotifyToastr();
+SybeNix.WebMvcApplication.Code.Http.NewtonsoftSettingsJsonResultExecutor.Register(services);
 // The controllers' base classes allow calls from any origin ("AllowAll").
 services.AddCors(options => options.AddPolicy("AllowAll", policy => policy.AllowAnyOrigin().AllowAnyHeader().AllowAnyMethod()));
 services.AddAntiforgery(options => options.Cookie.SetDefaultSettings(allowInsecureCookies));
