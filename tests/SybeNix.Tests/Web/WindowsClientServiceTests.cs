@@ -94,6 +94,27 @@ public sealed class WindowsClientServiceTests(WebServerFixture server)
         Assert.Equal(HttpStatusCode.OK, (await browser.GetAsync("/project/trash")).StatusCode);
     }
 
+    /// <summary>
+    /// The project menu's "Windows client" hands the desktop the project's link; the desktop exchanges the link's token,
+    /// once, for the signed-in user.
+    /// </summary>
+    [Fact]
+    public async Task TheWindowsClientLinkOfTheProjectMenuSignsTheDesktopInAsItsUser()
+    {
+        var (projectId, _) = await server.CreateUpgradedProjectAsync("Windows client");
+        using HttpClient browser = server.CreateClient();
+        await server.SignInProjectAdminAsync(browser, projectId);
+        string link = WebUtility.HtmlDecode(Regex.Match(await browser.GetStringAsync("/project/account/windows-client"), "href=\"(garravio://[^\"]+)\"").Groups[1].Value);
+        var parsed = SybeNix.Runtime.Code.App.UrlSchemeParserRaw.Parse(link, "tree");
+        Assert.Equal("Projects", parsed.ObjectType);
+
+        GenericActionResultModel lookedUp = GenericAction(projectId, PredefinedGenericActions.LookupWindowsOpenToken, new() { ["Token"] = parsed.ServerToken });
+        Assert.True(lookedUp.IsSuccess);
+        Assert.Equal(server.WithProject(projectId, project => project.UserManager.GetUserBySamName("admin").ID.ToString()), lookedUp.Values["UserID"]);
+        var used = Assert.ThrowsAny<Exception>(() => GenericAction(projectId, PredefinedGenericActions.LookupWindowsOpenToken, new() { ["Token"] = parsed.ServerToken }));
+        Assert.Equal(SybeNix.WebMvcApplication.Localization.GlobalRes.InvalidOrMissingToken, used.Message);
+    }
+
     [Fact]
     public async Task ARunFinishedOnTheDesktopReachesTheProjectsNotificationChannel()
     {

@@ -152,7 +152,7 @@ public partial class WindowsClientServiceController
     /// The licence key and trial date of this server's clients, closing the pooled project
     /// database connections before a client copies or backs up a project, the one-time link that
     /// signs the client's user in to its project in the browser and goes on to the client's page,
-    /// and a run the client finished handed on to the project's notification channels.
+    /// the user of a link that the browser handed to the client, and a run the client finished handed on to the project's notification channels.
     /// </summary>
     [HttpPost]
     public GenericActionResultModel GenericAction(GenericActionInfoModel information) =>
@@ -182,6 +182,17 @@ public partial class WindowsClientServiceController
                     {
                         ["Url"] = ZspPathHelper.CombineVirtual(BaseWindowsClientServiceController.GetBaseUrl(HttpContext), initiation)
                     };
+                    break;
+                }
+                case PredefinedGenericActions.LookupWindowsOpenToken:
+                {
+                    // The one-time token of a link that the project menu's "Windows client" handed to this client: its user, in the
+                    // client's project.
+                    WinWebInitiateLogInInformation identity = WinWebLogInHelper.CompleteLogIn(information.Values?.TryGetValue("Token", out string token) == true ? token : null);
+                    if (identity == null || !string.IsNullOrEmpty(information.ProjectUnique) &&
+                        !string.Equals(identity.ProjectUnique, information.ProjectUnique, StringComparison.OrdinalIgnoreCase))
+                        throw new UnauthorizedAccessException(Localization.GlobalRes.InvalidOrMissingToken);
+                    result.Values = new Dictionary<string, string> { ["UserID"] = identity.ProjectUserID.ToString(System.Globalization.CultureInfo.InvariantCulture) };
                     break;
                 }
                 case PredefinedGenericActions.DeliverPendingRunCompletion:

@@ -5,6 +5,7 @@ using RuntimeWebMain.Services;
 using SybeNix.Runtime.Code.BusinessLogic.UserManagement;
 using SybeNix.WebLoginProtection;
 using SybeNix.WebMvcApplication.Areas.Client.Code.BusinessLogic.AppHostNew;
+using SybeNix.WebMvcApplication.Areas.Client.Code.BusinessLogic.LogIn;
 using SybeNix.WebMvcApplication.Areas.Client.Code.BusinessLogic.Projects.Full;
 using SybeNix.WebMvcApplication.Areas.Project.Code.Authorization;
 using SybeNix.WebMvcApplication.Areas.Project.Code.BusinessLogic.UserManagement;
@@ -128,6 +129,24 @@ public sealed class AccountController(
         }
         model.NewPassword = null;
         return View(model);
+    }
+
+    /// <summary>
+    /// The project menu's "Windows client": the page that hands the desktop client the link of this project, whose last
+    /// part is a one-time token that the client exchanges for its user (the client service's LookupWindowsOpenToken).
+    /// </summary>
+    [Authorize(Policy = "project")]
+    [HttpGet("windows-client")]
+    public IActionResult GotoWinClient()
+    {
+        ProjectAndUserSignedInInfo info = ProjectSignInHelper.GetProjectAndUserInfo(HttpContext)!;
+        using FullLoadedProjectInfo loaded = FullProjectLoader.GetInfoByUnique(info.ProjectUnique, Am, new GetInfoOfProjectParameters { ThrowOnException = false });
+        if (loaded.Project == null) return NotFound();
+        string token = WinWebLogInHelper.InitiateLogIn(new WinWebInitiateLogInInformation { ProjectUnique = loaded.Project.UniqueIDAsString, ProjectUserID = info.UserId });
+        return View("~/Views/GarravioLinkRedirect/Redirect.cshtml", new SybeNix.WebMvcApplication.ViewModels.GarravioLinkRedirect.GarravioLinkRedirectModel
+        {
+            RedirectToUrl = Runtime.Code.BusinessLogic.Linking.LinkingHelper.GetGarravioLinkToElement(loaded.Project) + "/" + token
+        });
     }
 
     /// <summary>
