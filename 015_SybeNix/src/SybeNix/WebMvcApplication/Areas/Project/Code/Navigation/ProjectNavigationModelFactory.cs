@@ -70,6 +70,16 @@ public static class ProjectNavigationModelFactory
         context.Items[CacheKey] = created;
         return created;
     }
+    /// <summary>The navigation of the request's project user, with the program's own services (the project layout's menu).</summary>
+    public static Task<ProjectNavigationViewModel?> CreateAsync(HttpContext context)
+    {
+        IServiceProvider services = context.RequestServices;
+        return CreateAsync(context, services.GetRequiredService<IHttpContextAccessor>(), services.GetRequiredService<IAppSettings>(),
+            services.GetRequiredService<IAppEnvironment>(), services.GetRequiredService<IProjectAppRepositories>(),
+            services.GetRequiredService<ILoggerFactory>().CreateLogger(typeof(ProjectNavigationModelFactory)), services.GetRequiredService<IMemoryCaching>(),
+            services.GetRequiredService<IAuthorizationService>(), services.GetRequiredService<ProjectAiChatAvailabilityService>(),
+            services.GetRequiredService<ServerAdministrationStatusService>());
+    }
     private static async Task<ProjectNavigationViewModel?> BuildAsync(HttpContext context, IHttpContextAccessor httpContextAccessor, IAppSettings settings, IAppEnvironment environment, IProjectAppRepositories repositories, ILogger logger, IMemoryCaching memoryCaching, IAuthorizationService authorizationService, ProjectAiChatAvailabilityService projectAiChatAvailabilityService, ServerAdministrationStatusService serverAdministrationStatusService)
     {
         // Unauthenticated users and users failing the "project" policy get no navigation at all;
