@@ -1,4 +1,6 @@
 using System.Net;
+using System.Security.Cryptography;
+using System.Security.Cryptography.X509Certificates;
 using System.Text.RegularExpressions;
 using Microsoft.AspNetCore.Hosting;
 using Microsoft.AspNetCore.Hosting.Server;
@@ -35,14 +37,45 @@ public sealed partial class WebServerFixture : IDisposable
         // Production, as the README's start command runs it.
         factory = new WebApplicationFactory<SybeNix.WebMvcApplication.Areas.Admin.Controllers.AccountController>()
             .WithWebHostBuilder(builder => builder.UseEnvironment("Production"));
-        factory.UseKestrel(options => options.Listen(IPAddress.Loopback, 0));
+        // The pages that ask for HTTPS (the authenticator app, company sign-in) are served on a second port, with a
+        // certificate made for the run.
+        factory.UseKestrel(options =>
+        {
+            options.Listen(IPAddress.Loopback, 0);
+            options.Listen(IPAddress.Loopback, 0, listen => listen.UseHttps(Certificate));
+        });
         factory.StartServer();
-        BaseAddress = new Uri(factory.Services.GetRequiredService<IServer>().Features.Get<IServerAddressesFeature>()!.Addresses.First());
+        var addresses = factory.Services.GetRequiredService<IServer>().Features.Get<IServerAddressesFeature>()!.Addresses;
+        BaseAddress = new Uri(addresses.First(address => address.StartsWith("http:")));
+        HttpsAddress = new Uri(addresses.First(address => address.StartsWith("https:")));
     }
 
     public DirectoryInfo Data { get; }
     public DirectoryInfo Projects { get; }
     public Uri BaseAddress { get; }
+    public Uri HttpsAddress { get; }
+
+    /// <summary>A certificate of this machine's loopback names, for the servers the tests start over HTTPS.</summary>
+    public static X509Certificate2 Certificate { get; } = CreateCertificate();
+
+    static X509Certificate2 CreateCertificate()
+    {
+        using var key = RSA.Create(2048);
+        var request = new CertificateRequest("CN=localhost", key, HashAlgorithmName.SHA256, RSASignaturePadding.Pkcs1);
+        var names = new SubjectAlternativeNameBuilder();
+        names.AddDnsName("localhost");
+        names.AddIpAddress(IPAddress.Loopback);
+        request.CertificateExtensions.Add(names.Build());
+        using var certificate = request.CreateSelfSigned(DateTimeOffset.Now.AddDays(-1), DateTimeOffset.Now.AddDays(7));
+        return X509CertificateLoader.LoadPkcs12(certificate.Export(X509ContentType.Pfx), null);
+    }
+
+    /// <summary>A browser-like client of the HTTPS port (trusting the run's certificate) with its own cookies.</summary>
+    public HttpClient CreateHttpsClient() => new(new HttpClientHandler
+    {
+        AllowAutoRedirect = false, CookieContainer = new CookieContainer(),
+        ServerCertificateCustomValidationCallback = (_, certificate, _, _) => certificate?.Thumbprint == Certificate.Thumbprint
+    }) { BaseAddress = HttpsAddress };
 
     /// <summary>
     /// A browser-like client with its own cookies that does not follow redirects.

@@ -1,13 +1,17 @@
+using System.Security.Cryptography;
 using Microsoft.AspNetCore.Authorization;
+using Microsoft.AspNetCore.DataProtection;
 using Microsoft.AspNetCore.Mvc;
 using Ralvenor.VoyagerLibrary.Core.Data.Caching;
 using RuntimeWebMain.Services;
+using SybeNix.Runtime.Code.BusinessLogic.Projects.Settings;
 using SybeNix.Runtime.Code.BusinessLogic.UserManagement;
 using SybeNix.WebLoginProtection;
 using SybeNix.WebMvcApplication.Areas.Client.Code.BusinessLogic.AppHostNew;
 using SybeNix.WebMvcApplication.Areas.Client.Code.BusinessLogic.LogIn;
 using SybeNix.WebMvcApplication.Areas.Client.Code.BusinessLogic.Projects.Full;
 using SybeNix.WebMvcApplication.Areas.Project.Code.Authorization;
+using SybeNix.WebMvcApplication.Areas.Project.Code.BusinessLogic.LogIn;
 using SybeNix.WebMvcApplication.Areas.Project.Code.BusinessLogic.UserManagement;
 using SybeNix.WebMvcApplication.Areas.Project.Code.Services;
 using SybeNix.WebMvcApplication.Areas.Project.ViewModels.Account;
@@ -18,7 +22,8 @@ using SybeNix.WebMvcApplication.Localization;
 namespace SybeNix.WebMvcApplication.Areas.Project.Controllers;
 
 /// <summary>
-/// Sign-in to a project with the project user's name and password, and sign-out.
+/// Sign-in to a project with the project user's name and password (and the code of the user's authenticator app where
+/// the project requires it), the user's authenticator app, and sign-out.
 /// </summary>
 [Area("Project")]
 [Route("project/account")]
@@ -29,7 +34,8 @@ public sealed class AccountController(
     IAppEnvironment environment,
     ILogger<AccountController> logger,
     IMemoryCaching memoryCaching,
-    LoginProtectionService protection) : Controller
+    LoginProtectionService protection,
+    IDataProtectionProvider dataProtection) : Controller
 {
     public const string ProjectSharingCapabilityId = "project.account.sharing";
     public const string ClientAccessCapabilityId = "project.account.client-access";
@@ -49,6 +55,8 @@ public sealed class AccountController(
     [ValidateAntiForgeryToken]
     public async Task<IActionResult> Login([FromForm] ProjectLoginViewModel model)
     {
+        if (model.FactorChallenge != null)
+            return await LoginWithFactorCodeAsync(model);
         if (string.IsNullOrWhiteSpace(model.ProjectId) || string.IsNullOrWhiteSpace(model.UserName))
         {
             model.Error = Resources.AccountRes.UserOrPasswordMissing;
@@ -76,8 +84,149 @@ public sealed class AccountController(
             return View(CreateModel(model));
         }
 
+        // Where the project requires the authenticator app, the password leads on to the code's form.
+        if (new ProjectLocalSignInPolicy(project!).RequiresFactor && ProjectLocalFactorService.CanManage(project!, user!))
+        {
+            model.Password = null;
+            if (!FactorService(project!).IsEnrolled(user!.UniqueID))
+            {
+                model.Error = LocalFactorText.Get("RequiredForProject");
+                Response.StatusCode = StatusCodes.Status401Unauthorized;
+            }
+            else
+                model.FactorChallenge = SignInFactorProtector.Protect(project!.UniqueIDAsString + "|" + user.ID, TimeSpan.FromMinutes(5));
+            return View(CreateModel(model));
+        }
+
         await ProjectSignInHelper.SignInProjectAsync(HttpContext, project!.UniqueIDAsString, user!.ID);
         return LocalRedirect(Url.IsLocalUrl(model.ReturnUrl) ? model.ReturnUrl! : Url.Action("Index", "Home", new { area = "Project" })!);
+    }
+
+    /// <summary>
+    /// The second step of a sign-in whose password was right: the authenticator app's code, or a recovery code, of the
+    /// user that the step's challenge names.
+    /// </summary>
+    private async Task<IActionResult> LoginWithFactorCodeAsync(ProjectLoginViewModel model)
+    {
+        string[] pending;
+        try
+        {
+            pending = SignInFactorProtector.Unprotect(model.FactorChallenge!).Split('|');
+        }
+        catch (CryptographicException)
+        {
+            model.FactorChallenge = null;
+            model.Error = LocalFactorText.Get("CodeInvalid");
+            return View(CreateModel(model));
+        }
+
+        using FullLoadedProjectInfo loaded = FullProjectLoader.GetInfoByUnique(pending[0], Am, new GetInfoOfProjectParameters { ThrowOnException = false });
+        User? user = loaded.Project?.UserManager.GetUserByID(int.Parse(pending[1], System.Globalization.CultureInfo.InvariantCulture));
+        using LoginAttempt attempt = protection.Begin("project:" + pending[0], user?.SamName ?? pending[1], HttpContext.Connection.RemoteIpAddress?.ToString() ?? "unknown");
+        if (!attempt.IsAllowed)
+        {
+            model.Error = WebLoginProtectionIntegration.Reject(Response, attempt);
+            return View(CreateModel(model));
+        }
+        bool success = user is { IsActive: true } && FactorService(loaded.Project!).TryConsume(user.UniqueID, model.Code);
+        if (!attempt.Complete(success) || !success)
+        {
+            model.Error = LocalFactorText.Get("CodeInvalid");
+            Response.StatusCode = StatusCodes.Status401Unauthorized;
+            return View(CreateModel(model));
+        }
+
+        await ProjectSignInHelper.SignInProjectAsync(HttpContext, loaded.Project!.UniqueIDAsString, user!.ID);
+        return LocalRedirect(Url.IsLocalUrl(model.ReturnUrl) ? model.ReturnUrl! : Url.Action("Index", "Home", new { area = "Project" })!);
+    }
+
+    /// <summary>
+    /// The signed-in user's authenticator app: whether it is turned on, and with setup a new key to add to the app, which
+    /// the confirmation takes back as the form's challenge. Over HTTPS only, for users who sign in with a password of the
+    /// project.
+    /// </summary>
+    [Authorize(Policy = "project")]
+    [HttpGet("local-factor")]
+    public IActionResult LocalFactor(bool setup = false) => WithLocalFactor((project, user, factor, required) =>
+    {
+        bool enrolled = factor.IsEnrolled(user.UniqueID);
+        return setup && (!required || enrolled)
+            ? LocalFactorSetupView(project, user, enrolled, required, RandomNumberGenerator.GetBytes(20))
+            : View(nameof(LocalFactor), new LocalFactorViewModel { Enrolled = enrolled, Required = required });
+    });
+
+    /// <summary>
+    /// Turns the authenticator app on (or replaces it) with the key of the setup, once the user's password and the app's
+    /// code for the new key (and, replacing it, the current code) are right; shows the recovery codes once.
+    /// </summary>
+    [Authorize(Policy = "project")]
+    [HttpPost("local-factor/confirm")]
+    [ValidateAntiForgeryToken]
+    public IActionResult ConfirmLocalFactor([FromForm] LocalFactorRequest request) => WithLocalFactor((project, user, factor, required) =>
+    {
+        bool enrolled = factor.IsEnrolled(user.UniqueID);
+        byte[]? seed;
+        try
+        {
+            seed = Convert.FromBase64String(SetupProtector(project, user).Unprotect(request.Challenge ?? string.Empty));
+        }
+        catch (CryptographicException)
+        {
+            ModelState.AddModelError(string.Empty, LocalFactorText.Get("SetupExpired"));
+            return View(nameof(LocalFactor), new LocalFactorViewModel { Enrolled = enrolled, Required = required });
+        }
+
+        string[]? codes = PasswordMatches(project, user, request.Password)
+            ? factor.TryConfirmEnrollment(user.UniqueID, seed, request.NewCode, request.CurrentCode, enrolled)
+            : null;
+        if (codes != null)
+            return View(nameof(LocalFactor), new LocalFactorViewModel { Enrolled = true, Required = required, RecoveryCodes = codes });
+        ModelState.AddModelError(string.Empty, LocalFactorText.Get("ConfirmationFailed"));
+        return LocalFactorSetupView(project, user, enrolled, required, seed);
+    });
+
+    /// <summary>Turns the authenticator app off with the user's password and a current code, unless the project requires it.</summary>
+    [Authorize(Policy = "project")]
+    [HttpPost("local-factor/disable")]
+    [ValidateAntiForgeryToken]
+    public IActionResult DisableLocalFactor([FromForm] LocalFactorRequest request) => WithLocalFactor((project, user, factor, required) =>
+    {
+        if (PasswordMatches(project, user, request.Password) && factor.TryDisable(user.UniqueID, request.CurrentCode))
+            return RedirectToAction(nameof(LocalFactor));
+        ModelState.AddModelError(string.Empty, LocalFactorText.Get("CodeInvalid"));
+        return View(nameof(LocalFactor), new LocalFactorViewModel { Enrolled = factor.IsEnrolled(user.UniqueID), Required = required });
+    });
+
+    private IActionResult WithLocalFactor(Func<Runtime.Code.BusinessLogic.Projects.Project, User, ProjectLocalFactorService, bool, IActionResult> action)
+    {
+        if (!Request.IsHttps)
+            return BadRequest(LocalFactorText.Get("SecureConnectionRequired"));
+        ProjectAndUserSignedInInfo info = ProjectSignInHelper.GetProjectAndUserInfo(HttpContext)!;
+        using FullLoadedProjectInfo loaded = FullProjectLoader.GetInfoByUnique(info.ProjectUnique, Am, new GetInfoOfProjectParameters { ThrowOnException = false });
+        User? user = loaded.Project?.UserManager.GetUserByID(info.UserId);
+        if (loaded.Project == null || user == null || !ProjectLocalFactorService.CanManage(loaded.Project, user))
+            return StatusCode(StatusCodes.Status403Forbidden, LocalFactorText.Get("SetupUnavailable"));
+        return action(loaded.Project, user, FactorService(loaded.Project), new ProjectLocalSignInPolicy(loaded.Project).RequiresFactor);
+    }
+
+    private ViewResult LocalFactorSetupView(Runtime.Code.BusinessLogic.Projects.Project project, User user, bool enrolled, bool required, byte[] seed) =>
+        View(nameof(LocalFactor), new LocalFactorViewModel
+        {
+            Enrolled = enrolled, Required = required, SetupKey = ProjectAuthenticatorCode.GetSetupKey(seed),
+            Challenge = SetupProtector(project, user).Protect(Convert.ToBase64String(seed), TimeSpan.FromMinutes(10))
+        });
+
+    private ProjectLocalFactorService FactorService(Runtime.Code.BusinessLogic.Projects.Project project) => new(project, dataProtection, TimeProvider.System);
+
+    private ITimeLimitedDataProtector SetupProtector(Runtime.Code.BusinessLogic.Projects.Project project, User user) =>
+        dataProtection.CreateProtector("SybeNix.ProjectLocalFactor.Setup.v1", project.UniqueIDAsString, user.UniqueID.ToString("D")).ToTimeLimitedDataProtector();
+
+    private ITimeLimitedDataProtector SignInFactorProtector => dataProtection.CreateProtector("SybeNix.ProjectLocalFactor.SignIn.v1").ToTimeLimitedDataProtector();
+
+    private static bool PasswordMatches(Runtime.Code.BusinessLogic.Projects.Project project, User user, string? password)
+    {
+        User? checkedUser = user;
+        return UserController.CanUserLogin(project, ref checkedUser, user.SamName, password ?? string.Empty, false, out _);
     }
 
     [HttpPost("sign-out")]

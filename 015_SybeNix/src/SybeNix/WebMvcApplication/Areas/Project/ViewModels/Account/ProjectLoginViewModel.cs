@@ -7,6 +7,9 @@ public sealed class ProjectLoginViewModel
     public string? Password { get; set; }
     public string? ReturnUrl { get; set; }
     public string? Error { get; set; }
+    /// <summary>The pending sign-in whose password was right, while the authenticator app's code is asked.</summary>
+    public string? FactorChallenge { get; set; }
+    public string? Code { get; set; }
     public IReadOnlyList<ProjectLoginProjectOption> Projects { get; set; } = [];
 }
 
