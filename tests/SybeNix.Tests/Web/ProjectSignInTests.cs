@@ -3,6 +3,7 @@ using System.Net.Http.Json;
 using System.Security.Cryptography;
 using System.Text.Json;
 using System.Text.RegularExpressions;
+using CompanyIdentityProvider;
 using Xunit;
 
 namespace SybeNix.Tests.Web;
@@ -59,6 +60,52 @@ public sealed class ProjectSignInTests(WebServerFixture server)
         var refused = await WebServerFixture.SignInProjectAsync(rita, id, "rita", "Rita-password-1");
         Assert.Contains("This project requires an authenticator app code at sign-in.", await refused.Content.ReadAsStringAsync());
     }
+
+    /// <summary>
+    /// The server's administrator sets the company's identity provider (the stand-in), the project lets its users sign in
+    /// with it, and its user signs in with the company account of the user's e-mail address.
+    /// </summary>
+    [Fact]
+    public async Task AUserSignsInToTheProjectWithTheCompanyAccount()
+    {
+        await using var provider = await IdentityProviderServer.StartAsync(0, "sybenix", "client-secret", WebServerFixture.Certificate);
+        using HttpClient serverAdmin = server.CreateClient();
+        await server.SignInAdminAsync(serverAdmin);
+        Assert.Equal(HttpStatusCode.Redirect, (await WebServerFixture.PostFormAsync(serverAdmin, "/admin/company-sign-in", "/admin/company-sign-in", new()
+        {
+            ["Enabled"] = "true", ["Name"] = "Company", ["Authority"] = provider.Authority, ["ClientId"] = "sybenix", ["ClientSecret"] = "client-secret",
+            ["MatchBy"] = "email", ["Scopes"] = "openid profile email",
+        })).StatusCode);
+        string id = await server.CreateExampleProjectAsync("Company");
+        using HttpClient admin = server.CreateHttpsClient();
+        await server.SignInProjectAdminAsync(admin, id);
+        // The project's company sign-in setting asks for a tester's role.
+        await admin.PostAsJsonAsync("/project/users/groups/save", new { Id = 0, Name = "Testers", Role = "Tester", IsActive = true });
+        await admin.PostAsJsonAsync("/project/users/update-basics", new { Id = 1, SamName = "admin", Name = "admin", EMail = "admin@example.test", IsActive = true, UserGroupIds = new[] { 1, 2 } });
+        Assert.Equal(HttpStatusCode.Redirect, (await WebServerFixture.PostFormAsync(admin, "/project/settings/company-sign-in", "/project/settings/company-sign-in",
+            new() { ["mode"] = "optional" })).StatusCode);
+
+        using HttpClient browser = server.CreateHttpsClient();
+        Assert.Contains("Sign in with the company account", await browser.GetStringAsync("/project/account/login"));
+        var challenge = await WebServerFixture.PostFormAsync(browser, "/project/account/login", "/project/account/company-sign-in", new() { ["ProjectId"] = id });
+        // The provider's sign-in page takes the account; its answer posts the code back to the server, as the browser does.
+        using var toProvider = new HttpClient(new HttpClientHandler
+        {
+            ServerCertificateCustomValidationCallback = (_, certificate, _, _) => certificate?.Thumbprint == WebServerFixture.Certificate.Thumbprint
+        });
+        var fields = Fields(await toProvider.GetStringAsync(challenge.Headers.Location));
+        fields["account"] = "admin@example.test";
+        string answer = await (await toProvider.PostAsync(provider.Authority + "/authorize", new FormUrlEncodedContent(fields))).Content.ReadAsStringAsync();
+        var called = await browser.PostAsync(WebUtility.HtmlDecode(Regex.Match(answer, "action=\"([^\"]+)\"").Groups[1].Value), new FormUrlEncodedContent(Fields(answer)));
+        Assert.Equal("/project/account/company-complete", called.Headers.Location!.OriginalString);
+
+        var completed = await browser.GetAsync(called.Headers.Location);
+        Assert.Equal(HttpStatusCode.Redirect, completed.StatusCode);
+        Assert.Equal(HttpStatusCode.OK, (await browser.GetAsync("/project/notifications")).StatusCode);
+    }
+
+    static Dictionary<string, string> Fields(string page) =>
+        Regex.Matches(page, "name=\"(\\w+)\" value=\"([^\"]*)\"").ToDictionary(match => match.Groups[1].Value, match => WebUtility.HtmlDecode(match.Groups[2].Value));
 
     /// <summary>The six digits of an authenticator app for the key and 30-second step (RFC 6238).</summary>
     static string Code(byte[] key, long step)

@@ -1,11 +1,14 @@
 using System.Net;
+using System.Net.Security;
 using System.Security.Cryptography;
 using System.Security.Cryptography.X509Certificates;
 using System.Text.RegularExpressions;
+using Microsoft.AspNetCore.Authentication.OpenIdConnect;
 using Microsoft.AspNetCore.Hosting;
 using Microsoft.AspNetCore.Hosting.Server;
 using Microsoft.AspNetCore.Hosting.Server.Features;
 using Microsoft.AspNetCore.Mvc.Testing;
+using Microsoft.AspNetCore.TestHost;
 using Microsoft.Extensions.DependencyInjection;
 using Xunit;
 
@@ -36,7 +39,12 @@ public sealed partial class WebServerFixture : IDisposable
         Environment.SetEnvironmentVariable("AppSettings__LoginProtection__IpPermitLimit", "10000");
         // Production, as the README's start command runs it.
         factory = new WebApplicationFactory<SybeNix.WebMvcApplication.Areas.Admin.Controllers.AccountController>()
-            .WithWebHostBuilder(builder => builder.UseEnvironment("Production"));
+            .WithWebHostBuilder(builder => builder.UseEnvironment("Production")
+                // The company sign-in's identity provider stand-in serves with the run's certificate, which the server
+                // trusts as a machine trusts its development certificate.
+                .ConfigureTestServices(services => services.PostConfigure<OpenIdConnectOptions>("ProjectCompanySignIn", options =>
+                    ((HttpClientHandler)options.BackchannelHttpHandler!).ServerCertificateCustomValidationCallback =
+                        (_, certificate, _, errors) => errors == SslPolicyErrors.None || certificate?.Thumbprint == Certificate.Thumbprint)));
         // The pages that ask for HTTPS (the authenticator app, company sign-in) are served on a second port, with a
         // certificate made for the run.
         factory.UseKestrel(options =>

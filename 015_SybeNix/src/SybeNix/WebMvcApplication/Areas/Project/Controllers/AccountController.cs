@@ -1,4 +1,5 @@
 using System.Security.Cryptography;
+using Microsoft.AspNetCore.Authentication;
 using Microsoft.AspNetCore.Authorization;
 using Microsoft.AspNetCore.DataProtection;
 using Microsoft.AspNetCore.Mvc;
@@ -16,6 +17,7 @@ using SybeNix.WebMvcApplication.Areas.Project.Code.BusinessLogic.UserManagement;
 using SybeNix.WebMvcApplication.Areas.Project.Code.Services;
 using SybeNix.WebMvcApplication.Areas.Project.ViewModels.Account;
 using SybeNix.WebMvcApplication.Code.AI.Demo;
+using SybeNix.WebMvcApplication.Code.Authorization.CompanySignIn;
 using SybeNix.WebMvcApplication.Code.Services;
 using SybeNix.WebMvcApplication.Localization;
 
@@ -47,8 +49,11 @@ public sealed class AccountController(
 
     [AllowAnonymous]
     [HttpGet("login")]
-    public IActionResult Login(string? projectId, string? project, string? projectUnique, string? returnUrl) =>
-        View(CreateModel(new ProjectLoginViewModel { ProjectId = projectId ?? project ?? projectUnique, ReturnUrl = returnUrl }));
+    public IActionResult Login(string? projectId, string? project, string? projectUnique, string? returnUrl, bool companyError = false) =>
+        View(CreateModel(new ProjectLoginViewModel
+        {
+            ProjectId = projectId ?? project ?? projectUnique, ReturnUrl = returnUrl, Error = companyError ? CompanySignInText.Get("ProviderFailure") : null
+        }));
 
     [AllowAnonymous]
     [HttpPost("login")]
@@ -137,6 +142,73 @@ public sealed class AccountController(
         }
 
         await ProjectSignInHelper.SignInProjectAsync(HttpContext, loaded.Project!.UniqueIDAsString, user!.ID);
+        return LocalRedirect(Url.IsLocalUrl(model.ReturnUrl) ? model.ReturnUrl! : Url.Action("Index", "Home", new { area = "Project" })!);
+    }
+
+    /// <summary>
+    /// Starts the sign-in with the company's identity provider for the chosen project, where the project allows it; the
+    /// provider's answer comes back to the sign-in handler's callback, which goes on to CompanyComplete.
+    /// </summary>
+    [AllowAnonymous]
+    [HttpPost("company-sign-in")]
+    [ValidateAntiForgeryToken]
+    public IActionResult CompanySignIn([FromForm] ProjectLoginViewModel model)
+    {
+        CompanySignInProvider? provider = HttpContext.RequestServices.GetRequiredService<CompanySignInStore>().Read();
+        using FullLoadedProjectInfo loaded = FullProjectLoader.GetInfoByUnique(model.ProjectId?.Trim() ?? string.Empty, Am,
+            new GetInfoOfProjectParameters { ThrowOnException = false, CheckForIgnore = true });
+        if (provider == null || loaded.Project?.Settings.CompanySignInMode is not ("optional" or "required"))
+        {
+            model.Error = CompanySignInText.Get("NotAllowed");
+            return View(nameof(Login), CreateModel(model));
+        }
+        var properties = new AuthenticationProperties { RedirectUri = Request.PathBase + CompanySignInAuthentication.Complete };
+        properties.Items[CompanySignInAuthentication.RevisionItem] = provider.Revision;
+        properties.Items[CompanySignInAuthentication.ProjectItem] = loaded.Project.UniqueIDAsString;
+        properties.Items[CompanySignInAuthentication.ReturnItem] = Url.IsLocalUrl(model.ReturnUrl) ? model.ReturnUrl : null;
+        return Challenge(properties, CompanySignInAuthentication.RemoteScheme);
+    }
+
+    /// <summary>
+    /// Turns the company account that the identity provider signed in (the pending sign-in) into the sign-in of the
+    /// project's user with that account, where the project still allows it and the account was not provisioned for
+    /// another identity.
+    /// </summary>
+    [AllowAnonymous]
+    [HttpGet("company-complete")]
+    public async Task<IActionResult> CompanyComplete()
+    {
+        AuthenticateResult pending = await HttpContext.AuthenticateAsync(CompanySignInAuthentication.PendingScheme);
+        await HttpContext.SignOutAsync(CompanySignInAuthentication.PendingScheme);
+        CompanySignInProvider? provider = HttpContext.RequestServices.GetRequiredService<CompanySignInStore>().Read();
+        string? Item(string key) => pending.Properties?.Items.TryGetValue(key, out string? value) == true ? value : null;
+        string? account = pending.Principal?.FindFirst(CompanySignInAuthentication.AccountClaim)?.Value;
+        string? subject = pending.Principal?.FindFirst(CompanySignInAuthentication.SubjectClaim)?.Value;
+        if (!pending.Succeeded || provider == null || account == null || subject == null
+            || Item(CompanySignInAuthentication.RevisionItem) != provider.Revision)
+            return RedirectToAction(nameof(Login), new { companyError = true });
+
+        var model = new ProjectLoginViewModel
+        {
+            ProjectId = Item(CompanySignInAuthentication.ProjectItem), ReturnUrl = Item(CompanySignInAuthentication.ReturnItem)
+        };
+        using FullLoadedProjectInfo loaded = FullProjectLoader.GetInfoByUnique(model.ProjectId ?? string.Empty, Am,
+            new GetInfoOfProjectParameters { ThrowOnException = false, CheckForIgnore = true });
+        var project = loaded.Project;
+        User? user = project?.Settings.CompanySignInMode is "optional" or "required"
+            ? CompanySignInAuthentication.MatchProjectUser(project.UserManager.GetAllUsers(DataCacheUsage.DefaultCacheUsage), account, provider.MatchBy)
+            : null;
+        string hint = CompanySignInText.Get("NoProjectUser");
+        if (user == null || ProjectScimOffboarding.IsOffboarded(project!, user.ID)
+            || !ProjectScimOffboarding.AllowsCompanyIdentity(project!, user.UniqueID, provider.Authority, provider.ClientId, subject)
+            || !UserController.CanUserLogin(project!, ref user, user.SamName, string.Empty, true, out hint))
+        {
+            model.Error = string.IsNullOrWhiteSpace(hint) ? CompanySignInText.Get("NoProjectUser") : hint;
+            Response.StatusCode = StatusCodes.Status401Unauthorized;
+            return View(nameof(Login), CreateModel(model));
+        }
+
+        await ProjectSignInHelper.SignInProjectAsync(HttpContext, project!.UniqueIDAsString, user!.ID);
         return LocalRedirect(Url.IsLocalUrl(model.ReturnUrl) ? model.ReturnUrl! : Url.Action("Index", "Home", new { area = "Project" })!);
     }
 
@@ -307,6 +379,7 @@ public sealed class AccountController(
             .Select(p => new ProjectLoginProjectOption(p.ProjectUniqueID, Path.GetFileName(p.BaseFolderPath.TrimEnd('/', '\\'))))
             .OrderBy(p => p.Name, StringComparer.CurrentCultureIgnoreCase)
             .ToArray();
+        model.CanSignInWithCompany = Request.IsHttps && HttpContext.RequestServices.GetRequiredService<CompanySignInStore>().Read() != null;
         return model;
     }
 }

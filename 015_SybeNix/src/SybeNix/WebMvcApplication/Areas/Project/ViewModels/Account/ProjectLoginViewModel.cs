@@ -11,6 +11,8 @@ public sealed class ProjectLoginViewModel
     public string? FactorChallenge { get; set; }
     public string? Code { get; set; }
     public IReadOnlyList<ProjectLoginProjectOption> Projects { get; set; } = [];
+    /// <summary>Whether this server has a company identity provider, over HTTPS as its sign-in needs.</summary>
+    public bool CanSignInWithCompany { get; set; }
 }
 
 public sealed record ProjectLoginProjectOption(string Id, string Name);
