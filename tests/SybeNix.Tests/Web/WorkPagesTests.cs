@@ -177,8 +177,8 @@ public sealed class WorkPagesTests(WebServerFixture server)
         var linked = await user.PostAsJsonAsync("/project/requirements/link-test-case", new { ChapterId = int.Parse(chapterId), TestCaseId = 1 });
         Assert.Contains("\"IsSuccess\":true", await linked.Content.ReadAsStringAsync());
         Assert.Contains("href=\"/project/test-library/case/1\">Valid password</a>", await user.GetStringAsync("/project/requirements/chapter/" + chapterId));
-        // The change impact of the chapter (library maintenance) lists the library case that covers it.
-        Assert.Matches("<td>library</td>\\s*<td><a href=\"/project/test-library/case/1\">[^<]*Valid password</a>",
+        // The change impact of the chapter (library maintenance) lists the library case that covers it (in its grid's rows).
+        Assert.Matches("\\{\"context\":\"library\",\"testCaseID\":1,[^}]*\"title\":\"[^\"]*Valid password\"",
             await user.GetStringAsync("/project/library-maintenance?tab=impact&SourceType=requirement&SourceID=" + chapterId));
     }
 

@@ -76,7 +76,8 @@ public sealed class ChangeImpactController : ProjectMvcBaseController
                new Runtime.Code.BusinessLogic.ChangeImpact.ChangeImpactRequest(sourceType, id, null, null, null, 0, 1),
                HttpContext.RequestAborted).Source;
 
-            return Json(new { source.SourceID, source.Title, source.Archived });
+            // The names that the change impact page's pickers (_ImpactScripts) read.
+            return Json(new { id = source.SourceID, title = source.Title, archived = source.Archived });
          }
 
          var page = Runtime.Code.BusinessLogic.ChangeImpact.ChangeImpactService.GetSourceOptions(project, user,
@@ -85,8 +86,8 @@ public sealed class ChangeImpactController : ProjectMvcBaseController
 
          return Json(new
          {
-            Items = page.Items.Select(item => new { item.SourceID, item.Title, item.Archived }),
-            page.HasMore
+            items = page.Items.Select(item => new { id = item.SourceID, title = item.Title, archived = item.Archived }),
+            hasMore = page.HasMore
          });
       }
       catch (Runtime.Code.BusinessLogic.ChangeImpact.ChangeImpactException exception)
@@ -116,14 +117,14 @@ public sealed class ChangeImpactController : ProjectMvcBaseController
          {
             var item = Runtime.Code.BusinessLogic.Projects.LibraryBaselines.LibraryBaselineService.Get(project, user, id.Value).Summary;
 
-            return Json(new { item.ID, item.Name });
+            return Json(new { id = item.ID, title = item.Name });
          }
 
          var page = Runtime.Code.BusinessLogic.Projects.LibraryBaselines.LibraryBaselineService.List(project, user, skip, take);
          return Json(new
          {
-            Items = page.Items.Select(item => new { item.ID, item.Name }),
-            page.HasMore
+            items = page.Items.Select(item => new { id = item.ID, title = item.Name }),
+            hasMore = page.HasMore
          });
       }
       catch (Runtime.Code.BusinessLogic.Projects.LibraryBaselines.LibraryBaselineException exception)
