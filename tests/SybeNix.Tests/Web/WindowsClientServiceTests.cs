@@ -95,18 +95,18 @@ public sealed class WindowsClientServiceTests(WebServerFixture server)
     }
 
     /// <summary>
-    /// The project menu's "Windows client" hands the desktop the project's link; the desktop exchanges the link's token,
-    /// once, for the signed-in user.
+    /// The project menu's "Windows client" hands the desktop the link of the project's first test unit; the desktop
+    /// exchanges the link's token, once, for the signed-in user.
     /// </summary>
     [Fact]
     public async Task TheWindowsClientLinkOfTheProjectMenuSignsTheDesktopInAsItsUser()
     {
-        var (projectId, _) = await server.CreateUpgradedProjectAsync("Windows client");
+        string projectId = await server.CreateExampleProjectAsync("Windows client");
         using HttpClient browser = server.CreateClient();
         await server.SignInProjectAdminAsync(browser, projectId);
         string link = WebUtility.HtmlDecode(Regex.Match(await browser.GetStringAsync("/project/account/windows-client"), "href=\"(garravio://[^\"]+)\"").Groups[1].Value);
         var parsed = SybeNix.Runtime.Code.App.UrlSchemeParserRaw.Parse(link, "tree");
-        Assert.Equal("Projects", parsed.ObjectType);
+        Assert.Equal("TestSuits", parsed.ObjectType);
 
         GenericActionResultModel lookedUp = GenericAction(projectId, PredefinedGenericActions.LookupWindowsOpenToken, new() { ["Token"] = parsed.ServerToken });
         Assert.True(lookedUp.IsSuccess);

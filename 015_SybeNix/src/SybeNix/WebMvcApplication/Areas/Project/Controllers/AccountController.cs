@@ -5,6 +5,7 @@ using Microsoft.AspNetCore.DataProtection;
 using Microsoft.AspNetCore.Mvc;
 using Ralvenor.VoyagerLibrary.Core.Data.Caching;
 using RuntimeWebMain.Services;
+using SybeNix.Runtime.Code.BusinessLogic.Base;
 using SybeNix.Runtime.Code.BusinessLogic.Projects.Settings;
 using SybeNix.Runtime.Code.BusinessLogic.UserManagement;
 using SybeNix.WebLoginProtection;
@@ -353,8 +354,9 @@ public sealed class AccountController(
     }
 
     /// <summary>
-    /// The project menu's "Windows client": the page that hands the desktop client the link of this project, whose last
-    /// part is a one-time token that the client exchanges for its user (the client service's LookupWindowsOpenToken).
+    /// The project menu's "Windows client": the page that hands the desktop client the link of this project (of its first
+    /// test unit that the user sees, which the client selects in its tree), whose last part is a one-time token that the
+    /// client exchanges for its user (the client service's LookupWindowsOpenToken).
     /// </summary>
     [Authorize(Policy = "project")]
     [HttpGet("windows-client")]
@@ -364,9 +366,11 @@ public sealed class AccountController(
         using FullLoadedProjectInfo loaded = FullProjectLoader.GetInfoByUnique(info.ProjectUnique, Am, new GetInfoOfProjectParameters { ThrowOnException = false });
         if (loaded.Project == null) return NotFound();
         string token = WinWebLogInHelper.InitiateLogIn(new WinWebInitiateLogInInformation { ProjectUnique = loaded.Project.UniqueIDAsString, ProjectUserID = info.UserId });
+        User? user = loaded.Project.UserManager.GetUserByID(info.UserId);
+        DBObjectBase element = (user == null ? null : loaded.Project.TestUnitManager.GetRootTestUnitsAC(user).FirstOrDefault()) ?? (DBObjectBase)loaded.Project;
         return View("~/Views/GarravioLinkRedirect/Redirect.cshtml", new SybeNix.WebMvcApplication.ViewModels.GarravioLinkRedirect.GarravioLinkRedirectModel
         {
-            RedirectToUrl = Runtime.Code.BusinessLogic.Linking.LinkingHelper.GetGarravioLinkToElement(loaded.Project) + "/" + token
+            RedirectToUrl = Runtime.Code.BusinessLogic.Linking.LinkingHelper.GetGarravioLinkToElement(element) + "/" + token
         });
     }
 
