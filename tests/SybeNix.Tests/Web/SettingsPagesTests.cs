@@ -57,7 +57,7 @@ public sealed class SettingsPagesTests(WebServerFixture server)
         }
 
         // The imported sub-unit stands before the unit's cases, which are numbered after it.
-        string library = WebUtility.HtmlDecode(await user.GetStringAsync("/project/test-library"));
+        string library = await TestLibraryPageTests.LibraryTreeTitlesAsync(user);
         Assert.Contains("2.1 – Payment", library);
         Assert.Contains("2.1.1 – Pay by card", library);
         Assert.Contains("2.3 – Remove an article", library);
@@ -305,7 +305,7 @@ public sealed class SettingsPagesTests(WebServerFixture server)
         Assert.Equal(HttpStatusCode.Redirect, restored.StatusCode);
 
         Assert.Contains("&quot;Locked account&quot; was restored.", await user.GetStringAsync("/project/trash"));
-        Assert.Contains("Locked account</a>", await user.GetStringAsync("/project/test-library"));
+        Assert.Contains("Locked account", await TestLibraryPageTests.LibraryTreeTitlesAsync(user));
     }
 
     [Fact]
@@ -321,5 +321,20 @@ public sealed class SettingsPagesTests(WebServerFixture server)
 
         Assert.Contains("&quot;Regression run 1&quot; was restored.", await user.GetStringAsync("/project/trash"));
         Assert.Contains("class=\"tested-count\">2<", await user.GetStringAsync("/project/TestRun/details/1"));
+    }
+
+    [Fact]
+    public async Task SettingsPagesNameTheirValuesInWords()
+    {
+        using HttpClient user = await SignInAsync("Values in words");
+        string dashboard = await user.GetStringAsync("/project/dashboard-settings");
+        Assert.Contains("Show simple dashboard", dashboard);
+        Assert.DoesNotContain("ExecutablesInPlan", dashboard);
+        Assert.Contains("Test manager", await user.GetStringAsync("/project/ai-access"));
+        using HttpClient admin = server.CreateClient();
+        await server.SignInAdminAsync(admin);
+        string smtp = await admin.GetStringAsync("/admin/smtp");
+        Assert.Contains(">STARTTLS</option>", smtp);
+        Assert.Contains(">User name and password</option>", smtp);
     }
 }

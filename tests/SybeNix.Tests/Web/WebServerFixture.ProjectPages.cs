@@ -1,5 +1,6 @@
 using System.Net.Http.Json;
 using System.Text.Json;
+using System.Text.Json.Nodes;
 using Microsoft.AspNetCore.Http;
 using Microsoft.Extensions.DependencyInjection;
 using SybeNix.Runtime.Code.BusinessLogic.Projects;
@@ -27,6 +28,36 @@ public sealed partial class WebServerFixture
         JsonElement created = await (await SendAdminFormAsync(admin, create, new() { ["ProjectName"] = name, ["FillWithExampleValues"] = "true" }))
             .Content.ReadFromJsonAsync<JsonElement>();
         return WebServerTests.ProjectId(created.GetProperty("switchUrl").GetString()!);
+    }
+
+    /// <summary>
+    /// An "Example values" project with its test folders shown (the UI setting "Test containers enabled"), its admin signed in.
+    /// </summary>
+    public async Task<HttpClient> SignInExampleProjectWithFoldersAsync(string name)
+    {
+        HttpClient user = await SignInProjectAsync(await CreateExampleProjectAsync(name));
+        var ui = JsonNode.Parse(await user.GetStringAsync("/project/ui-settings/refresh"))!["model"]!;
+        ui["TestContainersEnabled"] = true;
+        await user.PostAsJsonAsync("/project/ui-settings/save", ui);
+        return user;
+    }
+
+    /// <summary>
+    /// Connects the signed-in project to the bug-tracker stand-in's GitLab (project 42) through the settings page; the
+    /// tracker's settings need a group role (README), so the admin first joins a new group of testers (ID 2).
+    /// </summary>
+    public static async Task<HttpResponseMessage> ConnectGitLabAsync(HttpClient user, string url)
+    {
+        await user.PostAsJsonAsync("/project/users/groups/save", new { Id = 0, Name = "Testers", Role = "Tester", IsActive = true });
+        await user.PostAsJsonAsync("/project/users/groups/members/add", new { GroupId = 2, UserIds = new[] { 1 } });
+        return await SendFormAsync(user, "/project/bugtracker-settings", new(HttpMethod.Post, "/project/bugtracker-settings/save")
+        {
+            Content = JsonContent.Create(new
+            {
+                BugTrackerIsActive = true, BugtrackerType = 14, BugTrackerRootUrl = url, BugTrackerWebServiceUrl = url, BugTrackerProjectId = 42,
+                BugTrackerSecurityToken = "token", ChangeBugTrackerSecurityToken = true,
+            }),
+        });
     }
 
     public static Task<HttpResponseMessage> SignInProjectAsync(HttpClient client, string projectId, string userName, string password) =>

@@ -1,5 +1,0 @@
-namespace SybeNix.WebMvcApplication.Areas.Project.ViewModels.Requirements;
-
-public sealed class RequirementBugTrackerIssueViewModel
-{
-}

@@ -1,0 +1,133 @@
+using System.Net;
+using System.Net.Http.Json;
+using System.Text.Json;
+using System.Text.RegularExpressions;
+using Xunit;
+
+namespace SybeNix.Tests.Web;
+
+/// <summary>
+/// The test library's page (its tree, keys and quick capture), a case's page and the inline images of its texts, as
+/// the pages' scripts call them.
+/// </summary>
+[Collection("WebServer")]
+public sealed class TestLibraryPageTests(WebServerFixture server)
+{
+    /// <summary>The titles of the library tree's rows, as the page's tree reads them (one a line).</summary>
+    public static async Task<string> LibraryTreeTitlesAsync(HttpClient user) => string.Join("\n",
+        (await user.GetFromJsonAsync<JsonElement>("/project/test-library/tree")).EnumerateArray().Select(item => item.GetProperty("Title").GetString()));
+
+    /// <summary>A signed-in project admin whose requests carry the antiforgery token of the page.</summary>
+    async Task<HttpClient> SignInAsync(string projectId, string page)
+    {
+        HttpClient user = server.CreateClient();
+        await server.SignInProjectAdminAsync(user, projectId);
+        user.DefaultRequestHeaders.Add("RequestVerificationToken",
+            Regex.Match(await user.GetStringAsync(page), "name=\"__RequestVerificationToken\" type=\"hidden\" value=\"([^\"]+)\"").Groups[1].Value);
+        return user;
+    }
+
+    [Fact]
+    public async Task AnImageInAReusableStepIsServedToTheSessionThatReadItsText()
+    {
+        string id = await server.CreateExampleProjectAsync("Reusable step image");
+        using HttpClient user = await SignInAsync(id, "/project/test-library");
+        await user.PostAsJsonAsync("/project/ui-settings/save", new { WebClientExperienceProfile = "Full", TextEditorMode = 1, TrashRetentionDays = 30, ReusableTestStepsEnabled = true });
+        // The image as the HTML editor stores it: a file of the project's test case image folder, named by the placeholder.
+        string file = Guid.NewGuid() + ".png";
+        byte[] image = [0x89, 0x50, 0x4E, 0x47, 1, 2, 3];
+        string folder = server.WithProject(id, project => Path.Combine(project.HtmlEditorInlineImagesBaseFolderPath.FullName, "TestCase"));
+        Directory.CreateDirectory(folder);
+        File.WriteAllBytes(Path.Combine(folder, file), image);
+        var block = new { ID = "", TestUnitID = 1, Title = "Sign in", StepsRaw = $"<p>Open the page</p><img src=\"http://pseudo-image-folder-path/{file}\">", ExpectedRaw = "", Note = "", Archived = false };
+        JsonElement prepared = await (await user.PostAsJsonAsync("/project/reusable-test-steps/prepare", new
+        {
+            CapabilityID = "project.reusable-test-step.save", IdempotencyKey = Guid.NewGuid().ToString("N"), Arguments = new { block, expectedFingerprint = "" }
+        })).Content.ReadFromJsonAsync<JsonElement>();
+        await user.PostAsJsonAsync("/project/reusable-test-steps/commit", new
+        {
+            CapabilityID = "project.reusable-test-step.save", PreviewToken = prepared.GetProperty("Datum").GetProperty("Token").GetString()
+        });
+
+        JsonElement list = await user.GetFromJsonAsync<JsonElement>("/project/reusable-test-steps/read?operation=list");
+        string steps = list.GetProperty("Datum").GetProperty("blocks")[0].GetProperty("StepsHtml").GetString()!;
+        string source = Regex.Match(steps, "src=\"(/project/Attachment/GetInlineImage\\?id=[^\"]+)\"").Groups[1].Value;
+        Assert.Equal(image, await user.GetByteArrayAsync(source));
+        // The link's folder is registered for the session that read the text only.
+        using HttpClient other = await SignInAsync(id, "/project/test-library");
+        Assert.Equal(HttpStatusCode.NotFound, (await other.GetAsync(source)).StatusCode);
+        Assert.Equal(HttpStatusCode.NotFound, (await user.GetAsync(source.Insert(source.LastIndexOf('/') + 1, "../"))).StatusCode);
+    }
+
+    [Fact]
+    public async Task TheTreesKeysMoveCopyPasteAndDeleteItsRows()
+    {
+        string id = await server.CreateExampleProjectAsync("Library tree");
+        using HttpClient user = await SignInAsync(id, "/project/test-library");
+        string page = await user.GetStringAsync("/project/test-library");
+        Assert.Contains("\"dxTreeList\"", page);
+        Assert.Contains("function testLibraryTreeKeyDown(e)", page);
+        Assert.Contains("function loadTestLibraryBugTrackerImportProjects()", page);
+        async Task<string> post(string action, object body) => await (await user.PostAsJsonAsync("/project/test-library/" + action, body)).Content.ReadAsStringAsync();
+
+        // Alt+Down moves "Valid password" below "Wrong password"; Ctrl+C and Ctrl+V copy it into "Shopping cart".
+        Assert.Contains("\"IsSuccess\":true", await post("item/move", new { Id = 1, ItemKind = "case", Direction = "down" }));
+        Assert.Matches("Wrong password\n.*Valid password", await LibraryTreeTitlesAsync(user));
+        await post("items/paste", new { Items = new[] { new { SourceId = 1, SourceItemKind = "case" } }, TargetUnitId = 2, Operation = "copy" });
+        JsonElement copy = (await user.GetFromJsonAsync<JsonElement>("/project/test-library/tree")).EnumerateArray()
+            .Single(item => item.GetProperty("Title").GetString()!.EndsWith("Copy of Valid password"));
+        Assert.Equal("unit-2", copy.GetProperty("ParentId").GetString());
+        // Delete takes the copy into the trash; the case a run uses stays.
+        Assert.Contains("\"IsSuccess\":true", await post("items/delete", new { Items = new[] { new { Id = copy.GetProperty("ItemId").GetInt32(), ItemKind = "case" } } }));
+        Assert.Contains("The test case is used in test plans", await post("items/delete", new { Items = new[] { new { Id = 1, ItemKind = "case" } } }));
+        Assert.DoesNotContain("Copy of Valid password", await LibraryTreeTitlesAsync(user));
+    }
+
+    [Fact]
+    public async Task QuickCapturePreviewsTheLinesAndAddsThemAsCasesAndUnits()
+    {
+        string id = await server.CreateExampleProjectAsync("Quick capture");
+        using HttpClient user = await SignInAsync(id, "/project/test-library");
+        const string lines = "Pay by card\nInvoice\n  Pay by invoice\n";
+        async Task<JsonElement> capture(object body) => await (await user.PostAsJsonAsync("/project/test-library/quick-capture", body)).Content.ReadFromJsonAsync<JsonElement>();
+
+        JsonElement preview = (await capture(new { ParentUnitId = 2, Mode = "cases", Text = lines, Preview = true })).GetProperty("Result");
+        Assert.Equal(2, preview.GetProperty("CaseCount").GetInt32());
+        Assert.Equal(1, preview.GetProperty("UnitCount").GetInt32());
+        Assert.DoesNotContain("Pay by card", await LibraryTreeTitlesAsync(user));
+        // A commit of other lines than the preview's is refused.
+        Assert.Equal("StalePreview", (await capture(new { ParentUnitId = 2, Mode = "cases", Text = "Other", Fingerprint = preview.GetProperty("Fingerprint").GetString() }))
+            .GetProperty("Result").GetProperty("Error").GetString());
+        JsonElement added = (await capture(new { ParentUnitId = 2, Mode = "cases", Text = lines, Fingerprint = preview.GetProperty("Fingerprint").GetString() })).GetProperty("Result");
+
+        Assert.Equal(2, added.GetProperty("CaseIds").GetArrayLength());
+        Assert.Matches("(?s)Invoice\n.*Pay by invoice\n.*Pay by card", await LibraryTreeTitlesAsync(user));
+        // The receipt's "Start run" plans the new cases and opens the start of a run with exactly them.
+        JsonElement run = await (await user.PostAsJsonAsync("/project/test-library/quick-capture/run", new { CaseIds = added.GetProperty("CaseIds") })).Content.ReadFromJsonAsync<JsonElement>();
+        string start = await user.GetStringAsync(run.GetProperty("redirectUrl").GetString());
+        Assert.Equal(2, Regex.Matches(start, "name=\"TestCaseIds\" value=\"\\d+\" checked").Count);
+        Assert.Contains("Pay by invoice", start);
+    }
+
+    [Fact]
+    public async Task ACasePageHasItsDependenciesGridAttributeEditorsAndExternalTool()
+    {
+        string id = await server.CreateExampleProjectAsync("Case sections");
+        using HttpClient user = await SignInAsync(id, "/project/test-library");
+        await user.PostAsJsonAsync("/project/ui-settings/save", new { WebClientExperienceProfile = "Full", TextEditorMode = 1, TrashRetentionDays = 30, EnableTestCaseDependencies = true });
+        await user.PostAsJsonAsync("/project/external-tools/settings", new { EnableExternalToolCallingDuringTestRuns = true });
+
+        // The dependency picker offers the other cases; the one added and the external tool's code saved show on the page.
+        JsonElement candidate = (await user.GetFromJsonAsync<JsonElement>("/project/test-library/case/1/dependency/candidates?query=Wrong")).EnumerateArray().Single();
+        Assert.Equal("Sign-in", candidate.GetProperty("Path").GetString());
+        await user.PostAsJsonAsync("/project/test-library/case/dependency/add", new { TestCaseId = 1, DependsOnTestCaseId = candidate.GetProperty("Value").GetInt32() });
+        await user.PostAsJsonAsync("/project/test-library/case/external-tool/save", new { TestCaseId = 1, StartupCode = "start notepad.exe" });
+        string page = await user.GetStringAsync("/project/test-library/case/1");
+
+        Assert.Contains("function initializeTestLibraryDetailDependencies()", page);
+        Assert.Contains("function initializeTestLibraryDetailDynamicAttributeEditors(", page);
+        Assert.Contains("function initializeTestLibraryDetailExternalTool()", page);
+        Assert.Matches("let testLibraryDetailDependencies = \\[\\{\"DependencyId\":\\d+,\"Rule\":\\d+,\"RuleText\":\"[^\"]*\",\"TestCaseId\":2,", page);
+        Assert.Contains("let testLibraryDetailExternalToolStartupCode = \"start notepad.exe\";", page);
+    }
+}
