@@ -1,3 +1,5 @@
+using SybeNix.WebMvcApplication.Localization;
+
 namespace SybeNix.WebMvcApplication.Areas.Admin.ViewModels.Home;
 
 /// <summary>The admin user list page; its grid loads the rows (<see cref="AdminUserInListViewModel"/>) itself.</summary>
@@ -5,7 +7,7 @@ public sealed class AdminUsersViewModel
 {
 }
 
-/// <summary>One row of the admin user list.</summary>
+/// <summary>One row of the admin user list, with the texts its cells show.</summary>
 public sealed class AdminUserInListViewModel
 {
     public int Id { get; set; }
@@ -17,4 +19,12 @@ public sealed class AdminUserInListViewModel
     public DateTime? LastLogin { get; set; }
     public DateTime? TimeStamp { get; set; }
     public string? LastProjectName { get; set; }
+
+    public string IsActiveFormatted => IsActive ? GlobalRes.Yes : GlobalRes.No;
+    public string? LastLoginFormatted => LastLogin?.ToString("G");
+    public string? LastLoginShortFormatted => LastLogin?.ToString("d");
+    public string? TimeStampFormatted => TimeStamp?.ToString("G");
+    public string? TimeStampShortFormatted => TimeStamp?.ToString("d");
+    /// <summary>Inactive users' rows are greyed.</summary>
+    public string? AdditionalCssClass => IsActive ? null : "text-muted";
 }
