@@ -169,6 +169,24 @@ public sealed class AiJobsTests(WebServerFixture server) : IDisposable
         Assert.Equal(2, Regex.Matches(answer, @": 1\. Quellen: \[test_result:collection\]").Count);
     }
 
+    [Fact]
+    public async Task TheAdminsUsagePageListsTheProvidersCallsAndExportsThem()
+    {
+        string id = await server.CreateExampleProjectAsync("AiUsage");
+        using HttpClient admin = await SetUpProviderAsync(id, "project-ai-chat-v1");
+        using HttpClient user = server.CreateClient();
+        await server.SignInProjectAdminAsync(user, id);
+        string token = Regex.Match(await user.GetStringAsync("/project/ai-chat"), "name=\"__RequestVerificationToken\" type=\"hidden\" value=\"([^\"]+)\"").Groups[1].Value;
+        var submitted = await SubmitChatAsync(user, token, new { Message = "How many results failed?" });
+        await ChatAnswerAsync(user, submitted);
+        string executionId = submitted.Body.GetProperty("ExecutionId").GetString()!;
+
+        Assert.Contains($"<tr data-execution=\"{executionId}\">", await admin.GetStringAsync("/admin/ai/usage"));
+        Assert.Contains(executionId + ";", await admin.GetStringAsync("/admin/ai/usage/export/csv"));
+        using var workbook = new ClosedXML.Excel.XLWorkbook(await admin.GetStreamAsync("/admin/ai/usage/export/xlsx"));
+        Assert.Contains(workbook.Worksheet(1).Column(1).CellsUsed(), cell => cell.GetString() == executionId);
+    }
+
     static async Task<(HttpStatusCode Status, JsonElement Body)> SubmitChatAsync(HttpClient user, string token, object body)
     {
         var submit = new HttpRequestMessage(HttpMethod.Post, "/project/ai-chat/submit") { Content = JsonContent.Create(body) };
