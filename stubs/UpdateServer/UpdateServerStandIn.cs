@@ -35,7 +35,7 @@ public sealed class UpdateServerStandIn : IDisposable
 		BaseUrl = $"http://127.0.0.1:{port}/";
 		_listener.Prefixes.Add(BaseUrl);
 		_listener.Start();
-		new Thread(serve) { IsBackground = true }.Start();
+		_listener.BeginGetContext(received, null);
 	}
 
 	/// <summary>The address that the "ws.url.checkUpdate" settings point at.</summary>
@@ -52,15 +52,20 @@ public sealed class UpdateServerStandIn : IDisposable
 		Thread.Sleep(Timeout.Infinite);
 	}
 
-	private void serve()
+	/// <summary>Takes the next request while this one is answered; ends once the listener is closed.</summary>
+	private void received(IAsyncResult result)
 	{
-		while (_listener.IsListening)
+		HttpListenerContext context;
+		try
 		{
-			HttpListenerContext context;
-			try { context = _listener.GetContext(); }
-			catch (Exception) { return; }
-			ThreadPool.QueueUserWorkItem(_ => answer(context));
+			context = _listener.EndGetContext(result);
+			_listener.BeginGetContext(received, null);
 		}
+		catch (Exception ex) when (ex is HttpListenerException or ObjectDisposedException or InvalidOperationException)
+		{
+			return;
+		}
+		answer(context);
 	}
 
 	private void answer(HttpListenerContext context)

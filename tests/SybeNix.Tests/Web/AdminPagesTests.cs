@@ -12,7 +12,7 @@ namespace SybeNix.Tests.Web;
 /// The admin area's pages as the administrator uses them: each form posted as the browser posts it.
 /// </summary>
 [Collection("WebServer")]
-public sealed class AdminPagesTests(WebServerFixture server)
+public sealed partial class AdminPagesTests(WebServerFixture server)
 {
     async Task<HttpClient> AdminAsync()
     {

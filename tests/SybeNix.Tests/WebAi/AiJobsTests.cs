@@ -149,7 +149,7 @@ public sealed class AiJobsTests(WebServerFixture server) : IDisposable
     }
 
     [Fact]
-    public async Task AChatQuestionIsPlannedOverTheProjectAndAnsweredWithItsEvidence()
+    public async Task AChatQuestionIsPlannedOverTheProjectAnsweredWithItsEvidenceAndListedInTheUsage()
     {
         string id = await server.CreateExampleProjectAsync("AiChat");
         using HttpClient admin = await SetUpProviderAsync(id, "project-ai-chat-v1");
@@ -167,20 +167,8 @@ public sealed class AiJobsTests(WebServerFixture server) : IDisposable
         // one partially passed) with their source; the stand-in's answer repeats them.
         Assert.Equal(1, Regex.Matches(answer, @": 2\. Quellen: \[test_result:collection\]").Count);
         Assert.Equal(2, Regex.Matches(answer, @": 1\. Quellen: \[test_result:collection\]").Count);
-    }
-
-    [Fact]
-    public async Task TheAdminsUsagePageListsTheProvidersCallsAndExportsThem()
-    {
-        string id = await server.CreateExampleProjectAsync("AiUsage");
-        using HttpClient admin = await SetUpProviderAsync(id, "project-ai-chat-v1");
-        using HttpClient user = server.CreateClient();
-        await server.SignInProjectAdminAsync(user, id);
-        string token = Regex.Match(await user.GetStringAsync("/project/ai-chat"), "name=\"__RequestVerificationToken\" type=\"hidden\" value=\"([^\"]+)\"").Groups[1].Value;
-        var submitted = await SubmitChatAsync(user, token, new { Message = "How many results failed?" });
-        await ChatAnswerAsync(user, submitted);
+        // The admin's AI usage page lists the request, and its CSV and Excel exports hold it.
         string executionId = submitted.Body.GetProperty("ExecutionId").GetString()!;
-
         Assert.Contains($"<tr data-execution=\"{executionId}\">", await admin.GetStringAsync("/admin/ai/usage"));
         Assert.Contains(executionId + ";", await admin.GetStringAsync("/admin/ai/usage/export/csv"));
         using var workbook = new ClosedXML.Excel.XLWorkbook(await admin.GetStreamAsync("/admin/ai/usage/export/xlsx"));

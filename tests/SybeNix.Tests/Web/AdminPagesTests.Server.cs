@@ -2,7 +2,6 @@ using System.Net;
 using System.Net.Http.Json;
 using System.Text.Json;
 using System.Text.RegularExpressions;
-using ClosedXML.Excel;
 using SybeNix.AppVersion;
 using SybeNix.Runtime.Code.BusinessLogic.Encryption;
 using SybeNix.RuntimeBase.Code.Config;
@@ -20,16 +19,8 @@ namespace SybeNix.Tests.Web;
 /// <summary>
 /// The admin area's pages of the server itself, as the administrator and the desktop client use them.
 /// </summary>
-[Collection("WebServer")]
-public sealed class AdminServerPagesTests(WebServerFixture server)
+public sealed partial class AdminPagesTests
 {
-    async Task<HttpClient> AdminAsync()
-    {
-        HttpClient admin = server.CreateClient();
-        await server.SignInAdminAsync(admin);
-        return admin;
-    }
-
     [Fact]
     public async Task TheDesktopsSystemHealthOpensThePageWhichListsItsChecksAndAppliesItsSafeRepairs()
     {
