@@ -149,7 +149,7 @@ public sealed class AiJobsTests(WebServerFixture server) : IDisposable
     }
 
     [Fact]
-    public async Task AChatQuestionIsPlannedOverTheProjectAndAnsweredWithItsEvidence()
+    public async Task AChatQuestionIsPlannedOverTheProjectAnsweredWithItsEvidenceAndListedInTheUsage()
     {
         string id = await server.CreateExampleProjectAsync("AiChat");
         using HttpClient admin = await SetUpProviderAsync(id, "project-ai-chat-v1");
@@ -167,6 +167,12 @@ public sealed class AiJobsTests(WebServerFixture server) : IDisposable
         // one partially passed) with their source; the stand-in's answer repeats them.
         Assert.Equal(1, Regex.Matches(answer, @": 2\. Quellen: \[test_result:collection\]").Count);
         Assert.Equal(2, Regex.Matches(answer, @": 1\. Quellen: \[test_result:collection\]").Count);
+        // The admin's AI usage page lists the request, and its CSV and Excel exports hold it.
+        string executionId = submitted.Body.GetProperty("ExecutionId").GetString()!;
+        Assert.Contains($"<tr data-execution=\"{executionId}\">", await admin.GetStringAsync("/admin/ai/usage"));
+        Assert.Contains(executionId + ";", await admin.GetStringAsync("/admin/ai/usage/export/csv"));
+        using var workbook = new ClosedXML.Excel.XLWorkbook(await admin.GetStreamAsync("/admin/ai/usage/export/xlsx"));
+        Assert.Contains(workbook.Worksheet(1).Column(1).CellsUsed(), cell => cell.GetString() == executionId);
     }
 
     static async Task<(HttpStatusCode Status, JsonElement Body)> SubmitChatAsync(HttpClient user, string token, object body)
