@@ -895,7 +895,7 @@ namespace SybeNix.WebMvcApplication.Localization {
         }
 
         /// <summary>
-        ///   Looks up a localized string similar to Discard unsaved Windows project link changes?.
+        ///   Looks up a localized string similar to Discard unsaved changes.
         /// </summary>
         public static string UiDiscardWindowsUserToolChanges_Manual {
             get {
