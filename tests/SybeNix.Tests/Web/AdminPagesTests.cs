@@ -170,6 +170,17 @@ public sealed partial class AdminPagesTests(WebServerFixture server)
     }
 
     [Fact]
+    public async Task TheAiSystemCheckShowsItsStatesInWords()
+    {
+        using HttpClient admin = await AdminAsync();
+
+        string page = await admin.GetStringAsync("/admin/ai/health");
+
+        Assert.Matches($"<p>({AiProviderSetupLocalization.HealthReady}|{AiProviderSetupLocalization.HealthRepairable}|{AiProviderSetupLocalization.HealthAttention}) · AI", page);
+        Assert.Matches($"<td>({AiProviderSetupLocalization.HealthReady}|{AiProviderSetupLocalization.HealthAttention})</td><td>", page);
+    }
+
+    [Fact]
     public async Task TheCapabilityExplorerShowsTheCapabilityListsText()
     {
         using HttpClient admin = await AdminAsync();

@@ -348,6 +348,22 @@ public static class AiProviderSetupLocalization
     public static string ExternalOtherRouting => WorkflowText.AiProviderSetup_ExternalOtherRouting;
     public static string BaseUrl => WorkflowText.AiProviderSetup_BaseUrl;
     public static string AzureEndpointHint => WorkflowText.AiProviderSetup_AzureEndpointHint;
+    /// <summary>
+    /// A data zone, secret source or data collection mode as the setup pages' selects show it: in words where the
+    /// resources hold them, else by its declared name.
+    /// </summary>
+    public static string SelectText(System.Enum value) => value switch
+    {
+        SybeNix.RuntimeClientServerShared.CommunicationModels.AI.AiDataZone.OnPremises => OnPremisesRouting,
+        SybeNix.RuntimeClientServerShared.CommunicationModels.AI.AiDataZone.ExternalEU => ExternalEuRouting,
+        SybeNix.RuntimeClientServerShared.CommunicationModels.AI.AiDataZone.ExternalOther => ExternalOtherRouting,
+        SybeNix.RuntimeClientServerShared.CommunicationModels.AI.AiDataZone.Eu => EuRouting,
+        SybeNix.RuntimeClientServerShared.CommunicationModels.AI.AiDataZone.Global => GlobalRouting,
+        RuntimeWebMain.AI.AiSecretSourceKind.ProtectedLocal => ProtectedLocalSecret,
+        RuntimeWebMain.AI.AiOpenRouterDataCollectionMode.Allow => DataCollectionAllow,
+        RuntimeWebMain.AI.AiOpenRouterDataCollectionMode.Deny => DataCollectionDeny,
+        _ => value.DeclaredName(),
+    };
     public static string CompatibleEndpointHint => WorkflowText.AiProviderSetup_CompatibleEndpointHint;
     public static string Authentication => WorkflowText.AiProviderSetup_Authentication;
     public static string ApiKeyAuthentication => WorkflowText.AiProviderSetup_ApiKeyAuthentication;
@@ -517,6 +533,13 @@ public static class AiProviderSetupLocalization
     public static string HealthReady => WorkflowText.AiProviderSetup_HealthReady;
     public static string HealthAttention => WorkflowText.AiProviderSetup_HealthAttention;
     public static string HealthRepairable => WorkflowText.AiProviderSetup_HealthRepairable;
+    /// <summary>The overall state of the AI setup in words: ready, can be repaired, or needs attention.</summary>
+    public static string HealthState(SybeNix.WebMvcApplication.Code.AI.Administration.AiConfigurationHealthState state) => state switch
+    {
+        SybeNix.WebMvcApplication.Code.AI.Administration.AiConfigurationHealthState.Ready => HealthReady,
+        SybeNix.WebMvcApplication.Code.AI.Administration.AiConfigurationHealthState.Repairable => HealthRepairable,
+        _ => HealthAttention,
+    };
     /// <summary>
     /// Formats the ready count into {0} and the total into {1}, for example 2 and 5. The resource
     /// string decides the wording, such as "2 of 5".
