@@ -536,7 +536,7 @@ public sealed partial class RequirementsController : ProjectMvcBaseController
             // abandons any changes.
             transaction.Commit();
             // The detail page's script reads the stored attributes and the next token as Attributes and AttributesEditFingerprint.
-            return Json(new { IsSuccess = true, ViewModel = viewModel, Token = token2, Attributes = viewModel, AttributesEditFingerprint = token2 });
+            return Json(new { IsSuccess = true, Attributes = viewModel, AttributesEditFingerprint = token2 });
         }
         catch (LockException exception)
         {
