@@ -136,7 +136,9 @@ public sealed class SettingsPagesTests(WebServerFixture server)
     [Fact]
     public async Task AReviewMailTextIsAddedChangedAndDeletedOnTheReviewSettingsPage()
     {
-        using HttpClient user = await SignInAsync("Review mail texts");
+        string id = await server.CreateExampleProjectAsync("Review mail texts");
+        using HttpClient user = server.CreateClient();
+        await server.SignInProjectAdminAsync(user, id);
         const string page = "/project/review-settings";
         async Task<string> SaveAsync(params string[] subjects)
         {
@@ -153,13 +155,25 @@ public sealed class SettingsPagesTests(WebServerFixture server)
         Assert.Contains("data-field=\"Subject\" value=\"Please review\"", added);
         Assert.Contains("<option value=\"ForReview\" selected=\"selected\">", added);
         Assert.Contains("data-field=\"Subject\" value=\"Please review the case\"", await SaveAsync("Please review the case"));
-        // A row with a content and no subject posts (its textarea counts as a value) and is refused with the server's message.
-        var refused = await user.PostAsJsonAsync(page + "/save", new
+        // In the browser, the page's script posts the empty row once its content is filled in (its textarea counts as a
+        // value), and shows the server's refusal of a text without a subject.
+        using (var browser = await HeadlessBrowser.StartAsync())
         {
-            EnableReview = true, DefaultReviewUserGroupId = 1,
-            EmailTexts = new[] { new { FromState = "Editing", ToState = "ForReview", Subject = "", Content = "A case waits for you." } },
-        });
-        Assert.Contains("The review email text subject is required", await refused.Content.ReadAsStringAsync());
+            await browser.OpenAsync(new Uri(server.BaseAddress, "/project/account/login"));
+            await browser.RunAsync("""
+                const [projectId, done] = arguments, form = document.querySelector('form:has([name=ProjectId])'), data = new FormData(form);
+                data.set('ProjectId', projectId); data.set('UserName', 'admin'); data.set('Password', '');
+                fetch(form.action, { method: 'POST', body: data }).then(answer => done(answer.status));
+                """, id);
+            await browser.OpenAsync(new Uri(server.BaseAddress, page));
+            var refused = await browser.RunAsync("""
+                const done = arguments[0], output = document.querySelector('form[data-json-body] output');
+                document.querySelector('[data-item]:last-child textarea').value = 'A case waits for you.';
+                new MutationObserver(() => done(output.textContent)).observe(output, { childList: true });
+                output.form.requestSubmit();
+                """);
+            Assert.Contains("The review email text subject is required", refused.GetString());
+        }
         Assert.Contains("value=\"Please review the case\"", await user.GetStringAsync(page));
         Assert.DoesNotContain("Please review", await SaveAsync());
     }
