@@ -1,4 +1,4 @@
-// What .NET Framework 4.8 lacks and SybeNix.Runtime calls (PLAN §5); net48 only.
+// What .NET Framework 4.8 lacks and SybeNix.Runtime calls; net48 only.
 #if NETFRAMEWORK
 #nullable enable
 using System.IO;

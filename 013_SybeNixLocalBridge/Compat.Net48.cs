@@ -1,4 +1,4 @@
-// net48 compat of this assembly (PLAN §5): the [GeneratedRegex] implementations and the BCL
+// net48 compat of this assembly: the [GeneratedRegex] implementations and the BCL
 // members .NET Framework 4.8 lacks that the bridge calls.
 #if NETFRAMEWORK
 using System.Diagnostics;

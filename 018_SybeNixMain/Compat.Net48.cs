@@ -1,4 +1,4 @@
-// What .NET Framework 4.8 and Mono's WinForms lack and the desktop client calls (PLAN §5); net48 only.
+// What .NET Framework 4.8 and Mono's WinForms lack and the desktop client calls; net48 only.
 // In the SybeNix.Main namespace, so these are found before MoreLinq's members of the same names.
 #if NETFRAMEWORK
 #nullable enable

@@ -2,7 +2,7 @@ using System;
 using System.Drawing;
 
 namespace FendaNex {
-  // Mono's WinForms lacks Control.DeviceDpi (PLAN §5); it runs at the screen's one DPI.
+  // Mono's WinForms lacks Control.DeviceDpi; it runs at the screen's one DPI.
   public partial class TimeSpanPicker {
     private new int DeviceDpi {
       get {

@@ -1,4 +1,4 @@
-// net48 compat of BugTrackerApi (PLAN §5): the [GeneratedRegex] implementations. net48's RegexOptions has no
+// net48 compat of BugTrackerApi: the [GeneratedRegex] implementations. net48's RegexOptions has no
 // NonBacktracking, so inside each class a nested RegexOptions holds the real enum's values for the attribute
 // lines; the regexes here run without it (a backtracking engine, same matches).
 #if NETFRAMEWORK

@@ -1,4 +1,4 @@
-// net48 compat of this assembly (PLAN §5): members the code calls that .NET Framework lacks.
+// net48 compat of this assembly: members the code calls that .NET Framework lacks.
 #if NETFRAMEWORK
 namespace System.Threading
 {

@@ -1,4 +1,4 @@
-// Compat file for net48 (PLAN §5): BCL members that .NET Framework 4.8 lacks and that the code calls.
+// Compat file for net48: BCL members that .NET Framework 4.8 lacks and that the code calls.
 // Compiled into every net48 project as internal types, so no assembly exports them.
 #if NETFRAMEWORK
 #nullable enable

@@ -1,4 +1,4 @@
-// Stand-in: the DPI members that Mono's WinForms lacks (PLAN §5); Mono runs at the screen's one DPI, so no change events come.
+// Stand-in: the DPI members that Mono's WinForms lacks; Mono runs at the screen's one DPI, so no change events come.
 using System.Drawing;
 
 namespace System.Windows.Forms

@@ -1,4 +1,4 @@
-// net48 compat (PLAN §5): the [GeneratedRegex] implementation of MailMergeDynamicHtmlFieldResolver.
+// net48 compat: the [GeneratedRegex] implementation of MailMergeDynamicHtmlFieldResolver.
 #if NETFRAMEWORK
 using System.Text.RegularExpressions;
 

@@ -35,7 +35,7 @@ namespace SybeNix.WebMvcApplication.Areas.Project.Controllers
       [HttpGet("document/{id:int}")]
       public IActionResult Document(int id) => DetailPage(RequirementTreeItemViewModel.DocumentKind, id, false);
 
-      /// <summary>The page of a viewable item: the first-commit detail partials on its model (view Detail).</summary>
+      /// <summary>The page of a viewable item: view Detail, whose partials show its model.</summary>
       private IActionResult DetailPage(string itemKind, int id, bool canUseAiReviewer) => DoCallExceptionWrapped(() =>
       {
          var project = this.GetCurrentProject();
