@@ -153,7 +153,8 @@ namespace DevExpress.Web
 
     /// <summary>
     /// A table of the bound rows. Callbacks from the client object: "SORT|column", "FOCUS|index",
-    /// "CUSTOMCALLBACK|parameters"; each answers with the table rendered again.
+    /// "CUSTOMCALLBACK|parameters"; each answers with the table rendered again. The layout is posted back in a hidden
+    /// field that each answer renders anew, so the next callback starts from the layout of the last one.
     /// </summary>
     [ParseChildren(true)]
     [PersistChildren(false)]
@@ -366,6 +367,8 @@ namespace DevExpress.Web
         {
             if (int.TryParse(postCollection[postDataKey + "$F"], out var focused))
                 FocusedRowIndex = focused;
+            if (postCollection[postDataKey + "$L"] is string layout)
+                LoadClientLayout(layout);
             var selected = postCollection.GetValues(postDataKey + "$S");
             if (selected != null)
                 SelectedRows = new HashSet<int>(selected.Select(v => int.TryParse(v, out var row) ? row : -1).Where(row => row >= 0));
@@ -381,6 +384,11 @@ namespace DevExpress.Web
             writer.AddAttribute(HtmlTextWriterAttribute.Id, ClientID + "_F");
             writer.AddAttribute(HtmlTextWriterAttribute.Name, UniqueID + "$F");
             writer.AddAttribute(HtmlTextWriterAttribute.Value, FocusedRowIndex.ToString(CultureInfo.InvariantCulture));
+            writer.RenderBeginTag(HtmlTextWriterTag.Input);
+            writer.RenderEndTag();
+            writer.AddAttribute(HtmlTextWriterAttribute.Type, "hidden");
+            writer.AddAttribute(HtmlTextWriterAttribute.Name, UniqueID + "$L");
+            writer.AddAttribute(HtmlTextWriterAttribute.Value, SaveClientLayout());
             writer.RenderBeginTag(HtmlTextWriterTag.Input);
             writer.RenderEndTag();
 
