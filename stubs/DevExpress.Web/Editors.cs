@@ -44,7 +44,8 @@ namespace DevExpress.Web
     }
 
     /// <summary>
-    /// How an editor checks its value: a required field is marked so that the browser refuses an empty value.
+    /// How an editor checks its value: a required field is marked so that the browser refuses an empty value, and a
+    /// button of its validation group refuses its click while the field is empty, showing the error text.
     /// </summary>
     public class ValidationSettings
     {
@@ -99,6 +100,25 @@ namespace DevExpress.Web
             properties["input"] = ClientID + "_I";
             properties["readOnly"] = ReadOnly;
             properties["autoPostBack"] = AutoPostBack;
+            properties["required"] = ValidationSettings.RequiredField.IsRequired;
+            properties["group"] = ValidationSettings.ValidationGroup ?? string.Empty;
+        }
+
+        /// <summary>The error text of a required field, shown by the client check while the field is empty.</summary>
+        public override void RenderEndTag(HtmlTextWriter writer)
+        {
+            if (ValidationSettings.RequiredField.IsRequired)
+            {
+                writer.AddAttribute(HtmlTextWriterAttribute.Id, ClientID + "_E");
+                writer.AddAttribute(HtmlTextWriterAttribute.Class, "dx-error");
+                if (IsValid)
+                    writer.AddStyleAttribute(HtmlTextWriterStyle.Display, "none");
+                writer.RenderBeginTag(HtmlTextWriterTag.Span);
+                writer.WriteEncodedText(ValidationSettings.RequiredField.ErrorText ?? string.Empty);
+                writer.RenderEndTag();
+            }
+
+            base.RenderEndTag(writer);
         }
 
         protected override void OnPreRender(EventArgs e)
@@ -593,6 +613,12 @@ namespace DevExpress.Web
         }
 
         protected override void RenderContents(HtmlTextWriter writer) => writer.WriteEncodedText(Text);
+
+        protected override void AddClientProperties(IDictionary<string, object> properties)
+        {
+            properties["validate"] = CausesValidation;
+            properties["group"] = ValidationGroup ?? string.Empty;
+        }
 
         public void RaisePostBackEvent(string eventArgument)
         {

@@ -83,7 +83,23 @@
             }, function (message) { self.raise('CallbackError', { message: message }); alert(message); });
         },
         onCallback: function () { },
-        init: function () { }
+        init: function () { },
+        // A required editor refuses an empty value: its error text shows until the value is given.
+        Validate: function () {
+            var v = this.GetValue ? this.GetValue() : null, valid = !this.p.required || (v != null && String(v) !== ''), error = byId(this.p.id + '_E');
+            if (error) error.style.display = valid ? 'none' : '';
+            return valid;
+        }
+    };
+
+    /// Checks the shown editors of a validation group; false when one of them refuses its value.
+    dx.validateGroup = function (group) {
+        var valid = true;
+        for (var id in dx.controls) {
+            var c = dx.controls[id];
+            if (c.p.required && c.p.group === (group || '') && c.el && c.el.offsetParent !== null) valid = c.Validate() && valid;
+        }
+        return valid;
     };
 
     function type(name, methods, base) {
@@ -141,6 +157,7 @@
         init: function () {
             var self = this;
             if (this.el) this.el.addEventListener('click', function (event) {
+                if (self.p.validate && !dx.validateGroup(self.p.group)) { event.preventDefault(); return; }
                 var e = self.raise('Click', { processOnServer: self.el.type === 'submit' });
                 if (!e.processOnServer) event.preventDefault();
             });

@@ -19,8 +19,8 @@
       <asp:Repeater ID="BugtrackerInfoList" runat="server" OnItemDataBound="OnBugtrackerInfoListItemDataBound"><ItemTemplate><div><uc:BugTrackerDynamicItemControl ID="InfoValue" runat="server" /></div></ItemTemplate></asp:Repeater>
     </dx:ASPxCallbackPanel>
     <p>
-      <dx:ASPxButton ID="OKButton" runat="server" Text="OK" AutoPostBack="false" ClientSideEvents-Click="function (s, e) { editBugTrackerItem.send('store'); }" />
-      <dx:ASPxButton ID="CancelButton" runat="server" Text="Cancel" AutoPostBack="false" ClientSideEvents-Click="function (s, e) { EditBugTrackerItemDialog.Hide(); }" />
+      <dx:ASPxButton ID="OKButton" runat="server" Text="OK" AutoPostBack="false" ValidationGroup="BugTrackerDialog" ClientSideEvents-Click="function (s, e) { editBugTrackerItem.send('store'); }" />
+      <dx:ASPxButton ID="CancelButton" runat="server" Text="Cancel" AutoPostBack="false" CausesValidation="false" ClientSideEvents-Click="function (s, e) { EditBugTrackerItemDialog.Hide(); }" />
     </p>
   </dx:PopupControlContentControl>
 </dx:ASPxPopupControl>
