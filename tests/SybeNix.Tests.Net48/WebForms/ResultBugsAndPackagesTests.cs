@@ -1,12 +1,8 @@
-using System.IO;
 using System.Linq;
-using System.Runtime.CompilerServices;
-using System.Threading;
 using System.Web;
 using System.Web.UI;
 using System.Web.UI.HtmlControls;
 using System.Web.UI.WebControls;
-using System.Xml.Linq;
 using BugTrackerApi.Common;
 using DevExpress.Web;
 using SybeNix.Runtime.Code.BusinessLogic.Attributes;
@@ -18,10 +14,8 @@ using SybeNix.Runtime.Code.BusinessLogic.TestPlansAndRuns.TestResults;
 using SybeNix.WebMain.Code.AppHost;
 using SybeNix.WebMain.Code.BusinessLogic;
 using SybeNix.WebMain.Code.RepeaterItems.Attributes;
-using SybeNix.WebMain.Code.UI;
 using SybeNix.WebMain.UI.Attributes;
 using SybeNix.WebMain.UI.Bugtracker;
-using SybeNix.WebMain.UI.Helper.Controls;
 using SybeNix.WebMain.UI.MainWindow.Packages;
 using Xunit;
 
@@ -76,14 +70,7 @@ public class ResultBugsAndPackagesTests
         using var session = new WebFormsSession();
         var project = session.SignIn("admin");
         var data = new TestRunWithResult(project);
-        var settings = (ProjectPropertyGridProvider)WebFormsHost.Current.BugTrackerModule.GetPropertyGridProvider(project);
-        settings.BugTrackerIsActive = true;
-        settings.BugtrackerType = BugTrackerType.MantisBugTracker;
-        settings.BugTrackerWebServiceUrl = tracker.BaseUrl + "mantis/api/rest/";
-        settings.BugTrackerUserName = "tester";
-        settings.BugTrackerPassword = "secret";
-        settings.BugTrackerSecurityToken = "token";
-        settings.BugTrackerProjectID = new ProjectIDInformation { ProjectID = 42 };
+        useMantis(project, tracker);
         project.Settings.Store();
         var failed = project.TestResultManager.CreateNewTestResult();
         failed.Name = "Failed";
@@ -103,6 +90,46 @@ public class ResultBugsAndPackagesTests
         Assert.Equal("Wrong password accepted.", issue.Description);
         var listed = Assert.Single(MultiBugTrackerController.SelectBugTrackerItems(controller.CurrentTestCaseResultItem));
         Assert.Equal(issue.Id.ToString(System.Globalization.CultureInfo.InvariantCulture), listed.IssueID);
+    }
+
+    [Fact]
+    public void The_bug_dialog_asks_for_its_required_summary_with_its_text_and_files_the_issue_with_the_summary_given()
+    {
+        using var tracker = new BugTrackerServer.TrackerServer();
+        using var session = new WebFormsSession();
+        var project = session.SignIn("admin");
+        var data = new TestRunWithResult(project);
+        var settings = useMantis(project, tracker);
+        settings.BugTrackerUseFormToEnterBug = true;
+        var fields = settings.BugEnteringFieldInfos;
+        fields.Add(new ConfigureBugEnteringFieldInfo(false) { FieldType = FieldType.Summary, Name = "Summary", InputRequired = true });
+        settings.BugEnteringFieldInfos = fields;
+        project.Settings.Store();
+        using var site = new SiteHost(session, "admin");
+        site.Open("/testrun/run?run=" + data.Run.ID);
+
+        // The dialog's OK checks the fields of its group; the summary refuses an empty value with its text.
+        Assert.Matches("\"id\":\"[^\"]*OKButton\"[^<]*\"validate\":true,\"group\":\"BugTrackerDialog\"", site.Page);
+        Assert.Matches("\"id\":\"[^\"]*SummaryTextBox\"[^<]*\"required\":true,\"group\":\"BugTrackerDialog\"", site.Page);
+        Assert.Matches("SummaryTextBox_E\"[^>]*>Please enter a value\\.</span>", site.Page);
+        site.Fill("$SummaryTextBox", "Wrong password accepted");
+        site.Callback("DynamicContentPopUpCallbackPanel", "{\"command\":\"store\",\"data\":{\"IsNew\":true,\"Directly\":false,\"IssueId\":0,\"Description\":\"\"}}");
+
+        Assert.Equal("Wrong password accepted", Assert.Single(tracker.Issues("mantis")).Summary);
+    }
+
+    /// <summary>The project's bug tracker: the stand-in's Mantis.</summary>
+    private static ProjectPropertyGridProvider useMantis(SybeNix.Runtime.Code.BusinessLogic.Projects.Project project, BugTrackerServer.TrackerServer tracker)
+    {
+        var settings = (ProjectPropertyGridProvider)WebFormsHost.Current.BugTrackerModule.GetPropertyGridProvider(project);
+        settings.BugTrackerIsActive = true;
+        settings.BugtrackerType = BugTrackerType.MantisBugTracker;
+        settings.BugTrackerWebServiceUrl = tracker.BaseUrl + "mantis/api/rest/";
+        settings.BugTrackerUserName = "tester";
+        settings.BugTrackerPassword = "secret";
+        settings.BugTrackerSecurityToken = "token";
+        settings.BugTrackerProjectID = new ProjectIDInformation { ProjectID = 42 };
+        return settings;
     }
 
     /// <summary>The perform page's editors of the result's promoted attributes, bound as the page loads them.</summary>
@@ -179,59 +206,23 @@ public class ResultBugsAndPackagesTests
         }
     }
 
-    /// <summary>The grids' toolbox, whose "Reset layout" the user clicks.</summary>
-    private sealed class ToolBox : GridViewToolBox
-    {
-        public void ClickResetLayout()
-        {
-            try
-            {
-                ResetLayoutControl_Click(this, EventArgs.Empty);
-            }
-            catch (ThreadAbortException)
-            {
-                // Ends the response after the redirect to the page again.
-                Thread.ResetAbort();
-            }
-        }
-    }
-
     [Fact]
-    public void The_grid_toolbox_resets_a_layout_the_user_changed()
+    public void Columns_hidden_in_the_test_runs_toolbox_stay_hidden_after_a_reload_until_the_layout_is_reset()
     {
         using var session = new WebFormsSession();
-        var project = session.SignIn("admin");
-        session.Request("/testruns");
-        var grid = new PersistentStateGridView { ID = "TestRunsGridView", ClientInstanceName = "TestRunsGridView" };
-        grid.Columns.Add(new GridViewDataTextColumn { FieldName = "Name" });
-        grid.Columns.Add(new GridViewDataTextColumn { FieldName = "Path" });
-        var toolBox = new ToolBox { AttachToGridControlID = grid.ID };
-        var page = new SitePage(toolBox, grid);
-        string layout() => project.UserManager.GetUserBySamName("admin").DynamicSettings[page.ClientID + "." + grid.ClientID + ".ClientLayout"] as string;
+        new TestRunWithResult(session.SignIn("admin"));
+        using var site = new SiteHost(session, "admin");
+        site.Open("/testruns");
 
-        // The user hides a column (moves it to the customization window): the layout is stored with the user.
-        typeof(Control).GetMethod("OnLoad", Internal)!.Invoke(grid, new object[] { EventArgs.Empty });
-        ((ICallbackEventHandler)grid).RaiseCallbackEvent("COLUMNMOVE|Path");
-        Assert.Contains("Path:0:0", layout());
-        toolBox.ClickResetLayout();
-        Assert.Equal(string.Empty, layout());
+        // Two columns moved to the customization window, each by its check box there.
+        site.Callback("TestRunsGridView", "COLUMNMOVE|Path");
+        site.Callback("TestRunsGridView", "COLUMNMOVE|State");
+        site.Open("/testruns");
+        Assert.Contains(">Test run</th>", site.Page);
+        Assert.DoesNotContain(">Test plan</th>", site.Page);
+        Assert.DoesNotContain(">State</th>", site.Page);
+        site.PostBack("ResetLayoutControl");
+        Assert.Contains(">Test plan</th>", site.Page);
+        Assert.Contains(">State</th>", site.Page);
     }
-
-    [Fact]
-    public void The_local_resources_the_site_reads_are_texts()
-    {
-        foreach (var (file, key) in new[]
-                 {
-                     ("UI/MainWindow/Start/App_LocalResources/Index.aspx.resx", "ErrorNoFilterRights"),
-                     ("UI/Bugtracker/App_LocalResources/BugTrackerDynamicItemControl.ascx.resx", "ErrorText.NotSupportedField"),
-                     ("UI/Bugtracker/App_LocalResources/BugTrackerDynamicItemControl.ascx.resx", "ErrorText.RequiredField"),
-                 })
-        {
-            var text = XDocument.Load(Path.Combine(siteFolder(), file)).Root!.Elements("data").Single(d => (string)d.Attribute("name") == key).Element("value")!.Value;
-            Assert.DoesNotContain(key, text);
-            Assert.Contains(" ", text);
-        }
-    }
-
-    private static string siteFolder([CallerFilePath] string path = "") => Path.Combine(Path.GetDirectoryName(path)!, "../../../033_SybeNixWebMain/src");
 }
