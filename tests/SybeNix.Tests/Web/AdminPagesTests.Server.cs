@@ -123,6 +123,8 @@ public sealed partial class AdminPagesTests
         };
         string tested = await (await WebServerFixture.PostFormAsync(admin, "/admin/report-data-sources", "/admin/report-data-sources/test", new(source))).Content.ReadAsStringAsync();
         Assert.Contains(AdminRes.ReportDataSourcesConnectionSuccessful, tested);
+        // The tested connection string stays in its field, so that Save stores it.
+        Assert.Contains("name=\"Edit.ConnectionString\" value=\"" + source["Edit.ConnectionString"] + "\"", WebUtility.HtmlDecode(tested));
         var saved = await WebServerFixture.PostFormAsync(admin, "/admin/report-data-sources", "/admin/report-data-sources/save", source);
         string profileId = Regex.Match(saved.Headers.Location!.OriginalString, "id=([0-9a-f]{32})").Groups[1].Value;
 
@@ -136,7 +138,9 @@ public sealed partial class AdminPagesTests
         Assert.Contains("\"admin\"", await preview.Content.ReadAsStringAsync());
 
         await WebServerFixture.PostFormAsync(admin, "/admin/report-data-sources", "/admin/report-data-sources/delete", new() { ["id"] = profileId });
-        Assert.DoesNotContain(profileId, await admin.GetStringAsync("/admin/report-data-sources"));
+        string listed = await admin.GetStringAsync("/admin/report-data-sources");
+        Assert.DoesNotContain(profileId, listed);
+        Assert.Contains(AdminRes.ReportDataSourcesDeleted, listed);
     }
 
     [Fact]

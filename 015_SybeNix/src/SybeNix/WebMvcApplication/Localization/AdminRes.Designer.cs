@@ -1387,6 +1387,12 @@ namespace SybeNix.WebMvcApplication.Localization {
             }
         }
 
+        public static string ReportDataSourcesDeleted {
+            get {
+                return ResourceManager.GetString("ReportDataSourcesDeleted", resourceCulture);
+            }
+        }
+
         public static string AiManagementTitle {
             get {
                 return ResourceManager.GetString("AiManagementTitle", resourceCulture);

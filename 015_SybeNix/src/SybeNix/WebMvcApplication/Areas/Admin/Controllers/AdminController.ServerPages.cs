@@ -197,7 +197,7 @@ public sealed partial class AdminController
     public IActionResult DeleteReportDataSource(string id)
     {
         ReportDataSourceProfileStore.Delete(id);
-        ToastNotification.Erfolg(AdminRes.SuccessfullyStored);
+        ToastNotification.Erfolg(AdminRes.ReportDataSourcesDeleted);
         return RedirectToAction(nameof(ReportDataSources));
     }
 
