@@ -176,4 +176,17 @@ public sealed partial class AdminPagesTests(WebServerFixture server)
 
         Assert.Contains("<code>garravio_capabilities_list</code><br />List GARRAVIO AI capabilities", await admin.GetStringAsync("/admin/mcp/capabilities"));
     }
+
+    [Fact]
+    public async Task TheUsersGridsLoadPanelImageIsServed()
+    {
+        using HttpClient admin = await AdminAsync();
+
+        string image = Regex.Match(await admin.GetStringAsync("/admin/users"), "\"loadPanel\":\\{\"indicatorOptions\":\\{\"src\":\"([^\"]+)\"").Groups[1].Value;
+
+        Assert.StartsWith("/images/loading.svg", image);
+        var served = await admin.GetAsync(image);
+        Assert.Equal(HttpStatusCode.OK, served.StatusCode);
+        Assert.Equal("image/svg+xml", served.Content.Headers.ContentType!.MediaType);
+    }
 }
