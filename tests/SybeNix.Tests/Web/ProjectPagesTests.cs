@@ -27,6 +27,20 @@ public sealed class ProjectPagesTests(WebServerFixture server)
     }
 
     [Fact]
+    public async Task TheSystemSettingsShowTheChangeLogInThePage()
+    {
+        var (id, _) = await server.CreateUpgradedProjectAsync("Change log");
+        using HttpClient user = server.CreateClient();
+        await server.SignInProjectAdminAsync(user, id);
+
+        // "show" loads the change log action's log into the page's change log box.
+        string page = await user.GetStringAsync("/project/system-settings");
+        Assert.Contains("href=\"/project/system-settings/change-log\" data-change-log-show", page);
+        Assert.Contains("changeLog.textContent = answer.changeLog", page);
+        Assert.StartsWith("<?xml", (await user.GetFromJsonAsync<JsonElement>("/project/system-settings/change-log")).GetProperty("changeLog").GetString());
+    }
+
+    [Fact]
     public async Task AQuickStyleIsAddedWithAnInputAndAResultFieldAndIsThenComplete()
     {
         var (id, _) = await server.CreateUpgradedProjectAsync("Quickstyle");

@@ -294,6 +294,18 @@ public sealed class WorkPagesTests(WebServerFixture server)
     }
 
     [Fact]
+    public async Task LibraryMaintenanceLinksTheBaselinesOnlyWhileTheirModuleIsOn()
+    {
+        string id = await server.CreateExampleProjectAsync("Baselines link");
+        using HttpClient user = server.CreateClient();
+        await server.SignInProjectAdminAsync(user, id);
+        Assert.DoesNotContain("href=\"/project/reference-baselines\"", await user.GetStringAsync("/project/library-maintenance"));
+        await user.PostAsJsonAsync("/project/ui-settings/save", new { WebClientExperienceProfile = "Full", TextEditorMode = 1, TrashRetentionDays = 30, ReferenceBaselinesEnabled = true });
+        Assert.Contains("href=\"/project/reference-baselines\"", await user.GetStringAsync("/project/library-maintenance"));
+        Assert.Equal(HttpStatusCode.OK, (await user.GetAsync("/project/reference-baselines")).StatusCode);
+    }
+
+    [Fact]
     public async Task TheTestStabilityTabOpensOnceAnAutomatedRunIsImportedAndListsTheFailedCase()
     {
         string id = await server.CreateExampleProjectAsync("Stability");
@@ -361,6 +373,8 @@ public sealed class WorkPagesTests(WebServerFixture server)
         string inRuns = await user.GetStringAsync("/project/Search/loadlist?query=Valid&searchIn=TestRuns");
         Assert.Contains("\"Name\":\"Regression run 1\",\"TestCases\":[{\"ElementId\":1,", inRuns);
         Assert.Contains("Valid password", await user.GetStringAsync("/project/TestCase/details/1"));
+        // A test plan found opens on the performed-tests page, focused.
+        Assert.Contains("\"Url\":\"/project/performed-tests?focusKind=plan\\u0026focusId=2\"", await user.GetStringAsync("/project/Search/load-general-list?query=Regression"));
     }
 
     [Fact]

@@ -73,6 +73,7 @@ public sealed class LibraryMaintenanceController : ProjectMvcBaseController
         };
         this.ViewData["ProjectName"] = project.Name;
         this.ViewData["LibraryTitle"] = ProjectTerminology.Create(project).TestLibrary;
+        this.ViewData["ReferenceBaselinesEnabled"] = project.Settings.ReferenceBaselinesEnabled;
 
         // Binding errors from the three query objects are checked only after the view model
         // exists, and they reject every tab, not just the one whose query failed.

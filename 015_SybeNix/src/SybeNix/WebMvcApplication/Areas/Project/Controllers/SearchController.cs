@@ -1062,6 +1062,17 @@ namespace SybeNix.WebMvcApplication.Areas.Project.Controllers
                         }
                     ),
 
+                TestPlan testPlan => Url.Action(
+                    actionName: "Index",
+                    controllerName: "PerformedTests",
+                    new
+                    {
+                        area = "Project",
+                        focusKind = "plan",
+                        focusId = testPlan.ID
+                    }
+                ),
+
                 TestRun testRun => Url.Action(
                     actionName: "Details",
                     controllerName: "TestRun",
