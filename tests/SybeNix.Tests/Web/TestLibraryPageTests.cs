@@ -130,4 +130,46 @@ public sealed class TestLibraryPageTests(WebServerFixture server)
         Assert.Matches("let testLibraryDetailDependencies = \\[\\{\"DependencyId\":\\d+,\"Rule\":\\d+,\"RuleText\":\"[^\"]*\",\"TestCaseId\":2,", page);
         Assert.Contains("let testLibraryDetailExternalToolStartupCode = \"start notepad.exe\";", page);
     }
+
+    [Fact]
+    public async Task TheLibraryPageFocusesTheItemOfItsUrlAfterOpeningItsParentsAndLoadsItsStyleSheets()
+    {
+        string id = await server.CreateExampleProjectAsync("Library focus");
+        using HttpClient user = await SignInAsync(id, "/project/test-library");
+        string page = await user.GetStringAsync("/project/test-library?focusKind=case&focusId=3");
+
+        // The tree's loaded content applies the URL's focus: each parent row of the item is expanded, then the row focused.
+        Assert.Contains("applyPendingTestLibraryTreeFocus(e);", page);
+        Assert.Contains("if (typeof treeList.expandRow === 'function') treeList.expandRow(parentKey);", page);
+        Assert.Contains("testLibrarySelectTreeNavigationRow(treeList, testLibraryPendingFocusTreeItemId);", page);
+        foreach (Match sheet in Regex.Matches(page, "<link rel=\"stylesheet\" href=\"([^\"]+)\""))
+            Assert.Equal(HttpStatusCode.OK, (await user.GetAsync(sheet.Groups[1].Value)).StatusCode);
+    }
+
+    [Fact]
+    public async Task AQuickCasesRowsAreEnteredOnItsPageAndShownAgain()
+    {
+        string id = await server.CreateExampleProjectAsync("Quick rows");
+        using HttpClient user = await SignInAsync(id, "/project/test-library");
+        await user.PostAsJsonAsync("/project/quick-tests/save", new { AllowQuickTestCases = true, DefaultQuickStyleId = 0 });
+        int styleId = (await (await user.PostAsJsonAsync("/project/quick-styles/save-style", new { Id = 0, Name = "Checklist" })).Content.ReadFromJsonAsync<JsonElement>())
+            .GetProperty("model").GetProperty("Id").GetInt32();
+        await user.PostAsJsonAsync("/project/quick-styles/save-field", new { StyleId = styleId, IsForInput = true, Name = "Step", FieldMainType = "InputGeneric", FieldType = "TextBoxSingleLine" });
+        await user.PostAsJsonAsync("/project/quick-tests/save", new { AllowQuickTestCases = true, DefaultQuickStyleId = styleId });
+        var created = await WebServerFixture.PostFormAsync(user, "/project/test-library/unit/2", "/project/test-library/create",
+            new() { ["ParentUnitId"] = "2", ["ItemKind"] = "quick-case", ["Title"] = "Checkout checks" });
+        string casePage = await user.GetStringAsync(created.Headers.Location!.OriginalString);
+
+        // The page's rows form: a column per input field of the style, posted as the form's script posts it.
+        Match form = Regex.Match(casePage, "name=\"TestCaseId\" value=\"(\\d+)\"[^>]*>\\s*<input type=\"hidden\" name=\"VariantId\" value=\"(\\d+)\"[\\s\\S]*?<th>Step</th>[\\s\\S]*?data-quick-field=\"(\\d+)\"");
+        Assert.True(form.Success);
+        var saved = await user.PostAsJsonAsync("/project/test-library/case/quick-rows", new
+        {
+            TestCaseId = int.Parse(form.Groups[1].Value), VariantId = int.Parse(form.Groups[2].Value),
+            Rows = new[] { new { Id = (int?)null, Cells = new[] { new { QuickStyleFieldId = int.Parse(form.Groups[3].Value), Value = "Open the cart" } } } }
+        });
+        Assert.Contains("\"IsSuccess\":true", await saved.Content.ReadAsStringAsync());
+        Assert.Matches("<tr data-quick-row=\"[1-9]\\d*\">\\s*<td>\\s*<input type=\"text\" data-quick-field=\"\\d+\" value=\"Open the cart\"",
+            await user.GetStringAsync(created.Headers.Location!.OriginalString));
+    }
 }
