@@ -1129,6 +1129,15 @@ namespace SybeNix.WebMvcApplication.Localization {
         }
 
         /// <summary>
+        ///   Looks up a localized string similar to Recalculate values.
+        /// </summary>
+        public static string UiRecalculateValues_Manual {
+            get {
+                return ResourceManager.GetString("UiRecalculateValues_Manual", resourceCulture);
+            }
+        }
+
+        /// <summary>
         ///   Looks up a localized string similar to Recalculate project values now? Delivery nodes will be synchronized and stored materialized paths will be refreshed.
         /// </summary>
         public static string UiRecalculateProjectValuesConfirmText_Manual {
