@@ -137,13 +137,16 @@ public sealed class CiToolTests(WebServerFixture server) : IDisposable
         return message;
     }
 
-    [Fact]
-    public async Task An_upload_into_a_run_cloned_on_the_web_writes_its_results()
+    /// <summary>
+    /// The example run cloned on the web (its results empty) and the tool's upload of a passed and a failed case into it,
+    /// mapped through a mapping file; answers the signed-in user, the run and the upload's arguments.
+    /// </summary>
+    async Task<(HttpClient User, string Key, string RunId, string[] Upload, (int ExitCode, string Output, string Error) Result)> UploadIntoACloneAsync(string name)
     {
-        string projectId = await server.CreateExampleProjectAsync("CiClone");
+        string projectId = await server.CreateExampleProjectAsync(name);
         using HttpClient admin = server.CreateClient();
         await server.SignInAdminAsync(admin);
-        using HttpClient user = await server.SignInProjectAsync(projectId);
+        HttpClient user = await server.SignInProjectAsync(projectId);
         string key = await server.CreateProjectApiKeyAsync(admin, user, "project.automation-import.commit");
         // The clone carries the example run's bug-tracker items over on empty results, which an import may fill.
         var cloned = await user.PostAsJsonAsync("/project/TestRun/CloneTestRun/1", new { Title = "Nightly", Environment = "Standard", CloneMode = 1 });
@@ -157,11 +160,49 @@ public sealed class CiToolTests(WebServerFixture server) : IDisposable
         var rows = JsonDocument.Parse(Run(key, [.. upload, "--dry-run", "--json"]).Output).RootElement.GetProperty("receipts")[0].GetProperty("Rows").EnumerateArray();
         File.WriteAllText(Path.Combine(_folder.FullName, "garravio-mappings.json"), JsonSerializer.Serialize(
             rows.Select((row, index) => new { externalCaseId = row.GetProperty("ExternalCaseId").GetString(), plannedVariantId = targets[index] })));
+        return (user, key, runId, upload, Run(key, upload));
+    }
 
-        var result = Run(key, upload);
+    [Fact]
+    public async Task An_upload_into_a_run_cloned_on_the_web_writes_its_results()
+    {
+        var (user, key, _, upload, result) = await UploadIntoACloneAsync("CiClone");
+        using (user)
+        {
+            Assert.True(result.ExitCode == 0, result.Error + result.Output);
+            Assert.Contains("Imported: 2", result.Output);
 
-        Assert.True(result.ExitCode == 0, result.Error + result.Output);
-        Assert.Contains("Imported: 2", result.Output);
+            // Another build's upload finds the results there: its dry run refuses the cases as its upload does.
+            string[] again = [.. upload[..^1], "b-9"];
+            Assert.Contains("ExistingResult: 2", Run(key, [.. again, "--dry-run"]).Output);
+            var refused = Run(key, again);
+            Assert.True(refused.ExitCode == 0, refused.Error + refused.Output);
+            Assert.Contains("ExistingResult: 2", refused.Output);
+        }
+    }
+
+    [Fact]
+    public async Task A_release_counts_the_results_that_the_tool_imported_into_its_run()
+    {
+        var (user, _, runId, _, result) = await UploadIntoACloneAsync("CiRelease");
+        using (user)
+        {
+            Assert.Contains("Imported: 2", result.Output);
+            var created = await WebServerFixture.PostFormAsync(user, "/project/releases/new", "/project/releases/new", new() { ["title"] = "R1", ["runId"] = runId, ["revision"] = "0" });
+            string release = Regex.Match(created.Headers.Location!.OriginalString, "^/project/releases/([0-9a-f-]{36})").Groups[1].Value;
+            string edit = await user.GetStringAsync($"/project/releases/{release}/edit");
+            await WebServerFixture.PostFormAsync(user, $"/project/releases/{release}/edit", "/project/releases/context/save", new()
+            {
+                ["Id"] = release, ["Revision"] = Regex.Match(edit, "name=\"Revision\" value=\"(\\d+)\"").Groups[1].Value, ["Title"] = "R1", ["Kind"] = "1", ["Status"] = "1",
+                ["TestRunIds"] = runId,
+            });
+
+            var captured = await WebServerFixture.PostFormAsync(user, $"/project/releases/{release}/edit", "/project/releases/reports/capture",
+                new() { ["TargetId"] = release, ["BaseId"] = Guid.Empty.ToString(), ["TargetRunIds"] = runId, [$"TargetScopeRunIds[{runId}]"] = runId });
+            var overview = await user.GetAsync(captured.Headers.Location!.OriginalString);
+            while (overview.StatusCode == HttpStatusCode.Redirect) overview = await user.GetAsync(overview.Headers.Location!.OriginalString);
+            Assert.Contains("<th>Passed</th><td>1</td><th>Failed</th><td>1</td>", await overview.Content.ReadAsStringAsync());
+        }
     }
 
     [Fact]

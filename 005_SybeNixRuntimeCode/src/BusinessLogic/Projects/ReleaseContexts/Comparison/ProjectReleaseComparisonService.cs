@@ -1,5 +1,6 @@
 using System.Data;
 using SybeNix.Runtime.Code.BusinessLogic.Base;
+using SybeNix.Runtime.Code.BusinessLogic.TestPlansAndRuns.AutomationImports;
 using SybeNix.Runtime.Code.BusinessLogic.TestPlansAndRuns.PlannedTestCases;
 using SybeNix.Runtime.Code.BusinessLogic.TestPlansAndRuns.Retesting;
 using SybeNix.Runtime.Code.BusinessLogic.TestPlansAndRuns.TestResults;
@@ -510,7 +511,10 @@ public static class ProjectReleaseComparisonService
         if (prerequisiteIncomplete) gaps.Add(new("HistoricalPrerequisiteEvidenceMissing", selection.TestPlanId, selection.TestRunId, variantId));
         // If the run was not started or some detail lacks a real mode, the state is Untested. Row
         // or history problems give Incomplete, and prerequisite gaps give Mismatch.
-        var state = completed && resultComplete ? rowEvidenceInconsistent || !historicalAvailable ? ProjectReleaseExecutionState.Incomplete : prerequisiteIncomplete ? ProjectReleaseExecutionState.Mismatch : ProjectReleaseExecutionState.Executed : ProjectReleaseExecutionState.Untested;
+        // A result an automation import wrote, unchanged since, carries the import's evidence instead.
+        bool imported = details.All(d => RetestSnapshot.Str(d, "AutomationEvidence") is { Length: > 0 } json
+            && Newtonsoft.Json.JsonConvert.DeserializeObject<AutomationResultEvidence>(json)?.ResultFingerprint == AutomationEvidenceService.Fingerprint(d));
+        var state = completed && resultComplete ? rowEvidenceInconsistent || !(historicalAvailable || imported) ? ProjectReleaseExecutionState.Incomplete : prerequisiteIncomplete ? ProjectReleaseExecutionState.Mismatch : ProjectReleaseExecutionState.Executed : ProjectReleaseExecutionState.Untested;
         var quickRows = detailsIndex.Select(q => QuickRow(snapshot, q, detailRows[RetestSnapshot.Int(q, "ID")].FirstOrDefault())).ToArray();
         var cells = details.SelectMany(d => snapshot.Rows("RunnableTestCaseResultItemDetailCells", "RunnableTestCaseResultItemDetailID", RetestSnapshot.Int(d, "ID"))).OrderBy(c => RetestSnapshot.Int(c, "ID")).Select(Payload).ToArray();
         string resultFingerprint = RetestSnapshot.Hash(new { Result = Payload(result), Details = details.OrderBy(d => RetestSnapshot.Int(d, "ID")).Select(Payload).ToArray(), Cells = cells });

@@ -230,6 +230,7 @@ public sealed class AutomationImportWebService
                 : variantId is null ? "Unmapped"
                 : !variants.ContainsKey(variantId.Value) || result is null ? "TargetNotFoundOrDenied"
                 : (result.Mode == TestResultMode.Success) != (item.Outcome == JUnitImportOutcome.Success) ? "ResultModeMismatch"
+                : !TestResultItemService.IsPristineForAutomation(variants[variantId.Value].ResultItem) ? "ExistingResult"
                 : "Ready";
             return new AutomationImportRow(item.ExternalCaseId, item.Name, item.ClassName, item.Outcome.ToString(),
                 item.Duration?.TotalSeconds, variantId, resultId, code)
