@@ -88,7 +88,7 @@ public sealed class PerformedTestsDialogTests(WebServerFixture server)
     // with its finished run; plan 1 is the one the upgrade left.
 
     [Fact]
-    public async Task APlansProgressAndReportDataExportAndItsValuesRecalculate()
+    public async Task APlansProgressAndReportDataExport()
     {
         using HttpClient user = await server.SignInExampleProjectWithFoldersAsync("PlanExports");
         string page = await user.GetStringAsync("/project/performed-tests");
@@ -105,8 +105,38 @@ public sealed class PerformedTestsDialogTests(WebServerFixture server)
             using var details = new StreamReader(zip.GetEntry("details.csv")!.Open());
             Assert.Equal(5, (await details.ReadToEndAsync()).Split('\n', StringSplitOptions.RemoveEmptyEntries).Length);
         }
-        var recalculated = await user.PostAsJsonAsync("/project/performed-tests/test-plan/2/recalculate-values", new { });
-        Assert.Contains("\"success\":true", await recalculated.Content.ReadAsStringAsync());
+    }
+
+    [Fact]
+    public async Task APlansReportDataAndSignalFollowItsFinishedRunOnceItsValuesAreRecalculated()
+    {
+        using HttpClient user = await server.SignInExampleProjectWithFoldersAsync("PlanFollowsRun");
+        await user.PostAsJsonAsync("/project/performed-tests/library-add", new
+        {
+            TargetKind = "test-plan-template", TargetId = 1, SelectionMode = "tree", KeepTreeStructure = true,
+            TestUnitIds = new[] { 1 }, TestCaseIds = Array.Empty<int>(), TestCaseVariantIds = Array.Empty<int>(),
+        });
+        string runPath = (await WebServerFixture.PostFormAsync(user, "/project/TestRun/new", "/project/TestRun/new", new()
+        {
+            ["TestPlanId"] = "1", ["Title"] = "Nightly", ["Environment"] = "Standard", ["AllTestCases"] = "true", ["AllVariants"] = "true",
+        })).Headers.Location!.OriginalString;
+        string runPage = await user.GetStringAsync(runPath);
+        string failed = Regex.Match(runPage, "<option value=\"(\\d+)\">Failed</option>").Groups[1].Value;
+        string execution = Regex.Match(runPage, "RetestExecutionToken: '(\\w+)'").Groups[1].Value;
+        foreach (Match testCase in Regex.Matches(runPage, "data-test-run-current-test-case-id=\"(\\d+)\"|GotoTestCase_Click\\((\\d+)\\)").DistinctBy(match => match.Value))
+            await WebServerFixture.PostFormAsync(user, runPath, "/project/TestRun/save", new()
+            {
+                ["jsonModel"] = $$"""{"TestRunId":{{runPath.Split('/').Last()}},"TestCaseId":{{testCase.Groups[1].Value + testCase.Groups[2].Value}},"CanEdit":true,"AttributeList":{},"ResultId":{{failed}},"Duration":"00:01:00","RetestExecutionToken":"{{execution}}"}""",
+            });
+        Assert.Contains("\"Result\":true", await (await user.PostAsync("/project/TestRun/FinishTestRun/" + runPath.Split('/').Last(), null)).Content.ReadAsStringAsync());
+
+        var recalculated = await user.PostAsJsonAsync("/project/performed-tests/test-plan/1/recalculate-values", new { });
+        Assert.Equal("The test plan's values were recalculated.", (await recalculated.Content.ReadFromJsonAsync<JsonElement>()).GetProperty("message").GetString());
+        var signals = await user.GetFromJsonAsync<JsonElement>("/project/performed-tests/tree-signals");
+        Assert.Equal("Failed", signals.EnumerateArray().Single(signal => signal.GetProperty("Id").GetString() == "plan:1").GetProperty("ResultSignalCaption").GetString());
+        using var zip = new ZipArchive(await user.GetStreamAsync("/project/performed-tests/export/report-data?itemKind=plan&itemId=1"));
+        using var main = new StreamReader(zip.GetEntry("main.csv")!.Open());
+        Assert.EndsWith(";\"Failed\"", (await main.ReadToEndAsync()).Trim());
     }
 
     [Fact]

@@ -1163,6 +1163,12 @@ namespace SybeNix.WebMvcApplication.Localization {
                 return ResourceManager.GetString("UiProjectValuesRecalculated_Manual", resourceCulture);
             }
         }
+        
+        public static string UiTheTestPlanValuesWereRecalculated_Manual {
+            get {
+                return ResourceManager.GetString("UiTheTestPlanValuesWereRecalculated_Manual", resourceCulture);
+            }
+        }
 
         /// <summary>
         ///   Looks up a localized string similar to Cleanup unused images.

@@ -317,7 +317,7 @@ namespace SybeNix.WebMvcApplication.Areas.Project.Controllers
             if (!CanViewTestPlan(project, user, plan) || !new TestPlanUserActionsController(project, user).CanEditTestPlan(plan)) return JsonForbidden();
 
             new ProjectContextRecalculatorTestPlan(project, null!, AsynchronousMode.Synchronous).RecalculateCalculatedValues(plan);
-            return JsonSuccess("The test plan's values were recalculated");
+            return JsonSuccess(WebUiRes.UiTheTestPlanValuesWereRecalculated_Manual);
         });
 
         /// <summary>
