@@ -28,8 +28,7 @@ public sealed partial class TestRunsController : ProjectMvcBaseController
         if (project is null) return ProjectNotFound();
         User user = project.UserManager.GetUserByID(GetCurrentUserId());
         if (user is null) return UserNotFound();
-        var runs = new SybeNix.Runtime.Code.BusinessLogic.TestPlansAndRuns.TestRuns.TestRunController(project).GetAllTestRunsForUser(user);
-        runs = TestRunFilterHelper.DoFilter(TestRunSortingHelper.DoSort(runs, filter), filter, user.SamName);
+        var runs = new TestRunsCollectHelper(project, this).GetTestRuns(filter);
         var module = project.Context.Host.BugTrackerModule;
         var runActions = new TestRunUserActionsController(project, user);
         return View(new TestRunsViewModel

@@ -19,6 +19,7 @@ public static class TestRunSortingHelper
     public const string SortOperatorCreated = "sort:created";
     public const string SortOperatorModified = "sort:modified";
     public const string SortOperatorFinished = "sort:finished";
+    public const string SortOperatorActivity = "sort:activity";
 
     /// <summary>
     /// Order matters: ResolveSortOperator returns the first operator found in this list, not the
@@ -36,7 +37,8 @@ public static class TestRunSortingHelper
         SortOperatorValidTo,
         SortOperatorCreated,
         SortOperatorModified,
-        SortOperatorFinished
+        SortOperatorFinished,
+        SortOperatorActivity
     ];
 
     public static TestRunCollection DoSort(TestRunCollection? testRuns, string? filter = null)
@@ -61,6 +63,7 @@ public static class TestRunSortingHelper
             SortOperatorCreated => compareCreatedDescending,
             SortOperatorModified => compareModifiedDescending,
             SortOperatorFinished => compareFinishedDescending,
+            SortOperatorActivity => compareActivityDescending(TestRunActivityReader.Read(testRuns[0].Project, testRuns.Select(run => run.ID))),
             _ => compareNewestStarted
         };
 
@@ -179,6 +182,15 @@ public static class TestRunSortingHelper
         int result = y.DateFinished.CompareTo(x.DateFinished);
         return result == 0 ? compareNewestStarted(x, y) : result;
     }
+
+    /// <summary>
+    /// The latest result activity first; runs without results go after all others.
+    /// </summary>
+    private static Comparison<TestRun> compareActivityDescending(IReadOnlyDictionary<int, DateTime> activity) => (x, y) =>
+    {
+        int result = activity.GetValueOrDefault(y.ID).CompareTo(activity.GetValueOrDefault(x.ID));
+        return result == 0 ? compareNewestStarted(x, y) : result;
+    };
 
     private static string getEnvironmentName(TestRun testRun)
     {
