@@ -14,7 +14,12 @@ namespace BugTrackerServer
 		private static readonly Route[] Routes =
 		{
 			// MantisBT REST (JSON)
-			new Route("mantis", "POST", @"issues", c => Json(new JObject { ["issue"] = Mantis(c.Add((string)c.Json["project"]?["id"], (string)c.Json["summary"], (string)c.Json["description"])) }, 201)),
+			new Route("mantis", "POST", @"issues", c =>
+			{
+				var issue = c.Add((string)c.Json["project"]?["id"], (string)c.Json["summary"], (string)c.Json["description"]);
+				issue.Category = (string)c.Json["category"]?["name"];
+				return Json(new JObject { ["issue"] = Mantis(issue) }, 201);
+			}),
 			new Route("mantis", "GET", @"issues/(\d+)", c => Json(Mantis(c.Issue()))),
 			new Route("mantis", "GET", @"issues", c => Json(new JObject { ["issues"] = new JArray(c.Page(c.Of(c.Query["project_id"]), out _).Select(Mantis)) })),
 			new Route("mantis", "POST", @"issues/(\d+)/notes", c => Json(new JObject { ["note"] = MantisNote(c.Note(c.Issue(), (string)c.Json["note"]?["text"])) }, 201)),
@@ -22,6 +27,9 @@ namespace BugTrackerServer
 			new Route("mantis", "GET", @"config", c => Json(new JObject { ["config"] = c.Query["option"], ["value"] = "" })),
 			new Route("mantis", "GET", @"projects", c => Json(new JObject { ["projects"] = new JArray(c.All.Select(i => i.Project).Distinct().Select(MantisProject)) })),
 			new Route("mantis", "GET", @"projects/(\d+)", c => Json(MantisProject(c[1]))),
+			// A project's categories are those its issues were filed under, numbered in the order they were first used.
+			new Route("mantis", "GET", @"projects/(\d+)/categories", c => Json(new JObject { ["categories"] = new JArray(c.Of(c[1]).Select(i => i.Category)
+				.Where(name => name != null).Distinct().Select((name, index) => new JObject { ["id"] = index + 1, ["name"] = name })) })),
 			new Route("mantis", "GET", @"issues/(\d+)/notes", c => Json(new JObject { ["notes"] = new JArray(c.Issue().Notes.Select(MantisNote)) })),
 
 			// Redmine (XML); a note is an issue update

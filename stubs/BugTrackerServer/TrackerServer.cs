@@ -30,6 +30,8 @@ namespace BugTrackerServer
 		public string Project { get; set; }
 		public string Summary { get; set; }
 		public string Description { get; set; }
+		/// <summary>The Mantis category it was filed under.</summary>
+		public string Category { get; set; }
 		/// <summary>When the issue was filed or last got a note; the trackers answer it as the issue's update time.</summary>
 		public DateTime Updated { get; set; }
 		public List<StoredNote> Notes { get; } = new List<StoredNote>();

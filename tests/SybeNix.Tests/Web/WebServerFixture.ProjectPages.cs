@@ -46,18 +46,27 @@ public sealed partial class WebServerFixture
     /// Connects the signed-in project to the bug-tracker stand-in's GitLab (project 42) through the settings page; the
     /// tracker's settings need a group role (README), so the admin first joins a new group of testers (ID 2).
     /// </summary>
-    public static async Task<HttpResponseMessage> ConnectGitLabAsync(HttpClient user, string url)
+    public static Task<HttpResponseMessage> ConnectGitLabAsync(HttpClient user, string url) => ConnectBugTrackerAsync(user, new
+    {
+        BugTrackerIsActive = true, BugtrackerType = 14, BugTrackerRootUrl = url, BugTrackerWebServiceUrl = url, BugTrackerProjectId = 42,
+        BugTrackerSecurityToken = "token", ChangeBugTrackerSecurityToken = true,
+    });
+
+    /// <summary>
+    /// Connects the signed-in project to the bug-tracker stand-in's Mantis (project 1), as <see cref="ConnectGitLabAsync"/> does.
+    /// </summary>
+    public static Task<HttpResponseMessage> ConnectMantisAsync(HttpClient user, string url) => ConnectBugTrackerAsync(user, new
+    {
+        BugTrackerIsActive = true, BugtrackerType = 0, BugTrackerRootUrl = url, BugTrackerWebServiceUrl = url, BugTrackerProjectId = 1,
+        BugTrackerUserName = "tester", BugTrackerPassword = "secret", ChangeBugTrackerPassword = true,
+        BugTrackerSecurityToken = "token", ChangeBugTrackerSecurityToken = true,
+    });
+
+    private static async Task<HttpResponseMessage> ConnectBugTrackerAsync(HttpClient user, object settings)
     {
         await user.PostAsJsonAsync("/project/users/groups/save", new { Id = 0, Name = "Testers", Role = "Tester", IsActive = true });
         await user.PostAsJsonAsync("/project/users/groups/members/add", new { GroupId = 2, UserIds = new[] { 1 } });
-        return await SendFormAsync(user, "/project/bugtracker-settings", new(HttpMethod.Post, "/project/bugtracker-settings/save")
-        {
-            Content = JsonContent.Create(new
-            {
-                BugTrackerIsActive = true, BugtrackerType = 14, BugTrackerRootUrl = url, BugTrackerWebServiceUrl = url, BugTrackerProjectId = 42,
-                BugTrackerSecurityToken = "token", ChangeBugTrackerSecurityToken = true,
-            }),
-        });
+        return await SendFormAsync(user, "/project/bugtracker-settings", new(HttpMethod.Post, "/project/bugtracker-settings/save") { Content = JsonContent.Create(settings) });
     }
 
     public static Task<HttpResponseMessage> SignInProjectAsync(HttpClient client, string projectId, string userName, string password) =>

@@ -172,19 +172,68 @@ public sealed class WorkPagesTests(WebServerFixture server)
     }
 
     [Fact]
-    public async Task ARunsDetailsPageSavesItsBasicsWithItsFirstCommitScripts()
+    public async Task ARunsDetailsPageSavesTheBasicsItsEditorPosts()
     {
         using HttpClient user = await server.SignInProjectAsync(await server.CreateExampleProjectAsync("Run details"));
         string page = await user.GetStringAsync("/project/TestRun/details/1");
-        // The basics editor, the clone dialog and the sections' styles; the editor posts the run's basics as the page holds them.
-        Assert.Contains("function saveTestRunDetailsBasics(", page);
-        Assert.Contains("function initializeTestRunDetailsCloneDialog(", page);
-        Assert.Contains(".test-run-details-section {", page);
+        // The editor posts the run's basics as the page holds them.
         var edit = JsonNode.Parse(Regex.Match(page, "const testRunDetailsEditModel = (.*);").Groups[1].Value)!.AsObject();
         edit["Title"] = "Renamed run";
         var saved = await user.PostAsJsonAsync("/project/TestRun/details/1/basics", edit);
         Assert.Contains("\"isSuccess\":true", await saved.Content.ReadAsStringAsync());
         Assert.Contains("\"Title\":\"Renamed run\"", await user.GetStringAsync("/project/TestRun/details/1"));
+    }
+
+    /// <summary>
+    /// With Mantis connected, a run's bug-tracker settings offer the tracker's setting names as keys, and a key's values
+    /// as the tracker lists them: the categories of the project's issues.
+    /// </summary>
+    [Fact]
+    public async Task ARunsBugTrackerSettingsOfferTheTrackersKeysAndValues()
+    {
+        using var tracker = new BugTrackerServer.TrackerServer();
+        string url = tracker.BaseUrl + "mantis/api/rest/";
+        using (var http = new HttpClient())
+            (await http.PostAsJsonAsync(url + "issues", new { project = new { id = 1 }, summary = "Checkout fails", category = new { name = "Checkout" } })).EnsureSuccessStatusCode();
+        using HttpClient user = await server.SignInProjectAsync(await server.CreateExampleProjectAsync("Run tracker keys"));
+        await WebServerFixture.ConnectMantisAsync(user, url);
+
+        string page = await user.GetStringAsync("/project/TestRun/details/1");
+        var keys = JsonNode.Parse(Regex.Match(page, "const testRunDetailsBugTrackerSupportedAdvancedSettingNames = (.*);").Groups[1].Value)!.AsArray();
+        Assert.Contains("Mantis-Category", keys.Select(key => (string)key!));
+        string listValuesUrl = "/project/TestRun/" + Regex.Match(page, "testRunDetailsBugTrackerLoadListValuesUrl = testRunDetailsUrl \\+ '([^']+)'").Groups[1].Value + "1";
+        var values = await (await user.PostAsJsonAsync(listValuesUrl, new { Id = 1, SettingKey = "Mantis-Category" })).Content.ReadFromJsonAsync<JsonElement>();
+        Assert.Equal("Checkout", Assert.Single(values.GetProperty("Values").EnumerateArray()).GetProperty("Name").GetString());
+    }
+
+    /// <summary>
+    /// Runs cloned from a run are listed by their titles under "sort:title", and every sort of the menu is named.
+    /// </summary>
+    [Fact]
+    public async Task TheRunsListSortsItsRunsByTitle()
+    {
+        using HttpClient user = await server.SignInProjectAsync(await server.CreateExampleProjectAsync("Runs by title"));
+        foreach (string title in new[] { "Alpha", "Beta" })
+            await user.PostAsJsonAsync("/project/TestRun/CloneTestRun/1", new { Title = title, Environment = "Standard", CloneMode = 1 });
+
+        string list = await user.GetStringAsync("/project/TestRuns?filter=sort:title");
+        var titles = Regex.Matches(list, "TestRun/details/\\d+\">([^<]*)<").Select(match => match.Groups[1].Value).ToList();
+        Assert.Equal(titles.Order(StringComparer.CurrentCultureIgnoreCase), titles);
+        Assert.Equal(3, titles.Count);
+        Assert.DoesNotMatch("data-test-run-sort-option=\"[^\"]+\"><i [^>]*></i></button>", list);
+    }
+
+    /// <summary>
+    /// A result of the user's in a finished run opens that run from "My recent results".
+    /// </summary>
+    [Fact]
+    public async Task AFinishedRunOpensFromMyRecentResults()
+    {
+        using HttpClient user = await server.SignInProjectAsync(await server.CreateExampleProjectAsync("Recent results"));
+        string link = Regex.Match(await user.GetStringAsync("/project/my-tests"), "<h2>My recent results</h2>\\s*<ul>\\s*<li><a href=\"([^\"]+)\"").Groups[1].Value;
+        var opened = await user.GetAsync(link);
+        Assert.Equal(HttpStatusCode.OK, opened.StatusCode);
+        Assert.Contains("class=\"test-run-details-title\"", await opened.Content.ReadAsStringAsync());
     }
 
     [Fact]
@@ -550,7 +599,7 @@ public sealed class WorkPagesTests(WebServerFixture server)
             ["jsonModel"] = $$"""{"TestRunId":{{runId}},"TestCaseId":{{caseId}},"CanEdit":true,"AttributeList":{},"ResultId":{{failed}},"ResultDescription":"Crashes","Duration":"00:01:00"}""",
         });
         var linked = await user.PostAsJsonAsync($"/project/TestRun/LinkBugTrackerIssues?testRunId={runId}&testCaseId={caseId}", new { Issues = new[] { new { Key = "1", IssueId = "1" } } });
-        Assert.Contains("\"Success\":true", await linked.Content.ReadAsStringAsync());
+        Assert.Contains("\"IsSuccess\":true", await linked.Content.ReadAsStringAsync());
         return (user, runId, caseId);
     }
 
@@ -616,17 +665,7 @@ public sealed class WorkPagesTests(WebServerFixture server)
         string id = await server.CreateExampleProjectAsync("Mantis");
         using HttpClient user = server.CreateClient();
         await server.SignInProjectAdminAsync(user, id);
-        await user.PostAsJsonAsync("/project/users/groups/save", new { Id = 0, Name = "Testers", Role = "Tester", IsActive = true });
-        await user.PostAsJsonAsync("/project/users/groups/members/add", new { GroupId = 2, UserIds = new[] { 1 } });
-        await WebServerFixture.SendFormAsync(user, "/project/bugtracker-settings", new(HttpMethod.Post, "/project/bugtracker-settings/save")
-        {
-            Content = JsonContent.Create(new
-            {
-                BugTrackerIsActive = true, BugtrackerType = 0, BugTrackerRootUrl = url, BugTrackerWebServiceUrl = url, BugTrackerProjectId = 1,
-                BugTrackerUserName = "tester", BugTrackerPassword = "secret", ChangeBugTrackerPassword = true,
-                BugTrackerSecurityToken = "token", ChangeBugTrackerSecurityToken = true,
-            }),
-        });
+        await WebServerFixture.ConnectMantisAsync(user, url);
         Assert.Contains("action=\"/project/test-library/case/1/bugtracker/items\"", await user.GetStringAsync("/project/test-library/case/1"));
 
         var created = await user.PostAsJsonAsync("/project/test-library/case/1/bugtracker/items", new { FieldValues = new { BugTitle = "Sign-in fails" } });

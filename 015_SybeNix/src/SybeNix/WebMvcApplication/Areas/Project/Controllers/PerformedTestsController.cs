@@ -288,7 +288,7 @@ namespace SybeNix.WebMvcApplication.Areas.Project.Controllers
         /// The provider may throw while reading its advanced settings; an empty list is returned so
         /// the detail view still renders.
         /// </summary>
-        private static List<string> CreatePerformedTestsBugTrackerSupportedAdvancedSettingNames(BugTrackerPropertyGridProviderBase provider)
+        internal static List<string> CreatePerformedTestsBugTrackerSupportedAdvancedSettingNames(BugTrackerPropertyGridProviderBase provider)
         {
             try
             {

@@ -118,7 +118,6 @@ namespace SybeNix.WebMvcApplication.Areas.Project.Controllers
                         // redraw without a second request.
                         return Json(new
                         {
-                            Success = true,
                             IsSuccess = true,
                             Message = message,
                             BugTrackerItems = CreateTestRunResultBugTrackerItemModels(project, user, resultItem)

@@ -38,6 +38,8 @@ using SybeNix.Runtime.Code.BusinessLogic.BugTracker.Settings;
 using SybeNix.WebMvcApplication.Areas.Project.ViewModels.TestRun;
 using SybeNix.WebMvcApplication.Areas.Project.ViewModels.TestLibrary;
 using SybeNix.WebMvcApplication.Areas.Project.ViewModelHelpers.TestRuns;
+using SybeNix.WebMvcApplication.Areas.Project.ViewModelHelpers.TestRun;
+using SybeNix.Runtime.Code.BusinessLogic.Projects.HtmlEditorTextModules;
 using SybeNix.WebMvcApplication.Controllers;
 using System.Buffers;
 using System.Text.Json;
@@ -438,11 +440,14 @@ public sealed partial class TestRunController : ProjectMvcBaseController {
                 // back in UpdateDetailsBasics.
                 if (result.Edit.CanEdit) {
                     result.Edit.ExpectedEditFingerprint = editState?.ExpectedEditFingerprint;
+                    result.DynamicAttributeTextModules = HtmlEditorTextModuleViewModelHelper.ToTextModuleViewModels(new HtmlEditorTextModuleController(project)
+                        .GetHtmlEditorTextModulesByCategory(TextModuleCategory.General), html => project.Settings.ExpandTinyPlaceholders(html));
                 }
                 result.Edit.Environments = GetDetailsEditEnvironmentNames(project, run);
                 if (project.Context.Host.BugTrackerModule is SybeNix.WebMvcApplication.Areas.Project.Code.BusinessLogic.Modules.IBugTrackerModule { IsEnabled: true } trackers
                     && trackers.IsConfigurable(run)) {
                     result.BugTracker = TestRunsViewModelHelper.CreateDetailsBugTrackerViewModel(run, user);
+                    result.BugTrackerSupportedAdvancedSettingNames = PerformedTestsController.CreatePerformedTestsBugTrackerSupportedAdvancedSettingNames(trackers.GetPropertyGridProvider(run));
                 }
 
                 return View("Details", result);

@@ -8,6 +8,12 @@ public sealed class TestRunDetailsViewModel
 
     /// <summary>The run's own bug-tracker project and advanced settings, where the tracker is on and configurable for the run.</summary>
     public SybeNix.WebMvcApplication.Areas.Project.ViewModelHelpers.TestRuns.TestRunDetailsBugTrackerViewModel? BugTracker { get; set; }
+
+    /// <summary>The setting names the bug tracker offers for the run's advanced settings.</summary>
+    public List<string> BugTrackerSupportedAdvancedSettingNames { get; set; } = [];
+
+    /// <summary>The project's general text modules, which the dynamic attributes' HTML editors insert, for users who can edit.</summary>
+    public IReadOnlyList<HtmlEditorTextModuleViewModel> DynamicAttributeTextModules { get; set; } = [];
 }
 
 /// <summary>
