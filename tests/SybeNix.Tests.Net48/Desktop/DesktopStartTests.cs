@@ -19,6 +19,7 @@ using desktop::SybeNix.Main.TestPlansAndRuns.TestRuns;
 using desktop::SybeNix.Main.TestPlansAndRuns.TestRuns.Wizard;
 using DevExpress.XtraBars;
 using ExtendedControlsLibrary.General.HighDpiHelper;
+using SybeNix.ReportRuntime.Code;
 using SybeNix.Runtime.Code.BusinessLogic.Linking;
 using SybeNix.Runtime.Code.BusinessLogic.Reviews;
 using SybeNix.Runtime.Code.BusinessLogic.TestPlansAndRuns.Retesting;
@@ -137,7 +138,13 @@ public sealed partial class DesktopBackendTests
         var logIn = typeof(MainHost).Assembly.GetType("SybeNix.Main.LogIn.ProjectLogInUiController")!.GetMethod("LogInFromCommandLine")!;
         Assert.True((bool)logIn.Invoke(null, new object[] { project, "admin", "" })!);
         var folder = Directory.CreateDirectory(Path.Combine(project.LocalResourcesFolderPath.FullName, "testplan"));
-        File.WriteAllText(Path.Combine(folder.FullName, "report-Designed plan.repx"), "<XtraReportsLayoutSerializer />");
+        // Saved as the report designers save it: with the project's connection and a query of its runs.
+        var path = Path.Combine(folder.FullName, "report-Designed plan.repx");
+        File.WriteAllText(path, "<XtraReportsLayoutSerializer />");
+        var designed = new ReportFileProcessor(new DevExpress.XtraReports.UI.XtraReport { DataSource = new System.Data.DataSet() });
+        designed.Definition.ConnectionString = project.ConnectionString.ConnectionString;
+        designed.Definition.Queries.Add(new EvtaLioDesignerQueryDefinition { Name = "Runs", Query = "SELECT [ID] FROM [TestRuns]" });
+        designed.AppendDataSourceToReportXmlFile(path, false);
         using var bars = new BarManager();
         var plan = new TestPlanTreeItemHolder(new TreeItemHolderContext(bars)) { Item = project.TestRunManager.GetTestRunByID(1).TestPlan };
         plan.PopupMenu.ShowPopup(System.Drawing.Point.Empty);
@@ -151,6 +158,8 @@ public sealed partial class DesktopBackendTests
             project.Settings.ReportSettings.CompanyLogoBase64 = logo;
             entry.PerformClick();
             using var viewer = Application.OpenForms.OfType<ReportViewerFormNew>().Single();
+            var report = (DevExpress.XtraReports.UI.XtraReport)viewer.Controls.OfType<MyDocumentViewer>().Single().DocumentSource;
+            Assert.NotEmpty(((System.Data.DataSet)report.DataSource).Tables["Runs"].Rows);
             viewer.Close();
         }
     }

@@ -37,13 +37,14 @@ namespace SybeNix.Main.Reporting.ReportViewerNew
             Text = Path.GetFileNameWithoutExtension(reportFilePath.Name).Replace("report-", string.Empty).Replace("win-", string.Empty);
             applyParameters(report, parameters);
 
-            var connectionString = MainHost.Current.CurrentProject.ConnectionString.ConnectionString;
+            var asked = false;
             new ReportFileProcessor(report).ParseAndApplyDataSource(reportFilePath.FullName, definition =>
             {
                 // Asked again only while the connection is not valid: the project's own one failed.
-                if (definition.ConnectionString == connectionString)
+                if (asked)
                     throw new InvalidOperationException($"The report '{reportFilePath.Name}' cannot connect to the project's database.");
-                definition.ConnectionString = connectionString;
+                asked = true;
+                definition.ConnectionString = MainHost.Current.CurrentProject.ConnectionString.ConnectionString;
             }, null);
 
             show(item as DBObjectBase, report);
