@@ -138,10 +138,13 @@ public sealed partial class DesktopBackendTests
         var logIn = typeof(MainHost).Assembly.GetType("SybeNix.Main.LogIn.ProjectLogInUiController")!.GetMethod("LogInFromCommandLine")!;
         Assert.True((bool)logIn.Invoke(null, new object[] { project, "admin", "" })!);
         var folder = Directory.CreateDirectory(Path.Combine(project.LocalResourcesFolderPath.FullName, "testplan"));
-        // Saved as the report designers save it: with the project's connection and a query of its runs.
+        // Saved as the report designers save it: its images' address as a parameter, the project's connection and a query
+        // of its runs.
         var path = Path.Combine(folder.FullName, "report-Designed plan.repx");
-        File.WriteAllText(path, "<XtraReportsLayoutSerializer />");
-        var designed = new ReportFileProcessor(new DevExpress.XtraReports.UI.XtraReport { DataSource = new System.Data.DataSet() });
+        var layout = new DevExpress.XtraReports.UI.XtraReport { DataSource = new System.Data.DataSet() };
+        layout.Parameters.Add(new DevExpress.XtraReports.Parameters.Parameter { Name = "InlineImagesBaseUrl", Type = typeof(string) });
+        layout.SaveLayoutToXml(path);
+        var designed = new ReportFileProcessor(layout);
         designed.Definition.ConnectionString = project.ConnectionString.ConnectionString;
         designed.Definition.Queries.Add(new EvtaLioDesignerQueryDefinition { Name = "Runs", Query = "SELECT [ID] FROM [TestRuns]" });
         designed.AppendDataSourceToReportXmlFile(path, false);
@@ -160,6 +163,8 @@ public sealed partial class DesktopBackendTests
             using var viewer = Application.OpenForms.OfType<ReportViewerFormNew>().Single();
             var report = (DevExpress.XtraReports.UI.XtraReport)viewer.Controls.OfType<MyDocumentViewer>().Single().DocumentSource;
             Assert.NotEmpty(((System.Data.DataSet)report.DataSource).Tables["Runs"].Rows);
+            // The plan's images are kept by the backend for the signed-in user.
+            Assert.Contains("/desktop/resources/", (string)report.Parameters["InlineImagesBaseUrl"].Value);
             viewer.Close();
         }
     }

@@ -32,6 +32,29 @@ public class UpdateCheckTests(DesktopServer server)
         Assert.Contains(havingLatest, check(typeof(MainHost).Assembly.GetName().Version!.ToString()));
     }
 
+    [Fact]
+    public void TheUpdateDialogNamesTheNewerAndTheCurrentVersionWhenTheServerGivesNoInformationPage()
+    {
+        var desktop = typeof(MainHost).Assembly;
+        var result = Activator.CreateInstance(desktop.GetType("SybeNix.Main.WebAccess.BackendContracts.UpdatePresentCheckResult")!, true)!;
+        result.GetType().GetProperty("IsPresent")!.SetValue(result, true);
+        result.GetType().GetProperty("NewVersionNumber")!.SetValue(result, "9.1.0");
+        string? shown = null;
+        using var timer = new System.Windows.Forms.Timer { Interval = 200, Enabled = true };
+        timer.Tick += (_, _) =>
+        {
+            if (Application.OpenForms.Cast<Form>().FirstOrDefault(form => form.GetType().Name == "UpdateAvailableMessageBoxForm") is not { } dialog) return;
+            shown = dialog.Controls.Find("updateInformationFallback", true).SingleOrDefault()?.Text;
+            ((MySimpleButton)dialog.Controls.Find("buttonCancel", true)[0]).PerformClick();
+        };
+
+        // Cancel keeps the current version.
+        var checker = Activator.CreateInstance(desktop.GetType("SybeNix.Main.Updating.Program.ProgramUpdateChecker")!, true)!;
+        checker.GetType().GetMethod("HandleUpdatePresentManualClick")!.Invoke(checker, new[] { result, false });
+        Assert.Contains("9.1.0", shown);
+        Assert.Contains(desktop.GetName().Version!.ToString(), shown);
+    }
+
     /// <summary>
     /// What the client's "Check for updates" reports when the update server knows the given latest version: the newer
     /// version that it keeps for its update button, or the text of the message box that it shows.
