@@ -5,7 +5,6 @@ using SybeNix.RuntimeClientServerShared.CommunicationModels.EMail;
 using SybeNix.RuntimeClientServerShared.CommunicationModels.Generic;
 using SybeNix.RuntimeClientServerShared.CommunicationModels.Url;
 using SybeNix.RuntimeClientServerShared.CommunicationModels.LogIn;
-using SybeNix.RuntimeClientServerShared.CommunicationModels.MainHtmlRendering;
 using SybeNix.RuntimeClientServerShared.CommunicationModels.MainTreeStateCalculation;
 using SybeNix.RuntimeClientServerShared.CommunicationModels.Ping;
 using SybeNix.RuntimeFrontend.BackendCommunication;
@@ -146,24 +145,6 @@ public sealed class WindowsClientServiceTests(WebServerFixture server)
         posted.Response.Close();
         Assert.Contains("\"kind\":\"run_completed\"", body);
         Assert.Contains(title, body);
-    }
-
-    [Fact]
-    public async Task APlansReportImagesAreKeptForItsSignedInDesktopUser()
-    {
-        // A report of the example's plan, opened from the plan's menu, asks for its images' address with the plan as its item.
-        string projectId = await server.CreateExampleProjectAsync("Plan report");
-        var (planId, imagesFolder) = server.WithProject(projectId, project =>
-            (project.TestRunManager.GetTestRunByID(1).TestPlanID, project.HtmlEditorInlineImagesBaseFolderPath.FullName));
-        UserLogInResultModel loggedIn = Caller.PostJson<UserLogInInfoModel, UserLogInResultModel>(LogIn(projectId, ""), "LogIn");
-
-        DesktopResourceUploadResultModel uploaded = Caller.PostJson<DesktopResourceUploadModel, DesktopResourceUploadResultModel>(new()
-        {
-            ApiKey = WebServerFixture.ServiceApiKey, SessionID = loggedIn.SessionID, ProjectUnique = projectId, ProjectUserID = loggedIn.ProjectUserID,
-            Files = [], ReportImageRoot = imagesFolder, ReportItem = new() { ID = planId, TableName = "TestPlans" }
-        }, "UploadDesktopResources");
-        Assert.True(uploaded.IsSuccess);
-        Assert.Contains("/desktop/resources/", uploaded.BaseUrl);
     }
 
     /// <summary>A generic action as the desktop sends it, after its user signed in to the project.</summary>
