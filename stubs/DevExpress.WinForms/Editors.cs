@@ -88,7 +88,13 @@ namespace DevExpress.XtraEditors
 				return flags;
 			}
 		}
+		// As a control's preferred size, never below its minimum size (table rows and auto-sized forms fit it).
 		public override Size GetPreferredSize(Size proposedSize)
+		{
+			Size size = GetTextPreferredSize();
+			return new Size(Math.Max(size.Width, MinimumSize.Width), Math.Max(size.Height, MinimumSize.Height));
+		}
+		Size GetTextPreferredSize()
 		{
 			Image image = ImageOptions.GetImage();
 			int imageWidth = image != null ? image.Width + 4 : 0;

@@ -279,6 +279,31 @@ public sealed partial class DesktopBackendTests(DesktopBackend backend) : IClass
         Assert.Contains(new ReportingTestPlanTreeItemPopupMenusInformation(null).MenuEntries, entry => entry.MenuText == "Plan overview");
     }
 
+    [Fact]
+    public void TheExitBoxOfAnUnlicensedCopyShowsItsTextAboveItsShopLink()
+    {
+        // Each control's place in the box: the text below the title, the shop link within the box below the text.
+        var shown = new Dictionary<string, (System.Drawing.Rectangle, string)>();
+        using var timer = new System.Windows.Forms.Timer { Interval = 200, Enabled = true };
+        timer.Tick += (_, _) =>
+        {
+            if (Application.OpenForms.OfType<FreewareExitForm>().FirstOrDefault() is not { } exit) return;
+            foreach (var name in new[] { "myLargeLabelControl1", "labelControl2", "linkLabel1" })
+            {
+                var control = exit.Controls.Find(name, true)[0];
+                shown[name] = (exit.RectangleToClient(control.RectangleToScreen(control.ClientRectangle)), control.Text);
+            }
+            shown["box"] = (exit.ClientRectangle, exit.Text);
+            exit.Close();
+        };
+
+        FreewareExitForm.CheckShow();
+
+        Assert.All(shown.Values, place => Assert.NotEmpty(place.Item2));
+        Assert.True(shown["labelControl2"].Item1.Top >= shown["myLargeLabelControl1"].Item1.Bottom);
+        Assert.True(shown["linkLabel1"].Item1.Top >= shown["labelControl2"].Item1.Bottom && shown["box"].Item1.Contains(shown["linkLabel1"].Item1));
+    }
+
     /// <summary>
     /// Signs in as the project's admin (no password) where the log-in form asks, continues the trial and closes the
     /// trial version's farewell.
