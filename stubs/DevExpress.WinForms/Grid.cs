@@ -769,7 +769,10 @@ namespace DevExpress.XtraGrid.Views.Grid
 			object source = GridControl.DataSource;
 			list = source == null ? null : ListBindingHelper.GetList(source, GridControl.DataMember) as IList;
 			if (list is IBindingList binding) { binding.ListChanged -= ListChanged; binding.ListChanged += ListChanged; }
-			properties = list == null ? null : ListBindingHelper.GetListItemProperties(list);
+			// A list typed by an interface gives that interface's fields, which its rows may implement explicitly (Mono's helper takes
+			// the first row's type).
+			Type itemType = list?.GetType().GetProperty("Item", new[] { typeof(int) })?.PropertyType;
+			properties = list == null ? null : itemType is { IsInterface: true } ? TypeDescriptor.GetProperties(itemType) : ListBindingHelper.GetListItemProperties(list);
 			// A view without columns gets one per field of its source, as callers that bind a table and then adjust its columns expect.
 			if (Columns.Count == 0 && list != null) { dataUpdates++; PopulateColumns(); dataUpdates--; }
 			foreach (GridColumn column in Columns) column.ColumnType = ColumnTypeOf(column);

@@ -12,6 +12,7 @@ using desktop::SybeNix.Main.Main.LeftTree.TreeItemHoldersNew;
 using desktop::SybeNix.Main.Main.LeftTree.TreeItemHoldersNew.TestPlansAndRuns;
 using desktop::SybeNix.Main.Main.LeftTree.TreeItemHoldersNew.TestUnitsAndCases;
 using desktop::SybeNix.Main.Main.LeftTree.TreeItemHoldersNew.Workbook;
+using desktop::SybeNix.Main.Main.RightArea.Dashboard.Instances;
 using desktop::SybeNix.Main.Reporting.ReportViewerNew;
 using desktop::SybeNix.Main.Reviews;
 using desktop::SybeNix.Main.Helper.Base;
@@ -187,6 +188,12 @@ public sealed partial class DesktopBackendTests
             var project = backend.Host.CurrentProject;
             var workbook = form.MainTree.TreeView.Nodes.Cast<DevExpress.XtraTreeList.Nodes.TreeListNode>().Single(node => node.Tag is WorkbookTreeItemHolder);
             Assert.EndsWith("(1)", (string)workbook[0]);
+            // The workbook's dashboard lists the case with its values.
+            using var dashboard = new PersonalWorkbookControl();
+            dashboard.FillItemToControls();
+            var grid = (DevExpress.XtraGrid.Views.Grid.GridView)((DevExpress.XtraGrid.GridControl)dashboard.Controls.Find("workbookGridControl", true)[0]).MainView;
+            var listed = (IReviewable)project.TestCaseManager.GetTestCaseByID(caseId);
+            Assert.Equal(new object[] { caseId, listed.ReviewItemName, listed.ReviewItemVisualParentPath }, new[] { "ReviewItemID", "ReviewItemName", "ReviewItemVisualParentPath" }.Select(field => grid.GetRowCellValue(0, field)));
 
             // With nothing selected in the tree, the review dialog accepts the case (its preview needs the WebView2 runtime,
             // which Mono lacks).
