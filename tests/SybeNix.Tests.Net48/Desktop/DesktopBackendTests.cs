@@ -235,6 +235,9 @@ public sealed partial class DesktopBackendTests(DesktopBackend backend) : IClass
         var startPage = form.Controls.Find("ribbon", true)[0].Controls.OfType<TabControl>().Single().TabPages[0].Controls.OfType<ToolStrip>().Single();
         var sendEMail = startPage.Items.Cast<ToolStripItem>().Single(item => item.Text == "Send e-mail");
         Assert.True(sendEMail.Placement == ToolStripItemPlacement.Main && startPage.ClientRectangle.Contains(sendEMail.Bounds));
+        // The new project's user-interface defaults show "Check for updates" to its administrator.
+        var checkForUpdates = (DevExpress.XtraBars.BarItem)typeof(MainForm).GetField("buttonCheckForUpdates", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance)!.GetValue(form);
+        Assert.Equal(DevExpress.XtraBars.BarItemVisibility.Always, checkForUpdates.Visibility);
 
         // "New test case" on the unit, whose node was never expanded: the editor stores the case, the unit's
         // re-expand then loads it, and the tree shows it once.

@@ -862,7 +862,8 @@ namespace SybeNix.Runtime.Code.BusinessLogic.Projects.Settings
             get
             {
                 var json = ConvertHelper.ToString(DynamicSettings[nameof(GuiSettings)], null);
-                return string.IsNullOrEmpty(json) ? [] : JsonConvert.DeserializeObject<ProjectGuiSettingItem[]>(json);
+                ProjectGuiSettingItem[] stored = string.IsNullOrEmpty(json) ? [] : JsonConvert.DeserializeObject<ProjectGuiSettingItem[]>(json);
+                return stored.Concat(GuiSettingsHelper.DefaultSettings.Where(item => stored.All(s => s.Element != item.Element))).ToArray();
             }
             set => DynamicSettings[nameof(GuiSettings)] = JsonConvert.SerializeObject(value ?? []);
         }
