@@ -23,6 +23,8 @@ namespace FenviTec.Runtime.Editor
         private HashSet<string> _oldImageFiles = new(StringComparer.OrdinalIgnoreCase);
         private HashSet<string> _writtenImageFiles = new(StringComparer.OrdinalIgnoreCase);
         private bool _canDeleteOldImages;
+        private string _setText;
+        private string _shownText;
 
         public MyRichEditWithoutAnyToolbarUserControl()
         {
@@ -56,6 +58,8 @@ namespace FenviTec.Runtime.Editor
             var document = Editor.Document;
             document.Delete(document.Range);
             document.InsertHtmlText(document.Range.Start, shown);
+            _setText = text;
+            _shownText = document.GetText(document.Range);
         }
 
         /// <summary>
@@ -70,6 +74,13 @@ namespace FenviTec.Runtime.Editor
             }
 
             var document = Editor.Document;
+            // A document that was not edited gives back the text it was set to, which still names its images.
+            if (_setText != null && document.GetText(document.Range) == _shownText)
+            {
+                _writtenImageFiles.UnionWith(_oldImageFiles);
+                return _setText;
+            }
+
             return document.GetHtmlText(
                 document.Range,
                 new MyUriProvider(this, () => externalImagesFolderPath),

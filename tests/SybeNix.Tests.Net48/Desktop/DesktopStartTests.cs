@@ -17,9 +17,11 @@ using desktop::SybeNix.Main.Reporting.ReportViewerNew;
 using desktop::SybeNix.Main.Reviews;
 using desktop::SybeNix.Main.Helper.Base;
 using desktop::SybeNix.Main.TestPlansAndRuns.TestRuns;
+using desktop::SybeNix.Main.TestUnitsAndCases.TestCases;
 using desktop::SybeNix.Main.TestPlansAndRuns.TestRuns.Wizard;
 using DevExpress.XtraBars;
 using ExtendedControlsLibrary.General.HighDpiHelper;
+using ExtendedControlsLibrary.Skinning.CustomButton;
 using SybeNix.ReportRuntime.Code;
 using SybeNix.Runtime.Code.BusinessLogic.Linking;
 using SybeNix.Runtime.Code.BusinessLogic.Reviews;
@@ -206,6 +208,34 @@ public sealed partial class DesktopBackendTests
 
             Assert.Equal(ReviewItemState.ReadyToTest, ((IReviewable)project.TestCaseManager.GetTestCaseByID(caseId)).ReviewState);
             Assert.DoesNotContain("(", (string)workbook[0]);
+            project.Settings.ReviewSettings.EnableReview = false;
+            project.Settings.Store();
+        });
+    }
+
+    [Fact]
+    public void ACaseIsPutUpForReviewFromItsEditor()
+    {
+        backend.EnsureLoaded();
+        backend.Host.CurrentProject.Settings.ReviewSettings.EnableReview = true;
+        backend.Host.CurrentProject.Settings.Store();
+        withMainForm(form =>
+        {
+            var project = backend.Host.CurrentProject;
+            var testCase = project.TestUnitManager.GetRootTestUnits()[0].ChildTestCases.Last();
+            var before = ((IReviewable)testCase).ReviewState;
+            // The case's editor as its tree menu opens it; only its review state is changed.
+            typeof(MainHost).Assembly.GetType("SybeNix.Main.Main.LeftTree.TreeItemPopupMenus.TestUnitsAndCases.EditHelper")!
+                .GetMethod("EditTestCaseSimple", BindingFlags.NonPublic | BindingFlags.Static)!.Invoke(null, new object[] { testCase, false });
+            using var editor = Application.OpenForms.OfType<TestCaseEditForm>().Single();
+            Application.DoEvents();
+            ((desktop::SybeNix.Main.Helper.ExtendedControl.EnumComboBox)editor.Controls.Find("reviewStateComboBox", true)[0]).SelectedValue = ReviewItemState.ForReview;
+            ((MySimpleButton)editor.Controls.Find("buttonOK", true)[0]).PerformClick();
+            var stored = (IReviewable)project.TestCaseManager.GetTestCaseByID(testCase.ID);
+            Assert.Equal(ReviewItemState.ForReview, stored.ReviewState);
+            // Not waiting for a review in the tests after it.
+            stored.ReviewState = before;
+            ((SybeNix.Runtime.Code.BusinessLogic.Base.DBObjectBase)stored).Store();
             project.Settings.ReviewSettings.EnableReview = false;
             project.Settings.Store();
         });
