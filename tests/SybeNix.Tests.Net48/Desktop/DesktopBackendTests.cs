@@ -235,6 +235,9 @@ public sealed partial class DesktopBackendTests(DesktopBackend backend) : IClass
         var startPage = form.Controls.Find("ribbon", true)[0].Controls.OfType<TabControl>().Single().TabPages[0].Controls.OfType<ToolStrip>().Single();
         var sendEMail = startPage.Items.Cast<ToolStripItem>().Single(item => item.Text == "Send e-mail");
         Assert.True(sendEMail.Placement == ToolStripItemPlacement.Main && startPage.ClientRectangle.Contains(sendEMail.Bounds));
+        // The new project's user-interface defaults show "Check for updates" to its administrator.
+        var checkForUpdates = (DevExpress.XtraBars.BarItem)typeof(MainForm).GetField("buttonCheckForUpdates", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance)!.GetValue(form);
+        Assert.Equal(DevExpress.XtraBars.BarItemVisibility.Always, checkForUpdates.Visibility);
 
         // "New test case" on the unit, whose node was never expanded: the editor stores the case, the unit's
         // re-expand then loads it, and the tree shows it once.
@@ -277,6 +280,31 @@ public sealed partial class DesktopBackendTests(DesktopBackend backend) : IClass
         File.WriteAllText(Path.Combine(folder.FullName, "report-Plan overview.repx"), "<XtraReportsLayoutSerializer />");
 
         Assert.Contains(new ReportingTestPlanTreeItemPopupMenusInformation(null).MenuEntries, entry => entry.MenuText == "Plan overview");
+    }
+
+    [Fact]
+    public void TheExitBoxOfAnUnlicensedCopyShowsItsTextAboveItsShopLink()
+    {
+        // Each control's place in the box: the text below the title, the shop link within the box below the text.
+        var shown = new Dictionary<string, (System.Drawing.Rectangle, string)>();
+        using var timer = new System.Windows.Forms.Timer { Interval = 200, Enabled = true };
+        timer.Tick += (_, _) =>
+        {
+            if (Application.OpenForms.OfType<FreewareExitForm>().FirstOrDefault() is not { } exit) return;
+            foreach (var name in new[] { "myLargeLabelControl1", "labelControl2", "linkLabel1" })
+            {
+                var control = exit.Controls.Find(name, true)[0];
+                shown[name] = (exit.RectangleToClient(control.RectangleToScreen(control.ClientRectangle)), control.Text);
+            }
+            shown["box"] = (exit.ClientRectangle, exit.Text);
+            exit.Close();
+        };
+
+        FreewareExitForm.CheckShow();
+
+        Assert.All(shown.Values, place => Assert.NotEmpty(place.Item2));
+        Assert.True(shown["labelControl2"].Item1.Top >= shown["myLargeLabelControl1"].Item1.Bottom);
+        Assert.True(shown["linkLabel1"].Item1.Top >= shown["labelControl2"].Item1.Bottom && shown["box"].Item1.Contains(shown["linkLabel1"].Item1));
     }
 
     /// <summary>

@@ -12,13 +12,17 @@ using desktop::SybeNix.Main.Main.LeftTree.TreeItemHoldersNew;
 using desktop::SybeNix.Main.Main.LeftTree.TreeItemHoldersNew.TestPlansAndRuns;
 using desktop::SybeNix.Main.Main.LeftTree.TreeItemHoldersNew.TestUnitsAndCases;
 using desktop::SybeNix.Main.Main.LeftTree.TreeItemHoldersNew.Workbook;
+using desktop::SybeNix.Main.Main.RightArea.Dashboard.Instances;
 using desktop::SybeNix.Main.Reporting.ReportViewerNew;
 using desktop::SybeNix.Main.Reviews;
 using desktop::SybeNix.Main.Helper.Base;
 using desktop::SybeNix.Main.TestPlansAndRuns.TestRuns;
+using desktop::SybeNix.Main.TestUnitsAndCases.TestCases;
 using desktop::SybeNix.Main.TestPlansAndRuns.TestRuns.Wizard;
 using DevExpress.XtraBars;
 using ExtendedControlsLibrary.General.HighDpiHelper;
+using ExtendedControlsLibrary.Skinning.CustomButton;
+using SybeNix.ReportRuntime.Code;
 using SybeNix.Runtime.Code.BusinessLogic.Linking;
 using SybeNix.Runtime.Code.BusinessLogic.Reviews;
 using SybeNix.Runtime.Code.BusinessLogic.TestPlansAndRuns.Retesting;
@@ -137,7 +141,16 @@ public sealed partial class DesktopBackendTests
         var logIn = typeof(MainHost).Assembly.GetType("SybeNix.Main.LogIn.ProjectLogInUiController")!.GetMethod("LogInFromCommandLine")!;
         Assert.True((bool)logIn.Invoke(null, new object[] { project, "admin", "" })!);
         var folder = Directory.CreateDirectory(Path.Combine(project.LocalResourcesFolderPath.FullName, "testplan"));
-        File.WriteAllText(Path.Combine(folder.FullName, "report-Designed plan.repx"), "<XtraReportsLayoutSerializer />");
+        // Saved as the report designers save it: its images' address as a parameter, the project's connection and a query
+        // of its runs.
+        var path = Path.Combine(folder.FullName, "report-Designed plan.repx");
+        var layout = new DevExpress.XtraReports.UI.XtraReport { DataSource = new System.Data.DataSet() };
+        layout.Parameters.Add(new DevExpress.XtraReports.Parameters.Parameter { Name = "InlineImagesBaseUrl", Type = typeof(string) });
+        layout.SaveLayoutToXml(path);
+        var designed = new ReportFileProcessor(layout);
+        designed.Definition.ConnectionString = project.ConnectionString.ConnectionString;
+        designed.Definition.Queries.Add(new EvtaLioDesignerQueryDefinition { Name = "Runs", Query = "SELECT [ID] FROM [TestRuns]" });
+        designed.AppendDataSourceToReportXmlFile(path, false);
         using var bars = new BarManager();
         var plan = new TestPlanTreeItemHolder(new TreeItemHolderContext(bars)) { Item = project.TestRunManager.GetTestRunByID(1).TestPlan };
         plan.PopupMenu.ShowPopup(System.Drawing.Point.Empty);
@@ -151,6 +164,10 @@ public sealed partial class DesktopBackendTests
             project.Settings.ReportSettings.CompanyLogoBase64 = logo;
             entry.PerformClick();
             using var viewer = Application.OpenForms.OfType<ReportViewerFormNew>().Single();
+            var report = (DevExpress.XtraReports.UI.XtraReport)viewer.Controls.OfType<MyDocumentViewer>().Single().DocumentSource;
+            Assert.NotEmpty(((System.Data.DataSet)report.DataSource).Tables["Runs"].Rows);
+            // The plan's images are kept by the backend for the signed-in user.
+            Assert.Contains("/desktop/resources/", (string)report.Parameters["InlineImagesBaseUrl"].Value);
             viewer.Close();
         }
     }
@@ -173,6 +190,12 @@ public sealed partial class DesktopBackendTests
             var project = backend.Host.CurrentProject;
             var workbook = form.MainTree.TreeView.Nodes.Cast<DevExpress.XtraTreeList.Nodes.TreeListNode>().Single(node => node.Tag is WorkbookTreeItemHolder);
             Assert.EndsWith("(1)", (string)workbook[0]);
+            // The workbook's dashboard lists the case with its values.
+            using var dashboard = new PersonalWorkbookControl();
+            dashboard.FillItemToControls();
+            var grid = (DevExpress.XtraGrid.Views.Grid.GridView)((DevExpress.XtraGrid.GridControl)dashboard.Controls.Find("workbookGridControl", true)[0]).MainView;
+            var listed = (IReviewable)project.TestCaseManager.GetTestCaseByID(caseId);
+            Assert.Equal(new object[] { caseId, listed.ReviewItemName, listed.ReviewItemVisualParentPath }, new[] { "ReviewItemID", "ReviewItemName", "ReviewItemVisualParentPath" }.Select(field => grid.GetRowCellValue(0, field)));
 
             // With nothing selected in the tree, the review dialog accepts the case (its preview needs the WebView2 runtime,
             // which Mono lacks).
@@ -185,6 +208,34 @@ public sealed partial class DesktopBackendTests
 
             Assert.Equal(ReviewItemState.ReadyToTest, ((IReviewable)project.TestCaseManager.GetTestCaseByID(caseId)).ReviewState);
             Assert.DoesNotContain("(", (string)workbook[0]);
+            project.Settings.ReviewSettings.EnableReview = false;
+            project.Settings.Store();
+        });
+    }
+
+    [Fact]
+    public void ACaseIsPutUpForReviewFromItsEditor()
+    {
+        backend.EnsureLoaded();
+        backend.Host.CurrentProject.Settings.ReviewSettings.EnableReview = true;
+        backend.Host.CurrentProject.Settings.Store();
+        withMainForm(form =>
+        {
+            var project = backend.Host.CurrentProject;
+            var testCase = project.TestUnitManager.GetRootTestUnits()[0].ChildTestCases.Last();
+            var before = ((IReviewable)testCase).ReviewState;
+            // The case's editor as its tree menu opens it; only its review state is changed.
+            typeof(MainHost).Assembly.GetType("SybeNix.Main.Main.LeftTree.TreeItemPopupMenus.TestUnitsAndCases.EditHelper")!
+                .GetMethod("EditTestCaseSimple", BindingFlags.NonPublic | BindingFlags.Static)!.Invoke(null, new object[] { testCase, false });
+            using var editor = Application.OpenForms.OfType<TestCaseEditForm>().Single();
+            Application.DoEvents();
+            ((desktop::SybeNix.Main.Helper.ExtendedControl.EnumComboBox)editor.Controls.Find("reviewStateComboBox", true)[0]).SelectedValue = ReviewItemState.ForReview;
+            ((MySimpleButton)editor.Controls.Find("buttonOK", true)[0]).PerformClick();
+            var stored = (IReviewable)project.TestCaseManager.GetTestCaseByID(testCase.ID);
+            Assert.Equal(ReviewItemState.ForReview, stored.ReviewState);
+            // Not waiting for a review in the tests after it.
+            stored.ReviewState = before;
+            ((SybeNix.Runtime.Code.BusinessLogic.Base.DBObjectBase)stored).Store();
             project.Settings.ReviewSettings.EnableReview = false;
             project.Settings.Store();
         });
