@@ -16,7 +16,8 @@ namespace SybeNix.WebMvcApplication.Areas.Project.ViewModelHelpers.TestLibrary
                 {
                     Id = x.ID,
                     FieldMainType = x.FieldMainType,
-                    FieldType = x.FieldType,
+                    // A check-box result's value is a check box, which the run page's grid shows as such.
+                    FieldType = x.FieldMainType == QuickStyleFieldMainType.ResultAsCheckBox ? QuickStyleFieldType.CheckBox : x.FieldType,
                     Name = x.Name,
                     StableNameForGrid = MakeStableNameForGrid(x),
                     TextEnterable = (x.FieldInfo as QuickStyleFieldPropertyGridProviderGenericDropDownList)?.TextEnterable == true,

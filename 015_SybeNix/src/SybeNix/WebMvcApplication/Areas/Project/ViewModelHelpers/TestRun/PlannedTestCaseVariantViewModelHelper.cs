@@ -36,6 +36,7 @@ public static class PlannedTestCaseVariantViewModelHelper
             DateModified = variant.DateModified.ToString("g", CultureInfo.CurrentCulture),
             DateFinished = hasResult && resultItem!.DateFinished != DateTime.MinValue ? resultItem.DateFinished.ToString("g", CultureInfo.CurrentCulture) : string.Empty,
             ResultDescription = hasResult ? resultItem!.Description : string.Empty,
+            Duration = hasResult ? resultItem!.Duration.ToString(@"hh\:mm\:ss", CultureInfo.InvariantCulture) : "00:00:00",
             TestResultID = hasResult ? resultItem!.TestResult?.ID ?? 0 : 0,
             // The planned case's texts as the variant holds them, else as its primary variant holds them.
             EffectiveInheritedDescription = variant.EffectiveTestCaseDescription,

@@ -12,6 +12,8 @@ public sealed class PlannedTestCaseVariantViewModel
     public string DateModified { get; set; }
     public string DateFinished { get; set; }
     public string ResultDescription { get; set; }
+    /// <summary>The result's duration as the run page shows and posts it (hh:mm:ss).</summary>
+    public string Duration { get; set; } = "00:00:00";
     public LockItemViewModel LockItem { get; set; }
     public int TestResultID { get; set; }
     public bool IsQuick { get; set; }
