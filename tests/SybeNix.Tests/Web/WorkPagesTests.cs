@@ -69,12 +69,13 @@ public sealed class WorkPagesTests(WebServerFixture server)
 
         var saved = await WebServerFixture.PostFormAsync(user, runPath, "/project/TestRun/save", new()
         {
-            ["jsonModel"] = $$"""{"TestRunId":{{runId}},"TestCaseId":{{caseId}},"CanEdit":true,"AttributeList":{},"ResultId":{{failed}},"ResultDescription":"Crashes","Duration":"00:01:00","RetestExecutionToken":"{{execution}}"}""",
+            ["jsonModel"] = $$"""{"TestRunId":{{runId}},"TestCaseId":{{caseId}},"CanEdit":true,"AttributeList":{},"ResultId":{{failed}},"ResultDescription":"Crashes","Duration":"00:02:30","RetestExecutionToken":"{{execution}}"}""",
         });
         Assert.Equal("\"OK\"", await saved.Content.ReadAsStringAsync());
         // The execution the page began is the result's evidence, which a release's overview reads.
         Assert.Contains("\"TestRunID\":" + runId, server.WithProject(id, project =>
             project.DataQuerier.ExecuteRow("SELECT TOP 1 [RetestEvidence] FROM [RunnableTestCaseResultItems] ORDER BY [ID] DESC")["RetestEvidence"] as string));
+        Assert.Contains("id=\"run-duration\" value=\"00:02:30\"", await user.GetStringAsync(runPath + "?testCaseId=" + caseId));
         string details = await user.GetStringAsync("/project/TestRun/details/" + runId);
         Assert.Contains("class=\"tested-count\">1<", details);
         Assert.Contains("class=\"problem-count\">1<", details);
@@ -129,13 +130,16 @@ public sealed class WorkPagesTests(WebServerFixture server)
         int styleId = (await (await user.PostAsJsonAsync("/project/quick-styles/save-style", new { Id = 0, Name = "Checklist" }))
             .Content.ReadFromJsonAsync<JsonElement>()).GetProperty("model").GetProperty("Id").GetInt32();
         await user.PostAsJsonAsync("/project/quick-styles/save-field", new { Id = 0, StyleId = styleId, IsForInput = true, Name = "Step", FieldMainType = "InputGeneric", FieldType = "NormalText", DefaultWidthInGrids = 100, HeightInLines = 1 });
+        // The first result type the style page offers, a check box, beside a drop-down list of outcomes.
+        await user.PostAsJsonAsync("/project/quick-styles/save-field", new { Id = 0, StyleId = styleId, IsForInput = false, Name = "Done", FieldMainType = "ResultAsCheckBox", FieldType = "None", DefaultWidthInGrids = 100, HeightInLines = 1 });
         var style = (await (await user.PostAsJsonAsync("/project/quick-styles/save-field", new { Id = 0, StyleId = styleId, IsForInput = false, Name = "Outcome", FieldMainType = "ResultAsDropDownList", FieldType = "Status", DefaultWidthInGrids = 100, HeightInLines = 1 }))
             .Content.ReadFromJsonAsync<JsonElement>()).GetProperty("model");
         await user.PostAsJsonAsync("/project/quick-tests/save", new { AllowQuickTestCases = true, DefaultQuickStyleId = styleId });
         var created = await WebServerFixture.PostFormAsync(user, "/project/test-library/unit/1", "/project/test-library/create",
             new() { ["ItemKind"] = "quick-case", ["ParentUnitId"] = "1", ["Title"] = "Quick checks" });
         int caseId = int.Parse(created.Headers.Location!.OriginalString.Split('/').Last());
-        int stepId = style.GetProperty("InputFields")[0].GetProperty("Id").GetInt32(), outcomeId = style.GetProperty("ResultFields")[0].GetProperty("Id").GetInt32();
+        int stepId = style.GetProperty("InputFields")[0].GetProperty("Id").GetInt32(), outcomeId = style.GetProperty("ResultFields")[1].GetProperty("Id").GetInt32();
+        int doneId = style.GetProperty("ResultFields")[0].GetProperty("Id").GetInt32();
         await user.PostAsJsonAsync("/project/test-library/case/quick-rows", new
         {
             TestCaseId = caseId, VariantId = 0, Rows = new[] { "Open the cart", "Pay" }.Select(step => new { Id = (int?)null, Cells = new[] { new { QuickStyleFieldId = stepId, Value = step } } }),
@@ -155,7 +159,9 @@ public sealed class WorkPagesTests(WebServerFixture server)
         var rows = JsonNode.Parse(Regex.Match(runPage, "var quicks = (.*);").Groups[1].Value)!.AsArray();
         Assert.Equal(new[] { "Open the cart", "Pay" }, rows.Select(row => (string)row![$"Field{stepId}"]!));
         Assert.Contains("\"ID\":3,\"Name\":\"Failed\"", runPage);
+        Assert.Contains($"\"dataField\":\"Field{doneId}\",\"caption\":\"Done\",\"dataType\":\"boolean\"", runPage);
         rows[0]![$"Field{outcomeId}"] = 3;
+        rows[1]![$"Field{doneId}"] = true;
         string caseIdInRun = Regex.Match(runPage, "data-test-run-current-test-case-id=\"(\\d+)\"").Groups[1].Value;
         var model = new JsonObject
         {
@@ -168,7 +174,9 @@ public sealed class WorkPagesTests(WebServerFixture server)
 
         string again = await user.GetStringAsync(runPath + "?testCaseId=" + caseIdInRun);
         Assert.Contains("Result: Failed", again);
-        Assert.Equal(3, (int)JsonNode.Parse(Regex.Match(again, "var quicks = (.*);").Groups[1].Value)![0]![$"Field{outcomeId}"]!);
+        var kept = JsonNode.Parse(Regex.Match(again, "var quicks = (.*);").Groups[1].Value)!;
+        Assert.Equal(3, (int)kept[0]![$"Field{outcomeId}"]!);
+        Assert.True((bool)kept[1]![$"Field{doneId}"]!);
     }
 
     [Fact]
@@ -188,7 +196,7 @@ public sealed class WorkPagesTests(WebServerFixture server)
     }
 
     [Fact]
-    public async Task TheStartPageStartsARunOfTheCaseItsChooserTicks()
+    public async Task TheStartPageStartsARunOfTheCasesItsChooserTicksAndKeepsThemWhenAStartIsRefused()
     {
         using HttpClient user = await server.SignInProjectAsync(await server.CreateExampleProjectAsync("Start page"));
         await user.PostAsJsonAsync("/project/performed-tests/library-add", new
@@ -199,23 +207,28 @@ public sealed class WorkPagesTests(WebServerFixture server)
         await user.PostAsJsonAsync("/project/test-variants/settings", new { UseTestVariants = true });
         string hash = Regex.Match(await user.GetStringAsync("/project/TestRun/new"), "<option value=\"([^\"]+)\"[^>]*>Regression<").Groups[1].Value;
         string page = await user.GetStringAsync("/project/TestRun/new?h=" + hash);
-        Assert.Contains("function StartButton_Click(", page);
-        Assert.Contains("function initializeTestRunStartKeyboardShortcuts(", page);
-        Assert.Contains("id=\"testRunDataRows\"", page);
         var cases = JsonNode.Parse(Regex.Match(page, "const testRunStartTestCases = (.*);").Groups[1].Value)!.AsArray();
         Assert.Equal(4, cases.Count);
-        // The data rows the page offers, under the names its script reads.
-        Assert.Contains("\"DataSets\":[]", await user.GetStringAsync("/project/TestRun/new/data-rows?testPlanId=2"));
+        // The data rows' chooser offers each variant of the plan.
+        Assert.Equal(4, JsonNode.Parse(await user.GetStringAsync("/project/TestRun/new/data-rows?testPlanId=2"))!["Variants"]!.AsArray().Count);
 
-        // The chooser's ticked case is posted as a JSON array of its ID.
-        var created = await WebServerFixture.PostFormAsync(user, "/project/TestRun/new?h=" + hash, "/project/TestRun/new", new()
-        {
-            ["TestPlanId"] = "2", ["Title"] = "One case", ["Environment"] = "Standard", ["AllTestCases"] = "false",
-            ["TestCaseIds"] = $"[{cases[0]!["TestCaseId"]}]", ["AllVariants"] = "true", ["OnlyCreateTestRun"] = "true",
-        });
-        string details = await user.GetStringAsync(created.Headers.Location!.OriginalString);
-        Assert.Single(Regex.Matches(details, "class=\"test-case-count\">(\\d+)<"), count => count.Groups[1].Value == "1");
-        Assert.DoesNotContain("class=\"test-case-count\">2<", details);
+        // The form's hidden fields as the page renders them, with what StartButton_Click sets: the IDs of the three cases its
+        // open chooser ticks, and all variants, their chooser closed. A start without a title is refused, and the page
+        // comes back with its chooser open on those cases.
+        string ticked = $"[{cases[0]!["TestCaseId"]},{cases[1]!["TestCaseId"]},{cases[3]!["TestCaseId"]}]";
+        Dictionary<string, string> Start(string form, string title) => Regex.Matches(form, "<input type=\"hidden\" name=\"(\\w+)\"[^>]*? value=\"([^\"]*)\"")
+            .ToDictionary(field => field.Groups[1].Value, field => field.Groups[2].Value)
+            .Concat(new Dictionary<string, string> { ["Title"] = title, ["Environment"] = "Standard", ["TestCaseIds"] = ticked, ["AllVariants"] = "true" })
+            .GroupBy(field => field.Key).ToDictionary(group => group.Key, group => group.Last().Value);
+        var refused = await WebServerFixture.PostFormAsync(user, "/project/TestRun/new?h=" + hash, "/project/TestRun/new", Start(page, ""));
+        string again = await refused.Content.ReadAsStringAsync();
+        Assert.Equal(ticked, Regex.Match(again, "const initialSelectedTestCaseIds = (.*);").Groups[1].Value);
+        Assert.Matches("class=\"TestCasesChooser-Container\\s*\"", again);
+
+        var created = await WebServerFixture.PostFormAsync(user, "/project/TestRun/new?h=" + hash, "/project/TestRun/new", Start(again, "Three cases"));
+        string runPage = await user.GetStringAsync(created.Headers.Location!.OriginalString);
+        Assert.Equal(new[] { 0, 1, 3 }.Select(index => ((string)cases[index]!["TitleIntelligent"]!).Split("\u2013 ").Last()).Order(),
+            Regex.Matches(runPage, "GotoTestCase_Click\\(\\d+\\)\"[^>]*>\\s*[\\d.]+ &#x2013; ([^<&]*)").Select(match => match.Groups[1].Value.Trim()).Order());
     }
 
     [Fact]
