@@ -55,7 +55,8 @@ public sealed class TestRunStartViewModelHelper(Project project, User user)
     public string? GetDefaultEnvironmentName(TestPlan plan, string[] environments) => creation.GetDefaultEnvironmentName(plan, environments);
 
     /// <summary>
-    /// One row per distinct planned variant of the plan: "Checked", "Id" (the library variant) and
+    /// One row per variant that a run's start takes (TestRunCreationService: each available case's variant under its
+    /// library variant's ID, the first planned one of each): "Checked", "Id" (the library variant), the case's title and
     /// one column per test variant holding the value's name, "-" where the variant has none.
     /// </summary>
     public DataTable GetTestVariants(TestPlan plan)
@@ -63,16 +64,19 @@ public sealed class TestRunStartViewModelHelper(Project project, User user)
         var table = new DataTable();
         table.Columns.Add("Checked");
         table.Columns.Add("Id");
+        table.Columns.Add(Resources.TestRunRes.TestCase);
         foreach (var testVariant in project.TestVariantManager.GetAllTestVariants())
             table.Columns.Add(testVariant.Title);
 
-        foreach (PlannedTestCaseVariant plannedVariant in project.TestRunManager.GetAllDistinctPlannedTestCaseVariants(plan))
+        foreach (PlannedTestCaseVariant plannedVariant in creation.GetAvailableCases(project, user, plan).SelectMany(item => item.Variants)
+                     .Where(variant => variant.TestCaseVariantID > 0).GroupBy(variant => variant.TestCaseVariantID).Select(group => group.OrderBy(variant => variant.ID).First()))
         {
             DataRow row = table.NewRow();
             for (int i = 1; i < table.Columns.Count; i++)
                 row[i] = "-";
             row[0] = true;
-            row[1] = plannedVariant?.TestCaseVariantID ?? 0;
+            row[1] = plannedVariant.TestCaseVariantID;
+            row[2] = plannedVariant.PlannedTestCase?.TitleIntelligent;
             foreach (PlannedTestCaseVariantValue value in plannedVariant?.PlannedTestCaseVariantValues ?? Enumerable.Empty<PlannedTestCaseVariantValue>())
             {
                 var testVariant = value.TestVariantValue.TestVariant;
