@@ -196,7 +196,7 @@ public sealed class WorkPagesTests(WebServerFixture server)
     }
 
     [Fact]
-    public async Task TheStartPageStartsARunOfTheCasesItsChooserTicksAndKeepsThemWhenAStartIsRefused()
+    public async Task TheStartPageStartsARunOfTheCasesAndVariantsItsChoosersTickAndKeepsThemWhenAStartIsRefused()
     {
         using HttpClient user = await server.SignInProjectAsync(await server.CreateExampleProjectAsync("Start page"));
         await user.PostAsJsonAsync("/project/performed-tests/library-add", new
@@ -212,22 +212,25 @@ public sealed class WorkPagesTests(WebServerFixture server)
         // The data rows' chooser offers each variant of the plan.
         Assert.Equal(4, JsonNode.Parse(await user.GetStringAsync("/project/TestRun/new/data-rows?testPlanId=2"))!["Variants"]!.AsArray().Count);
 
-        // The form's hidden fields as the page renders them, with what StartButton_Click sets: the IDs of the three cases its
-        // open chooser ticks, and all variants, their chooser closed. A start without a title is refused, and the page
-        // comes back with its chooser open on those cases.
+        // The form's hidden fields as the page renders them, with what StartButton_Click sets for its open choosers: the IDs
+        // of three cases ticked, and of the variants ticked but the first case's. A start without a title is refused, and
+        // the page comes back with its choosers open on those.
         string ticked = $"[{cases[0]!["TestCaseId"]},{cases[1]!["TestCaseId"]},{cases[3]!["TestCaseId"]}]";
+        var variants = JsonNode.Parse(Regex.Match(page, "var variants = (.*);").Groups[1].Value)!.AsArray();
+        string variantIds = JsonSerializer.Serialize(variants.Skip(1).Select(variant => int.Parse((string)variant!["Id"]!)));
         Dictionary<string, string> Start(string form, string title) => Regex.Matches(form, "<input type=\"hidden\" name=\"(\\w+)\"[^>]*? value=\"([^\"]*)\"")
             .ToDictionary(field => field.Groups[1].Value, field => field.Groups[2].Value)
-            .Concat(new Dictionary<string, string> { ["Title"] = title, ["Environment"] = "Standard", ["TestCaseIds"] = ticked, ["AllVariants"] = "true" })
+            .Concat(new Dictionary<string, string> { ["Title"] = title, ["Environment"] = "Standard", ["TestCaseIds"] = ticked, ["VariantIds"] = variantIds })
             .GroupBy(field => field.Key).ToDictionary(group => group.Key, group => group.Last().Value);
         var refused = await WebServerFixture.PostFormAsync(user, "/project/TestRun/new?h=" + hash, "/project/TestRun/new", Start(page, ""));
         string again = await refused.Content.ReadAsStringAsync();
         Assert.Equal(ticked, Regex.Match(again, "const initialSelectedTestCaseIds = (.*);").Groups[1].Value);
+        Assert.Equal(variantIds, Regex.Match(again, "const initialSelectedVariantIds = (.*);").Groups[1].Value);
         Assert.Matches("class=\"TestCasesChooser-Container\\s*\"", again);
 
-        var created = await WebServerFixture.PostFormAsync(user, "/project/TestRun/new?h=" + hash, "/project/TestRun/new", Start(again, "Three cases"));
+        var created = await WebServerFixture.PostFormAsync(user, "/project/TestRun/new?h=" + hash, "/project/TestRun/new", Start(again, "Chosen"));
         string runPage = await user.GetStringAsync(created.Headers.Location!.OriginalString);
-        Assert.Equal(new[] { 0, 1, 3 }.Select(index => ((string)cases[index]!["TitleIntelligent"]!).Split("\u2013 ").Last()).Order(),
+        Assert.Equal(new[] { 1, 3 }.Select(index => ((string)cases[index]!["TitleIntelligent"]!).Split("\u2013 ").Last()).Order(),
             Regex.Matches(runPage, "GotoTestCase_Click\\(\\d+\\)\"[^>]*>\\s*[\\d.]+ &#x2013; ([^<&]*)").Select(match => match.Groups[1].Value.Trim()).Order());
     }
 
