@@ -12,9 +12,10 @@ public enum ImageExpandMode
     DontExpand,
     Never,
 
-    // The placeholder becomes the image folder (its URL, or the file URL of its path).
-    Expand,
+    // The placeholder becomes the image folder (its URL, or the file URL of its path); the object's expansion maps the
+    // folder through the host's inline image URL converter.
     ExpandPlaceHolder,
+    Expand = ExpandPlaceHolder,
     ExpandAbsolutePath,
     ExpandBaseURL,
     Absolute,

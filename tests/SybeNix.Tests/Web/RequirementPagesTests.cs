@@ -67,24 +67,30 @@ public sealed class RequirementPagesTests(WebServerFixture server)
         using HttpClient user = await SignInAsync("RequirementWordImport");
         string source = await AddAsync(user, "document", "root", "0", "Handbook");
         await AddAsync(user, "chapter", "document", source, "Checkout");
+        await AddAsync(user, "chapter", "document", source, "Payment");
         byte[] docx = await user.GetByteArrayAsync($"/project/requirements/document/{source}/word-export?format=docx");
         string target = await AddAsync(user, "document", "root", "0", "Imported");
+        await AddAsync(user, "chapter", "document", target, "Scope");
         string page = "/project/requirements/document/" + target;
 
-        var preview = await PreviewAsync(user, page, new() { ["ItemKind"] = "document", ["Id"] = target }, docx);
-        Assert.True(preview.GetProperty("IsSuccess").GetBoolean());
-        var checkout = preview.GetProperty("Items").EnumerateArray().Single(item => item.GetProperty("Title").GetString() == "Checkout");
-        var choice = new Dictionary<string, string> { ["ItemKind"] = "document", ["Id"] = target, ["Token"] = preview.GetProperty("Token").GetString()!, ["SelectedUniques"] = checkout.GetProperty("Id").GetString()! };
-        string fingerprint = (await PreviewAsync(user, page, choice)).GetProperty("Fingerprint").GetString()!;
-
-        // The import takes only the fingerprint of the preview of the same choices.
-        var request = new { Id = int.Parse(target), ItemKind = "document", Token = choice["Token"], SelectedUniques = new[] { choice["SelectedUniques"] }, ExistingChapterHandling = "IgnoreExisting" };
-        var refused = await SendJsonAsync(user, page, "/project/requirements/word-import", new { request.Id, request.ItemKind, request.Token, request.SelectedUniques, request.ExistingChapterHandling, ExpectedFingerprint = "stale" });
-        Assert.Equal("TargetChanged", refused.GetProperty("Code").GetString());
-        var imported = await SendJsonAsync(user, page, "/project/requirements/word-import",
-            new { request.Id, request.ItemKind, request.Token, request.SelectedUniques, request.ExistingChapterHandling, ExpectedFingerprint = fingerprint });
+        // The document read and previewed with the choice of its two chapters, as a browser tab does; the import takes only the fingerprint of that preview.
+        async Task<object> ReadAndChooseAsync()
+        {
+            var preview = await PreviewAsync(user, page, new() { ["ItemKind"] = "document", ["Id"] = target }, docx);
+            string[] chapters = preview.GetProperty("Items").EnumerateArray().Where(item => item.GetProperty("Title").GetString() is "Checkout" or "Payment").Select(item => item.GetProperty("Id").GetString()!).ToArray();
+            string token = preview.GetProperty("Token").GetString()!;
+            string fingerprint = (await PreviewAsync(user, page, new() { ["ItemKind"] = "document", ["Id"] = target, ["Token"] = token, ["SelectedUniques"] = string.Join("\n", chapters) })).GetProperty("Fingerprint").GetString()!;
+            return new { Id = int.Parse(target), ItemKind = "document", Token = token, SelectedUniques = chapters, ExistingChapterHandling = "IgnoreExisting", ExpectedFingerprint = fingerprint };
+        }
+        object tab = await ReadAndChooseAsync(), otherTab = await ReadAndChooseAsync();
+        var imported = await SendJsonAsync(user, page, "/project/requirements/word-import", tab);
         Assert.Equal(page, imported.GetProperty("Url").GetString());
-        Assert.Equal(2, Regex.Matches(await user.GetStringAsync("/project/requirements"), "/project/requirements/chapter/\\d+\">[^<]*Checkout<").Count);
+        // The other tab's preview no longer matches the document: its import is refused.
+        Assert.Equal("TargetChanged", (await SendJsonAsync(user, page, "/project/requirements/word-import", otherTab)).GetProperty("Code").GetString());
+        string tree = await user.GetStringAsync("/project/requirements");
+        Assert.Equal(2, Regex.Matches(tree, "/project/requirements/chapter/\\d+\">[^<]*Checkout<").Count);
+        // The imported chapters follow the document's chapter, numbered in sequence.
+        Assert.Matches("(?s)\">1 &#x2013; Scope<.*\">2 &#x2013; Checkout<.*\">3 &#x2013; Payment<", tree);
     }
 
     [Fact]
@@ -148,7 +154,7 @@ public sealed class RequirementPagesTests(WebServerFixture server)
     static async Task<JsonElement> PreviewAsync(HttpClient user, string page, Dictionary<string, string> fields, byte[]? file = null)
     {
         var content = new MultipartFormDataContent();
-        foreach (var (name, value) in fields) content.Add(new StringContent(value), name);
+        foreach (var (name, value) in fields) foreach (string part in value.Split('\n')) content.Add(new StringContent(part), name);
         if (file != null) content.Add(new ByteArrayContent(file), "file", "Handbook.docx");
         var answer = await WebServerFixture.SendFormAsync(user, page, new(HttpMethod.Post, "/project/requirements/word-import/preview") { Content = content });
         return await answer.Content.ReadFromJsonAsync<JsonElement>();

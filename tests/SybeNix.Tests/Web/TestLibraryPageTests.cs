@@ -60,6 +60,33 @@ public sealed class TestLibraryPageTests(WebServerFixture server)
     }
 
     [Fact]
+    public async Task AnImageInACasesTextShowsOnTheCasePageAndItsAttachmentOpensInThePreview()
+    {
+        string id = await server.CreateExampleProjectAsync("Case text image");
+        using HttpClient user = await SignInAsync(id, "/project/test-library");
+        string file = Guid.NewGuid() + ".png";
+        byte[] image = [0x89, 0x50, 0x4E, 0x47, 4, 5, 6];
+        var (folder, variantId) = server.WithProject(id, project =>
+        {
+            var variant = project.TestCaseManager.GetTestCaseByID(1).PrimaryVariant;
+            return (variant.HtmlEditorInlineImagesFolderPath.FullName, variant.ID);
+        });
+        Directory.CreateDirectory(folder);
+        File.WriteAllBytes(Path.Combine(folder, file), image);
+        await user.PostAsJsonAsync("/project/test-library/case/variant-texts", new { TestCaseId = 1, VariantId = variantId, PrerequisitesHtml = "", TestStepsHtml = $"<p>Open the page</p><img src=\"http://pseudo-image-folder-path/{file}\">", ExpectedResultsHtml = "" });
+        var upload = new MultipartFormDataContent { { new ByteArrayContent("Log"u8.ToArray()), "file", "log.txt" } };
+        await user.PostAsync("/project/test-library/case/1/attachments/upload", upload);
+
+        string page = await user.GetStringAsync("/project/test-library/case/1");
+        // The steps' image links to the session's inline image route; the attachment is marked for the preview.
+        string source = Regex.Match(page, "<div class=\"test-steps\">.*?src=\"([^\"]+)\"", RegexOptions.Singleline).Groups[1].Value;
+        Assert.StartsWith(server.BaseAddress + "project/Attachment/GetInlineImage?id=", source);
+        Assert.Equal(image, await user.GetByteArrayAsync(source));
+        string preview = Regex.Match(page, "data-zt-attachment-preview=\"[^\"]*\"[^>]*data-zt-preview-url=\"([^\"]+)\"[^>]*>log.txt<").Groups[1].Value;
+        Assert.Contains("\"text\":\"Log\"", await user.GetStringAsync(preview));
+    }
+
+    [Fact]
     public async Task TheTreesKeysMoveCopyPasteAndDeleteItsRows()
     {
         string id = await server.CreateExampleProjectAsync("Library tree");

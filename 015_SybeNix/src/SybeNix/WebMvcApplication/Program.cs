@@ -413,6 +413,8 @@ var app = builder.Build();
 // The web host: a runtime host made at start opens the process's settings storages and sets up
 // logging and the UI language before the first request; requests and jobs make their own hosts.
 new FastWebApiHost(app.Services.GetRequiredService<IHttpContextAccessor>()).Initialize();
+// Code without dependency injection (the hosts' inline image links) reaches the request through it.
+SybeNix.WebMvcApplication.Code.Helper.MvcHelper.Configure(app.Services.GetRequiredService<IHttpContextAccessor>());
 // The admin database (folder and tables) exists before the hosted services open it directly.
 AdminDatabaseStorageHelper.GetConnection().Dispose();
 // The file logging chosen on the admin page counts from the start.

@@ -138,6 +138,8 @@ namespace SybeNix.Runtime.Code.BusinessLogic.Requirements.WordImporting
                     {
                         chapter.ParentChapter = parentChapter;
                         chapter.Document = parentDocument;
+                        // A new chapter follows the chapters already there.
+                        chapter.OrderPosition = DBObjectBase.GetOrderPositionForNewItem(typeof(ReqChapter));
                     }
 
                     if (this._information?.InitialReviewState != null)

@@ -1,3 +1,4 @@
+using Microsoft.AspNetCore.Http;
 using Microsoft.AspNetCore.Mvc;
 using Microsoft.Extensions.Caching.Memory;
 using Microsoft.Extensions.DependencyInjection;
@@ -11,8 +12,12 @@ public sealed record InlineImageFolderSessionInfo(string Guid, string FolderPath
 /// Keeps, per sign-in session, the inline-image folders that rewritten image links point at: a link
 /// carries a random id, never the folder path. Entries live in the memory cache while the session uses them.
 /// </summary>
-public sealed class InlineImageFolderSessionHelper(ControllerBase controller)
+public sealed class InlineImageFolderSessionHelper(HttpContext context)
 {
+    public InlineImageFolderSessionHelper(ControllerBase controller) : this(controller.HttpContext)
+    {
+    }
+
     private static readonly TimeSpan SlidingLifetime = TimeSpan.FromMinutes(20);
 
     /// <summary>
@@ -40,7 +45,6 @@ public sealed class InlineImageFolderSessionHelper(ControllerBase controller)
 
     private List<InlineImageFolderSessionInfo> Infos()
     {
-        var context = controller.HttpContext;
         var session = context.GetProjectAndUserInfo()?.SessionId ?? context.User.Identity?.Name ?? string.Empty;
         return context.RequestServices.GetRequiredService<IMemoryCache>().GetOrCreate(
             "InlineImageFolders:" + session,

@@ -4,13 +4,18 @@ using System.Text.RegularExpressions;
 using SybeNix.Runtime.Code.BusinessLogic.Base;
 using SybeNix.WebMvcApplication.Areas.Client.Code.BusinessLogic.AppHostNew;
 using SybeNix.WebMvcApplication.Areas.Client.Code.Helper;
+using SybeNix.WebMvcApplication.Areas.Project.Code.Authorization;
+using SybeNix.WebMvcApplication.Areas.Project.ViewModelHelpers.Attachment;
+using SybeNix.WebMvcApplication.Code.Helper;
 
 namespace SybeNix.WebMvcApplication.Areas.Client.Code.BusinessLogic.Projects.Full
 {
     /// <summary>
-    /// Points inline images of the HTML texts at the signed image route of the Client area. A
-    /// folder maps to ".../GetInlineImageForWinClient/{project}/{folder}"; the images below it get
-    /// their expiry and signature inserted by FinalizeInlineImageUrls once the HTML is rendered.
+    /// Points inline images of the HTML texts at an image route: for a request of a signed-in project session, the
+    /// folder is registered for the session and maps to "/project/Attachment/GetInlineImage?id={id}"; for other requests
+    /// (the Windows client's) it maps to ".../GetInlineImageForWinClient/{project}/{folder}", whose images get their
+    /// expiry and signature inserted by FinalizeInlineImageUrls once the HTML is rendered. Without a request the folder
+    /// path itself is taken.
     /// </summary>
     public sealed class FastWebApiHostInlineImageUrlConverter(FastWebApiHost host) : IInlineImageUrlConverter
     {
@@ -33,6 +38,12 @@ namespace SybeNix.WebMvcApplication.Areas.Client.Code.BusinessLogic.Projects.Ful
             var project = host.CurrentProject;
             if (project == null || string.IsNullOrEmpty(folderPath))
                 return null;
+            var context = MvcHelper.GetHttpContextAccessor()?.HttpContext;
+            if (context == null)
+                return folderPath;
+            if (context.GetProjectAndUserInfo() != null)
+                return $"{context.Request.Scheme}://{context.Request.Host}{context.Request.PathBase}/project/Attachment/GetInlineImage?id="
+                    + new InlineImageFolderSessionHelper(context).PutToInlineImageFolderSession(folderPath);
             string baseUrl = (ServerBaseUrl ?? "/").TrimEnd('/') + "/";
             return $"{baseUrl}{RoutePath}{project.UniqueIDAsString}/{Uri.EscapeDataString(new DirectoryInfo(folderPath).Name)}";
         }
