@@ -86,5 +86,10 @@ public sealed class AiTestSelectionTests(WebServerFixture server)
         string markdown = await download.Content.ReadAsStringAsync();
         Assert.StartsWith("# Plan for R1\n", markdown.ReplaceLineEndings("\n"));
         Assert.Contains("Sign-in works", markdown);
+        // Headings, labels and the release context read as texts, in the export and the editor.
+        Assert.Contains("- Release context: R1\n", markdown.ReplaceLineEndings("\n"));
+        Assert.Contains("## Goals\n", markdown.ReplaceLineEndings("\n"));
+        Assert.Contains("<p>Release context: R1</p>", plan);
+        Assert.DoesNotContain("{0}", markdown + plan);
     }
 }

@@ -165,7 +165,7 @@ public sealed class ProjectAiTestPlansController : ProjectMvcBaseController
         var markdown = new RuntimeWebMain.AI.TestPlanning.ProjectAiTestPlanMarkdownExporter().Export(new(
             plan.Title,
             ProjectAiTestPlanningLocalization.Status(plan.Status),
-            ProjectAiTestPlanningLocalization.ReleaseContext + ": " + plan.ReleaseContextTitle,
+            string.Format(System.Globalization.CultureInfo.CurrentUICulture, ProjectAiTestPlanningLocalization.ReleaseContext, plan.ReleaseContextTitle),
             ProjectAiTestPlanningLocalization.ExportGenerated,
             DateTime.UtcNow,
             sections.Select(section => ProjectAiTestPlanningLocalization.ExportSection(section.Code, section.Content)).ToArray(),
