@@ -94,6 +94,27 @@ public sealed class RequirementPagesTests(WebServerFixture server)
     }
 
     [Fact]
+    public async Task AChapterLinksTheChosenCaseAndCreatesCasesThroughItsDialogs()
+    {
+        using HttpClient user = await SignInAsync("RequirementDialogs");
+        string document = await AddAsync(user, "document", "root", "0", "Manual");
+        string chapter = await AddAsync(user, "chapter", "document", document, "Login");
+        string page = "/project/requirements/chapter/" + chapter;
+        string html = await user.GetStringAsync(page);
+        Assert.Contains("id=\"RequirementLinkTestCaseTree\"", html);
+        Assert.Contains("id=\"RequirementCreateTestCasesUnitTree\"", html);
+
+        // The link dialog's save and the create dialog's request, as their scripts send them.
+        Assert.True((await SendJsonAsync(user, page, "/project/requirements/link-test-case", new { ChapterId = int.Parse(chapter), TestCaseId = 1 })).GetProperty("IsSuccess").GetBoolean());
+        var created = await SendJsonAsync(user, page, "/project/requirements/create-test-cases",
+            new { ItemId = int.Parse(chapter), ItemKind = "chapter", DestinationTestUnitIds = new[] { 2 }, KeepTreeStructure = false });
+        Assert.Equal(1, created.GetProperty("CreatedCount").GetInt32());
+        string covering = await user.GetStringAsync(page);
+        Assert.Contains("Valid password", covering);
+        Assert.Contains(created.GetProperty("DetailsUrl").GetString()!, covering);
+    }
+
+    [Fact]
     public async Task TicketsOfTheTrackerBecomeChaptersOfADocumentAndAChapterLinksAnIssue()
     {
         using var tracker = new BugTrackerServer.TrackerServer();

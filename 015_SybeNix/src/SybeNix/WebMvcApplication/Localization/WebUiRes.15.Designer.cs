@@ -1413,5 +1413,13 @@ namespace SybeNix.WebMvcApplication.Localization {
         public static string AiOpenRouterProbeEndpointUnavailable {
             get { return ResourceManager.GetString("AiOpenRouterProbeEndpointUnavailable", resourceCulture); }
         }
+
+        public static string UiShowTheTestCasesAsAList_Manual {
+            get { return ResourceManager.GetString("UiShowTheTestCasesAsAList_Manual", resourceCulture); }
+        }
+
+        public static string UiTheTestCaseWasLinkedToTheChapter_Manual {
+            get { return ResourceManager.GetString("UiTheTestCaseWasLinkedToTheChapter_Manual", resourceCulture); }
+        }
     }
 }

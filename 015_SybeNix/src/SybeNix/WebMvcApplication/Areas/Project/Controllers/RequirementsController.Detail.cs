@@ -54,7 +54,6 @@ namespace SybeNix.WebMvcApplication.Areas.Project.Controllers
          model.AttributesEditFingerprint = GetRequirementAttributeFingerprint(project, (Runtime.Code.BusinessLogic.Attributes.IAttributeAware)item);
          ViewData["Title"] = model.Title;
          if (item is ReqChapter chapter) ViewData["CoveringTestCases"] = CoveringTestCases(chapter);
-         if (item is ReqDocument) ViewData["RequirementChapterIds"] = project.RequirementsManager.GetAllReqChaptersDeepFlat().Where(x => x.DocumentID == id).Select(x => x.ID).ToArray();
          ViewData["TicketRequirementImportAvailable"] = item is ReqDocument && new TicketRequirementImportSource(project, user).Name != null;
          return View("Detail", model);
       });
