@@ -8,6 +8,7 @@ namespace SybeNix.WebMvcApplication.Areas.Project.Controllers
    using SybeNix.WebMvcApplication.Areas.Project.Code.BusinessLogic.TestLibrary;
    using SybeNix.WebMvcApplication.Areas.Project.ViewModelHelpers.Requirements;
    using SybeNix.WebMvcApplication.Areas.Project.ViewModels.Requirements;
+   using SybeNix.WebMvcApplication.Localization;
 
    /// <summary>
    /// The requirements tree page, creating its folders, documents and chapters, and linking a test case to a chapter.
@@ -57,7 +58,8 @@ namespace SybeNix.WebMvcApplication.Areas.Project.Controllers
          var user = project.UserManager.GetUserByID(this.GetCurrentUserId());
          if (user == null) return UserNotFound();
          var result = new TestLibraryRequirementLinkService().Apply(project, user, request.TestCaseId, request.ChapterId, TestLibraryRequirementLinkOperation.Link);
-         return Json(new { IsSuccess = result.Code == TestLibraryRequirementLinkCode.Succeeded, Message = CodeText(result.Code) });
+         bool linked = result.Code == TestLibraryRequirementLinkCode.Succeeded;
+         return Json(new { IsSuccess = linked, Message = linked ? WebUiRes.UiTheTestCaseWasLinkedToTheChapter_Manual : CodeText(result.Code) });
       });
 
       /// <summary>The text of a structure or link code (WebUiRes "Requirement_" and the code's name).</summary>
