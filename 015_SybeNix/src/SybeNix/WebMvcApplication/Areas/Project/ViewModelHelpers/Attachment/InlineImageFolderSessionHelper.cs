@@ -21,7 +21,7 @@ public sealed class InlineImageFolderSessionHelper(HttpContext context)
     private static readonly TimeSpan SlidingLifetime = TimeSpan.FromMinutes(20);
 
     /// <summary>
-    /// Registers the folder and returns the id that links use for it.
+    /// Registers the folder (once a session) and returns the id that links use for it.
     /// </summary>
     public string PutToInlineImageFolderSession(string folderPath)
     {
@@ -29,6 +29,9 @@ public sealed class InlineImageFolderSessionHelper(HttpContext context)
         var infos = Infos();
         lock (infos)
         {
+            var known = infos.FirstOrDefault(item => item.FolderPath == folderPath);
+            if (known != null)
+                return known.Guid;
             infos.Add(info);
         }
         return info.Guid;
