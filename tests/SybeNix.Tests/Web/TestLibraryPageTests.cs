@@ -84,6 +84,13 @@ public sealed class TestLibraryPageTests(WebServerFixture server)
         Assert.Equal(image, await user.GetByteArrayAsync(source));
         string preview = Regex.Match(page, "data-zt-attachment-preview=\"[^\"]*\"[^>]*data-zt-preview-url=\"([^\"]+)\"[^>]*>log.txt<").Groups[1].Value;
         Assert.Contains("\"text\":\"Log\"", await user.GetStringAsync(preview));
+
+        // Saved back from the edit box with the session's link, the text keeps the placeholder: another session gets its own link.
+        await user.PostAsJsonAsync("/project/test-library/case/variant-texts", new { TestCaseId = 1, VariantId = variantId, TestStepsHtml = $"<p>Open the page</p><img src=\"{source}\">" });
+        using HttpClient other = await SignInAsync(id, "/project/test-library");
+        string otherSource = Regex.Match(await other.GetStringAsync("/project/test-library/case/1"), "<div class=\"test-steps\">.*?src=\"([^\"]+)\"", RegexOptions.Singleline).Groups[1].Value;
+        Assert.NotEqual(source, otherSource);
+        Assert.Equal(image, await other.GetByteArrayAsync(otherSource));
     }
 
     [Fact]

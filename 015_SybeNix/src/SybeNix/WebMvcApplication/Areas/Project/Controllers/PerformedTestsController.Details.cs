@@ -10,6 +10,7 @@ using SybeNix.Runtime.Code.BusinessLogic.TestPlansAndRuns.TestContainers;
 using SybeNix.Runtime.Code.BusinessLogic.TestPlansAndRuns.TestPlans;
 using SybeNix.Runtime.Code.BusinessLogic.TestPlansAndRuns.TestRuns;
 using SybeNix.Runtime.Code.BusinessLogic.UserManagement;
+using SybeNix.WebMvcApplication.Areas.Client.Code.BusinessLogic.Projects.Full;
 using SybeNix.WebMvcApplication.Areas.Project.Code.BusinessLogic.PerformedTests;
 using SybeNix.WebMvcApplication.Areas.Project.ViewModelHelpers.Attribute;
 using SybeNix.WebMvcApplication.Areas.Project.ViewModelHelpers.PerformedTests;
@@ -270,7 +271,7 @@ namespace SybeNix.WebMvcApplication.Areas.Project.Controllers
             if (updated.Item == null) return PlannedContentResponse(updated.Code);
             if (request!.DescriptionHtml != null && request.DescriptionHtml != unit!.DescriptionRaw)
             {
-                unit.DescriptionRaw = request.DescriptionHtml;
+                unit.DescriptionRaw = FastWebApiHostInlineImageUrlConverter.MapImageUrlsToPlaceHolder(unit, request.DescriptionHtml);
                 unit.Store();
             }
             return Json(new { IsSuccess = true, Message = WebUiRes.UiSaved_B3F1BC21 });
@@ -364,7 +365,7 @@ namespace SybeNix.WebMvcApplication.Areas.Project.Controllers
             if (updated.Item == null) return PlannedContentResponse(updated.Code);
             if (request!.DescriptionHtml != null && request.DescriptionHtml != plannedCase!.DescriptionRaw)
             {
-                plannedCase.DescriptionRaw = request.DescriptionHtml;
+                plannedCase.DescriptionRaw = FastWebApiHostInlineImageUrlConverter.MapImageUrlsToPlaceHolder(plannedCase, request.DescriptionHtml);
                 plannedCase.Store();
             }
 

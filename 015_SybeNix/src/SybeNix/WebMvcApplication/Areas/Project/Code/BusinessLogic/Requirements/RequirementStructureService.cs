@@ -14,6 +14,7 @@ using SybeNix.Runtime.Code.BusinessLogic.Requirements.CloneControllers;
 using SybeNix.Runtime.Code.BusinessLogic.Requirements.Models;
 using SybeNix.Runtime.Code.BusinessLogic.Requirements.TreeControllers;
 using SybeNix.Runtime.Code.BusinessLogic.UserManagement;
+using SybeNix.WebMvcApplication.Areas.Client.Code.BusinessLogic.Projects.Full;
 
 /// <summary>
 /// Server-side authorization and mutation point for the web requirement structure.
@@ -1260,6 +1261,7 @@ public sealed class RequirementStructureService
                 "The edited requirement has changed since it was opened.");
         }
 
+        normalizedDescription = FastWebApiHostInlineImageUrlConverter.MapImageUrlsToPlaceHolder(item, normalizedDescription);
         // Ordinal comparison with null treated as empty. If the title and description already
         // match, nothing is stored and the result reports Changed as false. Example: a stored null
         // title compared with an empty normalized title counts as unchanged, although validation

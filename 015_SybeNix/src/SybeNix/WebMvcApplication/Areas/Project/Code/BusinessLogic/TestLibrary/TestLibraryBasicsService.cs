@@ -7,6 +7,7 @@ using SybeNix.Runtime.Code.BusinessLogic.TestUnitsAndCases.TreeControllers;
 using SybeNix.Runtime.Code.BusinessLogic.TestUnitsAndCases.Versioning;
 using SybeNix.Runtime.Code.BusinessLogic.Tags;
 using SybeNix.Runtime.Code.BusinessLogic.UserManagement;
+using SybeNix.WebMvcApplication.Areas.Client.Code.BusinessLogic.Projects.Full;
 
 namespace SybeNix.WebMvcApplication.Areas.Project.Code.BusinessLogic.TestLibrary;
 
@@ -59,7 +60,7 @@ public sealed class TestLibraryBasicsService
 		{
 			// A null description with updateDescription set clears the description instead of
 			// leaving it unchanged.
-			unit.DescriptionRaw = descriptionHtml ?? string.Empty;
+			unit.DescriptionRaw = FastWebApiHostInlineImageUrlConverter.MapImageUrlsToPlaceHolder(unit, descriptionHtml ?? string.Empty);
 		}
 
 		// The fingerprint is passed to the store options so a conflicting concurrent edit can be
@@ -87,7 +88,7 @@ public sealed class TestLibraryBasicsService
 		// effect on a test case.
 		if (updateMoreSettings && updateDescription)
 		{
-			testCase.DescriptionRaw = descriptionHtml ?? string.Empty;
+			testCase.DescriptionRaw = FastWebApiHostInlineImageUrlConverter.MapImageUrlsToPlaceHolder(testCase, descriptionHtml ?? string.Empty);
 		}
 		if (estimatedDurationMinutes.HasValue)
 		{

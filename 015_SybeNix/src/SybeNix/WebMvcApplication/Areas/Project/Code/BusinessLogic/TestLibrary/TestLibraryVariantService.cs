@@ -9,6 +9,7 @@ using SybeNix.Runtime.Code.BusinessLogic.TestUnitsAndCases.TestCases;
 using SybeNix.Runtime.Code.BusinessLogic.TestUnitsAndCases.TestVariants;
 using SybeNix.Runtime.Code.BusinessLogic.TestUnitsAndCases.Versioning;
 using SybeNix.Runtime.Code.BusinessLogic.UserManagement;
+using SybeNix.WebMvcApplication.Areas.Client.Code.BusinessLogic.Projects.Full;
 
 namespace SybeNix.WebMvcApplication.Areas.Project.Code.BusinessLogic.TestLibrary
 {
@@ -268,11 +269,11 @@ namespace SybeNix.WebMvcApplication.Areas.Project.Code.BusinessLogic.TestLibrary
             // A null argument leaves that text unchanged, while an empty string is passed on as
             // new text.
             if (prerequisitesHtml is not null)
-               variant.PrerequisitesDescriptionRaw = TestCaseVariantController.SetTextIntelligent(Decode(prerequisitesHtml), isPrimary ? null : primary?.PrerequisitesDescriptionRaw);
+               variant.PrerequisitesDescriptionRaw = TestCaseVariantController.SetTextIntelligent(Decode(variant, prerequisitesHtml), isPrimary ? null : primary?.PrerequisitesDescriptionRaw);
             if (testStepsHtml is not null)
-               variant.TestStepsDescriptionRaw = TestCaseVariantController.SetTextIntelligent(Decode(testStepsHtml), isPrimary ? null : primary?.TestStepsDescriptionRaw);
+               variant.TestStepsDescriptionRaw = TestCaseVariantController.SetTextIntelligent(Decode(variant, testStepsHtml), isPrimary ? null : primary?.TestStepsDescriptionRaw);
             if (expectedResultsHtml is not null)
-               variant.ExpectedResultsDescriptionRaw = TestCaseVariantController.SetTextIntelligent(Decode(expectedResultsHtml), isPrimary ? null : primary?.ExpectedResultsDescriptionRaw);
+               variant.ExpectedResultsDescriptionRaw = TestCaseVariantController.SetTextIntelligent(Decode(variant, expectedResultsHtml), isPrimary ? null : primary?.ExpectedResultsDescriptionRaw);
             variant.Store();
             versionScope?.Complete();
             return TestLibraryVariantTextResult.Succeeded(variant);
@@ -291,8 +292,10 @@ namespace SybeNix.WebMvcApplication.Areas.Project.Code.BusinessLogic.TestLibrary
       }
 
       /// <summary>
-      /// Posted text arrives HTML-encoded and is decoded before it is stored.
+      /// Posted text arrives HTML-encoded and is decoded before it is stored; its links to the variant's
+      /// inline images become the placeholder again.
       /// </summary>
-      private static string Decode(string value) => WebUtility.HtmlDecode(value) ?? string.Empty;
+      private static string Decode(DBObjectBase variant, string value) =>
+         FastWebApiHostInlineImageUrlConverter.MapImageUrlsToPlaceHolder(variant, WebUtility.HtmlDecode(value) ?? string.Empty);
    }
 }

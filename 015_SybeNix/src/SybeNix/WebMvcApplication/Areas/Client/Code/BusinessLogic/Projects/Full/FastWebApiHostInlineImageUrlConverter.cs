@@ -7,6 +7,7 @@ using SybeNix.WebMvcApplication.Areas.Client.Code.Helper;
 using SybeNix.WebMvcApplication.Areas.Project.Code.Authorization;
 using SybeNix.WebMvcApplication.Areas.Project.ViewModelHelpers.Attachment;
 using SybeNix.WebMvcApplication.Code.Helper;
+using ZetaHtmlEditControl.Code.Html;
 
 namespace SybeNix.WebMvcApplication.Areas.Client.Code.BusinessLogic.Projects.Full
 {
@@ -27,6 +28,11 @@ namespace SybeNix.WebMvcApplication.Areas.Client.Code.BusinessLogic.Projects.Ful
 
         private static readonly Regex FolderUrl = new(
             Regex.Escape(RoutePath) + @"(?<project>[^/""'\s]+)/(?<folder>[^/""'\s]+)", RegexOptions.Compiled);
+
+        private static readonly Regex SessionFolderUrl = new(@"/project/Attachment/GetInlineImage\?id=(?<id>[^/&""'\s]+)$", RegexOptions.Compiled | RegexOptions.IgnoreCase);
+
+        // The folder of an image source: "folder" in src="folder/file".
+        private static readonly Regex ImageSourceFolder = new(@"(?<=\bsrc\s*=\s*[""']?)(?<folder>[^""'\s>]+)/(?=[^/""'\s>]+)", RegexOptions.Compiled | RegexOptions.IgnoreCase);
 
         /// <summary>
         /// The absolute base URL of this server, ending with "/".
@@ -50,11 +56,29 @@ namespace SybeNix.WebMvcApplication.Areas.Client.Code.BusinessLogic.Projects.Ful
 
         public string MapImageFolderPathFromRealUrlToPseudoUrl(string realUrl)
         {
+            var context = MvcHelper.GetHttpContextAccessor()?.HttpContext;
+            Match session = string.IsNullOrEmpty(realUrl) || context?.GetProjectAndUserInfo() == null ? Match.Empty : SessionFolderUrl.Match(realUrl);
+            if (session.Success)
+                return new InlineImageFolderSessionHelper(context).GetAllInfosFromSession().FirstOrDefault(info => info.Guid == session.Groups["id"].Value)?.FolderPath ?? realUrl;
             var project = host.CurrentProject;
             Match match = string.IsNullOrEmpty(realUrl) ? Match.Empty : FolderUrl.Match(realUrl);
             if (project == null || !match.Success)
                 return realUrl;
             return Path.Combine(project.HtmlEditorInlineImagesBaseFolderPath.FullName, Uri.UnescapeDataString(match.Groups["folder"].Value));
+        }
+
+        /// <summary>
+        /// Maps the image links of <paramref name="item"/>'s inline image folder in posted HTML back to the placeholder
+        /// that stored texts hold, so that the stored text doesn't depend on the session it was edited in.
+        /// </summary>
+        public static string MapImageUrlsToPlaceHolder(DBObjectBase item, string html)
+        {
+            IInlineImageUrlConverter converter = item.Project.Context.Host.InlineImageUrlConverter;
+            if (converter == null || string.IsNullOrEmpty(html))
+                return html;
+            string folder = item.HtmlEditorInlineImagesFolderPath.FullName;
+            return ImageSourceFolder.Replace(html, match => converter.MapImageFolderPathFromRealUrlToPseudoUrl(match.Groups["folder"].Value) == folder
+                ? HtmlImageHelper.ImagesFolderPathPlaceHolder + "/" : match.Value);
         }
 
         /// <summary>
