@@ -588,14 +588,15 @@ namespace DevExpress.XtraEditors
 			buttonPanel.Controls.Clear();
 			foreach (EditorButton button in Properties.Buttons)
 			{
-				if (!button.Visible) continue;
+				if (!button.Visible || !Builds(button)) continue;
 				EditorButton current = button;
-				var control = new Button { Text = button.ShownCaption, Image = button.ImageOptions.GetImage(), Enabled = button.Enabled, Width = button.Width > 0 ? button.Width : 24, Height = 20, Margin = Padding.Empty, FlatStyle = FlatStyle.System, TabStop = false };
+				var control = new Button { Text = button.ShownCaption, Image = button.ImageOptions.GetImage(), Enabled = button.Enabled, Width = button.Width > 0 ? button.Width : 24, Height = 22, Margin = Padding.Empty, FlatStyle = FlatStyle.System, TabStop = false };
 				control.Click += (_, _) => PressButton(current);
 				buttonPanel.Controls.Add(control);
 			}
 			buttonPanel.Visible = buttonPanel.Controls.Count > 0;
 		}
+		protected virtual bool Builds(EditorButton button) => true;
 		public void PerformClick(EditorButton button) => PressButton(button);
 		protected virtual void PressButton(EditorButton button)
 		{
@@ -688,7 +689,9 @@ namespace DevExpress.XtraEditors
 			}
 		}
 		bool ItemsPending => Combo.Items.Count != Properties.Items.Count || Properties.Items.Updating;
-		public override string Text { get => Combo.Text ?? ""; set => EditValue = value; }
+		/// <summary>A list with no items that takes no typing shows its value in the read-only text box in its place.</summary>
+		bool showsText;
+		public override string Text { get => showsText ? Box.Text : Combo.Text ?? ""; set => EditValue = value; }
 		public void ShowPopup() { Combo.DroppedDown = true; }
 		public ViewInfo.ComboBoxViewInfo GetViewInfo() => new ViewInfo.ComboBoxViewInfo(Properties.Appearance);
 		void SyncItems()
@@ -705,7 +708,11 @@ namespace DevExpress.XtraEditors
 			if (ItemsPending) return;
 			int index = Properties.Items.IndexOf(value);
 			if (index < 0) for (int i = 0; i < Properties.Items.Count; i++) if (Properties.Items[i] is ComboBoxItem item && Equals(item.Value, value)) index = i;
-			if (index >= 0 || Combo.DropDownStyle == ComboBoxStyle.DropDownList) { if (Combo.SelectedIndex != index) Combo.SelectedIndex = index; }
+			showsText = Properties.Items.Count == 0 && value != null && Combo.DropDownStyle == ComboBoxStyle.DropDownList;
+			Box.Visible = showsText;
+			Combo.Visible = !showsText;
+			if (showsText) base.ShowValue(value);
+			else if (index >= 0 || Combo.DropDownStyle == ComboBoxStyle.DropDownList) { if (Combo.SelectedIndex != index) Combo.SelectedIndex = index; }
 			else { Combo.SelectedIndex = -1; Combo.Text = value?.ToString() ?? ""; }
 		}
 		protected override void OnPropertiesChanged()
@@ -716,7 +723,8 @@ namespace DevExpress.XtraEditors
 			Combo.Enabled = !Properties.ReadOnly;
 			if (Properties.Appearance.Options.UseFont) Combo.Font = Properties.Appearance.GetFont();
 		}
-		protected override void BuildButtons() { }
+		/// <summary>The list's own arrow stands for the drop-down button.</summary>
+		protected override bool Builds(EditorButton button) => button.Kind != ButtonPredefines.Combo;
 		public override Size GetPreferredSize(Size proposedSize) => new Size(Width, Combo.PreferredHeight);
 	}
 
@@ -1162,7 +1170,7 @@ namespace DevExpress.XtraEditors.Controls
 	/// <summary>A button of a button editor.</summary>
 	public class EditorButton
 	{
-		public EditorButton() { }
+		public EditorButton() : this(ButtonPredefines.Ellipsis) { }
 		public EditorButton(ButtonPredefines kind) { Kind = kind; }
 		public EditorButton(string caption, ButtonPredefines kind) { Caption = caption; Kind = kind; }
 		public EditorButton(ButtonPredefines kind, string caption, int width, bool enabled, bool visible, bool isLeft, ImageLocation imageLocation, Image image, KeyShortcut shortcut, AppearanceObject appearance, string toolTip, object tag, SuperToolTip superTip, bool enableImageTransparency)
@@ -1173,7 +1181,10 @@ namespace DevExpress.XtraEditors.Controls
 		public string Caption { get; set; }
 		public int Width { get; set; } = -1;
 		public bool Enabled { get; set; } = true;
-		public bool Visible { get; set; } = true;
+		/// <summary>Showing or hiding a button rebuilds its editor's buttons.</summary>
+		public bool Visible { get => visible; set { if (visible == value) return; visible = value; Owner?.Changed(); } }
+		bool visible = true;
+		internal EditorButtonCollection Owner;
 		public bool IsLeft { get; set; }
 		public EditorButtonImageOptions ImageOptions { get; set; } = new EditorButtonImageOptions();
 		public KeyShortcut Shortcut { get; set; }
@@ -1201,7 +1212,7 @@ namespace DevExpress.XtraEditors.Controls
 	{
 		readonly List<EditorButton> items = new List<EditorButton>();
 		public event EventHandler CollectionChanged;
-		void Changed() { for (int i = 0; i < items.Count; i++) items[i].Index = i; CollectionChanged?.Invoke(this, EventArgs.Empty); }
+		internal void Changed() { for (int i = 0; i < items.Count; i++) { items[i].Index = i; items[i].Owner = this; } CollectionChanged?.Invoke(this, EventArgs.Empty); }
 		public int Count => items.Count;
 		public EditorButton this[int index] => items[index];
 		public int Add(EditorButton button) { items.Add(button); Changed(); return items.Count - 1; }

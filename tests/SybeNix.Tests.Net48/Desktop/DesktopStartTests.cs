@@ -19,6 +19,7 @@ using desktop::SybeNix.Main.Helper.Base;
 using desktop::SybeNix.Main.TestPlansAndRuns.TestRuns;
 using desktop::SybeNix.Main.TestUnitsAndCases.TestCases;
 using desktop::SybeNix.Main.TestPlansAndRuns.TestRuns.Wizard;
+using desktop::SybeNix.Main.UserManagement;
 using DevExpress.XtraBars;
 using ExtendedControlsLibrary.General.HighDpiHelper;
 using ExtendedControlsLibrary.Skinning.CustomButton;
@@ -28,6 +29,7 @@ using SybeNix.Runtime.Code.BusinessLogic.Reviews;
 using SybeNix.Runtime.Code.BusinessLogic.TestPlansAndRuns.Retesting;
 using SybeNix.Runtime.Code.BusinessLogic.TestPlansAndRuns.TestPlans;
 using SybeNix.Runtime.Code.BusinessLogic.TestPlansAndRuns.TestRuns;
+using SybeNix.Runtime.Code.BusinessLogic.UserManagement;
 using SybeNix.RuntimeBase.Code.Config;
 using Xunit;
 
@@ -237,6 +239,54 @@ public sealed partial class DesktopBackendTests
             stored.ReviewState = before;
             ((SybeNix.Runtime.Code.BusinessLogic.Base.DBObjectBase)stored).Store();
             project.Settings.ReviewSettings.EnableReview = false;
+            project.Settings.Store();
+        });
+    }
+
+    [Fact]
+    public void ACasesReviewGroupIsChosenThroughItsButton()
+    {
+        backend.EnsureLoaded();
+        var settings = backend.Host.CurrentProject.Settings;
+        var standard = backend.Host.CurrentProject.UserManager.GetUserGroupsFiltered("").Cast<UserGroup>().First();
+        var reviewers = backend.Host.CurrentProject.UserManager.CreateNewUserGroup();
+        reviewers.Name = "Reviewers";
+        reviewers.Store();
+        settings.ReviewSettings.EnableReview = true;
+        settings.ReviewSettings.DefaultReviewUserGroup = $"{standard.Name} (ID={standard.ID})";
+        settings.Store();
+        withMainForm(form =>
+        {
+            var project = backend.Host.CurrentProject;
+            var testCase = project.TestUnitManager.GetRootTestUnits()[0].ChildTestCases.Last();
+            typeof(MainHost).Assembly.GetType("SybeNix.Main.Main.LeftTree.TreeItemPopupMenus.TestUnitsAndCases.EditHelper")!
+                .GetMethod("EditTestCaseSimple", BindingFlags.NonPublic | BindingFlags.Static)!.Invoke(null, new object[] { testCase, false });
+            using var editor = Application.OpenForms.OfType<TestCaseEditForm>().Single();
+            ((DevExpress.XtraTab.XtraTabControl)editor.Controls.Find("testCaseEditTabControl", true)[0]).SelectedTabPage = (DevExpress.XtraTab.XtraTabPage)editor.Controls.Find("reviewTabPage", true)[0];
+            Application.DoEvents();
+            // The project's default group is shown until the group chooser picks another.
+            var combo = (DevExpress.XtraEditors.ComboBoxEdit)editor.Controls.Find("reviewUserGroupComboBox", true)[0];
+            Assert.Equal(standard.Name, combo.Text);
+            using var timer = new System.Windows.Forms.Timer { Interval = 200 };
+            timer.Tick += (_, _) =>
+            {
+                if (Application.OpenForms.OfType<UserGroupSelectionForm>().FirstOrDefault() is not { } chooser) return;
+                timer.Stop();
+                var view = (DevExpress.XtraGrid.Views.Grid.GridView)((DevExpress.XtraGrid.GridControl)chooser.Controls.Find("userGroupsGrid", true)[0]).MainView;
+                view.FocusedRowHandle = view.LocateByValue("Name", reviewers.Name);
+                ((MySimpleButton)chooser.Controls.Find("buttonOK", true)[0]).PerformClick();
+            };
+            timer.Start();
+            IEnumerable<Control> inside(Control control) => control.Controls.Cast<Control>().SelectMany(child => inside(child).Prepend(child));
+            inside(combo).OfType<Button>().First(button => button.Visible).PerformClick();
+            Assert.Equal(reviewers.Name, combo.Text);
+            ((MySimpleButton)editor.Controls.Find("buttonOK", true)[0]).PerformClick();
+            var stored = (IReviewable)project.TestCaseManager.GetTestCaseByID(testCase.ID);
+            Assert.Equal(reviewers.ID, stored.ReviewUserGroupID);
+            stored.ReviewUserGroupID = 0;
+            ((SybeNix.Runtime.Code.BusinessLogic.Base.DBObjectBase)stored).Store();
+            project.Settings.ReviewSettings.EnableReview = false;
+            project.Settings.ReviewSettings.DefaultReviewUserGroup = "";
             project.Settings.Store();
         });
     }
