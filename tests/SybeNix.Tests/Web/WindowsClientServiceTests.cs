@@ -5,6 +5,7 @@ using SybeNix.RuntimeClientServerShared.CommunicationModels.EMail;
 using SybeNix.RuntimeClientServerShared.CommunicationModels.Generic;
 using SybeNix.RuntimeClientServerShared.CommunicationModels.Url;
 using SybeNix.RuntimeClientServerShared.CommunicationModels.LogIn;
+using SybeNix.RuntimeClientServerShared.CommunicationModels.MainHtmlRendering;
 using SybeNix.RuntimeClientServerShared.CommunicationModels.MainTreeStateCalculation;
 using SybeNix.RuntimeClientServerShared.CommunicationModels.Ping;
 using SybeNix.RuntimeFrontend.BackendCommunication;
@@ -145,6 +146,30 @@ public sealed class WindowsClientServiceTests(WebServerFixture server)
         posted.Response.Close();
         Assert.Contains("\"kind\":\"run_completed\"", body);
         Assert.Contains(title, body);
+    }
+
+    [Fact]
+    public async Task ADesktopPreviewsBlackTextOnWhiteFollowsTheDarkTheme()
+    {
+        var (projectId, _) = await server.CreateUpgradedProjectAsync("Preview");
+        UserLogInResultModel loggedIn = Caller.PostJson<UserLogInInfoModel, UserLogInResultModel>(LogIn(projectId, ""), "LogIn");
+        DesktopResourceUploadResultModel uploaded = Caller.PostJson<DesktopResourceUploadModel, DesktopResourceUploadResultModel>(new()
+        {
+            ApiKey = WebServerFixture.ServiceApiKey, SessionID = loggedIn.SessionID, ProjectUnique = projectId, ProjectUserID = loggedIn.ProjectUserID,
+            Html = "<p style=\"color: #000; background-color: #fff\">Ink</p>", Files = []
+        }, "UploadDesktopResources");
+
+        using var browser = await HeadlessBrowser.StartAsync();
+        await browser.OpenAsync(new Uri(uploaded.BaseUrl + "preview.html"));
+        // The desktop's dark theme style, as its preview puts it in the page.
+        var colors = await browser.RunAsync("""
+            const done = arguments[0], style = document.createElement('style');
+            style.textContent = 'html { color-scheme: dark; } body { background-color: #202020; color: #f0f0f0; }';
+            document.head.appendChild(style);
+            const p = getComputedStyle(document.querySelector('p'));
+            done([p.color, p.backgroundColor]);
+            """);
+        Assert.Equal("[\"rgb(240, 240, 240)\",\"rgba(0, 0, 0, 0)\"]", colors.ToString());
     }
 
     /// <summary>A generic action as the desktop sends it, after its user signed in to the project.</summary>
