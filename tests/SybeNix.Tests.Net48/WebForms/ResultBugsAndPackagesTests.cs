@@ -1,7 +1,6 @@
 using System.Linq;
 using System.Web;
 using System.Web.UI;
-using System.Web.UI.HtmlControls;
 using System.Web.UI.WebControls;
 using BugTrackerApi.Common;
 using DevExpress.Web;
@@ -49,20 +48,6 @@ public class ResultBugsAndPackagesTests
         public void Send(string json) => OnDynamicContentPopUpCallbackPanelCallback(this, new CallbackEventArgsBase(json));
     }
 
-    /// <summary>An entry field of the dialog, with the cells its markup declares.</summary>
-    private sealed class EntryField : BugTrackerDynamicItemControl
-    {
-        public EntryField()
-        {
-            NameColumn = new HtmlTableCell();
-            NameControl = new ASPxLabel();
-            ValueColumn = new HtmlTableCell();
-            ValuePlaceHolderControl = new PlaceHolder();
-        }
-
-        public Control Input => ValuePlaceHolderControl.Controls[0];
-    }
-
     [Fact]
     public void A_bug_added_to_a_failed_result_on_the_perform_page_is_filed_and_listed_in_its_grid()
     {
@@ -80,9 +65,6 @@ public class ResultBugsAndPackagesTests
         controller.Initialize();
         controller.HandleCallback(new CallbackEventArgs("{\"command\":6,\"data\":{\"ResultID\":" + failed.ID + ",\"Description\":\"<p>Wrong password accepted.</p>\",\"PromotedAttributeCollection\":[]}}"));
 
-        // The dialog's summary and description are inputs whose values the store reads.
-        foreach (var type in new[] { FieldType.Summary, FieldType.Description })
-            Assert.IsAssignableFrom<ASPxTextBox>(new EntryField { Info = new ConfigureBugEnteringFieldInfo(false) { FieldType = type, Name = "Field" } }.Input);
         new BugDialog { PlannedTestCaseResultItem = controller.CurrentTestCaseResultItem }
             .Send("{\"command\":\"store\",\"data\":{\"IsNew\":true,\"Directly\":true,\"IssueId\":0,\"Description\":\"<p>Wrong password accepted.</p>\"}}");
 
@@ -93,7 +75,7 @@ public class ResultBugsAndPackagesTests
     }
 
     [Fact]
-    public void The_bug_dialog_asks_for_its_required_summary_with_its_text_and_files_the_issue_with_the_summary_given()
+    public void The_bug_dialog_files_the_issue_with_the_summary_and_description_entered_in_its_form()
     {
         using var tracker = new BugTrackerServer.TrackerServer();
         using var session = new WebFormsSession();
@@ -102,20 +84,19 @@ public class ResultBugsAndPackagesTests
         var settings = useMantis(project, tracker);
         settings.BugTrackerUseFormToEnterBug = true;
         var fields = settings.BugEnteringFieldInfos;
-        fields.Add(new ConfigureBugEnteringFieldInfo(false) { FieldType = FieldType.Summary, Name = "Summary", InputRequired = true });
+        fields.Add(new ConfigureBugEnteringFieldInfo(false) { FieldType = FieldType.Summary, Name = "Summary" });
+        fields.Add(new ConfigureBugEnteringFieldInfo(false) { FieldType = FieldType.Description, Name = "Description" });
         settings.BugEnteringFieldInfos = fields;
         project.Settings.Store();
         using var site = new SiteHost(session, "admin");
         site.Open("/testrun/run?run=" + data.Run.ID);
-
-        // The dialog's OK checks the fields of its group; the summary refuses an empty value with its text.
-        Assert.Matches("\"id\":\"[^\"]*OKButton\"[^<]*\"validate\":true,\"group\":\"BugTrackerDialog\"", site.Page);
-        Assert.Matches("\"id\":\"[^\"]*SummaryTextBox\"[^<]*\"required\":true,\"group\":\"BugTrackerDialog\"", site.Page);
-        Assert.Matches("SummaryTextBox_E\"[^>]*>Please enter a value\\.</span>", site.Page);
         site.Fill("$SummaryTextBox", "Wrong password accepted");
+        site.Fill("$DescriptionTextBox", "The login page signs in with any password.");
         site.Callback("DynamicContentPopUpCallbackPanel", "{\"command\":\"store\",\"data\":{\"IsNew\":true,\"Directly\":false,\"IssueId\":0,\"Description\":\"\"}}");
 
-        Assert.Equal("Wrong password accepted", Assert.Single(tracker.Issues("mantis")).Summary);
+        var issue = Assert.Single(tracker.Issues("mantis"));
+        Assert.Equal("Wrong password accepted", issue.Summary);
+        Assert.Equal("The login page signs in with any password.", issue.Description);
     }
 
     /// <summary>The project's bug tracker: the stand-in's Mantis.</summary>

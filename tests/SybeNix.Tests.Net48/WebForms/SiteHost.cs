@@ -13,14 +13,13 @@ using Xunit;
 namespace SybeNix.Tests.Net48.WebForms;
 
 /// <summary>
-/// The WebForms site served from its folder by the xsp4 stand-in, signed in to the session's project as the user through
-/// the site's settings (autoLogInProjectFolderPath, autoLogInUserName in config.json beside the site), and a browser's
+/// The WebForms site served by the xsp4 stand-in from a folder of the session that links the site's files, signed in to the
+/// session's project as the user through the site's settings (autoLogInProjectFolderPath, autoLogInUserName in config.json
+/// beside the links, with the packaging folder that the site's settings find from the site's own folder), and a browser's
 /// requests: pages with their cookies, and the forms' fields posted with a control's callback as the client library posts them.
 /// </summary>
 sealed class SiteHost : IDisposable
 {
-    private readonly string _config = Path.Combine(siteFolder(), "config.json");
-    private readonly string _ownConfig;
     private readonly Process _server;
     private readonly HttpClient _browser = new(new HttpClientHandler { CookieContainer = new CookieContainer() }) { Timeout = TimeSpan.FromMinutes(3) };
     private readonly Dictionary<string, string> _form = new();
@@ -28,8 +27,13 @@ sealed class SiteHost : IDisposable
 
     public SiteHost(WebFormsSession session, string userName)
     {
-        _ownConfig = File.Exists(_config) ? File.ReadAllText(_config) : null;
-        File.WriteAllText(_config, new JavaScriptSerializer().Serialize(new { Settings = new[] { new { Name = "autoLogInProjectFolderPath", Value = session.ProjectFolder.FullName }, new { Name = "autoLogInUserName", Value = userName } } }));
+        var site = session.Root.CreateSubdirectory("Site").FullName;
+        File.WriteAllText(Path.Combine(site, "config.json"), new JavaScriptSerializer().Serialize(new { Settings = new[]
+        {
+            new { Name = "autoLogInProjectFolderPath", Value = session.ProjectFolder.FullName }, new { Name = "autoLogInUserName", Value = userName },
+            new { Name = "alternativePackagingFolderPath", Value = Path.GetFullPath(Path.Combine(siteFolder(), "../../005_SybeNixRuntimeCode/Packaging")) },
+        } }));
+        Process.Start("ln", $"-s -t \"{site}\" " + string.Join(" ", Directory.GetFileSystemEntries(siteFolder()).Select(entry => $"\"{entry}\"")))!.WaitForExit();
         var listener = new TcpListener(IPAddress.Loopback, 0);
         listener.Start();
         var port = ((IPEndPoint)listener.LocalEndpoint).Port;
@@ -38,7 +42,7 @@ sealed class SiteHost : IDisposable
         {
             UseShellExecute = false,
             RedirectStandardOutput = true,
-            WorkingDirectory = siteFolder(),
+            WorkingDirectory = site,
             EnvironmentVariables = { ["MONO_IOMAP"] = "all" },
         })!;
         // It listens once it has written its first line; its log goes on to the end.
@@ -114,10 +118,6 @@ sealed class SiteHost : IDisposable
         if (!_server.HasExited)
             _server.Kill();
         _server.WaitForExit();
-        if (_ownConfig == null)
-            File.Delete(_config);
-        else
-            File.WriteAllText(_config, _ownConfig);
     }
 
     private static string siteFolder([CallerFilePath] string path = "") => Path.GetFullPath(Path.Combine(Path.GetDirectoryName(path)!, "../../../033_SybeNixWebMain/src"));

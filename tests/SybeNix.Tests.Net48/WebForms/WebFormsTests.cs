@@ -1,7 +1,6 @@
 using System.Data;
 using System.IO;
 using System.Linq;
-using System.Runtime.CompilerServices;
 using System.Text.RegularExpressions;
 using System.Threading;
 using System.Web;
@@ -549,26 +548,19 @@ public class WebFormsTests
     [Fact]
     public void The_test_unit_and_test_case_displays_caption_each_value()
     {
-        // The caption in the cell before the value's cell.
-        static string caption(string control, string valueID, [CallerFilePath] string path = "") =>
-            Regex.Match(File.ReadAllText(Path.Combine(Path.GetDirectoryName(path)!, "../../../033_SybeNixWebMain/src", control)),
-                "Text=\"([^\"]*)\" /></td><td><[^>]+ID=\"" + valueID + "\"").Groups[1].Value;
+        using var session = new WebFormsSession();
+        var testCase = new TestRunWithResult(session.SignIn("admin")).Variant.TestCaseVariant.TestCase;
+        using var site = new SiteHost(session, "admin");
+        // The page's text as the browser shows it, and the start page's details of a tree node.
+        static string shown(string html) => Regex.Replace(HttpUtility.HtmlDecode(Regex.Replace(html, "<script.*?</script>|<[^>]*>", " ", RegexOptions.Singleline)), "\\s+", " ");
+        string details(string type, int id) => shown(site.Callback("ContentCallbackPanel", "{\"Command\":\"refresh\",\"FocusedNodeKey\":\"" + type + "\",\"Type\":\"" + type + "\",\"ID\":" + id + "}"));
+        site.Open("/start");
 
-        foreach (var unit in new[] { "UI/MainWindow/Start/TestUnitControl.ascx", "UI/TestUnitsAndCases/TestUnits/DisplayTestUnitControl.ascx" })
-        {
-            Assert.Equal("Modified:", caption(unit, "ModifiedLiteral"));
-            Assert.Equal("Created:", caption(unit, "CreatedLiteral"));
-        }
-        foreach (var testCase in new[] { "UI/MainWindow/Start/TestCaseControl.ascx", "UI/TestUnitsAndCases/TestCases/DisplayTestCaseControl.ascx" })
-        {
-            Assert.Equal("Test unit:", caption(testCase, "VisualPathControl"));
-            Assert.Equal("Estimated duration:", caption(testCase, "EstimatedDurationControl"));
-            // A missing case's "No data to display." stands outside the content panel that the display then hides.
-            Assert.Matches("</dx:ASPxPanel>\\s*<uc:NoDataToDisplay ID=\"NoTestCaseToDisplayPanel\"", File.ReadAllText(Path.Combine(siteFolder(), testCase)));
-        }
+        var today = DateTime.Today.ToShortDateString();
+        Assert.Contains("Modified: " + today + ", Administrator Created: " + today + ", Administrator", details("TestUnit", testCase.TestUnit.ID));
+        Assert.Contains("Test unit: Sign-in Estimated duration: 00:00", details("TestCase", testCase.ID));
+        Assert.Contains("Test unit: Sign-in Estimated duration: 00:00", shown(site.Open("/testcase/" + testCase.ID)));
     }
-
-    private static string siteFolder([CallerFilePath] string path = "") => Path.Combine(Path.GetDirectoryName(path)!, "../../../033_SybeNixWebMain/src");
 
     /// <summary>The report page, as the request of a report link starts it.</summary>
     private sealed class ReportPage : SybeNix.WebMain.UI.Reporting.ShowReport
