@@ -172,6 +172,12 @@ public sealed class CiToolTests(WebServerFixture server) : IDisposable
             Assert.True(result.ExitCode == 0, result.Error + result.Output);
             Assert.Contains("Imported: 2", result.Output);
 
+            // The same upload again, as a pipeline retries it, finds the results it wrote: its dry run and its upload say so and pass.
+            Assert.Contains("AlreadyImported: 2", Run(key, [.. upload, "--dry-run"]).Output);
+            var retried = Run(key, upload);
+            Assert.True(retried.ExitCode == 0, retried.Error + retried.Output);
+            Assert.Contains("AlreadyImported: 2", retried.Output);
+
             // Another build's upload finds the results there: its dry run refuses the cases as its upload does.
             string[] again = [.. upload[..^1], "b-9"];
             Assert.Contains("ExistingResult: 2", Run(key, [.. again, "--dry-run"]).Output);

@@ -131,7 +131,7 @@ public sealed class PerformedTestsDialogTests(WebServerFixture server)
         Assert.Contains("\"Result\":true", await (await user.PostAsync("/project/TestRun/FinishTestRun/" + runPath.Split('/').Last(), null)).Content.ReadAsStringAsync());
 
         var recalculated = await user.PostAsJsonAsync("/project/performed-tests/test-plan/1/recalculate-values", new { });
-        Assert.Equal("The test plan's values were recalculated.", (await recalculated.Content.ReadFromJsonAsync<JsonElement>()).GetProperty("message").GetString());
+        Assert.Equal("The test plan's values were recalculated.", (await recalculated.Content.ReadFromJsonAsync<JsonElement>()).GetProperty("Message").GetString());
         var signals = await user.GetFromJsonAsync<JsonElement>("/project/performed-tests/tree-signals");
         Assert.Equal("Failed", signals.EnumerateArray().Single(signal => signal.GetProperty("Id").GetString() == "plan:1").GetProperty("ResultSignalCaption").GetString());
         using var zip = new ZipArchive(await user.GetStreamAsync("/project/performed-tests/export/report-data?itemKind=plan&itemId=1"));

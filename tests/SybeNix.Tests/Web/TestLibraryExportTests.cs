@@ -30,5 +30,9 @@ public sealed class TestLibraryExportTests(WebServerFixture server)
         JsonElement preview = await user.GetFromJsonAsync<JsonElement>("/project/test-library/export/xls?reportPreview=1");
         JsonElement sheet = Assert.Single(preview.GetProperty("preview").GetProperty("sheets").EnumerateArray());
         Assert.Contains("TestCase_Title", sheet.GetProperty("Rows")[0].EnumerateArray().Select(cell => cell.GetString()));
+
+        // A root report of the reports page previews its workbook as well.
+        JsonElement coverage = await user.GetFromJsonAsync<JsonElement>("/project/test-library/report/test-case-coverage/export?includeChildUnits=true&reportPreview=1");
+        Assert.Single(coverage.GetProperty("preview").GetProperty("sheets").EnumerateArray());
     }
 }

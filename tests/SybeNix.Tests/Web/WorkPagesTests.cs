@@ -39,6 +39,13 @@ public sealed class WorkPagesTests(WebServerFixture server)
         Assert.Contains("Login\n", await TestLibraryPageTests.LibraryTreeTitlesAsync(user));
         Assert.Contains($"\"Id\":\"case-{casePath.Split('/').Last()}\"", await user.GetStringAsync("/project/test-library/tree"));
         Assert.Contains("<li>Open the page</li><li>Enter the password</li>", await user.GetStringAsync(casePath));
+
+        // A second save with the fingerprint the page was read with (another tab's) is refused with the conflict sentence.
+        string fingerprint = Regex.Match(await user.GetStringAsync(casePath), "name=\"ExpectedEditFingerprint\" value=\"([^\"]*)\"").Groups[1].Value;
+        var basics = new { ItemKind = "case", Id = int.Parse(casePath.Split('/').Last()), Title = "Sign in again", ExpectedEditFingerprint = fingerprint };
+        Assert.Contains("\"IsSuccess\":true", await (await user.PostAsJsonAsync("/project/test-library/item/basics", basics)).Content.ReadAsStringAsync());
+        var stale = await user.PostAsJsonAsync("/project/test-library/item/basics", basics with { Title = "Sign in later" });
+        Assert.Equal("The item was changed in the meantime. Read it again and repeat your change.", (await stale.Content.ReadFromJsonAsync<JsonElement>()).GetProperty("message").GetString());
     }
 
     [Fact]

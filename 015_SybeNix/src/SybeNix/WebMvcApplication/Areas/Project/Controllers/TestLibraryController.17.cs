@@ -62,15 +62,23 @@ public sealed partial class TestLibraryController : ProjectMvcBaseController
     {
         return WithEditorItem(request?.ItemKind, request?.Id ?? 0, (project, user, item) =>
         {
-            if (item is TestUnit unit)
+            // A fingerprint older than the stored item refuses the save with the conflict message.
+            try
             {
-                var unitResult = TestLibraryBasicsService.UpdateTestUnit(project, user, unit, request!.Title, request.DescriptionHtml, request.DescriptionHtml != null, request.ExpectedEditFingerprint, request.IsArchive);
-                return unitResult.Code == TestLibraryBasicsUpdateCode.Updated ? Json(new { IsSuccess = true }) : JsonForbidden();
-            }
+                if (item is TestUnit unit)
+                {
+                    var unitResult = TestLibraryBasicsService.UpdateTestUnit(project, user, unit, request!.Title, request.DescriptionHtml, request.DescriptionHtml != null, request.ExpectedEditFingerprint, request.IsArchive);
+                    return unitResult.Code == TestLibraryBasicsUpdateCode.Updated ? Json(new { IsSuccess = true }) : JsonForbidden();
+                }
 
-            var caseResult = TestLibraryBasicsService.UpdateTestCase(project, user, (TestCase)item, request!.Title, request.DescriptionHtml, request.DescriptionHtml != null,
-                request.EstimatedDurationMinutes, request.Tags, request.EstimatedDurationMinutes != null || request.Tags != null, request.ExpectedEditFingerprint);
-            return caseResult.Code == TestLibraryBasicsUpdateCode.Updated ? Json(new { IsSuccess = true }) : JsonForbidden();
+                var caseResult = TestLibraryBasicsService.UpdateTestCase(project, user, (TestCase)item, request!.Title, request.DescriptionHtml, request.DescriptionHtml != null,
+                    request.EstimatedDurationMinutes, request.Tags, request.EstimatedDurationMinutes != null || request.Tags != null, request.ExpectedEditFingerprint);
+                return caseResult.Code == TestLibraryBasicsUpdateCode.Updated ? Json(new { IsSuccess = true }) : JsonForbidden();
+            }
+            catch (System.Data.DBConcurrencyException)
+            {
+                return JsonError(WebEditLocalization.Conflict);
+            }
         });
     }
 

@@ -4,6 +4,7 @@ using SybeNix.Runtime.Code.BusinessLogic.TestUnitsAndCases.TestUnits;
 using SybeNix.Runtime.Code.BusinessLogic.UserManagement;
 using SybeNix.WebMvcApplication.Areas.Project.Code.BusinessLogic.TestLibrary;
 using SybeNix.WebMvcApplication.Areas.Project.Code.Http;
+using SybeNix.WebMvcApplication.Code.Attachments;
 using SybeNix.WebMvcApplication.Code.Reporting;
 using SybeNix.WebMvcApplication.Localization;
 
@@ -17,6 +18,7 @@ namespace SybeNix.WebMvcApplication.Areas.Project.Controllers;
 public sealed partial class TestLibraryController : ProjectMvcBaseController
 {
     [HttpGet("attachments/download-all")]
+    [ReportExportPreview]
     public Task<IActionResult> DownloadRootAttachments() => RootReport(async (project, user) =>
     {
         var builder = new TestLibraryAttachmentZipBuilder(project, user);
@@ -25,32 +27,38 @@ public sealed partial class TestLibraryController : ProjectMvcBaseController
     });
 
     [HttpGet("report/test-case-coverage/export")]
+    [ReportExportPreview]
     public Task<IActionResult> ExportRootCoverageReport(bool includeChildUnits = true) => RootReport((project, user) =>
         Task.FromResult(ReportWorkbook(project.Name, new TestLibraryCoverageReportBuilder(project, user).CreateForRoot(includeChildUnits).Table)));
 
     [HttpGet("report/requirement-links/export")]
+    [ReportExportPreview]
     public Task<IActionResult> ExportRootRequirementLinkReport(bool includeChildUnits = true) => RootReport((project, user) =>
         Task.FromResult(project.Settings.RequirementsEnabled
             ? ReportWorkbook(project.Name, new TestLibraryRequirementLinkReportBuilder(project, user).CreateForRoot(includeChildUnits).Table)
             : NotFound(WebUiRes.UiRequirementsAreDisabledForThisProject_7F5C21E7)));
 
     [HttpGet("report/attachments/export")]
+    [ReportExportPreview]
     public Task<IActionResult> ExportRootAttachmentReport(bool includeChildUnits = true) => RootReport((project, user) =>
         Task.FromResult(ReportWorkbook(project.Name, new TestLibraryAttachmentReportBuilder(project, user).CreateForRoot(includeChildUnits).Table)));
 
     [HttpGet("report/review-status/export")]
+    [ReportExportPreview]
     public Task<IActionResult> ExportRootReviewStatusReport(bool includeChildUnits = true) => RootReport((project, user) =>
         Task.FromResult(project.Settings.ReviewSettings.EnableReview
             ? ReportWorkbook(project.Name, new TestLibraryReviewStatusReportBuilder(project, user).CreateForRoot(includeChildUnits).Table)
             : NotFound(WebUiRes.UiReviewIsNotEnabled_5C9D448D)));
 
     [HttpGet("report/dependencies/export")]
+    [ReportExportPreview]
     public Task<IActionResult> ExportRootDependencyReport(bool includeChildUnits = true) => RootReport((project, user) =>
         Task.FromResult(project.Settings.EnableTestCaseDependencies
             ? ReportWorkbook(project.Name, new TestLibraryDependencyReportBuilder(project, user).CreateForRoot(includeChildUnits).Table)
             : NotFound()));
 
     [HttpGet("report/bugtracker-links/export")]
+    [ReportExportPreview]
     public Task<IActionResult> ExportRootBugTrackerReport(bool includeChildUnits = true) => RootReport((project, user) =>
         Task.FromResult(project.Context.Host.BugTrackerModule is { IsEnabled: true }
             ? ReportWorkbook(project.Name, new TestLibraryBugTrackerReportBuilder(project, user).CreateForRoot(includeChildUnits).Table)

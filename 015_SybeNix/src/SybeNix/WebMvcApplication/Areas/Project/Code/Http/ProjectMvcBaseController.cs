@@ -150,7 +150,7 @@ public abstract class ProjectMvcBaseController : Controller
 
     protected int GetCurrentUserId() => ProjectExtensions.GetCurrentUserId(this);
 
-    protected IActionResult JsonSuccess(string message) => Json(new { success = true, message });
+    protected IActionResult JsonSuccess(string message) => Json(new { success = true, Message = message });
 
     protected IActionResult JsonError(string message) => Json(new { success = false, message });
 

@@ -139,8 +139,12 @@ public sealed class AutomationImportWebService
                 request.Source, request.BuildId, request.Mappings,
                 Cases = state.Report.Cases.Select(item => new { item.ExternalCaseId, item.StableId, Outcome = item.Outcome.ToString() })
             }), "Running", string.Empty));
+        // A repeated import answers its stored outcome, the rows it wrote then as already imported.
         if (record.State != "Running" && !string.IsNullOrEmpty(record.OutcomeJson))
-            return JsonConvert.DeserializeObject<AutomationImportOutcome>(record.OutcomeJson)!;
+        {
+            var stored = JsonConvert.DeserializeObject<AutomationImportOutcome>(record.OutcomeJson)!;
+            return stored with { Rows = stored.Rows.Select(row => row.Code == "Imported" ? row with { Code = "AlreadyImported" } : row).ToArray() };
+        }
         var cases = state.Report.Cases.ToDictionary(item => item.ExternalCaseId, StringComparer.Ordinal);
         var outcomes = rows.Select(row => row.Code == "Ready"
             ? Write(project, user, run, request, state.Report, record, cases[row.ExternalCaseId!], row)
@@ -203,7 +207,7 @@ public sealed class AutomationImportWebService
     /// <summary>
     /// A case is matched by an explicit mapping first, then (when asked) by the project mapping of its
     /// stable id; the result is the mapped one or the first selectable result of the case's outcome.
-    /// Skipped cases get no result.
+    /// Skipped cases get no result; a case whose result this import already wrote is already imported.
     /// </summary>
     private static IReadOnlyList<AutomationImportRow> Rows(Project project, User user, TestRun run, AutomationImportRequest request, JUnitImportReport report)
     {
@@ -230,7 +234,9 @@ public sealed class AutomationImportWebService
                 : variantId is null ? "Unmapped"
                 : !variants.ContainsKey(variantId.Value) || result is null ? "TargetNotFoundOrDenied"
                 : (result.Mode == TestResultMode.Success) != (item.Outcome == JUnitImportOutcome.Success) ? "ResultModeMismatch"
-                : !TestResultItemService.IsPristineForAutomation(variants[variantId.Value].ResultItem) ? "ExistingResult"
+                : !TestResultItemService.IsPristineForAutomation(variants[variantId.Value].ResultItem)
+                    ? AutomationEvidenceService.Read(variants[variantId.Value].ResultItem) is { } evidence && evidence.ImportId == request.ImportId
+                        && evidence.ExternalCaseId == item.ExternalCaseId ? "AlreadyImported" : "ExistingResult"
                 : "Ready";
             return new AutomationImportRow(item.ExternalCaseId, item.Name, item.ClassName, item.Outcome.ToString(),
                 item.Duration?.TotalSeconds, variantId, resultId, code)
