@@ -79,6 +79,8 @@ public sealed class WorkPagesTests(WebServerFixture server)
         string details = await user.GetStringAsync("/project/TestRun/details/" + runId);
         Assert.Contains("class=\"tested-count\">1<", details);
         Assert.Contains("class=\"problem-count\">1<", details);
+        // A unit's progress row names it after the run's path, as a path.
+        Assert.Matches("Nightly » \\S[^<]*</a>", details);
     }
 
     [Fact]
@@ -281,6 +283,36 @@ public sealed class WorkPagesTests(WebServerFixture server)
         string runPage = await user.GetStringAsync(created.Headers.Location!.OriginalString);
         Assert.Equal(new[] { 1, 3 }.Select(index => ((string)cases[index]!["TitleIntelligent"]!).Split("\u2013 ").Last()).Order(),
             Regex.Matches(runPage, "GotoTestCase_Click\\(\\d+\\)\"[^>]*>\\s*[\\d.]+ &#x2013; ([^<&]*)").Select(match => match.Groups[1].Value.Trim()).Order());
+    }
+
+    [Fact]
+    public async Task TheStartPagesCollapseAllAndExpandAllLeaveEveryCaseOfTheChooserShown()
+    {
+        string id = await server.CreateExampleProjectAsync("Expand all");
+        using HttpClient user = await server.SignInProjectAsync(id);
+        await user.PostAsJsonAsync("/project/performed-tests/library-add", new
+        {
+            TargetKind = "test-plan-template", TargetId = 2, SelectionMode = "tree", KeepTreeStructure = true,
+            TestUnitIds = new[] { 1, 2 }, TestCaseIds = Array.Empty<int>(), TestCaseVariantIds = Array.Empty<int>(),
+        });
+        string hash = Regex.Match(await user.GetStringAsync("/project/TestRun/new"), "<option value=\"([^\"]+)\"[^>]*>Regression<").Groups[1].Value;
+        using var browser = await HeadlessBrowser.StartAsync();
+        await browser.OpenAsync(new Uri(server.BaseAddress, "/project/account/login"));
+        await browser.RunAsync("""
+            const [projectId, done] = arguments, form = document.querySelector('form:has([name=ProjectId])'), data = new FormData(form);
+            data.set('ProjectId', projectId); data.set('UserName', 'admin'); data.set('Password', '');
+            fetch(form.action, { method: 'POST', body: data }).then(answer => done(answer.status));
+            """, id);
+        await browser.OpenAsync(new Uri(server.BaseAddress, "/project/TestRun/new?h=" + hash));
+        // The buttons' handlers run as a click runs them; one that fails fails the script.
+        var shown = await browser.RunAsync("""
+            const done = arguments[0], button = text => [...document.querySelectorAll('#TestCasesChooser-Container button')].find(item => item.textContent === text);
+            document.querySelector('#TestCases-TreeViewChooser button').onclick();
+            button('Collapse all').onclick();
+            button('Expand all').onclick();
+            done($('#TestCasesTreeList').dxTreeList('instance').getVisibleRows().length);
+            """);
+        Assert.Equal(4, shown.GetInt32());
     }
 
     [Fact]

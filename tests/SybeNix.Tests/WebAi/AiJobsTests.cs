@@ -116,6 +116,10 @@ public sealed class AiJobsTests(WebServerFixture server) : IDisposable
 
         string wizard = await admin.GetStringAsync(page);
         Assert.Contains("data-display-name=\"Ollama\" data-base-url=\"http://localhost:11434/v1\"", wizard);
+        // The selects name the API modes and the Entra identity in words.
+        Assert.Contains(">Chat Completions API</option>", wizard);
+        Assert.Contains(">Responses API</option>", wizard);
+        Assert.Contains(">Microsoft Entra ID</option>", wizard);
         string script = Regex.Match(wizard, "<script src=\"(/js/ai-provider-setup.js)\"").Groups[1].Value;
         Assert.Equal(HttpStatusCode.OK, (await admin.GetAsync(script)).StatusCode);
 

@@ -349,7 +349,7 @@ public static class AiProviderSetupLocalization
     public static string BaseUrl => WorkflowText.AiProviderSetup_BaseUrl;
     public static string AzureEndpointHint => WorkflowText.AiProviderSetup_AzureEndpointHint;
     /// <summary>
-    /// A data zone, secret source or data collection mode as the setup pages' selects show it: in words where the
+    /// A data zone, secret source, API mode or data collection mode as the setup pages' selects show it: in words where the
     /// resources hold them, else by its declared name.
     /// </summary>
     public static string SelectText(System.Enum value) => value switch
@@ -360,6 +360,9 @@ public static class AiProviderSetupLocalization
         SybeNix.RuntimeClientServerShared.CommunicationModels.AI.AiDataZone.Eu => EuRouting,
         SybeNix.RuntimeClientServerShared.CommunicationModels.AI.AiDataZone.Global => GlobalRouting,
         RuntimeWebMain.AI.AiSecretSourceKind.ProtectedLocal => ProtectedLocalSecret,
+        RuntimeWebMain.AI.AiSecretSourceKind.AzureEntraIdentity => AzureEntraAuthentication,
+        RuntimeWebMain.AI.AiOpenAiApiMode.ChatCompletions => ChatCompletionsApi,
+        RuntimeWebMain.AI.AiOpenAiApiMode.Responses => ResponsesApi,
         RuntimeWebMain.AI.AiOpenRouterDataCollectionMode.Allow => DataCollectionAllow,
         RuntimeWebMain.AI.AiOpenRouterDataCollectionMode.Deny => DataCollectionDeny,
         _ => value.DeclaredName(),
