@@ -10,6 +10,7 @@ using SybeNix.Runtime.Code.BusinessLogic.BugTracker.Settings;
 using SybeNix.Runtime.Code.BusinessLogic.BugTracker.Settings.PropertyGridProvider;
 using SybeNix.Runtime.Code.BusinessLogic.Projects.Settings;
 using SybeNix.Runtime.Code.BusinessLogic.TestPlansAndRuns.TestResults;
+using SybeNix.Tests.Web;
 using SybeNix.WebMain.Code.AppHost;
 using SybeNix.WebMain.Code.BusinessLogic;
 using SybeNix.WebMain.Code.RepeaterItems.Attributes;
@@ -75,24 +76,42 @@ public class ResultBugsAndPackagesTests
     }
 
     [Fact]
-    public void The_bug_dialog_files_the_issue_with_the_summary_and_description_entered_in_its_form()
+    public async Task The_bug_dialog_refuses_its_OK_while_the_required_summary_is_empty_and_files_the_issue_with_the_summary_and_description_entered()
     {
         using var tracker = new BugTrackerServer.TrackerServer();
         using var session = new WebFormsSession();
         var project = session.SignIn("admin");
         var data = new TestRunWithResult(project);
         var settings = useMantis(project, tracker);
-        settings.BugTrackerUseFormToEnterBug = true;
+        settings.BugTrackerUseFormToEnterBug = settings.AllowMultipleBugsPerTestCase = true;
         var fields = settings.BugEnteringFieldInfos;
-        fields.Add(new ConfigureBugEnteringFieldInfo(false) { FieldType = FieldType.Summary, Name = "Summary" });
+        fields.Add(new ConfigureBugEnteringFieldInfo(false) { FieldType = FieldType.Summary, Name = "Summary", InputRequired = true });
         fields.Add(new ConfigureBugEnteringFieldInfo(false) { FieldType = FieldType.Description, Name = "Description" });
         settings.BugEnteringFieldInfos = fields;
         project.Settings.Store();
         using var site = new SiteHost(session, "admin");
-        site.Open("/testrun/run?run=" + data.Run.ID);
-        site.Fill("$SummaryTextBox", "Wrong password accepted");
-        site.Fill("$DescriptionTextBox", "The login page signs in with any password.");
-        site.Callback("DynamicContentPopUpCallbackPanel", "{\"command\":\"store\",\"data\":{\"IsNew\":true,\"Directly\":false,\"IssueId\":0,\"Description\":\"\"}}");
+        using var browser = await HeadlessBrowser.StartAsync();
+        await browser.OpenAsync(new Uri(site.Address, "/testrun/run?run=" + data.Run.ID));
+
+        // "Add bug" opens the dialog with the entry fields loaded; OK with the summary emptied shows the field's text.
+        var refused = await browser.RunAsync("""
+            const done = arguments[0], dialog = EditBugTrackerItemDialog.GetMainElement(), summary = () => dialog.querySelector('[name$=SummaryTextBox]'), loaded = summary();
+            const click = (root, text) => [...root.querySelectorAll('button')].find(b => b.textContent === text).click();
+            const wait = (ready, then) => { const timer = setInterval(() => { if (ready()) { clearInterval(timer); then(); } }, 100); };
+            wait(() => performTests.settings.UseBugTrackerItemDialog !== undefined, () => {
+                click(document, 'Add bug');
+                wait(() => summary() !== loaded, () => { summary().value = ''; click(dialog, 'OK'); done(dialog.innerText); });
+            });
+            """);
+        Assert.Contains("Please enter a value.", refused.GetString());
+        Assert.Empty(tracker.Issues("mantis"));
+        await browser.RunAsync("""
+            const done = arguments[0], dialog = EditBugTrackerItemDialog.GetMainElement();
+            dialog.querySelector('[name$=SummaryTextBox]').value = 'Wrong password accepted';
+            dialog.querySelector('[name$=DescriptionTextBox]').value = 'The login page signs in with any password.';
+            [...dialog.querySelectorAll('button')].find(b => b.textContent === 'OK').click();
+            const timer = setInterval(() => { if (!EditBugTrackerItemDialog.GetVisible()) { clearInterval(timer); done(); } }, 100);
+            """);
 
         var issue = Assert.Single(tracker.Issues("mantis"));
         Assert.Equal("Wrong password accepted", issue.Summary);

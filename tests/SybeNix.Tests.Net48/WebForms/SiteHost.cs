@@ -51,6 +51,9 @@ sealed class SiteHost : IDisposable
         _browser.BaseAddress = new Uri($"http://127.0.0.1:{port}/");
     }
 
+    /// <summary>The site's address.</summary>
+    public Uri Address => _browser.BaseAddress;
+
     /// <summary>The page last opened or posted.</summary>
     public string Page { get; private set; }
 

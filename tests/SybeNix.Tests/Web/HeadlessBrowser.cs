@@ -1,6 +1,6 @@
 using System.Diagnostics;
 using System.Net;
-using System.Net.Http.Json;
+using System.Net.Http;
 using System.Net.Sockets;
 using System.Text;
 using System.Text.Json;
@@ -51,7 +51,7 @@ public sealed class HeadlessBrowser : IDisposable
     {
         // chromedriver reads no chunked bodies: the body goes with its length.
         var response = await http.PostAsync(path, new StringContent(JsonSerializer.Serialize(body), Encoding.UTF8, "application/json"));
-        var value = (await response.Content.ReadFromJsonAsync<JsonElement>()).GetProperty("value");
+        var value = JsonDocument.Parse(await response.Content.ReadAsStringAsync()).RootElement.GetProperty("value");
         return response.IsSuccessStatusCode ? value : throw new InvalidOperationException(value.ToString());
     }
 
