@@ -12,18 +12,18 @@ public enum ImageExpandMode
     DontExpand,
     Never,
 
-    // The placeholder becomes the image folder (its URL, or the file URL of its path); the object's expansion maps the
-    // folder through the host's inline image URL converter.
+    // The placeholder becomes the image folder (its URL, or the file URL of its path); for ExpandPlaceHolder and the names
+    // equal to it, the object's expansion maps the folder through the host's inline image URL converter.
     ExpandPlaceHolder,
     Expand = ExpandPlaceHolder,
+    FullPath = ExpandPlaceHolder,
+    Absolute = ExpandPlaceHolder,
     ExpandAbsolutePath,
     ExpandBaseURL,
-    Absolute,
     ToAbsolute,
     ToAbsolutePath,
     ConvertPlaceHoldersToAbsoluteImagePath,
     EditorRelativeAbsolutePath,
-    FullPath,
     Full,
     FileName,
     Auto,

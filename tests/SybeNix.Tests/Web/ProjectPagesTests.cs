@@ -200,6 +200,57 @@ public sealed class ProjectPagesTests(WebServerFixture server)
     }
 
     [Fact]
+    public async Task AnEnvironmentChosenAndRenamedOnItsPageKeepsItsDescription()
+    {
+        var (id, _) = await server.CreateUpgradedProjectAsync("Environments kept");
+        using HttpClient user = server.CreateClient();
+        await server.SignInProjectAdminAsync(user, id);
+        string file = Guid.NewGuid() + ".png";
+        byte[] image = [0x89, 0x50, 0x4E, 0x47, 7, 8, 9];
+        var created = await (await user.PostAsJsonAsync("/project/environments/save", new { Id = 0, Name = "Lab", DescriptionHtml = $"<p>Two servers</p><img src=\"http://pseudo-image-folder-path/{file}\">" }))
+            .Content.ReadFromJsonAsync<JsonElement>();
+        int environmentId = created.GetProperty("item").GetProperty("Id").GetInt32();
+        string folder = server.WithProject(id, project => project.TestEnvironmentManager.GetAllPredefinedEnvironments().Single(item => item.ID == environmentId).HtmlEditorInlineImagesFolderPath.FullName);
+        Directory.CreateDirectory(folder);
+        File.WriteAllBytes(Path.Combine(folder, file), image);
+
+        // In the browser, choosing the environment fills its name and description; renamed, it is saved with the page's form.
+        using (var browser = await HeadlessBrowser.StartAsync())
+        {
+            await browser.OpenAsync(new Uri(server.BaseAddress, "/project/account/login"));
+            await browser.RunAsync("""
+                const [projectId, done] = arguments, form = document.querySelector('form:has([name=ProjectId])'), data = new FormData(form);
+                data.set('ProjectId', projectId); data.set('UserName', 'admin'); data.set('Password', '');
+                fetch(form.action, { method: 'POST', body: data }).then(answer => done(answer.status));
+                """, id);
+            await browser.OpenAsync(new Uri(server.BaseAddress, "/project/environments"));
+            var saved = await browser.RunAsync("""
+                const [environmentId, done] = arguments, form = document.querySelector('form[action$="/environments/save"]'), select = form.elements.Id;
+                select.value = environmentId;
+                select.dispatchEvent(new Event('change'));
+                const filled = () => {
+                    if (!form.elements.Name.value) return setTimeout(filled, 100);
+                    const description = form.elements.DescriptionHtml.value;
+                    form.elements.Name.value = 'Test lab';
+                    new MutationObserver(() => done(description)).observe(form.querySelector('output'), { childList: true });
+                    form.requestSubmit();
+                };
+                filled();
+                """, environmentId.ToString());
+            Assert.Contains("Two servers", saved.GetString());
+        }
+        // A save without a description keeps it too; the stored text links the image for another session.
+        await user.PostAsJsonAsync("/project/environments/save", new { Id = environmentId, Name = "Test lab" });
+        using HttpClient other = server.CreateClient();
+        await server.SignInProjectAdminAsync(other, id);
+        var detail = (await other.GetFromJsonAsync<JsonElement>("/project/environments/detail?id=" + environmentId)).GetProperty("item");
+        Assert.Equal("Test lab", detail.GetProperty("Name").GetString());
+        string source = Regex.Match(detail.GetProperty("DescriptionHtml").GetString()!, "src=\"([^\"]+)\"").Groups[1].Value;
+        Assert.StartsWith(server.BaseAddress + "project/Attachment/GetInlineImage?id=", source);
+        Assert.Equal(image, await other.GetByteArrayAsync(source));
+    }
+
+    [Fact]
     public async Task TheAdminsProjectListShowsACreatedProjectAndItsPageUpgradesIt()
     {
         using HttpClient admin = server.CreateClient();

@@ -147,6 +147,51 @@ public sealed class RequirementPagesTests(WebServerFixture server)
         Assert.Single(linked.GetProperty("BugTrackerItems").EnumerateArray());
     }
 
+    [Fact]
+    public async Task AnImageInAChaptersDescriptionShowsInItsEditorAndStaysThroughAnEditAndSave()
+    {
+        string id = await server.CreateExampleProjectAsync("Chapter image");
+        using HttpClient user = await server.SignInProjectAsync(id);
+        string document = await AddAsync(user, "document", "root", "0", "Manual");
+        string chapter = await AddAsync(user, "chapter", "document", document, "Login");
+        string page = "/project/requirements/chapter/" + chapter, file = Guid.NewGuid() + ".png";
+        string folder = server.WithProject(id, project => project.RequirementsManager.GetChapterByID(int.Parse(chapter)).HtmlEditorInlineImagesFolderPath.FullName);
+        Directory.CreateDirectory(folder);
+        // A 1×1 PNG, as the HTML editor stores it: a file of the chapter's image folder, named by the placeholder.
+        File.WriteAllBytes(Path.Combine(folder, file), Convert.FromBase64String("iVBORw0KGgoAAAANSUhEUgAAAAEAAAABCAYAAAAfFcSJAAAADUlEQVR42mNkYPhfDwAChwGA60e6kgAAAABJRU5ErkJggg=="));
+        string fingerprint = Regex.Match(await user.GetStringAsync(page), "requirementDetailBasicsEditFingerprint = \"([^\"]*)\"").Groups[1].Value;
+        await SendJsonAsync(user, page, "/project/requirements/save", new { Id = int.Parse(chapter), ItemKind = "chapter", Title = "Login",
+            DescriptionHtml = $"<p>The form</p><img src=\"http://pseudo-image-folder-path/{file}\">", ExpectedEditFingerprint = fingerprint });
+
+        // In the browser, the editor shows the image; the title edited and saved with the page's button, the image is still there.
+        using var browser = await HeadlessBrowser.StartAsync();
+        await browser.OpenAsync(new Uri(server.BaseAddress, "/project/account/login"));
+        await browser.RunAsync("""
+            const [projectId, done] = arguments, form = document.querySelector('form:has([name=ProjectId])'), data = new FormData(form);
+            data.set('ProjectId', projectId); data.set('UserName', 'admin'); data.set('Password', '');
+            fetch(form.action, { method: 'POST', body: data }).then(answer => done(answer.status));
+            """, id);
+        const string image = """
+            const done = arguments[arguments.length - 1], shown = () => {
+                const image = document.querySelector('#RequirementDetailDescriptionEditor img');
+                if (image?.complete) done(image.naturalWidth); else setTimeout(shown, 100);
+            };
+            shown();
+            """;
+        await browser.OpenAsync(new Uri(server.BaseAddress, page));
+        Assert.Equal(1, (await browser.RunAsync(image)).GetInt32());
+        Assert.True((await browser.RunAsync("""
+            const done = arguments[0];
+            $('#RequirementDetailTitleTextBox').dxTextBox('instance').option('value', 'Login form');
+            RequirementDetailSaveButton_Click().then(() => done(true), () => done(false));
+            """)).GetBoolean());
+        await browser.OpenAsync(new Uri(server.BaseAddress, page));
+        Assert.Equal(1, (await browser.RunAsync(image)).GetInt32());
+        // The saved text keeps the placeholder, not the session's link.
+        string stored = server.WithProject(id, project => project.RequirementsManager.GetChapterByID(int.Parse(chapter)).GetDescriptionRaw(ZetaHtmlEditControl.Code.Html.ImageExpandMode.KeepPlaceHolders));
+        Assert.Contains($"src=\"http://pseudo-image-folder-path/{file}\"", stored);
+    }
+
     async Task<HttpClient> SignInAsync(string name, bool foldersEnabled = false)
     {
         string id = await server.CreateExampleProjectAsync(name);

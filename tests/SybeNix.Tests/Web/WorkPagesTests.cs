@@ -123,6 +123,37 @@ public sealed class WorkPagesTests(WebServerFixture server)
     }
 
     [Fact]
+    public async Task AnImageInAPlannedCasesDescriptionShowsOnTheRunPage()
+    {
+        string id = await server.CreateExampleProjectAsync("Run image");
+        using HttpClient user = await server.SignInProjectAsync(id);
+        await user.PostAsJsonAsync("/project/performed-tests/library-add", new
+        {
+            TargetKind = "test-plan-template", TargetId = 2, SelectionMode = "tree", KeepTreeStructure = true,
+            TestUnitIds = Array.Empty<int>(), TestCaseIds = new[] { 1 }, TestCaseVariantIds = Array.Empty<int>(),
+        });
+        var created = await WebServerFixture.PostFormAsync(user, "/project/TestRun/new", "/project/TestRun/new", new()
+        {
+            ["TestPlanId"] = "2", ["Title"] = "Login", ["Environment"] = "Standard", ["AllTestCases"] = "true", ["AllVariants"] = "true",
+        });
+        string runPath = created.Headers.Location!.OriginalString;
+        string caseId = Regex.Match(await user.GetStringAsync(runPath), "data-test-run-current-test-case-id=\"(\\d+)\"").Groups[1].Value;
+        // The run's case gets an image in its description through its item dialog, which the user's setting opens.
+        string file = Guid.NewGuid() + ".png";
+        byte[] image = [0x89, 0x50, 0x4E, 0x47, 7, 8, 9];
+        string folder = server.WithProject(id, project => Path.Combine(project.HtmlEditorInlineImagesBaseFolderPath.FullName, "PlannedTestCase"));
+        Directory.CreateDirectory(folder);
+        File.WriteAllBytes(Path.Combine(folder, file), image);
+        await user.PostAsJsonAsync("/project/personal-settings/save", new { Settings = new[] { new { Key = "CanOpenDialogsForPlannedItems", Value = true } } });
+        await user.PostAsJsonAsync($"/project/performed-tests/planned-case/{caseId}/detail", new { Title = "Valid password", DescriptionHtml = $"<p>The form</p><img src=\"http://pseudo-image-folder-path/{file}\">" });
+
+        // The run page links the image to the session's inline image route.
+        string source = Regex.Match(await user.GetStringAsync(runPath), $"src=\"([^\"]+/{file})\"").Groups[1].Value;
+        Assert.StartsWith(server.BaseAddress + "project/Attachment/GetInlineImage?id=", source);
+        Assert.Equal(image, await user.GetByteArrayAsync(source));
+    }
+
+    [Fact]
     public async Task AQuickCasesRowsAreFilledOnTheRunPageAndCumulateItsResult()
     {
         using HttpClient user = await server.SignInProjectAsync(await server.CreateExampleProjectAsync("Perform quick"));

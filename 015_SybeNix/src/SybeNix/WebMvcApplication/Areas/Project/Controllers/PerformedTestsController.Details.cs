@@ -372,9 +372,9 @@ namespace SybeNix.WebMvcApplication.Areas.Project.Controllers
             PlannedTestCaseVariant? variant = plannedCase!.Variants.Cast<PlannedTestCaseVariant>().FirstOrDefault(x => x.ID == request.SelectedVariantId);
             if (variant != null && (request.PrerequisitesHtml != null || request.TestStepsHtml != null || request.ExpectedResultsHtml != null))
             {
-                if (request.PrerequisitesHtml != null) variant.TestCasePrerequisitesDescriptionRaw = request.PrerequisitesHtml;
-                if (request.TestStepsHtml != null) variant.TestCaseTestStepsDescriptionRaw = request.TestStepsHtml;
-                if (request.ExpectedResultsHtml != null) variant.TestCaseExpectedResultsDescriptionRaw = request.ExpectedResultsHtml;
+                if (request.PrerequisitesHtml != null) variant.TestCasePrerequisitesDescriptionRaw = FastWebApiHostInlineImageUrlConverter.MapImageUrlsToPlaceHolder(variant, request.PrerequisitesHtml);
+                if (request.TestStepsHtml != null) variant.TestCaseTestStepsDescriptionRaw = FastWebApiHostInlineImageUrlConverter.MapImageUrlsToPlaceHolder(variant, request.TestStepsHtml);
+                if (request.ExpectedResultsHtml != null) variant.TestCaseExpectedResultsDescriptionRaw = FastWebApiHostInlineImageUrlConverter.MapImageUrlsToPlaceHolder(variant, request.ExpectedResultsHtml);
                 variant.Store();
             }
             if (variant != null && request.QuickRows != null)

@@ -172,6 +172,33 @@ public sealed class ProjectEnvironmentsController : ProjectMvcBaseController
     }
 
     /// <summary>
+    /// One predefined test environment as the list shows it, for the page's form; an unknown ID gives the empty form.
+    /// </summary>
+    /// <param name="id">Predefined environment ID.</param>
+    /// <returns>The environment's name and description.</returns>
+    [HttpGet("detail")]
+    [Produces("application/json")]
+    public IActionResult GetDetail([FromQuery] int id)
+    {
+        return DoCallExceptionWrapped(() =>
+        {
+            Runtime.Code.BusinessLogic.Projects.Project? project = this.GetCurrentProject();
+            if (project == null)
+                return ProjectNotFound();
+
+            User? currentUser = project.UserManager.GetUserByID(this.GetCurrentUserId());
+            if (currentUser == null)
+                return UserNotFound();
+
+            if (!CanViewProjectEnvironments(currentUser))
+                return HttpForbiddenResult();
+
+            PredefinedTestEnvironment? item = project.TestEnvironmentManager.GetAllPredefinedEnvironments().FirstOrDefault(environment => environment.ID == id);
+            return Json(new { success = true, item = item?.ToInListViewModel(currentUser) ?? new ProjectEnvironmentInListViewModel() });
+        });
+    }
+
+    /// <summary>
     /// Creates or updates a predefined test environment.
     /// </summary>
     /// <param name="request">Environment save request.</param>

@@ -4,6 +4,7 @@ using System.Linq;
 using SybeNix.Runtime.Code.BusinessLogic.Projects;
 using SybeNix.Runtime.Code.BusinessLogic.TestPlansAndRuns.PredefinedTestEnvironment;
 using SybeNix.Runtime.Code.BusinessLogic.UserManagement;
+using SybeNix.WebMvcApplication.Areas.Client.Code.BusinessLogic.Projects.Full;
 
 namespace SybeNix.WebMvcApplication.Areas.Project.Code.BusinessLogic.ProjectSettings
 {
@@ -89,6 +90,7 @@ namespace SybeNix.WebMvcApplication.Areas.Project.Code.BusinessLogic.ProjectSett
 				out string normalizedDescription);
 			if (code != PredefinedTestEnvironmentCode.Succeeded)
 				return PredefinedTestEnvironmentResult.Failure(code);
+			normalizedDescription = FastWebApiHostInlineImageUrlConverter.MapImageUrlsToPlaceHolder(item, normalizedDescription);
 
 			// Null stored values count as empty, so a null description equal to empty input is no
 			// change and nothing is stored.
