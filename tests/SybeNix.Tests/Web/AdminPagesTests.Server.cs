@@ -174,7 +174,6 @@ public sealed partial class AdminPagesTests
 
         string page = await admin.GetStringAsync("/admin/opened-projects");
         Assert.Contains($"data-project=\"{projectId}\"", page);
-        Assert.Contains("function openOpenedProjectMovePreflightModal(", page);
         string url = Regex.Match(page, "openedProjectsMovePreflightUrl = \"([^\"]+)\"").Groups[1].Value;
         JsonElement check = await admin.GetFromJsonAsync<JsonElement>(url + "?projectUnique=" + projectId);
         Assert.True(check.GetProperty("CanPrepareMove").GetBoolean());

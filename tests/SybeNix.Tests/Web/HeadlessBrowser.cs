@@ -44,6 +44,18 @@ public sealed class HeadlessBrowser : IDisposable
 
     public Task OpenAsync(Uri url) => SendAsync($"session/{session}/url", new { url });
 
+    /// <summary>Signs in to the project as its admin through the login page's form, then opens the page.</summary>
+    public async Task OpenSignedInAsync(Uri site, string projectId, string page)
+    {
+        await OpenAsync(new Uri(site, "/project/account/login"));
+        await RunAsync("""
+            const [projectId, done] = arguments, form = document.querySelector('form:has([name=ProjectId])'), data = new FormData(form);
+            data.set('ProjectId', projectId); data.set('UserName', 'admin'); data.set('Password', '');
+            fetch(form.action, { method: 'POST', body: data }).then(answer => done(answer.status));
+            """, projectId);
+        await OpenAsync(new Uri(site, page));
+    }
+
     /// <summary>Runs a script on the open page; it hands its result to its last argument.</summary>
     public Task<JsonElement> RunAsync(string script, params object[] args) => SendAsync($"session/{session}/execute/async", new { script, args });
 

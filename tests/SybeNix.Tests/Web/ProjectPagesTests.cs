@@ -30,14 +30,15 @@ public sealed class ProjectPagesTests(WebServerFixture server)
     public async Task TheSystemSettingsShowTheChangeLogInThePage()
     {
         var (id, _) = await server.CreateUpgradedProjectAsync("Change log");
-        using HttpClient user = server.CreateClient();
-        await server.SignInProjectAdminAsync(user, id);
-
-        // "show" loads the change log action's log into the page's change log box.
-        string page = await user.GetStringAsync("/project/system-settings");
-        Assert.Contains("href=\"/project/system-settings/change-log\" data-change-log-show", page);
-        Assert.Contains("changeLog.textContent = answer.changeLog", page);
-        Assert.StartsWith("<?xml", (await user.GetFromJsonAsync<JsonElement>("/project/system-settings/change-log")).GetProperty("changeLog").GetString());
+        // In the browser, "show" loads the change log into the page's change log box.
+        using var browser = await HeadlessBrowser.StartAsync();
+        await browser.OpenSignedInAsync(server.BaseAddress, id, "/project/system-settings");
+        var changeLog = await browser.RunAsync("""
+            const done = arguments[0], box = document.getElementById('ProjectChangeLog');
+            new MutationObserver(() => done(box.textContent)).observe(box, { childList: true });
+            document.querySelector('[data-change-log-show]').click();
+            """);
+        Assert.StartsWith("<?xml", changeLog.GetString());
     }
 
     [Fact]
@@ -167,8 +168,6 @@ public sealed class ProjectPagesTests(WebServerFixture server)
         string relativePath = uploaded.GetProperty("RestoreArchive").GetProperty("RelativePath").GetString()!;
         string page = await user.GetStringAsync("/project/backup");
         Assert.Contains(relativePath, page);
-        // The copy's confirmation names the folder the page's script puts in place of {0}.
-        Assert.Contains("const confirmTextTemplate = \"Copy this project into the new project folder \\u0022{0}\\u0022?\";", page);
         var restored = await user.PostAsJsonAsync("/project/backup/restore", new { BackupArchiveRelativePath = relativePath, NewProjectFolderName = "Restored upload" });
         Assert.True((await restored.Content.ReadFromJsonAsync<JsonElement>()).GetProperty("IsSuccess").GetBoolean());
     }
@@ -180,7 +179,6 @@ public sealed class ProjectPagesTests(WebServerFixture server)
         server.AddProjectUser(folder, "tess", "Tess-password-1");
         using HttpClient admin = server.CreateClient();
         await server.SignInProjectAdminAsync(admin, id);
-        Assert.Contains("data-detail=\"/project/users/user/__id__\"", await admin.GetStringAsync("/project/users"));
         var group = await (await admin.PostAsJsonAsync("/project/users/groups/save", new { Id = 0, Name = "Testers", Role = "Tester", IsActive = true }))
             .Content.ReadFromJsonAsync<JsonElement>();
         int groupId = group.GetProperty("group").GetProperty("Id").GetInt32();

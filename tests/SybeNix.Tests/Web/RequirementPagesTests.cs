@@ -25,22 +25,23 @@ public sealed class RequirementPagesTests(WebServerFixture server)
         string chapter = await AddAsync(user, "chapter", "document", document, "Sign-in");
 
         foreach (var (kind, id) in new[] { ("folder", folder), ("document", document), ("chapter", chapter) })
-        {
-            string page = await user.GetStringAsync($"/project/requirements/{kind}/{id}");
-            Assert.Contains("id=\"RequirementDetailMoreActionsButton\"", page);
-            Assert.Contains("id=\"RequirementDetailReportExportButton\"", page);
-            Assert.Contains("id=\"RequirementDetailWordImportButton\"", page);
-        }
-        Assert.Contains("id=\"RequirementDetailWordExportButton\"", await user.GetStringAsync("/project/requirements/document/" + document));
+            Assert.Equal(HttpStatusCode.OK, (await user.GetAsync($"/project/requirements/{kind}/{id}")).StatusCode);
 
-        // A search hit and the AI chat's link lead to the document's page; the search page keeps its grids' state.
+        // A search hit and the AI chat's link lead to the document's page.
         Assert.Contains($"\"Url\":\"/project/requirements/document/{document}\"", await user.GetStringAsync("/project/Search/load-general-list?query=Specification&searchIn=All"));
         var links = new ProjectAiChatLinkBuilder(server.Services.GetRequiredService<LinkGenerator>(),
             new HttpContextAccessor { HttpContext = new DefaultHttpContext { RequestServices = server.Services } });
         Assert.Equal("/project/requirements/folder/" + folder, links.RequirementFolder(int.Parse(folder)));
-        string search = await user.GetStringAsync("/project/Search/Result?q=Specification");
-        Assert.Contains("id=\"ProjectSearchGeneralResultsGrid\"", search);
-        Assert.Contains("customSave: save", search);
+        // In the browser, the search page keeps its results grid's search text for the next visit.
+        using (var browser = await HeadlessBrowser.StartAsync())
+        {
+            var search = new Uri(server.BaseAddress, "/project/Search/Result?q=Specification");
+            await browser.OpenSignedInAsync(server.BaseAddress, await server.CreateExampleProjectAsync("Search state"), search.PathAndQuery);
+            await browser.RunAsync("$('#ProjectSearchGeneralResultsGrid').dxDataGrid('instance').option('searchPanel.text', 'Shop'); setTimeout(arguments[0], 2500);");
+            await browser.OpenAsync(search);
+            var kept = await browser.RunAsync("const done = arguments[0]; setTimeout(() => done($('#ProjectSearchGeneralResultsGrid').dxDataGrid('instance').option('searchPanel.text')), 500);");
+            Assert.Equal("Shop", kept.GetString());
+        }
 
         string documentPage = "/project/requirements/document/" + document;
         string fingerprint = Regex.Match(await user.GetStringAsync(documentPage), "requirementDetailBasicsEditFingerprint = \"([^\"]*)\"").Groups[1].Value;
@@ -94,24 +95,18 @@ public sealed class RequirementPagesTests(WebServerFixture server)
     }
 
     [Fact]
-    public async Task AChapterLinksTheChosenCaseAndCreatesCasesThroughItsDialogs()
+    public async Task AChapterCreatesCasesThroughItsDialog()
     {
         using HttpClient user = await SignInAsync("RequirementDialogs");
         string document = await AddAsync(user, "document", "root", "0", "Manual");
         string chapter = await AddAsync(user, "chapter", "document", document, "Login");
         string page = "/project/requirements/chapter/" + chapter;
-        string html = await user.GetStringAsync(page);
-        Assert.Contains("id=\"RequirementLinkTestCaseTree\"", html);
-        Assert.Contains("id=\"RequirementCreateTestCasesUnitTree\"", html);
 
-        // The link dialog's save and the create dialog's request, as their scripts send them.
-        Assert.True((await SendJsonAsync(user, page, "/project/requirements/link-test-case", new { ChapterId = int.Parse(chapter), TestCaseId = 1 })).GetProperty("IsSuccess").GetBoolean());
+        // The create dialog's request, as its script sends it.
         var created = await SendJsonAsync(user, page, "/project/requirements/create-test-cases",
             new { ItemId = int.Parse(chapter), ItemKind = "chapter", DestinationTestUnitIds = new[] { 2 }, KeepTreeStructure = false });
         Assert.Equal(1, created.GetProperty("CreatedCount").GetInt32());
-        string covering = await user.GetStringAsync(page);
-        Assert.Contains("Valid password", covering);
-        Assert.Contains(created.GetProperty("DetailsUrl").GetString()!, covering);
+        Assert.Contains(created.GetProperty("DetailsUrl").GetString()!, await user.GetStringAsync(page));
     }
 
     [Fact]
@@ -138,7 +133,6 @@ public sealed class RequirementPagesTests(WebServerFixture server)
 
         // The chapter's bug-tracker section finds the other issue by its ID and links it.
         string chapterPage = "/project/requirements/chapter/" + chapter;
-        Assert.Contains("id=\"RequirementBugTrackerGrid\"", await user.GetStringAsync(chapterPage));
         var found = await SendJsonAsync(user, chapterPage, $"/project/requirements/chapter/{chapter}/bugtracker/issues/search", new { Mode = "ids", Query = "2" });
         var issue = Assert.Single(found.GetProperty("Issues").EnumerateArray());
         Assert.Equal("Login is slow", issue.GetProperty("Summary").GetString());

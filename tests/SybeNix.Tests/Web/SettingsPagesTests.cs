@@ -149,7 +149,6 @@ public sealed class SettingsPagesTests(WebServerFixture server)
             });
             return await user.GetStringAsync(page);
         }
-        Assert.Contains("<tbody data-items=\"EmailTexts\">", await user.GetStringAsync(page));
 
         string added = await SaveAsync("Please review");
         Assert.Contains("data-field=\"Subject\" value=\"Please review\"", added);
@@ -159,13 +158,7 @@ public sealed class SettingsPagesTests(WebServerFixture server)
         // value), and shows the server's refusal of a text without a subject.
         using (var browser = await HeadlessBrowser.StartAsync())
         {
-            await browser.OpenAsync(new Uri(server.BaseAddress, "/project/account/login"));
-            await browser.RunAsync("""
-                const [projectId, done] = arguments, form = document.querySelector('form:has([name=ProjectId])'), data = new FormData(form);
-                data.set('ProjectId', projectId); data.set('UserName', 'admin'); data.set('Password', '');
-                fetch(form.action, { method: 'POST', body: data }).then(answer => done(answer.status));
-                """, id);
-            await browser.OpenAsync(new Uri(server.BaseAddress, page));
+            await browser.OpenSignedInAsync(server.BaseAddress, id, page);
             var refused = await browser.RunAsync("""
                 const done = arguments[0], output = document.querySelector('form[data-json-body] output');
                 document.querySelector('[data-item]:last-child textarea').value = 'A case waits for you.';

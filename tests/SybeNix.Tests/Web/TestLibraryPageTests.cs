@@ -98,10 +98,6 @@ public sealed class TestLibraryPageTests(WebServerFixture server)
     {
         string id = await server.CreateExampleProjectAsync("Library tree");
         using HttpClient user = await SignInAsync(id, "/project/test-library");
-        string page = await user.GetStringAsync("/project/test-library");
-        Assert.Contains("\"dxTreeList\"", page);
-        Assert.Contains("function testLibraryTreeKeyDown(e)", page);
-        Assert.Contains("function loadTestLibraryBugTrackerImportProjects()", page);
         async Task<string> post(string action, object body) => await (await user.PostAsJsonAsync("/project/test-library/" + action, body)).Content.ReadAsStringAsync();
 
         // Alt+Down moves "Valid password" below "Wrong password"; Ctrl+C and Ctrl+V copy it into "Shopping cart".
@@ -115,6 +111,32 @@ public sealed class TestLibraryPageTests(WebServerFixture server)
         Assert.Contains("\"IsSuccess\":true", await post("items/delete", new { Items = new[] { new { Id = copy.GetProperty("ItemId").GetInt32(), ItemKind = "case" } } }));
         Assert.Contains("The test case is used in test plans", await post("items/delete", new { Items = new[] { new { Id = 1, ItemKind = "case" } } }));
         Assert.DoesNotContain("Copy of Valid password", await LibraryTreeTitlesAsync(user));
+    }
+
+    [Fact]
+    public async Task AUnitsRowMenuOpensTheBugTrackerImportWithTheTrackersProject()
+    {
+        using var tracker = new BugTrackerServer.TrackerServer();
+        string url = tracker.BaseUrl + "gitlab/";
+        using (var http = new HttpClient())
+            (await http.PostAsJsonAsync(url + "api/v4/projects/42/issues", new { title = "Checkout fails", description = "Seen in production" })).EnsureSuccessStatusCode();
+        string id = await server.CreateExampleProjectAsync("Library tracker import");
+        using HttpClient user = await SignInAsync(id, "/project/test-library");
+        await WebServerFixture.ConnectGitLabAsync(user, url, importCases: true);
+        // In the browser, the unit's row menu opens the import dialog, which lists the tracker's project.
+        using var browser = await HeadlessBrowser.StartAsync();
+        await browser.OpenSignedInAsync(server.BaseAddress, id, "/project/test-library");
+        var project = await browser.RunAsync("""
+            const done = arguments[0], wait = (ready, then) => ready() ? then() : setTimeout(() => wait(ready, then), 100);
+            wait(() => getTestLibraryTreeListInstance().getRowIndexByKey('unit-2') >= 0, () => {
+                const tree = getTestLibraryTreeListInstance();
+                $(tree.getRowElement(tree.getRowIndexByKey('unit-2'))).find('.test-library-row-action-link').trigger('click');
+                $('.dx-menu-item').filter((_, item) => item.textContent === testLibraryText.BugTrackerImport).trigger('dxclick');
+                const select = $('#TestLibraryBugTrackerImportProject').dxSelectBox('instance');
+                wait(() => select.option('text'), () => done(select.option('text')));
+            });
+            """);
+        Assert.Equal("sybenix/project42", project.GetString());
     }
 
     [Fact]
@@ -136,33 +158,38 @@ public sealed class TestLibraryPageTests(WebServerFixture server)
 
         Assert.Equal(2, added.GetProperty("CaseIds").GetArrayLength());
         Assert.Matches("(?s)Invoice\n.*Pay by invoice\n.*Pay by card", await LibraryTreeTitlesAsync(user));
-        // The receipt's "Start run" plans the new cases and opens the start of a run with exactly them.
+        // The receipt's "Start run" plans the new cases and opens the start of a run, whose case tree has exactly them chosen.
         JsonElement run = await (await user.PostAsJsonAsync("/project/test-library/quick-capture/run", new { CaseIds = added.GetProperty("CaseIds") })).Content.ReadFromJsonAsync<JsonElement>();
-        string start = await user.GetStringAsync(run.GetProperty("redirectUrl").GetString());
-        Assert.Matches("const initialSelectedTestCaseIds = \\[\\d+,\\d+\\];", start);
-        Assert.Contains("Pay by invoice", start);
+        using var browser = await HeadlessBrowser.StartAsync();
+        await browser.OpenSignedInAsync(server.BaseAddress, id, run.GetProperty("redirectUrl").GetString()!);
+        var chosen = await browser.RunAsync("""
+            const tree = $('#TestCasesTreeList').dxTreeList('instance');
+            arguments[0](tree.getSelectedRowKeys('leavesOnly').map(key => tree.getNodeByKey(key).data.TitleIntelligent).join('\n'));
+            """);
+        Assert.Equal("1.1.1 – Pay by invoice\n1.2 – Pay by card", chosen.GetString());
     }
 
     [Fact]
-    public async Task ACasePageHasItsDependenciesGridAttributeEditorsAndExternalTool()
+    public async Task ACasePageShowsItsDependenciesAndExternalToolCode()
     {
         string id = await server.CreateExampleProjectAsync("Case sections");
         using HttpClient user = await SignInAsync(id, "/project/test-library");
         await user.PostAsJsonAsync("/project/ui-settings/save", new { WebClientExperienceProfile = "Full", TextEditorMode = 1, TrashRetentionDays = 30, EnableTestCaseDependencies = true });
         await user.PostAsJsonAsync("/project/external-tools/settings", new { EnableExternalToolCallingDuringTestRuns = true });
 
-        // The dependency picker offers the other cases; the one added and the external tool's code saved show on the page.
+        // The dependency picker offers the other cases; the one added and the external tool's code saved show on the page in the browser.
         JsonElement candidate = (await user.GetFromJsonAsync<JsonElement>("/project/test-library/case/1/dependency/candidates?query=Wrong")).EnumerateArray().Single();
         Assert.Equal("Sign-in", candidate.GetProperty("Path").GetString());
         await user.PostAsJsonAsync("/project/test-library/case/dependency/add", new { TestCaseId = 1, DependsOnTestCaseId = candidate.GetProperty("Value").GetInt32() });
         await user.PostAsJsonAsync("/project/test-library/case/external-tool/save", new { TestCaseId = 1, StartupCode = "start notepad.exe" });
-        string page = await user.GetStringAsync("/project/test-library/case/1");
-
-        Assert.Contains("function initializeTestLibraryDetailDependencies()", page);
-        Assert.Contains("function initializeTestLibraryDetailDynamicAttributeEditors(", page);
-        Assert.Contains("function initializeTestLibraryDetailExternalTool()", page);
-        Assert.Matches("let testLibraryDetailDependencies = \\[\\{\"DependencyId\":\\d+,\"Rule\":\\d+,\"RuleText\":\"[^\"]*\",\"TestCaseId\":2,", page);
-        Assert.Contains("let testLibraryDetailExternalToolStartupCode = \"start notepad.exe\";", page);
+        using var browser = await HeadlessBrowser.StartAsync();
+        await browser.OpenSignedInAsync(server.BaseAddress, id, "/project/test-library/case/1");
+        var shown = await browser.RunAsync("""
+            const done = arguments[0], grid = $('#TestLibraryDependenciesGrid').dxDataGrid('instance'), code = $('#TestLibraryExternalToolStartupCodeTextArea').dxTextArea('instance');
+            const wait = () => grid.getVisibleRows().length ? done(`${grid.getVisibleRows().map(row => row.data.TestCaseId)} ${code.option('value')}`) : setTimeout(wait, 100);
+            wait();
+            """);
+        Assert.Equal("2 start notepad.exe", shown.GetString());
     }
 
     [Fact]
@@ -171,11 +198,22 @@ public sealed class TestLibraryPageTests(WebServerFixture server)
         string id = await server.CreateExampleProjectAsync("Library focus");
         using HttpClient user = await SignInAsync(id, "/project/test-library");
         string page = await user.GetStringAsync("/project/test-library?focusKind=case&focusId=3");
-
-        // The tree's loaded content applies the URL's focus: each parent row of the item is expanded, then the row focused.
-        Assert.Contains("applyPendingTestLibraryTreeFocus(e);", page);
-        Assert.Contains("if (typeof treeList.expandRow === 'function') treeList.expandRow(parentKey);", page);
-        Assert.Contains("testLibrarySelectTreeNavigationRow(treeList, testLibraryPendingFocusTreeItemId);", page);
+        // In the browser, the loaded tree expands each parent row of the URL's item, then focuses and selects its row.
+        using (var browser = await HeadlessBrowser.StartAsync())
+        {
+            await browser.OpenSignedInAsync(server.BaseAddress, id, "/project/test-library?focusKind=case&focusId=3");
+            var focus = await browser.RunAsync("""
+                const done = arguments[0], wait = () => {
+                    const tree = getTestLibraryTreeListInstance(), key = tree && tree.getSelectedRowKeys()[0];
+                    if (!key) return setTimeout(wait, 100);
+                    const parents = [];
+                    for (let node = tree.getNodeByKey(key).parent; node && node.level >= 0; node = node.parent) parents.push(tree.isRowExpanded(node.key));
+                    done(`${key} ${tree.option('focusedRowKey')} ${tree.getRowIndexByKey(key) >= 0} ${parents}`);
+                };
+                wait();
+                """);
+            Assert.Equal("case-3 case-3 true true", focus.GetString());
+        }
         foreach (Match sheet in Regex.Matches(page, "<link rel=\"stylesheet\" href=\"([^\"]+)\""))
             Assert.Equal(HttpStatusCode.OK, (await user.GetAsync(sheet.Groups[1].Value)).StatusCode);
     }

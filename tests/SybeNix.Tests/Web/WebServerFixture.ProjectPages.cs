@@ -46,10 +46,10 @@ public sealed partial class WebServerFixture
     /// Connects the signed-in project to the bug-tracker stand-in's GitLab (project 42) through the settings page; the
     /// tracker's settings need a group role (README), so the admin first joins a new group of testers (ID 2).
     /// </summary>
-    public static Task<HttpResponseMessage> ConnectGitLabAsync(HttpClient user, string url) => ConnectBugTrackerAsync(user, new
+    public static Task<HttpResponseMessage> ConnectGitLabAsync(HttpClient user, string url, bool importCases = false) => ConnectBugTrackerAsync(user, new
     {
         BugTrackerIsActive = true, BugtrackerType = 14, BugTrackerRootUrl = url, BugTrackerWebServiceUrl = url, BugTrackerProjectId = 42,
-        BugTrackerSecurityToken = "token", ChangeBugTrackerSecurityToken = true,
+        BugTrackerSecurityToken = "token", ChangeBugTrackerSecurityToken = true, EnableTestCaseImportFromBugTracker = importCases,
     });
 
     /// <summary>

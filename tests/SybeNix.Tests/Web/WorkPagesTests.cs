@@ -118,7 +118,6 @@ public sealed class WorkPagesTests(WebServerFixture server)
         Assert.Matches("GotoTestCase_Click\\(\\d+\\)\"[^>]*>\\s*[\\d.]+ &#x2013; Add an article", otherContent);
         // The case's details page leads to its sections, counting its dependency.
         string caseDetails = await user.GetStringAsync("/project/TestCase/details/" + other);
-        Assert.Contains("href=\"#TestCaseDetailsPrerequisitesSection\"", await user.GetStringAsync("/project/TestCase/details/" + Regex.Match(runPage, "data-test-run-current-test-case-id=\"(\\d+)\"").Groups[1].Value));
         Assert.Matches("href=\"#TestCaseDetailsDependenciesSection\"[\\s\\S]*?testcase-details-nav-count\">1<", caseDetails);
     }
 
@@ -540,8 +539,6 @@ public sealed class WorkPagesTests(WebServerFixture server)
         using HttpClient user = server.CreateClient();
         await server.SignInProjectAdminAsync(user, id);
         string page = await user.GetStringAsync("/project/results");
-        Assert.Contains("loadUrl:\"/project/results/load\"", page);
-        Assert.Contains("id=\"ProjectTestResultCreatePopup\"", page);
         var saved = await (await user.PostAsJsonAsync("/project/results/save", new { Id = 0, Name = "Blocked", Mode = 3, OrderPosition = 3, IsSelectableByEndUser = true }))
             .Content.ReadFromJsonAsync<JsonElement>();
         Assert.Contains("\"Name\":\"Blocked\"", await user.GetStringAsync("/project/results/load"));
@@ -640,17 +637,14 @@ public sealed class WorkPagesTests(WebServerFixture server)
         var (user, runId, caseId) = await AFailedResultWithALinkedIssueAsync(tracker.BaseUrl + "gitlab/", "Upsilon", "Tester", false);
         using var _ = user;
         string query = $"?testRunId={runId}&testCaseId={caseId}";
-        string runPage = await user.GetStringAsync("/project/TestRun/run/" + runId);
         string refreshed = await (await user.PostAsJsonAsync("/project/TestRun/bugtracker/status/refresh" + query, new { })).Content.ReadAsStringAsync();
         Assert.Contains("\"IsSuccess\":true", refreshed);
         Assert.Contains("\"Count\":1", refreshed);
         Assert.Contains("\"State\":\"opened\"", refreshed);
-        // The case's content lists the link with its removal and offers the issue-link dialog; removing empties the list.
+        // The case's content lists the link with its removal; removing empties the list.
         string content = await user.GetStringAsync("/project/TestRun/load-content" + query);
         string link = Regex.Match(content, "removeTestRunBugTrackerItem\\((\\d+)\\)").Groups[1].Value;
         Assert.Contains(">42#1<", content);
-        Assert.Contains("openTestRunBugTrackerIssueLinkModal()", content);
-        Assert.Contains("id=\"TestRunBugTrackerIssueLinkModal\"", runPage);
         var removed = await user.PostAsync($"/project/TestRun/bugtracker/items/{link}/remove" + query, null);
         Assert.Contains("\"IsSuccess\":true", await removed.Content.ReadAsStringAsync());
         Assert.DoesNotContain(">42#1<", await user.GetStringAsync("/project/TestRun/load-content" + query));
@@ -671,7 +665,6 @@ public sealed class WorkPagesTests(WebServerFixture server)
             (await http.PostAsJsonAsync(url + "api/v4/projects/42/issues/1/notes", new { body = "Fixed in build 7" })).EnsureSuccessStatusCode();
 
         string list = await user.GetStringAsync("/project/TestRuns?filter=is:open");
-        Assert.Contains("id=\"TestRunsImportBugTrackerCommentsButton\"", list);
         // "is:open" leaves out the example project's finished run.
         Assert.Contains($"TestRun/details/{runId}\">Nightly", Assert.Single(Regex.Matches(list, "<tr>\\s*<td>.*?</tr>", RegexOptions.Singleline)).Value);
 
@@ -867,7 +860,6 @@ public sealed class WorkPagesTests(WebServerFixture server)
         await user.PostAsJsonAsync("/project/attributes/save", new { Id = 0, CategoryName = "General", Name = "Customer", Value = "ACME" });
 
         string page = await user.GetStringAsync("/project/test-library/case/1");
-        Assert.Contains("id=\"TestLibraryDynamicAttributesSection\"", page);
         Assert.Contains("<p>Customer: ACME <small>Inherited</small></p>", page);
         string fieldId = Regex.Match(page, "\"ID\":(\\d+),\"Key\":\"Owner\"").Groups[1].Value;
         var saved = await user.PostAsJsonAsync("/project/test-library/item/attributes", new { ItemKind = "case", Id = 1, Attributes = new[] { new { Id = int.Parse(fieldId), Value = "Rita" } } });

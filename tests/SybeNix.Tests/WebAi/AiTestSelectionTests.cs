@@ -1,6 +1,7 @@
 using System.Net;
 using System.Net.Http.Json;
 using System.Text.RegularExpressions;
+using RuntimeWebMain.AI.TestSelection;
 using SybeNix.Tests.Web;
 using Xunit;
 
@@ -51,14 +52,18 @@ public sealed class AiTestSelectionTests(WebServerFixture server)
 
         // The hand-off opens the start of a run of the plan with exactly the chosen case.
         Assert.Equal(HttpStatusCode.Redirect, start.StatusCode);
-        string form = await user.GetStringAsync(start.Headers.Location!.OriginalString);
-        Assert.Contains($"const initialSelectedTestCaseIds = [{candidates[0]}];", form);
+        using (var browser = await HeadlessBrowser.StartAsync())
+        {
+            await browser.OpenSignedInAsync(server.BaseAddress, id, start.Headers.Location!.OriginalString);
+            var chosen = await browser.RunAsync("arguments[0]($('#TestCasesTreeList').dxTreeList('instance').getSelectedRowKeys('leavesOnly').join());");
+            Assert.Equal(candidates[0], chosen.GetString());
+        }
         // A case that is no candidate of the plan is refused.
         string refused = await (await WebServerFixture.PostFormAsync(user, page, "/project/TestRuns/AiTestSelectionStart", new()
         {
             ["TestPlanHash"] = hash, ["Budget"] = "2", ["SelectedPlannedCaseIds"] = "999999"
         })).Content.ReadAsStringAsync();
-        Assert.Contains("id=\"AiTestSelectionError\"", refused);
+        Assert.Contains(WebUtility.HtmlEncode(ProjectAiTestSelectionLocalization.InvalidSelection), refused);
     }
 
     [Fact]
