@@ -64,6 +64,8 @@ namespace SybeNix.Runtime.Code.App
 
         public string AlternativeCurrentUserStorageBaseFolderPath => getValue("alternativeCurrentUserStorageBaseFolderPath");
 
+        public string AlternativeProjectsFolderPath => getValue("alternativeProjectsFolderPath");
+
         public string UserName => getValue("userName");
 
         public string Password => getValue("password");

@@ -235,7 +235,7 @@ namespace SybeNix.Runtime.Code.FolderStorages
         }
 
         /// <summary>
-        /// Lookup order: existing configured folder, existing "Projects" in the user base, existing
+        /// Lookup order: existing folder of the command line or configuration, existing "Projects" in the user base, existing
         /// "Projects" under the installation, else the user-base path. That last path is returned
         /// even if it does not exist and is not created here.
         /// </summary>
@@ -243,7 +243,7 @@ namespace SybeNix.Runtime.Code.FolderStorages
         {
             get
             {
-                string pathName = LogCentral.ExpandFilePathMacros(FlexibleConfigurationManager.AppSettings["alternativeProjectsFolderPath"]);
+                string pathName = LogCentral.ExpandFilePathMacros(new SybeNixCommandLineInfo(bdi).AlternativeProjectsFolderPath ?? FlexibleConfigurationManager.AppSettings["alternativeProjectsFolderPath"]);
                 if (! string.IsNullOrEmpty(pathName))
                 {
                     var di1 = new DirectoryInfo(pathName);

@@ -103,12 +103,9 @@ public partial class CreateNewProjectForm: ExtendedFormBase, ICopyFileEventsSink
 
 	protected virtual void OpenCreatedProject( string folderPath )
 	{
-		// Opens the copy, gives it its own unique ID, then stores the project and its settings.
+		// Opens the copy, which has its own unique ID already.
 		MainHost.Current.ClearProject();
 		MainHost.Current.MainForm.LoadProject( new ZspFileOrDirectoryInfo( folderPath ) );
-		MainHost.Current.CurrentProject.ResetUniqueID();
-		MainHost.Current.CurrentProject.Store();
-		MainHost.Current.CurrentProject.Settings.Store();
 	}
 
 	private string doCreateWebProject( string newName )
@@ -129,6 +126,13 @@ public partial class CreateNewProjectForm: ExtendedFormBase, ICopyFileEventsSink
 			SybeNixFileHelper.CopyFolderTree( sourcePath, destinationPath, this );
 			ProjectHelper projectHelper = new ProjectHelper();
 			projectHelper.AdjustConfigurationFileName( new DirectoryInfo( destinationPath ) );
+			// Gives the copy its own unique ID before it is opened (and signed in to) by that ID.
+			var project = MainHost.Current.ManufactureNewProject();
+			project.Load( new DirectoryInfo( destinationPath ), ProjectLoadMode.CheckOnly );
+			project.ResetUniqueID();
+			project.Store();
+			project.Settings.Store();
+			project.Close( null, true );
 		}
 		catch( Exception )
 		{

@@ -13,6 +13,7 @@ using desktop::SybeNix.Main.Main.LeftTree.TreeItemHoldersNew.TestPlansAndRuns;
 using desktop::SybeNix.Main.Main.LeftTree.TreeItemHoldersNew.TestUnitsAndCases;
 using desktop::SybeNix.Main.Main.LeftTree.TreeItemHoldersNew.Workbook;
 using desktop::SybeNix.Main.Main.RightArea.Dashboard.Instances;
+using desktop::SybeNix.Main.Project;
 using desktop::SybeNix.Main.Reporting.ReportViewerNew;
 using desktop::SybeNix.Main.Reviews;
 using desktop::SybeNix.Main.Helper.Base;
@@ -240,6 +241,36 @@ public sealed partial class DesktopBackendTests
             project.Settings.Store();
         });
     }
+
+    [Fact]
+    public void ANewProjectMadeInTheClientOpens() => withMainForm(form =>
+    {
+        // The ribbon's "Create new project" with a blank project, whose upgrade is confirmed with Convert (Yes) and its
+        // password status with OK.
+        var name = "Desk " + Guid.NewGuid().ToString("N");
+        using var timer = new System.Windows.Forms.Timer { Interval = 200, Enabled = true };
+        timer.Tick += (_, _) =>
+        {
+            if (Application.OpenForms.OfType<CreateNewProjectForm>().FirstOrDefault() is { } create && create.Controls.Find("nameTextBox", true)[0].Text == "")
+            {
+                create.Controls.Find("nameTextBox", true)[0].Text = name;
+                ((DevExpress.XtraEditors.CheckEdit)create.Controls.Find("checkEditFillWithExampleValues", true)[0]).Checked = false;
+                // After this tick, so that the timer answers the questions the creation asks.
+                create.BeginInvoke(new Action(() => ((MySimpleButton)create.Controls.Find("buttonOK", true)[0]).PerformClick()));
+            }
+            else
+                Application.OpenForms.Cast<Form>().SelectMany(box => box.Controls.Find("Yes", true).Concat(box.Controls.Find("OK", true))).OfType<MySimpleButton>().FirstOrDefault()?.PerformClick();
+        };
+        ((BarButtonItem)typeof(MainForm).GetField("buttonCreateNewProject", BindingFlags.NonPublic | BindingFlags.Instance)!.GetValue(form)).PerformClick();
+
+        Assert.Empty(Application.OpenForms.OfType<CreateNewProjectForm>());
+        Assert.True(backend.Host.CurrentProject.IsLoaded);
+        Assert.Equal(Path.Combine(backend.ProjectFolder!.Parent!.FullName, name), backend.Host.CurrentProject.BaseFolderPath.FullName);
+        Assert.NotNull(form.MainTree.TreeView.GetTestUnitsRootNode());
+        // The backend serves its views to the session signed in to the project by its own unique ID.
+        Assert.NotNull(typeof(MainHost).Assembly.GetType("SybeNix.Main.Helper.EmbeddedBrowser.DesktopViewClient")!
+            .GetMethod("Open", new[] { typeof(string), typeof(SybeNix.Runtime.Code.BusinessLogic.Base.DBObjectBase) })!.Invoke(null, new object?[] { @"empty\main-summary.html", null }));
+    });
 
     sealed class ReviewDialog : PerformItemReviewForm
     {
