@@ -13,6 +13,7 @@ using desktop::SybeNix.Main.Main.LeftTree.TreeItemHoldersNew.TestPlansAndRuns;
 using desktop::SybeNix.Main.Main.LeftTree.TreeItemHoldersNew.TestUnitsAndCases;
 using desktop::SybeNix.Main.Main.LeftTree.TreeItemHoldersNew.Workbook;
 using desktop::SybeNix.Main.Main.RightArea.Dashboard.Instances;
+using desktop::SybeNix.Main.Main.RightArea.Main;
 using desktop::SybeNix.Main.Project;
 using desktop::SybeNix.Main.Reporting.ReportViewerNew;
 using desktop::SybeNix.Main.Reviews;
@@ -311,6 +312,11 @@ public sealed partial class DesktopBackendTests
             else
                 Application.OpenForms.Cast<Form>().SelectMany(box => box.Controls.Find("Yes", true).Concat(box.Controls.Find("OK", true))).OfType<MySimpleButton>().FirstOrDefault()?.PerformClick();
         };
+        // As a user sees the opened project first: the right area shows the tree's selection once its timer (the mouse hover
+        // time) ticks, which during the creation would ask the backend for it while the new project is not signed in to.
+        var showSelection = (System.Windows.Forms.Timer)typeof(MainAreaControl).GetField("notifyChangedTimer", BindingFlags.NonPublic | BindingFlags.Instance)!
+            .GetValue(form.Controls.Find("mainAreaControl", true)[0]);
+        for (var until = DateTime.Now.AddSeconds(30); showSelection.Enabled && DateTime.Now < until;) Application.DoEvents();
         ((BarButtonItem)typeof(MainForm).GetField("buttonCreateNewProject", BindingFlags.NonPublic | BindingFlags.Instance)!.GetValue(form)).PerformClick();
 
         Assert.Empty(Application.OpenForms.OfType<CreateNewProjectForm>());
