@@ -59,11 +59,7 @@ public sealed class RequirementWordExportTests(DesktopBackend backend) : IClassF
                     .SelectMany(panel => panel.Controls.OfType<SimpleButton>())
                     .FirstOrDefault(button => button.Visible && button.Enabled && button.Text is "Start" or "Close")?.PerformClick();
                 timer.Start();
-                // The export's completion is posted to the wizard's own message loop, as on the client's UI thread.
-                var context = System.Threading.SynchronizationContext.Current;
-                System.Threading.SynchronizationContext.SetSynchronizationContext(new WindowsFormsSynchronizationContext());
-                try { wizard.ShowDialog(); }
-                finally { System.Threading.SynchronizationContext.SetSynchronizationContext(context); }
+                wizard.ShowDialog();
             }
 
             using var word = WordprocessingDocument.Open(file, false);
