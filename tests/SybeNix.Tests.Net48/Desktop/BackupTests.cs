@@ -15,7 +15,7 @@ namespace SybeNix.Tests.Net48.Desktop;
 [Collection("Desktop host")]
 public sealed class BackupTests(DesktopBackend backend) : IClassFixture<DesktopBackend>
 {
-    [Fact]
+    [UiFact]
     public void ProjectBackedUpAndRestored()
     {
         backend.EnsureLoaded();

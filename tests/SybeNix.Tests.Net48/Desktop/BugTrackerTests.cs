@@ -22,7 +22,7 @@ namespace SybeNix.Tests.Net48.Desktop;
 /// </summary>
 public sealed partial class DesktopBackendTests
 {
-    [Fact]
+    [UiFact]
     public void NewBugOfAFailedResultIsAddedToTheTrackerAndLinkedToTheResult()
     {
         backend.EnsureLoaded();

@@ -23,7 +23,7 @@ public sealed class CopyProjectTests(DesktopBackend backend) : IClassFixture<Des
         protected override void ShowCopiedProjectFolder(string destinationFolderPath) => Shown = destinationFolderPath;
     }
 
-    [Fact]
+    [UiFact]
     public void ProjectCopiedIntoANewFolderOpens()
     {
         backend.EnsureLoaded();

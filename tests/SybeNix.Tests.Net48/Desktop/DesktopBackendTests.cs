@@ -144,8 +144,12 @@ public sealed class DesktopBackend : IDisposable
         settings["backendServerUrl"] = server.Url;
         settings["backendServerApiKey"] = DesktopServer.ApiKey;
         settings["alternativeProjectsFolderPath"] = ProjectFolder!.Parent!.FullName;
-        Host = new MainHost(new string[0]);
-        Host.InitializeInstance();
+        Host = UiThread.Run(() =>
+        {
+            var host = new MainHost(new string[0]);
+            host.InitializeInstance();
+            return host;
+        });
     }
 
     /// <summary>
@@ -163,8 +167,11 @@ public sealed class DesktopBackend : IDisposable
 
     public void Dispose()
     {
-        Host.CurrentProject?.Close(null, true);
-        Host.ExitInstance();
+        UiThread.Run(() =>
+        {
+            Host.CurrentProject?.Close(null, true);
+            Host.ExitInstance();
+        });
         foreach (var key in new[] { "alternativePackagingFolderPath", "alternativeCurrentUserStorageBaseFolderPath", "backendServerUrl", "backendServerApiKey", "alternativeProjectsFolderPath" })
             FlexibleConfigurationManager.AppSettings.All.Remove(key);
         try { root.Delete(true); } catch (IOException) { }
@@ -180,7 +187,7 @@ public sealed class DesktopHostCollection : ICollectionFixture<DesktopServer>;
 [Collection("Desktop host")]
 public sealed partial class DesktopBackendTests(DesktopBackend backend) : IClassFixture<DesktopBackend>
 {
-    [Fact]
+    [UiFact]
     public void LogInFormRefusesAWrongPasswordAndAcceptsTheRightOne()
     {
         backend.EnsureLoaded();
@@ -212,7 +219,7 @@ public sealed partial class DesktopBackendTests(DesktopBackend backend) : IClass
         Assert.Equal("admin", form.UserSamName);
     }
 
-    [Fact]
+    [UiFact]
     public void MainFormShownSignsInAndShowsTheProjectsTestUnitsInTheLeftTree() => withMainForm(form =>
     {
         IEnumerable<int> shown() => form.MainTree.TreeView.GetTestUnitsRootNode()?.Nodes.Cast<DevExpress.XtraTreeList.Nodes.TreeListNode>()
@@ -249,7 +256,7 @@ public sealed partial class DesktopBackendTests(DesktopBackend backend) : IClass
         Assert.Single(unitNode.Nodes.Cast<DevExpress.XtraTreeList.Nodes.TreeListNode>(), node => node.Tag is TestCaseTreeItemHolder { Item.Title: "Made from the tree" });
     });
 
-    [Fact]
+    [UiFact]
     public void TrialFormShowsTheTrialDaysLeftFromTheBackend()
     {
         // The licence stand-in refuses every key; the web server started the trial today.
@@ -271,7 +278,7 @@ public sealed partial class DesktopBackendTests(DesktopBackend backend) : IClass
         Assert.False(backend.Host.ForcedApplicationExit);
     }
 
-    [Fact]
+    [UiFact]
     public void PlansReportMenuListsAReportStoredWhereTheWebServersReportDesignerStoresIt()
     {
         backend.EnsureLoaded();
@@ -282,7 +289,7 @@ public sealed partial class DesktopBackendTests(DesktopBackend backend) : IClass
         Assert.Contains(new ReportingTestPlanTreeItemPopupMenusInformation(null).MenuEntries, entry => entry.MenuText == "Plan overview");
     }
 
-    [Fact]
+    [UiFact]
     public void TheExitBoxOfAnUnlicensedCopyShowsItsTextAboveItsShopLink()
     {
         // Each control's place in the box: the text below the title, the shop link within the box below the text.

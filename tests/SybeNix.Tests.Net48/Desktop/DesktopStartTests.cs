@@ -43,7 +43,7 @@ namespace SybeNix.Tests.Net48.Desktop;
 /// </summary>
 public sealed partial class DesktopBackendTests
 {
-    [Fact]
+    [UiFact]
     public void ASecondStartTakesTheScreenReadersAnswerAndHandsItsLinkToTheRunningClient()
     {
         var reader = Path.Combine(Path.GetTempPath(), "reader-" + Guid.NewGuid().ToString("N") + ".sh");
@@ -107,7 +107,7 @@ public sealed partial class DesktopBackendTests
 
     static void readHighDpi() => AppDomain.CurrentDomain.SetData("highDpi", GarravioHighDpiBootstrap.IsEnabled);
 
-    [Fact]
+    [UiFact]
     public void AWrongPasswordOnTheCommandLineShowsItsMessage()
     {
         // The client as the README starts it, in a process of its own (the sign-in reads the process's command line).
@@ -136,7 +136,7 @@ public sealed partial class DesktopBackendTests
         }
     }
 
-    [Fact]
+    [UiFact]
     public void DesignedPlanReportOpensFromThePlansMenuWithAndWithoutACompanyLogo()
     {
         backend.EnsureLoaded();
@@ -176,7 +176,7 @@ public sealed partial class DesktopBackendTests
         }
     }
 
-    [Fact]
+    [UiFact]
     public void AReviewDecisionUpdatesTheWorkbooksCount()
     {
         // With reviews on, a case waits for the review of admin's group.
@@ -217,7 +217,7 @@ public sealed partial class DesktopBackendTests
         });
     }
 
-    [Fact]
+    [UiFact]
     public void ACaseIsPutUpForReviewFromItsEditor()
     {
         backend.EnsureLoaded();
@@ -245,7 +245,7 @@ public sealed partial class DesktopBackendTests
         });
     }
 
-    [Fact]
+    [UiFact]
     public void ACasesReviewGroupIsChosenThroughItsButton()
     {
         backend.EnsureLoaded();
@@ -293,7 +293,7 @@ public sealed partial class DesktopBackendTests
         });
     }
 
-    [Fact]
+    [UiFact]
     public void ANewProjectMadeInTheClientOpens() => withMainForm(form =>
     {
         // The ribbon's "Create new project" with a blank project, whose upgrade is confirmed with Convert (Yes) and its
@@ -333,7 +333,7 @@ public sealed partial class DesktopBackendTests
         protected override bool IsReviewPreviewReady => true;
     }
 
-    [Fact]
+    [UiFact]
     public void RetestRunShowsHowItWasDerived()
     {
         backend.EnsureLoaded();

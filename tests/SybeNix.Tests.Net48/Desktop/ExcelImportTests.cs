@@ -18,7 +18,7 @@ namespace SybeNix.Tests.Net48.Desktop;
 [Collection("Desktop host")]
 public sealed class ExcelImportTests(DesktopBackend backend) : IClassFixture<DesktopBackend>
 {
-    [Fact]
+    [UiFact]
     public void ExcelRowsBecomeTestCases()
     {
         backend.EnsureLoaded();

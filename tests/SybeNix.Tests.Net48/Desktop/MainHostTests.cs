@@ -48,7 +48,7 @@ namespace SybeNix.Tests.Net48.Desktop;
 [Collection("Desktop host")]
 public class MainHostTests
 {
-    [Fact]
+    [UiFact]
     public void HostStartsAndOpensTheProject() => withProject(host =>
     {
         Assert.Same(host, MainHost.Current);
@@ -58,7 +58,7 @@ public class MainHostTests
         Assert.All(testUnits, unit => Assert.NotEmpty(unit.ChildTestCases));
     });
 
-    [Fact]
+    [UiFact]
     public void TestCaseCreatedInItsEditorIsStored() => withProject(host =>
     {
         // As the left tree's "new test case" makes it: a new case in a unit with its default variants, then its editor.
@@ -80,7 +80,7 @@ public class MainHostTests
         Assert.Equal(unit.ID, stored.TestUnit.ID);
     });
 
-    [Fact]
+    [UiFact]
     public void ResultTypeCreatedOnTheSettingsPageIsStoredAndListed() => withProject(host =>
     {
         // The project settings' "Test results" page: New opens the result editor, where a name and a tree icon
@@ -109,7 +109,7 @@ public class MainHostTests
         Assert.Contains("Blocked", ((IEnumerable<TestResult>)((GridControl)control.Controls.Find("testResultsGridControl", true)[0]).DataSource).Select(result => result.Name));
     });
 
-    [Fact]
+    [UiFact]
     public void QuickTestCaseRowEnteredInItsEditorIsStored() => withProject(host =>
     {
         // A quick style with one input column, and a new quick case as the left tree's "New test case (quick)" makes it.
@@ -151,7 +151,7 @@ public class MainHostTests
         Assert.Equal("Open the page", Assert.Single(rows).Cells.GetCellForStyleField(field).ValueRaw);
     });
 
-    [Fact]
+    [UiFact]
     public void SmtpServerEnteredInItsDialogIsStoredWithOk() => withProject(host =>
     {
         var project = host.CurrentProject;
@@ -169,7 +169,7 @@ public class MainHostTests
         Assert.Equal("mail.example.test", stored());
     });
 
-    [Fact]
+    [UiFact]
     public void TestCaseDependencyRuleChangedInItsEditorIsSavedWithOk() => withProject(host =>
     {
         // The dependencies page stores a rule at once, while the editor is open; OK then saves the case.
@@ -190,7 +190,7 @@ public class MainHostTests
         Assert.Equal(TestCaseDependencyRule.RequireSuccess, Assert.Single(project.TestCaseManager.GetTestCaseByID(cases[0].ID).DependentTestCases).Rule);
     });
 
-    [Fact]
+    [UiFact]
     public void FindSearchesOnlyTheScopeChosenInItsList() => withProject(host =>
     {
         // The "Find" dialog's "Search in" list: a test case's title is found in the test case library, not in the requirements.
@@ -216,7 +216,7 @@ public class MainHostTests
         Assert.Equal(0, found(2));
     });
 
-    [Fact]
+    [UiFact]
     public void EveryTreeItemsReportMenuFindsItsTemplateFolders() => withProject(host =>
     {
         // The tree's right-click menus list the report templates of their item kind's folder in the project and in the
@@ -226,7 +226,7 @@ public class MainHostTests
             Assert.NotNull(fetch.Invoke(null, new object[] { kind }));
     });
 
-    [Fact]
+    [UiFact]
     public void WorkbooksMenuListsTheProjectsReportTemplates() => withProject(host =>
     {
         // The workbook is the project's node: its Reporting menu lists the templates of kind "project" beside its own.
@@ -240,7 +240,7 @@ public class MainHostTests
         Assert.Contains("Project overview", reporting.ItemLinks.Select(link => link.Item.Caption));
     });
 
-    [Fact]
+    [UiFact]
     public void LoggingSwitchedOnReachesTheLocalWebServerAndTheNextStartsLogIsAmongTheFilesSent() => withProject(host =>
     {
         // The options' logging switch also sets the logging of the local web server, in the folder that
@@ -274,7 +274,7 @@ public class MainHostTests
         }
     });
 
-    [Fact]
+    [UiFact]
     public void FailedMailSendShowsWhyInTheErrorWindow() => withProject(host =>
     {
         // The project has no SMTP server: the send fails, and the form tells the user why before it closes.
@@ -297,7 +297,7 @@ public class MainHostTests
         Assert.Equal("No SMTP server is configured.", shown);
     });
 
-    [Fact]
+    [UiFact]
     public void MailWithoutSmtpServerAsksTheAdministratorToConfigureIt() => withProject(host =>
     {
         // "Send e-mail" and "Invite web access users" first check the SMTP configuration, which an administrator is offered.
@@ -318,7 +318,7 @@ public class MainHostTests
         Assert.Equal("E-mail is not configured for this project yet. Do you want to configure the SMTP server now?", question);
     });
 
-    [Fact]
+    [UiFact]
     public void RestartNowInTheOptionsEndsTheClientAndItsLocalWebServer()
     {
         // The program as the README starts it, without a backend URL: Program.Main in a domain whose entry assembly it
@@ -403,7 +403,7 @@ public class MainHostTests
         guard.Tick += (_, _) => { domain.SetData("timedOut", true); MainHost.Current?.MainForm?.Close(); };
     }
 
-    [Fact]
+    [UiFact]
     public void TreeMenusAndTheGuiSettingsListShowTheirTexts() => withProject(host =>
     {
         // The menus that the left tree's roots and a requirement chapter build, each entry and submenu entry with a text.

@@ -7,7 +7,7 @@ namespace SybeNix.Tests.Net48.Desktop;
 
 public class MyMessageBoxTests
 {
-    [Fact]
+    [UiFact]
     public void Returns_the_button_the_user_clicks()
     {
         using var timer = new System.Windows.Forms.Timer { Interval = 200 };
@@ -30,7 +30,7 @@ public class MyMessageBoxTests
         Assert.Equal(DialogResult.Yes, result);
     }
 
-    [Fact]
+    [UiFact]
     public void A_close_count_down_answers_with_the_default_button()
     {
         var result = MyMessageBox.Show(new MyMessageBoxInformation

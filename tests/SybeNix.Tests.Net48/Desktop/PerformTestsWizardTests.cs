@@ -20,7 +20,7 @@ namespace SybeNix.Tests.Net48.Desktop;
 [Collection("Desktop host")]
 public sealed class PerformTestsWizardTests(DesktopBackend backend) : IClassFixture<DesktopBackend>
 {
-    [Fact]
+    [UiFact]
     public void RunPerformedThroughTheWizardStoresTheTwoResultsSet()
     {
         backend.EnsureLoaded();

@@ -22,7 +22,7 @@ namespace SybeNix.Tests.Net48.Desktop;
 [Collection("Desktop host")]
 public sealed class QuickTestWizardTests(DesktopBackend backend) : IClassFixture<DesktopBackend>
 {
-    [Fact]
+    [UiFact]
     public void QuickRowResultChosenInTheWizardIsStoredAsTheRowsDetail()
     {
         backend.EnsureLoaded();

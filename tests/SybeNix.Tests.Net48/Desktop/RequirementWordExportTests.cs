@@ -19,7 +19,7 @@ namespace SybeNix.Tests.Net48.Desktop;
 [Collection("Desktop host")]
 public sealed class RequirementWordExportTests(DesktopBackend backend) : IClassFixture<DesktopBackend>
 {
-    [Fact]
+    [UiFact]
     public void ARequirementChapterEditedAndExportedToDocx()
     {
         backend.EnsureLoaded();

@@ -23,7 +23,7 @@ namespace SybeNix.Tests.Net48.Desktop;
 [Collection("Desktop host")]
 public class UpdateCheckTests(DesktopServer server)
 {
-    [Fact]
+    [UiFact]
     public void TheUpdateCheckReportsTheUpdateServersNewerVersionAndTheCurrentOneAsCurrent()
     {
         Assert.Equal("1.1.0", check("1.1.0"));
@@ -32,7 +32,7 @@ public class UpdateCheckTests(DesktopServer server)
         Assert.Contains(havingLatest, check(typeof(MainHost).Assembly.GetName().Version!.ToString()));
     }
 
-    [Fact]
+    [UiFact]
     public void TheUpdateDialogNamesTheNewerAndTheCurrentVersionWhenTheServerGivesNoInformationPage()
     {
         var desktop = typeof(MainHost).Assembly;

@@ -24,7 +24,7 @@ namespace SybeNix.Tests.Net48.Desktop;
 [Collection("Desktop host")]
 public sealed class UserManagementTests(DesktopBackend backend) : IClassFixture<DesktopBackend>
 {
-    [Fact]
+    [UiFact]
     public void NewUserIsRefusedAndAnExistingUserIsPutIntoAGroupGivenAPermission()
     {
         backend.EnsureLoaded();

@@ -35,7 +35,7 @@ public sealed class ReportDesignerTests : IDisposable
 
     private static XRDesignPanel panelOf(MainFormNewInherited form) => ((IXRDesignPanelProvider)form).DesignPanel;
 
-    [Fact]
+    [UiFact]
     public void A_new_report_keeps_its_data_definition_in_the_file_it_is_saved_to_and_opened_from()
     {
         var reportPath = Path.Combine(_folder, "Users.repx");
@@ -81,7 +81,7 @@ public sealed class ReportDesignerTests : IDisposable
         }
     }
 
-    [Fact]
+    [UiFact]
     public void An_edited_query_shows_its_result_from_the_project_database()
     {
         var definition = new EvtaLioDesignerDataDefinition { ConnectionString = new VistaDB.Provider.VistaDBConnectionStringBuilder { DataSource = Path.Combine(Path.GetDirectoryName(_projectFile), "SybeNix.vdbx") }.ConnectionString };
@@ -111,7 +111,7 @@ public sealed class ReportDesignerTests : IDisposable
         Assert.Equal(new object[] { "Administrator", "admin" }, Assert.Single(shown.Rows.Cast<DataRow>()).ItemArray);
     }
 
-    [Fact]
+    [UiFact]
     public void Open_refuses_a_file_that_is_no_report_and_keeps_the_open_report()
     {
         var textPath = Path.Combine(_folder, "notes.repx");
