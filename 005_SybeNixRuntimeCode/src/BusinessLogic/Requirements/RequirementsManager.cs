@@ -194,9 +194,9 @@ new DataCacheInformation("ReqFolders"))));
             // A non-positive document ID returns an empty collection without querying.
             if (documentID <= 0) return new ReqChapterCollection();
 
-            // A chapter counts as unassigned when no chain element of type 'ReqChapter' points to
-            // its ID. The cache entry names both tables, so a change to either one invalidates the
-            // result. Sorting by the parent positions first and then by the own position keeps
+            // A chapter counts as unassigned when no chain element of its table 'ReqChapters'
+            // points to its ID. The cache entry names both tables, so a change to either one
+            // invalidates the result. Sorting by the parent positions first and then by the own position keeps
             // siblings grouped under their ancestors in the flat list.
             return new ReqChapterCollection(LoadArrayFromTable<ReqChapter>(Project.DataQuerier.ExecuteTable(
                 $@"SELECT *
@@ -206,7 +206,7 @@ new DataCacheInformation("ReqFolders"))));
                         (
                             SELECT [ChainElements].[ObjectID]
                             FROM [ChainElements]
-                            WHERE [ChainElements].[ObjectType] = 'ReqChapter'
+                            WHERE [ChainElements].[ObjectType] = 'ReqChapters'
                         )
                         ORDER BY [ReqChapters].[ParentHierarchyOrderPositions], [ReqChapters].[OrderPosition]",
                 new DataCacheInformation("ReqChapters", "ChainElements"))));
