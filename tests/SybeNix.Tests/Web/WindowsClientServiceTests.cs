@@ -172,6 +172,54 @@ public sealed class WindowsClientServiceTests(WebServerFixture server)
         Assert.Equal("[\"rgb(240, 240, 240)\",\"rgba(0, 0, 0, 0)\"]", colors.ToString());
     }
 
+    /// <summary>
+    /// The right area's view of a requirement document lists its chapters that no test case covers, and says so once all are covered.
+    /// </summary>
+    [Fact]
+    public async Task ARequirementDocumentsViewListsTheChaptersNoTestCaseCovers()
+    {
+        string projectId = await server.CreateExampleProjectAsync("Coverage");
+        // The example's first test case covers "Sign in".
+        var (documentId, uncoveredId) = server.WithProject(projectId, project =>
+        {
+            var document = project.RequirementsManager.CreateNewReqDocument();
+            ((SybeNix.Runtime.Code.BusinessLogic.ITitle)document).Title = "Shop";
+            document.Store();
+            var chapters = new[] { "Sign in", "Sign out" }.Select(title =>
+            {
+                var chapter = project.RequirementsManager.CreateNewReqChapter();
+                chapter.Document = document;
+                ((SybeNix.Runtime.Code.BusinessLogic.ITitle)chapter).Title = title;
+                chapter.Store();
+                return chapter;
+            }).ToArray();
+            new SybeNix.Runtime.Code.BusinessLogic.Chaining.ChainingManager(project).LinkChainElementToOtherChainElement(project.TestCaseManager.GetTestCaseByID(1), chapters[0]);
+            return (document.ID, chapters[1].ID);
+        });
+
+        string page = await DesktopView(projectId, "reqdocument/main-summary.html", documentId, "ReqDocuments");
+        Assert.Contains("Sign out", page);
+        Assert.DoesNotContain("Sign in", page);
+
+        server.WithProject(projectId, project => new SybeNix.Runtime.Code.BusinessLogic.Chaining.ChainingManager(project)
+            .LinkChainElementToOtherChainElement(project.TestCaseManager.GetTestCaseByID(2), project.RequirementsManager.GetChapterByID(uncoveredId)));
+        Assert.Contains(SybeNix.WebMvcApplication.Localization.DesktopViewsRes.ReqchapterTestcoverageAllassigned,
+            await DesktopView(projectId, "reqdocument/main-summary.html", documentId, "ReqDocuments"));
+    }
+
+    /// <summary>The page the desktop's right area loads for an item: the view's URL from OpenDesktopView, through its sign-in.</summary>
+    async Task<string> DesktopView(string projectId, string template, int id, string table)
+    {
+        UserLogInResultModel loggedIn = Caller.PostJson<UserLogInInfoModel, UserLogInResultModel>(LogIn(projectId, ""), "LogIn");
+        MainHtmlRenderingResultModel opened = Caller.PostJson<MainHtmlRenderingInfoModel, MainHtmlRenderingResultModel>(new()
+        {
+            ApiKey = WebServerFixture.ServiceApiKey, SessionID = loggedIn.SessionID, ProjectUnique = projectId, ProjectUserID = loggedIn.ProjectUserID,
+            RelativeTemplateFilePath = template, Items = [new() { ID = id, TableName = table }], Language2 = "en"
+        }, "OpenDesktopView");
+        using HttpClient browser = new(new HttpClientHandler { CookieContainer = new CookieContainer() });
+        return await browser.GetStringAsync(opened.ViewUrl);
+    }
+
     /// <summary>A generic action as the desktop sends it, after its user signed in to the project.</summary>
     GenericActionResultModel GenericAction(string projectId, string action, Dictionary<string, string> values)
     {
