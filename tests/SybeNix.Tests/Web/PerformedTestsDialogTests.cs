@@ -1,4 +1,5 @@
 using System.IO.Compression;
+using System.Net;
 using System.Net.Http.Json;
 using System.Text.Json;
 using System.Text.RegularExpressions;
@@ -92,7 +93,7 @@ public sealed class PerformedTestsDialogTests(WebServerFixture server)
     {
         using HttpClient user = await server.SignInExampleProjectWithFoldersAsync("PlanExports");
         string page = await user.GetStringAsync("/project/performed-tests");
-        Assert.Matches("\"Id\":\"plan:2\"[^}]*\"CanExportProgress\":true,\"CanExportReportData\":true", page);
+        Assert.Matches("\"Id\":\"plan:2\"(?:[^{}]|\\{[^{}]*\\})*\"CanExportProgress\":true,\"CanExportReportData\":true", page);
 
         using (var workbook = new XLWorkbook(await user.GetStreamAsync("/project/performed-tests/export/progress?itemKind=plan&itemId=2")))
         {
@@ -196,5 +197,47 @@ public sealed class PerformedTestsDialogTests(WebServerFixture server)
         Assert.Equal("performed-tests-tree-status-dot", run.GetProperty("ResultSignalCssClass").GetString());
         Assert.Equal("Failed", run.GetProperty("ResultSignalCaption").GetString());
         Assert.DoesNotContain(signals.EnumerateArray(), signal => signal.GetProperty("Id").GetString()!.StartsWith("template:"));
+    }
+
+    /// <summary>
+    /// A run's built-in web report is offered in its row's report menu, whose entry opens its configure page, and Generate
+    /// gives the report of the run's results.
+    /// </summary>
+    [Fact]
+    public async Task ARunsBuiltInWebReportIsOfferedConfiguredAndGenerated()
+    {
+        string id = await server.CreateExampleProjectAsync("RunWebReport");
+        using var browser = await HeadlessBrowser.StartAsync();
+        await browser.OpenSignedInAsync(server.BaseAddress, id, "/project/performed-tests");
+        string configure = (await browser.RunAsync("""
+            const done = arguments[0];
+            window.open = url => done(url);
+            performedTestsCreateSelectedTreeReportingToolbarActions(performedTestsGetTreeRow('run:1'))
+                .find(action => action.text === 'Web report standard').onClick();
+            """)).GetString()!;
+        await browser.OpenAsync(new Uri(configure));
+        var report = await browser.RunAsync("""
+            const done = arguments[0], form = document.querySelector('form[action$="runtime-report/generate"]');
+            fetch(form.action, { method: 'POST', body: new FormData(form) }).then(answer => answer.text()).then(done);
+            """);
+        Assert.Matches("Regression run 1[\\s\\S]*Failed</td>[\\s\\S]*Wrong password", report.GetString());
+    }
+
+    /// <summary>
+    /// A plan's web report that refuses a parameter (its run comparison with one run) answers with its configure page again,
+    /// the message on it, as a bad request.
+    /// </summary>
+    [Fact]
+    public async Task APlansWebReportThatRefusesAParameterShowsItsMessage()
+    {
+        using HttpClient user = await server.SignInProjectAsync(await server.CreateExampleProjectAsync("PlanWebReport"));
+        const string report = "builtin.test-plan.compare-runs";
+        var refused = await WebServerFixture.PostFormAsync(user, "/project/performed-tests/runtime-report/configure?itemKind=plan&itemId=2&report=" + report,
+            "/project/performed-tests/runtime-report/generate",
+            new() { ["itemKind"] = "plan", ["itemId"] = "2", ["report"] = report, ["testRuns"] = "1", ["format"] = "html" });
+        Assert.Equal(HttpStatusCode.BadRequest, refused.StatusCode);
+        string page = await refused.Content.ReadAsStringAsync();
+        Assert.Contains("role=\"alert\">Select at least two items to compare.</p>", page);
+        Assert.Contains("name=\"testRuns\" value=\"1\" checked=\"checked\"", page);
     }
 }

@@ -9,6 +9,7 @@ using SybeNix.Runtime.Code.BusinessLogic.TestPlansAndRuns.TreeControllers;
 using SybeNix.Runtime.Code.BusinessLogic.UserManagement;
 using SybeNix.WebMvcApplication.Areas.Project.Code.BusinessLogic.PerformedTests;
 using SybeNix.WebMvcApplication.Areas.Project.Code.BusinessLogic.Reports;
+using SybeNix.WebMvcApplication.Areas.Project.Code.BusinessLogic.Reports.Web;
 using SybeNix.WebMvcApplication.Areas.Project.Code.BusinessLogic.Terminology;
 using SybeNix.Runtime.Code.BusinessLogic.Permissions;
 using SybeNix.WebMvcApplication.Areas.Project.ViewModelHelpers.Packages;
@@ -37,6 +38,7 @@ public sealed class PerformedTestsTreeViewModelHelper
 	private readonly ResultStatusTreeMatcher _matcher;
 	private readonly PlannedTestUnitTreeController _unitController;
 	private readonly PlannedTestCaseTreeController _caseController;
+	private WebReportProviderCentral? _webReports;
 
 	/// <summary>
 	/// lazy builds only the folder and plan levels. Without a tree filter the user's stored one is
@@ -111,14 +113,19 @@ public sealed class PerformedTestsTreeViewModelHelper
 	}
 
 	/// <summary>
-	/// The report designer's reports of the row's category (ViewRuntimeReport opens them) that the user may run on the item.
+	/// The report designer's reports of the row's category (ViewRuntimeReport opens them) that the user may run on the item,
+	/// and the web reports of that category (ConfigureWebReport configures them).
 	/// </summary>
 	private void SetRuntimeReports(PerformedTestsTreeItemViewModel model, IPermittableObject item)
 	{
-		if (RuntimeReportCategories.TryGetValue(model.ItemKind, out var category))
-			model.RuntimeReports = ProjectReportDesignerStorage.GetRunnableObjectItems(_project, _user, category, item)
-				.Select(x => new PerformedTestsRuntimeReportViewModel { Token = x.Token, Title = x.DisplayName, IsProjectReport = x.IsProjectReport })
-				.ToArray();
+		if (!RuntimeReportCategories.TryGetValue(model.ItemKind, out var category))
+			return;
+		model.RuntimeReports = ProjectReportDesignerStorage.GetRunnableObjectItems(_project, _user, category, item)
+			.Select(x => new PerformedTestsRuntimeReportViewModel { Token = x.Token, Title = x.DisplayName, IsProjectReport = x.IsProjectReport })
+			.ToArray();
+		model.WebReports = (_webReports ??= WebReportProviderCentral.Create(_project)).GetAvailable(category)
+			.Select(x => new PerformedTestsRuntimeReportViewModel { Token = x.Descriptor.Key, Title = x.Descriptor.Title })
+			.ToArray();
 	}
 
 	public static readonly Dictionary<string, string> RuntimeReportCategories = new()

@@ -103,6 +103,11 @@ public sealed class PerformedTestsTreeItemViewModel
 
 	public IReadOnlyList<PerformedTestsRuntimeReportViewModel> RuntimeReports { get; set; } = Array.Empty<PerformedTestsRuntimeReportViewModel>();
 
+	/// <summary>
+	/// The built-in and plug-in web reports of the row's category; Token is the report's key.
+	/// </summary>
+	public IReadOnlyList<PerformedTestsRuntimeReportViewModel> WebReports { get; set; } = Array.Empty<PerformedTestsRuntimeReportViewModel>();
+
 	public IReadOnlyList<LocalBridgeReportActionViewModel> LocalBridgeReportActions { get; set; } = Array.Empty<LocalBridgeReportActionViewModel>();
 
 	/// <summary>
