@@ -172,6 +172,37 @@ public sealed class WindowsClientServiceTests(WebServerFixture server)
         Assert.Equal("[\"rgb(240, 240, 240)\",\"rgba(0, 0, 0, 0)\"]", colors.ToString());
     }
 
+    /// <summary>
+    /// A planned variant's node asks for the planned variant's view with its variant, which the planned case's view
+    /// refuses, and the page shows the variant's own result.
+    /// </summary>
+    [Fact]
+    public async Task APlannedVariantNodeShowsTheVariantsResult()
+    {
+        string projectId = await server.CreateExampleProjectAsync("Planned variant");
+        // The example project's finished run holds the planned case 1, with its result entered.
+        var (variantId, result, itemId) = server.WithProject(projectId, project =>
+        {
+            var variant = project.TestRunManager.GetPlannedTestCaseByID(1).PrimaryVariant;
+            return (variant.ID, variant.CumulatedResultName, variant.ResultItem.ID);
+        });
+        UserLogInResultModel loggedIn = Caller.PostJson<UserLogInInfoModel, UserLogInResultModel>(LogIn(projectId, ""), "LogIn");
+        MainHtmlRenderingInfoModel Open(string template) => new()
+        {
+            ApiKey = WebServerFixture.ServiceApiKey, SessionID = loggedIn.SessionID, ProjectUnique = projectId, ProjectUserID = loggedIn.ProjectUserID,
+            RelativeTemplateFilePath = template, Items = [new() { ID = variantId, TableName = "RunnableTestCaseVariants" }]
+        };
+        Assert.ThrowsAny<Exception>(() => Caller.PostJson<MainHtmlRenderingInfoModel, MainHtmlRenderingResultModel>(Open(@"plannedtestcase\main-summary.html"), "OpenDesktopView"));
+
+        MainHtmlRenderingResultModel opened = Caller.PostJson<MainHtmlRenderingInfoModel, MainHtmlRenderingResultModel>(Open(@"plannedtestcasevariant\main-summary.html"), "OpenDesktopView");
+        using var browser = new HttpClient(new HttpClientHandler { CookieContainer = new CookieContainer() });
+        var page = await browser.GetAsync(opened.ViewUrl);
+        Assert.Equal(HttpStatusCode.OK, page.StatusCode);
+        string html = await page.Content.ReadAsStringAsync();
+        Assert.Contains($"<td>{result}</td>", html);
+        Assert.Contains($"href=\"app:EditPlannedTestCaseResultItem?id={itemId}\"", html);
+    }
+
     /// <summary>A generic action as the desktop sends it, after its user signed in to the project.</summary>
     GenericActionResultModel GenericAction(string projectId, string action, Dictionary<string, string> values)
     {

@@ -36,7 +36,7 @@ public class PlannedTestCaseVariantTreeItemHolder : TreeItemHolderBase
         Item.Project.Settings.GetTestCaseVariantName(Item.TestCaseVariant, ProjectSettings.TestVariantNameGetMode.FromAttiributeOrDefaultName,
             ConnectedNode.TreeList.GetNodeIndex(ConnectedNode) - 1);
 
-    public override string HtmlSummaryTemplateRelativeFilePath => @"plannedtestcase\main-summary.html";
+    public override string HtmlSummaryTemplateRelativeFilePath => @"plannedtestcasevariant\main-summary.html";
 
     public override TreeItemHolderBasePopupMenu PopupMenu =>
         CheckGetPopupMenu(() => new PlannedTestCaseVariantTreePopupMenu(Context.BarManager, this));
