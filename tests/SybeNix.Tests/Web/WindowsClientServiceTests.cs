@@ -207,6 +207,27 @@ public sealed class WindowsClientServiceTests(WebServerFixture server)
             await DesktopView(projectId, "reqdocument/main-summary.html", documentId, "ReqDocuments"));
     }
 
+    /// <summary>
+    /// A planned variant's node asks for the planned variant's view with its variant, which the planned case's view
+    /// refuses, and the page shows the variant's own result.
+    /// </summary>
+    [Fact]
+    public async Task APlannedVariantNodeShowsTheVariantsResult()
+    {
+        string projectId = await server.CreateExampleProjectAsync("Planned variant");
+        // The example project's finished run holds the planned case 1, with its result entered.
+        var (variantId, result, itemId) = server.WithProject(projectId, project =>
+        {
+            var variant = project.TestRunManager.GetPlannedTestCaseByID(1).PrimaryVariant;
+            return (variant.ID, variant.CumulatedResultName, variant.ResultItem.ID);
+        });
+        await Assert.ThrowsAnyAsync<Exception>(() => DesktopView(projectId, @"plannedtestcase\main-summary.html", variantId, "RunnableTestCaseVariants"));
+
+        string html = await DesktopView(projectId, @"plannedtestcasevariant\main-summary.html", variantId, "RunnableTestCaseVariants");
+        Assert.Contains($"<td>{result}</td>", html);
+        Assert.Contains($"href=\"app:EditPlannedTestCaseResultItem?id={itemId}\"", html);
+    }
+
     /// <summary>The page the desktop's right area loads for an item: the view's URL from OpenDesktopView, through its sign-in.</summary>
     async Task<string> DesktopView(string projectId, string template, int id, string table)
     {
