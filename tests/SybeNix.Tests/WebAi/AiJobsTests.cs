@@ -221,6 +221,32 @@ public sealed class AiJobsTests(WebServerFixture server) : IDisposable
     }
 
     [Fact]
+    public async Task AGuidelineThatTheChatsEvidenceLinksOpensOnItsSourcePage()
+    {
+        string id = await server.CreateExampleProjectAsync("AiGuidelineSource");
+        using HttpClient admin = await SetUpProviderAsync(id, "project-ai-chat-v1");
+        using HttpClient user = await ProjectUserAsync(id);
+        // The admin, made a project manager, writes a guideline for the chat.
+        await user.PostAsJsonAsync("/project/users/groups/save", new { Id = 0, Name = "ProjectManager", Role = "ProjectManager", IsActive = true });
+        await user.PostAsJsonAsync("/project/users/groups/members/add", new { GroupId = 2, UserIds = new[] { 1 } });
+        await WebServerFixture.PostFormAsync(user, "/project/settings/ai-knowledge-guidelines?createNew=true", "/project/settings/ai-knowledge-guidelines/save", new()
+        {
+            ["Title"] = "Failures", ["Content"] = "Name a failed result by its step.", ["ScenarioIds"] = "project-ai-chat-v1",
+            ["Priority"] = "5", ["IsActive"] = "true", ["ProviderScope"] = "OnPremisesOnly"
+        });
+        string token = Regex.Match(await user.GetStringAsync("/project/ai-chat"), "name=\"__RequestVerificationToken\" type=\"hidden\" value=\"([^\"]+)\"").Groups[1].Value;
+        var submitted = await SubmitChatAsync(user, token, new { Message = "How often did the test results pass or fail?" });
+        await ChatAnswerAsync(user, submitted);
+        string chatId = submitted.Body.GetProperty("Chat").GetProperty("ChatId").GetString()!;
+        JsonElement evidence = (await user.GetFromJsonAsync<JsonElement>("/project/ai-chat/chats/" + chatId)).GetProperty("Turns")[0].GetProperty("Evidence");
+
+        string link = evidence.GetProperty("Sources").EnumerateArray().Single(source => source.GetProperty("SourceKind").GetString() == "knowledge_guideline").GetProperty("Url").GetString()!;
+        var page = await user.GetAsync(link);
+        Assert.Equal(HttpStatusCode.OK, page.StatusCode);
+        Assert.Contains("Name a failed result by its step.", await page.Content.ReadAsStringAsync());
+    }
+
+    [Fact]
     public async Task TestCasesGeneratedFromARequirementAreStoredOnTheProject()
     {
         string id = await server.CreateExampleProjectAsync("AiTestGeneration");
