@@ -366,7 +366,7 @@ WriteAttributeValue("", 2557, first ? null : "overview-metric-print-next", 2557,
                // The partial receives a tuple of rows, a PDF flag and the historical copy. The
                // flag is true here and false on screen, and the tuple shape must match the
                // partial's model type.
-               Write(await Html.PartialAsync("_OverviewMetricTable", (chunk.AsEnumerable(), true, Model.HistoricalCopy)));
+               Write(await Html.PartialAsync("~/Areas/Project/Views/ReleaseReview/_OverviewMetricTable.cshtml", (chunk.AsEnumerable(), true, Model.HistoricalCopy)));
 
 #line default
 #line hidden
@@ -387,7 +387,7 @@ WriteAttributeValue("", 2557, first ? null : "overview-metric-print-next", 2557,
 #nullable restore
 #line 48 "/Areas/Project/Views/ReleaseReview/_OverviewMetricSources.cshtml"
        // On screen all rows go into one table. The 200-row cap applies only to PDF.
-       Write(await Html.PartialAsync("_OverviewMetricTable", (rows.AsEnumerable(), false, Model.HistoricalCopy)));
+       Write(await Html.PartialAsync("~/Areas/Project/Views/ReleaseReview/_OverviewMetricTable.cshtml", (rows.AsEnumerable(), false, Model.HistoricalCopy)));
 
 #line default
 #line hidden

@@ -1,6 +1,7 @@
 using System.Net;
 using System.Net.Http.Headers;
 using System.Net.Http.Json;
+using System.Text;
 using System.Text.Json;
 using Xunit;
 
@@ -88,7 +89,7 @@ public sealed class WebApiTests(WebServerFixture server)
     }
 
     [Fact]
-    public async Task McpCreatesAReleaseThatTheReleasesPageLists()
+    public async Task McpCreatesAReleaseThatTheReleasesPageListsAndExportsItsOverviewAsAPdf()
     {
         string projectId = await server.CreateExampleProjectAsync("McpRelease");
         using HttpClient admin = server.CreateClient();
@@ -105,5 +106,16 @@ public sealed class WebApiTests(WebServerFixture server)
         Assert.False(committed.GetProperty("result").GetProperty("isError").GetBoolean());
 
         Assert.Contains("Release 2.0", await user.GetStringAsync("/project/releases"));
+        // Its overview, whose metric sources are the run's results, is captured and exported as a PDF.
+        string releaseId = committed.GetProperty("result").GetProperty("structuredContent").GetProperty("data").GetProperty("result").GetProperty("itemId").GetString()!;
+        JsonElement overview = await RpcAsync(client, key, projectId, new { jsonrpc = "2.0", id = 3, method = "tools/call", @params = new { name = "garravio_release_overview_read",
+            arguments = new { targetId = releaseId, targetRunIds = new[] { 1 } } } });
+        JsonElement report = overview.GetProperty("result").GetProperty("structuredContent").GetProperty("data");
+        Assert.NotEqual(0, report.GetProperty("report").GetProperty("MetricSources").GetArrayLength());
+        JsonElement export = await RpcAsync(client, key, projectId, new { jsonrpc = "2.0", id = 4, method = "tools/call", @params = new { name = "garravio_release_overview_export",
+            arguments = new { reportId = report.GetProperty("reportId").GetString() } } });
+        JsonElement pdf = await RpcAsync(client, key, projectId, new { jsonrpc = "2.0", id = 5, method = "resources/read",
+            @params = new { uri = export.GetProperty("result").GetProperty("structuredContent").GetProperty("data").GetProperty("resourceUri").GetString() } });
+        Assert.StartsWith("%PDF", Encoding.ASCII.GetString(Convert.FromBase64String(pdf.GetProperty("result").GetProperty("contents")[0].GetProperty("blob").GetString()!)));
     }
 }
