@@ -598,6 +598,40 @@ public sealed class WorkPagesTests(WebServerFixture server)
         Assert.DoesNotContain("Retest on Monday", await user.GetStringAsync("/project/performed-tests"));
     }
 
+    [Fact]
+    public async Task WithOneEnvironmentTheCloneDialogLeavesTheEnvironmentOutAndClonesWithIt()
+    {
+        // The personal setting that hides a single environment is on by default; the example project has one.
+        string id = await server.CreateExampleProjectAsync("CloneOneEnvironment");
+        using var browser = await HeadlessBrowser.StartAsync();
+        await browser.OpenSignedInAsync(server.BaseAddress, id, "/project/performed-tests");
+        var shown = await browser.RunAsync("""
+            const done = arguments[0], visible = selector => $(selector).is(':visible');
+            performedTestsOpenCloneRunModal({ TestRunId: 1, Title: 'Run' });
+            const opened = () => visible('#PerformedTestsCloneRunTitle') ? save() : setTimeout(opened, 100);
+            function save() {
+                const environmentShown = visible('#PerformedTestsCloneRunEnvironment');
+                $('#PerformedTestsCloneRunTitle').val('Retest');
+                $('#PerformedTestsCloneRunForm').trigger('submit');
+                const closed = (tries) => visible('#PerformedTestsCloneRunTitle') && tries > 0 ? setTimeout(() => closed(tries - 1), 100) : done(environmentShown);
+                closed(100);
+            }
+            opened();
+            """);
+        Assert.False(shown.GetBoolean());
+        Assert.Equal("Standard", server.WithProject(id, project => project.TestRunManager.GetAllTestRunsDeepFlat().Single(run => run.Title == "Retest").TestEnvironment.Name));
+        // The run page's clone dialog leaves it out too and posts that environment.
+        await browser.OpenAsync(new Uri(server.BaseAddress, "/project/TestRun/details/1"));
+        var details = await browser.RunAsync("""
+            const done = arguments[0], visible = selector => $(selector).is(':visible');
+            openTestRunDetailsCloneDialog(1);
+            const opened = () => visible('#TestRunDetailsCloneTestRunTitleTextBox')
+                ? done([visible('#TestRunDetailsCloneTestRunEnvironmentSelectBox'), readTestRunDetailsCloneTestRun().Environment]) : setTimeout(opened, 100);
+            opened();
+            """);
+        Assert.Equal("[false,\"Standard\"]", details.GetRawText());
+    }
+
     /// <summary>
     /// The results page's grid lists the outcomes, its create popup saves a new one and its edit popup gives it one of the
     /// predefined images.
