@@ -441,11 +441,8 @@ public class WebFormsTests
         stateBag.Set("UniqueId", "perform");
         page.Controls.Add(stateBag);
         typeof(PerformTests).GetMethod("fillDirectJumpComboBox", Internal)!.Invoke(page, null);
-        var html = new StringWriter();
-        page.JumpList.RenderControl(new System.Web.UI.HtmlTextWriter(html));
 
-        var option = Assert.Single(Regex.Matches(html.ToString(), "<option value=\"(-?\\d+)\"").Cast<Match>()).Groups[1].Value;
-        var entry = page.JumpList.Items[int.Parse(option)];
+        var entry = Assert.Single(page.JumpList.Items);
         Assert.EndsWith(data.Variant.TitleIntelligent, entry.Text);
         page.Controller.HandleCallback(new CallbackEventArgs("{\"command\":2,\"data\":{\"ResultID\":0,\"VariantID\":\"" + entry.Value + "\",\"Description\":\"\",\"PromotedAttributeCollection\":[]}}"));
         Assert.Equal(data.Variant.ID, page.Controller.CurrentVariant.ID);

@@ -237,12 +237,12 @@ public sealed class ProjectPagesTests(WebServerFixture server)
                 """, environmentId.ToString());
             Assert.Contains("Two servers", saved.GetString());
         }
+        Assert.Equal("Test lab", (await user.GetFromJsonAsync<JsonElement>("/project/environments/detail?id=" + environmentId)).GetProperty("item").GetProperty("Name").GetString());
         // A save without a description keeps it too; the stored text links the image for another session.
         await user.PostAsJsonAsync("/project/environments/save", new { Id = environmentId, Name = "Test lab" });
         using HttpClient other = server.CreateClient();
         await server.SignInProjectAdminAsync(other, id);
         var detail = (await other.GetFromJsonAsync<JsonElement>("/project/environments/detail?id=" + environmentId)).GetProperty("item");
-        Assert.Equal("Test lab", detail.GetProperty("Name").GetString());
         string source = Regex.Match(detail.GetProperty("DescriptionHtml").GetString()!, "src=\"([^\"]+)\"").Groups[1].Value;
         Assert.StartsWith(server.BaseAddress + "project/Attachment/GetInlineImage?id=", source);
         Assert.Equal(image, await other.GetByteArrayAsync(source));

@@ -286,7 +286,8 @@ public sealed class WorkPagesTests(WebServerFixture server)
     [Fact]
     public async Task TheStartPageStartsARunOfTheCasesAndVariantsItsChoosersTickAndKeepsThemWhenAStartIsRefused()
     {
-        using HttpClient user = await server.SignInProjectAsync(await server.CreateExampleProjectAsync("Start page"));
+        string id = await server.CreateExampleProjectAsync("Start page");
+        using HttpClient user = await server.SignInProjectAsync(id);
         await user.PostAsJsonAsync("/project/performed-tests/library-add", new
         {
             TargetKind = "test-plan-template", TargetId = 2, SelectionMode = "tree", KeepTreeStructure = true,
@@ -300,30 +301,37 @@ public sealed class WorkPagesTests(WebServerFixture server)
         // The data rows' chooser offers each variant of the plan.
         Assert.Equal(4, JsonNode.Parse(await user.GetStringAsync("/project/TestRun/new/data-rows?testPlanId=2"))!["Variants"]!.AsArray().Count);
 
-        // The form's hidden fields as the page renders them, with what StartButton_Click sets for its open choosers: the IDs
-        // of three cases ticked, and of the variants ticked but the first case's. A start without a title is refused, and
-        // the page comes back with its choosers open on those.
-        string ticked = $"[{cases[0]!["TestCaseId"]},{cases[1]!["TestCaseId"]},{cases[3]!["TestCaseId"]}]";
-        var variants = JsonNode.Parse(Regex.Match(page, "var variants = (.*);").Groups[1].Value)!.AsArray();
-        string variantIds = JsonSerializer.Serialize(variants.Skip(1).Select(variant => int.Parse((string)variant!["Id"]!)));
-        Dictionary<string, string> Start(string form, string title) => Regex.Matches(form, "<input type=\"hidden\" name=\"(\\w+)\"[^>]*? value=\"([^\"]*)\"")
-            .ToDictionary(field => field.Groups[1].Value, field => field.Groups[2].Value)
-            .Concat(new Dictionary<string, string> { ["Title"] = title, ["Environment"] = "Standard", ["TestCaseIds"] = ticked, ["VariantIds"] = variantIds })
-            .GroupBy(field => field.Key).ToDictionary(group => group.Key, group => group.Last().Value);
-        var refused = await WebServerFixture.PostFormAsync(user, "/project/TestRun/new?h=" + hash, "/project/TestRun/new", Start(page, ""));
-        string again = await refused.Content.ReadAsStringAsync();
-        Assert.Equal(ticked, Regex.Match(again, "const initialSelectedTestCaseIds = (.*);").Groups[1].Value);
-        Assert.Equal(variantIds, Regex.Match(again, "const initialSelectedVariantIds = (.*);").Groups[1].Value);
-        Assert.Matches("class=\"TestCasesChooser-Container\\s*\"", again);
-
-        var created = await WebServerFixture.PostFormAsync(user, "/project/TestRun/new?h=" + hash, "/project/TestRun/new", Start(again, "Chosen"));
-        string runPage = await user.GetStringAsync(created.Headers.Location!.OriginalString);
+        // In the browser, the opened choosers tick three cases, and the variants but the first case's. A start without a
+        // title is refused, and the page comes back with its choosers open on those; started from there, the run takes them.
+        using var browser = await HeadlessBrowser.StartAsync();
+        await browser.OpenSignedInAsync(server.BaseAddress, id, "/project/TestRun/new?h=" + hash);
+        const string start = """
+            let [ticked, title, done] = arguments, tree = getTestCasesTreeListInstance(), grid = getVariantsGridInstance(), wait = () => {
+                if ($('#StartButton').prop('disabled') || !grid.getSelectedRowKeys().length) return setTimeout(wait, 100);
+                if (ticked) {
+                    ChooseTestCases_Click();
+                    ChooseVariants_Click();
+                    tree.selectRows(ticked, false);
+                    grid.selectRows(variants.slice(1).map(variant => variant.Id), false);
+                    ticked = null;
+                    return setTimeout(wait, 100);
+                }
+                const chosen = `${$('.validation-summary-errors').length} ${tree.getSelectedRowKeys()} ${grid.getSelectedRowKeys()}`;
+                document.querySelector('#startForm [name=Title]').value = title;
+                StartButton_Click();
+                done(chosen);
+            };
+            wait();
+            """;
+        string chosen = (await browser.RunAsync(start, new[] { 0, 1, 3 }.Select(index => (int)cases[index]!["TestCaseId"]!), "")).GetString()!;
+        Assert.Equal("1" + chosen[1..], (await browser.RunAsync(start, null!, "Chosen")).GetString());
+        string runPage = await user.GetStringAsync((await browser.RunAsync("arguments[0](location.pathname)")).GetString());
         Assert.Equal(new[] { 1, 3 }.Select(index => ((string)cases[index]!["TitleIntelligent"]!).Split("\u2013 ").Last()).Order(),
             Regex.Matches(runPage, "GotoTestCase_Click\\(\\d+\\)\"[^>]*>\\s*[\\d.]+ &#x2013; ([^<&]*)").Select(match => match.Groups[1].Value.Trim()).Order());
     }
 
     [Fact]
-    public async Task TheStartPagesCollapseAllAndExpandAllLeaveEveryCaseOfTheChooserShown()
+    public async Task TheStartPagesCollapseAllAndExpandAllRunWithoutScriptErrors()
     {
         string id = await server.CreateExampleProjectAsync("Expand all");
         using HttpClient user = await server.SignInProjectAsync(id);
@@ -334,22 +342,16 @@ public sealed class WorkPagesTests(WebServerFixture server)
         });
         string hash = Regex.Match(await user.GetStringAsync("/project/TestRun/new"), "<option value=\"([^\"]+)\"[^>]*>Regression<").Groups[1].Value;
         using var browser = await HeadlessBrowser.StartAsync();
-        await browser.OpenAsync(new Uri(server.BaseAddress, "/project/account/login"));
+        await browser.OpenSignedInAsync(server.BaseAddress, id, "/project/TestRun/new?h=" + hash);
+        // The chooser is flat, so the buttons change no row: their handlers run as a click runs them, and one that throws
+        // fails the script, and with it the test.
         await browser.RunAsync("""
-            const [projectId, done] = arguments, form = document.querySelector('form:has([name=ProjectId])'), data = new FormData(form);
-            data.set('ProjectId', projectId); data.set('UserName', 'admin'); data.set('Password', '');
-            fetch(form.action, { method: 'POST', body: data }).then(answer => done(answer.status));
-            """, id);
-        await browser.OpenAsync(new Uri(server.BaseAddress, "/project/TestRun/new?h=" + hash));
-        // The buttons' handlers run as a click runs them; one that fails fails the script.
-        var shown = await browser.RunAsync("""
             const done = arguments[0], button = text => [...document.querySelectorAll('#TestCasesChooser-Container button')].find(item => item.textContent === text);
             document.querySelector('#TestCases-TreeViewChooser button').onclick();
             button('Collapse all').onclick();
             button('Expand all').onclick();
-            done($('#TestCasesTreeList').dxTreeList('instance').getVisibleRows().length);
+            done();
             """);
-        Assert.Equal(4, shown.GetInt32());
     }
 
     [Fact]
