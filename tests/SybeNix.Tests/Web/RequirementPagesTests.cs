@@ -97,16 +97,32 @@ public sealed class RequirementPagesTests(WebServerFixture server)
     [Fact]
     public async Task AChapterCreatesCasesThroughItsDialog()
     {
-        using HttpClient user = await SignInAsync("RequirementDialogs");
+        string id = await server.CreateExampleProjectAsync("RequirementDialogs");
+        using HttpClient user = await server.SignInProjectAsync(id);
         string document = await AddAsync(user, "document", "root", "0", "Manual");
         string chapter = await AddAsync(user, "chapter", "document", document, "Login");
-        string page = "/project/requirements/chapter/" + chapter;
+        string page = "/project/requirements/chapter/" + chapter, file = Guid.NewGuid() + ".png";
+        // The chapter's description shows an image of its folder.
+        string folder = server.WithProject(id, project => project.RequirementsManager.GetChapterByID(int.Parse(chapter)).HtmlEditorInlineImagesFolderPath.FullName);
+        Directory.CreateDirectory(folder);
+        File.WriteAllBytes(Path.Combine(folder, file), [0x89, 0x50, 0x4E, 0x47]);
+        await SendJsonAsync(user, page, "/project/requirements/save", new { Id = int.Parse(chapter), ItemKind = "chapter", Title = "Login",
+            DescriptionHtml = $"<img src=\"http://pseudo-image-folder-path/{file}\">" });
 
         // The create dialog's request, as its script sends it.
         var created = await SendJsonAsync(user, page, "/project/requirements/create-test-cases",
             new { ItemId = int.Parse(chapter), ItemKind = "chapter", DestinationTestUnitIds = new[] { 2 }, KeepTreeStructure = false });
         Assert.Equal(1, created.GetProperty("CreatedCount").GetInt32());
-        Assert.Contains(created.GetProperty("DetailsUrl").GetString()!, await user.GetStringAsync(page));
+        string details = created.GetProperty("DetailsUrl").GetString()!;
+        Assert.Contains(details, await user.GetStringAsync(page));
+        // The new case keeps the placeholder, and its own image folder holds the image.
+        var (text, caseFolder) = server.WithProject(id, project =>
+        {
+            var testCase = project.TestCaseManager.GetTestCaseByID(int.Parse(details[(details.LastIndexOf('/') + 1)..]));
+            return (testCase.GetDescriptionRaw(ZetaHtmlEditControl.Code.Html.ImageExpandMode.KeepPlaceHolders), testCase.HtmlEditorInlineImagesFolderPath.FullName);
+        });
+        string copied = Regex.Match(text, "src=\"http://pseudo-image-folder-path/([^\"]+)\"").Groups[1].Value;
+        Assert.True(File.Exists(Path.Combine(caseFolder, copied)));
     }
 
     [Fact]

@@ -94,6 +94,37 @@ public sealed class TestLibraryPageTests(WebServerFixture server)
     }
 
     [Fact]
+    public async Task AnImageInAUnitsDescriptionShowsOnItsPageInANewSignInAndASaveKeepsThePlaceholder()
+    {
+        string id = await server.CreateExampleProjectAsync("Unit image");
+        using HttpClient user = await SignInAsync(id, "/project/test-library");
+        string file = Guid.NewGuid() + ".png", page = "/project/test-library/unit/1";
+        byte[] image = [0x89, 0x50, 0x4E, 0x47, 7, 8, 9];
+        var (folder, title) = server.WithProject(id, project =>
+        {
+            var unit = project.TestUnitManager.GetTestUnitByID(1);
+            return (unit.HtmlEditorInlineImagesFolderPath.FullName, unit.Title);
+        });
+        Directory.CreateDirectory(folder);
+        File.WriteAllBytes(Path.Combine(folder, file), image);
+        async Task SaveAsync(HttpClient client, string html) => Assert.Contains("\"IsSuccess\":true", await (await client.PostAsJsonAsync("/project/test-library/item/basics", new
+        {
+            ItemKind = "unit", Id = 1, Title = title, DescriptionHtml = html,
+            ExpectedEditFingerprint = Regex.Match(await client.GetStringAsync(page), "name=\"ExpectedEditFingerprint\" value=\"([^\"]*)\"").Groups[1].Value
+        })).Content.ReadAsStringAsync());
+        await SaveAsync(user, $"<p>Sign-in</p><img src=\"http://pseudo-image-folder-path/{file}\">");
+
+        // Another sign-in's unit page links the image to its session's image route, and saved back, the text keeps the placeholder.
+        using HttpClient other = await SignInAsync(id, "/project/test-library");
+        string source = Regex.Match(await other.GetStringAsync(page), "<p>Sign-in</p><img src=\"([^\"]+)\"").Groups[1].Value;
+        Assert.StartsWith(server.BaseAddress + "project/Attachment/GetInlineImage?id=", source);
+        Assert.Equal(image, await other.GetByteArrayAsync(source));
+        await SaveAsync(other, $"<p>Sign-in form</p><img src=\"{source}\">");
+        Assert.Contains($"src=\"http://pseudo-image-folder-path/{file}\"", server.WithProject(id, project =>
+            project.TestUnitManager.GetTestUnitByID(1).GetDescriptionRaw(ZetaHtmlEditControl.Code.Html.ImageExpandMode.KeepPlaceHolders)));
+    }
+
+    [Fact]
     public async Task TheTreesKeysMoveCopyPasteAndDeleteItsRows()
     {
         string id = await server.CreateExampleProjectAsync("Library tree");

@@ -745,6 +745,8 @@ namespace SybeNix.Runtime.Code.BusinessLogic.Projects.Settings
 
         public string GetDescription(ZetaHtmlEditControl.Code.Html.ImageExpandMode expandImagePaths) => Project.ExpandImageFolderPathPlaceHolders(Description, expandImagePaths);
 
+        public string GetDescriptionRaw(ZetaHtmlEditControl.Code.Html.ImageExpandMode expandImagePaths) => Project.ExpandImageFolderPathPlaceHolders(DescriptionRaw, expandImagePaths);
+
         public string PlainTextDescription => SybeNixHtmlHelper.CleanupHtmlEntities(SybeNixHtmlHelper.StripHtmlTags(Description));
 
         public bool IsDescriptionEmpty => SybeNixHtmlHelper.IsHtmlEmpty(Description);

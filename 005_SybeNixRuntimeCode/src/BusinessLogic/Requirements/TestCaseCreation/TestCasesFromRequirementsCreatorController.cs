@@ -9,6 +9,8 @@ using SybeNix.Runtime.Code.BusinessLogic.Requirements.Models;
 using SybeNix.Runtime.Code.BusinessLogic.TestUnitsAndCases.TestCases;
 using SybeNix.Runtime.Code.BusinessLogic.TestUnitsAndCases.TestUnits;
 using SybeNix.Runtime.Code.ThreadPooling;
+using SybeNix.Runtime.Code.Sys;
+using ZetaHtmlEditControl.Code.Html;
 
 namespace SybeNix.Runtime.Code.BusinessLogic.Requirements.TestCaseCreation
 {
@@ -165,9 +167,14 @@ namespace SybeNix.Runtime.Code.BusinessLogic.Requirements.TestCaseCreation
             var linker = new Chaining.ChainingManager(project);
             linker.LinkChainElementToOtherChainElement(testCase, reqChapter);
 
-            // Copy the requirement HTML raw content, but with new pictures
+            // Copy the requirement HTML raw content with its image placeholders, but with new pictures
+            string chapterDescription = project.Settings.TextEditorMode == Projects.Settings.TextEditorMode.Markdown
+                ? reqChapter.GetDescriptionRaw(ImageExpandMode.KeepPlaceHolders)
+                : null;
+            if (string.IsNullOrEmpty(chapterDescription))
+                chapterDescription = ((IDescriptionAware)reqChapter).GetDescription(ImageExpandMode.KeepPlaceHolders);
             testCase.DescriptionRaw = InlineImageCopyController.CopyInlineImages(
-                reqChapter, testCase, reqChapter.DescriptionRaw, InlineImageCopyController.RenameKind.Auto);
+                reqChapter, testCase, chapterDescription, InlineImageCopyController.RenameKind.Auto);
 
             AttachmentCloneController.CopyAttachmentsFrom(testCase, project, reqChapter);
 

@@ -6,6 +6,7 @@ using NToastNotify;
 using RuntimeWebMain.Services;
 using SybeNix.Runtime.Code.BusinessLogic.Projects;
 using SybeNix.Runtime.Code.BusinessLogic.UserManagement;
+using SybeNix.WebMvcApplication.Areas.Client.Code.BusinessLogic.Projects.Full;
 using SybeNix.WebMvcApplication.Areas.Project.Code.BusinessLogic.Projects;
 using SybeNix.WebMvcApplication.Areas.Project.Code.Http;
 using SybeNix.WebMvcApplication.Areas.Project.Code.Services;
@@ -102,7 +103,7 @@ namespace SybeNix.WebMvcApplication.Areas.Project.Controllers
                     return JsonError(WebUiRes.UiTheProjectDescriptionCouldNotBeSaved_Manual);
                 }
 
-                project.Settings.DescriptionRaw = request.DescriptionRaw ?? string.Empty;
+                project.Settings.DescriptionRaw = FastWebApiHostInlineImageUrlConverter.MapImageUrlsToPlaceHolder(project, request.DescriptionRaw ?? string.Empty);
                 project.Settings.Store();
 
                 return Json(new
@@ -234,8 +235,8 @@ namespace SybeNix.WebMvcApplication.Areas.Project.Controllers
             return new ProjectDescriptionIndexViewModel
             {
                 CanManageProjectSettings = CanManageProjectDescription(project, user),
-                DescriptionRaw = project.Settings.DescriptionRaw ?? string.Empty,
-                DescriptionHtml = project.Settings.Description ?? string.Empty,
+                DescriptionRaw = project.Settings.GetDescriptionRaw(ZetaHtmlEditControl.Code.Html.ImageExpandMode.ExpandPlaceHolder) ?? string.Empty,
+                DescriptionHtml = project.Settings.GetDescription(ZetaHtmlEditControl.Code.Html.ImageExpandMode.ExpandPlaceHolder) ?? string.Empty,
                 PlainTextDescription = project.Settings.PlainTextDescription ?? string.Empty,
                 IsMarkdown = project.Settings.TextEditorMode == Runtime.Code.BusinessLogic.Projects.Settings.TextEditorMode.Markdown,
                 TextEditorModeName = Ralvenor.VoyagerLibrary.Core.Tools.Text.StringHelper.GetEnumDescription(project.Settings.TextEditorMode, true),

@@ -22,6 +22,7 @@ using SybeNix.Runtime.Code.BusinessLogic.Projects;
 using SybeNix.Runtime.Code.BusinessLogic.Projects.Settings;
 using SybeNix.Runtime.Code.BusinessLogic.TestPlansAndRuns.TestResults;
 using SybeNix.Runtime.Code.BusinessLogic.UserManagement;
+using SybeNix.WebMvcApplication.Areas.Client.Code.BusinessLogic.Projects.Full;
 using SybeNix.WebMvcApplication.Areas.Project.Code.BusinessLogic.Modules;
 using SybeNix.WebMvcApplication.Areas.Project.Code.BusinessLogic.Projects;
 using SybeNix.WebMvcApplication.Areas.Project.Code.BusinessLogic.ProjectSettings;
@@ -662,7 +663,7 @@ namespace SybeNix.WebMvcApplication.Areas.Project.Controllers
 
                     if (hasDescriptionHtml)
                     {
-                        result.DescriptionRaw = WebUtility.HtmlDecode(request.DescriptionHtml) ?? string.Empty;
+                        result.DescriptionRaw = FastWebApiHostInlineImageUrlConverter.MapImageUrlsToPlaceHolder(result, WebUtility.HtmlDecode(request.DescriptionHtml) ?? string.Empty);
                     }
 
                     if (request.OrderPosition.HasValue)
@@ -860,7 +861,7 @@ namespace SybeNix.WebMvcApplication.Areas.Project.Controllers
 
                     if (hasDescriptionHtml)
                     {
-                        result.DescriptionRaw = WebUtility.HtmlDecode(request.DescriptionHtml) ?? string.Empty;
+                        result.DescriptionRaw = FastWebApiHostInlineImageUrlConverter.MapImageUrlsToPlaceHolder(result, WebUtility.HtmlDecode(request.DescriptionHtml) ?? string.Empty);
                     }
 
                     if (hasImageData)

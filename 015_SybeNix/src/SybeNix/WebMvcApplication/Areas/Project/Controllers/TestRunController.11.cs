@@ -22,6 +22,7 @@ using SybeNix.Runtime.Code.BusinessLogic.TestPlansAndRuns.PlannedTestCases;
 using SybeNix.Runtime.Code.BusinessLogic.TestPlansAndRuns.TestPlans;
 using SybeNix.Runtime.Code.BusinessLogic.TestUnitsAndCases.TestData;
 using SybeNix.Runtime.Code.BusinessLogic.UserManagement;
+using SybeNix.WebMvcApplication.Areas.Client.Code.BusinessLogic.Projects.Full;
 using SybeNix.WebMvcApplication.Areas.Project.Code.Authorization;
 using SybeNix.WebMvcApplication.Areas.Project.Code.BusinessLogic.PerformedTests;
 using SybeNix.WebMvcApplication.Areas.Project.Code.BusinessLogic.Projects;
@@ -447,7 +448,7 @@ public sealed partial class TestRunController : ProjectMvcBaseController {
         }
 
         {
-          resultItem.Description = HttpUtility.HtmlDecode(model.ResultDescription);
+          resultItem.Description = FastWebApiHostInlineImageUrlConverter.MapImageUrlsToPlaceHolder(resultItem, HttpUtility.HtmlDecode(model.ResultDescription));
           resultItem.Duration = ConvertHelper.ToTimeSpan(model.Duration);
           resultItem.TestResult =
             testResultCollection.FirstOrDefault(x => x.ID == ConvertHelper.ToInt32(model.ResultId));

@@ -14,6 +14,7 @@ using SybeNix.Runtime.Code.BusinessLogic.TestPlansAndRuns.TestPlans;
 using SybeNix.Runtime.Code.BusinessLogic.TestPlansAndRuns.TestRuns;
 using SybeNix.Runtime.Code.BusinessLogic.TestPlansAndRuns.TreeControllers;
 using SybeNix.Runtime.Code.BusinessLogic.UserManagement;
+using SybeNix.WebMvcApplication.Areas.Client.Code.BusinessLogic.Projects.Full;
 
 namespace SybeNix.WebMvcApplication.Areas.Project.Code.BusinessLogic.PerformedTests;
 
@@ -722,6 +723,7 @@ public sealed class TestPlanningStructureService
         if (validation != TestPlanningStructureCode.Succeeded)
             return TestPlanningStructureResult<TestContainer>.Failure(validation);
         if (!CanUpdate(project, user, item)) return TestPlanningStructureResult<TestContainer>.Failure(TestPlanningStructureCode.Denied);
+        normalizedDescription = FastWebApiHostInlineImageUrlConverter.MapImageUrlsToPlaceHolder(item, normalizedDescription);
 
         // Change detection uses the normalized values and treats a stored null as empty text.
         // Resubmitting the same text with only outer spaces around the title reports no change and
@@ -748,6 +750,7 @@ public sealed class TestPlanningStructureService
         if (validation != TestPlanningStructureCode.Succeeded)
             return TestPlanningStructureResult<TestPlan>.Failure(validation);
         if (!CanUpdate(project, user, item)) return TestPlanningStructureResult<TestPlan>.Failure(TestPlanningStructureCode.Denied);
+        normalizedDescription = FastWebApiHostInlineImageUrlConverter.MapImageUrlsToPlaceHolder(item, normalizedDescription);
 
         var changed = !string.Equals(item.Title ?? string.Empty, normalizedTitle, StringComparison.Ordinal)
             || !string.Equals(item.DescriptionRaw ?? string.Empty, normalizedDescription, StringComparison.Ordinal);

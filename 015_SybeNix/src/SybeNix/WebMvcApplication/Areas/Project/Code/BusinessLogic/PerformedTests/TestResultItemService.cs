@@ -19,6 +19,7 @@ using SybeNix.Runtime.Code.BusinessLogic.TestPlansAndRuns.TestRuns;
 using SybeNix.Runtime.Code.BusinessLogic.TestPlansAndRuns.TreeControllers;
 using SybeNix.Runtime.Code.BusinessLogic.UserManagement;
 using SybeNix.WebMvcApplication.Areas.Client.Code.BusinessLogic.MainHtmlRendering;
+using SybeNix.WebMvcApplication.Areas.Client.Code.BusinessLogic.Projects.Full;
 using SybeNix.WebMvcApplication.Areas.Project.Code.BusinessLogic.TestLibrary;
 using SybeNix.WebMvcApplication.Areas.Project.Code.BusinessLogic.TestRuns;
 using SybeNix.WebMvcApplication.Code.NotificationChannels;
@@ -345,7 +346,7 @@ public sealed class TestResultItemService
             var updatedExecutionData = !guestAttemptActive || resultChanged || guestEditsCommand;
             if (updatedExecutionData)
             {
-                item.DescriptionRaw = description;
+                item.DescriptionRaw = FastWebApiHostInlineImageUrlConverter.MapImageUrlsToPlaceHolder(item, description);
                 item.Duration = duration;
             }
             item.TestResult = preparation.ResultDefinition ?? TestResult.GetEmpty(project);

@@ -69,7 +69,8 @@ namespace SybeNix.WebMvcApplication.Areas.Client.Code.BusinessLogic.Projects.Ful
 
         /// <summary>
         /// Maps the image links of <paramref name="item"/>'s inline image folder in posted HTML back to the placeholder
-        /// that stored texts hold, so that the stored text doesn't depend on the session it was edited in.
+        /// that stored texts hold, so that the stored text doesn't depend on the session it was edited in; images of
+        /// the folder embedded as data URLs (ImageExpandMode.ToEmbeddedSource) are mapped back to their files too.
         /// </summary>
         public static string MapImageUrlsToPlaceHolder(DBObjectBase item, string html)
         {
@@ -77,6 +78,10 @@ namespace SybeNix.WebMvcApplication.Areas.Client.Code.BusinessLogic.Projects.Ful
             if (converter == null || string.IsNullOrEmpty(html))
                 return html;
             string folder = item.HtmlEditorInlineImagesFolderPath.FullName;
+            if (html.Contains("data:", StringComparison.OrdinalIgnoreCase) && Directory.Exists(folder))
+                foreach (string file in Directory.GetFiles(folder))
+                    html = html.Replace($"data:{HtmlConversionHelper.IntelliGetMimeType(file, true)};base64,{Convert.ToBase64String(File.ReadAllBytes(file))}",
+                        HtmlImageHelper.ImagesFolderPathPlaceHolder + "/" + Path.GetFileName(file));
             return ImageSourceFolder.Replace(html, match => converter.MapImageFolderPathFromRealUrlToPseudoUrl(match.Groups["folder"].Value) == folder
                 ? HtmlImageHelper.ImagesFolderPathPlaceHolder + "/" : match.Value);
         }
