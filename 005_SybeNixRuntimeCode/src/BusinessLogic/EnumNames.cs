@@ -39,7 +39,7 @@ namespace SybeNix.Runtime.Code.BusinessLogic.Projects.KnowledgeGuidelines
         {
             public static AiKnowledgeGuidelineProviderScope AllProviders => AiKnowledgeGuidelineProviderScope.ApprovedProfiles;
             public static AiKnowledgeGuidelineProviderScope Shared => AiKnowledgeGuidelineProviderScope.ApprovedProfiles;
-            public static AiKnowledgeGuidelineProviderScope SpecificProviders => AiKnowledgeGuidelineProviderScope.ApprovedProfiles;
+            public static AiKnowledgeGuidelineProviderScope SpecificProviders => AiKnowledgeGuidelineProviderScope.OnPremisesOnly;
         }
     }
 }

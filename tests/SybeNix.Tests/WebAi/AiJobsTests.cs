@@ -232,7 +232,7 @@ public sealed class AiJobsTests(WebServerFixture server) : IDisposable
         await WebServerFixture.PostFormAsync(user, "/project/settings/ai-knowledge-guidelines?createNew=true", "/project/settings/ai-knowledge-guidelines/save", new()
         {
             ["Title"] = "Failures", ["Content"] = "Name a failed result by its step.", ["ScenarioIds"] = "project-ai-chat-v1",
-            ["Priority"] = "5", ["IsActive"] = "true", ["ProviderScope"] = "OnPremisesOnly"
+            ["Priority"] = "5", ["IsActive"] = "true", ["ProviderScope"] = "ApprovedProfiles"
         });
         string token = Regex.Match(await user.GetStringAsync("/project/ai-chat"), "name=\"__RequestVerificationToken\" type=\"hidden\" value=\"([^\"]+)\"").Groups[1].Value;
         var submitted = await SubmitChatAsync(user, token, new { Message = "How often did the test results pass or fail?" });
