@@ -94,6 +94,9 @@ using SybeNix.WebOffline;
 // The web server's composition root: settings from appsettings.json, the services the
 // controllers and jobs take, sign-in, and the request pipeline.
 var builder = WebApplication.CreateBuilder(args);
+// Started from its build folder (as the desktop client starts it), the server finds wwwroot through the build's
+// static web assets manifest in every environment; without the manifest (a published folder) wwwroot lies beside it.
+builder.WebHost.UseStaticWebAssets();
 var configuration = builder.Configuration;
 string contentRoot = builder.Environment.ContentRootPath;
 
