@@ -201,7 +201,7 @@ public sealed class RequirementPagesTests(WebServerFixture server)
     }
 
     /// <summary>Adds an item with the requirements page's form; the answer is its ID, read from the page's tree.</summary>
-    static async Task<string> AddAsync(HttpClient user, string kind, string parentKind, string parentId, string title)
+    internal static async Task<string> AddAsync(HttpClient user, string kind, string parentKind, string parentId, string title)
     {
         await WebServerFixture.PostFormAsync(user, "/project/requirements", "/project/requirements/create",
             new() { ["ItemKind"] = kind, ["ParentItemKind"] = parentKind, ["ParentId"] = parentId, ["Title"] = title });

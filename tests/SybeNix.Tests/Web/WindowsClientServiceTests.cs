@@ -1,5 +1,7 @@
 using System.Net;
+using System.Net.Http.Json;
 using System.Net.Sockets;
+using System.Text.Json.Nodes;
 using System.Text.RegularExpressions;
 using SybeNix.RuntimeClientServerShared.CommunicationModels.EMail;
 using SybeNix.RuntimeClientServerShared.CommunicationModels.Generic;
@@ -9,6 +11,7 @@ using SybeNix.RuntimeClientServerShared.CommunicationModels.MainHtmlRendering;
 using SybeNix.RuntimeClientServerShared.CommunicationModels.MainTreeStateCalculation;
 using SybeNix.RuntimeClientServerShared.CommunicationModels.Ping;
 using SybeNix.RuntimeFrontend.BackendCommunication;
+using SybeNix.WebMvcApplication.Localization;
 using Xunit;
 
 namespace SybeNix.Tests.Web;
@@ -170,6 +173,80 @@ public sealed class WindowsClientServiceTests(WebServerFixture server)
             done([p.color, p.backgroundColor]);
             """);
         Assert.Equal("[\"rgb(240, 240, 240)\",\"rgba(0, 0, 0, 0)\"]", colors.ToString());
+    }
+
+    /// <summary>
+    /// The client's right area (its tree items' templates, the result editor's compact case, nothing selected) opens each
+    /// view as the desktop does: LogIn, OpenDesktopView with the client's template path and item, then the view's URL,
+    /// which shows that item's own data; the review preview renders the case inside its revision guard.
+    /// </summary>
+    [Fact]
+    public async Task EveryDesktopViewTheClientOpensShowsItsItem()
+    {
+        string projectId = await server.CreateExampleProjectAsync("Desktop views");
+        string folder, document, chapter;
+        using (HttpClient user = await server.SignInProjectAsync(projectId))
+        {
+            // The workbook shows with reviews on, the requirements' root with requirement folders on.
+            await user.PostAsJsonAsync("/project/review-settings/save", new { EnableReview = true, DefaultReviewUserGroupId = 1, ReviewCommentMinCharacters = 0 });
+            var ui = JsonNode.Parse(await user.GetStringAsync("/project/ui-settings/refresh"))!["model"]!;
+            ui["ReqFoldersEnabled"] = true;
+            await user.PostAsJsonAsync("/project/ui-settings/save", ui);
+            folder = await RequirementPagesTests.AddAsync(user, "folder", "root", "0", "Shop");
+            document = await RequirementPagesTests.AddAsync(user, "document", "folder", folder, "Specification");
+            chapter = await RequirementPagesTests.AddAsync(user, "chapter", "document", document, "Checkout");
+        }
+        // The example project's library (units 1 Sign-in, 2 Shopping cart; cases 1-4 with one variant each), the plan
+        // "Regression" (2) in the folder "Release 1.0" (1), its environment (1) and run (1) with planned units and cases.
+        (string Template, string? Table, int Id, string Shown)[] views =
+        [
+            (@"empty\main-summary.html", null, 0, "Desktop views"),
+            (@"workbook\main-summary.html", null, 0, DesktopViewsRes.Workbook),
+            (@"reqroot\main-summary.html", null, 0, "Shop"),
+            (@"reqfolder\main-summary.html", "ReqFolders", int.Parse(folder), "Shop"),
+            (@"reqdocument\main-summary.html", "ReqDocuments", int.Parse(document), "Specification"),
+            (@"reqchapter\main-summary.html", "ReqChapters", int.Parse(chapter), "Checkout"),
+            (@"testplanroot\main-summary.html", null, 0, "Regression"),
+            (@"testcontainer\main-summary.html", "TestContainers", 1, "Release 1.0"),
+            (@"testcontainer\main-details.html", "TestContainers", 1, "Release 1.0"),
+            (@"testplan\main-summary.html", "TestPlans", 2, "Regression"),
+            (@"testplan\main-details.html", "TestPlans", 2, "Regression"),
+            (@"testtemplate\main-summary.html", "TestPlans", 2, "Regression"),
+            (@"testenvironment\main-summary.html", "TestEnvironments", 1, "Windows, Chrome"),
+            (@"testrun\main-summary.html", "TestRuns", 1, "Regression run 1"),
+            (@"plannedtestunit\main-summary.html", "RunnableTestSuits", 2, "Shopping cart"),
+            (@"plannedtestcase\main-summary.html", "RunnableTestCases", 2, "Wrong password"),
+            (@"PlannedTestCaseVariant\main-summary.html", "RunnableTestCaseVariants", 3, "Add an article"),
+            ("PlannedTestCase/compact-summary.html", "RunnableTestCaseVariants", 4, "Remove an article"),
+            (@"testunitroot\main-summary.html", null, 0, DesktopViewsRes.TestCaseCount + " 4"),
+            (@"testunitroot\main-details.html", null, 0, "Shopping cart"),
+            (@"testunit\main-summary.html", "TestSuits", 1, "Sign-in"),
+            (@"testcase\main-summary.html", "TestCases", 1, "Valid password"),
+            (@"testcase\main-details.html", "TestCases", 2, "Wrong password"),
+            (@"testcasevariant\main-summary.html", "TestCaseVariants", 3, "Add an article"),
+        ];
+        foreach (var (template, table, id, shown) in views)
+            Assert.Equal((template, HttpStatusCode.OK, true), await RenderDesktopViewAsync(projectId, template, table, id, shown, forReview: false));
+        Assert.Equal(("testcase/main-summary.html", HttpStatusCode.OK, true), await RenderDesktopViewAsync(projectId, "testcase/main-summary.html", "TestCases", 4, "Remove an article", forReview: true));
+    }
+
+    /// <summary>
+    /// Opens a desktop view as the client does and answers its template, the status of the view's page and whether the
+    /// page's text shows the given data.
+    /// </summary>
+    async Task<(string, HttpStatusCode, bool)> RenderDesktopViewAsync(string projectId, string template, string? table, int id, string shown, bool forReview)
+    {
+        UserLogInResultModel loggedIn = Caller.PostJson<UserLogInInfoModel, UserLogInResultModel>(LogIn(projectId, ""), "LogIn");
+        MainHtmlRenderingResultModel opened = Caller.PostJson<MainHtmlRenderingInfoModel, MainHtmlRenderingResultModel>(new()
+        {
+            ApiKey = WebServerFixture.ServiceApiKey, SessionID = loggedIn.SessionID, ProjectUnique = projectId, ProjectUserID = loggedIn.ProjectUserID,
+            RelativeTemplateFilePath = template, Items = table == null ? [] : [new() { ID = id, TableName = table }], ForReview = forReview
+        }, "OpenDesktopView");
+        // The embedded browser follows the sign-in's redirect to the view.
+        using var browser = new HttpClient(new HttpClientHandler { CookieContainer = new CookieContainer() });
+        using HttpResponseMessage page = await browser.GetAsync(opened.ViewUrl);
+        string text = Regex.Replace(WebUtility.HtmlDecode(Regex.Replace(await page.Content.ReadAsStringAsync(), "<[^>]*>", " ")), @"\s+", " ");
+        return (template, page.StatusCode, text.Contains(shown));
     }
 
     /// <summary>A generic action as the desktop sends it, after its user signed in to the project.</summary>
