@@ -346,6 +346,7 @@ public class MainHostTests
 
             Assert.Null(client.GetData("timedOut"));
             Assert.Equal(4, client.GetData("step"));
+            Assert.Equal("served", client.GetData("styleSheet"));
             // The local web server ended with the client, which started the program anew: one client, no server yet.
             Assert.Contains("SybeNix.Main.exe", read($"/proc/{Assert.Single(started())}/cmdline"));
         }
@@ -384,9 +385,9 @@ public class MainHostTests
             if (top is TrialForm) { step = Math.Max(step, 1); click(top.Controls.Find("buttonContinueTrial", true)[0]); }
             else if (step == 1 && top == main && main.Enabled && ++step > 0)
             {
-                // The local web server runs.
-                var server = new Uri(MainHost.Current!.LocalIisServiceController.CoreBaseFullAbsoluteUrl);
-                new System.Net.Sockets.TcpClient(server.Host, server.Port).Dispose();
+                // The local web server runs and serves the web server's wwwroot (the desktop views' style sheet).
+                var styleSheet = System.Net.WebRequest.Create(MainHost.Current!.LocalIisServiceController.CoreBaseFullAbsoluteUrl + "css/desktop-views.css");
+                try { styleSheet.GetResponse().Dispose(); domain.SetData("styleSheet", "served"); } catch (System.Net.WebException) { }
                 main.BeginInvoke((Action)((DevExpress.XtraBars.BarItem)typeof(MainForm).GetField("optionsToolStripMenuItem", BindingFlags.NonPublic | BindingFlags.Instance)!.GetValue(main)).PerformClick);
             }
             else if (step == 2 && top is OptionsForm && ++step > 0)
