@@ -216,7 +216,7 @@ public sealed class WindowsClientServiceTests(WebServerFixture server)
             (@"testrun\main-summary.html", "TestRuns", 1, "Regression run 1"),
             (@"plannedtestunit\main-summary.html", "RunnableTestSuits", 2, "Shopping cart"),
             (@"plannedtestcase\main-summary.html", "RunnableTestCases", 2, "Wrong password"),
-            (@"PlannedTestCaseVariant\main-summary.html", "RunnableTestCaseVariants", 3, "Add an article"),
+            (@"plannedtestcasevariant\main-summary.html", "RunnableTestCaseVariants", 3, "Add an article"),
             ("PlannedTestCase/compact-summary.html", "RunnableTestCaseVariants", 4, "Remove an article"),
             (@"testunitroot\main-summary.html", null, 0, DesktopViewsRes.TestCaseCount + " 4"),
             (@"testunitroot\main-details.html", null, 0, "Shopping cart"),
@@ -226,27 +226,82 @@ public sealed class WindowsClientServiceTests(WebServerFixture server)
             (@"testcasevariant\main-summary.html", "TestCaseVariants", 3, "Add an article"),
         ];
         foreach (var (template, table, id, shown) in views)
-            Assert.Equal((template, HttpStatusCode.OK, true), await RenderDesktopViewAsync(projectId, template, table, id, shown, forReview: false));
-        Assert.Equal(("testcase/main-summary.html", HttpStatusCode.OK, true), await RenderDesktopViewAsync(projectId, "testcase/main-summary.html", "TestCases", 4, "Remove an article", forReview: true));
+            Assert.True(Text(await DesktopView(projectId, template, id, table)).Contains(shown), template);
+        Assert.Contains("Remove an article", Text(await DesktopView(projectId, "testcase/main-summary.html", 4, "TestCases", forReview: true)));
+
+        // The page's text, its tags left out.
+        static string Text(string html) => Regex.Replace(WebUtility.HtmlDecode(Regex.Replace(html, "<[^>]*>", " ")), @"\s+", " ");
     }
 
     /// <summary>
-    /// Opens a desktop view as the client does and answers its template, the status of the view's page and whether the
-    /// page's text shows the given data.
+    /// The right area's view of a requirement document lists its chapters that no test case covers, and says so once all are covered.
     /// </summary>
-    async Task<(string, HttpStatusCode, bool)> RenderDesktopViewAsync(string projectId, string template, string? table, int id, string shown, bool forReview)
+    [Fact]
+    public async Task ARequirementDocumentsViewListsTheChaptersNoTestCaseCovers()
+    {
+        string projectId = await server.CreateExampleProjectAsync("Coverage");
+        // The example's first test case covers "Sign in".
+        var (documentId, uncoveredId) = server.WithProject(projectId, project =>
+        {
+            var document = project.RequirementsManager.CreateNewReqDocument();
+            ((SybeNix.Runtime.Code.BusinessLogic.ITitle)document).Title = "Shop";
+            document.Store();
+            var chapters = new[] { "Sign in", "Sign out" }.Select(title =>
+            {
+                var chapter = project.RequirementsManager.CreateNewReqChapter();
+                chapter.Document = document;
+                ((SybeNix.Runtime.Code.BusinessLogic.ITitle)chapter).Title = title;
+                chapter.Store();
+                return chapter;
+            }).ToArray();
+            new SybeNix.Runtime.Code.BusinessLogic.Chaining.ChainingManager(project).LinkChainElementToOtherChainElement(project.TestCaseManager.GetTestCaseByID(1), chapters[0]);
+            return (document.ID, chapters[1].ID);
+        });
+
+        string page = await DesktopView(projectId, "reqdocument/main-summary.html", documentId, "ReqDocuments");
+        Assert.Contains("Sign out", page);
+        Assert.DoesNotContain("Sign in", page);
+
+        server.WithProject(projectId, project => new SybeNix.Runtime.Code.BusinessLogic.Chaining.ChainingManager(project)
+            .LinkChainElementToOtherChainElement(project.TestCaseManager.GetTestCaseByID(2), project.RequirementsManager.GetChapterByID(uncoveredId)));
+        Assert.Contains(SybeNix.WebMvcApplication.Localization.DesktopViewsRes.ReqchapterTestcoverageAllassigned,
+            await DesktopView(projectId, "reqdocument/main-summary.html", documentId, "ReqDocuments"));
+    }
+
+    /// <summary>
+    /// A planned variant's node asks for the planned variant's view with its variant, which the planned case's view
+    /// refuses, and the page shows the variant's own result.
+    /// </summary>
+    [Fact]
+    public async Task APlannedVariantNodeShowsTheVariantsResult()
+    {
+        string projectId = await server.CreateExampleProjectAsync("Planned variant");
+        // The example project's finished run holds the planned case 1, with its result entered.
+        var (variantId, result, itemId) = server.WithProject(projectId, project =>
+        {
+            var variant = project.TestRunManager.GetPlannedTestCaseByID(1).PrimaryVariant;
+            return (variant.ID, variant.CumulatedResultName, variant.ResultItem.ID);
+        });
+        await Assert.ThrowsAnyAsync<Exception>(() => DesktopView(projectId, @"plannedtestcase\main-summary.html", variantId, "RunnableTestCaseVariants"));
+
+        string html = await DesktopView(projectId, @"plannedtestcasevariant\main-summary.html", variantId, "RunnableTestCaseVariants");
+        Assert.Contains($"<td>{result}</td>", html);
+        Assert.Contains($"href=\"app:EditPlannedTestCaseResultItem?id={itemId}\"", html);
+    }
+
+    /// <summary>The page the desktop's right area loads for an item: the view's URL from OpenDesktopView, through its sign-in.</summary>
+    async Task<string> DesktopView(string projectId, string template, int id, string? table, bool forReview = false)
     {
         UserLogInResultModel loggedIn = Caller.PostJson<UserLogInInfoModel, UserLogInResultModel>(LogIn(projectId, ""), "LogIn");
         MainHtmlRenderingResultModel opened = Caller.PostJson<MainHtmlRenderingInfoModel, MainHtmlRenderingResultModel>(new()
         {
             ApiKey = WebServerFixture.ServiceApiKey, SessionID = loggedIn.SessionID, ProjectUnique = projectId, ProjectUserID = loggedIn.ProjectUserID,
-            RelativeTemplateFilePath = template, Items = table == null ? [] : [new() { ID = id, TableName = table }], ForReview = forReview
+            RelativeTemplateFilePath = template, Items = [new() { ID = id, TableName = table }], Language2 = "en", ForReview = forReview
         }, "OpenDesktopView");
-        // The embedded browser follows the sign-in's redirect to the view.
-        using var browser = new HttpClient(new HttpClientHandler { CookieContainer = new CookieContainer() });
+        using HttpClient browser = new(new HttpClientHandler { CookieContainer = new CookieContainer() });
         using HttpResponseMessage page = await browser.GetAsync(opened.ViewUrl);
-        string text = Regex.Replace(WebUtility.HtmlDecode(Regex.Replace(await page.Content.ReadAsStringAsync(), "<[^>]*>", " ")), @"\s+", " ");
-        return (template, page.StatusCode, text.Contains(shown));
+        Assert.True(page.StatusCode == HttpStatusCode.OK, $"{template}: {page.StatusCode}");
+        return await page.Content.ReadAsStringAsync();
     }
 
     /// <summary>A generic action as the desktop sends it, after its user signed in to the project.</summary>
