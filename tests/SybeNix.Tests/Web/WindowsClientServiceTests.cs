@@ -1,5 +1,7 @@
 using System.Net;
+using System.Net.Http.Json;
 using System.Net.Sockets;
+using System.Text.Json.Nodes;
 using System.Text.RegularExpressions;
 using SybeNix.RuntimeClientServerShared.CommunicationModels.EMail;
 using SybeNix.RuntimeClientServerShared.CommunicationModels.Generic;
@@ -9,6 +11,7 @@ using SybeNix.RuntimeClientServerShared.CommunicationModels.MainHtmlRendering;
 using SybeNix.RuntimeClientServerShared.CommunicationModels.MainTreeStateCalculation;
 using SybeNix.RuntimeClientServerShared.CommunicationModels.Ping;
 using SybeNix.RuntimeFrontend.BackendCommunication;
+using SybeNix.WebMvcApplication.Localization;
 using Xunit;
 
 namespace SybeNix.Tests.Web;
@@ -173,6 +176,64 @@ public sealed class WindowsClientServiceTests(WebServerFixture server)
     }
 
     /// <summary>
+    /// The client's right area (its tree items' templates, the result editor's compact case, nothing selected) opens each
+    /// view as the desktop does: LogIn, OpenDesktopView with the client's template path and item, then the view's URL,
+    /// which shows that item's own data; the review preview renders the case inside its revision guard.
+    /// </summary>
+    [Fact]
+    public async Task EveryDesktopViewTheClientOpensShowsItsItem()
+    {
+        string projectId = await server.CreateExampleProjectAsync("Desktop views");
+        string folder, document, chapter;
+        using (HttpClient user = await server.SignInProjectAsync(projectId))
+        {
+            // The workbook shows with reviews on, the requirements' root with requirement folders on.
+            await user.PostAsJsonAsync("/project/review-settings/save", new { EnableReview = true, DefaultReviewUserGroupId = 1, ReviewCommentMinCharacters = 0 });
+            var ui = JsonNode.Parse(await user.GetStringAsync("/project/ui-settings/refresh"))!["model"]!;
+            ui["ReqFoldersEnabled"] = true;
+            await user.PostAsJsonAsync("/project/ui-settings/save", ui);
+            folder = await RequirementPagesTests.AddAsync(user, "folder", "root", "0", "Shop");
+            document = await RequirementPagesTests.AddAsync(user, "document", "folder", folder, "Specification");
+            chapter = await RequirementPagesTests.AddAsync(user, "chapter", "document", document, "Checkout");
+        }
+        // The example project's library (units 1 Sign-in, 2 Shopping cart; cases 1-4 with one variant each), the plan
+        // "Regression" (2) in the folder "Release 1.0" (1), its environment (1) and run (1) with planned units and cases.
+        (string Template, string? Table, int Id, string Shown)[] views =
+        [
+            (@"empty\main-summary.html", null, 0, "Desktop views"),
+            (@"workbook\main-summary.html", null, 0, DesktopViewsRes.Workbook),
+            (@"reqroot\main-summary.html", null, 0, "Shop"),
+            (@"reqfolder\main-summary.html", "ReqFolders", int.Parse(folder), "Shop"),
+            (@"reqdocument\main-summary.html", "ReqDocuments", int.Parse(document), "Specification"),
+            (@"reqchapter\main-summary.html", "ReqChapters", int.Parse(chapter), "Checkout"),
+            (@"testplanroot\main-summary.html", null, 0, "Regression"),
+            (@"testcontainer\main-summary.html", "TestContainers", 1, "Release 1.0"),
+            (@"testcontainer\main-details.html", "TestContainers", 1, "Release 1.0"),
+            (@"testplan\main-summary.html", "TestPlans", 2, "Regression"),
+            (@"testplan\main-details.html", "TestPlans", 2, "Regression"),
+            (@"testtemplate\main-summary.html", "TestPlans", 2, "Regression"),
+            (@"testenvironment\main-summary.html", "TestEnvironments", 1, "Windows, Chrome"),
+            (@"testrun\main-summary.html", "TestRuns", 1, "Regression run 1"),
+            (@"plannedtestunit\main-summary.html", "RunnableTestSuits", 2, "Shopping cart"),
+            (@"plannedtestcase\main-summary.html", "RunnableTestCases", 2, "Wrong password"),
+            (@"plannedtestcasevariant\main-summary.html", "RunnableTestCaseVariants", 3, "Add an article"),
+            ("PlannedTestCase/compact-summary.html", "RunnableTestCaseVariants", 4, "Remove an article"),
+            (@"testunitroot\main-summary.html", null, 0, DesktopViewsRes.TestCaseCount + " 4"),
+            (@"testunitroot\main-details.html", null, 0, "Shopping cart"),
+            (@"testunit\main-summary.html", "TestSuits", 1, "Sign-in"),
+            (@"testcase\main-summary.html", "TestCases", 1, "Valid password"),
+            (@"testcase\main-details.html", "TestCases", 2, "Wrong password"),
+            (@"testcasevariant\main-summary.html", "TestCaseVariants", 3, "Add an article"),
+        ];
+        foreach (var (template, table, id, shown) in views)
+            Assert.True(Text(await DesktopView(projectId, template, id, table)).Contains(shown), template);
+        Assert.Contains("Remove an article", Text(await DesktopView(projectId, "testcase/main-summary.html", 4, "TestCases", forReview: true)));
+
+        // The page's text, its tags left out.
+        static string Text(string html) => Regex.Replace(WebUtility.HtmlDecode(Regex.Replace(html, "<[^>]*>", " ")), @"\s+", " ");
+    }
+
+    /// <summary>
     /// The right area's view of a requirement document lists its chapters that no test case covers, and says so once all are covered.
     /// </summary>
     [Fact]
@@ -229,16 +290,18 @@ public sealed class WindowsClientServiceTests(WebServerFixture server)
     }
 
     /// <summary>The page the desktop's right area loads for an item: the view's URL from OpenDesktopView, through its sign-in.</summary>
-    async Task<string> DesktopView(string projectId, string template, int id, string table)
+    async Task<string> DesktopView(string projectId, string template, int id, string? table, bool forReview = false)
     {
         UserLogInResultModel loggedIn = Caller.PostJson<UserLogInInfoModel, UserLogInResultModel>(LogIn(projectId, ""), "LogIn");
         MainHtmlRenderingResultModel opened = Caller.PostJson<MainHtmlRenderingInfoModel, MainHtmlRenderingResultModel>(new()
         {
             ApiKey = WebServerFixture.ServiceApiKey, SessionID = loggedIn.SessionID, ProjectUnique = projectId, ProjectUserID = loggedIn.ProjectUserID,
-            RelativeTemplateFilePath = template, Items = [new() { ID = id, TableName = table }], Language2 = "en"
+            RelativeTemplateFilePath = template, Items = [new() { ID = id, TableName = table }], Language2 = "en", ForReview = forReview
         }, "OpenDesktopView");
         using HttpClient browser = new(new HttpClientHandler { CookieContainer = new CookieContainer() });
-        return await browser.GetStringAsync(opened.ViewUrl);
+        using HttpResponseMessage page = await browser.GetAsync(opened.ViewUrl);
+        Assert.True(page.StatusCode == HttpStatusCode.OK, $"{template}: {page.StatusCode}");
+        return await page.Content.ReadAsStringAsync();
     }
 
     /// <summary>A generic action as the desktop sends it, after its user signed in to the project.</summary>
