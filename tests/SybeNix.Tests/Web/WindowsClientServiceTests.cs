@@ -239,7 +239,7 @@ public sealed class WindowsClientServiceTests(WebServerFixture server)
     [Fact]
     public async Task ARequirementDocumentsViewListsTheChaptersNoTestCaseCovers()
     {
-        string projectId = await server.CreateExampleProjectAsync("Coverage");
+        string projectId = await server.CreateExampleProjectAsync("Chapter coverage");
         // The example's first test case covers "Sign in".
         var (documentId, uncoveredId) = server.WithProject(projectId, project =>
         {
