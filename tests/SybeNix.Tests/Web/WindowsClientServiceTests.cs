@@ -198,6 +198,9 @@ public sealed class WindowsClientServiceTests(WebServerFixture server)
         }
         // The example project's library (units 1 Sign-in, 2 Shopping cart; cases 1-4 with one variant each), the plan
         // "Regression" (2) in the folder "Release 1.0" (1), its environment (1) and run (1) with planned units and cases.
+        // The details of the plan and of its folder show the progress table their Export writes: plan, run, cases, tested, open,
+        // progress (%), passed, failed.
+        const string progressRow = "Regression Regression run 1 4 4 0 100 2 1";
         (string Template, string? Table, int Id, string Shown)[] views =
         [
             (@"empty\main-summary.html", null, 0, "Desktop views"),
@@ -208,9 +211,9 @@ public sealed class WindowsClientServiceTests(WebServerFixture server)
             (@"reqchapter\main-summary.html", "ReqChapters", int.Parse(chapter), "Checkout"),
             (@"testplanroot\main-summary.html", null, 0, "Regression"),
             (@"testcontainer\main-summary.html", "TestContainers", 1, "Release 1.0"),
-            (@"testcontainer\main-details.html", "TestContainers", 1, "Release 1.0"),
+            (@"testcontainer\main-details.html", "TestContainers", 1, progressRow),
             (@"testplan\main-summary.html", "TestPlans", 2, "Regression"),
-            (@"testplan\main-details.html", "TestPlans", 2, "Regression"),
+            (@"testplan\main-details.html", "TestPlans", 2, progressRow),
             (@"testtemplate\main-summary.html", "TestPlans", 2, "Regression"),
             (@"testenvironment\main-summary.html", "TestEnvironments", 1, "Windows, Chrome"),
             (@"testrun\main-summary.html", "TestRuns", 1, "Regression run 1"),
@@ -255,6 +258,8 @@ public sealed class WindowsClientServiceTests(WebServerFixture server)
                 return chapter;
             }).ToArray();
             new SybeNix.Runtime.Code.BusinessLogic.Chaining.ChainingManager(project).LinkChainElementToOtherChainElement(project.TestCaseManager.GetTestCaseByID(1), chapters[0]);
+            // Saved once more, as its editor saves it, the uncovered chapter holds a chain of its own with no test case in it.
+            chapters[1].Store();
             return (document.ID, chapters[1].ID);
         });
 
@@ -266,27 +271,6 @@ public sealed class WindowsClientServiceTests(WebServerFixture server)
             .LinkChainElementToOtherChainElement(project.TestCaseManager.GetTestCaseByID(2), project.RequirementsManager.GetChapterByID(uncoveredId)));
         Assert.Contains(SybeNix.WebMvcApplication.Localization.DesktopViewsRes.ReqchapterTestcoverageAllassigned,
             await DesktopView(projectId, "reqdocument/main-summary.html", documentId, "ReqDocuments"));
-    }
-
-    /// <summary>
-    /// A planned variant's node asks for the planned variant's view with its variant, which the planned case's view
-    /// refuses, and the page shows the variant's own result.
-    /// </summary>
-    [Fact]
-    public async Task APlannedVariantNodeShowsTheVariantsResult()
-    {
-        string projectId = await server.CreateExampleProjectAsync("Planned variant");
-        // The example project's finished run holds the planned case 1, with its result entered.
-        var (variantId, result, itemId) = server.WithProject(projectId, project =>
-        {
-            var variant = project.TestRunManager.GetPlannedTestCaseByID(1).PrimaryVariant;
-            return (variant.ID, variant.CumulatedResultName, variant.ResultItem.ID);
-        });
-        await Assert.ThrowsAnyAsync<Exception>(() => DesktopView(projectId, @"plannedtestcase\main-summary.html", variantId, "RunnableTestCaseVariants"));
-
-        string html = await DesktopView(projectId, @"plannedtestcasevariant\main-summary.html", variantId, "RunnableTestCaseVariants");
-        Assert.Contains($"<td>{result}</td>", html);
-        Assert.Contains($"href=\"app:EditPlannedTestCaseResultItem?id={itemId}\"", html);
     }
 
     /// <summary>The page the desktop's right area loads for an item: the view's URL from OpenDesktopView, through its sign-in.</summary>

@@ -194,9 +194,9 @@ new DataCacheInformation("ReqFolders"))));
             // A non-positive document ID returns an empty collection without querying.
             if (documentID <= 0) return new ReqChapterCollection();
 
-            // A chapter counts as unassigned when no chain element of its table 'ReqChapters'
-            // points to its ID. The cache entry names both tables, so a change to either one
-            // invalidates the result. Sorting by the parent positions first and then by the own position keeps
+            // A chapter counts as unassigned when none of its chains (the chain elements of its table
+            // 'ReqChapters' with its ID) also holds a test case. The cache entry names both tables,
+            // so a change to either one invalidates the result. Sorting by the parent positions first and then by the own position keeps
             // siblings grouped under their ancestors in the flat list.
             return new ReqChapterCollection(LoadArrayFromTable<ReqChapter>(Project.DataQuerier.ExecuteTable(
                 $@"SELECT *
@@ -206,9 +206,12 @@ new DataCacheInformation("ReqFolders"))));
                         (
                             SELECT [ChainElements].[ObjectID]
                             FROM [ChainElements]
+                            INNER JOIN [ChainElements] [TestCaseElements] ON [TestCaseElements].[ChainUniqueID] = [ChainElements].[ChainUniqueID]
+                                AND [TestCaseElements].[ObjectType] = @TestCaseObjectType
                             WHERE [ChainElements].[ObjectType] = 'ReqChapters'
                         )
                         ORDER BY [ReqChapters].[ParentHierarchyOrderPositions], [ReqChapters].[OrderPosition]",
+                Project.DataQuerier.CreateParameterCollection(Project.DataQuerier.CreateParameter("@TestCaseObjectType", "TestCases")),
                 new DataCacheInformation("ReqChapters", "ChainElements"))));
         }
 
