@@ -7,5 +7,5 @@ public enum AiKnowledgeGuidelineResolutionScope
     Global = 1,
     /// <summary>Project applicability. A new project version supersedes the older project version.</summary>
     Project = 2,
-    GlobalDefault = 3
+    GlobalDefault = Global
 }

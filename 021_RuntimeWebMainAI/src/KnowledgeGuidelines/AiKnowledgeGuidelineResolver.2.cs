@@ -31,7 +31,7 @@ public sealed class AiKnowledgeGuidelineResolver
             .Where(item => !item.ValidUntilUtc.HasValue || item.ValidUntilUtc.Value > utcNow)
             .Where(item => item.ScenarioIds.Contains(scenarioId, StringComparer.OrdinalIgnoreCase))
             .ToArray();
-        // Guidelines flagged on-premises only are dropped unless the zone is NativeSou; the count
+        // Guidelines flagged on-premises only are dropped unless the zone is NativeSou (on premises); the count
         // of dropped ones becomes GuidelineExclusionCount.
         var zoneSafe = eligible
             .Where(item => !item.OnPremisesOnly || dataZone == AiDataZone.NativeSou)

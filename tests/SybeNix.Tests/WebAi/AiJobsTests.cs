@@ -4,9 +4,11 @@ using System.Text.Json;
 using System.Text.RegularExpressions;
 using OpenAiCompatibleServer;
 using RuntimeWebMain.AI;
+using RuntimeWebMain.AI.KnowledgeGuidelines;
 using RuntimeWebMain.Services;
 using SybeNix.RuntimeClientServerShared.CommunicationModels.AI;
 using SybeNix.Tests.Web;
+using SybeNix.WebMvcApplication.Localization;
 using Xunit;
 
 namespace SybeNix.Tests.WebAi;
@@ -221,29 +223,55 @@ public sealed class AiJobsTests(WebServerFixture server) : IDisposable
     }
 
     [Fact]
-    public async Task AGuidelineThatTheChatsEvidenceLinksOpensOnItsSourcePage()
+    public async Task AnOnPremisesOnlyGuidelineIsLinkedUnderTheOnPremisesChatsAnswerAndOpensOnItsSourcePage()
     {
         string id = await server.CreateExampleProjectAsync("AiGuidelineSource");
         using HttpClient admin = await SetUpProviderAsync(id, "project-ai-chat-v1");
         using HttpClient user = await ProjectUserAsync(id);
-        // The admin, made a project manager, writes a guideline for the chat.
+        // The admin, made a project manager, writes a guideline for on-premises providers only.
         await user.PostAsJsonAsync("/project/users/groups/save", new { Id = 0, Name = "ProjectManager", Role = "ProjectManager", IsActive = true });
         await user.PostAsJsonAsync("/project/users/groups/members/add", new { GroupId = 2, UserIds = new[] { 1 } });
         await WebServerFixture.PostFormAsync(user, "/project/settings/ai-knowledge-guidelines?createNew=true", "/project/settings/ai-knowledge-guidelines/save", new()
         {
             ["Title"] = "Failures", ["Content"] = "Name a failed result by its step.", ["ScenarioIds"] = "project-ai-chat-v1",
-            ["Priority"] = "5", ["IsActive"] = "true", ["ProviderScope"] = "ApprovedProfiles"
+            ["Priority"] = "5", ["IsActive"] = "true", ["ProviderScope"] = "OnPremisesOnly"
         });
-        string token = Regex.Match(await user.GetStringAsync("/project/ai-chat"), "name=\"__RequestVerificationToken\" type=\"hidden\" value=\"([^\"]+)\"").Groups[1].Value;
-        var submitted = await SubmitChatAsync(user, token, new { Message = "How often did the test results pass or fail?" });
-        await ChatAnswerAsync(user, submitted);
-        string chatId = submitted.Body.GetProperty("Chat").GetProperty("ChatId").GetString()!;
-        JsonElement evidence = (await user.GetFromJsonAsync<JsonElement>("/project/ai-chat/chats/" + chatId)).GetProperty("Turns")[0].GetProperty("Evidence");
 
-        string link = evidence.GetProperty("Sources").EnumerateArray().Single(source => source.GetProperty("SourceKind").GetString() == "knowledge_guideline").GetProperty("Url").GetString()!;
-        var page = await user.GetAsync(link);
-        Assert.Equal(HttpStatusCode.OK, page.StatusCode);
-        Assert.Contains("Name a failed result by its step.", await page.Content.ReadAsStringAsync());
+        // The question is asked on the chat page; the answer lists its sources, and the guideline's link is clicked.
+        using var browser = await HeadlessBrowser.StartAsync();
+        await browser.OpenSignedInAsync(server.BaseAddress, id, "/project/ai-chat");
+        await browser.RunAsync("""
+            const done = arguments[0];
+            document.getElementById('ProjectAiChatMessageInput').value = 'How often did the test results pass or fail?';
+            document.getElementById('ProjectAiChatSubmitButton').click();
+            const click = () => {
+                const link = [...document.querySelectorAll('.project-ai-chat__sources a')].find(item => item.textContent === 'Failures');
+                if (!link) return setTimeout(click, 200);
+                done(link.href);
+                link.click();
+            };
+            click();
+            """);
+        string page = (await browser.RunAsync("""
+            const done = arguments[0];
+            const read = () => location.pathname.includes('/ai-knowledge-guidelines/source/') ? done(document.body.innerText) : setTimeout(read, 100);
+            read();
+            """)).GetString()!;
+        Assert.Contains("Name a failed result by its step.", page);
+        Assert.Contains(ProjectAiKnowledgeGuidelineLocalization.OnPremisesOnly + "\t" + GlobalRes.Yes, page);
+    }
+
+    [Fact]
+    public void AnOnPremisesOnlyGuidelineIsResolvedForTheOnPremisesZoneAndKeptFromAnExternalOne()
+    {
+        var guideline = new AiKnowledgeGuidelineCandidate(Guid.NewGuid(), AiKnowledgeGuidelineResolutionScope.Project, 1, "Failures",
+            "Name a failed result by its step.", 5, true, null, null, ["project-ai-chat-v1"], OnPremisesOnly: true, DateTime.UtcNow);
+        var resolver = new AiKnowledgeGuidelineResolver();
+
+        Assert.Single(resolver.Resolve([guideline], "project-ai-chat-v1", AiDataZone.OnPremises, DateTime.UtcNow).Guidelines);
+        var external = resolver.Resolve([guideline], "project-ai-chat-v1", AiDataZone.ExternalEU, DateTime.UtcNow);
+        Assert.Empty(external.Guidelines);
+        Assert.Equal(1, external.ExcludedByDataZoneCount);
     }
 
     [Fact]

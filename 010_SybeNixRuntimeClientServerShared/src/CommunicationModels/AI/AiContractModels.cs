@@ -264,7 +264,7 @@ public enum AiDataZone
     Global = 17,
     Internal = 18,
     Local = 19,
-    NativeSou = 20,
+    NativeSou = OnPremises,
     Ok = 21,
     OnPremise = OnPremises,
     OpenRouterEu = 23,

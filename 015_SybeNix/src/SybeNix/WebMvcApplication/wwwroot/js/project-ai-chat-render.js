@@ -1,5 +1,5 @@
-// Project AI chat page: the transcript. Each turn shows its question, its answer (or why there is none) and the answer's
-// suggested follow-ups; a click on one is handed to the page (project-ai-chat.js).
+// Project AI chat page: the transcript. Each turn shows its question, its answer (or why there is none), the answer's
+// sources and its suggested follow-ups; a click on a follow-up is handed to the page (project-ai-chat.js).
 window.ProjectAiChatRender = (function () {
     'use strict';
 
@@ -21,6 +21,19 @@ window.ProjectAiChatRender = (function () {
         article.append(element('div', 'project-ai-chat__answer' + (item.Status > Succeeded ? ' error' : ''), answer));
         if (item.Status === Succeeded && item.ProviderCaption) {
             article.append(element('small', 'project-ai-chat__caption', item.ProviderCaption + ' · ' + item.ModelCaption));
+        }
+        // The sources the answer's evidence names, each a link to its own page where it has one.
+        const sources = item.Status === Succeeded && item.Evidence ? item.Evidence.Sources || [] : [];
+        if (sources.length > 0) {
+            const list = element('ul', 'project-ai-chat__sources');
+            sources.forEach(source => {
+                const entry = element(source.Url ? 'a' : 'span', null, source.DisplayName || source.SourceId);
+                if (source.Url) entry.href = source.Url;
+                const line = element('li');
+                line.append(entry);
+                list.append(line);
+            });
+            article.append(list);
         }
         const actions = item.Status === Succeeded && item.Evidence ? item.Evidence.SuggestedActions || [] : [];
         if (actions.length > 0) {
