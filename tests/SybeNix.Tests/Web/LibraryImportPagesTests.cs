@@ -22,9 +22,8 @@ public sealed class LibraryImportPagesTests(WebServerFixture server)
             Regex.Match(await user.GetStringAsync(page), "name=\"__RequestVerificationToken\" type=\"hidden\" value=\"([^\"]+)\"").Groups[1].Value))
             .Select(field => KeyValuePair.Create(field.Item1, field.Item2))));
 
-    async Task<HttpClient> SignInWithBaselinesAsync(string name)
+    async Task<HttpClient> SignInWithBaselinesAsync(string id)
     {
-        string id = await server.CreateExampleProjectAsync(name);
         var user = server.CreateClient();
         await server.SignInProjectAdminAsync(user, id);
         await user.PostAsJsonAsync("/project/ui-settings/save", new { WebClientExperienceProfile = "Full", TextEditorMode = 1, TrashRetentionDays = 30, ReferenceBaselinesEnabled = true });
@@ -34,12 +33,12 @@ public sealed class LibraryImportPagesTests(WebServerFixture server)
     [Fact]
     public async Task ATestCaseIsTakenOverFromAnotherProjectsReferenceBaseline()
     {
-        using HttpClient author = await SignInWithBaselinesAsync("Standards source");
+        using HttpClient author = await SignInWithBaselinesAsync(await server.CreateExampleProjectAsync("Standards source"));
         string baselines = await author.GetStringAsync("/project/reference-baselines");
         await PostAsync(author, "/project/reference-baselines", "/project/reference-baselines/create", ("OperationID", Field(baselines, "OperationID")),
             ("Name", "Release 1"), ("Reason", "Standard"), ("RequirementSelection", ":0"), ("TestUnitID", "1"));
 
-        using HttpClient user = await SignInWithBaselinesAsync("Standards target");
+        using HttpClient user = await SignInWithBaselinesAsync(await server.CreateExampleProjectAsync("Standards target"));
         Assert.Contains("href=\"/project/standards\"", await user.GetStringAsync("/project/test-library"));
         async Task<string> first(string url, string title) => (await user.GetFromJsonAsync<JsonElement>(url)).GetProperty("Items").EnumerateArray()
             .First(item => item.GetProperty("Title").GetString()!.Contains(title)).GetProperty("Id").ToString();
@@ -52,6 +51,45 @@ public sealed class LibraryImportPagesTests(WebServerFixture server)
 
         Assert.Matches("STD Valid password\\s*: created", Regex.Replace(await user.GetStringAsync(committed.Headers.Location!.OriginalString), "<[^>]+>", ""));
         Assert.Contains("STD Valid password", await TestLibraryPageTests.LibraryTreeTitlesAsync(user));
+    }
+
+    [Fact]
+    public async Task ABaselinesCaseShowsTheImagesOfItsDescriptionAndStepsFromTheBaselinesAssets()
+    {
+        string id = await server.CreateExampleProjectAsync("Baseline images");
+        using HttpClient author = await SignInWithBaselinesAsync(id);
+        byte[] image = Convert.FromBase64String("iVBORw0KGgoAAAANSUhEUgAAAAEAAAABCAYAAAAfFcSJAAAADUlEQVR42mNk+M9QDwADhgGAWjR9awAAAABJRU5ErkJggg==");
+        string description = Guid.NewGuid() + ".png", step = Guid.NewGuid() + ".png";
+        var (title, variantId) = server.WithProject(id, project =>
+        {
+            var testCase = project.TestCaseManager.GetTestCaseByID(1);
+            foreach (var (folder, file) in new[] { (testCase.HtmlEditorInlineImagesFolderPath.FullName, description), (testCase.PrimaryVariant.HtmlEditorInlineImagesFolderPath.FullName, step) })
+            {
+                Directory.CreateDirectory(folder);
+                File.WriteAllBytes(Path.Combine(folder, file), image);
+            }
+            return (testCase.Title, testCase.PrimaryVariant.ID);
+        });
+        author.DefaultRequestHeaders.Add("RequestVerificationToken",
+            Regex.Match(await author.GetStringAsync("/project/test-library"), "name=\"__RequestVerificationToken\" type=\"hidden\" value=\"([^\"]+)\"").Groups[1].Value);
+        await author.PostAsJsonAsync("/project/test-library/item/basics", new { ItemKind = "case", Id = 1, Title = title, Tags = "",
+            ExpectedEditFingerprint = Field(await author.GetStringAsync("/project/test-library/case/1"), "ExpectedEditFingerprint"), DescriptionHtml = $"<p>The form</p><img src=\"http://pseudo-image-folder-path/{description}\">" });
+        await author.PostAsJsonAsync("/project/test-library/case/variant-texts", new { TestCaseId = 1, VariantId = variantId, TestStepsHtml = $"<p>Sign in</p><img src=\"http://pseudo-image-folder-path/{step}\">" });
+        string baselines = await author.GetStringAsync("/project/reference-baselines");
+        var created = await PostAsync(author, "/project/reference-baselines", "/project/reference-baselines/create", ("OperationID", Field(baselines, "OperationID")),
+            ("Name", "Release 1"), ("Reason", "Images"), ("RequirementSelection", ":0"), ("TestUnitID", "1"));
+        string baseline = Regex.Match(created.Headers.Location!.OriginalString, "reference-baselines/([0-9a-f-]{36})").Groups[1].Value;
+
+        // Another sign-in's page of the case points both images at the baseline's asset route, which answers with the image.
+        using HttpClient other = await SignInWithBaselinesAsync(id);
+        string page = await other.GetStringAsync($"/project/reference-baselines/{baseline}?objectType=TestCases&objectID=1");
+        var sources = Regex.Matches(page, "<img[^>]* src=\"([^\"]+)\"").Select(m => WebUtility.HtmlDecode(m.Groups[1].Value)).Distinct().ToArray();
+        Assert.Equal(2, sources.Length);
+        foreach (string source in sources)
+        {
+            Assert.StartsWith($"/project/reference-baselines/{baseline}/asset?inline=true&assetID=", source);
+            Assert.Equal(image, await other.GetByteArrayAsync(source));
+        }
     }
 
     [Fact]

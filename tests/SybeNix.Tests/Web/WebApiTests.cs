@@ -89,6 +89,27 @@ public sealed class WebApiTests(WebServerFixture server)
     }
 
     [Fact]
+    public async Task McpUpdatingAFolderWithAnImageToItsOwnTextReportsNoChange()
+    {
+        string projectId = await server.CreateExampleProjectAsync("McpUnchangedFolder");
+        using HttpClient admin = server.CreateClient();
+        await server.SignInAdminAsync(admin);
+        using HttpClient user = await server.SignInProjectAsync(projectId);
+        string key = await server.CreateProjectApiKeyAsync(admin, user, "project.test-container.update");
+        using HttpClient client = server.CreateClient();
+        // The folder's description holds an image, stored with the image folder placeholder.
+        string description = $"<p>Scope</p><img src=\"http://pseudo-image-folder-path/{Guid.NewGuid()}.png\">";
+        await user.PostAsJsonAsync("/project/performed-tests/update-basics", new { Id = 1, ItemKind = "container", Title = "Release 1.0", DescriptionHtml = description });
+
+        async Task<JsonElement> call(string name, object arguments) => (await RpcAsync(client, key, projectId, new { jsonrpc = "2.0", id = 1, method = "tools/call",
+            @params = new { name, arguments } })).GetProperty("result").GetProperty("structuredContent").GetProperty("data");
+        string token = (await call("garravio_project_action_prepare", new { capabilityId = "project.test-container.update", idempotencyKey = "folder-" + Guid.NewGuid().ToString("N"),
+            arguments = new { itemId = 1, title = "Release 1.0", descriptionHtml = description } })).GetProperty("previewToken").GetString()!;
+        JsonElement committed = await call("garravio_project_action_commit", new { capabilityId = "project.test-container.update", previewToken = token });
+        Assert.False(committed.GetProperty("result").GetProperty("changed").GetBoolean());
+    }
+
+    [Fact]
     public async Task McpCreatesAReleaseThatTheReleasesPageListsAndExportsItsOverviewAsAPdf()
     {
         string projectId = await server.CreateExampleProjectAsync("McpRelease");

@@ -40,11 +40,14 @@ public static class LibraryBaselinePresentation
             // matches its stored reference.
             var reference = HtmlAgilityPack.HtmlEntity.DeEntitize(node.GetAttributeValue("src", ""));
             // Only captured assets from the same context and kind match, either by their original
-            // reference or by the pseudo folder path plus file name; the first match wins.
+            // reference, by the pseudo folder path plus file name, or by a file URL of the image
+            // folder that ends with the original reference (texts captured with their placeholder
+            // expanded); the first match wins.
             var asset = item.Assets.FirstOrDefault(a => a.Availability == "captured" && a.Context == context
                 && a.Kind == (attribute ? "attribute-inline" : "inline")
                 && (reference.Equals(a.OriginalReference, StringComparison.OrdinalIgnoreCase)
-                    || reference.Equals("http://pseudo-image-folder-path/" + a.FileName, StringComparison.OrdinalIgnoreCase)));
+                    || reference.Equals("http://pseudo-image-folder-path/" + a.FileName, StringComparison.OrdinalIgnoreCase)
+                    || reference.StartsWith("file:", StringComparison.OrdinalIgnoreCase) && reference.EndsWith("/" + a.OriginalReference, StringComparison.OrdinalIgnoreCase)));
             if (asset is null)
             {
                 // An image with no captured asset is dropped so no external or unresolved source

@@ -6,6 +6,7 @@ using SybeNix.Runtime.Code.BusinessLogic.Base;
 using SybeNix.Runtime.Code.BusinessLogic.Hierarchy;
 using SybeNix.Runtime.Code.BusinessLogic.Permissions;
 using SybeNix.Runtime.Code.BusinessLogic.Projects;
+using SybeNix.Runtime.Code.BusinessLogic.Projects.Settings;
 using SybeNix.Runtime.Code.BusinessLogic.Projects.Trash;
 using SybeNix.Runtime.Code.BusinessLogic.TestPlansAndRuns.PlannedTestCases;
 using SybeNix.Runtime.Code.BusinessLogic.TestPlansAndRuns.PlannedTestUnits;
@@ -14,7 +15,9 @@ using SybeNix.Runtime.Code.BusinessLogic.TestPlansAndRuns.TestPlans;
 using SybeNix.Runtime.Code.BusinessLogic.TestPlansAndRuns.TestRuns;
 using SybeNix.Runtime.Code.BusinessLogic.TestPlansAndRuns.TreeControllers;
 using SybeNix.Runtime.Code.BusinessLogic.UserManagement;
+using SybeNix.Runtime.Code.Sys;
 using SybeNix.WebMvcApplication.Areas.Client.Code.BusinessLogic.Projects.Full;
+using ZetaHtmlEditControl.Code.Html;
 
 namespace SybeNix.WebMvcApplication.Areas.Project.Code.BusinessLogic.PerformedTests;
 
@@ -725,11 +728,11 @@ public sealed class TestPlanningStructureService
         if (!CanUpdate(project, user, item)) return TestPlanningStructureResult<TestContainer>.Failure(TestPlanningStructureCode.Denied);
         normalizedDescription = FastWebApiHostInlineImageUrlConverter.MapImageUrlsToPlaceHolder(item, normalizedDescription);
 
-        // Change detection uses the normalized values and treats a stored null as empty text.
-        // Resubmitting the same text with only outer spaces around the title reports no change and
-        // stores nothing.
+        // Change detection uses the normalized values and compares the description with the stored
+        // text in its placeholder form, treating a stored null as empty text. Resubmitting the same
+        // text with only outer spaces around the title reports no change and stores nothing.
         var changed = !string.Equals(item.Title ?? string.Empty, normalizedTitle, StringComparison.Ordinal)
-            || !string.Equals(item.DescriptionRaw ?? string.Empty, normalizedDescription, StringComparison.Ordinal);
+            || !string.Equals(StoredDescriptionRaw(project, item), normalizedDescription, StringComparison.Ordinal);
         if (changed)
         {
             item.Title = normalizedTitle;
@@ -753,7 +756,7 @@ public sealed class TestPlanningStructureService
         normalizedDescription = FastWebApiHostInlineImageUrlConverter.MapImageUrlsToPlaceHolder(item, normalizedDescription);
 
         var changed = !string.Equals(item.Title ?? string.Empty, normalizedTitle, StringComparison.Ordinal)
-            || !string.Equals(item.DescriptionRaw ?? string.Empty, normalizedDescription, StringComparison.Ordinal);
+            || !string.Equals(StoredDescriptionRaw(project, item), normalizedDescription, StringComparison.Ordinal);
         if (changed)
         {
             item.Title = normalizedTitle;
@@ -761,5 +764,15 @@ public sealed class TestPlanningStructureService
             if (store) item.Store();
         }
         return TestPlanningStructureResult<TestPlan>.Success(item, changed);
+    }
+
+    /// <summary>
+    /// The stored description as DescriptionRaw reads it (the raw text in Markdown mode, when there is one, else the
+    /// HTML), with the image folder placeholder kept instead of expanded for display.
+    /// </summary>
+    private static string StoredDescriptionRaw(Project project, IDescriptionAware item)
+    {
+        var raw = project.Settings.TextEditorMode == TextEditorMode.Markdown ? item.GetDescriptionRaw(ImageExpandMode.KeepPlaceHolders) : null;
+        return (string.IsNullOrEmpty(raw) ? item.GetDescription(ImageExpandMode.KeepPlaceHolders) : raw) ?? string.Empty;
     }
 }
