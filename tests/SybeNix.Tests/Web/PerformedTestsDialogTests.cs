@@ -213,7 +213,7 @@ public sealed class PerformedTestsDialogTests(WebServerFixture server)
             const done = arguments[0];
             window.open = url => done(url);
             performedTestsCreateSelectedTreeReportingToolbarActions(performedTestsGetTreeRow('run:1'))
-                .find(action => action.text === 'Web report standard').onClick();
+                .find(action => action.text === 'Standard report').onClick();
             """)).GetString()!;
         await browser.OpenAsync(new Uri(configure));
         var report = await browser.RunAsync("""

@@ -59,6 +59,46 @@ public sealed class TestLibraryPageTests(WebServerFixture server)
         Assert.Equal(HttpStatusCode.NotFound, (await user.GetAsync(source.Insert(source.LastIndexOf('/') + 1, "../"))).StatusCode);
     }
 
+    /// <summary>
+    /// A reusable step with an image, saved, read and saved again as the page loaded it: the second save names the copy
+    /// the first one made, and is accepted.
+    /// </summary>
+    [Fact]
+    public async Task AReusableStepWithAnImageIsSavedAgainAsLoaded()
+    {
+        string id = await server.CreateExampleProjectAsync("Reusable step saved twice");
+        using HttpClient user = await SignInAsync(id, "/project/test-library");
+        await user.PostAsJsonAsync("/project/ui-settings/save", new { WebClientExperienceProfile = "Full", TextEditorMode = 1, TrashRetentionDays = 30, ReusableTestStepsEnabled = true });
+        string file = Guid.NewGuid() + ".png";
+        byte[] image = [0x89, 0x50, 0x4E, 0x47, 7, 8, 9];
+        string folder = server.WithProject(id, project => Path.Combine(project.HtmlEditorInlineImagesBaseFolderPath.FullName, "TestCase"));
+        Directory.CreateDirectory(folder);
+        File.WriteAllBytes(Path.Combine(folder, file), image);
+        async Task<JsonElement> SaveAsync(object block, string fingerprint)
+        {
+            JsonElement prepared = await (await user.PostAsJsonAsync("/project/reusable-test-steps/prepare", new
+            {
+                CapabilityID = "project.reusable-test-step.save", IdempotencyKey = Guid.NewGuid().ToString("N"), Arguments = new { block, expectedFingerprint = fingerprint }
+            })).Content.ReadFromJsonAsync<JsonElement>();
+            Assert.True(prepared.GetProperty("Success").GetBoolean(), prepared.ToString());
+            await user.PostAsJsonAsync("/project/reusable-test-steps/commit", new
+            {
+                CapabilityID = "project.reusable-test-step.save", PreviewToken = prepared.GetProperty("Datum").GetProperty("Token").GetString()
+            });
+            return (await user.GetFromJsonAsync<JsonElement>("/project/reusable-test-steps/read?operation=list")).GetProperty("Datum").GetProperty("blocks")[0];
+        }
+
+        JsonElement saved = await SaveAsync(new { ID = "", TestUnitID = 1, Title = "Sign in", StepsRaw = $"<p>Open the page</p><img src=\"http://pseudo-image-folder-path/{file}\">", ExpectedRaw = "", Note = "", Archived = false }, "");
+        saved = await SaveAsync(new
+        {
+            ID = saved.GetProperty("ID").GetString(), TestUnitID = 1, Title = "Sign in again", StepsRaw = saved.GetProperty("StepsRaw").GetString(), ExpectedRaw = "", Note = "", Archived = false
+        }, saved.GetProperty("Fingerprint").GetString()!);
+
+        Assert.Equal("Sign in again", saved.GetProperty("Title").GetString());
+        string source = Regex.Match(saved.GetProperty("StepsHtml").GetString()!, "src=\"(/project/Attachment/GetInlineImage\\?id=[^\"]+)\"").Groups[1].Value;
+        Assert.Equal(image, await user.GetByteArrayAsync(source));
+    }
+
     [Fact]
     public async Task AnImageInACasesTextShowsOnTheCasePageAndItsAttachmentOpensInThePreview()
     {

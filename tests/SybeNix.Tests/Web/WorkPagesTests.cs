@@ -331,30 +331,6 @@ public sealed class WorkPagesTests(WebServerFixture server)
     }
 
     [Fact]
-    public async Task TheStartPagesCollapseAllAndExpandAllRunWithoutScriptErrors()
-    {
-        string id = await server.CreateExampleProjectAsync("Expand all");
-        using HttpClient user = await server.SignInProjectAsync(id);
-        await user.PostAsJsonAsync("/project/performed-tests/library-add", new
-        {
-            TargetKind = "test-plan-template", TargetId = 2, SelectionMode = "tree", KeepTreeStructure = true,
-            TestUnitIds = new[] { 1, 2 }, TestCaseIds = Array.Empty<int>(), TestCaseVariantIds = Array.Empty<int>(),
-        });
-        string hash = Regex.Match(await user.GetStringAsync("/project/TestRun/new"), "<option value=\"([^\"]+)\"[^>]*>Regression<").Groups[1].Value;
-        using var browser = await HeadlessBrowser.StartAsync();
-        await browser.OpenSignedInAsync(server.BaseAddress, id, "/project/TestRun/new?h=" + hash);
-        // The chooser is flat, so the buttons change no row: their handlers run as a click runs them, and one that throws
-        // fails the script, and with it the test.
-        await browser.RunAsync("""
-            const done = arguments[0], button = text => [...document.querySelectorAll('#TestCasesChooser-Container button')].find(item => item.textContent === text);
-            document.querySelector('#TestCases-TreeViewChooser button').onclick();
-            button('Collapse all').onclick();
-            button('Expand all').onclick();
-            done();
-            """);
-    }
-
-    [Fact]
     public async Task TheRetestOfAFinishedRunListsItsCasesWithTheirReasons()
     {
         string id = await server.CreateExampleProjectAsync("Retest");

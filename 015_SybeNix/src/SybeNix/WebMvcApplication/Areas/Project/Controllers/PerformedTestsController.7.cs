@@ -655,7 +655,12 @@ public sealed partial class PerformedTestsController : ProjectMvcBaseController
                             webRequest.Parameters,
                             webRequest.Format);
 
-                    model.ErrorMessage = exception.Message;
+                    // The message alone: an ArgumentException's Message ends with its parameter's name
+                    // (" (Parameter 'columns')"), which is what an empty message with that name gives.
+                    string suffix = new ArgumentException(string.Empty, exception.ParamName).Message;
+                    model.ErrorMessage = exception.Message.EndsWith(suffix, StringComparison.Ordinal)
+                        ? exception.Message[..^suffix.Length]
+                        : exception.Message;
                     // The status is set on Response before the view is returned, so the page is
                     // rendered while the response reports a bad request.
                     Response.StatusCode = StatusCodes.Status400BadRequest;

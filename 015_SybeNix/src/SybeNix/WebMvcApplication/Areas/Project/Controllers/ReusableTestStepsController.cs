@@ -397,14 +397,15 @@ public sealed class ReusableTestStepsController
             .ToArray();
         var user = project.UserManager.GetUserByID(this.GetCurrentUserId());
         var allowedImages = new HashSet<string>(StringComparer.OrdinalIgnoreCase);
-        // Collects every GUID-shaped file name (8-4-4-4-12 hex digits, with an optional extension)
-        // that follows a slash in the serialized content. For example, ".../3f2a...c1.png" adds
-        // "3f2a...c1.png" to the allowed set.
+        // Collects every GUID-shaped file name (8-4-4-4-12 hex digits, or the same 32 digits without
+        // dashes as a saved step's copies are named, with an optional extension) that follows a
+        // slash in the serialized content. For example, ".../3f2a...c1.png" adds "3f2a...c1.png" to
+        // the allowed set.
         void AddImages(object content)
         {
             foreach (System.Text.RegularExpressions.Match match in Regex.Matches(
                 Newtonsoft.Json.Linq.JToken.FromObject(content).ToString(),
-                @"/(?<file>[a-f0-9]{8}-[a-f0-9]{4}-[a-f0-9]{4}-[a-f0-9]{4}-[a-f0-9]{12}(?:\.[a-z0-9]+)?)",
+                @"/(?<file>(?:[a-f0-9]{8}-[a-f0-9]{4}-[a-f0-9]{4}-[a-f0-9]{4}-[a-f0-9]{12}|[a-f0-9]{32})(?:\.[a-z0-9]+)?)",
                 RegexOptions.IgnoreCase))
             {
                 allowedImages.Add(match.Groups["file"].Value);
