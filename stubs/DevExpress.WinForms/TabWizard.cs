@@ -93,7 +93,8 @@ namespace DevExpress.XtraTab
 		public event TabPageChangedEventHandler SelectedPageChanged;
 		public event TabPageChangingEventHandler SelectedPageChanging;
 		public XtraTabPage SelectedTabPage { get => SelectedTab as XtraTabPage; set { if (value != null && base.TabPages.Contains(value)) SelectedTab = value; } }
-		public int SelectedTabPageIndex { get => SelectedTabPage == null ? -1 : TabPages.IndexOf(SelectedTabPage); set => SelectedTabPage = TabPages[value]; }
+		/// <summary>An index outside the pages leaves the selection as it is.</summary>
+		public int SelectedTabPageIndex { get => SelectedTabPage == null ? -1 : TabPages.IndexOf(SelectedTabPage); set { if (value >= 0 && value < TabPages.Count) SelectedTabPage = TabPages[value]; } }
 		public void BeginInit() { }
 		public void EndInit() { }
 		public Size CalcSizeByPageClient(Size clientSize) => new Size(clientSize.Width + Width - DisplayRectangle.Width, clientSize.Height + Height - DisplayRectangle.Height);

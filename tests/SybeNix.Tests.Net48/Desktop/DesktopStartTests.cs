@@ -328,6 +328,90 @@ public sealed partial class DesktopBackendTests
             .GetMethod("Open", new[] { typeof(string), typeof(SybeNix.Runtime.Code.BusinessLogic.Base.DBObjectBase) })!.Invoke(null, new object?[] { @"empty\main-summary.html", null }));
     });
 
+    [UiFact]
+    public void TheTemplateSelectedAfterTheOverviewTabOfAPlanRunOrFolderShowsItsOverview()
+    {
+        // The tree shows folders (the example's run is in a plan in a folder).
+        backend.EnsureLoaded();
+        backend.Host.CurrentProject.Settings.TestContainersEnabled = true;
+        backend.Host.CurrentProject.Settings.Store();
+        withMainForm(form =>
+        {
+            // A plan, a run and a folder show their dashboard before their overview; the user clicks "Overview", then the
+            // plan's template, which has no dashboard: the right area shows the template's overview once its timer ticks.
+            var run = backend.Host.CurrentProject.TestRunManager.GetTestRunByID(1);
+            var tree = form.MainTree.TreeView;
+            var area = (MainAreaControl)form.Controls.Find("mainAreaControl", true)[0];
+            T field<T>(string name) => (T)typeof(MainAreaControl).GetField(name, BindingFlags.NonPublic | BindingFlags.Instance)!.GetValue(area);
+            var tabs = field<DevExpress.XtraTab.XtraTabControl>("tabControl");
+            var timer = field<System.Windows.Forms.Timer>("notifyChangedTimer");
+            void click(DevExpress.XtraTreeList.Nodes.TreeListNode node)
+            {
+                tree.FocusedNode = node;
+                for (var until = DateTime.Now.AddSeconds(30); (timer.Enabled || field<object>("_tih") != node.Tag) && DateTime.Now < until;) Application.DoEvents();
+            }
+            // The user opens the plans' nodes down to the one of the item.
+            DevExpress.XtraTreeList.Nodes.TreeListNode node(Func<TreeItemHolderBase, bool> shows)
+            {
+                var open = new Queue<DevExpress.XtraTreeList.Nodes.TreeListNode>(tree.Nodes.Cast<DevExpress.XtraTreeList.Nodes.TreeListNode>().Where(root => root.Tag is TestPlanRootTreeItemHolder));
+                var next = open.Dequeue();
+                for (; !shows((TreeItemHolderBase)next.Tag); next = open.Dequeue())
+                {
+                    next.Expanded = true;
+                    Application.DoEvents();
+                    foreach (DevExpress.XtraTreeList.Nodes.TreeListNode child in next.Nodes) open.Enqueue(child);
+                }
+                return next;
+            }
+            foreach (var item in new SybeNix.Runtime.Code.BusinessLogic.Base.DBObjectBase[] { run.TestPlan, run, run.TestPlan.TestContainer })
+            {
+                click(node(holder => holder.Item?.GetType() == item.GetType() && holder.Item.ID == item.ID));
+                Assert.Contains(field<DevExpress.XtraTab.XtraTabPage>("dashboardTabPage"), tabs.TabPages);
+                tabs.SelectedTabPage = field<DevExpress.XtraTab.XtraTabPage>("overviewTabPage");
+                click(node(holder => holder is TestTemplateTreeItemHolder && holder.Item.ID == run.TestPlan.ID));
+
+                Assert.False(form.IsDisposed || backend.Host.ForcedApplicationExit);
+                Assert.Same(field<DevExpress.XtraTab.XtraTabPage>("overviewTabPage"), tabs.SelectedTabPage);
+                Assert.Equal(@"testtemplate\main-summary.html", field<string>("_relativeSummaryFilePath"));
+            }
+            backend.Host.CurrentProject.Settings.TestContainersEnabled = false;
+            backend.Host.CurrentProject.Settings.Store();
+        });
+    }
+
+    [UiFact]
+    public void TheFirstStartCopiesTheStandardProjectWhichTheStartScreenOpens()
+    {
+        // A new user's projects folder has no "Standard" yet: the main window's first start copies it there.
+        var standard = new DirectoryInfo(Path.Combine(backend.ProjectFolder!.Parent!.FullName, "Standard"));
+        if (standard.Exists) standard.Delete(true);
+        withMainForm(form =>
+        {
+            // The start screen's "Open standard example project", once (then the screen is closed, and a message is
+            // closed with OK); admin signs in where the log-in form asks.
+            var clicked = false;
+            using var timer = new System.Windows.Forms.Timer { Interval = 200, Enabled = true };
+            timer.Tick += (_, _) =>
+            {
+                if (Application.OpenForms.OfType<desktop::SybeNix.Main.Main.Startup.WelcomeForm>().FirstOrDefault() is { Visible: true } welcome && Application.OpenForms.Cast<Form>().Last() == welcome)
+                {
+                    if (clicked) welcome.Close();
+                    else welcome.BeginInvoke(new Action(() => ((MySimpleButton)welcome.Controls.Find("buttonOpenStandardExampleProject", true)[0]).PerformClick()));
+                    clicked = true;
+                }
+                else
+                    Application.OpenForms.Cast<Form>().SelectMany(box => box.Controls.Find("OK", true)).OfType<MySimpleButton>().FirstOrDefault()?.PerformClick();
+            };
+            typeof(MainForm).GetMethod("doShowStartupCenter", BindingFlags.NonPublic | BindingFlags.Instance)!.Invoke(form, null);
+
+            var project = backend.Host.CurrentProject;
+            Assert.Equal(standard.FullName, project.BaseFolderPath.FullName);
+            Assert.Equal("admin", backend.Host.CurrentUser.SamName);
+            Assert.NotEmpty(project.TestUnitManager.GetRootTestUnits());
+            Assert.NotEmpty(project.TestRunManager.GetTestRunByID(1).TestPlan.TestRuns);
+        });
+    }
+
     sealed class ReviewDialog : PerformItemReviewForm
     {
         protected override bool IsReviewPreviewReady => true;
