@@ -770,7 +770,7 @@ public sealed class TestPlanningStructureService
     /// The stored description as DescriptionRaw reads it (the raw text in Markdown mode, when there is one, else the
     /// HTML), with the image folder placeholder kept instead of expanded for display.
     /// </summary>
-    private static string StoredDescriptionRaw(Project project, IDescriptionAware item)
+    internal static string StoredDescriptionRaw(Project project, IDescriptionAware item)
     {
         var raw = project.Settings.TextEditorMode == TextEditorMode.Markdown ? item.GetDescriptionRaw(ImageExpandMode.KeepPlaceHolders) : null;
         return (string.IsNullOrEmpty(raw) ? item.GetDescription(ImageExpandMode.KeepPlaceHolders) : raw) ?? string.Empty;

@@ -93,9 +93,9 @@ namespace SybeNix.WebMvcApplication.Areas.Project.Code.BusinessLogic.ProjectSett
 			normalizedDescription = FastWebApiHostInlineImageUrlConverter.MapImageUrlsToPlaceHolder(item, normalizedDescription);
 
 			// Null stored values count as empty, so a null description equal to empty input is no
-			// change and nothing is stored.
+			// change and nothing is stored. The description is compared in its stored placeholder form.
 			bool changed = !string.Equals(item.Name ?? string.Empty, normalizedName, StringComparison.Ordinal)
-				|| !string.Equals(item.DescriptionRaw ?? string.Empty, normalizedDescription, StringComparison.Ordinal);
+				|| !string.Equals(PerformedTests.TestPlanningStructureService.StoredDescriptionRaw(project, item), normalizedDescription, StringComparison.Ordinal);
 			if (changed)
 			{
 				item.Name = normalizedName;
