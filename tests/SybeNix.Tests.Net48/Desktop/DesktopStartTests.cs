@@ -389,15 +389,18 @@ public sealed partial class DesktopBackendTests
         {
             // The start screen's "Open standard example project", once (then the screen is closed, and a message is
             // closed with OK); admin signs in where the log-in form asks.
-            var clicked = false;
+            var clicks = 0; // 1: the click is posted, 2: it has run (a timer tick may come before it)
             using var timer = new System.Windows.Forms.Timer { Interval = 200, Enabled = true };
             timer.Tick += (_, _) =>
             {
                 if (Application.OpenForms.OfType<desktop::SybeNix.Main.Main.Startup.WelcomeForm>().FirstOrDefault() is { Visible: true } welcome && Application.OpenForms.Cast<Form>().Last() == welcome)
                 {
-                    if (clicked) welcome.Close();
-                    else welcome.BeginInvoke(new Action(() => ((MySimpleButton)welcome.Controls.Find("buttonOpenStandardExampleProject", true)[0]).PerformClick()));
-                    clicked = true;
+                    if (clicks == 2) welcome.Close();
+                    else if (clicks == 0)
+                    {
+                        clicks = 1;
+                        welcome.BeginInvoke(new Action(() => { ((MySimpleButton)welcome.Controls.Find("buttonOpenStandardExampleProject", true)[0]).PerformClick(); clicks = 2; }));
+                    }
                 }
                 else
                     Application.OpenForms.Cast<Form>().SelectMany(box => box.Controls.Find("OK", true)).OfType<MySimpleButton>().FirstOrDefault()?.PerformClick();
