@@ -406,6 +406,9 @@ public sealed partial class DesktopBackendTests
                     Application.OpenForms.Cast<Form>().SelectMany(box => box.Controls.Find("OK", true)).OfType<MySimpleButton>().FirstOrDefault()?.PerformClick();
             };
             typeof(MainForm).GetMethod("doShowStartupCenter", BindingFlags.NonPublic | BindingFlags.Instance)!.Invoke(form, null);
+            // Under Mono the screen's dialog can end before its posted click has run; the click then loads the project.
+            for (var until = DateTime.Now.AddSeconds(30); DateTime.Now < until && clicks < 2;)
+                Application.DoEvents();
 
             var project = backend.Host.CurrentProject;
             Assert.Equal(standard.FullName, project.BaseFolderPath.FullName);
