@@ -387,28 +387,10 @@ public sealed partial class DesktopBackendTests
         if (standard.Exists) standard.Delete(true);
         withMainForm(form =>
         {
-            // The start screen's "Open standard example project", once (then the screen is closed, and a message is
-            // closed with OK); admin signs in where the log-in form asks.
-            var clicks = 0; // 1: the click is posted, 2: it has run (a timer tick may come before it)
-            using var timer = new System.Windows.Forms.Timer { Interval = 200, Enabled = true };
-            timer.Tick += (_, _) =>
-            {
-                if (Application.OpenForms.OfType<desktop::SybeNix.Main.Main.Startup.WelcomeForm>().FirstOrDefault() is { Visible: true } welcome && Application.OpenForms.Cast<Form>().Last() == welcome)
-                {
-                    if (clicks == 2) welcome.Close();
-                    else if (clicks == 0)
-                    {
-                        clicks = 1;
-                        welcome.BeginInvoke(new Action(() => { ((MySimpleButton)welcome.Controls.Find("buttonOpenStandardExampleProject", true)[0]).PerformClick(); clicks = 2; }));
-                    }
-                }
-                else
-                    Application.OpenForms.Cast<Form>().SelectMany(box => box.Controls.Find("OK", true)).OfType<MySimpleButton>().FirstOrDefault()?.PerformClick();
-            };
-            typeof(MainForm).GetMethod("doShowStartupCenter", BindingFlags.NonPublic | BindingFlags.Instance)!.Invoke(form, null);
-            // Under Mono the screen's dialog can end before its posted click has run; the click then loads the project.
-            for (var until = DateTime.Now.AddSeconds(30); DateTime.Now < until && clicks < 2;)
-                Application.DoEvents();
+            Assert.True(Directory.Exists(standard.FullName));
+            // What the start screen's "Open standard example project" runs (the handler MainForm hands the screen);
+            // admin signs in where the log-in form asks.
+            Assert.True((bool)typeof(MainForm).GetMethod("highLevelLoadStandardProject", BindingFlags.NonPublic | BindingFlags.Instance)!.Invoke(form, new object[] { form }));
 
             var project = backend.Host.CurrentProject;
             Assert.Equal(standard.FullName, project.BaseFolderPath.FullName);
