@@ -315,16 +315,19 @@ public sealed partial class DesktopBackendTests(DesktopBackend backend) : IClass
     }
 
     /// <summary>
-    /// Signs in as the project's admin (no password) where the log-in form asks, continues the trial and closes the
-    /// trial version's farewell.
+    /// Signs in as the project's admin (no password) where the log-in form asks, a second after it opened as a user
+    /// typing would, continues the trial and closes the trial version's farewell.
     /// </summary>
     static System.Windows.Forms.Timer answerDialogs()
     {
         var timer = new System.Windows.Forms.Timer { Interval = 200 };
+        (ProjectLoginForm? form, DateTime since) asking = (null, default);
         timer.Tick += (_, _) =>
         {
             if (Application.OpenForms.OfType<ProjectLoginForm>().FirstOrDefault() is { } logIn && logIn.Controls.Find("passwordTextBox", true)[0].Enabled)
             {
+                if (asking.form != logIn) asking = (logIn, DateTime.Now);
+                if (DateTime.Now - asking.since < TimeSpan.FromSeconds(1)) return;
                 logIn.Controls.Find("userNameTextBox", true)[0].Text = "admin";
                 logIn.Controls.Find("passwordTextBox", true)[0].Text = "";
                 ((MySimpleButton)logIn.Controls.Find("buttonOK", true)[0]).PerformClick();

@@ -734,7 +734,9 @@ namespace SybeNix.Main.Main.RightArea.Main
             // One-shot. The timer is restarted only by the next selection change.
             notifyChangedTimer.Stop();
             Project project = MainHost.Current.CurrentProject;
-            if ((project == null) || (!project.IsLoaded))
+            // IsProjectLoaded stays false while a project opens and its user signs in, which the
+            // project's own IsLoaded already reports as loaded; the load selects again after that.
+            if ((project == null) || (!project.IsLoaded) || !IsProjectLoaded)
             {
                 return;
             }
