@@ -718,8 +718,12 @@ namespace DevExpress.XtraTreeList.Nodes
 		public void RemoveAt(int index) => Remove(nodes[index]);
 		public void Clear()
 		{
+			List<TreeListNode> gone = nodes.SelectMany(n => n.SelfAndDescendants()).ToList();
 			nodes.Clear();
 			view.Clear();
+			// The removed nodes leave the focus and the selection, as with Remove.
+			if (gone.Contains(tree.FocusedNode)) tree.FocusedNode = null;
+			else if (tree.SelectionList.RemoveAll(gone.Contains) > 0) tree.SelectionEdited();
 		}
 		public int IndexOf(TreeListNode node) => nodes.IndexOf(node);
 		public bool Contains(TreeListNode node) => nodes.Contains(node);

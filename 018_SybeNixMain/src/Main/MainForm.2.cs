@@ -519,6 +519,7 @@ namespace SybeNix.Main.Main
             {
                 mainAreaControl.IsProjectLoaded = false;
                 mainTreeControl.TreeView.StoreCurrentPageSelection();
+                mainTreeControl.Clear();
             });
             ServerBackendCallerUiHelper.CallServerBackendService<ProjectClosedInfoModel, ProjectClosedResultModel>(
                 new ServerBackendCallerUiJsonInformation<ProjectClosedInfoModel, ProjectClosedResultModel>

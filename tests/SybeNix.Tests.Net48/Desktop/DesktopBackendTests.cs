@@ -15,6 +15,7 @@ using desktop::SybeNix.Main.AppHost;
 using desktop::SybeNix.Main.Licensing;
 using desktop::SybeNix.Main.LogIn;
 using desktop::SybeNix.Main.Main;
+using desktop::SybeNix.Main.Main.LeftTree.TreeItemHoldersNew.TestPlansAndRuns;
 using desktop::SybeNix.Main.Main.LeftTree.TreeItemHoldersNew.TestUnitsAndCases;
 using desktop::SybeNix.Main.Reporting.TreeItemPopupMenusInformation.TestPlansAndRuns.TestPlan;
 using desktop::SybeNix.Main.TestUnitsAndCases.TestCases;
@@ -255,6 +256,32 @@ public sealed partial class DesktopBackendTests(DesktopBackend backend) : IClass
         ((MySimpleButton)editor.Controls.Find("buttonOK", true)[0]).PerformClick();
         Assert.Single(unitNode.Nodes.Cast<DevExpress.XtraTreeList.Nodes.TreeListNode>(), node => node.Tag is TestCaseTreeItemHolder { Item.Title: "Made from the tree" });
     });
+
+    [UiFact]
+    public void AnotherProjectOpensWhileARunOfTheOpenOneIsSelected()
+    {
+        // The tree shows folders (the example's run is in a plan in a folder).
+        backend.EnsureLoaded();
+        backend.Host.CurrentProject.Settings.TestContainersEnabled = true;
+        backend.Host.CurrentProject.Settings.Store();
+        withMainForm(form =>
+        {
+            // A run of the open project selected, then the start screen's "Open standard example project", whose sign-in
+            // the main window's idle updates run beside.
+            var run = backend.Host.CurrentProject.TestRunManager.GetTestRunByID(1);
+            Assert.IsType<TestRunTreeItemHolder>(form.MainTree.TreeView.SelectOneObjectIntelligent(run).FirstNode?.Tag);
+            Assert.True((bool)typeof(MainForm).GetMethod("highLevelLoadStandardProject", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance)!.Invoke(form, new object[] { form }));
+
+            Assert.Equal(Path.Combine(backend.ProjectFolder!.Parent!.FullName, "Standard"), backend.Host.CurrentProject.BaseFolderPath.FullName);
+            Assert.NotNull(form.MainTree.TreeView.GetTestUnitsRootNode());
+            // Closed as "Create new project" closes it, the project leaves nothing in the tree.
+            backend.Host.CurrentProject.Close(null, true);
+            Assert.Empty(form.MainTree.TreeView.Nodes);
+        });
+        backend.EnsureLoaded();
+        backend.Host.CurrentProject.Settings.TestContainersEnabled = false;
+        backend.Host.CurrentProject.Settings.Store();
+    }
 
     [UiFact]
     public void TrialFormShowsTheTrialDaysLeftFromTheBackend()
