@@ -157,6 +157,26 @@ public sealed class TestLibraryPageTests(WebServerFixture server)
         Assert.DoesNotContain("Copy of Valid password", await LibraryTreeTitlesAsync(user));
     }
 
+    /// <summary>
+    /// The tree's Delete takes a test unit into the trash, its reference check running in the trash's transaction; a
+    /// unit whose cases a plan uses stays (the project's default setting).
+    /// </summary>
+    [Fact]
+    public async Task ATestUnitIsDeletedIntoTheTrashUnlessAPlanUsesItsCases()
+    {
+        string id = await server.CreateExampleProjectAsync("Unit trash");
+        using HttpClient user = await SignInAsync(id, "/project/test-library");
+        var created = await WebServerFixture.PostFormAsync(user, "/project/test-library", "/project/test-library/create",
+            new() { ["ItemKind"] = "unit", ["Title"] = "Payments" });
+        int unitId = int.Parse(created.Headers.Location!.OriginalString.Split('/').Last());
+        async Task<string> delete(int unit) => await (await user.PostAsJsonAsync("/project/test-library/items/delete",
+            new { Items = new[] { new { Id = unit, ItemKind = "unit" } } })).Content.ReadAsStringAsync();
+
+        Assert.Contains("\"IsSuccess\":true", await delete(unitId));
+        Assert.Contains("The test unit is used in test plans", await delete(1));
+        Assert.Contains("Payments", await user.GetStringAsync("/project/trash"));
+    }
+
     [Fact]
     public async Task AUnitsRowMenuOpensTheBugTrackerImportWithTheTrackersProject()
     {

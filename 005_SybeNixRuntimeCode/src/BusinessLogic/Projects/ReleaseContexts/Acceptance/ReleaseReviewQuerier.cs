@@ -69,6 +69,10 @@ public class ReleaseReviewQuerier : DispatchProxy
         // instead of the wrapped one.
         if (targetMethod.Name == nameof(IAdoNetQuerier.CreateUpdater))
             return new ReleaseReviewUpdater(original, transaction);
+        // A transaction scope opened inside the release transaction joins it: its commands run in
+        // that transaction, which its owner commits or rolls back.
+        if (targetMethod.Name == nameof(IAdoNetQuerier.CreateTransactionScope))
+            return new JoinedTransactionScope();
         if (targetMethod.Name is nameof(IAdoNetQuerier.ContainsTable) or nameof(IAdoNetQuerier.GetTableNames))
         {
             using DbCommand schema = transaction.Command("");
@@ -143,5 +147,12 @@ public class ReleaseReviewQuerier : DispatchProxy
         try { return targetMethod.Invoke(original, args); }
         catch (TargetInvocationException ex) when (ex.InnerException != null)
         { System.Runtime.ExceptionServices.ExceptionDispatchInfo.Capture(ex.InnerException).Throw(); throw; }
+    }
+
+    private sealed class JoinedTransactionScope : IAdoNetTransactionScope
+    {
+        public void Commit() { }
+        public void Rollback() { }
+        public void Dispose() { }
     }
 }
