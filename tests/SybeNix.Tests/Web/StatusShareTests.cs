@@ -1,4 +1,5 @@
 using System.Net;
+using System.Net.Sockets;
 using System.Text.RegularExpressions;
 using Xunit;
 
@@ -46,5 +47,45 @@ public sealed class StatusShareTests(WebServerFixture server)
         Assert.Single(Regex.Matches(links, "/revoke\""));
         Assert.Single(Regex.Matches(links, "revoked "));
         Assert.Contains("<td>weekly 08:00</td>\n                <td>lead@example.com</td>", links);
+    }
+
+    /// <summary>
+    /// "Send now" on a report saved from the Share dialog runs the scheduled status report job, whose mail reaches the
+    /// project's SMTP server (a loopback listener) with the report's texts as subject and body.
+    /// </summary>
+    [Fact]
+    public async Task AReportSentNowMailsItsTextsToTheRecipient()
+    {
+        var smtp = new TcpListener(IPAddress.Loopback, 0);
+        smtp.Start();
+        string projectId = await server.CreateExampleProjectAsync("Status report mail");
+        (int planId, string title) = server.WithProject(projectId, project =>
+        {
+            project.Settings.SmtpServer = "127.0.0.1";
+            project.Settings.SmtpPort = ((IPEndPoint)smtp.LocalEndpoint).Port;
+            project.Settings.EMailDefaultSenderAddress = "sybenix@example.test";
+            project.Settings.WebAccessBaseUrl = server.BaseAddress.AbsoluteUri;
+            project.Settings.Store();
+            var admin = project.UserManager.GetUserBySamName("admin");
+            admin.EMail = "lead@example.com";
+            admin.Store();
+            var plan = project.TestPlanManager.GetAllTestPlansDeepFlat().First();
+            return (plan.ID, plan.Title);
+        });
+        using HttpClient user = await server.SignInProjectAsync(projectId);
+        var fields = new Dictionary<string, string> { ["days"] = "20", ["includeErrors"] = "false", ["includeFindings"] = "false" };
+        await WebServerFixture.PostFormAsync(user, "/project/shared-links", $"/project/share/plan/{planId}",
+            new(fields) { ["requestId"] = Guid.NewGuid().ToString(), ["email"] = "" });
+        await WebServerFixture.PostFormAsync(user, "/project/shared-links", "/project/share/plan/schedule",
+            new(fields) { ["requestId"] = Guid.NewGuid().ToString(), ["email"] = "0" });
+        Match send = Regex.Match(await user.GetStringAsync("/project/shared-links"), "schedules/(\\d+)/send\">.*?name=\"revision\" value=\"(\\d+)\"");
+
+        var mail = AdminPagesTests.ReceiveMailAsync(smtp);
+        await WebServerFixture.PostFormAsync(user, "/project/shared-links", $"/project/shared-links/schedules/{send.Groups[1].Value}/send",
+            new() { ["revision"] = send.Groups[2].Value });
+        var message = await mail.WaitAsync(TimeSpan.FromSeconds(60));
+        smtp.Stop();
+        Assert.Equal("Test status report: " + title, message.Subject);
+        Assert.Contains("This is the first report.", message.TextBody);
     }
 }
