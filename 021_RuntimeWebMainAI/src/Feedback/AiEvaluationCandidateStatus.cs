@@ -9,5 +9,6 @@ public enum AiEvaluationCandidateStatus
     Approved = 2,
     /// <summary>Reviewed and rejected.</summary>
     Rejected = 3,
-    Denied = 4
+    /// <summary>The candidate store's name for Rejected.</summary>
+    Denied = Rejected
 }

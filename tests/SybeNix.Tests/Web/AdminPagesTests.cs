@@ -1,8 +1,12 @@
 using System.Net;
 using System.Net.Sockets;
 using System.Text.RegularExpressions;
+using Microsoft.Extensions.DependencyInjection;
 using MimeKit;
+using RuntimeWebMain.AI.Evaluation;
+using RuntimeWebMain.AI.Feedback;
 using Resources;
+using SybeNix.WebMvcApplication.Code.AI.Feedback;
 using SybeNix.WebMvcApplication.Localization;
 using Xunit;
 
@@ -155,6 +159,26 @@ public sealed partial class AdminPagesTests(WebServerFixture server)
 
         Assert.Equal(HttpStatusCode.Redirect, run.StatusCode);
         Assert.Contains("<strong>16 / 16</strong>", await admin.GetStringAsync(run.Headers.Location!.OriginalString));
+    }
+
+    /// <summary>A case proposed from AI feedback is rejected with its review form's Reject button.</summary>
+    [Fact]
+    public async Task AProposedEvaluationCaseIsRejectedFromItsReviewForm()
+    {
+        using HttpClient admin = await AdminAsync();
+        var candidate = await server.Services.GetRequiredService<IAiEvaluationCandidateStore>().CreateDraftAsync(new AiEvaluationCandidate
+        {
+            CandidateId = Guid.NewGuid(), Revision = 1, Status = AiEvaluationCandidateStatus.Draft, SourceFeatureId = "chat", SourceCapabilityId = "answer",
+            SourceResultKind = AiFeedbackResultKind.ChatAnswer, SourceReason = AiFeedbackReason.Misunderstood, FeedbackCountSnapshot = 3,
+            BaseCaseId = ProjectKnowledgeEvaluationSuite.CreateCases().First().CaseId, CheckKind = AiEvaluationCandidateCheckKind.RequiredResponseFragment,
+            DataClassification = AiEvaluationCandidateDataClassification.Synthetic, CheckValue = "release", CreatedByPseudonym = new string('a', 64),
+            CreatedUtc = DateTime.UtcNow, ModifiedUtc = DateTime.UtcNow
+        }, CancellationToken.None);
+
+        await WebServerFixture.PostFormAsync(admin, "/admin/ai/evaluation", "/admin/ai/evaluation/candidates/review",
+            new() { ["CandidateId"] = candidate.CandidateId.ToString(), ["Revision"] = "1", ["Status"] = "Rejected" });
+
+        Assert.Contains("<td>Rejected</td>", await admin.GetStringAsync("/admin/ai/evaluation"));
     }
 
     [Fact]
