@@ -70,7 +70,7 @@ public sealed partial class WebServerFixture
     }
 
     public static Task<HttpResponseMessage> SignInProjectAsync(HttpClient client, string projectId, string userName, string password) =>
-        PostFormAsync(client, "/project/account/login?Project=" + projectId, "/project/account/login",
+        PostFormAsync(client, SignInTokenPage, "/project/account/login",
             new() { ["ProjectId"] = projectId, ["UserName"] = userName, ["Password"] = password });
 
     /// <summary>

@@ -42,14 +42,14 @@ public sealed partial class WebServerFixture
     /// </summary>
     public async Task SignInProjectAdminAsync(HttpClient client, string projectId)
     {
-        var signedIn = await PostFormAsync(client, "/project/account/login", "/project/account/login",
+        var signedIn = await PostFormAsync(client, SignInTokenPage, "/project/account/login",
             new() { ["ProjectId"] = projectId, ["UserName"] = "admin", ["Password"] = "" });
         Assert.Equal(HttpStatusCode.Redirect, signedIn.StatusCode);
     }
 
     static async Task<HttpResponseMessage> SendAdminFormAsync(HttpClient client, HttpRequestMessage request, Dictionary<string, string> fields)
     {
-        string page = await client.GetStringAsync("/admin/opened-projects");
+        string page = await client.GetStringAsync(AdminTokenPage);
         fields["__RequestVerificationToken"] = AntiforgeryToken().Match(page).Groups[1].Value;
         request.Content = new FormUrlEncodedContent(fields);
         return await client.SendAsync(request);

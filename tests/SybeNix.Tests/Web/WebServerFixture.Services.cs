@@ -23,10 +23,10 @@ public sealed partial class WebServerFixture
     {
         var create = new HttpRequestMessage(HttpMethod.Post, "/admin/opened-projects/create");
         create.Headers.Accept.ParseAdd("application/json");
-        var created = await SendFormAsync(admin, "/admin/opened-projects", create, new() { ["ProjectName"] = name, ["DatabaseKind"] = "vistadb" });
+        var created = await SendFormAsync(admin, AdminTokenPage, create, new() { ["ProjectName"] = name, ["DatabaseKind"] = "vistadb" });
         string loginPath = (await created.Content.ReadFromJsonAsync<JsonElement>()).GetProperty("switchUrl").GetString()!;
         string projectId = Uri.UnescapeDataString(loginPath.Split("Project=")[1].Split('&')[0]);
-        var upgraded = await SendFormAsync(admin, "/admin/opened-projects", new HttpRequestMessage(HttpMethod.Post, "/admin/projects/upgrade"),
+        var upgraded = await SendFormAsync(admin, AdminTokenPage, new HttpRequestMessage(HttpMethod.Post, "/admin/projects/upgrade"),
             new() { ["ProjectUnique"] = projectId, ["BackupConfirmed"] = "true", ["ClientsStopped"] = "true", ["OperationId"] = Guid.NewGuid().ToString() });
         Assert.True((await upgraded.Content.ReadFromJsonAsync<JsonElement>()).GetProperty("Succeeded").GetBoolean());
         return projectId;
@@ -38,7 +38,7 @@ public sealed partial class WebServerFixture
     public async Task<HttpClient> SignInProjectAsync(string projectId)
     {
         HttpClient client = CreateClient();
-        var signedIn = await PostFormAsync(client, "/project/account/login?Project=" + Uri.EscapeDataString(projectId), "/project/account/login",
+        var signedIn = await PostFormAsync(client, SignInTokenPage, "/project/account/login",
             new() { ["ProjectId"] = projectId, ["UserName"] = "admin", ["Password"] = "" });
         Assert.Equal(HttpStatusCode.Redirect, signedIn.StatusCode);
         return client;

@@ -58,6 +58,12 @@ public sealed partial class WebServerFixture : IDisposable
         HttpsAddress = new Uri(addresses.First(address => address.StartsWith("https:")));
     }
 
+    /// <summary>
+    /// The pages whose forms give the antiforgery token that the helpers' sign-ins and admin forms send: the project
+    /// login page and the admin's projects page would read every project of the folder for each project a test makes.
+    /// </summary>
+    public const string SignInTokenPage = "/admin/account/login", AdminTokenPage = "/admin/encrypt-string";
+
     public DirectoryInfo Data { get; }
     public DirectoryInfo Projects { get; }
     public Uri BaseAddress { get; }

@@ -103,7 +103,7 @@ public sealed class WebServerTests(WebServerFixture server)
 
     internal static async Task<HttpResponseMessage> SendFormAsync(HttpClient client, HttpRequestMessage request, Dictionary<string, string> fields)
     {
-        string page = await client.GetStringAsync("/admin/opened-projects");
+        string page = await client.GetStringAsync(WebServerFixture.AdminTokenPage);
         fields["__RequestVerificationToken"] = System.Text.RegularExpressions.Regex.Match(page,
             "name=\"__RequestVerificationToken\" type=\"hidden\" value=\"([^\"]+)\"").Groups[1].Value;
         request.Content = new FormUrlEncodedContent(fields);

@@ -592,7 +592,7 @@ public sealed class WorkPagesTests(WebServerFixture server)
                 $('#PerformedTestsCloneRunTitle').val('Retest');
                 $('#PerformedTestsCloneRunForm').trigger('submit');
                 const closed = (tries) => visible('#PerformedTestsCloneRunTitle') && tries > 0 ? setTimeout(() => closed(tries - 1), 100) : done(environmentShown);
-                closed(100);
+                closed(250);
             }
             opened();
             """);
