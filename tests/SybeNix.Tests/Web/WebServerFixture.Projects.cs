@@ -47,11 +47,6 @@ public sealed partial class WebServerFixture
         Assert.Equal(HttpStatusCode.Redirect, signedIn.StatusCode);
     }
 
-    static async Task<HttpResponseMessage> SendAdminFormAsync(HttpClient client, HttpRequestMessage request, Dictionary<string, string> fields)
-    {
-        string page = await client.GetStringAsync(AdminTokenPage);
-        fields["__RequestVerificationToken"] = AntiforgeryToken().Match(page).Groups[1].Value;
-        request.Content = new FormUrlEncodedContent(fields);
-        return await client.SendAsync(request);
-    }
+    static Task<HttpResponseMessage> SendAdminFormAsync(HttpClient client, HttpRequestMessage request, Dictionary<string, string> fields) =>
+        SendFormAsync(client, AdminTokenPage, request, fields);
 }

@@ -101,14 +101,8 @@ public sealed class WebServerTests(WebServerFixture server)
         return SendFormAsync(client, request, new() { ["ProjectName"] = name, ["DatabaseKind"] = "vistadb" });
     }
 
-    internal static async Task<HttpResponseMessage> SendFormAsync(HttpClient client, HttpRequestMessage request, Dictionary<string, string> fields)
-    {
-        string page = await client.GetStringAsync(WebServerFixture.AdminTokenPage);
-        fields["__RequestVerificationToken"] = System.Text.RegularExpressions.Regex.Match(page,
-            "name=\"__RequestVerificationToken\" type=\"hidden\" value=\"([^\"]+)\"").Groups[1].Value;
-        request.Content = new FormUrlEncodedContent(fields);
-        return await client.SendAsync(request);
-    }
+    internal static Task<HttpResponseMessage> SendFormAsync(HttpClient client, HttpRequestMessage request, Dictionary<string, string> fields) =>
+        WebServerFixture.SendFormAsync(client, WebServerFixture.AdminTokenPage, request, fields);
 
     internal static async Task<JsonElement> CreateProjectAsync(HttpClient client, string name)
     {
