@@ -615,20 +615,28 @@ namespace DevExpress.XtraEditors
 		public MemoEdit()
 		{
 			Box.Multiline = true; Box.ScrollBars = ScrollBars.Vertical; Box.AcceptsReturn = true;
+			Box.ContextMenu = null; // Mono's text box shows its own edit menu on a right-click unless its menu is taken away
 			Box.MouseUp += (_, e) => { if (e.Button == MouseButtons.Right) ShowMenu(e.Location); };
 		}
 
-		/// <summary>The edit menu (undo, cut, copy, paste, delete, select all), with the items BeforeShowMenu adds.</summary>
+		/// <summary>The edit menu (undo, cut, copy, paste, delete, select all), with the items BeforeShowMenu adds; every opening
+		/// shows the same menu, so items added once stay, and the edit items take the box's state of the moment.</summary>
+		Utils.Menu.DXPopupMenu menu;
+		Utils.Menu.DXMenuItem undo, cut, copy, paste, delete;
 		void ShowMenu(Point location)
 		{
 			bool editable = !Box.ReadOnly, selected = Box.SelectionLength > 0;
-			var menu = new Utils.Menu.DXPopupMenu();
-			menu.Items.Add(new Utils.Menu.DXMenuItem("Undo", (_, _) => Box.Undo()) { Enabled = editable && Box.CanUndo });
-			menu.Items.Add(new Utils.Menu.DXMenuItem("Cut", (_, _) => Box.Cut()) { Enabled = editable && selected, BeginGroup = true });
-			menu.Items.Add(new Utils.Menu.DXMenuItem("Copy", (_, _) => Box.Copy()) { Enabled = selected });
-			menu.Items.Add(new Utils.Menu.DXMenuItem("Paste", (_, _) => Box.Paste()) { Enabled = editable && Clipboard.ContainsText() });
-			menu.Items.Add(new Utils.Menu.DXMenuItem("Delete", (_, _) => Box.SelectedText = "") { Enabled = editable && selected });
-			menu.Items.Add(new Utils.Menu.DXMenuItem("Select All", (_, _) => Box.SelectAll()) { BeginGroup = true });
+			if (menu == null)
+			{
+				menu = new Utils.Menu.DXPopupMenu();
+				menu.Items.Add(undo = new Utils.Menu.DXMenuItem("Undo", (_, _) => Box.Undo()));
+				menu.Items.Add(cut = new Utils.Menu.DXMenuItem("Cut", (_, _) => Box.Cut()) { BeginGroup = true });
+				menu.Items.Add(copy = new Utils.Menu.DXMenuItem("Copy", (_, _) => Box.Copy()));
+				menu.Items.Add(paste = new Utils.Menu.DXMenuItem("Paste", (_, _) => Box.Paste()));
+				menu.Items.Add(delete = new Utils.Menu.DXMenuItem("Delete", (_, _) => Box.SelectedText = ""));
+				menu.Items.Add(new Utils.Menu.DXMenuItem("Select All", (_, _) => Box.SelectAll()) { BeginGroup = true });
+			}
+			undo.Enabled = editable && Box.CanUndo; cut.Enabled = delete.Enabled = editable && selected; copy.Enabled = selected; paste.Enabled = editable && Clipboard.ContainsText();
 			var args = new BeforeShowMenuEventArgs(menu, location);
 			Properties.RaiseBeforeShowMenu(this, args);
 			if (!args.Cancel) menu.ShowPopup(Box, location);

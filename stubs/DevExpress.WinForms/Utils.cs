@@ -361,6 +361,7 @@ namespace DevExpress.Utils.Menu
 		internal override ToolStripItem ToToolStripItem()
 		{
 			var item = (ToolStripMenuItem)base.ToToolStripItem();
+			PerformClick(); // a submenu's Click comes before its items are shown, so its handler may fill them
 			DXPopupMenu.Fill(item.DropDownItems, Items);
 			return item;
 		}
