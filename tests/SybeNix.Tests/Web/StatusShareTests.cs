@@ -47,6 +47,24 @@ public sealed class StatusShareTests(WebServerFixture server)
         Assert.Single(Regex.Matches(links, "/revoke\""));
         Assert.Single(Regex.Matches(links, "revoked "));
         Assert.Contains("<td>weekly 08:00</td>\n                <td>lead@example.com</td>", links);
+
+        // In the browser, "Edit" opens the report's dialog on the list; its Save shows the list with a notice and the new recipient.
+        using var browser = await HeadlessBrowser.StartAsync();
+        await browser.OpenSignedInAsync(server.BaseAddress, projectId, "/project/shared-links");
+        await browser.RunAsync("""
+            const done = arguments[0], edit = () => {
+                const dialog = document.querySelector('#statusShareDialog.show');
+                if (!dialog) return setTimeout(edit, 100);
+                dialog.querySelector('textarea').value = 'qa@example.com';
+                dialog.querySelector('#statusSharePrimary').click(); done();
+            };
+            document.querySelector('a[href$="/edit"]').click(); edit();
+            """);
+        string list = "";
+        for (int i = 0; i < 50 && list.Length == 0; i++, await Task.Delay(200))
+            list = (await browser.RunAsync("arguments[0](document.querySelector('.notice') ? document.body.innerText : '')")).GetString()!;
+        Assert.Contains("Report saved.", list);
+        Assert.Contains("qa@example.com", list);
     }
 
     /// <summary>

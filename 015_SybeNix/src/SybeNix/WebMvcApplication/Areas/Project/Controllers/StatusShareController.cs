@@ -193,6 +193,8 @@ public sealed class StatusShareController : ProjectMvcBaseController
 		if (visitor) { return HttpForbiddenResult(); }
 		var (project, user, error) = Actor();
 		if (error != null) { return error; }
+		// A dialog request follows a redirect here before its script opens this page, where the notice is kept to be shown.
+		if (IsDialogRequest) { TempData.Keep("StatusReportNotice"); }
 		var links = store.List(project, user);
 		// Resolve every distinct target once, not once per listed link row.
 		var titles = links.Select(link => (link.TargetKind, link.TargetId)).Distinct()
@@ -298,9 +300,9 @@ public sealed class StatusShareController : ProjectMvcBaseController
 			// Save checks the revision passed in. A changed row raises InvalidOperationException,
 			// which is shown as a stale edit.
 			var stored = Subscriptions.Save(project, user, kind, id, scheduleId, revision, report);
-			// A full-page POST redirects to the list with a notice. Only dialog requests render
-			// the saved state inline.
-			if (!IsDialogRequest) { return ReportResult("Saved"); }
+			// A full-page POST, and an edit opened from the list, redirect to the list with a notice.
+			// Only the other dialog requests render the saved state inline.
+			if (!IsDialogRequest || editReport) { return ReportResult("Saved"); }
 			// Cleared so the view shows the stored values instead of the posted ones.
 			ModelState.Clear();
 			model.Report = stored.Input; model.ScheduleId = stored.Id; model.Revision = stored.Revision;
