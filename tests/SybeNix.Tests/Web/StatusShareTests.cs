@@ -65,6 +65,14 @@ public sealed class StatusShareTests(WebServerFixture server)
             list = (await browser.RunAsync("arguments[0](document.querySelector('.notice') ? document.body.innerText : '')")).GetString()!;
         Assert.Contains("Report saved.", list);
         Assert.Contains("qa@example.com", list);
+
+        // Without mail settings the regular report is not saved, and the list tells why.
+        server.WithProject(projectId, project => { project.Settings.SmtpServer = ""; project.Settings.Store(); return 0; });
+        await WebServerFixture.PostFormAsync(user, "/project/shared-links", "/project/share/plan/schedule",
+            new(fields) { ["requestId"] = Guid.NewGuid().ToString(), ["email"] = "0" });
+        links = await user.GetStringAsync("/project/shared-links");
+        Assert.Contains("SMTP server or web access base URL", links);
+        Assert.DoesNotContain("Report saved.", links);
     }
 
     /// <summary>

@@ -178,7 +178,9 @@ public sealed class StatusShareController : ProjectMvcBaseController
 			if (scheduleRequest)
 			{
 				store.Revoke(project, user, stored.Id);
-				return ReportResult("Saved");
+				if (scheduleError == null && storedSchedule != null) { return ReportResult("Saved"); }
+				TempData["StatusReportError"] = scheduleError ?? StatusReportUiText.Get("Invalid");
+				return RedirectToAction(nameof(Links));
 			}
 			if (scheduleError != null) { model.ReportError = scheduleError; }
 			else if (storedSchedule != null) { model.ReportSaved = true; model.Report = storedSchedule.Input; model.NextReport = storedSchedule.Next; }
@@ -193,8 +195,8 @@ public sealed class StatusShareController : ProjectMvcBaseController
 		if (visitor) { return HttpForbiddenResult(); }
 		var (project, user, error) = Actor();
 		if (error != null) { return error; }
-		// A dialog request follows a redirect here before its script opens this page, where the notice is kept to be shown.
-		if (IsDialogRequest) { TempData.Keep("StatusReportNotice"); }
+		// A dialog request follows a redirect here before its script opens this page, where the notice or error is kept to be shown.
+		if (IsDialogRequest) { TempData.Keep("StatusReportNotice"); TempData.Keep("StatusReportError"); }
 		var links = store.List(project, user);
 		// Resolve every distinct target once, not once per listed link row.
 		var titles = links.Select(link => (link.TargetKind, link.TargetId)).Distinct()
