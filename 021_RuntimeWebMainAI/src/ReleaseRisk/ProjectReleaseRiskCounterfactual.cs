@@ -313,7 +313,7 @@ public sealed class ProjectReleaseRiskCounterfactualAnalyzer
             return ProjectReleaseRiskCounterfactualChange.Unchanged;
         int? beforeRank = Severity(before.Level);
         int? afterRank = Severity(after.Level);
-        // Levels outside Low, Moderate and Elevated have no rank, so a difference involving them
+        // Levels outside Low, Medium and Critical have no rank, so a difference involving them
         // falls through to Changed rather than Improved or Worsened.
         if (beforeRank != null && afterRank != null)
         {
@@ -352,8 +352,8 @@ public sealed class ProjectReleaseRiskCounterfactualAnalyzer
     private static int? Severity(ProjectReleaseRiskLevel level) => level switch
     {
         ProjectReleaseRiskLevel.Low => 0,
-        ProjectReleaseRiskLevel.Moderate => 1,
-        ProjectReleaseRiskLevel.Elevated => 2,
+        ProjectReleaseRiskLevel.Medium => 1,
+        ProjectReleaseRiskLevel.Critical => 2,
         _ => null,
     };
 

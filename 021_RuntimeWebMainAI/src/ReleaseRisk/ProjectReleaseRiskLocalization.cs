@@ -25,9 +25,9 @@ public static class ProjectReleaseRiskLocalization
     {
         return Get(level switch
         {
-            ProjectReleaseRiskLevel.Clear => "ProjectReleaseRiskLevelClear",
-            ProjectReleaseRiskLevel.Elevated => "ProjectReleaseRiskLevelElevated",
-            ProjectReleaseRiskLevel.High => "ProjectReleaseRiskLevelHigh",
+            ProjectReleaseRiskLevel.Low => "ProjectReleaseRiskLevelClear",
+            ProjectReleaseRiskLevel.Medium => "ProjectReleaseRiskLevelElevated",
+            ProjectReleaseRiskLevel.Critical => "ProjectReleaseRiskLevelHigh",
             _ => "ProjectReleaseRiskLevelUnknown"
         });
     }
