@@ -560,6 +560,11 @@ namespace DevExpress.XtraEditors
 	public class TextBoxMaskBox : TextBox
 	{
 		internal string Prompt;
+		/// <summary>Mono sets a multi-line box, when its handle is made or its font changes, to the height last set on it
+		/// explicitly (else one line); the heights its layout sets count as explicit, so a docked box made on a page shown
+		/// later keeps filling.</summary>
+		protected override void SetBoundsCore(int x, int y, int width, int height, BoundsSpecified specified) =>
+			base.SetBoundsCore(x, y, width, height, Multiline ? specified | BoundsSpecified.Height : specified);
 		protected override void WndProc(ref Message m)
 		{
 			base.WndProc(ref m);
