@@ -64,8 +64,20 @@ public class AiDomainTests
         Assert.Equal("Logout", Assert.Single(coverage.Drivers).Title);
         var failures = snapshot.Signals.Single(signal => signal.Code == ProjectReleaseRiskSignals.TestFailures);
         Assert.Equal(ProjectReleaseRiskLevel.Critical, failures.Level);
+        Assert.Equal("Critical", ProjectReleaseRiskLocalization.Level(failures.Level));
         Assert.Equal(1, failures.AffectedCount);
         Assert.Equal(ProjectReleaseRiskClassification.NewlyFailing, snapshot.Classification);
+    }
+
+    [Fact]
+    public void A_what_if_in_which_the_failed_results_succeed_improves_the_test_failures()
+    {
+        var result = new ProjectReleaseRiskCounterfactualAnalyzer().Analyze(ReleaseInput(),
+            new ProjectReleaseRiskCounterfactualRequest(ProjectReleaseRiskCounterfactualAssumption.AllFailedResultsSucceed));
+
+        var failures = result.Comparisons.Single(comparison => comparison.SignalCode == ProjectReleaseRiskSignals.TestFailures);
+        Assert.Equal(ProjectReleaseRiskLevel.Low, failures.After!.Level);
+        Assert.Equal(ProjectReleaseRiskCounterfactualChange.Improved, failures.Change);
     }
 
     [Fact]
