@@ -27,12 +27,12 @@ public static class ProjectBlindSpotLocalization {
   });
 
   /// <summary>
-  /// Every status other than Clear and Raised, including undefined enum values, reads as not
+  /// Every status other than Covered and Blocked, including undefined enum values, reads as not
   /// assessable.
   /// </summary>
   public static string Status(ProjectBlindSpotStatus value) => Get(value switch {
-    ProjectBlindSpotStatus.Clear => "ProjectBlindSpotStatusClear",
-    ProjectBlindSpotStatus.Raised => "ProjectBlindSpotStatusRaised",
+    ProjectBlindSpotStatus.Covered => "ProjectBlindSpotStatusClear",
+    ProjectBlindSpotStatus.Blocked => "ProjectBlindSpotStatusRaised",
     _ => "ProjectBlindSpotStatusNotAssessable"
   });
 
@@ -40,7 +40,7 @@ public static class ProjectBlindSpotLocalization {
   /// Undefined enum values read as unknown, never as None.
   /// </summary>
   public static string Priority(ProjectBlindSpotPriority value) => Get(value switch {
-    ProjectBlindSpotPriority.None => "ProjectBlindSpotPriorityNone",
+    ProjectBlindSpotPriority.Ok => "ProjectBlindSpotPriorityNone",
     ProjectBlindSpotPriority.Medium => "ProjectBlindSpotPriorityMedium",
     ProjectBlindSpotPriority.High => "ProjectBlindSpotPriorityHigh",
     _ => "ProjectBlindSpotPriorityUnknown"
@@ -56,7 +56,7 @@ public static class ProjectBlindSpotLocalization {
       "stale_test_execution" => "ProjectBlindSpotObservedStaleTestExecution",
       "environment_concentration" => "ProjectBlindSpotObservedEnvironmentConcentration",
       "requirement_coverage_silence" => "ProjectBlindSpotObservedRequirementCoverageSilence",
-      "release_scope_ambiguity" => signal.Status == ProjectBlindSpotStatus.Clear
+      "release_scope_ambiguity" => signal.Status == ProjectBlindSpotStatus.Covered
         ? "ProjectBlindSpotObservedReleaseScopeClear"
         : "ProjectBlindSpotObservedReleaseScopeRaised",
       "change_mapping_gaps" => "ProjectBlindSpotObservedChangeMappingGaps",
