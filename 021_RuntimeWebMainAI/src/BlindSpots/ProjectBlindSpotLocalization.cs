@@ -63,10 +63,10 @@ public static class ProjectBlindSpotLocalization {
       "evidence_depth" => "ProjectBlindSpotObservedEvidenceDepth",
       _ => "ProjectBlindSpotObservedCriticalityContext"
     });
-    // Counts are only filled in when both are present; with either missing the raw pattern is
-    // returned, so any placeholders in it appear as written.
+    // Counts are only filled in when both are present; with either missing the signal was not
+    // assessed, and its status is returned instead of the pattern.
     if (!signal.AffectedCount.HasValue || !signal.TotalCount.HasValue)
-      return pattern;
+      return Status(signal.Status);
     // Argument 0 is the affected count and 1 the total, so a pattern such as "{0} of {1}" with 3
     // and 12 gives "3 of 12". A pattern with a placeholder beyond {1} throws FormatException.
     return string.Format(CultureInfo.CurrentUICulture,
