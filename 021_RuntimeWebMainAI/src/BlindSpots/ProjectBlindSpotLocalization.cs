@@ -27,12 +27,12 @@ public static class ProjectBlindSpotLocalization {
   });
 
   /// <summary>
-  /// Every status other than Clear and Raised, including undefined enum values, reads as not
+  /// Every status other than Covered and Blocked, including undefined enum values, reads as not
   /// assessable.
   /// </summary>
   public static string Status(ProjectBlindSpotStatus value) => Get(value switch {
-    ProjectBlindSpotStatus.Clear => "ProjectBlindSpotStatusClear",
-    ProjectBlindSpotStatus.Raised => "ProjectBlindSpotStatusRaised",
+    ProjectBlindSpotStatus.Covered => "ProjectBlindSpotStatusClear",
+    ProjectBlindSpotStatus.Blocked => "ProjectBlindSpotStatusRaised",
     _ => "ProjectBlindSpotStatusNotAssessable"
   });
 
@@ -40,7 +40,7 @@ public static class ProjectBlindSpotLocalization {
   /// Undefined enum values read as unknown, never as None.
   /// </summary>
   public static string Priority(ProjectBlindSpotPriority value) => Get(value switch {
-    ProjectBlindSpotPriority.None => "ProjectBlindSpotPriorityNone",
+    ProjectBlindSpotPriority.Ok => "ProjectBlindSpotPriorityNone",
     ProjectBlindSpotPriority.Medium => "ProjectBlindSpotPriorityMedium",
     ProjectBlindSpotPriority.High => "ProjectBlindSpotPriorityHigh",
     _ => "ProjectBlindSpotPriorityUnknown"
@@ -56,17 +56,17 @@ public static class ProjectBlindSpotLocalization {
       "stale_test_execution" => "ProjectBlindSpotObservedStaleTestExecution",
       "environment_concentration" => "ProjectBlindSpotObservedEnvironmentConcentration",
       "requirement_coverage_silence" => "ProjectBlindSpotObservedRequirementCoverageSilence",
-      "release_scope_ambiguity" => signal.Status == ProjectBlindSpotStatus.Clear
+      "release_scope_ambiguity" => signal.Status == ProjectBlindSpotStatus.Covered
         ? "ProjectBlindSpotObservedReleaseScopeClear"
         : "ProjectBlindSpotObservedReleaseScopeRaised",
       "change_mapping_gaps" => "ProjectBlindSpotObservedChangeMappingGaps",
       "evidence_depth" => "ProjectBlindSpotObservedEvidenceDepth",
       _ => "ProjectBlindSpotObservedCriticalityContext"
     });
-    // Counts are only filled in when both are present; with either missing the raw pattern is
-    // returned, so any placeholders in it appear as written.
+    // Counts are only filled in when both are present; with either missing the signal was not
+    // assessed, and its status is returned instead of the pattern.
     if (!signal.AffectedCount.HasValue || !signal.TotalCount.HasValue)
-      return pattern;
+      return Status(signal.Status);
     // Argument 0 is the affected count and 1 the total, so a pattern such as "{0} of {1}" with 3
     // and 12 gives "3 of 12". A pattern with a placeholder beyond {1} throws FormatException.
     return string.Format(CultureInfo.CurrentUICulture,
