@@ -178,8 +178,8 @@ public sealed class StatusShareController : ProjectMvcBaseController
 			if (scheduleRequest)
 			{
 				store.Revoke(project, user, stored.Id);
-				if (scheduleError == null && storedSchedule != null) { return ReportResult("Saved"); }
-				TempData["StatusReportError"] = scheduleError ?? StatusReportUiText.Get("Invalid");
+				if (scheduleError == null) { return storedSchedule != null ? ReportResult("Saved") : ReportResult("Invalid", error: true); }
+				TempData["StatusReportError"] = scheduleError;
 				return RedirectToAction(nameof(Links));
 			}
 			if (scheduleError != null) { model.ReportError = scheduleError; }
