@@ -76,9 +76,9 @@ namespace DevExpress.Web.ASPxRichEdit.Internal {
 					OverrideListLevel level = new OverrideListLevel(DocumentModel);
 					System.Collections.Hashtable pph = (System.Collections.Hashtable)currentLevel["3"];
 					System.Collections.Hashtable lsph = (System.Collections.Hashtable)currentLevel["4"];
-					// Unlike the abstract list, character properties come from key "0", the same
-					// key that selects this branch.
-					System.Collections.Hashtable chph = (System.Collections.Hashtable)currentLevel["0"];
+					// As in the abstract list, character properties come from key "5", not from
+					// the key that selects this branch.
+					System.Collections.Hashtable chph = (System.Collections.Hashtable)currentLevel["5"];
 					CharacterFormattingExporter.ApplyHashtableToCharacterProperties(level.CharacterProperties, chph, WorkSession.FontInfoCache, DocumentModel);
 					ListLevelPropertiesExporter.FromHashtable(lsph, level.ListLevelProperties);
 					ParagraphFormattingExporter.ApplyHashtableToParagraphProperties(level.ParagraphProperties, pph);
