@@ -326,9 +326,8 @@ namespace DevExpress.Web.ASPxRichEdit.Internal {
 				ColorHelper.SetForeColor(heading9Style.CharacterProperties, Color.FromArgb(255, 0x27, 0x27, 0x27));
 				heading9Style.CharacterProperties.DoubleFontSize = 22;
 				heading9Style.CharacterProperties.FontItalic = true;
-				// Heading 9 is linked without a known name, so its character style name is built
-				// from the paragraph style's own name, which here is the lower-case one.
-				AddLinkedStyleToDocumentModel(documentModel, heading9Style);
+				// Heading 9 is linked with its capitalized name, like headings 1 to 8.
+				AddLinkedStyleToDocumentModel(documentModel, heading9Style, heading9StyleName);
 			}
 
 			var subtitleParagraphStyleName = "Subtitle";
@@ -1123,14 +1122,14 @@ namespace DevExpress.Web.ASPxRichEdit.Internal {
 			Bitmap bitmap = new Bitmap(PresetStyleItemWidth, PresetStyleItemHeight);
 			// Text previews use anti-aliased text and shapes, which keeps small sample glyphs
 			// readable at this size.
-			Graphics graphics = GetGraphicsForStyleWithText(bitmap);
-			RichEditStylePainter.DrawParagraphStyle(paragraphStyle, graphics, new Rectangle(0, 0, PresetStyleItemWidth, PresetStyleItemHeight));
+			using (Graphics graphics = GetGraphicsForStyleWithText(bitmap))
+				RichEditStylePainter.DrawParagraphStyle(paragraphStyle, graphics, new Rectangle(0, 0, PresetStyleItemWidth, PresetStyleItemHeight));
 			return OfficeImage.CreateImage(bitmap);
 		}
 		public static OfficeImage GetCharacterStyleImage(CharacterStyle characterStyle) {
 			Bitmap bitmap = new Bitmap(PresetStyleItemWidth, PresetStyleItemHeight);
-			Graphics graphics = GetGraphicsForStyleWithText(bitmap);
-			RichEditStylePainter.DrawCharacterStyle(characterStyle, graphics, new Rectangle(0, 0, PresetStyleItemWidth, PresetStyleItemHeight));
+			using (Graphics graphics = GetGraphicsForStyleWithText(bitmap))
+				RichEditStylePainter.DrawCharacterStyle(characterStyle, graphics, new Rectangle(0, 0, PresetStyleItemWidth, PresetStyleItemHeight));
 			return OfficeImage.CreateImage(bitmap);
 		}
 		/// <summary>
@@ -1139,8 +1138,8 @@ namespace DevExpress.Web.ASPxRichEdit.Internal {
 		/// </summary>
 		public static OfficeImage GetTableStyleImage(TableStyle tableStyle) {
 			Bitmap bitmap = new Bitmap(PresetStyleItemWidth, PresetTableStyleItemHeight);
-			Graphics graphics = Graphics.FromImage(bitmap);
-			RichEditStylePainter.DrawTableStyle(tableStyle, graphics, new Rectangle(0, 0, PresetStyleItemWidth, PresetTableStyleItemHeight));
+			using (Graphics graphics = Graphics.FromImage(bitmap))
+				RichEditStylePainter.DrawTableStyle(tableStyle, graphics, new Rectangle(0, 0, PresetStyleItemWidth, PresetTableStyleItemHeight));
 			return OfficeImage.CreateImage(bitmap);
 		}
 		/// <summary>
