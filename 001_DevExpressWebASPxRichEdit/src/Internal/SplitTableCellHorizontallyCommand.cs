@@ -31,6 +31,7 @@ namespace DevExpress.Web.ASPxRichEdit.Internal {
 				PieceTable.ChangeCellEndParagraphIndex(tableCell, tableCell.EndParagraphIndex - 1);
 				newTableCell = TableCellExporter.CreateTableCell(tableRow, index + 1, cellEndLogPosition - 1, cellEndLogPosition, false, PieceTable);
 			} else {
+				PieceTable.ChangeCellStartParagraphIndex(tableCell, tableCell.StartParagraphIndex + 1);
 				newTableCell = TableCellExporter.CreateTableCell(tableRow, index, cellStartLogPosition, cellStartLogPosition + 1, true, PieceTable);
 			}
 			// Key "3" of the new-cell data holds the formatting applied to the created cell.
