@@ -23,12 +23,11 @@ namespace SybeNix.Runtime.Code.AppHost
 
         public RuntimeAppBaseHost GetHostInstance()
         {
-            // Without a host for the current client, it falls back to any stored host. It returns
-            // null only when none is stored.
+            // Without a host for the current client, it returns null.
             RuntimeAppBaseHost host = _instances.FirstOrDefault(x => x.Key == CustomHeader.ClientGuid).Value;
             if (host != null)
                 return host;
-            return _instances.FirstOrDefault().Value;
+            return null;
         }
 
         public void SetHostInstance(RuntimeAppBaseHost host)
