@@ -43,16 +43,36 @@ namespace SybeNix.Runtime.Code.BackupAndRestore.Backup
                 Project.FixVistaDBFileName);
             var newFileInfo = new FileInfo(newFilePath);
             Directory.CreateDirectory(newFileInfo.DirectoryName);
-            File.Copy(
-                _vdbFilePathToCopyFrom,
-                newFilePath, true);
-            IMoveConfiguration destinationConfiguration =
-                MoveConfigurationHelper.CreateVistaDBConfiguration(new DirectoryInfo(tempFolderPath));
+            try
+            {
+                File.Copy(
+                    _vdbFilePathToCopyFrom,
+                    newFilePath, true);
+                IMoveConfiguration destinationConfiguration =
+                    MoveConfigurationHelper.CreateVistaDBConfiguration(new DirectoryInfo(tempFolderPath));
 
-            coreDoBackup(
-                progress,
-                _sourceConfiguration,
-                destinationConfiguration);
+                coreDoBackup(
+                    progress,
+                    _sourceConfiguration,
+                    destinationConfiguration);
+            }
+            catch
+            {
+                try
+                {
+                    if (Directory.Exists(tempFolderPath))
+                    {
+                        Directory.Delete(tempFolderPath, true);
+                    }
+                }
+                catch (IOException)
+                {
+                }
+                catch (UnauthorizedAccessException)
+                {
+                }
+                throw;
+            }
             return newFilePath;
         }
 
