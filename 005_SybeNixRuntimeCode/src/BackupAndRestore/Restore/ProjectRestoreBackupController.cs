@@ -70,7 +70,15 @@ namespace SybeNix.Runtime.Code.BackupAndRestore.Restore
                     while ((zipEntry = zipInputStream.GetNextEntry()) != null)
                     {
                         CancelHelper.CheckThrowCancel(information.Progress);
-                        string systemDestinationFilePath = ZspPathHelper.GetAbsolutePath(zipEntry.Name, baseFolderPathNew.FullName);
+                        string systemDestinationFilePath = Path.GetFullPath(ZspPathHelper.GetAbsolutePath(zipEntry.Name, baseFolderPathNew.FullName));
+                        string baseFolderFullPath = Path.GetFullPath(baseFolderPathNew.FullName).TrimEnd(Path.DirectorySeparatorChar, Path.AltDirectorySeparatorChar) + Path.DirectorySeparatorChar;
+                        if (!systemDestinationFilePath.StartsWith(baseFolderFullPath, StringComparison.OrdinalIgnoreCase))
+                        {
+                            string outsideMessage = $"Skipping entry '{zipEntry.Name}' because it is outside of the destination folder.";
+                            result.Warnings.Add(outsideMessage);
+                            LogCentral.Current.LogInfo(outsideMessage);
+                            continue;
+                        }
                         string systemDestinationFilePathFolderPath = ZspPathHelper.GetDirectoryPathNameFromFilePath(systemDestinationFilePath);
                         if (systemDestinationFilePathFolderPath != null)
                         {
@@ -102,6 +110,12 @@ namespace SybeNix.Runtime.Code.BackupAndRestore.Restore
 
                                 throw;
                             }
+                        }
+
+                        if (zipEntry.IsDirectory)
+                        {
+                            SybeNixFileHelper.CheckCreateFolder(new DirectoryInfo(systemDestinationFilePath));
+                            continue;
                         }
 
                         using (FileStream fileStream = File.Create(systemDestinationFilePath))

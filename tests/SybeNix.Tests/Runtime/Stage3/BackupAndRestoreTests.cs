@@ -55,4 +55,33 @@ public class BackupAndRestoreTests
         Assert.Throws<ArgumentNullException>(() => new ProjectRestoreBackupController(p.Host, new Environment(p.Host.FolderStorageManager), p.Cancelable)
             .RestoreBackup(new RestoreBackupInformation { NewWebName = "" }));
     }
+
+    [Fact]
+    public void A_backup_with_a_folder_entry_is_restored_with_its_files()
+    {
+        using var p = new Stage3Project();
+        var archive = Path.Combine(p.Root.FullName, "folders.zip");
+        using (var zip = new ICSharpCode.SharpZipLib.Zip.ZipOutputStream(File.Create(archive)))
+        {
+            zip.PutNextEntry(new ICSharpCode.SharpZipLib.Zip.ZipEntry("Notes/"));
+            zip.PutNextEntry(new ICSharpCode.SharpZipLib.Zip.ZipEntry("Notes/a.txt"));
+            zip.Write("note"u8);
+        }
+
+        var restored = new ProjectRestoreBackupController(p.Host, new Environment(p.Host.FolderStorageManager), p.Cancelable).RestoreBackup(new RestoreBackupInformation
+        {
+            BackupZipFilePath = new FileInfo(archive),
+            NewWebName = "Restored " + Guid.NewGuid().ToString("N"),
+            Progress = p.Cancelable
+        });
+
+        try
+        {
+            Assert.Equal("note", File.ReadAllText(Path.Combine(restored.DestinationFolderPath, "Notes", "a.txt")));
+        }
+        finally
+        {
+            Directory.Delete(restored.DestinationFolderPath, true);
+        }
+    }
 }
