@@ -245,7 +245,7 @@ public class Attachment : DBObjectBase, ICloneable
             {
                 return String.Empty;
             }
-            return StringHelper.FormatFileSize(FileSize);
+            return StringHelper.FormatFileSize(filePath.Length);
         }
     }
 
@@ -258,8 +258,8 @@ public class Attachment : DBObjectBase, ICloneable
                 FileInfo filePath = FilePath;
                 if (filePath != null && filePath.Exists)
                 {
-                    // The cast to int wraps for files of 2 GB or more.
-                    _fileSize = (int)filePath.Length;
+                    // Sizes beyond the int range are held at int.MaxValue.
+                    _fileSize = (int)Math.Min(filePath.Length, int.MaxValue);
                 }
                 else
                 {
