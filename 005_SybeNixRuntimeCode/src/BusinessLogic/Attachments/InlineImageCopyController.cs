@@ -47,7 +47,7 @@ public static class InlineImageCopyController
 				// the name there would make both objects point to one file.
 				var performRename = renameKind == InlineImageCopyController.RenameKind.Yes || (renameKind == InlineImageCopyController.RenameKind.Auto && sourceDir.EqualsNoCase(destinationDir));
 				FileInfo sourceFile = sourceDir.CombineFile(imageFileName);
-				var destinationFilename = performRename ? Guid.NewGuid().ToString("N") : imageFileName;
+				var destinationFilename = performRename ? Guid.NewGuid().ToString("N") + System.IO.Path.GetExtension(imageFileName) : imageFileName;
 				FileInfo destinationFile = destinationDir.CombineFile(destinationFilename);
 				// Copying a file onto itself is skipped; that only happens when the folders match
 				// and no rename is done.
