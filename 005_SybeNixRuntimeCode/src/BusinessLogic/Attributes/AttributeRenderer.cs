@@ -49,7 +49,7 @@ namespace SybeNix.Runtime.Code.BusinessLogic.Attributes
             var matches = Rx.Matches(text);
             foreach (Match match in matches)
             {
-                var attr = doGetAttributeByName(match.Groups[1].Value, attributeAware);
+                var attr = doGetAttributeByName(match.Groups[1].Value.Trim(), attributeAware);
                 // A missing or empty attribute is replaced by an empty string, so unknown
                 // references silently disappear from the output.
                 text = text.Replace(match.Value, DBObjectBase.IsNullOrEmpty(attr) ? string.Empty : doExpandAttributes(attr?.Value, attributeAware, level + 1));
