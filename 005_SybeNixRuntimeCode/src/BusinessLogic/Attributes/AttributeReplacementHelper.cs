@@ -28,7 +28,7 @@ public static class AttributeReplacementHelper
         {
             // Quick pre-check: the regex only runs when some closing brace follows the first
             // opening brace.
-            if (text.IndexOf('}') > firstPos)
+            if (text.IndexOf('}', firstPos) > firstPos)
             {
                 // Lazy match stops at the first closing brace, so "{Attribute.a}{Attribute.b}"
                 // yields two designations, a and b.
