@@ -19,9 +19,8 @@ public class AttributeStyleFieldTypeInfoMultiSelectDropDownList : AttributeStyle
 	public string[] DropDownItems {
 		get {
 			string value = ConvertHelper.ToString(AssociatedStyleField.DynamicSettings["DropDownItems"], string.Empty);
-			// Falls back to an empty array if the conversion yields null; an empty string still
-			// splits into one empty item.
-			return value?.Split(new string[] { "##--##" }, StringSplitOptions.None) ?? new string[] { };
+			// Falls back to an empty array if the conversion yields null or an empty string.
+			return string.IsNullOrEmpty(value) ? new string[] { } : value.Split(new string[] { "##--##" }, StringSplitOptions.None);
 		}
 		set {
 			string result = (value == null || value.Length <= 0) ? string.Empty : string.Join("##--##", value);
