@@ -114,9 +114,10 @@ public class AttributeStyleFieldTypeInfoReadOnlyTextBoxSingleLineSqlSource : Att
 		// exceptions are not caught here.
 		using (var connection = new System.Data.OleDb.OleDbConnection(con)) {
 			connection.Open();
-			var command = new System.Data.OleDb.OleDbCommand(sql, connection);
-			var rtObj = command.ExecuteScalar();
-			return rtObj == null || rtObj == DBNull.Value ? string.Empty : rtObj.ToString();
+			using (var command = new System.Data.OleDb.OleDbCommand(sql, connection)) {
+				var rtObj = command.ExecuteScalar();
+				return rtObj == null || rtObj == DBNull.Value ? string.Empty : rtObj.ToString();
+			}
 		}
 	}
 
