@@ -233,12 +233,13 @@ namespace SybeNix.Runtime.Code.BusinessLogic.BugTracker
 			// Read before the check so notes dated at or after the previous check are taken; the
 			// first check uses whatever ConvertHelper makes of a missing setting.
 			DateTime lastCheckDate = this.lastCheckDateForModifiedBugTrackerIssues;
+			DateTime checkStartDate = DateTime.Now;
 			doCheckForModifiedBugTrackerIssues(bugTrackerModule, proxy, cancel, result, lastCheckDate);
 
 			this.lastCheckResult = result;
-			// Stamped after the import, so a note dated between the start of the check and this
-			// point can be skipped next time.
-			this.lastCheckDateForModifiedBugTrackerIssues = DateTime.Now;
+			// Stamped with the start of the check, so a note dated while the check ran is taken
+			// next time.
+			this.lastCheckDateForModifiedBugTrackerIssues = checkStartDate;
 
 			return result;
 		}
