@@ -115,13 +115,13 @@ namespace SybeNix.Runtime.Code.BusinessLogic.BugTracker
             var sourceBugTrackerItems = GetBugTrackerItemsForObject(source);
             if (sourceBugTrackerItems.Count > 0)
             {
-                using (var updater = Project.DataQuerier.CreateUpdater())
+                using (var updater = destinationProject.DataQuerier.CreateUpdater())
                 {
                     // The filter on ID 0 opens an empty table that only receives new rows.
                     updater.Open(new DataCacheInformation("BugTrackerItems"),
                         "SELECT * FROM [BugTrackerItems] WHERE [ID]=0");
-                    // New items belong to the destination project's manager, although rows are
-                    // written through this project's querier.
+                    // New items belong to the destination project's manager, and rows are
+                    // written through the destination project's querier.
                     BugTrackerItemManager destBugTrackerItemManager = new BugTrackerItemManager(destinationProject);
                     foreach (var item in sourceBugTrackerItems)
                     {
