@@ -181,11 +181,15 @@ namespace SybeNix.Runtime.Code.BusinessLogic.BugTracker.ImportIntoPlannedTestCas
 
 			// check for new notes made to the bug
 			var lastCheckDateOfIssue = lastCheckDateForModifiedBugTrackerIssues;
+			var checkStartDate = DateTime.Now;
 
 			doCheckForModifiedBugTrackerIssues(contextItem, bugTrackerModule, proxy, doProxyProtect, cancel, result, lastCheckDateOfIssue);
 
 			lastCheckResult = result;
-			lastCheckDateForModifiedBugTrackerIssues = DateTime.Now;
+			if (contextItem is Project)
+			{
+				lastCheckDateForModifiedBugTrackerIssues = checkStartDate;
+			}
 
 			return result;
 		}
@@ -204,6 +208,11 @@ FROM [BugTrackerItems]", new DataCacheInformation("BugTrackerItems"))));
 			if (bugTrackerItems.Count > 0)
 			{
 				var newResultItems = new List<BugTrackerModificationResultItem>();
+				// A check in a narrower context leaves the project-wide date alone, so notes up to
+				// an owner's last import (read once, before this check marks it) are skipped.
+				var noteDatesFrom = new Dictionary<string, DateTime>();
+				// Taken before any notes are read, so a note added during the check is read again later.
+				var notesQueryDate = DateTime.Now;
 
 				// Loop through all bug tracker issues, and check if there's new notes
 				foreach (var bugTrackerItem in bugTrackerItems)
@@ -224,6 +233,13 @@ FROM [BugTrackerItems]", new DataCacheInformation("BugTrackerItems"))));
 						continue;
 					}
 
+					var ownerKey = bugTrackerAware.Type + ":" + bugTrackerAware.ID;
+					if (!noteDatesFrom.TryGetValue(ownerKey, out var noteDateFrom))
+					{
+						var importDate = ConvertHelper.ToDateTime(bugTrackerAware.DynamicSettings[SettingsKeyBugTrackerImportDate]);
+						noteDateFrom = noteDatesFrom[ownerKey] = importDate > lastCheckDate ? importDate : lastCheckDate;
+					}
+
 					BugTrackerModuleBase.GetBugTrackerApiInstance(bugTrackerModule, bugTrackerAware, null, proxy, doProxyProtect, out var bugTrackerApi, out var bugTrackerPropertyGridProvider, out _);
 
 					var notesQueryResult = bugTrackerApi.GetNotesForIssue(new NotesQueryInformation
@@ -240,7 +256,7 @@ FROM [BugTrackerItems]", new DataCacheInformation("BugTrackerItems"))));
 						{
 							AsynchronousCancelHelper.CheckThrowCancel(cancel);
 
-							if (bugTrackerNote.Date >= lastCheckDate)
+							if (bugTrackerNote.Date >= noteDateFrom)
 							{
 								// Wir fügen es am Ende der Beschreibung hinzu.
 								var descriptionTextWithNote = formatOneOneForDescription(bugTrackerNote);
@@ -267,8 +283,8 @@ FROM [BugTrackerItems]", new DataCacheInformation("BugTrackerItems"))));
 					// Update import state if something was modified
 					if (isModified)
 					{
-						MarkAsImported(description as IBugTrackerAware);
-						MarkAsImported(bugTrackerAware);
+						MarkAsImported(description as IBugTrackerAware, notesQueryDate);
+						MarkAsImported(bugTrackerAware, notesQueryDate);
 					}
 				}
 
@@ -276,7 +292,7 @@ FROM [BugTrackerItems]", new DataCacheInformation("BugTrackerItems"))));
 			}
 		}
 
-		internal static void MarkAsImported(IDynamicSettingsProvider bugTrackerAware)
+		internal static void MarkAsImported(IDynamicSettingsProvider bugTrackerAware, DateTime? importDate = null)
 		{
 			if (bugTrackerAware is null)
 			{
@@ -284,7 +300,7 @@ FROM [BugTrackerItems]", new DataCacheInformation("BugTrackerItems"))));
 			}
 
 			bugTrackerAware.DynamicSettings[SettingsKeyImportedFromBugTracker] = true;
-			bugTrackerAware.DynamicSettings[SettingsKeyBugTrackerImportDate] = DateTime.Now;
+			bugTrackerAware.DynamicSettings[SettingsKeyBugTrackerImportDate] = importDate ?? DateTime.Now;
 			
 			((DBObjectBase)bugTrackerAware).Store();
 		}
