@@ -162,11 +162,11 @@ public abstract class BugTrackerPropertyGridProviderBase
             var ppgp = GetProjectPropertyGridProvider();
 
             // just to receive available fields so that we can configure them next
-            new BugTrackerApi.Common.BugTrackerApi(createDummyBtas(ppgp));
+            var dummyApi = new BugTrackerApi.Common.BugTrackerApi(createDummyBtas(ppgp));
 
-            // Built with the real settings so the capabilities match the configured tracker.
+            // Built with the real settings; the collection uses it to query the configured tracker.
             var api = new BugTrackerApi.Common.BugTrackerApi(TryToGetRealisticBtas(ppgp));
-            var supportedSettings = api.GetCapabilities(new CapabilitiesInformation {AdvancedSettings = ppgp.LookupBugTrackerAdvancedSettings()}).SupportedAdvancedSettingsNames;
+            var supportedSettings = dummyApi.GetCapabilities(new CapabilitiesInformation {AdvancedSettings = ppgp.LookupBugTrackerAdvancedSettings()}).SupportedAdvancedSettingsNames;
 
             var temp = Settings.DynamicSettings[SettingsKeyBugEnteringFieldInfos];
             var result = new ConfigureBugEnteringFieldInfoCollection(this, ppgp, api, Module, supportedSettings, IsChildMode);
