@@ -55,6 +55,9 @@ public static class ChainingTypeHelper
 				// the array stays null.
 				_reviewableTableNames = list.Select((Type type1) => (IChainElement)Activator.CreateInstance(type1)).Select((IChainElement r) => r.ChainItemTableName).ToArray();
 			}
+			catch (Exception)
+			{
+			}
 			finally
 			{
 				FillWait.Set();
