@@ -62,8 +62,8 @@ public class EMailTextManager : DBObjectsManagerBase, IDynamicObjectDiscoverer
 
 	internal DataRow GetEMailTextByNameCore(string name)
 	{
-		// Matched with LIKE, so wildcard characters in the name act as patterns and the first
+		// Matched by equality, so the name is compared as-is and the first
 		// matching row is used.
-		return Project.DataQuerier.ExecuteRow("SELECT *\r\n\t\t\t\t\t\tFROM [EMailTexts]\r\n\t\t\t\t\t\tWHERE [Name] LIKE @Name", Project.DataQuerier.CreateParameterCollection(Project.DataQuerier.CreateParameter("@Name", name)), new DataCacheInformation("EMailTexts"));
+		return Project.DataQuerier.ExecuteRow("SELECT *\r\n\t\t\t\t\t\tFROM [EMailTexts]\r\n\t\t\t\t\t\tWHERE [Name]=@Name", Project.DataQuerier.CreateParameterCollection(Project.DataQuerier.CreateParameter("@Name", name)), new DataCacheInformation("EMailTexts"));
 	}
 }
