@@ -430,7 +430,7 @@ public sealed partial class ExploratoryTestingService
 		// backslash-escaped. Lines are joined with two trailing spaces so they render as hard
 		// breaks. For example, "1. x" becomes "1\. x".
 		return string.Join("  \n", text.Split('\n').Select(line => System.Text.RegularExpressions.Regex.Replace(
-			System.Net.WebUtility.HtmlEncode(line), @"([\\`*_{}\[\]()#+.!|>~=-])", "\\$1")));
+			System.Net.WebUtility.HtmlEncode(line), @"([\\`*_{}\[\]()+.!|>~=-]|(?<!&)#)", "\\$1")));
 	}
 
 	Attachment CopyConversionEvidence(ReleaseReviewTransaction tx, TestCase item,
