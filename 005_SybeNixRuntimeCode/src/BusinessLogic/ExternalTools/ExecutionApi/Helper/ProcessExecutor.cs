@@ -41,8 +41,8 @@ public static class ProcessExecutor
                     FileName = fileName,
                     Arguments = arguments,
                     UseShellExecute = false,
-                    RedirectStandardOutput = true,
-                    RedirectStandardError = true
+                    RedirectStandardOutput = input.WaitForExit,
+                    RedirectStandardError = input.WaitForExit
                 };
 
                 using (var proc = new Process())
@@ -116,6 +116,9 @@ public static class ProcessExecutor
                             }
                         }
 
+                        // Lets the asynchronous readers deliver the remaining output.
+                        proc.WaitForExit();
+
                         LogCentral.Current.Info("<-- Output/error.");
 
                         LogCentral.Current.Info("Finished executing: {0}", input.CommandLine);
@@ -141,9 +144,9 @@ public static class ProcessExecutor
             }
             catch (Exception ex)
             {
-                // Retries happen only when the success code is positive. Otherwise every failure,
-                // cancellation included, is rethrown at once.
-                if (input.SuccessReturnCode <= 0)
+                // Retries happen only when the success code is positive. Otherwise every failure is
+                // rethrown at once, and cancellation is always rethrown at once.
+                if (input.SuccessReturnCode <= 0 || ex is OperationCanceledException)
                     throw;
 
                 LogCentral.Current.Info("Finished executing: {0}", input.CommandLine);
@@ -220,9 +223,9 @@ public static class ProcessExecutor
                 {
                     var trimmedOnceMore = fileName.Trim('"');
 
-                    // If the split part does not exist either, the original string is restored.
-                    // Arguments found by the split are kept.
-                    if (!File.Exists(trimmedOnceMore) && !Directory.Exists(trimmedOnceMore))
+                    // If nothing was split off and the name does not exist either, the original
+                    // string is restored. Arguments found by the split are kept.
+                    if (string.IsNullOrEmpty(arguments) && !File.Exists(trimmedOnceMore) && !Directory.Exists(trimmedOnceMore))
                     {
                         fileName = originalFileName;
                     }
