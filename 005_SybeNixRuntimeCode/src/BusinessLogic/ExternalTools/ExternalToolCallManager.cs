@@ -131,10 +131,9 @@ public sealed class ExternalToolCallManager : DBObjectsManagerBase
 	/// <param name="name"></param>
 	internal DataRow? GetCannedExternalToolCallByNameCore(string name)
 	{
-		// LIKE applies pattern matching, so wildcard characters in the name match more than one
-		// definition, and only one row is returned.
+		// The name is compared for equality, and only one row is returned.
 		return Project.DataQuerier.ExecuteRow(@"SELECT *
 						FROM [CannedExternalToolCalls]
-						WHERE [Name] LIKE @Name", Project.DataQuerier.CreateParameterCollection(Project.DataQuerier.CreateParameter("@Name", name)), new DataCacheInformation("CannedExternalToolCalls"));
+						WHERE [Name] = @Name", Project.DataQuerier.CreateParameterCollection(Project.DataQuerier.CreateParameter("@Name", name)), new DataCacheInformation("CannedExternalToolCalls"));
 	}
 }
