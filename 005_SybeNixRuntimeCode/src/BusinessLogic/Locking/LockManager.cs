@@ -2,6 +2,7 @@ using System;
 using System.Runtime.InteropServices;
 using System.Threading;
 using System.Collections.Generic;
+using System.Linq;
 using System.Data;
 using System.Data.Common;
 using Ralvenor.VoyagerLibrary.Core.Data.Abstract;
@@ -145,7 +146,7 @@ public class LockManager : DBObjectsManagerBase
 		if (!(holderMayBePresent
 		      || blockAnyLiveHolder
 		      || IsWindow(new IntPtr(mainWindowHandle)))
-		    || (!blockAnyLiveHolder && mainWindowHandle == this.mainWindowHandle && !codeRunsInHttpContextSession))
+		    || (!blockAnyLiveHolder && !holderMayBePresent && mainWindowHandle == this.mainWindowHandle && !codeRunsInHttpContextSession))
 		{
 			return null;
 		}
@@ -239,34 +240,6 @@ public class LockManager : DBObjectsManagerBase
 		}
 	}
 
-	private static void decrementLockCount(ICollection<ILockable> lockables)
-	{
-		if (lockables is null || lockables.Count <= 0)
-		{
-			return;
-		}
-
-		using (ThisLock.EnterScope())
-		{
-			foreach (ILockable lockable in lockables)
-			{
-				int key = makeKey(lockable);
-				if (LockCounter.TryGetValue(key, out int lockCount))
-				{
-					switch (lockCount)
-					{
-						case 1:
-							LockCounter.Remove(key);
-							break;
-						default:
-							LockCounter[key] = lockCount - 1;
-							break;
-					}
-				}
-			}
-		}
-	}
-
 	private static void clearAllLockCounts()
 	{
 		using (ThisLock.EnterScope())
@@ -291,8 +264,11 @@ public class LockManager : DBObjectsManagerBase
 
 		LogCentral.Current.Info(
 			$"[LOCKMGR] Clearing lock of lockable with ID '{lockable?.ID}', type '{lockable?.Type}'.");
+		// The database row is only deleted once no other holder in this process still counts on
+		// it. Callers may use the returned count.
+		int res = decrementLockCount(lockable);
 		IAdoNetQuerier db = Project.DataQuerier;
-		if (db is not null)
+		if (db is not null && res <= 0)
 		{
 			db.ExecuteNonQuery(
 				@"DELETE
@@ -309,9 +285,6 @@ public class LockManager : DBObjectsManagerBase
 				new DataCacheInformation(DataCacheUsage.UseAndRefresh, "Locks"));
 		}
 
-		// The database row is deleted before the count is decremented, even if other holders in
-		// this process still count on it. Callers may use the returned count.
-		int res = decrementLockCount(lockable);
 		LogCentral.Current.Info(
 			$"[LOCKMGR] Finished clearing lock of lockable with " +
 			$"ID '{lockable?.ID}', type '{lockable?.Type}'. New lock count is '{res}'.");
@@ -327,13 +300,16 @@ public class LockManager : DBObjectsManagerBase
 
 		LogCentral.Current.Info(
 			$"[LOCKMGR] Clearing locks of {lockables.Length} lockables.");
+		// The database rows are only deleted for lockables that no other holder in this process
+		// still counts on.
+		ILockable[] released = lockables.Where(lockable => decrementLockCount(lockable) <= 0).ToArray();
 		IAdoNetQuerier db = Project.DataQuerier;
-		if (db is not null)
+		if (db is not null && released.Length > 0)
 		{
 			List<string> types = [];
 			List<string> ids = [];
 			List<DbParameter> parameters = [];
-			foreach (ILockable lockable in lockables)
+			foreach (ILockable lockable in released)
 			{
 				// One parameter pair is made per lockable. With two lockables this gives @Type0,
 				// @ID0, @Type1, @ID1.
@@ -348,20 +324,17 @@ public class LockManager : DBObjectsManagerBase
 			parameters.Add(db.CreateParameter("@Computer", GetMachineNameOrSessionID(_webContext)));
 			parameters.Add(db.CreateParameter("@MainWindowHandle", mainWindowHandle));
 
-			// Type and ID are matched as separate IN lists, so the rows deleted are any
-			// combination of the given types and IDs, limited to this computer and window.
+			// Type and ID are matched as pairs, so only the rows of the given lockables are
+			// deleted, limited to this computer and window.
 			db.ExecuteNonQuery(
 				$@"DELETE
                             FROM [Locks]
-                            WHERE [Type] IN ({string.Join(",", types.ToArray())})
-                            AND [ElementID] IN ({string.Join(",", ids.ToArray())})
+                            WHERE ({string.Join(" OR ", types.Select((type, i) => $"([Type]={type} AND [ElementID]={ids[i]})"))})
                             AND [Computer]=@Computer
                             AND [MainWindowHandle]=@MainWindowHandle",
 				db.CreateParameterCollection(parameters.ToArray()),
 				new DataCacheInformation(DataCacheUsage.UseAndRefresh, "Locks"));
 		}
-
-		decrementLockCount(lockables);
 
 		LogCentral.Current.Info(
 			$"[LOCKMGR] Finished clearing locks of {lockables.Length} lockables.");

@@ -27,4 +27,18 @@ public class LockingTests
         Assert.True(held.CanEdit);
         Assert.Contains(Environment.MachineName, refused.Message);
     }
+
+    [Fact]
+    public void An_item_locked_twice_stays_locked_after_the_inner_lock_is_released()
+    {
+        using var p = new Stage3Project();
+        var unit = p.Project.TestUnitManager.CreateNewTestUnit();
+        unit.Title = "Checkout";
+        unit.Store();
+        p.Project.LockManager.ProcessKeepAlive();
+        using var outer = p.Project.LockManager.Lock(unit);
+        p.Project.LockManager.Lock(unit).Dispose();
+
+        Assert.Throws<LockException>(() => new LockManager(p.Project, new WebSession()).Lock(unit));
+    }
 }
