@@ -26,7 +26,7 @@ public static class VisualPathHelper
     /// <param name="title">Title to append.</param>
     /// <returns>Appended title.</returns>
     public static string Append(string parent, string title) =>
-        $"{parent} {(parent == null ? string.Empty : VisualPathSeparator)} {title}".Trim();
+        $"{parent} {(string.IsNullOrEmpty(parent) ? string.Empty : VisualPathSeparator)} {title}".Trim();
 
     /// <summary>
     /// Returns the path unchanged when prefix is null or does not match; otherwise strips the
