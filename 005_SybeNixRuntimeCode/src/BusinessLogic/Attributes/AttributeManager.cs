@@ -376,13 +376,12 @@ namespace SybeNix.Runtime.Code.BusinessLogic.Attributes
                     Properties.Resources.SR_AttributeManager_CopyAttributesFromTo_StoredBeforeCopying,
                     "destination"
                 );
-            // Attributes are read from this manager's project and written through this project's
-            // updater, even though the new objects are created by the destination project's
-            // manager.
+            // Attributes are read from this manager's project and written through the destination
+            // project's updater, where the destination project's manager creates the new objects.
             AttributeCollection attributes = GetAttributesForObject(source);
             if (attributes.Count > 0)
             {
-                using (IAdoNetUpdater helper = this.Project.DataQuerier.CreateUpdater())
+                using (IAdoNetUpdater helper = destinationProject.DataQuerier.CreateUpdater())
                 {
                     // The query with ID=0 only loads the table layout with no rows, so the updater
                     // can add new rows and insert them all in one Update call.

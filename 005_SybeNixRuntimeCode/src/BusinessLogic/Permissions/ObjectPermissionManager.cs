@@ -578,7 +578,7 @@ WHERE m.[UserID]=@User AND p.[ObjectType] IN ('TestCases', 'TestSuits')",
 
 			if (coll.Count > 0)
 			{
-				using (var updater = Project.DataQuerier.CreateUpdater())
+				using (var updater = destinationProject.DataQuerier.CreateUpdater())
 				{
 					// Filtering on ID 0 opens the table schema with no rows, used only to append
 					// new rows.
