@@ -35,6 +35,7 @@ namespace SybeNix.Runtime.Code.BusinessLogic.Project
                     {
                         LogCentral.Current.LogInfo(string.Format("About to delete dangeling test container '{0}' (ID {1}, parent ID {2}).", testContainer.Name, testContainer.ID, testContainer.ParentID));
                         TestContainerCollection directOrIndirectChildren = getDirectOrIndirectChildren(testContainer, testContainers);
+                        i--;
 
                         // Deletes children in descending ID order so deeper containers, which
                         // usually carry higher IDs, go before their parents.
