@@ -21,11 +21,10 @@ namespace SybeNix.Runtime.Code.BusinessLogic.Project
         {
             if (string.IsNullOrEmpty(text)) { return text; }
             text = Host.Current.ExpandPlaceHolders(text);
-            // Quick exit when no '{' exists or the first '}' comes before the first '{'. In that
-            // second case the regex is skipped even if a later placeholder exists.
+            // Quick exit when no '{' exists or no '}' follows the first '{'.
             int start = text.IndexOf('{');
             if (start < 0) { return text; }
-            int end = text.IndexOf('}');
+            int end = text.IndexOf('}', start);
             if (end <= start) { return text; }
 
             MatchCollection ms = Regex.Matches(text, @"\{CurrentUser\.Attribute\.(.*?)\}");
