@@ -171,7 +171,7 @@ namespace SybeNix.Runtime.Code.BusinessLogic.Project
 						DBHelper.ReadField(out globalEnvironmentName, row["Name"]);
 						// The standard name stands for runs that had no environment text. Turning
 						// it back into an empty string lets the UPDATE below take its "@Name = ''"
-						// branch and match every unassigned run of the plan.
+						// branch and match the runs of the plan that have no environment text.
 						if (globalEnvironmentName == TestEnvironment.StandardName)
 						{
 							globalEnvironmentName = string.Empty;
@@ -181,7 +181,7 @@ namespace SybeNix.Runtime.Code.BusinessLogic.Project
 						_project.DataQuerier.ExecuteNonQuery(
 							@"UPDATE [TestRuns] 
 							SET [TestEnvironmentID] = @ID
-							WHERE ([Environment] = @Name OR @Name IS NULL OR @Name = '')
+							WHERE ([Environment] = @Name OR ((@Name IS NULL OR @Name = '') AND ([Environment] IS NULL OR [Environment] = '')))
 							AND ([TestEnvironmentID] = 0 OR [TestEnvironmentID] IS NULL)
 							AND [TestPlanID] = @TestPlanID",
 							_project.DataQuerier.CreateParameterCollection(
@@ -302,7 +302,7 @@ namespace SybeNix.Runtime.Code.BusinessLogic.Project
 		[System.Reflection.Obfuscation(Exclude = true)]
 		private object performUpdateToVersion038()
 		{
-			if (!_project.DataQuerier.ContainsTable("[PersistentCache"))
+			if (!_project.DataQuerier.ContainsTable("[PersistentCache]"))
 			{
 				_project.DataQuerier.ExecuteNonQuery(
 					@"CREATE TABLE dbo.[PersistentCache]
