@@ -4,6 +4,7 @@ using System.Data;
 using System.Data.Common;
 using System.Data.SqlClient;
 using System.Reflection;
+using System.Threading;
 using Ralvenor.VoyagerLibrary.Common;
 using Ralvenor.VoyagerLibrary.Data;
 using Ralvenor.VoyagerLibrary.Data.Base;
@@ -29,7 +30,7 @@ namespace SybeNix.Runtime.Code.BusinessLogic.Project {
 
 		#region C'tors and/or finalizers
 		public ProjectUpgradeConverter(SybeNix.Runtime.Code.BusinessObjects.Projects.Project project, bool force) {
-			_instanceCount++;
+			Interlocked.Increment(ref _instanceCount);
 			_needDecInstanceCount = true;
 			_project = project;
 			_force = force;
@@ -37,11 +38,18 @@ namespace SybeNix.Runtime.Code.BusinessLogic.Project {
 			// Only the first live instance checks the version and later upgrades; further
 			// instances created meanwhile do neither.
 			if (_instanceCount <= 1) {
-				checkConvertToVistaDB4();
+				try {
+					checkConvertToVistaDB4();
 
-				// With a minimum of 0, only a negative stored version is rejected here.
-				if (currentDatabaseVersion < minimumAllowedDatabaseVersion) {
-					throw new ApplicationException(string.Format(Resources.SR_ProjectUpgradeConverter_ProjectUpgradeConverter_VersionOfSybeNix, currentDatabaseVersion, minimumAllowedDatabaseVersion));
+					// With a minimum of 0, only a negative stored version is rejected here.
+					if (currentDatabaseVersion < minimumAllowedDatabaseVersion) {
+						throw new ApplicationException(string.Format(Resources.SR_ProjectUpgradeConverter_ProjectUpgradeConverter_VersionOfSybeNix, currentDatabaseVersion, minimumAllowedDatabaseVersion));
+					}
+				}
+				catch {
+					_needDecInstanceCount = false;
+					Interlocked.Decrement(ref _instanceCount);
+					throw;
 				}
 			}
 		}
@@ -107,13 +115,18 @@ namespace SybeNix.Runtime.Code.BusinessLogic.Project {
 				// The shared count is decremented at most once per instance.
 				if (_needDecInstanceCount) {
 					_needDecInstanceCount = false;
-					_instanceCount--;
+					Interlocked.Decrement(ref _instanceCount);
 				}
+
+				GC.SuppressFinalize(this);
 			}
 		}
 
 		~ProjectUpgradeConverter() {
-			Dispose();
+			if (_needDecInstanceCount) {
+				_needDecInstanceCount = false;
+				Interlocked.Decrement(ref _instanceCount);
+			}
 		}
 
 		public bool CheckNeedUpgradeDatabase(int versionOffset) {
