@@ -108,7 +108,7 @@ public sealed class ProjectChangeIntelligenceDocumentCodec
 			var build = Optional(item.BuildReference, 300, $"{path}.buildReference", issues);
 			var branch = Optional(item.Branch, 300, $"{path}.branch", issues);
 			var commit = Optional(item.CommitSha, 300, $"{path}.commitSha", issues);
-			if (!external.Add(source + "\\n" + sourceId))
+			if (!external.Add(source + "\n" + sourceId))
 				issues.Add(new("duplicate_external_id", $"{path}.externalId"));
 			// A local or unspecified DateTime is rejected even when it holds a valid time.
 			if (item.ChangedUtc == default || item.ChangedUtc.Kind != DateTimeKind.Utc)
