@@ -81,8 +81,9 @@ public sealed class ProjectGlossaryDocumentCodec
             if (entry == null)
             {
                 issues.Add(new ProjectGlossaryValidationIssue("entry_required", path));
-                // Null entries are skipped, so the alias-chain check below sees only non-null
-                // entries and its indices can drift from the source positions.
+                // Null entries keep a placeholder, so the alias-chain check below skips them while
+                // its indices stay aligned with the source positions.
+                entries.Add(null!);
                 continue;
             }
 
@@ -217,8 +218,8 @@ public sealed class ProjectGlossaryDocumentCodec
         return item with
         {
             Locale = NormalizeLocale(item.Locale),
-            Alias = NormalizeDisplayText(item.Alias),
-            CanonicalTerm = NormalizeDisplayText(item.CanonicalTerm),
+            Alias = NormalizeDisplayText(item.Alias ?? string.Empty),
+            CanonicalTerm = NormalizeDisplayText(item.CanonicalTerm ?? string.Empty),
             Description = string.IsNullOrWhiteSpace(item.Description) ? null : item.Description.Trim().Normalize()
         };
     }
@@ -337,13 +338,13 @@ public sealed class ProjectGlossaryDocumentCodec
         // A "*" locale alias matches terms of any locale, while a locale-specific alias blocks
         // only terms of its own locale.
         var activeAliases = entries
-            .Where(item => item.IsActive)
+            .Where(item => item is { IsActive: true })
             .Select(item => (Locale: NormalizeLocale(item.Locale), Alias: NormalizeKey(item.Alias)))
             .ToHashSet();
         for (int index = 0; index < entries.Count; index++)
         {
             var item = entries[index];
-            if (!item.IsActive)
+            if (item is not { IsActive: true })
             {
                 continue;
             }
