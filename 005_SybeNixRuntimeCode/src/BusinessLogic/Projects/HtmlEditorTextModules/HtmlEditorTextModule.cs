@@ -330,10 +330,10 @@ public sealed class HtmlEditorTextModuleController : DBObjectsManagerBase
   /// <param name="name">The Name of the <see cref="HtmlEditorTextModule" />.</param>
   public HtmlEditorTextModule GetHtmlEditorTextModuleByName(string name)
   {
-    // LIKE treats % and _ in the given name as wildcards, and only the first matching row is used.
+    // The name is compared for equality, and only the first matching row is used.
     return LoadObjectFromRow<HtmlEditorTextModule>(Project.DataQuerier.ExecuteRow(@"SELECT *
 						FROM [HtmlEditorTextModules]
-						WHERE [Name] LIKE @Name",
+						WHERE [Name] = @Name",
       Project.DataQuerier.CreateParameterCollection(
         Project.DataQuerier.CreateParameter("@Name", name)
       ),
