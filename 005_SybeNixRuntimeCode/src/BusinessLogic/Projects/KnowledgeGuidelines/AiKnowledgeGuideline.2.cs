@@ -118,9 +118,12 @@ public sealed class ProjectAiKnowledgeGuidelineDocumentCodec
       }
 
       ValidateCommon(item, path, issues);
-      // Items are normalized even when issues exist; the normalized list is only used when no
-      // issue was found.
-      normalized.Add(Normalize(item));
+      // Items are normalized only while no issue has been found; the normalized list is only used
+      // when no issue was found.
+      if (issues.Count == 0)
+      {
+        normalized.Add(Normalize(item));
+      }
     }
 
     return issues.Count == 0
