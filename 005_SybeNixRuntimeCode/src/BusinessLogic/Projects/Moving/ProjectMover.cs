@@ -481,6 +481,8 @@ public class ProjectMover : IDisposable
       Context = ProjectContext.Create(host)
     });
     errProj.Initialize();
+    try
+    {
     // Always accepts the open check so that a project needing repair can still be loaded.
     errProj.CheckOpen.Add((_, args) => args.Success = true);
     errProj.Load(projectBaseFolder, ProjectLoadMode.Normal);
@@ -531,12 +533,16 @@ public class ProjectMover : IDisposable
         }, true);
     }
 
-    // Closes the project and then releases the VistaDB file handle. Without this, the .vdbx file
-    // would stay locked for later steps.
-    errProj.Close(null, false);
+    }
+    finally
+    {
+      // Closes the project and then releases the VistaDB file handle. Without this, the .vdbx file
+      // would stay locked for later steps.
+      errProj.Close(null, false);
 
-    var firstOrDefault = projectBaseFolder.GetFiles("*.vdbx").FirstOrDefault();
-    VistaDBHelper.CloseVistaDB(firstOrDefault?.FullName);
+      var firstOrDefault = projectBaseFolder.GetFiles("*.vdbx").FirstOrDefault();
+      VistaDBHelper.CloseVistaDB(firstOrDefault?.FullName);
+    }
   }
 
   private void CopyExploratoryEvidence(IMoveConfiguration source, IMoveConfiguration destination)
