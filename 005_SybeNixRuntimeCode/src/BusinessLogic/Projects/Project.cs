@@ -1586,7 +1586,7 @@ namespace SybeNix.Runtime.Code.BusinessLogic.Projects
             };
             // Discoverers are asked in list order, and Select is lazy. The first one returning a
             // non-empty object wins, and later ones are not asked. The list is filled once per
-            // instance, and its capacity of 13 matches its entries.
+            // load, and its capacity of 13 matches its entries.
             DBObjectBase result = this._discoverers.Select(discoverer => discoverer.LoadDynamicDBObject(id, tableName)).FirstOrDefault(result => !IsNullOrEmpty(result));
 
             // Every lookup is logged at Info level, whether it finds an object or not.
@@ -1776,8 +1776,9 @@ namespace SybeNix.Runtime.Code.BusinessLogic.Projects
                 this.CacheManager.StartScavenge();
 
             // Every manager is dropped so that the next access builds a fresh one for the newly
-            // loaded folder and querier. The discoverer list in LoadDynamicDBObject is not reset
-            // here and keeps the instances it captured on first use.
+            // loaded folder and querier. The discoverer list in LoadDynamicDBObject is reset too,
+            // so it captures the new instances on next use.
+            this._discoverers = null;
             this._applicationCacheManager = null;
             this._testUnitManager = null;
             this._testVariantManager = null;
