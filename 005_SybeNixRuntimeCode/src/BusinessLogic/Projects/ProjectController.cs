@@ -32,7 +32,7 @@ namespace SybeNix.Runtime.Code.BusinessLogic.Projects
 			{
 				// A cheap check that a '}' comes after the first '{' avoids running the regex on
 				// text that cannot match.
-				if (text.IndexOf('}') > text.IndexOf('{'))
+				if (text.IndexOf('}', text.IndexOf('{')) >= 0)
 				{
 					// Attributes
 
