@@ -230,7 +230,11 @@ public sealed class ProjectInlineImagesUrlAdjuster
             sourceRelFolderPath);
         var destinationFolderPath = ZspPathHelper.Combine(baseFolderPath,
             destinationRelFolderPath);
-        // GetFiles lists only top-level files and throws if the source folder does not exist.
+        // A missing source folder has nothing to copy; GetFiles lists only top-level files.
+        if (!System.IO.Directory.Exists(sourceFolderPath))
+        {
+            return;
+        }
         var files = System.IO.Directory.GetFiles(sourceFolderPath);
         foreach (var file in files)
         {
