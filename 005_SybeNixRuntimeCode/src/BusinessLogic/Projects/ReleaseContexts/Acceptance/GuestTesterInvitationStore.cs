@@ -431,6 +431,11 @@ public sealed class GuestTesterInvitationStore
                 new ChainingManager(project).LinkChainElementToOtherChainElement(
                     item, variant.PlannedTestCase);
             }
+            tx.Execute(
+                "UPDATE [RunnableTestCaseResultItems] SET [ExecutionRevision]=@Next "
+                + "WHERE [ID]=@Id AND COALESCE([ExecutionRevision],0)=@Current",
+                ("@Next", expectedRevision + 1), ("@Id", item.ID),
+                ("@Current", expectedRevision));
             StartRun(currentRun, time);
             AuditGuest(project, invitationId, item.TableName, item.ID, time);
         });
