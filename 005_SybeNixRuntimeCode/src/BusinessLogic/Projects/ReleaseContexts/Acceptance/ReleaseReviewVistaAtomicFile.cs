@@ -106,6 +106,7 @@ internal sealed class ReleaseReviewVistaAtomicFile : IDisposable
       FileAccess.ReadWrite,
       FileShare.None);
     staged.Flush(true);
+    staged.Dispose();
     // Replaces the original with the staged file in one step; no backup file is kept.
     File.Replace(StagedPath, original, null);
   }
