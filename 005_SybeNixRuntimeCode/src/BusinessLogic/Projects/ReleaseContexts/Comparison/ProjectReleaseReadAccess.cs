@@ -35,9 +35,9 @@ internal sealed class ProjectReleaseReadAccess
         IsAdministrator = project.DataQuerier.ExecuteTable("SELECT g.[Role] FROM [UserGroups] g INNER JOIN [UserMemberships] m ON g.[ID]=m.[UserGroupID] "
             + $"WHERE m.[UserID]={user.ID}").Rows.Cast<DataRow>()
             .Any(row => RetestSnapshot.Str(row, "Role") == UserRole.Administrator.ToString());
-        // Administrators skip the permission and hierarchy load, so permissions and nodes stay
-        // empty and every check short-circuits on IsAdministrator.
-        if (IsAdministrator) return;
+        // Administrators skip the permission and hierarchy load and load only the variant owners,
+        // so permissions and nodes stay empty and every check short-circuits on IsAdministrator.
+        if (IsAdministrator) { LoadVariantOwners(snapshot); return; }
         permissions = project.DataQuerier.ExecuteTable("SELECT p.* FROM [ObjectPermissions] p INNER JOIN [UserMemberships] m ON p.[GroupID]=m.[UserGroupID] "
             + $"WHERE m.[UserID]={user.ID}").Rows.Cast<DataRow>()
             .ToLookup(row => (RetestSnapshot.Str(row, "ObjectType"), RetestSnapshot.Int(row, "ObjectID")));
@@ -100,6 +100,10 @@ internal sealed class ProjectReleaseReadAccess
         Add("ReqDocuments", "[ID]", _ => null);
         Add("ReqChapters", "[ID],[ParentChapterID],[DocumentID]", r => ("ReqChapters", RetestSnapshot.Int(r, "ParentChapterID")),
             r => ("ReqDocuments", RetestSnapshot.Int(r, "DocumentID")));
+        LoadVariantOwners(snapshot);
+    }
+    private void LoadVariantOwners(RetestSnapshot snapshot)
+    {
         foreach (DataRow row in snapshot?.Tables.GetValueOrDefault("RunnableTestCaseVariants") ?? [.. project.DataQuerier
             .ExecuteTable("SELECT [ID],[RunnableTestCaseID] FROM [RunnableTestCaseVariants]").Rows.Cast<DataRow>()])
             variantOwners[RetestSnapshot.Int(row, "ID")] = RetestSnapshot.Int(row, "RunnableTestCaseID");
