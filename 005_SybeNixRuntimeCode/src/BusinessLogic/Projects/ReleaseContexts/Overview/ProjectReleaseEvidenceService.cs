@@ -164,15 +164,30 @@ public sealed class ProjectReleaseEvidenceService
         // next stays current until commit.
         LockReferences(tx);
         var reference = ReadReference(update.ReferenceId);
-        // The caller's fingerprint must match the reference as it is now, so a judgement is never
-        // recorded against a ticket whose state changed since it was shown.
-        if (reference.SourceFingerprint != update.SourceFingerprint)
+        var states = new List<string> { reference.LocalState };
+        if (!reference.Identity.StartsWith("local:", StringComparison.Ordinal))
+        {
+            foreach (DataRow row in cnt.DataQuerier.ExecuteTable("SELECT [ID],[ObjectType],[ObjectID] FROM [BugTrackerItems]").Rows)
+            {
+                var otherId = RetestSnapshot.Int(row, "ID");
+                if (otherId == reference.ReferenceId
+                    || !CanReadSource(new ProjectReleaseEvidenceSource(RetestSnapshot.Str(row, "ObjectType"), RetestSnapshot.Int(row, "ObjectID"))))
+                    continue;
+                var other = ReadReference(otherId);
+                if (other.Identity == reference.Identity)
+                    states.Add(other.LocalState);
+            }
+        }
+        var groupFingerprint = ReferenceFingerprint(reference.Identity, states);
+        // The caller's fingerprint must match the reference or its merged group as it is now, so a
+        // judgement is never recorded against a ticket whose state changed since it was shown.
+        if (reference.SourceFingerprint != update.SourceFingerprint && groupFingerprint != update.SourceFingerprint)
             throw new ProjectReleaseEvidenceException("ReferenceChanged");
         var observations = new Dictionary<string, ProjectReleaseDefectObservation>(current.Observations, StringComparer.Ordinal);
         // Observations are keyed by reference identity, so a new judgement replaces any earlier
         // one for the same ticket.
         observations[reference.Identity] = new(update.State, update.Criticality, update.ObservedUtc, update.Comment.Trim(),
-            cnu.ID, ReleaseAcceptanceStore.ReadActiveUserName(tx, cnu.ID), capturedUtc, reference.SourceFingerprint);
+            cnu.ID, ReleaseAcceptanceStore.ReadActiveUserName(tx, cnu.ID), capturedUtc, update.SourceFingerprint);
         var updated = current with { Revision = checked(current.Revision + 1), Observations = observations };
         Persist(tx, updated);
         tx.Commit();
