@@ -273,7 +273,7 @@ public class PersistentDynamicSettings : IPersistentPairStorage, ISettingsArrayA
             {
                 _cacheInMemory = _cacheInMemory,
                 _computerName = _computerName,
-                _inMemoryValues = cloneDictionary(_inMemoryValues),
+                _inMemoryValues = _inMemoryValues == null ? null : cloneDictionary(_inMemoryValues),
                 _mode = _mode,
                 _userName = _userName,
             };
@@ -402,9 +402,9 @@ public class PersistentDynamicSettings : IPersistentPairStorage, ISettingsArrayA
             row["Name"] = DBHelper.WriteField(name);
             row["Value"] = DBHelper.WriteField(value);
 
-            // The scope check here differs from the query filter. An empty Project is written with
-            // a null scope but read by its ID.
-            if (DBObjectBase.IsNullOrEmpty(_scopeElement))
+            // The scope check here matches the query filter. An empty Project is written and read
+            // by its ID.
+            if (_scopeElement == null || (DBObjectBase.IsNullOrEmpty(_scopeElement) && _scopeElement is not Project))
             {
                 row["Scope"] = DBNull.Value;
                 row["ScopeElementID"] = DBNull.Value;
