@@ -145,7 +145,7 @@ internal static class ProjectTrashRestoreLocation
             // maxLength of 250 and a suffix of 5 characters, at most 245 title characters are kept
             // before trailing spaces are trimmed.
             string base60 = title[..Math.Min(title.Length, maxLength - suffix.Length)].TrimEnd() + suffix;
-            if (!existing.Contains(base60))
+            if (!existing.Contains(base60.Trim()))
             {
                 row[titleColumn] = base60;
                 return base60;
