@@ -126,7 +126,7 @@ internal static class ProjectTrashRowReplay
             if (index < 0)
                 continue;
             foreach (var row in rows)
-                if (row[index] is not null)
+                if (row[index] is not null and not DBNull)
                 {
                     // Assumes ID and the pointer values are boxed int; another numeric type throws
                     // an invalid cast.
@@ -319,6 +319,12 @@ internal static class ProjectTrashRowReplay
             }
             if (!object.Equals(actual, expected))
             {
+                // Run pointers are detached before insert and written afterwards, so a stored
+                // pointer matches a detached null.
+                if (tableName == "TestRuns" && expected is DBNull &&
+                    existing.Table.Columns[index].ColumnName is "LastPerformedRunnableTestCaseID" or
+                        "LastPerformedRunnableTestCaseVariantID")
+                    continue;
                 // A stored CreatedUtc is rounded to SQL datetime precision, so a source of
                 // 12:00:00.001 matches a stored 12:00:00.000.
                 if (tableName == "TestCaseRevisions" &&
