@@ -148,8 +148,8 @@ namespace SybeNix.Runtime.Code.BusinessLogic.Projects
 
                 foreach (var testCase in testCases)
                 {
-                    // Attribute images are deleted per test case. A file not referenced by this
-                    // case's attributes is deleted even if another case's attributes use it.
+                    // Attribute images are deleted only when no test case's attributes reference
+                    // them.
                     AttributeCollection attributes = ((IAttributeAware)testCase).Attributes;
                     if (attributes.Any())
                     {
@@ -161,7 +161,7 @@ namespace SybeNix.Runtime.Code.BusinessLogic.Projects
                         foreach (var file in filesAtTestCases)
                         {
                             CancelHelper.CheckThrowCancel(cancelable);
-                            if (attributes.Any(attribute => isUsed(attribute.Value, file)) == false)
+                            if (testCases.Any(other => ((IAttributeAware)other).Attributes.Any(attribute => isUsed(attribute.Value, file))) == false)
                             {
                                 deleteFile(file.FullName, result);
                             }
@@ -204,7 +204,7 @@ namespace SybeNix.Runtime.Code.BusinessLogic.Projects
                         foreach (var file in filesAtTestCases)
                         {
                             CancelHelper.CheckThrowCancel(cancelable);
-                            if (attributes.Any(attribute => isUsed(attribute.Value, file)) == false)
+                            if (chapters.Any(other => ((IAttributeAware)other).Attributes.Any(attribute => isUsed(attribute.Value, file))) == false)
                             {
                                 deleteFile(file.FullName, result);
                             }
