@@ -66,9 +66,9 @@ namespace SybeNix.Runtime.Code.BusinessLogic.Projects.Upgrading
                     REFERENCES [TestPlans] ([ID]) ON DELETE CASCADE");
                 }
 
-            // This existence check looks on [RunnableTestCases], but the constraint is added to
-            // [RunnableTestSuits], so the check and the ALTER do not name the same table.
-            if (!_project.DataQuerier.ContainsConstraint("[RunnableTestCases]", "[ForeignKey291894711]"))
+            // This existence check looks on [RunnableTestSuits], the same table the constraint is
+            // added to.
+            if (!_project.DataQuerier.ContainsConstraint("[RunnableTestSuits]", "[ForeignKey291894711]"))
                 {
                     _project.DataQuerier.ExecuteNonQuery(@"ALTER TABLE [dbo].[RunnableTestSuits]
                     ADD
@@ -577,9 +577,8 @@ namespace SybeNix.Runtime.Code.BusinessLogic.Projects.Upgrading
                                     // produce one environment row. A null or empty environment
                                     // counts as one value and is stored under the standard name.
                                     if (!createdTestPlanEnvs.ContainsKey(id) ||
-                                        createdTestPlanEnvs[id].Find(
-                                            delegate(string node) { return string.Compare(node, env, StringComparison.OrdinalIgnoreCase) == 0; }) ==
-                                        null)
+                                        !createdTestPlanEnvs[id].Exists(
+                                            delegate(string node) { return string.Compare(node, env, StringComparison.OrdinalIgnoreCase) == 0; }))
                                         {
                                             //Environment for TestPLan does not yet exist -> create
                                             if (!createdTestPlanEnvs.ContainsKey(id))
@@ -653,10 +652,8 @@ namespace SybeNix.Runtime.Code.BusinessLogic.Projects.Upgrading
                                     string name;
                                     DBHelper.ReadField(out name, dr["Name"]);
                                     // The standard name is turned back into an empty string, and
-                                    // the WHERE clause treats an empty @Name as matching every run
-                                    // in the plan. Because of this, the plan's standard
-                                    // environment, and each environment processed before it,
-                                    // claims any runs that still have no assignment.
+                                    // the WHERE clause treats an empty @Name as matching the runs
+                                    // of the plan that have no environment value.
                                     if (name == TestEnvironment.StandardName)
                                         {
                                             name = string.Empty;
@@ -667,7 +664,7 @@ namespace SybeNix.Runtime.Code.BusinessLogic.Projects.Upgrading
                                     // reassigned.
                                     _project.DataQuerier.ExecuteNonQuery(@"UPDATE [TestRuns]
                             SET [TestEnvironmentID] = @ID
-                            WHERE ([Environment] = @Name OR @Name IS NULL OR @Name = '')
+                            WHERE ([Environment] = @Name OR ((@Name IS NULL OR @Name = '') AND ([Environment] IS NULL OR [Environment] = '')))
                             AND ([TestEnvironmentID] = 0 OR [TestEnvironmentID] IS NULL)
                             AND [TestPlanID] = @TestPlanID",
                                                                          _project.DataQuerier.CreateParameterCollection
