@@ -111,10 +111,14 @@ namespace SybeNix.Runtime.Code.BusinessLogic.Project
 
                                 DataRow newGroupRow = newGroupUpdater.AddNewRow();
                                 newGroupRow["TestVariantPresetID"] = DBHelper.WriteField(presetID);
-                                // Every migrated group starts as non-primary. The old
-                                // PrimaryGroupNumber column is dropped below and is not carried
-                                // over.
-                                newGroupRow["IsPrimary"] = DBHelper.WriteField(false);
+                                // A migrated group is primary when its number matches the
+                                // preset's PrimaryGroupNumber, which is dropped below.
+                                object primaryGroupNumber = _project.DataQuerier.ContainsTableColumn("[TestVariantPresets]", "[PrimaryGroupNumber]")
+                                    ? _project.DataQuerier.ExecuteValue(@"SELECT [PrimaryGroupNumber] FROM [TestVariantPresets] WHERE [ID]=@ID",
+                                        _project.DataQuerier.CreateParameterCollection(_project.DataQuerier.CreateParameter("@ID", presetID)))
+                                    : null;
+                                newGroupRow["IsPrimary"] = DBHelper.WriteField(primaryGroupNumber != null && !(primaryGroupNumber is DBNull) &&
+                                    System.Convert.ToInt32(primaryGroupNumber) == groupNumber);
                                 groupNr = 0;
                                 // groupNr is passed by ref, and whatever Update leaves in it is
                                 // what gets stored as this group's ID in the map and on the value

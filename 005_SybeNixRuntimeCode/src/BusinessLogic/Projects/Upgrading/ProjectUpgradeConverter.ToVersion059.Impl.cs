@@ -419,6 +419,14 @@ public sealed partial class ProjectUpgradeConverter
 					// group row, and all three values point to it.
 					if (!subGroups.TryGetValue(groupNumber, out subGroupID))
 					{
+						DataRow presetRow = _project.DataQuerier.ContainsTableColumn("[TestVariantPresets]", "[PrimaryGroupNumber]")
+							? _project.DataQuerier.ExecuteRow(@"SELECT [PrimaryGroupNumber]
+                                    FROM [TestVariantPresets]
+                                    WHERE [ID]=@ID",
+								_project.DataQuerier.CreateParameterCollection(
+									_project.DataQuerier.CreateParameter(@"@ID", testVariantPresetID)))
+							: null;
+
 						using (IAdoNetUpdater groupUpdater = _project.DataQuerier.CreateUpdater())
 						{
 							// The TOP 1 query only gives the updater the table's schema so a new
@@ -431,8 +439,10 @@ public sealed partial class ProjectUpgradeConverter
 
 							DataRow groupRow = groupUpdater.AddNewRow();
 							groupRow[@"TestVariantPresetID"] = DBHelper.WriteField(testVariantPresetID);
-							// Every migrated group starts out as not primary.
-							groupRow[@"IsPrimary"] = DBHelper.WriteField(false);
+							// A migrated group is primary when its group number matches the preset's primary group number.
+							groupRow[@"IsPrimary"] = DBHelper.WriteField(presetRow != null &&
+								!presetRow.IsNull(@"PrimaryGroupNumber") &&
+								System.Convert.ToInt32(presetRow[@"PrimaryGroupNumber"]) == groupNumber);
 
 							subGroupID = 0;
 							// The updater fills subGroupID with the identity value the database
