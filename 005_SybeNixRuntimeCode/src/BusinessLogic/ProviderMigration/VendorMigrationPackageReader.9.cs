@@ -86,7 +86,7 @@ public static partial class VendorMigrationPackageReader
 				}
 				scriptText = plain.Length > 0 ? plain : bdd;
 			}
-			else if (current == null || row.Values.Any(field => field.Key != stepColumn && field.Key != dataColumn && field.Key != expectedColumn && !scriptColumns.Contains(field.Key)))
+			else if (current == null || row.Values.Any(field => field.Key != stepColumn && field.Key != dataColumn && field.Key != expectedColumn && !scriptColumns.Contains(field.Key) && !string.IsNullOrWhiteSpace(field.Value)))
 			{
 				throw new VendorMigrationPackageException("InvalidCaseIdentity");
 			}
