@@ -101,7 +101,7 @@ public static partial class VendorMigrationService
         // trailing spaces, the Markdown hard break. Otherwise the text becomes one HTML paragraph
         // with <br /> between lines.
         return project.Settings.TextEditorMode == TextEditorMode.Markdown
-            ? string.Join("  \n", text.Split('\n').Select(line => Regex.Replace(WebUtility.HtmlEncode(line), @"([\\`*_{}\[\]()#+.!|>~=-])", @"\$1")))
+            ? string.Join("  \n", text.Split('\n').Select(line => Regex.Replace(WebUtility.HtmlEncode(line), @"([\\`*_{}\[\]()+.!|>~=-]|(?<!&)#)", @"\$1")))
             : "<p>" + WebUtility.HtmlEncode(text).Replace("\n", "<br />") + "</p>";
     }
 
