@@ -23,8 +23,8 @@ public static partial class VendorMigrationService
 			{
 				if (sources.Contains(target)) continue;
 				// A relationship target missing from the export must appear in completed;
-				// otherwise the dictionary indexer throws instead of reporting TargetChanged.
-				var testCase = targets.ReadTarget(target, completed[target]) ?? throw Error("TargetChanged", null);
+				// otherwise TargetChanged is reported.
+				var testCase = (completed.TryGetValue(target, out var id) ? targets.ReadTarget(target, id) : null) ?? throw Error("TargetChanged", null);
 				targets.Dependencies.Add(target, testCase);
 			}
 			return targets;
