@@ -73,7 +73,7 @@ public static partial class VendorMigrationService
         Dictionary<string, VendorMigrationCase> casesById = package.Cases.ToDictionary(source => source.ExternalId, StringComparer.Ordinal);
         foreach (VendorMigrationCase source in package.Cases)
             foreach ((string field, string value) in source.Attributes)
-                if (!string.IsNullOrWhiteSpace(value)) values[field].Add(source.ExternalId, value);
+                if (!string.IsNullOrWhiteSpace(value)) values[field].TryAdd(source.ExternalId, value);
         bool enabled = AttributesEnabled(project, tx);
         // Styles are resolved once per distinct target unit, and fields are read once per distinct
         // style; when attributes are disabled both maps stay empty.
