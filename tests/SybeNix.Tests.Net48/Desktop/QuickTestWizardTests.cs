@@ -8,6 +8,7 @@ using desktop::SybeNix.Main.Main;
 using desktop::SybeNix.Main.TestPlansAndRuns.TestRuns;
 using desktop::SybeNix.Main.TestPlansAndRuns.TestRuns.Wizard;
 using ExtendedControlsLibrary.Skinning.CustomButton;
+using SybeNix.Runtime.Code.BusinessLogic.Attributes;
 using SybeNix.Runtime.Code.BusinessLogic.Quicks.Styles;
 using SybeNix.Runtime.Code.BusinessLogic.TestPlansAndRuns.PlannedTestCases;
 using SybeNix.Runtime.Code.BusinessLogic.TestPlansAndRuns.TestRuns;
@@ -100,5 +101,30 @@ public sealed class QuickTestWizardTests(DesktopBackend backend) : IClassFixture
         Assert.Equal(passed.ID, detail.TestResultID);
         Assert.Equal(passed.TitleIntelligent, detail.Cells.GetCellForStyleField(outcome).ValueRaw);
         Assert.Null(detail.Cells.GetCellForStyleField(step));
+    }
+
+    [UiFact]
+    public void QuickStyleFieldSettingEditedOnItsCloneReachesTheFieldOnlyWhenCopiedBack()
+    {
+        backend.EnsureLoaded();
+        var project = backend.Host.CurrentProject;
+        var style = project.QuickManager.CreateNewQuickStyle();
+        style.Name = "Settings";
+        style.Store();
+        var field = project.QuickManager.CreateNewQuickStyleField();
+        field.QuickStyle = style;
+        field.Name = "Step";
+        field.FieldMainType = QuickStyleFieldMainType.InputGeneric;
+        field.FieldType = QuickStyleFieldType.TextBoxSingleLine;
+        field.Store();
+
+        // The field editor works on a clone, as the quick style's field list does; OK copies it back and stores it.
+        var work = (QuickStyleField)field.Clone();
+        work.FieldInfo.IsRequired = true;
+        Assert.False(field.FieldInfo.IsRequired);
+        field.CopyFrom(work, AttributeMaterialization.Materialize);
+        field.Store();
+
+        Assert.True(project.QuickManager.GetQuickStyleFieldByID(field.ID).FieldInfo.IsRequired);
     }
 }

@@ -205,8 +205,8 @@ namespace SybeNix.Runtime.Code.BusinessLogic.Attributes
             _uiCategoryName = typedSource._uiCategoryName;
             _description = typedSource._description;
             _descriptionRaw = typedSource._descriptionRaw;
-            // The settings object is shared with the source, not copied.
-            _dynamicSettings = typedSource._dynamicSettings;
+            // The copy gets its own clone of the source's settings object, not a shared one.
+            _dynamicSettings = (typedSource._dynamicSettings as PersistentDynamicSettings)?.Clone(Project, this);
 
             // Reset so the provider is rebuilt lazily around this instance rather than the source.
             _advancedSettings = null;

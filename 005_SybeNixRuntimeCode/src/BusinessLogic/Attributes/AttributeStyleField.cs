@@ -80,8 +80,8 @@ namespace SybeNix.Runtime.Code.BusinessLogic.Attributes
 		public object Clone()
 		{
 			var ret = new AttributeStyleField();
-			// Leave is passed through to the base copy. The clone also shares this field's
-			// DynamicSettings instance, because CopyFrom copies the reference.
+			// Leave is passed through to the base copy. The clone gets its own copy of this field's
+			// DynamicSettings, because CopyFrom clones it.
 			ret.CopyFrom(this, AttributeMaterialization.Leave);
 
 			return ret;
@@ -187,9 +187,9 @@ namespace SybeNix.Runtime.Code.BusinessLogic.Attributes
 			_orderPosition = srcCast._orderPosition;
 			// Cleared so FieldInfo is rebuilt for the copied FieldType on next use.
 			_fieldInfo = null;
-			// The settings object is shared with the source, not copied, so changing settings on
-			// one also changes them on the other.
-			_dynamicSettings = srcCast._dynamicSettings;
+			// The copy gets its own clone of the source's settings object, so changing settings on
+			// one does not change them on the other.
+			_dynamicSettings = (srcCast._dynamicSettings as PersistentDynamicSettings)?.Clone(Project, this);
 		}
 
 		public string FormatValue(string value, DBObjectBase contextObject, bool htmlEncodeIfApplicable)

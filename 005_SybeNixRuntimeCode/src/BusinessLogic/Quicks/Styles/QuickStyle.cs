@@ -338,7 +338,7 @@ public class QuickStyle : DBObjectBase, IDescriptionAware, ICloneable
 
 		this._description = s._description;
 		this._descriptionRaw = s._descriptionRaw;
-		this._dynamicSettings = s._dynamicSettings;
+		this._dynamicSettings = (s._dynamicSettings as PersistentDynamicSettings)?.Clone(Project, this);
 		// The provider is only a back-reference to the style it was built for. Clearing it makes
 		// this object build its own on next access instead of pointing at the source.
 		this._advancedSettings = null; // stateless

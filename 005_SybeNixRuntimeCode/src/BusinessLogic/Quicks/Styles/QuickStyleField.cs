@@ -241,8 +241,8 @@ namespace SybeNix.Runtime.Code.BusinessLogic.Quicks.Styles
 		}
 
 		/// <summary>
-		/// The source must be a QuickStyleField, or the cast throws. The dynamic settings object is
-		/// shared with the source rather than copied.
+		/// The source must be a QuickStyleField, or the cast throws. The copy gets its own dynamic
+		/// settings object, cloned from the source's with its unsaved values, rather than sharing it.
 		/// </summary>
 		public override void CopyFrom(DBObjectBase source, AttributeMaterialization quickMaterialization)
 		{
@@ -255,7 +255,7 @@ namespace SybeNix.Runtime.Code.BusinessLogic.Quicks.Styles
 			_name = field._name;
 			_orderPosition = field._orderPosition;
 			_fieldInfo = null;
-			_dynamicSettings = field._dynamicSettings;
+			_dynamicSettings = (field._dynamicSettings as PersistentDynamicSettings)?.Clone(Project, this);
 		}
 
 		public string FormatValue(string value, ConvertFormFormatInformation info)
