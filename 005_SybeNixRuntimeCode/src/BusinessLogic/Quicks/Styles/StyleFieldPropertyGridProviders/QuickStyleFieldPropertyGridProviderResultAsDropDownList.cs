@@ -58,12 +58,12 @@ public class QuickStyleFieldPropertyGridProviderResultAsDropDownList : QuickStyl
 
 
 	/// <summary>
-	/// A missing value stands for the integer 0, matching NetType.
+	/// A missing value stands for the empty string, matching NetType.
 	/// </summary>
-	public override object NullValue => 0;
+	public override object NullValue => string.Empty;
 
 
-	public override Type NetType => typeof(int);
+	public override Type NetType => typeof(string);
 
 	#endregion
 
