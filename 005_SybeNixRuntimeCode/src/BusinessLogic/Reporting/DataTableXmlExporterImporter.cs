@@ -49,9 +49,9 @@ namespace SybeNix.Runtime.Code.BusinessLogic.Reporting
                         elField.Attributes.Append(attrName);
                         // A DBNull value becomes an empty string through ToString.
                         String strValue = (dr[dc] == null) ? string.Empty : dr[dc].ToString();
-                        // Values containing angle brackets go into a CDATA section, and the
-                        // importer reads them back from it.
-                        if (!string.IsNullOrEmpty(strValue) && strValue.IndexOfAny(new char[] { '<', '>' }) >= 0)
+                        // Values containing angle brackets, but not the CDATA end sequence, go into
+                        // a CDATA section, and the importer reads them back from it.
+                        if (!string.IsNullOrEmpty(strValue) && strValue.IndexOfAny(new char[] { '<', '>' }) >= 0 && !strValue.Contains("]]>"))
                         {
                             XmlCDataSection cdata = result.CreateCDataSection(strValue);
                             elField.AppendChild(cdata);
