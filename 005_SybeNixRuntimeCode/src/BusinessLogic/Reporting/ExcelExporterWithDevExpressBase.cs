@@ -31,7 +31,7 @@ namespace SybeNix.Runtime.Code.BusinessLogic.Reporting
 
         /// <summary>
         /// The project template folder wins over the host one. If neither has the file, the result
-        /// is a FileInfo with an empty path rather than null.
+        /// is a FileInfo for the relative export path rather than null.
         /// </summary>
         public FileInfo CheckFindExcelTemplateFilePath(string fileName)
         {
@@ -40,7 +40,7 @@ namespace SybeNix.Runtime.Code.BusinessLogic.Reporting
             if (option1 is not null && option1.Exists)
                 return option1;
 
-            return Project.Context.Host.MakeTemplateFilePath(path, false) ?? new FileInfo(string.Empty);
+            return Project.Context.Host.MakeTemplateFilePath(path, false) ?? new FileInfo(path);
         }
 
         public void Export(DataView view, FileInfo templateExcelFilePath, FileInfo destinationExcelFilePath, bool useNativeXmlFormat, string tableName)
