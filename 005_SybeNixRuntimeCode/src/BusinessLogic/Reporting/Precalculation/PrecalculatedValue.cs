@@ -41,8 +41,8 @@ namespace SybeNix.Runtime.Code.BusinessLogic.Reporting.Precalculation
 		{
 			get
 			{
-				// Differs from the "PrecalculatedValues" table that the manager and Delete write
-				// to; Store below uses this name.
+				// Differs from the "PrecalculatedValues" table that the manager, Delete and Store
+				// write to.
 				return @"PrecalculatedValue";
 			}
 		}
@@ -341,13 +341,13 @@ namespace SybeNix.Runtime.Code.BusinessLogic.Reporting.Precalculation
 			using (var upp = Project.DataQuerier.CreateUpdater())
 			{
 				upp.Open(
-					new DataCacheInformation(@"PrecalculatedValue"),
-					@"SELECT * FROM [PrecalculatedValue] WHERE [ID]=@ID",
+					new DataCacheInformation(@"PrecalculatedValues"),
+					@"SELECT * FROM [PrecalculatedValues] WHERE [ID]=@ID",
 					Project.DataQuerier.CreateParameterCollection(Project.DataQuerier.CreateParameter(@"@ID", ID)));
 				DataRow row = upp.CheckGetOrAddNewRow();
 
 				Store(row);
-				upp.Update(ref _id, @"PrecalculatedValue");
+				upp.Update(ref _id, @"PrecalculatedValues");
 			}
 
 			base.Store(storeOptions);
