@@ -581,9 +581,10 @@ public class ReqChapter : DBObjectBase,
         else
         {
             _documentID = parent != null ? parent.HierarchyItemID : 0;
+            _parentChapterID = 0;
 
             Project.DataQuerier.ExecuteNonQuery($@"UPDATE [ReqChapters]
-                    SET [DocumentID]={_documentID}
+                    SET [DocumentID]={_documentID}, [ParentChapterID]=NULL
                     WHERE [ID]={ID}", new Ralvenor.VoyagerLibrary.Core.Data.Caching.DataCacheInformation("ReqChapters"));
         }
     }
