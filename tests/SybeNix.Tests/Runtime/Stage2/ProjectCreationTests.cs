@@ -1,5 +1,7 @@
 using SybeNix.Scheduler.Code.AppHost;
+using SybeNix.Runtime.Code.BusinessLogic.Attributes;
 using SybeNix.Runtime.Code.BusinessLogic.Projects;
+using SybeNix.Runtime.Code.BusinessLogic.Projects.Settings;
 using SybeNix.Runtime.Code.BusinessLogic.Projects.Upgrading;
 using SybeNix.Runtime.Code.BusinessLogic.TestUnitsAndCases.TestCases;
 using SybeNix.Runtime.Code.Helper;
@@ -145,5 +147,29 @@ public sealed class ProjectCreationTests : IDisposable
         var row = project.DataQuerier.ExecuteRow("SELECT [HeadingNumbers], [ParentHierarchyIDs] FROM [RunnableTestCases]");
         Assert.Equal("1.1", row["HeadingNumbers"]);
         Assert.False(row["ParentHierarchyIDs"] is DBNull);
+    }
+
+    [Fact]
+    public void A_copied_test_plan_stores_its_settings_under_its_own_ID()
+    {
+        var project = openUpgraded(createProject("Delta"));
+        var container = project.TestContainerManager.CreateNewTestContainer();
+        container.Name = "Release 1";
+        container.Store();
+        var plan = project.TestRunManager.CreateNewTestPlan();
+        plan.Name = "Regression";
+        plan.TestContainer = container;
+        plan.Store();
+        plan.DynamicSettings["Colour"] = "Red";
+        plan.Store();
+        var copy = project.TestRunManager.CreateNewTestPlan();
+        copy.CopyFrom(plan, AttributeMaterialization.Leave);
+        copy.ResetID();
+        copy.Store();
+        copy.DynamicSettings["Colour"] = "Blue";
+        copy.Store();
+
+        Assert.Equal("Red", new PersistentDynamicSettings(project, plan)["Colour"]?.ToString());
+        Assert.Equal("Blue", new PersistentDynamicSettings(project, copy)["Colour"]?.ToString());
     }
 }

@@ -172,9 +172,9 @@ public class ReqChapter : DBObjectBase,
         _parentHierarchyIDs = typedSource._parentHierarchyIDs;
         _parentHierarchyOrderPositions = typedSource._parentHierarchyOrderPositions;
         _headingNumbers = typedSource._headingNumbers;
-        _dynamicSettings = typedSource._dynamicSettings;
-        _dynamicSettingsUser = typedSource._dynamicSettingsUser;
-        _dynamicSettingsUserMachine = typedSource._dynamicSettingsUserMachine;
+        _dynamicSettings = (typedSource._dynamicSettings as PersistentDynamicSettings)?.Clone(Project, this);
+        _dynamicSettingsUser = (typedSource._dynamicSettingsUser as PersistentDynamicSettings)?.Clone(Project, this);
+        _dynamicSettingsUserMachine = (typedSource._dynamicSettingsUserMachine as PersistentDynamicSettings)?.Clone(Project, this);
         // Runs after the description has been copied, because it takes the copied text as input
         // and its result replaces it.
         _description = InlineImageCopyController.CopyInlineImages(source, this, _description);

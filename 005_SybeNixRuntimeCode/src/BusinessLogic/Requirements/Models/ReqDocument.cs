@@ -163,7 +163,7 @@ namespace SybeNix.Runtime.Code.BusinessLogic.Requirements.Models
 		}
 
 		/// <summary>
-		/// Settings objects are shared with the source rather than rebuilt, and inline images are
+		/// Settings objects are cloned from the source's rather than shared, and inline images are
 		/// copied last so the description points at this item's own image copies.
 		/// </summary>
 		public override void CopyFrom(DBObjectBase source, AttributeMaterialization attributeMaterialization)
@@ -179,9 +179,9 @@ namespace SybeNix.Runtime.Code.BusinessLogic.Requirements.Models
 			_parentHierarchyIDs = sourceItem._parentHierarchyIDs;
 			_parentHierarchyOrderPositions = sourceItem._parentHierarchyOrderPositions;
 			_headingNumbers = sourceItem._headingNumbers;
-			_dynamicSettings = sourceItem._dynamicSettings;
-			_dynamicSettingsUser = sourceItem._dynamicSettingsUser;
-			_dynamicSettingsUserMachine = sourceItem._dynamicSettingsUserMachine;
+			_dynamicSettings = (sourceItem._dynamicSettings as PersistentDynamicSettings)?.Clone(Project, this);
+			_dynamicSettingsUser = (sourceItem._dynamicSettingsUser as PersistentDynamicSettings)?.Clone(Project, this);
+			_dynamicSettingsUserMachine = (sourceItem._dynamicSettingsUserMachine as PersistentDynamicSettings)?.Clone(Project, this);
 			_description = InlineImageCopyController.CopyInlineImages(source, this, _description, InlineImageCopyController.RenameKind.Auto);
 		}
 

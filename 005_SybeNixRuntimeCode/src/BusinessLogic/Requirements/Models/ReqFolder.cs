@@ -79,9 +79,9 @@ namespace SybeNix.Runtime.Code.BusinessLogic.Requirements.Models
 			_descriptionRaw = sourceObj._descriptionRaw;
 			_orderPosition = sourceObj._orderPosition;
 			_parentHierarchyIDs = sourceObj._parentHierarchyIDs;
-			_dynamicSettings = sourceObj._dynamicSettings;
-			_dynamicSettingsUser = sourceObj._dynamicSettingsUser;
-			_dynamicSettingsUserMachine = sourceObj._dynamicSettingsUserMachine;
+			_dynamicSettings = (sourceObj._dynamicSettings as PersistentDynamicSettings)?.Clone(Project, this);
+			_dynamicSettingsUser = (sourceObj._dynamicSettingsUser as PersistentDynamicSettings)?.Clone(Project, this);
+			_dynamicSettingsUserMachine = (sourceObj._dynamicSettingsUserMachine as PersistentDynamicSettings)?.Clone(Project, this);
 
 			// Process images embedded in the description HTML (copy to own folder and update src attributes).
 			_description = InlineImageCopyController.CopyInlineImages(source, this, _description, InlineImageCopyController.RenameKind.Auto);
@@ -345,7 +345,7 @@ namespace SybeNix.Runtime.Code.BusinessLogic.Requirements.Models
 			get
 			{
 				// Each settings store is created lazily on first access and then reused; CopyFrom
-				// shares these instances with the source object.
+				// gives the copy its own clones of the source's instances.
 				return _dynamicSettings ?? (_dynamicSettings = new PersistentDynamicSettings(Project, this, true, PersistentDynamicSettings.SettingsModes.Global));
 			}
 		}

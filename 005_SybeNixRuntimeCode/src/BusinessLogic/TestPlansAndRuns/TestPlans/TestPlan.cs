@@ -1233,9 +1233,9 @@ namespace SybeNix.Runtime.Code.BusinessLogic.TestPlansAndRuns.TestPlans
             _parentHierarchyIDs = sourceTP._parentHierarchyIDs;
             _testContainerID = sourceTP._testContainerID;
             _orderPosition = sourceTP._orderPosition;
-            _dynamicSettings = sourceTP._dynamicSettings;
-            _dynamicSettingsUser = sourceTP._dynamicSettingsUser;
-            _dynamicSettingsUserMachine = sourceTP._dynamicSettingsUserMachine;
+            _dynamicSettings = (sourceTP._dynamicSettings as PersistentDynamicSettings)?.Clone(Project, this);
+            _dynamicSettingsUser = (sourceTP._dynamicSettingsUser as PersistentDynamicSettings)?.Clone(Project, this);
+            _dynamicSettingsUserMachine = (sourceTP._dynamicSettingsUserMachine as PersistentDynamicSettings)?.Clone(Project, this);
 
             // The copied description is processed a second time, and that call's result replaces
             // it. DescriptionRaw keeps the source text as it was.
