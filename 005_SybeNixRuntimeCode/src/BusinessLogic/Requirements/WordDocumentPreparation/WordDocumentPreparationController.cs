@@ -97,7 +97,7 @@ namespace SybeNix.Runtime.Code.BusinessLogic.Requirements.WordDocumentPreparatio
 
         /// <summary>
         /// Deletes XE fields lying wholly inside the paragraph. The match is a case-insensitive
-        /// substring test on the field code, so any code containing "xe" qualifies.
+        /// test on the first word of the field code, which must be "XE".
         /// </summary>
         private static void removeExistingXeFields(Document document, Paragraph paragraph)
         {
@@ -110,7 +110,8 @@ namespace SybeNix.Runtime.Code.BusinessLogic.Requirements.WordDocumentPreparatio
                 if (field.Range.Start >= paragraph.Range.Start && field.Range.End <= paragraph.Range.End)
                 {
                     string instruction = document.GetText(field.CodeRange);
-                    if (instruction.Contains("XE", StringComparison.OrdinalIgnoreCase) == true)
+                    string[] words = instruction.Trim().Split(new[] { ' ', '\t', '"' }, 2);
+                    if (words[0].Equals("XE", StringComparison.OrdinalIgnoreCase) == true)
                     {
                         fields.Add(field);
                     }
