@@ -57,7 +57,7 @@ namespace SybeNix.Runtime.Code.BusinessLogic.Requirements.WordExporting
             {
                 if (!string.IsNullOrEmpty(templatePath) && File.Exists(templatePath))
                 {
-                    server.LoadDocument(templatePath, DocumentFormat.OpenXml);
+                    server.LoadDocument(templatePath, getDocumentFormat(System.IO.Path.GetExtension(templatePath).ToLowerInvariant()));
                 }
                 else
                 {
