@@ -273,7 +273,7 @@ namespace SybeNix.Runtime.Code.BusinessLogic.Requirements.WordImporting
 
         private ReqChapter? tryGetExistingChapter(ReqDocument document, CoreParsingResultItem sourceItem)
         {
-            ReqChapterCollection chapters = _project.RequirementsManager.GetChaptersByParentDocumentAndOriginUnique(document.ID, sourceItem.XEUnique);
+            ReqChapterCollection chapters = _project.RequirementsManager.GetChaptersByParentDocumentAndOriginUnique(document.ID, sourceItem.Unique);
 
             if (chapters.Count > 0)
             {
