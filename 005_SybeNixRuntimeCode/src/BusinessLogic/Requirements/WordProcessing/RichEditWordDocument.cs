@@ -130,7 +130,15 @@ namespace SybeNix.Runtime.Code.BusinessLogic.Requirements.WordProcessing
         public static RichEditWordDocument LoadFromFile(string filePath)
         {
             RichEditWordDocument result = new RichEditWordDocument();
-            result.Load(filePath);
+            try
+            {
+                result.Load(filePath);
+            }
+            catch
+            {
+                result.Dispose();
+                throw;
+            }
             return result;
         }
 
