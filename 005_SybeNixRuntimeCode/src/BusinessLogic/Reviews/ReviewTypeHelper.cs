@@ -37,7 +37,7 @@ namespace SybeNix.Runtime.Code.BusinessLogic.Reviews
                         {
                             // Assemblies whose types cannot be loaded are skipped rather than
                             // stopping the whole scan.
-                            allTypes.AddRange(loadedAssembly.GetTypes().Where(t => interfaceType.IsAssignableFrom(t) && t.IsClass));
+                            allTypes.AddRange(loadedAssembly.GetTypes().Where(t => interfaceType.IsAssignableFrom(t) && t.IsClass && !t.IsAbstract && t.GetConstructor(Type.EmptyTypes) != null));
                         }
                         catch (ReflectionTypeLoadException)
                         {
@@ -52,6 +52,10 @@ namespace SybeNix.Runtime.Code.BusinessLogic.Reviews
                         .Select(type => (IReviewable)Activator.CreateInstance(type))
                         .Select(r => r.ReviewItemTableName)
                         .ToArray();
+                }
+                catch (Exception)
+                {
+                    // An exception on this pool thread would end the process; the names stay null.
                 }
                 finally
                 {
