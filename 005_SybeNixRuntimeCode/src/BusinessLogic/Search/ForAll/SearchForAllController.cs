@@ -175,8 +175,8 @@ $")";
         private static RunnableTreeVisibility GetRunnableTreeVisibility(User user)
         {
             return new RunnableTreeVisibility(
-                user?.ProjectSettings.TreeShowTestTemplateIfAvailable ?? true,
-                user?.ProjectSettings.TreeShowTestRunChildren ?? false
+                user?.ProjectSettings?.TreeShowTestTemplateIfAvailable ?? true,
+                user?.ProjectSettings?.TreeShowTestRunChildren ?? false
             );
         }
 
