@@ -29,10 +29,10 @@ public class SearchForAllInfo
 	internal SearchForAllInfo ForSql()
 	{
 		SearchForAllInfo obj = (SearchForAllInfo)MemberwiseClone();
-		// Doubles single quotes and brackets % and _ so the text is matched literally inside a
+		// Doubles single quotes and brackets [, % and _ so the text is matched literally inside a
 		// LIKE pattern; for example "50%_a'b" becomes "50[%][_]a''b". Only this copy is escaped,
 		// the original SearchFor is left untouched.
-		obj.SearchFor = SearchFor.Replace("'", "''").Replace("%", "[%]").Replace("_", "[_]");
+		obj.SearchFor = SearchFor.Replace("'", "''").Replace("[", "[[]").Replace("%", "[%]").Replace("_", "[_]");
 		return obj;
 	}
 
