@@ -61,7 +61,7 @@ public class SearchResultItem : ISearchResultItem
             if (string.IsNullOrEmpty(_uniqueID))
             {
                 var factoredObject = FactorDBObject(_project);
-                _uniqueID = factoredObject.UniqueID.ToString();
+                _uniqueID = factoredObject?.UniqueID.ToString() ?? string.Empty;
             }
             return _uniqueID;
         }
