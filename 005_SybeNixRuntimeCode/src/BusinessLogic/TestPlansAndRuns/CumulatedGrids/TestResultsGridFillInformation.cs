@@ -736,7 +736,7 @@ namespace SybeNix.Runtime.Code.BusinessLogic.TestPlansAndRuns.CumulatedGrids
                         ? cumulatedReadLookup.GetLatestResult(plannedTestCaseVariant.ID)
                         : getResultItem(quickRow, plannedTestCaseVariant, user, generateEmptyResults);
 
-                    LogCentral.Current.Info("Result item: {0} ({1}).", resultItem?.TestResult.Name, quickRow?.DetailResultItem?.ResultItem?.TestResult.Name);
+                    LogCentral.Current.Info("Result item: {0} ({1}).", resultItem?.TestResult?.Name, quickRow?.DetailResultItem?.ResultItem?.TestResult?.Name);
                     // With a filter, it alone decides, and a null result is passed to it too.
                     // Without a filter, a row is added when there is a result or when untested
                     // variants are wanted as well.
