@@ -3,6 +3,10 @@ using SybeNix.Runtime.Code.BusinessLogic.Attributes;
 using SybeNix.Runtime.Code.BusinessLogic.Projects;
 using SybeNix.Runtime.Code.BusinessLogic.Projects.Settings;
 using SybeNix.Runtime.Code.BusinessLogic.Projects.Upgrading;
+using SybeNix.Runtime.Code.BusinessLogic.TestPlansAndRuns.Common;
+using SybeNix.Runtime.Code.BusinessLogic.TestPlansAndRuns.PlannedTestCases;
+using SybeNix.Runtime.Code.BusinessLogic.TestPlansAndRuns.TestResults;
+using SybeNix.Runtime.Code.BusinessLogic.TestPlansAndRuns.TestRuns;
 using SybeNix.Runtime.Code.BusinessLogic.TestUnitsAndCases.TestCases;
 using SybeNix.Runtime.Code.Helper;
 using VelbeLio;
@@ -171,5 +175,32 @@ public sealed class ProjectCreationTests : IDisposable
 
         Assert.Equal("Red", new PersistentDynamicSettings(project, plan)["Colour"]?.ToString());
         Assert.Equal("Blue", new PersistentDynamicSettings(project, copy)["Colour"]?.ToString());
+    }
+
+    [Fact]
+    public void A_setting_written_on_a_copied_planned_test_case_stays_off_the_source()
+    {
+        var project = openUpgraded(createProject("Epsilon"));
+        var testCase = storeTestCase(project);
+        var plan = project.TestRunManager.CreateNewTestPlan();
+        plan.Name = "Regression";
+        plan.Store();
+        var plannedUnit = project.TestRunManager.CreateNewPlannedTestUnit();
+        plannedUnit.TestPlan = plan;
+        plannedUnit.TestUnit = testCase.TestUnit;
+        plannedUnit.Store();
+        var plannedCase = project.TestRunManager.CreateNewPlannedTestCase();
+        plannedCase.TestPlan = plan;
+        plannedCase.PlannedTestUnit = plannedUnit;
+        plannedCase.TestCase = testCase;
+        plannedCase.Store();
+        Assert.Null(plannedCase.DynamicSettings["Reviewed"]);
+
+        var copy = project.TestRunManager.CreateNewPlannedTestCase();
+        copy.CopyFrom(plannedCase);
+        copy.DynamicSettings["Reviewed"] = "1";
+
+        Assert.Equal("1", copy.DynamicSettings["Reviewed"]);
+        Assert.Null(plannedCase.DynamicSettings["Reviewed"]);
     }
 }

@@ -96,9 +96,9 @@ namespace SybeNix.Runtime.Code.BusinessLogic.TestPlansAndRuns.PlannedTestCases
 			_parentHierarchyIDs = source._parentHierarchyIDs;
 			_parentHierarchyOrderPositions = source._parentHierarchyOrderPositions;
 			_headingNumbers = source._headingNumbers;
-			_dynamicSettings = source._dynamicSettings;
-			_dynamicSettingsUser = source._dynamicSettingsUser;
-			_dynamicSettingsUserMachine = source._dynamicSettingsUserMachine;
+			_dynamicSettings = (source._dynamicSettings as PersistentDynamicSettings)?.Clone(Project, this);
+			_dynamicSettingsUser = (source._dynamicSettingsUser as PersistentDynamicSettings)?.Clone(Project, this);
+			_dynamicSettingsUserMachine = (source._dynamicSettingsUserMachine as PersistentDynamicSettings)?.Clone(Project, this);
 			// Inline images are copied for this object, and the description is rewritten to the
 			// new image names. This must run after the plain field copy above, because it replaces
 			// the description just taken from the source.
@@ -130,9 +130,9 @@ namespace SybeNix.Runtime.Code.BusinessLogic.TestPlansAndRuns.PlannedTestCases
 			TestCaseTitle = testCase.Title;
 			QuickStyleID = testCase.QuickStyleID;
 			IsQuick = testCase.IsQuick;
-			// This assigns the rewritten description back to the library test case, not to this
-			// object.
-			testCase.Description = InlineImageCopyController.CopyInlineImages(testCase, this, testCase.GetDescription(ImageExpandMode.None), InlineImageCopyController.RenameKind.Auto);
+			// This assigns the rewritten description to this object, not to the library test
+			// case.
+			TestCaseDescription = InlineImageCopyController.CopyInlineImages(testCase, this, testCase.GetDescription(ImageExpandMode.None), InlineImageCopyController.RenameKind.Auto);
 		}
 
 		bool ITestResultAware.IsReallyTestResultAware
@@ -1067,6 +1067,20 @@ namespace SybeNix.Runtime.Code.BusinessLogic.TestPlansAndRuns.PlannedTestCases
 
 		public void RemoveAllVariants()
 		{
+			Project.DataQuerier.ExecuteNonQuery(@"UPDATE [TestRuns] SET [LastPerformedRunnableTestCaseVariantID] = NULL
+                        FROM [RunnableTestCaseVariants]
+                        JOIN [TestRuns]
+                            ON [TestRuns].[LastPerformedRunnableTestCaseVariantID] = [RunnableTestCaseVariants].[ID]
+                        WHERE [RunnableTestCaseVariants].[RunnableTestCaseID]=@ID", Project.DataQuerier.CreateParameterCollection(Project.DataQuerier.CreateParameter("@ID", ID)), new Ralvenor.VoyagerLibrary.Core.Data.Caching.DataCacheInformation("TestRuns", "RunnableTestCaseVariants"));
+
+			Project.DataQuerier.ExecuteNonQuery(@"DELETE FROM [RunnableTestCaseVariantValues]
+                    WHERE [RunnableTestCaseVariantID] IN
+                    (
+                        SELECT [RunnableTestCaseVariants].[ID]
+                        FROM [RunnableTestCaseVariants]
+                        WHERE [RunnableTestCaseVariants].[RunnableTestCaseID]=@ID
+                    )", Project.DataQuerier.CreateParameterCollection(Project.DataQuerier.CreateParameter("@ID", ID)), new Ralvenor.VoyagerLibrary.Core.Data.Caching.DataCacheInformation("RunnableTestCaseVariants", "RunnableTestCaseVariantValues"));
+
 			Project.DataQuerier.ExecuteNonQuery($@"DELETE
                     FROM [RunnableTestCaseVariants]
                     WHERE [RunnableTestCaseID]={ID}", new Ralvenor.VoyagerLibrary.Core.Data.Caching.DataCacheInformation("RunnableTestCaseVariants"));
@@ -1623,7 +1637,7 @@ namespace SybeNix.Runtime.Code.BusinessLogic.TestPlansAndRuns.PlannedTestCases
 			// recalculated by this method.
 			Project.DataQuerier.ExecuteNonQuery($@"UPDATE [RunnableTestCases]
                     SET [RunnableTestSuitID]={_plannedTestUnitID}
-                    WHERE [ID]={ID}", new Ralvenor.VoyagerLibrary.Core.Data.Caching.DataCacheInformation("TestCases"));
+                    WHERE [ID]={ID}", new Ralvenor.VoyagerLibrary.Core.Data.Caching.DataCacheInformation("RunnableTestCases"));
 		}
 
 		public string PrerequisiteSnapshot { get; private set; }
