@@ -252,7 +252,7 @@ namespace SybeNix.Runtime.Code.BusinessLogic.TestPlansAndRuns.PlannedTestCases
 
 					// Update writes back the generated ID into _id, which is why the field is
 					// passed by ref.
-					updater.Update(ref this._id, "TestCaseDependencies");
+					updater.Update(ref this._id, "RunnableTestCaseDependencies");
 				}
 			}
 
