@@ -210,13 +210,11 @@ namespace SybeNix.Runtime.Code.BusinessLogic.TestPlansAndRuns.PlannedTestCases
             Value = testCaseQuickCell.Value;
             ValueRaw = testCaseQuickCell.ValueRaw;
 
-            // Both fields are overwritten from the same expanded source Value, so ValueRaw ends up
-            // with the copied Value content, not the source's raw text; the plain assignments
-            // above are replaced here.
+            // Value is overwritten from the expanded source Value with its inline images copied;
+            // ValueRaw keeps the source's raw text.
             Value = InlineImageCopyController.CopyInlineImages(
                 testCaseQuickCell, this, testCaseQuickCell.GetValue(ImageExpandMode.ToAbsolutePath), InlineImageCopyController.RenameKind.Auto);
-            ValueRaw = InlineImageCopyController.CopyInlineImages(
-                testCaseQuickCell, this, testCaseQuickCell.GetValue(ImageExpandMode.ToAbsolutePath), InlineImageCopyController.RenameKind.Auto);
+            ValueRaw = testCaseQuickCell.ValueRaw;
         }
 
         /// <summary>
