@@ -131,6 +131,7 @@ namespace SybeNix.Runtime.Code.BusinessLogic.TestPlansAndRuns.PlannedTestCases
       _initialTestResultID = newChildItem._initialTestResultID;
       _description = newChildItem._description;
       _descriptionRaw = newChildItem._descriptionRaw;
+      _plainTextDescription = newChildItem._plainTextDescription;
       _resultsObtainedDescription = newChildItem._resultsObtainedDescription;
       _resultNotesDescription = newChildItem._resultNotesDescription;
       _parentHierarchyIDs = newChildItem._parentHierarchyIDs;
@@ -369,6 +370,8 @@ namespace SybeNix.Runtime.Code.BusinessLogic.TestPlansAndRuns.PlannedTestCases
         {
           _description = value;
         }
+
+        _plainTextDescription = SybeNixHtmlHelper.CleanupHtmlEntities(SybeNixHtmlHelper.StripHtmlTags(_description));
       }
     }
 
@@ -755,6 +758,7 @@ namespace SybeNix.Runtime.Code.BusinessLogic.TestPlansAndRuns.PlannedTestCases
       DBHelper.ReadField(out _testResultID, row["TestResultID"]);
       DBHelper.ReadField(out _description, row["Description"]);
       DBHelper.ReadField(out _descriptionRaw, row["DescriptionRaw"]);
+      _plainTextDescription = SybeNixHtmlHelper.CleanupHtmlEntities(SybeNixHtmlHelper.StripHtmlTags(_description));
       DBHelper.ReadField(out _resultsObtainedDescription, row["ResultsObtainedDescription"]);
       DBHelper.ReadField(out _resultNotesDescription, row["ResultNotesDescription"]);
       DBHelper.ReadField(out _parentHierarchyIDs, row["ParentHierarchyIDs"]);
