@@ -403,6 +403,7 @@ namespace SybeNix.Runtime.Code.BusinessLogic.TestPlansAndRuns.PlannedTestCases
 			this._quickStyleFieldID = tmp._quickStyleFieldID;
 			this._value = tmp._value;
 			this._valueRaw = tmp._valueRaw;
+			this._orderPosition = tmp._orderPosition;
 		}
 
 		#endregion Implement DBObjectBase Interface
