@@ -606,7 +606,7 @@ namespace SybeNix.Runtime.Code.BusinessLogic.TestPlansAndRuns.PlannedTestCases
             return _managedExpectedResults != 0 ||
                 !SybeNixHtmlHelper.IsHtmlEmpty(_testCaseExpectedResultsDescription)
                     ? ExpandImageFolderPathPlaceHolders(_testCaseExpectedResultsDescription, expandImagePaths)
-                    : (primary ?? PlannedTestCase.PrimaryVariant).TestCaseExpectedResultsDescription;
+                    : (primary ?? PlannedTestCase.PrimaryVariant).GetTestCaseExpectedResultsDescription(expandImagePaths);
         }
 
         public string GetEffectiveTestCaseExpectedResultsDescriptionRaw(ImageExpandMode expandImagePaths = ImageExpandMode.DontExpand)
@@ -649,7 +649,7 @@ namespace SybeNix.Runtime.Code.BusinessLogic.TestPlansAndRuns.PlannedTestCases
             return _managedTestSteps != 0 ||
                 !SybeNixHtmlHelper.IsHtmlEmpty(_testCaseTestStepsDescription)
                     ? ExpandImageFolderPathPlaceHolders(_testCaseTestStepsDescription, expandImagePaths)
-                    : (primary ?? PlannedTestCase.PrimaryVariant).TestCaseTestStepsDescription;
+                    : (primary ?? PlannedTestCase.PrimaryVariant).GetTestCaseTestStepsDescription(expandImagePaths);
         }
 
         public string GetEffectiveTestCaseTestStepsDescriptionRaw(ImageExpandMode expandImagePaths = ImageExpandMode.DontExpand)
@@ -1536,6 +1536,12 @@ namespace SybeNix.Runtime.Code.BusinessLogic.TestPlansAndRuns.PlannedTestCases
                 return t;
             }
 
+            var sections = _copiedReusableSections ?? [];
+            // Each reusable section needs exactly one "SectionSteps:i" text in the prepared
+            // binding; if the counts differ the row can't be mapped onto the copied sections, so
+            // it fails with a conflict instead of materializing only part of it.
+            if (binding.Texts.Count(text => text.Field.StartsWith("SectionSteps:", StringComparison.Ordinal)) != sections.Length)
+                throw TestDataSetService.Error("Conflict");
             var prerequisites = MaterializeText("Prerequisites", _testCasePrerequisitesDescription);
             var steps = MaterializeText("Steps", _testCaseTestStepsDescription);
             var expected = MaterializeText("Expected", _testCaseExpectedResultsDescription);
@@ -1545,12 +1551,6 @@ namespace SybeNix.Runtime.Code.BusinessLogic.TestPlansAndRuns.PlannedTestCases
             _testCaseTestStepsDescription = steps.Html;
             _testCaseExpectedResultsDescriptionRaw = expected.Raw;
             _testCaseExpectedResultsDescription = expected.Html;
-            var sections = _copiedReusableSections ?? [];
-            // Each reusable section needs exactly one "SectionSteps:i" text in the prepared
-            // binding; if the counts differ the row can't be mapped onto the copied sections, so
-            // it fails with a conflict instead of materializing only part of it.
-            if (binding.Texts.Count(text => text.Field.StartsWith("SectionSteps:", StringComparison.Ordinal)) != sections.Length)
-                throw TestDataSetService.Error("Conflict");
             for (int i = 0; i < sections.Length; i++)
             {
                 var section = sections[i];
