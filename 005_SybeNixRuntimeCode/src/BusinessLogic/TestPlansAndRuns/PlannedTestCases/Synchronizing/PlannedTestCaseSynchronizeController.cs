@@ -172,10 +172,10 @@ public static class PlannedTestCaseSynchronizeController
         {
         foreach (var sourceValue in sourceVariant.TestCaseVariantValues)
             {
-            // Matched on the variant value, not the source row's own ID; pruning below matches on
-            // TestCaseVariantValueID instead.
+            // Matched on the source row's own ID, the same key pruning below uses via
+            // TestCaseVariantValueID.
             var destinationValue = destinationVariant.PlannedTestCaseVariantValues
-                ?.FirstOrDefault(candidate => candidate.TestVariantValueID == sourceValue.TestVariantValueID);
+                ?.FirstOrDefault(candidate => candidate.TestCaseVariantValueID == sourceValue.ID);
             if (destinationValue == null)
                 {
                 destinationValue = sourceVariant.Project.TestRunManager.CreateNewPlannedTestCaseVariantValue();
