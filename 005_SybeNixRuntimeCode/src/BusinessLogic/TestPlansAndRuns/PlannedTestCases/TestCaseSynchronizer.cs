@@ -27,7 +27,7 @@ namespace SybeNix.Runtime.Code.BusinessLogic.TestPlansAndRuns.PlannedTestCases
                 }
 
                 // can be done simultaneously:
-                if (kind == TestCaseSynchronizeKind.All || kind == TestCaseSynchronizeKind.OnlyTestPlan)
+                if (kind == TestCaseSynchronizeKind.All || kind == TestCaseSynchronizeKind.OnlyTemplate)
                 {
                     item.SynchronizeFromOriginalTestCase();
                 }
