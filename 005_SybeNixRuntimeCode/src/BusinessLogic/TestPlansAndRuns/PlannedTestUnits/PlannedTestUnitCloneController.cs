@@ -91,7 +91,7 @@ public static class PlannedTestUnitCloneController {
     ) {
 
     PlannedTestUnit clone =
-      plannedTestUnit.OwningManager.Project.TestRunManager.CreateNewPlannedTestUnit();
+      destinationProject.TestRunManager.CreateNewPlannedTestUnit();
     clone.CopyFrom(plannedTestUnit, AttributeMaterialization.Leave);
 
     // The ID must be reset before Store, or the store would write over the source row instead of
