@@ -109,6 +109,7 @@ public static partial class RetestAnalysisService
             return;
         }
         var variant = variants[0];
+        var sourceCase = cases.First(c => RetestSnapshot.Int(c, "ID") == RetestSnapshot.Int(variant, "RunnableTestCaseID"));
         candidate.ReferenceVariantID = RetestSnapshot.Int(variant, "ID");
         var result = snapshot.Rows("RunnableTestCaseResultItems", "RunnableTestCaseVariantID",
             RetestSnapshot.Int(variant, "ID")).OrderByDescending(r => RetestSnapshot.Int(r, "ID")).FirstOrDefault();
@@ -142,13 +143,13 @@ public static partial class RetestAnalysisService
         if (mode is TestResultMode.None or TestResultMode.Partially || RetestSnapshot.Str(result, "DateStarted").Length == 0)
             candidate.Reasons.Add(RetestReason.NotExecuted);
         // Quick cases store evidence per detail row; other cases on the result itself.
-        var evidenceRows = RetestSnapshot.Int(cases[0], "IsQuick") != 0
+        var evidenceRows = RetestSnapshot.Int(sourceCase, "IsQuick") != 0
             ? snapshot.Rows("RunnableTestCaseResultItemDetails", "RunnableTestCaseResultItemID", RetestSnapshot.Int(result, "ID")).ToArray()
             : [result];
         var quickRows = snapshot.Rows("RunnableTestCaseQuickRows", "RunnableTestCaseVariantID", RetestSnapshot.Int(variant, "ID")).ToArray();
         // Each quick row must have exactly one detail; a missing or duplicated one makes evidence
         // incomplete.
-        if (RetestSnapshot.Int(cases[0], "IsQuick") != 0
+        if (RetestSnapshot.Int(sourceCase, "IsQuick") != 0
             && (quickRows.Length == 0 || quickRows.Any(q => evidenceRows.Count(e => RetestSnapshot.Int(e, "RunnableTestCaseQuickRowID") == RetestSnapshot.Int(q, "ID")) != 1)))
             AddReason(candidate, RetestReason.MissingEvidence);
         foreach (var evidenceRow in evidenceRows)
@@ -165,7 +166,7 @@ public static partial class RetestAnalysisService
             // than compared.
             if (evidence is null || !evidence.Complete || evidence.SchemaVersion != 1
                 || evidence.VariantID != RetestSnapshot.Int(variant, "ID")
-                || evidence.PlannedTestCaseID != RetestSnapshot.Int(cases[0], "ID")
+                || evidence.PlannedTestCaseID != RetestSnapshot.Int(sourceCase, "ID")
                 || evidence.TestRunID != reference.ID || evidence.EnvironmentID != environmentID)
             { AddReason(candidate, RetestReason.MissingEvidence); continue; }
             if (evidence.Specification != current.Specification) AddReason(candidate, RetestReason.TestContentChanged);
@@ -184,7 +185,7 @@ public static partial class RetestAnalysisService
         }
         if (evidenceRows.Length == 0) AddReason(candidate, RetestReason.MissingEvidence);
         if (mode is TestResultMode.Failure or TestResultMode.Blocked or TestResultMode.NoResult
-            && snapshot.PrerequisiteResultsChanged(cases[0], result))
+            && snapshot.PrerequisiteResultsChanged(sourceCase, result))
             AddReason(candidate, RetestReason.NeedsRecheck);
     }
 
