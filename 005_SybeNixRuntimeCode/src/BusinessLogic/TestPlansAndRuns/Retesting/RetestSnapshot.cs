@@ -143,7 +143,7 @@ internal sealed class RetestSnapshot
                     "TestCaseVariants" or "TestCaseDependencies" => $" WHERE [TestCaseID]={sourceCaseID}",
                     "TestCaseQuickRows" => $" WHERE [TestCaseVariantID] IN (SELECT [ID] FROM [TestCaseVariants] WHERE [TestCaseID]={sourceCaseID})",
                     "TestCaseQuickCells" => $" WHERE [TestCaseQuickRowID] IN (SELECT [ID] FROM [TestCaseQuickRows] WHERE [TestCaseVariantID] IN (SELECT [ID] FROM [TestCaseVariants] WHERE [TestCaseID]={sourceCaseID}))",
-                    "TestRuns" => $" WHERE [ID]={Int(runnableCase, "TestRunID")}", _ => "" };
+                    "TestRuns" => $" WHERE [ID]={(runnableCase == null ? 0 : Int(runnableCase, "TestRunID"))}", _ => "" };
             DataRow[] rows = project.DataQuerier.ExecuteTable($"SELECT * FROM [{table}]{filter}").Rows.Cast<DataRow>().ToArray();
             Tables[table] = rows;
             // Origin mappings are keyed by the same stable ID as their target,
