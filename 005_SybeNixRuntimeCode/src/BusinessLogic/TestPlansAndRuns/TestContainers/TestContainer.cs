@@ -1129,14 +1129,12 @@ namespace SybeNix.Runtime.Code.BusinessLogic.TestPlansAndRuns.TestContainers
                     return null;
                 }
 
-                // The decoded image is returned from a stream that is disposed right after, and a
-                // new image is decoded on every read.
-                using (MemoryStream stream = new MemoryStream(Convert.FromBase64String(_imageBase64)))
-                {
-                    Image img = Image.FromStream(stream);
+                // The stream stays open for the lifetime of the returned image, and a new image is
+                // decoded on every read.
+                MemoryStream stream = new MemoryStream(Convert.FromBase64String(_imageBase64));
+                Image img = Image.FromStream(stream);
 
-                    return img;
-                }
+                return img;
             }
             set
             {
