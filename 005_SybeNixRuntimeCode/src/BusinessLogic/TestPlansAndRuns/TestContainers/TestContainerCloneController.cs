@@ -35,9 +35,8 @@ namespace SybeNix.Runtime.Code.BusinessLogic.TestPlansAndRuns.TestContainers
         /// </summary>
         private static TestContainer doDeepClone(TestContainer testContainer, Project destinationProject, TestContainer newParent, TestContainerCopyOptions copyOptions, ICollection<int> ignoreTestContainerIDs, User user)
         {
-            // The new container is created through the source container's own project manager, not
-            // the destination project's.
-            TestContainer result = testContainer.OwningManager.Project.TestContainerManager.CreateNewTestContainer();
+            // The new container is created through the destination project's manager.
+            TestContainer result = destinationProject.TestContainerManager.CreateNewTestContainer();
             result.CopyFrom(testContainer, AttributeMaterialization.Leave);
             result.ResetID();
             result.Parent = newParent;
