@@ -174,9 +174,9 @@ namespace SybeNix.Runtime.Code.BusinessLogic.TestPlansAndRuns.TestContainers {
 		#region GetChildPackages
 		public TestContainerCollection GetChildPackages(TestContainer parent) {
 			if (DBObjectBase.IsNullOrEmpty(parent)) {
-				// A null or empty parent returns all root containers, packages or not, unlike the
-				// filtered branch below.
-				return this.GetRootTestContainers();
+				// A null or empty parent returns the root packages, matching the filtered branch
+				// below.
+				return this.GetRootPackages();
 			} else {
 				return new TestContainerCollection(this.LoadArrayFromTable<TestContainer>(this.Project.DataQuerier.ExecuteTable(@"SELECT *
 								FROM [TestContainers]
