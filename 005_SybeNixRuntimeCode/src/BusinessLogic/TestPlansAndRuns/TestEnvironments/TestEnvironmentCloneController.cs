@@ -10,7 +10,7 @@ namespace SybeNix.Runtime.Code.BusinessLogic.TestPlansAndRuns.TestEnvironments
     {
         public static TestEnvironment DeepClone(TestEnvironment testEnvironment, Project destinationProject, TestPlan newParentTestPlan, TestEnvironmentCopyOptions copyOptions, User user)
         {
-            var newEnv = testEnvironment.OwningManager.Project.TestEnvironmentManager.CreateNewTestEnvironment();
+            var newEnv = destinationProject.TestEnvironmentManager.CreateNewTestEnvironment();
             // Copies fields, then drops the source ID so Store inserts a new row instead of
             // overwriting the source environment.
             newEnv.CopyFrom(testEnvironment, AttributeMaterialization.Leave);
