@@ -46,9 +46,8 @@ namespace SybeNix.Runtime.Code.BusinessLogic.TestPlansAndRuns.TestPlans
             // behind.
             ThreadPooling.AsynchronousCancelHelper.CheckThrowCancel(copyOptions.AsynchronousCancel);
 
-            // The new plan is created through the source plan's manager, not through
-            // destinationProject.
-            var result = testPlan.OwningManager.Project.TestPlanManager.CreateNewTestPlan();
+            // The new plan is created through the destination project's manager.
+            var result = destinationProject.TestPlanManager.CreateNewTestPlan();
             // CopyFrom also brings over the source ID, so ResetID must follow it, or Store would
             // write onto the source row.
             result.CopyFrom(testPlan, Attributes.AttributeMaterialization.Leave);
