@@ -54,11 +54,11 @@ namespace SybeNix.Runtime.Code.BusinessLogic.TestPlansAndRuns.TestResults.Cumula
 		/// <returns>a newly created instance</returns>
 		public static TestResultCumulationInfo Create(TestResult testResult, params SimpleTestResultCumulationInfo[] ris)
 		{
-			// Returns null for a null testResult, so passing related items with a null result
-			// throws a NullReferenceException on the next line.
+			// Returns null for a null testResult, so related items are only set
+			// when a result instance was created.
 			var ret = TestResultCumulationInfo.Create(testResult);
 			
-			if (ris != null)
+			if (ret != null && ris != null)
 				ret.RelatedResultItems = ris.ToList();
 			
 			return ret;
