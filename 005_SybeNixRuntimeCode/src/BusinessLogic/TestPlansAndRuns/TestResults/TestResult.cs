@@ -101,9 +101,9 @@ public class TestResult : DBObjectBase, ITitle, IComparable<TestResult>, IOrderP
 
     /// <summary>
     /// Hash follows ObjectID so it agrees with Equals; changing ObjectID while the object sits in a
-    /// hash set or dictionary strands it. A null ObjectID throws here.
+    /// hash set or dictionary strands it. A null ObjectID hashes to 0.
     /// </summary>
-    public override int GetHashCode() => ObjectID.GetHashCode();
+    public override int GetHashCode() => ObjectID?.GetHashCode() ?? 0;
 
     public override bool Equals(object obj)
     {
