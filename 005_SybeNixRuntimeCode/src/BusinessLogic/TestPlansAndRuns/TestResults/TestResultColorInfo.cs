@@ -36,7 +36,7 @@ public sealed class TestResultColorInfo
         get
         {
             var clr = Color;
-            if (clr == Color.White || clr == Color.Transparent || clr == Color.Empty)
+            if (clr.ToArgb() == Color.White.ToArgb() || clr == Color.Transparent || clr == Color.Empty)
                 return DefaultEmptyColor;
             if (clr.GetBrightness() > .9d)
             {
@@ -64,7 +64,7 @@ public sealed class TestResultColorInfo
         get
         {
             var color = Color;
-            return color != Color.White && color != Color.Transparent && color != Color.Empty;
+            return color.ToArgb() != Color.White.ToArgb() && color != Color.Transparent && color != Color.Empty;
         }
     }
 
