@@ -178,6 +178,49 @@ public sealed class ProjectCreationTests : IDisposable
     }
 
     [Fact]
+    public void Results_of_an_unfinished_run_are_left_out_when_only_finished_runs_cumulate()
+    {
+        var project = openUpgraded(createProject("Delta"));
+        var testCase = storeTestCase(project);
+        var plan = project.TestRunManager.CreateNewTestPlan();
+        plan.Name = "Regression";
+        plan.Store();
+        var environment = project.TestEnvironmentManager.CreateNewTestEnvironment();
+        environment.Name = "Linux";
+        environment.TestPlan = plan;
+        environment.Store();
+        var run = project.TestRunManager.CreateNewTestRun();
+        run.Name = "Run 1";
+        run.TestPlan = plan;
+        run.TestEnvironment = environment;
+        run.Store();
+        var plannedUnit = project.TestRunManager.CreateNewPlannedTestUnit();
+        plannedUnit.TestPlan = plan;
+        plannedUnit.TestRun = run;
+        plannedUnit.TestUnit = testCase.TestUnit;
+        plannedUnit.Store();
+        var plannedCase = project.TestRunManager.CreateNewPlannedTestCase();
+        plannedCase.TestPlan = plan;
+        plannedCase.TestRun = run;
+        plannedCase.PlannedTestUnit = plannedUnit;
+        plannedCase.TestCase = testCase;
+        plannedCase.Store();
+        var variant = project.TestRunManager.CreateNewPlannedTestCaseVariant();
+        variant.PlannedTestCase = plannedCase;
+        variant.IsPrimary = true;
+        variant.Store();
+        var resultItem = project.TestRunManager.CreateNewPlannedTestCaseResultItem(null);
+        resultItem.PlannedTestCaseVariant = variant;
+        resultItem.Store();
+        new ProjectRecalculator(project, host.BugTrackerModule, null, null, AsynchronousMode.Synchronous, null, null).RecalculateCalculatedValues();
+        project.Settings.TestRunCumulationMode = TestRunCumulationMode.AllFinished;
+        var controller = new TestResultItemController(project);
+
+        Assert.Single(controller.GetAllPlannedTestCaseVariantResultItemsDeepFlat(run, new ItemGetInformation { IgnoreTestRunCumulationSettings = true }, AddNotTestedOnesToo.No));
+        Assert.Empty(controller.GetAllPlannedTestCaseVariantResultItemsDeepFlat(run, new ItemGetInformation(), AddNotTestedOnesToo.No));
+    }
+
+    [Fact]
     public void A_setting_written_on_a_copied_planned_test_case_stays_off_the_source()
     {
         var project = openUpgraded(createProject("Epsilon"));

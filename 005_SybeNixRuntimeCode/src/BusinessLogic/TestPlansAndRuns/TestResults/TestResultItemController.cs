@@ -112,9 +112,8 @@ namespace SybeNix.Runtime.Code.BusinessLogic.TestPlansAndRuns.TestResults
                     break;
 
                 case TestRunCumulationMode.AllFinished:
-                    // The finished-state condition sits in a LEFT JOIN with no WHERE on TestRuns,
-                    // so it does not remove rows; the result covers the same items as the All
-                    // query.
+                    // The finished-state condition sits in the LEFT JOIN, and the WHERE requires a
+                    // joined run, so items from unfinished runs are left out.
                     query = @"
                             SELECT [RunnableTestCaseResultItems].*
                             FROM [RunnableTestCaseResultItems]
@@ -129,6 +128,7 @@ namespace SybeNix.Runtime.Code.BusinessLogic.TestPlansAndRuns.TestResults
                             ON [TestRuns].[ID] = [RunnableTestCases].[TestRunID] AND [TestRuns].[State]='Finished'
 
                             WHERE [RunnableTestCaseResultItems].[ParentHierarchyIDs] LIKE @ParentHierarchyIDs
+                                AND [TestRuns].[ID] IS NOT NULL
 
                             ORDER BY [ID] DESC";
                     dataCacheInformation = new DataCacheInformation("RunnableTestCaseResultItems", "RunnableTestCaseVariants", "RunnableTestCases", "TestRuns");
