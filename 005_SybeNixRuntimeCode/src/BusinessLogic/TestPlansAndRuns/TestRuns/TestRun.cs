@@ -841,7 +841,7 @@ namespace SybeNix.Runtime.Code.BusinessLogic.TestPlansAndRuns.TestRuns
         {
             get
             {
-                return _testPlanID;
+                return _testEnvironmentID;
             }
         }
 
