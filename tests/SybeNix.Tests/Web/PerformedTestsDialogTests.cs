@@ -166,6 +166,31 @@ public sealed class PerformedTestsDialogTests(WebServerFixture server)
         Assert.Matches($"\"Id\":\"plan:{duplicated.GetProperty("DuplicatedItemId").GetInt32()}\",\"ItemKind\":\"plan\",\"ItemTableName\":\"\\w+\",\"ParentId\":\"container:{folderId}\"", page);
     }
 
+    /// <summary>
+    /// A plan duplicated with its test runs: the planned units of the copied runs belong to the new plan.
+    /// </summary>
+    [Fact]
+    public async Task APlanDuplicatedWithItsRunsOwnsThePlannedUnitsOfTheCopiedRuns()
+    {
+        string id = await server.CreateExampleProjectAsync("DuplicateRuns");
+        using HttpClient user = await server.SignInProjectAsync(id);
+        var (planId, folderId) = server.WithProject(id, project =>
+        {
+            var plan = project.TestRunManager.GetTestRunByID(1)!.TestPlan;
+            return (plan.ID, plan.TestContainer?.ID ?? 0);
+        });
+        var duplicated = await (await user.PostAsJsonAsync("/project/performed-tests/duplicate-to", new
+        {
+            ItemKind = "plan", Id = planId, TargetParentId = folderId, NewName = "Regression 2", CloneMode = 1,
+        })).Content.ReadFromJsonAsync<JsonElement>();
+        Assert.True(duplicated.GetProperty("IsSuccess").GetBoolean());
+        int copyId = duplicated.GetProperty("DuplicatedItemId").GetInt32();
+        int[] owners = server.WithProject(id, project => project.TestPlanManager.GetTestPlanByID(copyId).TestEnvironments
+            .SelectMany(environment => environment.TestRuns).SelectMany(run => run.GetRootPlannedTestUnits())
+            .Select(unit => unit.TestPlan.ID).Distinct().ToArray());
+        Assert.Equal(new[] { copyId }, owners);
+    }
+
     [Fact]
     public async Task SeveralPlannedRowsArePastedAndDeletedAtOnceAndTheTreeShowsItsResultSignals()
     {

@@ -97,7 +97,7 @@ public static class TestRunCloneController
 			{
 				PlannedTestUnit? clonedPlannedTestUnit = PlannedTestUnitCloneController.DeepClone(plannedTestUnitToClone,
 					destinationProject,
-					testRunToClone.TestPlan,
+					newTestPlanParent,
 					newTestRun,
 					new PlannedTestUnitCopyOptions(copyOptions),
 					null,
