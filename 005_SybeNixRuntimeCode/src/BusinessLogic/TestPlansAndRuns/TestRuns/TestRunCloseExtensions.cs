@@ -42,9 +42,6 @@ public static class TestRunCloseExtensions
 			if (plannedTestCaseVariant.TestCaseVariant?.TestCase?.IsQuick == true)
 			{
 				PlannedTestCaseResultItemDetailCollection details = resultItem.Details;
-				if (details.None())
-					return false;
-
 				// Some reported test cases don't have detailed results anymore
 				if (details.Count <= 0)
 				{
