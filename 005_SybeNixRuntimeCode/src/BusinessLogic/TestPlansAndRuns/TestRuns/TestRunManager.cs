@@ -1774,7 +1774,7 @@ namespace SybeNix.Runtime.Code.BusinessLogic.TestPlansAndRuns.TestRuns
             "WHERE [TestRunID]=@TestRunID AND [TestCaseID]=@TestCaseID",
             Project.DataQuerier.CreateParameterCollection(
                 Project.DataQuerier.CreateParameter("@TestRunID", testRun.ID),
-                Project.DataQuerier.CreateParameter("@TestCaseID", testCase.ID)), new DataCacheInformation("RunnableTestCase"))));
+                Project.DataQuerier.CreateParameter("@TestCaseID", testCase.ID)), new DataCacheInformation("RunnableTestCases"))));
         }
 
         /// <summary>
