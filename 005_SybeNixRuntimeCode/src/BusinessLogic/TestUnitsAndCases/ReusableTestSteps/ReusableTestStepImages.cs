@@ -84,6 +84,7 @@ internal sealed class ReusableTestStepImages : IDisposable
   /// <summary>Renames the image in both raw Markdown and converted browser HTML without disturbing unrelated URLs.</summary>
   private static string Rename(string text, string oldName, string newName, bool raw)
   {
+    if (text == null) return null;
     string pattern = Regex.Escape(HtmlImageHelper.ImagesFolderPathPlaceHolder + "/" + oldName);
     string newUrl = HtmlImageHelper.ImagesFolderPathPlaceHolder + "/" + newName;
     // Quoted src values; the lookahead requires the closing quote so a longer name with the same
