@@ -21,11 +21,13 @@ public static partial class ReusableTestStepService
     public static ReusableTestStepComposition GetComposition(PlannedTestCaseVariant variant,
         User user, ImageExpandMode images)
     {
-        // Image placeholders are expanded only in the steps HTML. Expected HTML is returned as
-        // stored.
+        // Image placeholders are expanded in both the steps HTML and the expected HTML.
         ReusableTestStepComposition result = GetComposition(variant, user);
         foreach (ReusableTestStepSection section in result.Sections)
-        { section.StepsHtml = variant.ExpandImageFolderPathPlaceHolders(section.StepsHtml, images) ?? ""; }
+        {
+            section.StepsHtml = variant.ExpandImageFolderPathPlaceHolders(section.StepsHtml, images) ?? "";
+            section.ExpectedHtml = variant.ExpandImageFolderPathPlaceHolders(section.ExpectedHtml, images) ?? "";
+        }
         return result;
     }
 
