@@ -52,10 +52,10 @@ public static partial class ReusableTestStepService
     /// </summary>
     public static ReusableTestStepUsage[] Usages(Project project, User user, string blockID)
     {
-        Get(project, user, blockID);
+        ReusableTestStepBlock block = Get(project, user, blockID);
         DataTable? table = project.DataQuerier.ExecuteTable(@"SELECT s.[TestCaseVariantID],s.[Revision]
 FROM [ReusableTestStepSections] s WHERE s.[BlockID]=@ID AND s.[TestCaseVariantID] IS NOT NULL",
-            project.DataQuerier.CreateParameterCollection(project.DataQuerier.CreateParameter("@ID", blockID)));
+            project.DataQuerier.CreateParameterCollection(project.DataQuerier.CreateParameter("@ID", block.ID)));
         if (table == null) { return []; }
         return table.AsEnumerable().Select(r => (
                 variant: project.TestCaseManager.GetTestCaseVariantByID(Int(r, "TestCaseVariantID")),
