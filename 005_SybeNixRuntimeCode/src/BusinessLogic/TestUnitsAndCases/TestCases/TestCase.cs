@@ -1512,11 +1512,11 @@ namespace SybeNix.Runtime.Code.BusinessLogic.TestUnitsAndCases.TestCases
 
             _rawDependsUponTestCaseIDs = testCase._rawDependsUponTestCaseIDs;
 
-            // The dynamic settings objects are shared by reference with the source, not
-            // duplicated.
-            _dynamicSettings = testCase._dynamicSettings;
-            _dynamicSettingsUser = testCase._dynamicSettingsUser;
-            _dynamicSettingsUserMachine = testCase._dynamicSettingsUserMachine;
+            // The dynamic settings objects are not shared with the source; each is a copy bound
+            // to this object, unsaved values included.
+            _dynamicSettings = (testCase._dynamicSettings as PersistentDynamicSettings)?.Clone(Project, this);
+            _dynamicSettingsUser = (testCase._dynamicSettingsUser as PersistentDynamicSettings)?.Clone(Project, this);
+            _dynamicSettingsUserMachine = (testCase._dynamicSettingsUserMachine as PersistentDynamicSettings)?.Clone(Project, this);
 
             // Runs after the plain copy of _description, so inline images referenced by the source
             // are copied and the description is rewritten to point at the copies. _descriptionRaw
