@@ -249,6 +249,7 @@ namespace SybeNix.Runtime.Code.BusinessLogic.TestUnitsAndCases.TestCases
                                      SELECT TestCaseID
                                      FROM RunnableTestCases
                                      WHERE TestRunID is NULL
+                                     AND TestCaseID IS NOT NULL
                                 )",
 						Project.DataQuerier.CreateParameterCollection(new DbParameter[] { }),
 						new DataCacheInformation("TestCases") ) ), true );
@@ -756,6 +757,8 @@ namespace SybeNix.Runtime.Code.BusinessLogic.TestUnitsAndCases.TestCases
 		{
 			// The variant IDs are joined into an IN list.
 			string[] testCaseVariantIDs = elements.ToIDArrayOfString();
+			if ( testCaseVariantIDs.Length == 0 )
+				return false;
 
 			return ConvertHelper.ToInt32(
 					Project.DataQuerier.ExecuteValue(@"SELECT COUNT(*)
