@@ -60,8 +60,8 @@ public class TestCaseQuickCell:
         }
         set
         {
-            // A null or empty field is stored as ID 0; Store writes only negative IDs as database
-            // null, so 0 is written as it is.
+            // A null or empty field is stored as ID 0; Store writes IDs of 0 or below as database
+            // null.
             _quickStyleFieldID = value == null || value.IsEmpty ? 0 : value.ID;
         }
     }
@@ -409,7 +409,7 @@ public class TestCaseQuickCell:
 
         row["TestCaseQuickRowID"] = DBHelper.WriteField(_testCaseQuickRowID);
         row["OrderPosition"] = DBHelper.WriteField(_orderPosition);
-        // Only negative field IDs become database null; an ID of 0 is stored as 0.
+        // Field IDs of 0 or below become database null.
         row["QuickStyleFieldID"] = DBHelper.WriteField(_quickStyleFieldID, NullBehaviour.DbNullOnNegative);
         // An empty ID string is stored as database null rather than as an empty string.
         row["ParentHierarchyIDs"] = DBHelper.WriteField(_parentHierarchyIDs, NullBehaviour.DbNullOnEmpty);
