@@ -119,17 +119,17 @@ namespace SybeNix.Runtime.Code.BusinessLogic.TestUnitsAndCases.TestCases
 
 		/// <summary>
 		/// A null parent detaches the row by storing variant ID 0. This statement and its cache key
-		/// target the table named TestQuickRows, not TableName.
+		/// target the table named TestCaseQuickRows.
 		/// </summary>
 		void IHierarchy.SetAndStoreNewParent(IHierarchy parent, AsynchronousMode asynchronousMode)
 		{
 			_testCaseVariantID = (parent != null) ? parent.HierarchyItemID : 0;
 			Project.DataQuerier.ExecuteNonQuery(
-				"UPDATE [TestQuickRows]\r\n\t\t\t\t\tSET [TestCaseVariantID]=@VariantID\r\n\t\t\t\t\tWHERE [ID]=@ID",
+				"UPDATE [TestCaseQuickRows]\r\n\t\t\t\t\tSET [TestCaseVariantID]=@VariantID\r\n\t\t\t\t\tWHERE [ID]=@ID",
 				Project.DataQuerier.CreateParameterCollection(
 					Project.DataQuerier.CreateParameter("@VariantID", _testCaseVariantID),
 					Project.DataQuerier.CreateParameter("@ID", ID)),
-				new DataCacheInformation("TestQuickRows"));
+				new DataCacheInformation("TestCaseQuickRows"));
 		}
 
 		HierarchyRootType IHierarchy.RootType => HierarchyRootType.TestCaseLibrary;
