@@ -1406,9 +1406,8 @@ namespace SybeNix.Runtime.Code.BusinessLogic.TestPlansAndRuns.TestContainers
             base.CopyFrom(source, attributeMaterialization);
 
             TestContainer src = (TestContainer)source;
-            // Every persisted field is copied, and the three settings objects are shared as
-            // references rather than copied. Flushing either object therefore writes through the
-            // same settings instances.
+            // Every persisted field is copied, and the three settings objects are copied and bound
+            // to this container rather than shared with the source.
             _description = src._description;
             _descriptionRaw = src._descriptionRaw;
             _name = src._name;
@@ -1427,9 +1426,9 @@ namespace SybeNix.Runtime.Code.BusinessLogic.TestPlansAndRuns.TestContainers
             _imageHashCode = src._imageHashCode;
             _bold = src._bold;
             _doNotParticipateInResultCumulation = src._doNotParticipateInResultCumulation;
-            _dynamicSettings = src._dynamicSettings;
-            _dynamicSettingsUser = src._dynamicSettingsUser;
-            _dynamicSettingsUserMachine = src._dynamicSettingsUserMachine;
+            _dynamicSettings = (src._dynamicSettings as PersistentDynamicSettings)?.Clone(Project, this);
+            _dynamicSettingsUser = (src._dynamicSettingsUser as PersistentDynamicSettings)?.Clone(Project, this);
+            _dynamicSettingsUserMachine = (src._dynamicSettingsUserMachine as PersistentDynamicSettings)?.Clone(Project, this);
 
             // Inline images are copied for the new owner and the HTML description is rewritten.
             // DescriptionRaw keeps the source text as it was.

@@ -1440,7 +1440,7 @@ namespace SybeNix.Runtime.Code.BusinessLogic.TestPlansAndRuns.TestRuns
 
         /// <summary>
         /// Copies every persisted field including the initial state. The dynamic settings objects
-        /// are shared with the source, not duplicated, and inline images in the description are
+        /// are copies bound to this run, not shared with the source, and inline images in the description are
         /// copied and their references rewritten for this object.
         /// </summary>
         public override void CopyFrom(DBObjectBase source, AttributeMaterialization attributeMaterialization)
@@ -1464,9 +1464,9 @@ namespace SybeNix.Runtime.Code.BusinessLogic.TestPlansAndRuns.TestRuns
             ValidFrom = src.ValidFrom;
             ValidTo = src.ValidTo;
 
-            _dynamicSettings = src._dynamicSettings;
-            _dynamicSettingsUser = src._dynamicSettingsUser;
-            _dynamicSettingsUserMachine = src._dynamicSettingsUserMachine;
+            _dynamicSettings = (src._dynamicSettings as PersistentDynamicSettings)?.Clone(Project, this);
+            _dynamicSettingsUser = (src._dynamicSettingsUser as PersistentDynamicSettings)?.Clone(Project, this);
+            _dynamicSettingsUserMachine = (src._dynamicSettingsUserMachine as PersistentDynamicSettings)?.Clone(Project, this);
 
             // inline images
             _description = InlineImageCopyController.CopyInlineImages(source, this, _description, InlineImageCopyController.RenameKind.Auto);

@@ -1196,7 +1196,7 @@ namespace SybeNix.Runtime.Code.BusinessLogic.TestUnitsAndCases.TestUnits
 		public override void Load(System.Data.DataRow row)
 		{
 			// Project may be null here, so the BeforeLoad check is skipped and the context stays
-			// null; the AfterLoad call further down dereferences Project without that guard.
+			// null; the AfterLoad call further down is skipped the same way.
 			var checkContext = Project?.DependencyManager
 				.CheckDependencies(new DependencyCheckInformation
 				{
@@ -1225,7 +1225,7 @@ namespace SybeNix.Runtime.Code.BusinessLogic.TestUnitsAndCases.TestUnits
 			// recalculates it when it is null or empty.
 			DBHelper.ReadField(out _headingNumbers, row["HeadingNumbers"]);
 
-			Project.DependencyManager
+			Project?.DependencyManager
 				.CheckDependencies(new DependencyCheckInformation
 				{
 					Item = this,
@@ -1339,9 +1339,9 @@ namespace SybeNix.Runtime.Code.BusinessLogic.TestUnitsAndCases.TestUnits
 			_headingNumbers = tu._headingNumbers;
 
 			// Dynamic settings
-			_dynamicSettings = tu._dynamicSettings;
-			_dynamicSettingsUser = tu._dynamicSettingsUser;
-			_dynamicSettingsUserMachine = tu._dynamicSettingsUserMachine;
+			_dynamicSettings = (tu._dynamicSettings as PersistentDynamicSettings)?.Clone(Project, this);
+			_dynamicSettingsUser = (tu._dynamicSettingsUser as PersistentDynamicSettings)?.Clone(Project, this);
+			_dynamicSettingsUserMachine = (tu._dynamicSettingsUserMachine as PersistentDynamicSettings)?.Clone(Project, this);
 
 			// Inline images are copied after the fields, and the description is replaced with the
 			// version that points at the copies; DescriptionRaw keeps the source's references.
