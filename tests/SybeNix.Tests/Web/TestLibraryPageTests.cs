@@ -158,6 +158,32 @@ public sealed class TestLibraryPageTests(WebServerFixture server)
     }
 
     /// <summary>
+    /// A unit copied with the tree's Ctrl+C and Ctrl+V keeps the dependency between two of its cases: the copy of the
+    /// case depends on the copy of the case it depended on.
+    /// </summary>
+    [Fact]
+    public async Task AUnitsCopyKeepsTheDependenciesBetweenItsCases()
+    {
+        string id = await server.CreateExampleProjectAsync("Library copy dependencies");
+        using HttpClient user = await SignInAsync(id, "/project/test-library");
+        await user.PostAsJsonAsync("/project/ui-settings/save", new { WebClientExperienceProfile = "Full", TextEditorMode = 1, TrashRetentionDays = 30, EnableTestCaseDependencies = true });
+        JsonElement candidate = (await user.GetFromJsonAsync<JsonElement>("/project/test-library/case/1/dependency/candidates?query=Wrong")).EnumerateArray().Single();
+        await user.PostAsJsonAsync("/project/test-library/case/dependency/add", new { TestCaseId = 1, DependsOnTestCaseId = candidate.GetProperty("Value").GetInt32() });
+        int unitId = server.WithProject(id, project => project.TestCaseManager.GetTestCaseByID(1).TestUnit.ID);
+
+        Assert.Contains("\"IsSuccess\":true", await (await user.PostAsJsonAsync("/project/test-library/items/paste",
+            new { Items = new[] { new { SourceId = unitId, SourceItemKind = "unit" } }, TargetUnitId = 0, Operation = "copy" })).Content.ReadAsStringAsync());
+        string dependency = server.WithProject(id, project =>
+        {
+            var copy = project.TestUnitManager.GetRootTestUnits().Single(unit => unit.ID != unitId && unit.Title == "Sign-in");
+            var cases = copy.ChildTestCases.ToArray();
+            var dependsOn = cases.Single(item => item.Title == "Valid password").DependentTestCases.Single().DependsOnTestCaseID;
+            return cases.Single(item => item.ID == dependsOn).Title;
+        });
+        Assert.Equal("Wrong password", dependency);
+    }
+
+    /// <summary>
     /// The tree's Delete takes a test unit into the trash, its reference check running in the trash's transaction; a
     /// unit whose cases a plan uses stays (the project's default setting).
     /// </summary>

@@ -137,7 +137,7 @@ namespace SybeNix.Runtime.Code.BusinessLogic.TestUnitsAndCases.TestUnits
                 // Add throws on a duplicate key, so a test case reached twice in one clone would
                 // abort the copy.
                 oldNewTestCaseIDMap.Add(tc.ID, newTestCase.ID);
-                anyDeps |= newTestCase.DoesDependUponOtherTestCases;
+                anyDeps |= tc.DoesDependUponOtherTestCases;
                 testCaseCount++;
             }
             return result;
