@@ -1225,7 +1225,7 @@ namespace SybeNix.Runtime.Code.BusinessLogic.UserManagement
             // input. In a verifier project, an unreadable value never matches, not even an empty
             // input.
             return (!Project.UsesPasswordVerifiers || !string.IsNullOrEmpty(clear)) &&
-                   string.Equals(clear ?? string.Empty, password ?? string.Empty, StringComparison.Ordinal);
+                   string.Equals(clear ?? string.Empty, password?.Trim() ?? string.Empty, StringComparison.Ordinal);
             }
 
         private static string ReadLegacyPassword(string stored)
@@ -1441,7 +1441,7 @@ namespace SybeNix.Runtime.Code.BusinessLogic.UserManagement
             base.Store(row, storeOptions);
 
             row["Name"] = DBHelper.WriteField(_name);
-            row["Description"] = DBHelper.WriteField(Description);
+            row["Description"] = DBHelper.WriteField(_description);
             row["DescriptionRaw"] = DBHelper.WriteField(_descriptionRaw);
             row["IsActive"] = DBHelper.WriteField(_isActive);
             // In verifier projects, an unchanged password on an existing row is not rewritten.
