@@ -496,7 +496,7 @@ namespace SybeNix.Runtime.Code.BusinessLogic.UserManagement
                                 FROM [UserGroups]
                                 WHERE [Name] LIKE @Filter",
                             Project.DataQuerier.CreateParameterCollection(Project.DataQuerier.CreateParameter("@Filter", filter2)),
-                            new DataCacheInformation("UserGroup"));
+                            new DataCacheInformation("UserGroups"));
 
             return new UserGroupCollection(LoadArrayFromTable<UserGroup>(dt));
         }
