@@ -140,7 +140,11 @@ namespace SybeNix.Runtime.Code.BusinessObjects.Attachments
         public String FileName
         {
             get { return _fileName; }
-            set { _fileName = value; }
+            set
+            {
+                _fileName = value;
+                _fileSize = -1;
+            }
         }
 
         /// <summary>
@@ -338,6 +342,7 @@ namespace SybeNix.Runtime.Code.BusinessObjects.Attachments
             DBHelper.ReadField(out _objectID, row["ObjectID"]);
             DBHelper.ReadField(out _objectType, row["ObjectType"]);
             DBHelper.ReadField(out _fileName, row["FileName"]);
+            _fileSize = -1;
             DBHelper.ReadField(out _remarks, row["Remarks"]);
             DBHelper.ReadField(out _userReadableName, row["UserReadableName"]);
         }
