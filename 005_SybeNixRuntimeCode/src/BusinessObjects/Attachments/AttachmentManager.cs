@@ -222,7 +222,7 @@ namespace SybeNix.Runtime.Code.BusinessObjects.Attachments
             AttachmentCollection attachments = GetAttachmentsForObject(source);
             if (attachments.Count > 0)
             {
-                using (IAdoNetUpdater updater = Project.DataQuerier.CreateUpdater())
+                using (IAdoNetUpdater updater = destinationProject.DataQuerier.CreateUpdater())
                 {
                     updater.Open(
                         new DataCacheInformation("Attachments"),
