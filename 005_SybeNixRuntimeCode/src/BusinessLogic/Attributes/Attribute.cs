@@ -311,9 +311,9 @@ namespace SybeNix.Runtime.Code.BusinessLogic.Attributes
             public Project Project => attribute.Project;
 
             /// <summary>
-            /// The hash is the attribute's own Hash, not one derived from the owner's ID and type.
+            /// The hash is the owner's, derived from ObjectID and ObjectType, not the attribute's own Hash.
             /// </summary>
-            public int Hash => attribute.Hash;
+            public int Hash => attribute.ObjectHash;
 
             public Attribute? GetAttribute(string attributeName, bool inheritedToo)
             {

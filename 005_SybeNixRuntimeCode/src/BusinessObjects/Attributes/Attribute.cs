@@ -470,8 +470,8 @@ namespace SybeNix.Runtime.Code.BusinessObjects.Attributes
             /// <value>The hash.</value>
             public int Hash
             {
-                // Returns this attribute's own Hash, not the owner's ObjectHash.
-                get { return _attribute.Hash; }
+                // Returns the owner's ObjectHash, not this attribute's own Hash.
+                get { return _attribute.ObjectHash; }
             }
 
             /// <summary>
