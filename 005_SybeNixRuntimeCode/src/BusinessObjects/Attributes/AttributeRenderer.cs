@@ -23,7 +23,7 @@ namespace SybeNix.Runtime.Code.BusinessObjects.Attributes
 		/// Matches #attribute(Name) or #attribute('Name'), with optional spaces. The name cannot
 		/// contain ' or ), and group 1 holds it without the quotes.
 		/// </summary>
-		private const string Searchpattern = @"#attribute\(\s*\'?([^'\)]+)\'?\s*\)";
+		private const string Searchpattern = @"#attribute\(\s*\'?([^'\)]+?)\'?\s*\)";
 
 
 		/// <summary>
