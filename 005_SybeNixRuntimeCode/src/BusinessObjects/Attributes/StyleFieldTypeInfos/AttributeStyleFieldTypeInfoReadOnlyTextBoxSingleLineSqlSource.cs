@@ -138,9 +138,11 @@ namespace SybeNix.Runtime.Code.BusinessObjects.Attributes.StyleFieldTypeInfos
 			using (var conn = new OleDbConnection(cs))
 			{
 				conn.Open();
-				var cmd = new OleDbCommand(effectveSql, conn);
-				var value = cmd.ExecuteScalar();
-				return (value == null || value == DBNull.Value) ? string.Empty : value.ToString();
+				using (var cmd = new OleDbCommand(effectveSql, conn))
+				{
+					var value = cmd.ExecuteScalar();
+					return (value == null || value == DBNull.Value) ? string.Empty : value.ToString();
+				}
 			}
 		}
 
