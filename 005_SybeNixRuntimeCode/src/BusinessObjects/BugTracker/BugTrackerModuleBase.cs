@@ -126,7 +126,7 @@ namespace SybeNix.Runtime.Code.BusinessObjects.BugTracker
 				{
 					Summary = summary,
 					Description = description,
-					AdvancedSettings = advancedSettings,					
+					AdvancedSettings = ads,					
 					Attachments = getAttachments(attachments)
 				}
 			});
@@ -213,8 +213,8 @@ namespace SybeNix.Runtime.Code.BusinessObjects.BugTracker
 			Dictionary<string, string> tmp = advancedSettings ?? rtchProvider.LookupBugTrackerAdvancedSettings();
 			tmp = BugTrackerPropertyGridProviderBase.MergeAdvancedSettings(trgp.BugTrackerAdvancedSettings.AdvancedSettings, tmp);			
 
-			// Only the expanded copy goes to the API settings, while AddIssue in
-			// DoAddBugTrackerItem passes the caller's unexpanded dictionary on the issue itself.
+			// Only the expanded copy goes to the API settings, and AddIssue in
+			// DoAddBugTrackerItem passes the same expanded copy on the issue itself.
 			ads = ExpandPlaceHolders(tmp);
 
 			var settings = new BugTrackerApiSettings
