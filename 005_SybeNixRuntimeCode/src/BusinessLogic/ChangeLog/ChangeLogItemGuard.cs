@@ -16,8 +16,8 @@ namespace SybeNix.Runtime.Code.BusinessLogic.ChangeLog
 		public ChangeLogItemGuard(IChangeLogProvider provider, ChangeLogOperationType operationType)
 		{
 			_provider = provider;
-			// With the change log disabled _item stays null; Commit checks the same setting before
-			// touching it.
+			// With the change log disabled _item stays null; Commit skips a null item, so turning
+			// the setting on in between stores nothing.
 			if (provider.Project.Settings.EnableChangeLog)
 			{
 				_item = provider.Project.ChangeLogManager.CreateNewChangeLogItem();
@@ -48,7 +48,7 @@ namespace SybeNix.Runtime.Code.BusinessLogic.ChangeLog
 		/// </summary>
 		public void Commit()
 		{
-			if (_provider.Project.Settings.EnableChangeLog)
+			if (_item != null && _provider.Project.Settings.EnableChangeLog)
 			{
 				_provider.Project.ChangeLogManager.FillChangeLogItemAfter(_item, _provider);
 				_item.Store();

@@ -83,7 +83,7 @@ namespace SybeNix.Runtime.Code.BusinessObjects.ChangeLog
         /// </summary>
         public void Commit()
         {
-            if (_provider.Project.Settings.EnableChangeLog)
+            if (_item != null && _provider.Project.Settings.EnableChangeLog)
             {
                 // Fill remaining stuff
                 _provider.Project.ChangeLogManager.FillChangeLogItemAfter(_item, _provider);
