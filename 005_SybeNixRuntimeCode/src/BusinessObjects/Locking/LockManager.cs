@@ -326,16 +326,15 @@ namespace SybeNix.Runtime.Code.BusinessObjects.Locking
 					string typeParameterName = string.Format(CultureInfo.InvariantCulture, "@Type{0}", types.Count);
 					types.Add(typeParameterName);
 					parameters.Add(querier.CreateParameter(typeParameterName, lockable.Type));
-					ids.Add(lockable.ID.ToString(CultureInfo.InvariantCulture));
+					ids.Add(string.Format(CultureInfo.InvariantCulture, "([Type]={0} AND [ElementID]={1})", typeParameterName, lockable.ID));
 				}
-				// Type and ID are matched as two independent IN lists, so any stored pairing of a
-				// listed type with a listed ID is deleted for this owner.
+				// Each type is matched together with its own ID, so only the listed pairs are
+				// deleted for this owner.
 				string sql = string.Format(@"DELETE 
 							FROM [Locks] 
-							WHERE [Type] IN ({0}) 
-							AND [ElementID] IN ({1})
+							WHERE ({0}) 
 							AND [Computer]=@Computer
-							AND [MainWindowHandle]=@MainWindowHandle", string.Join(",", types.ToArray()), string.Join(",", ids.ToArray()));
+							AND [MainWindowHandle]=@MainWindowHandle", string.Join(" OR ", ids.ToArray()));
 				parameters.Add(querier.CreateParameter("@Computer", getMachineNameOrSessionID()));
 				parameters.Add(querier.CreateParameter("@MainWindowHandle", mainWindowHandle));
 				IAdoNetParameterCollection pc = querier.CreateParameterCollection(parameters.ToArray());
@@ -508,11 +507,11 @@ namespace SybeNix.Runtime.Code.BusinessObjects.Locking
 	    {
 	        // A null item, an ID of zero or less, or single-user mode always reports success
 	        // without touching the database. Outside single-user mode the in-memory counter is
-	        // still raised so that a later ClearLock can balance it.
+	        // still raised for a non-null item so that a later ClearLock can balance it.
 	        if ((lockable == null) || (lockable.ID <= 0) || (Project.Settings.IsSingleUserMode))
 	        {
 	            // Zero values can't be locked. This is valid for singleUser mode.
-	            if (!Project.Settings.IsSingleUserMode)
+	            if (!Project.Settings.IsSingleUserMode && (lockable != null))
 	            {
 	                incrementLockCount(lockable);
 	            }
