@@ -122,11 +122,10 @@ namespace SybeNix.Runtime.Code.BusinessObjects.Permissions
 										 && Project.Settings.CurrentUser != null
 										 && UserManager.UserHasRole(Project.Settings.CurrentUser, UserRole.Administrator);
 
-			if (!userHasWriteAbleAccess && Project != null)
+			if (!userHasWriteAbleAccess && Project != null && Project.Settings.CurrentUser != null && objectToCheck is IPermittableObject)
 				{
-				// The cast throws InvalidCastException if the object does not implement
-				// IPermittableObject. A null current user reaches HasUserPermissionOnObject and
-				// fails there.
+				// An object that does not implement IPermittableObject, or a null current user,
+				// leaves the result false.
 				userHasWriteAbleAccess = HasUserPermissionOnObject(Project.Settings.CurrentUser, (IPermittableObject)objectToCheck, AllowedObjectPermissions.FullAccess);
 				}
 			return userHasWriteAbleAccess;
@@ -411,14 +410,14 @@ namespace SybeNix.Runtime.Code.BusinessObjects.Permissions
 			ObjectPermissionCollection permissions = GetPermissionsForObject(source);
 			if (permissions.Count > 0)
 				{
-				using (IAdoNetUpdater updater = Project.DataQuerier.CreateUpdater())
+				using (IAdoNetUpdater updater = destinationProject.DataQuerier.CreateUpdater())
 					{
 					// ID=0 selects no rows; it only opens the table schema for inserts.
 					updater.Open(new DataCacheInformation("ObjectPermissions"), "SELECT * FROM [ObjectPermissions] WHERE [ID]=0");
 					foreach (ObjectPermission permission in permissions)
 						{
-						// Created through the destination project's manager, while the insert
-						// still goes through this project's DataQuerier.
+						// Created through the destination project's manager, and the insert
+						// goes through the destination project's DataQuerier.
 						ObjectPermission newPermission = destinationProject.ObjectPermissionManager.CreateNewObjectPermission();
 						newPermission.CopyFrom(permission, AttributeMaterialization.Leave);
 						// Resets both IDs so the stored rows are new records and not overwrites of
