@@ -47,14 +47,14 @@ namespace SybeNix.Runtime.Code.BusinessObjects.Projects.HtmlEditorTextModules
 		/// <returns>The HtmlEditorTextModule object or null</returns>
 		public HtmlEditorTextModule GetHtmlEditorTextModuleByName(string name)
 			{
-			// LIKE lets % and _ in name act as wildcards, and it matches without regard to case
+			// The name is compared with =, so it matches without regard to case
 			// where the database compares that way. With several matches, ExecuteRow decides which
 			// single row comes back.
 			return LoadObjectFromRow<HtmlEditorTextModule>(Project.DataQuerier.ExecuteRow(
 				(
 					"SELECT *\r\n" +
 					"\t\t\t\t\t\tFROM [HtmlEditorTextModules]\r\n" +
-					"\t\t\t\t\t\tWHERE [Name] LIKE @Name"
+					"\t\t\t\t\t\tWHERE [Name] = @Name"
 				),
 				Project.DataQuerier.CreateParameterCollection(
 					Project.DataQuerier.CreateParameter("@Name", name)),
