@@ -257,7 +257,7 @@ namespace SybeNix.Runtime.Code.BusinessObjects.Projects
 
 			// Lock is taken inside the work item, so in asynchronous mode writes made after Flush
 			// returns may still be included in that flush.
-			AppHost.Host.Current.ThreadPoolManager.QueueWorkItem( string.Format( "Flushing dyn. settings for '{0}', ID {1}.", _scopeElement.GetType().Name, _scopeElement.ID ), asynchronousMode, o =>
+			AppHost.Host.Current.ThreadPoolManager.QueueWorkItem( string.Format( "Flushing dyn. settings for '{0}', ID {1}.", _scopeElement?.GetType().Name, _scopeElement?.ID ), asynchronousMode, o =>
 			{
 				lock ( _thisLock )
 					foreach ( string key in _inMemoryValues.Keys )
