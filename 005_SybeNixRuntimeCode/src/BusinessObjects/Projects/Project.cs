@@ -826,8 +826,10 @@ namespace SybeNix.Runtime.Code.BusinessObjects.Projects
 			}
 
 			// Set again, and the IsLoaded cache cleared, because reading ConfigFilePath during the
-			// open check may have turned the flag back to false. After this, IsLoaded becomes true
-			// as long as the configuration file exists.
+			// open check may have turned the flag back to false. ConfigFilePath is computed first,
+			// so a later read does not reset the flag. After this, IsLoaded becomes true as long as
+			// the configuration file exists.
+			FileInfo configFilePath = ConfigFilePath;
 			_isReallyLoaded = true;
 			_cacheForIsLoaded = null;
 			OnLoaded( EventArgs.Empty );
