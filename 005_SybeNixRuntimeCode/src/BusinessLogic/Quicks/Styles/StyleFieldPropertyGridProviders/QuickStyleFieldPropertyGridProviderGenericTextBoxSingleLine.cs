@@ -90,11 +90,11 @@ public class QuickStyleFieldPropertyGridProviderGenericTextBoxSingleLine: QuickS
 	    if (quickCell == null) return [];
 	    
 	    // Collects every distinct value already stored for this style field, read through the
-	    // "Quicks" cache; values are cast to NVARCHAR(1000), so longer entries are cut before the
-	    // distinct step.
+	    // "TestCaseQuickCells" cache, the key that cell writes clear; values are cast to
+	    // NVARCHAR(1000), so longer entries are cut before the distinct step.
 	    var tmpItems = DBObjectsManagerBase.LoadSimpleArrayFromTable<string>(quickCell.Project.DataQuerier.ExecuteTable("SELECT DISTINCT (CAST([Value] AS NVARCHAR(1000)))\r\n\t\t\t\t\t\t\tFROM [TestCaseQuickCells]\r\n\t\t\t\t\t\t\tWHERE [QuickStyleFieldID]=@ID",
 			quickCell.Project.DataQuerier.CreateParameterCollection(((IAdoNetParameterCreator)quickCell.Project.DataQuerier).CreateParameter("@ID", quickCell.QuickStyleFieldID)),
-	        new DataCacheInformation("Quicks")));
+	        new DataCacheInformation("TestCaseQuickCells")));
 	    if (tmpItems == null) return [];
 
 	    var tmpResult = new List<string>(tmpItems);

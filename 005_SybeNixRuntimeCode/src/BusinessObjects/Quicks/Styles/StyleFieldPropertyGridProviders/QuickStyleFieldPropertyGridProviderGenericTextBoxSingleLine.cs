@@ -101,9 +101,9 @@ namespace SybeNix.Runtime.Code.BusinessObjects.Quicks.Styles.StyleFieldPropertyG
 							                                                                                        QuickStyleFieldID)
 				                                                                                       });
 
-			// The result is cached under the "Quicks" cache key, so suggestions may lag behind
-			// cells written under the "TestCaseQuickCells" key until that cache is cleared.
-			string[] strings = DBObjectsManagerBase.LoadSimpleArrayFromTable<string>(q.ExecuteTable(t, p, new DataCacheInformation("Quicks")));
+			// The result is cached under the "TestCaseQuickCells" cache key, the same key that
+			// cells are written under, so stored cell values are reflected in the suggestions.
+			string[] strings = DBObjectsManagerBase.LoadSimpleArrayFromTable<string>(q.ExecuteTable(t, p, new DataCacheInformation("TestCaseQuickCells")));
 			if (strings == null)
 			{
 				return new string[0];
