@@ -63,7 +63,7 @@ namespace SybeNix.Runtime.Code.BusinessObjects.Search
                 if (string.IsNullOrEmpty(_uniqueID))
                 {
                     DBObjectBase obj = factorDBObject();
-                    _uniqueID = obj.UniqueID.ToString();
+                    _uniqueID = obj == null ? string.Empty : obj.UniqueID.ToString();
                 }
 
                 return _uniqueID;
