@@ -59,8 +59,8 @@ namespace SybeNix.Runtime.Code.BusinessObjects.TestPlansAndRuns.PlannedTestCases
         , IDynamicSettingsProvider
     {
         /// <summary>
-        /// Created lazily by the DynamicSettings properties. CopyFrom assigns the source's
-        /// instances here, so a copy works on the same settings objects as its source.
+        /// Created lazily by the DynamicSettings properties. CopyFrom clears them, so a copy
+        /// creates its own settings objects bound to itself.
         /// </summary>
         private ISettingsArrayAccess _dynamicSettings;
         private ISettingsArrayAccess _dynamicSettingsUser;
@@ -1625,7 +1625,7 @@ namespace SybeNix.Runtime.Code.BusinessObjects.TestPlansAndRuns.PlannedTestCases
         {
             // Tags are stripped before entities are decoded, so text that only decodes to look
             // like a tag is not removed.
-            string result = SybeNixHtmlHelper.CleanupHtmlEntities(SybeNixHtmlHelper.StripHtmlTags(Description));
+            string result = SybeNixHtmlHelper.CleanupHtmlEntities(SybeNixHtmlHelper.StripHtmlTags(GetDescription(expandImagePaths)));
             return result;
         }
 
@@ -1985,11 +1985,11 @@ namespace SybeNix.Runtime.Code.BusinessObjects.TestPlansAndRuns.PlannedTestCases
             this._parentHierarchyIDs = source._parentHierarchyIDs;
             this._parentHierarchyOrderPositions = source._parentHierarchyOrderPositions;
             this._headingNumbers = source._headingNumbers;
-            // Takes over the source's settings objects themselves rather than creating new ones
-            // bound to this object.
-            this._dynamicSettings = source._dynamicSettings;
-            this._dynamicSettingsUser = source._dynamicSettingsUser;
-            this._dynamicSettingsUserMachine = source._dynamicSettingsUserMachine;
+            // Does not take over the source's settings objects. New ones bound to this object are
+            // created on next access.
+            this._dynamicSettings = null;
+            this._dynamicSettingsUser = null;
+            this._dynamicSettingsUserMachine = null;
 
             // Copy embedded images too.
             InlineImageCopyController.CopyInlineImages(source, this, source._testCaseDescription);
