@@ -88,15 +88,15 @@ namespace SybeNix.Runtime.Code.BusinessObjects.TestPlansAndRuns.PlannedTestCases
         public int TestResultID
         {
             get { return _testResultID; }
-            set { _testResultID = value; }
+            set { _testResultID = value; _cacheForTestResult = null; }
         }
 
         public TestResults.TestResult TestResult
         {
             get
             {
-                // The result is loaded once and then cached. The setter clears the cache, but
-                // setting TestResultID does not, so the cached result can be stale after that.
+                // The result is loaded once and then cached. Setting TestResult or TestResultID
+                // clears the cache.
                 return _cacheForTestResult ??
                        (_cacheForTestResult = Project.TestRunManager.GetTestResultByID(_testResultID));
             }
@@ -321,8 +321,8 @@ namespace SybeNix.Runtime.Code.BusinessObjects.TestPlansAndRuns.PlannedTestCases
             set
             {
                 _description = value;
-                // The plain text copy is refreshed only by this setter, and Store writes it out.
-                // Load does not read it, so it is rebuilt only when Description is set again.
+                // The plain text copy is refreshed by this setter. Store writes the plain text
+                // built from the current description.
                 _plainTextDescription = SybeNixHtmlHelper.CleanupHtmlEntities(SybeNixHtmlHelper.StripHtmlTags(value));
             }
         }
@@ -640,6 +640,7 @@ namespace SybeNix.Runtime.Code.BusinessObjects.TestPlansAndRuns.PlannedTestCases
                 Ralvenor.VoyagerLibrary.Data.TimeSpanMode.Minutes);
             Ralvenor.VoyagerLibrary.Data.DBHelper.ReadField(out _testingUserSamName, row["TestingUserSamName"]);
             Ralvenor.VoyagerLibrary.Data.DBHelper.ReadField(out _testResultID, row["TestResultID"]);
+            _cacheForTestResult = null;
             Ralvenor.VoyagerLibrary.Data.DBHelper.ReadField(out _description, row["Description"]);
             Ralvenor.VoyagerLibrary.Data.DBHelper.ReadField(out _resultsObtainedDescription,
                 row["ResultsObtainedDescription"]);
@@ -685,7 +686,8 @@ namespace SybeNix.Runtime.Code.BusinessObjects.TestPlansAndRuns.PlannedTestCases
             // A missing hierarchy path is written as a database null.
             row["ParentHierarchyIDs"] = Ralvenor.VoyagerLibrary.Data.DBHelper.WriteField(_parentHierarchyIDs,
                 Ralvenor.VoyagerLibrary.Data.NullBehaviour.ReplaceWithDBNull);
-            row["PlainTextDescription"] = Ralvenor.VoyagerLibrary.Data.DBHelper.WriteField(_plainTextDescription);
+            row["PlainTextDescription"] = Ralvenor.VoyagerLibrary.Data.DBHelper.WriteField(
+                SybeNixHtmlHelper.CleanupHtmlEntities(SybeNixHtmlHelper.StripHtmlTags(_description)));
         }
 
         private static int RoundMinutes(TimeSpan duration)
