@@ -487,7 +487,7 @@ namespace SybeNix.Runtime.Code.BusinessObjects.TestPlansAndRuns.PlannedTestCases
 
 		TestResultCumulationInfo ITestResultAware.GetLiveCalculatedCumulatedTestResult(object userState)
 			{
-			return TestResult;
+			return TestResultCumulationInfoHelper.Create(TestResult);
 			}
 
 		void ITestResultAware.InvalidateCachedCumulatedTestResult()
@@ -554,7 +554,7 @@ namespace SybeNix.Runtime.Code.BusinessObjects.TestPlansAndRuns.PlannedTestCases
 
 		int IHierarchy.ParentHierarchyItemID
 			{
-			get { return _plannedTestCaseVariantID; }
+			get { return _plannedTestCaseResultItemID; }
 			}
 
 		HierarchyRootType IHierarchy.RootType
