@@ -239,12 +239,14 @@ namespace SybeNix.Runtime.Code.BusinessLogic.TestPlansAndRuns.PlannedTestUnits
                 // In a plan-only context the plan must exist, because TestPlan is used here
                 // without a null check.
                 result.Append(IsNullOrEmpty(testRun) ? TestPlan.FullVisualPath : testRun.FullVisualPath);
+                var parentTitlesStart = result.Length;
 
+                // Walking upward, each parent title goes in before the nearer ones, so the path
+                // runs from the root unit down to the direct parent.
                 var parentRunnableTestSuit = Parent;
                 while (parentRunnableTestSuit != null)
                 {
-                    result.AppendFormat(" {0} ", VisualPathHelper.VisualPathSeparator);
-                    result.Append(parentRunnableTestSuit.Title);
+                    result.Insert(parentTitlesStart, $" {VisualPathHelper.VisualPathSeparator} {parentRunnableTestSuit.Title}");
 
 	                parentRunnableTestSuit = parentRunnableTestSuit.Parent;
                 }
@@ -276,12 +278,12 @@ namespace SybeNix.Runtime.Code.BusinessLogic.TestPlansAndRuns.PlannedTestUnits
 
                 var testRun = TestRun;
                 result.Append(IsNullOrEmpty(testRun) ? TestPlan.TitleIntelligent : testRun.TitleIntelligent);
+                var parentTitlesStart = result.Length;
 
                 var parentRunnableTestSuit = Parent;
                 while (parentRunnableTestSuit != null)
                 {
-                    result.AppendFormat(" {0} ", VisualPathHelper.VisualPathSeparator);
-                    result.Append(parentRunnableTestSuit.TitleIntelligent);
+                    result.Insert(parentTitlesStart, $" {VisualPathHelper.VisualPathSeparator} {parentRunnableTestSuit.TitleIntelligent}");
 
                     parentRunnableTestSuit = parentRunnableTestSuit.Parent;
                 }

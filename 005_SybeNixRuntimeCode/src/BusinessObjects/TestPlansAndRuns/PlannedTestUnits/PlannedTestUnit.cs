@@ -456,17 +456,17 @@ namespace SybeNix.Runtime.Code.BusinessObjects.TestPlansAndRuns.PlannedTestUnits
 				// With no run, the plan title starts the path; a unit with neither a run nor a
 				// plan fails here.
 				builder.Append( DBObjectBase.IsNullOrEmpty( testRun ) ? this.TestPlan.Title : testRun.Title );
+				int parentTitlesStart = builder.Length;
 
 				PlannedTestUnit parentPlannedTestUnit;
-				// Walks upward, so parent titles are appended nearest first; for root unit R below
-				// plan P and child C, C's parent path is "P / R" only when there is one level.
+				// Walks upward, inserting each parent title before the nearer ones, so the path runs
+				// from the root unit down to the direct parent.
 				for( parentPlannedTestUnit = Parent;
 					parentPlannedTestUnit != null;
 					parentPlannedTestUnit = parentPlannedTestUnit.Parent ) {
 					// The separator is a static on TestUnit, shared with other path builders so
 					// paths look alike.
-					builder.AppendFormat( " {0} ", TestUnit.VisualPathSeparator );
-					builder.Append( parentPlannedTestUnit.Title );
+					builder.Insert( parentTitlesStart, string.Format( " {0} {1}", TestUnit.VisualPathSeparator, parentPlannedTestUnit.Title ) );
 				}
 
 				return builder.ToString();
@@ -1833,10 +1833,10 @@ namespace SybeNix.Runtime.Code.BusinessObjects.TestPlansAndRuns.PlannedTestUnits
 
 			row["OrderPosition"] = DBHelper.WriteField( _orderPosition );
 
-			// Goes through the TestUnitDescription property, so the description is stored
-			// expanded, not as the raw field.
+			// The description is stored from the raw field, keeping its image folder
+			// placeholders unexpanded.
 			row["TestSuitTitle"] = DBHelper.WriteField( TestUnitTitle );
-			row["TestSuitDescription"] = DBHelper.WriteField( TestUnitDescription );
+			row["TestSuitDescription"] = DBHelper.WriteField( _testUnitDescription );
 			row["TestSuitOrderPosition"] = DBHelper.WriteField( TestUnitOrderPosition );
 
 			// Empty strings become DBNull, which Load reads back in place of the empty value.
