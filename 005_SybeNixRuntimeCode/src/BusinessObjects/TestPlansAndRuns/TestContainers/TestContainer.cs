@@ -1850,11 +1850,11 @@ namespace SybeNix.Runtime.Code.BusinessObjects.TestPlansAndRuns.TestContainers
 			_enableInlineFinishTestCases = s._enableInlineFinishTestCases;
 			_displayOptionalWebViewColumns = s._displayOptionalWebViewColumns;
 			_rawWebViewColumnsToDisplay = s._rawWebViewColumnsToDisplay;
-			// The settings accessor instances are shared with the source, not copied, so changes
-			// through either object touch the same settings.
-			_dynamicSettings = s._dynamicSettings;
-			_dynamicSettingsUser = s._dynamicSettingsUser;
-			_dynamicSettingsUserMachine = s._dynamicSettingsUserMachine;
+			// The settings accessor instances are not shared with the source; this object creates
+			// its own on first use, keyed to its own ID.
+			_dynamicSettings = null;
+			_dynamicSettingsUser = null;
+			_dynamicSettingsUserMachine = null;
 
 			// Runs after _description is copied, because the inline images it refers to come from
 			// the source's folder.
