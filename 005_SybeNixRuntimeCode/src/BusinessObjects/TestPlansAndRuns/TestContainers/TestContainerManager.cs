@@ -233,7 +233,7 @@ namespace SybeNix.Runtime.Code.BusinessObjects.TestPlansAndRuns.TestContainers {
 					INNER JOIN [TestPlans] as tp ON tp.ID = rtc.TestPlanID    
 					INNER JOIN [TestContainers] as p on p.ID = tp.TestContainerID      
 				WHERE tp.ParentHierarchyIDs LIKE @ParentHierarchyIDs
-					AND p.IsPackage =  @IsPackage
+					AND (p.IsPackage = @IsPackage OR p.IsPackage = $(true))
 					) as TMPTABLE";
 			IAdoNetParameterCollection parameters = Project.DataQuerier.CreateParameterCollection(
 				Project.DataQuerier.CreateParameter("@ParentHierarchyIDs", hierarchyID + "%"),
