@@ -448,7 +448,7 @@ namespace SybeNix.Runtime.Code.BusinessObjects.TestPlansAndRuns.TestEnvironments
         public string GetPlainTextDescription(bool expandImagePaths)
         {
             return (SybeNixHtmlHelper.CleanupHtmlEntities(
-                    SybeNixHtmlHelper.StripHtmlTags(Description)));
+                    SybeNixHtmlHelper.StripHtmlTags(GetDescription(expandImagePaths))));
         }
 
         /// <summary>
