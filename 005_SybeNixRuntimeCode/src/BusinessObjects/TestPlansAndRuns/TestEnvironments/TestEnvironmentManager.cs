@@ -179,7 +179,7 @@ namespace SybeNix.Runtime.Code.BusinessObjects.TestPlansAndRuns.TestEnvironments
 			IAdoNetParameterCollection parameters = Project.DataQuerier.CreateParameterCollection(
 				Project.DataQuerier.CreateParameter("@ID", parent.ID));
 			TestEnvironmentCollection result = new TestEnvironmentCollection(
-				LoadArrayFromTable<TestEnvironment>(querier.ExecuteTable(sql, parameters, new DataCacheInformation(new string[] { "TestEnvironments" }))));
+				LoadArrayFromTable<TestEnvironment>(querier.ExecuteTable(sql, parameters, new DataCacheInformation(new string[] { "TestEnvironments", "TestRuns" }))));
 			return result;
 		}
 
