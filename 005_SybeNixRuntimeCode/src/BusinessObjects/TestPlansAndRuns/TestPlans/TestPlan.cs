@@ -1148,11 +1148,11 @@ namespace SybeNix.Runtime.Code.BusinessObjects.TestPlansAndRuns.TestPlans
 			_parentHierarchyIDs = src._parentHierarchyIDs;
 			_testContainerID = src._testContainerID;
 			_orderPosition = src._orderPosition;
-		    // These are reference copies, so both plans then share the same settings instances,
-		    // and flushing one flushes the values of the other.
-		    _dynamicSettings = src._dynamicSettings;
-		    _dynamicSettingsUser = src._dynamicSettingsUser;
-		    _dynamicSettingsUserMachine = src._dynamicSettingsUserMachine;
+		    // The settings instances are not shared. They are created again lazily, bound to this
+		    // plan as their owner.
+		    _dynamicSettings = null;
+		    _dynamicSettingsUser = null;
+		    _dynamicSettingsUserMachine = null;
             // Inline images are copied after the description is taken over, so they follow the
             // copied text.
             InlineImageCopyController.CopyInlineImages(source, this, _description);
