@@ -98,8 +98,9 @@ namespace SybeNix.Runtime.Code.BusinessObjects.TestPlansAndRuns.TestResults
                     return null;
                 }
                 using (MemoryStream memoryStream = new MemoryStream(Convert.FromBase64String(_imageBase64)))
+                using (Image streamImage = Image.FromStream(memoryStream))
                 {
-                    return Image.FromStream(memoryStream);
+                    return new Bitmap(streamImage);
                 }
             }
             set
@@ -404,7 +405,7 @@ namespace SybeNix.Runtime.Code.BusinessObjects.TestPlansAndRuns.TestResults
 
         public override int GetHashCode()
         {
-            return ObjectID.GetHashCode();
+            return ObjectID == null ? 0 : ObjectID.GetHashCode();
         }
 
         public override bool Equals(object obj)
