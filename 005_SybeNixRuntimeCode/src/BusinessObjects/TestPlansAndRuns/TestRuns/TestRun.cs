@@ -948,9 +948,8 @@ namespace SybeNix.Runtime.Code.BusinessObjects.TestPlansAndRuns.TestRuns
         /// <value>The parent test result id.</value>
         int ITestResultAware.ParentTestResultID
         {
-            // This returns the test plan ID while ParentTestResultAware returns the environment;
-            // the two parents differ.
-            get { return _testPlanID; }
+            // This returns the environment ID, matching ParentTestResultAware.
+            get { return _testEnvironmentID; }
         }
 
         /// <summary>
@@ -1532,11 +1531,11 @@ namespace SybeNix.Runtime.Code.BusinessObjects.TestPlansAndRuns.TestRuns
             ValidFrom = sourceTestRun.ValidFrom;
             ValidTo = sourceTestRun.ValidTo;
 
-            // The settings objects are shared by reference with the source, not re-created for
-            // this instance.
-            _dynamicSettings = sourceTestRun._dynamicSettings;
-            _dynamicSettingsUser = sourceTestRun._dynamicSettingsUser;
-            _dynamicSettingsUserMachine = sourceTestRun._dynamicSettingsUserMachine;
+            // The settings objects are not shared with the source; they are re-created lazily
+            // for this instance.
+            _dynamicSettings = null;
+            _dynamicSettingsUser = null;
+            _dynamicSettingsUserMachine = null;
 
             // Inline images referenced by the description are copied as well, so the copied HTML
             // still finds them.
