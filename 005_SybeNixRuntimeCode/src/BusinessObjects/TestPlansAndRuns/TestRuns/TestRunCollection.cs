@@ -64,7 +64,7 @@ namespace SybeNix.Runtime.Code.BusinessObjects.TestPlansAndRuns.TestRuns
 				var project = this[0].Project;
 				TestResult cumulatedTestResult = TestResult.Null;
 				var relevantForParent = ((ITestResultAware)this[0]).IsRelevantForParent;
-				for (var i = 1; i < cumulatedTestResults.Count; i++)
+				for (var i = 0; i < cumulatedTestResults.Count; i++)
 				{
 					var resultInfo = cumulatedTestResults[i];
 					cumulatedTestResult = TestResultMergeController.SimpleMergeTestResults(project, cumulatedTestResult, resultInfo.TestResult, relevantForParent);
