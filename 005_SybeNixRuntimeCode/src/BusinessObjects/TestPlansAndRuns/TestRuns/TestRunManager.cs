@@ -746,9 +746,8 @@ namespace SybeNix.Runtime.Code.BusinessObjects.TestPlansAndRuns.TestRuns
         /// <returns></returns>
         public PlannedTestCaseCollection GetAllTemplateAssociatedTestRunPlannedTestCases(PlannedTestCase plannedTestCase)
         {
-            // For a template case every run copy in the same plan is returned, which is all run
-            // cases of the plan rather than only copies of this case; outside the template context
-            // only the case itself is returned.
+            // For a template case every run copy of the same test case in the same plan is
+            // returned; outside the template context only the case itself is returned.
             if (plannedTestCase.IsTemplateContext)
             {
                 return new PlannedTestCaseCollection(
@@ -756,9 +755,14 @@ namespace SybeNix.Runtime.Code.BusinessObjects.TestPlansAndRuns.TestRuns
                     Project.DataQuerier.ExecuteTable(
                     @"SELECT *
 								FROM [RunnableTestCases]
-								WHERE [TestRunID] IS NOT NULL AND [TestPlanID]=@ID",
+								WHERE [TestRunID] IS NOT NULL AND [TestPlanID]=@ID
+								AND [TestCaseID] =
+								(SELECT T.[TestCaseID]
+									FROM [RunnableTestCases] AS T
+									WHERE T.[ID]=@PlannedTestCaseID)",
                     Project.DataQuerier.CreateParameterCollection(
-                    Project.DataQuerier.CreateParameter("@ID", plannedTestCase.TestPlanID)),
+                    Project.DataQuerier.CreateParameter("@ID", plannedTestCase.TestPlanID),
+                    Project.DataQuerier.CreateParameter("@PlannedTestCaseID", plannedTestCase.ID)),
                     new DataCacheInformation("RunnableTestCases"))
                     ));
             }
