@@ -5,10 +5,7 @@ using SybeNix.Runtime.Code.BusinessLogic.Projects.ReleaseContexts.Acceptance;
 
 namespace SybeNix.Runtime.Code.BusinessLogic.TestUnitsAndCases;
 
-/// <summary>
-/// The debugger display names _mode, which this class does not declare.
-/// </summary>
-[DebuggerDisplay("{_mode}, '{TitleIntelligent}'")]
+[DebuggerDisplay("'{TitleIntelligent}'")]
 public class TestCaseHolder : ITitle
 {
     public TestCaseHolder(TestCase testCase)

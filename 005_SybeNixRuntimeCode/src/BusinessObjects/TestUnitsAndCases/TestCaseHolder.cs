@@ -8,7 +8,7 @@ namespace SybeNix.Runtime.Code.BusinessObjects.TestUnitsAndCases
 	/// Wraps a test case so it can be listed by title; the holder only reads through to the wrapped
 	/// case.
 	/// </summary>
-	[DebuggerDisplay("{_mode}, '{TitleIntelligent}'")]
+	[DebuggerDisplay("'{TitleIntelligent}'")]
 	public class TestCaseHolder : ITitle
 	{
 		/*##################################################################################*/
