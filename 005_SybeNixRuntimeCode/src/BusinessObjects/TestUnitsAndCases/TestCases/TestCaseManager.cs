@@ -153,8 +153,8 @@ namespace SybeNix.Runtime.Code.BusinessObjects.TestUnitsAndCases.TestCases
         {
             // Returns test cases not referenced by any runnable test case that has no test run,
             // which are the planned entries. A test case used only inside runs still counts as
-            // unassigned here. If any such row has a NULL TestCaseID, NOT IN yields no rows at all
-            // under SQL null semantics.
+            // unassigned here. Rows with a NULL TestCaseID are left out of the subquery, since under
+            // SQL null semantics NOT IN would otherwise yield no rows at all.
             string sqlScript = @"SELECT *
 								FROM [TestCases]
 								WHERE [ID] NOT IN 
@@ -162,6 +162,7 @@ namespace SybeNix.Runtime.Code.BusinessObjects.TestUnitsAndCases.TestCases
 									 SELECT TestCaseID 
 									 FROM RunnableTestCases
 									 WHERE TestRunID is NULL
+									 AND TestCaseID IS NOT NULL
 								)";
             return new TestCaseCollection(LoadArrayFromTable<TestCase>(Project.DataQuerier.ExecuteTable(sqlScript, Project.DataQuerier.CreateParameterCollection(), new DataCacheInformation("TestCases"))));
         }
