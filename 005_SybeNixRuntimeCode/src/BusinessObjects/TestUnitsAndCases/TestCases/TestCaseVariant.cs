@@ -1055,8 +1055,8 @@ namespace SybeNix.Runtime.Code.BusinessObjects.TestUnitsAndCases.TestCases
 					}
 					else
 					{
-						// the called property expands the image folder path placeholders already
-						return primeVariant.TestStepsDescription;
+						// the called method expands the image folder path placeholders as requested
+						return primeVariant.GetTestStepsDescription(expandImagePaths);
 					}
 				}
 			}
@@ -1098,8 +1098,8 @@ namespace SybeNix.Runtime.Code.BusinessObjects.TestUnitsAndCases.TestCases
 					}
 					else
 					{
-						// the called property expands the image folder path placeholders already
-						return primeVariant.PrerequisitesDescription;
+						// the called method expands the image folder path placeholders as requested
+						return primeVariant.GetPrerequisitesDescription(expandImagePaths);
 					}
 				}
 			}
@@ -1139,8 +1139,8 @@ namespace SybeNix.Runtime.Code.BusinessObjects.TestUnitsAndCases.TestCases
 					}
 					else
 					{
-						// the called property expands the image folder path placeholders already
-						return primeVariant.ExpectedResultsDescription;
+						// the called method expands the image folder path placeholders as requested
+						return primeVariant.GetExpectedResultsDescription(expandImagePaths);
 					}
 				}
 			}
