@@ -85,12 +85,11 @@ public class TestUnitOrCaseOrVariantHolder : ITitle
     {
         get
         {
-            // In variant mode this throws ArgumentOutOfRangeException, because only suites and
-            // cases are mapped here.
             return this.Mode switch
             {
                 HolderMode.TestSuitHolder => this.TestUnit?.Title,
                 HolderMode.TestCaseHolder => this.TestCase?.Title,
+                HolderMode.TestCaseVariantHolder => this.TestCaseVariant?.Title,
                 _ => throw new ArgumentOutOfRangeException(),
             };
         }

@@ -105,14 +105,15 @@ namespace SybeNix.Runtime.Code.BusinessObjects.TestUnitsAndCases
 		{
 			get
 			{
-				// Only the unit and case modes are handled here. The variant mode reaches the
-				// default branch and throws.
+				// Each mode reads the title of the matching field.
 				switch (Mode)
 				{
 					case HolderMode.TestSuitHolder:
 						return TestUnit.Title;
 					case HolderMode.TestCaseHolder:
 						return TestCase.Title;
+					case HolderMode.TestCaseVariantHolder:
+						return TestCaseVariant.Title;
 					default:
 						throw new ArgumentOutOfRangeException();
 				}
