@@ -968,7 +968,7 @@ namespace SybeNix.Runtime.Code.BusinessObjects.TestUnitsAndCases.TestUnits {
     #region Copying Methods
 
     /// <summary>
-    /// The cached settings objects are shared by reference with the source, not duplicated. Inline
+    /// The cached settings objects are not taken over; they are created for this object on first access. Inline
     /// images are copied for the description that was just taken over.
     /// </summary>
     public override void CopyFrom(DBObjectBase item, AttributeMaterialization attributeMaterialization) {
@@ -983,9 +983,9 @@ namespace SybeNix.Runtime.Code.BusinessObjects.TestUnitsAndCases.TestUnits {
       this._defaultTestVariantPresetID = testUnit._defaultTestVariantPresetID;
       this._parentHierarchyOrderPositions = testUnit._parentHierarchyOrderPositions;
       this._headingNumbers = testUnit._headingNumbers;
-      this._dynamicSettings = testUnit._dynamicSettings;
-      this._dynamicSettingsUser = testUnit._dynamicSettingsUser;
-      this._dynamicSettingsUserMachine = testUnit._dynamicSettingsUserMachine;
+      this._dynamicSettings = null;
+      this._dynamicSettingsUser = null;
+      this._dynamicSettingsUserMachine = null;
       InlineImageCopyController.CopyInlineImages(item, this, this._description);
     }
 
