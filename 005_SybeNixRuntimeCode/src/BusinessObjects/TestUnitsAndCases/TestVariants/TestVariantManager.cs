@@ -370,7 +370,7 @@ namespace SybeNix.Runtime.Code.BusinessObjects.TestUnitsAndCases.TestVariants
 							WHERE [TestVariantPresetID]=@ID
 							ORDER BY [IsPrimary]"
 							, Project.DataQuerier.CreateParameterCollection(((IAdoNetParameterCreator)Project.DataQuerier).CreateParameter(@"@ID", parent.ID))
-							, new DataCacheInformation("TestVariantPresets")
+							, new DataCacheInformation("TestVariantPresetValueGroups")
 							)));
 		}
 
