@@ -699,9 +699,8 @@ namespace SybeNix.Runtime.Code.BusinessObjects.UserManagement
             base.Store(row);
 
             row["Name"] = DBHelper.WriteField(this._name);
-            // This writes the Description property, which is GetDescription(true) with image
-            // folder paths expanded, not the raw _description field.
-            row["Description"] = DBHelper.WriteField(this.Description);
+            // This writes the raw _description field, keeping the image folder placeholders.
+            row["Description"] = DBHelper.WriteField(this._description);
             row["IsActive"] = DBHelper.WriteField(this._isActive);
             row["Password"] = DBHelper.WriteField(this._password);
             row["SamName"] = DBHelper.WriteField(this._samName);
