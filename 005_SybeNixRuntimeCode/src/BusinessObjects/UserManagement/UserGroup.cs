@@ -218,7 +218,7 @@ namespace SybeNix.Runtime.Code.BusinessObjects.UserManagement
 
         public string GetPlainTextDescription(bool expandImagePaths)
         {
-            return SybeNixHtmlHelper.CleanupHtmlEntities(SybeNixHtmlHelper.StripHtmlTags(this.Description));
+            return SybeNixHtmlHelper.CleanupHtmlEntities(SybeNixHtmlHelper.StripHtmlTags(GetDescription(expandImagePaths)));
         }
 
 
