@@ -396,7 +396,7 @@ namespace SybeNix.Runtime.Code.BusinessObjects.UserManagement
 											Project.DataQuerier.CreateParameterCollection(
                                                 ((Ralvenor.VoyagerLibrary.Data.Base.IAdoNetParameterCreator)Project.DataQuerier)
                                                 .CreateParameter("@Filter", filter)),
-							new DataCacheInformation("UserGroup"))));
+							new DataCacheInformation("UserGroups"))));
         }
 
         /// <summary>
