@@ -377,7 +377,7 @@ namespace SybeNix.Runtime.Code.FolderStorages
 
         /// <summary>
         /// Works in two stages. First the ACL: any Allow rule with a write bit for an account the
-        /// current user belongs to answers true at once. If the ACL cannot be read, the answer is
+        /// current user belongs to ends the rule scan. If the ACL cannot be read, the answer is
         /// false and no file is tried. Otherwise a probe file is written and removed, and its
         /// success decides.
         /// </summary>
@@ -409,7 +409,7 @@ namespace SybeNix.Runtime.Code.FolderStorages
                     {
                         if (currentPrincipal.IsInRole(account.Value) && rule.AccessControlType == AccessControlType.Allow)
                         {
-                            return true;
+                            break;
                         }
                     }
                 }
