@@ -13,7 +13,7 @@ public class CopyFileEventsSync : ICopyFileEventsSink2, ICopyFileEventsSink
 	public OnProgressFolderDelegate ProgressFolder { get; set; }
 	public OnProgressFileDelegate ProgressFile { get; set; }
 
-	bool ICopyFileEventsSink.CopyOneFileInOneBlock => ProgressFile is null;
+	bool ICopyFileEventsSink.CopyOneFileInOneBlock => Progress is null;
 	void ICopyFileEventsSink.OnProgress(string sourcePath, string destinationPath, int totalBytes, int bytesCopied) => Progress?.Invoke(sourcePath, destinationPath, totalBytes, bytesCopied);
 	bool ICopyFileEventsSink2.OnProgressFolder(DirectoryInfo sourceFolderPath, DirectoryInfo destinationFolderPath) => ProgressFolder?.Invoke(sourceFolderPath, destinationFolderPath) ?? true;
 	bool ICopyFileEventsSink2.OnProgressFile(FileInfo sourceFilePath, FileInfo destinationFilePath) => ProgressFile?.Invoke(sourceFilePath, destinationFilePath) ?? true;
