@@ -23,11 +23,12 @@ public static class CryptoHelper
 		}
 
 		byte[] key = Encoding.UTF8.GetBytes(CryptKey);
-		DESCryptoServiceProvider desCryptoServiceProvider = new();
+		using DESCryptoServiceProvider desCryptoServiceProvider = new();
 		byte[] array = Convert.FromBase64String(stringToDecrypt);
 		using (MemoryStream memoryStream = new())
 		{
-			CryptoStream cryptoStream = new(memoryStream, desCryptoServiceProvider.CreateDecryptor(key, Iv), CryptoStreamMode.Write);
+			using ICryptoTransform decryptor = desCryptoServiceProvider.CreateDecryptor(key, Iv);
+			using CryptoStream cryptoStream = new(memoryStream, decryptor, CryptoStreamMode.Write);
 			cryptoStream.Write(array, 0, array.Length);
 			cryptoStream.FlushFinalBlock();
 			return Encoding.UTF8.GetString(memoryStream.ToArray());
@@ -37,10 +38,11 @@ public static class CryptoHelper
 	public static string Encrypt(string stringToEncrypt)
 	{
 		byte[] key = Encoding.UTF8.GetBytes(CryptKey);
-		DESCryptoServiceProvider desCryptoServiceProvider = new();
+		using DESCryptoServiceProvider desCryptoServiceProvider = new();
 		byte[] bytes = Encoding.UTF8.GetBytes(stringToEncrypt);
 		using MemoryStream memoryStream = new();
-		CryptoStream cryptoStream = new(memoryStream, desCryptoServiceProvider.CreateEncryptor(key, Iv), CryptoStreamMode.Write);
+		using ICryptoTransform encryptor = desCryptoServiceProvider.CreateEncryptor(key, Iv);
+		using CryptoStream cryptoStream = new(memoryStream, encryptor, CryptoStreamMode.Write);
 		cryptoStream.Write(bytes, 0, bytes.Length);
 		cryptoStream.FlushFinalBlock();
 		return Convert.ToBase64String(memoryStream.ToArray());
