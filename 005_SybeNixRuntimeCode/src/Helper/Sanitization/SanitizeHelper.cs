@@ -104,7 +104,17 @@ public static class SanitizeHelper
         foreach (var property in oooProperties)
         {
             var attribute = (SanitizeAttribute)property.GetCustomAttribute(typeof(SanitizeAttribute));
-            (property.GetValue(@this) as IList<string>).SanitizeStringList(attribute?.PlainText ?? toPlainText);
+            var collection = (ICollection<string>)property.GetValue(@this);
+            if (collection is IList<string> list)
+            {
+                list.SanitizeStringList(attribute?.PlainText ?? toPlainText);
+            }
+            else if (collection != null && !collection.IsReadOnly)
+            {
+                var items = collection.Select(s => s?.SanitizeHtml()?.ToPlainText(attribute?.PlainText ?? toPlainText)).ToList();
+                collection.Clear();
+                foreach (var item in items) collection.Add(item);
+            }
         }
 
         // 4.3 Trim()
@@ -179,7 +189,7 @@ public static class SanitizeHelper
         {
             Uri uri = new(url, UriKind.RelativeOrAbsolute);
             if (uri.IsAbsoluteUri)
-                return url;
+                return uri.Scheme is "javascript" or "vbscript" or "data" ? string.Empty : url;
         }
 
         return url;
