@@ -58,19 +58,7 @@ namespace SybeNix.Runtime.Code.BackupAndRestore.Backup
             }
             catch
             {
-                try
-                {
-                    if (Directory.Exists(tempFolderPath))
-                    {
-                        Directory.Delete(tempFolderPath, true);
-                    }
-                }
-                catch (IOException)
-                {
-                }
-                catch (UnauthorizedAccessException)
-                {
-                }
+                ZspSafeFileOperations.SafeDeleteDirectory(tempFolderPath);
                 throw;
             }
             return newFilePath;

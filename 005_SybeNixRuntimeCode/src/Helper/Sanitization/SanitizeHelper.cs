@@ -111,7 +111,8 @@ public static class SanitizeHelper
             }
             else if (collection != null && !collection.IsReadOnly)
             {
-                var items = collection.Select(s => s?.SanitizeHtml()?.ToPlainText(attribute?.PlainText ?? toPlainText)).ToList();
+                var items = collection.ToList();
+                items.SanitizeStringList(attribute?.PlainText ?? toPlainText);
                 collection.Clear();
                 foreach (var item in items) collection.Add(item);
             }
