@@ -5,7 +5,7 @@ namespace SybeNix.Runtime.Code.Helper;
 
 public class CopyFileEventsSync : ICopyFileEventsSink2, ICopyFileEventsSink
 {
-	public delegate void OnProgressDelegate(string sourcePath, string destinationPath, int totalBytes, int bytesCopied);
+	public delegate void OnProgressDelegate(string sourcePath, string destinationPath, long totalBytes, long bytesCopied);
 	public delegate bool OnProgressFolderDelegate(DirectoryInfo sourceFolderPath, DirectoryInfo destinationFolderPath);
 	public delegate bool OnProgressFileDelegate(FileInfo sourceFilePath, FileInfo destinationFilePath);
 
@@ -14,7 +14,7 @@ public class CopyFileEventsSync : ICopyFileEventsSink2, ICopyFileEventsSink
 	public OnProgressFileDelegate ProgressFile { get; set; }
 
 	bool ICopyFileEventsSink.CopyOneFileInOneBlock => Progress is null;
-	void ICopyFileEventsSink.OnProgress(string sourcePath, string destinationPath, int totalBytes, int bytesCopied) => Progress?.Invoke(sourcePath, destinationPath, totalBytes, bytesCopied);
+	void ICopyFileEventsSink.OnProgress(string sourcePath, string destinationPath, long totalBytes, long bytesCopied) => Progress?.Invoke(sourcePath, destinationPath, totalBytes, bytesCopied);
 	bool ICopyFileEventsSink2.OnProgressFolder(DirectoryInfo sourceFolderPath, DirectoryInfo destinationFolderPath) => ProgressFolder?.Invoke(sourceFolderPath, destinationFolderPath) ?? true;
 	bool ICopyFileEventsSink2.OnProgressFile(FileInfo sourceFilePath, FileInfo destinationFilePath) => ProgressFile?.Invoke(sourceFilePath, destinationFilePath) ?? true;
 }

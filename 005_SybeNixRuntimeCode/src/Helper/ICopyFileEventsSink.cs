@@ -5,11 +5,10 @@ namespace SybeNix.Runtime.Code.Helper
 	public interface ICopyFileEventsSink
 	{
 		/// <summary>
-		/// Progress is reported in bytes. The values are int, so sizes above int.MaxValue do not
-		/// fit.
+		/// Progress is reported in bytes.
 		/// </summary>
 		void OnProgress(string sourcePath, string destinationPath,
-			int totalBytes, int bytesCopied);
+			long totalBytes, long bytesCopied);
 
 		/// <summary>
 		/// When true, each file is copied in a single block rather than in chunks.

@@ -105,12 +105,12 @@ public static class SybeNixFileHelper
 				{
 					using (FileStream fsWrite = new(destinationFilePath, FileMode.Create, FileAccess.Write, FileShare.None))
 					{
-						int fileLength = (int)fsRead.Length;
+						long fileLength = fsRead.Length;
 
 						const int bufferLength = 0x4000;   // 16 k
 						byte[] buffer = new byte[bufferLength];
 
-						int copiedLength = 0;
+						long copiedLength = 0;
 
 						int bytesRead;
 						while ((bytesRead = fsRead.Read(buffer, 0, bufferLength)) > 0)

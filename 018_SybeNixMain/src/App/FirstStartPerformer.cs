@@ -98,7 +98,7 @@ namespace SybeNix.Main.App
             return result;
         }
 
-        void ICopyFileEventsSink.OnProgress(string sourcePath, string destinationPath, int totalBytes, int bytesCopied)
+        void ICopyFileEventsSink.OnProgress(string sourcePath, string destinationPath, long totalBytes, long bytesCopied)
         {
         }
 

@@ -64,7 +64,7 @@ public partial class CreateNewProjectForm: ExtendedFormBase, ICopyFileEventsSink
 			&& ( sourceFilePath.Attributes & FileAttributes.System ) == 0;
 	}
 
-	void ICopyFileEventsSink.OnProgress( string sourcePath, string destinationPath, int totalBytes, int bytesCopied )
+	void ICopyFileEventsSink.OnProgress( string sourcePath, string destinationPath, long totalBytes, long bytesCopied )
 	{
 	}
 
