@@ -272,10 +272,10 @@ namespace SybeNix.Runtime.Code.Helper
             // newlines or spaces into one.
             s = s.Replace("\n\n", "\n");
             s = s.Replace("\n\n", "\n");
-            s = s.Replace("\r", "\r");
-            s = s.Replace("\r", "\r");
-            s = s.Replace("\r\n", "\r\n");
-            s = s.Replace("\r\n", "\r\n");
+            s = s.Replace("\r\r", "\r");
+            s = s.Replace("\r\r", "\r");
+            s = s.Replace("\r\n\r\n", "\r\n");
+            s = s.Replace("\r\n\r\n", "\r\n");
             s = s.Replace("  ", " ");
             s = s.Replace("  ", " ");
             s = s.Trim();
@@ -385,7 +385,12 @@ namespace SybeNix.Runtime.Code.Helper
                 while(pos >= 0)
                 {
                     // Reads the character right after '='; a match at the very end of the string
-                    // would index past it.
+                    // ends the search.
+                    if(pos + illegalParts[i].Length >= htmlHelper.Length)
+                    {
+                        break;
+                    }
+
                     char stripChar = htmlHelper[pos + illegalParts[i].Length];
                     int  movement  = 1;
                     switch (stripChar)
@@ -398,7 +403,7 @@ namespace SybeNix.Runtime.Code.Helper
                             break;
                     }
 
-                    int nextQuote = htmlHelper.IndexOf(stripChar, pos + illegalParts[i].Length + movement + 1);
+                    int nextQuote = htmlHelper.IndexOf(stripChar, pos + illegalParts[i].Length + movement);
 
                     if(pos < 0 || nextQuote < 0)
                     {
@@ -432,15 +437,15 @@ namespace SybeNix.Runtime.Code.Helper
             htmlHelper = Regex.Replace(htmlHelper, @"(\s)+", " ",                         RegexOptions.Singleline);
             htmlHelper = Regex.Replace(htmlHelper, @"<( )*head([^>])*>",      "<head>",   RegexOptions.IgnoreCase);
             htmlHelper = Regex.Replace(htmlHelper, @"(<( )*(/)( )*head( )*>)", "</head>", RegexOptions.IgnoreCase);
-            // Greedy match removes everything from the first opening to the last closing head,
-            // script or style tag.
+            // Greedy match removes everything from the first opening to the last closing head tag;
+            // script and style blocks are removed one at a time.
             htmlHelper = Regex.Replace(htmlHelper, "(<head>).*(</head>)", string.Empty,   RegexOptions.IgnoreCase);
             htmlHelper = Regex.Replace(htmlHelper, "<( )*script([^>])*>", "<script>",     RegexOptions.IgnoreCase);
             htmlHelper = Regex.Replace(htmlHelper, @"(<( )*(/)( )*script( )*>)", "</script>", RegexOptions.IgnoreCase);
-            htmlHelper = Regex.Replace(htmlHelper, @"(<script>).*(</script>)", string.Empty, RegexOptions.IgnoreCase);
+            htmlHelper = Regex.Replace(htmlHelper, @"(<script>).*?(</script>)", string.Empty, RegexOptions.IgnoreCase);
             htmlHelper = Regex.Replace(htmlHelper, "<( )*style([^>])*>", "<style>",       RegexOptions.IgnoreCase);
             htmlHelper = Regex.Replace(htmlHelper, @"(<( )*(/)( )*style( )*>)", "</style>", RegexOptions.IgnoreCase);
-            htmlHelper = Regex.Replace(htmlHelper, "(<style>).*(</style>)", string.Empty, RegexOptions.IgnoreCase);
+            htmlHelper = Regex.Replace(htmlHelper, "(<style>).*?(</style>)", string.Empty, RegexOptions.IgnoreCase);
             // Block-level tags map to \r markers so line structure survives removing all other
             // tags.
             htmlHelper = Regex.Replace(htmlHelper, "<( )*td([^>])*>", "\t",               RegexOptions.IgnoreCase);
