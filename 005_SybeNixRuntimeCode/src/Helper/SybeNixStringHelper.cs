@@ -407,7 +407,7 @@ namespace SybeNix.Runtime.Code.Helper
             }
 
             int foundStartProperty = input.IndexOf('<');
-            int foundEndProperty   = input.IndexOf('>');
+            int foundEndProperty   = foundStartProperty >= 0 ? input.IndexOf('>', foundStartProperty) : -1;
 
             return foundStartProperty >= 0 && (foundEndProperty > foundStartProperty);
         }
