@@ -38,7 +38,10 @@ public class WebProxySerializator
 					UserName = _userName
 				};
 				IWebProxy systemWebProxy = WebProxyHelper.SafeGetSystemWebProxy();
-				systemWebProxy.Credentials = credential;
+				if (systemWebProxy is not null)
+				{
+					systemWebProxy.Credentials = credential;
+				}
 				return systemWebProxy;
 			}
 			return WebProxyHelper.SafeGetSystemWebProxy();

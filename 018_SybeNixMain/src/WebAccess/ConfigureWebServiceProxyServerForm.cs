@@ -26,7 +26,7 @@ namespace SybeNix.Main.WebAccess {
 			// ignored. All three values are trimmed.
 			if (ProxyUserNameTextBox.Text.Trim().Length > 0) {
 				System.Net.IWebProxy proxy = WebProxyHelper.SafeGetSystemWebProxy();
-				proxy.Credentials = new System.Net.NetworkCredential(this.ProxyUserNameTextBox.Text.Trim(), this.ProxyPasswordTextBox.Text.Trim(), this.ProxyDomainNameTextBox.Text.Trim());
+				if (proxy != null) proxy.Credentials = new System.Net.NetworkCredential(this.ProxyUserNameTextBox.Text.Trim(), this.ProxyPasswordTextBox.Text.Trim(), this.ProxyDomainNameTextBox.Text.Trim());
 				return proxy;
 			}
 			return WebProxyHelper.SafeGetSystemWebProxy();

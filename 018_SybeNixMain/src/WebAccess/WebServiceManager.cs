@@ -38,7 +38,7 @@ namespace SybeNix.Main.WebAccess
                 var webProxy = WebProxyHelper.SafeGetSystemWebProxy();
                 
                 var savedProxy = StringHelper.DeserializeFromString<WebProxySerializator>(PersistanceHelper.RestoreValue("WebServiceProxy") as string, true);
-                if (savedProxy?.WebProxy.Credentials is NetworkCredential credentials)
+                if (webProxy is not null && savedProxy?.WebProxy?.Credentials is NetworkCredential credentials)
                 {
                     // Credentials are copied into a new NetworkCredential so the saved object is
                     // not shared with the returned proxy.
