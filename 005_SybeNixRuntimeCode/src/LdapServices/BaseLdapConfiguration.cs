@@ -108,9 +108,12 @@ public abstract class BaseLdapConfiguration
         {
             if (!String.IsNullOrEmpty(LdapAdditionalGroupDN))
             {
-                // Only the outer spaces and commas are trimmed, not those at the join, e.g.
-                // "ou=g," with "dc=x" gives "ou=g,,dc=x".
-                return (LdapAdditionalGroupDN + "," + LdapBaseDN).Trim(' ', ',');
+                // Removes commas and spaces at the join and at both ends, e.g.
+                // "ou=g," with "dc=x" gives "ou=g,dc=x".
+                return (LdapAdditionalGroupDN.TrimEnd(',', ' ')
+                        + "," +
+                        (LdapBaseDN ?? String.Empty).TrimStart(',', ' '))
+                        .Trim(' ', ',');
             }
             else
             {
