@@ -200,6 +200,11 @@ namespace SybeNix.Runtime.Code.LdapServices
                     // for example: The server committed a protocol violation. Section=ResponseStatusLine
                     return false;
                 }
+                finally
+                {
+                    searcher.SearchRoot.Dispose();
+                    searcher.Dispose();
+                }
             }
             finally
             {
