@@ -128,8 +128,8 @@ namespace SybeNix.Runtime.Code.LdapServices
             }
 
             Trace.TraceError(
-                $"[Impersonation] Error check for login as domain '{domainName}', user '{userName}'.",
-                exception);
+                "[Impersonation] Error check for login as domain '{0}', user '{1}': {2}",
+                domainName, userName, exception);
 
             return false;
         }
