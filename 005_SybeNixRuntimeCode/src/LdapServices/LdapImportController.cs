@@ -29,8 +29,8 @@ namespace SybeNix.Runtime.Code.LdapServices
             var list = new List<LdapUserInfo>();
             // search for all users, iterate...
             CancelHelper.CheckThrowCancel(cancelable);
-            var searcher = new DirectorySearcher(
-                getDirectoryEntry(string.Format("LDAP://{0}:{1}/{2}", _configuration.LdapServer, _configuration.LdapPort, _configuration.CombinedLdapUserDN)))
+            using DirectoryEntry searchRoot = getDirectoryEntry(string.Format("LDAP://{0}:{1}/{2}", _configuration.LdapServer, _configuration.LdapPort, _configuration.CombinedLdapUserDN));
+            using var searcher = new DirectorySearcher(searchRoot)
                                    {
                                        Filter = "(&" + _configuration.UserObjectFilter + ")"
                                    };
@@ -63,8 +63,8 @@ namespace SybeNix.Runtime.Code.LdapServices
         {
             var list = new List<LdapGroupInfo>();
             // search for all Groups, iterate...
-            var searcher = new DirectorySearcher(
-                getDirectoryEntry(string.Format("LDAP://{0}:{1}/{2}", _configuration.LdapServer, _configuration.LdapPort, _configuration.CombinedLdapGroupDN)))
+            using DirectoryEntry searchRoot = getDirectoryEntry(string.Format("LDAP://{0}:{1}/{2}", _configuration.LdapServer, _configuration.LdapPort, _configuration.CombinedLdapGroupDN));
+            using var searcher = new DirectorySearcher(searchRoot)
                                    {
                                        Filter = "(&" + _configuration.GroupObjectFilter + ")"
                                    };
@@ -119,7 +119,8 @@ namespace SybeNix.Runtime.Code.LdapServices
             //go through the groups
             foreach (LdapGroupInfo groupInfo in GetGroupInfos(cancelable) ?? Array.Empty<LdapGroupInfo>())
             {
-                var searcher = new DirectorySearcher(getDirectoryEntry(makeFullDN(groupInfo.FullDN)));
+                using DirectoryEntry groupEntry = getDirectoryEntry(makeFullDN(groupInfo.FullDN));
+                using var searcher = new DirectorySearcher(groupEntry);
                 searcher.PropertiesToLoad.Add(_configuration.GroupMembersAttribute);
                 searcher.PageSize = ADSizeReturn; // add page size for Active Directory
                 // FindOne is expected to return the group entry itself since the searcher is
@@ -289,7 +290,8 @@ namespace SybeNix.Runtime.Code.LdapServices
 
             LogCentral.Current.LogInfo($"About to get group info for LDAP string '{ldapString}'.");
 
-            var searcher = new DirectorySearcher(getDirectoryEntry(ldapString))
+            using DirectoryEntry searchRoot = getDirectoryEntry(ldapString);
+            using var searcher = new DirectorySearcher(searchRoot)
             {
                 PageSize = ADSizeReturn,
                 Filter = _configuration.GroupObjectFilter
@@ -322,7 +324,8 @@ namespace SybeNix.Runtime.Code.LdapServices
 
                 string ldapString = userDN;
                 LogCentral.Current.LogInfo($"About to get user info for LDAP string '{ldapString}'.");
-                var searcher = new DirectorySearcher(getDirectoryEntry(ldapString))
+                using DirectoryEntry searchRoot = getDirectoryEntry(ldapString);
+                using var searcher = new DirectorySearcher(searchRoot)
                 {
                     PageSize = ADSizeReturn,
                     Filter = _configuration.UserObjectFilter
@@ -355,11 +358,11 @@ namespace SybeNix.Runtime.Code.LdapServices
         LdapGroupInfo[] doGetUserParentGroupsByUserReferingGroups(LdapUserInfo userInfo)
         {
             //build the main search url
-            DirectoryEntry searchRoot = getDirectoryEntry(string.Format("LDAP://{0}:{1}/{2}", _configuration.LdapServer, _configuration.LdapPort, _configuration.CombinedLdapUserDN));
+            using DirectoryEntry searchRoot = getDirectoryEntry(string.Format("LDAP://{0}:{1}/{2}", _configuration.LdapServer, _configuration.LdapPort, _configuration.CombinedLdapUserDN));
             // The user name is escaped so that characters such as '*' or '(' in the name match
             // literally instead of changing the filter.
             string filter = string.Format("(&(objectClass={0})({1}={2}))", _configuration.UserObjectClass, _configuration.UserNameAttribute, escapeLdapFilterValue(userInfo.Name));
-            var searcher = new DirectorySearcher(searchRoot)
+            using var searcher = new DirectorySearcher(searchRoot)
                                {
                                    Filter = filter
                                };
@@ -389,8 +392,9 @@ namespace SybeNix.Runtime.Code.LdapServices
                 }
                 // The membership value is assumed to be a bare DN; it is prefixed with server and
                 // port the same way makeFullDN does.
-                searcher = new DirectorySearcher(getDirectoryEntry(string.Format("LDAP://{0}:{1}/{2}", _configuration.LdapServer, _configuration.LdapPort, item)));
-                groupInfo = getGroupInfoBySearcher(searcher);
+                using DirectoryEntry groupEntry = getDirectoryEntry(string.Format("LDAP://{0}:{1}/{2}", _configuration.LdapServer, _configuration.LdapPort, item));
+                using var groupSearcher = new DirectorySearcher(groupEntry);
+                groupInfo = getGroupInfoBySearcher(groupSearcher);
                 if (_configuration.AllowForCaching)
                 {
                     // A null result from the search is also cached and returned; the cache lookups
@@ -426,7 +430,8 @@ namespace SybeNix.Runtime.Code.LdapServices
                 string ldapQuery = string.Format("LDAP://{0}:{1}/{2}", _configuration.LdapServer, _configuration.LdapPort, _configuration.CombinedLdapUserDN);
                 string searchString = string.Format("(&(objectClass={0})({1}={2}))", _configuration.UserObjectClass, _configuration.UserNameAttribute, escapeLdapFilterValue(name));
                 LogCentral.Current.LogInfo($"GetUserInfo(): About to query LDAP server with LDAP string '{ldapQuery}' and filter string '{searchString}'.");
-                var searcher = new DirectorySearcher(getDirectoryEntry(ldapQuery))
+                using DirectoryEntry searchRoot = getDirectoryEntry(ldapQuery);
+                using var searcher = new DirectorySearcher(searchRoot)
                                    {
                                        Filter = searchString,
                                        PageSize = ADSizeReturn
@@ -474,7 +479,8 @@ namespace SybeNix.Runtime.Code.LdapServices
                 string searchString = $"(&(objectClass={_configuration.GroupObjectClass})({_configuration.GroupNameAttribute}={escapeLdapFilterValue(name)}))";
 
                 LogCentral.Current.LogInfo($"GetGroupInfo(): About to query LDAP server with LDAP string '{ldapQuery}' and filter string '{searchString}'.");
-                var searcher = new DirectorySearcher(getDirectoryEntry(ldapQuery))
+                using DirectoryEntry searchRoot = getDirectoryEntry(ldapQuery);
+                using var searcher = new DirectorySearcher(searchRoot)
                                    {
                                        Filter = searchString,
                                        PageSize = ADSizeReturn
@@ -573,11 +579,12 @@ namespace SybeNix.Runtime.Code.LdapServices
             {
                 return null;
             }
+            using DirectoryEntry entry = ret.GetDirectoryEntry();
             var oInfo = new LdapGroupInfo
                             {
-                                Rdn = ret.GetDirectoryEntry().Name,
-                                FullDN = makeFullDN(ret.GetDirectoryEntry().Path),
-                                PartialDN = MakePartialDN(ret.GetDirectoryEntry().Path), //path is in format LDAP://mydc.mydomain.myCompany.local:389/CN=Group1,OU=OUTest,DC=MyDomain,DC=myCompany,DC=local
+                                Rdn = entry.Name,
+                                FullDN = makeFullDN(entry.Path),
+                                PartialDN = MakePartialDN(entry.Path), //path is in format LDAP://mydc.mydomain.myCompany.local:389/CN=Group1,OU=OUTest,DC=MyDomain,DC=myCompany,DC=local
                                 Name = readFieldString(getRP(ret.Properties[_configuration.GroupNameAttribute])),
                                 Description = readFieldString(getRP(ret.Properties[_configuration.GroupDescriptionAttribute]))
                             };
@@ -626,13 +633,13 @@ namespace SybeNix.Runtime.Code.LdapServices
                 LogCentral.Current.LogInfo($"GetUserInfo(): (A) searcher.FindOne() returned NULL, exiting with return value NULL (The LDAP query was '{searcher.Filter}').");
                 return null;
             }
-            // GetDirectoryEntry is called for each of the three DN fields, each time creating a
-            // new entry object for the same result.
+            // GetDirectoryEntry is called once and the entry object serves all three DN fields.
+            using DirectoryEntry entry = ret.GetDirectoryEntry();
             var oInfo = new LdapUserInfo(this)
                             {
-                                Rdn = ret.GetDirectoryEntry().Name,
-                                FullDN = makeFullDN(ret.GetDirectoryEntry().Path),
-                                PartialDN = MakePartialDN(ret.GetDirectoryEntry().Path),
+                                Rdn = entry.Name,
+                                FullDN = makeFullDN(entry.Path),
+                                PartialDN = MakePartialDN(entry.Path),
                                 Name = readFieldString(getRP(ret.Properties[_configuration.UserNameAttribute])),
                                 RdnName = readFieldString(getRP(ret.Properties[_configuration.UserNameRdnAttribute])),
                                 FirstName = readFieldString(getRP(ret.Properties[_configuration.UserFirstNameAttribute])),
