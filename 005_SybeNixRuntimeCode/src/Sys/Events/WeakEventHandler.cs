@@ -95,13 +95,14 @@ namespace SybeNix.Runtime.Code.Sys.Events
 			where TEventSource : class
 			where TEventListener : class
 		{
+			EventHandler weakHandler = null;
 			DeregisterCode = () =>
 												{
-													deregisterEvent(senderObject, null);
+													deregisterEvent(senderObject, weakHandler);
 													return;
 												};
 
-			return (object sender, EventArgs args) =>
+			weakHandler = (object sender, EventArgs args) =>
 																{
 																	// Read Target once into a local. This keeps the
 																	// listener reachable between the null check and the
@@ -119,6 +120,7 @@ namespace SybeNix.Runtime.Code.Sys.Events
 																		Deregister();
 																	}
 																};
+			return weakHandler;
 		}
 
 		/// <summary>
