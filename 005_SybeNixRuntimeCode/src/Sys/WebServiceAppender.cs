@@ -176,6 +176,9 @@ namespace SybeNix.Runtime.Code.Sys
 							}
 							_loggingService.Proxy = proxy;
 							break;
+						case WebProxyUsage.NoProxy:
+							_loggingService.Proxy = new WebProxy();
+							break;
 						case WebProxyUsage.DefaultProxy:
 							_loggingService.Proxy = WebRequest.GetSystemWebProxy();
 							break;
