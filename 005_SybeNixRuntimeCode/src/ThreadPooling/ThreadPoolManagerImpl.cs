@@ -105,7 +105,7 @@ namespace SybeNix.Runtime.Code.ThreadPooling
                 }
                 // NextValue is read once per counter, so rate-type counters can report 0 on this
                 // first sample.
-                return new ThreadPoolManagerStatusInformation()
+                var result = new ThreadPoolManagerStatusInformation()
                 {
                     NumberOfActiveThreads = pcActiveThreads == null ? -1 : (int)pcActiveThreads.NextValue(),
                     NumberOfThreadsInUse = pcThreadsInUse == null ? -1 : (int)pcThreadsInUse.NextValue(),
@@ -115,6 +115,12 @@ namespace SybeNix.Runtime.Code.ThreadPooling
                     QueueEntryNames = getQueueItemDescriptions(),
                     QueueEntryLog = getQueueItemLog()
                 };
+                pcActiveThreads?.Dispose();
+                pcThreadsInUse?.Dispose();
+                pcQueuedWorkItems?.Dispose();
+                pcWorkItemsProcessed?.Dispose();
+                pcWorkItemsGroups?.Dispose();
+                return result;
             }
         }
         //-----------------------------------
@@ -389,7 +395,7 @@ namespace SybeNix.Runtime.Code.ThreadPooling
                 ((Logger)LogCentral.Current).Info("[ZT-STP] Waiting for thread pool to finish all items…");
                 if (cancel == null)
                 {
-                    _threadPoolInstance.Value.WaitForIdle(); // Warten auf die fertigstellung aller Job aus allen Gruppen.
+                    pool.Value.WaitForIdle(); // Warten auf die fertigstellung aller Job aus allen Gruppen.
                 }
                 else
                 {
@@ -448,11 +454,11 @@ namespace SybeNix.Runtime.Code.ThreadPooling
                 // the parameterless Shutdown.
                 if (delay > TimeSpan.Zero)
                 {
-                    _threadPoolInstance.Value.Shutdown(delay);
+                    _threadPoolInstance?.Value.Shutdown(delay);
                 }
                 else
                 {
-                    _threadPoolInstance.Value.Shutdown();
+                    _threadPoolInstance?.Value.Shutdown();
                 }
                 // Resets to an empty state. The flags are cleared again so that a later Start can
                 // build a fresh pool and main group.
