@@ -281,7 +281,10 @@ namespace SybeNix.Runtime.Code.ThreadPooling
 					}
 
 					internalParameters.QueueResult = queueResult;
-					queuedWorkItems.Add(internalParameters);
+					using (_thisLock.EnterScope())
+					{
+						queuedWorkItems.Add(internalParameters);
+					}
 				}
 				else if (asynchronousMode == AsynchronousMode.SYNCHRONOUS)
 				{
