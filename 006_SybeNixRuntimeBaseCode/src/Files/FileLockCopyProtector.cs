@@ -105,7 +105,7 @@ namespace SybeNix.RuntimeBase.Code.Files
 			{
 				return true;
 			}
-			if (exception is IOException || exception is UnauthorizedAccessException)
+			if ((exception is IOException && !(exception is FileNotFoundException) && !(exception is DirectoryNotFoundException)) || exception is UnauthorizedAccessException)
 			{
 				return true;
 			}
