@@ -34,9 +34,8 @@ namespace SybeNix.RuntimeBase.Code.Sys
 			{
 				return (IEnumerable<FieldInfo>) Array.Empty<FieldInfo>();
 			}
-			// Only the first level is restricted to statics; base types go through GetAllFields,
-			// so instance fields of ancestors are included too.
-			return t.GetFields(BindingFlags.DeclaredOnly | BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic).Concat(GetAllFields(t.BaseType));
+			// Every level is restricted to statics, so instance fields of ancestors are not included.
+			return t.GetFields(BindingFlags.DeclaredOnly | BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic).Concat(GetAllStaticFields(t.BaseType!));
 		}
 
 		[JetBrains.Annotations.NotNull]
@@ -109,8 +108,7 @@ namespace SybeNix.RuntimeBase.Code.Sys
 		[return: MaybeNull]
 		public static T GetStaticField<T>([JetBrains.Annotations.NotNull] this Type fromType, string fieldName)
 		{
-			// GetValue(null) is only valid for static fields; an instance field from a base type
-			// found here would throw.
+			// GetValue(null) is only valid for static fields, and only static fields are searched.
 			FieldInfo? val = GetAllStaticFields(fromType).FirstOrDefault((FieldInfo f) => string.Equals(f.Name, fieldName, StringComparison.InvariantCultureIgnoreCase));
 			if (val != null)
 			{
