@@ -92,8 +92,8 @@ namespace SybeNix.RuntimeBase.Code.Sys
 				}
 				if (num8 < num)
 				{
-					int num9 = num8 + 1;
-					num8 = num9;
+					int num9 = num8;
+					num8 = num9 + 1;
 					num7 -= array[num9].Length - 1;
 				}
 				if (num6 == 0 && num8 == num)
