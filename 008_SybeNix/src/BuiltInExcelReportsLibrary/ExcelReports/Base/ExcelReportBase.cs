@@ -33,9 +33,9 @@ namespace SybeNix.BuiltInExcelReportsLibrary.ExcelReports.Base
 
         protected FileInfo GetNewTemporaryExcelFilePath()
         {
-            // The name has one-second resolution, so two reports started in the same second share
-            // a path; the earlier file is deleted before the new one is written.
-            var fileInfo = new FileInfo(ZspPathHelper.Combine(Path.GetTempPath(), CurrentDateAsFileName + ".xlsx"));
+            // The name combines the current time with a unique suffix, so each call gets its own
+            // path; any existing file at that path is deleted before the new one is written.
+            var fileInfo = new FileInfo(ZspPathHelper.Combine(Path.GetTempPath(), CurrentDateAsFileName + "_" + Guid.NewGuid().ToString("N") + ".xlsx"));
             ZspSafeFileOperations.SafeDeleteFile(fileInfo.FullName);
             return fileInfo;
         }
