@@ -137,7 +137,10 @@ namespace SybeNix.BuiltInExcelReportsLibrary.Helper
          => SanitizeExcelName(name, "Report", 31);
 
       private static string SanitizeTableName(string name)
-         => SanitizeExcelName(name, "Data", 255);
+      {
+         var sanitized = SanitizeExcelName(name, "Data", 254);
+         return char.IsDigit(sanitized[0]) ? "_" + sanitized : sanitized;
+      }
 
       /// <summary>
       /// Follows Excel naming rules: the forbidden characters become underscores, and surrounding
