@@ -140,10 +140,11 @@ public abstract class BaseInterpreter : AssemblyLoadContext, IDisposable {
             _runResult = string.Empty;
             var runStringHash = calculateCurrentRunStringHash();
 
-            // The cache is static and keyed only by an int string hash, so two different scripts
-            // with colliding hashes would reuse the first one's compiled type; a hit skips
-            // compilation, temp files and the debug copy entirely.
-            if (_cacheForCompiledAssemblies.TryGetValue(runStringHash, out var info)) {
+            // The cache is static and keyed by an int string hash; an entry is reused only when its
+            // stored script text matches, and such a hit skips compilation, temp files and the
+            // debug copy entirely.
+            if (_cacheForCompiledAssemblies.TryGetValue(runStringHash, out var info) &&
+                info.RunString == _runString && info.UsingString == UsingString) {
                 // We have a cached compiled assembly in RAM. Reuse it.
                 LogCentral.Current.LogInfo("Cache HIT for dynamically compiled assembly. Reusing the previous one.");
                 doExecuteCompiledAssembly(info);
@@ -306,7 +307,8 @@ public abstract class BaseInterpreter : AssemblyLoadContext, IDisposable {
                         // Create the information object for the compiled assembly and add it to the cache.
                         info = new CompiledAssemblyInfo {
                             CompiledType = type, FilePathLoadedFrom = FilePathLoadedFrom,
-                            FinalCodeWithLineNumbers = finalCodeWithLineNumbers
+                            FinalCodeWithLineNumbers = finalCodeWithLineNumbers,
+                            RunString = _runString, UsingString = UsingString
                         };
 
                         // AddOrUpdate lets a concurrent run of the same script overwrite the entry
@@ -495,11 +497,14 @@ public abstract class BaseInterpreter : AssemblyLoadContext, IDisposable {
     private static void doDispose() { }
 
     /// <summary>
-    /// Lines are cut at Environment.NewLine only; text after the last newline is never returned, so
-    /// a final line without a trailing newline is not shown.
+    /// Lines are cut at Environment.NewLine only; a final line without a trailing newline is still
+    /// returned.
     /// </summary>
     private static IList<LineInfo> GetRawLines(string runString, int errorInLine) {
         runString ??= string.Empty;
+        if (runString.Length > 0 && !runString.EndsWith(Environment.NewLine, StringComparison.Ordinal)) {
+            runString += Environment.NewLine;
+        }
         var result = new List<LineInfo>();
 
         var pos = 0;
@@ -712,6 +717,8 @@ public abstract class BaseInterpreter : AssemblyLoadContext, IDisposable {
         public required Type CompiledType { get; init; }
         public FileInfo FilePathLoadedFrom { get; init; }
         public string FinalCodeWithLineNumbers { get; init; }
+        public string RunString { get; init; }
+        public string UsingString { get; init; }
     }
 
     /// <summary>
