@@ -208,8 +208,8 @@ namespace SybeNix.DynamicScripting.Code.Core
                         {
                             // Quotes are escaped and every line ending becomes a Write of the
                             // newline followed by a new Write, so each text line stays a valid
-                            // string literal; backslashes are left as they are.
-                            var text = item.Value.Replace("\"", "\\\"").Replace("\r\n", "\n").Replace("\r", "\n").Replace("\n", "\" + System.Environment.NewLine );\r\n    Context.Write(\"");
+                            // string literal; backslashes are escaped before the quotes.
+                            var text = item.Value.Replace("\\", "\\\\").Replace("\"", "\\\"").Replace("\r\n", "\n").Replace("\r", "\n").Replace("\n", "\" + System.Environment.NewLine );\r\n    Context.Write(\"");
                             _ = codeText.AppendLine( $"    Context.Write( \"{text}\" );" );
                             break;
                         }

@@ -24,6 +24,15 @@ public sealed class MixInterpreterTests
     }
 
     [Fact]
+    public void BackslashesInTextArePrintedAsTheyAre()
+    {
+        using var interpreter = new MixInterpreter();
+        interpreter.SetTextToRun(@"Saved to C:\temp\new [$= 1 $]");
+
+        Assert.Equal(@"Saved to C:\temp\new 1", interpreter.Run());
+    }
+
+    [Fact]
     public void CompileErrorCarriesTheCompilerMessage()
     {
         using var interpreter = new MixInterpreter();
