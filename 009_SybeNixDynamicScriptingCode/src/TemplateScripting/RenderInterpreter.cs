@@ -313,7 +313,7 @@ public class RenderInterpreter : IInterpreterUser, IDisposable
     private FileInfo? _filePathLoadedFrom;
     public static string QuickRender(Project project, User user, FileInfo filePath, IRenderScopeContextProvider renderScopeContext, IRenderAdditionalInfoProvider? additionalInfo = default)
     {
-        var ri = new RenderInterpreter(project, user);
+        using var ri = new RenderInterpreter(project, user);
         return ri.Render(filePath, renderScopeContext, additionalInfo);
     }
 
