@@ -98,13 +98,14 @@ namespace SybeNix.ReportRuntime.Code
 
             // in case if we need to load it we can do it in the callback
             if (needConnectionCallback != null) {
-                needConnectionCallback(Definition);
-                // Keeps calling the callback until the connection string is valid. A callback that
-                // never makes it valid loops forever. The null check cannot change inside the
-                // loop.
-                while (!Definition.IsConnectionStringValid && needConnectionCallback != null) {
+                string offered;
+                // Keeps calling the callback while the connection string is not valid and the
+                // callback offered a different one; a callback that leaves it unchanged ends the
+                // asking.
+                do {
+                    offered = Definition.ConnectionString;
                     needConnectionCallback(Definition);
-                }
+                } while (!Definition.IsConnectionStringValid && Definition.ConnectionString != offered);
             }
 
             // Precalculation runs only after the connection loop has ended, so it sees the final

@@ -106,6 +106,23 @@ public class ReportRuntimeTests : IDisposable
     }
 
     [Fact]
+    public void Connection_callback_that_offers_the_same_connection_again_is_not_asked_again()
+    {
+        File.WriteAllText(_reportPath, File.ReadAllText(_reportPath).Replace(_connectionString, string.Empty));
+        using var report = LoadReport(_reportPath);
+        var missing = new VistaDBConnectionStringBuilder { DataSource = Path.Combine(_folder, "missing", "x.vdb6") }.ConnectionString;
+        var calls = 0;
+
+        Record.Exception(() => new ReportFileProcessor(report).ParseAndApplyDataSource(_reportPath, definition =>
+        {
+            if (++calls > 5) throw new InvalidOperationException("Asked too often.");
+            definition.ConnectionString = missing;
+        }, null));
+
+        Assert.Equal(2, calls);
+    }
+
+    [Fact]
     public void Exported_report_keeps_its_definition_without_the_connection()
     {
         using var report = LoadReport(_reportPath);
