@@ -302,7 +302,7 @@ namespace FenviTec.Runtime.Editor
 
             // Theme changes can come in on another thread; without a handle there is nothing to
             // marshal to, so the change is dropped and the HandleCreated hook catches up.
-            if (InvokeRequired)
+            if (InvokeRequired || !IsHandleCreated)
             {
                 if (IsHandleCreated)
                 {
