@@ -128,10 +128,10 @@ public sealed class LinkedFileLauncher
 
     private static void StartProcess(ProcessStartInfo startInfo)
     {
-        // Process.Start can return null when the shell reuses an existing process; that is turned
-        // into an InvalidOperationException so the caller maps it to start_failed.
+        // Process.Start can return null when the shell reuses an existing process; that counts as
+        // opened, and only a direct start without a process maps to start_failed.
         using var process = Process.Start(startInfo);
-        if (process is null)
+        if (process is null && !startInfo.UseShellExecute)
         {
             throw new InvalidOperationException("The linked-file process did not start.");
         }
