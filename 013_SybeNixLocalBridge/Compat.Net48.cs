@@ -62,6 +62,9 @@ namespace SybeNix.LocalBridge
                 path.Length > 1 && Array.IndexOf(Separators, path[path.Length - 1]) >= 0 && Path.GetPathRoot(path) != path
                     ? path.Substring(0, path.Length - 1)
                     : path;
+
+            public static bool EndsInDirectorySeparator(string path) =>
+                path.Length > 0 && Array.IndexOf(Separators, path[path.Length - 1]) >= 0;
         }
 
         extension(ProcessStartInfo startInfo)

@@ -118,14 +118,14 @@ internal static class LinkedFilePathResolver
                 {
                     // The cap counts distinct client keys; a later file that redefines an existing
                     // key still replaces it even when 100 mappings are already loaded.
-                    if (merged.Count >= MaximumMappingCount && !merged.ContainsKey(item.Client ?? string.Empty))
+                    var client = Path.TrimEndingDirectorySeparator(
+                        NormalizeAbsolutePath(item.Client, "folder_mappings_invalid"));
+                    if (merged.Count >= MaximumMappingCount && !merged.ContainsKey(client))
                     {
                         throw new LinkedFileException(
                             "folder_mappings_invalid",
                             "There are too many folder mappings.");
                     }
-
-                    var client = NormalizeAbsolutePath(item.Client, "folder_mappings_invalid");
                     var server = NormalizeAbsolutePath(item.Server, "folder_mappings_invalid");
                     // Later files override earlier ones for the same client folder, so the order
                     // from EnumerateMappingFiles decides precedence: the policy folder, then the
@@ -188,6 +188,7 @@ internal static class LinkedFilePathResolver
         var isSameRoot = string.Equals(path, client, StringComparison.OrdinalIgnoreCase);
         // Matching on the root plus a separator keeps C:\data from matching C:\database\x.
         var isUnderRoot =
+            (System.IO.Path.EndsInDirectorySeparator(client) && path.StartsWith(client, StringComparison.OrdinalIgnoreCase)) ||
             path.StartsWith(client + System.IO.Path.DirectorySeparatorChar, StringComparison.OrdinalIgnoreCase) ||
             path.StartsWith(client + System.IO.Path.AltDirectorySeparatorChar, StringComparison.OrdinalIgnoreCase);
         if (!isSameRoot && !isUnderRoot)

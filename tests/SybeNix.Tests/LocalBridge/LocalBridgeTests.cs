@@ -128,6 +128,20 @@ public class LocalBridgeTests : IDisposable
     }
 
     [Fact]
+    public void Linked_file_under_a_root_folder_mapping_is_opened_from_the_mapped_folder()
+    {
+        var mapped = Path.Combine(_folder, "allowed", "root-mapped.txt");
+        File.WriteAllText(mapped, "x");
+        var root = Path.GetPathRoot(_folder)!;
+        File.WriteAllText(Path.Combine(_folder, "foldermappings.json"),
+            JsonSerializer.Serialize(new { startsWithMappings = new[] { new { client = root, server = Path.Combine(_folder, "allowed") } } }));
+
+        var response = Send("linkedFile.open", new { callerOrigin = PageOrigin, filePath = Path.Combine(root, "root-mapped.txt"), fileName = "root-mapped.txt" });
+        Assert.True(response.GetProperty("isSuccess").GetBoolean());
+        Assert.Equal(mapped, Assert.Single(_started).FileName);
+    }
+
+    [Fact]
     public void Caller_origin_that_is_not_http_is_refused()
     {
         var response = Send("externalTool.startConfiguredProcessJob",
