@@ -52,6 +52,7 @@ namespace AspNetCoreGeneratedDocument
 		}
 
 		function normalizeProjectTestResultMode(mode) {
+			if (mode === null || mode === undefined) return getProjectTestResultDefaultMode();
 			const normalizedMode = Number(mode);
 			return Number.isFinite(normalizedMode) ? normalizedMode : getProjectTestResultDefaultMode();
 		}
