@@ -35,6 +35,8 @@ namespace AspNetCoreGeneratedDocument
             // skipped by the restore because they were just set. The always handler hides the
             // loading panel and ends the action on success and failure alike.
             WriteLiteral(@"
+    var testLibraryBugTrackerImportResponseCapabilities = null;
+
     function loadTestLibraryBugTrackerImportProjects() {
         if (!testLibraryCurrentBugTrackerImportData) return;
         if (!beginTestLibraryBugTrackerImportAction()) return;
@@ -48,6 +50,7 @@ namespace AspNetCoreGeneratedDocument
                     return;
                 }
 
+                testLibraryBugTrackerImportResponseCapabilities = response.Capabilities || null;
                 const projects = response.Projects || [];
                 const storedOptions = loadTestLibraryBugTrackerImportOptions();
                 const storedProjectId = Number(storedOptions.ProjectId || 0);
@@ -148,7 +151,7 @@ namespace AspNetCoreGeneratedDocument
     function getTestLibraryBugTrackerImportSelectedProjectCapabilities() {
         const projectSelect = $('#TestLibraryBugTrackerImportProject').dxSelectBox('instance');
         const selectedProject = projectSelect ? projectSelect.option('selectedItem') : null;
-        return selectedProject && selectedProject.Capabilities ? selectedProject.Capabilities : null;
+        return selectedProject && selectedProject.Capabilities ? selectedProject.Capabilities : testLibraryBugTrackerImportResponseCapabilities;
     }
 
     function updateTestLibraryBugTrackerImportCapabilityEditors(options) {
