@@ -68,7 +68,7 @@ namespace AspNetCoreGeneratedDocument
 
 				const projectId = Number(value) || 0;
 				if (!testRunDetailsBugTrackerProjectOptions.some(function (option) { return option.ProjectId === projectId; })) {
-					setTestRunDetailsBugTrackerProjectOptions([]);
+					setTestRunDetailsBugTrackerProjectOptions(testRunDetailsBugTrackerProjectOptions);
 				}
 
 				selectBox.option('value', projectId);
@@ -240,6 +240,7 @@ namespace AspNetCoreGeneratedDocument
 					if (cached.promise) return cached.promise;
 				}
 
+				const cache = testRunDetailsBugTrackerAdvancedSettingValueSuggestionCache;
 				const projectIdNumberBox = $('#TestRunDetailsBugTrackerProjectIdNumberBox').dxNumberBox('instance');
 				const promise = $.ajax({
 					type: 'POST',
@@ -255,10 +256,10 @@ namespace AspNetCoreGeneratedDocument
 					const values = data && (data.IsSuccess || data.isSuccess)
 						? normalizeTestRunDetailsBugTrackerAdvancedSettingValueSuggestions(data.Values || data.values)
 						: [];
-					testRunDetailsBugTrackerAdvancedSettingValueSuggestionCache[normalizedKey] = { values: values };
+					cache[normalizedKey] = { values: values };
 					return values;
 				}, function () {
-					testRunDetailsBugTrackerAdvancedSettingValueSuggestionCache[normalizedKey] = { values: [] };
+					cache[normalizedKey] = { values: [] };
 					return [];
 				});
 
