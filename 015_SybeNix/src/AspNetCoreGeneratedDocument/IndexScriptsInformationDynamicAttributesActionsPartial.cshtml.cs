@@ -169,7 +169,7 @@ namespace AspNetCoreGeneratedDocument
 		function performedTestsNormalizeDynamicAttributeActionUrl(url) {
 			const value = String(url || '').trim();
 			if (!value) return '';
-			if (/^(javascript|data|vbscript):/i.test(value)) return '';
+			if (/^(javascript|data|vbscript):/i.test(value.replace(/[\u0000-\u001F\u007F]/g, ''))) return '';
 			if (/^www\./i.test(value)) return `http://${value}`;
 
 			return value;
