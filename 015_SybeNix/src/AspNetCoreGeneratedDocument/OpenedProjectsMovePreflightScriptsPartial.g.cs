@@ -68,6 +68,7 @@ namespace AspNetCoreGeneratedDocument
                 "\t\t\t$('#OpenedProjectMovePreflightValidationStatus').removeClass('text-success text-danger').addClass('text-body-secondary').text('');\r\n" +
                 "\t\t\t$('#OpenedProjectMovePreflightExecuteButton').prop('disabled', true);\r\n" +
                 "\t\t\t$('#OpenedProjectMovePreflightError').addClass('d-none').text('');\r\n" +
+                "\t\t\t$('#OpenedProjectMovePreflightValidateButton').data('canValidate', false);\r\n" +
                 "\t\t\t$('#OpenedProjectMovePreflightContent').addClass('d-none');\r\n" +
                 "\t\t\t$('#OpenedProjectMovePreflightNoExecutionNotice').addClass('d-none');\r\n" +
                 "\t\t\topenedProjectsMovePreflightData = null;\r\n" +
@@ -241,6 +242,7 @@ namespace AspNetCoreGeneratedDocument
                 "\t\t\t\t\t$('#OpenedProjectMovePreflightSqlServerDatabase').val().trim().length > 0;\r\n" +
                 "\t\t\t}\r\n" +
                 "\r\n" +
+                "\t\t\t$('#OpenedProjectMovePreflightValidateButton').data('canValidate', canValidate && !!openedProjectsMovePreflightData);\r\n" +
                 "\t\t\t$('#OpenedProjectMovePreflightValidateButton').prop('disabled', !canValidate || !openedProjectsMovePreflightData);\r\n" +
                 "\t\t\t$('#OpenedProjectMovePreflightExecuteButton').prop('disabled', true);\r\n" +
                 "\t\t}\r\n" +
@@ -277,6 +279,7 @@ namespace AspNetCoreGeneratedDocument
                 "\t\t\tif (!request) return;\r\n" +
                 "\r\n" +
                 "\t\t\tconst status = $('#OpenedProjectMovePreflightValidationStatus');\r\n" +
+                "\t\t\tconst requestId = openedProjectsMovePreflightRequestId;\r\n" +
                 "\r\n" +
                 "\t\t\topenedProjectsMovePreflightValidatedRequest = null;\r\n" +
                 "\t\t\t$('#OpenedProjectMovePreflightExecuteButton').prop('disabled', true);\r\n" +
@@ -293,6 +296,7 @@ namespace AspNetCoreGeneratedDocument
                 "\t\t\t\tcontentType: 'application/json',\r\n" +
                 "\t\t\t\tdata: JSON.stringify(request)\r\n" +
                 "\t\t\t}).done(function (data) {\r\n" +
+                "\t\t\t\tif (requestId !== openedProjectsMovePreflightRequestId) return;\r\n" +
                 "\t\t\t\tconst isSuccess = data.isSuccess === true || data.IsSuccess === true;\r\n" +
                 "\t\t\t\tconst canExecute = data.canExecuteMoveInWeb === true || data.CanExecuteMoveInWeb === true;\r\n" +
                 "\t\t\t\topenedProjectsMovePreflightValidatedRequest = isSuccess && canExecute ? request : null;\r\n" +
@@ -304,11 +308,13 @@ namespace AspNetCoreGeneratedDocument
                 "\t\t\t\t$('#OpenedProjectMovePreflightExecuteButton').prop('disabled', !openedProjectsMovePreflightValidatedRequest);\r\n" +
                 "\t\t\t\t$('#OpenedProjectMovePreflightNoExecutionNotice').toggleClass('d-none', canExecute);\r\n" +
                 "\t\t\t}).fail(function (xhr) {\r\n" +
+                "\t\t\t\tif (requestId !== openedProjectsMovePreflightRequestId) return;\r\n" +
                 "\t\t\t\tconst response = xhr.responseJSON || {};\r\n" +
                 "\t\t\t\tconst message = response.message || response.Message || (window.App && window.App.getXHRErrorMessage ? window.App.getXHRErrorMessage(xhr) : xhr.responseText);\r\n" +
                 "\t\t\t\topenedProjectsMovePreflightValidatedRequest = null;\r\n" +
                 "\t\t\t\tstatus.removeClass('text-success text-body-secondary').addClass('text-danger').text(message || openedProjectsErrorTitle);\r\n" +
                 "\t\t\t}).always(function () {\r\n" +
+                "\t\t\t\tif (requestId !== openedProjectsMovePreflightRequestId) return;\r\n" +
                 "\t\t\t\tsetOpenedProjectMovePreflightBusy(false);\r\n" +
                 "\t\t\t\t$('#OpenedProjectMovePreflightExecuteButton').prop('disabled', !openedProjectsMovePreflightValidatedRequest);\r\n" +
                 "\t\t\t});\r\n" +
@@ -394,7 +400,7 @@ namespace AspNetCoreGeneratedDocument
                 "\t\tfunction setOpenedProjectMovePreflightBusy(isBusy) {\r\n" +
                 "\t\t\t$('.js-opened-project-move-button').prop('disabled', isBusy);\r\n" +
                 "\t\t\t$('#OpenedProjectMovePreflightLoading').toggleClass('d-none', !isBusy);\r\n" +
-                "\t\t\t$('#OpenedProjectMovePreflightValidateButton').prop('disabled', isBusy);\r\n" +
+                "\t\t\t$('#OpenedProjectMovePreflightValidateButton').prop('disabled', isBusy || !$('#OpenedProjectMovePreflightValidateButton').data('canValidate'));\r\n" +
                 "\t\t\t$('#OpenedProjectMovePreflightExecuteButton').prop('disabled', isBusy || !openedProjectsMovePreflightValidatedRequest);\r\n" +
                 "\t\t\t$('#OpenedProjectMovePreflightConfiguration input, #OpenedProjectMovePreflightConfiguration select').prop('disabled', isBusy);\r\n" +
                 "\t\t}\r\n" +
