@@ -471,9 +471,9 @@ using Microsoft.AspNetCore.Mvc.RazorPages.Infrastructure;
 			const item = state.items[state.index];
 			if (!item) return;
 
-			titleElement.textContent = item.fileName || '");
-            Write(titleText);
-            WriteLiteral(@"';
+			titleElement.textContent = item.fileName || ");
+            Write(Html.Raw(JsonSerializer.Serialize(titleText)));
+            WriteLiteral(@";
 			countElement.textContent = state.items.length > 1 ? `${state.index + 1} / ${state.items.length}` : '';
 			previousElement.disabled = state.items.length <= 1;
 			nextElement.disabled = state.items.length <= 1;
