@@ -106,7 +106,7 @@ internal static class LocalizedReleaseNotes
 
         var notes = translation.Notes.Value;
         return Regex.Replace(source,
-            @"^(?<prefix>    - (?:\[(?:Win|Web)\] )?)(?<note>[^\r\n]+)|^\* Preview of the next version \(not yet released\):(?=\r?$)",
+            @"^(?<prefix>    - (?:\[(?:Win|Web)\] )?)(?<note>[^\r\n]+)|(?<=^\uFEFF?)\* Preview of the next version \(not yet released\):(?=\r?$)",
             match =>
             {
                 if (!match.Groups["prefix"].Success)
