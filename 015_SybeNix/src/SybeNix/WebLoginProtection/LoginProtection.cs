@@ -103,7 +103,7 @@ public sealed partial class LoginProtectionService {
             return WithState((state, now) => {
                 state.Entries.TryGetValue(accountKey, out var accountEntry);
                 state.Entries.TryGetValue(ipKey, out var ip);
-                var retryAt = _options.EnableBackoff ? ip?.BlockedUntil ?? default : default;
+                var retryAt = _options.Enabled && _options.EnableBackoff ? ip?.BlockedUntil ?? default : default;
                 // A per-account policy deliberately narrower than the global policy must
                 // also enforce its own cooldown.
                 if (_options.EnableBackoff || maximumAccountFreeAttempts != null) {
@@ -112,7 +112,7 @@ public sealed partial class LoginProtectionService {
                 // An unexpired lease blocks a second concurrent attempt on the same account,
                 // whether or not backoff is on.
                 retryAt = Later(retryAt, accountEntry?.LeaseUntil ?? default);
-                if (ip != null && ip.WindowCount >= _options.IpPermitLimit &&
+                if (_options.Enabled && ip != null && ip.WindowCount >= _options.IpPermitLimit &&
                         now < ip.WindowStart.AddSeconds(_options.IpWindowSeconds))
                     retryAt = Later(retryAt, ip.WindowStart.AddSeconds(_options.IpWindowSeconds));
                 // Denials reserve nothing and leave counters unchanged, but the state file is
