@@ -15,6 +15,7 @@ public sealed class ProjectUpgradeProgress
 
     private readonly object _gate = new();
     private readonly Dictionary<Guid, ProjectUpgradeSnapshot> _operations = new();
+    private readonly Queue<Guid> _order = new();
     private Guid? _active;
 
     public bool TryBegin(Guid id, out ProjectUpgradeSnapshot? existing)
@@ -33,12 +34,12 @@ public sealed class ProjectUpgradeProgress
             }
             while (_operations.Count >= MaxOperations)
             {
-                // Evicts by dictionary key order, which follows insertion only while nothing has
-                // been removed; after removals a newer entry can leave first. The active operation
+                // Evicts in insertion order, oldest first. The active operation
                 // can be evicted too.
-                _operations.Remove(_operations.Keys.First());
+                _operations.Remove(_order.Dequeue());
             }
             _active = id;
+            _order.Enqueue(id);
             _operations[id] = new ProjectUpgradeSnapshot(id, "checking", false, false, null);
             return true;
         }
