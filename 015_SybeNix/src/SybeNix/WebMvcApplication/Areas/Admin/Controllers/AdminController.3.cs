@@ -412,12 +412,7 @@ public sealed partial class AdminController : AdminMvcBaseController
             // or the ZIP is truncated.
             using (ZipArchive archive = new(memoryStream, ZipArchiveMode.Create, true))
             {
-                foreach (FileInfo file in files)
-                {
-                    // Each file is added through a Try method, so a file that cannot be read does
-                    // not abort the whole download.
-                    TryAddServerLogFileToArchive(archive, file);
-                }
+                AddServerLogFilesToArchive(archive, files);
             }
 
             return File(

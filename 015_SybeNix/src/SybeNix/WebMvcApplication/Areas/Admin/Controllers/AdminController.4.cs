@@ -91,14 +91,35 @@ namespace SybeNix.WebMvcApplication.Areas.Admin.Controllers
       }
     }
 
-    private static void TryAddServerLogFileToArchive(ZipArchive archive, FileInfo file)
+    private static void AddServerLogFilesToArchive(ZipArchive archive, IReadOnlyList<FileInfo> files)
+    {
+      // Log files from different folders may share a name. A counter suffix keeps entry names
+      // unique within the archive.
+      var usedEntryNames = new HashSet<string>(StringComparer.OrdinalIgnoreCase);
+
+      foreach (FileInfo file in files)
+      {
+        string entryName = file.Name;
+
+        for (int i = 2; !usedEntryNames.Add(entryName); i++)
+        {
+          entryName = Path.GetFileNameWithoutExtension(file.Name) + "-" + i.ToString(CultureInfo.InvariantCulture) + file.Extension;
+        }
+
+        // Each file is added through a Try method, so a file that cannot be read does not abort
+        // the whole archive.
+        TryAddServerLogFileToArchive(archive, file, entryName);
+      }
+    }
+
+    private static void TryAddServerLogFileToArchive(ZipArchive archive, FileInfo file, string entryName)
     {
       try
       {
         // The entry is created before the source file is opened. If opening or copying fails, an
         // empty or partial entry with this name may stay in the archive, because only the
         // exception is caught.
-        ZipArchiveEntry entry = archive.CreateEntry(file.Name, CompressionLevel.Fastest);
+        ZipArchiveEntry entry = archive.CreateEntry(entryName, CompressionLevel.Fastest);
 
         // FileShare.Read, Write and Delete let the copy open a log file that the logger still
         // holds open for writing, or that may be rotated away. A narrower share mode would make
@@ -266,11 +287,7 @@ namespace SybeNix.WebMvcApplication.Areas.Admin.Controllers
       using (var archiveStream = new FileStream(archivePath, FileMode.CreateNew, FileAccess.ReadWrite, FileShare.None))
       using (var archive = new ZipArchive(archiveStream, ZipArchiveMode.Create, false))
       {
-        foreach (FileInfo file in files)
-        {
-          TryAddServerLogFileToArchive(archive, file);
-        }
-
+        AddServerLogFilesToArchive(archive, files);
         AddServerEnvironmentInfoToArchive(archive);
         TryAddWindowsEventLogExportsToArchive(archive);
         TryAddWindowsCrashDumpsToArchive(archive);
