@@ -36,7 +36,7 @@ public sealed class ScheduleEditorInput
             Revision = job.Revision,
             Name = job.Name,
             Kind = job.Kind,
-            ProjectUniqueId = Guid.Parse(job.ProjectUniqueId),
+            ProjectUniqueId = string.IsNullOrEmpty(job.ProjectUniqueId) ? null : Guid.Parse(job.ProjectUniqueId),
             LdapConfigurationId = job.LdapConfigurationId,
             TimeZoneId = job.TimeZoneId,
             Cron = job.Cron,
