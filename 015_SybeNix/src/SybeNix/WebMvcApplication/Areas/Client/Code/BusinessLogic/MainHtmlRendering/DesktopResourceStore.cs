@@ -84,6 +84,7 @@ public sealed class DesktopResourceStore : IDisposable
             AbsoluteExpirationRelativeToNow = TimeSpan.FromHours(2),
             Size = Math.Max(1024, total)
         });
+        if (!_cache.TryGetValue(token, out _)) throw new ArgumentException(DesktopPreviewText.Get("Limit"));
         return token;
     }
 
