@@ -81,17 +81,26 @@ namespace SybeNix.WebMvcApplication.Areas.Client.Code.BusinessLogic.Projects.Ful
         private static FullLoadedProjectInfo GetFullLoadedProjectInfo(string folderPath, IHttpContextAccessor webContext, bool scheduledMaintenance = false)
         {
             var host = new FastWebApiHost(webContext);
-            host.Initialize();
+            Project project = null;
+            try
+            {
+                host.Initialize();
 
-            var context = scheduledMaintenance ? ProjectContext.CreateForScheduledMaintenance(host) : ProjectContext.Create(host);
-            var project = new Project(new ProjectCreationInformation() { Context = context });
+                var context = scheduledMaintenance ? ProjectContext.CreateForScheduledMaintenance(host) : ProjectContext.Create(host);
+                project = new Project(new ProjectCreationInformation() { Context = context });
 
-            host.BugTrackerModule.Project = project;
-            host.SetCurrentProject(project);
+                host.BugTrackerModule.Project = project;
+                host.SetCurrentProject(project);
 
-            project.Load(new DirectoryInfo(folderPath ?? string.Empty), ProjectLoadMode.All);
+                project.Load(new DirectoryInfo(folderPath ?? string.Empty), ProjectLoadMode.All);
 
-            host.SetCurrentUser(null);
+                host.SetCurrentUser(null);
+            }
+            catch
+            {
+                new FullLoadedProjectInfo(host, project).Dispose();
+                throw;
+            }
 
             return new FullLoadedProjectInfo(host, project);
         }
