@@ -33,13 +33,13 @@ public static class McpClientConfigurationBuilder
     }
 
     /// <summary>
-    /// A blank name falls back to the default, and any character other than a letter, digit, '_' or
+    /// A blank name falls back to the default, and any character other than an ASCII letter, digit, '_' or
     /// '-' becomes '_', so "my server" becomes "my_server" and stays a bare TOML key.
     /// </summary>
     private static string EscapeServerName(string value)
     {
         value = string.IsNullOrWhiteSpace(value) ? "sybenix_management" : value.Trim();
-        return new string(value.Select(c => char.IsLetterOrDigit(c) || c is '_' or '-' ? c : '_').ToArray());
+        return new string(value.Select(c => c is (>= 'a' and <= 'z') or (>= 'A' and <= 'Z') or (>= '0' and <= '9') or '_' or '-' ? c : '_').ToArray());
     }
 
     private static string EscapeTomlString(string? value)
