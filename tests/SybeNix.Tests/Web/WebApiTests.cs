@@ -3,6 +3,8 @@ using System.Net.Http.Headers;
 using System.Net.Http.Json;
 using System.Text;
 using System.Text.Json;
+using Newtonsoft.Json.Linq;
+using SybeNix.WebMvcApplication.Areas.Mcp.Code.Services;
 using Xunit;
 
 namespace SybeNix.Tests.Web;
@@ -138,5 +140,14 @@ public sealed class WebApiTests(WebServerFixture server)
         JsonElement pdf = await RpcAsync(client, key, projectId, new { jsonrpc = "2.0", id = 5, method = "resources/read",
             @params = new { uri = export.GetProperty("result").GetProperty("structuredContent").GetProperty("data").GetProperty("resourceUri").GetString() } });
         Assert.StartsWith("%PDF", Encoding.ASCII.GetString(Convert.FromBase64String(pdf.GetProperty("result").GetProperty("contents")[0].GetProperty("blob").GetString()!)));
+    }
+
+    [Fact]
+    public void McpArgumentsOutsideTheDecimalRangeAreInvalidParamsAndAnAdditionalPropertiesSchemaLeavesExtrasUnchecked()
+    {
+        var numbers = JObject.Parse("""{"type":"object","properties":{"limit":{"type":"number"}}}""");
+        Assert.Throws<McpInvalidParamsException>(() => McpInputSchemaValidator.Validate(numbers, JObject.Parse("""{"limit":1e300}"""), false));
+        var open = JObject.Parse("""{"type":"object","additionalProperties":{"type":"string"}}""");
+        McpInputSchemaValidator.Validate(open, JObject.Parse("""{"note":"kept"}"""), false);
     }
 }

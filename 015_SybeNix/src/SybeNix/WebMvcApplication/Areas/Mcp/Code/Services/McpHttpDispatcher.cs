@@ -163,9 +163,12 @@ public static class McpInputSchemaValidator
                 break;
             case "integer":
             case "number":
-                // Integers and floats are compared as decimal; a float outside decimal range would
-                // make this conversion throw rather than report an invalid argument.
-                ValidateNumber(schema, value.Value<decimal>(), path);
+                // Integers and floats are compared as decimal; a float outside decimal range is
+                // reported as an invalid argument.
+                decimal number;
+                try { number = value.Value<decimal>(); }
+                catch (OverflowException) { throw Invalid(path, "is outside the supported numeric range"); }
+                ValidateNumber(schema, number, path);
                 break;
         }
     }
@@ -186,7 +189,7 @@ public static class McpInputSchemaValidator
         }
         // Only a literal false rejects unknown properties; a missing flag or a schema object here
         // leaves extra properties unchecked.
-        bool rejectsAdditionalProperties = schema["additionalProperties"]?.Value<bool?>() == false;
+        bool rejectsAdditionalProperties = schema["additionalProperties"] is JValue flag && flag.Value<bool?>() == false;
         foreach (var property in value.Properties())
         {
             // Routing properties are only honoured at the root, because allowedRootProperties is
