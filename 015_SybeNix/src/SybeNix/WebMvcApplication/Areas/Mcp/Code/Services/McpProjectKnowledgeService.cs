@@ -139,7 +139,7 @@ public sealed class McpProjectKnowledgeService(
             ["data"] = JObject.FromObject(new
             {
                 result,
-                producesFormalVerification = true,
+                producesFormalVerification = false,
                 mayExposeBayesianPosterior = true
             }),
             ["agentHelp"] = JObject.FromObject(new McpAgentHelp
