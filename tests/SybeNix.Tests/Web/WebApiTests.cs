@@ -150,4 +150,19 @@ public sealed class WebApiTests(WebServerFixture server)
         var open = JObject.Parse("""{"type":"object","additionalProperties":{"type":"string"}}""");
         McpInputSchemaValidator.Validate(open, JObject.Parse("""{"note":"kept"}"""), false);
     }
+
+    [Fact]
+    public async Task McpRefusesAnActionContextItemIdPastTheIntRangeAsInvalidArguments()
+    {
+        using HttpClient admin = server.CreateClient();
+        await server.SignInAdminAsync(admin);
+        string projectId = await server.CreateUpgradedProjectAsync(admin, "McpLargeItemId");
+        using HttpClient user = await server.SignInProjectAsync(projectId);
+        string key = await server.CreateProjectApiKeyAsync(admin, user, "project.test-container.update");
+        using HttpClient client = server.CreateClient();
+
+        JsonElement refused = await RpcAsync(client, key, projectId, new { jsonrpc = "2.0", id = 1, method = "tools/call", @params = new { name = "garravio_project_action_context",
+            arguments = new { capabilityId = "project.test-container.update", itemKind = "test-container", itemId = 3_000_000_000L } } });
+        Assert.Equal("InvalidArguments", refused.GetProperty("error").GetProperty("data").GetProperty("actionErrorCode").GetString());
+    }
 }

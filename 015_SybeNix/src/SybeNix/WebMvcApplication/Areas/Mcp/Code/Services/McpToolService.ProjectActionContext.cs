@@ -28,7 +28,9 @@ public sealed partial class McpToolService
         var project = context.ProjectAccess.Project;
         var user = context.ProjectAccess.User;
         var itemKind = arguments.Value<string>("itemKind");
-        var itemId = arguments.Value<int?>("itemId") ?? 0;
+        var itemId = arguments.Value<long?>("itemId") is > int.MaxValue
+            ? throw new AiActionException(AiActionErrorCode.InvalidArguments)
+            : arguments.Value<int?>("itemId") ?? 0;
         var testCaseId = arguments.Value<int?>("testCaseId") ?? 0;
         object? found = capabilityId switch
         {
