@@ -152,6 +152,16 @@ public sealed class WebApiTests(WebServerFixture server)
     }
 
     [Fact]
+    public async Task McpAnswersACallWithArrayParamsOrAnObjectMethodWithAJsonRpcError()
+    {
+        using HttpClient client = server.CreateClient();
+        JsonElement arrayParams = await RpcAsync(client, null, "none", new { jsonrpc = "2.0", id = 1, method = "tools/call", @params = new[] { "garravio_my_work_read" } });
+        Assert.Equal(-32602, arrayParams.GetProperty("error").GetProperty("code").GetInt32());
+        JsonElement objectMethod = await RpcAsync(client, null, "none", new { jsonrpc = "2.0", id = 2, method = new { name = "tools/call" } });
+        Assert.Equal(-32600, objectMethod.GetProperty("error").GetProperty("code").GetInt32());
+    }
+
+    [Fact]
     public async Task McpRefusesAnActionContextItemIdPastTheIntRangeAsInvalidArguments()
     {
         using HttpClient admin = server.CreateClient();

@@ -81,8 +81,8 @@ public sealed class McpController : ControllerBase
             if (request is null)
                 return JsonRpcError(null, -32600, "Invalid JSON-RPC request.");
 
-            var toolName = request.Value<string>("method") == "tools/call"
-                ? request["params"]?["name"]?.Value<string>()
+            var toolName = (request["method"] as JValue)?.Value<string>() == "tools/call"
+                ? ((request["params"] as JObject)?["name"] as JValue)?.Value<string>()
                 : null;
             // A second, per-tool byte limit needs the tool name, so it can only run after parsing;
             // the body is counted in UTF-8 bytes, not characters.
@@ -105,7 +105,7 @@ public sealed class McpController : ControllerBase
         // A missing params or a JSON null params is accepted; arrays and scalars are rejected.
         if (request["params"] is { Type: not JTokenType.Object and not JTokenType.Null })
             return JsonRpcError(id, -32602, "Invalid params.");
-        var method = request["method"]?.Value<string>();
+        var method = (request["method"] as JValue)?.Value<string>();
         if (string.IsNullOrWhiteSpace(method))
             return JsonRpcError(id, -32600, "Invalid JSON-RPC request.");
 
