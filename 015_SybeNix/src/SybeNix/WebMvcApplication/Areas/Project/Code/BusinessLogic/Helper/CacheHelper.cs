@@ -151,7 +151,9 @@ public sealed class CacheHelper
         if (cached != null)
             return cached;
         T created = create(bigCacheKey);
-        // Assumes create returns a non-null object; a null result throws here.
+        // A null result is returned as is and is not stored.
+        if (created == null)
+            return null;
         LogCentral.Current.LogInfo($"object not found in Cache - saving to cache: {created.GetType()}");
         saveToCache(bigCacheKey, created);
         return created;
