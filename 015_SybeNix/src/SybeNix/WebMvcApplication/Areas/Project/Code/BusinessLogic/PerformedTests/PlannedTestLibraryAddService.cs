@@ -330,7 +330,7 @@ public sealed class PlannedTestLibraryAddService
 
             if (request.SelectionMode == ListSelectionMode)
             {
-                listUnitGroup ??= GetOrAddVisibleUnitNode(tree, testCase.TestUnit, unitController);
+                listUnitGroup = GetOrAddVisibleUnitNode(tree, testCase.TestUnit, unitController);
                 if (listUnitGroup is not null)
                     AddCaseNode(listUnitGroup, testCase);
             }
