@@ -197,11 +197,11 @@ public sealed class QuickTestResultService
         RetestTrackerNoteBatch? notes = null;
         try
         {
-            // Shortcut path. If a guest execution is active and neither the rows nor the
-            // attributes changed, only the run progress is stored. The existing details are
+            // Shortcut path. If a guest execution is active and none of the rows, the attributes
+            // or the duration changed, only the run progress is stored. The existing details are
             // reported and zero changes are counted.
             if (previousDetail?.ActiveGuestExecution != null && preparation.ChangedRowCount == 0
-                && preparation.AttributePlan!.ChangedCount == 0)
+                && preparation.AttributePlan!.ChangedCount == 0 && !preparation.ChangesDuration)
             {
                 StoreRunProgress(run, variant, request);
                 return new QuickTestResultResult(QuickTestResultCode.Succeeded, run, variant, previousDetail, preparation.Rows!
