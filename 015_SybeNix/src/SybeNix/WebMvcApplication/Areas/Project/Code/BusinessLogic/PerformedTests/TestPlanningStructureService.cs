@@ -248,8 +248,8 @@ public sealed class TestPlanningStructureService
         item.DescriptionRaw = normalizedDescription;
         item.IsActive = isActive ?? true;
         if (isPackage.HasValue) item.IsPackage = isPackage.Value;
-        // The root level is read from the container manager when the parent is null. Note that
-        // this check is plain null, whereas the permission checks use IsNullOrEmpty.
+        // The root level is read from the container manager when the parent is null or empty,
+        // the same test that the permission checks use.
         item.OrderPosition = NextOrderPosition(SiblingContainers(project, parent));
         item.Store();
         // The hierarchy IDs depend on the stored parent, so they are recalculated only after
@@ -276,10 +276,10 @@ public sealed class TestPlanningStructureService
     }
 
     private static IEnumerable<TestContainer> SiblingContainers(Project project, TestContainer parent)
-        => parent is null ? project.TestContainerManager.GetRootTestContainers() : parent.ChildTestContainers;
+        => DBObjectBase.IsNullOrEmpty(parent) ? project.TestContainerManager.GetRootTestContainers() : parent.ChildTestContainers;
 
     private static IEnumerable<TestPlan> SiblingPlans(Project project, TestContainer parent)
-        => parent is null ? project.TestPlanManager.GetAllRootTestPlans() : parent.ChildTestPlans;
+        => DBObjectBase.IsNullOrEmpty(parent) ? project.TestPlanManager.GetAllRootTestPlans() : parent.ChildTestPlans;
 
     private static int NextOrderPosition<T>(IEnumerable<T> siblings) where T : IOrderPosition
     {
@@ -481,8 +481,7 @@ public sealed class TestPlanningStructureService
     public bool CanUseArchiveTarget(Project project, User user, TestContainer target)
         => !DBObjectBase.IsNullOrEmpty(target) && target.IsArchive &&
            DBObjectBase.IsNullOrEmpty(target.Parent) &&
-           (UserManager.UserHasRole(user, UserRole.BugTrackerTester, UserRole.OrganizationAdministrator) ||
-            CanView(project, user, target));
+           CanView(project, user, target);
 
     public static bool IsArchived(Project project, TestContainer item)
         => !DBObjectBase.IsNullOrEmpty(item) &&
