@@ -579,7 +579,7 @@ public sealed class TestResultItemService
             if (!string.Equals($"image/{alias}",
                     DesktopResourceStore.ImageContentType(decoded.AsSpan(0, bytesWritten)),
                     StringComparison.OrdinalIgnoreCase)
-                || !DesktopResourceStore.IsBoundedImage(decoded))
+                || !DesktopResourceStore.IsBoundedImage(decoded[..bytesWritten]))
             {
                 return false;
             }
