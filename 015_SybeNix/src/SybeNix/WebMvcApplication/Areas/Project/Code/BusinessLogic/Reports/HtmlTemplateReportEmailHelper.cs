@@ -57,10 +57,11 @@ namespace SybeNix.WebMvcApplication.Areas.Project.Code.BusinessLogic.Reports
 
 			// Created only after all validation passed, so rejected requests never write a temp
 			// file.
-			HtmlTemplateReportTempAttachment attachment = CreateTempAttachment(project, report, html, baseUrl);
+			HtmlTemplateReportTempAttachment attachment = null;
 
 			try
 			{
+				attachment = CreateTempAttachment(project, report, html, baseUrl);
 				information.AttachmentFilePaths = new[] { attachment.FilePath };
 				project.Context.EMailSendingProvider.SendEMail(information);
 			}
@@ -76,7 +77,8 @@ namespace SybeNix.WebMvcApplication.Areas.Project.Code.BusinessLogic.Reports
 			finally
 			{
 				// Runs on success and failure alike, so the PDF never outlives the send attempt.
-				DeleteTempAttachment(attachment);
+				if (attachment != null)
+					DeleteTempAttachment(attachment);
 			}
 
 			// Counts normalized, de-duplicated receivers, so the message matches the addresses
@@ -169,13 +171,23 @@ namespace SybeNix.WebMvcApplication.Areas.Project.Code.BusinessLogic.Reports
 
 			Directory.CreateDirectory(tempFolderPath);
 
-			string tempFilePath = Path.Combine(
-				tempFolderPath,
-				HtmlTemplateReportPdfHelper.CreateFileName(project, report));
+			string tempFilePath = null;
 
-			File.WriteAllBytes(
-				tempFilePath,
-				HtmlTemplateReportPdfHelper.CreateContent(project, report, html, baseUrl));
+			try
+			{
+				tempFilePath = Path.Combine(
+					tempFolderPath,
+					HtmlTemplateReportPdfHelper.CreateFileName(project, report));
+
+				File.WriteAllBytes(
+					tempFilePath,
+					HtmlTemplateReportPdfHelper.CreateContent(project, report, html, baseUrl));
+			}
+			catch
+			{
+				DeleteTempAttachment(new HtmlTemplateReportTempAttachment(tempFilePath, tempFolderPath));
+				throw;
+			}
 
 			return new HtmlTemplateReportTempAttachment(tempFilePath, tempFolderPath);
 		}
