@@ -880,13 +880,15 @@ public sealed class RequirementStructureService
         => project.Settings.RequirementsEnabled && project.Settings.ReqFoldersEnabled
            && CanView(project, user, source) && CanView(project, user, target)
            && CanCreateFolder(project, user, target.ParentFolder)
+           && (Same(source.ParentFolder, target.ParentFolder) || CanMoveSource(project, user, source))
            && (DBObjectBase.IsNullOrEmpty(target.ParentFolder)
                || !IsSameOrDescendant(target.ParentFolder, source));
 
     public bool CanDropAround(Project project, User user, ReqDocument source, ReqDocument target)
         => project.Settings.RequirementsEnabled
            && CanView(project, user, source) && CanView(project, user, target)
-           && CanCreateDocument(project, user, target.Folder);
+           && CanCreateDocument(project, user, target.Folder)
+           && (Same(source.Folder, target.Folder) || CanMoveSource(project, user, source));
 
     /// <summary>
     /// For chapters, drag rights on the source stand in for cut rights. A root-level target checks
