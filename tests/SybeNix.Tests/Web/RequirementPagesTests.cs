@@ -95,6 +95,34 @@ public sealed class RequirementPagesTests(WebServerFixture server)
     }
 
     [Fact]
+    public async Task AWordImportOverChaptersImportedBeforeCountsThemAsOverwritten()
+    {
+        using HttpClient user = await SignInAsync("RequirementWordOverwrite");
+        string source = await AddAsync(user, "document", "root", "0", "Handbook");
+        await AddAsync(user, "chapter", "document", source, "Checkout");
+        byte[] docx = await user.GetByteArrayAsync($"/project/requirements/document/{source}/word-export?format=docx");
+        string target = await AddAsync(user, "document", "root", "0", "Imported");
+        string page = "/project/requirements/document/" + target;
+
+        async Task<(object Import, JsonElement Preview)> ReadAndChooseAsync(string handling)
+        {
+            var read = await PreviewAsync(user, page, new() { ["ItemKind"] = "document", ["Id"] = target }, docx);
+            string chapter = read.GetProperty("Items").EnumerateArray().Single(item => item.GetProperty("Title").GetString() == "Checkout").GetProperty("Id").GetString()!;
+            string token = read.GetProperty("Token").GetString()!;
+            var preview = await PreviewAsync(user, page, new() { ["ItemKind"] = "document", ["Id"] = target, ["Token"] = token, ["SelectedUniques"] = chapter, ["ExistingChapterHandling"] = handling });
+            return (new { Id = int.Parse(target), ItemKind = "document", Token = token, SelectedUniques = new[] { chapter }, ExistingChapterHandling = handling,
+                ExpectedFingerprint = preview.GetProperty("Fingerprint").GetString() }, preview.GetProperty("Preview"));
+        }
+        await SendJsonAsync(user, page, "/project/requirements/word-import", (await ReadAndChooseAsync("IgnoreExisting")).Import);
+
+        // The same heading read again finds the chapter it made: overwriting it counts it as overwritten, skipping as skipped.
+        var overwrite = (await ReadAndChooseAsync("OverwriteExisting")).Preview;
+        Assert.Equal((0, 1, 0), (overwrite.GetProperty("ChapterCreateCount").GetInt32(), overwrite.GetProperty("ChapterOverwriteCount").GetInt32(), overwrite.GetProperty("ChapterSkipCount").GetInt32()));
+        var skip = (await ReadAndChooseAsync("SkipExisting")).Preview;
+        Assert.Equal((0, 0, 1), (skip.GetProperty("ChapterCreateCount").GetInt32(), skip.GetProperty("ChapterOverwriteCount").GetInt32(), skip.GetProperty("ChapterSkipCount").GetInt32()));
+    }
+
+    [Fact]
     public async Task AChapterCreatesCasesThroughItsDialog()
     {
         string id = await server.CreateExampleProjectAsync("RequirementDialogs");

@@ -629,14 +629,14 @@ public sealed class RequirementWordImportService
 			: (from item in selected
 				select FindExistingChapter(project, destination.Document, item)).Where(
 				chapter => chapter != null).Cast<ReqChapter>().ToArray());
-		// Matching chapters count as renamed or overwritten depending on the handling mode; with
+		// Matching chapters count as overwritten or skipped depending on the handling mode; with
 		// RequestedNumbering they count as new. Example: 10 selected items, 3 matches, Overwrite
 		// gives 7 new and 3 overwritten.
-		var num = parsedHandling == ExistingChapterHandling.Rename ? array.Length : 0;
-		var num2 = parsedHandling == ExistingChapterHandling.Overwrite ? array.Length : 0;
+		var num = parsedHandling == ExistingChapterHandling.Overwrite ? array.Length : 0;
+		var num2 = parsedHandling == ExistingChapterHandling.Skip ? array.Length : 0;
 		var num3 = selected.Count - num2 - num;
 		// One new document is counted only when the destination has no document; review changes
-		// apply to new and renamed chapters, not overwritten ones.
+		// apply to new and overwritten chapters, not skipped ones.
 		return new RequirementWordImportPreview(destination.Document == null ? 1 : 0, num3,
 			num, num2, 1, request.ChangeReviewState ? (num3 + num) : 0,
 			num > 0 && array.Any(chapter => IsChapterInUse(project, chapter)));
