@@ -186,6 +186,28 @@ public sealed class RequirementPagesTests(WebServerFixture server)
     }
 
     [Fact]
+    public async Task AnImportedTicketKeepsTheLineBreaksOfItsDescription()
+    {
+        using var tracker = new BugTrackerServer.TrackerServer();
+        string url = tracker.BaseUrl + "gitlab/";
+        using (var http = new HttpClient())
+            (await http.PostAsJsonAsync(url + "api/v4/projects/42/issues", new { title = "Checkout fails", description = "Seen in production\r\nOn the last step" })).EnsureSuccessStatusCode();
+        string id = await server.CreateExampleProjectAsync("RequirementTicketLines");
+        using HttpClient user = server.CreateClient();
+        await server.SignInProjectAdminAsync(user, id);
+        await WebServerFixture.ConnectGitLabAsync(user, url);
+        string document = await AddAsync(user, "document", "root", "0", "Tickets");
+        string page = "/project/requirements/ticket-import?documentId=" + document;
+        var preview = await SendJsonAsync(user, page, "/project/requirements/ticket-import/preview", new { DocumentId = int.Parse(document), SearchText = "Checkout" });
+        await SendJsonAsync(user, page, "/project/requirements/ticket-import/apply",
+            new { DocumentId = int.Parse(document), SearchText = "Checkout", Fingerprint = preview.GetProperty("Fingerprint").GetString() });
+        string chapter = Regex.Match(await user.GetStringAsync("/project/requirements"), "/project/requirements/chapter/(\\d+)\">[^<]*Checkout fails<").Groups[1].Value;
+        // Each line of the ticket's description stays a line of the chapter's text.
+        string stored = server.WithProject(id, project => project.RequirementsManager.GetChapterByID(int.Parse(chapter)).DescriptionRaw);
+        Assert.Matches("Seen in production<br\\s*/?>On the last step", stored);
+    }
+
+    [Fact]
     public async Task AnImageInAChaptersDescriptionShowsInItsEditorAndStaysThroughAnEditAndSave()
     {
         string id = await server.CreateExampleProjectAsync("Chapter image");

@@ -207,7 +207,7 @@ internal sealed class TicketRequirementImportService
         // The description is HTML-encoded and each line break becomes <br>. "a\r\nb" becomes
         // "<p>a<br>b</p>".
         var description = string.IsNullOrEmpty(rawDescription) ? string.Empty :
-            "<p>" + System.Text.Encodings.Web.HtmlEncoder.Default.Encode(rawDescription.Replace("\r\n", "\n").Replace('\r', '\n')).Replace("\n", "<br>") + "</p>";
+            "<p>" + string.Join("<br>", rawDescription.Replace("\r\n", "\n").Replace('\r', '\n').Split('\n').Select(line => System.Text.Encodings.Web.HtmlEncoder.Default.Encode(line))) + "</p>";
         if (RequirementStructureService.ValidateAndNormalize(title, description, out _, out _) != RequirementStructureCode.Succeeded)
         {
             throw new TicketRequirementImportException("InvalidSelection");
