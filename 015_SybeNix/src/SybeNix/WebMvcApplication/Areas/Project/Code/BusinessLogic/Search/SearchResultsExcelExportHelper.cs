@@ -356,8 +356,9 @@ public static class SearchResultsExcelExportHelper
     // Columns are the union of the list-displayable fields of all test cases' styles, first
     // occurrence by name wins; cases without a field get an empty cell.
     var dynamicFields = CreateListDisplayableFields(testCases);
+    var usedColumnNames = new HashSet<string>([labels.Title, labels.Path, labels.DateCreated, labels.UserCreated, labels.DateModified, labels.UserModified, labels.Link], StringComparer.Ordinal);
     foreach (var dynamicField in dynamicFields)
-      table.Columns.Add(dynamicField.Name);
+      table.Columns.Add(CreateUniqueSearchResultColumnName(dynamicField.Name, usedColumnNames));
     table.Columns.Add(labels.Link);
 
     foreach (var testCase in testCases)
