@@ -29,7 +29,7 @@ public sealed class LibraryBulkUndoHistory
 	{
 		while (head != operation)
 		{
-			if (!entries.TryGetValue(head!, out var entry) ||
+			if (head is null || !entries.TryGetValue(head, out var entry) ||
 				entry.CaseId != id || entry.Action == action)
 				return false;
 			head = entry.Previous;
