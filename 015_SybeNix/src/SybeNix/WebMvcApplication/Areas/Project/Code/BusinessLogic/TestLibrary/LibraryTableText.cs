@@ -88,8 +88,8 @@ namespace SybeNix.WebMvcApplication.Areas.Project.Code.BusinessLogic.TestLibrary
                 // In markdown mode these characters become numeric character references, so "a*b"
                 // turns into "a&#42;b" and is not read as markdown syntax.
                 const string dangerous = @"*#_[]()!`~+-=|:.";
-                foreach (var ch in dangerous)
-                    encoded = encoded.Replace(ch.ToString(), $"&#{(int)ch};", StringComparison.Ordinal);
+                encoded = string.Concat(encoded.Select((ch, i) =>
+                    dangerous.IndexOf(ch) >= 0 && !(ch == '#' && i > 0 && encoded[i - 1] == '&') ? $"&#{(int)ch};" : ch.ToString()));
                 return encoded;
             }));
         }
