@@ -228,7 +228,8 @@ namespace SybeNix.WebMvcApplication.Areas.Project.Code.BusinessLogic.TestLibrary
             internal VisibleCases(Project project, User user)
             {
                 if (!LibraryHealthWebService.CanRead(project, user)) throw new UnauthorizedAccessException();
-                var principal = project.UserManager.GetUserByID(user.ID) ?? throw new UnauthorizedAccessException();
+                var principal = project.UserManager.GetUserByID(user.ID) is { IsActive: true } found && found.UniqueID == user.UniqueID
+                    ? found : throw new UnauthorizedAccessException();
                 this.project = project;
                 cases = new(project, principal);
                 units = new(project, principal);
