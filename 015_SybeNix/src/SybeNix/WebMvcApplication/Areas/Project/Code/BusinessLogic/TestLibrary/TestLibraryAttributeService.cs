@@ -709,9 +709,13 @@ public sealed class TestLibraryAttributeService
     }
 
     private static bool IsDangerousLink(string value)
-        => value.TrimStart().StartsWith("javascript:", StringComparison.OrdinalIgnoreCase)
-           || value.TrimStart().StartsWith("data:", StringComparison.OrdinalIgnoreCase)
-           || value.TrimStart().StartsWith("vbscript:", StringComparison.OrdinalIgnoreCase);
+    {
+        // Tab and newline characters are removed first, as browsers ignore them inside a URL.
+        string link = new string(value.Where(c => c != '\t' && c != '\n' && c != '\r').ToArray()).TrimStart();
+        return link.StartsWith("javascript:", StringComparison.OrdinalIgnoreCase)
+               || link.StartsWith("data:", StringComparison.OrdinalIgnoreCase)
+               || link.StartsWith("vbscript:", StringComparison.OrdinalIgnoreCase);
+    }
 
     private static TestLibraryAttributeNormalization InvalidValue()
         => TestLibraryAttributeNormalization.Failed(TestLibraryAttributeCode.InvalidValue, WebUiRes.UiTheAttributeValueIsInvalid_AI);
