@@ -663,7 +663,7 @@ public sealed class TestLibraryProjectImportService
 	{
 		var conflictingTitle = existingTitles.FirstOrDefault(candidate =>
 			string.Equals(candidate.Trim(), title.Trim(), StringComparison.CurrentCultureIgnoreCase));
-		if (string.IsNullOrWhiteSpace(conflictingTitle))
+		if (conflictingTitle == null)
 		{
 			return title;
 		}
