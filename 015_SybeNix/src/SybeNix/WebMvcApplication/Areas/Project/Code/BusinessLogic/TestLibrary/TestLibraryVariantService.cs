@@ -198,8 +198,9 @@ namespace SybeNix.WebMvcApplication.Areas.Project.Code.BusinessLogic.TestLibrary
             // The template is read before any deletion or store, so it is the primary variant as
             // it was before this replace.
             TestCaseVariant quickTemplate = copyQuick ? testCase.PrimaryVariant : null;
-            // Removed variants are deleted before the rest are stored.
-            foreach (TestCaseVariant item in existing.Where(item => !retainedIds.Contains(item.ID)))
+            // Removed variants are deleted before the rest are stored, except a removed quick
+            // template, which is deleted after the new variants have copied its rows.
+            foreach (TestCaseVariant item in existing.Where(item => !retainedIds.Contains(item.ID) && (DBObjectBase.IsNullOrEmpty(quickTemplate) || item.ID != quickTemplate.ID)))
             {
                item.Delete();
             }
@@ -240,6 +241,7 @@ namespace SybeNix.WebMvcApplication.Areas.Project.Code.BusinessLogic.TestLibrary
                // used.
                if (variant.ID == plan.SelectedVariantId || primary is null && variant.IsPrimary) primary = variant;
             }
+            if (!DBObjectBase.IsNullOrEmpty(quickTemplate) && !retainedIds.Contains(quickTemplate.ID)) quickTemplate.Delete();
             // If neither matched, falls back to the case's primary or first variant, which may be
             // null when no variants remain.
             primary ??= testCase.PrimaryVariant ?? testCase.Variants.FirstOrDefault();
