@@ -70,7 +70,7 @@ public static class TestRunReturnNavigation
             return null;
         }
 
-        if (IsMyTests(value, pathBase))
+        if (IsMyTests(path, pathBase))
         {
             return value;
         }
