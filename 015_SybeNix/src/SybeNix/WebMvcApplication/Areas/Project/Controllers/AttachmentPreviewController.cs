@@ -430,10 +430,10 @@ namespace SybeNix.WebMvcApplication.Areas.Project.Controllers
       });
     }
 
-    [HttpPost("local-bridge/grant/{action}/{id:int}")]
+    [HttpPost("local-bridge/grant/{linkedFileAction}/{id:int}")]
     [Produces("application/json")]
     [ResponseCache(NoStore = true, Location = ResponseCacheLocation.None)]
-    public async Task<IActionResult> CreateLocalBridgeGrant([FromRoute] string action, [FromRoute] int id)
+    public async Task<IActionResult> CreateLocalBridgeGrant([FromRoute(Name = "linkedFileAction")] string action, [FromRoute] int id)
     {
       if (!TryNormalizeLinkedFileAction(action, out string normalizedAction))
       {
