@@ -450,6 +450,7 @@ public sealed class BackupController : ProjectMvcBaseController
                 includeProjectResources);
             if (tempBackupFile == null)
             {
+                destinationSqlServerConfiguration?.Dispose();
                 return JsonCopyError(WebUiRes.UiBackupCouldNotBeCreated_Manual);
             }
 
