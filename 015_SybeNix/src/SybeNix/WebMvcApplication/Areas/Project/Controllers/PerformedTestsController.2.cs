@@ -628,9 +628,9 @@ namespace SybeNix.WebMvcApplication.Areas.Project.Controllers
         }
 
         var zipStream = await CreatePerformedTestsAttachmentZipStream(selectedSources);
-        // An empty archive means every selected file was missing on disk (entries are only written
-        // for existing files), so it is reported as no data instead of sending an empty ZIP.
-        if (zipStream.Length <= 0L)
+        // When every selected file is missing on disk (entries are only written for existing
+        // files), the archive is empty, so it is reported as no data instead of sending an empty ZIP.
+        if (!selectedSources.Any(source => source.Attachment.FilePath?.Exists == true))
         {
           return this.BadRequest(WebResources.NoData);
         }
