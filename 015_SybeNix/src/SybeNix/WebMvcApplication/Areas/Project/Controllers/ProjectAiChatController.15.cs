@@ -46,6 +46,7 @@ public sealed partial class ProjectAiChatController : ProjectMvcBaseController
         {
             var (project, user, error) = GetProjectAndUser();
             if (error is not null) return error;
+            if (user is not { IsActive: true }) return StatusCode(StatusCodes.Status403Forbidden);
             var history = request.History ?? [];
             if (history.Length > 20 || history.Any(turn => string.IsNullOrWhiteSpace(turn.Text) || turn.Text.Length > 1_000)
                 || SemanticCorrectionClassifier.TooLong(request.Utterance)
