@@ -164,10 +164,18 @@ namespace SybeNix.WebMvcApplication.Areas.Project.Controllers
                 if (style == null)
                     return JsonError(WebUiRes.UiTheAttributeStyleWasNotFound_Manual);
 
+                var detail = CreateStyleDetailModel(project, style, user.ProjectSettings.ShowInformationTabPages);
+                // Users who cannot edit styles do not receive stored connection passwords.
+                if (!CanManageProjectAttributeStyles(project, user))
+                {
+                    foreach (var fieldModel in detail.Fields)
+                        fieldModel.ConnectionStringPassword = string.Empty;
+                }
+
                 return Json(new
                 {
                     success = true,
-                    data = CreateStyleDetailModel(project, style, user.ProjectSettings.ShowInformationTabPages)
+                    data = detail
                 });
             });
         }
