@@ -60,7 +60,9 @@ namespace SybeNix.WebMvcApplication.Areas.Project.Controllers
                     return UserNotFound();
                 }
 
-                if (!CanViewProjectBugTrackerSettings(user))
+                if (!CanViewProjectBugTrackerSettings(user)
+                    || !CanManageProjectBugTrackerSettings(project, user)
+                    || PublicDemoAccessMiddleware.IsSharedVisitorAsync(HttpContext).GetAwaiter().GetResult())
                 {
                     return Json(CreateAdvancedSettingsListValuesError(WebUiRes.UiYouDoNotHaveSufficientPermissionsForThis_D8B79F6C));
                 }
@@ -115,8 +117,8 @@ namespace SybeNix.WebMvcApplication.Areas.Project.Controllers
                         .Where(x => !string.IsNullOrWhiteSpace(x.Value) || !string.IsNullOrWhiteSpace(x.Name))
                         .Select(x =>
                         {
-                            string value = x.Value ?? x.Name ?? string.Empty;
-                            string name = x.Name ?? value;
+                            string value = !string.IsNullOrWhiteSpace(x.Value) ? x.Value : x.Name ?? string.Empty;
+                            string name = !string.IsNullOrWhiteSpace(x.Name) ? x.Name : value;
                             string text = BugTrackerHelper.CombineAdvancedSettingValue(name, value);
                             return new ProjectBugTrackerAdvancedSettingsListValueViewModel { Name = name, Value = text, Text = text };
                         })
@@ -878,7 +880,9 @@ namespace SybeNix.WebMvcApplication.Areas.Project.Controllers
                     return UserNotFound();
                 }
 
-                if (!CanViewProjectBugTrackerSettings(user))
+                if (!CanViewProjectBugTrackerSettings(user)
+                    || !CanManageProjectBugTrackerSettings(project, user)
+                    || PublicDemoAccessMiddleware.IsSharedVisitorAsync(HttpContext).GetAwaiter().GetResult())
                 {
                     return Json(CreateProjectsError(WebUiRes.UiYouDoNotHaveSufficientPermissionsForThis_D8B79F6C));
                 }
@@ -1098,6 +1102,11 @@ namespace SybeNix.WebMvcApplication.Areas.Project.Controllers
                 var requestedType = (BugTrackerType)request.BugtrackerType;
                 bool gitHubSelected = requestedType == BugTrackerType.GitHub;
                 bool previousGitHub = provider.BugtrackerType == BugTrackerType.GitHub;
+                bool endpointChanged = provider.BugtrackerType != requestedType ||
+                    !string.Equals(
+                        NormalizeString(provider.BugTrackerWebServiceUrl).TrimEnd('/'),
+                        NormalizeString(request.BugTrackerWebServiceUrl).TrimEnd('/'),
+                        StringComparison.Ordinal);
                 // A change of tracker type, remote project id or service address (compared
                 // trimmed, without a trailing slash) counts as a new scope. Statuses and GitHub
                 // note targets recorded for the old scope are then discarded further down.
@@ -1168,11 +1177,16 @@ namespace SybeNix.WebMvcApplication.Areas.Project.Controllers
                 // Negative project ids are stored as 0, meaning none.
                 provider.BugTrackerProjectID = new ProjectIDInformation { ProjectID = Math.Max(0, request.BugTrackerProjectId) };
                 provider.BugTrackerUserName = NormalizeString(request.BugTrackerUserName);
-                // Secrets are replaced only on an explicit change flag. A null value with the flag
-                // set clears the secret to an empty string.
+                // Secrets are replaced on an explicit change flag. A null value with the flag
+                // set clears the secret to an empty string. Without the flag, a stored password is
+                // cleared when the tracker type or service address changes.
                 if (request.ChangeBugTrackerPassword)
                 {
                     provider.BugTrackerPassword = request.BugTrackerPassword ?? string.Empty;
+                }
+                else if (endpointChanged)
+                {
+                    provider.BugTrackerPassword = string.Empty;
                 }
                 if (request.ChangeBugTrackerSecurityToken)
                 {
