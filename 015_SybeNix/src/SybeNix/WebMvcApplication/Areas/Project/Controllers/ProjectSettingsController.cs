@@ -64,6 +64,9 @@ namespace SybeNix.WebMvcApplication.Areas.Project.Controllers
                 if (!CanViewProjectSettings(actor))
                     return HttpForbiddenResult();
 
+                if (PublicDemoAccessMiddleware.IsSharedVisitorAsync(HttpContext).GetAwaiter().GetResult())
+                    return HttpForbiddenResult();
+
                 if (!CanRecalculateProjectValues(project, actor))
                     return JsonProjectSettingsForbidden();
 
@@ -103,6 +106,9 @@ namespace SybeNix.WebMvcApplication.Areas.Project.Controllers
                 if (!CanViewProjectSettings(actor))
                     return HttpForbiddenResult();
 
+                if (PublicDemoAccessMiddleware.IsSharedVisitorAsync(HttpContext).GetAwaiter().GetResult())
+                    return HttpForbiddenResult();
+
                 if (!CanResetProjectUniqueId(project, actor))
                     return JsonProjectSettingsForbidden();
 
@@ -129,6 +135,9 @@ namespace SybeNix.WebMvcApplication.Areas.Project.Controllers
                     return UserNotFound();
 
                 if (!CanViewProjectSettings(actor))
+                    return HttpForbiddenResult();
+
+                if (PublicDemoAccessMiddleware.IsSharedVisitorAsync(HttpContext).GetAwaiter().GetResult())
                     return HttpForbiddenResult();
 
                 if (!CanAdjustInlineImageUrls(project, actor))
@@ -184,6 +193,9 @@ namespace SybeNix.WebMvcApplication.Areas.Project.Controllers
                 if (!CanViewProjectSettings(actor))
                     return HttpForbiddenResult();
 
+                if (PublicDemoAccessMiddleware.IsSharedVisitorAsync(HttpContext).GetAwaiter().GetResult())
+                    return HttpForbiddenResult();
+
                 if (!CanDeleteUnusedInlineImages(project, actor))
                     return JsonProjectSettingsForbidden();
 
@@ -218,6 +230,9 @@ namespace SybeNix.WebMvcApplication.Areas.Project.Controllers
                 if (!CanViewProjectSettings(actor))
                     return HttpForbiddenResult();
 
+                if (PublicDemoAccessMiddleware.IsSharedVisitorAsync(HttpContext).GetAwaiter().GetResult())
+                    return HttpForbiddenResult();
+
                 if (!CanApplySqlServerOptimizations(project, actor))
                     return JsonProjectSettingsForbidden();
 
@@ -242,6 +257,9 @@ namespace SybeNix.WebMvcApplication.Areas.Project.Controllers
                     return UserNotFound();
 
                 if (!CanViewProjectSettings(actor))
+                    return HttpForbiddenResult();
+
+                if (PublicDemoAccessMiddleware.IsSharedVisitorAsync(HttpContext).GetAwaiter().GetResult())
                     return HttpForbiddenResult();
 
                 if (!CanAdjustExampleProjectDateValues(project, actor))
@@ -361,6 +379,7 @@ deletedSizeText);
             }
 
             project.Settings.CompanySignInMode = mode;
+            project.Settings.Store();
             ToastNotification.Erfolg(CompanySignInText.Get("Saved"));
             return RedirectToAction("CompanySignIn");
         }
