@@ -268,4 +268,22 @@ public sealed class ProjectPagesTests(WebServerFixture server)
         Assert.True((await upgraded.Content.ReadFromJsonAsync<JsonElement>()).GetProperty("Succeeded").GetBoolean());
         Assert.Matches("Schema version (\\d+) of \\1\\.", await admin.GetStringAsync("/admin/projects?projectUnique=" + id));
     }
+
+    [Fact]
+    public async Task ATestResultKeepsItsShortNameWhenItsBasicsAreSavedWithoutOne()
+    {
+        string id = await server.CreateExampleProjectAsync("Result short name");
+        using HttpClient user = server.CreateClient();
+        await server.SignInProjectAdminAsync(user, id);
+        async Task<JsonElement> FirstResultAsync() => (await user.GetFromJsonAsync<JsonElement>("/project/results/load")).GetProperty("data")[0];
+        JsonElement result = await FirstResultAsync();
+        int resultId = result.GetProperty("Id").GetInt32();
+        string name = result.GetProperty("Name").GetString()!;
+        await user.PostAsJsonAsync("/project/results/update-basics", new { Id = resultId, Name = name, ShortName = "PS" });
+
+        // A save that leaves the short name out keeps the stored one.
+        var saved = await user.PostAsJsonAsync("/project/results/update-basics", new { Id = resultId, Name = name + " now" });
+        Assert.Equal(HttpStatusCode.OK, saved.StatusCode);
+        Assert.Equal("PS", (await FirstResultAsync()).GetProperty("ShortName").GetString());
+    }
 }

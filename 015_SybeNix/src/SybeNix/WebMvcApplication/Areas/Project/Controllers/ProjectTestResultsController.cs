@@ -465,8 +465,8 @@ namespace SybeNix.WebMvcApplication.Areas.Project.Controllers
                                           || !string.IsNullOrWhiteSpace(value.Name))
                         .Select(value =>
                         {
-                            var itemValue = value.Value ?? value.Name ?? string.Empty;
-                            var itemName = value.Name ?? itemValue;
+                            var itemValue = !string.IsNullOrWhiteSpace(value.Value) ? value.Value : value.Name ?? string.Empty;
+                            var itemName = !string.IsNullOrWhiteSpace(value.Name) ? value.Name : itemValue;
                             var combinedValue = BugTrackerHelper.CombineAdvancedSettingValue(itemName, itemValue);
 
                             return new TestLibraryBugTrackerConfigurationListValueViewModel
@@ -486,13 +486,9 @@ namespace SybeNix.WebMvcApplication.Areas.Project.Controllers
                         Values = listValues
                     });
                 }
-                catch
+                catch (Exception ex)
                 {
-                    return Json(new TestLibraryBugTrackerConfigurationListValuesResponse
-                    {
-                        IsSuccess = true,
-                        Values = new List<TestLibraryBugTrackerConfigurationListValueViewModel>()
-                    });
+                    return Json(CreateBugTrackerConfigurationListValuesError(ex.Message));
                 }
             });
         }
@@ -653,7 +649,11 @@ namespace SybeNix.WebMvcApplication.Areas.Project.Controllers
                 try
                 {
                     result.Name = normalizedName;
-                    result.ShortName = ProjectTestResultBasicsHelper.NormalizeShortName(request.ShortName);
+
+                    if (request.ShortName != null)
+                    {
+                        result.ShortName = ProjectTestResultBasicsHelper.NormalizeShortName(request.ShortName);
+                    }
 
                     if (hasMode)
                     {
