@@ -87,8 +87,8 @@ public sealed partial class ProjectUsersController : ProjectMvcBaseController {
 			List<TestLibraryBugTrackerConfigurationListValueViewModel> values = resultBtListValues?.Values?
 				.Where(x => !string.IsNullOrWhiteSpace(x.Value) || !string.IsNullOrWhiteSpace(x.Name))
 				.Select(x => {
-					string value = x.Value ?? x.Name ?? string.Empty;
-					string name = x.Name ?? value;
+					string value = !string.IsNullOrWhiteSpace(x.Value) ? x.Value : x.Name ?? string.Empty;
+					string name = !string.IsNullOrWhiteSpace(x.Name) ? x.Name : value;
 					string text = BugTrackerHelper.CombineAdvancedSettingValue(name, value);
 					return new TestLibraryBugTrackerConfigurationListValueViewModel {
 						Name = name,
@@ -103,11 +103,8 @@ public sealed partial class ProjectUsersController : ProjectMvcBaseController {
 				IsSuccess = true,
 				Values = values,
 			});
-		} catch {
-			return Json(new TestLibraryBugTrackerConfigurationListValuesResponse {
-				IsSuccess = true,
-				Values = [],
-			});
+		} catch (Exception ex) {
+			return Json(CreateUserBugTrackerListValuesError(ex.Message));
 		}
 	});
 }
