@@ -470,7 +470,8 @@ namespace SybeNix.WebMvcApplication.Areas.Project.Controllers
                 project.Settings.RequirementsEnabled
                 && new ReqRootUserActionsController(project, user).CanImportExport(),
             ReviewWorkbookHtmlTemplateReportKind =>
-                new SybeNix.Runtime.Code.BusinessLogic.Base.RootNodeTreeController(project, user).CanViewWorkbook(),
+                ProjectExperimentalWebAreas.IsEnabled(settings, "reviews")
+                && project.Settings.ReviewSettings.EnableReview,
             _ => false
         };
 
