@@ -487,27 +487,36 @@ namespace SybeNix.WebMvcApplication.Areas.Project.Controllers
                 rendered = finalConverter.FinalizeInlineImageUrls(rendered);
             }
 
-            // Script elements, inline on* handler attributes and quoted javascript: href
-            // attributes are stripped from the rendered template before it is sent as HTML.
+            // Script elements, inline on* handler attributes and javascript: URL attributes are
+            // stripped from the rendered template, until none remain, before it is sent as HTML.
             return SanitizeReviewPreviewHtml(rendered);
         }
 
         private static readonly Regex ScriptElementRegex = new Regex(
-            @"<script\b[^<]*(?:(?!</script>)<[^<]*)*</script\s*>",
+            @"<script\b[\s\S]*?(?:</script\s*>|$)",
             RegexOptions.IgnoreCase | RegexOptions.Singleline | RegexOptions.Compiled);
         private static readonly Regex InlineEventAttributeRegex = new Regex(
-            @"\s+on[a-z]+\s*=\s*(?:""[^""]*""|'[^']*'|[^\s>]+)",
+            @"[\s/]+on[a-z]+\s*=\s*(?:""[^""]*""|'[^']*'|[^\s>]+)",
             RegexOptions.IgnoreCase | RegexOptions.Compiled);
         private static readonly Regex JavaScriptHrefAttributeRegex = new Regex(
-            @"\s+href\s*=\s*([""'])\s*javascript:[\s\S]*?\1",
+            @"[\s/]+(?:href|src|action|formaction|xlink:href)\s*=\s*(?:([""'])\s*javascript:[\s\S]*?\1|javascript:[^\s>]*)",
             RegexOptions.IgnoreCase | RegexOptions.Compiled);
 
         private static string SanitizeReviewPreviewHtml(string renderedHtml)
         {
-            // The three removals run in sequence, each applied to the result of the one before.
-            var htmlWithoutScripts = ScriptElementRegex.Replace(renderedHtml, string.Empty);
-            var htmlWithoutInlineEvents = InlineEventAttributeRegex.Replace(htmlWithoutScripts, string.Empty);
-            return JavaScriptHrefAttributeRegex.Replace(htmlWithoutInlineEvents, string.Empty);
+            // The three removals run in sequence, each applied to the result of the one before,
+            // and the sequence repeats until the output no longer changes.
+            var html = renderedHtml;
+            string previous;
+            do
+            {
+                previous = html;
+                var htmlWithoutScripts = ScriptElementRegex.Replace(html, string.Empty);
+                var htmlWithoutInlineEvents = InlineEventAttributeRegex.Replace(htmlWithoutScripts, string.Empty);
+                html = JavaScriptHrefAttributeRegex.Replace(htmlWithoutInlineEvents, string.Empty);
+            }
+            while (!string.Equals(html, previous, StringComparison.Ordinal));
+            return html;
         }
 
         private IActionResult SaveRequirementReviewSettings(Project project, User user, ReviewSettingsSaveRequest request, string expected)
