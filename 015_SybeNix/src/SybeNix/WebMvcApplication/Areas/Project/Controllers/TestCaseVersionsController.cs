@@ -57,12 +57,12 @@ public sealed class TestCaseVersionsController : ProjectMvcBaseController
                 // downloads all carry them.
                 FilePreviewResponse.Secure(Response);
                 // Preview returns a JSON description whose link points back at this action with
-                // preview set; no file bytes are sent on this branch.
+                // preview content set; no file bytes are sent on this branch.
                 if (preview)
                 {
                     using var source = new MemoryStream(content.Content, false);
                     return Json(OfficePreviewResponse.Describe(source, content.Asset.FileName,
-                        Url.Action(nameof(Asset), new { testCaseID, revisionID, assetID, preview = true }), Logger,
+                        Url.Action(nameof(Asset), new { testCaseID, revisionID, assetID, previewContent = true }), Logger,
                         HttpContext.RequestAborted));
                 }
                 if (previewContent && OfficePreviewResponse.Supports(content.Asset.FileName))
