@@ -294,6 +294,7 @@ public sealed class TestDataMatrixController(
             // Only the preview shows the current binding next to the proposed one. Mutations have
             // already redirected.
             model.CurrentBinding = service.GetBinding(variantId);
+            if (model.CurrentBinding != null) PrepareDataBindingPreview(model.CurrentBinding);
             if (model.Binding != null) PrepareDataBindingPreview(model.Binding);
         }
         catch (TestDataException exception)
