@@ -157,7 +157,7 @@ public sealed partial class TestLibraryController : ProjectMvcBaseController
         /// </summary>
         internal TestLibraryBugTrackerConfigurationListValueViewModel ToConfigurationListValue(DorbevanListItem x)
         {
-            var value = x.Value ?? x.Name ?? string.Empty;
+            var value = string.IsNullOrWhiteSpace(x.Value) ? x.Name ?? string.Empty : x.Value;
             var name = x.Name ?? value;
             var combined = BugTrackerHelper.CombineAdvancedSettingValue(name, value);
             return new TestLibraryBugTrackerConfigurationListValueViewModel { Name = name, Value = combined, Text = combined };
@@ -254,7 +254,7 @@ public sealed partial class TestLibraryController : ProjectMvcBaseController
             // has a key, an issue id or an alternative issue id. A null request or a null Issues
             // list leaves the list empty, so the call ends with the "select at least one" error.
             var issues = request?.Issues
-                .Where(x => !string.IsNullOrWhiteSpace(x.Key) || !string.IsNullOrWhiteSpace(x.IssueId) || !string.IsNullOrWhiteSpace(x.AlternativeIssueId))
+                ?.Where(x => !string.IsNullOrWhiteSpace(x.Key) || !string.IsNullOrWhiteSpace(x.IssueId) || !string.IsNullOrWhiteSpace(x.AlternativeIssueId))
                 .ToList() ?? new List<TestLibraryBugTrackerIssueViewModel>();
 
             if (issues.Count <= 0)
