@@ -128,11 +128,10 @@ namespace SybeNix.WebMvcApplication.Areas.Project.Controllers
 					            !string.IsNullOrWhiteSpace(x.Name))
 					.Select(x =>
 					{
-						// A missing value takes the name and a missing name takes the value, so
-						// each kept entry has both. Only null is replaced; an empty string is kept
-						// as it is.
-						var resolvedValue = x.Value ?? x.Name ?? string.Empty;
-						var resolvedName = x.Name ?? resolvedValue;
+						// A missing or blank value takes the name and a missing or blank name takes
+						// the value, so each kept entry has both.
+						var resolvedValue = !string.IsNullOrWhiteSpace(x.Value) ? x.Value : x.Name ?? string.Empty;
+						var resolvedName = !string.IsNullOrWhiteSpace(x.Name) ? x.Name : resolvedValue;
 						// Value and Text both carry the combined form, so what the screen sends
 						// back is the combined string, not the raw tracker value.
 						var resolvedText = BugTrackerHelper.CombineAdvancedSettingValue(

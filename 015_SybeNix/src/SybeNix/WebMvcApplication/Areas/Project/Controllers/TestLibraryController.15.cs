@@ -309,8 +309,8 @@ namespace SybeNix.WebMvcApplication.Areas.Project.Controllers
                     .Where(x => !string.IsNullOrWhiteSpace(x.Value) || !string.IsNullOrWhiteSpace(x.Name))
                     .Select(x =>
                     {
-                        var value = x.Value ?? x.Name ?? string.Empty;
-                        var name = x.Name ?? value;
+                        var value = !string.IsNullOrWhiteSpace(x.Value) ? x.Value : x.Name ?? string.Empty;
+                        var name = !string.IsNullOrWhiteSpace(x.Name) ? x.Name : value;
                         var text = BugTrackerHelper.CombineAdvancedSettingValue(name, value);
                         return new TestLibraryBugTrackerConfigurationListValueViewModel
                         {
@@ -329,13 +329,9 @@ namespace SybeNix.WebMvcApplication.Areas.Project.Controllers
                     Values = values
                 });
             }
-            catch
+            catch (Exception ex)
             {
-                return this.Json(new TestLibraryBugTrackerConfigurationListValuesResponse
-                {
-                    IsSuccess = true,
-                    Values = []
-                });
+                return this.Json(CreateBugTrackerConfigurationListValuesError(ex.Message));
             }
         }
     }

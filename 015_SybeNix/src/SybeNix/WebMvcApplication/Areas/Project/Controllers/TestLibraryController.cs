@@ -526,8 +526,8 @@ namespace SybeNix.WebMvcApplication.Areas.Project.Controllers {
             return items?
                 .Where(x => !string.IsNullOrWhiteSpace(x.Value) || !string.IsNullOrWhiteSpace(x.Name))
                 .Select(x => new BugTrackerIssueSearchOptionViewModel {
-                    Value = x.Value ?? x.Name ?? string.Empty,
-                    Text = x.Name ?? x.Value ?? string.Empty
+                    Value = !string.IsNullOrWhiteSpace(x.Value) ? x.Value : x.Name ?? string.Empty,
+                    Text = !string.IsNullOrWhiteSpace(x.Name) ? x.Name : x.Value ?? string.Empty
                 })
                 .Where(x => !string.IsNullOrWhiteSpace(x.Value) || !string.IsNullOrWhiteSpace(x.Text))
                 .ToList() ?? new List<BugTrackerIssueSearchOptionViewModel>();
