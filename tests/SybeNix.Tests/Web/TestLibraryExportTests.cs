@@ -1,6 +1,7 @@
 using System.Net;
 using System.Net.Http.Json;
 using System.Text.Json;
+using System.Text.RegularExpressions;
 using Xunit;
 
 namespace SybeNix.Tests.Web;
@@ -34,5 +35,25 @@ public sealed class TestLibraryExportTests(WebServerFixture server)
         // A root report of the reports page previews its workbook as well.
         JsonElement coverage = await user.GetFromJsonAsync<JsonElement>("/project/test-library/report/test-case-coverage/export?includeChildUnits=true&reportPreview=1");
         Assert.Single(coverage.GetProperty("preview").GetProperty("sheets").EnumerateArray());
+    }
+
+    [Fact]
+    public async Task TheLibraryExportWithoutChosenColumnsHasPlainTextCells()
+    {
+        string id = await server.CreateExampleProjectAsync("Plain export");
+        using HttpClient user = server.CreateClient();
+        await server.SignInProjectAdminAsync(user, id);
+        int variantId = server.WithProject(id, project => project.TestCaseManager.GetTestCaseByID(1).PrimaryVariant.ID);
+        user.DefaultRequestHeaders.Add("RequestVerificationToken",
+            Regex.Match(await user.GetStringAsync("/project/test-library"), "name=\"__RequestVerificationToken\" type=\"hidden\" value=\"([^\"]+)\"").Groups[1].Value);
+        await user.PostAsJsonAsync("/project/test-library/case/variant-texts", new { TestCaseId = 1, VariantId = variantId, TestStepsHtml = "<p>Sign in</p><p>Pay</p>" });
+
+        var export = await user.GetAsync("/project/test-library/export/xlsx");
+        Assert.Equal(HttpStatusCode.OK, export.StatusCode);
+        using var workbook = new ClosedXML.Excel.XLWorkbook(await export.Content.ReadAsStreamAsync());
+        var cells = workbook.Worksheets.First().CellsUsed().Select(cell => cell.GetString()).ToArray();
+        Assert.NotEmpty(cells);
+        Assert.Contains(cells, text => text.Contains("Sign in", StringComparison.Ordinal));
+        Assert.DoesNotContain(cells, text => text.Contains("</p>", StringComparison.Ordinal));
     }
 }

@@ -175,11 +175,12 @@ namespace SybeNix.WebMvcApplication.Areas.Project.Controllers
         [NotNull]
         private static DataTable PrepareTestLibraryUniversalExportDataTable([NotNull] DataTable table, [CanBeNull] string[] columns, TestLibraryUniversalExportMode mode)
         {
-            // With no column ids requested, the table is returned exactly as generated. It skips
-            // both the caption changes and the HTML-to-text step below.
+            // With no column ids requested, all generated columns are kept. It skips the caption
+            // changes but still applies the per-format text handling.
             HashSet<string> requestedColumnIds = NormalizeTestLibraryUniversalExportColumnIds(columns);
             if (requestedColumnIds.Count <= 0)
             {
+                PrepareTestLibraryUniversalExportTextValues(table, mode);
                 return table;
             }
 
@@ -190,6 +191,7 @@ namespace SybeNix.WebMvcApplication.Areas.Project.Controllers
             // an empty request and the full table is returned.
             if (requestedDefinitions.Length == 0)
             {
+                PrepareTestLibraryUniversalExportTextValues(table, mode);
                 return table;
             }
 
