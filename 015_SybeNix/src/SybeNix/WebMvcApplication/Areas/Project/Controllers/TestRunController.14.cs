@@ -131,8 +131,8 @@ public sealed partial class TestRunController : ProjectMvcBaseController
                         .Where(x => !string.IsNullOrWhiteSpace(x.Value) || !string.IsNullOrWhiteSpace(x.Name))
                         .Select(x =>
                         {
-                            string rawValue = x.Value ?? x.Name ?? string.Empty;
-                            string rawDisplayName = x.Name ?? rawValue;
+                            string rawValue = !string.IsNullOrWhiteSpace(x.Value) ? x.Value : x.Name ?? string.Empty;
+                            string rawDisplayName = !string.IsNullOrWhiteSpace(x.Name) ? x.Name : rawValue;
 
                             // Value and Text both carry the combined name/value form, so the
                             // editor stores the same string it shows and sorts on it.
