@@ -81,7 +81,7 @@ namespace SybeNix.WebMvcApplication.Areas.Project.Controllers
 				user,
 				request.ItemKind,
 				request.Id,
-				out _,
+				out var settingsProvider,
 				out var definition,
 				out var provider);
 			if (failureResult != null)
@@ -92,7 +92,7 @@ namespace SybeNix.WebMvcApplication.Areas.Project.Controllers
 			if (!provider.IsUsable)
 			{
 				return this.Json(CreatePerformedTestsBugTrackerListValuesError(
-					WebUiRes.UiTheBugTrackerIsNotFullyConfiguredFor_C89EA4CB));
+					string.Format(WebUiRes.UiTheBugTrackerIsNotFullyConfiguredFor_C89EA4CB, settingsProvider.ProvidingContextInfo)));
 			}
 
 			try

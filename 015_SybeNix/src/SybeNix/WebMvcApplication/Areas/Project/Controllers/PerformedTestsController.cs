@@ -343,7 +343,7 @@ namespace SybeNix.WebMvcApplication.Areas.Project.Controllers
                 // configuration message is returned instead.
                 if (!projectProvider.IsUsable)
                 {
-                    return Json(CreatePerformedTestsBugTrackerProjectsError(WebUiRes.UiTheBugTrackerIsNotFullyConfiguredFor_C89EA4CB));
+                    return Json(CreatePerformedTestsBugTrackerProjectsError(string.Format(WebUiRes.UiTheBugTrackerIsNotFullyConfiguredFor_C89EA4CB, settingsProvider!.ProvidingContextInfo)));
                 }
 
                 try
@@ -419,7 +419,7 @@ namespace SybeNix.WebMvcApplication.Areas.Project.Controllers
 
                 if (!projectProvider.IsUsable)
                 {
-                    return Json(CreatePerformedTestsBugTrackerListValuesError(WebUiRes.UiTheBugTrackerIsNotFullyConfiguredFor_C89EA4CB));
+                    return Json(CreatePerformedTestsBugTrackerListValuesError(string.Format(WebUiRes.UiTheBugTrackerIsNotFullyConfiguredFor_C89EA4CB, settingsProvider!.ProvidingContextInfo)));
                 }
 
                 try
@@ -450,7 +450,7 @@ namespace SybeNix.WebMvcApplication.Areas.Project.Controllers
                 }
                 catch (BugTrackerApi.Common.Exceptions.BugTrackerException ex) when (ex.ErrorType == BugTrackerApi.Common.Exceptions.ErrorType.DataNotFound)
                 {
-                    return Json(CreatePerformedTestsBugTrackerListValuesError(WebUiRes.UiTheBugTrackerIsNotFullyConfiguredFor_C89EA4CB));
+                    return Json(CreatePerformedTestsBugTrackerListValuesError(string.Format(WebUiRes.UiTheBugTrackerIsNotFullyConfiguredFor_C89EA4CB, settingsProvider!.ProvidingContextInfo)));
                 }
                 catch (BugTrackerApi.Common.Exceptions.BugTrackerException ex)
                 {

@@ -81,7 +81,7 @@ namespace SybeNix.WebMvcApplication.Areas.Project.Controllers
                 var provider = GetProvider(project);
                 if (!provider.IsUsable)
                 {
-                    return Json(CreateAdvancedSettingsListValuesError(WebUiRes.UiTheBugTrackerIsNotFullyConfiguredFor_C89EA4CB));
+                    return Json(CreateAdvancedSettingsListValuesError(string.Format(WebUiRes.UiTheBugTrackerIsNotFullyConfiguredFor_C89EA4CB, project.ProvidingContextInfo)));
                 }
 
                 try
@@ -895,7 +895,7 @@ namespace SybeNix.WebMvcApplication.Areas.Project.Controllers
                 var provider = GetProvider(project);
                 if (!provider.IsUsable)
                 {
-                    return Json(CreateProjectsError(WebUiRes.UiTheBugTrackerIsNotFullyConfiguredFor_C89EA4CB));
+                    return Json(CreateProjectsError(string.Format(WebUiRes.UiTheBugTrackerIsNotFullyConfiguredFor_C89EA4CB, project.ProvidingContextInfo)));
                 }
 
                 try
@@ -959,7 +959,7 @@ namespace SybeNix.WebMvcApplication.Areas.Project.Controllers
 
             var provider = GetProvider(project);
             if (!provider.IsUsable)
-                return JsonError(WebUiRes.UiTheBugTrackerIsNotFullyConfiguredFor_C89EA4CB);
+                return JsonError(string.Format(WebUiRes.UiTheBugTrackerIsNotFullyConfiguredFor_C89EA4CB, project.ProvidingContextInfo));
             // GitLab issue states are fixed, so no remote lookup is made.
             if (provider.BugtrackerType == BugTrackerType.GitLab)
             {

@@ -324,7 +324,7 @@ namespace SybeNix.WebMvcApplication.Areas.Project.Controllers
 
                 if (!projectProvider.IsUsable)
                 {
-                    return Json(CreateBugTrackerImportProjectsError(WebUiRes.UiTheBugTrackerIsNotFullyConfiguredFor_C89EA4CB));
+                    return Json(CreateBugTrackerImportProjectsError(string.Format(WebUiRes.UiTheBugTrackerIsNotFullyConfiguredFor_C89EA4CB, result.ProvidingContextInfo)));
                 }
 
                 try
@@ -421,7 +421,7 @@ namespace SybeNix.WebMvcApplication.Areas.Project.Controllers
 
                 if (!projectProvider.IsUsable)
                 {
-                    return Json(CreateBugTrackerConfigurationListValuesError(WebUiRes.UiTheBugTrackerIsNotFullyConfiguredFor_C89EA4CB));
+                    return Json(CreateBugTrackerConfigurationListValuesError(string.Format(WebUiRes.UiTheBugTrackerIsNotFullyConfiguredFor_C89EA4CB, result.ProvidingContextInfo)));
                 }
 
                 try

@@ -10,6 +10,7 @@ using Resources;
 using SybeNix.Runtime.Code.BusinessLogic.BugTracker;
 using SybeNix.Runtime.Code.BusinessLogic.BugTracker.Settings.PropertyGridProvider;
 using SybeNix.Runtime.Code.BusinessLogic.Projects;
+using SybeNix.Runtime.Code.BusinessLogic.Projects.Settings;
 using SybeNix.Runtime.Code.BusinessLogic.UserManagement;
 using SybeNix.WebMvcApplication.Areas.Client.Code.BusinessLogic.Database;
 using SybeNix.WebMvcApplication.Areas.Client.Code.BusinessLogic.Users;
@@ -392,7 +393,7 @@ namespace SybeNix.WebMvcApplication.Areas.Project.Controllers {
                 // IsSuccess false, not as an error result, so the client can show the message in
                 // place.
                 if(!projectProvider.IsUsable) {
-                    return this.Json(CreateUserBugTrackerProjectsError(WebUiRes.UiTheBugTrackerIsNotFullyConfiguredFor_C89EA4CB));
+                    return this.Json(CreateUserBugTrackerProjectsError(string.Format(WebUiRes.UiTheBugTrackerIsNotFullyConfiguredFor_C89EA4CB, targetUser.ProvidingContextInfo)));
                 }
 
                 try {
@@ -473,7 +474,7 @@ namespace SybeNix.WebMvcApplication.Areas.Project.Controllers {
                 }
 
                 if(!projectProvider.IsUsable) {
-                    return this.Json(CreateUserBugTrackerListValuesError(WebUiRes.UiTheBugTrackerIsNotFullyConfiguredFor_C89EA4CB, request));
+                    return this.Json(CreateUserBugTrackerListValuesError(string.Format(WebUiRes.UiTheBugTrackerIsNotFullyConfiguredFor_C89EA4CB, targetUser.ProvidingContextInfo), request));
                 }
 
                 BugTrackerPropertyGridProviderBase userProvider = viewModel.GetPropertyGridProvider(targetUser);

@@ -6,6 +6,7 @@ using System.Collections.Generic;
 using System.Linq;
 using SybeNix.Runtime.Code.BusinessLogic.BugTracker.Settings.PropertyGridProvider;
 using SybeNix.Runtime.Code.BusinessLogic.Projects;
+using SybeNix.Runtime.Code.BusinessLogic.Projects.Settings;
 using SybeNix.Runtime.Code.BusinessLogic.UserManagement;
 using SybeNix.WebMvcApplication.Areas.Project.Code;
 using SybeNix.WebMvcApplication.Areas.Project.Code.BusinessLogic.Projects;
@@ -61,7 +62,7 @@ public sealed partial class ProjectUsersController : ProjectMvcBaseController {
 		}
 
 		if (!projectGridProvider!.IsUsable) {
-			return Json(CreateUserBugTrackerListValuesError(WebUiRes.UiTheBugTrackerIsNotFullyConfiguredFor_C89EA4CB));
+			return Json(CreateUserBugTrackerListValuesError(string.Format(WebUiRes.UiTheBugTrackerIsNotFullyConfiguredFor_C89EA4CB, targetUser!.ProvidingContextInfo)));
 		}
 
 		try {

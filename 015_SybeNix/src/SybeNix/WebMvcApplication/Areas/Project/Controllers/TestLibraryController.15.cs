@@ -271,7 +271,7 @@ namespace SybeNix.WebMvcApplication.Areas.Project.Controllers
             // must be usable, not just present.
             if (projectSettings is not ProjectPropertyGridProvider projectProvider || !projectProvider.IsUsable)
             {
-                return this.Json(CreateBugTrackerConfigurationListValuesError(WebUiRes.UiTheBugTrackerIsNotFullyConfiguredFor_C89EA4CB));
+                return this.Json(CreateBugTrackerConfigurationListValuesError(string.Format(WebUiRes.UiTheBugTrackerIsNotFullyConfiguredFor_C89EA4CB, itemSettings.ProvidingContextInfo)));
             }
 
             var itemProvider = bugTrackerModule.GetPropertyGridProvider(itemSettings);

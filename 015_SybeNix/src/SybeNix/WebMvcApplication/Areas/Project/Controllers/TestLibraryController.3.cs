@@ -9,6 +9,7 @@ using Microsoft.AspNetCore.Mvc;
 using Ralvenor.VoyagerLibrary.Core.Logging;
 using SybeNix.Runtime.Code.BusinessLogic.BugTracker.Settings.PropertyGridProvider;
 using SybeNix.Runtime.Code.BusinessLogic.Projects;
+using SybeNix.Runtime.Code.BusinessLogic.Projects.Settings;
 using SybeNix.Runtime.Code.BusinessLogic.Quicks.Styles;
 using SybeNix.Runtime.Code.BusinessLogic.TestUnitsAndCases.TestCases;
 using SybeNix.Runtime.Code.BusinessLogic.TestUnitsAndCases.TestUnits;
@@ -420,14 +421,14 @@ public sealed partial class TestLibraryController : ProjectMvcBaseController
 
             if (!IsBugTrackerUsable(project, bugTrackerModule, testCase))
             {
-                return Json(CreateBugTrackerIssueCapabilitiesError(WebUiRes.UiTheBugTrackerIsNotFullyConfiguredFor_C89EA4CB));
+                return Json(CreateBugTrackerIssueCapabilitiesError(string.Format(WebUiRes.UiTheBugTrackerIsNotFullyConfiguredFor_C89EA4CB, project.ProvidingContextInfo)));
             }
 
             ProjectPropertyGridProvider projectProvider = CreateBugTrackerProjectProvider(project, bugTrackerModule);
 
             if (projectProvider == null)
             {
-                return Json(CreateBugTrackerIssueCapabilitiesError(WebUiRes.UiTheBugTrackerIsNotFullyConfiguredFor_C89EA4CB));
+                return Json(CreateBugTrackerIssueCapabilitiesError(string.Format(WebUiRes.UiTheBugTrackerIsNotFullyConfiguredFor_C89EA4CB, project.ProvidingContextInfo)));
             }
 
             BugTrackerPropertyGridProviderBase testCaseProvider = CreateTestCaseBugTrackerProvider(bugTrackerModule, testCase);
@@ -520,7 +521,7 @@ public sealed partial class TestLibraryController : ProjectMvcBaseController
 
             if (!IsBugTrackerUsable(project, bugTrackerModule, testCase))
             {
-                return Json(CreateBugTrackerIssueSearchError(WebUiRes.UiTheBugTrackerIsNotFullyConfiguredFor_C89EA4CB));
+                return Json(CreateBugTrackerIssueSearchError(string.Format(WebUiRes.UiTheBugTrackerIsNotFullyConfiguredFor_C89EA4CB, project.ProvidingContextInfo)));
             }
 
             // A missing or unreadable body is reported like an empty query.
@@ -533,7 +534,7 @@ public sealed partial class TestLibraryController : ProjectMvcBaseController
 
             if (projectProvider == null)
             {
-                return Json(CreateBugTrackerIssueSearchError(WebUiRes.UiTheBugTrackerIsNotFullyConfiguredFor_C89EA4CB));
+                return Json(CreateBugTrackerIssueSearchError(string.Format(WebUiRes.UiTheBugTrackerIsNotFullyConfiguredFor_C89EA4CB, project.ProvidingContextInfo)));
             }
 
             BugTrackerPropertyGridProviderBase testCaseProvider = CreateTestCaseBugTrackerProvider(bugTrackerModule, testCase);

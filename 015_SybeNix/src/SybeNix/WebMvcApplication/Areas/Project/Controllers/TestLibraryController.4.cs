@@ -10,6 +10,7 @@ using SybeNix;
 using SybeNix.Runtime.Code.BusinessLogic.Base;
 using SybeNix.Runtime.Code.BusinessLogic.BugTracker;
 using SybeNix.Runtime.Code.BusinessLogic.Projects;
+using SybeNix.Runtime.Code.BusinessLogic.Projects.Settings;
 using SybeNix.Runtime.Code.BusinessLogic.TestUnitsAndCases;
 using SybeNix.Runtime.Code.BusinessLogic.TestUnitsAndCases.TestCases;
 using SybeNix.Runtime.Code.BusinessLogic.TestUnitsAndCases.TestUnits;
@@ -69,7 +70,7 @@ namespace SybeNix.WebMvcApplication.Areas.Project.Controllers
 
                 if (!IsBugTrackerUsable(project, bugTrackerModule, testCase))
                 {
-                    return Json(CreateBugTrackerItemCreateError(Localization.WebUiRes.UiTheBugTrackerIsNotFullyConfiguredFor_C89EA4CB));
+                    return Json(CreateBugTrackerItemCreateError(string.Format(Localization.WebUiRes.UiTheBugTrackerIsNotFullyConfiguredFor_C89EA4CB, project.ProvidingContextInfo)));
                 }
 
                 // A null request body and a missing issue list both become an empty list here, so
@@ -198,7 +199,7 @@ namespace SybeNix.WebMvcApplication.Areas.Project.Controllers
 
                 if (!IsBugTrackerUsable(project, bugTrackerModule, testCase))
                 {
-                    return Json(CreateBugTrackerItemCreateError(Localization.WebUiRes.UiTheBugTrackerIsNotFullyConfiguredFor_C89EA4CB));
+                    return Json(CreateBugTrackerItemCreateError(string.Format(Localization.WebUiRes.UiTheBugTrackerIsNotFullyConfiguredFor_C89EA4CB, project.ProvidingContextInfo)));
                 }
 
                 // When only one bug per test case is allowed, creation is refused once any item is
@@ -268,7 +269,7 @@ namespace SybeNix.WebMvcApplication.Areas.Project.Controllers
 
                 if (!IsBugTrackerUsable(project, bugTrackerModule, testCase))
                 {
-                    return Json(CreateBugTrackerItemCreateError(Localization.WebUiRes.UiTheBugTrackerIsNotFullyConfiguredFor_C89EA4CB));
+                    return Json(CreateBugTrackerItemCreateError(string.Format(Localization.WebUiRes.UiTheBugTrackerIsNotFullyConfiguredFor_C89EA4CB, project.ProvidingContextInfo)));
                 }
 
                 BugTrackerItem item = bugTrackerModule.BugTrackerItemManager.GetBugTrackerItemByID(bugTrackerItemId);
@@ -408,7 +409,7 @@ namespace SybeNix.WebMvcApplication.Areas.Project.Controllers
                 // refresh covers every item, not one case.
                 if (!IsBugTrackerUsable(project, bugTrackerModule, null))
                 {
-                    return Json(BugTrackerStatusSyncResponseFactory.CreateError(Localization.WebUiRes.UiTheBugTrackerIsNotFullyConfiguredFor_C89EA4CB));
+                    return Json(BugTrackerStatusSyncResponseFactory.CreateError(string.Format(Localization.WebUiRes.UiTheBugTrackerIsNotFullyConfiguredFor_C89EA4CB, project.ProvidingContextInfo)));
                 }
 
                 var controller = new TestUnitRootUserActionsController(project, user);
@@ -456,7 +457,7 @@ namespace SybeNix.WebMvcApplication.Areas.Project.Controllers
 
                 if (!IsBugTrackerUsable(project, bugTrackerModule, testCase))
                 {
-                    return Json(BugTrackerStatusSyncResponseFactory.CreateError(Localization.WebUiRes.UiTheBugTrackerIsNotFullyConfiguredFor_C89EA4CB));
+                    return Json(BugTrackerStatusSyncResponseFactory.CreateError(string.Format(Localization.WebUiRes.UiTheBugTrackerIsNotFullyConfiguredFor_C89EA4CB, project.ProvidingContextInfo)));
                 }
 
                 var controller = new TestCaseUserActionsController(project, user);

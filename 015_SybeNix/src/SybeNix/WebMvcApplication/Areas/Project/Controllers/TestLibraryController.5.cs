@@ -15,6 +15,7 @@ using SybeNix.Runtime.Code.BusinessLogic.BugTracker;
 using SybeNix.Runtime.Code.BusinessLogic.BugTracker.Settings;
 using SybeNix.Runtime.Code.BusinessLogic.BugTracker.Settings.PropertyGridProvider;
 using SybeNix.Runtime.Code.BusinessLogic.Projects;
+using SybeNix.Runtime.Code.BusinessLogic.Projects.Settings;
 using SybeNix.Runtime.Code.BusinessLogic.Settings;
 using SybeNix.Runtime.Code.BusinessLogic.TestUnitsAndCases.TestCases;
 using SybeNix.Runtime.Code.BusinessLogic.TestUnitsAndCases.TestUnits;
@@ -79,7 +80,7 @@ namespace SybeNix.WebMvcApplication.Areas.Project.Controllers
             // the loop.
             if (!this.IsBugTrackerUsable(proj, bugTrackerModule))
             {
-                return Json(BugTrackerStatusSyncResponseFactory.CreateError(WebUiRes.UiTheBugTrackerIsNotFullyConfiguredFor_C89EA4CB));
+                return Json(BugTrackerStatusSyncResponseFactory.CreateError(string.Format(WebUiRes.UiTheBugTrackerIsNotFullyConfiguredFor_C89EA4CB, proj.ProvidingContextInfo)));
             }
 
             TestUnitUserActionsController testUnitActionsController = new(proj, u);
@@ -382,7 +383,7 @@ namespace SybeNix.WebMvcApplication.Areas.Project.Controllers
             // gives the same "not fully configured" message.
             if (loadedProvider == null || !loadedProvider.IsUsable || !this.IsBugTrackerUsable(project, bugTrackerModule))
             {
-                return Json(createError(WebUiRes.UiTheBugTrackerIsNotFullyConfiguredFor_C89EA4CB));
+                return Json(createError(string.Format(WebUiRes.UiTheBugTrackerIsNotFullyConfiguredFor_C89EA4CB, project.ProvidingContextInfo)));
             }
 
             provider = loadedProvider;

@@ -93,7 +93,7 @@ namespace SybeNix.WebMvcApplication.Areas.Project.Controllers {
                 SybeNix.Runtime.Code.BusinessLogic.BugTracker.Settings.PropertyGridProvider.ProjectPropertyGridProvider bugTrackerProvider =
                     effectivePropertyGridProvider as SybeNix.Runtime.Code.BusinessLogic.BugTracker.Settings.PropertyGridProvider.ProjectPropertyGridProvider;
                 if (bugTrackerProvider == null || !bugTrackerProvider.IsUsable) {
-                    return Json(CreateBugTrackerImportProjectsError(WebUiRes.UiTheBugTrackerIsNotFullyConfiguredFor_C89EA4CB));
+                    return Json(CreateBugTrackerImportProjectsError(string.Format(WebUiRes.UiTheBugTrackerIsNotFullyConfiguredFor_C89EA4CB, settingsProvider.ProvidingContextInfo)));
                 }
 
                 // This provider is read for values only. The connection is always made through the
@@ -195,7 +195,7 @@ namespace SybeNix.WebMvcApplication.Areas.Project.Controllers {
                 SybeNix.Runtime.Code.BusinessLogic.BugTracker.Settings.PropertyGridProvider.ProjectPropertyGridProvider bugTrackerProvider =
                     effectivePropertyGridProvider as SybeNix.Runtime.Code.BusinessLogic.BugTracker.Settings.PropertyGridProvider.ProjectPropertyGridProvider;
                 if (bugTrackerProvider == null || !bugTrackerProvider.IsUsable) {
-                    return Json(CreateBugTrackerConfigurationListValuesError(WebUiRes.UiTheBugTrackerIsNotFullyConfiguredFor_C89EA4CB));
+                    return Json(CreateBugTrackerConfigurationListValuesError(string.Format(WebUiRes.UiTheBugTrackerIsNotFullyConfiguredFor_C89EA4CB, settingsProvider.ProvidingContextInfo)));
                 }
 
                 SybeNix.Runtime.Code.BusinessLogic.BugTracker.Settings.PropertyGridProvider.BugTrackerPropertyGridProviderBase sourcePropertyGridProvider = webBugTrackerModule.GetPropertyGridProvider(settingsProvider);
@@ -462,7 +462,7 @@ namespace SybeNix.WebMvcApplication.Areas.Project.Controllers {
             SybeNix.Runtime.Code.BusinessLogic.BugTracker.Settings.PropertyGridProvider.ProjectPropertyGridProvider bugTrackerProvider =
                 bugTrackerModule.GetPropertyGridProvider(project) as SybeNix.Runtime.Code.BusinessLogic.BugTracker.Settings.PropertyGridProvider.ProjectPropertyGridProvider;
             if (bugTrackerProvider == null || !bugTrackerProvider.IsUsable) {
-                return Json(createError(WebUiRes.UiTheBugTrackerIsNotFullyConfiguredFor_C89EA4CB));
+                return Json(createError(string.Format(WebUiRes.UiTheBugTrackerIsNotFullyConfiguredFor_C89EA4CB, project.ProvidingContextInfo)));
             }
 
             // A root-level import creates test units, so the user needs import/export, add-unit

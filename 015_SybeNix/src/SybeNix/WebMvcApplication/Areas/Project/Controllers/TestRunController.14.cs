@@ -86,7 +86,7 @@ public sealed partial class TestRunController : ProjectMvcBaseController
 
             if (!projectPropertyGridProvider.IsUsable)
             {
-                return this.Json(CreateDetailsBugTrackerListValuesError(WebUiRes.UiTheBugTrackerIsNotFullyConfiguredFor_C89EA4CB));
+                return this.Json(CreateDetailsBugTrackerListValuesError(string.Format(WebUiRes.UiTheBugTrackerIsNotFullyConfiguredFor_C89EA4CB, dynamicProvider.ProvidingContextInfo)));
             }
 
             try

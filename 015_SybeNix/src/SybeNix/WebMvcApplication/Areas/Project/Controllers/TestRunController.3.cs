@@ -112,7 +112,8 @@ public sealed partial class TestRunController : ProjectMvcBaseController {
                 // usable. Otherwise the client gets a JSON error instead of an exception from the
                 // API.
                 if (!projectProvider.IsUsable) {
-                    return Json(CreateDetailsBugTrackerProjectsError(WebUiRes.UiTheBugTrackerIsNotFullyConfiguredFor_C89EA4CB));
+                    return Json(CreateDetailsBugTrackerProjectsError(
+                        string.Format(WebUiRes.UiTheBugTrackerIsNotFullyConfiguredFor_C89EA4CB, settings.ProvidingContextInfo)));
                 }
 
                 try {
@@ -207,7 +208,7 @@ public sealed partial class TestRunController : ProjectMvcBaseController {
                         Issuetype = request?.Issuetype,
                         RequiredIssueTypeFieldId = request?.RequiredIssueTypeFieldId,
                         ValuesOnlyForAnyOfTheseNames = request?.ValuesOnlyForAnyOfTheseNames?.ToArray() ?? [],
-                        HandlingMode = target == "COMPONENTS"
+                        HandlingMode = target is "COMPONENTS" or "COMPONENT"
                             ? DorbevanHandlingModes.ListValues
                             : DorbevanHandlingModes.ListValuesAsGenericJsonEncodedFields,
                         SearchFilter = request?.SearchFilter,

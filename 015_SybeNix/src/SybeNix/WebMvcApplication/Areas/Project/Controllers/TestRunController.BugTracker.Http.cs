@@ -11,6 +11,7 @@ using System.Threading.Tasks;
 using SybeNix.Runtime.Code.BusinessLogic.BugTracker;
 using SybeNix.Runtime.Code.BusinessLogic.BugTracker.Settings.PropertyGridProvider;
 using SybeNix.Runtime.Code.BusinessLogic.Projects;
+using SybeNix.Runtime.Code.BusinessLogic.Projects.Settings;
 using SybeNix.Runtime.Code.BusinessLogic.TestPlansAndRuns.Common;
 using SybeNix.Runtime.Code.BusinessLogic.TestPlansAndRuns.PlannedTestCases;
 using SybeNix.Runtime.Code.BusinessLogic.TestPlansAndRuns.TestRuns;
@@ -65,11 +66,11 @@ namespace SybeNix.WebMvcApplication.Areas.Project.Controllers
 
 																																var module = new Code.BusinessLogic.Modules.BugTrackerModule(project, () => user);
 																																if (module == null || !module.IsEnabled)
-																																	return Json(CreateTestRunBugTrackerIssueCapabilitiesError(WebUiRes.UiTheBugTrackerIsNotFullyConfiguredFor_C89EA4CB));
+																																	return Json(CreateTestRunBugTrackerIssueCapabilitiesError(string.Format(WebUiRes.UiTheBugTrackerIsNotFullyConfiguredFor_C89EA4CB, project.ProvidingContextInfo)));
 
 																																var projectProvider = module.GetPropertyGridProvider(project) as ProjectPropertyGridProvider;
 																																if (projectProvider == null || !projectProvider.IsUsable)
-																																	return Json(CreateTestRunBugTrackerIssueCapabilitiesError(WebUiRes.UiTheBugTrackerIsNotFullyConfiguredFor_C89EA4CB));
+																																	return Json(CreateTestRunBugTrackerIssueCapabilitiesError(string.Format(WebUiRes.UiTheBugTrackerIsNotFullyConfiguredFor_C89EA4CB, project.ProvidingContextInfo)));
 
 																																BugTrackerPropertyGridProviderBase resultProvider = resultItem.CreatePropertyGridProvider(module);
 																																int bugTrackerProjectId = resultProvider.LookupBugTrackerProjectID();
@@ -143,11 +144,11 @@ namespace SybeNix.WebMvcApplication.Areas.Project.Controllers
 
 																																var module = new Code.BusinessLogic.Modules.BugTrackerModule(project, () => user);
 																																if (module == null || !module.IsEnabled)
-																																	return Json(CreateTestRunBugTrackerIssueSearchError(WebUiRes.UiTheBugTrackerIsNotFullyConfiguredFor_C89EA4CB));
+																																	return Json(CreateTestRunBugTrackerIssueSearchError(string.Format(WebUiRes.UiTheBugTrackerIsNotFullyConfiguredFor_C89EA4CB, project.ProvidingContextInfo)));
 
 																																var projectProvider = module.GetPropertyGridProvider(project) as ProjectPropertyGridProvider;
 																																if (projectProvider == null || !projectProvider.IsUsable)
-																																	return Json(CreateTestRunBugTrackerIssueSearchError(WebUiRes.UiTheBugTrackerIsNotFullyConfiguredFor_C89EA4CB));
+																																	return Json(CreateTestRunBugTrackerIssueSearchError(string.Format(WebUiRes.UiTheBugTrackerIsNotFullyConfiguredFor_C89EA4CB, project.ProvidingContextInfo)));
 
 																																if (request == null || IsTestRunBugTrackerIssueSearchQueryMissing(request))
 																																	return Json(CreateTestRunBugTrackerIssueSearchError(WebUiRes.UiEnterIssueIdsOrASearchText_A849F7F9));
@@ -379,7 +380,7 @@ namespace SybeNix.WebMvcApplication.Areas.Project.Controllers
 
 																																var projectProvider = module.GetPropertyGridProvider(project) as ProjectPropertyGridProvider;
 																																if (projectProvider == null || !projectProvider.IsUsable)
-																																	return Json(BugTrackerStatusSyncResponseFactory.CreateError(WebUiRes.UiTheBugTrackerIsNotFullyConfiguredFor_C89EA4CB));
+																																	return Json(BugTrackerStatusSyncResponseFactory.CreateError(string.Format(WebUiRes.UiTheBugTrackerIsNotFullyConfiguredFor_C89EA4CB, project.ProvidingContextInfo)));
 
 																																if (!TestRunsController.CanRefreshBugTrackerStatus(user, module))
 																																	return HttpForbiddenResult();

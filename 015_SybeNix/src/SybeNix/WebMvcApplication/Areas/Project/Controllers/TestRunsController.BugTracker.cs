@@ -4,6 +4,7 @@ using Ralvenor.VoyagerLibrary.Core.Common.IO;
 using SybeNix.Runtime.Code.BusinessLogic.BugTracker;
 using SybeNix.Runtime.Code.BusinessLogic.BugTracker.ImportIntoPlannedTestCases;
 using SybeNix.Runtime.Code.BusinessLogic.BugTracker.Settings.PropertyGridProvider;
+using SybeNix.Runtime.Code.BusinessLogic.Projects.Settings;
 using SybeNix.Runtime.Code.ThreadPooling;
 using SybeNix.WebMvcApplication.Areas.Project.Code.BusinessLogic.TestRuns;
 using SybeNix.WebMvcApplication.Localization;
@@ -28,7 +29,7 @@ public sealed partial class TestRunsController
         if (module is not { IsEnabled: true })
             return Json(BugTrackerStatusSyncResponseFactory.CreateError(WebUiRes.UiTheBugTrackerIsNotEnabled_157BEF5F));
         if (module.GetPropertyGridProvider(project) is not ProjectPropertyGridProvider { IsUsable: true })
-            return Json(BugTrackerStatusSyncResponseFactory.CreateError(WebUiRes.UiTheBugTrackerIsNotFullyConfiguredFor_C89EA4CB));
+            return Json(BugTrackerStatusSyncResponseFactory.CreateError(string.Format(WebUiRes.UiTheBugTrackerIsNotFullyConfiguredFor_C89EA4CB, project.ProvidingContextInfo)));
         if (!CanRefreshBugTrackerStatus(user, module)) return HttpForbiddenResult();
 
         var result = new BugTrackerStatusController(project).RefreshAllStatusFromBugTracker(module, module.Proxy, module.DoProxyProtect ?? (action => action()), _ => CancelMode.None, _ => { });
