@@ -75,4 +75,26 @@ public sealed class ReportsPageTests(WebServerFixture server)
         Assert.Equal("garravio.exe", tool.Content.Headers.ContentDisposition!.FileName);
         Assert.Equal("MZ"u8.ToArray(), (await tool.Content.ReadAsByteArrayAsync())[..2]);
     }
+
+    /// <summary>
+    /// Two reports rendered at the same time under different base addresses each keep their own base URL for inline images.
+    /// </summary>
+    [Fact]
+    public async Task ParallelReportRendersKeepTheirOwnInlineImageBaseUrl()
+    {
+        var converter = new SybeNix.WebMvcApplication.Areas.Client.Code.BusinessLogic.Projects.Full.FastWebApiHostInlineImageUrlConverter(null!);
+        var firstSet = new SemaphoreSlim(0);
+        var secondSet = new SemaphoreSlim(0);
+        Task<string> first = Task.Run(async () =>
+        {
+            converter.ServerBaseUrl = "http://first.example/";
+            firstSet.Release();
+            await secondSet.WaitAsync();
+            return converter.ServerBaseUrl;
+        });
+        await firstSet.WaitAsync();
+        await Task.Run(() => converter.ServerBaseUrl = "https://second.example/");
+        secondSet.Release();
+        Assert.Equal("http://first.example/", await first);
+    }
 }

@@ -34,10 +34,19 @@ namespace SybeNix.WebMvcApplication.Areas.Client.Code.BusinessLogic.Projects.Ful
         // The folder of an image source: "folder" in src="folder/file".
         private static readonly Regex ImageSourceFolder = new(@"(?<=\bsrc\s*=\s*[""']?)(?<folder>[^""'\s>]+)/(?=[^/""'\s>]+)", RegexOptions.Compiled | RegexOptions.IgnoreCase);
 
+        private readonly AsyncLocal<string> _requestServerBaseUrl = new();
+        private string _serverBaseUrl;
+
         /// <summary>
-        /// The absolute base URL of this server, ending with "/".
+        /// The absolute base URL of this server, ending with "/". A value set in a request holds for that request's
+        /// flow, so parallel requests under different base addresses don't see each other's; elsewhere the last set
+        /// value is read.
         /// </summary>
-        public string ServerBaseUrl { get; set; }
+        public string ServerBaseUrl
+        {
+            get => _requestServerBaseUrl.Value ?? _serverBaseUrl;
+            set => _serverBaseUrl = _requestServerBaseUrl.Value = value;
+        }
 
         public string MapImageFolderPathFromPseudoUrlToRealUrl(string folderPath)
         {
