@@ -262,7 +262,8 @@ namespace SybeNix.WebMvcApplication.Areas.Project.Controllers
 					&& start != 0
 					&& end > start)
 				{
-					for (int i = start; i <= end; i++)
+					long last = Math.Min(end, (long)start + TestRunBugTrackerIssuePreviewLimit - 1);
+					for (long i = start; i <= last; i++)
 					{
 						values.Add(i.ToString(CultureInfo.InvariantCulture));
 					}
