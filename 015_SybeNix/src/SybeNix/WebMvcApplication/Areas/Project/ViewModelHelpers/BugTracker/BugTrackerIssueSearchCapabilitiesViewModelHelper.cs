@@ -39,8 +39,8 @@ public static class BugTrackerIssueSearchCapabilitiesViewModelHelper
             .Where(x => !string.IsNullOrWhiteSpace(x.Value) || !string.IsNullOrWhiteSpace(x.Name))
             .Select(x => new BugTrackerIssueSearchOptionViewModel
             {
-                Value = x.Value ?? x.Name ?? string.Empty,
-                Text = x.Name ?? x.Value ?? string.Empty
+                Value = string.IsNullOrWhiteSpace(x.Value) ? (x.Name ?? string.Empty) : x.Value,
+                Text = string.IsNullOrWhiteSpace(x.Name) ? (x.Value ?? string.Empty) : x.Name
             })
             .Where(x => !string.IsNullOrWhiteSpace(x.Value) || !string.IsNullOrWhiteSpace(x.Text))
             .ToList() ?? new List<BugTrackerIssueSearchOptionViewModel>();
