@@ -634,10 +634,12 @@ namespace SybeNix.WebMvcApplication.Areas.Project.Controllers
             if (value == null)
                 return string.Empty;
 
-            // Dates at DateTime.MinValue or MaxValue skip the short "g" format and fall through to
-            // the generic formatting below.
+            // Dates at DateTime.MinValue or MaxValue count as unset and are shown empty.
             if (value is DateTime dateTime && dateTime > DateTime.MinValue && dateTime < DateTime.MaxValue)
                 return dateTime.ToString("g", System.Globalization.CultureInfo.CurrentUICulture);
+
+            if (value is DateTime)
+                return string.Empty;
 
             if (value is IFormattable formattable)
                 return formattable.ToString(null, System.Globalization.CultureInfo.CurrentUICulture) ?? string.Empty;

@@ -789,6 +789,11 @@ namespace SybeNix.WebMvcApplication.Areas.Project.Controllers
                 return dateTime.ToString("g", CultureInfo.CurrentUICulture);
             }
 
+            if (value is DateTime)
+            {
+                return string.Empty;
+            }
+
             if (value is IFormattable formattable)
             {
                 return formattable.ToString(null, CultureInfo.CurrentUICulture) ?? string.Empty;

@@ -579,6 +579,9 @@ deletedSizeText);
             if (value is DateTime && ((DateTime)value) > DateTime.MinValue && ((DateTime)value) < DateTime.MaxValue)
                 return ((DateTime)value).ToString("g", CultureInfo.CurrentUICulture);
 
+            if (value is DateTime)
+                return string.Empty;
+
             if (value is IFormattable)
                 return ((IFormattable)value).ToString(null, CultureInfo.CurrentUICulture) ?? string.Empty;
 

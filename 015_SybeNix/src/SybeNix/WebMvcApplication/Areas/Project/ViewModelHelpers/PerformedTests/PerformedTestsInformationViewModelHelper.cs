@@ -52,14 +52,14 @@ public static class PerformedTestsInformationViewModelHelper
 
     private static string FormatInformationValue(object? value)
     {
-        // MinValue and MaxValue dates count as unset and fall through to the IFormattable branch
-        // rather than being shown with the "g" format. Other formattable values use the UI
-        // culture.
+        // MinValue and MaxValue dates count as unset and are shown empty. Other formattable values
+        // use the UI culture.
         return value switch
         {
             null => string.Empty,
             DateTime dateTimeValue when dateTimeValue > DateTime.MinValue && dateTimeValue < DateTime.MaxValue
                 => dateTimeValue.ToString("g", CultureInfo.CurrentUICulture),
+            DateTime => string.Empty,
             IFormattable formattableValue => formattableValue.ToString(null, CultureInfo.CurrentUICulture) ?? string.Empty,
             _ => value.ToString() ?? string.Empty,
         };

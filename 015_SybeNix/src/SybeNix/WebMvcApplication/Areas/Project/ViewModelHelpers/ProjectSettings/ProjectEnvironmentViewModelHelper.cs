@@ -107,11 +107,15 @@ namespace SybeNix.WebMvcApplication.Areas.Project.ViewModelHelpers.ProjectSettin
         return string.Empty;
       }
 
-      // DateTime.MinValue and MaxValue are excluded so unset dates fall through to IFormattable
-      // and are not shown as short dates.
+      // DateTime.MinValue and MaxValue count as unset dates and are shown empty.
       if ((value is DateTime dateTime) && (dateTime > DateTime.MinValue) && (dateTime < DateTime.MaxValue))
       {
         return dateTime.ToString("g", System.Globalization.CultureInfo.CurrentUICulture);
+      }
+
+      if (value is DateTime)
+      {
+        return string.Empty;
       }
 
       if (value is IFormattable formattable)

@@ -167,11 +167,15 @@ namespace SybeNix.WebMvcApplication.Areas.Project.ViewModelHelpers.ProjectSettin
         return string.Empty;
       }
 
-      // Extreme DateTime values are skipped so uninitialized dates are not rendered as short
-      // dates.
+      // Extreme DateTime values count as uninitialized dates and are shown empty.
       if ((value is DateTime dateTime) && (dateTime > DateTime.MinValue) && (dateTime < DateTime.MaxValue))
       {
         return dateTime.ToString("g", System.Globalization.CultureInfo.CurrentUICulture);
+      }
+
+      if (value is DateTime)
+      {
+        return string.Empty;
       }
 
       if (value is IFormattable formattable)

@@ -141,14 +141,13 @@ public static class ProjectTestVariantViewModelHelper
     /// <returns>The formatted value text.</returns>
     private static string FormatInformationValue(object? value)
     {
-        // DateTime.MinValue and DateTime.MaxValue skip the short "g" date format and fall through
-        // to the IFormattable arm. That arm still formats them with the current UI culture, just
-        // in the default pattern.
+        // DateTime.MinValue and DateTime.MaxValue count as unset and are shown empty.
         return value switch
         {
             null => string.Empty,
             DateTime dateTimeValue when dateTimeValue > DateTime.MinValue && dateTimeValue < DateTime.MaxValue =>
                 dateTimeValue.ToString("g", CultureInfo.CurrentUICulture),
+            DateTime => string.Empty,
             IFormattable formattable => formattable.ToString(null, CultureInfo.CurrentUICulture) ?? string.Empty,
             _ => value.ToString() ?? string.Empty
         };

@@ -514,6 +514,7 @@ public sealed class RequirementDetailViewModelHelper
             null => string.Empty,
             DateTime dateTime when dateTime > DateTime.MinValue && dateTime < DateTime.MaxValue => dateTime
                 .ToString("g", CultureInfo.CurrentUICulture),
+            DateTime => string.Empty,
             IFormattable formattable => formattable.ToString(null, CultureInfo.CurrentUICulture) ?? string.Empty,
             _ => value.ToString() ?? string.Empty,
         };

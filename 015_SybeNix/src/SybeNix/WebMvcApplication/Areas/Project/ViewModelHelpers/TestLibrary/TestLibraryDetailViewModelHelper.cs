@@ -764,6 +764,7 @@ namespace SybeNix.WebMvcApplication.Areas.Project.ViewModelHelpers.TestLibrary
             {
                 DateTime dateTime when dateTime > DateTime.MinValue && dateTime < DateTime.MaxValue =>
                     dateTime.ToString("g", CultureInfo.CurrentUICulture),
+                DateTime => string.Empty,
                 IFormattable formattable => formattable.ToString(null, CultureInfo.CurrentUICulture) ?? string.Empty,
                 _ => value.ToString() ?? string.Empty
             };
