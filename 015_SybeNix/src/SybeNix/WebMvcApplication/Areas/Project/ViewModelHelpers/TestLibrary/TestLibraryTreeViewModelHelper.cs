@@ -544,7 +544,7 @@ public sealed class TestLibraryTreeViewModelHelper
 			ProjectSettings settings = project.Settings;
 			this.CanViewCase = canViewCase;
 			this.BugTrackerUsable = bugTrackerUsable;
-			this.CanWriteAllCases = UserManager.UserHasRole(project.Context.Host.CurrentUser, UserRole.ProjectManager, UserRole.Administrator);
+			this.CanWriteAllCases = UserManager.UserHasRole(user, UserRole.ProjectManager, UserRole.Administrator);
 			this.CanMoveAllCases = UserManager.UserHasRole(user, UserRole.ProjectManager, UserRole.Administrator);
 			this.HasVariants = settings.UseTestVariants;
 			this.ReviewEnabled = settings.ReviewSettings.EnableReview;
