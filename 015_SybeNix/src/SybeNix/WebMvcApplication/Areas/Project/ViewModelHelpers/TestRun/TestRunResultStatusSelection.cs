@@ -36,7 +36,8 @@ namespace SybeNix.WebMvcApplication.Areas.Project.ViewModelHelpers.TestRun
             }
 
             // Caps the input before splitting, so an oversized value is rejected cheaply.
-            if (value.Length > 1410 ||
+            if (value is null ||
+                value.Length > 1410 ||
                 value.Length < 2 ||
                 value[1] != ':' ||
                 value[0] is not ('0' or '1'))
