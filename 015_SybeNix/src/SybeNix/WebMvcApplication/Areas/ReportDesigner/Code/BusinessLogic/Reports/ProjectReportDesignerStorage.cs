@@ -121,9 +121,37 @@ namespace SybeNix.WebMvcApplication.Areas.ReportDesigner.Code.BusinessLogic.Repo
             var safeName = NormalizeFileName(requestedName);
             var folder = new DirectoryInfo(Path.Combine(session.Project.LocalResourcesFolderPath.FullName, safeCategory));
             folder.Create();
-            FileInfo file = CreateAvailableFile(folder, safeName);
-            WriteBytesAtomically(file, migratedContent);
+            FileInfo file;
+            while (true)
+            {
+                file = CreateAvailableFile(folder, safeName);
+                try
+                {
+                    WriteBytesAsNewFile(file, migratedContent);
+                    break;
+                }
+                catch (IOException) when (System.IO.File.Exists(file.FullName))
+                {
+                }
+            }
             return CreateToken(true, Path.GetRelativePath(session.Project.LocalResourcesFolderPath.FullName, file.FullName));
+        }
+
+        private static void WriteBytesAsNewFile(FileInfo path, byte[] content)
+        {
+            path.Directory?.Create();
+            var temp = $"{path.FullName}.{Guid.NewGuid():N}.tmp";
+            try
+            {
+                System.IO.File.WriteAllBytes(temp, content);
+                // The move fails if the target already exists, so an existing report is never replaced.
+                System.IO.File.Move(temp, path.FullName, overwrite: false);
+            }
+            finally
+            {
+                if (System.IO.File.Exists(temp))
+                    System.IO.File.Delete(temp);
+            }
         }
 
         public override bool CanSetData(string url)
@@ -210,9 +238,10 @@ namespace SybeNix.WebMvcApplication.Areas.ReportDesigner.Code.BusinessLogic.Repo
                 // Files directly in the root have an empty directory name; the category is only
                 // "ReportDesigner" when GetDirectoryName returns null.
                 var category = Path.GetDirectoryName(relative)?.Replace(Path.DirectorySeparatorChar, '/') ?? "ReportDesigner";
+                var stem = Path.GetFileNameWithoutExtension(file.Name);
                 yield return new ProjectReportDesignerItem(
                     CreateToken(isProjectReport, relative),
-                    Path.GetFileNameWithoutExtension(file.Name).Replace("report-", string.Empty, StringComparison.OrdinalIgnoreCase),
+                    stem.StartsWith("report-", StringComparison.OrdinalIgnoreCase) ? stem["report-".Length..] : stem,
                     category,
                     isProjectReport);
             }
@@ -308,8 +337,8 @@ namespace SybeNix.WebMvcApplication.Areas.ReportDesigner.Code.BusinessLogic.Repo
             var file = new FileInfo(Path.Combine(folder.FullName, requestedName));
             var index = 2;
             // Counts upward from 2 until a free name is found, e.g. "report-A (2).repx"; the check
-            // and the later write are not one step, so two parallel imports can pick the same
-            // name.
+            // and the later write are not one step, so an import writes without replacing and
+            // picks again when the name was taken meanwhile.
             while (file.Exists)
                 file = new FileInfo(Path.Combine(folder.FullName, $"{stem} ({index++}){Extension}"));
             return file;
@@ -581,12 +610,20 @@ namespace SybeNix.WebMvcApplication.Areas.ReportDesigner.Code.BusinessLogic.Repo
             if (!CanRunReport(user, metadata.Permissions)) throw new UnauthorizedAccessException();
 
             var report = ProjectReportDesignerDefinition.CreateRuntimeReport(content);
-            ApplyRootParameters(report, project, inlineImagesBaseUrl);
-            var dataSet = ProjectReportDesignerDefinition.CreateDataSet(content, project, report);
-            ProjectReportDesignerDefinition.ApplyDataSource(report, dataSet, content);
-            report.DisplayName = item.DisplayName;
-            report.RequestParameters = metadata.ShowReportParametersInputUI;
-            return report;
+            try
+            {
+                ApplyRootParameters(report, project, inlineImagesBaseUrl);
+                var dataSet = ProjectReportDesignerDefinition.CreateDataSet(content, project, report);
+                ProjectReportDesignerDefinition.ApplyDataSource(report, dataSet, content);
+                report.DisplayName = item.DisplayName;
+                report.RequestParameters = metadata.ShowReportParametersInputUI;
+                return report;
+            }
+            catch
+            {
+                report.Dispose();
+                throw;
+            }
         }
 
         private static bool CanRunRootItem(SybeNix.Runtime.Code.BusinessLogic.Projects.Project project, SybeNix.Runtime.Code.BusinessLogic.UserManagement.User user, ProjectReportDesignerItem item)
