@@ -1,5 +1,6 @@
 using System.Net;
 using System.Text.RegularExpressions;
+using SybeNix.WebMvcApplication.Localization;
 using Xunit;
 
 namespace SybeNix.Tests.Web;
@@ -33,5 +34,21 @@ public sealed class ReportDesignerTests(WebServerFixture server)
             new() { ["Report"] = report, ["Permissions.CanRoleTester"] = "true" });
         Assert.Equal(HttpStatusCode.Redirect, saved.StatusCode);
         Assert.Contains("version-restore", await user.GetStringAsync("/project/report-designer/versions?report=" + report));
+    }
+
+    [Fact]
+    public async Task ADefinitionWithAnEmptyQueryNameShowsTheValidationMessage()
+    {
+        var (projectId, _) = await server.CreateUpgradedProjectAsync("ReportQueries");
+        using HttpClient user = server.CreateClient();
+        await server.SignInProjectAdminAsync(user, projectId);
+        await WebServerFixture.PostFormAsync(user, "/project/report-designer", "/project/report-designer/create",
+            new() { ["category"] = "TestRun", ["name"] = "Open cases" });
+        string report = Regex.Match(await user.GetStringAsync("/project/report-designer"), "edit\\?report=([^\"]+)\"").Groups[1].Value;
+
+        var saved = await WebServerFixture.PostFormAsync(user, "/project/report-designer/definition?report=" + report, "/project/report-designer/definition",
+            new() { ["Report"] = report, ["Queries[0].Name"] = "", ["Queries[0].Sql"] = "SELECT 1" });
+        Assert.Equal(HttpStatusCode.OK, saved.StatusCode);
+        Assert.Contains(WebUiRes.UiReportQueryNamesUnique_Manual, await saved.Content.ReadAsStringAsync());
     }
 }

@@ -268,7 +268,7 @@ public partial class WebReportDesignerController
             ModelState.AddModelError(nameof(model.DataSourceProfileId), UiRes.UiReportDataSourceUnavailable_Manual);
         }
 
-        var queryNames = model.Queries.Select(x => x.Name.Trim()).Where(x => x.Length > 0).ToArray();
+        var queryNames = model.Queries.Select(x => (x.Name ?? string.Empty).Trim()).Where(x => x.Length > 0).ToArray();
         if (queryNames.Length != model.Queries.Count ||
             queryNames.Distinct(StringComparer.OrdinalIgnoreCase).Count() != queryNames.Length)
         {
