@@ -154,7 +154,7 @@ public sealed class SqlCeAiAccessStore : IAiAccessStore
 			new
 			{
 				ScopeKind = (int)settings.ScopeKind,
-				settings.ScopeReference
+				ScopeReference = NormalizeScope(settings.ScopeKind, settings.ScopeReference)
 			}, transaction);
 		foreach (AiAccessRule rule in rules)
 		{
