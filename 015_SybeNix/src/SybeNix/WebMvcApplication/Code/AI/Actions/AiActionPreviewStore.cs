@@ -100,7 +100,12 @@ public sealed class AiActionPreviewStore
       // The durable store is authoritative when configured. A persistence failure intentionally fails closed instead
       // of issuing a client-resumable receipt that another process could not honor.
       if (!_entries.TryAdd(token, entry))
-         throw new AiActionException(AiActionErrorCode.Execution);
+      {
+         // A same-process retry may already have hydrated this durable row under the same token.
+         if (_persistence is null || !_entries.TryGetValue(token, out var hydrated))
+            throw new AiActionException(AiActionErrorCode.Execution);
+         return CreatePreviewHandle(token, hydrated, false);
+      }
       // The durable insert has already succeeded here, so losing the local race still leaves the
       // winner's row as the one that is found.
       if (!_idempotencyTokens.TryAdd(idempotencyIndex, token))
@@ -130,6 +135,15 @@ public sealed class AiActionPreviewStore
          // Only waits for commits running in this process; a hydrated Committing entry cannot be
          // pulsed by anyone here.
          WaitForLocalCommit(entry);
+
+         // A hydrated Committing entry may since have been completed by another process.
+         if (entry.WasHydrated
+            && entry.State == AiActionPreviewState.Committing
+            && _persistence?.FindByToken(token) is { State: AiActionPreviewState.Committed, Result: not null } committed)
+         {
+            entry.Result = (JObject)committed.Result.DeepClone();
+            entry.State = AiActionPreviewState.Committed;
+         }
 
          if (entry.State == AiActionPreviewState.Committed)
          {
