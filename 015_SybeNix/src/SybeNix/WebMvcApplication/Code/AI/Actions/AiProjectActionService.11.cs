@@ -97,9 +97,8 @@ public sealed partial class AiProjectActionService {
         if (after is null) {
             return;
         }
-        // The incoming text is HTML-decoded before the comparison, so an entity-encoded copy of
-        // the stored raw text, such as "&amp;" for "&", does not count as a change.
-        after = System.Net.WebUtility.HtmlDecode(after) ?? string.Empty;
+        // The incoming text comes HTML-decoded from ValidateTexts and is stored as it is, so it
+        // is compared with the stored raw text without decoding it again.
         // Null and empty are treated as equal on both sides, and the comparison is ordinal, so
         // case-only edits still show up as changes.
         if (string.Equals(before ?? string.Empty, after, StringComparison.Ordinal)) {
