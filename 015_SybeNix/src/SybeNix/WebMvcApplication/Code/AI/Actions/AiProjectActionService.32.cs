@@ -94,7 +94,7 @@ namespace SybeNix.WebMvcApplication.Code.AI.Actions
             int fieldId = ReadPositiveId(cellArguments, "fieldId");
             // The value key may be omitted or null, which clears the cell; numbers, booleans and
             // objects are refused rather than converted to text.
-            if (cellArguments["value"]?.Type is not Newtonsoft.Json.Linq.JTokenType.String and not Newtonsoft.Json.Linq.JTokenType.Null) throw new AiActionException(RuntimeWebMain.AI.Actions.AiActionErrorCode.Conflict);
+            if (cellArguments["value"]?.Type is not Newtonsoft.Json.Linq.JTokenType.String and not Newtonsoft.Json.Linq.JTokenType.Null and not null) throw new AiActionException(RuntimeWebMain.AI.Actions.AiActionErrorCode.Conflict);
             string? value = cellArguments["value"]?.Value<string>();
             // A null value counts as length 0; strings longer than 100000 characters are rejected.
             if ((value?.Length ?? 0) > 100000) throw new AiActionException(RuntimeWebMain.AI.Actions.AiActionErrorCode.Conflict);
