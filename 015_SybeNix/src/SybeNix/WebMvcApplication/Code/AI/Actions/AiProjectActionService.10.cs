@@ -91,7 +91,7 @@ namespace SybeNix.WebMvcApplication.Code.AI.Actions
             // rejected instead of overflowing in the Value<int> call below. Zero and negative ids
             // are rejected. Non-integer tokens, including integral-looking floats such as 3.0,
             // fail the type check.
-            if (values.Any(value => value.Type != JTokenType.Integer || value.Value<long>() is <= 0 or > int.MaxValue))
+            if (values.Any(value => value.Type != JTokenType.Integer || !long.TryParse(value.ToString(), out var id) || id is <= 0 or > int.MaxValue))
                 throw new AiActionException(AiActionErrorCode.InvalidInput);
             // Duplicates collapse and the ids are sorted. For example [5, 3, 5] becomes [3, 5], so
             // equivalent selections produce the same request and the same stored arguments.

@@ -159,7 +159,7 @@ public sealed partial class AiProjectActionService
         // Only a JSON integer in 1..int.MaxValue is accepted; a float such as 3.0, a numeric
         // string, zero, a negative id or 2147483648 fails validation instead of being truncated or
         // wrapped by Value<int>().
-        if(v is not JValue { Type: JTokenType.Integer } || v.Value<long>() is <= 0 or > int.MaxValue)
+        if(v is not JValue { Type: JTokenType.Integer } || !long.TryParse(v.ToString(), out var id) || id is <= 0 or > int.MaxValue)
             throw new AiActionException(AiActionErrorCode.ValidationFailed);
         return v.Value<int>();
     }

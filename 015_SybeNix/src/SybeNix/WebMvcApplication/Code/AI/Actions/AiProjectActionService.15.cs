@@ -166,7 +166,7 @@ public sealed partial class AiProjectActionService {
         // Checks the value as a long before narrowing to int, so values above int.MaxValue are
         // rejected instead of overflowing. Zero and negative ids are rejected too.
         if (token is not { Type: JTokenType.Integer }
-            || token.Value<long>() is <= 0 or > int.MaxValue)
+            || !long.TryParse(token.ToString(), out var id) || id is <= 0 or > int.MaxValue)
             throw new AiActionException(AiActionErrorCode.InvalidArguments);
         return token.Value<int>();
     }

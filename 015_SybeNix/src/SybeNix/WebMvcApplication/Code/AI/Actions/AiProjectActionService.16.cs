@@ -314,7 +314,7 @@ public sealed partial class AiProjectActionService
     // Value<int>() conversion within int range.
     if (durationToken is null ||
         durationToken.Type != JTokenType.Integer ||
-        durationToken.Value<long>() is < 0 or > 31_536_000)
+        !long.TryParse(durationToken.ToString(), out var duration) || duration is < 0 or > 31_536_000)
       throw new AiActionException(AiActionErrorCode.Validation);
     var rows = rowArray.Select(ReadQuickRow).ToArray();
     // Besides the limit of 50 cells per row, the total number of cells across all rows is capped

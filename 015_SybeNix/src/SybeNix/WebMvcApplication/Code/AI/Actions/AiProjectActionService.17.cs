@@ -121,7 +121,7 @@ public sealed partial class AiProjectActionService
         var revisionToken = arguments["revision"];
         // Check the token type before reading the value, because Value<long> would also convert a
         // numeric string or a fraction; only a positive JSON integer is accepted as a revision.
-        if (revisionToken == null || revisionToken.Type != JTokenType.Integer || arguments.Value<long>("revision") <= 0L)
+        if (revisionToken == null || revisionToken.Type != JTokenType.Integer || !long.TryParse(revisionToken.ToString(), out var revisionValue) || revisionValue <= 0L)
             throw new AiActionException(AiActionErrorCode.InvalidArguments);
         var revision = arguments.Value<long>("revision");
         var clientPreviewFingerprint = ReadBoundedString(arguments, "previewFingerprint", 64);

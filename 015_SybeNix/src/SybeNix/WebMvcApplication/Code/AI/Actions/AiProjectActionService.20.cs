@@ -157,7 +157,7 @@ public sealed partial class AiProjectActionService
         // The range check runs on the long value so an integer above int.MaxValue is refused here
         // instead of overflowing in the later Value<int>() conversion; zero and negative ids are
         // refused as well.
-        if (token.Type != JTokenType.Integer || token.Value<long>() is <= 0 or > int.MaxValue)
+        if (token.Type != JTokenType.Integer || !long.TryParse(token.ToString(), out var id) || id is <= 0 or > int.MaxValue)
         {
             throw new AiActionException(RuntimeWebMain.AI.Actions.AiActionErrorCode.InvalidRequest);
         }

@@ -571,8 +571,8 @@ public sealed partial class AiProjectActionService
 			return null;
 		}
 		if (token.Type != JTokenType.Integer ||
-			token.Value<long>() <= 0 ||
-			token.Value<long>() > int.MaxValue)
+			!long.TryParse(token.ToString(), out var id) || id <= 0 ||
+			id > int.MaxValue)
 		{
 			throw new AiActionException(AiActionErrorCode.Validation);
 		}

@@ -249,7 +249,7 @@ public sealed partial class AiProjectActionService
 		// checked as long first so out-of-range JSON integers are rejected before the narrowing
 		// read to int.
 		if (arguments["targetTestUnitId"] is not { Type: JTokenType.Integer }
-			|| arguments["targetTestUnitId"]!.Value<long>() is < 0 or > int.MaxValue)
+			|| !long.TryParse(arguments["targetTestUnitId"]!.ToString(), out var targetTestUnitId) || targetTestUnitId is < 0 or > int.MaxValue)
 			throw new AiActionException(AiActionErrorCode.InvalidArguments);
 
 		// Between 1 and AiQuickRowLimit entries; the limit applies before duplicates are removed.
@@ -287,7 +287,7 @@ public sealed partial class AiProjectActionService
 		string itemKind = ReadProjectImportString(selection, "itemKind", 10, required: true).ToLowerInvariant();
 		if (itemKind is not ("unit" or "case")
 			|| selection["itemId"] is not { Type: JTokenType.Integer }
-			|| selection["itemId"]!.Value<long>() is <= 0 or > int.MaxValue)
+			|| !long.TryParse(selection["itemId"]!.ToString(), out var itemId) || itemId is <= 0 or > int.MaxValue)
 			throw new AiActionException(AiActionErrorCode.InvalidArguments);
 		return new TestLibraryProjectImportSelectionItem(itemKind, selection["itemId"]!.Value<int>());
 	}

@@ -99,7 +99,7 @@ public sealed partial class AiProjectActionService
         var token = arguments["itemId"];
         // The range is checked on the long value before the int read, so values above int.MaxValue
         // are rejected instead of overflowing.
-        if (token?.Type != JTokenType.Integer || token.Value<long>() <= 0 || token.Value<long>() > int.MaxValue)
+        if (token?.Type != JTokenType.Integer || !long.TryParse(token.ToString(), out var id) || id <= 0 || id > int.MaxValue)
             throw new AiActionException(AiActionErrorCode.InvalidArguments);
         return token.Value<int>();
     }
@@ -337,7 +337,7 @@ public sealed partial class AiProjectActionService
                 System.Globalization.CultureInfo.InvariantCulture, out long number))
             token = number;
         var minimum = allowZero ? 0L : 1L;
-        if (token?.Type != JTokenType.Integer || token.Value<long>() < minimum || token.Value<long>() > int.MaxValue)
+        if (token?.Type != JTokenType.Integer || !long.TryParse(token.ToString(), out var id) || id < minimum || id > int.MaxValue)
             throw new AiActionException(AiActionErrorCode.InvalidArguments);
         return token.Value<int>();
     }

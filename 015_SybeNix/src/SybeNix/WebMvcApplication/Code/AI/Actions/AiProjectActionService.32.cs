@@ -36,7 +36,7 @@ namespace SybeNix.WebMvcApplication.Code.AI.Actions
                     // means a value such as 3000000000 is rejected here instead of overflowing the
                     // int conversion below. Floats and numeric strings are refused by the type
                     // test.
-                    if (idToken.Type != Newtonsoft.Json.Linq.JTokenType.Integer || idToken.Value<long>() <= 0L || idToken.Value<long>() > int.MaxValue) throw new AiActionException(RuntimeWebMain.AI.Actions.AiActionErrorCode.Conflict);
+                    if (idToken.Type != Newtonsoft.Json.Linq.JTokenType.Integer || !long.TryParse(idToken.ToString(), out var id) || id <= 0L || id > int.MaxValue) throw new AiActionException(RuntimeWebMain.AI.Actions.AiActionErrorCode.Conflict);
                     variantId = idToken.Value<int>();
                 }
 #pragma warning restore CS8629
@@ -69,7 +69,7 @@ namespace SybeNix.WebMvcApplication.Code.AI.Actions
                 if (idToken != null && idToken.Type != Newtonsoft.Json.Linq.JTokenType.Null)
                 {
 #pragma warning disable CS8629 // Explicitly null-checked before reading the optional identifier.
-                    if (idToken.Type != Newtonsoft.Json.Linq.JTokenType.Integer || idToken.Value<long>() <= 0L || idToken.Value<long>() > int.MaxValue) throw new AiActionException(RuntimeWebMain.AI.Actions.AiActionErrorCode.Conflict);
+                    if (idToken.Type != Newtonsoft.Json.Linq.JTokenType.Integer || !long.TryParse(idToken.ToString(), out var id) || id <= 0L || id > int.MaxValue) throw new AiActionException(RuntimeWebMain.AI.Actions.AiActionErrorCode.Conflict);
                     rowId = idToken.Value<int>();
                 }
 #pragma warning restore CS8629
@@ -105,7 +105,7 @@ namespace SybeNix.WebMvcApplication.Code.AI.Actions
         /// Shared rule for bare ids inside arrays: a JSON integer in 1..int.MaxValue, checked as
         /// long before narrowing to int.
         /// </summary>
-        private static int ReadArrayId(Newtonsoft.Json.Linq.JToken token) => token.Type != Newtonsoft.Json.Linq.JTokenType.Integer || token.Value<long>() <= 0L || token.Value<long>() > int.MaxValue ? throw new AiActionException(RuntimeWebMain.AI.Actions.AiActionErrorCode.Conflict) : token.Value<int>();
+        private static int ReadArrayId(Newtonsoft.Json.Linq.JToken token) => token.Type != Newtonsoft.Json.Linq.JTokenType.Integer || !long.TryParse(token.ToString(), out var id) || id <= 0L || id > int.MaxValue ? throw new AiActionException(RuntimeWebMain.AI.Actions.AiActionErrorCode.Conflict) : token.Value<int>();
 
         /// <summary>
         /// Maps a variant operation result to the action error surfaced to the caller. All four

@@ -347,7 +347,7 @@ public sealed partial class AiProjectActionService
         // rejected rather than overflowing. An empty array is allowed.
         if (arguments[name] is not JArray array
             || array.Count > maximumCount
-            || array.Any(value => value.Type != JTokenType.Integer || value.Value<long>() is <= 0 or > int.MaxValue))
+            || array.Any(value => value.Type != JTokenType.Integer || !long.TryParse(value.ToString(), out var id) || id is <= 0 or > int.MaxValue))
         {
             throw new AiActionException(AiActionErrorCode.InvalidArguments);
         }

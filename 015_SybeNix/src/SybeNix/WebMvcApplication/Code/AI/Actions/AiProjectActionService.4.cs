@@ -258,7 +258,7 @@ public sealed partial class AiProjectActionService
   {
    // The type check comes before Value<long>. Floats or strings are rejected rather than
    // converted, and the long read lets values above int.MaxValue be caught before the int read.
-   if (token.Type != JTokenType.Integer || token.Value<long>() is <= 0 or > int.MaxValue)
+   if (token.Type != JTokenType.Integer || !long.TryParse(token.ToString(), out var id) || id is <= 0 or > int.MaxValue)
     throw new AiActionException(AiActionErrorCode.ValidationFailed);
    return token.Value<int>();
   }).ToArray();

@@ -127,7 +127,7 @@ public sealed partial class AiProjectActionService
         // The rule must be a JSON integer from 0 to 2 inclusive; it is checked as a long first so
         // huge numbers are rejected rather than overflowing when read as int.
         if (arguments["rule"]?.Type != JTokenType.Integer ||
-            arguments["rule"]!.Value<long>() is < 0 or > 2)
+            !long.TryParse(arguments["rule"]!.ToString(), out var ruleValue) || ruleValue is < 0 or > 2)
         {
             throw new AiActionException(AiActionErrorCode.InvalidRequest);
         }

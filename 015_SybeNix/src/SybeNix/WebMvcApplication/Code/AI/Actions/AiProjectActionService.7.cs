@@ -371,8 +371,8 @@ public sealed partial class AiProjectActionService
 			scope["requirementType"] is not { Type: JTokenType.String } ||
 			scope["requirementId"] is not { Type: JTokenType.Integer } ||
 			scope["testUnitId"] is not { Type: JTokenType.Integer } ||
-			scope.Value<long>("requirementId") is < 0 or > int.MaxValue ||
-			scope.Value<long>("testUnitId") is < 0 or > int.MaxValue)
+			!long.TryParse(scope["requirementId"]!.ToString(), out var requirementId) || requirementId is < 0 or > int.MaxValue ||
+			!long.TryParse(scope["testUnitId"]!.ToString(), out var testUnitId) || testUnitId is < 0 or > int.MaxValue)
 		{
 			throw new AiActionException(AiActionErrorCode.InvalidRequest);
 		}

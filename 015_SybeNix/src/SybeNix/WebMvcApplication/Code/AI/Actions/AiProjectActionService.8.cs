@@ -61,7 +61,7 @@ namespace SybeNix.WebMvcApplication.Code.AI.Actions {
             // Enum.TryParse also accepts numeric strings, so Enum.IsDefined is needed to turn away
             // values like "99" that parse but name no member.
             if (kindToken == null || kindToken.Type != JTokenType.String || !Enum.TryParse<TestCaseSynchronizeKind>(arguments["syncKind"].Value<string>(), false, out var kind)
-                || !Enum.IsDefined(kind) || !(arguments["plannedTestCaseIds"] is JArray ids) || ids.Count > AiQuickRowLimit || ids.Any(value => value.Type != JTokenType.Integer || value.Value<long>() <= 0 || value.Value<long>() > int.MaxValue)) throw new AiActionException(AiActionErrorCode.InvalidArguments);
+                || !Enum.IsDefined(kind) || !(arguments["plannedTestCaseIds"] is JArray ids) || ids.Count > AiQuickRowLimit || ids.Any(value => value.Type != JTokenType.Integer || !long.TryParse(value.ToString(), out var id) || id <= 0 || id > int.MaxValue)) throw new AiActionException(AiActionErrorCode.InvalidArguments);
             // Ids are deduplicated and sorted, so [5, 3, 5] becomes [3, 5], and the same selection
             // in any order gives one request. The length limit is checked before deduplication, so
             // duplicates still count toward it.

@@ -361,8 +361,8 @@ namespace SybeNix.WebMvcApplication.Code.AI.Actions
       // The value must be a JSON integer within 1..int.MaxValue, checked as long so that larger
       // numbers are rejected instead of overflowing in the int conversion; strings such as "5" and
       // floats are rejected.
-      if (token == null || token.Type != JTokenType.Integer || token.Value<long>() <= 0L
-        || token.Value<long>() > int.MaxValue) {
+      if (token == null || token.Type != JTokenType.Integer || !long.TryParse(token.ToString(), out var id) || id <= 0L
+        || id > int.MaxValue) {
         throw new AiActionException(AiActionErrorCode.InvalidArguments);
       }
       return token.Value<int>();

@@ -361,7 +361,7 @@ public sealed partial class AiProjectActionService
 		// and negatives are rejected, and the upper bound keeps the later Value<int>() read within
 		// int range.
 		if (durationToken is not { Type: JTokenType.Integer } ||
-			durationToken.Value<long>() is < 0 or > 31536000)
+			!long.TryParse(durationToken.ToString(), out var duration) || duration is < 0 or > 31536000)
 		{
 			throw new AiActionException(AiActionErrorCode.InvalidArguments);
 		}

@@ -26,7 +26,7 @@ internal static class ProjectStandardsApiContract
 				: null;
 		if (args.Properties().Any(p => !allowed.Contains(p.Name, StringComparer.Ordinal))
 			|| args["targetTestUnitId"] is not { Type: JTokenType.Integer } ||
-			args.Value<long>("targetTestUnitId") is < 1 or > int.MaxValue
+			!long.TryParse(args["targetTestUnitId"]!.ToString(), out var targetUnitId) || targetUnitId is < 1 or > int.MaxValue
 			|| args["items"] is not JArray items || items.Count > 200 || items.Count + sourceUnitIds.Length == 0
 			|| conflictHandling is not ("import" or "skip" or "rename"))
 			throw new AiActionException(AiActionErrorCode.Failed);
@@ -35,9 +35,9 @@ internal static class ProjectStandardsApiContract
 			if (item is not JObject value || value.Properties().Any(p => p.Name is not
 				("sourceTestCaseId" or "replaceLocalChanges" or "targetTestCaseId")) ||
 				value["sourceTestCaseId"] is not { Type: JTokenType.Integer } ||
-				value.Value<long>("sourceTestCaseId") is < 1 or > int.MaxValue ||
+				!long.TryParse(value["sourceTestCaseId"]!.ToString(), out var sourceId) || sourceId is < 1 or > int.MaxValue ||
 				(value["targetTestCaseId"] is { } target && (target.Type != JTokenType.Integer ||
-					target.Value<long>() is < 1 or > int.MaxValue)) ||
+					!long.TryParse(target.ToString(), out var targetId) || targetId is < 1 or > int.MaxValue)) ||
 				(value["replaceLocalChanges"] is { } replace && replace.Type != JTokenType.Boolean))
 				throw new AiActionException(AiActionErrorCode.Failed);
 			// An absent replaceLocalChanges defaults to false; targetTestCaseId stays null when
@@ -67,7 +67,7 @@ internal static class ProjectStandardsApiContract
 		// otherwise.
 		if (args["sourceTestUnitIds"] is null) return Array.Empty<int>();
 		if (args["sourceTestUnitIds"] is not JArray values || values.Count > 200 ||
-			values.Any(value => value.Type != JTokenType.Integer || value.Value<long>() is < 1 or > int.MaxValue))
+			values.Any(value => value.Type != JTokenType.Integer || !long.TryParse(value.ToString(), out var id) || id is < 1 or > int.MaxValue))
 			throw new AiActionException(AiActionErrorCode.Failed);
 		var ids = values.Values<int>().ToArray();
 		if (ids.Distinct().Count() != ids.Length) throw new AiActionException(AiActionErrorCode.Failed);
