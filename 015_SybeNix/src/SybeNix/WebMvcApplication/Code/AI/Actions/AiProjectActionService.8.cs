@@ -205,7 +205,7 @@ namespace SybeNix.WebMvcApplication.Code.AI.Actions {
             var result = copy ? PlannedContentStructureService.Copy(project, user, unit, target) : PlannedContentStructureService.Move(project, user, unit, target);
             // The reported parent ID follows the same rule as the preview: the parent unit if
             // there is one, otherwise the plan.
-            return CompletePlannedParentChange(result, PlannedTestUnitEntityType, PlannedTestUnitEntityType, target.Parent?.ID ?? target.Plan.ID, copy ? (Func<string, string>)AiActionLocalization.CopiedPlannedTestUnit : AiActionLocalization.MovedPlannedTestUnit);
+            return CompletePlannedParentChange(result, PlannedTestUnitEntityType, target.Parent == null ? "test-plan-template" : PlannedTestUnitEntityType, target.Parent?.ID ?? target.Plan.ID, copy ? (Func<string, string>)AiActionLocalization.CopiedPlannedTestUnit : AiActionLocalization.MovedPlannedTestUnit);
         }
         private static JObject CommitPlannedCaseCopy(Project project, User user, AiActionPreviewDraft draft) => CommitPlannedCaseParentChange(project, user, draft, true);
         private static JObject CommitPlannedCaseMove(Project project, User user, AiActionPreviewDraft draft) => CommitPlannedCaseParentChange(project, user, draft, false);
