@@ -94,9 +94,10 @@ public sealed partial class AiProjectActionService
                 "project.attachment.upload"
                 or "project.attachment.update"
                 or "project.attachment.delete";
-            // A non-string or missing ownerKind casts to null here and counts as a non-project
+            // A non-string or missing ownerKind counts as a non-project
             // owner.
-            bool projectArguments = (string?)arguments["ownerKind"] == "project";
+            bool projectArguments = arguments["ownerKind"]?.Type == JTokenType.String
+                && (string?)arguments["ownerKind"] == "project";
             if (projectArguments != projectCapability)
             {
                 throw new AiActionException(AiActionErrorCode.CapabilityNotAllowed);
