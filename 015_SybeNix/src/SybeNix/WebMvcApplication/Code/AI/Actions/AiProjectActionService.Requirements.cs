@@ -330,7 +330,7 @@ public sealed partial class AiProjectActionService
         string title = ReadTitle(arguments);
         string beforeTitle = unit.Title ?? string.Empty;
         bool? isArchive = null;
-        if (arguments.TryGetValue("isArchive", out JToken? archiveToken))
+        if (arguments.TryGetValue("isArchive", out JToken? archiveToken) && archiveToken.Type != JTokenType.Null)
         {
             // A non-boolean value such as the string "true" is rejected instead of being
             // converted.
