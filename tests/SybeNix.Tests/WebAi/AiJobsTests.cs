@@ -110,6 +110,33 @@ public sealed class AiJobsTests(WebServerFixture server) : IDisposable
     }
 
     [Fact]
+    public async Task TheSetUpWizardRefusesAnExistingProfileIdTypedWithSpacesAndLeavesThatProfileAsItWas()
+    {
+        using HttpClient admin = server.CreateClient();
+        await server.SignInAdminAsync(admin);
+        string profileId = "kept-" + Guid.NewGuid().ToString("N")[..8];
+        var saved = await WebServerFixture.PostFormAsync(admin, "/admin/ai/profile", "/admin/ai/profile/save", new()
+        {
+            ["IsNew"] = "True", ["ProfileId"] = profileId, ["DisplayName"] = "First", ["ProviderKind"] = "OpenAiCompatible",
+            ["DataZone"] = "OnPremises", ["OpenAiApiMode"] = "ChatCompletions", ["BaseUrl"] = provider.BaseUrl,
+            ["ModelId"] = ProviderServer.ModelId, ["MaximumOutputTokens"] = "16000", ["SecretSourceKind"] = "None"
+        });
+        Assert.Equal(HttpStatusCode.Redirect, saved.StatusCode);
+
+        var again = await WebServerFixture.PostFormAsync(admin, "/admin/ai/setup?providerKind=OpenAiCompatible", "/admin/ai/setup", new()
+        {
+            ["TemplateKey"] = "builtin:openai-compatible", ["ProviderKind"] = "OpenAiCompatible", ["ProfileId"] = " " + profileId + " ",
+            ["ConnectionId"] = profileId, ["DisplayName"] = "Second", ["BaseUrl"] = provider.BaseUrl, ["ModelId"] = ProviderServer.ModelId,
+            ["DataZone"] = "OnPremises", ["OpenAiApiMode"] = "ChatCompletions", ["SecretSourceKind"] = "ProtectedLocal",
+            ["SecretValue"] = "wizard-key", ["EnableAiFeatures"] = "true", ["ActivateProfile"] = "true"
+        });
+
+        Assert.NotEqual(HttpStatusCode.Redirect, again.StatusCode);
+        var profile = await server.Services.GetRequiredService<IAiProfileStore>().GetAsync(profileId, CancellationToken.None);
+        Assert.Equal("First", profile!.DisplayName);
+    }
+
+    [Fact]
     public async Task TheSetUpWizardGivesItsScriptTheTemplatesValuesAndTheProvidersModels()
     {
         using HttpClient admin = server.CreateClient();

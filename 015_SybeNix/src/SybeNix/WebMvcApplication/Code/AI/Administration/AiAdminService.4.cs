@@ -116,12 +116,12 @@ public sealed partial class AiAdminService
 
         // The profile and connection ids must be new. Setup never overwrites an existing profile
         // or connection, so a rollback cannot delete data it did not create.
-        if (await wbz.GetAsync(model.ProfileId, cancellationToken).ConfigureAwait(false) is not null)
+        if (await wbz.GetAsync(model.ProfileId.Trim(), cancellationToken).ConfigureAwait(false) is not null)
             throw new ArgumentException(
                 SybeNix.WebMvcApplication.Localization.AiProviderSetupLocalization.ProfileIdAlreadyUsed,
                 nameof(model.ProfileId));
 
-        if (await wco.GetConnectionAsync(model.ConnectionId, cancellationToken).ConfigureAwait(false)
+        if (await wco.GetConnectionAsync(model.ConnectionId.Trim(), cancellationToken).ConfigureAwait(false)
             is not null)
             throw new ArgumentException(
                 SybeNix.WebMvcApplication.Localization.AiProviderSetupLocalization.ConnectionIdAlreadyUsed,
