@@ -4,10 +4,16 @@ using System.Text.Json;
 using System.Text.RegularExpressions;
 using OpenAiCompatibleServer;
 using RuntimeWebMain.AI;
+using Microsoft.Extensions.DependencyInjection;
 using RuntimeWebMain.AI.KnowledgeGuidelines;
+using RuntimeWebMain.AI.RequirementReview;
 using RuntimeWebMain.Services;
+using SybeNix.Runtime.Code.BusinessLogic.Projects.KnowledgeGuidelines;
 using SybeNix.RuntimeClientServerShared.CommunicationModels.AI;
 using SybeNix.Tests.Web;
+using SybeNix.WebMvcApplication.Areas.Admin.ViewModels.Home;
+using SybeNix.WebMvcApplication.Code.AI.Administration;
+using SybeNix.WebMvcApplication.Code.AI.KnowledgeGuidelines;
 using SybeNix.WebMvcApplication.Localization;
 using Xunit;
 
@@ -299,6 +305,52 @@ public sealed class AiJobsTests(WebServerFixture server) : IDisposable
         var external = resolver.Resolve([guideline], "project-ai-chat-v1", AiDataZone.ExternalEU, DateTime.UtcNow);
         Assert.Empty(external.Guidelines);
         Assert.Equal(1, external.ExcludedByDataZoneCount);
+    }
+
+    [Fact]
+    public void AGuidelineAddedToARequirementReviewStartsItsTextOnTheLineAfterItsHeader()
+    {
+        var guideline = new AiKnowledgeGuidelineCandidate(Guid.NewGuid(), AiKnowledgeGuidelineResolutionScope.Project, 1, "Failures",
+            "Name a failed result by its step.", 5, true, null, null, ["review/requirements-v1"], OnPremisesOnly: false, DateTime.UtcNow);
+        var resolution = new AiKnowledgeGuidelineResolver().Resolve([guideline], "review/requirements-v1", AiDataZone.OnPremises, DateTime.UtcNow);
+
+        var input = AiKnowledgeGuidelineInputAugmenter.Add(new RequirementReviewInput
+        {
+            ProjectReference = "project", RequirementReference = "requirement", ObjectVersion = "1", Title = "Password reset",
+            PrimarySourceId = "requirement", Sources = []
+        }, resolution);
+
+        string[] lines = input.Sources.Single(source => source.SourceKind == "knowledge_guideline").Content.Split('\n');
+        Assert.Equal(2, lines.Length);
+        Assert.Equal("Name a failed result by its step.", lines[1]);
+    }
+
+    [Fact]
+    public async Task AnInactiveGuidelineIsNotMarkedAsConflictingWithActiveOnesOfTheSameTitle()
+    {
+        var service = server.Services.GetRequiredService<AiKnowledgeGuidelineAdminService>();
+        string title = "Clash " + Guid.NewGuid().ToString("N")[..8];
+        var saved = new List<AiKnowledgeGuidelineAdminMutationResult>();
+        foreach (bool active in new[] { true, true, false })
+            saved.Add(await service.SaveAsync(new AdminAiKnowledgeGuidelineSaveRequest
+            {
+                Title = title, Content = "Name a failed result by its step.", IsActive = active,
+                ValidFromUtc = new DateTime(2000, 1, 1), ValidUntilUtc = new DateTime(2000, 1, 2),
+                ProviderScope = AiKnowledgeGuidelineProviderScope.ApprovedProfiles, ScenarioIds = ["review/requirements-v1"]
+            }, "admin", CancellationToken.None));
+        try
+        {
+            Assert.All(saved, result => Assert.True(result.IsSuccess, result.Code));
+            var model = await service.CreateModelAsync(saved[2].Id, false, CancellationToken.None);
+
+            Assert.Equal([true, true, false], model.Guidelines.Where(item => item.Title == title).Select(item => item.HasConflict));
+            Assert.False(model.Editor!.HasConflict);
+        }
+        finally
+        {
+            foreach (var item in (await service.CreateModelAsync(null, false, CancellationToken.None)).Guidelines.Where(item => item.Title == title))
+                await service.DeleteAsync(item.Id, item.Revision, "admin", CancellationToken.None);
+        }
     }
 
     [Fact]

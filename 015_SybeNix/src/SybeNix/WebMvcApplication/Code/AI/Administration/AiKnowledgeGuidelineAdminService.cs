@@ -52,7 +52,7 @@ public sealed class AiKnowledgeGuidelineAdminService
                     item.Guideline.ContentVersion,
                     item.Guideline.Priority,
                     item.Guideline.IsActive,
-                    conflicts.Contains(NormalizeTitle(item.Guideline.Title)),
+                    item.Guideline.IsActive && conflicts.Contains(NormalizeTitle(item.Guideline.Title)),
                     item.Guideline.UpdatedUtc))
                 .ToArray()
         };
@@ -181,7 +181,7 @@ public sealed class AiKnowledgeGuidelineAdminService
         ValidUntilUtc = record.Guideline.ValidUntilUtc,
         ProviderScope = record.Guideline.ProviderScope,
         Scenarios = Scenarios(record.Guideline.ScenarioIds),
-        HasConflict = conflicts.Contains(NormalizeTitle(record.Guideline.Title))
+        HasConflict = record.Guideline.IsActive && conflicts.Contains(NormalizeTitle(record.Guideline.Title))
     };
     private static AdminAiKnowledgeGuidelineEditViewModel NewEditor() => new()
     {

@@ -64,7 +64,7 @@ public sealed class ProjectAiKnowledgeGuidelineEditorService
                     item.ContentVersion,
                     item.Priority,
                     item.IsActive,
-                    conflictTitles.Contains(NormalizeTitle(item.Title), StringComparer.Ordinal),
+                    item.IsActive && conflictTitles.Contains(NormalizeTitle(item.Title), StringComparer.Ordinal),
                     item.UpdatedUtc))
                 .ToArray()
         };
@@ -138,7 +138,7 @@ public sealed class ProjectAiKnowledgeGuidelineEditorService
             ValidUntilUtc = item.ValidUntilUtc,
             ProviderScope = item.ProviderScope,
             Scenarios = Scenarios(item.ScenarioIds),
-            HasConflict = conflicts.Contains(NormalizeTitle(item.Title), StringComparer.Ordinal)
+            HasConflict = item.IsActive && conflicts.Contains(NormalizeTitle(item.Title), StringComparer.Ordinal)
         };
 
     /// <summary>
