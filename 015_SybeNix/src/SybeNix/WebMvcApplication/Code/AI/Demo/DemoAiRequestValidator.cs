@@ -40,6 +40,7 @@ internal static class DemoAiRequestValidator
             || !completionLimit.TryGetInt32(out int tokens)
             || tokens < 1 || tokens > options.MaximumOutputTokens
             || !root.TryGetProperty("n", out JsonElement choices)
+            || choices.ValueKind != JsonValueKind.Number
             || !choices.TryGetInt32(out int choiceCount)
             || choiceCount != 1
             || !root.TryGetProperty("stream", out JsonElement stream)
