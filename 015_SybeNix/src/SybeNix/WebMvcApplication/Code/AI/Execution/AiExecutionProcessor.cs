@@ -314,6 +314,13 @@ public sealed partial class AiExecutionProcessor
         catch (OperationCanceledException) when (providerCancellation.IsCancellationRequested || stoppingToken.IsCancellationRequested)
         {
         }
+        catch (Exception exception)
+        {
+            // Without a working monitor the lease can no longer be renewed, so the provider call
+            // is stopped instead of running on under a lapsing lease.
+            logger?.LogWarning(exception, "The AI execution monitor {ExecutionId} failed with technical error {ExceptionType}.", claim.Execution.ExecutionId, exception.GetType().FullName);
+            await providerCancellation.CancelAsync();
+        }
     }
 
     private async Task FailAsync(
