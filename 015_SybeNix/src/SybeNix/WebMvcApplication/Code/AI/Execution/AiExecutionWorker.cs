@@ -76,7 +76,8 @@ public sealed class AiExecutionWorker : BackgroundService
                 AiExecutionClaim? claim;
                 try
                 {
-                    claim = await executionStore.TryClaimNextAsync(workerId, now, options.LeaseDuration, stoppingToken);
+                    claim = await executionStore.TryClaimNextAsync(workerId, timeProvider.GetUtcNow().UtcDateTime,
+                        options.LeaseDuration, stoppingToken);
                 }
                 catch
                 {
