@@ -178,13 +178,20 @@ WHERE [EntryId] = @Id AND [Revision] = @ExpectedRevision",
                     ProjectGlossaryGlobalDeleteResult.Conflict(existing.Revision));
             }
             // The revision check and delete run without a transaction, so the WHERE condition
-            // guards against a change in between; zero rows deleted is reported as a conflict.
+            // guards against a change in between; when zero rows are deleted the row is read again
+            // and reported as missing or as a conflict with its current revision.
             var deleted = connection.Execute(
                 "DELETE FROM [AiProjectGlossary] WHERE [EntryId] = @Id AND [Revision] = @ExpectedRevision",
                 new { Id = id, ExpectedRevision = expectedRevision });
-            return Task.FromResult(deleted == 1
-                ? ProjectGlossaryGlobalDeleteResult.Success()
-                : ProjectGlossaryGlobalDeleteResult.Conflict(expectedRevision));
+            if (deleted == 1) {
+                return Task.FromResult(ProjectGlossaryGlobalDeleteResult.Success());
+            }
+            var current = connection.QuerySingleOrDefault<ProjectGlossaryGlobalRow>(
+                "SELECT * FROM [AiProjectGlossary] WHERE [EntryId] = @Id",
+                new { Id = id });
+            return Task.FromResult(current is null
+                ? ProjectGlossaryGlobalDeleteResult.Missing()
+                : ProjectGlossaryGlobalDeleteResult.Conflict(current.Revision));
         }
 
         private ProjectGlossaryGlobalRecord Unprotect(ProjectGlossaryGlobalRow row) {
