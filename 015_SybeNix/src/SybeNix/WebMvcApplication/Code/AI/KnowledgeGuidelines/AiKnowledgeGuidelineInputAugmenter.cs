@@ -244,7 +244,7 @@ public static class AiKnowledgeGuidelineInputAugmenter
             + item.ScopeKind
             + "; version="
             + item.ContentVersion
-            + "\\n"
+            + "\n"
             + item.Content;
     }
 
