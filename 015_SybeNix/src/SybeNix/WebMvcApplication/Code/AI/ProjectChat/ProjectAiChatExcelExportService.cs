@@ -74,7 +74,7 @@ public sealed class ProjectAiChatExcelExportService
         var query = richResult.ExportQuery with
         {
             StepId = richResult.ResultId,
-            Limit = Math.Min(200, 200)
+            Limit = Math.Min(richResult.ExportQuery.Limit, 200)
         };
         var plan = new ProjectKnowledgeQueryPlan("project-knowledge-query/v1", [query]);
         var result = executionService.Execute(plan, project, user, cancellationToken);
