@@ -334,7 +334,7 @@ public sealed partial class ProjectAiChatExcelExporter
                 }
                 break;
             case ProjectKnowledgeFieldType.DateTime:
-                if (DateTimeOffset.TryParse(value, CultureInfo.InvariantCulture, DateTimeStyles.RoundtripKind, out var dateTime))
+                if (DateTimeOffset.TryParse(value, CultureInfo.InvariantCulture, DateTimeStyles.AssumeUniversal, out var dateTime))
                 {
                     // The parsed offset is turned into UTC, so the cell holds no offset. For
                     // example, a value at 14:00 with offset +02:00 is stored as 12:00.
