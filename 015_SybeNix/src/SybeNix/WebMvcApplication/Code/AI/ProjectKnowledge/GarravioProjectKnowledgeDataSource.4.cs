@@ -246,12 +246,16 @@ public sealed partial class GarravioProjectKnowledgeDataSource
         BugTrackerItemManager manager = module.BugTrackerItemManager;
         List<ProjectKnowledgeItem> items = this.VisibleDefectOwners(cancellationToken)
             .SelectMany(
-                owner => manager.GetBugTrackerItemsForObject(owner.Object)
-                    .Select(defect => new
-                    {
-                        Owner = owner,
-                        Defect = defect
-                    })
+                owner =>
+                {
+                    cancellationToken.ThrowIfCancellationRequested();
+                    return manager.GetBugTrackerItemsForObject(owner.Object)
+                        .Select(defect => new
+                        {
+                            Owner = owner,
+                            Defect = defect
+                        });
+                }
             )
             .GroupBy(item => item.Defect.ID)
             .Select(group => group.First())
@@ -311,7 +315,7 @@ public sealed partial class GarravioProjectKnowledgeDataSource
                      .Where(controller.CanViewChapter))
             {
                 // Cancellation is checked only in the requirements loop. The other owner loops
-                // rely on the check made for each defect in ReadDefectLinks.
+                // rely on the check made for each owner in ReadDefectLinks.
                 cancellationToken.ThrowIfCancellationRequested();
                 yield return new DefectOwner(
                     chapter, "requirement", chapter.TitleIntelligent ?? string.Empty,
