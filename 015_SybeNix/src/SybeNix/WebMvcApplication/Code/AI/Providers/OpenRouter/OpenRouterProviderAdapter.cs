@@ -189,7 +189,7 @@ public sealed class OpenRouterProviderAdapter(
       throw;
     }
     catch (Exception exception) when
-      (exception is HttpRequestException or TimeoutException ||
+      (exception is HttpRequestException or TimeoutException or OperationCanceledException ||
         exception.GetType().Name == "TimeoutRejectedException")
     {
       throw new AiProviderException(
