@@ -106,6 +106,8 @@ public sealed class QualityFlightRecorderService
             scope.ProjectReference,
             scope.UserReference,
             triggerHash);
+        if (stored.SnapshotId != snapshot.SnapshotId && stored.Trigger != request.Trigger)
+            throw new InvalidOperationException("The idempotency key is already bound to another quality-flight trigger.");
         var timeline = BuildTimeline(scope, user);
         return new QualityFlightCaptureResult(
             timeline.Entries.Single(entry => entry.SnapshotId == stored.SnapshotId),
