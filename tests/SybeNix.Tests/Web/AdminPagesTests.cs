@@ -224,4 +224,26 @@ public sealed partial class AdminPagesTests(WebServerFixture server)
         Assert.Equal(HttpStatusCode.OK, served.StatusCode);
         Assert.Equal("image/svg+xml", served.Content.Headers.ContentType!.MediaType);
     }
+
+    /// <summary>Company sign-in turned off on its page: the page opens again, showing it off.</summary>
+    [Fact]
+    public async Task CompanySignInTurnedOffOpensItsPageAgain()
+    {
+        using HttpClient admin = await AdminAsync();
+
+        var saved = await WebServerFixture.PostFormAsync(admin, "/admin/company-sign-in", "/admin/company-sign-in", new() { ["Enabled"] = "false" });
+
+        Assert.Equal(HttpStatusCode.Redirect, saved.StatusCode);
+        Assert.Equal(HttpStatusCode.OK, (await admin.GetAsync("/admin/company-sign-in")).StatusCode);
+    }
+
+    [Fact]
+    public async Task TheAiUsageCsvBeginsWithTheUtf8ByteOrderMark()
+    {
+        using HttpClient admin = await AdminAsync();
+
+        byte[] csv = await admin.GetByteArrayAsync("/admin/ai/usage/export/csv");
+
+        Assert.Equal(new byte[] { 0xEF, 0xBB, 0xBF }, csv.Take(3));
+    }
 }

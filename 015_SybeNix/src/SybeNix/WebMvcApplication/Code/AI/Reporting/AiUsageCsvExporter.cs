@@ -25,10 +25,10 @@ public static class AiUsageCsvExporter
 			AppendRow(builder, values.Select(Format));
 		}
 
-		// Passing true makes GetBytes emit the UTF-8 byte order mark, which spreadsheet programs
+		// Passing true makes GetPreamble return the UTF-8 byte order mark, which spreadsheet programs
 		// use to detect the encoding.
 		var preamble = new UTF8Encoding(true);
-		return preamble.GetBytes(builder.ToString());
+		return [.. preamble.GetPreamble(), .. preamble.GetBytes(builder.ToString())];
 	}
 
 	/// <summary>
