@@ -14,6 +14,8 @@ using RuntimeWebMain.AI.TestPlanning;
 using RuntimeWebMain.AI.TestSelection;
 using RuntimeWebMain.Services;
 using SybeNix.RuntimeClientServerShared.CommunicationModels.AI;
+using SybeNix.Runtime.Code.BusinessLogic.Attributes;
+using SybeNix.WebMvcApplication.Code.AI.Review;
 using Xunit;
 
 namespace SybeNix.Tests.AI;
@@ -232,5 +234,17 @@ public class AiDomainTests
 
         Assert.Throws<RequirementTestGenerationResponseException>(() => new RequirementTestGenerationResponseParser()
             .Parse(json.ToJsonString(), new HashSet<string> { "requirement:1" }, input.PrimarySourceId));
+    }
+
+    [Fact]
+    public void Review_attributes_beyond_the_content_limit_leave_only_whole_json_lines()
+    {
+        var values = Enumerable.Range(1, 10).Select(id => new AiReviewAttributeValue(id, "Category", $"Name {id}", new string('x', 1_000), AttributeStyleFieldType.MemoBox, false));
+
+        var content = GarravioAiReviewAttributeContentMaterializer.Materialize(values);
+
+        Assert.True(content.IsContextTruncated);
+        foreach (var line in content.Content!.Split('\n'))
+            Assert.Equal("x", JsonNode.Parse(line)!["value"]!.GetValue<string>()[..1]);
     }
 }

@@ -129,10 +129,23 @@ public static class GarravioAiReviewAttributeContentMaterializer
             return new AiReviewAttributeContent(null, truncated);
         }
 
-        // Each object is built whole, but the joined text is cut at 6,000 characters, which can
-        // leave the last JSON line incomplete.
-        MaterializedReviewText content = GarravioAiReviewTextMaterializer.LimitNormalizedText(string.Join('\n', safe), MaximumContentCharacters);
-        return new AiReviewAttributeContent(content.Value, truncated || content.IsTruncated);
+        // Each object is built whole, and only whole lines that fit within 6,000 characters are
+        // joined, so no JSON line is left incomplete.
+        int kept = 0;
+        int length = 0;
+        while (kept < safe.Count && length + (kept > 0 ? 1 : 0) + safe[kept].Length <= MaximumContentCharacters)
+        {
+            length += (kept > 0 ? 1 : 0) + safe[kept].Length;
+            kept++;
+        }
+
+        if (kept == 0)
+        {
+            return new AiReviewAttributeContent(null, true);
+        }
+
+        MaterializedReviewText content = GarravioAiReviewTextMaterializer.LimitNormalizedText(string.Join('\n', safe.Take(kept)), MaximumContentCharacters);
+        return new AiReviewAttributeContent(content.Value, truncated || content.IsTruncated || kept < safe.Count);
     }
 
     /// <summary>
