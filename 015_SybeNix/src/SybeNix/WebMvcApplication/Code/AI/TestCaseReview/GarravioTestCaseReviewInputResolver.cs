@@ -113,17 +113,24 @@ public sealed class GarravioTestCaseReviewInputResolver(Project project, User us
                 target.TitleIntelligent))
             .ToArray();
 
-        TestCaseReviewRelationValue[] relations = [.. requirements, .. dependedOn, .. dependedOnBy];
+        TestCaseReviewRelationValue[] relations =
+        [
+            .. requirements.Take(maximumRelationsPerType),
+            .. dependedOn.Take(maximumRelationsPerType),
+            .. dependedOnBy.Take(maximumRelationsPerType),
+        ];
         TestCaseReviewSourceMaterialization materialized = GarravioTestCaseReviewRelationMaterializer.Materialize(
             project.UniqueIDAsString,
             testCase.ID,
             relations,
             outputLanguage,
             cancellationToken);
-        // Each relation type fetches one item beyond its cap. So having more than 40 relations of
-        // any one type gives a combined length above 40 and marks the context as truncated.
-        // Exceeding 40 in total across all types also sets the flag.
-        return AddSourcesWithinBudget(sources, materialized) || relations.Length > maximumRelationsPerType;
+        // Each relation type fetches one item beyond its cap, and that extra item is trimmed before
+        // materializing. Having more than 40 relations of any one type marks the context as truncated.
+        return AddSourcesWithinBudget(sources, materialized)
+            || requirements.Length > maximumRelationsPerType
+            || dependedOn.Length > maximumRelationsPerType
+            || dependedOnBy.Length > maximumRelationsPerType;
     }
 
     private bool AddVisibleAttachments(
@@ -213,6 +220,7 @@ public sealed class GarravioTestCaseReviewInputResolver(Project project, User us
         // 10,000 comparisons cheap. Only the top matches are expanded with their primary variant
         // afterwards.
         var candidateValues = candidates
+            .Take(maximumComparisons)
             .Select(candidate => CreateComparisonValue(
                 candidate.ID,
                 candidate.TitleIntelligent,
