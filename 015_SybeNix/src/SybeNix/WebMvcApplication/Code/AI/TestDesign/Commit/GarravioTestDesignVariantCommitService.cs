@@ -112,7 +112,7 @@ namespace SybeNix.WebMvcApplication.Code.AI.TestDesign.Commit
 
         private static bool CanEdit(Project project, User user, TestCase testCase)
         {
-            return project.Settings.IsUserManagementDisabled || user.HasRole(UserRole.SystemAdministrator, UserRole.SuperAdministrator) || project.ObjectPermissionManager.HasUserPermissionOnObject(user, testCase, AllowedObjectPermissions.CanExecuteTestCase, ChildCheckMode.DontCheckChildObjects);
+            return project.Settings.IsUserManagementDisabled || user.HasRole(UserRole.SystemAdministrator, UserRole.SuperAdministrator) || project.ObjectPermissionManager.HasUserPermissionOnObject(user, testCase, AllowedObjectPermissions.FullAccess, ChildCheckMode.DontCheckChildObjects);
         }
 
         private static IReadOnlyList<TestDesignVariantCatalogGroup> ResolveCatalog(Project project, CancellationToken cancellationToken)
