@@ -5,6 +5,7 @@ using System.Collections.Generic;
 using System.Linq;
 using System.IO;
 using System.Text;
+using System.Text.RegularExpressions;
 using System.Threading;
 using System.Threading.Tasks;
 using System.Xml;
@@ -328,8 +329,8 @@ namespace SybeNix.WebMvcApplication.Code.Attachments
             }
             var instructions = fields.ToString();
             // Field codes are matched as plain substrings anywhere in the gathered text. "LINK "
-            // keeps its space so that "HYPERLINK" does not match.
-            if (new[] { "INCLUDEPICTURE", "INCLUDETEXT", "DDE", "DATABASE", "LINK " }.Any(value => instructions.Contains(value, StringComparison.OrdinalIgnoreCase))) throw new InvalidDataException("Externally loaded Word fields are not previewed.");
+            // keeps its space and is not matched where "HYPER" comes right before it.
+            if (new[] { "INCLUDEPICTURE", "INCLUDETEXT", "DDE", "DATABASE", "LINK " }.Any(value => value == "LINK " ? Regex.IsMatch(instructions, "(?<!HYPER)LINK ", RegexOptions.IgnoreCase | RegexOptions.CultureInvariant) : instructions.Contains(value, StringComparison.OrdinalIgnoreCase))) throw new InvalidDataException("Externally loaded Word fields are not previewed.");
             // Checked after every part, so it uses the counts gathered so far. For example, 5
             // slides at 14.75M pixels each come to about 73.8M and are rejected.
             if (budget.SlidePixels > 16_000_000 || budget.SlidePixels * budget.Slides > 64_000_000) throw new InvalidDataException("Office preview slide-rendering budget exceeded.");
