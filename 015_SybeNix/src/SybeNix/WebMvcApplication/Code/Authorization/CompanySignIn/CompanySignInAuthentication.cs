@@ -39,9 +39,8 @@ namespace SybeNix.WebMvcApplication.Code.Authorization.CompanySignIn
 		public CompanySignInProvider Read()
 		{
 			string value = AdminDatabaseSettingsManager.GetValue(Key);
-			// Disable stores an empty string, not null, so this deserializes that value instead of
-			// returning null.
-			return value == null ? null : JsonSerializer.Deserialize<CompanySignInProvider>(value);
+			// Disable stores an empty string, not null, so an empty value also returns null.
+			return string.IsNullOrEmpty(value) ? null : JsonSerializer.Deserialize<CompanySignInProvider>(value);
 		}
 
 		public string ReadSecret(CompanySignInProvider provider)
