@@ -66,9 +66,10 @@ namespace SybeNix.WebMvcApplication.Code.Base
                 // checking is enabled.
                 Session["Update"] = new UpdateController().CheckFromDb();
 
-                // CurrentUser is null when no project is loaded, so this line needs a loaded
-                // project.
-                Session["CanUpdate"] = CurrentUser.UserHasRole(UserRole.Administrator);
+                // CurrentUser is null when no project is loaded, so update rights then stay
+                // off.
+                var user = CurrentUser;
+                Session["CanUpdate"] = user != null && user.UserHasRole(UserRole.Administrator);
             }
         }
         #endregion
