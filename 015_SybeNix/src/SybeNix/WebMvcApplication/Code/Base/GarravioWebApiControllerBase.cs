@@ -28,7 +28,15 @@ namespace SybeNix.WebMvcApplication.Code.Base
             // The open check always reports success, so loading does not wait on any interactive
             // confirmation.
             project.CheckOpen.Add((sender, args) => { args.Success = true; });
-            project.Load(new ZlpDirectoryInfo(testLibraryFolder));
+            try
+            {
+                project.Load(new ZlpDirectoryInfo(testLibraryFolder));
+            }
+            catch
+            {
+                new QuickLoadedProjectHolder(host, project).Dispose();
+                throw;
+            }
             // The caller must dispose the returned holder to close the project.
             return new QuickLoadedProjectHolder(host, project);
         }
