@@ -38,9 +38,8 @@ namespace SybeNix.WebMvcApplication.Code.Helper
 
             //if we have a cache entry already with this key, we need to remove it
             cacheKey = personalizeCacheKey(cacheKey);
-            // isInCache personalizes the key again, so it checks the already suffixed key, e.g.
-            // "a_7" becomes "a_7_7".
-            if (isInCache(cacheKey))
+            // The key is already personalized here, so the cache is checked with it directly.
+            if (_cache[cacheKey] != null)
             {
                 _cache.Remove(cacheKey);
             }
@@ -115,8 +114,8 @@ namespace SybeNix.WebMvcApplication.Code.Helper
 
         /// <summary>
         /// The type is prefixed to the key, so "Report" plus "x" becomes "Report_x". The factory
-        /// always runs, even when caching is enabled, and its result is stored again for the
-        /// current user.
+        /// runs only when no entry is cached for the current user, and its result is then stored
+        /// for the current user.
         /// </summary>
         public T GetFromCache<T>(string type, string cacheKey, Func<string, T> create) where T : class
         {
@@ -129,11 +128,19 @@ namespace SybeNix.WebMvcApplication.Code.Helper
 
             //first nach Key in Cache suchen und bei Erfolg das Objekt zurückgeben
             LogCentral.Current.LogInfo("Get object from cache id=" + cacheKey);
+            var cached = _cache[personalizeCacheKey(cacheKey)] as T;
+            if (cached != null)
+            {
+                return cached;
+            }
             T val = create(cacheKey);
 
-            // A null result from create throws here on GetType().
-            LogCentral.Current.LogInfo($"object not found in Cache - saving to cache: {val.GetType()}");
-            saveToCache(cacheKey, val);
+            // A null result from create is returned without being cached.
+            LogCentral.Current.LogInfo($"object not found in Cache - saving to cache: {val?.GetType()}");
+            if (val != null)
+            {
+                saveToCache(cacheKey, val);
+            }
             return val;
         }
 
