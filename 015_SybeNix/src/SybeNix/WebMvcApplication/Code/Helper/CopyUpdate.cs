@@ -20,23 +20,27 @@ namespace SybeNix.WebMvcApplication.Code.Helper
 
         static readonly List<string> FilesAndFoldersToDelete = new List<string>();
         static bool _isRunning;
+        static readonly object CopyLock = new object();
 
         static string[] _notCopyFileExtensionsArray;
         static string[] _notCopyFilesArray;
         static string[] _notCopyFolderArray;
 
         /// <summary>
-        /// Returns false if a copy is already in progress. The _isRunning flag is a plain static
-        /// bool, so two threads that check it at the same moment can both proceed.
+        /// Returns false if a copy is already in progress. The _isRunning flag is checked and set
+        /// under a lock, so only one thread can proceed at a time.
         /// </summary>
         public static bool Copy(string sourcePath, string targetPath)
         {
-            if (_isRunning)
+            lock (CopyLock)
             {
-                return false;
-            }
+                if (_isRunning)
+                {
+                    return false;
+                }
 
-            _isRunning = true;
+                _isRunning = true;
+            }
             try
             {
                 FilesAndFoldersToDelete.Clear();
@@ -121,7 +125,7 @@ namespace SybeNix.WebMvcApplication.Code.Helper
 
         /// <summary>
         /// Collects target files and folders that have no counterpart with the same name in the
-        /// source. Name comparison is case-sensitive.
+        /// source. Name comparison ignores case.
         /// </summary>
         private static void AggregateFilesAndFoldersToDeleteRecursive(string sourcePath, string targetPath)
         {
@@ -142,7 +146,7 @@ namespace SybeNix.WebMvcApplication.Code.Helper
                     continue;
 
                 DirectoryInfo r = sourceDir.GetDirectories().FirstOrDefault(
-                    x => (x.Name == targetFolder.Name));
+                    x => string.Equals(x.Name, targetFolder.Name, StringComparison.OrdinalIgnoreCase));
 
                 if (r != null)
                 {
@@ -170,7 +174,7 @@ namespace SybeNix.WebMvcApplication.Code.Helper
                 if (!doCopy)
                     continue;
 
-                FileInfo r = sourceDir.GetFiles().FirstOrDefault(x => x.Name == targetFile.Name);
+                FileInfo r = sourceDir.GetFiles().FirstOrDefault(x => string.Equals(x.Name, targetFile.Name, StringComparison.OrdinalIgnoreCase));
 
                 if (r == null)
                     FilesAndFoldersToDelete.Add(targetFile.FullName);
@@ -236,6 +240,12 @@ namespace SybeNix.WebMvcApplication.Code.Helper
 
             foreach (DirectoryInfo directoryInfo in allSourceFolders)
             {
+                if (_notCopyFolderArray.Contains(directoryInfo.Name.ToLowerInvariant()))
+                {
+                    LogCentral.Current.Info("Ignoring folder: '{0}'.", directoryInfo.FullName);
+                    continue;
+                }
+
                 string temppath = Path.Combine(destDirName, directoryInfo.Name);
                 DirectoryCopy(directoryInfo.FullName, temppath);
             }
