@@ -16,7 +16,8 @@ namespace SybeNix.WebMvcApplication.Code.Helper
             HttpContextBase context = helper.RequestContext.HttpContext;
             // The cache is keyed by the virtual content path, and the timestamp is computed only
             // when no entry exists yet.
-            if (context.Cache[contentPath] == null)
+            string cachedPath = context.Cache[contentPath] as string;
+            if (cachedPath == null)
             {
                 // map path to physical file path
                 string physicalPath = context.Server.MapPath(contentPath);
@@ -33,14 +34,13 @@ namespace SybeNix.WebMvcApplication.Code.Helper
                 // add to cache
                 context.Cache.Add(physicalPath, lastWriteTime, null, DateTime.Now.AddMinutes(1), TimeSpan.Zero, CacheItemPriority.Normal, null);
 
-                // This entry has no expiry, so the stamped URL stays cached until the cache drops
-                // it, even after the file changes.
-                context.Cache[contentPath] = fullPath;
+                // This entry expires after one minute, so a changed file gets a new stamped URL.
+                context.Cache.Insert(contentPath, fullPath, null, DateTime.Now.AddMinutes(1), Cache.NoSlidingExpiration);
                 return fullPath;
             }
 
             // return cached version
-            return context.Cache[contentPath] as string;
+            return cachedPath;
         }
     }
 }
