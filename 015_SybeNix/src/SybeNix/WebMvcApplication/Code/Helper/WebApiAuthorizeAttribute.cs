@@ -144,11 +144,18 @@ namespace SybeNix.WebMvcApplication.Code.Helper
                 if (encodedData != null)
                 {
                     string[] sections = encodedData.Split(' ');
-                    // A header with no space leaves only one section, so reading sections[1] then
-                    // throws and is logged by the caller.
-                    if (sections[0].Contains("Basic"))
+                    // A header with no space leaves only one section and is treated as malformed.
+                    if (sections.Length > 1 && sections[0].Contains("Basic"))
                     {
-                        string decodedData = decodeFrom64(sections[1]);
+                        string decodedData;
+                        try
+                        {
+                            decodedData = decodeFrom64(sections[1]);
+                        }
+                        catch (FormatException)
+                        {
+                            return false;
+                        }
                         // A secret that contains a colon splits into more than two parts and is
                         // rejected.
                         string[] userNamePasswordArray = decodedData.Split(':');
