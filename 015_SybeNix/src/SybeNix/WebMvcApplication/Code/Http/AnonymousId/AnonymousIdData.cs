@@ -25,8 +25,8 @@ namespace SybeNix.WebMvcApplication.Code.Http.AnonymousId
 		internal AnonymousIdData(string id, DateTime timeStamp)
 		{
 			// An already expired timestamp gives a null id, while ExpireDate still keeps the
-			// original value. The check uses local time.
-			this.AnonymousId = timeStamp > DateTime.Now ? id : null;
+			// original value. The check uses UTC.
+			this.AnonymousId = timeStamp > DateTime.UtcNow ? id : null;
 			this.ExpireDate = timeStamp;
 		}
 	}
