@@ -127,7 +127,7 @@ namespace SybeNix.WebMvcApplication.Areas.ReportDesigner.Code.BusinessLogic.Repo
                 file = CreateAvailableFile(folder, safeName);
                 try
                 {
-                    WriteBytesAsNewFile(file, migratedContent);
+                    WriteBytesAtomically(file, migratedContent, overwrite: false);
                     break;
                 }
                 catch (IOException) when (System.IO.File.Exists(file.FullName))
@@ -135,23 +135,6 @@ namespace SybeNix.WebMvcApplication.Areas.ReportDesigner.Code.BusinessLogic.Repo
                 }
             }
             return CreateToken(true, Path.GetRelativePath(session.Project.LocalResourcesFolderPath.FullName, file.FullName));
-        }
-
-        private static void WriteBytesAsNewFile(FileInfo path, byte[] content)
-        {
-            path.Directory?.Create();
-            var temp = $"{path.FullName}.{Guid.NewGuid():N}.tmp";
-            try
-            {
-                System.IO.File.WriteAllBytes(temp, content);
-                // The move fails if the target already exists, so an existing report is never replaced.
-                System.IO.File.Move(temp, path.FullName, overwrite: false);
-            }
-            finally
-            {
-                if (System.IO.File.Exists(temp))
-                    System.IO.File.Delete(temp);
-            }
         }
 
         public override bool CanSetData(string url)
@@ -365,7 +348,7 @@ namespace SybeNix.WebMvcApplication.Areas.ReportDesigner.Code.BusinessLogic.Repo
             return ProjectReportDesignerDefinition.UpdateMetadataComment(existingData, project, metadata);
         }
 
-        private static void WriteBytesAtomically(FileInfo path, byte[] content)
+        private static void WriteBytesAtomically(FileInfo path, byte[] content, bool overwrite = true)
         {
             path.Directory?.Create();
             // The temp name carries a fresh guid so concurrent writers never share a temp file.
@@ -374,8 +357,8 @@ namespace SybeNix.WebMvcApplication.Areas.ReportDesigner.Code.BusinessLogic.Repo
             {
                 System.IO.File.WriteAllBytes(temp, content);
                 // The move replaces the target in one step, so readers see either the old or the
-                // new file, never a partial one.
-                System.IO.File.Move(temp, path.FullName, overwrite: true);
+                // new file, never a partial one. Without overwrite it fails if the target exists.
+                System.IO.File.Move(temp, path.FullName, overwrite);
             }
             finally
             {
