@@ -61,6 +61,7 @@ namespace SybeNix.WebMvcApplication.Code.Logging
         {
             lock (_syncRoot)
             {
+                _lastFailure = null;
                 var preference = ReadPreference();
                 try
                 {
@@ -68,7 +69,7 @@ namespace SybeNix.WebMvcApplication.Code.Logging
                     // An unreadable or unrecognised preference file still disables logging, so a
                     // failure text is recorded to explain the disabled state.
                     _lastFailure = preference.Source == WebLoggingConfigurationSource.Invalid
-                        ? "The persisted web logging preference is invalid."
+                        ? _lastFailure ?? "The persisted web logging preference is invalid."
                         : null;
                 }
                 catch (Exception ex)
