@@ -55,10 +55,11 @@ namespace SybeNix.WebMain.WebServices
                 // addresses; a failure stops sending to the receivers that remain.
                 foreach (var receiverEMailAddresse in information.ReceiverEMailAddresses)
                 {
-                    var eMailMessage = new MailMessage
+                    using (var eMailMessage = new MailMessage
                     {
                         From = new MailAddress(information.EMailDefaultSenderAddress, information.EMailDefaultSenderDisplayName)
-                    };
+                    })
+                    {
                     // The address is also used as the display name.
                     eMailMessage.To.Add(new MailAddress(receiverEMailAddresse, receiverEMailAddresse));
                     eMailMessage.Subject = information.MessageSubject;
@@ -75,8 +76,11 @@ namespace SybeNix.WebMain.WebServices
                         }
                     }
                     // A new SMTP client per receiver, all built from the same server settings.
-                    var smtpClient = getSmtpClient(information.SmtpServerInformation);
-                    smtpClient.Send(eMailMessage);
+                    using (var smtpClient = getSmtpClient(information.SmtpServerInformation))
+                    {
+                        smtpClient.Send(eMailMessage);
+                    }
+                    }
                 }
             }
             catch (Exception x)

@@ -94,14 +94,16 @@ namespace SybeNix.WebMvcApplication.Controllers
             {
                 SearchForAllInfo searchInformation = new SearchForAllInfo { SearchFor = q, SearchIn = SearchForAllInWhat.NamesAndContents };
                 var searchResult = SearchForAllController.PerformSearch(null, searchInformation, WebHost.Current.CurrentProject);
-                // Template test cases are dropped here, but test cases reached through result
-                // items below are added without that filter, so one test case can appear twice in
-                // a run's group.
+                // Template test cases are dropped here and for test cases reached through result
+                // items below, and each test case is added only once.
                 var testCases = searchResult.Select(x => x.FactoredObject).OfType<SybeNix.Runtime.Code.BusinessLogic.TestPlansAndRuns.PlannedTestCases.PlannedTestCase>().Where(x => !x.IsTemplateContext).ToList();
                 var testCases2 = searchResult.Select(x => x.FactoredObject).OfType<SybeNix.Runtime.Code.BusinessLogic.TestPlansAndRuns.PlannedTestCases.PlannedTestCaseResultItem>().ToList();
                 foreach (var tc in testCases2)
                 {
-                    testCases.Add(tc.PlannedTestCase);
+                    if (!tc.PlannedTestCase.IsTemplateContext && !testCases.Any(x => x.ID == tc.PlannedTestCase.ID))
+                    {
+                        testCases.Add(tc.PlannedTestCase);
+                    }
                 }
                 // One group per distinct run ID; a test case found both directly and through a
                 // result item still yields a single group for its run.
@@ -238,10 +240,11 @@ namespace SybeNix.WebMvcApplication.Controllers
 				checkApiKey(information.ApiKey);
 				foreach (string strEMail in information.ReceiverEMailAddresses)
 				{
-					var message = new MailMessage()
+					using (var message = new MailMessage()
 					{
 						From = new MailAddress(information.EMailDefaultSenderAddress, information.EMailDefaultSenderDisplayName)
-					};
+					})
+					{
 					message.To.Add(new MailAddress(strEMail, strEMail));
 					message.Subject = information.MessageSubject;
 					message.Body = information.MessageBody;
@@ -256,7 +259,8 @@ namespace SybeNix.WebMvcApplication.Controllers
 							message.Attachments.Add(new System.Net.Mail.Attachment(new MemoryStream(attachment.AttachmentContent), attachment.AttachmentFileName));
 						}
 					}
-					var smtpClient = getSmtpClient(information.SmtpServerInformation);
+					using (var smtpClient = getSmtpClient(information.SmtpServerInformation))
+					{
 					LogCentral.Current.Info("--");
 					LogCentral.Current.Info("Sending SMTP mail:");
 					LogCentral.Current.Info("    Server = '" + smtpClient.Host + "'");
@@ -270,12 +274,14 @@ namespace SybeNix.WebMvcApplication.Controllers
 					LogCentral.Current.Info("    User name = '" + information.SmtpServerInformation.SmtpUserName + "'");
 					LogCentral.Current.Info("    User domain = '" + information.SmtpServerInformation.SmtpUserDomain + "'");
 					LogCentral.Current.Info("Message:");
-					LogCentral.Current.Info("    Receivers = '" + message.ToString() + "'");
+					LogCentral.Current.Info("    Receivers = '" + message.To.ToString() + "'");
 					LogCentral.Current.Info("    From = '" + message.From.ToString() + "'");
 					LogCentral.Current.Info("    Sender = '" + message.Sender + "'");
 					LogCentral.Current.Info("    Subject = '" + message.Subject + "'");
 					LogCentral.Current.Info("--");
 					smtpClient.Send(message);
+					}
+					}
 				}
 			}
 			catch (Exception x)

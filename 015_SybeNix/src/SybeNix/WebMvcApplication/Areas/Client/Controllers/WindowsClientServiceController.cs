@@ -87,10 +87,11 @@ namespace SybeNix.WebMvcApplication.Areas.Client.Controllers
 				new WindowsClientEMailProcessor(Am).FillFromProject(information);
 				foreach (string strEMail in information.ReceiverEMailAddresses)
 				{
-					var message = new MailMessage()
+					using (var message = new MailMessage()
 					{
 						From = new MailAddress(information.EMailDefaultSenderAddress, information.EMailDefaultSenderDisplayName)
-					};
+					})
+					{
 					message.To.Add(new MailAddress(strEMail, strEMail));
 					message.Subject = information.MessageSubject;
 					message.Body = information.MessageBody;
@@ -105,7 +106,8 @@ namespace SybeNix.WebMvcApplication.Areas.Client.Controllers
 							message.Attachments.Add(new System.Net.Mail.Attachment(new MemoryStream(attachment.AttachmentContent), attachment.AttachmentFileName));
 						}
 					}
-					var smtpClient = getSmtpClient(information.SmtpServerInformation);
+					using (var smtpClient = getSmtpClient(information.SmtpServerInformation))
+					{
 					LogCentral.Current.Info("--");
 					LogCentral.Current.Info("Sending SMTP mail:");
 					LogCentral.Current.Info("    Server = '" + smtpClient.Host + "'");
@@ -119,12 +121,14 @@ namespace SybeNix.WebMvcApplication.Areas.Client.Controllers
 					LogCentral.Current.Info("    User name = '" + information.SmtpServerInformation.SmtpUserName + "'");
 					LogCentral.Current.Info("    User domain = '" + information.SmtpServerInformation.SmtpUserDomain + "'");
 					LogCentral.Current.Info("Message:");
-					LogCentral.Current.Info("    Receivers = '" + message.ToString() + "'");
+					LogCentral.Current.Info("    Receivers = '" + message.To.ToString() + "'");
 					LogCentral.Current.Info("    From = '" + message.From.ToString() + "'");
 					LogCentral.Current.Info("    Sender = '" + message.Sender + "'");
 					LogCentral.Current.Info("    Subject = '" + message.Subject + "'");
 					LogCentral.Current.Info("--");
 					smtpClient.Send(message);
+					}
+					}
 				}
 			}
 			catch (Exception x)
