@@ -528,7 +528,7 @@ namespace SybeNix.WebMvcApplication.Controllers
         Response.Close();
       }
 
-      return File("", "");
+      return null;
     }
 
     #endregion
@@ -752,7 +752,7 @@ namespace SybeNix.WebMvcApplication.Controllers
               break;
             }
 
-            if (i == 0)
+            if (plannedTestCaseVariant == testCases[0])
             {
               pos = TestCasePosition.First;
             }
