@@ -33,6 +33,7 @@ namespace SybeNix.WebMvcApplication.Controllers
 
             var skip = (request.Page - 1) * request.PageSize;
             var ss = ts
+                .OrderByDescending(x => x.DateCreated)
                 .Skip(skip)
                 .Take(request.PageSize);
 
