@@ -47,8 +47,8 @@ namespace SybeNix.WebMvcApplication.Controllers
         // Every action logs under the name 'GetTestRunStatus', so the log text does not show which
         // action failed.
         Ralvenor.VoyagerLibrary.Logging.LogCentral.Current.Error(ex, "Error during Web API call of 'GetTestRunStatus'.");
-        // The full exception text, stack trace included, goes back to the caller.
-        return Content(HttpStatusCode.InternalServerError, ex.ToString());
+        // Only a generic error text goes back to the caller; the details are logged.
+        return Content(HttpStatusCode.InternalServerError, "Error during Web API call.");
       }
     }
 
@@ -81,7 +81,7 @@ namespace SybeNix.WebMvcApplication.Controllers
       catch (Exception ex)
       {
         Ralvenor.VoyagerLibrary.Logging.LogCentral.Current.Error(ex, "Error during Web API call of 'GetTestRunStatus'.");
-        return Content(HttpStatusCode.InternalServerError, ex.ToString());
+        return Content(HttpStatusCode.InternalServerError, "Error during Web API call.");
       }
     }
 
@@ -107,7 +107,7 @@ namespace SybeNix.WebMvcApplication.Controllers
       catch (Exception ex)
       {
         Ralvenor.VoyagerLibrary.Logging.LogCentral.Current.Error(ex, "Error during Web API call of 'GetTestRunStatus'.");
-        return Content(HttpStatusCode.InternalServerError, ex.ToString());
+        return Content(HttpStatusCode.InternalServerError, "Error during Web API call.");
       }
     }
 
@@ -145,7 +145,7 @@ namespace SybeNix.WebMvcApplication.Controllers
       catch (Exception ex)
       {
         Ralvenor.VoyagerLibrary.Logging.LogCentral.Current.Error(ex, "Error during Web API call of 'GetTestRunStatus'.");
-        return Content(HttpStatusCode.InternalServerError, ex.ToString());
+        return Content(HttpStatusCode.InternalServerError, "Error during Web API call.");
       }
     }
   }
