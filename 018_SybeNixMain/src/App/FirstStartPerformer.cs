@@ -165,7 +165,7 @@ namespace SybeNix.Main.App
                                 // destination. Copying a tree into itself or into one of its own
                                 // subfolders would otherwise copy files onto themselves or keep
                                 // recursing.
-                                if (!sourcePath.StartsWith(destinationPath))
+                                if (!(sourcePath == destinationPath || sourcePath.StartsWith(destinationPath + Path.DirectorySeparatorChar)))
                                 {
                                     SybeNixFileHelper.CopyFolderTree(userPackagingSourceFolderPath.FullName,
                                                                       userPackagingDestinationFolderPath.FullName,
