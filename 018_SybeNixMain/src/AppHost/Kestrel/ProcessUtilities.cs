@@ -77,12 +77,15 @@ namespace SybeNix.Main.AppHost.Kestrel
             {
                 // Finds direct children by ParentProcessID; with recursion this walks the whole
                 // tree depth first.
-                ManagementObjectSearcher searcher = new ManagementObjectSearcher($"Select * From Win32_Process Where ParentProcessID={pid}");
-                foreach (ManagementObject mo in searcher.Get())
+                using (ManagementObjectSearcher searcher = new ManagementObjectSearcher($"Select * From Win32_Process Where ParentProcessID={pid}"))
+                using (ManagementObjectCollection children = searcher.Get())
                 {
-                    // Recursing before the kill below means children die before their parent,
-                    // deepest level first.
-                    killProcessAndChildren(ConvertHelper.ToInt32(mo["ProcessID"]));
+                    foreach (ManagementObject mo in children)
+                    {
+                        // Recursing before the kill below means children die before their parent,
+                        // deepest level first.
+                        killProcessAndChildren(ConvertHelper.ToInt32(mo["ProcessID"]));
+                    }
                 }
 
                 // We must kill child processes first!
