@@ -80,7 +80,7 @@ public static class AttachmentMainController
 	{
 		if (ClipboardExtensions.SafeContainsImage())
 		{
-			var image = Clipboard.GetImage();
+			using var image = Clipboard.GetImage();
 			if (image is null)
 				return false;
 			var baseImportedFileName = makeUniqueImportedFileName(owner);
@@ -91,8 +91,8 @@ public static class AttachmentMainController
 			try
 			{
 				var importedFile = new FileInfo(importedFilePath);
-				// The attachment name is the base name without the image extension.
-				ImportFileFromByteArray(owner, importedFile.ReadAllBytes(), baseImportedFileName);
+				// The attachment name is the base name plus the image extension.
+				ImportFileFromByteArray(owner, importedFile.ReadAllBytes(), Path.GetFileName(importedFilePath));
 			}
 			finally
 			{
