@@ -96,8 +96,8 @@ namespace SybeNix.Main.Attributes
 
         private void buttonDelete_Click(object sender, EventArgs e)
         {
-            // Deleting depends only on the selection, the same rule that enables buttonDelete.
-            if (attributeStyleFieldsTreeList.Selection.Count == 0) { return; }
+            // Deleting depends on AllowEdit and the selection, the same rule that enables buttonDelete.
+            if (!AllowEdit || attributeStyleFieldsTreeList.Selection.Count == 0) { return; }
 
             var result = ConfirmDeleteAttributeStyleFields();
 
@@ -247,7 +247,7 @@ namespace SybeNix.Main.Attributes
 
                 buttonEdit.Enabled = AllowEdit && attributeStyleFieldsTreeList.Selection.Count == 1;
                 buttonNew.Enabled = AllowNew;
-                buttonDelete.Enabled = attributeStyleFieldsTreeList.Selection.Count > 0;
+                buttonDelete.Enabled = AllowEdit && attributeStyleFieldsTreeList.Selection.Count > 0;
                 // The index bounds keep each move button disabled at its end of the list. With 3
                 // nodes, index 0 disables Up, and index 2 disables Down because 2 < 3 - 1 is
                 // false.
