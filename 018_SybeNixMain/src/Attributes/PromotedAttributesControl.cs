@@ -195,7 +195,7 @@ namespace SybeNix.Main.Attributes
 
             // Legacy space taken by an earlier hide is given back before the panel is shown again.
             RestoreLegacySpace();
-            Visible = true;
+            SetPromotedHostVisibility(this, true);
             if (_parentContainerToShowHide != null)
                 SetPromotedHostVisibility(_parentContainerToShowHide, true);
             if (_parentSiblingToShowHide != null)
