@@ -192,7 +192,7 @@ public partial class BugTrackerImportLinkForm : ExtendedFormBase
             else if (filterKindManualQueryComboBox.Enabled)
                 buttonNext.Enabled = filterKindManualQueryComboBox.Text.Trim().Length > 0;
             else if (filterKindIDsTextEdit.Enabled)
-                buttonNext.Enabled = GetNumbers(filterKindIDsTextEdit.Text).Length > 0;
+                buttonNext.Enabled = HasNumbers(filterKindIDsTextEdit.Text);
             else if (filterKindTitleTextEdit.Enabled)
                 buttonNext.Enabled = true;
             else
@@ -207,6 +207,18 @@ public partial class BugTrackerImportLinkForm : ExtendedFormBase
             buttonSelectAll.Enabled = issuesTreeView.TotalNodeCount > 0 && issuesTreeView.CheckedNodeCount < issuesTreeView.TotalNodeCount;
             buttonSelectNone.Enabled = issuesTreeView.TotalNodeCount > 0 && issuesTreeView.CheckedNodeCount > 0;
             buttonInvertSelection.Enabled = issuesTreeView.TotalNodeCount > 0;
+        }
+    }
+
+    private static bool HasNumbers(string text)
+    {
+        try
+        {
+            return GetNumbers(text).Length > 0;
+        }
+        catch (Exception)
+        {
+            return false;
         }
     }
 
@@ -799,7 +811,8 @@ public partial class BugTrackerImportLinkForm : ExtendedFormBase
     /// </summary>
     private void BugTrackerImportLinkForm_FormClosing(object sender, FormClosingEventArgs e)
     {
-        storeQuerySelections();
+        if (_capabilities != null)
+            storeQuerySelections();
         WinFormsPersistanceHelper.SaveState(this);
     }
 
