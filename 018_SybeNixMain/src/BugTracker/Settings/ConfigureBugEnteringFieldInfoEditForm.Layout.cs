@@ -73,7 +73,7 @@ public partial class ConfigureBugEnteringFieldInfoEditForm
             checkBox.Properties.AutoHeight = false;
             checkBox.Properties.GlyphVerticalAlignment = DevExpress.Utils.VertAlignment.Top;
             checkBox.Properties.Appearance.Options.UseTextOptions = true;
-            checkBox.Properties.Appearance.TextOptions.WordWrap = DevExpress.Utils.WordWrap.NoWrap;
+            checkBox.Properties.Appearance.TextOptions.WordWrap = DevExpress.Utils.WordWrap.Wrap;
             checkBox.Properties.Appearance.TextOptions.VAlignment = DevExpress.Utils.VertAlignment.Top;
             // Any change to a caption's text, font, handle or scale changes its measured extent,
             // so the sizes are worked out again.
