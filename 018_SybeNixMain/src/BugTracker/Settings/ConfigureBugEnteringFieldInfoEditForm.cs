@@ -398,6 +398,14 @@ public partial class ConfigureBugEnteringFieldInfoEditForm : ExtendedFormBase
 
             lineHeightControl.Enabled = !_fieldInfos.IsChildMode && typeComboBox.SelectedItem != null && fieldType.CanMultiLine;
 
+            if (typeComboBox.SelectedItem == null)
+            {
+                listValuesTextBox.Enabled = false;
+                fillListValuesHyperLinkEdit.Visible = false;
+                buttonOK.Enabled = false;
+                return;
+            }
+
             listValuesTextBox.Enabled = fieldType.FieldType is FieldType.RadioButtons or FieldType.ComboBox;
 
             switch (fieldType.FieldType)
