@@ -252,7 +252,7 @@ public partial class ConfigureBugEnteringFieldInfosForm : ExtendedFormBase
             private void InitializeBugFieldListLayout()
             {
                 bugFieldListTablePanel = BugTrackerSettingsFormLayout.Content(panel1, nameof(bugFieldListTablePanel), growContent: false);
-                bugFieldListTablePanel.Columns.Add(new DevExpress.Utils.Layout.TablePanelColumn(TablePanelEntityStyle.Relative, 1f));
+                bugFieldListTablePanel.Columns.Add(new DevExpress.Utils.Layout.TablePanelColumn(TablePanelEntityStyle.AutoSize, 0f));
                 bugFieldListTablePanel.Rows.Add(new DevExpress.Utils.Layout.TablePanelRow(TablePanelEntityStyle.AutoSize, 100f));
                 DialogTableLayout.AddCell(
                     bugFieldListTablePanel,
@@ -268,8 +268,8 @@ public partial class ConfigureBugEnteringFieldInfosForm : ExtendedFormBase
                 DialogTableLayout.AddCell(
                     bugFieldListTablePanel,
                     actionColumn,
-                    column: 0,
-                    row: 1,
+                    column: 1,
+                    row: 0,
                     margin: System.Windows.Forms.Padding.Empty);
 
                 infosGridView.OptionsView.RowAutoHeight = true;
