@@ -239,9 +239,9 @@ namespace SybeNix.Main.Clipboard
 		public static bool GetFromClipboard(out SybeNix.Runtime.Code.BusinessLogic.Permissions.ObjectPermission item, out bool isCopy)
 		{
 			List<int> itemIDs;
-			if (GetFromClipboard<SybeNix.Runtime.Code.BusinessLogic.Permissions.ObjectPermission>(out itemIDs, out isCopy))
+			if (GetFromClipboard<SybeNix.Runtime.Code.BusinessLogic.Permissions.ObjectPermission>(out itemIDs, out isCopy) && itemIDs.Count > 0)
 			{
-				// Only the first ID is used, and it is indexed without a length check.
+				// Only the first ID is used.
 				item = Main.AppHost.MainHost.Current.CurrentProject.ObjectPermissionManager.GetObjectPermissionByID(itemIDs[0]);
 				return true;
 			}
