@@ -237,6 +237,7 @@ namespace SybeNix.Main.CommandRouting
         private void control_ParentChanged(object sender, EventArgs e)
         {
             rebuildTree();
+            calcCurrentFocusedNode();
         }
 
         private UICommandRoutingTargetHolder lookupTarget(Control control)
@@ -249,9 +250,10 @@ namespace SybeNix.Main.CommandRouting
 
         private void uICommandRoutingEngine_HandleDestroyed(object sender, EventArgs e)
         {
-            // The sender is the control that raised the event; it is only removed when that
-            // control itself implements the interface.
-            RemoveTarget (sender as IUICommandRoutingTarget);
+            // The sender is the control that raised the event; the target observing it is looked
+            // up and removed.
+            UICommandRoutingTargetHolder target = lookupTarget(sender as Control);
+            RemoveTarget (target?.Target ?? sender as IUICommandRoutingTarget);
         }
 
         public void RemoveTarget(IUICommandRoutingTarget target)
