@@ -351,7 +351,7 @@ namespace SybeNix.Main.EMail
                     (labelControl3, ContentControl, 0)
                 ],
                 0.4);
-            templateEditorTablePanel.Rows[2].Style = DevExpress.Utils.Layout.TablePanelEntityStyle.AutoSize;
+            templateEditorTablePanel.Rows[2].Style = DevExpress.Utils.Layout.TablePanelEntityStyle.Relative;
             templateEditorTablePanel.Rows[2].Height = 100;
 
             templateEditorTablePanel.BringToFront();
