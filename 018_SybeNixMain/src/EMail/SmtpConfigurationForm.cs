@@ -872,7 +872,7 @@ namespace SybeNix.Main.EMail
             {
                 settings.SmtpUserName = userTextEdit.Text.Trim();
                 settings.SmtpUserDomain = domainTextEdit.Text.Trim();
-                settings.SmtpUserPassword = passwordTextEdit.Text.Trim();
+                settings.SmtpUserPassword = passwordTextEdit.Text;
             }
 
             // Saves the whole project as soon as the values are copied, which happens on OK.

@@ -170,6 +170,26 @@ public class MainHostTests
     });
 
     [UiFact]
+    public void SmtpPasswordEnteredInItsDialogIsStoredAsEntered() => withProject(host =>
+    {
+        var project = host.CurrentProject;
+        using var form = new SmtpConfigurationForm();
+        form.Show();
+        Application.DoEvents();
+        form.Controls.Find("defaultEMailTextEdit", true)[0].Text = "tests@example.test";
+        form.Controls.Find("smtpServerTextEdit", true)[0].Text = "mail.example.test";
+        ((CheckEdit)form.Controls.Find("useDefaultCredentialsCheckEdit", true)[0]).Checked = false;
+        form.Controls.Find("userTextEdit", true)[0].Text = "mailer";
+        form.Controls.Find("passwordTextEdit", true)[0].Text = " pass word ";
+        ((MySimpleButton)form.Controls.Find("buttonOK", true)[0]).PerformClick();
+
+        // The server signs in with the password as typed, spaces included.
+        string? stored() => new PersistentDynamicSettings(project, project)["SmtpUserPassword"]?.ToString();
+        for (var until = DateTime.Now.AddSeconds(10); stored() != " pass word " && DateTime.Now < until;) Thread.Sleep(50);
+        Assert.Equal(" pass word ", stored());
+    });
+
+    [UiFact]
     public void TestCaseDependencyRuleChangedInItsEditorIsSavedWithOk() => withProject(host =>
     {
         // The dependencies page stores a rule at once, while the editor is open; OK then saves the case.

@@ -164,8 +164,7 @@ namespace SybeNix.WebMvcApplication.Areas.Project.Controllers
                     return JsonError(WebUiRes.UiTheSmtpPasswordModeIsInvalid_Manual);
                 }
 
-                // Replace needs a non-empty password. A password of only spaces passes this check
-                // but is stored as empty after trimming.
+                // Replace needs a non-empty password; it is stored exactly as entered.
                 if (passwordMode == PasswordModeSet && string.IsNullOrEmpty(request.SmtpUserPassword))
                 {
                     return JsonError(WebUiRes.UiTheSmtpPasswordIsRequired_Manual);
@@ -190,7 +189,7 @@ namespace SybeNix.WebMvcApplication.Areas.Project.Controllers
                 // name or domain change.
                 if (passwordMode == PasswordModeSet)
                 {
-                    project.Settings.SmtpUserPassword = request.SmtpUserPassword.Trim();
+                    project.Settings.SmtpUserPassword = request.SmtpUserPassword;
                 }
                 else if (passwordMode == PasswordModeClear)
                 {
