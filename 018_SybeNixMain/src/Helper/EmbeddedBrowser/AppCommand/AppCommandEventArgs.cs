@@ -28,7 +28,7 @@ public class AppCommandEventArgs : EventArgs
                 continue;
             }
 
-            var parts = pair.Split(['='], StringSplitOptions.RemoveEmptyEntries);
+            var parts = pair.Split(['='], 2);
             CommandParameters[parts[0]] =
                 parts.Length == 2 ? WebUtility.UrlDecode(parts[1]) : WebUtility.UrlDecode(parts[0]);
         }
