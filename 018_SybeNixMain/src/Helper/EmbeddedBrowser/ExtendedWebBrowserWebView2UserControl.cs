@@ -208,6 +208,10 @@ public class ExtendedWebBrowserWebView2UserControl : ExtendedUserControlBase, IE
 		{
 			return Task.CompletedTask;
 		}
+		if (_initializationTask is { IsFaulted: true } or { IsCanceled: true })
+		{
+			_initializationTask = null;
+		}
 		return _initializationTask ??= InitializeWebViewAsync();
 	}
 
