@@ -135,7 +135,14 @@ namespace SybeNix.Main.Helper
             // Focuses the close button so Enter closes the dialog at once.
             this.ActiveControl = this.button1;
             // Centers again after adjustSize so the final size is used.
-            base.CenterToScreen();
+            if (checkForm(Form.ActiveForm) == null)
+            {
+                base.CenterToScreen();
+            }
+            else
+            {
+                base.CenterToParent();
+            }
         }
 
         private void ErrorForm_FormClosing(object sender, FormClosingEventArgs e)
