@@ -244,7 +244,7 @@ internal static class DialogTableLayout
             AddCell(table, rows[index].Field, index, 1, new Padding(0, top, 0, height));
         }
         var labels = rows.Where(row => row.Label != null).Select(row => row.Label!).ToList();
-        BindLabelColumn(table, labels, 0, maximumLabelFraction);
+        if (labels.Count > 0) BindLabelColumn(table, labels, 0, maximumLabelFraction);
         KeepLabelHeightsCurrent(table, labels);
     }
 
