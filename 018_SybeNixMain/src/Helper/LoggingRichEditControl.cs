@@ -269,13 +269,13 @@ namespace SybeNix.Main.Helper
         }// OnLinkClicked
 
         /// <summary>
-        /// Splits at the first '#'. Example: "Docs#4711" gives url "Docs" and unifiedUrl
+        /// Splits at the last '#'. Example: "Docs#4711" gives url "Docs" and unifiedUrl
         /// _urlMap["4711"]. If '#' is the first or last character, or is absent, both values are
         /// the whole link text.
         /// </summary>
         private (string Url, string UnifiedUrl) GetUrls(string linkText)
         {
-            int seperatorIdx = linkText.IndexOf('#');
+            int seperatorIdx = linkText.LastIndexOf('#');
 
             string url;
             string unifiedUrl;
