@@ -177,7 +177,7 @@ public class MarkdownEditorControl : MyMemoEdit, IHtmlOrMarkdownEditor
             return;
         }
 
-        if (e.KeyCode.HasFlag(Keys.Enter))
+        if (e.KeyCode == Keys.Enter)
         {
             // Ctrl+Enter alone confirms the dialog. Enter with any other modifier, or with none,
             // goes on to the base class.
