@@ -18,7 +18,7 @@ namespace SybeNix.Main.Helper.MultiLineEditors.Rich
 			base.OnLoad(e);
 			// Configured on load so the project settings are read at runtime and not in the
 			// designer.
-			if(!MainHost.IsDesignMode)
+			if(!MainHost.IsDesignMode && Configuration == null)
 				configure();
 		}
 
