@@ -648,7 +648,7 @@ public partial class BackgroundWorkerLongProgressForm : ExtendedFormBase
                     case CenterMode.Auto:
                         if (NeedCenterWindow is not null)
                             NeedCenterWindow(this);
-                        else if (FindForm() is null)
+                        else if (Owner is null)
                             CenterToScreen();
                         else
                             CenterToParent();
@@ -670,7 +670,7 @@ public partial class BackgroundWorkerLongProgressForm : ExtendedFormBase
 
                 TopMost = TopMode switch
                 {
-                    TopMode.Auto => FindForm() is null,
+                    TopMode.Auto => Owner is null,
                     TopMode.TopMost => true,
                     TopMode.Normal => false,
                     _ => throw new ArgumentOutOfRangeException()
