@@ -20,8 +20,8 @@ namespace SybeNix.Main.Helper.Progress
 	{
 		private BackgroundWorkerLongProgressForm _progressWindow;
 		/// <summary>
-		/// Static, so the last constructed instance decides forwarding for all of them, including
-		/// the static defaultRunWorkerCompleted.
+		/// Static because the static defaultRunWorkerCompleted reads it; each instance sets it
+		/// from its own parameters right before that call.
 		/// </summary>
 		private static bool _wantForwardCancelExceptions;
 
@@ -71,8 +71,7 @@ namespace SybeNix.Main.Helper.Progress
 			{
 				try
 				{
-					// Stored before the worker starts because the DoWork handler reads it on the
-					// background thread.
+					// Stored for the static defaultRunWorkerCompleted.
 					_wantForwardCancelExceptions = information.WantForwardCancelExceptions;
 					if(information.CallAsynchronWithGui)
 					{
@@ -95,7 +94,7 @@ namespace SybeNix.Main.Helper.Progress
 								// rethrown on the calling thread by handlePostCompleted; otherwise
 								// it is rethrown so the worker reports it through
 								// RunWorkerCompleted.
-								if(_wantForwardCancelExceptions)
+								if(information.WantForwardCancelExceptions)
 									_exception = ExceptionDispatchInfo.Capture(ex);
 								else
 									throw;
@@ -174,13 +173,14 @@ namespace SybeNix.Main.Helper.Progress
 
 		private void handlePostCompleted(BackgroundWorkerLongProgressGuiParameters information)
 		{
-			if(_wantForwardCancelExceptions)
+			if(information.WantForwardCancelExceptions)
 			{
 				// Throw keeps the original stack trace; nothing happens when the worker did not
 				// fail.
 				_exception?.Throw();
 			}
 
+			_wantForwardCancelExceptions = information.WantForwardCancelExceptions;
 			if(information.RunWorkerCompleted == null)
 				defaultRunWorkerCompleted(_rwcE);
 			else
