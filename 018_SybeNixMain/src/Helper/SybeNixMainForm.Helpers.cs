@@ -439,7 +439,7 @@ namespace SybeNix.Main.Helper
             if (control is LabelControl label)
             {
                 label.AutoSizeMode = LabelAutoSizeMode.Vertical;
-                label.Appearance.TextOptions.WordWrap = WordWrap.NoWrap;
+                label.Appearance.TextOptions.WordWrap = WordWrap.Wrap;
                 label.Appearance.TextOptions.VAlignment = VertAlignment.Top;
             }
             if (control is CheckEdit check)
