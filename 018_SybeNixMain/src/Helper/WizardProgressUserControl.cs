@@ -165,7 +165,7 @@ namespace SybeNix.Main.Helper
 
 				if (this.ProgressValue >= this.MaximumProgressValue)
 				{
-					this.ProgressValue = this.MinimumProgressValue;
+					this.progressBar.Value = this.MinimumProgressValue;
 				}
 			}
 		}
