@@ -244,7 +244,14 @@ namespace SybeNix.Main.HttpWebServer
 
         private static string ResolveUri(string baseFolderPath, string uri)
         {
-            return ZspPathHelper.Combine(baseFolderPath, uri.Replace('/', '\\'));
+            return ensureInsideFolder(baseFolderPath, ZspPathHelper.Combine(baseFolderPath, uri.Replace('/', '\\')));
+        }
+
+        private static string ensureInsideFolder(string folderPath, string filePath)
+        {
+            string root = Path.GetFullPath(folderPath).TrimEnd(Path.DirectorySeparatorChar, Path.AltDirectorySeparatorChar) + Path.DirectorySeparatorChar;
+            string full = Path.GetFullPath(filePath);
+            return full.StartsWith(root, StringComparison.OrdinalIgnoreCase) ? full : null;
         }
 
         protected override async Task<bool> TryProcessRequestAsync(HttpContext context)
@@ -309,7 +316,7 @@ namespace SybeNix.Main.HttpWebServer
                 FolderInfo fi = _folders.FirstOrDefault(f => uri.StartsWithNoCase(f.BaseUrl));
                 if (fi == null) return null;
                 string rest = uri.Substring(fi.BaseUrl.Trim().Length);
-                return ZspPathHelper.Combine(fi.FolderPath.Trim('/'), rest);
+                return ensureInsideFolder(fi.FolderPath.Trim('/'), ZspPathHelper.Combine(fi.FolderPath.Trim('/'), rest));
             }
         }
 
