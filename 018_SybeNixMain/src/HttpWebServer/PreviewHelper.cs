@@ -19,7 +19,7 @@ namespace SybeNix.Main.HttpWebServer
 
 			text = text.Replace( "</head>", additionalHtml );
 
-			text = Regex.Replace( text, "(<head[^>]*>)", "$1 <meta http-equiv=\"X-UA-Compatible\" content=\"IE=edge\">", RegexOptions.Singleline | RegexOptions.IgnoreCase );
+			text = Regex.Replace( text, "(<head\\b[^>]*>)", "$1 <meta http-equiv=\"X-UA-Compatible\" content=\"IE=edge\">", RegexOptions.Singleline | RegexOptions.IgnoreCase );
 
 			return text;
 		}
