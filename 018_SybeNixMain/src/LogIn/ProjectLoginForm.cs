@@ -419,6 +419,12 @@ public class ProjectLoginForm : ExtendedFormBase
         }
 
         base.Dispose(disposing);
+
+        if (disposing)
+        {
+            _scaledProjectTitleFont?.Dispose();
+            _scaledProjectTitleFont = null;
+        }
     }
 
     private void InitializeComponent()
