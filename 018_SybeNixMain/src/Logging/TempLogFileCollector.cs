@@ -51,7 +51,7 @@ public sealed class TempLogFileCollector : IDisposable
 		get
 		{
 			System.Text.StringBuilder sb = new System.Text.StringBuilder();
-			sb.Append($"Logging active: {LogFileManager.IsLoggingActivated}");
+			sb.AppendLine($"Logging active: {LogFileManager.IsLoggingActivated}");
 			sb.Append($"Profiling active: {LogFileManager.IsProfilingActivated}");
 
 			return sb.ToString();
