@@ -444,6 +444,7 @@ public class CoreMainTreeControlNew : ExtendedTreeListControl
                     if (this.IsChildNodeOf(node, selectedNode))
                     {
                         e.Effect = DragDropEffects.None;
+                        break;
                     }
                     else
                     {
