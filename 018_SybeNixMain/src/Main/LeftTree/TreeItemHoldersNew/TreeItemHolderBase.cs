@@ -534,10 +534,14 @@ public abstract class TreeItemHolderBase : IRenderScopeContextProvider, IUIComma
                     }
                     if (cumulationInfo == null)
                     {
-                        TestResultCumulationInfo.Create(TestResult.GetEmpty(project));
+                        cumulationInfo = TestResultCumulationInfo.Create(TestResult.GetEmpty(project));
                     }
-                    // The work item does not set the image itself. It queues the item under
-                    // StateImage, and whoever handles that queue applies the result.
+                    // The work item applies the result on the UI thread and also queues the item
+                    // under StateImage for whoever handles that queue.
+                    FormHelper.InvokeNonBlockingOnUiThread(node.TreeList, delegate
+                    {
+                        SetTestResultNodeStateImage(node, ((SimpleTestResultCumulationInfo)cumulationInfo).TestResult);
+                    });
                     project.InMemoryQueueManager.Enqueue(InMemoryQueueType.StateImage, new InMemoryQueueItem(itemDbo, "StateImage"));
                 });
                 return;
@@ -652,8 +656,8 @@ public abstract class TreeItemHolderBase : IRenderScopeContextProvider, IUIComma
         {
             if (tih.UseTreeMapLocator)
             {
-                // This runs blocking on the UI thread because RemoveAndDelete calls it from a
-                // thread-pool work item.
+                // This runs blocking on the UI thread so that callers on other threads are
+                // served as well.
                 FormHelper.InvokeBlockingOnUiThread(tc, delegate
                 {
                     tc.TreeMapLocator.NotifyRemoved(obj);
@@ -770,13 +774,13 @@ public abstract class TreeItemHolderBase : IRenderScopeContextProvider, IUIComma
                 // Navigation entries whose holder has the same item ID are cleared, so back and
                 // forward cannot return to the deleted object.
                 TreeView.ClearNavigationList(arg => (TreeItemHolderBase)arg?.Tag is TreeItemHolderBase tih && tih.Item != null && tih.Item.ID == Item.ID);
+                NotifyRemoved(item);
                 item.RemoveNode(TreeView);
             });
-            // Deregistration and sibling renumbering run off the UI thread. The renumbering itself
+            // Sibling renumbering runs off the UI thread. The renumbering itself
             // is then marshalled back to the parent's tree.
             ThreadPoolManager.Instance.QueueWorkItem($"Removing and deleting node for '{Item.GetType().Name}', ID '{Item.ID}'.", _ =>
             {
-                NotifyRemoved(ConnectedNode);
                 TreeListNode obj = parent?.ConnectedNode;
                 if (obj != null)
                 {
