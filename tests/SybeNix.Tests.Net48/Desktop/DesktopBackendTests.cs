@@ -258,6 +258,41 @@ public sealed partial class DesktopBackendTests(DesktopBackend backend) : IClass
     });
 
     [UiFact]
+    public void ALibraryCasePastedOnAPlannedUnitIsStoredInThatUnitAndItsPlan()
+    {
+        // The tree shows folders (the example's run is in a plan in a folder).
+        backend.EnsureLoaded();
+        backend.Host.CurrentProject.Settings.TestContainersEnabled = true;
+        backend.Host.CurrentProject.Settings.Store();
+        withMainForm(form =>
+        {
+            // "Copy" on a library test case, then "Paste" on the first planned unit that the plans' nodes show (with the
+            // runs' children shown).
+            backend.Host.CurrentUser.ProjectSettings.TreeShowTestRunChildren = true;
+            var testCase = backend.Host.CurrentProject.TestCaseManager.GetAllTestCasesDeepFlat().First();
+            desktop::SybeNix.Main.Clipboard.SybeNixClipboard.PutOnClipboard(testCase, true);
+            var open = new Queue<DevExpress.XtraTreeList.Nodes.TreeListNode>(form.MainTree.TreeView.Nodes.Cast<DevExpress.XtraTreeList.Nodes.TreeListNode>().Where(root => root.Tag is TestPlanRootTreeItemHolder));
+            var next = open.Dequeue();
+            for (; next.Tag is not PlannedTestUnitTreeItemHolder; next = open.Dequeue())
+            {
+                next.Expanded = true;
+                Application.DoEvents();
+                foreach (DevExpress.XtraTreeList.Nodes.TreeListNode child in next.Nodes) open.Enqueue(child);
+            }
+            var unit = ((PlannedTestUnitTreeItemHolder)next.Tag).Item;
+            var before = unit.GetChildPlannedTestCases().Select(planned => planned.ID).ToArray();
+            ((PlannedTestUnitTreeItemHolder)next.Tag).PopupMenu.ItemLinks.Select(link => link.Item).First(item => item.Caption == "Paste").PerformClick();
+
+            var pasted = Assert.Single(unit.GetChildPlannedTestCases(), planned => !before.Contains(planned.ID));
+            Assert.Equal(unit.TestPlan.ID, pasted.TestPlan.ID);
+            backend.Host.CurrentUser.ProjectSettings.TreeShowTestRunChildren = false;
+        });
+        backend.EnsureLoaded();
+        backend.Host.CurrentProject.Settings.TestContainersEnabled = false;
+        backend.Host.CurrentProject.Settings.Store();
+    }
+
+    [UiFact]
     public void AnotherProjectOpensWhileARunOfTheOpenOneIsSelected()
     {
         // The tree shows folders (the example's run is in a plan in a folder).

@@ -132,17 +132,17 @@ namespace SybeNix.Main.Main.LeftTree.TreeItemPopupMenus.TestPlansAndRuns
                 foreach (TestCase testCase in testCaseCollection)
                 {
                     PlannedTestCase newPlannedTestCase = testCase.Project.TestRunManager.CreateNewPlannedTestCase();
-                    PlannedTestCaseFromLibraryCloneController.CopyFromTestCaseToPlannedTestCase(testCase, newPlannedTestCase, null);
 
-                    // The test plan is read from the unit the clone controller attached, before
-                    // PlannedTestUnit is replaced. Swapping these two lines would read the plan
-                    // from the target unit instead.
-                    TestPlan testPlan = newPlannedTestCase.PlannedTestUnit.TestPlan;
+                    // The test plan is read from the target unit, so the case joins the same plan
+                    // as its new parent. Unit, plan and run are set before the clone controller
+                    // first stores the case.
+                    TestPlan testPlan = ((PlannedTestUnit)cms.Owner.Item).TestPlan;
                     newPlannedTestCase.PlannedTestUnit = (PlannedTestUnit)cms.Owner.Item;
                     newPlannedTestCase.TestPlan = testPlan;
                     // The test run follows the newly assigned unit, so the case ends up in the
                     // same run as its new parent.
                     newPlannedTestCase.TestRun = newPlannedTestCase.PlannedTestUnit.TestRun;
+                    PlannedTestCaseFromLibraryCloneController.CopyFromTestCaseToPlannedTestCase(testCase, newPlannedTestCase, null);
                     // The case is stored before its unique IDs are reset, so the reset acts on a
                     // persisted object.
                     newPlannedTestCase.Store();
