@@ -253,10 +253,10 @@ public class TestContainerTreePopupMenu : TreeItemHolderBasePopupMenu
 	{
 		using (new WaitCursor(Owner.TreeView))
 		{
-			// The short-circuit OR means child test plans are only sorted when sorting the child
-			// test containers reported no change; the tree is refreshed only when one of the two
+			// Both the child test containers and the child test plans are always sorted; the tree
+			// is refreshed only when one of the two
 			// calls returned true.
-			if (SortHelper.SortChildTestContainersAlphabetically(Owner.Item) ||
+			if (SortHelper.SortChildTestContainersAlphabetically(Owner.Item) |
 			    SortHelper.SortChildTestPlansAlphabetically(Owner.Item))
 			{
 				// Children are refreshed first, then reordered and renumbered, so the numbering
