@@ -214,9 +214,9 @@ public class TestPlanRootTreePopupMenu : TreeItemHolderBasePopupMenu
     {
         using (new WaitCursor(Owner.TreeView))
         {
-            // Containers are sorted first. Because `||` short-circuits, plans are sorted only when
-            // the container sort reports no change.
-            if (SortHelper.SortChildTestContainersAlphabetically(MainHost.Current.CurrentProject) || SortHelper.SortChildTestPlansAlphabetically(MainHost.Current.CurrentProject))
+            // Containers are sorted first. Because `|` does not short-circuit, plans are always
+            // sorted as well.
+            if (SortHelper.SortChildTestContainersAlphabetically(MainHost.Current.CurrentProject) | SortHelper.SortChildTestPlansAlphabetically(MainHost.Current.CurrentProject))
             {
                 // The tree is refreshed and renumbered only when a sort reported a change.
                 Owner.CheckRefreshDynamicChildren();
