@@ -76,7 +76,7 @@ namespace SybeNix.Main.Main.LeftTree.TreeItemPopupMenus.TestUnitsAndCases
 					foreach (TestCase tc in testCasesToPaste)
 					{
 						// The fast lookup can miss a node; a full tree walk comparing IDs is the
-						// fallback. If both miss, the cast on the Tag below fails on a null node.
+						// fallback. If both miss, the test case is skipped.
 						TreeListNode nodeToMove = ((CoreMainTreeControlNew) et).LocateObjectInHierarchy(tc).ExactMatchingNode;
 						if (nodeToMove == null)
 						{
@@ -100,6 +100,11 @@ namespace SybeNix.Main.Main.LeftTree.TreeItemPopupMenus.TestUnitsAndCases
 									}
 								}
 							);
+						}
+
+						if (nodeToMove == null)
+						{
+							continue;
 						}
 
 						// The tree item held by the node is used rather than the clipboard object,
@@ -241,6 +246,11 @@ namespace SybeNix.Main.Main.LeftTree.TreeItemPopupMenus.TestUnitsAndCases
 									}
 								}
 							);
+						}
+
+						if (nodeToMove == null)
+						{
+							continue;
 						}
 
 						TestUnitTreeItemHolder th = (TestUnitTreeItemHolder) nodeToMove.Tag;
