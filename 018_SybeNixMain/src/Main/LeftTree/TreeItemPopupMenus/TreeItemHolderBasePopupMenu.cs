@@ -194,7 +194,7 @@ namespace SybeNix.Main.Main.LeftTree.TreeItemPopupMenus
                     Owner = GetSomeControl(),
                     Text = GetDeleteText(deleteQueryInformation),
                     Caption = AppVersionInfo.AppName,
-                    Buttons = MessageBoxButtons.YesNoCancel,
+                    Buttons = MessageBoxButtons.YesNo,
                     Icon = MessageBoxIcon.Question,
                     DefaultButton = MessageBoxDefaultButton.Button2
                 }.SetButtonText(DialogResult.Yes, GetDeleteButtonCaption(deleteQueryInformation)).SetButtonText(DialogResult.No, Resources.SR_Cancel)) == DialogResult.Yes)
