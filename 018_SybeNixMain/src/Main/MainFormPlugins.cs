@@ -254,7 +254,7 @@ namespace SybeNix.Main.Main
                                 else
                                 {
                                     // We are reloading, so we don't have the unsaved new item
-                                    plannedTestCaseResultItem.Reload();
+                                    plannedTestCase.Reload();
                                 }
                             }
                         }
