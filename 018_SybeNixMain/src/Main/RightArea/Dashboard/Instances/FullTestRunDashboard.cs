@@ -113,7 +113,15 @@ namespace SybeNix.Main.Main.RightArea.Dashboard.Instances
 
         private void buttonOpen_ItemClick(object sender, ItemClickEventArgs e)
         {
-            cumulatedTestResultsGridView_DoubleClick(null, null);
+            var rowHandle = cumulatedTestResultsGridView.FocusedRowHandle;
+            if (this.FillInformation != null && cumulatedTestResultsGridView.GetRow(rowHandle) is DataRowView drv)
+            {
+                var ri = this.FillInformation.Grid.CumulatedRowInfo[drv.Row];
+                if (ri != null && ri.HasDoubleClickHandler && ri.ResultItem != null)
+                {
+                    ri.RaiseDoubleClickEvent();
+                }
+            }
         }
 
         #endregion
@@ -122,9 +130,7 @@ namespace SybeNix.Main.Main.RightArea.Dashboard.Instances
 
         private void cumulatedTestResultsGridView_DoubleClick(object sender, System.EventArgs e)
         {
-            // The row is taken from the current cursor position, not from the event arguments,
-            // because buttonOpen calls this with nulls. From the menu, the row under the cursor is
-            // opened.
+            // The row is taken from the current cursor position, not from the event arguments.
             var targetPoint = cumulatedTestResultsGridControl.PointToClient(System.Windows.Forms.Control.MousePosition);
             GridHitInfo info = cumulatedTestResultsGridView.CalcHitInfo(targetPoint);
             if (info.InRow && info.InRowCell && this.FillInformation != null)
@@ -1484,10 +1490,16 @@ namespace SybeNix.Main.Main.RightArea.Dashboard.Instances
                     // Saving is off during the restore, so the restore's own layout events do not
                     // write it back under "dashboardGrid".
                     _canSaveGridLayout = false;
-                    new XtraGridState(this.cumulatedTestResultsGridView)
-                        .SetStoreDataSettings(true)
-                        .RestoreStateFromFile(fileOpenDialog.FileName);
-                    _canSaveGridLayout = oldSaveGridLayout;
+                    try
+                    {
+                        new XtraGridState(this.cumulatedTestResultsGridView)
+                            .SetStoreDataSettings(true)
+                            .RestoreStateFromFile(fileOpenDialog.FileName);
+                    }
+                    finally
+                    {
+                        _canSaveGridLayout = oldSaveGridLayout;
+                    }
                 }
             }
         }
