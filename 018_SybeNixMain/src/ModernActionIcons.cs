@@ -40,9 +40,9 @@ internal static class ModernActionIcons {
             // drawing.
             XElement content = new(root.Name.Namespace + "g", root.Elements().ToArray());
             // Shrinks to 80% and centres. For example, a 256-unit canvas gives 0.1 × 256 = 25.6
-            // units of margin per side, and 51.2 is that margin divided by 0.8, since the
-            // translation is applied before scaling.
-            content.SetAttributeValue("transform", "translate(51.2 51.2) scale(0.8)");
+            // units of margin per side, and 25.6 is used as is, since the
+            // scaling is applied before the translation.
+            content.SetAttributeValue("transform", "translate(25.6 25.6) scale(0.8)");
             root.ReplaceNodes(content);
         }
 
