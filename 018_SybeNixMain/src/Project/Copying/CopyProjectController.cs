@@ -87,7 +87,7 @@ internal sealed class CopyProjectController
         
         var movingConfig = MoveConfigurationHelper.Create(information.Project);
         IMoveConfiguration destinationConfiguration;
-        RuntimeProject destinationProject;
+        RuntimeProject? destinationProject = null;
 
         if (information.DestinationDatabaseConfiguration == null)
         {
@@ -109,51 +109,61 @@ internal sealed class CopyProjectController
             destinationConfiguration = information.DestinationDatabaseConfiguration;
         }
 
-        // fully close connections, just in case if there is connection pooling left
-        var fullClose = new SybeNix.RuntimeClientServerShared.CommunicationModels.Generic.GenericActionInfoModel
+        try
         {
-            Action = "FullyCloseConnections"
-        };
-
-        // This must finish before the mover opens the destination database, so that pooled
-        // connections from earlier work don't keep the copied database files open.
-        ServerBackendCallerUiHelper.CallServerBackendService<GenericActionInfoModel, GenericActionResultModel>(
-            new ServerBackendCallerUiJsonInformation<GenericActionInfoModel, GenericActionResultModel>
+            // fully close connections, just in case if there is connection pooling left
+            var fullClose = new SybeNix.RuntimeClientServerShared.CommunicationModels.Generic.GenericActionInfoModel
             {
-                CallKind = ServerBackendCallKind.CallDirectlyBlocking,
-                MethodName = "GenericAction",
-                InputModel = fullClose
-            });
+                Action = "FullyCloseConnections"
+            };
 
-        // copy project database and modify its project configuration
-        using (var mover = new ProjectMover(movingConfig, destinationConfiguration, _ => CancelHelper.CheckThrowCancel(bat, null)))
-        {
-            mover.Move();
-            destinationProject = new RuntimeProject(new ProjectCreationInformation
+            // This must finish before the mover opens the destination database, so that pooled
+            // connections from earlier work don't keep the copied database files open.
+            ServerBackendCallerUiHelper.CallServerBackendService<GenericActionInfoModel, GenericActionResultModel>(
+                new ServerBackendCallerUiJsonInformation<GenericActionInfoModel, GenericActionResultModel>
+                {
+                    CallKind = ServerBackendCallKind.CallDirectlyBlocking,
+                    MethodName = "GenericAction",
+                    InputModel = fullClose
+                });
+
+            // copy project database and modify its project configuration
+            using (var mover = new ProjectMover(movingConfig, destinationConfiguration, _ => CancelHelper.CheckThrowCancel(bat, null)))
             {
-                Context = ProjectContext.Create(MainHost.Current)
-            });
+                mover.Move();
+                destinationProject = new RuntimeProject(new ProjectCreationInformation
+                {
+                    Context = ProjectContext.Create(MainHost.Current)
+                });
 
-            destinationProject.Load(new DirectoryInfo(destinationFolderPath));
+                destinationProject.Load(new DirectoryInfo(destinationFolderPath));
 
-            mover.AdjustProjectConfiguration(destinationProject);
+                mover.AdjustProjectConfiguration(destinationProject);
 
-            // reload
-            destinationProject = new RuntimeProject(new ProjectCreationInformation
-            {
-                Context = ProjectContext.Create(MainHost.Current)
-            });
+                // reload
+                destinationProject = new RuntimeProject(new ProjectCreationInformation
+                {
+                    Context = ProjectContext.Create(MainHost.Current)
+                });
 
-            destinationProject.Load(new DirectoryInfo(destinationFolderPath));
-            destinationProject.ResetUniqueID();
-            destinationProject.Store();
-            destinationProject.Settings.Store();
+                destinationProject.Load(new DirectoryInfo(destinationFolderPath));
+                destinationProject.ResetUniqueID();
+                destinationProject.Store();
+                destinationProject.Settings.Store();
+            }
+
+            // copy attachments
+            var sourceAttachmentsFolderPath = information.Project.AttachmentsBaseFolderPath;
+            var destinationAttachmentsPath = destinationProject.AttachmentsBaseFolderPath;
+            SybeNixFileHelper.CopyFolderTree(sourceAttachmentsFolderPath.FullName, destinationAttachmentsPath.FullName, syncSink);
         }
-
-        // copy attachments
-        var sourceAttachmentsFolderPath = information.Project.AttachmentsBaseFolderPath;
-        var destinationAttachmentsPath = destinationProject.AttachmentsBaseFolderPath;
-        SybeNixFileHelper.CopyFolderTree(sourceAttachmentsFolderPath.FullName, destinationAttachmentsPath.FullName, syncSink);
+        catch
+        {
+            destinationConfiguration.Dispose();
+            destinationProject?.Close(null, false);
+            VistaDBConnection.ClearAllPools();
+            throw;
+        }
 
         var destinationProjectConfigFile = destinationProject.ConfigFilePath;
         // The destination configuration is disposed here even when the caller supplied it.
