@@ -46,7 +46,8 @@ partial class CreateNewProjectForm
 			buttonCancel = new MySimpleButton();
 			panelControl1 = new TablePanel();
 			checkEditFillWithExampleValues = new MyCheckEdit();
-			barManager = new BarManager();
+			components = new System.ComponentModel.Container();
+			barManager = new BarManager(components);
 			barDockControlTop = new BarDockControl();
 			barDockControlBottom = new BarDockControl();
 			barDockControlLeft = new BarDockControl();
