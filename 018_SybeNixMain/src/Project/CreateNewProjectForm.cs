@@ -138,7 +138,10 @@ public partial class CreateNewProjectForm: ExtendedFormBase, ICopyFileEventsSink
 		{
 			// Removes the partly copied folder so the name is free again for a retry, then
 			// rethrows so the worker never sets success and the dialog stays open.
-			Directory.Delete( destinationPath, true );
+			if( Directory.Exists( destinationPath ) )
+			{
+				Directory.Delete( destinationPath, true );
+			}
 			throw;
 		}
 
