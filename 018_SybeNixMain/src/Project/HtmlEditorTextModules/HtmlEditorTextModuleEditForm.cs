@@ -152,7 +152,7 @@ namespace SybeNix.Main.Project.HtmlEditorTextModules
 
         private void NameControl_Validating(object sender, CancelEventArgs e)
         {
-            HtmlEditorTextModule otherTextModule = this.FindStoredTextModuleByName(this.NameControl.Text);
+            HtmlEditorTextModule otherTextModule = this.FindStoredTextModuleByName(this.NameControl.Text.Trim());
 
             // A clash needs a stored module with a different ID whose name equals the trimmed
             // input, so the module being edited may keep its own name.
