@@ -68,7 +68,7 @@ public sealed class SelectVistaDBHelper
       if (dialogResult == DialogResult.OK)
       {
         // ... then check the file ...
-        if (openFileDialog.FileName.EndsWith(SybeNix.Runtime.Code.BusinessLogic.Projects.Project.FixVistaDBFileExtension))
+        if (openFileDialog.FileName.EndsWith(SybeNix.Runtime.Code.BusinessLogic.Projects.Project.FixVistaDBFileExtension, System.StringComparison.OrdinalIgnoreCase))
         {
           // ... then keep the file ...
           FilePath = new FileInfo(openFileDialog.FileName);
