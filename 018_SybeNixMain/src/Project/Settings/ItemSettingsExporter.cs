@@ -31,8 +31,8 @@ internal static class ItemSettingsExporter
         var arr = new JArray();
         foreach (var itemSettingWrapper in itemSettingWrappers)
         {
-            // Only AllUsers keeps its name; every other role is written as "None".
-            var lit = itemSettingWrapper.Item.Role == GuiUserRole.AllUsers ? "All" : "None";
+            // Every role is written under its declared enum name, which the importer parses back.
+            var lit = itemSettingWrapper.Item.Role.DeclaredName();
             // Example: {"name": "projectGuiSettingItem.X", "value": "All"} for element X.
             var li = new JObject
             {
