@@ -387,7 +387,7 @@ public class ProjectGuiSettingsEditUserControl : ExtendedUserControlBase
         this.elementRepositoryItemMemoEdit.ReadOnly = true;
         this.elementRepositoryItemMemoEdit.WordWrap = true;
         this.gridColumn1.ColumnEdit = this.elementRepositoryItemMemoEdit;
-        this.gridColumn1.AppearanceCell.TextOptions.WordWrap = DevExpress.Utils.WordWrap.NoWrap;
+        this.gridColumn1.AppearanceCell.TextOptions.WordWrap = DevExpress.Utils.WordWrap.Wrap;
         this.settingsGridView.OptionsView.RowAutoHeight = true;
         this.contentTablePanel.BringToFront();
 
