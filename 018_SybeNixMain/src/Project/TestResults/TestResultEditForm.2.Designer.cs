@@ -519,7 +519,8 @@ public partial class TestResultEditForm : ExtendedFormBase
         _testResult.ShortName = shortNameTextBox.Text.Trim();
         _testResult.Image = imageControl.Image;
         _testResult.OrderPosition = (int)textBoxOrderPosition.Value;
-        _testResult.ImageKey = treeImageKeyComboBoxEdit.Text;
+        _testResult.ImageKey = TreeImageResourceHelper.GetMainStateImageList(DeviceDpi).Images
+            .Keys[((ImageComboBoxItem)treeImageKeyComboBoxEdit.SelectedItem).ImageIndex];
         _testResult.IsSelectableByEndUser = checkEditIsSelectable.Checked;
         _testResult.Mode = (TestResultMode)((ImageComboBoxItem)treeImageKeyComboBoxEdit.SelectedItem).Value;
     }
