@@ -218,7 +218,7 @@ namespace SybeNix.Main.Reporting.TreeItemPopupMenusInformation
                         Handler = (a, b) =>
                         {
                             ShellExecuteInformation information = FillExecuteInformation(templateFilePathClosured, out bool wait);
-                            Process process = AppHost.MainHost.Current.ShellExecute(information);
+                            using Process process = AppHost.MainHost.Current.ShellExecute(information);
                             // When wait is set, the click blocks the UI thread until the started
                             // process exits. A null or already exited process is not waited on.
                             if (wait && process != null && !process.HasExited)
