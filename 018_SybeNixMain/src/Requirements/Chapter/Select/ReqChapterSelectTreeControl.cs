@@ -99,7 +99,9 @@ namespace SybeNix.Main.Requirements.Chapter.Select
                     ensureTreeFilled();
                     testSuitsTreeView.Traverse((traverseInfo) =>
                     {
-                        traverseInfo.Node.Checked = (traverseInfo.Node.Tag.GetType() == value.ReqChapter.GetType());
+                        TreeItemHolderBase holder = traverseInfo.Node.Tag as TreeItemHolderBase;
+                        if (holder?.Item is ReqChapter reqChapter && reqChapter.ID == value.ReqChapter.ID)
+                            testSuitsTreeView.SelectOneNode(traverseInfo.Node);
                         traverseInfo.TreeTraversalContinueType = ExtendedTreeTraversalContinueType.Continue;
                     });
                 }
@@ -141,7 +143,7 @@ namespace SybeNix.Main.Requirements.Chapter.Select
             // while the control is not on a form.
             if (!DesignMode && _barManager == null)
             {
-                _barManager = new BarManager { Form = this.FindForm() };
+                _barManager = new BarManager(components) { Form = this.FindForm() };
             }
 
             TreeItemHolderContext tic = new TreeItemHolderContext(_barManager);
