@@ -87,7 +87,7 @@ public partial class ReqDocumentEditForm : ExtendedFormBase
             testContainerEditTabControl.TabPages.Remove(permissionsTabPage);
         }
 
-        if (IncludeRequirementPermissionsPage())
+        else if (IncludeRequirementPermissionsPage())
         {
             permissionsEditControl.Initialize(ReqDocument);
         }
