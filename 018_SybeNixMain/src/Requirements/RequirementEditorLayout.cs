@@ -272,7 +272,7 @@ internal sealed class RequirementEditorLayout
 			var footerHeight = _footer.GetPreferredSize(Size.Empty).Height;
 			var padding = _main.Padding + (_pageHost?.Padding ?? Padding.Empty);
 			// Clamped to 1 so preferred-size queries never get a zero or negative width.
-			var availableWidth = Math.Max(1, _main.ClientSize.Width - padding.Horizontal - _attributesHost.Margin.Horizontal);
+			var availableWidth = Math.Max(1, _main.ClientSize.Width - _main.Padding.Horizontal - _attributesHost.Margin.Horizontal);
 			var attributes = _attributes();
 			var attributesHeight = attributes.WantHide || !_attributesHost.Visible
 				? 0 : attributes.GetPreferredSize(new(availableWidth, 0)).Height + attributes.Margin.Vertical;
