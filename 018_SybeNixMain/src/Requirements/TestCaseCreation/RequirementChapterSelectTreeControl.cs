@@ -101,7 +101,7 @@ namespace SybeNix.Main.Requirements.TestCaseCreation
 
                         foreach (var v in value.All.Nodes)
                         {
-                            if (traverseInfo.Node.Tag.GetType() == v.Data.Value.GetType())
+                            if ((traverseInfo.Node.Tag as TreeItemHolderBase)?.Item is { } item && item.GetType() == v.Data.Value.GetType() && item.ID == v.Data.Value.ID)
                             {
                                 traverseInfo.Node.Checked = true;
                             }
@@ -293,9 +293,12 @@ namespace SybeNix.Main.Requirements.TestCaseCreation
                 // In single-select mode focus drives checking: everything is unchecked, then only
                 // the newly focused node is checked.
                 this.setAllCheckState(CheckState.Unchecked);
-                e.Node.Checked = true;
+                if (e.Node != null)
+                {
+                    e.Node.Checked = true;
 
-                this.CheckCount++;
+                    this.CheckCount++;
+                }
 
                 this.UpdateUI();
 
@@ -474,11 +477,11 @@ namespace SybeNix.Main.Requirements.TestCaseCreation
                 {
                     traverseInfo.Node.Checked = check;
 
-                    if (traverseInfo.Node.Checked)
+                    if (traverseInfo.Node.Tag is ReqChapterTreeItemHolder && traverseInfo.Node.Checked)
                     {
                         this.CheckCount++;
                     }
-                    else
+                    else if (traverseInfo.Node.Tag is ReqChapterTreeItemHolder)
                     {
                         this.CheckCount--;
                         this.CheckCount = Math.Max(0, this.CheckCount);
