@@ -299,6 +299,7 @@ namespace SybeNix.Main.Requirements.TestCaseCreation.StartAtRequirements
             }
 
             UpdateUI();
+            _result.Clear();
             creationBackgroundWorker.RunWorkerAsync(creatorInformations);
 
             UpdateUI();
