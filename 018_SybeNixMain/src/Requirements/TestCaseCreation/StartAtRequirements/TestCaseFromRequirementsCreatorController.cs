@@ -109,7 +109,8 @@ public sealed class TestCaseFromRequirementsCreatorController
         cm.LinkChainElementToOtherChainElement(tc, reqChapter);
 
         // Description-Inline-Images kopieren
-        reqChapter.DescriptionRaw = InlineImageCopyController.CopyInlineImages(reqChapter, tc, reqChapter.DescriptionRaw, InlineImageCopyController.RenameKind.None);
+        tc.DescriptionRaw = InlineImageCopyController.CopyInlineImages(reqChapter, tc, reqChapter.DescriptionRaw, InlineImageCopyController.RenameKind.None);
+        tc.Store();
 
         // Anhänge kopieren
         AttachmentCloneController.CopyAttachmentsFrom(tc, project, reqChapter);
