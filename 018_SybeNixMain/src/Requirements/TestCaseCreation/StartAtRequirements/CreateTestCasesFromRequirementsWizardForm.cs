@@ -86,7 +86,7 @@ namespace SybeNix.Main.Requirements.TestCaseCreation.StartAtRequirements
             base.UpdateUI();
 
             // A null flag leaves that button's current state unchanged, so the error page keeps
-            // whatever was set before.
+            // whatever Back was set to before.
             bool? enable = null;
             bool? enableBack = null;
             if (wizardControl.SelectedPage == destinationSelectWizardPage)
@@ -108,7 +108,10 @@ namespace SybeNix.Main.Requirements.TestCaseCreation.StartAtRequirements
 
             }
             else if (wizardControl.SelectedPage == errorOccurredWizardPage)
-            { }
+            {
+                // Nothing follows an error; Next would reach the success page.
+                enable = false;
+            }
             else if (wizardControl.SelectedPage == successWizardPage)
             {
                 enableBack = false;

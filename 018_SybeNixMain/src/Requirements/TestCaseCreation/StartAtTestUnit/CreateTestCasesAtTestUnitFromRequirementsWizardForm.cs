@@ -111,7 +111,8 @@ namespace SybeNix.Main.Requirements.TestCaseCreation.StartAtTestUnit
 			else if (wizardControl.SelectedPage == errorOccurredWizardPage)
 			{
 				// Zurück ist erlaubt, um zum Options-Dialog zurückzukehren.
-				// AllowNext wird nicht gesetzt - es gibt nichts, wohin nach Fehler gehen sollte.
+				// AllowNext wird gesperrt - es gibt nichts, wohin nach Fehler gehen sollte.
+				allowedAllowNext = false;
 			}
 			else if (wizardControl.SelectedPage == successWizardPage)
 			{
@@ -447,6 +448,7 @@ namespace SybeNix.Main.Requirements.TestCaseCreation.StartAtTestUnit
 			optionsButton.Appearance.Font = ((System.Drawing.Font)(resources.GetObject("optionsButton.Appearance.Font")));
 			optionsButton.Appearance.Options.UseFont = true;
 			optionsButton.DropDownArrowStyle = DevExpress.XtraEditors.DropDownArrowStyle.Default;
+			optionsButton.DropDownControl = optionsPopupMenu;
 			optionsButton.ImageOptions.Image = null;
 			optionsButton.ImageOptions.Location = DevExpress.XtraEditors.ImageLocation.MiddleCenter;
 			optionsButton.Name = "optionsButton";
