@@ -1134,6 +1134,10 @@ namespace SybeNix.Main.Requirements.WordImporting
 
 			ignoreExistingChaptersRadioButton.Checked = ConvertHelper.ToBoolean (PersistanceHelper.RestoreValue ("ImportWordDocumentWizardForm.ignoreExistingChaptersRadioButton.Checked", ignoreExistingChaptersRadioButton.Checked));
 
+			// One of the three existing-chapter options must always be checked; Ignore is the web client's default too.
+			if (!overwriteExistingItemsRadioButton.Checked && !skipExistingChaptersRadioButton.Checked && !ignoreExistingChaptersRadioButton.Checked)
+				ignoreExistingChaptersRadioButton.Checked = true;
+
 			changeReviewStateCheckBox.Checked = ConvertHelper.ToBoolean (PersistanceHelper.RestoreValue ("ImportWordDocumentWizardForm.changeReviewStateCheckBox.Checked", changeReviewStateCheckBox.Checked));
 
 			// A persisted SelectedIndex of -1 leaves no review state chosen. UpdateUI then blocks
@@ -1289,8 +1293,8 @@ namespace SybeNix.Main.Requirements.WordImporting
 			if (ignoreExistingChaptersRadioButton.Checked)
 				return ExistingChapterHandling.Ignore;
 			
-			// This is reached only when none of the three options is checked. The restored
-			// persisted values decide which one is set.
+			// Not reached: InitiallyFillLists checks one of the three options when the restored
+			// persisted values check none.
 			throw new Exception();
 		}
 
