@@ -206,7 +206,7 @@ namespace SybeNix.Main.Requirements.WordImporting
 
 						foreach (TreeListNode childNode in e.Node.Nodes)
 						{
-							if (childNode.Checked)
+							if (childNode.Checked && !e.Node.Checked)
 							{
 								this.CheckCount--;
 								childNode.Checked = false;
