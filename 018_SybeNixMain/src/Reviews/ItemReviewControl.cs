@@ -271,6 +271,7 @@ namespace SybeNix.Main.Reviews
                         this._userGroupID = 0;
                         this.fillUserGroup();
                         this.UpdateUI();
+                        this._anythingChanged = true;
                         break;
                     }
                 case DevExpress.XtraEditors.Controls.ButtonPredefines.Ellipsis:
