@@ -24,7 +24,7 @@ public sealed class ExternalToolCallScriptExecutor(IExternalToolCallScriptExecut
 
         // Each script object shares one context, so they all see the same project, user and result
         // item.
-        var pl = new Lua(true)
+        using var pl = new Lua(true)
         {
             ["system"] = new ExecutionApiSystemScriptObject(innerContext),
             ["project"] = new ExecutionApiProjectScriptObject(innerContext),

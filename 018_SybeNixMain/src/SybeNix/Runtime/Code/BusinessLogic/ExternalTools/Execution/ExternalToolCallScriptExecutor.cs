@@ -42,7 +42,7 @@ public sealed class ExternalToolCallScriptExecutor
             Environment = this.adr,
         };
 
-        NLua.Lua lua = new Lua(true);
+        using NLua.Lua lua = new Lua(true);
         // These global names are what scripts call, so renaming one breaks existing scripts. All
         // objects share one context.
         lua["system"] = new ExecutionApiSystemScriptObject(intenContext);
