@@ -126,6 +126,9 @@ namespace SybeNix.Runtime.Code.BusinessLogic.ExternalTools.ExecutionApi.Helper
                                 }
                             }
 
+                            // Waits until the asynchronous readers have delivered all remaining lines.
+                            process.WaitForExit();
+
                             LogCentral.Current.Info("<-- Output/error.");
 
                             LogCentral.Current.Info("Finished executing: {0}", input.CommandLine);
@@ -155,6 +158,10 @@ namespace SybeNix.Runtime.Code.BusinessLogic.ExternalTools.ExecutionApi.Helper
 
                         return ret;
                     }
+                }
+                catch (OperationCanceledException)
+                {
+                    throw;
                 }
                 catch (Exception ex)
                 {
