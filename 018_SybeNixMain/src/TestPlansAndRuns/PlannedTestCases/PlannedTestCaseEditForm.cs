@@ -1414,6 +1414,7 @@ namespace SybeNix.Main.TestPlansAndRuns.PlannedTestCases
 					this.buttonEdit.Visible = false;
 				} // if
 
+				plannedTestCaseEditTabControl.RestoreState();
 				rtcSplitContainer1.RestoreState();
 				rtcSplitContainer2.RestoreState();
 
