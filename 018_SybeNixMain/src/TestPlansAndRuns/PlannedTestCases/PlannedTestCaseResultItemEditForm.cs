@@ -334,7 +334,7 @@ public class PlannedTestCaseResultItemEditForm : ExtendedFormBase, IRenderScopeC
             Padding = new Padding(LogicalToDeviceUnits(12)),
             Visible = false
         };
-        _resultPrerequisiteNotice.Appearance.TextOptions.WordWrap = WordWrap.NoWrap;
+        _resultPrerequisiteNotice.Appearance.TextOptions.WordWrap = WordWrap.Wrap;
         Controls.Add(_resultPrerequisiteNotice);
         // Sending the label to the back makes it dock first, so it takes the top edge before the
         // other docked controls and the Fill editor.
