@@ -18,6 +18,7 @@ using desktop::SybeNix.Main.Main;
 using desktop::SybeNix.Main.Main.LeftTree.TreeItemHoldersNew.TestPlansAndRuns;
 using desktop::SybeNix.Main.Main.LeftTree.TreeItemHoldersNew.TestUnitsAndCases;
 using desktop::SybeNix.Main.Reporting.TreeItemPopupMenusInformation.TestPlansAndRuns.TestPlan;
+using desktop::SybeNix.Main.TestPlansAndRuns.PlannedTestCases;
 using desktop::SybeNix.Main.TestUnitsAndCases.TestCases;
 using ExtendedControlsLibrary.Skinning.CustomButton;
 using SybeNix.RuntimeBase.Code.Config;
@@ -349,6 +350,22 @@ public sealed partial class DesktopBackendTests(DesktopBackend backend) : IClass
         File.WriteAllText(Path.Combine(folder.FullName, "report-Plan overview.repx"), "<XtraReportsLayoutSerializer />");
 
         Assert.Contains(new ReportingTestPlanTreeItemPopupMenusInformation(null).MenuEntries, entry => entry.MenuText == "Plan overview");
+    }
+
+    [UiFact]
+    public void PlannedTestCaseOpenedForEditingCanBeSaved()
+    {
+        backend.EnsureLoaded();
+        var project = backend.Host.CurrentProject;
+        backend.Host.SetCurrentUser(project.UserManager.GetUserBySamName("admin"));
+        // A planned case opened not read-only, as the tree's "Edit" opens the template cases of a plan without runs.
+        var run = project.TestRunManager.GetAllTestRunsDeepFlat().First();
+        var planned = project.TestRunManager.GetAllPlannedTestCaseResultItems(run).Select(item => item.PlannedTestCase).First(item => !item.IsQuick);
+        using var form = new PlannedTestCaseEditForm { PlannedTestCase = planned, IsReadOnly = false };
+        form.Show();
+        Application.DoEvents();
+
+        Assert.True(form.Controls.Find("buttonOK", true)[0].Enabled);
     }
 
     [UiFact]

@@ -1697,12 +1697,12 @@ namespace SybeNix.Main.TestPlansAndRuns.PlannedTestCases
 
 		#region BasePlannedTestCaseEditForm overrides
 		/// <summary>
-		/// In this class this returns false for every object. FillItemToControls therefore disables
-		/// the fields, and UpdateUI keeps OK disabled unless a derived form overrides it.
+		/// Writable as decided by the base form. FillItemToControls enables the fields, and UpdateUI
+		/// enables OK, only when this returns true.
 		/// </summary>
 		public override bool ControlsAreWritable(SybeNix.Runtime.Code.BusinessLogic.Base.DBObjectBase obj)
 		{
-			return false;
+			return base.ControlsAreWritable(obj);
 		} // ControlsAreWritable(...)
 
         public override void UpdateUI()

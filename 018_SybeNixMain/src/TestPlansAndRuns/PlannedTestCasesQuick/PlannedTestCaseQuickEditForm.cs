@@ -553,9 +553,9 @@ public class PlannedTestCaseQuickEditForm : BasePlannedTestCaseEditForm
     protected virtual DialogResult ShowPlannedQuickResultForm(
         PlannedTestCaseResultItemEditForm form) => form.ShowDialog(this);
     /// <summary>
-    ///     The common fields of this form are always read-only.
+    ///     The common fields of this form are writable as decided by the base form.
     /// </summary>
-    public override bool ControlsAreWritable(DBObjectBase obj) => false;
+    public override bool ControlsAreWritable(DBObjectBase obj) => base.ControlsAreWritable(obj);
 
     public override void UpdateUI()
     {
@@ -890,6 +890,7 @@ public class PlannedTestCaseQuickEditForm : BasePlannedTestCaseEditForm
             ClientSize = ResourceFormSize.StartClient(this,
                 typeof(PlannedTestCaseQuickEditForm), new Size(584, 562));
             Ralvenor.VoyagerLibrary.Core.WinForms.Persistance.WinFormsPersistanceHelper.RestoreState(this);
+            Ralvenor.VoyagerLibrary.Core.WinForms.Persistance.WinFormsPersistanceHelper.RestoreState(plannedTestCaseEditTabControl);
             CenterToParent();
             // The lists are filled and the grid initialized before FillItemToControls, which fills
             // the grid. The persisted window state is restored after the start size, so it
