@@ -799,7 +799,7 @@ public class PlannedTestUnitSelectControl : SybeNix.Main.Helper.Base.ExtendedUse
   /// Overridable so a subclass can supply other roots or root holders; this default reads the
   /// plan's template roots.
   /// </summary>
-  protected virtual IEnumerable<Runtime.Code.BusinessLogic.TestPlansAndRuns.PlannedTestUnits.PlannedTestUnit> ReadPlannedSelectionRoots() => _testPlan.TemplateRootPlannedTestUnits;
+  protected virtual IEnumerable<Runtime.Code.BusinessLogic.TestPlansAndRuns.PlannedTestUnits.PlannedTestUnit> ReadPlannedSelectionRoots() => _testPlan?.TemplateRootPlannedTestUnits ?? [];
 
   protected virtual Main.LeftTree.TreeItemHoldersNew.TestPlansAndRuns.PlannedTestUnitTreeItemHolder CreatePlannedSelectionRoot(
      Main.LeftTree.TreeItemHoldersNew.TreeItemHolderContext context,
