@@ -209,12 +209,12 @@ namespace SybeNix.Main.TestPlansAndRuns.TestEnvironments
 		}
 
 		/// <summary>
-		/// Editing is allowed if either the base check or the role permission grants it.
+		/// Editing is allowed only if both the base check and the role permission grant it.
 		/// </summary>
 		bool EnvironmentIsWritable()
 		{
 			return ControlsAreWritable(TestEnvironment)
-				|| ReadEnvironmentRolePermission();
+				&& ReadEnvironmentRolePermission();
 		}
 
 		public override void UpdateUI()
@@ -316,8 +316,8 @@ namespace SybeNix.Main.TestPlansAndRuns.TestEnvironments
 			titleTextBox.Properties.Appearance.Font = ((System.Drawing.Font)(resources.GetObject("titleTextBox.Properties.Appearance.Font")));
 			titleTextBox.Properties.Appearance.Options.UseFont = true;
 			titleTextBox.Properties.NullValuePrompt = resources.GetString("titleTextBox.Properties.NullValuePrompt");
-			titleTextBox.Properties.ReadOnly = true;
-			titleTextBox.TabStop = false;
+			titleTextBox.Properties.ReadOnly = false;
+			titleTextBox.TabStop = true;
 			// 
 			// label2
 			// 
