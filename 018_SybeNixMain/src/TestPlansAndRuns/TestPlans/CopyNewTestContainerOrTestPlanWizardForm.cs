@@ -1050,12 +1050,10 @@ namespace SybeNix.Main.TestPlansAndRuns.TestPlans
 		{
 			if (_copiedItem == null)
 				return;
-			// The flag is cleared only after the delete returns. If the delete throws, _copiedItem
-			// and the pending flag stay set, and the error page offers the cleanup retry.
-			_copyCleanupPending = true;
+			// _copiedItem is cleared only after the delete returns. If the delete throws, it stays
+			// set, the pending flag is set on completion, and the error page offers the cleanup retry.
 			DeleteCopiedElement(_copiedItem);
 			_copiedItem = null;
-			_copyCleanupPending = false;
 		}
 
 		private void progressBackgroundWorker_ProgressChanged(object sender, ProgressChangedEventArgs e)
@@ -1073,6 +1071,7 @@ namespace SybeNix.Main.TestPlansAndRuns.TestPlans
 		{
 			// Cleared before the disposal check so the form never stays marked as running.
 			_copyRunning = false;
+			_copyCleanupPending = e.Error != null && _copiedItem != null;
 			if (IsDisposed || Disposing)
 				return;
 			// Failures are handled before cancellation, so an exception thrown during cleanup
@@ -1132,7 +1131,7 @@ namespace SybeNix.Main.TestPlansAndRuns.TestPlans
 					RefreshTestCasesFromLibrary = refreshTestCasesFromLibraryCheckEdit.Checked,
 					CopyTestRuns = copyTestRunsCheckEdit.Checked,
 					User = ReadCopyUser(),
-					CloneMode = copyAllTestCasesCheckEdit.Checked ? TestRunCloneMode.CopyAllTestCases : (copyOnlyFailedTestCasesCheckEdit.Checked ? TestRunCloneMode.CopyOnlyFailedTestCases : (copyNoTestCasesCheckEdit.Checked ? TestRunCloneMode.DoNotCopy : TestRunCloneMode.CopyOnlyTestCasesWithBugTrackerFeedback))
+					CloneMode = copyAllTestCasesCheckEdit.Checked ? TestRunCloneMode.CopyAllTestCases : (copyOnlyFailedTestCasesCheckEdit.Checked ? TestRunCloneMode.CopyOnlyFailedTestCases : (copyNoTestCasesCheckEdit.Checked ? TestRunCloneMode.DoNotCopy : (copyOnlyTestCasesWithBugTrackerFeedbackCheckEdit.Checked ? TestRunCloneMode.CopyOnlyTestCasesWithBugTrackerFeedback : TestRunCloneMode.CopyAllTestCases)))
 				};
 			}
 			finally
