@@ -1338,7 +1338,7 @@ namespace SybeNix.Main.TestPlansAndRuns.TestPlans
 
         protected virtual void RecalculatePlanValues(SybeNix.Runtime.Code.BusinessLogic.TestPlansAndRuns.TestPlans.TestPlan plan,
             BackgroundWorkerLongProgress worker) =>
-            new ProjectContextRecalculatorTestPlan(plan.Project, worker.ToCancelable(), AsynchronousMode.Asynchronous)
+            new ProjectContextRecalculatorTestPlan(plan.Project, worker.ToCancelable(), AsynchronousMode.Synchronous)
                 .RecalculateCalculatedValues(plan);
 
         /// <summary>
