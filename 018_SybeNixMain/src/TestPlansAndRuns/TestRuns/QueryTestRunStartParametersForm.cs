@@ -873,9 +873,9 @@ namespace SybeNix.Main.TestPlansAndRuns.TestRuns
          {
             // Finds the row by the label's position, so rows 0–2 must stay in the same order as
             // this array.
-            TablePanelRow row = startFieldsTablePanel.Rows[Array.FindIndex(new[] { label1, label2, environmentLabel }, l => l == pair.label1)];
+            TablePanelRow row = startFieldsTablePanel.Rows[Array.FindIndex(new[] { label1, label2, environmentLabel }, l => l == pair.Item1)];
             if (row.Style != TablePanelEntityStyle.Absolute || row.Height != 0)
-               height += Math.Max(RequiredHeight(pair.label1, labelWidth), RequiredHeight(pair.Item2, editWidth));
+               height += Math.Max(RequiredHeight(pair.Item1, labelWidth), RequiredHeight(pair.Item2, editWidth));
          }
          if (_showVariants)
          {
