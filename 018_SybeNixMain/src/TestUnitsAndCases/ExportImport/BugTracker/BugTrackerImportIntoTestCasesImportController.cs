@@ -121,7 +121,7 @@ namespace SybeNix.Main.TestUnitsAndCases.ExportImport.BugTracker {
 								// The row is stored before its cells are ensured, so the cells
 								// have a stored row to belong to.
 								row.EnsureCells();
-								doImportQuickRow(importInformation, importQuicklyIntoCellAssociations, groupRow, rowIndex, columnIndex, row, issue, newTestCase, cancelable);
+								doImportQuickRow(importInformation, importQuicklyIntoCellAssociations, groupRow, rowIndex, columnIndex, row, groupRow, newTestCase, cancelable);
 							}
 							newTestCase.Store();
 						}
@@ -223,9 +223,11 @@ namespace SybeNix.Main.TestUnitsAndCases.ExportImport.BugTracker {
 						case BugTrackerImportIntoTestCasesDestinationFieldType.TestCaseDescription:
 							testCase.Description = value;
 							break;
+						case BugTrackerImportIntoTestCasesDestinationFieldType.Hierarchy:
+							// Hierarchy mappings were already applied when the parent unit
+							// was chosen.
+							break;
 						default:
-							// Hierarchy mappings also reach this switch, so a Hierarchy
-							// destination throws here.
 							throw new ArgumentOutOfRangeException();
 					}
 				}
