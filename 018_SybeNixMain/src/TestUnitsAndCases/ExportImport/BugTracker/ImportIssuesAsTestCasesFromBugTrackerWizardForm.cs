@@ -150,18 +150,21 @@ namespace SybeNix.Main.TestUnitsAndCases.ExportImport.BugTracker
 
 		/// <summary>
 		/// Writes the current option check boxes into every selected association. An indeterminate
-		/// box reads as unchecked here, so a mixed state gets flattened to false on all selected
-		/// rows when this runs.
+		/// box is skipped, so the differing per-row values it stands for are kept.
 		/// </summary>
 		private void fillAssociationOptionsToList()
 		{
 			foreach (TreeListNode item in associationsTreeView.Selection)
 			{
 				var assocInfo = (BugTrackerImportIntoTestCasesAssociationInformation)item.Tag;
-				assocInfo.WantTrim = associationsTrimWhiteSpacesCheckBox.Checked;
-				assocInfo.WantConvertLineBreaksToHtml = associationsFormatHtmlMultiLineCheckBox.Checked;
-				assocInfo.WantDetectUrls = detectUrlsCheckBox.Checked;
-				assocInfo.WantHtmlEncode = htmlEncodeTextCheckBox.Checked;
+				if (associationsTrimWhiteSpacesCheckBox.CheckState != CheckState.Indeterminate)
+					assocInfo.WantTrim = associationsTrimWhiteSpacesCheckBox.Checked;
+				if (associationsFormatHtmlMultiLineCheckBox.CheckState != CheckState.Indeterminate)
+					assocInfo.WantConvertLineBreaksToHtml = associationsFormatHtmlMultiLineCheckBox.Checked;
+				if (detectUrlsCheckBox.CheckState != CheckState.Indeterminate)
+					assocInfo.WantDetectUrls = detectUrlsCheckBox.Checked;
+				if (htmlEncodeTextCheckBox.CheckState != CheckState.Indeterminate)
+					assocInfo.WantHtmlEncode = htmlEncodeTextCheckBox.Checked;
 			}
 		}
 
