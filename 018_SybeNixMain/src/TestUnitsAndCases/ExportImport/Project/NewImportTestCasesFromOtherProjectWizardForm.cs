@@ -162,6 +162,7 @@ namespace SybeNix.Main.TestUnitsAndCases.ExportImport.Project
             }
             else if (wizardControl.SelectedPage == errorOccurredWizardPage)
             {
+                allowNext = false;
             }
             else if (wizardControl.SelectedPage == successWizardPage)
             {
