@@ -494,7 +494,7 @@ public class QuickStyleFieldsControl : ExtendedUserControlBase {
     }) {
       appearance.Font = this.Font;
       appearance.Options.UseFont = true;
-      appearance.TextOptions.WordWrap = DevExpress.Utils.WordWrap.NoWrap;
+      appearance.TextOptions.WordWrap = DevExpress.Utils.WordWrap.Wrap;
       appearance.Options.UseTextOptions = true;
     }
     foreach (DevExpress.XtraEditors.SimpleButton button in this._quickFieldsActions.Controls) {
