@@ -75,6 +75,8 @@ public class QuickStylesForm : ExtendedFormBase
     {
         if (_loadingManagement || _savingManagement || defaultQuickStyleTestCaseControl.IsBusy)
             throw new InvalidOperationException("Cannot reenter quick style default binding or persistence.");
+        if (!_managementReady)
+            return;
         // Setting this before UpdateUI disables OK and the tabs for the whole save.
         _savingManagement = true;
         try
