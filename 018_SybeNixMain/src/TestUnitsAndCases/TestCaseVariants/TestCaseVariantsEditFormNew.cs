@@ -399,7 +399,8 @@ namespace SybeNix.Main.TestUnitsAndCases.TestCaseVariants
                 return;
             }
 
-            DataRowView dataRowView = (DataRowView)assignedVariantsGridView.GetRow(e.ListSourceRow);
+            // The list-source index addresses the bound table's view, not a visible row handle.
+            DataRowView dataRowView = (assignedVariantsGridControl.DataSource as DataTable)?.DefaultView[e.ListSourceRow];
             if (dataRowView == null)
             {
                 return;
