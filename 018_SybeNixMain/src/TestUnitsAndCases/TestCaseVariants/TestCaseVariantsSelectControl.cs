@@ -48,6 +48,7 @@ public class TestCaseVariantsSelectControl : ExtendedUserControlBase
 	private IContainer? components;
 	private TablePanel? variantSelectionTablePanel;
 	private readonly List<BarItem> _generatedPresetItems = new List<BarItem>();
+	private Form? _closingForm;
 
 	[Browsable(false)]
 	[DesignerSerializationVisibility(DesignerSerializationVisibility.Hidden)]
@@ -285,6 +286,12 @@ public class TestCaseVariantsSelectControl : ExtendedUserControlBase
 
 	protected override void Dispose(bool disposing)
 	{
+		if (disposing && _closingForm != null)
+		{
+			_closingForm.FormClosing -= form_FormClosing;
+			_closingForm = null;
+		}
+
 		if (disposing && (components != null))
 		{
 			components.Dispose();
@@ -670,6 +677,7 @@ public class TestCaseVariantsSelectControl : ExtendedUserControlBase
 			if (form != null)
 			{
 				form.FormClosing += form_FormClosing;
+				_closingForm = form;
 			}
 		}
 	}
