@@ -564,9 +564,9 @@ public class TestCaseSelectListControl : ExtendedUserControlBase, ITestCaseSelec
             }
 
             // ApplyRequestedSelection ran while events were suppressed, so listeners are told
-            // here, but only when an explicit request was pending. A carried-over selection names
-            // the same case and raises no event.
-            if (oldHasRequestedSelection)
+            // here when an explicit request was pending or the selected case changed. A
+            // carried-over selection that is still among the rows raises no event.
+            if (oldHasRequestedSelection || SelectedItem?.TestCase?.ID != oldSelectedCaseID)
             {
                 notifySelectionChanged();
             }
