@@ -787,7 +787,7 @@ namespace SybeNix.Main.TestUnitsAndCases.TestCases
                     foreach (INode<TestUnitOrCaseOrVariantHolder> testUnit in form.SelectedItems.All.Nodes)
                     {
                         var item = testUnit.Data.TestCase;
-                        if (item != null && existing.Add(item.ID))
+                        if (item != null && existing.Count < _maxDependencies && existing.Add(item.ID))
                         {
                             PerformMutation(() => CreateDependency(owner, item));
                             created = true;
