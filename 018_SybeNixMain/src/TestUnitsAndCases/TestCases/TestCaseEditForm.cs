@@ -1441,6 +1441,8 @@ namespace SybeNix.Main.TestUnitsAndCases.TestCases
 
 		private void testCaseEditForm_FormClosing(object sender, FormClosingEventArgs e) {
 			WinFormsPersistanceHelper.SaveState(this);
+			WinFormsPersistanceHelper.SaveState(testCaseEditSplitContainer1);
+			WinFormsPersistanceHelper.SaveState(testCaseEditSplitContainer2);
 			}
 
 		private void buttonOK_Click(object sender, EventArgs e) {
