@@ -106,7 +106,7 @@ public static class QuickGridColumnRepositoryAdder
         // Numeric columns have a floor of 28 logical units, the same as check boxes, not the 75
         // used for text.
         newColumn.Width = gridView.GridControl.LogicalToDeviceUnits(Math.Max(field.FieldInfo.DefaultWidthInGrids, 28));
-        newColumn.UnboundType = UnboundColumnType.Boolean;
+        newColumn.UnboundType = UnboundColumnType.Integer;
         newColumn.Visible = true;
         // This value is overwritten a few lines below by HasFixedWidthInGrids, which decides in
         // the end.
