@@ -484,11 +484,15 @@ namespace SybeNix.Main.TestUnitsAndCases.TestCasesQuick
                 return;
             }
             DataRow? selectedRow = SelectedQuickRow();
-            int selectedIndex = selectedRow?.Table.Rows.IndexOf(selectedRow) ?? -1;
+            // Deleted rows stay in the table until storing but are not shown, so only the shown
+            // rows count for the position.
+            List<DataRow>? visibleRows = selectedRow?.Table.AsEnumerable()
+                .Where(row => row.RowState != DataRowState.Deleted).ToList();
+            int selectedIndex = visibleRows?.IndexOf(selectedRow!) ?? -1;
             deleteLink.Enabled = selectedIndex >= 0;
             moveUpLink.Enabled = selectedIndex > 0;
-            // A selectedIndex of 0 or more implies selectedRow is not null.
-            moveDownLink.Enabled = selectedIndex >= 0 && selectedIndex < selectedRow!.Table.Rows.Count - 1;
+            // A selectedIndex of 0 or more implies visibleRows is not null.
+            moveDownLink.Enabled = selectedIndex >= 0 && selectedIndex < visibleRows!.Count - 1;
         }
 
         private DataRow? SelectedQuickRow()
@@ -526,7 +530,8 @@ namespace SybeNix.Main.TestUnitsAndCases.TestCasesQuick
             {
                 _quickRowsToDelete.Add(quickRow);
             }
-            int rowHandle = gridView.GetRowHandle(dataRow.Table.Rows.IndexOf(dataRow));
+            int rowHandle = gridView.GetRowHandle(dataRow.Table.AsEnumerable()
+                .Where(row => row.RowState != DataRowState.Deleted).ToList().IndexOf(dataRow));
             gridView.DeleteRow(rowHandle);
             UpdateUI();
         }
@@ -541,19 +546,22 @@ namespace SybeNix.Main.TestUnitsAndCases.TestCasesQuick
             CommitQuickCellEditor();
 
             DataTable dataTable = dataRow.Table;
-            int index = dataTable.Rows.IndexOf(dataRow);
+            List<DataRow> visibleRows = dataTable.AsEnumerable()
+                .Where(row => row.RowState != DataRowState.Deleted).ToList();
+            int index = visibleRows.IndexOf(dataRow);
             int newIndex = index + add;
-            if (newIndex < 0 || newIndex >= dataTable.Rows.Count)
+            if (index < 0 || newIndex < 0 || newIndex >= visibleRows.Count)
             {
                 return;
             }
+            int targetIndex = dataTable.Rows.IndexOf(visibleRows[newIndex]);
 
             // Remove detaches the row, so a copy is inserted instead. The copy carries the hidden
             // model column, so storing still finds the original model.
             DataRow newRow = dataTable.NewRow();
             newRow.ItemArray = dataRow.ItemArray;
             dataTable.Rows.Remove(dataRow);
-            dataTable.Rows.InsertAt(newRow, newIndex);
+            dataTable.Rows.InsertAt(newRow, targetIndex);
             // Focus and selection follow the moved row.
             gridView.FocusedRowHandle = gridView.GetRowHandle(index + focusAdd);
             gridView.SelectRow(gridView.FocusedRowHandle);
