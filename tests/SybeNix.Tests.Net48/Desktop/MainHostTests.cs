@@ -25,6 +25,8 @@ using SybeNix.Runtime.Code.BusinessLogic.Projects.Settings;
 using SybeNix.Runtime.Code.BusinessLogic.TestPlansAndRuns.TestResults;
 using desktop::SybeNix.Main.TestUnitsAndCases.TestCases.Base;
 using desktop::SybeNix.Main.TestUnitsAndCases.TestCasesQuick;
+using desktop::SybeNix.Main.TestUnitsAndCases.TestUnits;
+using desktop::SybeNix.Main.TestUnitsAndCases.TestVariantPresets;
 using SybeNix.Runtime.Code.BusinessLogic.Quicks.Styles;
 using SybeNix.Runtime.Code.BusinessLogic.TestUnitsAndCases.TestCases;
 using SybeNix.Runtime.Code.Helper;
@@ -78,6 +80,29 @@ public class MainHostTests
         var stored = project.TestCaseManager.GetTestCaseByID(testCase.ID);
         Assert.Equal("Created in the editor", stored.Title);
         Assert.Equal(unit.ID, stored.TestUnit.ID);
+    });
+
+    [UiFact]
+    public void PresetPickedForAUnitWithoutAnyPresetIsKeptWithOk() => withProject(host =>
+    {
+        // A unit with no preset of its own, none from a parent and no global default: the preset picked in its
+        // editor becomes the unit's own.
+        var project = host.CurrentProject;
+        host.SetCurrentUser(project.UserManager.GetUserBySamName("admin"));
+        project.TestVariantManager.GlobalDefaultTestVariantPreset = null;
+        var preset = project.TestVariantManager.CreateNewTestVariantPreset();
+        preset.Name = "Browsers";
+        preset.Store();
+        var unit = project.TestUnitManager.GetRootTestUnits()[0];
+        unit.DefaultTestVariantPreset = null;
+        unit.Store();
+        using var form = new TestUnitEditForm { TestUnit = unit };
+        form.Show();
+        Application.DoEvents();
+        ((TestVariantPresetsSelectControl)form.Controls.Find("presetControl", true)[0]).SelectedPreset = preset;
+        ((MySimpleButton)form.Controls.Find("buttonOK", true)[0]).PerformClick();
+
+        Assert.Equal(preset.ID, unit.DefaultTestVariantPreset?.ID);
     });
 
     [UiFact]

@@ -113,9 +113,9 @@ public class TestUnitEditForm : ExtendedFormBase
         // Keeps the selected preset only when it differs from the inherited one, or when the unit
         // already owns a preset. Example: effective preset ID 7 comes from a parent, no own
         // preset, and the user leaves 7 selected, so null is written and the unit keeps
-        // inheriting. If the unit owns ID 7, then 7 is written back. A null selection or a null
-        // effective preset always writes null.
-        var preset = selectedPreset is not null && effectivePreset is not null && !(selectedPreset.ID == effectivePreset.ID && (ownPreset is null || ownPreset.ID <= 0)) ? selectedPreset : null;
+        // inheriting. If the unit owns ID 7, then 7 is written back. A null selection always
+        // writes null.
+        var preset = selectedPreset is not null && (effectivePreset is null || !(selectedPreset.ID == effectivePreset.ID && (ownPreset is null || ownPreset.ID <= 0))) ? selectedPreset : null;
 
         // IsArchive is only assigned when it actually differs, so an unchanged flag never goes
         // through its setter.
@@ -226,7 +226,7 @@ public class TestUnitEditForm : ExtendedFormBase
             // the controls are not writable, so a title can be entered before the first store.
             titleTextBox.Properties.ReadOnly = !ready || (!TestUnit!.IsEmpty && (IsReadOnly || !ControlsAreWritable(TestUnit)));
             buttonOptions.Visible = ready && !TestUnit!.IsEmpty;
-            buttonOptions.Enabled = editable && presetControl.SelectedPreset is not null;
+            buttonOptions.Enabled = editable && canWrite && presetControl.SelectedPreset is not null;
         }
         finally
         {
