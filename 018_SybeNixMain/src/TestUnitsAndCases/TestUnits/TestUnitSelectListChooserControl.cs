@@ -1594,7 +1594,7 @@ namespace SybeNix.Main.TestUnitsAndCases.TestUnits {
         private TestCaseChooseModel[] doFilterSelected(BackgroundWorker worker, FilterInfo filter)
         {
             CancelHelper.CheckThrowCancel(worker);
-            var filteredCases = ReadFilteredCases(filter.FilterText, FilterInfo.MaxResultCount, filter.CheckDependencies, filter.CheckDependenciesTestCaseId, worker, cancellable: true);
+            var filteredCases = ReadFilteredCases(filter.FilterText, int.MaxValue, filter.CheckDependencies, filter.CheckDependenciesTestCaseId, worker, cancellable: true);
 
             var mustBeReviewed = ReadRequireReviewedCases();
             var selectedById = filter.SelectedModels.ToDictionary(item => item.TestCase.ID, item => item);
