@@ -902,7 +902,8 @@ namespace SybeNix.Main.TestUnitsAndCases.TestVariantPresets
             // turns the hiding off.
             if (AssignedTestVariantPresetCombinationHelper.ShowInternalGridItems) return;
 
-            var row = (System.Data.DataRowView)assignedVariantsGridView.GetRow(e.ListSourceRow);
+            // The list-source index addresses the bound table's view, not a visible row handle.
+            var row = (assignedVariantsGridControl.DataSource as DataTable)?.DefaultView[e.ListSourceRow];
             if (row == null)
             {
                 return;
