@@ -478,7 +478,7 @@ public partial class UpdateAvailableMessageBoxForm : ExtendedFormBase
         this._updateInformationFallback = new DevExpress.XtraEditors.LabelControl
         {
             Name = "updateInformationFallback",
-            AutoSizeMode = DevExpress.XtraEditors.LabelAutoSizeMode.Horizontal,
+            AutoSizeMode = DevExpress.XtraEditors.LabelAutoSizeMode.None,
             Dock = DockStyle.Fill,
             Padding = new Padding(LogicalToDeviceUnits(24)),
             AllowHtmlString = false,
