@@ -80,6 +80,7 @@ public sealed class IpcCommunicationController : IDisposable
     void IDisposable.Dispose()
     {
         this.doDispose();
+        GC.SuppressFinalize(this);
     }
 
     /// <summary>
