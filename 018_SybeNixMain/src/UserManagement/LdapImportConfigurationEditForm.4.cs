@@ -291,10 +291,10 @@ namespace SybeNix.Main.UserManagement
         try
         {
           int width = table.ClientSize.Width - table.Padding.Horizontal;
-          // Each label gets the full inner width minus 34 and minus 8. For example, a client width
-          // of 500 with padding of 10 on each side leaves 480, so columnWidth is 438, and a label
-          // margin of 8 gives a label width of 430.
-          int columnWidth = Math.Max(0, width - 34 - 8);
+          // Each label gets 34% of the inner width left after the help column, minus its own
+          // margin.
+          int helpWidth = table.Controls.Cast<Control>().Where(c => table.GetColumn(c) == 2).Select(c => c.Width + c.Margin.Horizontal).DefaultIfEmpty(0).Max();
+          int columnWidth = Math.Max(0, (width - helpWidth) * 34 / 100);
           foreach (var label in labels) label.Width = Math.Max(0, columnWidth - label.Margin.Horizontal);
           DialogTableLayout.KeepLabelHeightsCurrent(table, labels);
         }
