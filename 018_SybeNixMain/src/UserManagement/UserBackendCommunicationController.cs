@@ -38,7 +38,7 @@ namespace SybeNix.Main.UserManagement
         OnSuccess = (r =>
         {
           UserBackendCommunicationController.NotifyResult = r;
-          if (!r.MustReloadUsers)
+          if (!r.MustReloadUsers || project == null)
             return;
           project.ClearAllCaches(true);
         }),
