@@ -831,7 +831,7 @@ namespace SybeNix.Main.UserManagement
             new DevExpress.XtraEditors.Controls.EditorButton(((DevExpress.XtraEditors.Controls.ButtonPredefines)(resources.GetObject("ldapConfigurationComboBoxEdit.Properties.Buttons"))))});
             this.ldapConfigurationComboBoxEdit.Properties.DropDownRows = 20;
             this.ldapConfigurationComboBoxEdit.Properties.NullValuePrompt = resources.GetString("ldapConfigurationComboBoxEdit.Properties.NullValuePrompt");
-            this.ldapConfigurationComboBoxEdit.Properties.ReadOnly = true;
+            this.ldapConfigurationComboBoxEdit.Properties.ReadOnly = false;
             this.ldapConfigurationComboBoxEdit.Properties.ShowNullValuePrompt = DevExpress.XtraEditors.ShowNullValuePromptOptions.EmptyValue | DevExpress.XtraEditors.ShowNullValuePromptOptions.EditorFocused;
             this.ldapConfigurationComboBoxEdit.Properties.TextEditStyle = DevExpress.XtraEditors.Controls.TextEditStyles.DisableTextEditor;
             // 
