@@ -304,13 +304,18 @@ namespace SybeNix.Main.UserManagement
             {
                 // The view is grouped by category, so the selection can include group rows. Only
                 // data rows hold a User.
+                List<User> usersToRemove = new List<User>();
                 foreach (int rowHandle in usersListView.GetSelectedRows())
                 {
                     if (usersListView.IsDataRow(rowHandle))
                     {
                         User user = (User)usersListView.GetRow(rowHandle);
-                        RemoveGroupMember(user);
+                        usersToRemove.Add(user);
                     }
+                }
+                foreach (User user in usersToRemove)
+                {
+                    RemoveGroupMember(user);
                 }
 
                 // Rebinding makes the grid show the membership after removal.
