@@ -110,6 +110,12 @@ namespace SybeNix.Main.UserManagement
 
 			userGroupsGrid.DataSource = filteredUserGroups;
 			userGroupsListView.RefreshData();
+
+			int initialIndex = filteredUserGroups.IndexOf(_initiallySelectedUserGroup);
+			if (!_wasInitialized && initialIndex >= 0)
+			{
+				userGroupsListView.FocusedRowHandle = userGroupsListView.GetRowHandle(initialIndex);
+			}
 		}
 
 
