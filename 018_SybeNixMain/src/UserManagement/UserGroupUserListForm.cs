@@ -107,7 +107,7 @@ public class UserGroupUserListForm : ExtendedFormBase
 		label1.Margin = new Padding(0, LogicalToDeviceUnits(4), LogicalToDeviceUnits(8), LogicalToDeviceUnits(8));
 		groupNameTextBox.Margin = new Padding(0, 0, 0, LogicalToDeviceUnits(8));
 		label2.Margin = new Padding(0, LogicalToDeviceUnits(2), LogicalToDeviceUnits(8), 0);
-		formBottomPanel1.Padding = new Padding(LogicalToDeviceUnits(15));
+		formBottomPanel1.Padding = new Padding(LogicalToDeviceUnits(12));
 
 		// Buttons are remeasured with the new font before the panels lay out, so the footer sizes
 		// itself from the new button size.
