@@ -663,6 +663,7 @@ namespace DevExpress.XtraGrid.Views.Grid
 		public BorderStyles BorderStyle { get; set; }
 		public Rectangle CustomizationFormBounds { get; set; }
 		public string GetGroupRowDisplayText(int rowHandle) => GroupOf(rowHandle) is { } group ? $"{group.Column.GetTextCaption()}: {group.Column.DisplayFormat.GetDisplayText(group.Value)}" : "";
+		public object GetGroupRowValue(int rowHandle) => GroupOf(rowHandle)?.Value;
 		public bool IsBusy => false;
 		public object Images { get; set; }
 		public StyleFormatConditionCollection FormatConditions { get; } = new StyleFormatConditionCollection();

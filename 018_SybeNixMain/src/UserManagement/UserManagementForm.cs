@@ -1335,6 +1335,10 @@ namespace SybeNix.Main.UserManagement
 			{
 				g.UICategoryName = selectedUserGroup.UICategoryName;
 			}
+			else if(userGroupsListView.IsGroupRow(userGroupsListView.FocusedRowHandle))
+			{
+				g.UICategoryName = userGroupsListView.GetGroupRowValue(userGroupsListView.FocusedRowHandle) as string;
+			}
 
 			// On cancel the new group is dropped without ever being stored.
 			if(EditUserGroup(g) != DialogResult.OK) return;
