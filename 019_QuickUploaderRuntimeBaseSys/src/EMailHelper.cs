@@ -133,7 +133,7 @@ internal static class EMailHelper
                 case State.InQuote:
                     if (quotes.Contains(ch))
                     {
-                        parseState = State.None;
+                        parseState = State.InSeparator;
                     }
 
                     break;
