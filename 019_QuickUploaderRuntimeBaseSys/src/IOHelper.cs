@@ -52,9 +52,9 @@ internal static class IOHelper
         }
 
         // Path.GetDirectoryName returns an empty string for a bare file name.
-        // Directory.CreateDirectory throws on an empty path, so a bare name fails here.
+        // Directory.CreateDirectory throws on an empty path, so a bare name skips it.
         var directory = Path.GetDirectoryName(filePath);
-        if (directory != null)
+        if (!string.IsNullOrEmpty(directory))
         {
             Directory.CreateDirectory(directory);
         }
