@@ -180,7 +180,7 @@ internal static partial class StringHelper
 
         // replace all newlines with a single one
         //
-        textToIndent = textToIndent.Replace(Environment.NewLine, "\n");
+        textToIndent = textToIndent.Replace("\r\n", "\n");
 
         // normalize all newlines
         //
@@ -195,16 +195,19 @@ internal static partial class StringHelper
         {
             string[] lines = textToIndent.Split('\n');
             StringBuilder sb = new();
+            bool first = true;
 
             foreach (string line in lines)
             {
                 // The separator goes before every line after the first, so there is no trailing
-                // break; a leading empty line makes sb non-empty only after its prefix, so the
-                // count of lines is kept.
-                if (sb.Length > 0)
+                // break; the first line is tracked by a flag, so a leading empty line keeps the
+                // count of lines even with an empty prefix.
+                if (!first)
                 {
                     _ = sb.Append(Environment.NewLine);
                 }
+
+                first = false;
 
                 _ = sb.Append(linePrefix);
                 _ = sb.Append(line);
@@ -617,7 +620,7 @@ internal static partial class StringHelper
     //
 
     public static int CountOccurences(this string source, string find)
-        => (source.Length - source.Replace(find, string.Empty).Length);
+        => (source.Length - source.Replace(find, string.Empty).Length) / find.Length;
 
     /// <summary>
     /// Each piece is trimmed and blank pieces are dropped; null or blank input gives an empty
