@@ -31,7 +31,7 @@ internal static class XmlHelper
     public static void SerializeObjectToFile(object o, string filePath)
     {
         string directory = Path.GetDirectoryName(filePath);
-        if (directory != null)
+        if (!string.IsNullOrEmpty(directory))
         {
             // Creates missing parent folders; an existing folder is left as it is.
             Directory.CreateDirectory(directory);
