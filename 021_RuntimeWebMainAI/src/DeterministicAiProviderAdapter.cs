@@ -552,7 +552,7 @@ public sealed class DeterministicAiProviderAdapter : IAiProviderAdapter, IAiEmbe
             // apply instead.
             if (count is >= 2 and <= 10 && !string.IsNullOrWhiteSpace(sourceId)) return new(count, english, sourceId);
         }
-        catch (JsonException exception)
+        catch (Exception exception) when (exception is JsonException or KeyNotFoundException or InvalidOperationException or FormatException)
         {
             AiHandledExceptionLogger.Log(null, exception, "Deterministic AI test-generation fixture input was invalid; no input content was logged.");
         }
