@@ -118,7 +118,7 @@ internal sealed class ProjectKnowledgeEvaluationDataSource
         ["nextCheck"] = "Execute the stale tests in the relevant environments", ["dataAsOfUtc"] = Timestamp,
         ["driverType"] = "test_case", ["driverId"] = contextId == "999" ? "999" : "20", ["driverTitle"] = title,
         ["driverDetailCode"] = "stale_execution", ["driverDetail"] = "Last visible execution is outside the freshness window",
-        ["driverUrl"] = "/synthetic/test_case/" + contextId, ["displayedDriverCount"] = 1L, ["driversTruncated"] = false,
+        ["driverUrl"] = "/synthetic/test_case/" + (contextId == "999" ? "999" : "20"), ["displayedDriverCount"] = 1L, ["driversTruncated"] = false,
         ["sourceUrl"] = "/synthetic/release_context/" + contextId
     }, Source(sourceId, title, "release_context"));
 
