@@ -60,7 +60,7 @@ namespace RuntimeWebMain.AI.Glossary {
                 var candidate = top[0];
                 var occurrences = FindOccurrences(source, candidate.Alias).ToArray();
                 foreach (var occurrence in occurrences)
-                    replacements.Add((occurrence, candidate.Alias.Length, candidate.CanonicalTerm, candidate.Id));
+                    replacements.Add((occurrence, MatchLengthAt(source, candidate.Alias, occurrence), candidate.CanonicalTerm, candidate.Id));
                 if (occurrences.Length > 0)
                     resolved.Add(candidate);
             }
@@ -122,26 +122,38 @@ namespace RuntimeWebMain.AI.Glossary {
             var cursor = 0;
             while (cursor <= text.Length - term.Length) {
                 // Matching ignores case and diacritics, so "café" also matches "cafe". The match
-                // is still assumed to span term.Length chars.
-                var index = CultureInfo.InvariantCulture.CompareInfo.IndexOf(
-                    text,
-                    term,
-                    cursor,
-                    CompareOptions.IgnoreCase | CompareOptions.IgnoreNonSpace);
+                // spans the number of chars it covers in the text, which may differ from term.Length.
+                var index = IndexOfTerm(text, term, cursor, out var matchLength);
                 if (index < 0)
                     yield break;
 
                 // Letters, digits and '_' count as word characters, so "NR" is not found inside
                 // "NRX" or "NR_1".
-                if (IsBoundary(text, index - 1) && IsBoundary(text, index + term.Length))
-                    yield return index;
-
-                // Advance by the original token length, never by a normalized
+                // Advance by the matched length in the text, never by a normalized
                 // length. Normalization can change code-unit count for
                 // compatibility characters, which would either reread or skip
                 // unrelated user text before replacements are applied later.
-                cursor = index + term.Length;
+                // A rejected match advances by one char.
+                if (IsBoundary(text, index - 1) && IsBoundary(text, index + matchLength)) {
+                    yield return index;
+                    cursor = index + Math.Max(matchLength, 1);
+                } else
+                    cursor = index + 1;
             }
+        }
+
+        private static int IndexOfTerm(string text, string term, int start, out int matchLength) {
+            var index = CultureInfo.InvariantCulture.CompareInfo.IndexOf(
+                text.AsSpan(start),
+                term,
+                CompareOptions.IgnoreCase | CompareOptions.IgnoreNonSpace,
+                out matchLength);
+            return index < 0 ? index : index + start;
+        }
+
+        private static int MatchLengthAt(string text, string term, int index) {
+            IndexOfTerm(text, term, index, out var matchLength);
+            return matchLength;
         }
 
         private static bool ContainsTerm(string text, string term) =>
