@@ -376,6 +376,8 @@ public sealed class ProjectKnowledgeExecutor
 			ProjectKnowledgeFieldType.Boolean
 				=> Convert.ToBoolean(value, CultureInfo.InvariantCulture)
 					.CompareTo(bool.Parse(expected)),
+			ProjectKnowledgeFieldType.DateTime when value is DateTimeOffset offset
+				=> offset.CompareTo(DateTimeOffset.Parse(expected, CultureInfo.InvariantCulture, DateTimeStyles.RoundtripKind)),
 			ProjectKnowledgeFieldType.DateTime
 				=> Convert.ToDateTime(value, CultureInfo.InvariantCulture)
 					.CompareTo(DateTime.Parse(expected, CultureInfo.InvariantCulture, DateTimeStyles.RoundtripKind)),
