@@ -55,12 +55,12 @@ public static class QualityLensDiffBuilder
         })
         .ToArray();
         var changedSources = steps.Count(step =>
-            step.AuthorizedMatchDelta != 0 || step.DisplayedRowDelta != 0);
+            (step.AuthorizedMatchDelta ?? 0) != 0 || step.DisplayedRowDelta != 0);
         // Null when either passport lacks a match count, which then does not count as a change.
         var answerDelta = Delta(
             previous.AnswerPassport.AuthorizedMatchCount,
             current.AnswerPassport.AuthorizedMatchCount);
-        var answerChanged = answerDelta != 0;
+        var answerChanged = (answerDelta ?? 0) != 0;
         var kind = answerChanged || changedSources > 0
             ? QualityLensDiffKind.Changed
             : QualityLensDiffKind.Unchanged;
