@@ -110,8 +110,8 @@ public sealed class RequirementMaintenanceAnalyzer
                 if (changedLinks.TryGetValue(pair.Key, out var linkChange))
                 {
                     reasons.Add(linkChange.Kind == RequirementMaintenanceChangeKind.Added
-                        ? RequirementMaintenanceImpactReason.TestCaseLinkAdded
-                        : RequirementMaintenanceImpactReason.TestCaseLinkRemoved);
+                        ? RequirementMaintenanceImpactReason.LinkAdded
+                        : RequirementMaintenanceImpactReason.LinkRemoved);
                 }
 
                 // Candidates with no reason are dropped. If no field changed, only added or

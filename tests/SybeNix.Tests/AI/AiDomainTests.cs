@@ -157,7 +157,7 @@ public class AiDomainTests
         Assert.Equal(RequirementMaintenanceChangeKind.Changed, Assert.Single(comparison.FieldChanges).Kind);
         Assert.Equal((11, RequirementMaintenanceChangeKind.Added), Assert.Single(comparison.LinkChanges) is var link ? (link.TestCaseId, link.Kind) : default);
         Assert.Equal([10, 11], comparison.Candidates.Select(candidate => candidate.TestCaseId));
-        Assert.Contains(RequirementMaintenanceImpactReason.TestCaseLinkAdded, comparison.Candidates[1].Reasons);
+        Assert.Contains(RequirementMaintenanceImpactReason.LinkAdded, comparison.Candidates[1].Reasons);
     }
 
     [Fact]
