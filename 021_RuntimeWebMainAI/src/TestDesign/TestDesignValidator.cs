@@ -277,7 +277,7 @@ public sealed partial class TestDesignValidator
             TestDesignDataType.Integer when ParseInteger(value, out var integer) =>
                 integer.ToString(CultureInfo.InvariantCulture),
             TestDesignDataType.Decimal when ParseDecimal(value, out var number) =>
-                number.ToString(CultureInfo.InvariantCulture),
+                number.ToString("0.############################", CultureInfo.InvariantCulture),
             TestDesignDataType.Date when ParseDate(value, out var date) =>
                 date.ToString("yyyy-MM-dd", CultureInfo.InvariantCulture),
             _ => value
