@@ -195,9 +195,10 @@ public sealed class ProjectAiTestSelectionAnalyzer {
         // any items.
         if (items.Count == 0) gaps.Add(ProjectAiTestSelectionDataGap.NoVisibleCandidates);
         if (input.Executions.Count == 0) gaps.Add(ProjectAiTestSelectionDataGap.NoVisibleExecutionHistory);
-        // This gap means a requirement is given but no candidate is mandatory. Impacts also make a
+        // This gap means a requirement is given but no candidate links to it directly. Impacts also make a
         // candidate mandatory, so a mandatoryCount above zero does not prove a direct link exists.
-        if (input.RequirementId.HasValue && mandatoryCount == 0) {
+        if (input.RequirementId.HasValue &&
+            !input.Candidates.Any(candidate => candidate.RequirementIds.Contains(input.RequirementId.Value))) {
             gaps.Add(ProjectAiTestSelectionDataGap.NoDirectRequirementLinks);
         }
         if (mandatoryCount > input.MaximumSelectedCount) {
