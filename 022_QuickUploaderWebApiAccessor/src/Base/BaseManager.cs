@@ -133,7 +133,8 @@ namespace QuickUploader.WebApiAccessor.Base
                     Si.LoggingSink?.LogInfo(info);
 
                     // A new client is built with the token authenticator, and the unauthenticated
-                    // one is dropped without being disposed.
+                    // one is disposed first.
+                    client.Dispose();
                     client = CreateClient(new JwtAuthenticator(token));
 
                     info = $"Authenticator gesetzt.";
