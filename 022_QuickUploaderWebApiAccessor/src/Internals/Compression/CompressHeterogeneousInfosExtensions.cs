@@ -81,10 +81,10 @@ namespace QuickUploader.WebApiAccessor.Internals.Compression
                                 }
                                 break;
 
-                            // None stores the full path as the entry name, so the archive keeps
-                            // the whole source location.
+                            // None stores only the file name as the entry name, so the archive
+                            // keeps no path.
                             case PathSaveMode.None:
-                                relativeFilePath = file.FullName;
+                                relativeFilePath = Path.GetFileName(file.FullName);
                                 break;
 
                             // Only reached for values outside the enum; the entry is stored flat
