@@ -15,11 +15,12 @@ internal static class RestSharpExtensions
 	/// </summary>
 	private static void throwIf(RestResponseBase response)
 	{
-		// Status is checked before the transport error, so a failed response with a JSON body
-		// surfaces the server's problem detail first; an aborted or timed-out request has no
-		// success flag and is reported by the generic message instead of the mapped exception.
+		// A response without an HTTP status (aborted, timed out or failed at transport level) is
+		// reported by the mapped exception first; a completed but failed response with a JSON body
+		// surfaces the server's problem detail.
+		if (response != null && response.StatusCode == 0)
+			throwIfError(response);
 		throwIfStatus(response);
-		throwIfError(response);
 	}
 
 	/// <summary>
