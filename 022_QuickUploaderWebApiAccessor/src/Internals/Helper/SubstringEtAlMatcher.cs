@@ -156,8 +156,8 @@ internal static class SubstringEtAlMatcher
 					// Escape regex special chars that may appear in glob literals
 					if (RegexSpecialChars.Contains(c))
 						regex.Append('\\');
-					// '{' and '}' are not in the escape set, so a literal "a{2}" in a glob acts as
-					// a regex quantifier.
+					// '{' and '}' are in the escape set, so a literal "a{2}" in a glob stays
+					// literal.
 					regex.Append(c);
 					break;
 			}
@@ -170,6 +170,6 @@ internal static class SubstringEtAlMatcher
 	/// <summary>Characters that are special in .NET regex and must be escaped when they appear literally in a glob.</summary>
 	private static readonly HashSet<char> RegexSpecialChars = new()
 	{
-		'[', '\\', '^', '$', '.', '|', '?', '*', '+', '(', ')'
+		'[', '\\', '^', '$', '.', '|', '?', '*', '+', '(', ')', '{', '}'
 	};
 }
