@@ -178,7 +178,7 @@ public sealed class UploadManager(ServerInformation si) : BaseManager(si)
 
                 // Sicherheit: sicherstellen, dass wir mit dem richtigen Byte-Stand enden
                 if (chunkStart != fileSize)
-                    throw new Exception(string.Format(Resources.ErrorInvalidByteCount, fileSize, bytesRead));
+                    throw new Exception(string.Format(Resources.ErrorInvalidByteCount, fileSize, chunkStart));
                 // Reached when the stream runs out before any response reports IsFinished, for
                 // example with an empty file or when the server wants more chunks.
                 if (finalResult == null)
