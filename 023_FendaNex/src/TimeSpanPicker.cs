@@ -576,13 +576,13 @@ namespace FendaNex {
           if (code >= Keys.D0 && code <= Keys.D9) {
             if (ShowDays) {
               _number[_activeBoxIndex - 1] = Convert.ToInt32(_number[_activeBoxIndex - 1].ToString("00").Substring(1, 1) + Convert.ToInt32(code.ToString().Substring(1, 1)));
-              if (_activeBoxIndex == 4 && _number[3] == 0) {
+              if (_activeBoxIndex == 4 && _number[3] == 0 && !_showSeconds) {
                 _activeBoxIndex = 3;
               }
             }
             else {
               _number[_activeBoxIndex] = Convert.ToInt32(_number[_activeBoxIndex].ToString("00").Substring(1, 1) + Convert.ToInt32(code.ToString().Substring(1, 1)));
-              if (_activeBoxIndex == 3 && _number[3] == 0) {
+              if (_activeBoxIndex == 3 && _number[3] == 0 && !_showSeconds) {
                 _activeBoxIndex = 2;
               }
             }
@@ -607,13 +607,13 @@ namespace FendaNex {
           else if (code >= Keys.NumPad0 && code <= Keys.NumPad9) {
             if (ShowDays) {
               _number[_activeBoxIndex - 1] = Convert.ToInt32(_number[_activeBoxIndex - 1].ToString("00").Substring(1, 1) + Convert.ToInt32(code.ToString().Substring(6, 1)));
-              if (_activeBoxIndex == 4 && _number[3] == 0) {
+              if (_activeBoxIndex == 4 && _number[3] == 0 && !_showSeconds) {
                 _activeBoxIndex = 3;
               }
             }
             else {
               _number[_activeBoxIndex] = Convert.ToInt32(_number[_activeBoxIndex].ToString("00").Substring(1, 1) + Convert.ToInt32(code.ToString().Substring(6, 1)));
-              if (_activeBoxIndex == 3 && _number[3] == 0) {
+              if (_activeBoxIndex == 3 && _number[3] == 0 && !_showSeconds) {
                 _activeBoxIndex = 2;
               }
             }
@@ -648,7 +648,7 @@ namespace FendaNex {
             }
             else {
               _number[_activeBoxIndex] = 0;
-              if (_activeBoxIndex == 3) {
+              if (_activeBoxIndex == 3 && !_showSeconds) {
                 _activeBoxIndex = 2;
               }
             }
