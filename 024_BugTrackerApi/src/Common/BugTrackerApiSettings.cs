@@ -125,6 +125,8 @@ namespace BugTrackerApi.Common
                     case BugTrackerType.GitLab:
                         throw GitLabApiException.ForConfiguration(nameof(GitLabResources.MissingToken));
                     case BugTrackerType.MantisBugTracker:
+                    case BugTrackerType.FogBugz:
+                    case BugTrackerType.RequestTracker:
                     case BugTrackerType.PivotalTracker:
                         if (string.IsNullOrEmpty(UserName))
                         {
