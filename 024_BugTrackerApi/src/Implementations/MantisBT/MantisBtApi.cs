@@ -123,7 +123,7 @@ namespace BugTrackerApi.Implementations.MantisBT
 					{
 						// add only NEW attachments (unknown at Mantis so far)
 						if (addedIssue?.attachments == null ||
-						    addedIssue.attachments.All(x => x.filename != attachment.FileName && x.size != attachment.FileContent.Length))
+						    addedIssue.attachments.All(x => x.filename != attachment.FileName || x.size != attachment.FileContent.Length))
 						{
 							noteFiles.Add(new MantisNoteFile
 							{
