@@ -58,16 +58,23 @@ namespace BugTrackerApi.Implementations.PivotalTracker
             }
             else
             {
-                // Result is null when the response had no stream, so Contains would throw here.
-                string errorMessage = Result;
+                // Result is null when the response had no stream, so an empty message is used instead.
+                string errorMessage = Result ?? string.Empty;
 
                 // Weird content...
                 if (errorMessage.Contains("<?xml"))
                 {
                     XmlDocument errorDoc = new XmlDocument();
-                    // Parsing is not guarded, so a malformed XML error body throws XmlException
-                    // instead of the API exception.
-                    errorDoc.LoadXml(errorMessage);
+                    // A malformed XML error body leaves an empty document, so the raw body is
+                    // reported in the API exception.
+                    try
+                    {
+                        errorDoc.LoadXml(errorMessage);
+                    }
+                    catch (XmlException)
+                    {
+                        errorDoc = new XmlDocument();
+                    }
 
                     string result = PivotalTrackerRestHelper.SafeGetInnerText(errorDoc.SelectSingleNode("message"));
                     if (!string.IsNullOrEmpty(result))
