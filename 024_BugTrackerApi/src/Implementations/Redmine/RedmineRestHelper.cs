@@ -208,7 +208,8 @@ internal sealed class RedmineRestHelper
                 // Документация: https://msdn.microsoft.com/ru-ru/library/system.net.httpstatuscode(v=vs.110).aspx
                 throw;
 
-            var errorResponseStream = errorResponse.GetResponseStream();
+            using var ownedErrorResponse = errorResponse;
+            using var errorResponseStream = errorResponse.GetResponseStream();
             if (errorResponseStream is not null)
             {
                 using var memoryStream = new MemoryStream();
