@@ -232,7 +232,7 @@ namespace BugTrackerApi.Implementations.RequestTracker
                 {
                     // Each value is folded by makeMultiLine so continuation lines start with a
                     // space, as RT's key: value format expects.
-                    builder.AppendFormat( "{0}: {1}\n", HttpUtility.UrlEncode( key ), HttpUtility.UrlEncode( makeMultiLine( nvc[ key ] ) ) );
+                    builder.AppendFormat( "{0}: {1}\n", key, makeMultiLine( nvc[ key ] ) );
                 }
 
                 // Content boundary
