@@ -23,7 +23,7 @@ internal static partial class IssueMarkdown
             match =>
             {
                 // Entities are decoded before escaping, so an encoded bracket is escaped too.
-                string label = EscapeLinkLabel(WebUtility.HtmlDecode(HtmlTags().Replace(match.Groups["label"].Value, "")));
+                string label = WebUtility.HtmlEncode(EscapeLinkLabel(WebUtility.HtmlDecode(HtmlTags().Replace(match.Groups["label"].Value, ""))));
                 return Uri.TryCreate(WebUtility.HtmlDecode(match.Groups["target"].Value), UriKind.Absolute, out Uri target) &&
                     (target.Scheme == "https" || target.Scheme == "http") ?
                         $"[{label}](<{target.AbsoluteUri}>)" :
