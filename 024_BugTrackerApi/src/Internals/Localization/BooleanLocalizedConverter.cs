@@ -26,7 +26,7 @@ public class BooleanLocalizedConverter : BooleanConverter
 			return s == Properties.Resources.SR_BooleanLocalizedConverter_True;
 		}
 
-		return value is bool b ? GetLocalized(b) : base.ConvertFrom(context, culture, value);
+		return value is bool b ? b : base.ConvertFrom(context, culture, value);
 	}
 
 	private static bool convertToBoolean(object? o)
