@@ -188,7 +188,7 @@ namespace BugTrackerApi.Internals;
 		}
 
 		// Only JSON bodies are parsed as problem details; a plain-text or HTML error page falls
-		// through to the generic message below.
+		// through to the transport exception or the generic message below.
 		if (!response.IsSuccessful && !string.IsNullOrEmpty(response.Content) && JsonHelper.IsValidJson(response.Content))
 		{
 			var problem = JsonConvert.DeserializeObject<ProblemDetails>(response.Content);
@@ -206,7 +206,7 @@ namespace BugTrackerApi.Internals;
 
 		if (!response.IsSuccessful)
 		{
-			throw new Exception("Received unsuccessful response from Web API call.");
+			throw GetException(response) ?? new Exception("Received unsuccessful response from Web API call.");
 		}
 	}
 
