@@ -49,9 +49,9 @@ namespace SybeNix.ClientSetup
                         // once the outer quotes are removed, then "-x "a b"" after the
                         // replacements below.
                         var result = arg.Substring("/scparams".Length).Trim().TrimStart('=').Trim();
-                        if (result.StartsWith("\"") && result.EndsWith("\""))
+                        if (result.Length > 1 && result.StartsWith("\"") && result.EndsWith("\""))
                             result = result.Substring(1, result.Length - 2);
-                        else if (result.StartsWith("'") && result.EndsWith("'"))
+                        else if (result.Length > 1 && result.StartsWith("'") && result.EndsWith("'"))
                             result = result.Substring(1, result.Length - 2);
                         result = result.Replace("\\\"", "\"");
                         // <, >, [ and ] all become double quotes, so the parameters can never
