@@ -91,8 +91,8 @@ namespace Ralvenor.VoyagerLibrary.Core.Data.Base
 			}
 			set
 			{
-				// A value that is not a TP is stored as null here, unlike Add(object), which
-				// throws for it.
+				// A value that is not a TP is refused here, as Add(object) refuses it.
+				if ( value != null && !(value is TP) ) throw new ArgumentException(CoreData.Str_RalvenorLib_Core_Data_AdoNetBaseHelper_01, "value");
 				_parameterList[index] = value as TP;
 			}
 		}
