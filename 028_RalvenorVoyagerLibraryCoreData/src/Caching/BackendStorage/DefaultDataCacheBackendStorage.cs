@@ -28,9 +28,10 @@ public class DefaultDataCacheBackendStorage : DataCacheBackendStorageBase
             // fails, so only real removals are counted.
             foreach (var relatedObjectName in relatedObjectNames)
             {
-                foreach (var key in _dataTableCache.Keys)
+                foreach (var pair in _dataTableCache)
                 {
-                    var dataItemHolder = _dataTableCache[key];
+                    var key = pair.Key;
+                    var dataItemHolder = pair.Value;
                     if ((dataItemHolder.RelatedObjectNames != null) &&
                         dataItemHolder.RelatedObjectNames.Contains(relatedObjectName))
                     {
@@ -80,10 +81,10 @@ public class DefaultDataCacheBackendStorage : DataCacheBackendStorageBase
     public override int CleanupOldEntries(Func<bool>? wantCancel)
     {
         // Collects expired keys first so removal does not change the dictionary while scanning it.
-        var keysToRemove = _dataTableCache.Keys
-            .Select(key => new
+        var keysToRemove = _dataTableCache
+            .Select(pair => new
             {
-                key, info = _dataTableCache[key]
+                key = pair.Key, info = pair.Value
             }).Where(t => Owner != null && t.info.CheckIfRemove(Owner))
             .Select(t => t.key)
             .ToList();
