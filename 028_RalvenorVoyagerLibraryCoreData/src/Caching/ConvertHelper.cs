@@ -177,12 +177,19 @@ namespace Ralvenor.VoyagerLibrary.Core.Common
             }
             // The integer check comes before the double check. For example, "42" parses as an
             // integer, while "3.7" takes the double path and is truncated to 3. A value outside
-            // the int range can make Convert throw.
-            return IsInteger(o, provider)
-                       ? Convert.ToInt32(o, provider)
-                       : IsDouble(o, provider)
-                           ? (int)Convert.ToDouble(o, provider)
-                           : o is Enum ? (int)o : fallBackTo;
+            // the int range that makes Convert throw returns the fallback.
+            try
+            {
+                return IsInteger(o, provider)
+                           ? Convert.ToInt32(o, provider)
+                           : IsDouble(o, provider)
+                               ? (int)Convert.ToDouble(o, provider)
+                               : o is Enum ? (int)o : fallBackTo;
+            }
+            catch (OverflowException)
+            {
+                return fallBackTo;
+            }
         }
 
         /// <summary>
