@@ -44,14 +44,15 @@ public class DataCacheManager : IDisposable
                 return;
             }
 
-            _isActive = value;
             if (value)
             {
+                _isActive = value;
                 StartScavenge();
             }
             else
             {
                 StopScavenge();
+                _isActive = value;
             }
         }
     }
@@ -179,7 +180,7 @@ public class DataCacheManager : IDisposable
 
     /// <summary>
     /// Does nothing unless configured, active, enabled and scavenging allowed; calling it twice
-    /// replaces the timer without disposing the earlier one.
+    /// replaces the timer, disposing the earlier one.
     /// </summary>
     public void StartScavenge()
     {
@@ -191,6 +192,7 @@ public class DataCacheManager : IDisposable
                 wantStopScavenge = false;
                 // Due time and period are both the interval, e.g. 60 seconds gives 60000 ms before
                 // the first run and between runs.
+                _backgroundScavengerTimer?.Dispose();
                 _backgroundScavengerTimer = new Timer(doScavenge,
                     null,
                     _configuration.BackgroundScavengerIntervalSeconds * 1000,
@@ -283,6 +285,7 @@ public class DataCacheManager : IDisposable
             StopScavenge();
             IsDisposed = true;
             _isActive = false;
+            _backgroundScavengerTimer?.Dispose();
             _backgroundScavengerTimer = null;
             _storage = null;
             _notifications = null;
