@@ -34,6 +34,6 @@ public sealed class DataCacheManagerInvalidateResult
             notification.OnInvalidatedData(this, args);
         }
 
-        Trace.WriteLine("[SqlCache] Finished notifying of invalidating data with transaction hash '{0}'.");
+        Trace.WriteLine(string.Format("[SqlCache] Finished notifying of invalidating data with transaction hash '{0}'.", GetHashCode()));
     }
 }
