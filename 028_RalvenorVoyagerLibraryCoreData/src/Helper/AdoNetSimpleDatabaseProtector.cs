@@ -27,9 +27,9 @@ namespace Ralvenor.VoyagerLibrary.Core.Data.Helper
                     catch (System.Exception e)
                     {
                         Trace.TraceWarning("Error during database operation. ('" + info.Info + "').", e);
-                        // Post-increment: the check sees the count before this failure, so with
-                        // RetryCount 3 the action runs five times before throwing.
-                        if (tried++ > info.RetryCount)
+                        // Pre-increment: the check sees the count including this failure, so with
+                        // RetryCount 3 the action runs four times before throwing.
+                        if (++tried > info.RetryCount)
                         {
                             throw new ZenviBexDataException(string.Format(Resources.TriedTooOften, info.RetryCount), e);
                         }
