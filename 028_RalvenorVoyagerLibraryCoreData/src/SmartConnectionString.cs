@@ -89,7 +89,7 @@ namespace Ralvenor.VoyagerLibrary.Core.Data
         /// <inheritdoc/>
         public bool Equals(SmartConnectionString? other)
         {
-            return CompareTo(other) == 0;
+            return other != null && CompareTo(other) == 0;
         }
 
         #endregion
@@ -141,9 +141,9 @@ namespace Ralvenor.VoyagerLibrary.Core.Data
 
         public override int GetHashCode()
         {
-            // Non-empty strings hash by content, so instances equal by ordinal comparison share a
-            // hash. Empty instances fall back to the per-object hash.
-            return !string.IsNullOrEmpty(ConnectionString) ? ConnectionString?.GetHashCode() ?? 0 : base.GetHashCode();
+            // Strings hash by content, so instances equal by ordinal comparison share a
+            // hash. A null connection string hashes to zero.
+            return ConnectionString?.GetHashCode() ?? 0;
         }
         #endregion
     }
