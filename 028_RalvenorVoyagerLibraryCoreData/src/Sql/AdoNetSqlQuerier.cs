@@ -119,7 +119,7 @@ namespace Ralvenor.VoyagerLibrary.Core.Data.Sql
 
             if (ContainsIndex(connectionString, tableName, indexName))
             {
-                ExecuteNonQuery(connectionString, $"ALTER TABLE [{escapeIdentifier(tableName)}] DROP INDEX [{escapeIdentifier(indexName)}]");
+                ExecuteNonQuery(connectionString, $"DROP INDEX [{escapeIdentifier(indexName)}] ON [{escapeIdentifier(tableName)}]");
             }
         }
 
@@ -285,14 +285,10 @@ namespace Ralvenor.VoyagerLibrary.Core.Data.Sql
             tableName = TrimQuotes(tableName);
             columnName = TrimQuotes(columnName);
 
-            // The joins only yield rows for columns that are keys of an index backed by a named
-            // object on a user table, so an identity column outside such an index reports false.
+            // The join yields a row for any column of a user table, whether or not it is indexed.
             var result = ExecuteValue(connectionString, $@"SELECT COLUMNPROPERTY(t.id, c.name, 'IsIdentity') AS IsIdentity
-                            FROM sysindexkeys k
-                            INNER JOIN syscolumns c ON c.id=k.id AND c.colid=k.colid
-                            INNER JOIN sysindexes i ON i.id=k.id AND i.indid=k.indid
-                            INNER JOIN sysobjects p ON i.name=p.name AND i.id=p.parent_obj
-                            INNER JOIN sysobjects t ON i.id=t.id AND t.xtype='U'
+                            FROM syscolumns c
+                            INNER JOIN sysobjects t ON c.id=t.id AND t.xtype='U'
                             WHERE t.Name='{escapeLiteral(tableName)}' AND c.Name='{escapeLiteral(columnName)}'");
 
             if (result == null)
@@ -339,14 +335,16 @@ namespace Ralvenor.VoyagerLibrary.Core.Data.Sql
             tableName = TrimQuotes(tableName);
             columnName = TrimQuotes(columnName);
 
-            // Constraints are joined by name only. A composite key yields one row per column, but
-            // only the single value read back is compared.
+            // Constraints are joined by name only. A composite key yields one row per column, so
+            // the query is filtered to the requested column.
             var result = ExecuteValue(connectionString, @"SELECT ccu.COLUMN_NAME
                         FROM INFORMATION_SCHEMA.TABLE_CONSTRAINTS AS tc
                         INNER JOIN INFORMATION_SCHEMA.CONSTRAINT_COLUMN_USAGE AS ccu
                               ON tc.CONSTRAINT_NAME = ccu.CONSTRAINT_NAME
                         WHERE tc.TABLE_NAME = '" + escapeLiteral(tableName) + @"'
-                        AND tc.CONSTRAINT_TYPE = 'PRIMARY KEY'");
+                        AND tc.CONSTRAINT_TYPE = 'PRIMARY KEY'
+                        AND ccu.COLUMN_NAME = @ColumnName",
+                        CreateParameterCollection(CreateParameter("@ColumnName", columnName)));
 
             // The column comparison ignores case under the invariant culture.
             return result != null && string.Equals(columnName, result.ToString(), StringComparison.InvariantCultureIgnoreCase);
