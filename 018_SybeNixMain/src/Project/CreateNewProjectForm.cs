@@ -138,10 +138,7 @@ public partial class CreateNewProjectForm: ExtendedFormBase, ICopyFileEventsSink
 		{
 			// Removes the partly copied folder so the name is free again for a retry, then
 			// rethrows so the worker never sets success and the dialog stays open.
-			if( Directory.Exists( destinationPath ) )
-			{
-				Directory.Delete( destinationPath, true );
-			}
+			ZspSafeFileOperations.SafeDeleteDirectory( destinationPath );
 			throw;
 		}
 

@@ -504,8 +504,6 @@ partial class UserSelectionForm {
     private (Control Control, Size Size)[] ReadSelectionButtonMetrics() {
         System.ComponentModel.ComponentResourceManager resources = new System.ComponentModel.ComponentResourceManager(typeof(UserSelectionForm));
         return [
-            (buttonSelectAll, (Size)resources.GetObject("buttonSelectAll.Size")),
-            (buttonSelectNone, (Size)resources.GetObject("buttonSelectNone.Size")),
             (buttonOK, (Size)resources.GetObject("buttonOK.Size")),
             (buttonCancel, (Size)resources.GetObject("buttonCancel.Size"))
         ];

@@ -116,11 +116,11 @@ namespace RuntimeWebMain.AI.Glossary {
             && !string.Equals(NormalizeKey(candidate.Alias), NormalizeKey(candidate.CanonicalTerm), StringComparison.Ordinal);
 
         private static IEnumerable<int> FindOccurrences(string text, string term) {
-            if (term.Length == 0 || text.Length < term.Length)
+            if (term.Length == 0)
                 yield break;
 
             var cursor = 0;
-            while (cursor <= text.Length - term.Length) {
+            while (cursor < text.Length) {
                 // Matching ignores case and diacritics, so "café" also matches "cafe". The match
                 // spans the number of chars it covers in the text, which may differ from term.Length.
                 var index = IndexOfTerm(text, term, cursor, out var matchLength);

@@ -36,7 +36,5 @@ public enum RequirementMaintenanceImpactReason
     /// </summary>
     RequirementFieldsChanged = 1,
     LinkAdded = 2,
-    LinkRemoved = 3,
-    TestCaseLinkAdded = 4,
-    TestCaseLinkRemoved = 5
+    LinkRemoved = 3
 }

@@ -183,7 +183,7 @@ namespace Ralvenor.VoyagerLibrary.Core.Common
                 return IsInteger(o, provider)
                            ? Convert.ToInt32(o, provider)
                            : IsDouble(o, provider)
-                               ? (int)Convert.ToDouble(o, provider)
+                               ? checked((int)Convert.ToDouble(o, provider))
                                : o is Enum ? (int)o : fallBackTo;
             }
             catch (OverflowException)

@@ -171,9 +171,7 @@ public class RetestSelectionForm : ExtendedFormBase
         // Names are cleaned up and deduplicated so differently spelled names of one environment do
         // not show up twice.
         _environment.Properties.Items.AddRange([.. ReadEnvironmentNames().Select(TestEnvironment.CleanupName).Where(name => !string.IsNullOrWhiteSpace(name)).Distinct()]);
-        var selected = (_reference.SelectedItem as ReferenceItem)?.Run?.TestEnvironment?.Name is { } referenceEnvironmentName
-            ? TestEnvironment.CleanupName(referenceEnvironmentName)
-            : null;
+        var selected = TestEnvironment.CleanupName((_reference.SelectedItem as ReferenceItem)?.Run?.TestEnvironment?.Name);
         // Falls back to the first environment when the reference has none or its environment is
         // not in the list.
         _environment.SelectedIndex = Math.Max(0, _environment.Properties.Items.IndexOf(selected));

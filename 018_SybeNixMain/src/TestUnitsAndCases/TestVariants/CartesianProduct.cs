@@ -18,19 +18,13 @@ namespace SybeNix.Main.TestUnitsAndCases.TestVariants
             // For {1,2} and {x,y} the result is [1,x],[1,y],[2,x],[2,y]. Any empty input makes the
             // whole result empty, and so does an empty params array.
             IEnumerable<IEnumerable<T>> empty = new T[0][];
-            bool first = true;
+            if (input.Any(items => !items.Any()))
+            {
+                return empty;
+            }
             return input.Aggregate<IEnumerable<T>, IEnumerable<IEnumerable<T>>>(
                 empty,
-                (current, item) =>
-                {
-                    if (!first && !current.Any())
-                    {
-                        return current;
-                    }
-
-                    first = false;
-                    return Combiner.Combine<T>(current, CartesianProduct.combinations<T>(item));
-                });
+                (current, item) => Combiner.Combine<T>(current, CartesianProduct.combinations<T>(item)));
         }
 
         /// <summary>

@@ -534,14 +534,10 @@ public abstract class TreeItemHolderBase : IRenderScopeContextProvider, IUIComma
                     }
                     if (cumulationInfo == null)
                     {
-                        cumulationInfo = TestResultCumulationInfo.Create(TestResult.GetEmpty(project));
+                        TestResultCumulationInfo.Create(TestResult.GetEmpty(project));
                     }
-                    // The work item applies the result on the UI thread and also queues the item
-                    // under StateImage for whoever handles that queue.
-                    FormHelper.InvokeNonBlockingOnUiThread(node.TreeList, delegate
-                    {
-                        SetTestResultNodeStateImage(node, ((SimpleTestResultCumulationInfo)cumulationInfo).TestResult);
-                    });
+                    // The work item does not set the image itself. It queues the item under
+                    // StateImage, and whoever handles that queue applies the result.
                     project.InMemoryQueueManager.Enqueue(InMemoryQueueType.StateImage, new InMemoryQueueItem(itemDbo, "StateImage"));
                 });
                 return;

@@ -774,8 +774,8 @@ namespace SybeNix.WebMvcApplication.Areas.Project.Controllers
         }
 
         /// <summary>
-        /// Dates at the MinValue or MaxValue bounds are not shown as dates and fall through to the
-        /// IFormattable branch. Formatting uses the UI culture.
+        /// Dates at the MinValue or MaxValue bounds are unset and shown as empty. Formatting uses the
+        /// UI culture.
         /// </summary>
         private static string FormatInformationValue(object value)
         {

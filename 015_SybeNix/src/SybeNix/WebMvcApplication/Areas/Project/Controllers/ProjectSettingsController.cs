@@ -64,9 +64,6 @@ namespace SybeNix.WebMvcApplication.Areas.Project.Controllers
                 if (!CanViewProjectSettings(actor))
                     return HttpForbiddenResult();
 
-                if (PublicDemoAccessMiddleware.IsSharedVisitorAsync(HttpContext).GetAwaiter().GetResult())
-                    return HttpForbiddenResult();
-
                 if (!CanRecalculateProjectValues(project, actor))
                     return JsonProjectSettingsForbidden();
 
@@ -106,9 +103,6 @@ namespace SybeNix.WebMvcApplication.Areas.Project.Controllers
                 if (!CanViewProjectSettings(actor))
                     return HttpForbiddenResult();
 
-                if (PublicDemoAccessMiddleware.IsSharedVisitorAsync(HttpContext).GetAwaiter().GetResult())
-                    return HttpForbiddenResult();
-
                 if (!CanResetProjectUniqueId(project, actor))
                     return JsonProjectSettingsForbidden();
 
@@ -135,9 +129,6 @@ namespace SybeNix.WebMvcApplication.Areas.Project.Controllers
                     return UserNotFound();
 
                 if (!CanViewProjectSettings(actor))
-                    return HttpForbiddenResult();
-
-                if (PublicDemoAccessMiddleware.IsSharedVisitorAsync(HttpContext).GetAwaiter().GetResult())
                     return HttpForbiddenResult();
 
                 if (!CanAdjustInlineImageUrls(project, actor))
@@ -193,9 +184,6 @@ namespace SybeNix.WebMvcApplication.Areas.Project.Controllers
                 if (!CanViewProjectSettings(actor))
                     return HttpForbiddenResult();
 
-                if (PublicDemoAccessMiddleware.IsSharedVisitorAsync(HttpContext).GetAwaiter().GetResult())
-                    return HttpForbiddenResult();
-
                 if (!CanDeleteUnusedInlineImages(project, actor))
                     return JsonProjectSettingsForbidden();
 
@@ -230,9 +218,6 @@ namespace SybeNix.WebMvcApplication.Areas.Project.Controllers
                 if (!CanViewProjectSettings(actor))
                     return HttpForbiddenResult();
 
-                if (PublicDemoAccessMiddleware.IsSharedVisitorAsync(HttpContext).GetAwaiter().GetResult())
-                    return HttpForbiddenResult();
-
                 if (!CanApplySqlServerOptimizations(project, actor))
                     return JsonProjectSettingsForbidden();
 
@@ -257,9 +242,6 @@ namespace SybeNix.WebMvcApplication.Areas.Project.Controllers
                     return UserNotFound();
 
                 if (!CanViewProjectSettings(actor))
-                    return HttpForbiddenResult();
-
-                if (PublicDemoAccessMiddleware.IsSharedVisitorAsync(HttpContext).GetAwaiter().GetResult())
                     return HttpForbiddenResult();
 
                 if (!CanAdjustExampleProjectDateValues(project, actor))

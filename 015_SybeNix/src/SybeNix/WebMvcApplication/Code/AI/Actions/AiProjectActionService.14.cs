@@ -172,7 +172,7 @@ public sealed partial class AiProjectActionService
         // A non-integer entry maps to 0 so that the range check below rejects it; the list must
         // hold 1..AiVariantLimit entries with no duplicates.
         long[] values = ids.Select(value =>
-            value.Type == JTokenType.Integer ? value.Value<long>() : 0L).ToArray();
+            value.Type == JTokenType.Integer && long.TryParse(value.ToString(), out var id) ? id : 0L).ToArray();
         if(values.Any(id => id is <= 0 or > int.MaxValue) || values.Distinct().Count() != values.Length)
             throw new AiActionException(AiActionErrorCode.ValidationFailed);
         // Ids are sorted so that [7, 3] and [3, 7] give the same stored arguments.

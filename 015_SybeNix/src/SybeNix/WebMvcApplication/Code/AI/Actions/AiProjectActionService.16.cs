@@ -352,7 +352,7 @@ public sealed partial class AiProjectActionService
     {
       JTokenType.Null => null,
       JTokenType.Boolean => value.Value<bool>(),
-      JTokenType.Integer => value.Value<long>(),
+      JTokenType.Integer => long.TryParse(value.ToString(), out var number) ? number : throw new AiActionException(AiActionErrorCode.Validation),
       _ => ReadBoundedString(obj, "value", 100_000)
     };
     return new(ReadPositiveId(obj, "fieldId"), raw);

@@ -160,8 +160,7 @@ public sealed partial class AiProjectActionService
 
         // Read as long first so values above int.MaxValue are rejected here rather than failing
         // the int conversion when the request is built.
-        long rawDestination = arguments["destinationId"]!.Value<long>();
-        bool destinationOutOfRange = rawDestination is < 0 or > int.MaxValue;
+        bool destinationOutOfRange = !long.TryParse(arguments["destinationId"]!.ToString(), out long rawDestination) || rawDestination is < 0 or > int.MaxValue;
         if (destinationOutOfRange)
         {
             throw new AiActionException(AiActionErrorCode.InvalidInput);

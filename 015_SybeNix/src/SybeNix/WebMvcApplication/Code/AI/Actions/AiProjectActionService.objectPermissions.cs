@@ -132,7 +132,7 @@ public sealed partial class AiProjectActionService {
     var value=arguments["allowedPermissions"];
     // Accepts only 0 to 3, the combinations of Read and FullAccess; the check on long runs before
     // the int conversion, so huge values never overflow.
-    if(value?.Type!=JTokenType.Integer || value.Value<long>()<0 || value.Value<long>()>3) {
+    if(value?.Type!=JTokenType.Integer || !long.TryParse(value.ToString(), out var mask) || mask<0 || mask>3) {
       throw new AiActionException(AiActionErrorCode.InvalidArguments);
     }
     return value.Value<int>();

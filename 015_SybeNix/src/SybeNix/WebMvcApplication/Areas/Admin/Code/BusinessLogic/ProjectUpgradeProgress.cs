@@ -34,8 +34,7 @@ public sealed class ProjectUpgradeProgress
             }
             while (_operations.Count >= MaxOperations)
             {
-                // Evicts in insertion order, oldest first. The active operation
-                // can be evicted too.
+                // Evicts in insertion order, oldest first. No operation is active here.
                 _operations.Remove(_order.Dequeue());
             }
             _active = id;

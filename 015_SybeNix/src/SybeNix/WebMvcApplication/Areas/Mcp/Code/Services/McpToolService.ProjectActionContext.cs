@@ -31,7 +31,9 @@ public sealed partial class McpToolService
         var itemId = arguments.Value<long?>("itemId") is > int.MaxValue
             ? throw new AiActionException(AiActionErrorCode.InvalidArguments)
             : arguments.Value<int?>("itemId") ?? 0;
-        var testCaseId = arguments.Value<int?>("testCaseId") ?? 0;
+        var testCaseId = arguments.Value<long?>("testCaseId") is > int.MaxValue
+            ? throw new AiActionException(AiActionErrorCode.InvalidArguments)
+            : arguments.Value<int?>("testCaseId") ?? 0;
         object? found = capabilityId switch
         {
             "project.requirement.word-import" => itemKind is "root" or "folder" or "document" or "chapter" && itemId >= 0

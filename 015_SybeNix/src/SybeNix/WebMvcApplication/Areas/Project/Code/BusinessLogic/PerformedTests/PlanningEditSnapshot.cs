@@ -93,15 +93,9 @@ namespace SybeNix.WebMvcApplication.Areas.Project.Code.BusinessLogic.PerformedTe
         private static DataRow? ReadHeader(Project project, string table, int id)
         {
             var querier = project.DataQuerier;
-            if (querier.CacheManager != null)
-            {
-                // The header cache is dropped first so the fingerprint reflects the stored row.
-                querier.CacheManager.InvalidateData(new List<string> { table });
-            }
-
             return querier.ExecuteRow($"SELECT * FROM [{table}] WHERE [ID]=@id",
                 querier.CreateParameterCollection(querier.CreateParameter("@id", id)),
-                new DataCacheInformation(DataCacheUsage.Use, table));
+                new DataCacheInformation(DataCacheUsage.Ignore, table));
         }
 
         private static PlanningEditSnapshot ReadState(Project project, DataRow header, string table, string scope,
