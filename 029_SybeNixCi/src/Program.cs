@@ -22,8 +22,8 @@ internal static class Program
             }
             key = Environment.GetEnvironmentVariable(options.KeyEnvironmentName);
             // A missing key, an empty key, or one with a space, control or non-ASCII character is
-            // rejected; Any on empty is false, so only an empty string passes, and only if set.
-            if (key?.Any(character => character is < '!' or > '~') != false)
+            // rejected.
+            if (string.IsNullOrEmpty(key) || key.Any(character => character is < '!' or > '~'))
                 return Fail(20, CliText.Get("InvalidKey"));
             using var client = new OperationsClient(options, key);
             if (options.Command == "release-status")
@@ -41,6 +41,10 @@ internal static class Program
         catch (HttpRequestException exception) { return Fail(21, exception.Message); }
         catch (JsonException exception) { return Fail(21, exception.Message); }
         catch (IOException exception) { return Fail(21, exception.Message); }
+        catch (KeyNotFoundException exception) { return Fail(21, Redact(exception.Message, key)); }
+        catch (FormatException exception) { return Fail(21, Redact(exception.Message, key)); }
+        catch (OverflowException exception) { return Fail(21, Redact(exception.Message, key)); }
+        catch (UnauthorizedAccessException exception) { return Fail(22, Redact(exception.Message, key)); }
         catch (WorkloadException exception) { return Fail(22, Redact(exception.Message, key)); }
         catch (InvalidOperationException exception) { return Fail(22, Redact(exception.Message, key)); }
     }

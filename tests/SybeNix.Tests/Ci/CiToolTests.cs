@@ -129,6 +129,35 @@ public sealed class CiToolTests(WebServerFixture server) : IDisposable
         Assert.Contains("OpenFailures  3", result.Output);
     }
 
+    [Fact]
+    public void An_empty_key_is_refused_with_exit_code_20()
+    {
+        var result = Run("", "runs", "list", "--url", "http://127.0.0.1:9", "--project", Guid.NewGuid().ToString());
+
+        Assert.True(result.ExitCode == 20, result.Error);
+    }
+
+    [Fact]
+    public async Task Runs_list_exits_with_21_on_a_reply_without_its_data()
+    {
+        using var listener = new HttpListener();
+        int port = Random.Shared.Next(20000, 60000);
+        listener.Prefixes.Add($"http://127.0.0.1:{port}/");
+        listener.Start();
+        var answered = Task.Run(async () =>
+        {
+            var context = await listener.GetContextAsync();
+            context.Response.ContentType = "application/json";
+            await context.Response.OutputStream.WriteAsync("{}"u8.ToArray());
+            context.Response.Close();
+        });
+
+        var result = Run("key-1", "runs", "list", "--url", $"http://127.0.0.1:{port}", "--project", Guid.NewGuid().ToString());
+        await answered;
+
+        Assert.True(result.ExitCode == 21, result.Error);
+    }
+
     static HttpRequestMessage Operation(string name, string key, string projectId, object body)
     {
         var message = new HttpRequestMessage(HttpMethod.Post, "/api/v1/operations/" + name) { Content = JsonContent.Create(body) };
