@@ -194,7 +194,7 @@ namespace SybeNix.ReportDesigner.UI.DataSetEditing
       if (availableTablesGridView.GetSelectedDataRowCount() > 0)
       {
         TableWrapper table = availableTablesGridView.GetRow(availableTablesGridView.GetSelectedRows()[0]) as TableWrapper;
-        doWantInsertText("[" + table.TableName + "]");
+        doWantInsertText(quoteTableName(table.TableName));
       }
     }
 
@@ -219,7 +219,7 @@ namespace SybeNix.ReportDesigner.UI.DataSetEditing
         ColumnWrapper column = columnsGridView.GetRow(columnsGridView.GetSelectedRows()[0]) as ColumnWrapper;
         // Inserts a qualified reference such as [Orders].[Id], taking the table from the tables
         // grid's current selection.
-        doWantInsertText($"[{table.TableName}].[{column.ColumnName}]");
+        doWantInsertText($"{quoteTableName(table.TableName)}.{quoteTableName(column.ColumnName)}");
       }
     }
 
