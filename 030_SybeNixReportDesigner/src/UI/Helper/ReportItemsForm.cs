@@ -105,7 +105,7 @@ namespace SybeNix.ReportDesigner.UI.Helper
                         // Hinweise des Benutzers zum Fehler:
                         if (additionalRemarks.Length > 0)
                         {
-                            additionalRemarks += string.Format(Resources.ReportDesigner_SR_ReportItemsForm_buttonOKClick_AdditionalRemarks, additionalRemarks.TrimEnd('.'));
+                            additionalRemarks = string.Format(Resources.ReportDesigner_SR_ReportItemsForm_buttonOKClick_AdditionalRemarks, additionalRemarks.TrimEnd('.'));
                         }
                     }
 
