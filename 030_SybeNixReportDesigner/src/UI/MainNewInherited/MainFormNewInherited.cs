@@ -559,8 +559,9 @@ public class MainFormNewInherited : XRDesignRibbonForm, IXRDesignPanelProvider
 
     void IXRDesignPanelProvider.DoCloseReport()
     {
-        currentDesignPanel?.ExecCommand(ReportCommand.Close);
-        currentDesignPanel?.CloseReport();
+        XRDesignPanel panel = currentDesignPanel;
+        panel?.ExecCommand(ReportCommand.Close);
+        panel?.CloseReport();
     }
 
     #endregion
