@@ -91,7 +91,7 @@ namespace SybeNix.WebMain.Code.Base
 		{
 			if (!string.IsNullOrWhiteSpace(s))
 			{
-				return s.Replace(PageBase.ErrorTextSeparator, Environment.NewLine).Trim();
+				return s.Replace(PageBase.ErrorTextSeparator, "\\n").Trim();
 			}
 			return s;
 		}
