@@ -156,7 +156,7 @@ namespace SybeNix.WebMain.Code.BusinessLogic
 								[TestCases].[PrerequisitesDescription] AS SearchIn04_, 
 								[TestCases].[ExpectedResultsDescription] AS SearchIn05_, 
 								[TestCases].[Description] AS SearchIn06_
-							FROM [TestCases] LEFT OUTER JOIN [TAGS] ON [TAGS].[OwningID]=[TestCases].[ID] AND [TAGS].[OwningType]='TestCases'
+							FROM [TestCases]
 							WHERE [TestCases].[ID] = {3}
 							OR [TestCases].[Description] LIKE '%{0}%'
 							OR [TestCases].[Title] LIKE '%{0}%'
@@ -164,8 +164,8 @@ namespace SybeNix.WebMain.Code.BusinessLogic
 							OR [TestCases].[PrerequisitesDescription] LIKE '%{0}%'
 							OR [TestCases].[ExpectedResultsDescription] LIKE '%{0}%'
 							OR [TestCases].[Description] LIKE '%{0}%'
-                            OR [Tags].[Tag]  LIKE '%{0}%'
-							ESCAPE '\'",
+                            OR EXISTS (SELECT 1 FROM [TAGS] WHERE [TAGS].[OwningID]=[TestCases].[ID] AND [TAGS].[OwningType]='TestCases' AND [TAGS].[Tag]  LIKE '%{0}%'
+							ESCAPE '\')",
 					searchInfo.SearchFor, new TestCase().UserReadableObjectType, "testcase", ConvertHelper.ToInt32(searchInfo.SearchFor)
 				);
 				sqlTablePairList.Add(new MyTuple<string, string>(sqlTestCases, "TestCases"));
