@@ -340,6 +340,27 @@ public class WebFormsTests
     }
 
     [Fact]
+    public void The_perform_tests_controller_leaves_the_result_of_a_test_case_another_tester_has_open()
+    {
+        using var session = new WebFormsSession();
+        var project = session.SignIn("admin");
+        var data = new TestRunWithResult(project);
+        var tester = project.UserManager.CreateNewUser();
+        tester.SamName = "tester";
+        tester.Store();
+        project.Settings.CurrentUserSamName = "tester";
+        using var open = new PerformTestController(project, data.Run.ID, "tester.PerformTests.Controller");
+        open.Initialize();
+
+        project.Settings.CurrentUserSamName = "admin";
+        var controller = new PerformTestController(project, data.Run.ID, "page.PerformTests.Controller");
+        controller.Initialize();
+        controller.HandleCallback(new CallbackEventArgs("{\"command\":6,\"data\":{\"ResultID\":" + data.Passed.ID + ",\"Description\":\"\",\"PromotedAttributeCollection\":[]}}"));
+
+        Assert.NotEqual(data.Passed.ID, project.TestRunManager.GetPlannedTestCaseVariantByID(data.Variant.ID).ResultItem?.TestResultID);
+    }
+
+    [Fact]
     public void The_perform_tests_controller_names_the_unit_of_the_test_case_it_moves_to()
     {
         using var session = new WebFormsSession();

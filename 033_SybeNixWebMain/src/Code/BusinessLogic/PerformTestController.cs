@@ -399,7 +399,7 @@ namespace SybeNix.WebMain.Code.BusinessLogic
 
 		private void doCoreStore(dynamic input, bool persist)
 		{
-			if (IsReadOnly)
+			if (IsReadOnly || !_lock.CanEdit)
 				return;
 
 			int ritemID = ConvertHelper.ToInt32(input["data"]["ResultID"]);
