@@ -66,9 +66,11 @@ namespace SybeNix.WebMain.Code.RepeaterItems.Reports
                         // ASCII encoding turns non-ASCII characters into '?', so names differing
                         // only in such characters hash alike.
                         var data = Encoding.ASCII.GetBytes(builder.ToString());
-                        var md5 = new MD5CryptoServiceProvider();
-                        var hash = md5.ComputeHash(data);
-                        _hash = HttpServerUtility.UrlTokenEncode(hash);
+                        using (var md5 = new MD5CryptoServiceProvider())
+                        {
+                            var hash = md5.ComputeHash(data);
+                            _hash = HttpServerUtility.UrlTokenEncode(hash);
+                        }
                     }
                 }
 
