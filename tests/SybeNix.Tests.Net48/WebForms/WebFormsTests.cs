@@ -291,6 +291,26 @@ public class WebFormsTests
     }
 
     [Fact]
+    public void The_tree_node_of_a_plan_without_runs_expands_to_the_plans_template()
+    {
+        using var session = new WebFormsSession();
+        var project = session.SignIn("admin");
+        var plan = project.TestRunManager.CreateNewTestPlan();
+        plan.Name = "Smoke";
+        plan.TestContainer = new TestRunWithResult(project).Package;
+        plan.Store();
+        var item = new SybeNix.WebMain.Code.UI.MainTreeItems.TestPlanTreeListItem { Item = plan };
+        var node = (DevExpress.Web.ASPxTreeList.TreeListVirtualModeNodeCreatingEventArgs)Activator.CreateInstance(typeof(DevExpress.Web.ASPxTreeList.TreeListVirtualModeNodeCreatingEventArgs), Internal, null, new object[] { item }, null);
+        var children = (DevExpress.Web.ASPxTreeList.TreeListVirtualModeCreateChildrenEventArgs)Activator.CreateInstance(typeof(DevExpress.Web.ASPxTreeList.TreeListVirtualModeCreateChildrenEventArgs), Internal, null, new object[] { item }, null);
+
+        item.ConfigureNode(node);
+        item.PopulateChildren(children);
+
+        Assert.False(node.IsLeaf);
+        Assert.IsType<SybeNix.WebMain.Code.UI.MainTreeItems.TestTemplateTreeItem>(Assert.Single(children.Children));
+    }
+
+    [Fact]
     public void The_search_finds_a_test_unit_whose_title_alone_matches()
     {
         using var session = new WebFormsSession();

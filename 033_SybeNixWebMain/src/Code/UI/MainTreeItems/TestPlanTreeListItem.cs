@@ -24,10 +24,10 @@ namespace SybeNix.WebMain.Code.UI.MainTreeItems
 
             args.NodeKeyValue = GetNodeKeyValue();
 
-            // Leaf depends only on test runs. With the template setting on, PopulateChildren still
-            // adds a template child to a run-less plan, but the leaf node never expands to show
-            // it.
-            args.IsLeaf = !Item.HasTestRuns;
+            // Leaf depends on test runs and the template setting. With the template setting on,
+            // PopulateChildren adds a template child to a run-less plan, so the node is not a
+            // leaf.
+            args.IsLeaf = !Item.HasTestRuns && !WebFormsHost.Current.CurrentProject.Settings.CurrentUser.ProjectSettings.TreeShowTestTemplateIfAvailable;
             args.SetNodeValue("Title", Item.TitleIntelligent);
             args.SetNodeValue("ID", Item.ID);
             args.SetNodeValue("UniqueID", Item.UniqueID);
@@ -58,8 +58,7 @@ namespace SybeNix.WebMain.Code.UI.MainTreeItems
             if (Item.HasTestRuns)
             {
                 // Distinct environments used by the runs the user can access. Runs with a null
-                // environment are kept, one entry per run, because the duplicate check never
-                // matches null.
+                // environment add no entry.
                 List<TestEnvironment> l_lEnv = new List<TestEnvironment>();
 
                 // Get a list of used environments
@@ -68,7 +67,7 @@ namespace SybeNix.WebMain.Code.UI.MainTreeItems
                     TestEnvironment l_oTestEnv = l_oRun.TestEnvironment;
                     // Environments are compared by ID, not reference, so two run objects sharing
                     // an environment add it once.
-                    if (l_lEnv.Find(env => env != null && l_oTestEnv != null && env.ID == l_oTestEnv.ID) == null)
+                    if (l_oTestEnv != null && l_lEnv.Find(env => env != null && env.ID == l_oTestEnv.ID) == null)
                     {
                         l_lEnv.Add(l_oTestEnv);
                     }
@@ -108,9 +107,9 @@ namespace SybeNix.WebMain.Code.UI.MainTreeItems
                     {
                         foreach (TestEnvironment l_oEnv in l_lEnv)
                         {
-                            // Runs are read back through each environment, not from the plan's run
-                            // list.
-                            foreach (SybeNix.Runtime.Code.BusinessLogic.TestPlansAndRuns.TestRuns.TestRun l_oTestRun in l_oEnv.GetTestRunsAC(l_oUser))
+                            // Runs are read from the plan's run list; here there is exactly one
+                            // environment, so each run is added once.
+                            foreach (SybeNix.Runtime.Code.BusinessLogic.TestPlansAndRuns.TestRuns.TestRun l_oTestRun in Item.GetTestRunsAC(l_oUser))
                             {
                                 args.Children.Add(new TestRunTreeListItem { Item = l_oTestRun });
                             }

@@ -71,9 +71,8 @@ namespace SybeNix.Main.Main.LeftTree.TreeItemHoldersNew.TestPlansAndRuns
 							{
 								TestEnvironment testEnvironment = run.TestEnvironment;
 								// Environments are deduplicated by ID, not by reference. A run
-								// whose TestEnvironment is null is still added once each time,
-								// because the Find predicate never matches null.
-								if (uLst.Find(a => a != null && testEnvironment != null && a.ID == testEnvironment.ID) == null)
+								// whose TestEnvironment is null adds no entry.
+								if (testEnvironment != null && uLst.Find(a => a != null && a.ID == testEnvironment.ID) == null)
 								{
 									uLst.Add(testEnvironment);
 								}
@@ -125,8 +124,6 @@ namespace SybeNix.Main.Main.LeftTree.TreeItemHoldersNew.TestPlansAndRuns
 							// DoLongBooleanOperation.
 							foreach (TestEnvironment env in uLst)
 							{
-								// A null environment from the first loop is passed on here
-								// unchanged.
 								TestRunCollection subRuns = filterInformation.GetFilteredTestRuns(env);
 								foreach (TestRun run in subRuns)
 								{
