@@ -119,8 +119,8 @@ namespace SybeNix.WebMain.UI.Attributes
                 Height = 10,
                 Text = typeInfo.ButtonText
             };
-            // The action URL is placed inside a quoted script literal exactly as given.
-            control.ClientSideEvents.Click = string.Format(@"function (s,e) {{ window.open('{0}','_blank',''); }}", typeInfo.ActionUrl);
+            // The action URL is JavaScript-encoded and placed inside a quoted script literal.
+            control.ClientSideEvents.Click = string.Format(@"function (s,e) {{ window.open('{0}','_blank',''); }}", HttpUtility.JavaScriptStringEncode(typeInfo.ActionUrl));
             // For buttons, menus and links the value is kept only in a "Tag" attribute and has no
             // effect on what the control shows.
             getValue = delegate { return control.Attributes["Tag"]; };
