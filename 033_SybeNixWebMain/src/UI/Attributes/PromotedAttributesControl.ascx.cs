@@ -38,9 +38,10 @@ namespace SybeNix.WebMain.UI.Attributes
                     foreach (var attStyleField in promoAttrIDs)
                     {
                         var attrOrNull = itemWithPromoAttributes.GetAttribute(attStyleField);
-                        // Each promoted attribute is stored before it is shown; a null from
-                        // GetAttribute would throw here.
-                        attrOrNull.Store();
+                        // A promoted attribute not yet stored on this item comes as a new one with the
+                        // field's default; it is stored so that its editor gets its own ID.
+                        if (attrOrNull.IsEmpty)
+                            attrOrNull.Store();
                         // Attributes whose type cannot be shown on the web are left out, so fewer
                         // fields than promoted IDs can appear.
                         attributeCollection.AddWebSupportedOnly(attrOrNull);
