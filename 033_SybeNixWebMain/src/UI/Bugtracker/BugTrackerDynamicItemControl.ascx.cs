@@ -340,7 +340,7 @@ public class BugTrackerDynamicItemControl : SybeNixUserControlBase
                                    {
                                        ID = Info.Name + "TextBox",
                                        ReadOnly = IsReadOnly,
-                                       NumberType = SpinEditNumberType.Float,
+                                       NumberType = SpinEditNumberType.Integer,
                                        Visible = Info.IsVisible,
                                        Width = new System.Web.UI.WebControls.Unit(100, System.Web.UI.WebControls.UnitType.Percentage)
                                    };
