@@ -42,6 +42,7 @@ public class WebFormsTests
         public SignInPage(string userName, string password)
         {
             projectComboBox = new ASPxComboBox { Visible = false };
+            projectLabel = new System.Web.UI.WebControls.Label();
             userNameTextBox = new ASPxTextBox { Text = userName };
             passwordTextBox = new ASPxTextBox { Text = password };
             var form = new System.Web.UI.HtmlControls.HtmlForm();
@@ -58,6 +59,8 @@ public class WebFormsTests
         }
 
         public bool ShowsError => ClientScript.IsStartupScriptRegistered(GetType(), "ErrorText");
+
+        public void Open() => Page_Load(this, EventArgs.Empty);
 
         public void ClickLogIn()
         {
@@ -93,6 +96,25 @@ public class WebFormsTests
         Assert.False(right.ShowsError);
         Assert.Equal("admin", WebFormsHost.Current.CurrentUser.SamName);
         Assert.EndsWith("/start", HttpContext.Current.Response.RedirectLocation);
+    }
+
+    [Fact]
+    public void A_sign_in_link_with_malformed_ids_shows_the_sign_in_form()
+    {
+        using var session = new WebFormsSession();
+        session.SignIn("admin");
+        WebFormsHost.Current.CloseCurrentProject();
+        FlexibleConfigurationManager.AppSettings.All["projectSearchFolderPaths"] = session.Root.FullName;
+        try
+        {
+            session.Request("/login", "u=1&p=2");
+            new SignInPage("", "").Open();
+            Assert.Null(WebFormsHost.Current.CurrentUser);
+        }
+        finally
+        {
+            FlexibleConfigurationManager.AppSettings.All.Remove("projectSearchFolderPaths");
+        }
     }
 
     private const System.Reflection.BindingFlags Internal = System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance;

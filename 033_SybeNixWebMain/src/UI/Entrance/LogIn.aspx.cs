@@ -51,7 +51,7 @@ namespace SybeNix.WebMain.UI.Entrance
 
           currentControlProject = getProjectByBaseFolderPath(autoLogInProjectFolderPath);
 
-          projectLabel.Text = currentControlProject.Name;
+          projectLabel.Text = currentControlProject?.Name;
 
           userNameTextBox.Focus();
         }
@@ -108,7 +108,11 @@ namespace SybeNix.WebMain.UI.Entrance
         return false;
       }
 
-      var currentProjectID = new System.Guid(urlProjectUniqueID);
+      System.Guid currentProjectID;
+      if (!System.Guid.TryParse(urlProjectUniqueID, out currentProjectID))
+      {
+        return false;
+      }
 
       var project = getProjectByUniqueID(currentProjectID);
 
@@ -157,8 +161,12 @@ namespace SybeNix.WebMain.UI.Entrance
         return false;
       }
 
-      var currentProjectID = new System.Guid(urlProjectUniqueID);
-      var currentUserID = new System.Guid(urlUserUniqueID);
+      System.Guid currentProjectID;
+      System.Guid currentUserID;
+      if (!System.Guid.TryParse(urlProjectUniqueID, out currentProjectID) || !System.Guid.TryParse(urlUserUniqueID, out currentUserID))
+      {
+        return false;
+      }
 
       var project = getProjectByUniqueID(currentProjectID);
 
@@ -219,6 +227,10 @@ namespace SybeNix.WebMain.UI.Entrance
       if (new ProjectHelper().IsValidFileOrFolderPath(autoLogInProjectFolderPath))
       {
         var targetProject = getProjectByBaseFolderPath(autoLogInProjectFolderPath);
+        if (targetProject == null)
+        {
+          return false;
+        }
         var user = targetProject.UserManager.GetUserBySamName(autoLogInUserName) ?? targetProject.UserManager.GetUserByEMail(autoLogInUserName);
         if (user != null && !DBObjectBase.IsNullOrEmpty(user) && user.IsActive)
         {
