@@ -38,7 +38,7 @@ namespace SybeNix.WebMain.UI.Helper
                     Exception persistedException = this.Session["TheException"] as Exception;
                     // The innermost exception's message is shown, not the outer wrapper's; the
                     // fallback text is used when the session holds no Exception.
-                    this.ErrorText = persistedException == null ? Resources.Resources.UI_Helper_Error_Page_Load_Unknown_error : persistedException.GetBaseException().Message;
+                    this.ErrorText = persistedException == null ? Resources.Resources.UI_Helper_Error_Page_Load_Unknown_error : HttpUtility.HtmlEncode(persistedException.GetBaseException().Message);
                 }
                     
                 else
