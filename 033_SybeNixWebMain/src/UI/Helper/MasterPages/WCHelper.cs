@@ -1,3 +1,4 @@
+using System;
 using System.Linq;
 using System.Web;
 using ZetaLongPaths;
@@ -63,9 +64,10 @@ namespace SybeNix.WebMain.UI.Helper.MasterPages
         public static string ReverseMapPath(string path)
         {
             string rootPath = HttpContext.Current.Server.MapPath("~");
-            // Example: with root "C:\site", "C:\site\js\a.js" becomes "~/\js/a.js"... after
-            // replacing backslashes, "~//js/a.js".
-            return string.Format("~/{0}", path.Replace(rootPath, string.Empty).Replace('\\', '/'));
+            // Example: with root "C:\site", "C:\site\js\a.js" becomes "\js\a.js"... after
+            // replacing backslashes and trimming leading slashes, "~/js/a.js".
+            string relativePath = path.StartsWith(rootPath, StringComparison.OrdinalIgnoreCase) ? path.Substring(rootPath.Length) : path;
+            return string.Format("~/{0}", relativePath.Replace('\\', '/').TrimStart('/'));
         }
     }
 }
