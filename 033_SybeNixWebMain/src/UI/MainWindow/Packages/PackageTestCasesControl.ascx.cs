@@ -405,9 +405,9 @@ namespace SybeNix.WebMain.UI.MainWindow.Packages
 										[ElementID] IN ( {0} )";
 
 						// Each client-sent ID is forced to an int before being joined into the SQL
-						// text; an empty array would still give "IN (  )".
-						IEnumerable<int> safeIds = ((IEnumerable)rtcvIds).Cast<object>().Select(id => ConvertHelper.ToInt32(id));
-						query = string.Format(query, string.Join(",", safeIds));
+						// text; an empty array gives "IN ( NULL )", which matches no rows.
+						IEnumerable<int> safeIds = ((IEnumerable)rtcvIds).Cast<object>().Select(id => ConvertHelper.ToInt32(id)).ToArray();
+						query = string.Format(query, safeIds.Any() ? string.Join(",", safeIds) : "NULL");
 						DataTable dataTable = WebFormsHost.Current.CurrentProject.DataQuerier.ExecuteTable(query);
 						// Only IDs that currently hold a lock come back, so the client can treat
 						// every ID it asked about but did not get back as unlocked.
