@@ -171,13 +171,10 @@ namespace SybeNix.WebMain.UI.MainWindow.Start.DashboardFilter
                     Request["NodeKeyValue"]);
 
             int startCount = 0;
-            foreach (var filter in (from f in userSpecificFiltersForNode where f.Name.StartsWith(newFilterName) orderby f.Name select f.Name))
+            var existingNames = new HashSet<string>(from f in userSpecificFiltersForNode where f.Name.StartsWith(newFilterName) select f.Name);
+            while (existingNames.Contains(startCount == 0 ? newFilterName : newFilterName + " (" + startCount + ")"))
             {
-                string testFilterName = startCount == 0 ? newFilterName : newFilterName + " (" + startCount + ")";
-                if (filter == testFilterName)
-                    startCount++;
-                else
-                    return testFilterName;
+                startCount++;
             }
 
             return startCount == 0 ? newFilterName : newFilterName + " (" + startCount + ")";
