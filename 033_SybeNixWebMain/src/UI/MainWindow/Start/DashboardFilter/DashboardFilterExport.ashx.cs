@@ -22,8 +22,10 @@ namespace SybeNix.WebMain.UI.MainWindow.Start.DashboardFilter
                 // reusing an earlier export.
                 context.Response.Cache.SetExpires(DateTime.MinValue);
                 context.Response.ContentType = "text/xml;name=" + filter.Name + ".xml";
-                // The filter name is used as the download file name.
-                context.Response.AddHeader("content-disposition", "attachment;filename=" + filter.Name + ".xml");
+                // The filter name, percent-encoded, is used as the download file name: quoted in
+                // filename and as UTF-8 in filename*.
+                string encodedName = Uri.EscapeDataString(filter.Name + ".xml");
+                context.Response.AddHeader("content-disposition", "attachment;filename=\"" + encodedName + "\";filename*=UTF-8''" + encodedName);
                 context.Response.Write(xml);                
             }
         }
