@@ -125,9 +125,9 @@ namespace SybeNix.WebMain.UI.MainWindow.TestPlansAndRuns
             }
             else
             {
-                // Keeps only result items with at least one attribute row matching the
-                // per-parameter conditions below; this parenthesis is closed after the parameter
-                // block.
+                // Keeps only result items that have, for each parameter below, an attribute row
+                // matching its conditions; each parameter opens its own subquery, and the last
+                // one's parenthesis is closed after the parameter block.
                 attributeCriteria.AppendLine(" rtcri.ID IN (SELECT ObjectID FROM Attributes WHERE ObjectType='RunnableTestCaseResultItems' ");
 
                 if (filter.ParameterCollection.Count > 0)
@@ -149,9 +149,9 @@ namespace SybeNix.WebMain.UI.MainWindow.TestPlansAndRuns
                         // items carrying this attribute are excluded
                         if (paramWithValues.Value.Count == 0)
                         {
-                            // An empty selection becomes Name<>'param'. It is ORed nowhere, so it
-                            // is satisfied by any attribute row with a different name.
-                            query += string.Format(" Name<>'{0}' ", escapeSqlLiteral(param));
+                            // An empty selection matches only items that have no attribute row
+                            // with this name.
+                            query += string.Format(" NOT EXISTS (SELECT 1 FROM Attributes AS ea WHERE ea.ObjectID = Attributes.ObjectID AND ea.ObjectType='RunnableTestCaseResultItems' AND ea.Name='{0}') ", escapeSqlLiteral(param));
                         }
                         else
                         {
@@ -192,10 +192,10 @@ namespace SybeNix.WebMain.UI.MainWindow.TestPlansAndRuns
 
                         query += " ) ";
 
-                        // Groups are ANDed within the same attribute row, so two different
-                        // parameter names can only both match if a single row satisfied both.
+                        // Each following group starts its own attribute subquery, so different
+                        // parameter names may be matched by different attribute rows.
                         if (count < filter.ParameterCollection.Count)
-                            {query += " AND ";}
+                            {query += " ) ) AND rtcri.ID IN (SELECT ObjectID FROM Attributes WHERE ObjectType='RunnableTestCaseResultItems' AND ( ";}
 
                         attributeCriteria.AppendLine(query);
                     });
@@ -339,7 +339,7 @@ namespace SybeNix.WebMain.UI.MainWindow.TestPlansAndRuns
                         // items carrying this attribute are excluded
                         if (paramWithValues.Value.Count == 0)
                         {
-                            query += string.Format(" Name<>'{0}' ", escapeSqlLiteral(param));
+                            query += string.Format(" NOT EXISTS (SELECT 1 FROM Attributes AS ea WHERE ea.ObjectID = Attributes.ObjectID AND ea.ObjectType='RunnableTestCaseResultItems' AND ea.Name='{0}') ", escapeSqlLiteral(param));
                         }
                         else
                         {
@@ -374,7 +374,7 @@ namespace SybeNix.WebMain.UI.MainWindow.TestPlansAndRuns
 
                         if (count < filter.ParameterCollection.Count)
                         {
-                            query += " AND ";
+                            query += " ) ) AND rtcri.ID IN (SELECT ObjectID FROM Attributes WHERE ObjectType='RunnableTestCaseResultItems' AND ( ";
                         }
 
                         attributeCriteria.AppendLine(query);
