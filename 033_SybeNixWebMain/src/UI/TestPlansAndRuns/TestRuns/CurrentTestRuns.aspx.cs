@@ -52,6 +52,8 @@ namespace SybeNix.WebMain.UI.TestPlansAndRuns.TestRuns
 
 				case "Finish": // Beenden
 					TestRun run = WebFormsHost.Current.CurrentProject.TestRunManager.GetTestRunByID(runID);
+					if (run == null)
+						break;
 					using (WebFormsHost.Current.CurrentProject.LockManager.Lock(run))
 					{
 						run.State = TestRunState.Finished;
