@@ -67,15 +67,18 @@ namespace SybeNix.WebMain.UI.TestPlansAndRuns.TestRuns
 
             if (controller.MustShowEnvironmentSelectionForStartingNewTestRun(WebFormsHost.Current.CurrentProject.Settings.CurrentUser))
             {
-                string[] allEnvironments =
-                    WebFormsHost.Current.CurrentProject.TestEnvironmentManager.GetAllPredefinedEnvironments()
-                        .Select(f => f.Name).ToArray();
-                environmentComboBox.DataSource = allEnvironments;
-                environmentComboBox.DataBind();
-                // Exactly one environment is preselected; with more, the user must choose.
-                if (allEnvironments.Length == 1)
+                if (!IsPostBack)
                 {
-                    environmentComboBox.SelectedIndex = 0;
+                    string[] allEnvironments =
+                        WebFormsHost.Current.CurrentProject.TestEnvironmentManager.GetAllPredefinedEnvironments()
+                            .Select(f => f.Name).ToArray();
+                    environmentComboBox.DataSource = allEnvironments;
+                    environmentComboBox.DataBind();
+                    // Exactly one environment is preselected; with more, the user must choose.
+                    if (allEnvironments.Length == 1)
+                    {
+                        environmentComboBox.SelectedIndex = 0;
+                    }
                 }
             }
             else
