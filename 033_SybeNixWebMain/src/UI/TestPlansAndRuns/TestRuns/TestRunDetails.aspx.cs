@@ -16,8 +16,12 @@ namespace SybeNix.WebMain.UI.TestPlansAndRuns.TestRuns
         {
             // The route "id" holds a test run ID despite the variable name.
             object testPlanID = Page.RouteData.Values["id"];
-            // An unknown ID is not handled here; a null run would throw on the next line.
+            // An unknown ID throws a not-found (404) error, which the site shows on its error page.
             Runtime.Code.BusinessLogic.TestPlansAndRuns.TestRuns.TestRun testRun = WebFormsHost.Current.CurrentProject.TestRunManager.GetTestRunByID(ConvertHelper.ToInt32(testPlanID));
+            if (testRun == null)
+            {
+                throw new HttpException(404, "Test run not found.");
+            }
             TestPlanNameLabel.Text = HttpUtility.HtmlEncode(testRun.Name);
             TestPlanPathLabel.Text = HttpUtility.HtmlEncode(testRun.FullVisualParentPath);
 
