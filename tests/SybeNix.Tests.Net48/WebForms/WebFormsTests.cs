@@ -622,6 +622,43 @@ public class WebFormsTests
         Assert.Contains("Test unit: Sign-in Estimated duration: 00:00", shown(site.Open("/testcase/" + testCase.ID)));
     }
 
+    /// <summary>The test case display's header (the title) with the controls its markup declares.</summary>
+    private sealed class TestCaseHeader : DisplayTestCaseControl
+    {
+        private sealed class NoData : SybeNix.WebMain.UI.Helper.Controls.NoDataToDisplay
+        {
+            public NoData() => NoTestCaseToDisplayPanel = new ASPxPanel();
+        }
+
+        public TestCaseHeader()
+        {
+            titlecompact = new HtmlGenericControl("div");
+            contentcompact = new HtmlGenericControl("div");
+            TitleLabel = new System.Web.UI.WebControls.Label();
+            TestCaseContentPanel = new ASPxPanel();
+            NoTestCaseToDisplayPanel = new NoData();
+            DisplayMode = ControlDisplayMode.Header;
+        }
+
+        public string Title => TitleLabel.Text;
+    }
+
+    [Fact]
+    public void The_test_case_display_shows_the_title_of_a_planned_case_as_text()
+    {
+        using var session = new WebFormsSession();
+        var project = session.SignIn("admin");
+        var planned = new TestRunWithResult(project).Variant;
+        var plannedCase = planned.PlannedTestCase;
+        plannedCase.Title = "The <Enter> key submits the form";
+        plannedCase.Store();
+
+        var header = new TestCaseHeader();
+        header.CoreLoad(project.TestRunManager.GetPlannedTestCaseVariantByID(planned.ID));
+
+        Assert.Contains("The &lt;Enter&gt; key submits the form", header.Title);
+    }
+
     /// <summary>The report page, as the request of a report link starts it.</summary>
     private sealed class ReportPage : SybeNix.WebMain.UI.Reporting.ShowReport
     {

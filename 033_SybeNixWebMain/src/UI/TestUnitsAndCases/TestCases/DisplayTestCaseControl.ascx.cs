@@ -234,7 +234,7 @@ namespace SybeNix.WebMain.UI.TestUnitsAndCases.TestCases
                 NoTestCaseToDisplayPanel.ClientVisible = false;
                 TestCaseContentPanel.ClientVisible = true;
                 // Title
-                this.TitleLabel.Text = currentVariant.TitleIntelligent;
+                this.TitleLabel.Text = System.Web.HttpUtility.HtmlEncode(currentVariant.TitleIntelligent);
                 if(this.contentcompact.Visible)
                 {
                     // VisualPath
