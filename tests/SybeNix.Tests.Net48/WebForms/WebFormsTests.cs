@@ -277,6 +277,17 @@ public class WebFormsTests
         Assert.StartsWith("1.2", added.TitleIntelligent);
     }
 
+    [Fact]
+    public void The_site_keeps_answering_after_the_test_case_editor_is_opened_without_a_case_or_unit()
+    {
+        using var session = new WebFormsSession();
+        session.SignIn("admin");
+        using var site = new SiteHost(session, "admin");
+
+        site.Open("/testcase/edit");
+        Assert.Matches("<title>\\s*Start\\s*</title>", site.Open("/start"));
+    }
+
     /// <summary>The start page's tree, whose callback the menus' delete entries send their message to.</summary>
     private sealed class StartTree : SybeNix.WebMain.UI.MainWindow.Start.LeftTree.TreeControl
     {

@@ -77,7 +77,7 @@ namespace SybeNix.WebMain.UI.TestUnitsAndCases.TestCases
       if (testUnitID > 0)
         return testUnitID;
 
-      TestCase tc = getTestCase();
+      TestCase tc = WebFormsHost.Current.CurrentProject.TestCaseManager.GetTestCaseByID(ConvertHelper.ToInt32(Page.RouteData.Values["id"]));
       if (tc != null)
         return tc.TestUnitID;
       
