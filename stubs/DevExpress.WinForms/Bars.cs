@@ -583,7 +583,7 @@ namespace DevExpress.XtraBars.Ribbon
 		/// <summary>Sets the height to that of the tab headers and of the rows that the selected page's items were laid out in.</summary>
 		void fitHeight()
 		{
-			if (tabs.SelectedTab is not { } tab || tab.Controls.OfType<ToolStrip>().FirstOrDefault() is not { } strip) return;
+			if (tabs.SelectedIndex >= tabs.TabCount || tabs.SelectedTab is not { } tab || tab.Controls.OfType<ToolStrip>().FirstOrDefault() is not { } strip) return;
 			int bottom = strip.Items.Cast<ToolStripItem>().Where(item => item.Available).Select(item => item.Bounds.Bottom + item.Margin.Bottom).DefaultIfEmpty(0).Max();
 			int height = tabs.Height - tabs.DisplayRectangle.Height + tab.Padding.Vertical + bottom + strip.Padding.Bottom;
 			if (bottom > 0 && height != Height) Height = height;
