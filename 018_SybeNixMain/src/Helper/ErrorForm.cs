@@ -39,14 +39,7 @@ namespace SybeNix.Main.Helper
             {
                 // A null exception gives empty text, and _exception stays null.
                 this.textControl.Text = e?.GetTextWithReplacedDataValues().Trim() ?? string.Empty;
-                if (checkForm(Form.ActiveForm) == null)
-                {
-                    base.CenterToScreen();
-                }
-                else
-                {
-                    base.CenterToParent();
-                }
+                this.center();
                 this.ShowInTaskbar = true;
                 this._exception = e;
             }
@@ -135,6 +128,12 @@ namespace SybeNix.Main.Helper
             // Focuses the close button so Enter closes the dialog at once.
             this.ActiveControl = this.button1;
             // Centers again after adjustSize so the final size is used.
+            this.center();
+        }
+
+        /// <summary>Centers on the parent form, or on the screen when no form is active.</summary>
+        private void center()
+        {
             if (checkForm(Form.ActiveForm) == null)
             {
                 base.CenterToScreen();

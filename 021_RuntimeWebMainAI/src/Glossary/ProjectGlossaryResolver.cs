@@ -60,7 +60,7 @@ namespace RuntimeWebMain.AI.Glossary {
                 var candidate = top[0];
                 var occurrences = FindOccurrences(source, candidate.Alias).ToArray();
                 foreach (var occurrence in occurrences)
-                    replacements.Add((occurrence, MatchLengthAt(source, candidate.Alias, occurrence), candidate.CanonicalTerm, candidate.Id));
+                    replacements.Add((occurrence.Start, occurrence.Length, candidate.CanonicalTerm, candidate.Id));
                 if (occurrences.Length > 0)
                     resolved.Add(candidate);
             }
@@ -115,7 +115,7 @@ namespace RuntimeWebMain.AI.Glossary {
             && !string.IsNullOrWhiteSpace(candidate.CanonicalTerm)
             && !string.Equals(NormalizeKey(candidate.Alias), NormalizeKey(candidate.CanonicalTerm), StringComparison.Ordinal);
 
-        private static IEnumerable<int> FindOccurrences(string text, string term) {
+        private static IEnumerable<(int Start, int Length)> FindOccurrences(string text, string term) {
             if (term.Length == 0)
                 yield break;
 
@@ -135,7 +135,7 @@ namespace RuntimeWebMain.AI.Glossary {
                 // unrelated user text before replacements are applied later.
                 // A rejected match advances by one char.
                 if (IsBoundary(text, index - 1) && IsBoundary(text, index + matchLength)) {
-                    yield return index;
+                    yield return (index, matchLength);
                     cursor = index + Math.Max(matchLength, 1);
                 } else
                     cursor = index + 1;
@@ -149,11 +149,6 @@ namespace RuntimeWebMain.AI.Glossary {
                 CompareOptions.IgnoreCase | CompareOptions.IgnoreNonSpace,
                 out matchLength);
             return index < 0 ? index : index + start;
-        }
-
-        private static int MatchLengthAt(string text, string term, int index) {
-            IndexOfTerm(text, term, index, out var matchLength);
-            return matchLength;
         }
 
         private static bool ContainsTerm(string text, string term) =>

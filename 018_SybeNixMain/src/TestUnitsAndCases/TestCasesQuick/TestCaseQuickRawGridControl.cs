@@ -484,16 +484,20 @@ namespace SybeNix.Main.TestUnitsAndCases.TestCasesQuick
                 return;
             }
             DataRow? selectedRow = SelectedQuickRow();
-            // Deleted rows stay in the table until storing but are not shown, so only the shown
-            // rows count for the position.
-            List<DataRow>? visibleRows = selectedRow?.Table.AsEnumerable()
-                .Where(row => row.RowState != DataRowState.Deleted).ToList();
+            List<DataRow>? visibleRows = selectedRow == null ? null : ShownQuickRows(selectedRow.Table);
             int selectedIndex = visibleRows?.IndexOf(selectedRow!) ?? -1;
             deleteLink.Enabled = selectedIndex >= 0;
             moveUpLink.Enabled = selectedIndex > 0;
             // A selectedIndex of 0 or more implies visibleRows is not null.
             moveDownLink.Enabled = selectedIndex >= 0 && selectedIndex < visibleRows!.Count - 1;
         }
+
+        /// <summary>
+        /// The rows the grid shows, in order. Deleted rows stay in the table until storing but
+        /// are not shown, so only these count for a row's position.
+        /// </summary>
+        private static List<DataRow> ShownQuickRows(DataTable table) =>
+            table.AsEnumerable().Where(row => row.RowState != DataRowState.Deleted).ToList();
 
         private DataRow? SelectedQuickRow()
         {
@@ -530,8 +534,7 @@ namespace SybeNix.Main.TestUnitsAndCases.TestCasesQuick
             {
                 _quickRowsToDelete.Add(quickRow);
             }
-            int rowHandle = gridView.GetRowHandle(dataRow.Table.AsEnumerable()
-                .Where(row => row.RowState != DataRowState.Deleted).ToList().IndexOf(dataRow));
+            int rowHandle = gridView.GetRowHandle(ShownQuickRows(dataRow.Table).IndexOf(dataRow));
             gridView.DeleteRow(rowHandle);
             UpdateUI();
         }
@@ -546,8 +549,7 @@ namespace SybeNix.Main.TestUnitsAndCases.TestCasesQuick
             CommitQuickCellEditor();
 
             DataTable dataTable = dataRow.Table;
-            List<DataRow> visibleRows = dataTable.AsEnumerable()
-                .Where(row => row.RowState != DataRowState.Deleted).ToList();
+            List<DataRow> visibleRows = ShownQuickRows(dataTable);
             int index = visibleRows.IndexOf(dataRow);
             int newIndex = index + add;
             if (index < 0 || newIndex < 0 || newIndex >= visibleRows.Count)

@@ -113,15 +113,7 @@ namespace SybeNix.Main.Main.RightArea.Dashboard.Instances
 
         private void buttonOpen_ItemClick(object sender, ItemClickEventArgs e)
         {
-            var rowHandle = cumulatedTestResultsGridView.FocusedRowHandle;
-            if (this.FillInformation != null && cumulatedTestResultsGridView.GetRow(rowHandle) is DataRowView drv)
-            {
-                var ri = this.FillInformation.Grid.CumulatedRowInfo[drv.Row];
-                if (ri != null && ri.HasDoubleClickHandler && ri.ResultItem != null)
-                {
-                    ri.RaiseDoubleClickEvent();
-                }
-            }
+            openRow(cumulatedTestResultsGridView.FocusedRowHandle);
         }
 
         #endregion
@@ -133,9 +125,17 @@ namespace SybeNix.Main.Main.RightArea.Dashboard.Instances
             // The row is taken from the current cursor position, not from the event arguments.
             var targetPoint = cumulatedTestResultsGridControl.PointToClient(System.Windows.Forms.Control.MousePosition);
             GridHitInfo info = cumulatedTestResultsGridView.CalcHitInfo(targetPoint);
-            if (info.InRow && info.InRowCell && this.FillInformation != null)
+            if (info.InRow && info.InRowCell)
             {
-                DataRowView drv = (DataRowView)(cumulatedTestResultsGridView.GetRow(info.RowHandle));
+                openRow(info.RowHandle);
+            }
+        }
+
+        /// <summary>Opens the result item of the row, if it has one.</summary>
+        private void openRow(int rowHandle)
+        {
+            if (this.FillInformation != null && cumulatedTestResultsGridView.GetRow(rowHandle) is DataRowView drv)
+            {
                 var ri = this.FillInformation.Grid.CumulatedRowInfo[drv.Row];
                 if (ri != null && ri.HasDoubleClickHandler)
                 {

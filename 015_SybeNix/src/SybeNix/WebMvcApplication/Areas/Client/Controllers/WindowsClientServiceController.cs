@@ -87,11 +87,10 @@ namespace SybeNix.WebMvcApplication.Areas.Client.Controllers
 				new WindowsClientEMailProcessor(Am).FillFromProject(information);
 				foreach (string strEMail in information.ReceiverEMailAddresses)
 				{
-					using (var message = new MailMessage()
+					using var message = new MailMessage()
 					{
 						From = new MailAddress(information.EMailDefaultSenderAddress, information.EMailDefaultSenderDisplayName)
-					})
-					{
+					};
 					message.To.Add(new MailAddress(strEMail, strEMail));
 					message.Subject = information.MessageSubject;
 					message.Body = information.MessageBody;
@@ -106,8 +105,7 @@ namespace SybeNix.WebMvcApplication.Areas.Client.Controllers
 							message.Attachments.Add(new System.Net.Mail.Attachment(new MemoryStream(attachment.AttachmentContent), attachment.AttachmentFileName));
 						}
 					}
-					using (var smtpClient = getSmtpClient(information.SmtpServerInformation))
-					{
+					using var smtpClient = getSmtpClient(information.SmtpServerInformation);
 					LogCentral.Current.Info("--");
 					LogCentral.Current.Info("Sending SMTP mail:");
 					LogCentral.Current.Info("    Server = '" + smtpClient.Host + "'");
@@ -127,8 +125,6 @@ namespace SybeNix.WebMvcApplication.Areas.Client.Controllers
 					LogCentral.Current.Info("    Subject = '" + message.Subject + "'");
 					LogCentral.Current.Info("--");
 					smtpClient.Send(message);
-					}
-					}
 				}
 			}
 			catch (Exception x)
