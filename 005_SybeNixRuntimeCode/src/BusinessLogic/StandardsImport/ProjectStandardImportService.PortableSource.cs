@@ -25,7 +25,7 @@ public static partial class ProjectStandardImportService
         /// </summary>
         internal PortableUnit[] Units { get; init; } = [];
         internal ProjectStandardImportSelection[] Selections { get; init; } = [];
-        // The members of the second copy in ProjectStandardImportService.11.cs.
+        // The members of the second copy in ProjectStandardImportService.PreparationRecords.LeftOut.cs.
         internal Guid Actor { get; init; }
         internal Guid SourceProjectId => ProjectId;
     }

@@ -1,4 +1,4 @@
-// Left out of the build (README): second copies of types that build elsewhere with all these members, kept beside ProjectStandardImportService.11.cs.
+// Left out of the build (README): second copies of types that build elsewhere with all these members, kept beside ProjectStandardImportService.PreparationRecords.cs.
    private sealed partial record PortableSource(
       Guid Actor,
       Guid SourceProjectId,

@@ -1,5 +1,0 @@
-namespace SybeNix.Runtime.Code.BusinessLogic.StandardsImport;
-
-public static partial class ProjectStandardImportService
-{
-}
