@@ -1,5 +1,0 @@
-namespace SybeNix.Runtime.Code.BusinessLogic.ProviderMigration;
-
-public static partial class VendorMigrationService
-{
-}
