@@ -1,20 +1,20 @@
+using System.Numerics;
+using SybeNix.Runtime.Code.Localization;
+using SybeNix.Runtime.Properties;
+
 namespace SybeNix.Runtime.Code.BusinessLogic.Projects.ReleaseContexts.Acceptance;
 
 /// <summary>
-/// Invitee's reply, matched to its invitation by RequestId.
+/// Starts at 1, so a default 0 is no valid outcome.
 /// </summary>
-public sealed record ReleaseAcceptanceInvitationReply(
-    Guid RequestId,
-    ReleaseAcceptanceOutcome Outcome,
-    string Comment,
-    IReadOnlyList<string> OpenPoints);
-
-/// <summary>
-/// Recorded reply to an invitation, adding when it was given.
-/// </summary>
-public sealed record ReleaseAcceptanceInvitationResponse(
-    Guid RequestId,
-    ReleaseAcceptanceOutcome Outcome,
-    string Comment,
-    IReadOnlyList<string> OpenPoints,
-    DateTime RespondedUtc);
+public enum ReleaseAcceptanceOutcome
+{
+    Accepted = 1,
+    AcceptedWithConditions = 2,
+    Rejected = 3,
+    Revoked = 4,
+    AcceptedWithKnownRisk = 5,
+    NotAccepted = 6,
+    Approved = 7,
+    ApprovedWithConditions = 8,
+}
