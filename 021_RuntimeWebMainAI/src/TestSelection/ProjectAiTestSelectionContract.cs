@@ -1,45 +1,19 @@
-using System;
-using System.Collections.Generic;
-
 namespace RuntimeWebMain.AI.TestSelection;
 
-public sealed record ProjectAiTestSelectionRequirement(
-    int RequirementId,
-    string Title);
-
-/// <summary>
-/// OpenReason explains why a requirement lacks recommended or selected coverage.
-/// </summary>
-public sealed record ProjectAiTestSelectionRequirementCoverage(
-    int RequirementId,
-    string Title,
-    IReadOnlyList<int> PlannedTestCaseIds,
-    bool IsRecommendedCovered,
-    bool IsSelectedCovered,
-    string OpenReason);
-
-public sealed record ProjectAiTestSelectionCoverage(
-    string Scope,
-    bool IsComplete,
-    int RequirementCount,
-    int RecommendedCoveredCount,
-    int SelectedCoveredCount,
-    int SelectedCaseCount,
-    int OmittedMandatoryCount,
-    double? SelectedCoveragePercent,
-    IReadOnlyList<ProjectAiTestSelectionRequirementCoverage> Requirements);
-
-public sealed class ProjectAiTestSelectionException : Exception
+/// <summary>Stable owned facts for execution planning.</summary>
+public static class ProjectAiTestSelectionContract
 {
-    public ProjectAiTestSelectionException(string code)
-        : base(code)
-    {
-        Code = code;
-    }
-
     /// <summary>
-    /// Holds the failure code also passed to the base constructor, so Message and Code carry the
-    /// same string.
+    /// Contract version of the selection payload; the scenario ID below carries no version, so the
+    /// two change independently.
     /// </summary>
-    public string Code { get; }
+    public const string Version = "project-ai-test-selection/v3";
+    /// <summary>Scenario identifier of the project AI test selection.</summary>
+    public const string ScenarioId = "project-ai-test-selection";
+    /// <summary>Default number of selected test cases.</summary>
+    public const int DefaultSelectedCount = 20;
+    /// <summary>Real ExecutionPlan action ceiling.</summary>
+    public const int MaximumSelectedCount = 200;
+    /// <summary>Selection candidate ceiling before an intentional provider call.</summary>
+    public const int MaximumCandidateCount = 2000;
 }
