@@ -1,4 +1,4 @@
-// Left out of the build (README): a second parameter list of the record that builds in AiProjectActionService.38.cs with all these members, kept beside AiProjectActionService.37.cs.
+// Left out of the build (README): a second parameter list of the record that builds in AiProjectActionService.NestedRecords.cs with all these members, kept beside AiProjectActionService.TestRunActions.cs.
         private sealed partial record ExploratoryAction(
             Guid RequestId,
             Guid SessionId,
