@@ -1,4 +1,4 @@
-// Left out of the build (README): second copies of types that build elsewhere with all these members, kept beside McpToolCatalog.10.cs.
+// Left out of the build (README): second copies of types that build elsewhere with all these members, kept beside McpToolCatalog.QualityReportQueryPlanAndQuestionPackTools.cs.
 	// The backend runs the same typed plan as the authenticated Web screen; its
 	// validators are deliberately closed and do not need a parallel regex subset.
 	private static readonly string[] queryCaseFields = ["id", "name", "unitId", "unitName", "shortDescription", "scheduleEnabled", "scheduleType", "versionNumber", "createdUtc", "modifiedUtc", "tags", "description", "preconditions", "assumptions"];
