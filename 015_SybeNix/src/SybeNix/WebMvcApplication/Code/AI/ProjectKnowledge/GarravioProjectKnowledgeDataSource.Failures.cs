@@ -6,7 +6,7 @@ namespace SybeNix.WebMvcApplication.Code.AI.ProjectKnowledge;
 
 /// <summary>
 /// What the failure-cluster and failure-recurrence readings of
-/// GarravioProjectKnowledgeDataSource.7.cs call: the failure filter, the record names and the user
+/// GarravioProjectKnowledgeDataSource.FailureReadingsUsersAndConfiguration.cs call: the failure filter, the record names and the user
 /// the data source reads for.
 /// </summary>
 public sealed partial class GarravioProjectKnowledgeDataSource

@@ -1,6 +1,6 @@
 using SybeNix.Runtime.Code.BusinessLogic.UserManagement;
 
-// Namespaces that GarravioProjectKnowledgeDataSource.7.cs and .Items.cs import; the session one
+// Namespaces that GarravioProjectKnowledgeDataSource.FailureReadingsUsersAndConfiguration.cs and .Items.cs import; the session one
 // holds the current user it reads for.
 namespace RuntimeWebMain.AI.AgentRuntime { }
 namespace RuntimeWebMain.AI.Resilience { }

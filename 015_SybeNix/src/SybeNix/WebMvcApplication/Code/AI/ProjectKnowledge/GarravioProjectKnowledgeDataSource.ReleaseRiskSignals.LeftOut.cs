@@ -1,4 +1,4 @@
-// Left out of the build (README): second copies of types that build elsewhere with all these members, kept beside GarravioProjectKnowledgeDataSource.10.cs.
+// Left out of the build (README): second copies of types that build elsewhere with all these members, kept beside GarravioProjectKnowledgeDataSource.ReleaseRiskSignals.cs.
     private sealed record ReleaseRiskProjectionData(
       ProjectKnowledgeDataSet RequirementData,
       ProjectKnowledgeDataSet TestCaseData,
