@@ -1,4 +1,4 @@
-// Left out of the build (README): second copies of types that build elsewhere with all these members, kept beside TestLibraryController.11.cs.
+// Left out of the build (README): second copies of types that build elsewhere with all these members, kept beside TestLibraryController.ExcelImportAndReportContextTypes.cs.
     public sealed record LibraryBulkJobRequest(Guid JobId);
 
     private sealed record ReviewStatusReportContext(

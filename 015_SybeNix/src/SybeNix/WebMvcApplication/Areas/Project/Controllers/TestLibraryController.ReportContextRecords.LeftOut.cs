@@ -1,4 +1,4 @@
-// Left out of the build (README): second copies of types that build elsewhere with all these members, kept beside TestLibraryController.12.cs.
+// Left out of the build (README): second copies of types that build elsewhere with all these members, kept beside TestLibraryController.ReportContextRecords.cs.
     /// <summary>
     /// Context for attachment report actions. It has no result-only constructor, so every
     /// construction passes all five values.
