@@ -32,12 +32,12 @@ namespace SybeNix.Main.WebAccess
         public delegate Task ProxyMethodToProtectDelegateAsync();
 
         /// <summary>
-        /// A null d1 returns at once without running anything. When the dialog is confirmed, the
+        /// A null methodToProtect returns at once without running anything. When the dialog is confirmed, the
         /// new proxy is saved and assigned to the client before the next attempt.
         /// </summary>
-        public static void DoProxyProtect(WebClient client, Control currentForm, ProxyMethodToProtectDelegate d1)
+        public static void DoProxyProtect(WebClient client, Control currentForm, ProxyMethodToProtectDelegate methodToProtect)
         {
-            doProxyProtect(client, d1, client1 =>
+            doProxyProtect(client, methodToProtect, proxyClient =>
             {
                 var result = false;
 
@@ -53,8 +53,8 @@ namespace SybeNix.Main.WebAccess
                             WebServiceManager.Current.SetProxySettings(proxyDialog.GetWebProxy());
                             // client may be null; then only the saved settings change, and the
                             // next attempt goes through the old client's proxy, if any.
-                            if (client1 != null)
-                                client1.Proxy = WebServiceManager.Current.WebProxy;
+                            if (proxyClient != null)
+                                proxyClient.Proxy = WebServiceManager.Current.WebProxy;
 
                             result = true;
                         }
@@ -69,17 +69,17 @@ namespace SybeNix.Main.WebAccess
             });
         }
 
-        private delegate bool ConfigureProxyDelegate2();
+        private delegate bool ConfigureProxyDelegate();
 
-        private delegate bool ConfigureProxyDelegate3(WebClient client);
+        private delegate bool ConfigureClientProxyDelegate(WebClient client);
 
         /// <summary>
-        /// Only WebException is caught. Any other exception from d1 passes straight through without
+        /// Only WebException is caught. Any other exception from methodToProtect passes straight through without
         /// a retry.
         /// </summary>
-        private static void doProxyProtect(WebClient client, ProxyMethodToProtectDelegate d1, ConfigureProxyDelegate3 d2)
+        private static void doProxyProtect(WebClient client, ProxyMethodToProtectDelegate methodToProtect, ConfigureClientProxyDelegate configureProxy)
         {
-            if (d1 != null)
+            if (methodToProtect != null)
             {
                 var retryCount = 0;
                 while (true)
@@ -88,7 +88,7 @@ namespace SybeNix.Main.WebAccess
 
                     try
                     {
-                        d1();
+                        methodToProtect();
                         break;
                     }
                     catch (WebException ex)
@@ -110,7 +110,7 @@ namespace SybeNix.Main.WebAccess
 
                                 // With no configure callback, or when the user cancels, the
                                 // original WebException is rethrown with its stack intact.
-                                if (d2 == null || !d2(client))
+                                if (configureProxy == null || !configureProxy(client))
                                 {
                                     System.Diagnostics.Trace.TraceInformation("Proxy dialog canceled. Finish.");
                                     throw;
@@ -122,7 +122,7 @@ namespace SybeNix.Main.WebAccess
                                 throw;
                             case WantShowTestResult.TryAgain:
                                 LogCentral.Current.LogInfo("Proxy should not be shown. Sleeping and trying again.");
-                                // No wait happens here; the loop simply runs d1 again after the
+                                // No wait happens here; the loop simply runs methodToProtect again after the
                                 // collect.
                                 SleepAndCleanup();
 
@@ -155,9 +155,9 @@ namespace SybeNix.Main.WebAccess
         /// The configure callback here always returns false, so a 407 rethrows at once and no proxy
         /// dialog is shown on this path.
         /// </summary>
-        public static async Task DoProxyProtectAsync(Control currentForm, ProxyMethodToProtectDelegateAsync d1)
+        public static async Task DoProxyProtectAsync(Control currentForm, ProxyMethodToProtectDelegateAsync methodToProtect)
         {
-            await doProxyProtectAsync(d1, () =>
+            await doProxyProtectAsync(methodToProtect, () =>
             {
                 var result = false;
 
@@ -174,36 +174,36 @@ namespace SybeNix.Main.WebAccess
         /// Async counterpart of doProxyProtect with the same attempt limit and classification, but
         /// without a client to update.
         /// </summary>
-        private static async Task doProxyProtectAsync(ProxyMethodToProtectDelegateAsync d1, ConfigureProxyDelegate2 d2)
+        private static async Task doProxyProtectAsync(ProxyMethodToProtectDelegateAsync methodToProtect, ConfigureProxyDelegate configureProxy)
         {
-            if (d1 != null)
+            if (methodToProtect != null)
             {
-                var cnt = 0;
+                var retryCount = 0;
                 while (true)
                 {
-                    cnt++;
+                    retryCount++;
 
                     try
                     {
-                        await d1();
+                        await methodToProtect();
                         break;
                     }
                     catch (WebException ex)
                     {
-                        LogCentral.Current.LogWarn($"{cnt}. time caught web exception {ex.Message} (Status {ex.Status}).");
-                        if (cnt > MaxRetryCount)
+                        LogCentral.Current.LogWarn($"{retryCount}. time caught web exception {ex.Message} (Status {ex.Status}).");
+                        if (retryCount > MaxRetryCount)
                         {
-                            LogCentral.Current.LogWarn($"Caught 407 for the {cnt}th time. canceling.");
+                            LogCentral.Current.LogWarn($"Caught 407 for the {retryCount}th time. canceling.");
                             throw;
                         }
 
-                        var wantShowProxyTestResult = WantShowProxyDialog(ex, cnt);
+                        var wantShowProxyTestResult = WantShowProxyDialog(ex, retryCount);
                         switch (wantShowProxyTestResult)
                         {
                             case WantShowTestResult.ShowProxyDialog:
                                 LogCentral.Current.LogWarn("HTTP 407 returned. Showing proxy dialog now.");
 
-                                if (d2 == null || !d2())
+                                if (configureProxy == null || !configureProxy())
                                 {
                                     System.Diagnostics.Trace.TraceInformation("Proxy dialog canceled. Finish.");
                                     throw;

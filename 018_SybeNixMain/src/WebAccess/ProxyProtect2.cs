@@ -27,9 +27,9 @@ namespace SybeNix.Main.WebAccess
 
         public delegate bool ConfigureProxyDelegate();
 
-        public static void DoProxyProtect(Form currentForm, ProxyMethodToProtectDelegate d1)
+        public static void DoProxyProtect(Form currentForm, ProxyMethodToProtectDelegate methodToProtect)
         {
-            DoProxyProtect(d1,
+            DoProxyProtect(methodToProtect,
                 () =>
                 {
                     var result = false;
@@ -59,26 +59,26 @@ namespace SybeNix.Main.WebAccess
         /// Unlike ProxyProtect, a transport failure here shows the dialog on every attempt.
         /// Cancelling it rethrows the original exception.
         /// </summary>
-        private static void DoProxyProtect(ProxyMethodToProtectDelegate d1, ConfigureProxyDelegate d2)
+        private static void DoProxyProtect(ProxyMethodToProtectDelegate methodToProtect, ConfigureProxyDelegate configureProxy)
         {
-            if (d1 != null)
+            if (methodToProtect != null)
             {
-                var cnt = 0;
+                var retryCount = 0;
                 while (true)
                 {
-                    cnt++;
+                    retryCount++;
 
                     try
                     {
-                        d1();
+                        methodToProtect();
                         break;
                     }
                     catch (WebException ex)
                     {
-                        LogCentral.Current.Warn($"{cnt}. time caught web exception {ex.Message} (Status {ex.Status}).");
-                        if (cnt > 10)
+                        LogCentral.Current.Warn($"{retryCount}. time caught web exception {ex.Message} (Status {ex.Status}).");
+                        if (retryCount > ProxyProtect.MaxRetryCount)
                         {
-                            LogCentral.Current.Warn($"Caught 407 for the {cnt}th time. canceling.");
+                            LogCentral.Current.Warn($"Caught 407 for the {retryCount}th time. canceling.");
                             throw;
                         }
 
@@ -90,7 +90,7 @@ namespace SybeNix.Main.WebAccess
                         {
                             LogCentral.Current.Warn("HTTP 407 returned. Showing proxy dialog now.");
 
-                            if (d2 == null || !d2())
+                            if (configureProxy == null || !configureProxy())
                             {
                                 LogCentral.Current.Info("Proxy dialog canceled. Finish.");
                                 throw;
