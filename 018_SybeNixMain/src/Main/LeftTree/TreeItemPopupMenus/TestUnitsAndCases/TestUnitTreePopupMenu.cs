@@ -166,10 +166,10 @@ namespace SybeNix.Main.Main.LeftTree.TreeItemPopupMenus.TestUnitsAndCases
                     this.newTestCaseToolStripMenuItem_Click,
                     out this._newTestCaseToolStripMenuItem));
 
-            // p1 and p2 record whether either optional creation item was added, so the
+            // quickItemAdded and requirementsItemAdded record whether either optional creation item was added, so the
             // import/export submenu starts a new group only when something sits between it and the
             // plain creation items.
-            bool p1 = false;
+            bool quickItemAdded = false;
             // When no project is loaded or quick test cases are off,
             // _newTestCaseQuickToolStripMenuItem stays unassigned, yet UpdateUI still passes it to
             // SetEnable.
@@ -181,10 +181,10 @@ namespace SybeNix.Main.Main.LeftTree.TreeItemPopupMenus.TestUnitsAndCases
                             ModernActionIcons.Vector("rocket"),
                             this.newTestCaseQuickToolStripMenuItem_Click,
                             out this._newTestCaseQuickToolStripMenuItem));
-                    p1 = true;
+                    quickItemAdded = true;
                 }
 
-            bool p2 = false;
+            bool requirementsItemAdded = false;
             // Like the quick item, _createTestCasesToolStripMenuItem stays unassigned unless a
             // loaded project has requirements enabled, and UpdateUI also reaches it through
             // SetEnable.
@@ -196,15 +196,15 @@ namespace SybeNix.Main.Main.LeftTree.TreeItemPopupMenus.TestUnitsAndCases
                             null,
                             this.createTestCasesToolStripMenuItem_Click,
                             out this._createTestCasesToolStripMenuItem));
-                    p2 = true;
+                    requirementsItemAdded = true;
                 }
 
             AddItem(CreateSubItem(
                 PopupMenuResources.SR_ImportExport,
                     null,
                     this.importExportToolStripMenuItem_DropDownOpening,
-                    out this._importExportToolStripMenuItem)).BeginGroup = p1 ||
-                p2;
+                    out this._importExportToolStripMenuItem)).BeginGroup = quickItemAdded ||
+                requirementsItemAdded;
             // lOut only receives items that need no field, so each later out assignment overwrites
             // it. Items written to lOut cannot be enabled or disabled in UpdateUI.
             DevExpress.XtraBars.BarButtonItem lOut;
