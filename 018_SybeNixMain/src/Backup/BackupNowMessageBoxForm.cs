@@ -68,15 +68,15 @@ namespace SybeNix.Main.Backup
 			this.MinimumSize = LogicalToDeviceUnits(new Size(380, 0)) + (Size - ClientSize);
 
 			labelControl1.MinimumSize = LogicalToDeviceUnits(new Size(0, 62));
-			// Starting at one pixel makes the label grow from blw to its wrapped height, while the
+			// Starting at one pixel makes the label grow from fitPanelToLabel to its wrapped height, while the
 			// 62 minimum still applies.
 			labelControl1.Height = 1;
-			// Turned off so the height that blw sets is the one the panel keeps.
+			// Turned off so the height that fitPanelToLabel sets is the one the panel keeps.
 			contentTablePanel.AutoSize = false;
-			labelControl1.SizeChanged += (object? _, EventArgs _) => blw();
-			labelControl1.TextChanged += (object? _, EventArgs _) => blw();
-			labelControl1.FontChanged += (object? _, EventArgs _) => blw();
-			blw();
+			labelControl1.SizeChanged += (object? _, EventArgs _) => fitPanelToLabel();
+			labelControl1.TextChanged += (object? _, EventArgs _) => fitPanelToLabel();
+			labelControl1.FontChanged += (object? _, EventArgs _) => fitPanelToLabel();
+			fitPanelToLabel();
 
 			base.OnLoad(e);
 		}
@@ -439,7 +439,7 @@ namespace SybeNix.Main.Backup
 		}
 		#endregion
 
-		private void blw()
+		private void fitPanelToLabel()
 		{
 			// Example: a label at 62 whose wrapped text needs 80 at its current width, with 24
 			// padding per side, gives 80 + 48 = 128.
