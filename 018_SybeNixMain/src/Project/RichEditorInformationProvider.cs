@@ -102,7 +102,6 @@ public class RichEditorInformationProvider : IExternalInformationProvider
     var controller = new HtmlEditorTextModuleController(MainHost.Current.CurrentProject!);
     var textModules = controller.GetHtmlEditorTextModulesByCategory(category);
 
-    var textModuleInfos = textModules.Select(module => new TextModuleInfo { Name = module.Name, Html = module.Html }).ToArray();
-    return textModuleInfos;
+    return textModules.Select(module => new TextModuleInfo { Name = module.Name, Html = module.Html }).ToArray();
   }
 }

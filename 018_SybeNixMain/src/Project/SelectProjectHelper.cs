@@ -40,8 +40,7 @@ public sealed class SelectProjectHelper
   {
     get
     {
-      var result = FilePath?.Directory;
-      return result;
+      return FilePath?.Directory;
     }
   }
 

@@ -35,8 +35,7 @@ public sealed class SelectVistaDBHelper
   {
     get
     {
-      var result = FilePath?.Directory;
-      return result;
+      return FilePath?.Directory;
     }
   }
 

@@ -82,8 +82,7 @@ internal class MenuImageCreator
 
     // Strips any leading hashes and adds one, so "ff0000" and "##ff0000" both parse as "#ff0000";
     // malformed text throws.
-    var result = ColorTranslator.FromHtml("#" + ((string)html).TrimStart('#'));
-    return result;
+    return ColorTranslator.FromHtml("#" + ((string)html).TrimStart('#'));
   }
 
   #endregion

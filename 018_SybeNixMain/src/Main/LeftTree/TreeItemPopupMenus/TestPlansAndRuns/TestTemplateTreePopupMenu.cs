@@ -63,8 +63,7 @@ namespace SybeNix.Main.Main.LeftTree.TreeItemPopupMenus.TestPlansAndRuns
 			{
                 // Creation goes through CheckGetReportInfo so that the base class can decide
                 // whether to build or reuse the reporting info.
-                var result = CheckGetReportInfo(() => new ReportingTestTemplateTreeItemPopupMenusInformation(this));
-				return result;
+                return CheckGetReportInfo(() => new ReportingTestTemplateTreeItemPopupMenusInformation(this));
 			}
 		}
 
