@@ -43,7 +43,7 @@ namespace ReportConverter
                     Backup(file);
                     // The section has to be read from the original text before SaveLayoutToXml
                     // replaces the file contents.
-                    var inside = doParse(file);
+                    var inside = readDesignerDefinition(file);
 
                     using (var report = new XtraReport())
                     {
@@ -74,12 +74,12 @@ namespace ReportConverter
             return s;
         }
 
-        private static string doParse(string reportFilePath)
+        private static string readDesignerDefinition(string reportFilePath)
         {
             string buffer;
             using (var fileStream = new FileStream(reportFilePath, FileMode.Open, FileAccess.Read, FileShare.None))
-            using (var sw = new StreamReader(fileStream))
-                buffer = sw.ReadToEnd();
+            using (var reader = new StreamReader(fileStream))
+                buffer = reader.ReadToEnd();
 
             var startIndex = buffer.IndexOf(InsideStart, StringComparison.Ordinal);
             var endIndex = buffer.IndexOf(InsideEnd, StringComparison.Ordinal);
