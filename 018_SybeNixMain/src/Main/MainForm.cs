@@ -71,7 +71,7 @@ namespace SybeNix.Main.Main
 
                 _mruMenu = new MainFormMruController(
                 openProjectsDropDownItem,
-                new MainFormMruMenuClickedEventHandler(bbi_ItemClick2),
+                new MainFormMruMenuClickedEventHandler(mruMenu_ProjectClicked),
                 1,
                 2);
 
@@ -335,7 +335,7 @@ namespace SybeNix.Main.Main
             return base.ProcessDialogKey(keyData);
         }
 
-        void bbi_ItemClick2(object sender, MainFormMruMenuClickedEventArgs e)
+        void mruMenu_ProjectClicked(object sender, MainFormMruMenuClickedEventArgs e)
         {
             // The current project is closed before the selected file is loaded, so two projects
             // are never open at once through this path.

@@ -66,7 +66,7 @@ namespace SybeNix.Main.Main {
                             Enabled = true,
                             Visibility = BarItemVisibility.Always
                         };
-                        bbi.ItemClick += new ItemClickEventHandler(bbi_ItemClick2);
+                        bbi.ItemClick += new ItemClickEventHandler(recentProjectItem_ItemClick);
 
                         // Inserting before the kept tail keeps trailing links last, and the
                         // entries keep the stored most-recent-first order.
@@ -99,7 +99,7 @@ namespace SybeNix.Main.Main {
             return toolTip;
         }
 
-        private void bbi_ItemClick2(object sender, ItemClickEventArgs e) {
+        private void recentProjectItem_ItemClick(object sender, ItemClickEventArgs e) {
             // The full stored path is in Tag, so the click reports the path rather than the
             // caption.
             string path = (string)e.Item.Tag;

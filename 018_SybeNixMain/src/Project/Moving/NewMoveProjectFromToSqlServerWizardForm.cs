@@ -1240,7 +1240,7 @@ namespace SybeNix.Main.Project.Moving
                     Enabled = true,
                     Visibility = BarItemVisibility.Always
                 };
-                item.ItemClick += bbi_ItemClick2;
+                item.ItemClick += recentFileItem_ItemClick;
                 _moveRecentItems.Add(item);
                 components.Add(item);
                 var link = selectPopupMenu.ItemLinks.Add(item);
@@ -1262,7 +1262,7 @@ namespace SybeNix.Main.Project.Moving
             return files.Length == 0 ? path : files[0].FullName;
         }
 
-        private void bbi_ItemClick2(object sender, ItemClickEventArgs e)
+        private void recentFileItem_ItemClick(object sender, ItemClickEventArgs e)
         {
             var dest = (string)e.Item.Tag;
             // The tag may hold a folder path, which is translated to its project file.
