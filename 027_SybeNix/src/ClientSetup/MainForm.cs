@@ -225,17 +225,17 @@ namespace SybeNix.ClientSetup
                     File.Delete(shortcutFilePath);
                 }
 
-                var shortcutTemp = new ShellLink
+                var shortcut = new ShellLink
                 {
                     Target = targetFilePath,
                     WorkingDirectory = applicationsFolderPath
                 };
 
                 if (!String.IsNullOrEmpty(additionalParameters))
-                    shortcutTemp.Arguments = additionalParameters;
+                    shortcut.Arguments = additionalParameters;
 
                 QuickLogger.Log($"Creating shortcut in file '{shortcutFilePath}' for file '{targetFilePath}' width additional parameters '{additionalParameters}'.");
-                shortcutTemp.Save(shortcutFilePath);
+                shortcut.Save(shortcutFilePath);
             }
         }
 
@@ -276,17 +276,17 @@ namespace SybeNix.ClientSetup
         }
 
         /// <summary>
-        /// An empty base path adds nothing. A non-empty add2 is appended as a subfolder.
+        /// An empty base path adds nothing. A non-empty subfolderName is appended as a subfolder.
         /// </summary>
-        private static void checkAdd(ICollection<string> result, string add, string add2 = null)
+        private static void checkAdd(ICollection<string> result, string folderPath, string subfolderName = null)
         {
-            if (String.IsNullOrEmpty(add)) return;
-            if (!String.IsNullOrEmpty(add2))
+            if (String.IsNullOrEmpty(folderPath)) return;
+            if (!String.IsNullOrEmpty(subfolderName))
             {
-                add = Path.Combine(add, add2);
+                folderPath = Path.Combine(folderPath, subfolderName);
             }
 
-            result.Add(add);
+            result.Add(folderPath);
         }
 
         private void buttonPerformActions_Click(object sender, EventArgs e)
@@ -319,7 +319,7 @@ namespace SybeNix.ClientSetup
         private void actionBackgroundWorker_DoWork(object sender, System.ComponentModel.DoWorkEventArgs e)
         {
             QuickLogger.Log("About to perform actions.");
-            var parameterTemp = (ActionInfo)e.Argument;
+            var actionInfo = (ActionInfo)e.Argument;
 
             QuickLogger.Log("Starting to register file extension.");
             try
@@ -346,7 +346,7 @@ namespace SybeNix.ClientSetup
             }
 
             // A null argument counts as false for every optional step.
-            if (parameterTemp?.AdjustCasPol ?? false)
+            if (actionInfo?.AdjustCasPol ?? false)
             {
                 QuickLogger.Log("Starting to adjust CasPol.");
                 try
@@ -365,7 +365,7 @@ namespace SybeNix.ClientSetup
                 QuickLogger.Log("Not adjusting .NET security policy.");
             }
 
-            if (parameterTemp?.AdjustConfig ?? false)
+            if (actionInfo?.AdjustConfig ?? false)
             {
                 try
                 {
@@ -384,12 +384,12 @@ namespace SybeNix.ClientSetup
                 QuickLogger.Log("Not adjusting application configuration.");
             }
 
-            if (parameterTemp?.CreateShortcuts ?? false)
+            if (actionInfo?.CreateShortcuts ?? false)
             {
                 try
                 {
                     QuickLogger.Log("Creating shortcuts.");
-                    performActionCreateShortcuts(parameterTemp.ShortcutParameters);
+                    performActionCreateShortcuts(actionInfo.ShortcutParameters);
                     QuickLogger.Log("Finished creating shortcuts.");
                 }
                 catch (Exception ex)
@@ -405,7 +405,7 @@ namespace SybeNix.ClientSetup
 
             // Uninstalling runs after creating, so if both are requested, the shortcuts just
             // created are removed again.
-            if (parameterTemp?.UninstallShortcuts ?? false)
+            if (actionInfo?.UninstallShortcuts ?? false)
             {
                 try
                 {
