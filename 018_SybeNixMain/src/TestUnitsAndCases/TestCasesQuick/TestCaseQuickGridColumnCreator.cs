@@ -73,19 +73,19 @@ namespace SybeNix.Main.TestUnitsAndCases.TestCasesQuick
     private void CreateColumnsCore(GridView gridView)
     {
       // Entferne die von anderen Quicks übrig gebliebenen RepositoryItems
-      RepositoryItem[] repositoryItems = ((ColumnView)gridView).Columns
+      RepositoryItem[] repositoryItems = gridView.Columns
         .Cast<GridColumn>()
         .Select(column => column.ColumnEdit)
         .Where(editor => editor is not null)
         .Distinct()
         .ToArray();
-      ((ColumnView)gridView).Columns.Clear();
+      gridView.Columns.Clear();
       // Editors are removed from the grid's repository and disposed only after the columns are
       // cleared, so no column still points to a disposed editor.
       foreach (RepositoryItem repositoryItem in repositoryItems)
       {
-        ((BaseView)gridView).GridControl.RepositoryItems.Remove(repositoryItem);
-        ((Component)repositoryItem).Dispose();
+        gridView.GridControl.RepositoryItems.Remove(repositoryItem);
+        repositoryItem.Dispose();
       }
 
       foreach (QuickStyleField quickStyleField in _fields.Where(field => field.FieldMainType == QuickStyleFieldMainType.Column))
@@ -94,20 +94,19 @@ namespace SybeNix.Main.TestUnitsAndCases.TestCasesQuick
 
         // createColumn always appends exactly one column (or throws), so the last column is the
         // one just built for this field.
-        var width = ((ColumnView)gridView).Columns[((ColumnView)gridView).Columns.Count - 1];
+        var column = gridView.Columns[gridView.Columns.Count - 1];
 
-        int num = quickStyleField.FieldType switch
+        int minimumWidth = quickStyleField.FieldType switch
         {
           QuickStyleFieldType.IntegerNumber or QuickStyleFieldType.OptCheckBox
                       => 28,
           QuickStyleFieldType.Date or QuickStyleFieldType.DropDown => 90,
           _ => 75
         };
-        var num2 = num;
         // Width is kept in logical (96-DPI) pixels and scaled at read time, so it stays right when
         // the form moves to a monitor with another DPI. Example: a date field with default width
         // 60 keeps 90, which becomes 135 device pixels at 150 %.
-        ConfiguredWidths.Add(width, new(Math.Max(quickStyleField.FieldInfo.DefaultWidthInGrids, num2)));
+        ConfiguredWidths.Add(column, new(Math.Max(quickStyleField.FieldInfo.DefaultWidthInGrids, minimumWidth)));
       }
 
       // Unsubscribe first so repeated calls keep exactly one handler.
