@@ -649,7 +649,7 @@ public class CoreMainTreeControlNew : ExtendedTreeListControl
         foreach (TreeListNode node in parentNode.Nodes)
         {
             TreeItemHolderBase tag = (TreeItemHolderBase)node.Tag;
-            if (tag != null && ((object)tag.Item).GetType() == ((object)objectToLocate).GetType() && tag.Item.ID == objectToLocate.HierarchyItemID)
+            if (tag != null && tag.Item.GetType() == objectToLocate.GetType() && tag.Item.ID == objectToLocate.HierarchyItemID)
                 return new LocateResult() { ExactMatchingNode = node };
         }
         if (!flag)
@@ -818,7 +818,7 @@ public class CoreMainTreeControlNew : ExtendedTreeListControl
                             TreeItemHolderBase tag = (TreeItemHolderBase)traverseInfo.Node.Tag;
                             if (tag.Item != null)
                             {
-                                if (((object)tag.Item).GetType() == ((object)obj).GetType() && tag.Item.ID == obj.ID)
+                                if (tag.Item.GetType() == obj.GetType() && tag.Item.ID == obj.ID)
                                 {
                                     this.SelectOneNodeIntelligent(traverseInfo.Node);
                                     found = true;
@@ -878,14 +878,14 @@ public class CoreMainTreeControlNew : ExtendedTreeListControl
             return (TreeListNode)null;
         if (nodeToStartSearchingAt == null && this.Nodes.Count > 0)
             nodeToStartSearchingAt = this.Nodes[0];
-        TreeListNode result = (TreeListNode)null;
+        TreeListNode result = null;
         this.Traverse(nodeToStartSearchingAt, (ExtendedTreeTraverser)(traverseInfo =>
         {
             TreeItemHolderBase tag = (TreeItemHolderBase)traverseInfo.Node.Tag;
             // Logs each visited node indented by its level. A level-2 node with ID 7 logs as three
             // spaces, then "7," and the item's type.
-            LogCentral.Current.Info((new StringBuilder().Append(' ', traverseInfo.Node.Level).ToString() + " " + (tag.Item?.ID.ToString((IFormatProvider)CultureInfo.InvariantCulture) ?? "(null)") + ", " + (((object)tag.Item)?.GetType().ToString() ?? "(null)")));
-            if (tag.Item != null && ((object)tag.Item).GetType() == ((object)obj).GetType() && tag.Item.ID == obj.ID)
+            LogCentral.Current.Info((new StringBuilder().Append(' ', traverseInfo.Node.Level).ToString() + " " + (tag.Item?.ID.ToString((IFormatProvider)CultureInfo.InvariantCulture) ?? "(null)") + ", " + (tag.Item?.GetType().ToString() ?? "(null)")));
+            if (tag.Item != null && tag.Item.GetType() == obj.GetType() && tag.Item.ID == obj.ID)
             {
                 result = traverseInfo.Node;
                 traverseInfo.TreeTraversalContinueType = ExtendedTreeTraversalContinueType.Abort;
