@@ -158,13 +158,13 @@ public partial class EMailTextEditForm : ExtendedFormBase
             return;
         }
 
-        var emTmp = FindStoredTemplate(NameControl.Text.Trim());
+        var storedTemplate = FindStoredTemplate(NameControl.Text.Trim());
 
         // The ID test stops the template being edited from clashing with its own stored name.
         // Names match case-insensitively after trimming.
-        if ((emTmp != null)
-            && (emTmp.ID != _eMailText.ID)
-            && (emTmp.Name.EqualsNoCase(NameControl.Text.Trim())))
+        if ((storedTemplate != null)
+            && (storedTemplate.ID != _eMailText.ID)
+            && (storedTemplate.Name.EqualsNoCase(NameControl.Text.Trim())))
         {
             NameControl.ErrorIconAlignment = System.Windows.Forms.ErrorIconAlignment.MiddleRight;
             NameControl.ErrorText = Properties.Resources.SR_EMailTextEditForm_NameAlreadExist;
