@@ -441,13 +441,13 @@ public class MainFormNewInherited : XRDesignRibbonForm, IXRDesignPanelProvider
 
     private void buttonOpenContainingFolder_ItemClick(object sender, DevExpress.XtraBars.ItemClickEventArgs e)
     {
-        string cfn = Path.GetDirectoryName(currentDesignPanel?.FileName);
+        string containingFolderPath = Path.GetDirectoryName(currentDesignPanel?.FileName);
 
-        if (!string.IsNullOrWhiteSpace(cfn))
+        if (!string.IsNullOrWhiteSpace(containingFolderPath))
         {
             Process.Start(new ProcessStartInfo
             {
-                FileName = cfn,
+                FileName = containingFolderPath,
                 UseShellExecute = true
             });
         }
