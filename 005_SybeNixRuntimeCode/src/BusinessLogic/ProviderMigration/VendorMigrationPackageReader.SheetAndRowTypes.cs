@@ -33,7 +33,7 @@ public static partial class VendorMigrationPackageReader
         public void UnregisterProvider(IUriStreamProvider provider) => throw new InvalidOperationException("External resources are disabled.");
     }
 
-    /// <summary>Tracks the bounded attributable history independently of row truncation (FSDD §4.10.6.3.6.2).</summary>
+    /// <summary>Tracks the bounded attributable history independently of row truncation.</summary>
     private sealed class ExecutionHistoryBuilder
     {
         private readonly List<VendorMigrationExecutionHistoryRow> rows = [];
@@ -91,7 +91,7 @@ public static partial class VendorMigrationPackageReader
     {
         public Row Header => Sheet.Rows[HeaderIndex]; }
 
-    /// <summary>Accumulates complete, in-limit native result pages before case linkage (CQ47/FSDD §4.10.6.3.6.1).</summary>
+    /// <summary>Accumulates complete, in-limit native result pages before case linkage.</summary>
     private sealed class NativeResultRows
     {
         private readonly List<VendorMigrationDiagnostic> diagnostics;
@@ -135,7 +135,7 @@ public static partial class VendorMigrationPackageReader
         public VendorMigrationLatestResults SelectLatest(ExecutionHistoryBuilder? history = null)
         {
             // A later unsupported/invalid page is not candidate evidence; it cannot be used and cannot
-            // become a stale generic candidate later in the same bounded import (FSDD §4.10.6.3.6.1).
+            // become a stale generic candidate later in the same bounded import.
             supported.RemoveAll(entry => latestUnsupported.TryGetValue(entry.Result.ExternalId, out var latest) &&
                 latest >= entry.Result.ExecutedUtc);
             // The history is completed against the same diagnostics list returned, so dispositions
