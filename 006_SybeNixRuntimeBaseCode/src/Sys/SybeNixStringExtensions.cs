@@ -23,18 +23,18 @@ namespace SybeNix.RuntimeBase.Code.Sys
 		{
 			string fileNameWithoutExtension = Path.GetFileNameWithoutExtension(@this);
 			string extension = Path.GetExtension(@this);
-			int num = @this.LastIndexOf('_');
-			int num2 = @this.LastIndexOf('-');
+			int underscoreIndex = @this.LastIndexOf('_');
+			int hyphenIndex = @this.LastIndexOf('-');
 			// A 32-character tail after the last underscore or hyphen is taken as a GUID without
 			// dashes and dropped. Positions come from the full string but lengths from the bare
 			// name, so this only lines up when the input has no directory part.
-			if (num > -1 && fileNameWithoutExtension.Length - (num + 1) == 32)
+			if (underscoreIndex > -1 && fileNameWithoutExtension.Length - (underscoreIndex + 1) == 32)
 			{
-				fileNameWithoutExtension = fileNameWithoutExtension.Substring(0, num);
+				fileNameWithoutExtension = fileNameWithoutExtension.Substring(0, underscoreIndex);
 			}
-			if (num2 > -1 && fileNameWithoutExtension.Length - (num2 + 1) == 32)
+			if (hyphenIndex > -1 && fileNameWithoutExtension.Length - (hyphenIndex + 1) == 32)
 			{
-				fileNameWithoutExtension = fileNameWithoutExtension.Substring(0, num2);
+				fileNameWithoutExtension = fileNameWithoutExtension.Substring(0, hyphenIndex);
 			}
 			return fileNameWithoutExtension + extension;
 		}

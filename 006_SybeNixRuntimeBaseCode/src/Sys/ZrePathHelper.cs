@@ -27,91 +27,89 @@ namespace SybeNix.RuntimeBase.Code.Sys
 			{
 				pathRoot = pathRoot + Path.DirectorySeparatorChar;
 			}
-			string[] array = pathName.Substring(pathRoot!.Length).Split(new char[2]
+			string[] parts = pathName.Substring(pathRoot!.Length).Split(new char[2]
 			{
 				Path.DirectorySeparatorChar,
 				Path.AltDirectorySeparatorChar
 			});
-			int num = array.GetLength(0) - 1;
-			if (array.GetLength(0) == 1)
+			int fileNameIndex = parts.GetLength(0) - 1;
+			if (parts.GetLength(0) == 1)
 			{
-				if (array[0].Length > 5)
+				if (parts[0].Length > 5)
 				{
 					if (pathRoot!.Length + 6 >= maximumPathLength)
 					{
-						return pathRoot + array[0].Substring(0, 3) + "…";
+						return pathRoot + parts[0].Substring(0, 3) + "…";
 					}
 					return pathName.Substring(0, maximumPathLength - 3) + "…";
 				}
 				return pathName;
 			}
-			int num4;
 			// When even root, "…\" and the file name do not fit, all folders go and the file name
 			// itself is cut.
-			if (pathRoot!.Length + 4 + array[num].Length > maximumPathLength)
+			if (pathRoot!.Length + 4 + parts[fileNameIndex].Length > maximumPathLength)
 			{
 				pathRoot = pathRoot + "…" + @"\";
-				int num2 = array[num].Length;
-				if (num2 < 6)
+				int fileNameLength = parts[fileNameIndex].Length;
+				if (fileNameLength < 6)
 				{
-					return pathRoot + array[num];
+					return pathRoot + parts[fileNameIndex];
 				}
-				int num3 = ((pathRoot.Length + 6 >= maximumPathLength) ? 3 : (maximumPathLength - pathRoot.Length - 3));
-				num4 = num3;
-				return pathRoot + array[num].Substring(0, num4) + "…";
+				int keptLength = ((pathRoot.Length + 6 >= maximumPathLength) ? 3 : (maximumPathLength - pathRoot.Length - 3));
+				return pathRoot + parts[fileNameIndex].Substring(0, keptLength) + "…";
 			}
-			if (array.GetLength(0) == 2)
+			if (parts.GetLength(0) == 2)
 			{
-				return pathRoot + @"…\" + array[1];
+				return pathRoot + @"…\" + parts[1];
 			}
-			int num5 = 0;
-			int num6 = 0;
-			for (int i = 0; i < num; i++)
+			int longestLength = 0;
+			int firstElidedIndex = 0;
+			for (int i = 0; i < fileNameIndex; i++)
 			{
-				if (array[i].Length > num5)
+				if (parts[i].Length > longestLength)
 				{
-					num6 = i;
-					num5 = array[i].Length;
+					firstElidedIndex = i;
+					longestLength = parts[i].Length;
 				}
 			}
 			// Starts by eliding the longest folder; the +3 covers "…\" replacing it. Neighbouring
 			// folders are then dropped alternately left and right until it fits or none remain.
-			int num7 = pathName.Length - num5 + 3;
-			int num8 = num6 + 1;
-			while (num7 > maximumPathLength)
+			int shortenedLength = pathName.Length - longestLength + 3;
+			int firstKeptAfterIndex = firstElidedIndex + 1;
+			while (shortenedLength > maximumPathLength)
 			{
-				if (num6 > 0)
+				if (firstElidedIndex > 0)
 				{
-					int num9 = num6 - 1;
-					num6 = num9;
-					num7 -= array[num9].Length - 1;
+					int droppedIndex = firstElidedIndex - 1;
+					firstElidedIndex = droppedIndex;
+					shortenedLength -= parts[droppedIndex].Length - 1;
 				}
-				if (num7 <= maximumPathLength)
+				if (shortenedLength <= maximumPathLength)
 				{
 					break;
 				}
-				if (num8 < num)
+				if (firstKeptAfterIndex < fileNameIndex)
 				{
-					int num9 = num8;
-					num8 = num9 + 1;
-					num7 -= array[num9].Length - 1;
+					int droppedIndex = firstKeptAfterIndex;
+					firstKeptAfterIndex = droppedIndex + 1;
+					shortenedLength -= parts[droppedIndex].Length - 1;
 				}
-				if (num6 == 0 && num8 == num)
+				if (firstElidedIndex == 0 && firstKeptAfterIndex == fileNameIndex)
 				{
 					break;
 				}
 			}
 			// Separators are always rebuilt as backslashes, whatever the input used.
-			for (int j = 0; j < num6; j++)
+			for (int j = 0; j < firstElidedIndex; j++)
 			{
-				pathRoot = pathRoot + array[j] + @"\";
+				pathRoot = pathRoot + parts[j] + @"\";
 			}
 			pathRoot += @"…\";
-			for (int k = num8; k < num; k++)
+			for (int k = firstKeptAfterIndex; k < fileNameIndex; k++)
 			{
-				pathRoot = pathRoot + array[k] + @"\";
+				pathRoot = pathRoot + parts[k] + @"\";
 			}
-			return pathRoot + array[num];
+			return pathRoot + parts[fileNameIndex];
 		}
 
 		private static string[] PrepareExtensions(IEnumerable<string>? extensions)
