@@ -59,10 +59,10 @@ namespace SybeNix.RuntimeBase.Code.HtmlToPdf
 		{
 			// Points to pixels at 96 dpi: 1/72 inch per point. With default margins, (595 − 40 −
 			// 40) × 96 / 72 ≈ 686 pixels.
-			int num = (int)(((_htmlToPdfConverter?.Document?.PageSize?.Width ?? 0f) - (_htmlToPdfConverter?.Document?.Margins?.Left ?? 0f) - (_htmlToPdfConverter?.Document?.Margins?.Right ?? 0f)) * 0.013888889f * 96f);
-			if (num > 0)
+			int browserWidth = (int)(((_htmlToPdfConverter?.Document?.PageSize?.Width ?? 0f) - (_htmlToPdfConverter?.Document?.Margins?.Left ?? 0f) - (_htmlToPdfConverter?.Document?.Margins?.Right ?? 0f)) * 0.013888889f * 96f);
+			if (browserWidth > 0)
 			{
-				return num;
+				return browserWidth;
 			}
 			return 0;
 		}
@@ -76,13 +76,13 @@ namespace SybeNix.RuntimeBase.Code.HtmlToPdf
 			}
 			htmlToPdfDocument.Header.Enabled = true;
 			htmlToPdfDocument.Header.Height = 22f;
-			float num = ((htmlToPdfDocument.PageOrientation == PdfPageOrientation.Portrait) ? htmlToPdfDocument.PageSize.Width : htmlToPdfDocument.PageSize.Height) - htmlToPdfDocument.Margins.Left - htmlToPdfDocument.Margins.Right;
+			float width = ((htmlToPdfDocument.PageOrientation == PdfPageOrientation.Portrait) ? htmlToPdfDocument.PageSize.Width : htmlToPdfDocument.PageSize.Height) - htmlToPdfDocument.Margins.Left - htmlToPdfDocument.Margins.Right;
 			float height = htmlToPdfDocument.Header.Height;
 			Font font = new Font("Arial", FontSize, GraphicsUnit.Point);
-			PdfText val = new PdfText(0f, 0f, num, height, _information.HeaderTitle, font);
-			val.HorizontalAlign = PdfTextHAlign.Center;
-			val.EmbedSystemFont = true;
-			htmlToPdfDocument.Header.Layout(val);
+			PdfText text = new PdfText(0f, 0f, width, height, _information.HeaderTitle, font);
+			text.HorizontalAlign = PdfTextHAlign.Center;
+			text.EmbedSystemFont = true;
+			htmlToPdfDocument.Header.Layout(text);
 		}
 
 		private void setFooter(PdfDocumentControl htmlToPdfDocument)
@@ -96,14 +96,14 @@ namespace SybeNix.RuntimeBase.Code.HtmlToPdf
 			// The footer is taller by the bottom margin and its text is offset down by that
 			// margin.
 			htmlToPdfDocument.Footer.Height = 22f + _information.MarginBottom;
-			float num = ((htmlToPdfDocument.PageOrientation == PdfPageOrientation.Portrait) ? htmlToPdfDocument.PageSize.Width : htmlToPdfDocument.PageSize.Height) - htmlToPdfDocument.Margins.Left - htmlToPdfDocument.Margins.Right;
+			float width = ((htmlToPdfDocument.PageOrientation == PdfPageOrientation.Portrait) ? htmlToPdfDocument.PageSize.Width : htmlToPdfDocument.PageSize.Height) - htmlToPdfDocument.Margins.Left - htmlToPdfDocument.Margins.Right;
 			float height = htmlToPdfDocument.Footer.Height;
 			Font font = new Font("Arial", FontSize, GraphicsUnit.Point);
 			// Resources.PageCountFooter is laid out as the footer text on every page.
-			PdfText val = new PdfText(0f, _information.MarginBottom, num, height, Resources.PageCountFooter, font);
-			val.HorizontalAlign = PdfTextHAlign.Right;
-			val.EmbedSystemFont = true;
-			htmlToPdfDocument.Footer.Layout(val);
+			PdfText text = new PdfText(0f, _information.MarginBottom, width, height, Resources.PageCountFooter, font);
+			text.HorizontalAlign = PdfTextHAlign.Right;
+			text.EmbedSystemFont = true;
+			htmlToPdfDocument.Footer.Layout(text);
 		}
 	}
 }

@@ -39,7 +39,7 @@ namespace SybeNix.RuntimeBase.Code.Sys
 			using MemoryStream memoryStream = new MemoryStream();
 			// Saves in the image's original format so the Base64 matches the MIME type in the data
 			// URI.
-			image.Save((Stream)memoryStream, image.RawFormat);
+			image.Save(memoryStream, image.RawFormat);
 			return System.Convert.ToBase64String(memoryStream.ToArray());
 		}
 	}

@@ -19,7 +19,7 @@ namespace SybeNix.RuntimeBase.Code.Sys
 		{
 			if (t == null)
 			{
-				return (IEnumerable<FieldInfo>) Array.Empty<FieldInfo>();
+				return Array.Empty<FieldInfo>();
 			}
 			// DeclaredOnly plus recursion on BaseType lists each type's own fields once; without
 			// DeclaredOnly inherited public members would repeat per level, and private base
@@ -32,7 +32,7 @@ namespace SybeNix.RuntimeBase.Code.Sys
 		{
 			if (t == null)
 			{
-				return (IEnumerable<FieldInfo>) Array.Empty<FieldInfo>();
+				return Array.Empty<FieldInfo>();
 			}
 			// Every level is restricted to statics, so instance fields of ancestors are not included.
 			return t.GetFields(BindingFlags.DeclaredOnly | BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic).Concat(GetAllStaticFields(t.BaseType!));
@@ -43,7 +43,7 @@ namespace SybeNix.RuntimeBase.Code.Sys
 		{
 			if (t == null)
 			{
-				return (IEnumerable<PropertyInfo>) Array.Empty<PropertyInfo>();
+				return Array.Empty<PropertyInfo>();
 			}
 			return t.GetProperties(BindingFlags.DeclaredOnly | BindingFlags.Static | BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.GetProperty).Concat(GetAllProperties(t.BaseType));
 		}
@@ -53,7 +53,7 @@ namespace SybeNix.RuntimeBase.Code.Sys
 		{
 			if (t == null)
 			{
-				return (IEnumerable<MethodInfo>) Array.Empty<MethodInfo>();
+				return Array.Empty<MethodInfo>();
 			}
 			return t.GetMethods(BindingFlags.DeclaredOnly | BindingFlags.Static | BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.GetProperty).Concat(GetAllMethods(t.BaseType));
 		}
@@ -67,12 +67,12 @@ namespace SybeNix.RuntimeBase.Code.Sys
 			}
 			// Name match ignores case and takes the first hit, derived types before bases, so a
 			// derived member hides a same-named base member.
-			PropertyInfo? val = GetAllProperties(o.GetType()).FirstOrDefault((PropertyInfo f) => string.Equals(f.Name, propertyName, StringComparison.InvariantCultureIgnoreCase));
-			if (val != null)
+			PropertyInfo? property = GetAllProperties(o.GetType()).FirstOrDefault((PropertyInfo f) => string.Equals(f.Name, propertyName, StringComparison.InvariantCultureIgnoreCase));
+			if (property != null)
 			{
 				// The cast throws InvalidCastException when the stored value is not a T; a null
 				// value gives default(T) only for reference or nullable T.
-				return (T)(val.GetValue(o, Array.Empty<object>()));
+				return (T)(property.GetValue(o, Array.Empty<object>()));
 			}
 			return default(T);
 		}
@@ -83,10 +83,10 @@ namespace SybeNix.RuntimeBase.Code.Sys
 			{
 				return;
 			}
-			PropertyInfo? val = GetAllProperties(o.GetType()).FirstOrDefault((PropertyInfo f) => string.Equals(f.Name, propertyName, StringComparison.InvariantCultureIgnoreCase));
-			if (val != null)
+			PropertyInfo? property = GetAllProperties(o.GetType()).FirstOrDefault((PropertyInfo f) => string.Equals(f.Name, propertyName, StringComparison.InvariantCultureIgnoreCase));
+			if (property != null)
 			{
-				val.SetValue(o, value);
+				property.SetValue(o, value);
 			}
 		}
 
@@ -97,10 +97,10 @@ namespace SybeNix.RuntimeBase.Code.Sys
 			{
 				return default(T);
 			}
-			FieldInfo? val = GetAllFields(o.GetType()).FirstOrDefault((FieldInfo f) => string.Equals(f.Name, fieldName, StringComparison.InvariantCultureIgnoreCase));
-			if (val != null)
+			FieldInfo? field = GetAllFields(o.GetType()).FirstOrDefault((FieldInfo f) => string.Equals(f.Name, fieldName, StringComparison.InvariantCultureIgnoreCase));
+			if (field != null)
 			{
-				return (T)(val.GetValue(o));
+				return (T)(field.GetValue(o));
 			}
 			return default(T);
 		}
@@ -109,10 +109,10 @@ namespace SybeNix.RuntimeBase.Code.Sys
 		public static T GetStaticField<T>([JetBrains.Annotations.NotNull] this Type fromType, string fieldName)
 		{
 			// GetValue(null) is only valid for static fields, and only static fields are searched.
-			FieldInfo? val = GetAllStaticFields(fromType).FirstOrDefault((FieldInfo f) => string.Equals(f.Name, fieldName, StringComparison.InvariantCultureIgnoreCase));
-			if (val != null)
+			FieldInfo? field = GetAllStaticFields(fromType).FirstOrDefault((FieldInfo f) => string.Equals(f.Name, fieldName, StringComparison.InvariantCultureIgnoreCase));
+			if (field != null)
 			{
-				return (T)(val.GetValue(null));
+				return (T)(field.GetValue(null));
 			}
 			return default(T);
 		}
@@ -123,10 +123,10 @@ namespace SybeNix.RuntimeBase.Code.Sys
 			{
 				return;
 			}
-			FieldInfo? val = GetAllFields(o.GetType()).FirstOrDefault((FieldInfo f) => string.Equals(f.Name, fieldName, StringComparison.InvariantCultureIgnoreCase));
-			if (val != null)
+			FieldInfo? field = GetAllFields(o.GetType()).FirstOrDefault((FieldInfo f) => string.Equals(f.Name, fieldName, StringComparison.InvariantCultureIgnoreCase));
+			if (field != null)
 			{
-				val.SetValue(o, value);
+				field.SetValue(o, value);
 			}
 		}
 
@@ -139,10 +139,10 @@ namespace SybeNix.RuntimeBase.Code.Sys
 			}
 			// Overloads are not told apart: the first method with the name wins, whatever the
 			// parameter list, so Invoke may fail on a mismatched argument count.
-			MethodInfo? val = GetAllMethods(o.GetType()).FirstOrDefault((MethodInfo f) => string.Equals(f.Name, methodName, StringComparison.InvariantCultureIgnoreCase));
-			if (val != null)
+			MethodInfo? method = GetAllMethods(o.GetType()).FirstOrDefault((MethodInfo f) => string.Equals(f.Name, methodName, StringComparison.InvariantCultureIgnoreCase));
+			if (method != null)
 			{
-				return (T)(val.Invoke(o, parameters));
+				return (T)(method.Invoke(o, parameters));
 			}
 			return default(T);
 		}
@@ -153,10 +153,10 @@ namespace SybeNix.RuntimeBase.Code.Sys
 			{
 				return;
 			}
-			MethodInfo? obj = GetAllMethods(o.GetType()).FirstOrDefault((MethodInfo f) => string.Equals(f.Name, methodName, StringComparison.InvariantCultureIgnoreCase));
-			if (obj != null)
+			MethodInfo? method = GetAllMethods(o.GetType()).FirstOrDefault((MethodInfo f) => string.Equals(f.Name, methodName, StringComparison.InvariantCultureIgnoreCase));
+			if (method != null)
 			{
-				obj.Invoke(o, parameters);
+				method.Invoke(o, parameters);
 			}
 		}
 	}

@@ -12,19 +12,19 @@ namespace SybeNix.RuntimeBase.Code.Sys
 
 		public static string PrettyPrintXml(string xml)
 		{
-			XmlDocument val = new XmlDocument();
-			val.LoadXml(xml);
-			XmlWriterSettings val2 = new XmlWriterSettings
+			XmlDocument document = new XmlDocument();
+			document.LoadXml(xml);
+			XmlWriterSettings settings = new XmlWriterSettings
 			{
 				Indent = true,
 				IndentChars = "\t",
 				NewLineChars = Environment.NewLine,
 				NewLineHandling = NewLineHandling.Replace,
-				Encoding = (Encoding)new UTF8Encoding(false)
+				Encoding = new UTF8Encoding(false)
 			};
 			using MemoryStream memoryStream = new MemoryStream();
-			using XmlWriter xmlWriter = XmlWriter.Create((Stream)memoryStream, val2);
-			val.Save(xmlWriter);
+			using XmlWriter xmlWriter = XmlWriter.Create(memoryStream, settings);
+			document.Save(xmlWriter);
 			// The writer has no BOM, so the bytes decode without a leading U+FEFF.
 			return Encoding.UTF8.GetString(memoryStream.ToArray());
 		}

@@ -26,27 +26,27 @@ namespace SybeNix.RuntimeBase.Code.Sys
 				{
 					return string.Empty;
 				}
-				StringBuilder val = new StringBuilder();
+				StringBuilder names = new StringBuilder();
 				foreach (Process item in Processes)
 				{
-					if (val.Length > 0)
+					if (names.Length > 0)
 					{
-						val.Append(", ");
+						names.Append(", ");
 					}
-					string text;
+					string name;
 					// MainModule can throw for processes that are exited or not accessible, so the
 					// process name is used instead.
 					try
 					{
-						text = item.MainModule.FileName;
+						name = item.MainModule.FileName;
 					}
 					catch (Exception)
 					{
-						text = item.ProcessName;
+						name = item.ProcessName;
 					}
-					val.Append(text);
+					names.Append(name);
 				}
-				return val.ToString();
+				return names.ToString();
 			}
 		}
 	}
