@@ -32,13 +32,13 @@ namespace SybeNix.Runtime.Code.BackupAndRestore
 				if (this._active)
 				{
 					LogCentral current = LogCentral.Current;
-					current.LogInfo((string)"Stoping scavenging.");
+					current.LogInfo("Stoping scavenging.");
 					this._cacheManager.StopScavenge();
-					current.LogInfo((string)$"Stopped scavenging. Is scavenge running = {this._cacheManager.IsScavengeRunning}.");
+					current.LogInfo($"Stopped scavenging. Is scavenge running = {this._cacheManager.IsScavengeRunning}.");
 				}
 				else
 				{
-					LogCentral.Current.LogInfo((string)"Not stoping scavenging because not active.");
+					LogCentral.Current.LogInfo("Not stoping scavenging because not active.");
 				}
 			}
 		}
@@ -71,13 +71,13 @@ namespace SybeNix.Runtime.Code.BackupAndRestore
 				if (this._active)
 				{
 					LogCentral current = LogCentral.Current;
-					current.LogInfo((string)"Starting scavenging.");
+					current.LogInfo("Starting scavenging.");
 					this._cacheManager.StartScavenge();
-					current.LogInfo((string)$"Started scavenging. Is scavenge running = {this._cacheManager.IsScavengeRunning}.");
+					current.LogInfo($"Started scavenging. Is scavenge running = {this._cacheManager.IsScavengeRunning}.");
 				}
 				else
 				{
-					LogCentral.Current.LogInfo((string)"Not starting scavenging because not active.");
+					LogCentral.Current.LogInfo("Not starting scavenging because not active.");
 				}
 			}
 		}

@@ -34,8 +34,8 @@ namespace SybeNix.Runtime.Code.ThreadPooling
 
         internal ThreadPoolManagerImpl()
         {
-            ((Logger)LogCentral.Current).Info("[ZT-STP] ThreadPoolManagerImpl c'tor.");
-            ((Logger)LogCentral.Current).Info("[ZT-STP] Stack trace: '" + Environment.StackTrace + "'.");
+            LogCentral.Current.Info("[ZT-STP] ThreadPoolManagerImpl c'tor.");
+            LogCentral.Current.Info("[ZT-STP] Stack trace: '" + Environment.StackTrace + "'.");
             checkCreateInstances();
         }
         //-----------------------------------
@@ -135,8 +135,8 @@ namespace SybeNix.Runtime.Code.ThreadPooling
             get { return Interlocked.Read(ref _wasStpInitialized) == 1; }
             set 
             {
-                ((Logger)LogCentral.Current).Info($"[ZT-STP] Setting '{nameof(WasStpInitialized)}' to '{value}'.");
-                ((Logger)LogCentral.Current).Info("[ZT-STP] Stack trace: '" + Environment.StackTrace + "'.");
+                LogCentral.Current.Info($"[ZT-STP] Setting '{nameof(WasStpInitialized)}' to '{value}'.");
+                LogCentral.Current.Info("[ZT-STP] Stack trace: '" + Environment.StackTrace + "'.");
                 Interlocked.Exchange(ref _wasStpInitialized, (value) ? 1 : 0);
             }
         }
@@ -147,8 +147,8 @@ namespace SybeNix.Runtime.Code.ThreadPooling
             private get { return Interlocked.Read(ref _wantCancelAll) == 1; }
             set 
             {
-                ((Logger)LogCentral.Current).Info($"[ZT-STP] Setting '{nameof(WantCancelAllForShutDown)}' to '{value}'.");
-                ((Logger)LogCentral.Current).Info("[ZT-STP] Stack trace: '" + Environment.StackTrace + "'.");
+                LogCentral.Current.Info($"[ZT-STP] Setting '{nameof(WantCancelAllForShutDown)}' to '{value}'.");
+                LogCentral.Current.Info("[ZT-STP] Stack trace: '" + Environment.StackTrace + "'.");
                 Interlocked.Exchange(ref _wantCancelAll, (value) ? 1 : 0);
             }
         }
@@ -159,8 +159,8 @@ namespace SybeNix.Runtime.Code.ThreadPooling
             get { return Interlocked.Read(ref _wantFinish) == 1; }
             set 
             {
-                ((Logger)LogCentral.Current).Info($"[ZT-STP] Setting '{nameof(WantShutDown)}' to '{value}'.");
-                ((Logger)LogCentral.Current).Info("[ZT-STP] Stack trace: '" + Environment.StackTrace + "'.");
+                LogCentral.Current.Info($"[ZT-STP] Setting '{nameof(WantShutDown)}' to '{value}'.");
+                LogCentral.Current.Info("[ZT-STP] Stack trace: '" + Environment.StackTrace + "'.");
                 Interlocked.Exchange(ref _wantFinish, (value) ? 1 : 0);
             }
         }
@@ -180,8 +180,8 @@ namespace SybeNix.Runtime.Code.ThreadPooling
 
         private SmartThreadPool createThreadPoolInstance()
         {
-            ((Logger)LogCentral.Current).Info("[ZT-STP] Creating new thread pool instance.");
-            ((Logger)LogCentral.Current).Info("[ZT-STP] Stack trace: '" + Environment.StackTrace + "'.");
+            LogCentral.Current.Info("[ZT-STP] Creating new thread pool instance.");
+            LogCentral.Current.Info("[ZT-STP] Stack trace: '" + Environment.StackTrace + "'.");
             STPStartInfo stpStartInfo = new STPStartInfo();
             var thePool = new SmartThreadPool(stpStartInfo);
             // The flags are set before Start so that CanEnqueueWorkItems and CreateWorkItemGroup
@@ -204,29 +204,29 @@ namespace SybeNix.Runtime.Code.ThreadPooling
             {
                 if (_threadPoolInstance == null || !_threadPoolInstance.IsValueCreated || _threadPoolInstance.Value == null)
                 {
-                    ((Logger)LogCentral.Current).Info("[ZT-STP] Must create ThreadPool instance.");
-                    ((Logger)LogCentral.Current).Info("[ZT-STP] Stack trace: '" + Environment.StackTrace + "'.");
+                    LogCentral.Current.Info("[ZT-STP] Must create ThreadPool instance.");
+                    LogCentral.Current.Info("[ZT-STP] Stack trace: '" + Environment.StackTrace + "'.");
                     // Reading ThreadPool forces the Lazy to run createThreadPoolInstance, which
                     // sets WasStpInitialized before the check below.
                     var TheStmLock = this.ThreadPool; // Braucht es hier um Init-Zustand für WasStpInitialized herzustellen.
-                    ((Logger)LogCentral.Current).Info($"[ZP-STP] ThreadPool erzeugt. '{TheStmLock}'.");
-                    ((Logger)LogCentral.Current).Info("[ZT-STP] Stack trace: '" + Environment.StackTrace + "'.");
+                    LogCentral.Current.Info($"[ZP-STP] ThreadPool erzeugt. '{TheStmLock}'.");
+                    LogCentral.Current.Info("[ZT-STP] Stack trace: '" + Environment.StackTrace + "'.");
                 }
                 if (WasStpInitialized)
                 {
-                    ((Logger)LogCentral.Current).Info("[ZT-STP] Creating main thread pool group instance.");
-                    ((Logger)LogCentral.Current).Info("[ZT-STP] Stack trace: '" + Environment.StackTrace + "'.");
+                    LogCentral.Current.Info("[ZT-STP] Creating main thread pool group instance.");
+                    LogCentral.Current.Info("[ZT-STP] Stack trace: '" + Environment.StackTrace + "'.");
                     return new ThreadPoolWorkItemGroup(this, "Main thread pool group");
                 }
                 else
                 {
-                    ((Logger)LogCentral.Current).Info($"[ZT-STP] Cannot create main thread pool group, because STP not in the correct state. {nameof(WantShutDown)} = '{WantShutDown}', {nameof(WantCancelAllForShutDown)} = '{WantCancelAllForShutDown}', {nameof(WasStpInitialized)} = '{WasStpInitialized}'.");
-                    ((Logger)LogCentral.Current).Info("[ZT-STP] Stack trace: '" + Environment.StackTrace + "'.");
+                    LogCentral.Current.Info($"[ZT-STP] Cannot create main thread pool group, because STP not in the correct state. {nameof(WantShutDown)} = '{WantShutDown}', {nameof(WantCancelAllForShutDown)} = '{WantCancelAllForShutDown}', {nameof(WasStpInitialized)} = '{WasStpInitialized}'.");
+                    LogCentral.Current.Info("[ZT-STP] Stack trace: '" + Environment.StackTrace + "'.");
                     return null;
                 }
             }
-            ((Logger)LogCentral.Current).Info($"[ZT-STP] Cannot create main thread pool group, because STP not in the correct state. {nameof(WantShutDown)} = '{WantShutDown}', {nameof(WantCancelAllForShutDown)} = '{WantCancelAllForShutDown}', {nameof(WasStpInitialized)} = '{WasStpInitialized}'.");
-            ((Logger)LogCentral.Current).Info("[ZT-STP] Stack trace: '" + Environment.StackTrace + "'.");
+            LogCentral.Current.Info($"[ZT-STP] Cannot create main thread pool group, because STP not in the correct state. {nameof(WantShutDown)} = '{WantShutDown}', {nameof(WantCancelAllForShutDown)} = '{WantCancelAllForShutDown}', {nameof(WasStpInitialized)} = '{WasStpInitialized}'.");
+            LogCentral.Current.Info("[ZT-STP] Stack trace: '" + Environment.StackTrace + "'.");
             return null;
         }
         //-----------------------------------
@@ -265,14 +265,14 @@ namespace SybeNix.Runtime.Code.ThreadPooling
             {
                 if (this.WantShutDown || this.WantCancelAllForShutDown)
                 {
-                    ((Logger)LogCentral.Current).Info($"[ZT-STP] Not queuing work item, because thread pool wants to finish. {nameof(WantShutDown)} = '{WantShutDown}', {nameof(WantCancelAllForShutDown)} = '{WantCancelAllForShutDown}'.");
-                    ((Logger)LogCentral.Current).Info("[ZT-STP] Stack trace: '" + Environment.StackTrace + "'.");
+                    LogCentral.Current.Info($"[ZT-STP] Not queuing work item, because thread pool wants to finish. {nameof(WantShutDown)} = '{WantShutDown}', {nameof(WantCancelAllForShutDown)} = '{WantCancelAllForShutDown}'.");
+                    LogCentral.Current.Info("[ZT-STP] Stack trace: '" + Environment.StackTrace + "'.");
                     return false;
                 }
                 if (!WasStpInitialized)
                 {
-                    ((Logger)LogCentral.Current).Info("[ZT-STP] Not queuing work item, because thread pool is not yet initialized.");
-                    ((Logger)LogCentral.Current).Info("[ZT-STP] Stack trace: '" + Environment.StackTrace + "'.");
+                    LogCentral.Current.Info("[ZT-STP] Not queuing work item, because thread pool is not yet initialized.");
+                    LogCentral.Current.Info("[ZT-STP] Stack trace: '" + Environment.StackTrace + "'.");
                     return false;
                 }
                 return true;
@@ -298,7 +298,7 @@ namespace SybeNix.Runtime.Code.ThreadPooling
 
         public ThreadPoolWorkItemGroup CreateWorkItemGroup(string groupName)
         {
-            ((Logger)LogCentral.Current).LogInfo($"Received request to create work item group '{groupName}'.");
+            LogCentral.Current.LogInfo($"Received request to create work item group '{groupName}'.");
 
             // Returns null rather than throwing during shutdown or before the pool exists, so
             // callers must check the result.
@@ -392,7 +392,7 @@ namespace SybeNix.Runtime.Code.ThreadPooling
             var pool = _threadPoolInstance;
             if (pool != null && pool.IsValueCreated && pool.Value != null)
             {
-                ((Logger)LogCentral.Current).Info("[ZT-STP] Waiting for thread pool to finish all items…");
+                LogCentral.Current.Info("[ZT-STP] Waiting for thread pool to finish all items…");
                 if (cancel == null)
                 {
                     pool.Value.WaitForIdle(); // Warten auf die fertigstellung aller Job aus allen Gruppen.
@@ -413,7 +413,7 @@ namespace SybeNix.Runtime.Code.ThreadPooling
                         }
                     }
                 }
-                ((Logger)LogCentral.Current).Info("[ZT-STP] …Successfully waited for thread pool to finish all items.");
+                LogCentral.Current.Info("[ZT-STP] …Successfully waited for thread pool to finish all items.");
             }
         }
         //-----------------------------------
@@ -435,8 +435,8 @@ namespace SybeNix.Runtime.Code.ThreadPooling
 
         private void doShutDown(bool forceAbort, TimeSpan delay)
         {
-            ((Logger)LogCentral.Current).Info("[ZT-STP] Shutting down thread pool…");
-            ((Logger)LogCentral.Current).Info("[ZT-STP] Stack trace: '" + Environment.StackTrace + "'.");
+            LogCentral.Current.Info("[ZT-STP] Shutting down thread pool…");
+            LogCentral.Current.Info("[ZT-STP] Stack trace: '" + Environment.StackTrace + "'.");
             // Group cancellation, pool shutdown and the state reset all happen under one lock, so
             // status reads and new group registrations cannot see a half-reset state.
             using (var scope = _thisLock.EnterScope())
@@ -469,7 +469,7 @@ namespace SybeNix.Runtime.Code.ThreadPooling
                 _mainThreadPoolGroupInstance = null;
                 _otherThreadPoolGroups.Clear();
             }
-            ((Logger)LogCentral.Current).Info("[ZT-STP] …Successfully shut down thread pool.");
+            LogCentral.Current.Info("[ZT-STP] …Successfully shut down thread pool.");
         }
         //-----------------------------------
 

@@ -162,7 +162,7 @@ internal static class ProjectTrashRowReplay
         if (keyIndexes.Any(index => index < 0))
             throw new InvalidOperationException($"Trash snapshot does not include the key for {table.Name}.");
         var names = columns.Select(column => QuoteColumn(column.ColumnName)).ToArray();
-        var parameters = columns.Select((_, index) => (string)$"@Value{index}").ToArray();
+        var parameters = columns.Select((_, index) => $"@Value{index}").ToArray();
         var identities = string.Join(",", names);
         var matching = string.Join(" AND ",
             keyIndexes.Select(index => names[index] + "=" + parameters[index])
