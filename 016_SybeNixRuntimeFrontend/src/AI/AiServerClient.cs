@@ -13,10 +13,10 @@ namespace SybeNix.RuntimeFrontend.AI
 {
     public sealed class AiServerClient
     {
-        private readonly HttpClient r;
-        private readonly AiServerClientOptions s;
+        private readonly HttpClient client;
+        private readonly AiServerClientOptions settings;
 
-        public AiServerClient(HttpClient httpClient, AiServerClientOptions options) { r = httpClient; s = options; }
+        public AiServerClient(HttpClient httpClient, AiServerClientOptions options) { client = httpClient; settings = options; }
 
         public async Task<AiExecutionReceiptModel> SubmitAsync(AiExecutionRequestModel request, CancellationToken cancellationToken)
         {
@@ -33,7 +33,7 @@ namespace SybeNix.RuntimeFrontend.AI
                     using HttpRequestMessage message = CreateRequest(HttpMethod.Post, "executions", json);
                     return await SendAsync<AiExecutionReceiptModel>(message, HttpStatusCode.Accepted, cancellationToken);
                 }
-                catch (HttpRequestException exception) when (attempt < s.SubmitTransportRetryCount)
+                catch (HttpRequestException exception) when (attempt < settings.SubmitTransportRetryCount)
                 {
                     LogHandledException(exception, "AI submit transport retry scheduled; no request content was logged.");
                 }
@@ -93,10 +93,10 @@ namespace SybeNix.RuntimeFrontend.AI
         {
             // The combined path is resolved against BaseUri by relative-URI rules, so a base path
             // without a trailing slash loses its last segment.
-            Uri uri = new(s.BaseUri, "api/v1/ai/" + relativeRoute);
+            Uri uri = new(settings.BaseUri, "api/v1/ai/" + relativeRoute);
             HttpRequestMessage message = new(method, uri);
-            message.Headers.TryAddWithoutValidation("api-key", s.ApiKey);
-            message.Headers.TryAddWithoutValidation("garravio-ai-session-id", s.SessionId);
+            message.Headers.TryAddWithoutValidation("api-key", settings.ApiKey);
+            message.Headers.TryAddWithoutValidation("garravio-ai-session-id", settings.SessionId);
             message.Headers.Accept.ParseAdd("application/json");
             if (json is not null) {
                 message.Content = new StringContent(json, Encoding.UTF8, "application/json");
@@ -106,7 +106,7 @@ namespace SybeNix.RuntimeFrontend.AI
 
         private async Task<T> SendAsync<T>(HttpRequestMessage message, HttpStatusCode expectedStatus, CancellationToken cancellationToken)
         {
-            using HttpResponseMessage response = await r.SendAsync(message, HttpCompletionOption.ResponseHeadersRead, cancellationToken);
+            using HttpResponseMessage response = await client.SendAsync(message, HttpCompletionOption.ResponseHeadersRead, cancellationToken);
             // The body is read before the status check so error responses can be parsed into
             // AiErrorModel.
             string json = await ReadResponseAsync(response, cancellationToken);
@@ -120,7 +120,7 @@ namespace SybeNix.RuntimeFrontend.AI
 
         private async Task SendWithoutResultAsync(HttpRequestMessage message, HttpStatusCode expectedStatus, CancellationToken cancellationToken)
         {
-            using HttpResponseMessage response = await r.SendAsync(message, HttpCompletionOption.ResponseHeadersRead, cancellationToken);
+            using HttpResponseMessage response = await client.SendAsync(message, HttpCompletionOption.ResponseHeadersRead, cancellationToken);
             // The body is read only on failure, since a successful cancel carries no result.
             if (response.StatusCode != expectedStatus) {
                 string json = await ReadResponseAsync(response, cancellationToken);
@@ -136,8 +136,8 @@ namespace SybeNix.RuntimeFrontend.AI
         public async Task<AiExecutionSnapshotModel> WaitForCompletionAsync(Guid executionId, CancellationToken cancellationToken)
         {
             using CancellationTokenSource timeout = CancellationTokenSource.CreateLinkedTokenSource(cancellationToken);
-            timeout.CancelAfter(s.PollingTimeout);
-            TimeSpan delay = s.InitialPollingDelay;
+            timeout.CancelAfter(settings.PollingTimeout);
+            TimeSpan delay = settings.InitialPollingDelay;
             while (true) {
                 AiExecutionSnapshotModel snapshot = await GetStatusAsync(executionId, timeout.Token);
                 // Any status other than Queued or Running is treated as final and returned as is.
@@ -147,7 +147,7 @@ namespace SybeNix.RuntimeFrontend.AI
                 await Task.Delay(delay, timeout.Token);
                 // Delay grows by 1.7 and is capped: 500 ms, 850 ms, 1445 ms, 2456.5 ms, 4176.05
                 // ms, then 5000 ms with the defaults.
-                delay = TimeSpan.FromMilliseconds(Math.Min(s.MaximumPollingDelay.TotalMilliseconds, delay.TotalMilliseconds * 1.7));
+                delay = TimeSpan.FromMilliseconds(Math.Min(settings.MaximumPollingDelay.TotalMilliseconds, delay.TotalMilliseconds * 1.7));
             }
         }
 
