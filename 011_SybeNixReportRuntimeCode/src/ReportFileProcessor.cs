@@ -29,7 +29,7 @@ namespace SybeNix.ReportRuntime.Code
         #region private fields
 
         [AllowNull, MaybeNull]
-        EvtaLioDesignerDataDefinition f;
+        EvtaLioDesignerDataDefinition definition;
 
         #endregion
 
@@ -45,7 +45,7 @@ namespace SybeNix.ReportRuntime.Code
         public XtraReport Report { get; }
 
         /*----------------------------------------------------------------------*/
-        public EvtaLioDesignerDataDefinition Definition => f ?? (f = new EvtaLioDesignerDataDefinition());
+        public EvtaLioDesignerDataDefinition Definition => definition ?? (definition = new EvtaLioDesignerDataDefinition());
 
         #endregion
         #region public methods
