@@ -668,8 +668,8 @@ public abstract class BaseInterpreter : AssemblyLoadContext, IDisposable {
                 // Groups come only from successful captures, so groups[1] is the type and
                 // groups[2] the source; an empty capture still succeeds and keeps the indexes
                 // stable.
-                var text2 = _user.OnNeedInclude(groups[1].Value, groups[2].Value);
-                var result = DoExpandIncludes(text2, depth + 1);
+                var includedText = _user.OnNeedInclude(groups[1].Value, groups[2].Value);
+                var result = DoExpandIncludes(includedText, depth + 1);
                 // Replace substitutes every occurrence of the same include tag at once; later
                 // matches of identical text then find nothing left to replace.
                 ret = ret.Replace(m.Value, result);
