@@ -65,17 +65,17 @@ namespace SybeNix.Runtime.Code.ThreadPooling
 
 	public sealed class AsynchronousCancelTimeOutWrapper : IAsynchronousCancel
 	{
-		private readonly DateTime _cd;
-		public AsynchronousCancelTimeOutWrapper(TimeSpan cd)
+		private readonly DateTime _deadline;
+		public AsynchronousCancelTimeOutWrapper(TimeSpan timeOut)
 		{
 			// The deadline is fixed at construction. With Short, WantCancel becomes true once more
 			// than 5 seconds have passed since then.
-			_cd = DateTime.Now.Add(cd);
+			_deadline = DateTime.Now.Add(timeOut);
 		}
 
 		private volatile bool _cancelled;
 
-		bool IAsynchronousCancel.WantCancel => _cancelled || DateTime.Now > _cd;
+		bool IAsynchronousCancel.WantCancel => _cancelled || DateTime.Now > _deadline;
 
 		public void Cancel() => _cancelled = true;
 

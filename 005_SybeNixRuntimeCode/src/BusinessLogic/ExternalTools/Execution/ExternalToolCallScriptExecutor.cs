@@ -8,7 +8,7 @@ namespace SybeNix.Runtime.Code.BusinessLogic.ExternalTools.Execution;
 /// </summary>
 public sealed class ExternalToolCallScriptExecutor(IExternalToolCallScriptExecutionEnvironment environment)
 {
-    private IExternalToolCallScriptExecutionEnvironment sm = environment;
+    private IExternalToolCallScriptExecutionEnvironment executionEnvironment = environment;
 
     public string RunScript(string script, ExternalToolCallScriptExecutorInformation context)
     {
@@ -19,12 +19,12 @@ public sealed class ExternalToolCallScriptExecutor(IExternalToolCallScriptExecut
         var innerContext = new InternalExternalToolCallScriptExecutorContext()
         {
             Information = context,
-            Environment = sm
+            Environment = executionEnvironment
         };
 
         // Each script object shares one context, so they all see the same project, user and result
         // item.
-        using var pl = new Lua(true)
+        using var lua = new Lua(true)
         {
             ["system"] = new ExecutionApiSystemScriptObject(innerContext),
             ["project"] = new ExecutionApiProjectScriptObject(innerContext),
@@ -37,10 +37,10 @@ public sealed class ExternalToolCallScriptExecutor(IExternalToolCallScriptExecut
 
         try
         {
-            var x = pl.DoString(script, "chunk");
+            var returnValues = lua.DoString(script, "chunk");
             // Only the script's first return value is used, converted to a string. No return value
             // yields null.
-            return x?.FirstOrDefault()?.ToString();
+            return returnValues?.FirstOrDefault()?.ToString();
         }
         catch (Exception e)
         {

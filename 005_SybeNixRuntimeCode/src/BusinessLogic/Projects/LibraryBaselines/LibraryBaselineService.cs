@@ -680,7 +680,7 @@ namespace SybeNix.Runtime.Code.BusinessLogic.Projects.LibraryBaselines
                 assets.Add(new LibraryBaselineAsset(id, kind, context, reference, name, display, remarks, attachmentType, hash, bytes?.LongLength ?? 0, bytes == null ? "missing" : "captured"));
                 if (assets.Count > 100000) throw Error("PayloadTooLarge");
             }
-            internal void VerifyFiles() { foreach (var p in files) { var b=ReadFile(p.Key); var o=b==null?(Hash:(string)null,Length:0L):(Hash:TestCaseVersionService.Hash(b),Length:b.LongLength); if(o.Hash!=p.Value.Hash||o.Length!=p.Value.Length) throw Error("AssetChanged"); } }
+            internal void VerifyFiles() { foreach (var file in files) { var bytes=ReadFile(file.Key); var observed=bytes==null?(Hash:(string)null,Length:0L):(Hash:TestCaseVersionService.Hash(bytes),Length:bytes.LongLength); if(observed.Hash!=file.Value.Hash||observed.Length!=file.Value.Length) throw Error("AssetChanged"); } }
             private static byte[] ReadFile(string path){ try{ if(!File.Exists(path))return null;
                 // Reparse points are refused so a link cannot redirect the read to another file.
                 if((File.GetAttributes(path)& FileAttributes.ReparsePoint)!=0) throw Error("Invalid");
