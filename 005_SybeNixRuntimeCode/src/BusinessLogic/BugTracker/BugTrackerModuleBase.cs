@@ -275,7 +275,7 @@ namespace SybeNix.Runtime.Code.BusinessLogic.BugTracker
             // leaves the item recorded.
             bugTrackerItem.Store();
 
-            new ChainingManager(this.BugTrackerItemManager.Project).LinkChainElementToOtherChainElement(bugTrackerItem, (IChainElement)bugTrackerAware);
+            new ChainingManager(this.BugTrackerItemManager.Project).LinkChainElementToOtherChainElement(bugTrackerItem, bugTrackerAware);
             var btAddedProvider = (ProjectPropertyGridProvider)Project.Context.Host.BugTrackerModule.GetPropertyGridProvider(Project);
             var backlink = new NoteAddInformation
             {

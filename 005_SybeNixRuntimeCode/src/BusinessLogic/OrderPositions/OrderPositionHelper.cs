@@ -250,7 +250,7 @@ public static class OrderPositionHelper
                 opProvider.HeadingNumber = sOurOwnHeadingNos;
                 // Writes both columns in one statement for this item only; children are not
                 // touched here despite the summary.
-                IAdoNetParameterCreator parameterCreator = (IAdoNetParameterCreator)opProvider.Project?.DataQuerier;
+                IAdoNetParameterCreator parameterCreator = opProvider.Project?.DataQuerier;
                 // The table name comes from the item and is placed in the SQL directly, while
                 // values go through parameters.
                 opProvider.Project?.DataQuerier.ExecuteNonQuery("UPDATE [" + opProvider.OrderPositionExtendedItemTableName + "] " +

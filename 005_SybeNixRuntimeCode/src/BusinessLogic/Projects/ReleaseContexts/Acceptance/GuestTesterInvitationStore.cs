@@ -625,7 +625,7 @@ public sealed class GuestTesterInvitationStore
                 throw new ReleaseReviewConflictException("GuestTesterImageInvalid");
             }
             var attachment = project.AttachmentManager.ImportFile(
-                image, "screenshot." + extension, (IAttachmentAware)item, null);
+                image, "screenshot." + extension, item, null);
             AuditGuest(project, invitationId, attachment.TableName, attachment.ID, time);
         });
     }
