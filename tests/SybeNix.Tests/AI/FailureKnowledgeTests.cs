@@ -2,7 +2,7 @@ using System.Reflection;
 using RuntimeWebMain.AI.ProjectKnowledge;
 using SybeNix.Runtime.Code.BusinessLogic.TestPlansAndRuns.TestResults;
 using SybeNix.Runtime.Code.BusinessLogic.TestUnitsAndCases.TestCases;
-using SybeNix.Tests.Runtime.Stage3;
+using SybeNix.Tests.Runtime.Projects;
 using SybeNix.WebMvcApplication.Code.AI.ProjectChat;
 using SybeNix.WebMvcApplication.Code.AI.ProjectKnowledge;
 using Xunit;
@@ -15,7 +15,7 @@ namespace SybeNix.Tests.AI;
 /// </summary>
 public sealed class FailureKnowledgeTests : IDisposable
 {
-    readonly Stage3Project p = new();
+    readonly TemporaryProject p = new();
 
     public void Dispose() => p.Dispose();
 

@@ -6,7 +6,7 @@ using SybeNix.Runtime.Code.BusinessLogic.Projects.Upgrading;
 using SybeNix.Runtime.Code.BusinessLogic.TestPlansAndRuns.TestResults;
 using SybeNix.Runtime.Code.BusinessLogic.TestUnitsAndCases.TestCases;
 using SybeNix.Runtime.Code.Helper;
-using SybeNix.Tests.Runtime.Stage2;
+using SybeNix.Tests.Runtime.Projects;
 using Xunit;
 
 namespace SybeNix.Tests.Reporting;
@@ -23,7 +23,7 @@ public sealed class TestCaseCoverageReportTests : IDisposable
         _root.Delete(true);
     }
 
-    // Created as in the stage-2 tests: the blank stationary copied, given its own ID and upgraded.
+    // Created as the project tests create one: the blank stationary copied, given its own ID and upgraded.
     Project createProject()
     {
         var folder = new DirectoryInfo(Path.Combine(_root.FullName, "Coverage"));

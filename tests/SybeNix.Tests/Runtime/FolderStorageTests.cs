@@ -1,5 +1,5 @@
 using SybeNix.RuntimeBase.Code.Config;
-using SybeNix.Tests.Runtime.Stage2;
+using SybeNix.Tests.Runtime.Projects;
 using Xunit;
 
 namespace SybeNix.Tests.Runtime;

@@ -13,7 +13,7 @@ using SybeNix.Runtime.Code.BusinessLogic.Projects;
 using SybeNix.Runtime.Code.BusinessLogic.Projects.Upgrading;
 using SybeNix.Runtime.Code.BusinessLogic.TestUnitsAndCases.TestCases;
 using SybeNix.Runtime.Code.Helper;
-using SybeNix.Tests.Runtime.Stage2;
+using SybeNix.Tests.Runtime.Projects;
 using Xunit;
 using ZetaHtmlEditControl.Code.Html;
 
@@ -45,7 +45,7 @@ public sealed class SchedulerTests : IDisposable
         return (process.ExitCode, output + error.Result);
     }
 
-    // As the web server's create-project job (see Runtime/Stage2), then upgraded; edit runs on the open project.
+    // As the web server's create-project job (see Runtime/Projects/ProjectCreationTests), then upgraded; edit runs on the open project.
     string createProject(Action<Project> edit)
     {
         var folder = new DirectoryInfo(Path.Combine(_root.FullName, "Project"));

@@ -3,14 +3,14 @@ using SybeNix.Runtime.Code.BusinessLogic.Requirements.WordExporting;
 using SybeNix.Runtime.Code.BusinessLogic.Requirements.WordImporting;
 using Xunit;
 
-namespace SybeNix.Tests.Runtime.Stage3;
+namespace SybeNix.Tests.Runtime.Projects;
 
 public class RequirementsWordTests
 {
     [Fact]
     public void A_requirements_document_exported_to_docx_is_imported_back()
     {
-        using var p = new Stage3Project();
+        using var p = new TemporaryProject();
         var requirements = p.Project.RequirementsManager;
         var document = requirements.CreateNewReqDocument();
         ((ITitle)document).Title = "Shop";

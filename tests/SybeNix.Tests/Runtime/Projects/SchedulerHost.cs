@@ -2,7 +2,7 @@ using System.Runtime.CompilerServices;
 using SybeNix.RuntimeBase.Code.Config;
 using SybeNix.Scheduler.Code.AppHost;
 
-namespace SybeNix.Tests.Runtime.Stage2;
+namespace SybeNix.Tests.Runtime.Projects;
 
 /// <summary>
 /// The scheduler's own host, made as its Main makes it; the packaging folder (the stationary templates)

@@ -4,7 +4,7 @@ using System.Text;
 using SybeNix.Runtime.Code.BusinessLogic.ProviderMigration;
 using Xunit;
 
-namespace SybeNix.Tests.Runtime.Stage3;
+namespace SybeNix.Tests.Runtime.Projects;
 
 public class ProviderMigrationTests
 {
@@ -34,7 +34,7 @@ public class ProviderMigrationTests
     [Fact]
     public void A_vendor_workbook_is_imported_into_a_project()
     {
-        using var p = new Stage3Project();
+        using var p = new TemporaryProject();
         var area = p.Project.TestUnitManager.CreateNewTestUnit();
         area.Title = "Imported";
         area.Store();

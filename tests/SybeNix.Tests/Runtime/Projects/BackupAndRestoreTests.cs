@@ -4,7 +4,7 @@ using SybeNix.Runtime.Code.BackupAndRestore.Restore;
 using SybeNix.Runtime.Code.FolderStorages;
 using Xunit;
 
-namespace SybeNix.Tests.Runtime.Stage3;
+namespace SybeNix.Tests.Runtime.Projects;
 
 public class BackupAndRestoreTests
 {
@@ -17,7 +17,7 @@ public class BackupAndRestoreTests
     [Fact]
     public void A_project_backup_is_restored_into_a_new_folder_with_its_data()
     {
-        using var p = new Stage3Project();
+        using var p = new TemporaryProject();
         var unit = p.Project.TestUnitManager.CreateNewTestUnit();
         unit.Title = "Checkout";
         unit.Store();
@@ -50,7 +50,7 @@ public class BackupAndRestoreTests
     [Fact]
     public void A_restore_without_a_project_name_is_refused()
     {
-        using var p = new Stage3Project();
+        using var p = new TemporaryProject();
 
         Assert.Throws<ArgumentNullException>(() => new ProjectRestoreBackupController(p.Host, new Environment(p.Host.FolderStorageManager), p.Cancelable)
             .RestoreBackup(new RestoreBackupInformation { NewWebName = "" }));
@@ -59,7 +59,7 @@ public class BackupAndRestoreTests
     [Fact]
     public void A_backup_with_a_folder_entry_is_restored_with_its_files()
     {
-        using var p = new Stage3Project();
+        using var p = new TemporaryProject();
         var archive = Path.Combine(p.Root.FullName, "folders.zip");
         using (var zip = new ICSharpCode.SharpZipLib.Zip.ZipOutputStream(File.Create(archive)))
         {

@@ -12,12 +12,12 @@ using SybeNix.Runtime.Code.Helper;
 using VelbeLio;
 using Xunit;
 
-namespace SybeNix.Tests.Runtime.Stage2;
+namespace SybeNix.Tests.Runtime.Projects;
 
 public sealed class ProjectCreationTests : IDisposable
 {
     static readonly ServerSchedulerHost host = SchedulerHost.Create();
-    readonly DirectoryInfo _root = Directory.CreateTempSubdirectory("stage2-");
+    readonly DirectoryInfo _root = Directory.CreateTempSubdirectory("project-creation-");
     readonly List<Project> _opened = [];
 
     public void Dispose()

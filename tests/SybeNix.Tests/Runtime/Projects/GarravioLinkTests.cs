@@ -3,14 +3,14 @@ using SybeNix.Runtime.Code.BusinessLogic.Linking;
 using SybeNix.Runtime.Code.BusinessLogic.Projects;
 using Xunit;
 
-namespace SybeNix.Tests.Runtime.Stage3;
+namespace SybeNix.Tests.Runtime.Projects;
 
 public class GarravioLinkTests
 {
     [Fact]
     public void A_test_cases_link_parses_back_to_the_test_case_of_its_project()
     {
-        using var p = new Stage3Project();
+        using var p = new TemporaryProject();
         var unit = p.Project.TestUnitManager.CreateNewTestUnit();
         unit.Title = "Checkout";
         unit.Store();

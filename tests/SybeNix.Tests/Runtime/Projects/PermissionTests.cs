@@ -1,16 +1,15 @@
 using SybeNix.Runtime.Code.BusinessLogic.Permissions;
 using SybeNix.Runtime.Code.BusinessLogic.UserManagement;
-using SybeNix.Tests.Runtime.Stage3;
 using Xunit;
 
-namespace SybeNix.Tests.Runtime.Stage2;
+namespace SybeNix.Tests.Runtime.Projects;
 
 public class PermissionTests
 {
     [Fact]
     public void A_user_whose_group_may_only_read_a_test_plan_is_refused_full_access()
     {
-        using var p = new Stage3Project();
+        using var p = new TemporaryProject();
         var container = p.Project.TestContainerManager.CreateNewTestContainer();
         container.Name = "Release 1";
         container.Store();

@@ -3,14 +3,14 @@ using SybeNix.Runtime.Code.BusinessLogic.Search.ForTestCases;
 using SybeNix.Runtime.Code.BusinessLogic.TestUnitsAndCases.TestCases;
 using Xunit;
 
-namespace SybeNix.Tests.Runtime.Stage3;
+namespace SybeNix.Tests.Runtime.Projects;
 
 public class SearchForTestCasesTests
 {
     [Fact]
     public void A_search_finds_the_test_case_whose_title_holds_the_text()
     {
-        using var p = new Stage3Project();
+        using var p = new TemporaryProject();
         var unit = p.Project.TestUnitManager.CreateNewTestUnit();
         unit.Title = "Checkout";
         unit.Store();

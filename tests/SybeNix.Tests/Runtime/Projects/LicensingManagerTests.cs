@@ -1,7 +1,7 @@
 using SybeNix.Runtime.Code.Licensing;
 using Xunit;
 
-namespace SybeNix.Tests.Runtime.Stage3;
+namespace SybeNix.Tests.Runtime.Projects;
 
 public class LicensingManagerTests
 {

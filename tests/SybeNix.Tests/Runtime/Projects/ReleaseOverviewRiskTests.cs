@@ -5,7 +5,7 @@ using SybeNix.Runtime.Code.BusinessLogic.Projects.ReleaseContexts.Overview;
 using SybeNix.Runtime.Code.BusinessLogic.TestPlansAndRuns.TestResults;
 using Xunit;
 
-namespace SybeNix.Tests.Runtime.Stage3;
+namespace SybeNix.Tests.Runtime.Projects;
 
 public class ReleaseOverviewRiskTests
 {

@@ -1,9 +1,8 @@
 using Microsoft.AspNetCore.Http;
 using SybeNix.Runtime.Code.BusinessLogic.Locking;
-using SybeNix.Tests.Runtime.Stage3;
 using Xunit;
 
-namespace SybeNix.Tests.Runtime.Stage2;
+namespace SybeNix.Tests.Runtime.Projects;
 
 public class LockingTests
 {
@@ -15,7 +14,7 @@ public class LockingTests
     [Fact]
     public void A_web_session_is_refused_an_item_that_a_desktop_window_holds()
     {
-        using var p = new Stage3Project();
+        using var p = new TemporaryProject();
         var unit = p.Project.TestUnitManager.CreateNewTestUnit();
         unit.Title = "Checkout";
         unit.Store();
@@ -31,7 +30,7 @@ public class LockingTests
     [Fact]
     public void An_item_locked_twice_stays_locked_after_the_inner_lock_is_released()
     {
-        using var p = new Stage3Project();
+        using var p = new TemporaryProject();
         var unit = p.Project.TestUnitManager.CreateNewTestUnit();
         unit.Title = "Checkout";
         unit.Store();

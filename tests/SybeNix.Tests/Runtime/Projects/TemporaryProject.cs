@@ -6,23 +6,22 @@ using SybeNix.Runtime.Code.BusinessLogic.Projects;
 using SybeNix.Runtime.Code.BusinessLogic.Projects.Upgrading;
 using SybeNix.Runtime.Code.BusinessLogic.UserManagement;
 using SybeNix.Runtime.Code.Helper;
-using SybeNix.Tests.Runtime.Stage2;
 
-namespace SybeNix.Tests.Runtime.Stage3;
+namespace SybeNix.Tests.Runtime.Projects;
 
 /// <summary>
-/// A new project for one test, made as stage 2's tests make one: the blank stationary project
+/// A new project for one test, made as ProjectCreationTests makes one: the blank stationary project
 /// copied into a temporary folder, given its own ID, upgraded and opened; its administrator acts.
 /// </summary>
-sealed class Stage3Project : IDisposable
+sealed class TemporaryProject : IDisposable
 {
     static readonly ServerSchedulerHost host = SchedulerHost.Create();
 
-    public readonly DirectoryInfo Root = Directory.CreateTempSubdirectory("stage3-");
+    public readonly DirectoryInfo Root = Directory.CreateTempSubdirectory("project-");
     public readonly Cancelable Cancelable = new(_ => CancelMode.DoNotCancel);
     readonly List<Project> opened = [];
 
-    public Stage3Project()
+    public TemporaryProject()
     {
         var folder = new DirectoryInfo(Path.Combine(Root.FullName, "Project"));
         SybeNixFileHelper.CopyFolderTree(host.StationaryNewBlankFolder.FullName, folder.FullName);
