@@ -158,19 +158,19 @@ internal sealed class AzureDevOpsApi : IBugTrackerApiImplementation
         if (key is null || (!EditableFields.Contains(key) && !IsCustomField(key)))
             return null;
         if (key == "System.Tags") return null;
-        string p2 = this.ProjectPath(information.AdvancedSettings);
-        using Transport c2 = this.OpenTransport();
+        string projectPath = this.ProjectPath(information.AdvancedSettings);
+        using Transport transport = this.OpenTransport();
         if (key is "System.AreaPath" or "System.IterationPath")
         {
             string scope = key == "System.AreaPath" ? "areas" : "iterations";
             // Depth 10 limits how deep the tree is fetched; nodes below that level are not listed.
-            JObject data = c2.Json(HttpMethod.Get, $"{p2}/_apis/wit/classificationnodes/{scope}", "$depth=10");
+            JObject data = transport.Json(HttpMethod.Get, $"{projectPath}/_apis/wit/classificationnodes/{scope}", "$depth=10");
             return new FieldListValuesResult { Values = ClassificationValues(data) };
         }
-        string type2 = this.WorkItemType(information.AdvancedSettings);
+        string workItemType = this.WorkItemType(information.AdvancedSettings);
         // Allowed values are read from the work item type's own field list, so a field absent from
         // the configured type yields null.
-        if (ReadTypeFields(c2, p2, type2).FirstOrDefault(row =>
+        if (ReadTypeFields(transport, projectPath, workItemType).FirstOrDefault(row =>
                     string.Equals(Text(row, "referenceName"), key, StringComparison.OrdinalIgnoreCase))?["allowedValues"]
                 is not JArray values)
             return null;
