@@ -107,45 +107,45 @@ namespace SybeNix.WebMain.Code
 
             if (!string.IsNullOrEmpty(txt))
             {
-                string st1;
-                string st2;
-                string st3;
+                string textBefore;
+                string linkText;
+                string textAfter;
 
                 if (txt.Contains("{0}") && txt.Contains("{1}"))
                 {
-                    st1 = txt.Substring(0, txt.IndexOf("{0}", System.StringComparison.Ordinal));
-                    st2 = txt.Substring(txt.IndexOf("{0}", System.StringComparison.Ordinal) + "{0}".Length, txt.IndexOf("{1}", System.StringComparison.Ordinal) - (txt.IndexOf("{0}", System.StringComparison.Ordinal) + "{0}".Length));
-                    st3 = txt.Substring(txt.IndexOf("{1}", System.StringComparison.Ordinal) + "{1}".Length);
+                    textBefore = txt.Substring(0, txt.IndexOf("{0}", System.StringComparison.Ordinal));
+                    linkText = txt.Substring(txt.IndexOf("{0}", System.StringComparison.Ordinal) + "{0}".Length, txt.IndexOf("{1}", System.StringComparison.Ordinal) - (txt.IndexOf("{0}", System.StringComparison.Ordinal) + "{0}".Length));
+                    textAfter = txt.Substring(txt.IndexOf("{1}", System.StringComparison.Ordinal) + "{1}".Length);
                 }
                 else if (txt.Contains("{0}"))
                 {
-                    st1 = txt.Substring(0, txt.IndexOf("{0}", System.StringComparison.Ordinal));
-                    st2 = txt.Substring(txt.IndexOf("{0}", System.StringComparison.Ordinal) + "{0}".Length);
-                    st3 = null;
+                    textBefore = txt.Substring(0, txt.IndexOf("{0}", System.StringComparison.Ordinal));
+                    linkText = txt.Substring(txt.IndexOf("{0}", System.StringComparison.Ordinal) + "{0}".Length);
+                    textAfter = null;
                 }
                 else if (txt.Contains("{1}"))
                 {
-                    st1 = null;
-                    st2 = txt.Substring(0, txt.IndexOf("{1}", System.StringComparison.Ordinal));
-                    st3 = txt.Substring(txt.IndexOf("{1}", System.StringComparison.Ordinal) + "{1}".Length);
+                    textBefore = null;
+                    linkText = txt.Substring(0, txt.IndexOf("{1}", System.StringComparison.Ordinal));
+                    textAfter = txt.Substring(txt.IndexOf("{1}", System.StringComparison.Ordinal) + "{1}".Length);
                 }
                 else
                 {
-                    st1 = txt;
-                    st2 = null;
-                    st3 = null;
+                    textBefore = txt;
+                    linkText = null;
+                    textAfter = null;
                 }
 
-                if (!string.IsNullOrEmpty(st1))
+                if (!string.IsNullOrEmpty(textBefore))
                 {
-                    writer.WriteEncodedText(st1);
+                    writer.WriteEncodedText(textBefore);
                 }
 
-                if (!string.IsNullOrEmpty(st2))
+                if (!string.IsNullOrEmpty(linkText))
                 {
                     HyperLink link = new HyperLink()
                     {
-                        Text = st2,
+                        Text = linkText,
                         NavigateUrl = this.NavigateUrl,
                         Target = this.Target,
                         ToolTip = this.ToolTip,
@@ -157,9 +157,9 @@ namespace SybeNix.WebMain.Code
                     link.RenderControl(writer);
                 }
 
-                if (!string.IsNullOrEmpty(st3))
+                if (!string.IsNullOrEmpty(textAfter))
                 {
-                    writer.WriteEncodedText(st3);
+                    writer.WriteEncodedText(textAfter);
                 }
             }
         }
