@@ -20,12 +20,12 @@ namespace SybeNix.WebMain.UI.Reporting
                     int width = ConvertHelper.ToInt32(context.Request["width"]);
                     int height = ConvertHelper.ToInt32(context.Request["height"]);
 
-                    string exension = intelligentGetImageFileExtension(visualPath);
+                    string extension = intelligentGetImageFileExtension(visualPath);
                     using (var loaded = ImageHelper.LoadImage(visualPath))
                     {
                         using (var reduced = ImageScaler.ReduceSizeProportionally(loaded, width, height))
                         {
-                            using (var tmp = new ZetaTemporaryFileCreator(exension))
+                            using (var tmp = new ZetaTemporaryFileCreator(extension))
                             {
                                 reduced.Save(tmp.FilePath);
 

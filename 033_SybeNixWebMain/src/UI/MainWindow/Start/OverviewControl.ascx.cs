@@ -92,8 +92,8 @@ namespace SybeNix.WebMain.UI.MainWindow.Start
 
                     lCountTestUnits.Text = testPlan.TemplateAllPlannedTestUnitsDeepFlat.Count.ToString(CultureInfo.InvariantCulture);
                     lCountTestCases.Text = testPlan.TemplateAllPlannedTestCasesDeepFlat.Count.ToString(CultureInfo.InvariantCulture);
-                    var plannedTestCaseColl1 = testPlan.GetAllPlannedTestCasesDeepFlat(new ItemGetInformation());
-                    lTotalTime.Text = SybeNixStringHelper.FormatTimeSpan(plannedTestCaseColl1.EstimatedDuration);
+                    var planPlannedTestCases = testPlan.GetAllPlannedTestCasesDeepFlat(new ItemGetInformation());
+                    lTotalTime.Text = SybeNixStringHelper.FormatTimeSpan(planPlannedTestCases.EstimatedDuration);
 
                     SectionTestUnit.Visible = true;
                     break;

@@ -66,11 +66,11 @@ namespace SybeNix.WebMain.UI.TestPlansAndRuns.TestRuns
 					break;
 
 				case "Details": // Details
-					var queryString2 = new Ralvenor.VoyagerLibrary.WebForms.QueryString
+					var detailsQueryString = new Ralvenor.VoyagerLibrary.WebForms.QueryString
 					{
 						BeforeUrl = "~/testrun/{id}"
 					}.RemoveAllParameters().SetFriendlyParameter("id", runID.ToString(CultureInfo.InvariantCulture));
-					queryString2.RedirectIntelligent();
+					detailsQueryString.RedirectIntelligent();
 					break;
 
 				default:
