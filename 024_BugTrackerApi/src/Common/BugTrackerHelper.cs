@@ -123,8 +123,7 @@ namespace BugTrackerApi.Common
         {
             if (!string.IsNullOrEmpty(value) && value.Trim().Length > 0)
             {
-                long result = ConvertHelper.ToInt64(value.Trim());
-                return result;
+                return ConvertHelper.ToInt64(value.Trim());
             }
             return null;
         }

@@ -116,8 +116,7 @@ internal static class RedminIssueController
 
     private static byte[]? doGetAttachment(BugTrackerApiSettings settings, string url)
     {
-        var result = new RedmineRestHelper(url, settings).SendGetRequestBytes();
-        return result;
+        return new RedmineRestHelper(url, settings).SendGetRequestBytes();
     }
 
     private static DorbevanIssueField[] getIssueFieldCustomFields(XmlDocument xml)

@@ -36,8 +36,7 @@ namespace BugTrackerApi.Implementations.RequestTracker
             var requestTracker = new RequestTrackerRestHelper( url, _settings );
             var result = requestTracker.SendPostRequest( postData );
             result.CheckThrowIntelligent( );
-            var name = RequestTrackerRestHelper.GetPairValue( result.ResultPairs, "Name" );
-            return name;
+            return RequestTrackerRestHelper.GetPairValue( result.ResultPairs, "Name" );
         }
         
         #endregion

@@ -309,8 +309,7 @@ namespace SybeNix.WebMain.Code.BusinessLogic
 				TestCaseRepeaterItem[] itemsArray = RepeaterItemCollectionBase<TestCaseRepeaterItem, TestCase>.GetItemsFromArray(
 					itemsList.Cast<TestCase>().ToArray());
 
-				var result = new TestCaseRepeaterItemCollection(itemsArray);
-				return result;
+				return new TestCaseRepeaterItemCollection(itemsArray);
 			}
 			else
 			{

@@ -47,8 +47,7 @@ namespace SybeNix.WebMain.Code.UI
         {
             get
             {
-                int res = 15;
-                return res;
+                return 15;
             }
         }
 
@@ -62,8 +61,7 @@ namespace SybeNix.WebMain.Code.UI
         {
             get
             {
-                bool res = true;
-                return res;
+                return true;
             }
         }
 
@@ -77,8 +75,7 @@ namespace SybeNix.WebMain.Code.UI
         {
             get
             {
-                bool res = false;
-                return res;
+                return false;
             }
         }
 

@@ -21,8 +21,7 @@ namespace SybeNix.WebMain.Code.UI.MainTreeUserActions.Base
 		public string ToJson()
 		{
 			var jsonSerializer = new System.Web.Script.Serialization.JavaScriptSerializer();
-			var json = jsonSerializer.Serialize(this);
-			return json;
+			return jsonSerializer.Serialize(this);
 		}
 		#endregion
 	}
