@@ -563,10 +563,10 @@ internal sealed class ScheduledJobStore
             "SELECT [Id] FROM [ScheduledJobRuns] WHERE [JobId] = @Id AND [Revision] = @Revision"
             + " AND [Trigger] = 'Manual' AND [Status] IN ('Queued', 'Running') ORDER BY [Id] LIMIT 1",
             p, tx);
-        long id2 = active ?? QueueRun(db, tx, id, revision, "Manual", null, now.ToUniversalTime(), 0, null,
+        long runId = active ?? QueueRun(db, tx, id, revision, "Manual", null, now.ToUniversalTime(), 0, null,
             now.ToUniversalTime());
         tx.Commit();
-        return id2;
+        return runId;
     }
 
     internal bool StopStatusReport(Guid projectId, long id, long revision, DateTimeOffset now, string reason = "ReportStopped")
