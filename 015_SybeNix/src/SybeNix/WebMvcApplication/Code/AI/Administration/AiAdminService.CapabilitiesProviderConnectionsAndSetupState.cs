@@ -88,7 +88,7 @@ namespace SybeNix.WebMvcApplication.Code.AI.Administration
                 DataZone = connection.DataZone,
                 SecretSourceKind = connection.SecretSourceKind,
                 HasSecret = connection.SecretSourceKind == AiSecretSourceKind.DatabaseProtected
-                    && await wcb.ExistsAsync(connection.SecretReference, cancellationToken),
+                    && await protectedSecretStore.ExistsAsync(connection.SecretReference, cancellationToken),
                 DocumentationUrl = connection.DocumentationUrl,
                 InternalNotes = connection.InternalNotes,
                 DataDestination = connection.DataGovernance.DataDestination ?? string.Empty,
@@ -114,21 +114,21 @@ namespace SybeNix.WebMvcApplication.Code.AI.Administration
             {
                 throw new InvalidOperationException(AiProviderSetupLocalization.StaticSecretNotUsed);
             }
-            AiSettings settings = wcc.Load();
+            AiSettings settings = featureSettingsStore.Load();
             // Asking for consent is needed only while external egress is switched off in the
             // settings.
             if (!settings.ExternalEgressEnabled && !externalEgressConsent)
             {
                 throw new ArgumentException(AiProviderSetupLocalization.ConsentRequired, nameof(externalEgressConsent));
             }
-            IReadOnlyList<AiProviderProfileBinding> bindings = await wco.ListBindingsAsync(connectionId, cancellationToken);
+            IReadOnlyList<AiProviderProfileBinding> bindings = await providerSetupStore.ListBindingsAsync(connectionId, cancellationToken);
             // Only the first bound profile supplies the OpenAI API mode. With no binding, or a
             // missing profile, ChatCompletions is used.
             AiProviderProfileBinding binding = bindings.FirstOrDefault();
             AiProviderProfile profile = binding == null
                 ? null
-                : await wbz.GetAsync(binding.ProfileId, cancellationToken);
-            AiProviderDiscoveryResult discovery = await wcp.DiscoverAsync(
+                : await profileStore.GetAsync(binding.ProfileId, cancellationToken);
+            AiProviderDiscoveryResult discovery = await providerDiscoveryClient.DiscoverAsync(
                 new AiProviderDiscoveryRequest
                 {
                     ProviderKind = connection.ProviderKind,
@@ -142,8 +142,8 @@ namespace SybeNix.WebMvcApplication.Code.AI.Administration
                 cancellationToken);
             // The probe is recorded as successful with no further check of the discovery result.
             // Reaching this point means DiscoverAsync did not throw.
-            await wcb.SetAsync(connection.SecretReference, secretValue, cancellationToken);
-            await wco.UpdateProbeAsync(
+            await protectedSecretStore.SetAsync(connection.SecretReference, secretValue, cancellationToken);
+            await providerSetupStore.UpdateProbeAsync(
                 connectionId,
                 succeeded: true,
                 "API-Key und Modellzugriff wurden erfolgreich geprüft.",
@@ -161,25 +161,25 @@ namespace SybeNix.WebMvcApplication.Code.AI.Administration
             CancellationToken cancellationToken)
         {
             AiProviderConnection connection = await GetConnectionAsync(connectionId, cancellationToken);
-            IReadOnlyList<AiProviderProfileBinding> bindings = await wco.ListBindingsAsync(connectionId, cancellationToken);
+            IReadOnlyList<AiProviderProfileBinding> bindings = await providerSetupStore.ListBindingsAsync(connectionId, cancellationToken);
             // Bound profiles are disabled before the secret is deleted and the connection
             // soft-deleted, so no enabled profile is left pointing at a removed secret. Bindings
             // whose profile no longer loads are skipped.
             foreach (AiProviderProfileBinding binding in bindings)
             {
-                AiProviderProfile profile = await wbz.GetAsync(binding.ProfileId, cancellationToken);
+                AiProviderProfile profile = await profileStore.GetAsync(binding.ProfileId, cancellationToken);
                 if (profile != null)
                 {
-                    await wca.UpsertAsync(CloneProfile(profile, false, profile.ConfiguredCapabilities), cancellationToken);
+                    await profileAdministrationStore.UpsertAsync(CloneProfile(profile, false, profile.ConfiguredCapabilities), cancellationToken);
                 }
             }
             // Only secrets of the DatabaseProtected kind are managed here. Other source kinds keep
             // their values wherever they are held.
             if (connection.SecretSourceKind == AiSecretSourceKind.DatabaseProtected)
             {
-                await wcb.DeleteAsync(connection.SecretReference, cancellationToken);
+                await protectedSecretStore.DeleteAsync(connection.SecretReference, cancellationToken);
             }
-            await wco.SoftDeleteConnectionAsync(connectionId, cancellationToken);
+            await providerSetupStore.SoftDeleteConnectionAsync(connectionId, cancellationToken);
             await WriteAuditAsync("provider-connection-deleted", null, actor, new Dictionary<string, string>
             {
                 ["connectionId"] = connectionId
@@ -194,22 +194,22 @@ namespace SybeNix.WebMvcApplication.Code.AI.Administration
             CancellationToken cancellationToken)
         {
             AiProviderConnection connection = await GetConnectionAsync(connectionId, cancellationToken);
-            IReadOnlyList<AiProviderProfileBinding> bindings = await wco.ListBindingsAsync(connectionId, cancellationToken);
+            IReadOnlyList<AiProviderProfileBinding> bindings = await providerSetupStore.ListBindingsAsync(connectionId, cancellationToken);
             // Only the first bound profile is probed. A connection without a loadable profile
             // throws instead of reporting a failed probe.
             AiProviderProfileBinding binding = bindings.FirstOrDefault()
                 ?? throw new InvalidOperationException(AiProviderSetupLocalization.ConnectionHasNoProfile);
-            AiProviderProfile profile = await wbz.GetAsync(binding.ProfileId, cancellationToken)
+            AiProviderProfile profile = await profileStore.GetAsync(binding.ProfileId, cancellationToken)
                 ?? throw new InvalidOperationException(AiProviderSetupLocalization.ConnectionHasNoProfile);
             // The probe runs on a copy that is forced to enabled, so disabled profiles can be
             // tested too. Stored enabled state is unchanged, because the follow-up upsert keeps
             // profile.IsEnabled.
-            AiProfileProbeOutcome outcome = await wcm.ProbeAsync(CloneProfile(profile, true, profile.ConfiguredCapabilities), settings, cancellationToken);
+            AiProfileProbeOutcome outcome = await probeService.ProbeAsync(CloneProfile(profile, true, profile.ConfiguredCapabilities), settings, cancellationToken);
             // Capabilities are overwritten only on success with a non-null result. A failed probe
             // keeps the configured capabilities.
             if (outcome.IsSuccess && outcome.Capabilities != null)
             {
-                await wca.UpsertAsync(CloneProfile(
+                await profileAdministrationStore.UpsertAsync(CloneProfile(
                     profile,
                     profile.IsEnabled,
                     outcome.Capabilities), cancellationToken);
@@ -220,7 +220,7 @@ namespace SybeNix.WebMvcApplication.Code.AI.Administration
                 ["connectionId"] = connectionId
             }, cancellationToken);
             // The probe outcome is stored on the connection only after the audit entry is written.
-            await wco.UpdateProbeAsync(connectionId, outcome.IsSuccess, outcome.Message, cancellationToken);
+            await providerSetupStore.UpdateProbeAsync(connectionId, outcome.IsSuccess, outcome.Message, cancellationToken);
             return outcome;
         }
         /// <summary>
@@ -229,7 +229,7 @@ namespace SybeNix.WebMvcApplication.Code.AI.Administration
         /// </summary>
         private async Task<AiProviderConnection> GetConnectionAsync(string connectionId, CancellationToken cancellationToken)
         {
-            AiProviderConnection connection = await wco.GetConnectionAsync(connectionId, cancellationToken);
+            AiProviderConnection connection = await providerSetupStore.GetConnectionAsync(connectionId, cancellationToken);
             return connection ?? throw new KeyNotFoundException(AiProviderSetupLocalization.ConnectionNotFound);
         }
 
@@ -272,7 +272,7 @@ namespace SybeNix.WebMvcApplication.Code.AI.Administration
             SetupPersistenceState state,
             CancellationToken cancellationToken)
         {
-            IReadOnlyList<AiScenarioAssignment> existing = await wcf.ListAsync(cancellationToken);
+            IReadOnlyList<AiScenarioAssignment> existing = await assignmentStore.ListAsync(cancellationToken);
 
             foreach (string scenarioId in AiStandardScenarioCatalog.ProviderScenarioIds)
             {
@@ -298,7 +298,7 @@ namespace SybeNix.WebMvcApplication.Code.AI.Administration
                     bool hasUsableTarget = false;
                     foreach (AiScenarioAssignment assignment in enabledAssignments)
                     {
-                        AiProviderProfile assignedProfile = await wbz.GetAsync(assignment.ProfileId, cancellationToken);
+                        AiProviderProfile assignedProfile = await profileStore.GetAsync(assignment.ProfileId, cancellationToken);
                         if (assignedProfile != null)
                         {
                             hasUsableTarget = true;
@@ -322,7 +322,7 @@ namespace SybeNix.WebMvcApplication.Code.AI.Administration
                         // The state keeps the original object before the upsert, so rollback can
                         // write back the earlier profile target.
                         state.UpdatedAssignments.Add(repairCandidate);
-                        await wcf.UpsertAsync(new AiScenarioAssignment
+                        await assignmentStore.UpsertAsync(new AiScenarioAssignment
                         {
                             AssignmentId = repairCandidate.AssignmentId,
                             ScopeKind = repairCandidate.ScopeKind,
@@ -339,7 +339,7 @@ namespace SybeNix.WebMvcApplication.Code.AI.Administration
                 // This point is reached only when the scenario has no installation assignment at
                 // all. The new one is capped at Confidential sensitivity.
                 Guid assignmentId = Guid.NewGuid();
-                await wcf.UpsertAsync(new AiScenarioAssignment
+                await assignmentStore.UpsertAsync(new AiScenarioAssignment
                 {
                     AssignmentId = assignmentId,
                     ScopeKind = AiAssignmentScopeKind.Installation,
@@ -359,7 +359,7 @@ namespace SybeNix.WebMvcApplication.Code.AI.Administration
         /// </summary>
         private void StoreApprovedFeatureSettings(bool probeSucceeded, AiSettings effectiveSettings, IAiSettings runtimeSettings)
         {
-            AiSettings existingSettings = wcc.Load();
+            AiSettings existingSettings = featureSettingsStore.Load();
             AiSettings approvedSettings = new AiSettings
             {
                 Enabled = probeSucceeded ? effectiveSettings.Enabled : existingSettings.Enabled,
@@ -370,7 +370,7 @@ namespace SybeNix.WebMvcApplication.Code.AI.Administration
             if (existingSettings.Enabled != approvedSettings.Enabled
                 || existingSettings.ExternalEgressEnabled != approvedSettings.ExternalEgressEnabled)
             {
-                wcc.Store(approvedSettings, runtimeSettings);
+                featureSettingsStore.Store(approvedSettings, runtimeSettings);
             }
         }
 
@@ -416,12 +416,12 @@ namespace SybeNix.WebMvcApplication.Code.AI.Administration
             {
                 try
                 {
-                    await wcf.UpsertAsync(assignment, CancellationToken.None);
+                    await assignmentStore.UpsertAsync(assignment, CancellationToken.None);
                 }
                 catch (Exception rollbackException)
                 {
                     AiHandledExceptionLogger.Log(
-                        wcs,
+                        logger,
                         rollbackException,
                         "AI provider setup rollback could not restore a repaired assignment.");
                 }
@@ -431,12 +431,12 @@ namespace SybeNix.WebMvcApplication.Code.AI.Administration
             {
                 try
                 {
-                    await wcf.DeleteAsync(assignmentId, CancellationToken.None);
+                    await assignmentStore.DeleteAsync(assignmentId, CancellationToken.None);
                 }
                 catch (Exception rollbackException)
                 {
                     AiHandledExceptionLogger.Log(
-                        wcs,
+                        logger,
                         rollbackException,
                         "AI provider setup rollback could not delete a newly created assignment.");
                 }
@@ -449,12 +449,12 @@ namespace SybeNix.WebMvcApplication.Code.AI.Administration
             {
                 try
                 {
-                    await wca.UpsertAsync(CloneProfile(profile, false, profile.ConfiguredCapabilities), CancellationToken.None);
+                    await profileAdministrationStore.UpsertAsync(CloneProfile(profile, false, profile.ConfiguredCapabilities), CancellationToken.None);
                 }
                 catch (Exception rollbackException)
                 {
                     AiHandledExceptionLogger.Log(
-                        wcs,
+                        logger,
                         rollbackException,
                         "AI provider setup rollback could not disable the stored profile.");
                 }
@@ -465,12 +465,12 @@ namespace SybeNix.WebMvcApplication.Code.AI.Administration
             {
                 try
                 {
-                    await wcb.DeleteAsync(connection.SecretReference, CancellationToken.None);
+                    await protectedSecretStore.DeleteAsync(connection.SecretReference, CancellationToken.None);
                 }
                 catch (Exception rollbackException)
                 {
                     AiHandledExceptionLogger.Log(
-                        wcs,
+                        logger,
                         rollbackException,
                         "AI provider setup rollback could not delete the stored secret.");
                 }
@@ -480,12 +480,12 @@ namespace SybeNix.WebMvcApplication.Code.AI.Administration
             {
                 try
                 {
-                    await wco.SoftDeleteConnectionAsync(connection.ConnectionId, CancellationToken.None);
+                    await providerSetupStore.SoftDeleteConnectionAsync(connection.ConnectionId, CancellationToken.None);
                 }
                 catch (Exception rollbackException)
                 {
                     AiHandledExceptionLogger.Log(
-                        wcs,
+                        logger,
                         rollbackException,
                         "AI provider setup rollback could not deactivate the stored connection.");
                 }
@@ -506,7 +506,7 @@ namespace SybeNix.WebMvcApplication.Code.AI.Administration
             // With no provider requested, the form defaults to OpenAi.
             AiProviderKind providerKind = requestedProviderKind ?? AiProviderKind.OpenAi;
             AiProviderCatalogEntry provider = GetQuickSetupProvider(providerKind);
-            AiSettings settings = wcc.Load();
+            AiSettings settings = featureSettingsStore.Load();
             IReadOnlyList<AiSetupTemplate> templates = await ListSetupTemplatesAsync(providerKind, cancellationToken);
             // The recommended template is preferred, otherwise the first one. First() throws when
             // the provider has no templates.
@@ -526,7 +526,7 @@ namespace SybeNix.WebMvcApplication.Code.AI.Administration
                 AiAlreadyEnabled = settings.Enabled,
                 EnableAiFeatures = true,
                 EnableExternalEgress = true,
-                Providers = wcn.ListProviders(),
+                Providers = providerCatalog.ListProviders(),
                 Templates = templates
             };
         }
@@ -536,10 +536,10 @@ namespace SybeNix.WebMvcApplication.Code.AI.Administration
             AdminAiProviderSetupViewModel model,
             CancellationToken cancellationToken)
         {
-            AiSettings settings = wcc.Load();
+            AiSettings settings = featureSettingsStore.Load();
             model.ExternalEgressAlreadyEnabled = settings.ExternalEgressEnabled;
             model.AiAlreadyEnabled = settings.Enabled;
-            model.Providers = wcn.ListProviders();
+            model.Providers = providerCatalog.ListProviders();
             model.Templates = await ListSetupTemplatesAsync(model.ProviderKind, cancellationToken);
             // The entered key is cleared so a form shown again never sends the secret back to the
             // browser.

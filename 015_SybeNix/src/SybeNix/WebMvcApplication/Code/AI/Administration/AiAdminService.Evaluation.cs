@@ -33,17 +33,17 @@ public sealed partial class AiAdminService
     {
         var suite = await aiFeedbackEvaluationSuiteBuilder.BuildAsync(cancellationToken);
         var manifest = suite.Manifest;
-        var runs = await aiEvaluationAdminService.ListRecentRunsAsync(50, cancellationToken);
+        var runs = await evaluationReportStore.ListRecentRunsAsync(50, cancellationToken);
         // An explicit run id is looked up directly even when it is not among the 50 recent runs.
         // Without an id the first listed run is chosen, and with no runs there is no selection.
         var selectedRun = selectedRunId.HasValue
-            ? await aiEvaluationAdminService.GetRunAsync(selectedRunId.Value, cancellationToken)
+            ? await evaluationReportStore.GetRunAsync(selectedRunId.Value, cancellationToken)
             : runs.FirstOrDefault();
         // With no selected run the ratings are empty, which also leaves the current reviewer
         // without a rating.
         var ratings = selectedRun == null
             ? Array.Empty<AiEvaluationStoredRating>()
-            : await aiEvaluationAdminService.ListRatingsAsync(selectedRun.RunId, cancellationToken);
+            : await evaluationReportStore.ListRatingsAsync(selectedRun.RunId, cancellationToken);
         var reviewer = NormalizeActor(currentReviewer);
         // The reviewer match ignores case, and only the first matching rating is used if a
         // reviewer appears twice.

@@ -60,7 +60,7 @@ public sealed partial class AiAdminService
         // model, so the stored candidate reflects the aggregated data at creation time. Every new
         // candidate starts as a Draft with revision 1, and created and modified share one
         // timestamp.
-        var candidate = await wck.CreateDraftAsync(new AiEvaluationCandidate
+        var candidate = await evaluationCandidateStore.CreateDraftAsync(new AiEvaluationCandidate
         {
             CandidateId = Guid.NewGuid(),
             Revision = 1,
@@ -101,7 +101,7 @@ public sealed partial class AiAdminService
             throw new ArgumentException("Die Kandidatenentscheidung ist ungültig.", nameof(model));
         }
         // The revision from the model is passed through to the store together with the decision.
-        var candidate = await wck.ReviewAsync(
+        var candidate = await evaluationCandidateStore.ReviewAsync(
             model.CandidateId,
             model.Revision,
             model.Status,
@@ -123,8 +123,8 @@ public sealed partial class AiAdminService
         // Expired feedback is pruned before listing, so the aggregation below works on the current
         // retention state. Listing is bounded to the last 180 days and at most 20000 records;
         // older or surplus records do not contribute to trends.
-        await wcj.PruneExpiredAsync(utcNow, cancellationToken);
-        var records = await wcj.ListRecentAsync(
+        await feedbackStore.PruneExpiredAsync(utcNow, cancellationToken);
+        var records = await feedbackStore.ListRecentAsync(
             utcNow.AddDays(-180d),
             20000,
             cancellationToken);
@@ -184,7 +184,7 @@ public sealed partial class AiAdminService
         {
             return new AdminAiGovernancePolicyEditViewModel();
         }
-        var policies = await wce.ListAsync(cancellationToken);
+        var policies = await governanceStore.ListAsync(cancellationToken);
         // SingleOrDefault throws if two stored policies share an id, and a missing id becomes
         // KeyNotFoundException.
         var policy = policies.SingleOrDefault(item => item.PolicyId == policyId)
@@ -217,7 +217,7 @@ public sealed partial class AiAdminService
             MonthlyCostHardLimit = model.MonthlyCostHardLimit,
             CostCurrency = model.CostCurrency
         };
-        await wce.UpsertAsync(policy, cancellationToken);
+        await governanceStore.UpsertAsync(policy, cancellationToken);
         // The audit entry records only scope kind and reference, not the limit values that were
         // saved.
         await WriteAuditAsync("governance-policy-saved", null, actor, new Dictionary<string, string>
@@ -234,7 +234,7 @@ public sealed partial class AiAdminService
     {
         // The policy id is written to the audit in "N" format, without hyphens, unlike candidate
         // ids which use "D".
-        await wce.DeleteAsync(policyId, cancellationToken);
+        await governanceStore.DeleteAsync(policyId, cancellationToken);
         await WriteAuditAsync("governance-policy-deleted", null, actor, new Dictionary<string, string>
         {
             ["policyId"] = policyId.ToString("N")
@@ -317,7 +317,7 @@ public sealed partial class AiAdminService
         {
             return CreateNewProfileModel(providerKind);
         }
-        var stored = await wca.GetStoredAsync(profileId, cancellationToken)
+        var stored = await profileAdministrationStore.GetStoredAsync(profileId, cancellationToken)
             ?? throw new KeyNotFoundException("Das KI-Providerprofil wurde nicht gefunden.");
         var profile = stored.Profile;
         var model = new AdminAiProfileEditViewModel
@@ -356,7 +356,7 @@ public sealed partial class AiAdminService
             SecretReference = profile.SecretReference?.Reference,
             HasProtectedSecret = profile.SecretReference?.SourceKind ==
                     AiSecretSourceKind.ProtectedProfileSecret
-                && await wcb.ExistsAsync(
+                && await protectedSecretStore.ExistsAsync(
                     profile.SecretReference.Reference,
                     cancellationToken),
             SupportsStructuredOutput = profile.ConfiguredCapabilities
@@ -384,7 +384,7 @@ public sealed partial class AiAdminService
         // New profiles take their id, name and base URL from the catalog entry. The data zone
         // falls back to EuInternal when the provider lists no supported zones, and only the local
         // OpenAI-compatible provider starts without a configured secret.
-        var provider = wcn.GetProvider(providerKind.Value);
+        var provider = providerCatalog.GetProvider(providerKind.Value);
         return new AdminAiProfileEditViewModel
         {
             IsNew = true,
@@ -405,10 +405,10 @@ public sealed partial class AiAdminService
         CancellationToken cancellationToken)
     {
         // The profile must exist before the usage check, otherwise KeyNotFoundException is raised.
-        _ = await wbz.GetAsync(profileId, cancellationToken)
+        _ = await profileStore.GetAsync(profileId, cancellationToken)
             ?? throw new KeyNotFoundException("Das KI-Providerprofil wurde nicht gefunden.");
 
-        var assignments = await wcf.ListAsync(cancellationToken);
+        var assignments = await assignmentStore.ListAsync(cancellationToken);
 
         // Only enabled assignments block deletion, and profile ids are compared case-insensitively
         // here.
@@ -427,7 +427,7 @@ public sealed partial class AiAdminService
 
         // The profile is soft-deleted and the audit entry carries the profile id as its target
         // with no extra details.
-        await wca.SoftDeleteAsync(profileId, cancellationToken);
+        await profileAdministrationStore.SoftDeleteAsync(profileId, cancellationToken);
         await WriteAuditAsync(
             "profile-deleted",
             profileId,

@@ -15,15 +15,15 @@ namespace SybeNix.WebMvcApplication.Code.AI.Administration {
         /// and connections.
         /// </summary>
         public async Task<AdminAiOverviewViewModel> GetOverviewAsync(CancellationToken cancellationToken) {
-            AiSettings settings = wcc.Load();
-            IReadOnlyList<RuntimeWebMain.AI.AiProviderProfile> profiles = await wbz.
+            AiSettings settings = featureSettingsStore.Load();
+            IReadOnlyList<RuntimeWebMain.AI.AiProviderProfile> profiles = await profileStore.
                 ListAsync(cancellationToken);
             List<AdminAiProfileListItemViewModel> profileItems = new List<
                 AdminAiProfileListItemViewModel>();
             foreach (RuntimeWebMain.AI.AiProviderProfile profile in profiles) {
                 // A profile may have no stored record; ModifiedUtc then falls back to default
                 // (DateTime.MinValue) instead of failing.
-                AiStoredProviderProfile stored = await wca.GetStoredAsync(profile.ProfileId,
+                AiStoredProviderProfile stored = await profileAdministrationStore.GetStoredAsync(profile.ProfileId,
                     cancellationToken);
                 profileItems.Add(new AdminAiProfileListItemViewModel {
                     ProfileId = profile.ProfileId,
@@ -41,29 +41,29 @@ namespace SybeNix.WebMvcApplication.Code.AI.Administration {
             }
             // Only the 50 most recent audit events are shown; older ones stay out of the overview.
             IReadOnlyList<AiAuditEvent> rawEvents =
-                await wcd.ListRecentAsync(50, cancellationToken);
+                await auditStore.ListRecentAsync(50, cancellationToken);
             IReadOnlyList<AiGovernancePolicy> governancePolicies =
-                await wce.ListAsync(cancellationToken);
-            IReadOnlyList<AiScenarioAssignment> assignments = await wcf.ListAsync(
+                await governanceStore.ListAsync(cancellationToken);
+            IReadOnlyList<AiScenarioAssignment> assignments = await assignmentStore.ListAsync(
                 cancellationToken);
             // When the installation scope has no saved settings, InstallationDefault supplies the
             // default effect, so AccessSettings is never built from null.
-            AiAccessScopeSettings scopeSettings = await wch.GetScopeAsync(
+            AiAccessScopeSettings scopeSettings = await accessStore.GetScopeAsync(
                 AiAccessScopeKind.Installation,
                 "$installation",
                 cancellationToken) ??
             AiAccessScopeSettings.InstallationDefault;
             // Rules are read for the same installation scope and "$installation" key as the
             // settings above; the two calls must stay aligned to show matching data.
-            IReadOnlyList<AiAccessRule> accessRules = await wch.ListRulesAsync(
+            IReadOnlyList<AiAccessRule> accessRules = await accessStore.ListRulesAsync(
                 AiAccessScopeKind.Installation,
                 "$installation",
                 cancellationToken);
-            IReadOnlyList<AiProviderConnection> connections = await wco.
+            IReadOnlyList<AiProviderConnection> connections = await providerSetupStore.
                 ListConnectionsAsync(cancellationToken);
-            IReadOnlyList<AiSetupTemplate> customTemplates = await wco.
+            IReadOnlyList<AiSetupTemplate> customTemplates = await providerSetupStore.
                 ListCustomTemplatesAsync(cancellationToken);
-            IAiProviderCatalog providerCatalog = wcn;
+            IAiProviderCatalog providerCatalog = this.providerCatalog;
             // Built-in templates come first, then custom ones, so the overview list keeps that
             // order and does not remove duplicates.
             AiSetupTemplate[] templates = [.. providerCatalog.ListBuiltInTemplates(),
@@ -80,7 +80,7 @@ namespace SybeNix.WebMvcApplication.Code.AI.Administration {
                     DataZone = connection.DataZone,
                     SecretSourceKind = connection.SecretSourceKind,
                     HasSecret = connection.SecretSourceKind == AiSecretSourceKind.Protected &&
-                    await wcb.ExistsAsync(connection.SecretReference, cancellationToken),
+                    await protectedSecretStore.ExistsAsync(connection.SecretReference, cancellationToken),
                     LastProbeSucceeded = connection.LastProbeSucceeded,
                     LastProbeMessage = connection.LastProbeMessage,
                     LastProbeUtc = connection.LastProbeUtc,
@@ -90,7 +90,7 @@ namespace SybeNix.WebMvcApplication.Code.AI.Administration {
             // ProjectActionsEnabled comes from a separate global switch, not from AiSettings,
             // unlike the other feature flags here.
             return new AdminAiOverviewViewModel {
-                ProviderCatalog = wcn.ListProviders(),
+                ProviderCatalog = providerCatalog.ListProviders(),
                 Connections = connectionItems,
                 SetupTemplates = templates,
                 Settings = new AdminAiFeatureSettingsEditModel {
@@ -99,7 +99,7 @@ namespace SybeNix.WebMvcApplication.Code.AI.Administration {
                     ContentLoggingEnabled = settings.ContentLoggingEnabled,
                     PerRequestProfileOverrideEnabled =
                     settings.PerRequestProfileOverrideEnabled,
-                    ProjectActionsEnabled = wcr.IsGlobalEnabled()
+                    ProjectActionsEnabled = projectActionFeatureSettings.IsGlobalEnabled()
                 },
                 AccessSettings = new AdminAiAccessScopeEditModel {
                     DefaultEffect = scopeSettings.DefaultEffect
@@ -124,8 +124,8 @@ namespace SybeNix.WebMvcApplication.Code.AI.Administration {
         public async Task<AdminAiSetupTemplatesViewModel>
         GetSetupTemplatesAsync(CancellationToken cancellationToken) {
             return new AdminAiSetupTemplatesViewModel {
-                BuiltInTemplates = wcn.ListBuiltInTemplates(),
-                CustomTemplates = await wco.ListCustomTemplatesAsync(cancellationToken)
+                BuiltInTemplates = providerCatalog.ListBuiltInTemplates(),
+                CustomTemplates = await providerSetupStore.ListCustomTemplatesAsync(cancellationToken)
             };
         }
     }

@@ -203,7 +203,7 @@ public sealed partial class AiAdminService
         {
             // Discovery failure is absorbed only when the provider allows manual entry and a model
             // ID was typed; otherwise the exception reaches the caller.
-            discovery = await providerDiscoveryOrchestrator.DiscoverAsync(
+            discovery = await providerDiscoveryClient.DiscoverAsync(
                 CreateDiscoveryRequest(model, provider, template),
                 cancellationToken);
         }

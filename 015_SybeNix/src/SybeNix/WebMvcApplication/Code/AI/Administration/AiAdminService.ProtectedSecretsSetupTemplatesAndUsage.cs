@@ -42,7 +42,7 @@ public sealed partial class AiAdminService
         // A null secret value is stored as an empty string rather than rejected; the reference is
         // non-null here because GetProtectedSecretProfileAsync has already checked its source
         // kind.
-        await this.wcb.SetAsync(profile.SecretReference!.Reference, model.SecretValue ?? string.Empty, cancellationToken);
+        await this.protectedSecretStore.SetAsync(profile.SecretReference!.Reference, model.SecretValue ?? string.Empty, cancellationToken);
         // The audit entry records only the secret's source kind, never the value, so the log holds
         // no secret material.
         await this.WriteAuditAsync("secret-set", profile.ProfileId, actor, new Dictionary<string, string> { ["secretSource"] = profile.SecretReference.SourceKind.ToString() }, cancellationToken);
@@ -53,21 +53,21 @@ public sealed partial class AiAdminService
         var profile = await GetProtectedSecretProfileAsync(profileId, cancellationToken);
         // The profile record itself is left unchanged; only the stored secret behind its reference
         // is removed.
-        await this.wcb.DeleteAsync(profile.SecretReference!.Reference, cancellationToken);
+        await this.protectedSecretStore.DeleteAsync(profile.SecretReference!.Reference, cancellationToken);
         await this.WriteAuditAsync("secret-deleted", profile.ProfileId, actor, null, cancellationToken);
     }
 
     public async Task<AiProfileProbeOutcome> ProbeProfileAsync(string profileId, IAiSettings settings, string actor, CancellationToken cancellationToken)
     {
-        var profile = await this.wbz.GetAsync(profileId, cancellationToken) ?? throw new KeyNotFoundException("Das KI-Providerprofil wurde nicht gefunden.");
-        var outcome = await this.wcm.ProbeAsync(profile, settings, cancellationToken);
+        var profile = await this.profileStore.GetAsync(profileId, cancellationToken) ?? throw new KeyNotFoundException("Das KI-Providerprofil wurde nicht gefunden.");
+        var outcome = await this.probeService.ProbeAsync(profile, settings, cancellationToken);
         // Capabilities are persisted only on a successful probe that returned them; a failed probe
         // leaves the stored profile as it was but is still audited below.
         if (outcome.IsSuccess && outcome.Capabilities is not null)
         {
             // The profile is rebuilt with every other field copied so that only
             // ConfiguredCapabilities changes on upsert.
-            await this.wca.UpsertAsync(CloneWithCapabilities(profile, outcome.Capabilities), cancellationToken);
+            await this.profileAdministrationStore.UpsertAsync(CloneWithCapabilities(profile, outcome.Capabilities), cancellationToken);
         }
         // The audit is written with the requested profileId, after the upsert, so a failing upsert
         // leaves no "profile-probed" entry.
@@ -77,7 +77,7 @@ public sealed partial class AiAdminService
 
     private async Task<AiProviderProfile> GetProtectedSecretProfileAsync(string profileId, CancellationToken cancellationToken)
     {
-        var profile = await this.wbz.GetAsync(profileId, cancellationToken) ?? throw new KeyNotFoundException("Das KI-Providerprofil wurde nicht gefunden.");
+        var profile = await this.profileStore.GetAsync(profileId, cancellationToken) ?? throw new KeyNotFoundException("Das KI-Providerprofil wurde nicht gefunden.");
         // A null SecretReference also fails this check, since the null-conditional yields null,
         // which is not equal to LocalProtectedStore.
         if (profile.SecretReference?.SourceKind != AiSecretSourceKind.LocalProtectedStore)
@@ -122,7 +122,7 @@ public sealed partial class AiAdminService
         AiSetupTemplate? source = null;
         if (templateId.HasValue)
         {
-            source = await this.wco.GetCustomTemplateAsync(templateId.Value, cancellationToken)
+            source = await this.providerSetupStore.GetCustomTemplateAsync(templateId.Value, cancellationToken)
                 ?? throw new KeyNotFoundException(SybeNix.WebMvcApplication.Localization.AiProviderSetupLocalization.TemplateNotFound);
         }
         else if (!string.IsNullOrWhiteSpace(sourceTemplateKey))
@@ -132,7 +132,7 @@ public sealed partial class AiAdminService
         }
         else
         {
-            source = this.wcn.FindBuiltInTemplate("builtin:openrouter-balanced-zdr");
+            source = this.providerCatalog.FindBuiltInTemplate("builtin:openrouter-balanced-zdr");
         }
 
         return new SybeNix.WebMvcApplication.Areas.Admin.ViewModels.Home.AdminAiSetupTemplateEditViewModel
@@ -177,7 +177,7 @@ public sealed partial class AiAdminService
             ProviderOrder = SplitLines(model.ProviderOrderText),
             AllowedProviders = SplitLines(model.AllowedProvidersText)
         };
-        await this.wco.UpsertCustomTemplateAsync(template, cancellationToken);
+        await this.providerSetupStore.UpsertCustomTemplateAsync(template, cancellationToken);
         // No profile id applies to templates, so the template id is recorded in the audit details.
         await this.WriteAuditAsync("setup-template-saved", null, actor, new Dictionary<string, string> { ["templateId"] = templateId.ToString("D"), ["providerKind"] = template.ProviderKind.DeclaredName() }, cancellationToken);
     }
@@ -186,9 +186,9 @@ public sealed partial class AiAdminService
     {
         // The lookup makes a missing or unknown id fail with KeyNotFoundException before any
         // delete is attempted.
-        var existing = await this.wco.GetCustomTemplateAsync(templateId, cancellationToken)
+        var existing = await this.providerSetupStore.GetCustomTemplateAsync(templateId, cancellationToken)
             ?? throw new KeyNotFoundException(SybeNix.WebMvcApplication.Localization.AiProviderSetupLocalization.TemplateNotFound);
-        await this.wco.SoftDeleteCustomTemplateAsync(templateId, cancellationToken);
+        await this.providerSetupStore.SoftDeleteCustomTemplateAsync(templateId, cancellationToken);
         await this.WriteAuditAsync("setup-template-deleted", null, actor, new Dictionary<string, string> { ["templateId"] = templateId.ToString("D") }, cancellationToken);
     }
 
@@ -196,7 +196,7 @@ public sealed partial class AiAdminService
     {
         // The page view shows at most the 500 most recent executions; the exports below read up to
         // 5000.
-        var items = await this.wcg.ListRecentAsync(500, cancellationToken);
+        var items = await this.reportingStore.ListRecentAsync(500, cancellationToken);
         return new SybeNix.WebMvcApplication.Areas.Admin.ViewModels.Home.AdminAiUsageViewModel
         {
             Rows = items.Select(ToUsageViewModel).ToArray()
@@ -205,13 +205,13 @@ public sealed partial class AiAdminService
 
     public async Task<byte[]> ExportUsageCsvAsync(CancellationToken cancellationToken)
     {
-        var items = await this.wcg.ListRecentAsync(5000, cancellationToken);
+        var items = await this.reportingStore.ListRecentAsync(5000, cancellationToken);
         return SybeNix.WebMvcApplication.Code.AI.Reporting.AiUsageCsvExporter.Export(items);
     }
 
     public async Task<byte[]> ExportUsageExcelAsync(CancellationToken cancellationToken)
     {
-        var items = await this.wcg.ListRecentAsync(5000, cancellationToken);
+        var items = await this.reportingStore.ListRecentAsync(5000, cancellationToken);
         // Same 5000-row window as the CSV export, so both downloads cover the same executions.
         return SybeNix.WebMvcApplication.Code.AI.Reporting.AiUsageCsvExporter.ExportWorkbook(items);
     }

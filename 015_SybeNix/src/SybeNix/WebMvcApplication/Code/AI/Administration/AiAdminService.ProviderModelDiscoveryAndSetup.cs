@@ -13,7 +13,7 @@ public sealed partial class AiAdminService
         CancellationToken cancellationToken)
     {
         ArgumentNullException.ThrowIfNull(model);
-        var current = wcc.Load();
+        var current = featureSettingsStore.Load();
 
         // Consent is needed only for zones other than on-premises, and only while external egress
         // is still off globally. Consent given in an earlier setup is kept in the global setting.
@@ -47,7 +47,7 @@ public sealed partial class AiAdminService
 
         ValidateTemplateSecret(template, model.SecretSourceKind, model.SecretValue);
 
-        var result = await wcp.DiscoverAsync(new AiProviderDiscoveryRequest
+        var result = await providerDiscoveryClient.DiscoverAsync(new AiProviderDiscoveryRequest
         {
             ProviderKind = model.ProviderKind,
             DataZone = model.DataZone,
@@ -77,7 +77,7 @@ public sealed partial class AiAdminService
 
     AiProviderCatalogEntry GetQuickSetupProvider(AiProviderKind providerKind)
     {
-        var provider = wcn.GetProvider(providerKind);
+        var provider = providerCatalog.GetProvider(providerKind);
         if (!provider.SupportsQuickSetup)
             throw new ArgumentException(
                 SybeNix.WebMvcApplication.Localization.AiProviderSetupLocalization.InvalidProvider);
@@ -116,12 +116,12 @@ public sealed partial class AiAdminService
 
         // The profile and connection ids must be new. Setup never overwrites an existing profile
         // or connection, so a rollback cannot delete data it did not create.
-        if (await wbz.GetAsync(model.ProfileId.Trim(), cancellationToken).ConfigureAwait(false) is not null)
+        if (await profileStore.GetAsync(model.ProfileId.Trim(), cancellationToken).ConfigureAwait(false) is not null)
             throw new ArgumentException(
                 SybeNix.WebMvcApplication.Localization.AiProviderSetupLocalization.ProfileIdAlreadyUsed,
                 nameof(model.ProfileId));
 
-        if (await wco.GetConnectionAsync(model.ConnectionId.Trim(), cancellationToken).ConfigureAwait(false)
+        if (await providerSetupStore.GetConnectionAsync(model.ConnectionId.Trim(), cancellationToken).ConfigureAwait(false)
             is not null)
             throw new ArgumentException(
                 SybeNix.WebMvcApplication.Localization.AiProviderSetupLocalization.ConnectionIdAlreadyUsed,
@@ -150,7 +150,7 @@ public sealed partial class AiAdminService
     RuntimeWebMain.Services.AiSettings CreateEffectiveSettings(
         SybeNix.WebMvcApplication.Areas.Admin.ViewModels.Home.AdminAiProviderSetupViewModel model)
     {
-        var current = wcc.Load();
+        var current = featureSettingsStore.Load();
         // A probe needs AI enabled, either already in global settings or requested in this setup.
         if (!current.Enabled && !model.EnableAiFeatures)
         {
@@ -193,23 +193,23 @@ public sealed partial class AiAdminService
         var state = new SetupPersistenceState();
         try
         {
-            await wco.UpsertConnectionAsync(connection, cancellationToken).ConfigureAwait(false);
+            await providerSetupStore.UpsertConnectionAsync(connection, cancellationToken).ConfigureAwait(false);
             state.ConnectionStored = true;
             // Only a protected local secret is written to the secret store. Other source kinds
             // have no stored value to clean up, so SecretStored stays false for them.
             if (connection.SecretSourceKind == RuntimeWebMain.AI.AiSecretSourceKind.ProtectedLocal)
             {
-                await wcb.SetAsync(connection.SecretReference!, model.SecretValue!, cancellationToken)
+                await protectedSecretStore.SetAsync(connection.SecretReference!, model.SecretValue!, cancellationToken)
                     .ConfigureAwait(false);
                 state.SecretStored = true;
             }
 
             // The first write always stores the profile as disabled. A profile that has not been
             // probed never becomes active, even if a later step fails before rollback finishes.
-            await wca.UpsertAsync(CloneProfile(profile, false, profile.ConfiguredCapabilities),
+            await profileAdministrationStore.UpsertAsync(CloneProfile(profile, false, profile.ConfiguredCapabilities),
                 cancellationToken).ConfigureAwait(false);
             state.ProfileStored = true;
-            await wco.UpsertBindingAsync(new AiProviderProfileBinding
+            await providerSetupStore.UpsertBindingAsync(new AiProviderProfileBinding
             {
                 ProfileId = profile.ProfileId,
                 ConnectionId = connection.ConnectionId,
@@ -218,9 +218,9 @@ public sealed partial class AiAdminService
 
             // The probe runs with the effective settings rather than the stored ones, so a setup
             // can be tested before AI features or external egress are switched on globally.
-            var probe = await wcm.ProbeAsync(profile, effectiveSettings, cancellationToken)
+            var probe = await probeService.ProbeAsync(profile, effectiveSettings, cancellationToken)
                 .ConfigureAwait(false);
-            await wco.UpdateProbeAsync(connection.ConnectionId, probe.IsSuccess, probe.Message,
+            await providerSetupStore.UpdateProbeAsync(connection.ConnectionId, probe.IsSuccess, probe.Message,
                 cancellationToken).ConfigureAwait(false);
             // Approved feature settings are stored only after the probe result is known. The probe
             // outcome decides whether the consent given in the request takes effect.
@@ -233,7 +233,7 @@ public sealed partial class AiAdminService
                 probe.IsSuccess && probe.Capabilities is not null
                     ? probe.Capabilities
                     : profile.ConfiguredCapabilities);
-            await wca.UpsertAsync(finalProfile, cancellationToken).ConfigureAwait(false);
+            await profileAdministrationStore.UpsertAsync(finalProfile, cancellationToken).ConfigureAwait(false);
             // Standard assignments are created only for an enabled profile. The state is passed
             // along so the rollback can also remove any assignments created here.
             if (finalProfile.IsEnabled)
@@ -261,10 +261,10 @@ public sealed partial class AiAdminService
         AiProviderKind providerKind,
         CancellationToken cancellationToken)
     {
-        var customTemplates = await wco.ListCustomTemplatesAsync(cancellationToken).ConfigureAwait(false);
+        var customTemplates = await providerSetupStore.ListCustomTemplatesAsync(cancellationToken).ConfigureAwait(false);
         // Sort order: recommended templates first, then by popularity rank ascending. Ties go to
         // built-in before custom, then to display name ignoring case in the current culture.
-        return wcn.ListBuiltInTemplates(providerKind)
+        return providerCatalog.ListBuiltInTemplates(providerKind)
             .Concat(customTemplates.Where(item => item.ProviderKind == providerKind))
             .OrderByDescending(item => item.IsRecommended)
             .ThenBy(item => item.PopularityRank)
@@ -275,13 +275,13 @@ public sealed partial class AiAdminService
 
     async Task<AiSetupTemplate?> FindTemplateAsync(string templateKey, CancellationToken cancellationToken)
     {
-        var builtIn = wcn.FindBuiltInTemplate(templateKey);
+        var builtIn = providerCatalog.FindBuiltInTemplate(templateKey);
         if (builtIn is not null) return builtIn;
         // Custom template keys take the form "custom:" followed by a Guid. The [7..] slice skips
         // exactly those seven prefix characters. Any other unknown key yields null.
         if (!templateKey.StartsWith("custom:", StringComparison.Ordinal) ||
             !Guid.TryParse(templateKey[7..], out var customId)) return null;
-        return await wco.GetCustomTemplateAsync(customId, cancellationToken).ConfigureAwait(false);
+        return await providerSetupStore.GetCustomTemplateAsync(customId, cancellationToken).ConfigureAwait(false);
     }
 
     async Task<string> FindAvailableProfileIdAsync(string basis, CancellationToken cancellationToken)
@@ -291,7 +291,7 @@ public sealed partial class AiAdminService
         for (var index = 1; index <= 100; index++)
         {
             var candidate = index == 1 ? basis : $"{basis}-{index}";
-            if (await wbz.GetAsync(candidate, cancellationToken).ConfigureAwait(false) is null)
+            if (await profileStore.GetAsync(candidate, cancellationToken).ConfigureAwait(false) is null)
                 return candidate;
         }
 
@@ -304,7 +304,7 @@ public sealed partial class AiAdminService
         for (var index = 1; index <= 100; index++)
         {
             var candidate = index == 1 ? basis : $"{basis}-{index}";
-            if (!await wco.ConnectionIdExistsAsync(candidate, cancellationToken).ConfigureAwait(false))
+            if (!await providerSetupStore.ConnectionIdExistsAsync(candidate, cancellationToken).ConfigureAwait(false))
                 return candidate;
         }
 
