@@ -67,7 +67,7 @@ namespace SybeNix.WebMvcApplication.Areas.Project.Controllers
             // The feature setting is checked before the capability id, so a project with the
             // feature switched off gives NotFound for any capability. Unknown capability ids are
             // rejected here too, before any item lookup.
-            if (!xom.IsEffectiveEnabled(project)
+            if (!_actionSettings.IsEffectiveEnabled(project)
                 || !IsDetailCapability(capabilityId))
             {
                 return NotFound();
@@ -100,7 +100,7 @@ namespace SybeNix.WebMvcApplication.Areas.Project.Controllers
 
                 try
                 {
-                    return Ok(xol.CreateRequirementWordImportActionContext(
+                    return Ok(_actionService.CreateRequirementWordImportActionContext(
                         project,
                         user,
                         actionAuthorization.Actor,
@@ -114,7 +114,7 @@ namespace SybeNix.WebMvcApplication.Areas.Project.Controllers
                     // without an inner exception turns into NotFound with no log entry.
                     if (exception.InnerException != null)
                     {
-                        xog.LogWarning(
+                        _logger.LogWarning(
                             exception,
                             "Requirements Word-import action context creation failed.");
                     }
@@ -126,7 +126,7 @@ namespace SybeNix.WebMvcApplication.Areas.Project.Controllers
 
             if (capabilityId == "project.test-library.import-from-project")
             {
-                var context = xol.CreateProjectImportActionContext(
+                var context = _actionService.CreateProjectImportActionContext(
                     project,
                     user,
                     sourceProjectId,
@@ -139,7 +139,7 @@ namespace SybeNix.WebMvcApplication.Areas.Project.Controllers
 
             if (capabilityId == "project.presentation-settings.update")
             {
-                var context = xol.CreatePresentationSettingsActionContext(
+                var context = _actionService.CreatePresentationSettingsActionContext(
                     project,
                     user);
                 return context == null ? NotFound() : Ok(context);

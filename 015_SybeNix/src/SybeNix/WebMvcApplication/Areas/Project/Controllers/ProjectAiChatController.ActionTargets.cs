@@ -39,7 +39,7 @@ public sealed partial class ProjectAiChatController : ProjectMvcBaseController
 
         // A disabled feature also answers NotFound. The capability check comes only after this, so
         // a bad capability id reveals nothing to a user who is not allowed.
-        if (!xom.IsEffectiveEnabled(project!))
+        if (!_actionSettings.IsEffectiveEnabled(project!))
             return NotFound();
 
         if (!IsTargetedProjectAction(capabilityId))

@@ -52,13 +52,13 @@ public sealed partial class ProjectAiChatController : ProjectMvcBaseController
         // logging.
         try
         {
-            await xox.DeleteChatAsync(chatId, turnId, project, user, cancellationToken);
+            await _feedbackService.DeleteChatAsync(chatId, turnId, project, user, cancellationToken);
             return Ok(new { isSuccess = true });
         }
         catch (KeyNotFoundException exception)
         {
             AiControllerExceptionDiagnostics.LogHandledAiException(
-                this.xog,
+                this._logger,
                 exception,
                 nameof(ProjectAiChatController),
                 nameof(DeleteChatFeedback));
@@ -82,7 +82,7 @@ public sealed partial class ProjectAiChatController : ProjectMvcBaseController
 
         try
         {
-            var state = await xox.SaveActionAsync(
+            var state = await _feedbackService.SaveActionAsync(
                 auditId, request.CapabilityId, project, user,
                 request.Sentiment, request.Reason, cancellationToken);
             // The saved feedback state is returned so the page can show it without reloading.
@@ -91,7 +91,7 @@ public sealed partial class ProjectAiChatController : ProjectMvcBaseController
         catch (ArgumentException exception)
         {
             AiControllerExceptionDiagnostics.LogHandledAiException(
-                this.xog,
+                this._logger,
                 exception,
                 nameof(ProjectAiChatController),
                 nameof(SaveActionFeedback));
@@ -100,7 +100,7 @@ public sealed partial class ProjectAiChatController : ProjectMvcBaseController
         catch (KeyNotFoundException exception)
         {
             AiControllerExceptionDiagnostics.LogHandledAiException(
-                this.xog,
+                this._logger,
                 exception,
                 nameof(ProjectAiChatController),
                 nameof(SaveActionFeedback));
@@ -119,13 +119,13 @@ public sealed partial class ProjectAiChatController : ProjectMvcBaseController
 
         try
         {
-            await xox.DeleteActionAsync(auditId, capabilityId, project, user, cancellationToken);
+            await _feedbackService.DeleteActionAsync(auditId, capabilityId, project, user, cancellationToken);
             return Ok(new { isSuccess = true });
         }
         catch (ArgumentException exception)
         {
             AiControllerExceptionDiagnostics.LogHandledAiException(
-                this.xog,
+                this._logger,
                 exception,
                 nameof(ProjectAiChatController),
                 nameof(DeleteActionFeedback));
@@ -134,7 +134,7 @@ public sealed partial class ProjectAiChatController : ProjectMvcBaseController
         catch (KeyNotFoundException exception)
         {
             AiControllerExceptionDiagnostics.LogHandledAiException(
-                this.xog,
+                this._logger,
                 exception,
                 nameof(ProjectAiChatController),
                 nameof(DeleteActionFeedback));
@@ -220,7 +220,7 @@ public sealed partial class ProjectAiChatController : ProjectMvcBaseController
             return NotFound();
             // Chats are scoped by both the project's unique id and the user id, which is formatted
             // with the invariant culture so the key is the same under any request culture.
-            var chats = await xoj.ListAsync(project.UniqueIDAsString, user.ID.ToString(CultureInfo.InvariantCulture), cancellationToken);
+            var chats = await _historyStore.ListAsync(project.UniqueIDAsString, user.ID.ToString(CultureInfo.InvariantCulture), cancellationToken);
         return Ok(chats);
     }
 
@@ -235,7 +235,7 @@ public sealed partial class ProjectAiChatController : ProjectMvcBaseController
                 AiAccessAction.Chat,
                 cancellationToken))
             return NotFound();
-        var conversation = await xoj.GetAsync(chatId, project.UniqueIDAsString, user.ID.ToString(CultureInfo.InvariantCulture), cancellationToken);
+        var conversation = await _historyStore.GetAsync(chatId, project.UniqueIDAsString, user.ID.ToString(CultureInfo.InvariantCulture), cancellationToken);
         // The conversation context is re-authorized for the current user before it is relocalized,
         // so each response reflects the caller's present access rather than access at the time the
         // chat was saved. A chat that is missing for this project and user gives 404, which looks
@@ -265,9 +265,9 @@ public sealed partial class ProjectAiChatController : ProjectMvcBaseController
         {
             Evidence = turn.Evidence with
             {
-                SuggestedActions = this.xoo.Relocalize(turn.Evidence.SuggestedActions),
+                SuggestedActions = this._suggestedActionResolver.Relocalize(turn.Evidence.SuggestedActions),
                 AnswerPassport = turn.Evidence.AnswerPassport
-                                 ?? this.xos.CreateLegacy(turn.Evidence)
+                                 ?? this._answerPassportBuilder.CreateLegacy(turn.Evidence)
             }
         }));
 
@@ -295,12 +295,12 @@ public sealed partial class ProjectAiChatController : ProjectMvcBaseController
             return NotFound();
         try
         {
-            await xoj.RenameAsync(chatId, project.UniqueIDAsString, user.ID.ToString(CultureInfo.InvariantCulture), request.Title, cancellationToken);
+            await _historyStore.RenameAsync(chatId, project.UniqueIDAsString, user.ID.ToString(CultureInfo.InvariantCulture), request.Title, cancellationToken);
         }
         catch (ArgumentException exception)
         {
             AiControllerExceptionDiagnostics.LogHandledAiException(
-                this.xog,
+                this._logger,
                 exception,
                 nameof(ProjectAiChatController),
                 nameof(Rename));
@@ -311,7 +311,7 @@ public sealed partial class ProjectAiChatController : ProjectMvcBaseController
         catch (KeyNotFoundException exception)
         {
             AiControllerExceptionDiagnostics.LogHandledAiException(
-                this.xog,
+                this._logger,
                 exception,
                 nameof(ProjectAiChatController),
                 nameof(Rename));
@@ -339,12 +339,12 @@ public sealed partial class ProjectAiChatController : ProjectMvcBaseController
             return NotFound();
         try
         {
-            await xoj.SetPinnedAsync(chatId, project.UniqueIDAsString, user.ID.ToString(CultureInfo.InvariantCulture), request.IsPinned, cancellationToken);
+            await _historyStore.SetPinnedAsync(chatId, project.UniqueIDAsString, user.ID.ToString(CultureInfo.InvariantCulture), request.IsPinned, cancellationToken);
         }
         catch (KeyNotFoundException exception)
         {
             AiControllerExceptionDiagnostics.LogHandledAiException(
-                this.xog,
+                this._logger,
                 exception,
                 nameof(ProjectAiChatController),
                 nameof(Pin));
@@ -369,12 +369,12 @@ public sealed partial class ProjectAiChatController : ProjectMvcBaseController
         try
         {
             // Deleting a chat that is not found for this project and user gives 404, not success.
-            await xoj.DeleteAsync(chatId, project.UniqueIDAsString, user.ID.ToString(CultureInfo.InvariantCulture), cancellationToken);
+            await _historyStore.DeleteAsync(chatId, project.UniqueIDAsString, user.ID.ToString(CultureInfo.InvariantCulture), cancellationToken);
         }
         catch (KeyNotFoundException exception)
         {
             AiControllerExceptionDiagnostics.LogHandledAiException(
-                this.xog,
+                this._logger,
                 exception,
                 nameof(ProjectAiChatController),
                 nameof(Delete));
@@ -391,7 +391,7 @@ public sealed partial class ProjectAiChatController : ProjectMvcBaseController
     /// in UTC at the moment of the call.
     /// </summary>
     private Task PersistTerminalFailureAsync(Guid executionId, SybeNix.Runtime.Code.BusinessLogic.Projects.Project project, SybeNix.Runtime.Code.BusinessLogic.UserManagement.User user, AiExecutionStatus executionStatus, AiErrorModel? error, CancellationToken cancellationToken)
-        => xoj.FailTurnAsync(
+        => _historyStore.FailTurnAsync(
             executionId,
             project.UniqueIDAsString,
             user.ID.ToString(CultureInfo.InvariantCulture),

@@ -270,7 +270,7 @@ public sealed partial class ProjectAiChatController : ProjectMvcBaseController
         {
             // The idempotency key goes through to Prepare; when a request is repeated with the
             // same key, IsReplay in the response says the earlier result was returned.
-            var handle = xol.Prepare(
+            var handle = _actionService.Prepare(
                 project,
                 user,
                 CreateWebActionAuthorization(project, user),
@@ -331,7 +331,7 @@ public sealed partial class ProjectAiChatController : ProjectMvcBaseController
         {
             // Authorization is built again from the current request instead of being carried over
             // from the prepare call, so a change in rights between the two steps is seen here.
-            var handle = xol.Commit(
+            var handle = _actionService.Commit(
                 project,
                 user,
                 CreateWebActionAuthorization(project, user),
@@ -354,16 +354,16 @@ public sealed partial class ProjectAiChatController : ProjectMvcBaseController
     }
 
     /// <summary>
-    /// A personal quality lens needs an active user and the setting read by xom.IsEffectiveEnabled
+    /// A personal quality lens needs an active user and the setting read by _actionSettings.IsEffectiveEnabled
     /// for this project; both must hold.
     /// </summary>
     private bool CanCreatePersonalQualityLens(
         Project project,
         User user) => user.IsActive &&
-                      xom.IsEffectiveEnabled(project);
+                      _actionSettings.IsEffectiveEnabled(project);
 
     /// <summary>
-    /// Asks xoh for a Chat access decision; only IsAllowed is used, so the reason for a denial is
+    /// Asks _availabilityService for a Chat access decision; only IsAllowed is used, so the reason for a denial is
     /// not passed on.
     /// </summary>
     private async Task<bool> CanAccessProjectChatAsync(
@@ -371,7 +371,7 @@ public sealed partial class ProjectAiChatController : ProjectMvcBaseController
         User user,
         CancellationToken cancellationToken)
     {
-        var decision = await xoh.EvaluateAccessAsync(
+        var decision = await _availabilityService.EvaluateAccessAsync(
             project,
             user,
             AiAccessAction.Chat,
@@ -408,7 +408,7 @@ public sealed partial class ProjectAiChatController : ProjectMvcBaseController
         // helpers below use exact ordinal comparison.
         return new AiActionAuthorizationContext(
             binding,
-            xom.IsEffectiveEnabled(project),
+            _actionSettings.IsEffectiveEnabled(project),
             new HashSet<string>(
                 [
                     "project.test-unit.create",

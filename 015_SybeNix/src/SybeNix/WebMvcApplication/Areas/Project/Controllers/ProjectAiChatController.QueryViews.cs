@@ -168,8 +168,8 @@ public sealed partial class ProjectAiChatController : ProjectMvcBaseController
         if (user is not { IsActive: true }) return StatusCode(StatusCodes.Status403Forbidden);
         Response.Headers.CacheControl = "private, no-store";
         try { return action(project!, user); }
-        catch (McpInvalidParamsException ex) { xog.LogInformation(ex, "An invalid test case query was rejected."); return InvalidQueryView(); }
-        catch (UnauthorizedAccessException ex) { xog.LogInformation(ex, "A query view user no longer has an active project identity."); return StatusCode(StatusCodes.Status403Forbidden); }
+        catch (McpInvalidParamsException ex) { _logger.LogInformation(ex, "An invalid test case query was rejected."); return InvalidQueryView(); }
+        catch (UnauthorizedAccessException ex) { _logger.LogInformation(ex, "A query view user no longer has an active project identity."); return StatusCode(StatusCodes.Status403Forbidden); }
     }
 
     private IActionResult InvalidQueryView() => BadRequest(new { error = WebUiRes.UiSavedViewsInvalid_Manual });
@@ -196,19 +196,19 @@ public sealed partial class ProjectAiChatController : ProjectMvcBaseController
 
         try
         {
-            var result = await xow.RunAsync(request.PackId, project!, user!, AiAccessAction.Chat,
+            var result = await _questionPackRunner.RunAsync(request.PackId, project!, user!, AiAccessAction.Chat,
                 false, cancellationToken);
             return Ok(result);
         }
         catch (UnauthorizedAccessException ex)
         {
-            AiControllerExceptionDiagnostics.LogHandledAiException(xog, ex,
+            AiControllerExceptionDiagnostics.LogHandledAiException(_logger, ex,
                 nameof(ProjectAiChatController), nameof(RunQuestionPack));
             return NotFound();
         }
         catch (KeyNotFoundException ex)
         {
-            AiControllerExceptionDiagnostics.LogHandledAiException(xog, ex,
+            AiControllerExceptionDiagnostics.LogHandledAiException(_logger, ex,
                 nameof(ProjectAiChatController), nameof(RunQuestionPack));
             return NotFound();
         }

@@ -60,12 +60,12 @@ public sealed partial class ProjectAiChatController : ProjectMvcBaseController
 				return new ProjectAiContextReference(entity, normalizedIds[index], "web-selection");
 			}))).ToArray());
 			ProjectAiContextResolution resolution =
-				this.xon.Resolve(envelope, project, user, cancellationToken);
+				this._contextResolver.Resolve(envelope, project, user, cancellationToken);
 			return new InitialProjectAiContext(resolution.Snapshot, null);
 		}
 		catch (ArgumentException exception)
 		{
-			AiControllerExceptionDiagnostics.LogHandledAiException(this.xog, exception, nameof(ProjectAiChatController),
+			AiControllerExceptionDiagnostics.LogHandledAiException(this._logger, exception, nameof(ProjectAiChatController),
 				nameof(ResolveInitialContext));
 			return new InitialProjectAiContext(null, exception.Message);
 		}
@@ -96,7 +96,7 @@ public sealed partial class ProjectAiChatController : ProjectMvcBaseController
 		{
 			// Authorization is rechecked by resolving the stored references again under the
 			// snapshot's own version; any ArgumentException from Resolve counts as not authorized.
-			this.xon.Resolve((new ProjectAiContextEnvelope(snapshot.Version, (snapshot.References).Select(((reference) =>
+			this._contextResolver.Resolve((new ProjectAiContextEnvelope(snapshot.Version, (snapshot.References).Select(((reference) =>
 			{
 				return new ProjectAiContextReference(reference.Entity, reference.Id, "stored-chat");
 			})).ToArray())), project, user, cancellationToken);
@@ -104,7 +104,7 @@ public sealed partial class ProjectAiChatController : ProjectMvcBaseController
 		}
 		catch (ArgumentException exception)
 		{
-			AiControllerExceptionDiagnostics.LogHandledAiException(this.xog, exception, nameof(ProjectAiChatController),
+			AiControllerExceptionDiagnostics.LogHandledAiException(this._logger, exception, nameof(ProjectAiChatController),
 				nameof(IsStoredContextAuthorized));
 			return false;
 		}
@@ -137,7 +137,7 @@ public sealed partial class ProjectAiChatController : ProjectMvcBaseController
 		{
 			return invalidScope;
 		}
-		AiFoundationCapabilitiesModel? capabilities = await this.xoh.GetAvailableCapabilitiesAsync(
+		AiFoundationCapabilitiesModel? capabilities = await this._availabilityService.GetAvailableCapabilitiesAsync(
 			this.HttpContext, project, user,
 			SybeNix.WebMvcApplication.Code.AI.Access.AiAccessAction.Chat, true,
 			cancellationToken);
@@ -149,7 +149,7 @@ public sealed partial class ProjectAiChatController : ProjectMvcBaseController
 		}
 		try
 		{
-			ProjectAiChatSubmission submission = await this.xoi.SubmitAsync(request.ChatId, request.Message,
+			ProjectAiChatSubmission submission = await this._orchestrator.SubmitAsync(request.ChatId, request.Message,
 				request.Context, request.CreateTurnOrigin(), project, user, this.HttpContext,
 				Math.Max(1, capabilities.MaximumOutputTokens), capabilities.ProviderCapabilities?.MaximumContextTokens,
 				cancellationToken);
@@ -158,7 +158,7 @@ public sealed partial class ProjectAiChatController : ProjectMvcBaseController
 		}
 		catch (ArgumentException exception)
 		{
-			AiControllerExceptionDiagnostics.LogHandledAiException(this.xog, exception, nameof(ProjectAiChatController),
+			AiControllerExceptionDiagnostics.LogHandledAiException(this._logger, exception, nameof(ProjectAiChatController),
 				nameof(Submit));
 			return this.BadRequest(new
 				{ message = exception.Message }
@@ -166,7 +166,7 @@ public sealed partial class ProjectAiChatController : ProjectMvcBaseController
 		}
 		catch (InvalidOperationException exception)
 		{
-			AiControllerExceptionDiagnostics.LogHandledAiException(this.xog, exception, nameof(ProjectAiChatController),
+			AiControllerExceptionDiagnostics.LogHandledAiException(this._logger, exception, nameof(ProjectAiChatController),
 				nameof(Submit));
 			return this.Conflict(new
 				{ message = exception.Message }
@@ -174,7 +174,7 @@ public sealed partial class ProjectAiChatController : ProjectMvcBaseController
 		}
 		catch (AiGatewayException exception)
 		{
-			AiControllerExceptionDiagnostics.LogHandledAiException(this.xog, exception, nameof(ProjectAiChatController),
+			AiControllerExceptionDiagnostics.LogHandledAiException(this._logger, exception, nameof(ProjectAiChatController),
 				nameof(Submit));
 			return MapGatewayError(exception.Error);
 		}
@@ -288,10 +288,10 @@ public sealed partial class ProjectAiChatController : ProjectMvcBaseController
 		}
 		try
 		{
-			ProjectAiChatExcelFile? file = await this.xok.CreateAsync(chatId, turnId, resultId, project, user, cancellationToken);
+			ProjectAiChatExcelFile? file = await this._excelExportService.CreateAsync(chatId, turnId, resultId, project, user, cancellationToken);
 			if (file == null)
 			{
-				this.xog.LogWarning("AI chat Excel export was not available for chat {ChatId}, turn {TurnId}, result {ResultId}.", chatId, turnId, resultId);
+				this._logger.LogWarning("AI chat Excel export was not available for chat {ChatId}, turn {TurnId}, result {ResultId}.", chatId, turnId, resultId);
 				return this.NotFound();
 			}
 			// The export holds project data, so it must not be cached by shared caches or the
@@ -303,7 +303,7 @@ public sealed partial class ProjectAiChatController : ProjectMvcBaseController
 		}
 		catch (Exception exception) when (exception is InvalidOperationException or ProjectKnowledgeQueryException)
 		{
-			this.xog.LogWarning(exception, "AI chat Excel export failed for chat {ChatId}, turn {TurnId}, result {ResultId}.", chatId, turnId, resultId);
+			this._logger.LogWarning(exception, "AI chat Excel export failed for chat {ChatId}, turn {TurnId}, result {ResultId}.", chatId, turnId, resultId);
 			return this.NotFound();
 		}
 	}
@@ -325,7 +325,7 @@ public sealed partial class ProjectAiChatController : ProjectMvcBaseController
 		try
 		{
 			AiExecutionSnapshotModel snapshot =
-				await this.xoi.GetAsync(id, project, user, this.HttpContext, cancellationToken);
+				await this._orchestrator.GetAsync(id, project, user, this.HttpContext, cancellationToken);
 			// Anything other than queued, running or succeeded is terminal, so the failure is
 			// recorded on the chat turn during polling as well, not only when the result is
 			// fetched.
@@ -340,7 +340,7 @@ public sealed partial class ProjectAiChatController : ProjectMvcBaseController
 		}
 		catch (AiGatewayException exception)
 		{
-			AiControllerExceptionDiagnostics.LogHandledAiException(this.xog, exception, nameof(ProjectAiChatController),
+			AiControllerExceptionDiagnostics.LogHandledAiException(this._logger, exception, nameof(ProjectAiChatController),
 				nameof(Status));
 			return MapGatewayError(exception.Error);
 		}
@@ -363,7 +363,7 @@ public sealed partial class ProjectAiChatController : ProjectMvcBaseController
 		try
 		{
 			AiExecutionSnapshotModel snapshot =
-				await this.xoi.GetAsync(id, project, user, this.HttpContext, cancellationToken);
+				await this._orchestrator.GetAsync(id, project, user, this.HttpContext, cancellationToken);
 			// Still in progress: answer 202 with the polling flag set instead of a result.
 			if (snapshot.Status is (AiExecutionStatus.Queued or AiExecutionStatus.Running))
 			{
@@ -386,7 +386,7 @@ public sealed partial class ProjectAiChatController : ProjectMvcBaseController
 			// The turn is completed before the answer is returned, so a successful fetch always
 			// leaves the answer saved to chat history. The model id falls back from effective to
 			// requested to empty, and the completion time falls back to now.
-			await this.xoj.CompleteTurnAsync(id, project.UniqueIDAsString,
+			await this._historyStore.CompleteTurnAsync(id, project.UniqueIDAsString,
 				user.ID.ToString(CultureInfo.InvariantCulture), answer, snapshot.Result.ProviderKind.DeclaredName(),
 				snapshot.Result.EffectiveModelId ?? snapshot.Result.RequestedModelId ?? string.Empty,
 				snapshot.CompletedUtc ?? DateTime.UtcNow, cancellationToken);
@@ -396,7 +396,7 @@ public sealed partial class ProjectAiChatController : ProjectMvcBaseController
 		}
 		catch (AiGatewayException exception)
 		{
-			AiControllerExceptionDiagnostics.LogHandledAiException(this.xog, exception, nameof(ProjectAiChatController),
+			AiControllerExceptionDiagnostics.LogHandledAiException(this._logger, exception, nameof(ProjectAiChatController),
 				nameof(Result));
 			return MapGatewayError(exception.Error);
 		}
@@ -421,15 +421,15 @@ public sealed partial class ProjectAiChatController : ProjectMvcBaseController
 		{
 			// The turn is marked cancelled only after the gateway accepts the cancel; if the
 			// gateway throws, the turn is left untouched.
-			await this.xoi.CancelAsync(id, project, user, this.HttpContext, cancellationToken);
-			await this.xoj.FailTurnAsync(id, project.UniqueIDAsString, user.ID.ToString(CultureInfo.InvariantCulture), ProjectAiChatTurnStatus.Cancelled, ProjectAiChatLocalization.AnalysisCancelled, DateTime.UtcNow, cancellationToken);
+			await this._orchestrator.CancelAsync(id, project, user, this.HttpContext, cancellationToken);
+			await this._historyStore.FailTurnAsync(id, project.UniqueIDAsString, user.ID.ToString(CultureInfo.InvariantCulture), ProjectAiChatTurnStatus.Cancelled, ProjectAiChatLocalization.AnalysisCancelled, DateTime.UtcNow, cancellationToken);
 			return this.Accepted(new
 				{ accepted = true }
 			);
 		}
 		catch (AiGatewayException exception)
 		{
-			AiControllerExceptionDiagnostics.LogHandledAiException(this.xog, exception, nameof(ProjectAiChatController),
+			AiControllerExceptionDiagnostics.LogHandledAiException(this._logger, exception, nameof(ProjectAiChatController),
 				nameof(Cancel));
 			return MapGatewayError(exception.Error);
 		}
@@ -451,12 +451,12 @@ public sealed partial class ProjectAiChatController : ProjectMvcBaseController
 		}
 		try
 		{
-			IReadOnlyList<AiFeedbackPublicState> states = await this.xox.ListChatAsync(chatId, project, user, cancellationToken);
+			IReadOnlyList<AiFeedbackPublicState> states = await this._feedbackService.ListChatAsync(chatId, project, user, cancellationToken);
 			return this.Ok(states);
 		}
 		catch (KeyNotFoundException exception)
 		{
-			AiControllerExceptionDiagnostics.LogHandledAiException(this.xog, exception, nameof(ProjectAiChatController), nameof(ListChatFeedback));
+			AiControllerExceptionDiagnostics.LogHandledAiException(this._logger, exception, nameof(ProjectAiChatController), nameof(ListChatFeedback));
 			return this.NotFound();
 		}
 	}
@@ -484,19 +484,19 @@ public sealed partial class ProjectAiChatController : ProjectMvcBaseController
 		}
 		try
 		{
-			AiFeedbackPublicState state = await this.xox.SaveChatAsync(chatId, turnId, project, user, request.Sentiment, request.Reason, cancellationToken);
+			AiFeedbackPublicState state = await this._feedbackService.SaveChatAsync(chatId, turnId, project, user, request.Sentiment, request.Reason, cancellationToken);
 			return this.Ok(state);
 		}
 		catch (ArgumentException exception)
 		{
-			AiControllerExceptionDiagnostics.LogHandledAiException(this.xog, exception, nameof(ProjectAiChatController), nameof(SaveChatFeedback));
+			AiControllerExceptionDiagnostics.LogHandledAiException(this._logger, exception, nameof(ProjectAiChatController), nameof(SaveChatFeedback));
 			return this.BadRequest(new
 				{ message = AiFeedbackLocalization.Invalid }
 				);
 		}
 		catch (KeyNotFoundException exception)
 		{
-			AiControllerExceptionDiagnostics.LogHandledAiException(this.xog, exception, nameof(ProjectAiChatController), nameof(SaveChatFeedback));
+			AiControllerExceptionDiagnostics.LogHandledAiException(this._logger, exception, nameof(ProjectAiChatController), nameof(SaveChatFeedback));
 			return this.NotFound();
 		}
 	}

@@ -178,7 +178,7 @@ public sealed partial class ProjectAiChatController : ProjectMvcBaseController
         {
             // Rejections are logged at Information level because they come from client input or
             // concurrent edits.
-            xog.LogInformation(
+            _logger.LogInformation(
                 exception,
                 "A team query view request was rejected.");
 
@@ -469,11 +469,11 @@ public sealed partial class ProjectAiChatController : ProjectMvcBaseController
         {
             Evidence = turn.Evidence with
             {
-                SuggestedActions = xoo.Relocalize(
+                SuggestedActions = _suggestedActionResolver.Relocalize(
                     turn.Evidence.SuggestedActions),
 
                 AnswerPassport = turn.Evidence.AnswerPassport
-                    ?? xos.CreateLegacy(
+                    ?? _answerPassportBuilder.CreateLegacy(
                         turn.Evidence)
             }
         };
