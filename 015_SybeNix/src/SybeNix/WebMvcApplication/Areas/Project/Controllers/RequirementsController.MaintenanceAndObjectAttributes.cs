@@ -62,7 +62,7 @@ namespace SybeNix.WebMvcApplication.Areas.Project.Controllers
                 return context.Item4;
             }
 
-            var result = await xtp.SaveBaselineAsync(
+            var result = await requirementMaintenanceService.SaveBaselineAsync(
                 context.Item1,
                 context.Item2,
                 context.Item3,
@@ -85,7 +85,7 @@ namespace SybeNix.WebMvcApplication.Areas.Project.Controllers
                 return context.Item4;
             }
 
-            var result = await xtp.SaveDecisionAsync(
+            var result = await requirementMaintenanceService.SaveDecisionAsync(
                 context.Item1,
                 context.Item2,
                 context.Item3,
@@ -107,7 +107,7 @@ namespace SybeNix.WebMvcApplication.Areas.Project.Controllers
                 return context.Item4;
             }
 
-            var result = await xtp.DeleteBaselineAsync(
+            var result = await requirementMaintenanceService.DeleteBaselineAsync(
                 context.Item1,
                 context.Item2,
                 context.Item3,
@@ -146,7 +146,7 @@ namespace SybeNix.WebMvcApplication.Areas.Project.Controllers
                 return (project, user, null, BadRequest());
             }
             // A denied AI access check answers NotFound rather than Forbidden.
-            var access = await xtm.EvaluateAsync(project, user, AiAccessAction.Execution, true, cancellationToken);
+            var access = await aiAccessEvaluator.EvaluateAsync(project, user, AiAccessAction.Execution, true, cancellationToken);
             if(!access.IsAllowed)
             {
                 return (project, user, null, NotFound());

@@ -41,8 +41,8 @@ namespace SybeNix.WebMvcApplication.Areas.Project.Controllers
       private readonly GarravioRequirementTestGenerationOrchestrator requirementTestGenerationOrchestrator;
       private readonly GarravioRequirementTestGenerationCommitService requirementTestGenerationCommitService;
       private readonly AiFeatureAvailabilityService aiAvailabilityService;
-      private readonly RequirementMaintenanceService xtp;
-      private readonly AiAccessEvaluator xtm;
+      private readonly RequirementMaintenanceService requirementMaintenanceService;
+      private readonly AiAccessEvaluator aiAccessEvaluator;
       private readonly GarravioRequirementReviewOrchestrator requirementReviewOrchestrator;
 
       public RequirementsController(
@@ -59,8 +59,8 @@ namespace SybeNix.WebMvcApplication.Areas.Project.Controllers
          this.requirementTestGenerationOrchestrator = requirementTestGenerationOrchestrator;
          this.requirementTestGenerationCommitService = requirementTestGenerationCommitService;
          this.aiAvailabilityService = aiAvailabilityService;
-         xtp = requirementMaintenance;
-         xtm = aiAccess;
+         requirementMaintenanceService = requirementMaintenance;
+         aiAccessEvaluator = aiAccess;
       }
 
       [HttpGet("chapter/{id:int}")]
