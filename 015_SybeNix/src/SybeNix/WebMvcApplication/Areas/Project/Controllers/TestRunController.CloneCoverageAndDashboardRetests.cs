@@ -222,22 +222,22 @@ public sealed partial class TestRunController : ProjectMvcBaseController
                     }
                     catch (UnauthorizedAccessException ex)
                     {
-                        xvq.LogWarning(ex, "Public retest creation was rejected.");
+                        _logger.LogWarning(ex, "Public retest creation was rejected.");
                         return HttpForbiddenResult();
                     }
                     catch (KeyNotFoundException ex)
                     {
-                        xvq.LogWarning(ex, "Public retest creation was rejected.");
+                        _logger.LogWarning(ex, "Public retest creation was rejected.");
                         return HttpForbiddenResult();
                     }
                     catch (SybeNix.Runtime.Code.BusinessLogic.TestPlansAndRuns.Retesting.RetestValidationException ex)
                     {
-                        xvq.LogInformation(ex, "Public retest creation was rejected.");
+                        _logger.LogInformation(ex, "Public retest creation was rejected.");
                         return Conflict(new { Result = false, ErrorMessage = ex.Message });
                     }
                     catch (SybeNix.Runtime.Code.BusinessLogic.Projects.ReleaseContexts.Comparison.ProjectReleaseComparisonException ex)
                     {
-                        xvq.LogWarning(ex, "The release selection for a public coverage retest is unavailable.");
+                        _logger.LogWarning(ex, "The release selection for a public coverage retest is unavailable.");
                         return BadRequest(new
                         {
                             Result = false,
@@ -288,13 +288,13 @@ public sealed partial class TestRunController : ProjectMvcBaseController
             }
             catch (UnauthorizedAccessException exception) when (releaseReportId.HasValue)
             {
-                xvq.LogWarning(exception, "Access to release replanning was denied.");
+                _logger.LogWarning(exception, "Access to release replanning was denied.");
                 return HttpForbiddenResult();
             }
             catch (SybeNix.Runtime.Code.BusinessLogic.Projects.ReleaseContexts.Comparison.ProjectReleaseComparisonException exception)
                 when (releaseReportId.HasValue)
             {
-                xvq.LogWarning(exception, "The release selection for replanning is unavailable.");
+                _logger.LogWarning(exception, "The release selection for replanning is unavailable.");
                 return BadRequest(new
                 {
                     ErrorMessage = SybeNix.WebMvcApplication.Localization.ReleaseReviewLocalization.Error(exception)
@@ -302,7 +302,7 @@ public sealed partial class TestRunController : ProjectMvcBaseController
             }
             catch (SybeNix.Runtime.Code.BusinessLogic.TestPlansAndRuns.Retesting.RetestValidationException exception)
             {
-                xvq.LogInformation(exception, "Dashboard retest preview was rejected.");
+                _logger.LogInformation(exception, "Dashboard retest preview was rejected.");
                 return BadRequest(new { ErrorMessage = exception.Message });
             }
         });
@@ -344,13 +344,13 @@ public sealed partial class TestRunController : ProjectMvcBaseController
             }
             catch (UnauthorizedAccessException exception) when (releaseReportId.HasValue)
             {
-                xvq.LogWarning(exception, "Access to release replanning was denied.");
+                _logger.LogWarning(exception, "Access to release replanning was denied.");
                 return HttpForbiddenResult();
             }
             catch (SybeNix.Runtime.Code.BusinessLogic.Projects.ReleaseContexts.Comparison.ProjectReleaseComparisonException exception)
                 when (releaseReportId.HasValue)
             {
-                xvq.LogWarning(exception, "The release selection for replanning is unavailable.");
+                _logger.LogWarning(exception, "The release selection for replanning is unavailable.");
                 return Conflict(new
                 {
                     ErrorMessage = SybeNix.WebMvcApplication.Localization.ReleaseReviewLocalization.Error(exception)
@@ -358,7 +358,7 @@ public sealed partial class TestRunController : ProjectMvcBaseController
             }
             catch (SybeNix.Runtime.Code.BusinessLogic.TestPlansAndRuns.Retesting.RetestValidationException exception)
             {
-                xvq.LogInformation(exception, "Dashboard retest creation was rejected.");
+                _logger.LogInformation(exception, "Dashboard retest creation was rejected.");
                 return Conflict(new { ErrorMessage = exception.Message });
             }
         });

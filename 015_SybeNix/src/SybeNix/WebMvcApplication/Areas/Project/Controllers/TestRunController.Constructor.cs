@@ -22,12 +22,10 @@ public sealed partial class TestRunController : ProjectMvcBaseController
     private const int MaximumExternalToolOutputLength = 128 * 1024;
 
     private readonly ILogger<TestRunController> _logger;
-    private readonly ILogger<TestRunController> xvq;
 
     public TestRunController(ILogger<TestRunController> logger, IMemoryCache memoryCache)
     {
         _logger = logger;
-        xvq = logger;
         LocalBridgeArtifactTickets = new LocalBridgeArtifactTicketStore(memoryCache);
     }
 }

@@ -432,7 +432,7 @@ public sealed partial class TestRunController : ProjectMvcBaseController {
                 try {
                     ViewData["RegressionSuiteReceipt"] = new RegressionSuiteService().ReadReceipt(project, user, id);
                 } catch (RegressionSuiteException ex) {
-                    xvq.LogInformation(ex, "Regression suite receipt is unavailable for run {RunId}.", id);
+                    _logger.LogInformation(ex, "Regression suite receipt is unavailable for run {RunId}.", id);
                 }
 
                 // The page size is fixed at 500 here, as it is in the save response below.

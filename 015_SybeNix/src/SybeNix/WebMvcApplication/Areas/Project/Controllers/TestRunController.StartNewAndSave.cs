@@ -110,7 +110,7 @@ public sealed partial class TestRunController : ProjectMvcBaseController {
         } catch (TestDataException exception) {
             // A dataset that cannot be read is answered as 404 instead of an error page, with the
             // plan ID logged for tracing.
-            this.xvq.LogWarning(exception, "Could not read run dataset options for plan {TestPlanId}.", testPlanId);
+            this._logger.LogWarning(exception, "Could not read run dataset options for plan {TestPlanId}.", testPlanId);
             return this.NotFound();
         }
     }
