@@ -28,47 +28,47 @@ namespace SybeNix.WebMvcApplication.Code.AI.ProjectKnowledge
         private IEnumerable<AttributeOwner> VisibleAttributeOwners(CancellationToken cancellationToken)
         {
             // The project itself is always yielded first, with no visibility check.
-            yield return Owner(vpr, "project", vpr.ID, vpr.TitleIntelligent, vpt.ProjectHome());
+            yield return Owner(_project, "project", _project.ID, _project.TitleIntelligent, _links.ProjectHome());
 
             // Requirement owners are only produced when requirements are enabled for the project;
             // test and execution owners are produced regardless.
-            if (vpr.Settings.RequirementsEnabled)
+            if (_project.Settings.RequirementsEnabled)
             {
-                ReqFolderTreeController folderController = new ReqFolderTreeController(vpr, vps);
-                foreach (ReqFolder folder in vpr.RequirementsManager.GetAllReqFolders().Where(folderController.CanViewFolder))
+                ReqFolderTreeController folderController = new ReqFolderTreeController(_project, _user);
+                foreach (ReqFolder folder in _project.RequirementsManager.GetAllReqFolders().Where(folderController.CanViewFolder))
                 {
                     cancellationToken.ThrowIfCancellationRequested();
-                    yield return Owner(folder, "requirement_folder", folder.ID, folder.TitleIntelligent, vpt.RequirementFolder(folder.ID));
+                    yield return Owner(folder, "requirement_folder", folder.ID, folder.TitleIntelligent, _links.RequirementFolder(folder.ID));
                 }
 
-                ReqDocumentTreeController documentController = new ReqDocumentTreeController(vpr, vps);
-                foreach (ReqDocument document in vpr.RequirementsManager.GetAllReqDocuments().Where(documentController.CanViewDocument))
+                ReqDocumentTreeController documentController = new ReqDocumentTreeController(_project, _user);
+                foreach (ReqDocument document in _project.RequirementsManager.GetAllReqDocuments().Where(documentController.CanViewDocument))
                 {
                     cancellationToken.ThrowIfCancellationRequested();
-                    yield return Owner(document, "requirement_document", document.ID, document.TitleIntelligent, vpt.RequirementDocument(document.ID));
+                    yield return Owner(document, "requirement_document", document.ID, document.TitleIntelligent, _links.RequirementDocument(document.ID));
                 }
 
-                ReqChapterTreeController chapterController = new ReqChapterTreeController(vpr, vps);
-                foreach (ReqChapter chapter in vpr.RequirementsManager.GetAllReqChaptersDeepFlat().Where(chapterController.CanViewChapter))
+                ReqChapterTreeController chapterController = new ReqChapterTreeController(_project, _user);
+                foreach (ReqChapter chapter in _project.RequirementsManager.GetAllReqChaptersDeepFlat().Where(chapterController.CanViewChapter))
                 {
                     cancellationToken.ThrowIfCancellationRequested();
-                    yield return Owner(chapter, "requirement", chapter.ID, chapter.TitleIntelligent, vpt.Requirement(chapter.ID));
+                    yield return Owner(chapter, "requirement", chapter.ID, chapter.TitleIntelligent, _links.Requirement(chapter.ID));
                 }
             }
 
-            TestUnitTreeController unitController = new(vpr, vps);
-            foreach (TestUnit unit in vpr.TestUnitManager.GetAllTestUnits().Where(unitController.CanViewTestUnit))
-                yield return Owner(unit, "test_unit", unit.ID, unit.TitleIntelligent, vpt.TestUnit(unit.ID));
+            TestUnitTreeController unitController = new(_project, _user);
+            foreach (TestUnit unit in _project.TestUnitManager.GetAllTestUnits().Where(unitController.CanViewTestUnit))
+                yield return Owner(unit, "test_unit", unit.ID, unit.TitleIntelligent, _links.TestUnit(unit.ID));
 
-            TestCaseTreeController caseController = new TestCaseTreeController(vpr, vps);
-            foreach (TestCase testCase in vpr.TestCaseManager.GetAllTestCasesDeepFlat().Where(caseController.CanViewTestCase))
-                yield return Owner(testCase, "test_case", testCase.ID, testCase.TitleIntelligent, vpt.TestCase(testCase.ID));
+            TestCaseTreeController caseController = new TestCaseTreeController(_project, _user);
+            foreach (TestCase testCase in _project.TestCaseManager.GetAllTestCasesDeepFlat().Where(caseController.CanViewTestCase))
+                yield return Owner(testCase, "test_case", testCase.ID, testCase.TitleIntelligent, _links.TestCase(testCase.ID));
             // Variants have no visibility check of their own: a variant is visible exactly when
             // its parent test case is, and variants without a parent are skipped. Their link
             // points at the parent test case.
-            foreach (TestCaseVariant variant in vpr.TestCaseManager.GetAllTestCaseVariants()
+            foreach (TestCaseVariant variant in _project.TestCaseManager.GetAllTestCaseVariants()
                 .Where(variant => variant.TestCase != null && caseController.CanViewTestCase(variant.TestCase)))
-                yield return Owner(variant, "test_case_variant", variant.ID, variant.TitleIntelligent, vpt.TestCase(variant.TestCase.ID));
+                yield return Owner(variant, "test_case_variant", variant.ID, variant.TitleIntelligent, _links.TestCase(variant.TestCase.ID));
 
             foreach (AttributeOwner execution in VisibleExecutionAttributeOwners(cancellationToken))
                 yield return execution;
@@ -125,14 +125,14 @@ namespace SybeNix.WebMvcApplication.Code.AI.ProjectKnowledge
         {
             return entity switch
             {
-                "test_container" => vpr.TestContainerManager.GetTestContainerByID(id),
-                "test_plan" => vpr.TestPlanManager.GetTestPlanByID(id),
-                "test_environment" => vpr.TestEnvironmentManager.GetTestEnvironmentByID(id),
-                "test_run" => vpr.TestRunManager.GetTestRunByID(id),
-                "planned_test_case" => vpr.TestRunManager.GetPlannedTestCaseByID(id),
-                "planned_test_case_variant" => vpr.TestRunManager.GetPlannedTestCaseVariantByID(id),
-                "test_result" => vpr.TestRunManager.GetPlannedTestCaseResultItemByID(id),
-                "test_result_detail" => vpr.TestRunManager.GetPlannedTestCaseResultItemDetailByID(id),
+                "test_container" => _project.TestContainerManager.GetTestContainerByID(id),
+                "test_plan" => _project.TestPlanManager.GetTestPlanByID(id),
+                "test_environment" => _project.TestEnvironmentManager.GetTestEnvironmentByID(id),
+                "test_run" => _project.TestRunManager.GetTestRunByID(id),
+                "planned_test_case" => _project.TestRunManager.GetPlannedTestCaseByID(id),
+                "planned_test_case_variant" => _project.TestRunManager.GetPlannedTestCaseVariantByID(id),
+                "test_result" => _project.TestRunManager.GetPlannedTestCaseResultItemByID(id),
+                "test_result_detail" => _project.TestRunManager.GetPlannedTestCaseResultItemDetailByID(id),
                 _ => null
             };
         }
@@ -156,7 +156,7 @@ namespace SybeNix.WebMvcApplication.Code.AI.ProjectKnowledge
                     "blind_spot_signal",
                     ProjectKnowledgeLocalization.BlindSpotSignals,
                     Array.Empty<ProjectKnowledgeItem>(),
-                    vpt.ReleaseContexts(),
+                    _links.ReleaseContexts(),
                     [ProjectBlindSpotLocalization.NotePermissionScope]);
             }
 
@@ -188,7 +188,7 @@ namespace SybeNix.WebMvcApplication.Code.AI.ProjectKnowledge
                 "blind_spot_signal",
                 ProjectKnowledgeLocalization.BlindSpotSignals,
                 items,
-                contexts.HasExplicitContexts ? vpt.ReleaseContexts() : vpt.ProjectHome(),
+                contexts.HasExplicitContexts ? _links.ReleaseContexts() : _links.ProjectHome(),
                 [
                     ProjectBlindSpotLocalization.NoteDistinctStates,
                     ProjectBlindSpotLocalization.NotePermissionScope,
@@ -220,7 +220,7 @@ namespace SybeNix.WebMvcApplication.Code.AI.ProjectKnowledge
                     "change_manifest",
                     manifest.Id,
                     manifest.Title,
-                    vpt.ChangeIntelligence(),
+                    _links.ChangeIntelligence(),
                     new Dictionary<string, object>
                     {
                         ["id"] = manifest.Id.ToString("D"),
@@ -241,7 +241,7 @@ namespace SybeNix.WebMvcApplication.Code.AI.ProjectKnowledge
 
             // The empty-state note depends on the item count, so the empty case is reported
             // explicitly rather than as a bare empty list.
-            return DataSet("change_manifest", ProjectKnowledgeLocalization.ChangeManifest, items, vpt.ChangeIntelligence(), EmptyChangeNote(items.Length));
+            return DataSet("change_manifest", ProjectKnowledgeLocalization.ChangeManifest, items, _links.ChangeIntelligence(), EmptyChangeNote(items.Length));
         }
 
         private ProjectKnowledgeDataSet ReadChangeMappings(CancellationToken cancellationToken)
@@ -274,7 +274,7 @@ namespace SybeNix.WebMvcApplication.Code.AI.ProjectKnowledge
                     "change_mapping",
                     mapping.Id,
                     mapping.Title,
-                    vpt.ChangeIntelligence(),
+                    _links.ChangeIntelligence(),
                     new Dictionary<string, object>
                     {
                         ["id"] = mapping.Id.ToString("D"),
@@ -290,7 +290,7 @@ namespace SybeNix.WebMvcApplication.Code.AI.ProjectKnowledge
 
             // The count here is taken after hidden-only mappings are removed, so the empty note
             // also appears when every mapping was filtered out.
-            return DataSet("change_mapping", ProjectKnowledgeLocalization.ChangeMapping, items, vpt.ChangeIntelligence(), EmptyChangeNote(items.Length));
+            return DataSet("change_mapping", ProjectKnowledgeLocalization.ChangeMapping, items, _links.ChangeIntelligence(), EmptyChangeNote(items.Length));
         }
     }
 }

@@ -105,7 +105,7 @@ public sealed partial class GarravioProjectKnowledgeDataSource :
             ? [ProjectChangeIntelligenceWebLocalization.Get("UiChangeIntelligenceKnowledgeTruncated_Manual")]
             : []).ToArray();
         return DataSet("change_impact", ProjectKnowledgeLocalization.ChangeImpact, items,
-            vpt.ChangeIntelligence(), notes);
+            _links.ChangeIntelligence(), notes);
     }
 
     /// <summary>
@@ -118,18 +118,18 @@ public sealed partial class GarravioProjectKnowledgeDataSource :
         cancellationToken.ThrowIfCancellationRequested();
         // Only administrators and testers get change impact data; anyone else receives the
         // unauthorized note with a link to the project home.
-        if (!vps.HasRole(UserRole.Administrator, UserRole.Tester))
+        if (!_user.HasRole(UserRole.Administrator, UserRole.Tester))
         {
             return new ChangeKnowledgeContext(null, entity => DataSet(entity, entity, [],
-                vpt.ProjectHome(), [ProjectChangeIntelligenceWebLocalization.Get("UiChangeIntelligenceKnowledgeUnauthorized_Manual")]));
+                _links.ProjectHome(), [ProjectChangeIntelligenceWebLocalization.Get("UiChangeIntelligenceKnowledgeUnauthorized_Manual")]));
         }
-        var stored = new SybeNix.Runtime.Code.BusinessLogic.Projects.ChangeIntelligence.ProjectChangeIntelligenceSettingsStore().Load(vpr);
+        var stored = new SybeNix.Runtime.Code.BusinessLogic.Projects.ChangeIntelligence.ProjectChangeIntelligenceSettingsStore().Load(_project);
         // An invalid or missing stored document gives an empty set linking to the change
         // intelligence page instead of throwing.
         if (!stored.IsValid || stored.Document == null)
         {
             return new ChangeKnowledgeContext(null, entity => DataSet(entity, entity, [],
-                vpt.ChangeIntelligence(), [ProjectChangeIntelligenceWebLocalization.Get("UiChangeIntelligenceStoredDataInvalid_Manual")]));
+                _links.ChangeIntelligence(), [ProjectChangeIntelligenceWebLocalization.Get("UiChangeIntelligenceStoredDataInvalid_Manual")]));
         }
         return new ChangeKnowledgeContext(stored.Document, null);
     }
@@ -152,16 +152,16 @@ public sealed partial class GarravioProjectKnowledgeDataSource :
         if (!isAdministrator)
         {
             return DataSet("change_log", ProjectKnowledgeLocalization.ChangeLog, [],
-                vpt.ProjectHome(), ["Der Änderungsverlauf steht im Projektchat ausschließlich Administratoren zur Verfügung."]);
+                _links.ProjectHome(), ["Der Änderungsverlauf steht im Projektchat ausschließlich Administratoren zur Verfügung."]);
         }
         // Only metadata columns are read, never old or new values; the newest 5000 rows by ID are
         // taken, matching the note added to the result.
-        var table = vpr.DataQuerier.ExecuteTable("""
+        var table = _project.DataQuerier.ExecuteTable("""
             SELECT TOP 5000
                    [ID], [DateOfOperation], [UserSamName], [OperationType], [TableName], [TableID]
             FROM [ChangeLog]
             ORDER BY [ID] DESC
-            """, vpr.DataQuerier.CreateParameterCollection(),
+            """, _project.DataQuerier.CreateParameterCollection(),
             new Ralvenor.VoyagerLibrary.Core.Data.Caching.DataCacheInformation(["ChangeLog"]));
         // A null table yields an empty list rather than a failure.
         var items = table?.Rows.Cast<DataRow>().Select(row =>
@@ -174,7 +174,7 @@ public sealed partial class GarravioProjectKnowledgeDataSource :
             var objectType = Ralvenor.VoyagerLibrary.Core.Data.DBHelper.ReadFieldString(row["TableName"]);
             var objectId = Ralvenor.VoyagerLibrary.Core.Data.DBHelper.ReadFieldInteger(row["TableID"]);
             return Item("change_log", id, $"{operation} {objectType} #{objectId.ToString(CultureInfo.InvariantCulture)}",
-                vpt.ProjectHome(), new Dictionary<string, object?>(StringComparer.Ordinal)
+                _links.ProjectHome(), new Dictionary<string, object?>(StringComparer.Ordinal)
                 {
                     ["id"] = id,
                     ["changedUtc"] = date == DateTime.MinValue ? null : date.ToUniversalTime(),
@@ -184,7 +184,7 @@ public sealed partial class GarravioProjectKnowledgeDataSource :
                     ["objectId"] = objectId,
                 });
         }).ToList() ?? [];
-        return DataSet("change_log", ProjectKnowledgeLocalization.ChangeLog, items, vpt.ProjectHome(),
+        return DataSet("change_log", ProjectKnowledgeLocalization.ChangeLog, items, _links.ProjectHome(),
             ["Aus Sicherheits- und Lastgründen werden höchstens " + 5000.ToString(CultureInfo.InvariantCulture) + " Metadatensätze berücksichtigt. Alte/neue Rohwerte und Umgebungsdetails sind ausgeschlossen."]);
     }
 
@@ -194,9 +194,9 @@ public sealed partial class GarravioProjectKnowledgeDataSource :
         IProjectAiChatLinkBuilder links,
         ILogger<GarravioProjectKnowledgeDataSource>? logger = null)
     {
-        vpr = project;
-        vps = user;
-        vpt = links;
+        _project = project;
+        _user = user;
+        _links = links;
         vpu = logger;
         // The readings written with the longer field names read the same values.
         this.project = project;
@@ -205,42 +205,42 @@ public sealed partial class GarravioProjectKnowledgeDataSource :
         this.logger = logger;
         // Evaluated once at construction, so a role change for this user during the object's
         // lifetime is not picked up.
-        isAdministrator = SybeNix.Runtime.Code.BusinessLogic.UserManagement.UserManager.UserHasRole(vps, UserRole.Administrator);
+        isAdministrator = SybeNix.Runtime.Code.BusinessLogic.UserManagement.UserManager.UserHasRole(_user, UserRole.Administrator);
     }
 
     private ProjectKnowledgeDataSet ReadProject()
     {
-        var item = Item("project", vpr.UniqueIDAsString, vpr.TitleIntelligent, vpt.ProjectHome(),
+        var item = Item("project", _project.UniqueIDAsString, _project.TitleIntelligent, _links.ProjectHome(),
             new Dictionary<string, object?>(StringComparer.Ordinal)
             {
-                ["id"] = vpr.UniqueIDAsString,
-                ["name"] = vpr.TitleIntelligent,
-                ["description"] = vpr.Settings.PlainTextDescription ?? string.Empty,
-                ["requirementsEnabled"] = vpr.Settings.RequirementsEnabled,
-                ["reviewsEnabled"] = vpr.Settings.ReviewSettings.EnableReview,
-                ["testContainersEnabled"] = vpr.Settings.TestContainersEnabled,
+                ["id"] = _project.UniqueIDAsString,
+                ["name"] = _project.TitleIntelligent,
+                ["description"] = _project.Settings.PlainTextDescription ?? string.Empty,
+                ["requirementsEnabled"] = _project.Settings.RequirementsEnabled,
+                ["reviewsEnabled"] = _project.Settings.ReviewSettings.EnableReview,
+                ["testContainersEnabled"] = _project.Settings.TestContainersEnabled,
             });
-        return DataSet("project", "Projekt", [item], vpt.ProjectHome(), null);
+        return DataSet("project", "Projekt", [item], _links.ProjectHome(), null);
     }
 
     private ProjectKnowledgeDataSet ReadRequirements(CancellationToken cancellationToken)
     {
         // With requirements disabled, an empty set with a note is returned and no chapters are
         // read, so relations built from it have no requirement side.
-        if (!vpr.Settings.RequirementsEnabled)
+        if (!_project.Settings.RequirementsEnabled)
         {
             return DataSet("requirement", ProjectKnowledgeLocalization.VisibleRequirements, [],
-                vpt.Requirements(), ["Der Anforderungsbereich ist in diesem Projekt nicht aktiviert."]);
+                _links.Requirements(), ["Der Anforderungsbereich ist in diesem Projekt nicht aktiviert."]);
         }
-        var filter = new SybeNix.Runtime.Code.BusinessLogic.Requirements.TreeControllers.ReqChapterTreeController(vpr, vps);
+        var filter = new SybeNix.Runtime.Code.BusinessLogic.Requirements.TreeControllers.ReqChapterTreeController(_project, _user);
         // Only chapters the user may view are included, filtered per user through the tree
         // controller.
-        var items = vpr.RequirementsManager.GetAllReqChaptersDeepFlat()
+        var items = _project.RequirementsManager.GetAllReqChaptersDeepFlat()
             .Where(filter.CanViewChapter)
             .Select(chapter =>
             {
                 cancellationToken.ThrowIfCancellationRequested();
-                return Item("requirement", chapter.ID, chapter.TitleIntelligent ?? string.Empty, vpt.Requirement(chapter.ID),
+                return Item("requirement", chapter.ID, chapter.TitleIntelligent ?? string.Empty, _links.Requirement(chapter.ID),
                     new Dictionary<string, object?>(StringComparer.Ordinal)
                     {
                         ["id"] = chapter.ID,
@@ -250,18 +250,18 @@ public sealed partial class GarravioProjectKnowledgeDataSource :
                         ["documentId"] = chapter.DocumentID,
                     });
             }).ToList();
-        return DataSet("requirement", ProjectKnowledgeLocalization.VisibleRequirements, items, vpt.Requirements(), null);
+        return DataSet("requirement", ProjectKnowledgeLocalization.VisibleRequirements, items, _links.Requirements(), null);
     }
 
     private ProjectKnowledgeDataSet ReadTestUnits(CancellationToken cancellationToken)
     {
-        var filter = new SybeNix.Runtime.Code.BusinessLogic.TestUnitsAndCases.TreeControllers.TestUnitTreeController(vpr, vps);
-        var items = vpr.TestUnitManager.GetAllTestUnits()
+        var filter = new SybeNix.Runtime.Code.BusinessLogic.TestUnitsAndCases.TreeControllers.TestUnitTreeController(_project, _user);
+        var items = _project.TestUnitManager.GetAllTestUnits()
             .Where(filter.CanViewTestUnit)
             .Select(unit =>
             {
                 cancellationToken.ThrowIfCancellationRequested();
-                return Item("test_unit", unit.ID, unit.TitleIntelligent ?? string.Empty, vpt.TestUnit(unit.ID),
+                return Item("test_unit", unit.ID, unit.TitleIntelligent ?? string.Empty, _links.TestUnit(unit.ID),
                     new Dictionary<string, object?>(StringComparer.Ordinal)
                     {
                         ["id"] = unit.ID,
@@ -271,14 +271,14 @@ public sealed partial class GarravioProjectKnowledgeDataSource :
                         ["description"] = unit.DescriptionRaw ?? string.Empty,
                     });
             }).ToList();
-        return DataSet("test_unit", "Testeinheiten", items, vpt.TestLibrary(), null);
+        return DataSet("test_unit", "Testeinheiten", items, _links.TestLibrary(), null);
     }
 
     private ProjectKnowledgeDataSet ReadTestCases(CancellationToken cancellationToken, bool includeContent = true)
     {
-        var filter = new SybeNix.Runtime.Code.BusinessLogic.TestUnitsAndCases.TreeControllers.TestCaseTreeController(vpr, vps);
+        var filter = new SybeNix.Runtime.Code.BusinessLogic.TestUnitsAndCases.TreeControllers.TestCaseTreeController(_project, _user);
         var items = new List<ProjectKnowledgeItem>();
-        var cases = vpr.TestCaseManager.GetAllTestCasesDeepFlat();
+        var cases = _project.TestCaseManager.GetAllTestCasesDeepFlat();
         // Without content, visibility uses the captured check from the tree controller instead of
         // CanViewTestCase, and the text fields below are left out.
         var visible = includeContent ? cases.Where(filter.CanViewTestCase) : cases.Where(filter.CaptureVisibilityCheck());
@@ -305,8 +305,8 @@ public sealed partial class GarravioProjectKnowledgeDataSource :
                 values["testSteps"] = variant?.EffectiveTestStepsDescriptionRaw ?? string.Empty;
                 values["expectedResults"] = variant?.EffectiveExpectedResultsDescriptionRaw ?? string.Empty;
             }
-            items.Add(Item("test_case", testCase.ID, title, vpt.TestCase(testCase.ID), values));
+            items.Add(Item("test_case", testCase.ID, title, _links.TestCase(testCase.ID), values));
         }
-        return DataSet("test_case", ProjectKnowledgeLocalization.VisibleLibraryTestCases, items, vpt.TestLibrary(), null);
+        return DataSet("test_case", ProjectKnowledgeLocalization.VisibleLibraryTestCases, items, _links.TestLibrary(), null);
     }
 }

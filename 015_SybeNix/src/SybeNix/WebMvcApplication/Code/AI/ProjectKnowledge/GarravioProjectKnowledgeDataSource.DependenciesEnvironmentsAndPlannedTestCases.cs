@@ -24,10 +24,10 @@ namespace SybeNix.WebMvcApplication.Code.AI.ProjectKnowledge
         ProjectKnowledgeDataSet ReadDependencies(CancellationToken cancellationToken)
         {
             var plannedTestCaseController =
-                new PlannedTestCaseTreeController(vpr, vps);
+                new PlannedTestCaseTreeController(_project, _user);
             // Keyed by ID so dependency targets can be checked and looked up. ToDictionary throws
             // if the flat list yields two cases with the same ID.
-            var visibleCases = vpr.TestRunManager
+            var visibleCases = _project.TestRunManager
                 .GetAllPlannedTestCasesDeepFlat()
                 .Where(plannedTestCaseController.CanViewPlannedTestCase)
                 .ToDictionary(item => item.ID);
@@ -57,8 +57,8 @@ namespace SybeNix.WebMvcApplication.Code.AI.ProjectKnowledge
                         item.Dependency.ID,
                         item.Source.TitleIntelligent + " → " + dependsOn.TitleIntelligent,
                         testRun == null
-                            ? vpt.TestPlansAndRuns()
-                            : vpt.TestRun(testRun.ID),
+                            ? _links.TestPlansAndRuns()
+                            : _links.TestRun(testRun.ID),
                         new Dictionary<string, object>
                         {
                             ["id"] = item.Dependency.ID,
@@ -74,7 +74,7 @@ namespace SybeNix.WebMvcApplication.Code.AI.ProjectKnowledge
             return DataSet("dependency",
                 ProjectKnowledgeLocalization.Dependency,
                 items,
-                vpt.TestPlansAndRuns());
+                _links.TestPlansAndRuns());
         }
 
         /// <summary>
@@ -84,7 +84,7 @@ namespace SybeNix.WebMvcApplication.Code.AI.ProjectKnowledge
         bool CanReadProjectEnvironmentSettings()
         {
             return ProjectEnvironmentsController
-                .CanViewProjectEnvironments(vps);
+                .CanViewProjectEnvironments(_user);
         }
 
         /// <summary>
@@ -101,18 +101,18 @@ namespace SybeNix.WebMvcApplication.Code.AI.ProjectKnowledge
                     "test_environment_policy",
                     ProjectKnowledgeLocalization.TestEnvironmentPolicy);
             }
-            var state = new TestEnvironmentPolicyService().GetState(vpr);
+            var state = new TestEnvironmentPolicyService().GetState(_project);
             return DataSet("test_environment_policy",
                 ProjectKnowledgeLocalization.TestEnvironmentPolicy,
                 new List<ProjectKnowledgeItem>
                 {
                     Item("test_environment_policy",
-                        vpr.UniqueIDAsString,
+                        _project.UniqueIDAsString,
                         ProjectKnowledgeLocalization.TestEnvironmentPolicy,
-                        vpt.ProjectEnvironments(),
+                        _links.ProjectEnvironments(),
                         new Dictionary<string, object>
                         {
-                            ["id"] = vpr.UniqueIDAsString,
+                            ["id"] = _project.UniqueIDAsString,
                             ["allowOnlyOneActiveTestRunPerTestEnvironment"] =
                                 state.AllowOnlyOneActiveTestRunPerTestEnvironment,
                             ["allowDisablingTestEnvironments"] =
@@ -125,7 +125,7 @@ namespace SybeNix.WebMvcApplication.Code.AI.ProjectKnowledge
                                 state.Impact.ActiveRunsInConflictingEnvironments
                         })
                 },
-                vpt.ProjectEnvironments());
+                _links.ProjectEnvironments());
         }
 
         /// <summary>
@@ -141,14 +141,14 @@ namespace SybeNix.WebMvcApplication.Code.AI.ProjectKnowledge
                     ProjectKnowledgeLocalization.VisiblePredefinedTestEnvironments);
             }
             var items = PredefinedTestEnvironmentService
-                .GetOrdered(vpr)
+                .GetOrdered(_project)
                 .Select((environment, index) =>
                 {
                     cancellationToken.ThrowIfCancellationRequested();
                     return Item("predefined_test_environment",
                         environment.ID,
                         environment.Name ?? string.Empty,
-                        vpt.ProjectEnvironments(),
+                        _links.ProjectEnvironments(),
                         new Dictionary<string, object>
                         {
                             ["id"] = environment.ID,
@@ -161,7 +161,7 @@ namespace SybeNix.WebMvcApplication.Code.AI.ProjectKnowledge
             return DataSet("predefined_test_environment",
                 ProjectKnowledgeLocalization.VisiblePredefinedTestEnvironments,
                 items,
-                vpt.ProjectEnvironments());
+                _links.ProjectEnvironments());
         }
 
         /// <summary>
@@ -174,7 +174,7 @@ namespace SybeNix.WebMvcApplication.Code.AI.ProjectKnowledge
             return DataSet(entity,
                 displayName,
                 Array.Empty<ProjectKnowledgeItem>(),
-                vpt.ProjectHome(),
+                _links.ProjectHome(),
                 new[] { ProjectKnowledgeLocalization
                     .ProjectEnvironmentSettingsRestrictedNote });
         }
@@ -184,8 +184,8 @@ namespace SybeNix.WebMvcApplication.Code.AI.ProjectKnowledge
         /// </summary>
         ProjectKnowledgeDataSet ReadPlannedTestCases(CancellationToken cancellationToken)
         {
-            var plannedTestCaseController = new PlannedTestCaseTreeController(vpr, vps);
-            var items = vpr.TestRunManager
+            var plannedTestCaseController = new PlannedTestCaseTreeController(_project, _user);
+            var items = _project.TestRunManager
                 .GetAllPlannedTestCasesDeepFlat()
                 .Where(plannedTestCaseController.CanViewPlannedTestCase)
                 .Select(plannedCase =>
@@ -193,8 +193,8 @@ namespace SybeNix.WebMvcApplication.Code.AI.ProjectKnowledge
                     cancellationToken.ThrowIfCancellationRequested();
                     var testRun = plannedCase.TestRun;
                     var link = testRun == null
-                        ? vpt.TestPlansAndRuns()
-                        : vpt.TestRun(testRun.ID);
+                        ? _links.TestPlansAndRuns()
+                        : _links.TestRun(testRun.ID);
                     return Item("planned_test_case", plannedCase.ID,
                         plannedCase.TitleIntelligent ?? string.Empty, link,
                         new Dictionary<string, object>
@@ -212,7 +212,7 @@ namespace SybeNix.WebMvcApplication.Code.AI.ProjectKnowledge
                 .ToList();
             return DataSet("planned_test_case",
                 "sichtbare geplante Testfälle", items,
-                vpt.TestPlansAndRuns());
+                _links.TestPlansAndRuns());
         }
     }
 }

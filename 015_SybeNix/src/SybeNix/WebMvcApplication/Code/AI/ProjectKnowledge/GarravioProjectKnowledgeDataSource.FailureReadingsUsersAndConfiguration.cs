@@ -41,10 +41,10 @@ public sealed partial class GarravioProjectKnowledgeDataSource : IProjectKnowled
         // Only domain results whose ID matches a visible failed item are loaded. Results the user
         // cannot see therefore never add defect references or attachment counts.
         var visibleIds = resultItems.Select(item => item.SourceEntityId).ToHashSet();
-        var domainResults = vpr.TestRunManager.GetAllPlannedTestCaseResultItemsDeepFlat()
+        var domainResults = _project.TestRunManager.GetAllPlannedTestCaseResultItemsDeepFlat()
             .Where(result => visibleIds.Contains(result.ID))
             .ToDictionary(result => result.ID);
-        var bugTrackerModule = new BugTrackerModule(vpr, () => User.CurrentUser);
+        var bugTrackerModule = new BugTrackerModule(_project, () => User.CurrentUser);
         var observations = resultItems
             .Select(item =>
             {
@@ -113,7 +113,7 @@ public sealed partial class GarravioProjectKnowledgeDataSource : IProjectKnowled
                         "test_failure_cluster",
                         cluster.ClusterId,
                         LocalizeClusterName(cluster),
-                        vpt.TestPlansAndRuns(),
+                        _links.TestPlansAndRuns(),
                         new Dictionary<string, object?>
                         {
                             ["failureCategoryCode"] = cluster.FailureCategoryCode,
@@ -145,7 +145,7 @@ public sealed partial class GarravioProjectKnowledgeDataSource : IProjectKnowled
                             ["latestExecutedAtUtc"] = cluster.ExecutedTo,
                             ["representativeTestPlanId"] = cluster.RepresentativeTestPlanId,
                             ["representativeTestCaseId"] = cluster.RepresentativeTestCaseId,
-                            ["uiUrl"] = vpt.TestPlansAndRuns(),
+                            ["uiUrl"] = _links.TestPlansAndRuns(),
                             ["distinctDefectReferenceCount"] = cluster.DistinctDefectReferenceCount,
                             ["attachmentCount"] = cluster.AttachmentCount,
                             ["distinctAttachmentExtensionCount"] = cluster.DistinctAttachmentExtensionCount
@@ -166,7 +166,7 @@ public sealed partial class GarravioProjectKnowledgeDataSource : IProjectKnowled
             "test_failure_cluster",
             ProjectKnowledgeLocalization.TestFailureClusters,
             clusterItems,
-            vpt.TestPlansAndRuns(),
+            _links.TestPlansAndRuns(),
             [
                 ProjectKnowledgeLocalization.FailureClusterNote,
                 ProjectKnowledgeLocalization.FailureClusterAttachmentNote
@@ -227,7 +227,7 @@ public sealed partial class GarravioProjectKnowledgeDataSource : IProjectKnowled
         // Extensions are collected in full before the cap is applied. DirectAttachmentCount
         // therefore counts every attachment, even when more than 50 distinct extensions are
         // listed.
-        string[] extensions = vpr.AttachmentManager
+        string[] extensions = _project.AttachmentManager
             .GetAttachmentsForObject(result)
             .Select(attachment =>
             {
@@ -265,10 +265,10 @@ public sealed partial class GarravioProjectKnowledgeDataSource : IProjectKnowled
         // Only domain results whose IDs are in the visible set are loaded, so defect and
         // attachment evidence stays within what the user can already see.
         var visibleIds = resultItems.Select(item => item.SourceEntityId).ToHashSet();
-        var domainResults = vpr.TestRunManager.GetAllPlannedTestCaseResultItemsDeepFlat()
+        var domainResults = _project.TestRunManager.GetAllPlannedTestCaseResultItemsDeepFlat()
             .Where(result => visibleIds.Contains(result.ID))
             .ToDictionary(result => result.ID);
-        var bugTrackerModule = new BugTrackerModule(vpr, () => User.CurrentUser);
+        var bugTrackerModule = new BugTrackerModule(_project, () => User.CurrentUser);
         var observations = resultItems
             .Select(item =>
             {
@@ -322,7 +322,7 @@ public sealed partial class GarravioProjectKnowledgeDataSource : IProjectKnowled
                         "test_failure_recurrence",
                         recurrence.RecurrenceId,
                         LocalizeRecurrenceName(recurrence),
-                        vpt.TestPlansAndRuns(),
+                        _links.TestPlansAndRuns(),
                         new Dictionary<string, object?>
                         {
                             ["failureCategoryCode"] = recurrence.FailureCategoryCode,
@@ -357,7 +357,7 @@ public sealed partial class GarravioProjectKnowledgeDataSource : IProjectKnowled
                             ["latestEnvironmentId"] = recurrence.LatestEnvironmentId,
                             ["latestEnvironmentName"] = recurrence.LatestEnvironmentName,
                             ["latestExecutedAtUtc"] = recurrence.LastExecutedAtUtc,
-                            ["uiUrl"] = vpt.TestPlansAndRuns(),
+                            ["uiUrl"] = _links.TestPlansAndRuns(),
                             ["distinctDefectReferenceCount"] = recurrence.DistinctDefectReferenceCount,
                             ["attachmentCount"] = recurrence.AttachmentCount,
                             ["distinctAttachmentExtensionCount"] = recurrence.DistinctAttachmentExtensionCount
@@ -377,7 +377,7 @@ public sealed partial class GarravioProjectKnowledgeDataSource : IProjectKnowled
             "test_failure_recurrence",
             ProjectKnowledgeLocalization.TestFailureRecurrences,
             recurrenceItems,
-            vpt.TestPlansAndRuns(),
+            _links.TestPlansAndRuns(),
             [
                 ProjectKnowledgeLocalization.RecurrenceNote,
                 ProjectKnowledgeLocalization.RecurrenceScopeNote,
@@ -399,14 +399,14 @@ public sealed partial class GarravioProjectKnowledgeDataSource : IProjectKnowled
         }
 
         // The Select is lazy, so ToList runs the cancellation check once per user.
-        var items = vpr.UserManager.GetAllUsers().Select(projectUser =>
+        var items = _project.UserManager.GetAllUsers().Select(projectUser =>
         {
             cancellationToken.ThrowIfCancellationRequested();
             return Item(
                 "project_user",
                 projectUser.ID,
                 projectUser.NameIntelli ?? string.Empty,
-                vpt.ProjectUsers(),
+                _links.ProjectUsers(),
                 new Dictionary<string, object?>
                 {
                     ["id"] = projectUser.ID,
@@ -422,7 +422,7 @@ public sealed partial class GarravioProjectKnowledgeDataSource : IProjectKnowled
                 });
         }).ToList();
 
-        return DataSet("project_user", ProjectKnowledgeLocalization.ProjectUser, items, vpt.ProjectUsers(), null);
+        return DataSet("project_user", ProjectKnowledgeLocalization.ProjectUser, items, _links.ProjectUsers(), null);
     }
 
     /// <summary>
@@ -436,14 +436,14 @@ public sealed partial class GarravioProjectKnowledgeDataSource : IProjectKnowled
             return AdminOnlyDataSet("project_user_group", ProjectKnowledgeLocalization.ProjectUserGroup);
         }
 
-        var items = vpr.UserManager.GetAllUserGroups().Select(group =>
+        var items = _project.UserManager.GetAllUserGroups().Select(group =>
         {
             cancellationToken.ThrowIfCancellationRequested();
             return Item(
                 "project_user_group",
                 group.ID,
                 group.Name ?? string.Empty,
-                vpt.ProjectUsers(),
+                _links.ProjectUsers(),
                 new Dictionary<string, object?>
                 {
                     ["id"] = group.ID,
@@ -456,7 +456,7 @@ public sealed partial class GarravioProjectKnowledgeDataSource : IProjectKnowled
                 });
         }).ToList();
 
-        return DataSet("project_user_group", ProjectKnowledgeLocalization.ProjectUserGroup, items, vpt.ProjectUsers(), null);
+        return DataSet("project_user_group", ProjectKnowledgeLocalization.ProjectUserGroup, items, _links.ProjectUsers(), null);
     }
 
     /// <summary>
@@ -471,18 +471,18 @@ public sealed partial class GarravioProjectKnowledgeDataSource : IProjectKnowled
             return AdminOnlyDataSet("project_configuration", ProjectKnowledgeLocalization.ProjectConfiguration);
         }
 
-        ProjectSettings settings = vpr.Settings;
+        ProjectSettings settings = _project.Settings;
         return DataSet(
             "project_configuration",
             ProjectKnowledgeLocalization.ProjectConfiguration,
             [Item(
                 "project_configuration",
-                vpr.UniqueIDAsString,
+                _project.UniqueIDAsString,
                 ProjectKnowledgeLocalization.ProjectConfiguration,
-                vpt.ProjectHome(),
+                _links.ProjectHome(),
                 new Dictionary<string, object?>
                 {
-                    ["id"] = vpr.UniqueIDAsString,
+                    ["id"] = _project.UniqueIDAsString,
                     ["userManagementDisabled"] = settings.IsUserManagementDisabled,
                     ["requirementsEnabled"] = settings.RequirementsEnabled,
                     ["reviewsEnabled"] = settings.ReviewSettings.EnableReview,
@@ -496,7 +496,7 @@ public sealed partial class GarravioProjectKnowledgeDataSource : IProjectKnowled
                     ["emptyTestResultsAllowed"] = settings.TestRunAllowEmptyResults,
                     ["dashboardVisible"] = settings.ShowDashboard
                 })],
-            vpt.ProjectHome(),
+            _links.ProjectHome(),
             null);
     }
 
@@ -511,14 +511,14 @@ public sealed partial class GarravioProjectKnowledgeDataSource : IProjectKnowled
             return AdminOnlyDataSet("email_template", ProjectKnowledgeLocalization.EmailTemplate);
         }
 
-        var items = vpr.EMailTextManager.GetEMailTexts().Select(template =>
+        var items = _project.EMailTextManager.GetEMailTexts().Select(template =>
         {
             cancellationToken.ThrowIfCancellationRequested();
             return Item(
                 "email_template",
                 template.ID,
                 template.Name,
-                vpt.ProjectHome(),
+                _links.ProjectHome(),
                 new Dictionary<string, object?>
                 {
                     ["id"] = template.ID,
@@ -528,7 +528,7 @@ public sealed partial class GarravioProjectKnowledgeDataSource : IProjectKnowled
                 });
         }).ToList();
 
-        return DataSet("email_template", ProjectKnowledgeLocalization.EmailTemplate, items, vpt.ProjectHome(), null);
+        return DataSet("email_template", ProjectKnowledgeLocalization.EmailTemplate, items, _links.ProjectHome(), null);
     }
 
     #endregion

@@ -12,7 +12,7 @@ namespace SybeNix.WebMvcApplication.Code.AI.ProjectKnowledge;
 public sealed partial class GarravioProjectKnowledgeDataSource
 {
     /// <summary>The user this data source reads for.</summary>
-    private User User => vps;
+    private User User => _user;
 
     /// <summary>A result whose outcome mode is Failure.</summary>
     private static bool IsFailure(ProjectKnowledgeItem item) =>

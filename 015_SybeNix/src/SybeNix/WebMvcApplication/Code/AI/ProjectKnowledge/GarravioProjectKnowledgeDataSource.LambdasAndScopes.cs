@@ -260,8 +260,8 @@ namespace SybeNix.WebMvcApplication.Code.AI.ProjectKnowledge
                     : detail.Value,
                     testRun
                     == null
-                    ? owner.vpt.TestPlansAndRuns()
-                    : owner.vpt.TestRun(
+                    ? owner._links.TestPlansAndRuns()
+                    : owner._links.TestRun(
                         testRun.ID),
                     new Dictionary<string, object?>
                     {
@@ -317,7 +317,7 @@ namespace SybeNix.WebMvcApplication.Code.AI.ProjectKnowledge
             { return visibleIds.Contains(result.ID); }
 
             internal User CurrentUser()
-            { return owner.vps; }
+            { return owner._user; }
 
             internal ProjectFailureObservation ToObservation(ProjectKnowledgeItem item)
             {

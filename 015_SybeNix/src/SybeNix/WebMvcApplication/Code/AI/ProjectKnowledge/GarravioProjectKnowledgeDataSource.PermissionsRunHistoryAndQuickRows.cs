@@ -42,25 +42,25 @@ namespace SybeNix.WebMvcApplication.Code.AI.ProjectKnowledge
                     ProjectKnowledgeLocalization.ProjectObjectPermission);
 
             var objects = new List<IPermittableObject>();
-            objects.AddRange(vpr.RequirementsManager.GetAllReqFolders()
+            objects.AddRange(_project.RequirementsManager.GetAllReqFolders()
                 .OfType<IPermittableObject>());
-            objects.AddRange(vpr.RequirementsManager.GetAllReqDocuments()
+            objects.AddRange(_project.RequirementsManager.GetAllReqDocuments()
                 .OfType<IPermittableObject>());
-            objects.AddRange(vpr.RequirementsManager.GetAllReqChaptersDeepFlat()
+            objects.AddRange(_project.RequirementsManager.GetAllReqChaptersDeepFlat()
                 .OfType<IPermittableObject>());
-            objects.AddRange(vpr.TestUnitManager.GetAllTestUnits()
+            objects.AddRange(_project.TestUnitManager.GetAllTestUnits()
                 .OfType<IPermittableObject>());
-            objects.AddRange(vpr.TestCaseManager
+            objects.AddRange(_project.TestCaseManager
                 .GetAllTestCasesDeepFlat(false).OfType<IPermittableObject>());
-            objects.AddRange(vpr.TestContainerManager.GetAllTestContainersDeepFlat()
+            objects.AddRange(_project.TestContainerManager.GetAllTestContainersDeepFlat()
                 .OfType<IPermittableObject>());
-            objects.AddRange(vpr.TestPlanManager.GetAllTestPlansDeepFlat()
+            objects.AddRange(_project.TestPlanManager.GetAllTestPlansDeepFlat()
                 .OfType<IPermittableObject>());
-            objects.AddRange(vpr.TestRunManager.GetAllTestRunsDeepFlat()
+            objects.AddRange(_project.TestRunManager.GetAllTestRunsDeepFlat()
                 .OfType<IPermittableObject>());
-            objects.AddRange(vpr.TestRunManager.GetAllPlannedTestUnitsDeepFlat()
+            objects.AddRange(_project.TestRunManager.GetAllPlannedTestUnitsDeepFlat()
                 .OfType<IPermittableObject>());
-            objects.AddRange(vpr.TestRunManager.GetAllPlannedTestCasesDeepFlat()
+            objects.AddRange(_project.TestRunManager.GetAllPlannedTestCasesDeepFlat()
                 .OfType<IPermittableObject>());
 
             var items = new List<ProjectKnowledgeItem>();
@@ -84,7 +84,7 @@ namespace SybeNix.WebMvcApplication.Code.AI.ProjectKnowledge
                             ?? obj.Type
                             ?? string.Empty;
 
-                foreach (var permission in vpr
+                foreach (var permission in _project
                              .ObjectPermissionManager
                              .GetPermissionsForObject(obj))
                 {
@@ -101,7 +101,7 @@ namespace SybeNix.WebMvcApplication.Code.AI.ProjectKnowledge
                         "project_object_permission",
                         permission.ID,
                         title + " · " + permission.UserGroupName,
-                        vpt.ProjectUsers(),
+                        _links.ProjectUsers(),
                         new Dictionary<string, object?>
                         {
                             ["id"] = permission.ID,
@@ -126,7 +126,7 @@ namespace SybeNix.WebMvcApplication.Code.AI.ProjectKnowledge
                 "project_object_permission",
                 ProjectKnowledgeLocalization.ProjectObjectPermission,
                 items,
-                vpt.ProjectUsers(),
+                _links.ProjectUsers(),
                 truncated
                     ? new[]
                     {
@@ -139,7 +139,7 @@ namespace SybeNix.WebMvcApplication.Code.AI.ProjectKnowledge
                 entity,
                 displayName,
                 Array.Empty<ProjectKnowledgeItem>(),
-                vpt.ProjectHome(),
+                _links.ProjectHome(),
                 new[] { "Dieser Datenraum ist ausschließlich für Projektadministratoren verfügbar." });
 
         private ProjectKnowledgeDataSet ReadTestRunHistory(CancellationToken cancellationToken)
@@ -193,7 +193,7 @@ namespace SybeNix.WebMvcApplication.Code.AI.ProjectKnowledge
             return new ProjectKnowledgeDataSet(
                 "test_run_history",
                 ProjectKnowledgeLocalization.TestRunHistory,
-                vpr.UniqueIDAsString,
+                _project.UniqueIDAsString,
                 items,
                 runs.CollectionSource,
                 new[] { ProjectKnowledgeLocalization.HistoryNote });
@@ -256,10 +256,10 @@ namespace SybeNix.WebMvcApplication.Code.AI.ProjectKnowledge
         private ProjectKnowledgeDataSet ReadQuickRows(CancellationToken cancellationToken)
         {
             var items = new List<ProjectKnowledgeItem>();
-            var caseController = new TestCaseTreeController(vpr, vps);
+            var caseController = new TestCaseTreeController(_project, _user);
             // Only variants whose test case exists and may be viewed are read. Rows of hidden test
             // cases are never exposed.
-            foreach (var variant in vpr.TestCaseManager.GetAllTestCaseVariants()
+            foreach (var variant in _project.TestCaseManager.GetAllTestCaseVariants()
                          .Where(variant => variant.TestCase != null
                              && caseController.CanViewTestCase(variant.TestCase)))
                 foreach (var row in variant.QuickRows)
@@ -275,13 +275,13 @@ namespace SybeNix.WebMvcApplication.Code.AI.ProjectKnowledge
                         FormatCells(row.Cells.Select(cell => (
                             cell.QuickStyleField?.Name,
                             cell.ValueRaw ?? cell.Value))),
-                        vpt.TestCase(variant.TestCase.ID)));
+                        _links.TestCase(variant.TestCase.ID)));
                 }
 
-            var plannedController = new PlannedTestCaseTreeController(vpr, vps);
+            var plannedController = new PlannedTestCaseTreeController(_project, _user);
             // Administrators skip the per-case view check for planned test cases. Everyone else
             // needs CanViewPlannedTestCase.
-            foreach (var variant in vpr.TestRunManager.GetAllPlannedTestCaseVariants()
+            foreach (var variant in _project.TestRunManager.GetAllPlannedTestCaseVariants()
                          .Where(variant => variant.PlannedTestCase != null
                              && (isAdministrator || plannedController
                                  .CanViewPlannedTestCase(variant.PlannedTestCase))))
@@ -301,10 +301,10 @@ namespace SybeNix.WebMvcApplication.Code.AI.ProjectKnowledge
                         FormatCells(row.PlannedCells.Select(cell => (
                             cell.QuickStyleField?.Name,
                             cell.ValueRaw ?? cell.Value))),
-                        run is null ? vpt.TestPlansAndRuns() : vpt.TestRun(run.ID)));
+                        run is null ? _links.TestPlansAndRuns() : _links.TestRun(run.ID)));
                 }
 
-            return DataSet("quick_row", ProjectKnowledgeLocalization.QuickRow, items, vpt.ProjectHome());
+            return DataSet("quick_row", ProjectKnowledgeLocalization.QuickRow, items, _links.ProjectHome());
         }
 
         private ProjectKnowledgeItem QuickRowItem(

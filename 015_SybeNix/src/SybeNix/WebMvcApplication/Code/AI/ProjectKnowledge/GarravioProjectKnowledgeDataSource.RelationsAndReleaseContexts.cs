@@ -5,9 +5,9 @@ namespace SybeNix.WebMvcApplication.Code.AI.ProjectKnowledge
 {
     public sealed partial class GarravioProjectKnowledgeDataSource : IProjectKnowledgeDataSource, IProjectKnowledgeRelationDataSource
     {
-        private readonly SybeNix.Runtime.Code.BusinessLogic.Projects.Project vpr;
-        private readonly SybeNix.Runtime.Code.BusinessLogic.UserManagement.User vps;
-        private readonly SybeNix.WebMvcApplication.Code.AI.ProjectChat.IProjectAiChatLinkBuilder vpt;
+        private readonly SybeNix.Runtime.Code.BusinessLogic.Projects.Project _project;
+        private readonly SybeNix.Runtime.Code.BusinessLogic.UserManagement.User _user;
+        private readonly SybeNix.WebMvcApplication.Code.AI.ProjectChat.IProjectAiChatLinkBuilder _links;
 
         public ProjectKnowledgeRelationDataSet ReadRelation(ProjectKnowledgeDataSet sourceDataSet, ProjectKnowledgeDataSet targetDataSet, CancellationToken cancellationToken)
         {
@@ -15,8 +15,8 @@ namespace SybeNix.WebMvcApplication.Code.AI.ProjectKnowledge
             ArgumentNullException.ThrowIfNull(targetDataSet);
             // Both data sets must carry this project's unique ID, compared ordinally, so links are
             // never built between items of different projects.
-            if (!string.Equals(sourceDataSet.ProjectReference, vpr.UniqueIDAsString, StringComparison.Ordinal) ||
-                !string.Equals(targetDataSet.ProjectReference, vpr.UniqueIDAsString, StringComparison.Ordinal))
+            if (!string.Equals(sourceDataSet.ProjectReference, _project.UniqueIDAsString, StringComparison.Ordinal) ||
+                !string.Equals(targetDataSet.ProjectReference, _project.UniqueIDAsString, StringComparison.Ordinal))
             {
                 throw new InvalidOperationException("Relationsendpunkte gehören nicht zum aktuellen Projekt.");
             }
@@ -63,7 +63,7 @@ namespace SybeNix.WebMvcApplication.Code.AI.ProjectKnowledge
                     continue;
                 }
 
-                SybeNix.Runtime.Code.BusinessLogic.Requirements.Models.ReqChapter? chapter = vpr.RequirementsManager.GetChapterByID(chapterId);
+                SybeNix.Runtime.Code.BusinessLogic.Requirements.Models.ReqChapter? chapter = _project.RequirementsManager.GetChapterByID(chapterId);
                 if (chapter == null)
                 {
                     continue;
@@ -214,12 +214,12 @@ namespace SybeNix.WebMvcApplication.Code.AI.ProjectKnowledge
         private ProjectKnowledgeDataSet ReadReleaseContexts(CancellationToken cancellationToken)
         {
             var resolver = new SybeNix.WebMvcApplication.Code.AI.ReleaseContexts.ProjectReleaseContextScopeResolver(null);
-            SybeNix.WebMvcApplication.Code.AI.ReleaseContexts.ProjectReleaseContextScopeResult resolved = resolver.Resolve(vpr, vps);
+            SybeNix.WebMvcApplication.Code.AI.ReleaseContexts.ProjectReleaseContextScopeResult resolved = resolver.Resolve(_project, _user);
             // When the stored document is invalid, no contexts are reported, and a warning is
             // returned with the empty data set instead of an error.
             if (!resolved.StoredDocumentIsValid)
             {
-                return DataSet("release_context", ProjectKnowledgeLocalization.ReleaseContext, Array.Empty<ProjectKnowledgeItem>(), vpt.ReleaseContexts(),
+                return DataSet("release_context", ProjectKnowledgeLocalization.ReleaseContext, Array.Empty<ProjectKnowledgeItem>(), _links.ReleaseContexts(),
                     [SybeNix.WebMvcApplication.Localization.ProjectReleaseContextWebLocalization.Get("UiReleaseContextKnowledgeInvalid_Manual")]);
             }
 
@@ -241,7 +241,7 @@ namespace SybeNix.WebMvcApplication.Code.AI.ProjectKnowledge
                 // A context whose scope is empty, or whose scope the user cannot see, is reported
                 // as "no_visible_scope". Both cases look the same here.
                 bool hasScope = visibleCount > 0;
-                return Item("release_context", context.Id, context.Title, vpt.ReleaseContexts(), new Dictionary<string, object?>
+                return Item("release_context", context.Id, context.Title, _links.ReleaseContexts(), new Dictionary<string, object?>
                 {
                     ["id"] = context.Id.ToString("D"),
                     ["title"] = context.Title,
@@ -270,7 +270,7 @@ namespace SybeNix.WebMvcApplication.Code.AI.ProjectKnowledge
             string[] warnings = items.Length == 0
                 ? new[] { SybeNix.WebMvcApplication.Localization.ProjectReleaseContextWebLocalization.Get("UiReleaseContextKnowledgeEmpty_Manual") }
                 : Array.Empty<string>();
-            return DataSet("release_context", ProjectKnowledgeLocalization.ReleaseContext, items, vpt.ReleaseContexts(), warnings);
+            return DataSet("release_context", ProjectKnowledgeLocalization.ReleaseContext, items, _links.ReleaseContexts(), warnings);
         }
 
         private static IReadOnlyDictionary<int, string> VisibleTitles(ProjectKnowledgeDataSet dataSet)

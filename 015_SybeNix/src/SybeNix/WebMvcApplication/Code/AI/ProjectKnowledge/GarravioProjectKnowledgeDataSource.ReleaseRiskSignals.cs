@@ -24,7 +24,7 @@ namespace SybeNix.WebMvcApplication.Code.AI.ProjectKnowledge {
           "release_risk_signal",
           ProjectKnowledgeLocalization.ReleaseRiskSnapshot,
           [],
-          vpt.ReleaseContexts(),
+          _links.ReleaseContexts(),
           [ProjectReleaseContextWebLocalization.Get("UiReleaseContextKnowledgeInvalid_Manual")]);
       }
 
@@ -53,12 +53,12 @@ namespace SybeNix.WebMvcApplication.Code.AI.ProjectKnowledge {
         "release_risk_signal",
         ProjectKnowledgeLocalization.ReleaseRiskSnapshot,
         items,
-        projectionSet.HasExplicitContexts ? vpt.ReleaseContexts() : vpt.ProjectHome(),
+        projectionSet.HasExplicitContexts ? _links.ReleaseContexts() : _links.ProjectHome(),
         notes);
     }
 
     private ReleaseRiskProjectionSet CreateReleaseRiskProjections(CancellationToken cancellationToken) {
-      var releaseContexts = new ProjectReleaseContextScopeResolver(null).Resolve(vpr, vps);
+      var releaseContexts = new ProjectReleaseContextScopeResolver(null).Resolve(_project, _user);
       if (!releaseContexts.StoredDocumentIsValid) {
         return ReleaseRiskProjectionSet.Invalid;
       }
@@ -70,13 +70,13 @@ namespace SybeNix.WebMvcApplication.Code.AI.ProjectKnowledge {
       var resultData = ReadTestResults(cancellationToken);
       // With requirements disabled the relation set is empty, so the analysis sees no coverage
       // links at all.
-      var relationData = vpr.Settings.RequirementsEnabled
+      var relationData = _project.Settings.RequirementsEnabled
         ? ReadRelation(requirementData, testCaseData, cancellationToken)
         : new ProjectKnowledgeRelationDataSet("requirement", "test_case", [], null);
       // Change-log rows are read only for administrators; for everyone else ChangeData stays null
       // and no change signals are produced.
       var changeData = isAdministrator ? ReadChangeLog(cancellationToken) : null;
-      var isProjectManager = vps.HasRole(UserRole.Admin, UserRole.ProjectManager);
+      var isProjectManager = _user.HasRole(UserRole.Admin, UserRole.ProjectManager);
       // Change coverage needs the admin or project-manager role, checked separately from the
       // administrator flag used for the change log.
       var changeCoverage = isProjectManager ? LatestChangeCoverage(cancellationToken) : null;

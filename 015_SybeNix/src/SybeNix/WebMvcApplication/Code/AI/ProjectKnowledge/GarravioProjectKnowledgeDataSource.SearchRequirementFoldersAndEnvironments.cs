@@ -17,22 +17,22 @@ public sealed partial class GarravioProjectKnowledgeDataSource : IProjectKnowled
     /// </summary>
     private IEnumerable<ReviewOwner> VisibleReviewOwners(CancellationToken cancellationToken)
     {
-        if (vpr.Settings.RequirementsEnabled)
+        if (_project.Settings.RequirementsEnabled)
         {
-            ReqChapterTreeController rc = new(vpr, vps);
-            foreach (ReqChapter chapter in vpr.RequirementsManager.GetAllReqChaptersDeepFlat().Where(rc.CanViewChapter))
+            ReqChapterTreeController rc = new(_project, _user);
+            foreach (ReqChapter chapter in _project.RequirementsManager.GetAllReqChaptersDeepFlat().Where(rc.CanViewChapter))
             {
                 cancellationToken.ThrowIfCancellationRequested();
                 yield return new(chapter, "requirement", chapter.TitleIntelligent ?? string.Empty,
-                    vpt.Requirement(chapter.ID));
+                    _links.Requirement(chapter.ID));
             }
         }
 
-        TestCaseTreeController tc = new(vpr, vps);
-        foreach (TestCase tcase in vpr.TestCaseManager.GetAllTestCasesDeepFlat().Where(tc.CanViewTestCase))
+        TestCaseTreeController tc = new(_project, _user);
+        foreach (TestCase tcase in _project.TestCaseManager.GetAllTestCasesDeepFlat().Where(tc.CanViewTestCase))
         {
             cancellationToken.ThrowIfCancellationRequested();
-            yield return new(tcase, "test_case", tcase.TitleIntelligent ?? string.Empty, vpt.TestCase(tcase.ID));
+            yield return new(tcase, "test_case", tcase.TitleIntelligent ?? string.Empty, _links.TestCase(tcase.ID));
         }
     }
 
@@ -70,7 +70,7 @@ public sealed partial class GarravioProjectKnowledgeDataSource : IProjectKnowled
                 MaximumProjectSearchItems.ToString(CultureInfo.InvariantCulture) + " sichtbare Einträge.");
 
         return DataSet("project_search_result", ProjectKnowledgeLocalization.ProjectSearchResult, items,
-            vpt.ProjectHome(), notes.Distinct(StringComparer.Ordinal).ToArray());
+            _links.ProjectHome(), notes.Distinct(StringComparer.Ordinal).ToArray());
     }
 
     /// <summary>
@@ -102,17 +102,17 @@ public sealed partial class GarravioProjectKnowledgeDataSource : IProjectKnowled
     {
         // When the requirements area is off, an empty data set with an explanatory note is
         // returned instead of reading folders.
-        if (!vpr.Settings.RequirementsEnabled)
+        if (!_project.Settings.RequirementsEnabled)
             return RequirementsDisabled("requirement_folder");
-        ReqFolderTreeController controller = new(vpr, vps);
-        List<ProjectKnowledgeItem> items = vpr.RequirementsManager.GetAllReqFolders()
+        ReqFolderTreeController controller = new(_project, _user);
+        List<ProjectKnowledgeItem> items = _project.RequirementsManager.GetAllReqFolders()
             .Where(controller.CanViewFolder).Select(folder =>
         {
             // The cancellation check runs per item inside Select, so it takes effect while ToList
             // enumerates and stops partway through the list.
             cancellationToken.ThrowIfCancellationRequested();
             return Item("requirement_folder", folder.ID, folder.TitleIntelligent ?? string.Empty,
-                vpt.RequirementFolder(folder.ID), new Dictionary<string, object?>
+                _links.RequirementFolder(folder.ID), new Dictionary<string, object?>
             {
                 ["id"] = folder.ID,
                 ["title"] = folder.TitleIntelligent ?? string.Empty,
@@ -122,20 +122,20 @@ public sealed partial class GarravioProjectKnowledgeDataSource : IProjectKnowled
             });
         }).ToList();
         return DataSet("requirement_folder", ProjectKnowledgeLocalization.RequirementFolder, items,
-            vpt.Requirements());
+            _links.Requirements());
     }
 
     private ProjectKnowledgeDataSet ReadRequirementDocuments(CancellationToken cancellationToken)
     {
-        if (!vpr.Settings.RequirementsEnabled)
+        if (!_project.Settings.RequirementsEnabled)
             return RequirementsDisabled("requirement_document");
-        ReqDocumentTreeController controller = new(vpr, vps);
-        List<ProjectKnowledgeItem> items = vpr.RequirementsManager.GetAllReqDocuments().Where(controller.CanViewDocument)
+        ReqDocumentTreeController controller = new(_project, _user);
+        List<ProjectKnowledgeItem> items = _project.RequirementsManager.GetAllReqDocuments().Where(controller.CanViewDocument)
             .Select(document =>
         {
             cancellationToken.ThrowIfCancellationRequested();
             return Item("requirement_document", document.ID, document.TitleIntelligent ?? string.Empty,
-                vpt.RequirementDocument(document.ID), new Dictionary<string, object?>
+                _links.RequirementDocument(document.ID), new Dictionary<string, object?>
             {
                 ["id"] = document.ID,
                 ["title"] = document.TitleIntelligent ?? string.Empty,
@@ -145,18 +145,18 @@ public sealed partial class GarravioProjectKnowledgeDataSource : IProjectKnowled
             });
         }).ToList();
         return DataSet("requirement_document", ProjectKnowledgeLocalization.RequirementDocument, items,
-            vpt.Requirements());
+            _links.Requirements());
     }
 
     private ProjectKnowledgeDataSet ReadTestContainers(CancellationToken cancellationToken)
     {
-        TestContainerTreeController controller = new(vpr, vps);
-        List<ProjectKnowledgeItem> items = vpr.TestContainerManager.GetAllTestContainersDeepFlat()
+        TestContainerTreeController controller = new(_project, _user);
+        List<ProjectKnowledgeItem> items = _project.TestContainerManager.GetAllTestContainersDeepFlat()
             .Where(container => isAdministrator || controller.CanViewTestContainer(container)).Select(container =>
         {
             cancellationToken.ThrowIfCancellationRequested();
             return Item("test_container", container.ID, container.TitleIntelligent ?? string.Empty,
-                vpt.TestPlansAndRuns(), new Dictionary<string, object?>
+                _links.TestPlansAndRuns(), new Dictionary<string, object?>
             {
                 ["id"] = container.ID,
                 ["title"] = container.TitleIntelligent ?? string.Empty,
@@ -169,19 +169,19 @@ public sealed partial class GarravioProjectKnowledgeDataSource : IProjectKnowled
             });
         }).ToList();
         return DataSet("test_container", ProjectKnowledgeLocalization.TestContainer, items,
-            vpt.TestPlansAndRuns());
+            _links.TestPlansAndRuns());
     }
 
     private ProjectKnowledgeDataSet ReadTestEnvironments(CancellationToken cancellationToken)
     {
-        TestPlanTreeController controller = new(vpr, vps);
-        List<ProjectKnowledgeItem> items = vpr.TestEnvironmentManager.GetAllTestEnvironmentsDeepFlat()
+        TestPlanTreeController controller = new(_project, _user);
+        List<ProjectKnowledgeItem> items = _project.TestEnvironmentManager.GetAllTestEnvironmentsDeepFlat()
             .Where(environment => environment.TestPlan is not null &&
                 (isAdministrator || controller.CanViewTestPlan(environment.TestPlan))).Select(environment =>
         {
             cancellationToken.ThrowIfCancellationRequested();
             return Item("test_environment", environment.ID, environment.TitleIntelligent ?? string.Empty,
-                vpt.TestPlan(environment.TestPlan!.ID), new Dictionary<string, object?>
+                _links.TestPlan(environment.TestPlan!.ID), new Dictionary<string, object?>
             {
                 ["id"] = environment.ID,
                 ["title"] = environment.TitleIntelligent ?? string.Empty,
@@ -191,7 +191,7 @@ public sealed partial class GarravioProjectKnowledgeDataSource : IProjectKnowled
             });
         }).ToList();
         return DataSet("test_environment", ProjectKnowledgeLocalization.TestEnvironment, items,
-            vpt.TestPlansAndRuns());
+            _links.TestPlansAndRuns());
     }
 
     /// <summary>
@@ -199,6 +199,6 @@ public sealed partial class GarravioProjectKnowledgeDataSource : IProjectKnowled
     /// for the disabled case.
     /// </summary>
     private ProjectKnowledgeDataSet RequirementsDisabled(string entity)
-        => DataSet(entity, entity, Array.Empty<ProjectKnowledgeItem>(), vpt.Requirements(),
+        => DataSet(entity, entity, Array.Empty<ProjectKnowledgeItem>(), _links.Requirements(),
             ["Der Anforderungsbereich ist in diesem Projekt nicht aktiviert."]);
 }

@@ -18,14 +18,14 @@ public sealed partial class GarravioProjectKnowledgeDataSource : IProjectKnowled
 {
 	private ProjectKnowledgeDataSet ReadTestCaseDependencies(CancellationToken cancellationToken)
 	{
-		var testCaseTreeController = new TestCaseTreeController(vpr, vps);
-		var visibleCases = vpr.TestCaseManager.GetAllTestCasesDeepFlat()
+		var testCaseTreeController = new TestCaseTreeController(_project, _user);
+		var visibleCases = _project.TestCaseManager.GetAllTestCasesDeepFlat()
 			.Where(testCaseTreeController.CanViewTestCase)
 			.ToDictionary(item => item.ID);
 		// Each visible case is paired with the dependencies it declares; pairs whose target is
 		// hidden from the user are dropped, so no result names a case the user may not see.
 		var items = visibleCases.Values
-			.SelectMany(source => vpr.TestCaseManager.GetTestCaseDependenciesTheTestCaseDependsUpon(source)
+			.SelectMany(source => _project.TestCaseManager.GetTestCaseDependenciesTheTestCaseDependsUpon(source)
 				.Select(dependency => new { Source = source, Dependency = dependency }))
 			.Where(item => visibleCases.ContainsKey(item.Dependency.DependsOnTestCaseID))
 			.GroupBy(item => item.Dependency.ID)
@@ -41,7 +41,7 @@ public sealed partial class GarravioProjectKnowledgeDataSource : IProjectKnowled
 					"test_case_dependency",
 					item.Dependency.ID,
 					item.Source.TitleIntelligent + " → " + target.TitleIntelligent,
-					vpt.TestCase(item.Source.ID),
+					_links.TestCase(item.Source.ID),
 					new Dictionary<string, object>
 					{
 						["id"] = item.Dependency.ID,
@@ -61,7 +61,7 @@ public sealed partial class GarravioProjectKnowledgeDataSource : IProjectKnowled
 			"test_case_dependency",
 			ProjectKnowledgeLocalization.LibraryTestCaseDependency,
 			items,
-			vpt.TestLibrary());
+			_links.TestLibrary());
 	}
 
 	private ProjectKnowledgeDataSet ReadTestCaseHistory(

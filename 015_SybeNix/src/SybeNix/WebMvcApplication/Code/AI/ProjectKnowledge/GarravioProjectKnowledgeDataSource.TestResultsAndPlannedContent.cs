@@ -19,14 +19,14 @@ public sealed partial class GarravioProjectKnowledgeDataSource : RuntimeWebMain.
     /// </summary>
     RuntimeWebMain.AI.ProjectKnowledge.ProjectKnowledgeDataSet ReadTestResults(System.Threading.CancellationToken cancellationToken)
     {
-        var plannedTestCaseController = new PlannedTestCaseTreeController(vpr, vps);
-        var testRunController = new TestRunTreeController(vpr, vps);
+        var plannedTestCaseController = new PlannedTestCaseTreeController(_project, _user);
+        var testRunController = new TestRunTreeController(_project, _user);
         // Keeps only results whose planned test case and test run both exist. Visibility of the
         // planned test case is checked even for administrators, while the test run check is
         // skipped for them. Grouping by run, planned case and variant keeps the record with the
         // highest ID, so each combination contributes one item. For example, IDs 12 and 40 for the
         // same run, case and variant give only 40.
-        var result_items = vpr.TestRunManager.GetAllPlannedTestCaseResultItemsDeepFlat()
+        var result_items = _project.TestRunManager.GetAllPlannedTestCaseResultItemsDeepFlat()
             .Where( result => result.PlannedTestCase != null && result.PlannedTestCase.TestRun != null )
             .Select( result => new { Result = result, PlannedTestCase = result.PlannedTestCase, TestRun = result.PlannedTestCase.TestRun } )
             .Where( item => plannedTestCaseController.CanViewPlannedTestCase( item.PlannedTestCase ) && ( isAdministrator || testRunController.CanViewTestRun( item.TestRun ) ) )
@@ -54,7 +54,7 @@ public sealed partial class GarravioProjectKnowledgeDataSource : RuntimeWebMain.
                 ? new TesterIdentity( guestExecution.DisplayName, string.Empty, 0, guestExecution.DisplayName )
                 : ResolveTesterIdentity( result.TestingUser, result.TestingUserSamName );
             // Every result links to its test run page rather than to a page of its own.
-            return Item( "test_result", result.ID, resultDefinitionName, vpt.TestRun( testRun.ID ), new Dictionary<string, object?>
+            return Item( "test_result", result.ID, resultDefinitionName, _links.TestRun( testRun.ID ), new Dictionary<string, object?>
             {
                 ["id"] = result.ID,
                 ["outcome"] = resultDefinitionName,
@@ -84,19 +84,19 @@ public sealed partial class GarravioProjectKnowledgeDataSource : RuntimeWebMain.
                 ["resultsObtained"] = result.ResultsObtainedDescription ?? string.Empty
             } ); } ).ToList();
         // Each data set points to the test plans and runs overview as its general link.
-        return DataSet( "test_result", RuntimeWebMain.AI.ProjectKnowledge.ProjectKnowledgeLocalization.VisibleTestResults, result_items, vpt.TestPlansAndRuns(), null );
+        return DataSet( "test_result", RuntimeWebMain.AI.ProjectKnowledge.ProjectKnowledgeLocalization.VisibleTestResults, result_items, _links.TestPlansAndRuns(), null );
     }
 
     RuntimeWebMain.AI.ProjectKnowledge.ProjectKnowledgeDataSet ReadPlannedTestUnits(System.Threading.CancellationToken cancellationToken)
     {
-        var controller = new PlannedTestUnitTreeController( vpr, vps );
+        var controller = new PlannedTestUnitTreeController( _project, _user );
         // Administrators get every planned test unit; everyone else only sees the units the tree
         // controller allows. The link goes to the test run when the unit has one, otherwise to the
         // test plan. A unit with neither links to test plan 0.
-        var unit_items = vpr.TestRunManager.GetAllPlannedTestUnitsDeepFlat().Where( unit => isAdministrator || controller.CanViewPlannedTestUnit( unit ) ).Select( unit => { cancellationToken.ThrowIfCancellationRequested();
+        var unit_items = _project.TestRunManager.GetAllPlannedTestUnitsDeepFlat().Where( unit => isAdministrator || controller.CanViewPlannedTestUnit( unit ) ).Select( unit => { cancellationToken.ThrowIfCancellationRequested();
             var testRun = unit.TestRun;
             var testPlan = unit.TestPlan;
-            return Item( "planned_test_unit", unit.ID, unit.TitleIntelligent ?? string.Empty, testRun == null ? vpt.TestPlan( testPlan?.ID ?? 0 ) : vpt.TestRun( testRun.ID ), new Dictionary<string, object?>
+            return Item( "planned_test_unit", unit.ID, unit.TitleIntelligent ?? string.Empty, testRun == null ? _links.TestPlan( testPlan?.ID ?? 0 ) : _links.TestRun( testRun.ID ), new Dictionary<string, object?>
             {
                 ["id"] = unit.ID,
                 ["title"] = unit.TitleIntelligent ?? string.Empty,
@@ -107,20 +107,20 @@ public sealed partial class GarravioProjectKnowledgeDataSource : RuntimeWebMain.
                 ["testPlanId"] = testPlan?.ID ?? 0,
                 ["testUnitId"] = unit.TestUnitID
             } ); } ).ToList();
-        return DataSet( "planned_test_unit", RuntimeWebMain.AI.ProjectKnowledge.ProjectKnowledgeLocalization.PlannedTestUnit, unit_items, vpt.TestPlansAndRuns(), null );
+        return DataSet( "planned_test_unit", RuntimeWebMain.AI.ProjectKnowledge.ProjectKnowledgeLocalization.PlannedTestUnit, unit_items, _links.TestPlansAndRuns(), null );
     }
 
     RuntimeWebMain.AI.ProjectKnowledge.ProjectKnowledgeDataSet ReadPlannedTestCaseVariants(System.Threading.CancellationToken cancellationToken)
     {
-        var controller = new PlannedTestCaseTreeController( vpr, vps );
+        var controller = new PlannedTestCaseTreeController( _project, _user );
         // Variants without a planned test case are dropped before the visibility check, so the
         // check and the later accesses never see null. Administrators skip the check.
-        var variant_items = vpr.TestRunManager.GetAllPlannedTestCaseVariants().Where( variant => variant.PlannedTestCase != null && ( isAdministrator || controller.CanViewPlannedTestCase( variant.PlannedTestCase ) ) ).Select( variant => { cancellationToken.ThrowIfCancellationRequested();
+        var variant_items = _project.TestRunManager.GetAllPlannedTestCaseVariants().Where( variant => variant.PlannedTestCase != null && ( isAdministrator || controller.CanViewPlannedTestCase( variant.PlannedTestCase ) ) ).Select( variant => { cancellationToken.ThrowIfCancellationRequested();
             var testCase = variant.PlannedTestCase;
             var testRun = testCase.TestRun;
             // A variant outside a test run links to the test plans and runs overview, because
             // there is no run page to point to.
-            return Item( "planned_test_case_variant", variant.ID, variant.TitleIntelligent ?? string.Empty, testRun == null ? vpt.TestPlansAndRuns() : vpt.TestRun( testRun.ID ), new Dictionary<string, object?>
+            return Item( "planned_test_case_variant", variant.ID, variant.TitleIntelligent ?? string.Empty, testRun == null ? _links.TestPlansAndRuns() : _links.TestRun( testRun.ID ), new Dictionary<string, object?>
             {
                 ["id"] = variant.ID,
                 ["title"] = variant.TitleIntelligent ?? string.Empty,
@@ -135,15 +135,15 @@ public sealed partial class GarravioProjectKnowledgeDataSource : RuntimeWebMain.
                 ["testSteps"] = variant.EffectiveTestCaseTestStepsDescriptionRaw ?? string.Empty,
                 ["expectedResults"] = variant.EffectiveTestCaseExpectedResultsDescriptionRaw ?? string.Empty
             } ); } ).ToList();
-        return DataSet( "planned_test_case_variant", RuntimeWebMain.AI.ProjectKnowledge.ProjectKnowledgeLocalization.PlannedTestCaseVariant, variant_items, vpt.TestPlansAndRuns(), null );
+        return DataSet( "planned_test_case_variant", RuntimeWebMain.AI.ProjectKnowledge.ProjectKnowledgeLocalization.PlannedTestCaseVariant, variant_items, _links.TestPlansAndRuns(), null );
     }
 
     RuntimeWebMain.AI.ProjectKnowledge.ProjectKnowledgeDataSet ReadTestResultDefinitions(System.Threading.CancellationToken cancellationToken)
     {
         // Definitions are not filtered per user, so every result definition is included for anyone
         // who reaches this method.
-        var definition_items = vpr.TestResultManager.GetAllTestResults().Select( result => { cancellationToken.ThrowIfCancellationRequested();
-            return Item( "test_result_definition", result.ID, result.Name ?? string.Empty, vpt.TestPlansAndRuns(), new Dictionary<string, object?>
+        var definition_items = _project.TestResultManager.GetAllTestResults().Select( result => { cancellationToken.ThrowIfCancellationRequested();
+            return Item( "test_result_definition", result.ID, result.Name ?? string.Empty, _links.TestPlansAndRuns(), new Dictionary<string, object?>
             {
                 ["id"] = result.ID,
                 ["name"] = result.Name ?? string.Empty,
@@ -154,6 +154,6 @@ public sealed partial class GarravioProjectKnowledgeDataSource : RuntimeWebMain.
                 ["cumulationMaxValue"] = result.CumulationMaxValue,
                 ["isSelectable"] = result.IsSelectableByEndUser
             } ); } ).ToList();
-        return DataSet( "test_result_definition", RuntimeWebMain.AI.ProjectKnowledge.ProjectKnowledgeLocalization.TestResultDefinition, definition_items, vpt.TestPlansAndRuns(), null );
+        return DataSet( "test_result_definition", RuntimeWebMain.AI.ProjectKnowledge.ProjectKnowledgeLocalization.TestResultDefinition, definition_items, _links.TestPlansAndRuns(), null );
     }
 }

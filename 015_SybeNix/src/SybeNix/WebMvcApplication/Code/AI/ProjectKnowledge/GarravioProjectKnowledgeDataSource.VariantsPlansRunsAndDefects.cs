@@ -35,11 +35,11 @@ public sealed partial class GarravioProjectKnowledgeDataSource
                 CancellationToken cancellationToken
             )
     {
-        TestCaseTreeController testCaseController = new TestCaseTreeController(this.vpr, this.vps);
+        TestCaseTreeController testCaseController = new TestCaseTreeController(this._project, this._user);
         // Variants without a test case are dropped here, since viewability is decided on the
         // owning test case. The null checks further down therefore never take their fallback
         // branch in this method.
-        List<ProjectKnowledgeItem> items = this.vpr.TestCaseManager.GetAllTestCaseVariants()
+        List<ProjectKnowledgeItem> items = this._project.TestCaseManager.GetAllTestCaseVariants()
             .Where(variant => variant.TestCase != null && testCaseController.CanViewTestCase(variant.TestCase))
             .Select(variant =>
             {
@@ -50,7 +50,7 @@ public sealed partial class GarravioProjectKnowledgeDataSource
                     "test_case_variant",
                     variant.ID,
                     variant.TitleIntelligent ?? string.Empty,
-                    variant.TestCase == null ? this.vpt.TestLibrary() : this.vpt.TestCase(variant.TestCase.ID),
+                    variant.TestCase == null ? this._links.TestLibrary() : this._links.TestCase(variant.TestCase.ID),
                     new Dictionary<string, object?>
                     {
                         ["id"] = variant.ID,
@@ -68,17 +68,17 @@ public sealed partial class GarravioProjectKnowledgeDataSource
             "test_case_variant",
             "Testfallvarianten",
             items,
-            this.vpt.TestLibrary());
+            this._links.TestLibrary());
     }
 
     private ProjectKnowledgeDataSet ReadTestPlans(
                 CancellationToken cancellationToken
             )
     {
-        TestPlanTreeController controller = new TestPlanTreeController(this.vpr, this.vps);
+        TestPlanTreeController controller = new TestPlanTreeController(this._project, this._user);
         // Administrators see every plan without a per-plan check. Everyone else sees only the
         // plans the tree controller lets them view.
-        List<ProjectKnowledgeItem> items = this.vpr.TestPlanManager.GetAllTestPlansDeepFlat()
+        List<ProjectKnowledgeItem> items = this._project.TestPlanManager.GetAllTestPlansDeepFlat()
             .Where(
                 plan => this.isAdministrator
                         || controller.CanViewTestPlan(plan)
@@ -88,7 +88,7 @@ public sealed partial class GarravioProjectKnowledgeDataSource
                 {
                     cancellationToken.ThrowIfCancellationRequested();
                     return this.Item(
-                        "test_plan", plan.ID, plan.TitleIntelligent ?? string.Empty, this.vpt.TestPlan(plan.ID),
+                        "test_plan", plan.ID, plan.TitleIntelligent ?? string.Empty, this._links.TestPlan(plan.ID),
                         new Dictionary<string, object?>
                         {
                             ["id"] = plan.ID,
@@ -103,7 +103,7 @@ public sealed partial class GarravioProjectKnowledgeDataSource
             .ToList();
         return this.DataSet(
             "test_plan", "Testpläne", items,
-            this.vpt.TestPlansAndRuns()
+            this._links.TestPlansAndRuns()
         );
     }
 
@@ -111,9 +111,9 @@ public sealed partial class GarravioProjectKnowledgeDataSource
                 CancellationToken cancellationToken
             )
     {
-        TestRunTreeController controller = new TestRunTreeController(this.vpr, this.vps);
+        TestRunTreeController controller = new TestRunTreeController(this._project, this._user);
         // This uses the same rule as plans: administrators bypass the per-run view check.
-        List<ProjectKnowledgeItem> items = this.vpr.TestRunManager.GetAllTestRunsDeepFlat()
+        List<ProjectKnowledgeItem> items = this._project.TestRunManager.GetAllTestRunsDeepFlat()
             .Where(
                 run => this.isAdministrator
                         || controller.CanViewTestRun(
@@ -135,7 +135,7 @@ public sealed partial class GarravioProjectKnowledgeDataSource
                             ? (run.DateFinished - run.DateStarted).TotalSeconds
                             : 0;
                     return this.Item(
-                        "test_run", run.ID, run.TitleIntelligent ?? string.Empty, this.vpt.TestRun(run.ID),
+                        "test_run", run.ID, run.TitleIntelligent ?? string.Empty, this._links.TestRun(run.ID),
                         new Dictionary<string, object?>
                         {
                             ["id"] = run.ID,
@@ -157,7 +157,7 @@ public sealed partial class GarravioProjectKnowledgeDataSource
             .ToList();
         return this.DataSet(
             "test_run", "Testläufe", items,
-            this.vpt.TestPlansAndRuns()
+            this._links.TestPlansAndRuns()
         );
     }
 
@@ -170,7 +170,7 @@ public sealed partial class GarravioProjectKnowledgeDataSource
             entity,
             entity,
             Array.Empty<ProjectKnowledgeItem>(),
-            this.vpt.ProjectHome(),
+            this._links.ProjectHome(),
             [$"Der Datenraum „{entity}“ ist in dieser Ausbaustufe noch nicht registriert."]
         );
 
@@ -188,13 +188,13 @@ public sealed partial class GarravioProjectKnowledgeDataSource
         => new(
             entity,
             displayName,
-            this.vpr.UniqueIDAsString,
+            this._project.UniqueIDAsString,
             items,
             new ProjectKnowledgeSource(
                 $"{entity}:collection",
                 displayName,
                 entity,
-                this.vpr.UniqueIDAsString,
+                this._project.UniqueIDAsString,
                 $"{entity}:collection",
                 url,
                 ResolveSensitivity(entity)
@@ -219,7 +219,7 @@ public sealed partial class GarravioProjectKnowledgeDataSource
                 $"{entity}:{id}",
                 displayName,
                 entity,
-                this.vpr.UniqueIDAsString,
+                this._project.UniqueIDAsString,
                 $"{entity}:{id}",
                 url,
                 ResolveSensitivity(entity)
@@ -240,9 +240,9 @@ public sealed partial class GarravioProjectKnowledgeDataSource
         CancellationToken cancellationToken
     )
     {
-        // The module gets a factory for vps rather than the value itself, so vps is read only when
+        // The module gets a factory for _user rather than the value itself, so _user is read only when
         // the module asks for it.
-        BugTrackerModule module = new(this.vpr, () => this.vps);
+        BugTrackerModule module = new(this._project, () => this._user);
         BugTrackerItemManager manager = module.BugTrackerItemManager;
         List<ProjectKnowledgeItem> items = this.VisibleDefectOwners(cancellationToken)
             .SelectMany(
@@ -292,7 +292,7 @@ public sealed partial class GarravioProjectKnowledgeDataSource
             )
             .ToList();
         return this.DataSet(
-            "defect_link", "Fehlerverweise", items, this.vpt.ProjectHome()
+            "defect_link", "Fehlerverweise", items, this._links.ProjectHome()
         );
     }
 
@@ -307,10 +307,10 @@ public sealed partial class GarravioProjectKnowledgeDataSource
     {
         // Requirement chapters count as owners only while the requirements module is enabled for
         // this project. Otherwise their defects are left out entirely.
-        if (this.vpr.Settings.RequirementsEnabled)
+        if (this._project.Settings.RequirementsEnabled)
         {
-            ReqChapterTreeController controller = new(this.vpr, this.vps);
-            foreach (ReqChapter chapter in this.vpr.RequirementsManager
+            ReqChapterTreeController controller = new(this._project, this._user);
+            foreach (ReqChapter chapter in this._project.RequirementsManager
                      .GetAllReqChaptersDeepFlat()
                      .Where(controller.CanViewChapter))
             {
@@ -319,24 +319,24 @@ public sealed partial class GarravioProjectKnowledgeDataSource
                 cancellationToken.ThrowIfCancellationRequested();
                 yield return new DefectOwner(
                     chapter, "requirement", chapter.TitleIntelligent ?? string.Empty,
-                    this.vpt.Requirement(chapter.ID)
+                    this._links.Requirement(chapter.ID)
                 );
             }
         }
 
-        TestCaseTreeController testCaseController = new(this.vpr, this.vps);
-        foreach (var testCase in this.vpr.TestCaseManager
+        TestCaseTreeController testCaseController = new(this._project, this._user);
+        foreach (var testCase in this._project.TestCaseManager
                      .GetAllTestCasesDeepFlat()
                      .Where(testCaseController.CanViewTestCase))
         {
             yield return new DefectOwner(
                 testCase, "test_case", testCase.TitleIntelligent ?? string.Empty,
-                this.vpt.TestCase(testCase.ID)
+                this._links.TestCase(testCase.ID)
             );
         }
 
-        PlannedTestCaseTreeController plannedController = new(this.vpr, this.vps);
-        foreach (var plannedTestCase in this.vpr.TestRunManager
+        PlannedTestCaseTreeController plannedController = new(this._project, this._user);
+        foreach (var plannedTestCase in this._project.TestRunManager
                      .GetAllPlannedTestCasesDeepFlat()
                      .Where(plannedController.CanViewPlannedTestCase))
         {
@@ -344,8 +344,8 @@ public sealed partial class GarravioProjectKnowledgeDataSource
                 plannedTestCase, "planned_test_case",
                 plannedTestCase.TitleIntelligent ?? string.Empty,
                 plannedTestCase.TestRun == null
-                    ? this.vpt.TestPlansAndRuns()
-                    : this.vpt.TestRun(
+                    ? this._links.TestPlansAndRuns()
+                    : this._links.TestRun(
                         plannedTestCase.TestRun.ID
                     )
             );
@@ -357,7 +357,7 @@ public sealed partial class GarravioProjectKnowledgeDataSource
         HashSet<int> visibleResultIds = this.ReadTestResults(cancellationToken).Items
             .Select(item => Convert.ToInt32(item.Values["id"], CultureInfo.InvariantCulture))
             .ToHashSet();
-        foreach (var testResult in this.vpr.TestRunManager
+        foreach (var testResult in this._project.TestRunManager
                      .GetAllPlannedTestCaseResultItemsDeepFlat()
                      .Where(result => visibleResultIds.Contains(result.ID)))
         {
@@ -368,8 +368,8 @@ public sealed partial class GarravioProjectKnowledgeDataSource
                 testResult, "test_result",
                 testResult.TestResult?.Name ?? testResult.ID.ToString(CultureInfo.InvariantCulture),
                 testRun == null
-                    ? this.vpt.TestPlansAndRuns()
-                    : this.vpt.TestRun(
+                    ? this._links.TestPlansAndRuns()
+                    : this._links.TestRun(
                         testRun.ID
                     )
             );
