@@ -21,7 +21,7 @@ namespace SybeNix.WebMvcApplication.Areas.ReportDesigner.Code.BusinessLogic.Repo
 {
     public sealed class ProjectReportDesignerStorage : ReportStorageWebExtension
     {
-        private ProjectReportDesignerContext wlb;
+        private ProjectReportDesignerContext context;
         private const string ProjectPrefix = "project-";
         private const string GlobalPrefix = "global-";
         private const string Extension = ".repx";
@@ -49,12 +49,12 @@ namespace SybeNix.WebMvcApplication.Areas.ReportDesigner.Code.BusinessLogic.Repo
 
         public ProjectReportDesignerStorage(ProjectReportDesignerContext context)
         {
-            this.wlb = context;
+            this.context = context;
         }
 
         public IReadOnlyList<ProjectReportDesignerItem> GetItems()
         {
-            var session = this.wlb.GetRequiredSession();
+            var session = this.context.GetRequiredSession();
             IEnumerable<ProjectReportDesignerItem> projectReports = Enumerate(session.Project.LocalResourcesFolderPath, true);
             IEnumerable<ProjectReportDesignerItem> globalReports = Enumerate(session.Project.Context.Host.ResourcesFolder, false);
             return projectReports.Concat(globalReports).OrderBy(x => x.Category, StringComparer.CurrentCultureIgnoreCase).ThenBy(x => x.DisplayName, StringComparer.CurrentCultureIgnoreCase).ToArray();
@@ -73,7 +73,7 @@ namespace SybeNix.WebMvcApplication.Areas.ReportDesigner.Code.BusinessLogic.Repo
 
         public byte[] GetRawData(string token)
         {
-            var session = this.wlb.GetRequiredSession();
+            var session = this.context.GetRequiredSession();
             FileInfo path = ResolvePath(session.Project, token, out _);
             if (path == null || !path.Exists)
                 throw new FaultException("Der Bericht wurde nicht gefunden.");
@@ -82,7 +82,7 @@ namespace SybeNix.WebMvcApplication.Areas.ReportDesigner.Code.BusinessLogic.Repo
 
         public string CreateReport(string category, string requestedName)
         {
-            var session = this.wlb.GetRequiredSession();
+            var session = this.context.GetRequiredSession();
             string safeCategory = NormalizeCategory(category);
             string safeName = NormalizeFileName(requestedName);
             var folder = new DirectoryInfo(Path.Combine(session.Project.LocalResourcesFolderPath.FullName, safeCategory));
@@ -98,7 +98,7 @@ namespace SybeNix.WebMvcApplication.Areas.ReportDesigner.Code.BusinessLogic.Repo
 
         public string ImportReport(string category, string requestedName, byte[] content)
         {
-            var session = this.wlb.GetRequiredSession();
+            var session = this.context.GetRequiredSession();
             // Rejects empty content and anything above 10 MiB (10,485,760 bytes) before it is
             // parsed.
             if (content.Length is <= 0 or > MaximumImportBytes)
@@ -141,7 +141,7 @@ namespace SybeNix.WebMvcApplication.Areas.ReportDesigner.Code.BusinessLogic.Repo
         {
             try
             {
-                this.wlb.GetRequiredSession();
+                this.context.GetRequiredSession();
                 // Only project reports may be written; global reports are read-only here, and any
                 // decoding failure means false.
                 _ = DecodeToken(url, out var isProjectReport);
@@ -182,7 +182,7 @@ namespace SybeNix.WebMvcApplication.Areas.ReportDesigner.Code.BusinessLogic.Repo
 
         public override void SetData(DevExpress.XtraReports.UI.XtraReport report, string url)
         {
-            var session = this.wlb.GetRequiredSession();
+            var session = this.context.GetRequiredSession();
             FileInfo path = ResolvePath(session.Project, url, out var isProjectReport);
             if (!isProjectReport)
                 throw new UnauthorizedAccessException();
@@ -370,13 +370,13 @@ namespace SybeNix.WebMvcApplication.Areas.ReportDesigner.Code.BusinessLogic.Repo
 
         internal ProjectReportDesignerMetadata GetMetadata(string token)
         {
-            var session = this.wlb.GetRequiredSession();
+            var session = this.context.GetRequiredSession();
             return ProjectReportDesignerDefinition.GetMetadata(this.GetRawData(token), session.Project);
         }
 
         internal void SaveMetadata(string token, ProjectReportDesignerMetadata metadata)
         {
-            var session = this.wlb.GetRequiredSession();
+            var session = this.context.GetRequiredSession();
             FileInfo path = ResolvePath(session.Project, token, out var isProjectReport);
             if (!isProjectReport || !path.Exists) throw new UnauthorizedAccessException();
             var existingData = System.IO.File.ReadAllBytes(path.FullName);
@@ -390,13 +390,13 @@ namespace SybeNix.WebMvcApplication.Areas.ReportDesigner.Code.BusinessLogic.Repo
 
         internal DataTable ExecuteQuery(string token, string? dataSourceProfileId, string sql)
         {
-            var session = this.wlb.GetRequiredSession();
+            var session = this.context.GetRequiredSession();
             return ProjectReportDesignerDefinition.ExecuteQuery(this.GetRawData(token), session.Project, dataSourceProfileId, sql);
         }
 
         internal IReadOnlyList<ReportDataSourceTableSchema> GetSchema(string? dataSourceProfileId)
         {
-            var session = this.wlb.GetRequiredSession();
+            var session = this.context.GetRequiredSession();
             return string.IsNullOrWhiteSpace(dataSourceProfileId)
                 ? ReportDataSourceProfileStore.GetSchema(session.Project)
                 : ReportDataSourceProfileStore.GetSchema(dataSourceProfileId);
@@ -537,7 +537,7 @@ namespace SybeNix.WebMvcApplication.Areas.ReportDesigner.Code.BusinessLogic.Repo
 
         public string CopyToProject(string token, string? requestedName = null)
         {
-            var session = this.wlb.GetRequiredSession();
+            var session = this.context.GetRequiredSession();
             FileInfo source = ResolvePath(session.Project, token, out _);
             if (!source.Exists)
                 throw new FileNotFoundException(null, source.FullName);
@@ -683,7 +683,7 @@ namespace SybeNix.WebMvcApplication.Areas.ReportDesigner.Code.BusinessLogic.Repo
 
         public IReadOnlyList<ProjectReportDesignerVersion> GetVersions(string token)
         {
-            var session = this.wlb.GetRequiredSession();
+            var session = this.context.GetRequiredSession();
             var item = this.GetRequiredItem(token);
             if (!item.IsProjectReport)
                 return [];
@@ -701,7 +701,7 @@ namespace SybeNix.WebMvcApplication.Areas.ReportDesigner.Code.BusinessLogic.Repo
 
         public int GetVersionCount(string token)
         {
-            var session = this.wlb.GetRequiredSession();
+            var session = this.context.GetRequiredSession();
             // ResolvePath is called to validate the token and learn its kind; its result is not
             // needed.
             ResolvePath(session.Project, token, out var isProjectReport);
@@ -714,7 +714,7 @@ namespace SybeNix.WebMvcApplication.Areas.ReportDesigner.Code.BusinessLogic.Repo
 
         public byte[] GetVersionData(string token, string versionId)
         {
-            var session = this.wlb.GetRequiredSession();
+            var session = this.context.GetRequiredSession();
             this.GetRequiredItem(token);
             var file = ResolveVersionPath(session.Project, token, versionId);
             if (!file.Exists)
@@ -724,7 +724,7 @@ namespace SybeNix.WebMvcApplication.Areas.ReportDesigner.Code.BusinessLogic.Repo
 
         public void RestoreVersion(string token, string versionId)
         {
-            var session = this.wlb.GetRequiredSession();
+            var session = this.context.GetRequiredSession();
             var current = ResolvePath(session.Project, token, out var isProjectReport);
             if (!isProjectReport || !current.Exists)
                 throw new UnauthorizedAccessException();
