@@ -129,13 +129,13 @@ public sealed partial class McpToolService
         AiActionAttachmentTicket ticket;
         // Each branch turns a failed stage result into an action error, so a ticket is only
         // returned after a successful stage.
-        if (testResult) { result = aboc.StageTestResult(project.Project, project.User, actor, arguments["targetId"]!.Value<int>(), file, mime, value); if (!result.IsSuccess) throw new AiActionException(result.ActionErrorCode); ticket = result.Ticket; }
-        else if (wordImport) { word = aboc.StageRequirementWordImport(project.Project, project.User, actor, itemKind!, arguments["targetId"]!.Value<int>(), file, mime, value); if (!word.IsSuccess) throw new AiActionException(word.ErrorCode.GetValueOrDefault()); ticket = word.Ticket; }
-        else if (requirement) { requirementResult = aboc.StageRequirement(project.Project, project.User, actor, owner!, arguments["targetId"]!.Value<int>(), file, mime, value); if (!requirementResult.IsSuccess) throw new AiActionException(requirementResult.ActionErrorCode); ticket = requirementResult.Ticket; }
-        else if (planning) { planningResult = aboc.StagePlanningAttachment(project.Project, project.User, actor, planningOwner!, arguments["targetId"]!.Value<int>(), file, mime, value); if (!planningResult.IsSuccess) throw new AiActionException(planningResult.ActionErrorCode); ticket = planningResult.Ticket; }
+        if (testResult) { result = _aiActionAttachmentStaging.StageTestResult(project.Project, project.User, actor, arguments["targetId"]!.Value<int>(), file, mime, value); if (!result.IsSuccess) throw new AiActionException(result.ActionErrorCode); ticket = result.Ticket; }
+        else if (wordImport) { word = _aiActionAttachmentStaging.StageRequirementWordImport(project.Project, project.User, actor, itemKind!, arguments["targetId"]!.Value<int>(), file, mime, value); if (!word.IsSuccess) throw new AiActionException(word.ErrorCode.GetValueOrDefault()); ticket = word.Ticket; }
+        else if (requirement) { requirementResult = _aiActionAttachmentStaging.StageRequirement(project.Project, project.User, actor, owner!, arguments["targetId"]!.Value<int>(), file, mime, value); if (!requirementResult.IsSuccess) throw new AiActionException(requirementResult.ActionErrorCode); ticket = requirementResult.Ticket; }
+        else if (planning) { planningResult = _aiActionAttachmentStaging.StagePlanningAttachment(project.Project, project.User, actor, planningOwner!, arguments["targetId"]!.Value<int>(), file, mime, value); if (!planningResult.IsSuccess) throw new AiActionException(planningResult.ActionErrorCode); ticket = planningResult.Ticket; }
         else
         {
-            legacyResult = aboc.Stage(project.Project, project.User, actor, arguments["testCaseId"]!.Value<int>(), file, mime, value);
+            legacyResult = _aiActionAttachmentStaging.Stage(project.Project, project.User, actor, arguments["testCaseId"]!.Value<int>(), file, mime, value);
             if (!legacyResult.IsSuccess) throw new AiActionException(legacyResult.ActionErrorCode);
             ticket = legacyResult.Ticket;
         }
@@ -155,7 +155,7 @@ public sealed partial class McpToolService
         var access = context.ProjectAccess;
         string locale = ReadLocale(arguments);
         // The asynchronous lookup is waited on synchronously and cannot be cancelled.
-        ProjectGlossaryResolution resolution = abnz.ListEffectiveAsync(access.Project, locale, CancellationToken.None).GetAwaiter().GetResult();
+        ProjectGlossaryResolution resolution = _aiGlossaryResolution.ListEffectiveAsync(access.Project, locale, CancellationToken.None).GetAwaiter().GetResult();
         var result = new JObject
         {
             ["contractVersion"] = 1,
@@ -177,7 +177,7 @@ public sealed partial class McpToolService
         if (string.IsNullOrWhiteSpace(text) || text.Length > 20_000) throw new ArgumentException("text is required and must not exceed 20000 characters.");
         var access = context.ProjectAccess;
         string locale = ReadLocale(arguments);
-        ProjectGlossaryResolution resolution = abnz.ResolveAsync(access.Project, text, locale, CancellationToken.None).GetAwaiter().GetResult();
+        ProjectGlossaryResolution resolution = _aiGlossaryResolution.ResolveAsync(access.Project, text, locale, CancellationToken.None).GetAwaiter().GetResult();
         var result = new JObject
         {
             ["contractVersion"] = 1,

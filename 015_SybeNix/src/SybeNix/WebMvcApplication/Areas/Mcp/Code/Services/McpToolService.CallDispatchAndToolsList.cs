@@ -15,7 +15,7 @@ public sealed partial class McpToolService
     {
         // The first lookup ignores the caller's context. It only decides whether the name exists
         // at all, so an unknown name is reported before any access check runs.
-        McpToolDefinition tool = abno.GetTool(toolName);
+        McpToolDefinition tool = _catalog.GetTool(toolName);
         if (tool is null) throw new McpInvalidParamsException("Unknown MCP tool.");
         // The checks run in this order: project, then admin, then write access. A caller missing
         // several kinds of access therefore gets the project message first. Each check throws
@@ -25,12 +25,12 @@ public sealed partial class McpToolService
         if (tool.RequiresAdmin && !context.IsAdmin) throw new UnauthorizedAccessException($"Tool '{toolName}' requires a global MCP API key.");
         // Write access is only checked for tools flagged as needing it. Read-only tools skip this
         // lookup entirely.
-        if (tool.RequiresWriteAccess && !abno.IsAvailable(tool, context)) throw new UnauthorizedAccessException($"Tool '{toolName}' requires explicitly enabled project write access for at least one of its capabilities.");
+        if (tool.RequiresWriteAccess && !_catalog.IsAvailable(tool, context)) throw new UnauthorizedAccessException($"Tool '{toolName}' requires explicitly enabled project write access for at least one of its capabilities.");
         // This second lookup is scoped to the caller, and it replaces the context-free definition.
         // The schema validated below is therefore the one for this caller. If the name is known
         // but this context cannot use it, the call fails here even when all three flag checks
         // above passed.
-        tool = abno.GetTool(toolName, context) ?? throw new UnauthorizedAccessException("Tool unavailable for this project.");
+        tool = _catalog.GetTool(toolName, context) ?? throw new UnauthorizedAccessException("Tool unavailable for this project.");
         // Arguments are validated against the scoped schema before any handler runs. The handlers
         // below index into arguments directly and rely on this step. The RequiresProject flag is
         // passed along so the validator can apply project-specific rules.
@@ -131,10 +131,10 @@ public sealed partial class McpToolService
             // Query, content search, answer challenge and test library export are handed straight
             // to other components with the project access. Their results are returned unchanged,
             // without a local envelope.
-            case "garravio_project_query": return abnq.Query(context.ProjectAccess, arguments);
-            case "garravio_project_content_search": return abnq.SearchContent(context.ProjectAccess, arguments);
-            case "garravio_project_answer_challenge": return abnq.ChallengeAnswer(context.ProjectAccess, arguments);
-            case "garravio_project_test_library_export": return abnp.Export(context.ProjectAccess, arguments);
+            case "garravio_project_query": return _projectKnowledgeService.Query(context.ProjectAccess, arguments);
+            case "garravio_project_content_search": return _projectKnowledgeService.SearchContent(context.ProjectAccess, arguments);
+            case "garravio_project_answer_challenge": return _projectKnowledgeService.ChallengeAnswer(context.ProjectAccess, arguments);
+            case "garravio_project_test_library_export": return _testLibraryExportService.Export(context.ProjectAccess, arguments);
             case "garravio_project_requirement_word_export": return RequirementWordExport(context, arguments);
             case "garravio_vendor_migration_result_run_read": return ReadVendorResultRun(context, arguments);
             case "garravio_vendor_migration_preview": return VendorMigrationCall(context, arguments, false, false);
@@ -279,7 +279,7 @@ public sealed partial class McpToolService
     /// </summary>
     private JObject ToolsList(McpAccessContext context)
     {
-        JObject data = new() { ["tools"] = new JArray(abno.GetTools(context).Select(t => t.ToCatalogItem())) };
+        JObject data = new() { ["tools"] = new JArray(_catalog.GetTools(context).Select(t => t.ToCatalogItem())) };
         return WithAgentHelp(data, new McpAgentHelp
         {
             Description = "Curated MCP tool catalog for the current authentication scope.",
@@ -300,7 +300,7 @@ public sealed partial class McpToolService
         // The limit defaults to 10 when the argument is absent or is JSON null. Any other value,
         // including zero or a negative number, is passed through as given.
         int limit = arguments["limit"]?.Value<int?>() ?? 10;
-        IReadOnlyList<McpToolDefinition> matches = abno.Search(query, limit, context);
+        IReadOnlyList<McpToolDefinition> matches = _catalog.Search(query, limit, context);
         JObject data = new() { ["query"] = query, ["matches"] = new JArray(matches.Select(t => t.ToCatalogItem())) };
         return WithAgentHelp(data, new McpAgentHelp
         {

@@ -54,27 +54,27 @@ namespace SybeNix.WebMvcApplication.Areas.Mcp.Code.Services
             IViewRenderService overviewViewRenderer,
             ILogger<McpToolService> overviewLogger)
         {
-            this.abno = catalog;
-            this.abnp = testLibraryExportService;
-            this.abnq = projectKnowledgeService;
-            this.abnr = projectActionService;
-            this.abns = workbenchRouter;
-            this.abnt = workbenchLaunchTickets;
-            this.abnu = workbenchResultReader;
-            this.abnv = qualityLensStore;
-            this.abnw = qualityLensExecution;
-            this.abnx = qualityFlightRecorder;
-            this.abny = aiAccessEvaluator;
-            this.abnz = glossaryResolutionService;
-            this.aboa = investigationService;
-            this.abob = questionPackRunner;
-            this.aboc = actionAttachmentStagingService;
-            this.abod = requirementWordExportService;
-            this.aboe = requirementWordExportTickets;
-            this.abof = environment;
-            this.abog = overviewHttpContext;
-            this.aboh = overviewViewRenderer;
-            this.aboi = overviewLogger;
+            this._catalog = catalog;
+            this._testLibraryExportService = testLibraryExportService;
+            this._projectKnowledgeService = projectKnowledgeService;
+            this._aiActionService = projectActionService;
+            this._aiWorkbenchRouter = workbenchRouter;
+            this._aiWorkbenchLaunchTickets = workbenchLaunchTickets;
+            this._aiWorkbenchResults = workbenchResultReader;
+            this._aiQualityLensStore = qualityLensStore;
+            this._aiQualityLensExecution = qualityLensExecution;
+            this._aiFlightRecorder = qualityFlightRecorder;
+            this._aiAccessEvaluator = aiAccessEvaluator;
+            this._aiGlossaryResolution = glossaryResolutionService;
+            this._aiInvestigationExecution = investigationService;
+            this._aiQuestionPackRunner = questionPackRunner;
+            this._aiActionAttachmentStaging = actionAttachmentStagingService;
+            this._requirementWordExportService = requirementWordExportService;
+            this._requirementWordExportTicketStore = requirementWordExportTickets;
+            this._environment = environment;
+            this._httpContextAccessor = overviewHttpContext;
+            this._viewRenderService = overviewViewRenderer;
+            this._logger = overviewLogger;
             // The factory is an assignable property so callers can replace how LDAP role rule
             // services are created per project and actor.
             this.LdapRoleRuleServiceFactory = (project, actor) => new UserLdapRoleRuleService(project, actor);
@@ -95,7 +95,7 @@ namespace SybeNix.WebMvcApplication.Areas.Mcp.Code.Services
             var access = context.ProjectAccess;
             // CiIntegrationService is resolved from the request scope, so this method fails
             // outside an HTTP request.
-            var request = this.abog.HttpContext ?? throw new InvalidOperationException("Request scope required.");
+            var request = this._httpContextAccessor.HttpContext ?? throw new InvalidOperationException("Request scope required.");
             var ci = request.RequestServices.GetRequiredService<CiIntegrationService>();
             // Every CI call is recorded against this actor string derived from the access key, not
             // against the user.
@@ -215,7 +215,7 @@ namespace SybeNix.WebMvcApplication.Areas.Mcp.Code.Services
             {
                 // Rejections are logged at information level with the target kind and id before
                 // being rethrown as action errors.
-                this.abog.HttpContext!.RequestServices.GetRequiredService<ILogger<McpToolService>>().LogInformation(
+                this._httpContextAccessor.HttpContext!.RequestServices.GetRequiredService<ILogger<McpToolService>>().LogInformation(
                     exception,
                     "Comment API operation rejected for {ObjectKind} {ObjectId}.",
                     target.Kind, target.Id);
@@ -259,7 +259,7 @@ namespace SybeNix.WebMvcApplication.Areas.Mcp.Code.Services
             // Without a current HTTP context the read runs with no cancellation.
             CoverageMatrix? matrix = new CoverageMatrixService().Read(
                 access.Project, access.User, releaseId, filter,
-                this.abog.HttpContext?.RequestAborted ?? CancellationToken.None,
+                this._httpContextAccessor.HttpContext?.RequestAborted ?? CancellationToken.None,
                 arguments.Value<bool>("fromTicketSystem"));
             // A null matrix is reported as AccessDenied.
             return matrix is null ? throw new AiActionException(AiActionErrorCode.AccessDenied) : JObject.FromObject(matrix);

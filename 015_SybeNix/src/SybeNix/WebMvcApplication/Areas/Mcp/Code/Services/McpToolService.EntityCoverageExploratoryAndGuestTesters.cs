@@ -88,7 +88,7 @@ public sealed partial class McpToolService
     {
         // The resource is served only when the coverage tool resolves for this context. It then
         // ignores all filters and paging, returning every entry.
-        if (abno.GetTool("garravio_entity_operation_coverage", context) is null)
+        if (_catalog.GetTool("garravio_entity_operation_coverage", context) is null)
             throw new UnauthorizedAccessException(
                 "The entity coverage resource requires a global MCP API key.");
         return EntityOperationCoverage(new JObject(), includeAll: true);
@@ -236,7 +236,7 @@ public sealed partial class McpToolService
         // context, the check is skipped and the call proceeds.
         if ((capabilityId == "project.exploratory-testing.convert-finding"
             || capabilityId == "project.standards.apply")
-            && abog?.HttpContext is { } httpContext
+            && _httpContextAccessor?.HttpContext is { } httpContext
             && PublicDemoAccessMiddleware.IsSharedVisitorAsync(httpContext)
                 .GetAwaiter().GetResult())
             throw new AiActionException(AiActionErrorCode.PermissionDenied, (Exception?)null);
@@ -268,7 +268,7 @@ public sealed partial class McpToolService
         McpAccessContext context, JObject args, string operation)
     {
         McpProjectAccessContext access = PersonalWriteActor(context);
-        HttpContext http = abog.HttpContext!;
+        HttpContext http = _httpContextAccessor.HttpContext!;
         // The transport is checked before anything is read or created, so no guest tester
         // operation runs over an insecure request.
         if (!AcceptanceInvitationSession.IsSecureTransport(http.Request))
@@ -326,7 +326,7 @@ public sealed partial class McpToolService
                 args.Value<string>("greeting")!,
                 args.Value<int>("validityDays"),
                 args["caseIds"]?.Values<int>().ToArray() ?? [],
-                args.Value<bool>("allUnassigned"), aboi,
+                args.Value<bool>("allUnassigned"), _logger,
                 args.Value<bool>("coordinated"));
             // The project's configured base wins. The request path base is used only when no such
             // base exists, and in that case the link is relative to the site.

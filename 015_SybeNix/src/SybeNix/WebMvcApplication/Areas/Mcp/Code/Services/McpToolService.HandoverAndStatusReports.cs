@@ -60,12 +60,12 @@ public sealed partial class McpToolService
         // The search takes a list of titles and returns one result per title. With exactly one
         // title, Single() takes that one result. Without an HTTP context the search cannot be
         // cancelled.
-        var result=SimilarTestCasesService.Find(access.Project,access.User,[title],abog.HttpContext?.RequestAborted??CancellationToken.None).Single();
+        var result=SimilarTestCasesService.Find(access.Project,access.User,[title],_httpContextAccessor.HttpContext?.RequestAborted??CancellationToken.None).Single();
         return JObject.FromObject(result);
     }
     JObject StatusReportCall(McpAccessContext context,JObject arguments,string operation)
     {
-        var access=PersonalWriteActor(context);var http=abog.HttpContext!;
+        var access=PersonalWriteActor(context);var http=_httpContextAccessor.HttpContext!;
         // Schedule management is refused on insecure transport. Responses are kept out of caches
         // and referrers because they carry recipient addresses and preview tokens.
         if(!AcceptanceInvitationSession.IsSecureTransport(http.Request))throw new AiActionException(AiActionErrorCode.Forbidden);

@@ -35,7 +35,7 @@ public sealed partial class McpToolService
         var access = context.ProjectAccess;
         // The call blocks on the async planner with no cancellation. The same idempotency key with
         // another question comes back as Conflict.
-        var result = aboa.PlanAsync(question, idempotency, access.Project, access.User, AiCapabilitySurface.Mcp, CreateInvestigationContext(access), CancellationToken.None, access.AuthenticatedViaGlobalAdminKey).GetAwaiter().GetResult();
+        var result = _aiInvestigationExecution.PlanAsync(question, idempotency, access.Project, access.User, AiCapabilitySurface.Mcp, CreateInvestigationContext(access), CancellationToken.None, access.AuthenticatedViaGlobalAdminKey).GetAwaiter().GetResult();
         // A result reported as available still fails here when it carries no job, so later steps
         // can rely on a non-null job.
         if (result.Status != AiInvestigationPlanningStatus.Available || result.Job == null)
@@ -50,7 +50,7 @@ public sealed partial class McpToolService
         // A missing selectedStepIds yields an empty selection rather than an error. Which steps
         // may run is decided by StartAsync.
         var selected = arguments["selectedStepIds"]?.Values<string>().ToArray() ?? [];
-        var job = aboa.StartAsync(ReadInvestigationJobId(arguments), selected, access.Project, access.User, AiCapabilitySurface.Mcp, CancellationToken.None, access.AuthenticatedViaGlobalAdminKey).GetAwaiter().GetResult();
+        var job = _aiInvestigationExecution.StartAsync(ReadInvestigationJobId(arguments), selected, access.Project, access.User, AiCapabilitySurface.Mcp, CancellationToken.None, access.AuthenticatedViaGlobalAdminKey).GetAwaiter().GetResult();
         if (job == null) throw new KeyNotFoundException("Investigation unavailable.");
         return WithAgentHelp(ToInvestigationJson(job, false), InvestigationHelp("Call garravio_ai_investigation_advance once per next step."));
     }
@@ -61,7 +61,7 @@ public sealed partial class McpToolService
         var access = context.ProjectAccess;
         // Only a job owned by this user in this project is returned; a job that exists but belongs
         // to someone else gives the same "unavailable" message as a missing one.
-        var job = aboa.GetOwned(ReadInvestigationJobId(arguments), access.Project, access.User);
+        var job = _aiInvestigationExecution.GetOwned(ReadInvestigationJobId(arguments), access.Project, access.User);
         if (job == null) throw new KeyNotFoundException("Investigation unavailable.");
         // Any status other than Running gets the report hint, including Failed or Cancelled, where
         // result_get will still refuse.
@@ -72,7 +72,7 @@ public sealed partial class McpToolService
     {
         EnsureProjectAiAccess(context);
         var access = context.ProjectAccess;
-        var result = aboa.AdvanceAsync(ReadInvestigationJobId(arguments), access.Project, access.User, AiCapabilitySurface.Mcp, CancellationToken.None, access.AuthenticatedViaGlobalAdminKey).GetAwaiter().GetResult();
+        var result = _aiInvestigationExecution.AdvanceAsync(ReadInvestigationJobId(arguments), access.Project, access.User, AiCapabilitySurface.Mcp, CancellationToken.None, access.AuthenticatedViaGlobalAdminKey).GetAwaiter().GetResult();
         if (result == null) throw new KeyNotFoundException("Investigation unavailable.");
         var json = ToInvestigationJson(result.Job, false);
         // These fields sit alongside the job view so the agent can tell whether this call ran a
@@ -86,7 +86,7 @@ public sealed partial class McpToolService
     {
         EnsureProjectAiAccess(context);
         var access = context.ProjectAccess;
-        var job = aboa.GetOwned(ReadInvestigationJobId(arguments), access.Project, access.User);
+        var job = _aiInvestigationExecution.GetOwned(ReadInvestigationJobId(arguments), access.Project, access.User);
         // A missing job and an unfinished job both end here with the same message, so this call
         // does not reveal whether a job exists.
         if (job is not { Status: RuntimeWebMain.AI.Investigations.AiInvestigationStatus.Succeeded, Report: not null })
@@ -98,7 +98,7 @@ public sealed partial class McpToolService
     {
         EnsureProjectAiAccess(context);
         var access = context.ProjectAccess;
-        var job = aboa.CancelAsync(ReadInvestigationJobId(arguments), access.Project, access.User, AiCapabilitySurface.Mcp, CancellationToken.None, access.AuthenticatedViaGlobalAdminKey).GetAwaiter().GetResult();
+        var job = _aiInvestigationExecution.CancelAsync(ReadInvestigationJobId(arguments), access.Project, access.User, AiCapabilitySurface.Mcp, CancellationToken.None, access.AuthenticatedViaGlobalAdminKey).GetAwaiter().GetResult();
         if (job == null) throw new KeyNotFoundException("Investigation unavailable.");
         return WithAgentHelp(ToInvestigationJson(job, false), InvestigationHelp("No further step will start."));
     }
@@ -134,7 +134,7 @@ public sealed partial class McpToolService
     /// The user reference uses invariant culture so the numeric id is formatted the same on every
     /// server locale. The test provider is allowed only in development.
     /// </summary>
-    private RuntimeWebMain.AI.AiRequestContext CreateInvestigationContext(McpProjectAccessContext access) => new() { CallerKind = AiCallerKind.McpTool, ProjectReference = access.Project.UniqueIDAsString, UserReference = access.User.ID.ToString(CultureInfo.InvariantCulture), IsServerAdministrator = access.AuthenticatedViaGlobalAdminKey, AllowTestProvider = abof.IsDevelopment() };
+    private RuntimeWebMain.AI.AiRequestContext CreateInvestigationContext(McpProjectAccessContext access) => new() { CallerKind = AiCallerKind.McpTool, ProjectReference = access.Project.UniqueIDAsString, UserReference = access.User.ID.ToString(CultureInfo.InvariantCulture), IsServerAdministrator = access.AuthenticatedViaGlobalAdminKey, AllowTestProvider = _environment.IsDevelopment() };
     /// <summary>
     /// An empty GUID is rejected along with malformed text, so a default value never reaches job
     /// lookup.

@@ -54,10 +54,10 @@ public sealed partial class McpToolService
         var id = Guid.Parse(arguments.Value<string>("configurationId")!);
         if (action == "get") return JObject.FromObject(service.Get(id));
         var revision = arguments.Value<string>("expectedRevision")!;
-        if (action == "run") return JObject.FromObject(service.Run(id, revision, new(_ => abog?.HttpContext?.RequestAborted.IsCancellationRequested == true ? Ralvenor.VoyagerLibrary.Core.Common.IO.CancelMode.Cancel : Ralvenor.VoyagerLibrary.Core.Common.IO.CancelMode.None)));
+        if (action == "run") return JObject.FromObject(service.Run(id, revision, new(_ => _httpContextAccessor?.HttpContext?.RequestAborted.IsCancellationRequested == true ? Ralvenor.VoyagerLibrary.Core.Common.IO.CancelMode.Cancel : Ralvenor.VoyagerLibrary.Core.Common.IO.CancelMode.None)));
         if (action == "preview")
         {
-            return JObject.FromObject(service.Preview(id, revision, new(_ => abog?.HttpContext?.RequestAborted.IsCancellationRequested == true ? Ralvenor.VoyagerLibrary.Core.Common.IO.CancelMode.Cancel : Ralvenor.VoyagerLibrary.Core.Common.IO.CancelMode.None)));
+            return JObject.FromObject(service.Preview(id, revision, new(_ => _httpContextAccessor?.HttpContext?.RequestAborted.IsCancellationRequested == true ? Ralvenor.VoyagerLibrary.Core.Common.IO.CancelMode.Cancel : Ralvenor.VoyagerLibrary.Core.Common.IO.CancelMode.None)));
         }
         // Each rule needs id, attributeName, equalsValue and a role name that parses as a
         // UserRole; groupName may be null.
@@ -140,7 +140,7 @@ public sealed partial class McpToolService
         try
         {
             if (operation == "preview") return JObject.FromObject(LibraryBulkService.Preview(actor.Project, actor.User, request));
-            var services = abog.HttpContext!.RequestServices;
+            var services = _httpContextAccessor.HttpContext!.RequestServices;
             // Bulk sessions are owned per API key, so undo finds only jobs started through the
             // same key by the same user and project; a missing job becomes Conflict.
             var owner = "api:" + actor.KeyId;
@@ -162,7 +162,7 @@ public sealed partial class McpToolService
         }
         catch (LibraryBulkException exception)
         {
-            abog.HttpContext!.RequestServices.GetRequiredService<ILogger<McpToolService>>()
+            _httpContextAccessor.HttpContext!.RequestServices.GetRequiredService<ILogger<McpToolService>>()
                 .LogWarning(exception, "Library bulk API rejected: {Code}", exception.Code);
             // Bulk failure codes map to agent error codes; any code other than forbidden or
             // conflict becomes UnknownAction.
@@ -206,7 +206,7 @@ public sealed partial class McpToolService
     private JObject LibraryQuickCapture(McpAccessContext context, JObject args)
     {
         var actor = PersonalWriteActor(context);
-        var cache = abog.HttpContext!.RequestServices.GetRequiredService<IMemoryCache>();
+        var cache = _httpContextAccessor.HttpContext!.RequestServices.GetRequiredService<IMemoryCache>();
         var service = new LibraryQuickCaptureService();
         // The cache key holds project, user ID and key ID, so a preview token only resolves for
         // the same caller on the same project through the same key; another caller's token misses

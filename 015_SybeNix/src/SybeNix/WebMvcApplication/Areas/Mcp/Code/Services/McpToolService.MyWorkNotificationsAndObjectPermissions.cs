@@ -60,7 +60,7 @@ public sealed partial class McpToolService
         {
             throw new AiActionException();
         }
-        var services = abog.HttpContext!.RequestServices;
+        var services = _httpContextAccessor.HttpContext!.RequestServices;
         try
         {
             var cache = services.GetRequiredService<IMemoryCache>();
@@ -105,7 +105,7 @@ public sealed partial class McpToolService
 
     private JObject ReadMyWork(McpProjectAccessContext access)
     {
-        var settings = abog.HttpContext!.RequestServices.GetRequiredService<IAppSettings>();
+        var settings = _httpContextAccessor.HttpContext!.RequestServices.GetRequiredService<IAppSettings>();
         var rootPermissions = new RootNodeTreeController(access.Project, access.User);
         // Each review area is included only when project settings, app settings, the
         // focused-experience profile and the two root view rights together allow it.
@@ -130,7 +130,7 @@ public sealed partial class McpToolService
         // Listing channels requires the right to manage them, not only project access.
         if (!ProjectNotificationChannelsController.CanManageChannels(access.Project, access.User))
             throw new AiActionException(AiActionErrorCode.Forbidden);
-        var store = abog.HttpContext!.RequestServices.GetRequiredService<NotificationChannelStore>();
+        var store = _httpContextAccessor.HttpContext!.RequestServices.GetRequiredService<NotificationChannelStore>();
         return JObject.FromObject(new
         {
             channels = store.List(access.Project.UniqueID),

@@ -29,7 +29,7 @@ public sealed partial class McpToolService
         // Import writes into the project, so it runs under the personal write actor. Export uses
         // the caller's project access as is.
         var access = import ? PersonalWriteActor(context) : context.ProjectAccess;
-        var http = abog.HttpContext ?? throw new InvalidOperationException("Request scope required.");
+        var http = _httpContextAccessor.HttpContext ?? throw new InvalidOperationException("Request scope required.");
         // Archives are refused for global admin keys, for the demo budget mode and for shared demo
         // visitors, even when the service itself would allow the user.
         if (access.AuthenticatedViaGlobalAdminKey
@@ -150,7 +150,7 @@ public sealed partial class McpToolService
         // access is discarded; the call is kept for its effect before preparing.
         if (capabilityId == "project.regression-suite.run-create") PersonalWriteActor(context);
 
-        var handle = abnr.Prepare(
+        var handle = _aiActionService.Prepare(
             access.Project,
             access.User,
             CreateAuthorization(context),
@@ -188,7 +188,7 @@ public sealed partial class McpToolService
         EnsureProjectActionProperties(arguments, "capabilityId", "previewToken", "projectUniqueId", "projectPath");
         var access = context.ProjectAccess;
 
-        var handle = abnr.Commit(
+        var handle = _aiActionService.Commit(
             access.Project,
             access.User,
             CreateAuthorization(context),

@@ -23,7 +23,7 @@ public sealed partial class McpToolService
     /// A null timeline from the recorder is reported as not found instead of returning an empty
     /// result.
     /// </summary>
-    private RuntimeWebMain.AI.QualityLenses.QualityFlightTimeline GetTimeline(McpAccessContext context, Guid lensId) { McpProjectAccessContext access = context.ProjectAccess; return abnx.GetTimelineAsync(lensId, access.Project, access.User, RuntimeWebMain.AI.Capabilities.AiCapabilitySurface.Mcp, CancellationToken.None, access.AuthenticatedViaGlobalAdminKey).GetAwaiter().GetResult() ?? throw new KeyNotFoundException("Quality-flight recorder unavailable."); }
+    private RuntimeWebMain.AI.QualityLenses.QualityFlightTimeline GetTimeline(McpAccessContext context, Guid lensId) { McpProjectAccessContext access = context.ProjectAccess; return _aiFlightRecorder.GetTimelineAsync(lensId, access.Project, access.User, RuntimeWebMain.AI.Capabilities.AiCapabilitySurface.Mcp, CancellationToken.None, access.AuthenticatedViaGlobalAdminKey).GetAwaiter().GetResult() ?? throw new KeyNotFoundException("Quality-flight recorder unavailable."); }
     /// <summary>
     /// Same rule as the lens id reader: the property must hold a non-empty UUID string.
     /// </summary>
@@ -34,7 +34,7 @@ public sealed partial class McpToolService
         EnsureProjectAiAccess(context);
         var access = context.ProjectAccess;
         string viewerUserId = access.User.ID.ToString(CultureInfo.InvariantCulture);
-        IReadOnlyList<RuntimeWebMain.AI.QualityLenses.QualityLensListItem> lenses = abnv.List(access.Project.UniqueIDAsString, viewerUserId);
+        IReadOnlyList<RuntimeWebMain.AI.QualityLenses.QualityLensListItem> lenses = _aiQualityLensStore.List(access.Project.UniqueIDAsString, viewerUserId);
         return WithAgentHelp(new JObject { ["contractVersion"] = "quality-lens/v1", ["lenses"] = new JArray(lenses.Select(item => ToLensJson(item.Definition, item.ViewerSnapshot, access.User.ID))) }, LensHelp("Choose a lensId and refresh it when current data is required."));
     }
     private JObject QualityLensGet(McpAccessContext context, JObject arguments)
@@ -45,20 +45,20 @@ public sealed partial class McpToolService
         string viewerUserId = access.User.ID.ToString(CultureInfo.InvariantCulture);
         // Lookup is scoped to both project and viewer, so a lens this user may not see reports the
         // same unavailable error as one that does not exist.
-        RuntimeWebMain.AI.QualityLenses.QualityLensDefinition? definition = abnv.GetAccessible(lensId, access.Project.UniqueIDAsString, viewerUserId);
+        RuntimeWebMain.AI.QualityLenses.QualityLensDefinition? definition = _aiQualityLensStore.GetAccessible(lensId, access.Project.UniqueIDAsString, viewerUserId);
         if (definition == null)
         {
             throw new KeyNotFoundException("Quality lens unavailable.");
         }
         // The snapshot is read per viewer; a missing snapshot is allowed and serialised as null.
-        RuntimeWebMain.AI.QualityLenses.QualityLensSnapshot? snapshot = abnv.GetSnapshot(lensId, access.Project.UniqueIDAsString, viewerUserId);
+        RuntimeWebMain.AI.QualityLenses.QualityLensSnapshot? snapshot = _aiQualityLensStore.GetSnapshot(lensId, access.Project.UniqueIDAsString, viewerUserId);
         return WithAgentHelp(ToLensJson(definition, snapshot, access.User.ID), LensHelp("Call garravio_quality_lens_refresh to revalidate the saved definition against current data and permissions."));
     }
     private JObject QualityLensRefresh(McpAccessContext context, JObject arguments)
     {
         // Refresh re-evaluates the lens against current data and this caller's permissions; a null
         // result means the lens is gone or not accessible.
-        var access = context.ProjectAccess; RuntimeWebMain.AI.QualityLenses.QualityLensEvaluationResult? result = abnw.RefreshAsync(ReadLensId(arguments), access.Project, access.User, RuntimeWebMain.AI.Capabilities.AiCapabilitySurface.Mcp, CancellationToken.None, access.AuthenticatedViaGlobalAdminKey).GetAwaiter().GetResult(); if (result == null) { throw new KeyNotFoundException("Quality lens unavailable."); }
+        var access = context.ProjectAccess; RuntimeWebMain.AI.QualityLenses.QualityLensEvaluationResult? result = _aiQualityLensExecution.RefreshAsync(ReadLensId(arguments), access.Project, access.User, RuntimeWebMain.AI.Capabilities.AiCapabilitySurface.Mcp, CancellationToken.None, access.AuthenticatedViaGlobalAdminKey).GetAwaiter().GetResult(); if (result == null) { throw new KeyNotFoundException("Quality lens unavailable."); }
         // The diff is relative to this viewer's previous baseline, and evidence is projected for
         // the viewer before serialisation; raw query values are never included.
         return WithAgentHelp(new JObject { ["lens"] = ToLensJson(result.Definition, result.Snapshot, access.User.ID), ["diff"] = JObject.FromObject(result.Diff), ["evidence"] = JObject.FromObject(RuntimeWebMain.AI.QualityLenses.QualityLensEvidenceProjection.ForViewer(result.Evidence)), ["queryValuesReturned"] = false }, LensHelp("Present current evidence, the answer passport, and the viewer-specific diff together."));
@@ -72,7 +72,7 @@ public sealed partial class McpToolService
         {
             return;
         }
-        SybeNix.WebMvcApplication.Code.AI.Access.AiAccessDecision decision = abny.EvaluateAsync(access.Project, access.User, SybeNix.WebMvcApplication.Code.AI.Access.AiAccessAction.ProjectKnowledgeMcp, requireActiveUser: true, CancellationToken.None).GetAwaiter().GetResult(); if (!decision.IsAllowed) { throw new System.UnauthorizedAccessException("Project AI access is disabled for the authenticated project user."); }
+        SybeNix.WebMvcApplication.Code.AI.Access.AiAccessDecision decision = _aiAccessEvaluator.EvaluateAsync(access.Project, access.User, SybeNix.WebMvcApplication.Code.AI.Access.AiAccessAction.ProjectKnowledgeMcp, requireActiveUser: true, CancellationToken.None).GetAwaiter().GetResult(); if (!decision.IsAllowed) { throw new System.UnauthorizedAccessException("Project AI access is disabled for the authenticated project user."); }
     }
     private static JObject ToLensJson(RuntimeWebMain.AI.QualityLenses.QualityLensDefinition definition, RuntimeWebMain.AI.QualityLenses.QualityLensSnapshot? snapshot, int currentUserId)
     {
@@ -133,7 +133,7 @@ public sealed partial class McpToolService
         // Parser and execution service come from the current request's service scope, and the
         // request's abort token is passed so a dropped client cancels the plan, unlike the other
         // calls here that use CancellationToken.None.
-        HttpContext context2 = abog.HttpContext;
+        HttpContext context2 = _httpContextAccessor.HttpContext;
         var parser = context2.RequestServices.GetRequiredService<ProjectKnowledgePlanJsonParser>();
         ProjectKnowledgeQueryPlan plan = TestCaseQueryPlan.Parse(planJson, parser);
         ProjectKnowledgeResult result = context2.RequestServices.GetRequiredService<ProjectKnowledgeExecutionService>().ExecuteTestCaseMetadataPlan(plan, access.Project, access.User, context2.RequestAborted);
@@ -144,7 +144,7 @@ public sealed partial class McpToolService
         var access = context.ProjectAccess;
         // Titles and descriptions are flattened to their current text so the agent gets plain
         // strings, not localisation objects.
-        var packs = abob.List(access.User).Select((RuntimeWebMain.AI.QuestionPacks.AiQuestionPackDefinition pack) => new
+        var packs = _aiQuestionPackRunner.List(access.User).Select((RuntimeWebMain.AI.QuestionPacks.AiQuestionPackDefinition pack) => new
         {
             pack.Version,
             pack.Id,
@@ -179,7 +179,7 @@ public sealed partial class McpToolService
         var access = context.ProjectAccess;
         // Access is decided inside the pack runner with the same project-knowledge MCP action used
         // for lenses, and the global admin flag is passed on rather than bypassing it here.
-        SybeNix.WebMvcApplication.Code.AI.QuestionPacks.AiQuestionPackRunResult result = abob.RunAsync(text2, access.Project, access.User, SybeNix.WebMvcApplication.Code.AI.Access.AiAccessAction.ProjectKnowledgeMcp, access.AuthenticatedViaGlobalAdminKey, CancellationToken.None).GetAwaiter().GetResult();
+        SybeNix.WebMvcApplication.Code.AI.QuestionPacks.AiQuestionPackRunResult result = _aiQuestionPackRunner.RunAsync(text2, access.Project, access.User, SybeNix.WebMvcApplication.Code.AI.Access.AiAccessAction.ProjectKnowledgeMcp, access.AuthenticatedViaGlobalAdminKey, CancellationToken.None).GetAwaiter().GetResult();
         return WithAgentHelp(JObject.FromObject(result), QuestionPackAgentHelp("Present every section with its status and answerPassport; use the question field for explicit follow-up queries."));
     }
     private static McpAgentHelp QuestionPackAgentHelp(string nextStep)

@@ -21,7 +21,7 @@ public sealed partial class McpToolService
     JObject ReleaseEvidencePackage(McpAccessContext context, JObject arguments, bool export)
     {
         var access = context.ProjectAccess;
-        var http = abog.HttpContext ?? throw new InvalidOperationException("Request scope required.");
+        var http = _httpContextAccessor.HttpContext ?? throw new InvalidOperationException("Request scope required.");
         // Requests through the global admin key, from inactive users, while the demo AI budget is
         // enabled or from a shared demo visitor are refused. This happens before any snapshot
         // lookup.
@@ -197,7 +197,7 @@ public sealed partial class McpToolService
             OverviewIdentity(context));
         // The report is validated before any culture or rendering state is changed.
         ReleaseOverviewPdf.Validate(report);
-        var http = abog.HttpContext ?? throw new InvalidOperationException("HTTP context required for PDF rendering.");
+        var http = _httpContextAccessor.HttpContext ?? throw new InvalidOperationException("HTTP context required for PDF rendering.");
         // Both cultures are saved before the swap and restored in the finally block. Without this,
         // the request thread would keep the report language for any later work.
         var previousCulture = System.Globalization.CultureInfo.CurrentUICulture;
@@ -215,8 +215,8 @@ public sealed partial class McpToolService
             };
             using (controller)
             {
-                var html = aboh.RenderPartialView(controller, "~/Areas/Project/Views/ReleaseReview/OverviewPdf.cshtml", report).GetAwaiter().GetResult();
-                var content = ReleaseOverviewPdf.CreateContent(html, aboi);
+                var html = _viewRenderService.RenderPartialView(controller, "~/Areas/Project/Views/ReleaseReview/OverviewPdf.cshtml", report).GetAwaiter().GetResult();
+                var content = ReleaseOverviewPdf.CreateContent(html, _logger);
                 // The limit is 25 * 1024 * 1024 = 26,214,400 bytes, checked on the raw PDF. The
                 // Base64 blob returned is about a third larger.
                 if (content.Length > 25 * 1024 * 1024)

@@ -34,7 +34,7 @@ namespace SybeNix.WebMvcApplication.Areas.Mcp.Code.Services
             // generation runs.
             EnsureProjectActionProperties(arguments, "projectUniqueId", "projectPath", "kind", "id", "format");
             var project = context.ProjectAccess;
-            var generation = abod.Generate(project.Project, project.User,
+            var generation = _requirementWordExportService.Generate(project.Project, project.User,
                 arguments["kind"]?.Value<string>(), arguments["id"]?.Value<int>() ?? 0, arguments["format"]?.Value<string>());
             // A missing artifact maps to one of two invalid-params messages. Only
             // UnsupportedFormat gets the format message; any other code is reported as an
@@ -48,7 +48,7 @@ namespace SybeNix.WebMvcApplication.Areas.Mcp.Code.Services
             // The ticket is issued to the authorizing actor for this artifact, and its token forms
             // the resource URI. A null ticket means the artifact was too large to hold as a
             // protected resource, so no URI is returned.
-            var ticket = aboe.Issue(CreateAuthorization(context).Actor, generation.Artifact);
+            var ticket = _requirementWordExportTicketStore.Issue(CreateAuthorization(context).Actor, generation.Artifact);
             if (ticket is null)
             {
                 throw new McpInvalidParamsException("The generated requirements export exceeds the protected resource size limit.");
@@ -257,7 +257,7 @@ namespace SybeNix.WebMvcApplication.Areas.Mcp.Code.Services
         {
             // Throws when there is no current request, because the demo and shared-visitor checks
             // below need the request's services and state.
-            var httpContext = abog.HttpContext ?? throw new InvalidOperationException("Request scope required.");
+            var httpContext = _httpContextAccessor.HttpContext ?? throw new InvalidOperationException("Request scope required.");
             var access = context.ProjectAccess;
             // Reads the global-key flag, the demo budget option and the shared-visitor check, so a
             // write is refused if any one holds. Each failure is reported as NotFound rather than

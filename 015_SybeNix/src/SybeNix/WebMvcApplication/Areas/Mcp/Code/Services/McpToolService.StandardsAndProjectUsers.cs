@@ -38,7 +38,7 @@ namespace SybeNix.WebMvcApplication.Areas.Mcp.Code.Services
 		{
 			// The adapter resolves its import-source resolver from the current request's services,
 			// so these tools only work inside an HTTP request scope.
-			var httpContext = abog.HttpContext ?? throw new InvalidOperationException("A request scope is required.");
+			var httpContext = _httpContextAccessor.HttpContext ?? throw new InvalidOperationException("A request scope is required.");
 			return new ProjectStandardsAdapter(httpContext.RequestServices.GetRequiredService<TestLibraryProjectImportSourceResolver>(), null);
 		}
 		private JObject StandardsPreview(McpAccessContext context, JObject args) =>
@@ -328,7 +328,7 @@ namespace SybeNix.WebMvcApplication.Areas.Mcp.Code.Services
 			var access = context.ProjectAccess;
 			// The async service is awaited synchronously with no cancellation, so the tool thread
 			// blocks until the snapshot lookup finishes.
-			var entry = abnx.GetSnapshotAsync(ReadFlightGuid(arguments, "lensId"), ReadFlightGuid(arguments, "snapshotId"),
+			var entry = _aiFlightRecorder.GetSnapshotAsync(ReadFlightGuid(arguments, "lensId"), ReadFlightGuid(arguments, "snapshotId"),
 				access.Project, access.User, AiCapabilitySurface.Mcp, CancellationToken.None, access.AuthenticatedViaGlobalAdminKey).GetAwaiter().GetResult();
 			// A null entry means the snapshot is unavailable to this caller and is reported as not
 			// found.
@@ -353,7 +353,7 @@ namespace SybeNix.WebMvcApplication.Areas.Mcp.Code.Services
 				throw new ArgumentException("milestone is invalid.");
 			}
 			// Missing name and idempotencyKey are sent as empty strings, never null.
-			var capture = abnx.CaptureAsync(new QualityFlightCaptureRequest(ReadFlightGuid(arguments, "lensId"),
+			var capture = _aiFlightRecorder.CaptureAsync(new QualityFlightCaptureRequest(ReadFlightGuid(arguments, "lensId"),
 				new QualityFlightTrigger(QualityFlightTriggerKind.Endpoint, milestone, arguments["name"]?.Value<string>() ?? string.Empty),
 				arguments["idempotencyKey"]?.Value<string>() ?? string.Empty), access.Project, access.User,
 				AiCapabilitySurface.Mcp, CancellationToken.None, access.AuthenticatedViaGlobalAdminKey).GetAwaiter().GetResult();
@@ -369,7 +369,7 @@ namespace SybeNix.WebMvcApplication.Areas.Mcp.Code.Services
 		private JObject QualityFlightSnapshotsCompare(McpAccessContext context, JObject arguments)
 		{
 			var access = context.ProjectAccess;
-			var diff = abnx.CompareAsync(ReadFlightGuid(arguments, "lensId"), ReadFlightGuid(arguments, "previousSnapshotId"),
+			var diff = _aiFlightRecorder.CompareAsync(ReadFlightGuid(arguments, "lensId"), ReadFlightGuid(arguments, "previousSnapshotId"),
 				ReadFlightGuid(arguments, "currentSnapshotId"), access.Project, access.User, AiCapabilitySurface.Mcp,
 				CancellationToken.None, access.AuthenticatedViaGlobalAdminKey).GetAwaiter().GetResult();
 			if (diff == null)

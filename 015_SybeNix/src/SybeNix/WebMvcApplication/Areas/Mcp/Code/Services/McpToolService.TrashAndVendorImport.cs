@@ -61,7 +61,7 @@ public sealed partial class McpToolService
         }
         catch (Exception exception) when (exception is UnauthorizedAccessException or ArgumentException or InvalidOperationException or ProjectTrashBusyException or FormatException or Newtonsoft.Json.JsonException)
         {
-            abog.HttpContext!.RequestServices.GetRequiredService<Microsoft.Extensions.Logging.ILogger<McpToolService>>().LogInformation(exception, "Project trash API operation rejected for {EntryId}.", entryId);
+            _httpContextAccessor.HttpContext!.RequestServices.GetRequiredService<Microsoft.Extensions.Logging.ILogger<McpToolService>>().LogInformation(exception, "Project trash API operation rejected for {EntryId}.", entryId);
             // Access errors map to Forbidden, malformed input to InvalidArguments, and the rest
             // (invalid state, busy trash) to Conflict.
             throw new AiActionException(exception is UnauthorizedAccessException ? RuntimeWebMain.AI.Actions.AiActionErrorCode.Forbidden : exception is ArgumentException or FormatException or Newtonsoft.Json.JsonException ? RuntimeWebMain.AI.Actions.AiActionErrorCode.InvalidArguments : RuntimeWebMain.AI.Actions.AiActionErrorCode.Conflict, exception);
@@ -93,7 +93,7 @@ public sealed partial class McpToolService
         var project = context.ProjectAccess;
         var actor = project.User;
         var current = project.Project;
-        var store = abog.HttpContext!.RequestServices.GetRequiredService<WebMvcApplication.Code.Services.VendorImports.VendorImportJobStore>();
+        var store = _httpContextAccessor.HttpContext!.RequestServices.GetRequiredService<WebMvcApplication.Code.Services.VendorImports.VendorImportJobStore>();
         if (!Guid.TryParse(arguments.Value<string>("operationId"), out var operationId) || operationId == Guid.Empty) throw new SybeNix.Runtime.Code.BusinessLogic.ProviderMigration.VendorMigrationException("Invalid");
         var expectedFingerprint = arguments.Value<string>("expectedFingerprint");
         // The hash covers every argument, operationId and expectedFingerprint included, after
@@ -135,7 +135,7 @@ public sealed partial class McpToolService
     private JObject VendorImportOperation(McpAccessContext context, JObject arguments, string operation)
     {
         var project = context.ProjectAccess;
-        var http = abog.HttpContext ?? throw new InvalidOperationException("Request scope required.");
+        var http = _httpContextAccessor.HttpContext ?? throw new InvalidOperationException("Request scope required.");
         // Demo mode and shared demo visitors may not touch vendor imports at all.
         if (http.RequestServices.GetRequiredService<WebMvcApplication.Code.AI.Demo.DemoAiBudgetOptions>().Enabled || WebMvcApplication.Code.AI.Demo.PublicDemoAccessMiddleware.IsSharedVisitorAsync(http).GetAwaiter().GetResult())
             throw new AiActionException(RuntimeWebMain.AI.Actions.AiActionErrorCode.Forbidden);
@@ -183,7 +183,7 @@ public sealed partial class McpToolService
     private JObject ReadVendorResultRun(McpAccessContext context, JObject arguments)
     {
         var project = context.ProjectAccess;
-        var http = abog.HttpContext ?? throw new InvalidOperationException("Request scope required.");
+        var http = _httpContextAccessor.HttpContext ?? throw new InvalidOperationException("Request scope required.");
         if (http.RequestServices.GetRequiredService<WebMvcApplication.Code.AI.Demo.DemoAiBudgetOptions>().Enabled || WebMvcApplication.Code.AI.Demo.PublicDemoAccessMiddleware.IsSharedVisitorAsync(http).GetAwaiter().GetResult()) throw new AiActionException(RuntimeWebMain.AI.Actions.AiActionErrorCode.Forbidden);
         var run = project.Project.TestRunManager.GetTestRunByID(arguments.Value<int>("runId"));
         // A run that is missing, not imported or not viewable gives the same not-found error.

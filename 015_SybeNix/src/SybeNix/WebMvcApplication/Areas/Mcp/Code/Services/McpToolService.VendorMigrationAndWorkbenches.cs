@@ -36,7 +36,7 @@ public sealed partial class McpToolService
         bool apply, bool background = false)
     {
         var access = context.ProjectAccess;
-        var httpContext = abog.HttpContext
+        var httpContext = _httpContextAccessor.HttpContext
             ?? throw new InvalidOperationException("Request scope required.");
         // Shared demo visitors are refused before any argument is read, even for a preview,
         // whenever the demo budget is enabled.
@@ -237,12 +237,12 @@ public sealed partial class McpToolService
         var access = context.ProjectAccess;
         // Preparing is read-only. A launch ticket is issued only when the result can launch, and
         // it binds capability, project, user, context, scope and data zone.
-        var result = abns.PrepareAsync(new(capabilityId, envelope),
+        var result = _aiWorkbenchRouter.PrepareAsync(new(capabilityId, envelope),
             access.Project, access.User).GetAwaiter().GetResult();
         string? launchUrl = null;
         if (result.CanLaunch)
         {
-            var ticket = abnt.Protect(new(result.Capability.CapabilityId,
+            var ticket = _aiWorkbenchLaunchTickets.Protect(new(result.Capability.CapabilityId,
                 access.Project.UniqueIDAsString, access.User.ID.ToString(CultureInfo.InvariantCulture),
                 result.Context!, result.ScopeCaption!, result.DataZone));
             // The ticket is escaped because protected payloads may contain characters that are not
@@ -271,7 +271,7 @@ public sealed partial class McpToolService
         if (!Guid.TryParse(Required(arguments, "executionId"), out var executionId))
             throw new ArgumentException("executionId must be a UUID.");
         var access = context.ProjectAccess;
-        var execution = abnu.GetAsync(capabilityId, executionId,
+        var execution = _aiWorkbenchResults.GetAsync(capabilityId, executionId,
             access.Project, access.User).GetAwaiter().GetResult();
         // A missing execution and one the user may not see both come back as found=false, so the
         // response does not reveal whether it exists.
