@@ -1,4 +1,4 @@
-// Left out of the build (README): second copies of types that build elsewhere with all these members, kept beside AiWorkbenchController.cs.
+// Left out of the build: second copies of types that build elsewhere with all these members, kept beside AiWorkbenchController.cs.
     public enum AiWorkbenchPrepareStatus
     {
         Ready = 1,

@@ -37,8 +37,8 @@ public sealed partial class GarravioProjectKnowledgeDataSource
     // (.7.cs, on 021's analyzers) are read here through paged cluster and recurrence-registry data
     // sources, the blind spots (.2.cs, one analysis per release-context projection) through one
     // projection carrying its analysis, and the counterfactuals (.11.cs, one comparison per signal)
-    // as one comparison per evidence item; those data sources and models exist nowhere (README,
-    // "Left out of the build").
+    // as one comparison per evidence item; those data sources and models exist nowhere, so this
+    // block is left out of the build.
 #if SYBENIX_LEFT_OUT
     /// <summary>
     /// Builds one knowledge item per member of each retained failure cluster. Results are gathered

@@ -1,4 +1,4 @@
-// Left out of the build (README): second copies of types that build elsewhere with all these members, kept beside ReviewWorkflowContracts.cs.
+// Left out of the build: second copies of types that build elsewhere with all these members, kept beside ReviewWorkflowContracts.cs.
 public enum ReviewWorkflowOperation
 {
     StartReview,
