@@ -12,7 +12,7 @@ namespace SybeNix.WebMvcApplication.Models { internal static class NamespaceMark
 namespace SybeNix.Runtime.Code.BusinessLogic.Settings { internal static class NamespaceMarker { } }
 
 // Namespaces that files import and that hold nothing here: ViewModels/TestRun/TestScriptViewElement.cs,
-// Code/AppHost/WebHostOptions.cs, Code/Helper/WebHostExecuteMethodHelper.cs, ../../ProjectAiTestDesignMaterialization.cs
+// Code/AppHost/WebHostOptions.cs, Code/Helper/WebHostExecuteMethodHelper.cs, ProjectAiTestDesignMaterialization.cs
 // and the two helpers above.
 namespace Ralvenor.VoyagerLibrary.Common.ExceptionHandling { }
 namespace Ralvenor.VoyagerLibrary.Common.IO { }
