@@ -48,7 +48,7 @@ public sealed class DesktopServer : IDisposable
         // Run from its project folder (its content root), as `dotnet run --project` runs it.
         var start = new ProcessStartInfo("dotnet", "bin/Debug/net10.0/SybeNix.WebMvcApplication.dll --urls " + Url)
         {
-            WorkingDirectory = Path.Combine(RepositoryFolder(), "015_SybeNix/src/SybeNix/WebMvcApplication"),
+            WorkingDirectory = Path.Combine(RepositoryFolder(), "SybeNix.WebMvcApplication/src/SybeNix/WebMvcApplication"),
             UseShellExecute = false, RedirectStandardOutput = true, RedirectStandardError = true
         };
         start.EnvironmentVariables["Settings__serviceApiKey"] = ApiKey;
@@ -139,7 +139,7 @@ public sealed class DesktopBackend : IDisposable
         });
 
         var settings = FlexibleConfigurationManager.AppSettings.All;
-        settings["alternativePackagingFolderPath"] = Path.Combine(DesktopServer.RepositoryFolder(), "005_SybeNixRuntimeCode", "Packaging");
+        settings["alternativePackagingFolderPath"] = Path.Combine(DesktopServer.RepositoryFolder(), "SybeNix.Runtime", "Packaging");
         settings["alternativeCurrentUserStorageBaseFolderPath"] = Path.Combine(root.FullName, "Settings");
         // The client's settings as appSettings (its command line is the test runner's): the backend, and the projects
         // folder, where the client finds a project at its first start.

@@ -80,7 +80,7 @@ public sealed partial class DesktopBackendTests
         try
         {
             client.SetData("settings", settings);
-            client.SetData("packaging", Path.Combine(DesktopServer.RepositoryFolder(), "005_SybeNixRuntimeCode/Packaging"));
+            client.SetData("packaging", Path.Combine(DesktopServer.RepositoryFolder(), "SybeNix.Runtime/Packaging"));
             client.DoCallBack(useSecondStartSettings);
             // On a thread of its own, which the start names.
             var code = -1;

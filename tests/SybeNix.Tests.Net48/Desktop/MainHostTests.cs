@@ -375,7 +375,7 @@ public class MainHostTests
         variables["serviceApiKey"] = "restart-key";
         foreach (var variable in variables) Environment.SetEnvironmentVariable("Settings__" + variable.Key, variable.Value);
         // The options' logging switch writes the local web server's logging choice into its folder, restored at the end.
-        var webLogging = Path.Combine(repositoryFolder(), "015_SybeNix/src/SybeNix/WebMvcApplication/bin/Debug/net10.0/WebLogging.config");
+        var webLogging = Path.Combine(repositoryFolder(), "SybeNix.WebMvcApplication/src/SybeNix/WebMvcApplication/bin/Debug/net10.0/WebLogging.config");
         var webLoggingBefore = File.Exists(webLogging) ? File.ReadAllText(webLogging) : null;
         var exe = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "SybeNix.Main.exe");
         var client = AppDomain.CreateDomain("Desktop client", null, new AppDomainSetup { ApplicationBase = AppDomain.CurrentDomain.BaseDirectory, ConfigurationFile = exe + ".config" });
@@ -415,8 +415,8 @@ public class MainHostTests
     {
         var domain = AppDomain.CurrentDomain;
         var settings = FlexibleConfigurationManager.AppSettings.All;
-        settings["localWebServerFolderPath"] = Path.Combine((string)domain.GetData("repository"), "015_SybeNix/src/SybeNix/WebMvcApplication/bin/Debug/net10.0");
-        settings["alternativePackagingFolderPath"] = Path.Combine((string)domain.GetData("repository"), "005_SybeNixRuntimeCode/Packaging");
+        settings["localWebServerFolderPath"] = Path.Combine((string)domain.GetData("repository"), "SybeNix.WebMvcApplication/src/SybeNix/WebMvcApplication/bin/Debug/net10.0");
+        settings["alternativePackagingFolderPath"] = Path.Combine((string)domain.GetData("repository"), "SybeNix.Runtime/Packaging");
         settings["alternativeCurrentUserStorageBaseFolderPath"] = Path.Combine((string)domain.GetData("root"), "Client");
         settings["backendServerApiKey"] = "restart-key";
         settings["HostOptions.StartupBehaviour"] = "0";
@@ -480,7 +480,7 @@ public class MainHostTests
     {
         var root = new DirectoryInfo(Path.Combine(Path.GetTempPath(), "desktop-" + Guid.NewGuid().ToString("N")));
         var settings = FlexibleConfigurationManager.AppSettings.All;
-        settings["alternativePackagingFolderPath"] = Path.Combine(repositoryFolder(), "005_SybeNixRuntimeCode", "Packaging");
+        settings["alternativePackagingFolderPath"] = Path.Combine(repositoryFolder(), "SybeNix.Runtime", "Packaging");
         settings["alternativeCurrentUserStorageBaseFolderPath"] = Path.Combine(root.FullName, "Settings");
         var host = new MainHost(new string[0]);
         try

@@ -101,7 +101,7 @@ public class UpdateCheckTests(DesktopServer server)
     {
         var domain = AppDomain.CurrentDomain;
         var settings = FlexibleConfigurationManager.AppSettings.All;
-        settings["alternativePackagingFolderPath"] = Path.Combine((string)domain.GetData("repository"), "005_SybeNixRuntimeCode/Packaging");
+        settings["alternativePackagingFolderPath"] = Path.Combine((string)domain.GetData("repository"), "SybeNix.Runtime/Packaging");
         settings["backendServerUrl"] = (string)domain.GetData("backend");
         settings["backendServerApiKey"] = DesktopServer.ApiKey;
         settings["HostOptions.StartupBehaviour"] = "0";

@@ -24,9 +24,9 @@ public sealed class ReportDesignerTests : IDisposable
     public ReportDesignerTests()
     {
         var template = new DirectoryInfo(MonoProgram.BinFolder);
-        while (!Directory.Exists(Path.Combine(template.FullName, "005_SybeNixRuntimeCode"))) template = template.Parent;
+        while (!Directory.Exists(Path.Combine(template.FullName, "SybeNix.Runtime"))) template = template.Parent;
         var project = Directory.CreateDirectory(Path.Combine(_folder, "Project"));
-        foreach (var file in new DirectoryInfo(Path.Combine(template.FullName, "005_SybeNixRuntimeCode", "Packaging", "Stationary", "en", "NewBlank")).GetFiles())
+        foreach (var file in new DirectoryInfo(Path.Combine(template.FullName, "SybeNix.Runtime", "Packaging", "Stationary", "en", "NewBlank")).GetFiles())
             file.CopyTo(Path.Combine(project.FullName, file.Name));
         _projectFile = Path.Combine(project.FullName, "NewBlank.ztproj");
     }

@@ -31,7 +31,7 @@ sealed class SiteHost : IDisposable
         File.WriteAllText(Path.Combine(site, "config.json"), new JavaScriptSerializer().Serialize(new { Settings = new[]
         {
             new { Name = "autoLogInProjectFolderPath", Value = session.ProjectFolder.FullName }, new { Name = "autoLogInUserName", Value = userName },
-            new { Name = "alternativePackagingFolderPath", Value = Path.GetFullPath(Path.Combine(siteFolder(), "../../005_SybeNixRuntimeCode/Packaging")) },
+            new { Name = "alternativePackagingFolderPath", Value = Path.GetFullPath(Path.Combine(siteFolder(), "../../SybeNix.Runtime/Packaging")) },
         } }));
         Process.Start("ln", $"-s -t \"{site}\" " + string.Join(" ", Directory.GetFileSystemEntries(siteFolder()).Select(entry => $"\"{entry}\"")))!.WaitForExit();
         var listener = new TcpListener(IPAddress.Loopback, 0);
@@ -123,5 +123,5 @@ sealed class SiteHost : IDisposable
         _server.WaitForExit();
     }
 
-    private static string siteFolder([CallerFilePath] string path = "") => Path.GetFullPath(Path.Combine(Path.GetDirectoryName(path)!, "../../../033_SybeNixWebMain/src"));
+    private static string siteFolder([CallerFilePath] string path = "") => Path.GetFullPath(Path.Combine(Path.GetDirectoryName(path)!, "../../../SybeNix.WebMain/src"));
 }

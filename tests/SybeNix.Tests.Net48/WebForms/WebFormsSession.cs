@@ -28,7 +28,7 @@ sealed class WebFormsSession : IDisposable
         // The site's own folder is the web application, as under xsp4.
         var domain = AppDomain.CurrentDomain;
         domain.SetData(".appDomain", "*");
-        domain.SetData(".appPath", Path.Combine(repositoryFolder(), "033_SybeNixWebMain", "src") + Path.DirectorySeparatorChar);
+        domain.SetData(".appPath", Path.Combine(repositoryFolder(), "SybeNix.WebMain", "src") + Path.DirectorySeparatorChar);
         domain.SetData(".appVPath", "/");
         domain.SetData(".appId", "sybenix-webmain");
         domain.SetData(".hostingVirtualPath", "/");
@@ -41,7 +41,7 @@ sealed class WebFormsSession : IDisposable
 
     public WebFormsSession()
     {
-        FlexibleConfigurationManager.AppSettings.All["alternativePackagingFolderPath"] = Path.Combine(repositoryFolder(), "005_SybeNixRuntimeCode", "Packaging");
+        FlexibleConfigurationManager.AppSettings.All["alternativePackagingFolderPath"] = Path.Combine(repositoryFolder(), "SybeNix.Runtime", "Packaging");
         Request("/login");
         WebFormsHost.Create();
         ProjectFolder = new DirectoryInfo(Path.Combine(Root.FullName, "Project"));

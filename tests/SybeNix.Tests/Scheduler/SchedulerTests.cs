@@ -29,7 +29,7 @@ public sealed class SchedulerTests : IDisposable
 
     public void Dispose() => _root.Delete(true);
 
-    static string schedulerProject([CallerFilePath] string path = "") => Path.GetFullPath(Path.Combine(Path.GetDirectoryName(path)!, "../../../007_SybeNixSchedulerProperties"));
+    static string schedulerProject([CallerFilePath] string path = "") => Path.GetFullPath(Path.Combine(Path.GetDirectoryName(path)!, "../../../SybeNix.Scheduler"));
 
     // The README's start command on the program's own build output; its settings and logs go below the test folder.
     (int ExitCode, string Output) runScheduler(params string[] args)

@@ -12,7 +12,7 @@ static class SchedulerHost
 {
     public static ServerSchedulerHost Create()
     {
-        FlexibleConfigurationManager.AppSettings.All["alternativePackagingFolderPath"] = Path.Combine(repositoryFolder(), "005_SybeNixRuntimeCode", "Packaging");
+        FlexibleConfigurationManager.AppSettings.All["alternativePackagingFolderPath"] = Path.Combine(repositoryFolder(), "SybeNix.Runtime", "Packaging");
         return (ServerSchedulerHost)Activator.CreateInstance(typeof(ServerSchedulerHost), nonPublic: true)!;
     }
 
