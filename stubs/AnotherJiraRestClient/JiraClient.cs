@@ -1,4 +1,4 @@
-// Stand-in for the Jira REST client library: the calls 024 makes, sent to Jira's REST API v2 over HTTP
+// Stand-in for the Jira REST client library: the calls BugTrackerApi makes, sent to Jira's REST API v2 over HTTP
 // (RestSharp for the transport, Newtonsoft.Json for the bodies).
 using System.Collections.Generic;
 using System.Net;

@@ -1,5 +1,5 @@
 // Stand-in for the model classes of the Jira REST client library: the JSON shapes of Jira's REST API v2
-// that 024 reads and writes, with Jira's own (lower-case) field names.
+// that BugTrackerApi reads and writes, with Jira's own (lower-case) field names.
 using System.Collections;
 using System.Collections.Generic;
 using System.Net;

@@ -1,4 +1,4 @@
-// Stand-in bug tracker server: one loopback HttpListener that answers the requests BugTrackerApi (024) sends
+// Stand-in bug tracker server: one loopback HttpListener that answers the requests BugTrackerApi sends
 // to Mantis, Redmine, FogBugz, Request Tracker, Pivotal Tracker, Jira, Azure DevOps, GitLab and GitHub, each
 // under its own path, and keeps the issues and notes it is given in memory. No authentication is checked.
 using System.Collections.Generic;

@@ -1,4 +1,4 @@
-// Stand-in for the vendor's WebForms controls (DevExpress.Web), written from 033's callers. The controls are
+// Stand-in for the vendor's WebForms controls (DevExpress.Web), written from SybeNix.WebMain's callers. The controls are
 // System.Web.UI controls rendering plain HTML; each writes a small init script for the client library in
 // Scripts/dx.js (control objects by ClientInstanceName, client events, callbacks). Server callbacks use the page's
 // own client-callback mechanism (ICallbackEventHandler).

@@ -1,4 +1,4 @@
-// Stand-in for ASP.NET FriendlyUrls (Microsoft.AspNet.FriendlyUrls), written from 033's callers: extensionless URLs
+// Stand-in for ASP.NET FriendlyUrls (Microsoft.AspNet.FriendlyUrls), written from SybeNix.WebMain's callers: extensionless URLs
 // served by the .aspx page of the same path, and the desktop/mobile view switch.
 using System;
 using System.Web;

@@ -1,4 +1,4 @@
-// Stand-in for the classic ASP.NET SignalR hub API (Microsoft.AspNet.SignalR), written from 033's callers: hub contexts
+// Stand-in for the classic ASP.NET SignalR hub API (Microsoft.AspNet.SignalR), written from SybeNix.WebMain's callers: hub contexts
 // whose Clients.All calls are kept as messages, which browsers fetch from "signalr/poll?since=N" (MapHubs).
 using System;
 using System.Collections.Generic;

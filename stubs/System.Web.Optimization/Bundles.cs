@@ -1,4 +1,4 @@
-// Stand-in for ASP.NET Web Optimization (System.Web.Optimization), written from 033's callers: named bundles of
+// Stand-in for ASP.NET Web Optimization (System.Web.Optimization), written from SybeNix.WebMain's callers: named bundles of
 // script and style files, rendered as one tag per file (no minification).
 using System.Collections.Generic;
 using System.Linq;

@@ -4,7 +4,7 @@ using ScintillaNET;
 namespace SybeNix.ReportDesigner.ExtendedControls
 {
     /// <summary>
-    /// The query editor of the report designer: 012's syntax-colouring code editor set to SQL, with
+    /// The query editor of the report designer: FenviTec.Runtime's syntax-colouring code editor set to SQL, with
     /// its selection and the text a query run takes.
     /// </summary>
     public class ScintillaSyntaxColoringEditorControl : FenviTec.Runtime.Editor.ScintillaSyntaxColoringEditorControl

@@ -1,4 +1,4 @@
-// Members under the names and parameters that callers use (the WebForms front end, 033, and callers whose arguments
+// Members under the names and parameters that callers use (the WebForms front end, SybeNix.WebMain, and callers whose arguments
 // carry other names), each handing on to the member that does the same work. Like EnumAliasNames.cs they are in the
 // global namespace, so every caller finds them.
 using System.Collections.Generic;

@@ -20,7 +20,7 @@ using ZetaHtmlEditControl.Code.Html;
 namespace SybeNix.Tests.Scheduler;
 
 /// <summary>
-/// The scheduler (007) run as its own process on a project folder.
+/// The scheduler (SybeNix.Scheduler) run as its own process on a project folder.
 /// </summary>
 public sealed class SchedulerTests : IDisposable
 {

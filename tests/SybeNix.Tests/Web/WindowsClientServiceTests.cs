@@ -17,7 +17,7 @@ using Xunit;
 namespace SybeNix.Tests.Web;
 
 /// <summary>
-/// The Windows client's backend, called through 016's own caller as the desktop calls it.
+/// The Windows client's backend, called through SybeNix.RuntimeFrontend's own caller as the desktop calls it.
 /// </summary>
 [Collection("WebServer")]
 public sealed class WindowsClientServiceTests(WebServerFixture server)

@@ -6,7 +6,7 @@ namespace SybeNix.Tests.Runtime.Projects;
 
 /// <summary>
 /// The scheduler's own host, made as its Main makes it; the packaging folder (the stationary templates)
-/// is 005's, as the web server's settings point it.
+/// is SybeNix.Runtime's, as the web server's settings point it.
 /// </summary>
 static class SchedulerHost
 {

@@ -1,5 +1,5 @@
 // LogCentral and ConvertHelper under the names Code/Helper/FileAccessProtector.cs and ProjectFeatureChecker.cs give them,
-// which import Ralvenor.VoyagerLibrary.Logging and .Common (declared below) for 028's Core.Logging and Core.Common.
+// which import Ralvenor.VoyagerLibrary.Logging and .Common (declared below) for Ralvenor.VoyagerLibrary's Core.Logging and Core.Common.
 global using LogCentral = Ralvenor.VoyagerLibrary.Core.Logging.LogCentral;
 global using ConvertHelper = Ralvenor.VoyagerLibrary.Core.Common.ConvertHelper;
 // The requirement pages' issue search answers the issues as the other pages' searches do.

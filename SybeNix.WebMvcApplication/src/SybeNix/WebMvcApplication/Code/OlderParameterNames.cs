@@ -1,5 +1,5 @@
 // Members by the names that callers give their arguments, each handing on to the member that does the same (like
-// 005's OlderMemberNames.cs). In the global namespace, so every caller finds them.
+// SybeNix.Runtime's OlderMemberNames.cs). In the global namespace, so every caller finds them.
 using Microsoft.AspNetCore.Mvc.Rendering;
 using SybeNix.RuntimeClientServerShared.CommunicationModels.AI;
 using RuntimeWebMain.AI.TestCaseReview;

@@ -39,7 +39,7 @@ using ZetaShortPaths;
 namespace SybeNix.WebMvcApplication.Areas.Client.Controllers;
 
 /// <summary>
-/// The calls of the Windows client (016's backend caller, JSON or BSON): each checks the service
+/// The calls of the Windows client (SybeNix.RuntimeFrontend's backend caller, JSON or BSON): each checks the service
 /// API key the client sends and hands on to its processor. A failure is answered as an
 /// unsuccessful result with its message, which the client shows.
 /// </summary>

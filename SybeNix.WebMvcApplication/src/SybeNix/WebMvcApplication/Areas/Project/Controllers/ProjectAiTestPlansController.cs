@@ -138,7 +138,7 @@ public sealed class ProjectAiTestPlansController : ProjectMvcBaseController
     }
 
     /// <summary>
-    /// A plan the user may see, as Markdown (021's exporter): its sections, test plans, data gaps
+    /// A plan the user may see, as Markdown (RuntimeWebMain.AI's exporter): its sections, test plans, data gaps
     /// and sources under the page's headings.
     /// </summary>
     [HttpGet("{id:guid}/export")]
