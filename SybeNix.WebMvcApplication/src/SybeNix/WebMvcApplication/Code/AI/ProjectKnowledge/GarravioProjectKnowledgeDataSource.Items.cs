@@ -34,9 +34,9 @@ public sealed partial class GarravioProjectKnowledgeDataSource
 {
     // BuildProjectBlindSpotSignalItems builds. The candidate builders are second versions, which
     // nothing calls, of readings that build in other pieces: the failure clusters and recurrences
-    // (.7.cs, on RuntimeWebMain.AI's analyzers) are read here through paged cluster and recurrence-registry data
-    // sources, the blind spots (.2.cs, one analysis per release-context projection) through one
-    // projection carrying its analysis, and the counterfactuals (.11.cs, one comparison per signal)
+    // (.FailureReadingsUsersAndConfiguration.cs, on RuntimeWebMain.AI's analyzers) are read here through paged cluster and recurrence-registry data
+    // sources, the blind spots (.AttributesBlindSpotsAndChangeManifests.cs, one analysis per release-context projection) through one
+    // projection carrying its analysis, and the counterfactuals (.ReleaseRiskCounterfactualsResultDetailsAndReviews.cs, one comparison per signal)
     // as one comparison per evidence item; those data sources and models exist nowhere, so this
     // block is left out of the build.
 #if SYBENIX_LEFT_OUT
