@@ -55,14 +55,14 @@ namespace SybeNix.ReportRuntime.Code
         {
             // A missing file or missing markers gives null, which is passed on to LoadFromXml
             // unchanged.
-            var inside = doParse(reportFilePath.FullName);
+            var inside = readDesignerDefinition(reportFilePath.FullName);
             var result = new EvtaLioDesignerDataDefinition();
             result.LoadFromXml(inside);
             return result;
         }
 
         /*----------------------------------------------------------------------*/
-        static string doParse(string reportFilePath)
+        static string readDesignerDefinition(string reportFilePath)
         {
             if (string.IsNullOrEmpty(reportFilePath) || !File.Exists(reportFilePath)) return null;
 
@@ -88,12 +88,12 @@ namespace SybeNix.ReportRuntime.Code
 
         /*----------------------------------------------------------------------*/
         public void ParseAndApplyDataSource(string reportFilePath, NeedConnectionCallback needConnectionCallback, NeedPrecalculateCallback needPrecalculateCallback) =>
-            processAndApplyDataSourceInside(doParse(reportFilePath), needConnectionCallback, needPrecalculateCallback);
+            processAndApplyDataSourceInside(readDesignerDefinition(reportFilePath), needConnectionCallback, needPrecalculateCallback);
 
         /*----------------------------------------------------------------------*/
         void processAndApplyDataSourceInside(string inside, NeedConnectionCallback needConnectionCallback, NeedPrecalculateCallback needPrecalculateCallback)
         {
-            // A null from doParse reaches LoadFromXml here as well.
+            // A null from readDesignerDefinition reaches LoadFromXml here as well.
             Definition.LoadFromXml(inside);
 
             // in case if we need to load it we can do it in the callback
@@ -125,7 +125,7 @@ namespace SybeNix.ReportRuntime.Code
         public void AppendDataSourceToReportXmlFile(string reportFilePath, bool omitPrivateData)
         {
             // The block is wrapped in an XML comment so the layout file stays readable as XML. The
-            // markers sit inside the comment so doParse finds them.
+            // markers sit inside the comment so readDesignerDefinition finds them.
             var sb = new StringBuilder();
             sb.AppendLine();
             sb.AppendFormat("<!-- {0}", InsideStart);
@@ -137,7 +137,7 @@ namespace SybeNix.ReportRuntime.Code
             sb.AppendLine();
 
             // Opens without truncating and seeks to the end, so each call appends another block.
-            // doParse reads only from the first start marker.
+            // readDesignerDefinition reads only from the first start marker.
             using (var fs = new FileStream(reportFilePath, FileMode.Open, FileAccess.Write, FileShare.None)) {
                 using (var sw = new StreamWriter(fs)) {
                     fs.Seek(0, SeekOrigin.End);
