@@ -63,7 +63,6 @@ namespace SybeNix.WebMvcApplication.Code.AI.Administration {
                 ListConnectionsAsync(cancellationToken);
             IReadOnlyList<AiSetupTemplate> customTemplates = await providerSetupStore.
                 ListCustomTemplatesAsync(cancellationToken);
-            IAiProviderCatalog providerCatalog = this.providerCatalog;
             // Built-in templates come first, then custom ones, so the overview list keeps that
             // order and does not remove duplicates.
             AiSetupTemplate[] templates = [.. providerCatalog.ListBuiltInTemplates(),

@@ -155,7 +155,7 @@ namespace SybeNix.WebMvcApplication.Areas.Project.Code.BusinessLogic.Requirement
 
 		private static void LogMissingTicket(Exception exception)
 		{
-			((Logger)LogCentral.Current).LogInfo(
+			LogCentral.Current.LogInfo(
 				$"An imported source ticket was not found (HTTP 404, {exception.GetType().Name}). {new SystemDiagnostics.StackTrace(exception, fNeedFileInfo: false)}"
 			);
 		}
