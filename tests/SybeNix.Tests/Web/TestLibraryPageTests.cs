@@ -295,14 +295,14 @@ public sealed class TestLibraryPageTests(WebServerFixture server)
             var focus = await browser.RunAsync("""
                 const done = arguments[0], wait = () => {
                     const tree = getTestLibraryTreeListInstance(), key = tree && tree.getSelectedRowKeys()[0];
-                    if (!key) return setTimeout(wait, 100);
+                    if (!key || tree.getRowIndexByKey(key) < 0) return setTimeout(wait, 100);
                     const parents = [];
                     for (let node = tree.getNodeByKey(key).parent; node && node.level >= 0; node = node.parent) parents.push(tree.isRowExpanded(node.key));
-                    done(`${key} ${tree.option('focusedRowKey')} ${tree.getRowIndexByKey(key) >= 0} ${parents}`);
+                    done(`${key} ${tree.option('focusedRowKey')} ${parents}`);
                 };
                 wait();
                 """);
-            Assert.Equal("case-3 case-3 true true", focus.GetString());
+            Assert.Equal("case-3 case-3 true", focus.GetString());
         }
         foreach (Match sheet in Regex.Matches(page, "<link rel=\"stylesheet\" href=\"([^\"]+)\""))
             Assert.Equal(HttpStatusCode.OK, (await user.GetAsync(sheet.Groups[1].Value)).StatusCode);
