@@ -1,4 +1,5 @@
 using SybeNix.Scheduler.Code.AppHost;
+using Ralvenor.VoyagerLibrary.Core.Data.Caching;
 using SybeNix.Runtime.Code.BusinessLogic.Attributes;
 using SybeNix.Runtime.Code.BusinessLogic.Projects;
 using SybeNix.Runtime.Code.BusinessLogic.Projects.Settings;
@@ -72,6 +73,23 @@ public sealed class ProjectCreationTests : IDisposable
             Assert.False(converter.NeedUpgradeDatabase);
         }
         Assert.Equal(new ProjectUpgradeStatus(199, 199, false), ProjectUpgradeConverter.ReadStatus(project));
+    }
+
+    [Fact]
+    public void Upgrading_from_version_106_moves_a_result_item_bug_ID_setting_into_a_bug_tracker_item()
+    {
+        var folder = createProject("Zeta");
+        var querier = openUpgraded(folder).DataQuerier;
+        querier.ExecuteNonQuery("INSERT INTO [RunnableTestCaseResultItems] ([RunnableTestCaseID]) VALUES (1)");
+        var itemID = Convert.ToInt32(querier.ExecuteValue("SELECT MAX([ID]) FROM [RunnableTestCaseResultItems]"));
+        querier.ExecuteNonQuery($"INSERT INTO [Settings] ([Name],[Value],[Scope],[ScopeElementID]) VALUES ('BugTracker-BugID','42','PlannedTestCaseResultItem',{itemID})");
+        querier.ExecuteNonQuery("UPDATE [Settings] SET [Value]='106' WHERE [Name]='DatabaseVersion'", new DataCacheInformation("Settings"));
+
+        var row = openUpgraded(folder).DataQuerier.ExecuteRow("SELECT [ObjectID], [ObjectType], [IssueID] FROM [BugTrackerItems]");
+
+        Assert.Equal(itemID, Convert.ToInt32(row["ObjectID"]));
+        Assert.Equal("RunnableTestCaseResultItems", row["ObjectType"]);
+        Assert.Equal(42, Convert.ToInt32(row["IssueID"]));
     }
 
     static TestCase storeTestCase(Project project)

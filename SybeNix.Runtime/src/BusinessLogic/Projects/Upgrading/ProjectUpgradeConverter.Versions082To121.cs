@@ -515,7 +515,8 @@ public sealed partial class ProjectUpgradeConverter : IDisposable
                             var dr2 = updater.CheckGetOrAddNewRow();
                             // The setting's Value becomes IssueID. The setting rows are read but
                             // never deleted here, so running this again inserts duplicate items.
-                            dr2[@"PlannedTestCaseResultItemID"] = dr[@"ScopeElementID"];
+                            dr2[@"ObjectID"] = dr[@"ScopeElementID"];
+                            dr2[@"ObjectType"] = @"RunnableTestCaseResultItems";
                             dr2[@"IssueID"] = dr[@"Value"];
                             dr2[@"UserSamNameCreated"] = dr[@"UserSamNameCreated"];
                             updater.Update();
