@@ -150,14 +150,14 @@ namespace SybeNix.Runtime.Code.BusinessLogic.Reporting
             foreach (string macroName in LogCentral.FilePathMacroNames)
             {
                 string randomName = "$(" + macroName + ")";
-                replace(workbook, macroName, LogCentral.ExpandFilePathMacros(randomName));
+                replace(workbook, randomName, LogCentral.ExpandFilePathMacros(randomName));
             }
             // Host macros run after the log macros. Where a name occurs in both lists, the log
             // value is applied first.
             foreach (string macroName in Project.Context.Host.FilePathMacroNames)
             {
                 string randomName = "$(" + macroName + ")";
-                replace(workbook, macroName, ((IPlaceholdersExpander)Project.Context.Host).ExpandPlaceHolders(randomName));
+                replace(workbook, randomName, ((IPlaceholdersExpander)Project.Context.Host).ExpandPlaceHolders(randomName));
             }
         }
 
@@ -199,12 +199,12 @@ namespace SybeNix.Runtime.Code.BusinessLogic.Reporting
             foreach (string macroName in LogCentral.FilePathMacroNames)
             {
                 string randomName = "$(" + macroName + ")";
-                replace(table, macroName, LogCentral.ExpandFilePathMacros(randomName));
+                replace(table, randomName, LogCentral.ExpandFilePathMacros(randomName));
             }
             foreach (string macroName in Project.Context.Host.FilePathMacroNames)
             {
                 string randomName = "$(" + macroName + ")";
-                replace(table, macroName, ((IPlaceholdersExpander)Project.Context.Host).ExpandPlaceHolders(randomName));
+                replace(table, randomName, ((IPlaceholdersExpander)Project.Context.Host).ExpandPlaceHolders(randomName));
             }
         }
 
