@@ -165,9 +165,8 @@ namespace SybeNix.Runtime.Code.BusinessObjects.BugTracker.Settings.PropertyGridP
         private delegate bool IterateDynamicSettingsDelegate(IDynamicSettingsProvider settings);
         /// <summary>
         /// Calls func on each settings level, nearest first, stopping as soon as func returns
-        /// false. For a planned test case result item, the test unit and its parents are visited
-        /// once, before the result item itself. A lookup that stops early therefore prefers the
-        /// test unit chain even though it is commented as lowest priority.
+        /// false. For a planned test case result item, the test unit of its test case and that
+        /// unit's parents are visited once, after the item's own chain, as the lowest priority.
         /// </summary>
         private void iterateDynamicSettings(IterateDynamicSettingsDelegate func)
         {
@@ -189,24 +188,27 @@ namespace SybeNix.Runtime.Code.BusinessObjects.BugTracker.Settings.PropertyGridP
                     TestCase tc = ptc == null ? null : ptc.TestCase;
                     TestUnit tu = tc == null ? null : tc.TestUnit;
                     testUnitSettingProvider = tu;
-                    if (testUnitSettingProvider != null)
-                    {
-                        IDynamicSettingsProvider unitProovider = testUnitSettingProvider;
-                        while (unitProovider != null)
-                        {
-                            if(!func(unitProovider))
-                            {
-                                return;
-                            }
-                            unitProovider = unitProovider.ParentDynamicSettingsProvider;
-                        }
-                    }
                 }
                 if (!func(provider))
                 {
                     return;
                 }
                 provider = provider.ParentDynamicSettingsProvider;
+            }
+            //
+            // Then the test unit and its parents (lowest priority!)
+            //
+            if (testUnitSettingProvider != null)
+            {
+                IDynamicSettingsProvider unitProovider = testUnitSettingProvider;
+                while (unitProovider != null)
+                {
+                    if(!func(unitProovider))
+                    {
+                        return;
+                    }
+                    unitProovider = unitProovider.ParentDynamicSettingsProvider;
+                }
             }
         }
         internal static ConfigureBugEnteringFieldInfoCollection MergeBugEnteringFieldInfos(ConfigureBugEnteringFieldInfoCollection current, ConfigureBugEnteringFieldInfoCollection add)
