@@ -1,6 +1,8 @@
 using SybeNix.Scheduler.Code.AppHost;
 using Ralvenor.VoyagerLibrary.Core.Data.Caching;
 using SybeNix.Runtime.Code.BusinessLogic.Attributes;
+using SybeNix.Runtime.Code.BusinessLogic.BugTracker.Properties;
+using SybeNix.Runtime.Code.BusinessLogic.BugTracker.Settings.PropertyGridProvider;
 using SybeNix.Runtime.Code.BusinessLogic.Projects;
 using SybeNix.Runtime.Code.BusinessLogic.Projects.Settings;
 using SybeNix.Runtime.Code.BusinessLogic.Projects.Upgrading;
@@ -263,5 +265,34 @@ public sealed class ProjectCreationTests : IDisposable
 
         Assert.Equal("1", copy.DynamicSettings["Reviewed"]);
         Assert.Null(plannedCase.DynamicSettings["Reviewed"]);
+    }
+
+    [Fact]
+    public void A_bug_tracker_project_ID_set_on_a_result_item_wins_over_the_one_on_its_test_unit()
+    {
+        var project = openUpgraded(createProject("Eta"));
+        var testCase = storeTestCase(project);
+        var unit = testCase.TestUnit;
+        _ = new TestUnitPropertyGridProvider(host.BugTrackerModule, unit) { BugTrackerProjectID = new ProjectIDInformation { ProjectID = 9 } };
+        unit.Store();
+        var plan = project.TestRunManager.CreateNewTestPlan();
+        plan.Name = "Regression";
+        plan.Store();
+        var plannedUnit = project.TestRunManager.CreateNewPlannedTestUnit();
+        plannedUnit.TestPlan = plan;
+        plannedUnit.TestUnit = unit;
+        plannedUnit.Store();
+        var plannedCase = project.TestRunManager.CreateNewPlannedTestCase();
+        plannedCase.TestPlan = plan;
+        plannedCase.PlannedTestUnit = plannedUnit;
+        plannedCase.TestCase = testCase;
+        plannedCase.Store();
+        var resultItem = project.TestRunManager.CreateNewPlannedTestCaseResultItem(null);
+        resultItem.PlannedTestCase = plannedCase;
+        resultItem.Store();
+        var tracker = new PlannedTestCaseResultItemPropertyGridProvider(host.BugTrackerModule, resultItem) { BugTrackerProjectID = new ProjectIDInformation { ProjectID = 7 } };
+        resultItem.Store();
+
+        Assert.Equal(7, tracker.LookupBugTrackerProjectID());
     }
 }

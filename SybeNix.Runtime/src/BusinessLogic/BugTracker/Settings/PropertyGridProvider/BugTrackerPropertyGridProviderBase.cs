@@ -374,47 +374,35 @@ public abstract class BugTrackerPropertyGridProviderBase
 
         while (settings != null)
         {
-            // A result item first hands the search to the test unit of its planned test case and
-            // that unit's parents. This check runs at most once per walk, because fallback is set
-            // here.
+            // A result item notes the test unit of its planned test case, whose chain is walked
+            // after the item's own chain as the lowest priority. This check runs at most once per
+            // walk, because fallback is set here.
             if (fallback == null && settings is PlannedTestCaseResultItem)
             {
                 // Any missing link from result item to planned test case, test case or test unit
-                // leaves fallback null. The branch is then skipped and the walk continues on the
-                // item's own chain.
+                // leaves fallback null, and only the item's own chain is walked.
                 fallback = (settings as PlannedTestCaseResultItem)?.PlannedTestCase?.TestCase?.TestUnit;
-
-                if (fallback != null)
-                {
-                    var settings2 = fallback;
-
-                    while (settings2 != null)
-                    {
-                        // A false answer stops the whole lookup, not just this inner loop. So a
-                        // value found on the test unit chain is used before the result item itself
-                        // is read.
-                        var cont2 = func(settings2);
-
-                        if (!cont2)
-                        {
-                            return;
-                        }
-
-                        settings2 = settings2.ParentDynamicSettingsProvider;
-                    }
-                }
             }
 
-            // For a result item with a test unit, the item is only read after that unit's whole
-            // chain has been walked and none of it stopped the search.
             var cont = func(settings);
 
             if (!cont)
             {
-                break;
+                return;
             }
 
             settings = settings.ParentDynamicSettingsProvider;
+        }
+
+        // Then the test unit and its parents; a false answer here also stops the whole lookup.
+        while (fallback != null)
+        {
+            if (!func(fallback))
+            {
+                return;
+            }
+
+            fallback = fallback.ParentDynamicSettingsProvider;
         }
     }
 
