@@ -506,9 +506,12 @@ namespace SybeNix.Runtime.Code.BusinessObjects.Base
             return String.Format("{0}-{1}", id, type).GetHashCode();
         }
 
+        /// <summary>
+        /// Returns a salted PBKDF2 verifier; a password is checked against it with ProjectPasswordVerifier.Verify.
+        /// </summary>
         protected static string CalculatePasswordHash(string password)
         {
-            return password.GetHashCode().ToString(CultureInfo.InvariantCulture);
+            return SybeNix.Runtime.Code.BusinessLogic.UserManagement.ProjectPasswordVerifier.Create(password);
         }
 
         public virtual void Load(System.Data.DataRow row)
