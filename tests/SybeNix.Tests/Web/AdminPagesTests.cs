@@ -110,6 +110,15 @@ public sealed partial class AdminPagesTests(WebServerFixture server)
     }
 
     [Fact]
+    public async Task TheAdminPasswordIsNotStoredAsItsUnsaltedDigest()
+    {
+        using HttpClient admin = await AdminAsync();
+
+        Assert.NotEqual(SybeNix.Runtime.Code.Helper.SybeNixStringHelper.Sha256(WebServerFixture.AdminPassword),
+            SybeNix.WebMvcApplication.Areas.Admin.Code.BusinessLogic.Settings.AdminDatabaseSettingsManager.GetValue("AdminPasswordHashed"));
+    }
+
+    [Fact]
     public async Task TheLogFilesPageListsTheLogThatLoggingWrites()
     {
         using HttpClient admin = await AdminAsync();

@@ -2,7 +2,6 @@ using System.Security.Claims;
 using Microsoft.AspNetCore.Authentication;
 using Microsoft.AspNetCore.Authorization;
 using Microsoft.AspNetCore.Mvc;
-using SybeNix.Runtime.Code.Helper;
 using SybeNix.WebLoginProtection;
 using SybeNix.WebMvcApplication.Areas.Admin.Code.BusinessLogic.Recovery;
 using SybeNix.WebMvcApplication.Code.Services;
@@ -44,7 +43,7 @@ public sealed class AccountController(LoginProtectionService protection) : Contr
 
         string? stamp = string.IsNullOrWhiteSpace(password)
             ? null
-            : new AdminRecoveryStore().GetSessionStamp(SybeNixStringHelper.Sha256(password.Trim()));
+            : new AdminRecoveryStore().GetSessionStamp(password);
         if (!attempt.Complete(stamp != null) || stamp == null)
         {
             ViewData["Error"] = AdminRes.WrongPassword;

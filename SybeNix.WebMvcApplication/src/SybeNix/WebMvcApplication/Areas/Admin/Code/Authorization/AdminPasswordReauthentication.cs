@@ -1,6 +1,5 @@
 using Microsoft.AspNetCore.Http;
 using Microsoft.Extensions.DependencyInjection;
-using SybeNix.Runtime.Code.Helper;
 using SybeNix.WebLoginProtection;
 using SybeNix.WebMvcApplication.Areas.Admin.Code.BusinessLogic.Recovery;
 using SybeNix.WebMvcApplication.Code.Services;
@@ -40,7 +39,7 @@ internal static class AdminPasswordReauthentication
 		// Blank or whitespace-only input fails without a store lookup; other input is trimmed
 		// before hashing.
 		bool ok = !string.IsNullOrWhiteSpace(password)
-		           && new AdminRecoveryStore().GetSessionStamp(SybeNixStringHelper.Sha256(password.Trim())) != null;
+		           && new AdminRecoveryStore().GetSessionStamp(password) != null;
 
 		// The attempt is always completed, so a failure counts against the throttle; success needs
 		// both the throttle and the lookup to agree.

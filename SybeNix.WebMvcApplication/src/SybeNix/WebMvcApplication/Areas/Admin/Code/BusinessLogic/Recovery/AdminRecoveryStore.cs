@@ -22,6 +22,7 @@ public sealed class AdminRecoveryStore
     private const string PasswordKey = "AdminPasswordHashed";
     private const string StampKey = "AdminCredentialGeneration";
     private const string StateKey = "AdminRecoveryState";
+    private const int PasswordIterations = 600_000;
 
     public AdminRecoveryStore() : this(AdminDatabaseStorageHelper.GetConnection, TimeProvider.System) { }
 
@@ -146,12 +147,22 @@ public sealed class AdminRecoveryStore
 
     private static string Digest(string value) => Convert.ToHexString(SHA256.HashData(Encoding.UTF8.GetBytes(value)));
 
+    /// <summary>
+    /// The stored value is either "PBKDF2$iterations$salt$hash" or the unsalted digest of SybeNixStringHelper.Sha256,
+    /// which still verifies until the password is set again.
+    /// </summary>
     internal static bool MatchesPassword(string? expectedHash, string? password)
     {
-        return !string.IsNullOrWhiteSpace(password) && !string.IsNullOrEmpty(expectedHash)
-            && CryptographicOperations.FixedTimeEquals(
-                Encoding.ASCII.GetBytes(expectedHash), Encoding.ASCII.GetBytes(SybeNixStringHelper.Sha256(password.Trim())));
+        if (string.IsNullOrWhiteSpace(password) || string.IsNullOrEmpty(expectedHash)) return false;
+        string[] parts = expectedHash.Split('$');
+        string actual = parts is ["PBKDF2", _, _, _]
+            ? HashPassword(password, Convert.FromHexString(parts[2]), int.Parse(parts[1], System.Globalization.CultureInfo.InvariantCulture))
+            : SybeNixStringHelper.Sha256(password.Trim());
+        return CryptographicOperations.FixedTimeEquals(Encoding.ASCII.GetBytes(expectedHash), Encoding.ASCII.GetBytes(actual));
     }
+
+    private static string HashPassword(string password, byte[] salt, int iterations)
+        => $"PBKDF2${iterations}${Convert.ToHexString(salt)}${Convert.ToHexString(Rfc2898DeriveBytes.Pbkdf2(Encoding.UTF8.GetBytes(password.Trim()), salt, iterations, HashAlgorithmName.SHA256, 32))}";
 
     private T Change<T>(Func<SqliteTransaction, RecoveryState, T> operation)
     {
@@ -228,19 +239,19 @@ public sealed class AdminRecoveryStore
 
     private static void WritePassword(SqliteTransaction tx, RecoveryState state, string password)
     {
-        Write(tx, PasswordKey, SybeNixStringHelper.Sha256(password.Trim()));
+        Write(tx, PasswordKey, HashPassword(password, RandomNumberGenerator.GetBytes(16), PasswordIterations));
         Write(tx, StampKey, Guid.NewGuid().ToString("N"));
         state.Pending = null;
         state.Confirmation = null;
         state.Reset = null;
     }
 
-    internal string? GetSessionStamp(string expectedPasswordHash)
+    internal string? GetSessionStamp(string password)
     {
         using SqliteConnection db = _connection();
-        return db.ExecuteScalar<string>(@"SELECT COALESCE((SELECT [Value] FROM [Values] WHERE [Name]=@StampKey), '')
-WHERE EXISTS (SELECT 1 FROM [Values] WHERE [Name]=@PasswordKey AND [Value]=@expectedPasswordHash COLLATE BINARY)",
-            new { StampKey, PasswordKey, expectedPasswordHash });
+        db.Open();
+        using SqliteTransaction tx = db.BeginTransaction();
+        return MatchesPassword(Read(tx, PasswordKey), password) ? Read(tx, StampKey) ?? "" : null;
     }
 
     internal bool IsSessionCurrent(string? stamp)
