@@ -1,5 +1,7 @@
 using System.Net;
 using System.Text.RegularExpressions;
+using DevExpress.XtraReports.Parameters;
+using DevExpress.XtraReports.UI;
 using SybeNix.WebMvcApplication.Localization;
 using Xunit;
 
@@ -50,5 +52,27 @@ public sealed class ReportDesignerTests(WebServerFixture server)
             new() { ["Report"] = report, ["Queries[0].Name"] = "", ["Queries[0].Sql"] = "SELECT 1" });
         Assert.Equal(HttpStatusCode.OK, saved.StatusCode);
         Assert.Contains(WebUiRes.UiReportQueryNamesUnique_Manual, await saved.Content.ReadAsStringAsync());
+    }
+
+    [Fact]
+    public async Task AQueryPreviewReadsAReportParameterValueWithAQuote()
+    {
+        var (projectId, folderPath) = await server.CreateUpgradedProjectAsync("ReportParameters");
+        using HttpClient user = server.CreateClient();
+        await server.SignInProjectAdminAsync(user, projectId);
+        await WebServerFixture.PostFormAsync(user, "/project/report-designer", "/project/report-designer/create",
+            new() { ["category"] = "TestRun", ["name"] = "Users" });
+        string report = Regex.Match(await user.GetStringAsync("/project/report-designer"), "edit\\?report=([^\"]+)\"").Groups[1].Value;
+        string path = Directory.GetFiles(folderPath, "*.repx", SearchOption.AllDirectories).Single();
+        using (var layout = new XtraReport())
+        {
+            layout.LoadLayout(path);
+            layout.Parameters.Add(new Parameter { Name = "Skip", Value = "O'Brien" });
+            layout.SaveLayoutToXml(path);
+        }
+
+        var preview = await WebServerFixture.PostFormAsync(user, "/project/report-designer/definition?report=" + report, "/project/report-designer/query-preview",
+            new() { ["Report"] = report, ["Sql"] = "SELECT [SamName] FROM [Users] WHERE [SamName] <> '{{skip}}'" });
+        Assert.Contains("\"admin\"", await preview.Content.ReadAsStringAsync());
     }
 }

@@ -81,10 +81,11 @@ internal static partial class ProjectReportDesignerDefinition
                 continue;
             }
 
-            var resolvedSql = ExpandParameters(report, sql);
+            var values = new List<KeyValuePair<string, object>>();
+            var resolvedSql = ExpandParameters(report, sql, values);
             var table = string.IsNullOrWhiteSpace(dataSourceProfileId)
-                ? project.DataQuerier.ExecuteTable(resolvedSql)
-                : ReportDataSourceProfileStore.ExecuteTable(dataSourceProfileId, resolvedSql);
+                ? project.DataQuerier.ExecuteTable(resolvedSql, CreateParameters(project, values))
+                : ReportDataSourceProfileStore.ExecuteTable(dataSourceProfileId, resolvedSql, values);
             if (table is null)
             {
                 continue;
@@ -174,13 +175,22 @@ internal static partial class ProjectReportDesignerDefinition
             : null;
     }
 
-    private static string ExpandParameters(XtraReport report, string sql)
+    /// <summary>
+    /// Replaces each {{Name}}, and each '{{Name}}' or N'{{Name}}' with its quotes, by an SQL parameter that holds the value of the
+    /// report parameter of that name (any case), or an empty text when the report has none.
+    /// </summary>
+    private static string ExpandParameters(XtraReport report, string sql, List<KeyValuePair<string, object>> values)
         => ReportParameterRegex().Replace(sql, match =>
         {
             var parameter = report.Parameters.Cast<Parameter>()
-                .FirstOrDefault(x => string.Equals(x.Name, match.Groups[1].Value, StringComparison.OrdinalIgnoreCase));
-            return Convert.ToString(parameter?.Value, CultureInfo.InvariantCulture) ?? string.Empty;
+                .FirstOrDefault(x => string.Equals(x.Name, match.Groups["name"].Value, StringComparison.OrdinalIgnoreCase));
+            var name = "@ReportParameter" + values.Count.ToString(CultureInfo.InvariantCulture);
+            values.Add(new(name, parameter?.Value ?? string.Empty));
+            return name;
         });
+
+    private static Ralvenor.VoyagerLibrary.Core.Data.Abstract.IAdoNetParameterCollection CreateParameters(Project project, List<KeyValuePair<string, object>> values)
+        => project.DataQuerier.CreateParameterCollection(values.Select(x => project.DataQuerier.CreateParameter(x.Key, x.Value)).ToArray());
 
     private static string CreateUniqueTableName(DataSet dataSet, string requestedName)
     {
@@ -243,7 +253,7 @@ internal static partial class ProjectReportDesignerDefinition
 
     private static XmlNodeList EmptyNodes => new XmlDocument().SelectNodes("/*")!;
 
-    [GeneratedRegex(@"\{\{(.*?)\}\}", RegexOptions.IgnoreCase)]
+    [GeneratedRegex(@"N?'\{\{(?<name>[^{}]*?)\}\}'|\{\{(?<name>.*?)\}\}", RegexOptions.IgnoreCase)]
     private static partial Regex ReportParameterRegex();
 
     public static ProjectReportDesignerMetadata GetMetadata(byte[] fileBytes, Project project)
@@ -310,10 +320,11 @@ internal static partial class ProjectReportDesignerDefinition
         {
             report.LoadLayoutFromXml(stream, false);
         }
-        var resolvedSql = ExpandParameters(report, sql);
+        var values = new List<KeyValuePair<string, object>>();
+        var resolvedSql = ExpandParameters(report, sql, values);
         return string.IsNullOrWhiteSpace(dataSourceProfileId)
-            ? project.DataQuerier.ExecuteTable(resolvedSql) ?? new DataTable()
-            : ReportDataSourceProfileStore.ExecuteTable(dataSourceProfileId, resolvedSql);
+            ? project.DataQuerier.ExecuteTable(resolvedSql, CreateParameters(project, values)) ?? new DataTable()
+            : ReportDataSourceProfileStore.ExecuteTable(dataSourceProfileId, resolvedSql, values);
     }
 
     private static XmlDocument LoadDefinitionDocument(byte[] fileBytes, Project project)

@@ -83,10 +83,10 @@ public static class ReportDataSourceProfileStore
     connection.Open();
   }
 
-  public static DataTable ExecuteTable(string id, string sql)
+  public static DataTable ExecuteTable(string id, string sql, IEnumerable<KeyValuePair<string, object>>? parameters = null)
   {
     var profile = FindProfile(id, true) ?? throw new InvalidOperationException("Das Datenquellenprofil wurde nicht gefunden oder ist deaktiviert.");
-    return ExecuteTable(profile.Provider, Unprotect(profile), sql, profile.CommandTimeoutSeconds);
+    return ExecuteTable(profile.Provider, Unprotect(profile), sql, profile.CommandTimeoutSeconds, parameters);
   }
 
   public static IReadOnlyList<ReportDataSourceTableSchema> GetSchema(string id)
@@ -103,7 +103,7 @@ public static class ReportDataSourceProfileStore
     return ReadSchema(provider, project.ConnectionString.ConnectionString);
   }
 
-  private static DataTable ExecuteTable(string provider, string connectionString, string sql, int timeout)
+  private static DataTable ExecuteTable(string provider, string connectionString, string sql, int timeout, IEnumerable<KeyValuePair<string, object>>? parameters)
   {
     using var connection = CreateConnection(provider, connectionString);
     using var command = connection.CreateCommand();
@@ -111,6 +111,13 @@ public static class ReportDataSourceProfileStore
     // ignores case.
     command.CommandText = ReplaceBooleanPlaceholders(sql);
     command.CommandTimeout = timeout;
+    foreach (var (name, value) in parameters ?? [])
+    {
+      var parameter = command.CreateParameter();
+      parameter.ParameterName = name;
+      parameter.Value = value;
+      command.Parameters.Add(parameter);
+    }
     connection.Open();
     using var reader = command.ExecuteReader();
     // Invariant locale keeps number and date handling in the loaded table independent of the
