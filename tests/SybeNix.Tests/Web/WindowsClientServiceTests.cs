@@ -176,6 +176,36 @@ public sealed class WindowsClientServiceTests(WebServerFixture server)
     }
 
     /// <summary>
+    /// A report on a test case shows its description's image: the desktop uploads the project's image folder as the report's
+    /// image root with the case as the report's item, then asks for the image by its path below that root.
+    /// </summary>
+    [Fact]
+    public async Task AReportOnATestCaseShowsTheImageOfItsDescription()
+    {
+        string projectId = await server.CreateExampleProjectAsync("Report images");
+        string image = Guid.NewGuid().ToString("D");
+        string root = server.WithProject(projectId, project =>
+        {
+            var testCase = project.TestCaseManager.GetTestCaseByID(1);
+            File.WriteAllBytes(Path.Combine(testCase.HtmlEditorInlineImagesFolderPath.FullName, image),
+                Convert.FromBase64String("iVBORw0KGgoAAAANSUhEUgAAAAEAAAABCAYAAAAfFcSJAAAADUlEQVR42mNkYPhfDwAChwGA60e6kgAAAABJRU5ErkJggg=="));
+            testCase.Description = $"<p><img src=\"http://pseudo-image-folder-path/{image}\"></p>";
+            testCase.Store();
+            return project.HtmlEditorInlineImagesBaseFolderPath.FullName;
+        });
+        UserLogInResultModel loggedIn = Caller.PostJson<UserLogInInfoModel, UserLogInResultModel>(LogIn(projectId, ""), "LogIn");
+        DesktopResourceUploadResultModel uploaded = Caller.PostJson<DesktopResourceUploadModel, DesktopResourceUploadResultModel>(new()
+        {
+            ApiKey = WebServerFixture.ServiceApiKey, SessionID = loggedIn.SessionID, ProjectUnique = projectId, ProjectUserID = loggedIn.ProjectUserID,
+            ReportImageRoot = root, ReportItem = new() { ID = 1, TableName = "TestCases" }
+        }, "UploadDesktopResources");
+
+        using HttpClient browser = new();
+        using HttpResponseMessage shown = await browser.GetAsync(uploaded.BaseUrl + "image?path=" + Uri.EscapeDataString(Path.Combine(root, "TestCase", image)));
+        Assert.Equal(HttpStatusCode.OK, shown.StatusCode);
+    }
+
+    /// <summary>
     /// The client's right area (its tree items' templates, the result editor's compact case, nothing selected) opens each
     /// view as the desktop does: LogIn, OpenDesktopView with the client's template path and item, then the view's URL,
     /// which shows that item's own data; the review preview renders the case inside its revision guard.

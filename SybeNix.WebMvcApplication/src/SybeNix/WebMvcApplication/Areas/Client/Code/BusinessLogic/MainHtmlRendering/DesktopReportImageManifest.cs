@@ -80,15 +80,14 @@ public sealed class DesktopReportImageManifest {
         }
 
         internal DBObjectBase Load(Project project) {
-            // Only the project itself and these content tables can be reloaded from a stored
-            // reference. Protected tables always give null, so a reference never loads one of them
-            // directly.
+            // Only the project itself, the protected tables and these content tables can be
+            // reloaded from a stored reference; any other table gives null.
             return ID == project.ID && TableName == project.TableName
                 ? project
-                : ID > 0 && !ProtectedTables.Contains(TableName) && TableName is
+                : ID > 0 && (ProtectedTables.Contains(TableName) || TableName is
                     "Attributes" or "TestCaseQuickRows" or "TestCaseQuickCells" or
                     "RunnableTestCaseQuickRows" or "RunnableTestCaseQuickCells" or
-                    "RunnableTestCaseResultItemDetails" or "RunnableTestCaseResultItemDetailCells"
+                    "RunnableTestCaseResultItemDetails" or "RunnableTestCaseResultItemDetailCells")
                     ? project.LoadDynamicDBObject(ID, TableName, false)
                     : null;
         }
