@@ -476,6 +476,17 @@ public class MainHostTests
         Assert.DoesNotContain(nameof(GuiElement.HamburgerMenuSuperReports), shown);
     });
 
+    [UiFact]
+    public void APlannedTestCaseOfARunShowsThePlannedTestCaseIcon() => withProject(host =>
+    {
+        // The example run's first planned case (its case has one variant), as the plans' tree shows it.
+        var planned = host.CurrentProject.TestRunManager.GetTestRunByID(1).GetAllPlannedTestCases()[0];
+        using var bars = new DevExpress.XtraBars.BarManager();
+        var holder = new PlannedTestCaseTreeItemHolder(new TreeItemHolderContext(bars)) { Item = planned };
+        var images = typeof(MainHost).Assembly.GetType("SybeNix.Main.Main.LeftTree.TreeImages.TreeImageResourceHelper")!;
+        Assert.Equal(images.GetMethod("MapImageKeyToImageIndex", BindingFlags.NonPublic | BindingFlags.Static)!.Invoke(null, new object[] { "plannedtestcase" }), holder.ImageIndex);
+    });
+
     static void withProject(Action<MainHost> test)
     {
         var root = new DirectoryInfo(Path.Combine(Path.GetTempPath(), "desktop-" + Guid.NewGuid().ToString("N")));

@@ -235,9 +235,9 @@ namespace SybeNix.Main.Main.LeftTree.TreeItemHoldersNew.TestPlansAndRuns
         {
             get
             {
-                // Outside template context the test case icons are used; the planned test case
-                // icons are used only inside template context.
-                if (!Item.IsTemplateContext)
+                // Inside template context the test case icons are used; the planned test case
+                // icons are used only outside template context.
+                if (Item.IsTemplateContext)
                 {
                     return TreeImageResourceHelper.MapImageKeyToImageIndex(Item.HasMoreThanOneVariant ? "testcase-with-variant" : "testcase");
                 }
