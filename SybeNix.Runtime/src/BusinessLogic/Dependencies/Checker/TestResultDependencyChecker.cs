@@ -41,10 +41,24 @@ namespace SybeNix.Runtime.Code.BusinessLogic.Dependencies.Checker
 			{
 				switch (information.CheckMode)
 				{
+					case DependencyCheckMode.BeforeStore:
+						{
+							// Before a moved object is stored, its stored copy still names the old
+							// parent; that parent is remembered so the after-store check clears the
+							// old parent chain too.
+							int before = ConvertHelper.ToInt32(information.Item.DependencyCheckData.GetValue("BeforeParentTestResultID"));
+							if (before != 0 && before != item.ParentTestResultID)
+							{
+								var stored = OwningManager.Project.LoadDynamicDBObject(information.Item.ID, information.Item.TableName) as ITestResultAware;
+								information.Item.DependencyCheckData.SetValue("BeforeParentTestResultAware", stored?.ParentTestResultAware);
+							}
+						}
+						break;
 					case DependencyCheckMode.AfterStore:
 					case DependencyCheckMode.AfterDelete:
 						{
 							bool storeded;
+							ITestResultAware beforeParent = null;
 							if (information.CheckMode == DependencyCheckMode.AfterStore)
 							{
 								// Compares the parent ID at load with the one now stored; for
@@ -54,6 +68,10 @@ namespace SybeNix.Runtime.Code.BusinessLogic.Dependencies.Checker
 								int now = item.ParentTestResultID;
 								// Context.Force invalidates even when the parent ID is unchanged.
 								storeded = before != now || context.Force;
+								if (before != now)
+								{
+									beforeParent = (ITestResultAware)information.Item.DependencyCheckData.GetValue("BeforeParentTestResultAware");
+								}
 							}
 							else if (information.CheckMode == DependencyCheckMode.AfterDelete)
 							{
@@ -77,6 +95,10 @@ namespace SybeNix.Runtime.Code.BusinessLogic.Dependencies.Checker
 									// NoPrecalculateParentTestResults.
 									var precalc = !information.AdditionalOperationMode.HasFlag(AdditionalDependencyOperationMode.NoPrecalculateParentTestResults);
 									OwningManager.RunPostSave(() => asyncInvalidateParentTestResultCache(state, precalc));
+									if (beforeParent != null)
+									{
+										OwningManager.RunPostSave(() => doInvalidateParentTestResultCache(beforeParent, precalc));
+									}
 								}
 							}
 						}
