@@ -10,11 +10,10 @@ public class TreeFilterInformationCollection : List<TreeFilterInformation>
 
 	public TreeFilterInformationCollection(IEnumerable<TreeFilterInformation> collection)
 	{
-		// A null collection gives an empty list. Sort uses the default comparer, so
-		// TreeFilterInformation must be comparable or Sort throws InvalidOperationException.
+		// A null collection gives an empty list. The filters are sorted by name.
 		if (collection != null) {
 			this.AddRange(collection);
-			this.Sort();
+			this.Sort((x, y) => string.Compare(x.FilterName, y.FilterName, StringComparison.CurrentCulture));
 		}
 	}
 }
