@@ -52,11 +52,14 @@ public static class TestCaseMergeTransaction
             "ObjectComments"
         ];
 
-        // The return value of TryLockVistaTable is ignored here, so a table that cannot be locked
-        // does not stop the merge.
+        // When no Vista table lock is taken, a table-level lock held until the transaction ends is
+        // taken through a query instead.
         foreach (string table in tables)
         {
-            transaction.TryLockVistaTable(table);
+            if (!transaction.TryLockVistaTable(table))
+            {
+                transaction.Value($"SELECT COUNT(*) FROM [{table}] WITH (TABLOCK,HOLDLOCK)");
+            }
         }
 
         TResult result = merge();

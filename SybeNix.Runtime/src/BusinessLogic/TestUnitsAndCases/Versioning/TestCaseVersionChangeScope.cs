@@ -126,7 +126,10 @@ public sealed class TestCaseVersionChangeScope : IDisposable
 				"ReqChapters"
 			})
 			{
-				transaction.TryLockVistaTable(tableName);
+				if (!transaction.TryLockVistaTable(tableName))
+				{
+					transaction.Value($"SELECT COUNT(*) FROM [{tableName}] WITH (TABLOCK,HOLDLOCK)");
+				}
 			}
 
 			// Activity and permissions are checked again inside the locked transaction, so a
