@@ -734,6 +734,63 @@ public class WebFormsTests
     }
 
     [Fact]
+    public void The_inline_image_handler_answers_a_file_of_the_projects_inline_images_folder_and_not_one_beside_the_project()
+    {
+        using var session = new WebFormsSession();
+        var project = session.SignIn("admin");
+        var image = Path.Combine(project.HtmlEditorInlineImagesBaseFolderPath.FullName, "image.jpg");
+        var other = Path.Combine(session.Root.FullName, "image.jpg");
+        File.WriteAllText(image, "inline image");
+        File.WriteAllText(other, "other file");
+
+        string open(string path)
+        {
+            session.Request("/GetInlineImage.ashx", "path=" + HttpUtility.UrlEncode(new Uri(path).AbsoluteUri));
+            var body = new MemoryStream();
+            HttpContext.Current.Response.Filter = body;
+            try
+            {
+                new SybeNix.WebMain.UI.Attachments.GetInlineImage().ProcessRequest(HttpContext.Current);
+            }
+            catch (ThreadAbortException)
+            {
+                // Ends the response after the image.
+                Thread.ResetAbort();
+            }
+            HttpContext.Current.Response.Flush();
+            return System.Text.Encoding.UTF8.GetString(body.ToArray());
+        }
+
+        Assert.Equal("inline image", open(image));
+        Assert.Equal(string.Empty, open(other));
+    }
+
+    [Fact]
+    public void The_report_inline_image_handler_answers_an_image_of_the_projects_inline_images_folder_and_not_one_beside_the_project()
+    {
+        using var session = new WebFormsSession();
+        var project = session.SignIn("admin");
+        var image = Path.Combine(project.HtmlEditorInlineImagesBaseFolderPath.FullName, "image.png");
+        var other = Path.Combine(session.Root.FullName, "image.png");
+        using (var bitmap = new System.Drawing.Bitmap(4, 4))
+        {
+            bitmap.Save(image, System.Drawing.Imaging.ImageFormat.Png);
+            bitmap.Save(other, System.Drawing.Imaging.ImageFormat.Png);
+        }
+
+        int open(string path)
+        {
+            session.Request("/GetReportInlineImage.ashx", "width=2&height=2&path=" + HttpUtility.UrlEncode(path));
+            HttpContext.Current.Response.Filter = new MemoryStream();
+            new SybeNix.WebMain.UI.Reporting.GetReportInlineImage().ProcessRequest(HttpContext.Current);
+            return HttpContext.Current.Response.StatusCode;
+        }
+
+        Assert.Equal(200, open(image));
+        Assert.Equal(404, open(other));
+    }
+
+    [Fact]
     public void The_test_runs_list_shows_a_run_whose_cached_result_a_stored_result_cleared()
     {
         using var session = new WebFormsSession();

@@ -3,6 +3,7 @@ namespace SybeNix.WebMain.UI.Attachments
     using System;
     using System.IO;
 
+    using SybeNix.WebMain.Code.AppHost;
     using SybeNix.WebMain.Code.Base;
 
     /// <summary>
@@ -23,7 +24,9 @@ namespace SybeNix.WebMain.UI.Attachments
 
             this.Response.ContentType = "image/jpeg";
 
-            if (File.Exists(uri.LocalPath))
+            string folderPath = WebFormsHost.Current.CurrentProject.HtmlEditorInlineImagesBaseFolderPath.FullName;
+            if (File.Exists(uri.LocalPath) && Path.GetFullPath(uri.LocalPath).StartsWith(
+                folderPath.TrimEnd(Path.DirectorySeparatorChar) + Path.DirectorySeparatorChar, StringComparison.OrdinalIgnoreCase))
             {
                 this.Response.WriteFile(uri.LocalPath);
             }

@@ -1,10 +1,12 @@
 using System;
+using System.IO;
 using System.Web;
 
 using Ralvenor.VoyagerLibrary.Core.Logging;
 using Ralvenor.VoyagerLibrary.Core.Tools.Imaging;
 using Ralvenor.VoyagerLibrary.Core.Common;
 using SybeNix.Runtime.Code.Helper;
+using SybeNix.WebMain.Code.AppHost;
 
 namespace SybeNix.WebMain.UI.Reporting
 {
@@ -15,7 +17,7 @@ namespace SybeNix.WebMain.UI.Reporting
             try
             {
                 string visualPath = context.Request["path"];
-                if (ZetaLongPaths.ZlpIOHelper.FileExists(visualPath))
+                if (ZetaLongPaths.ZlpIOHelper.FileExists(visualPath) && isInInlineImagesFolder(visualPath))
                 {
                     int width = ConvertHelper.ToInt32(context.Request["width"]);
                     int height = ConvertHelper.ToInt32(context.Request["height"]);
@@ -48,6 +50,16 @@ namespace SybeNix.WebMain.UI.Reporting
                 LogCentral.Current.LogError("Exception during inline image retrieval.", e);
                 throw;
             }
+        }
+
+        private static bool isInInlineImagesFolder(string filePath)
+        {
+            var project = WebFormsHost.Current?.CurrentProject;
+            if (project == null || !project.IsLoaded) return false;
+
+            string folderPath = project.HtmlEditorInlineImagesBaseFolderPath.FullName;
+            return Path.GetFullPath(filePath).StartsWith(
+                folderPath.TrimEnd(Path.DirectorySeparatorChar) + Path.DirectorySeparatorChar, StringComparison.OrdinalIgnoreCase);
         }
 
         private static string intelligentGetImageFileExtension(string filePath)
