@@ -6,6 +6,7 @@ using System.Text;
 using System.Text.Json;
 using Dapper;
 using Microsoft.Data.Sqlite;
+using SybeNix.Runtime.Code.BusinessLogic.UserManagement;
 using SybeNix.Runtime.Code.Helper;
 using SybeNix.WebMvcApplication.Areas.Admin.Code.BusinessLogic.DatabaseStorage;
 
@@ -22,7 +23,6 @@ public sealed class AdminRecoveryStore
     private const string PasswordKey = "AdminPasswordHashed";
     private const string StampKey = "AdminCredentialGeneration";
     private const string StateKey = "AdminRecoveryState";
-    private const int PasswordIterations = 600_000;
 
     public AdminRecoveryStore() : this(AdminDatabaseStorageHelper.GetConnection, TimeProvider.System) { }
 
@@ -148,21 +148,17 @@ public sealed class AdminRecoveryStore
     private static string Digest(string value) => Convert.ToHexString(SHA256.HashData(Encoding.UTF8.GetBytes(value)));
 
     /// <summary>
-    /// The stored value is either "PBKDF2$iterations$salt$hash" or the unsalted digest of SybeNixStringHelper.Sha256,
+    /// The stored value is either a ProjectPasswordVerifier verifier or the unsalted digest of SybeNixStringHelper.Sha256,
     /// which still verifies until the password is set again.
     /// </summary>
     internal static bool MatchesPassword(string? expectedHash, string? password)
     {
-        if (string.IsNullOrWhiteSpace(password) || string.IsNullOrEmpty(expectedHash)) return false;
-        string[] parts = expectedHash.Split('$');
-        string actual = parts is ["PBKDF2", _, _, _]
-            ? HashPassword(password, Convert.FromHexString(parts[2]), int.Parse(parts[1], System.Globalization.CultureInfo.InvariantCulture))
-            : SybeNixStringHelper.Sha256(password.Trim());
-        return CryptographicOperations.FixedTimeEquals(Encoding.ASCII.GetBytes(expectedHash), Encoding.ASCII.GetBytes(actual));
+        return !string.IsNullOrWhiteSpace(password) && !string.IsNullOrEmpty(expectedHash)
+            && (ProjectPasswordVerifier.IsVerifier(expectedHash)
+                ? ProjectPasswordVerifier.Verify(expectedHash, password.Trim())
+                : CryptographicOperations.FixedTimeEquals(
+                    Encoding.ASCII.GetBytes(expectedHash), Encoding.ASCII.GetBytes(SybeNixStringHelper.Sha256(password.Trim()))));
     }
-
-    private static string HashPassword(string password, byte[] salt, int iterations)
-        => $"PBKDF2${iterations}${Convert.ToHexString(salt)}${Convert.ToHexString(Rfc2898DeriveBytes.Pbkdf2(Encoding.UTF8.GetBytes(password.Trim()), salt, iterations, HashAlgorithmName.SHA256, 32))}";
 
     private T Change<T>(Func<SqliteTransaction, RecoveryState, T> operation)
     {
@@ -239,7 +235,7 @@ public sealed class AdminRecoveryStore
 
     private static void WritePassword(SqliteTransaction tx, RecoveryState state, string password)
     {
-        Write(tx, PasswordKey, HashPassword(password, RandomNumberGenerator.GetBytes(16), PasswordIterations));
+        Write(tx, PasswordKey, ProjectPasswordVerifier.Create(password.Trim()));
         Write(tx, StampKey, Guid.NewGuid().ToString("N"));
         state.Pending = null;
         state.Confirmation = null;
