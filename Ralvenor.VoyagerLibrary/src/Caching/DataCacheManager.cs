@@ -6,7 +6,7 @@ using Ralvenor.VoyagerLibrary.Core.Data.Caching.BackendStorage;
 namespace Ralvenor.VoyagerLibrary.Core.Data.Caching;
 
 /// <summary>
-/// Caches query result tables keyed by the hash of the SQL text; counters and the notification list
+/// Caches query result tables keyed by the SQL text; counters and the notification list
 /// are guarded by _thisLock.
 /// </summary>
 public class DataCacheManager : IDisposable
@@ -323,9 +323,7 @@ public class DataCacheManager : IDisposable
         var thisLockScope = _thisLock.EnterScope();
         try
         {
-            // Different SQL texts with equal hash codes share one entry, and string hash codes
-            // vary between processes.
-            var key = sql.GetHashCode();
+            var key = sql;
             if ((_storage != null) && _storage.GetDataTable(key, out var dataTableHolder))
             {
                 var holder = (T?)dataTableHolder?.Item;
@@ -361,7 +359,7 @@ public class DataCacheManager : IDisposable
             checkThrowIsDisposed();
             using (var scope = _thisLock.EnterScope())
             {
-                var key = sql.GetHashCode();
+                var key = sql;
                 var dataItemHolder = new DataItemHolder<object?>(data, relatedObjectNames);
                 _storage?.SetDataTable(key, dataItemHolder);
                 // Over the limit the cache is trimmed to maximum minus remove count, e.g. 1001

@@ -10,9 +10,9 @@ public abstract class DataCacheBackendStorageBase
     public DataCacheManager? Owner { get; set; }
     public abstract int InvalidateData(IList<string> relatedObjectNames);
     public abstract void Clear();
-    public abstract bool GetDataTable(int key, out DataItemHolder<object>? result);
+    public abstract bool GetDataTable(string key, out DataItemHolder<object>? result);
 
-    public abstract void SetDataTable(int key,
+    public abstract void SetDataTable(string key,
         DataItemHolder<object>? dataItemHolder);
 
     /// <summary>

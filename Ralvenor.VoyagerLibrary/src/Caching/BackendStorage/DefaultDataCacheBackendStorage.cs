@@ -5,9 +5,9 @@ namespace Ralvenor.VoyagerLibrary.Core.Data.Caching.BackendStorage;
 public class DefaultDataCacheBackendStorage : DataCacheBackendStorageBase
 {
     /// <summary>
-    /// Keys are SQL hash codes; a later insert with the same key overwrites.
+    /// Keys are SQL texts; a later insert with the same key overwrites.
     /// </summary>
-    private readonly ConcurrentDictionary<int, DataItemHolder<object?>> _dataTableCache = new();
+    private readonly ConcurrentDictionary<string, DataItemHolder<object?>> _dataTableCache = new();
 
     public override int TotalItemsInCacheCount => _dataTableCache.Count;
 
@@ -21,7 +21,7 @@ public class DefaultDataCacheBackendStorage : DataCacheBackendStorageBase
     public override int InvalidateData(IList<string> relatedObjectNames)
     {
         var toRemove = 0;
-        var toRemoveKeys = new List<int>();
+        var toRemoveKeys = new List<string>();
         if (relatedObjectNames != null)
         {
             // An entry matching several names is listed more than once; the second TryRemove
@@ -60,7 +60,7 @@ public class DefaultDataCacheBackendStorage : DataCacheBackendStorageBase
         return removedCount;
     }
 
-    public override bool GetDataTable(int key, out DataItemHolder<object?>? result)
+    public override bool GetDataTable(string key, out DataItemHolder<object?>? result)
     {
         if (_dataTableCache.TryGetValue(key, out var HolderValue))
         {
@@ -72,7 +72,7 @@ public class DefaultDataCacheBackendStorage : DataCacheBackendStorageBase
         return false;
     }
 
-    public override void SetDataTable(int key,
+    public override void SetDataTable(string key,
         DataItemHolder<object?>? dataItemHolder)
     {
         _dataTableCache[key] = dataItemHolder;

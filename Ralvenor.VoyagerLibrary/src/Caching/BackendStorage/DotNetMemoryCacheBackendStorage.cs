@@ -41,14 +41,14 @@ public sealed class DotNetMemoryCacheBackendStorage : DataCacheBackendStorageBas
         }
     }
 
-    public override bool GetDataTable(int key, out DataItemHolder<object?>? result)
+    public override bool GetDataTable(string key, out DataItemHolder<object?>? result)
     {
         var actualKey = $"{_keyPrefix}{key}";
         result = _cache.Get(actualKey) as DataItemHolder<object?>;
         return result != null;
     }
 
-    public override void SetDataTable(int key,
+    public override void SetDataTable(string key,
         DataItemHolder<object?>? dataItemHolder)
     {
         if (Owner != null)
