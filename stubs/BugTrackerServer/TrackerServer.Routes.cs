@@ -60,8 +60,11 @@ namespace BugTrackerServer
 			new Route("jira", "GET", @"project/([^/]+)", c => Json(JiraProject(c[1]))),
 			new Route("jira", "GET", @"project/([^/]+)/(components|versions)", c => Json(new JArray())),
 			new Route("jira", "GET", @"issuetype", c => Json(new JArray(new JObject { ["id"] = "1", ["name"] = "Bug" }))),
-			new Route("jira", "GET", @"field", c => Json(new JArray(((JObject)Jira(new StoredIssue())["fields"]).Properties().Select(JiraField)))),
-			new Route("jira", "POST", @"issue", c => Json(JiraRef(c.Add((string)c.Json["fields"]["project"]["id"], (string)c.Json["fields"]["summary"], (string)c.Json["fields"]["description"])), 201)),
+			new Route("jira", "GET", @"field", c => Json(new JArray(((JObject)Jira(new StoredIssue())["fields"]).Properties().Select(JiraField).Append(JiraSelectField())))),
+			// As Jira, a value for the single-choice select list that is not an option object {"value": …} is refused.
+			new Route("jira", "POST", @"issue", c => c.Json["fields"]["customfield_10000"] is { } option && option.Type != JTokenType.Object
+				? Json(new JObject { ["errorMessages"] = new JArray(), ["errors"] = new JObject { ["customfield_10000"] = "data was not an object" } }, 400)
+				: Json(JiraRef(c.Add((string)c.Json["fields"]["project"]["id"], (string)c.Json["fields"]["summary"], (string)c.Json["fields"]["description"])), 201)),
 			new Route("jira", "GET", @"issue/(?:SN-)?(\d+)", c => Json(Jira(c.Issue()))),
 			new Route("jira", "POST", @"issue/(?:SN-)?(\d+)/comment", c => Json(JiraComment(c.Note(c.Issue(), (string)c.Json["body"])), 201)),
 			new Route("jira", "GET", @"issue/(?:SN-)?(\d+)/comment", c => Json(new JObject { ["comments"] = new JArray(c.Issue().Notes.Select(JiraComment)) })),
@@ -189,6 +192,15 @@ namespace BugTrackerServer
 		{
 			["id"] = field.Name, ["name"] = field.Name, ["custom"] = false,
 			["schema"] = new JObject { ["type"] = field.Value.Type == JTokenType.Array ? "array" : field.Value.Type == JTokenType.Object ? field.Name : "string" },
+		};
+
+		/// <summary>
+		/// The one custom field, customfield_10000: a single-choice select list.
+		/// </summary>
+		private static JObject JiraSelectField() => new JObject
+		{
+			["id"] = "customfield_10000", ["name"] = "Severity", ["custom"] = true,
+			["schema"] = new JObject { ["type"] = "option", ["custom"] = "com.atlassian.jira.plugin.system.customfieldtypes:select", ["customId"] = 10000 },
 		};
 
 		private static JObject JiraComment(StoredNote n) => new JObject { ["id"] = n.Id.ToString(), ["body"] = n.Text, ["created"] = Iso(n.Created), ["author"] = new JObject { ["name"] = User, ["displayName"] = User } };

@@ -96,6 +96,19 @@ public class BugTrackerApiTests
     }
 
     [Fact]
+    public void Jira_sends_a_single_choice_select_custom_field_as_one_option()
+    {
+        using var server = new TrackerServer();
+        var api = new Api(Settings(BugTrackerType.JiraRest, server.BaseUrl));
+
+        // Custom field 10000 is the stand-in's single-choice select list.
+        var issue = new DorbevanIssue { Summary = "Login fails", Description = "Press OK twice.", AdvancedSettings = new() { ["Jira-Custom-10000"] = "High" } };
+        api.AddIssue(new IssueAddInformation { ProjectID = 42, Issue = issue });
+
+        Assert.Equal("Login fails", Assert.Single(server.Issues("jira")).Summary);
+    }
+
+    [Fact]
     public void Plain_http_is_allowed_only_for_loopback_addresses()
     {
         Assert.True(GitHubSettings.IsValidBaseUrl("http://127.0.0.1:8080/"));

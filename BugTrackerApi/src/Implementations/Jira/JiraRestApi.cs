@@ -215,13 +215,14 @@ namespace BugTrackerApi.Implementations.Jira
 
           string[] arr = BugTrackerHelper.GetStringArray(ri.Value);
 
-          // Select lists are sent as a sequence of wrapped values even for a single-choice field,
-          // number fields as a double, and everything else as the unchanged setting text. isArray
-          // is computed but not used in the choice.
+          // Multi-select lists, and select lists whose schema type is an array, are sent as a sequence
+          // of wrapped values, a single-choice select list as one wrapped value, number fields as a
+          // double, and everything else as the unchanged setting text. An empty select setting sends
+          // nothing.
           object? cv = customType switch
           {
-            "multiselect" => arr.Select(v => new j<string>(v)),
-            "selectlist" => arr.Select(v => new j<string>(v)),
+            "multiselect" => arr?.Select(v => new j<string>(v)),
+            "select" or "selectlist" => isArray ? arr?.Select(v => new j<string>(v)) : makeDictionary("value", ri.Value),
             "numberfield" => ConvertHelper.ToDouble(ri.Value),
             _ => ri.Value
           };
