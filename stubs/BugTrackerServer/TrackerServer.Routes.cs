@@ -36,7 +36,7 @@ namespace BugTrackerServer
 			new Route("redmine", "POST", @"issues\.xml", c => Xml(new XElement("issue", new XElement("id", c.Add((string)c.Xml.Element("project_id"), (string)c.Xml.Element("subject"), (string)c.Xml.Element("description")).Id)), 201)),
 			new Route("redmine", "PUT", @"issues/(\d+)\.xml", c => { c.Note(c.Issue(), (string)c.Xml.Element("notes")); return Text(""); }),
 			new Route("redmine", "GET", @"issues/(\d+)\.xml", c => Xml(Redmine(c.Issue()))),
-			new Route("redmine", "GET", @"issues\.xml", c => Xml(new XElement("issues", new XAttribute("type", "array"), c.Of(c.Query["project_id"]).Select(Redmine)))),
+			new Route("redmine", "GET", @"issues\.xml", c => RedmineList(c, "issues", c.Of(c.Query["project_id"]), Redmine)),
 
 			// FogBugz: api.xml names the endpoint, whose "cmd" picks the command
 			new Route("fogbugz", "GET", @"api\.xml", c => Xml(new XElement("response", new XElement("version", 8), new XElement("url", "api.asp?")))),
@@ -109,6 +109,17 @@ namespace BugTrackerServer
 			new XElement("subject", i.Summary), new XElement("description", i.Description),
 			new XElement("journals", new XAttribute("type", "array"), i.Notes.Select(n => new XElement("journal", new XAttribute("id", n.Id),
 				new XElement("user", new XAttribute("id", 1), new XAttribute("name", User)), new XElement("notes", n.Text), new XElement("created_on", Iso(n.Created))))));
+
+		/// <summary>
+		/// A page of a Redmine list: "limit" items (25 unless asked, 100 at most) from "offset", with the whole count in total_count.
+		/// </summary>
+		private static Reply RedmineList<T>(Call c, string name, IEnumerable<T> items, Func<T, XElement> shape)
+		{
+			var all = items.ToList();
+			int offset = int.TryParse(c.Query["offset"], out var o) ? o : 0, limit = int.TryParse(c.Query["limit"], out var l) ? Math.Min(l, 100) : 25;
+			return Xml(new XElement(name, new XAttribute("total_count", all.Count), new XAttribute("offset", offset), new XAttribute("limit", limit), new XAttribute("type", "array"),
+				all.Skip(offset).Take(limit).Select(shape)));
+		}
 
 		private static Reply FogBugz(Call c)
 		{

@@ -109,6 +109,20 @@ public class BugTrackerApiTests
     }
 
     [Fact]
+    public void Redmine_searches_the_issues_beyond_the_first_page()
+    {
+        using var server = new TrackerServer();
+        var api = new Api(Settings(BugTrackerType.Redmine, server.BaseUrl));
+        const int project = 42;
+        int Add(string summary) => api.AddIssue(new IssueAddInformation { ProjectID = project, Issue = new DorbevanIssue { Summary = summary, Description = "Seen in build 7." } }).IssueID;
+        for (int i = 1; i <= 25; i++) Add("Login fails " + i);
+        int last = Add("Crash on save");
+
+        var found = Assert.Single(api.GetIssuesForProject(new IssuesForProjectInformation { ProjectID = project, SearchText = "crash" }).Issues);
+        Assert.Equal(last.ToString(), found.IssueID);
+    }
+
+    [Fact]
     public void Plain_http_is_allowed_only_for_loopback_addresses()
     {
         Assert.True(GitHubSettings.IsValidBaseUrl("http://127.0.0.1:8080/"));

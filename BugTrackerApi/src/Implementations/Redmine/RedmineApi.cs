@@ -206,18 +206,33 @@ namespace BugTrackerApi.Implementations.Redmine
     {
       BugTrackerHelper.CleanupAdvancedSettings(information.AdvancedSettings);
 
-      // status_id=* asks Redmine for issues of every status, not only open ones. Filtering by ID
-      // or text happens on the client afterwards.
-      string innerUrl = RedmineRestHelper.CombineVirtual(
-        _settings.WebServiceUrl, $"issues.xml?project_id={information.ProjectID}&status_id=*");
+      // status_id=* asks Redmine for issues of every status, not only open ones. Redmine answers
+      // in pages, so the offset walks through them until total_count issues are read. Filtering
+      // by ID or text happens on the client afterwards.
+      List<XmlNode> nodes = new List<XmlNode>();
+      int totalCount;
+      do
+      {
+        string innerUrl = RedmineRestHelper.CombineVirtual(
+          _settings.WebServiceUrl, $"issues.xml?project_id={information.ProjectID}&status_id=*&offset={nodes.Count}&limit=100");
 
-      RedmineRestHelper restHelper = new RedmineRestHelper(innerUrl, _settings);
+        RedmineRestHelper restHelper = new RedmineRestHelper(innerUrl, _settings);
 
-      RedmineApiResultInfo resultInfo = restHelper.SendGetRequest();
+        RedmineApiResultInfo resultInfo = restHelper.SendGetRequest();
+
+        XmlNodeList? page = resultInfo.ResultXml?.SelectNodes("/issues/issue");
+        if (page == null || page.Count == 0)
+        {
+          break;
+        }
+
+        nodes.AddRange(page.Cast<XmlNode>());
+        totalCount = RedmineXmlHelper.ReadXPath(resultInfo.ResultXml, "/issues/@total_count").ToInt32();
+      }
+      while (nodes.Count < totalCount);
 
       List<DorbevanIssue> issues = new List<DorbevanIssue>();
 
-      XmlNodeList? nodes = resultInfo.ResultXml?.SelectNodes("/issues/issue");
       if (nodes != null)
       {
         // ReSharper disable PossibleNullReferenceException
