@@ -37,6 +37,8 @@ namespace BugTrackerServer
 			new Route("redmine", "PUT", @"issues/(\d+)\.xml", c => { c.Note(c.Issue(), (string)c.Xml.Element("notes")); return Text(""); }),
 			new Route("redmine", "GET", @"issues/(\d+)\.xml", c => Xml(Redmine(c.Issue()))),
 			new Route("redmine", "GET", @"issues\.xml", c => RedmineList(c, "issues", c.Of(c.Query["project_id"]), Redmine)),
+			// A project is named by the issues filed in it.
+			new Route("redmine", "GET", @"projects\.xml", c => RedmineList(c, "projects", c.All.Select(i => i.Project).Distinct(), p => new XElement("project", new XElement("id", p), new XElement("name", "Project " + p)))),
 
 			// FogBugz: api.xml names the endpoint, whose "cmd" picks the command
 			new Route("fogbugz", "GET", @"api\.xml", c => Xml(new XElement("response", new XElement("version", 8), new XElement("url", "api.asp?")))),

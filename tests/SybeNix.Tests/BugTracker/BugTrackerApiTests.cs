@@ -123,6 +123,18 @@ public class BugTrackerApiTests
     }
 
     [Fact]
+    public void Redmine_lists_the_projects_beyond_the_first_page()
+    {
+        using var server = new TrackerServer();
+        var api = new Api(Settings(BugTrackerType.Redmine, server.BaseUrl));
+
+        // The stand-in knows a project by the issues filed in it.
+        for (int project = 1; project <= 26; project++) api.AddIssue(new IssueAddInformation { ProjectID = project, Issue = new DorbevanIssue { Summary = "Login fails", Description = "Seen in build 7." } });
+
+        Assert.Equal(26, api.GetProjects(new ProjectsInformation()).Infos.Length);
+    }
+
+    [Fact]
     public void Plain_http_is_allowed_only_for_loopback_addresses()
     {
         Assert.True(GitHubSettings.IsValidBaseUrl("http://127.0.0.1:8080/"));

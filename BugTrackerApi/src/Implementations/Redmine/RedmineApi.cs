@@ -526,12 +526,29 @@ namespace BugTrackerApi.Implementations.Redmine
 
     ProjectsResult IBugTrackerApiImplementation.GetProjects(ProjectsInformation information)
     {
-      string innerUrl = RedmineRestHelper.CombineVirtual(_settings.WebServiceUrl, "projects.xml");
-      RedmineRestHelper restHelper = new RedmineRestHelper(innerUrl, _settings);
-      RedmineApiResultInfo resultInfo = restHelper.SendGetRequest();
+      // Redmine answers in pages, so the offset walks through them until total_count projects are
+      // read.
+      List<XmlNode> nodes = new List<XmlNode>();
+      int totalCount;
+      do
+      {
+        string innerUrl = RedmineRestHelper.CombineVirtual(_settings.WebServiceUrl, $"projects.xml?offset={nodes.Count}&limit=100");
+        RedmineRestHelper restHelper = new RedmineRestHelper(innerUrl, _settings);
+        RedmineApiResultInfo resultInfo = restHelper.SendGetRequest();
+
+        XmlNodeList? page = resultInfo.ResultXml?.SelectNodes("/projects/project");
+        if (page == null || page.Count == 0)
+        {
+          break;
+        }
+
+        nodes.AddRange(page.Cast<XmlNode>());
+        totalCount = RedmineXmlHelper.ReadXPath(resultInfo.ResultXml, "/projects/@total_count").ToInt32();
+      }
+      while (nodes.Count < totalCount);
+
       List<DorbevanProject> projects = new List<DorbevanProject>();
 
-      XmlNodeList? nodes = resultInfo.ResultXml?.SelectNodes("/projects/project");
       if (nodes != null)
       {
         foreach (XmlNode node in nodes)
