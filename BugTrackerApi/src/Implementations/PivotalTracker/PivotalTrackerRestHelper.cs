@@ -314,7 +314,7 @@ namespace BugTrackerApi.Implementations.PivotalTracker
             HttpWebRequest request = createRequest();
             request.Method = "PUT";
             request.Accept = "*/*";
-            request.ContentType = "application/x-www-form-urlencoded";
+            request.ContentType = "application/xml";
             request.UserAgent = UserAgent;
 
             var ue = new UTF8Encoding();
