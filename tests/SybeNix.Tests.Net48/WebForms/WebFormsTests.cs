@@ -312,6 +312,19 @@ public class WebFormsTests
     }
 
     [Fact]
+    public void The_tree_skips_the_delete_of_a_test_case_and_a_test_unit_another_user_already_deleted()
+    {
+        using var session = new WebFormsSession();
+        var testCase = new TestRunWithResult(session.SignIn("admin")).Variant.TestCaseVariant.TestCase;
+        var unit = testCase.TestUnit;
+        testCase.Delete();
+        unit.Delete();
+
+        new StartTree().Send("{\"message\":\"deleteTestCase\",\"testCaseID\":" + testCase.ID + "}");
+        new StartTree().Send("{\"message\":\"deleteTestUnit\",\"testUnitID\":" + unit.ID + "}");
+    }
+
+    [Fact]
     public void The_tree_menu_of_a_test_plan_opens_the_new_run_page_from_the_site_root()
     {
         using var session = new WebFormsSession();

@@ -140,30 +140,30 @@ namespace SybeNix.WebMain.UI.MainWindow.Start.LeftTree
                     int testCaseID = ConvertHelper.ToInt32(deserializedMessage["testCaseID"]);
 
                     dynamic testCase = WebFormsHost.Current.CurrentProject.TestCaseManager.GetTestCaseByID(testCaseID);
-                    string testCaseUniqueID = testCase.ID + "_" + testCase.UniqueID;
                     if (testCase != null)
                     {
+                        string testCaseUniqueID = testCase.ID + "_" + testCase.UniqueID;
                         testCase.Delete();
+
+                        IHubContext context = GlobalHost.ConnectionManager.GetHubContext<TestCaseTreeHub>();
+
+                        context.Clients.All.NotifyTreeNodeRemoved(testCaseUniqueID);
                     }
-
-                    IHubContext context = GlobalHost.ConnectionManager.GetHubContext<TestCaseTreeHub>();
-
-                    context.Clients.All.NotifyTreeNodeRemoved(testCaseUniqueID);
                 }
                 else if (message == "deleteTestUnit")
                 {
                     int testUnitID = ConvertHelper.ToInt32(deserializedMessage["testUnitID"]);
 
                     dynamic testUnit = WebFormsHost.Current.CurrentProject.TestUnitManager.GetTestUnitByID(testUnitID);
-                    string testUnitUniqueID = testUnit.ID + "_" + testUnit.UniqueID;
                     if (testUnit != null)
                     {
+                        string testUnitUniqueID = testUnit.ID + "_" + testUnit.UniqueID;
                         testUnit.Delete();
+
+                        IHubContext context = GlobalHost.ConnectionManager.GetHubContext<TestCaseTreeHub>();
+
+                        context.Clients.All.NotifyTreeNodeRemoved(testUnitUniqueID);
                     }
-
-                    IHubContext context = GlobalHost.ConnectionManager.GetHubContext<TestCaseTreeHub>();
-
-                    context.Clients.All.NotifyTreeNodeRemoved(testUnitUniqueID);
                 }
             }
             catch (Exception err)
