@@ -14,7 +14,7 @@ namespace SybeNix.WebMain
     public class Global : System.Web.HttpApplication
     {
         /// <summary>
-        /// Set once a session ends and never reset, so afterwards errors are ignored for this
+        /// Set once the application ends and never reset, so afterwards errors are ignored for this
         /// application instance.
         /// </summary>
         private bool _isShutDown;
@@ -110,6 +110,7 @@ namespace SybeNix.WebMain
         private void Application_End(object sender, EventArgs e)
         {
             // Code that runs on application shutdown
+            _isShutDown = true;
         }
 
         private void Application_Error(object sender, EventArgs e)
@@ -175,7 +176,6 @@ namespace SybeNix.WebMain
             // Note: The Session_End event is raised only when the sessionstate mode
             // is set to InProc in the Web.config file. If session mode is set to StateServer 
             // or SQLServer, the event is not raised.
-            _isShutDown = true;
             WebFormsHost.Shutdown();
         }
     }
