@@ -1,5 +1,6 @@
 using Microsoft.AspNetCore.Http;
 using SybeNix.Runtime.Code.BusinessLogic.Locking;
+using SybeNix.WebMvcApplication.Areas.Project.Code.BusinessLogic.Permissions;
 using Xunit;
 
 namespace SybeNix.Tests.Runtime.Projects;
@@ -39,5 +40,23 @@ public class LockingTests
         p.Project.LockManager.Lock(unit).Dispose();
 
         Assert.Throws<LockException>(() => new LockManager(p.Project, new WebSession()).Lock(unit));
+    }
+
+    [Fact]
+    public void Saving_an_object_permission_releases_the_lock_on_its_test_unit()
+    {
+        using var p = new TemporaryProject();
+        var unit = p.Project.TestUnitManager.CreateNewTestUnit();
+        unit.Title = "Checkout";
+        unit.Store();
+        var group = p.Project.UserManager.CreateNewUserGroup();
+        group.Name = "Testers";
+        group.Store();
+        p.Project.LockManager.ProcessKeepAlive();
+
+        Assert.True(new ProjectObjectPermissionService().Save(p.Project, p.User, "unit", unit.ID, 0, group.ID, 1, false).IsSuccess);
+
+        using var web = new LockManager(p.Project, new WebSession()).Lock(unit);
+        Assert.True(web.CanEdit);
     }
 }

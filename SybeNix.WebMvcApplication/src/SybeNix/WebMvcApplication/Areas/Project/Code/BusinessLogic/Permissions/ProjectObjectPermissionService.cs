@@ -289,7 +289,12 @@ public sealed class ProjectObjectPermissionService
 
     private static void DisposeLocks(IReadOnlyList<IDisposable> locks)
     {
-        foreach (var guard in locks.Reverse()) guard.Dispose();
+        foreach (var guard in locks.Reverse())
+        {
+            // Auto-unlock on dispose is off for these guards, so each lock is released explicitly.
+            (guard as LockGuard)?.Unlock();
+            guard.Dispose();
+        }
     }
 
     public ProjectObjectPermissionValidation ValidateSave(Project project, User actor, string kind, int targetId, int permissionId,
