@@ -61,9 +61,9 @@ namespace SybeNix.Runtime.Code.BusinessLogic.Reporting
         }
 
         /// <summary>
-        /// With the native XML format the data source must be a DataView, or the cast throws.
-        /// Otherwise a DataView, DataTable or DataSet is accepted, and any other type throws an
-        /// ArgumentException.
+        /// With the native XML format a DataSet gives a copy of its first table, and any other
+        /// data source must be a DataView, or the cast throws. Otherwise a DataView, DataTable or
+        /// DataSet is accepted, and any other type throws an ArgumentException.
         /// </summary>
         private void export(object dataSource,
             ZlpFileInfo templateExcelFilePath,
@@ -72,8 +72,8 @@ namespace SybeNix.Runtime.Code.BusinessLogic.Reporting
         {
             if (useNativeXmlFormat)
             {
-                DataView view = (DataView)dataSource;
-                DataTable table = view.ToTable();
+                DataSet set = dataSource as DataSet;
+                DataTable table = set != null ? set.Tables[0].Copy() : ((DataView)dataSource).ToTable();
                 // The table name is set before export, so it can be written into the XML file.
                 table.TableName = tableName;
                 this.replaceStandardPlaceHolders(table);

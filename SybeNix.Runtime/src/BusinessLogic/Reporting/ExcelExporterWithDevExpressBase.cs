@@ -63,12 +63,12 @@ namespace SybeNix.Runtime.Code.BusinessLogic.Reporting
 
         private void export(object dataSource, FileInfo templateExcelFilePath, FileInfo destinationFilePath, bool useNativeXmlFormat, string tableName)
         {
-            // The XML branch casts straight to DataView, so any other source type throws
-            // InvalidCastException here.
+            // The XML file holds one table: a DataSet gives a copy of its first table, and any
+            // other source must be a DataView, or the cast throws InvalidCastException here.
             if (useNativeXmlFormat)
             {
                 // The table name is set because the XML export and the sheet naming use it.
-                var table = ((DataView)dataSource).ToTable();
+                var table = dataSource is DataSet set ? set.Tables[0].Copy() : ((DataView)dataSource).ToTable();
                 table.TableName = tableName;
                 replaceStandardPlaceHolders(table);
 
