@@ -212,10 +212,11 @@ namespace SybeNix.Runtime.Code.AppHost
       set
       {
         // Inside a web request, the host goes into the application or the session, depending on
-        // "storeWebHostInHttpApplication". Outside a request, it goes into the static field.
+        // "storeWebHostInHttpApplication"; a request without session state, such as application
+        // start, uses the application. Outside a request, it goes into the static field.
         if (HttpContext.Current != null)
         {
-          if (StoreWebHostInHttpApplication)
+          if (StoreWebHostInHttpApplication || HttpContext.Current.Session == null)
             HttpContext.Current.Application["Host.current"] = value;
           else
             HttpContext.Current.Session["Host.current"] = value;
@@ -673,8 +674,8 @@ namespace SybeNix.Runtime.Code.AppHost
     public static Host GetFromHttpContext(HttpContext context)
     {
       // The store must match the one the CurrentInstance setter used. Both are chosen by the same
-      // switch.
-      if (StoreWebHostInHttpApplication)
+      // switch and the same test for session state.
+      if (StoreWebHostInHttpApplication || HttpContext.Current.Session == null)
         return HttpContext.Current.Application["Host.current"] as Host;
       return HttpContext.Current.Session["Host.current"] as Host;
     }
