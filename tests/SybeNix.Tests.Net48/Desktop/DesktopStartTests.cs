@@ -442,6 +442,75 @@ public sealed partial class DesktopBackendTests
         }
     }
 
+    [UiFact]
+    public void ARunCopiedIntoAnotherEnvironmentIsNotHeldBackByTheActiveRunOfItsOwn()
+    {
+        // One active run per environment: the example run's environment has one, the predefined "Elsewhere" none.
+        backend.EnsureLoaded();
+        var project = backend.Host.CurrentProject;
+        project.Settings.TestContainersEnabled = project.Settings.AllowOnlyOneActiveTestRunPerTestEnvironment = true;
+        project.Settings.Store();
+        var predefined = project.TestEnvironmentManager.CreateNewPredefinedTestEnvironment();
+        predefined.Name = "Elsewhere";
+        predefined.Store();
+        var source = project.TestRunManager.GetTestRunByID(1);
+        var active = project.TestRunManager.CreateNewTestRun();
+        active.TestPlan = source.TestPlan;
+        active.TestEnvironment = source.TestEnvironment;
+        active.State = TestRunState.Running;
+        active.Store();
+        var refused = false;
+        withMainForm(form =>
+        {
+            // "Copy as new test run" on the example run, with "Elsewhere" chosen in its dialog; the window that performs the copy is closed.
+            using var timer = new System.Windows.Forms.Timer { Interval = 200, Enabled = true };
+            timer.Tick += (_, _) =>
+            {
+                if (Application.OpenForms.OfType<CloneTestRunForm>().FirstOrDefault() is { } clone)
+                {
+                    ((DevExpress.XtraEditors.ComboBoxEdit)clone.Controls.Find("environmentComboBox", true)[0]).SelectedItem = "Elsewhere";
+                    ((DevExpress.XtraEditors.CheckEdit)clone.Controls.Find("copyAllTestCasesCheckEdit", true)[0]).Checked = true;
+                    ((MySimpleButton)clone.Controls.Find("buttonOK", true)[0]).PerformClick();
+                }
+                else if (Application.OpenForms.Cast<Form>().Select(box => box.Controls.Find("OK", true).FirstOrDefault()).OfType<MySimpleButton>().FirstOrDefault() is { } ok)
+                {
+                    refused = true;
+                    ok.PerformClick();
+                }
+            };
+            var holder = (TestRunTreeItemHolder)form.MainTree.TreeView.SelectOneObjectIntelligent(source).FirstNode.Tag;
+            // The client's UI thread is a foreground thread, from which the copy's progress runs in a background worker.
+            Thread.CurrentThread.IsBackground = false;
+            try
+            {
+                holder.PopupMenu.ItemLinks.Select(link => link.Item).OfType<BarSubItem>().SelectMany(more => more.ItemLinks.Cast<BarItemLink>())
+                    .Select(link => link.Item).First(item => item.Caption == "Copy as new test run").PerformClick();
+            }
+            finally
+            {
+                Thread.CurrentThread.IsBackground = true;
+            }
+            foreach (var started in Application.OpenForms.Cast<Form>().Where(other => other != form).ToArray())
+                started.Close();
+        });
+        backend.EnsureLoaded();
+        project = backend.Host.CurrentProject;
+        var copied = project.TestEnvironmentManager.GetTestEnvironmentByName(project.TestRunManager.GetTestRunByID(1).TestPlan, "Elsewhere");
+        try
+        {
+            Assert.False(refused);
+            Assert.Single(copied!.TestRuns);
+        }
+        finally
+        {
+            copied?.Delete();
+            project.TestRunManager.GetTestRunByID(active.ID).Delete();
+            project.TestEnvironmentManager.GetPredefinedTestEnvironmentByID(predefined.ID).Delete();
+            project.Settings.TestContainersEnabled = project.Settings.AllowOnlyOneActiveTestRunPerTestEnvironment = false;
+            project.Settings.Store();
+        }
+    }
+
     /// <summary>
     /// The main window as the start shows it: Shown opens the last project (this class's, not another class's of the shared
     /// projects folder, whose admin may have a password), whose sign-in asks through the log-in form. A new project object

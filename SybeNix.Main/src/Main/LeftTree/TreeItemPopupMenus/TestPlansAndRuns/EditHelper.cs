@@ -59,16 +59,17 @@ internal static class EditHelper
 			return;
 		}
 
-		// The clone is created as Started, so the one-active-run rule is checked before any work
-		// is done. The clone dialog has already been confirmed at this point.
+		cloneTestRunForm.ReadValues(out string title, out string environment, out cloneMode);
+		// The clone is created as Started in the environment chosen in the dialog, so the
+		// one-active-run rule is checked on that environment before any work is done. An
+		// environment that does not exist yet is created by the clone and has no active run.
 		if (MainHost.Current.CurrentProject.Settings.AllowOnlyOneActiveTestRunPerTestEnvironment
-			&& testRunTreeItemHolder.Item.TestEnvironment.GetActiveTestRunCount() >= 1)
+			&& MainHost.Current.CurrentProject.TestEnvironmentManager.GetTestEnvironmentByName(testRunTreeItemHolder.Item.TestPlan, environment)?.GetActiveTestRunCount() >= 1)
 		{
 			NotifyOnlyOneActiveTestRunAllowed();
 			return;
 		}
 
-		cloneTestRunForm.ReadValues(out string title, out string environment, out cloneMode);
 		TreeListNode node = null;
 		TestRun testRun = null;
 		BackgroundWorkerLongProgressGuiParameters args = new()
