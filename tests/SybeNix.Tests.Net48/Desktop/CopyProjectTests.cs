@@ -3,7 +3,10 @@ extern alias desktop;
 using System.IO;
 using System.Windows.Forms;
 using desktop::SybeNix.Main.Project.Copying;
+using desktop::SybeNix.Main.Project.Moving;
+using DevExpress.XtraEditors;
 using DevExpress.XtraWizard;
+using Microsoft.Data.SqlClient;
 using SybeNix.Runtime.Code.BusinessLogic.Projects;
 using Xunit;
 
@@ -76,5 +79,20 @@ public sealed class CopyProjectTests(DesktopBackend backend) : IClassFixture<Des
             copy.Close(null, false);
             try { Directory.Delete(destination, true); } catch (IOException) { }
         }
+    }
+
+    [UiFact]
+    public void SqlLoginPasswordWithASemicolonIsReadBackFromTheConfigFilesConnectionString()
+    {
+        // The wizard's SQL Server page with a SQL login whose password is kept unprotected in the configuration file.
+        using var control = new NewConfigureSqlServerConnectionUserControl();
+        T field<T>(string name) where T : Control => (T)control.Controls.Find(name, true)[0];
+        field<ComboBoxEdit>("serverNameComboBox").Text = "db.example";
+        field<ComboBoxEdit>("authenticationComboBox").SelectedIndex = 1;
+        field<TextEdit>("userNameTextBox").Text = "tester";
+        field<TextEdit>("passwordTextBox").Text = "pa;ss=word";
+        field<CheckEdit>("encryptPasswordCheckEdit").Checked = false;
+
+        Assert.Equal("pa;ss=word", new SqlConnectionStringBuilder(control.Configuration.AlternativeConnectionStringForConfigFile).Password);
     }
 }

@@ -190,7 +190,8 @@ namespace SybeNix.Main.Project.Moving
                     // The placeholder is a GUID in "N" format: 32 hex digits with no hyphens, so
                     // it cannot clash with other text in the connection string. The builder then
                     // only ever quotes this plain token, and the protected password is pasted into
-                    // the finished string afterwards, outside the builder's escaping.
+                    // the finished string afterwards, outside the builder's escaping. A password
+                    // that is not protected is given to the builder itself, which quotes it.
                     string passwordPlaceHolder = Guid.NewGuid().ToString("N");
                     if (authenticationComboBox.SelectedIndex == 0)
                     {
@@ -200,17 +201,19 @@ namespace SybeNix.Main.Project.Moving
                     {
                         connection.IntegratedSecurity = false;
                         connection.UserID = userNameTextBox.Text.Trim();
-                        connection.Password = passwordPlaceHolder;
+                        connection.Password = encryptPasswordCheckEdit.Checked ? passwordPlaceHolder : passwordTextBox.Text.Trim();
                     }
 
                     SqlServerMoveConfiguration result = new SqlServerMoveConfiguration();
                     result.AlternativeConnectionStringForConfigFile = connection.ConnectionString;
                     // This swaps the placeholder in the config-file string for the password as
-                    // returned by CheckProtect. With integrated security no placeholder was
-                    // written, so the Replace leaves the string unchanged.
+                    // returned by CheckProtect. With integrated security or an unprotected
+                    // password no placeholder was written, so the Replace leaves the string
+                    // unchanged.
                     result.AlternativeConnectionStringForConfigFile = result.AlternativeConnectionStringForConfigFile.Replace(passwordPlaceHolder, EncryptionHelper.CheckProtect(passwordTextBox.Text.Trim(), encryptPasswordCheckEdit.Checked, true));
-                    // True only on the SQL login branch. The live connection gets the plain
-                    // password back, while the config-file string keeps the protected form.
+                    // True only on the SQL login branch with a protected password. The live
+                    // connection gets the plain password back, while the config-file string keeps
+                    // the protected form.
                     if (connection.Password == passwordPlaceHolder)
                     {
                         connection.Password = passwordTextBox.Text.Trim();
@@ -232,7 +235,7 @@ namespace SybeNix.Main.Project.Moving
                         {
                             connectionUser.IntegratedSecurity = false;
                             connectionUser.UserID = userNameUserLevelTextBox.Text.Trim();
-                            connectionUser.Password = passwordPlaceHolder;
+                            connectionUser.Password = encryptPasswordUserLevelCheckEdit.Checked ? passwordPlaceHolder : passwordUserLevelTextBox.Text.Trim();
                         }
                         result.AlternativeConnectionStringForConfigFile = connectionUser.ConnectionString;
                         result.AlternativeConnectionStringForConfigFile = result.AlternativeConnectionStringForConfigFile.Replace(passwordPlaceHolder, EncryptionHelper.CheckProtect(passwordUserLevelTextBox.Text.Trim(), encryptPasswordUserLevelCheckEdit.Checked, true));
