@@ -106,6 +106,18 @@ public class MainHostTests
     });
 
     [UiFact]
+    public void FooterLaidOutOnAPanelKeepsItsPaddingAroundTheButtons()
+    {
+        // The preset dialogs' footer on a plain panel host: its buttons stand 12 units in from the panel's edges.
+        var layout = typeof(MainHost).Assembly.GetType("SybeNix.Main.TestUnitsAndCases.TestVariantPresets.PresetLayout")!;
+        using var footer = new Panel();
+        layout.GetMethod("Footer", BindingFlags.NonPublic | BindingFlags.Static, null, new[] { typeof(Control), typeof(SimpleButton[]) }, null)!
+            .Invoke(null, new object[] { footer, new[] { new SimpleButton { Text = "Close" } } });
+
+        Assert.Equal(new Padding(12), footer.Padding);
+    }
+
+    [UiFact]
     public void ResultTypeCreatedOnTheSettingsPageIsStoredAndListed() => withProject(host =>
     {
         // The project settings' "Test results" page: New opens the result editor, where a name and a tree icon

@@ -559,9 +559,9 @@ internal static partial class PresetLayout
         footer.Padding = Padding.Empty;
         footer.CausesValidation = false;
         footer.TabIndex = 1;
-        ConfigureFooterHost(footer);
 
         var bottom = Content(footer, "presetFooterTablePanel", 0);
+        ConfigureFooterHost(footer);
         bottom.Dock = DockStyle.Top;
         bottom.AutoSize = true;
         bottom.AutoSizeMode = AutoSizeMode.GrowAndShrink;
@@ -585,8 +585,8 @@ internal static partial class PresetLayout
         footer.Padding = Padding.Empty;
         footer.CausesValidation = false;
         footer.TabIndex = 1;
-        ConfigureFooterHost(footer);
         var bottom = Content(footer, "presetFooterTablePanel", 0);
+        ConfigureFooterHost(footer);
         bottom.Dock = DockStyle.Top;
         bottom.AutoSize = true;
         bottom.AutoSizeMode = AutoSizeMode.GrowAndShrink;
