@@ -206,30 +206,9 @@ namespace BugTrackerApi.Implementations.Redmine
     {
       BugTrackerHelper.CleanupAdvancedSettings(information.AdvancedSettings);
 
-      // status_id=* asks Redmine for issues of every status, not only open ones. Redmine answers
-      // in pages, so the offset walks through them until total_count issues are read. Filtering
-      // by ID or text happens on the client afterwards.
-      List<XmlNode> nodes = new List<XmlNode>();
-      int totalCount;
-      do
-      {
-        string innerUrl = RedmineRestHelper.CombineVirtual(
-          _settings.WebServiceUrl, $"issues.xml?project_id={information.ProjectID}&status_id=*&offset={nodes.Count}&limit=100");
-
-        RedmineRestHelper restHelper = new RedmineRestHelper(innerUrl, _settings);
-
-        RedmineApiResultInfo resultInfo = restHelper.SendGetRequest();
-
-        XmlNodeList? page = resultInfo.ResultXml?.SelectNodes("/issues/issue");
-        if (page == null || page.Count == 0)
-        {
-          break;
-        }
-
-        nodes.AddRange(page.Cast<XmlNode>());
-        totalCount = RedmineXmlHelper.ReadXPath(resultInfo.ResultXml, "/issues/@total_count").ToInt32();
-      }
-      while (nodes.Count < totalCount);
+      // status_id=* asks Redmine for issues of every status, not only open ones. Filtering by ID
+      // or text happens on the client afterwards.
+      List<XmlNode> nodes = getAllPages($"issues.xml?project_id={information.ProjectID}&status_id=*&", "issues", "issue");
 
       List<DorbevanIssue> issues = new List<DorbevanIssue>();
 
@@ -524,28 +503,37 @@ namespace BugTrackerApi.Implementations.Redmine
       return null;
     }
 
-    ProjectsResult IBugTrackerApiImplementation.GetProjects(ProjectsInformation information)
+    /// <summary>
+    /// Redmine answers a list in pages, so the offset walks through them until total_count items
+    /// are read. The query ends with "?" or "&amp;", to which the paging arguments are appended.
+    /// </summary>
+    private List<XmlNode> getAllPages(string query, string listName, string itemName)
     {
-      // Redmine answers in pages, so the offset walks through them until total_count projects are
-      // read.
       List<XmlNode> nodes = new List<XmlNode>();
       int totalCount;
       do
       {
-        string innerUrl = RedmineRestHelper.CombineVirtual(_settings.WebServiceUrl, $"projects.xml?offset={nodes.Count}&limit=100");
+        string innerUrl = RedmineRestHelper.CombineVirtual(_settings.WebServiceUrl, $"{query}offset={nodes.Count}&limit=100");
         RedmineRestHelper restHelper = new RedmineRestHelper(innerUrl, _settings);
         RedmineApiResultInfo resultInfo = restHelper.SendGetRequest();
 
-        XmlNodeList? page = resultInfo.ResultXml?.SelectNodes("/projects/project");
+        XmlNodeList? page = resultInfo.ResultXml?.SelectNodes($"/{listName}/{itemName}");
         if (page == null || page.Count == 0)
         {
           break;
         }
 
         nodes.AddRange(page.Cast<XmlNode>());
-        totalCount = RedmineXmlHelper.ReadXPath(resultInfo.ResultXml, "/projects/@total_count").ToInt32();
+        totalCount = RedmineXmlHelper.ReadXPath(resultInfo.ResultXml, $"/{listName}/@total_count").ToInt32();
       }
       while (nodes.Count < totalCount);
+
+      return nodes;
+    }
+
+    ProjectsResult IBugTrackerApiImplementation.GetProjects(ProjectsInformation information)
+    {
+      List<XmlNode> nodes = getAllPages("projects.xml?", "projects", "project");
 
       List<DorbevanProject> projects = new List<DorbevanProject>();
 
