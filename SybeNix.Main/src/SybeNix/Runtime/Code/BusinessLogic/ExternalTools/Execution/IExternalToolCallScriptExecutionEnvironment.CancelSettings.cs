@@ -6,7 +6,7 @@ namespace SybeNix.Runtime.Code.BusinessLogic.ExternalTools.Execution
     /// <summary>
     /// Settings for running an external tool from a script.
     /// </summary>
-    public interface IExternalToolCallScriptExecutionEnvironment
+    public partial interface IExternalToolCallScriptExecutionEnvironment
     {
         /// <summary>
         /// When true, cancelling also ends the external program.

@@ -3,7 +3,7 @@ namespace SybeNix.Runtime.Code.BusinessLogic.ExternalTools.Execution;
 /// <summary>
 /// Script execution environment.
 /// </summary>
-public interface IExternalToolCallScriptExecutionEnvironment
+public partial interface IExternalToolCallScriptExecutionEnvironment
 {
     /// <summary>
     /// Executes the specified information ...
