@@ -71,4 +71,25 @@ public sealed class WebScheduleTests(WebServerFixture server)
         Assert.Equal(HttpStatusCode.Redirect, saved.StatusCode);
         Assert.Contains("15 3 * * 1-5", await admin.GetStringAsync("/admin/schedules"));
     }
+
+    /// <summary>
+    /// A queued digest entry with no detail id (an ordinary notification) is read back for the
+    /// digest mail instead of failing the digest run.
+    /// </summary>
+    [Fact]
+    public void AQueuedDigestEntryWithoutDetailIdIsReadBack()
+    {
+        var type = typeof(SybeNix.WebMvcApplication.Areas.Admin.Code.BusinessLogic.DatabaseStorage.AdminDatabaseStorageHelper)
+            .Assembly.GetType("SybeNix.WebMvcApplication.Code.Notifications.NotificationDigestStore", true)!;
+        object store = server.Services.GetService(type)!;
+        const System.Reflection.BindingFlags flags = System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic;
+        Guid projectId = Guid.NewGuid(), userId = Guid.NewGuid();
+        DateTime created = DateTime.UtcNow.AddMinutes(-1);
+        type.GetMethod("SetEnabled", flags)!.Invoke(store, [projectId, userId, true, "en"]);
+        var entry = new SybeNix.Runtime.Code.BusinessLogic.Notifications.ProjectNotification(0, 7,
+            default, 3, default, 11, Guid.NewGuid(), created);
+        Assert.True((bool)type.GetMethod("TryQueue", flags)!.Invoke(store, [projectId, userId, entry])!);
+        var rows = (System.Collections.IList)type.GetMethod("Read", flags)!.Invoke(store, [projectId, userId, DateTime.UtcNow])!;
+        Assert.Single(rows);
+    }
 }
