@@ -479,6 +479,9 @@ public sealed partial class DesktopBackendTests
                 }
             };
             var holder = (TestRunTreeItemHolder)form.MainTree.TreeView.SelectOneObjectIntelligent(source).FirstNode.Tag;
+            // The server works out the tree's state images and caches them in the project, as the copy does: the copy starts once they are in.
+            for (var until = DateTime.Now.AddSeconds(60); DateTime.Now < until && !SybeNix.Runtime.Code.ThreadPooling.ThreadPoolManager.Instance.IsIdle;)
+                Application.DoEvents();
             // The client's UI thread is a foreground thread, from which the copy's progress runs in a background worker.
             Thread.CurrentThread.IsBackground = false;
             try
