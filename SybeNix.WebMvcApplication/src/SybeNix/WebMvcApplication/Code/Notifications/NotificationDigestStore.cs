@@ -120,10 +120,9 @@ ORDER BY head.[UserId]",
         using var connection = Open();
         // Rows stop just before the first row newer than the cutoff, so an older row queued after
         // a newer one is not included. With no newer row the bound falls back to long.MaxValue and
-        // every row is returned. The untyped Guid columns are read as '' when null, because a null
-        // there is reported as a blob and Dapper then finds no QueueRow constructor.
-        return connection.Query<QueueRow>(@"SELECT [Id], [RecipientId], [Kind], [ActorId], [TargetKind], [TargetId], COALESCE([TargetUniqueId], '') AS [TargetUniqueId],
-       [CreatedUtc], COALESCE([DetailId], '') AS [DetailId]
+        // every row is returned.
+        return connection.Query<QueueRow>(@"SELECT [Id], [RecipientId], [Kind], [ActorId], [TargetKind], [TargetId], [TargetUniqueId],
+       [CreatedUtc], [DetailId]
 FROM [NotificationDigestQueue]
 WHERE [ProjectId] = @ProjectId AND [UserId] = @UserId
   AND [Id] < COALESCE((
@@ -194,9 +193,9 @@ WHERE [ProjectId] = @ProjectId AND [UserId] = @UserId AND [Id] <= @ThroughId",
         internal NotificationDigestEntry ToEntry() => new(Id,
             new ProjectNotification(0, (int)RecipientId, (NotificationKind)Kind, (int)ActorId,
                 (NotificationTargetKind)TargetKind, (int)TargetId,
-                TargetUniqueId is "" ? null : Guid.Parse(TargetUniqueId),
+                TargetUniqueId is null ? null : Guid.Parse(TargetUniqueId),
                 new DateTime(CreatedUtc, DateTimeKind.Utc),
-                false, DetailId is "" ? null : Guid.Parse(DetailId)));
+                false, DetailId is null ? null : Guid.Parse(DetailId)));
     }
 }
 

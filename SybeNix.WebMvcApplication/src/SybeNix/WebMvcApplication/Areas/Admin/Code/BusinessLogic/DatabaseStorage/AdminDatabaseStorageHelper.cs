@@ -656,9 +656,9 @@ public static class AdminDatabaseStorageHelper
             [ActorId],
             [TargetKind],
             [TargetId],
-            [TargetUniqueId],
+            [TargetUniqueId] TEXT,
             [CreatedUtc],
-            [DetailId],
+            [DetailId] TEXT,
             [Id] INTEGER PRIMARY KEY AUTOINCREMENT);
         INSERT OR IGNORE INTO [AiExecutionAdmissionLock] ([LockId], [LockMarker]) VALUES (1, 0);
         INSERT OR IGNORE INTO [AiDemoBudgetLock] ([LockId], [LockMarker]) VALUES (1, 0);
